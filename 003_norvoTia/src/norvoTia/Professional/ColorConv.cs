@@ -1,0 +1,24 @@
+using System.Drawing;
+using System.Runtime.CompilerServices;
+
+namespace norvoTia.Professional
+{
+    /// <summary>
+    /// Converts between two colour representations that are both System.Drawing.Color, so each
+    /// method rebuilds the same ARGB value in both directions.
+    /// </summary>
+    public class ColorConv
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Color ColorUniToColor(Color c)
+        {
+            return Color.FromArgb((int) c.A, (int) c.R, (int) c.G, (int) c.B);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Color ColorToColorUni(Color c)
+        {
+            return Color.FromArgb((int) c.A, (int) c.R, (int) c.G, (int) c.B);
+        }
+    }
+}

@@ -1,0 +1,259 @@
+using System;
+using System.Collections.Generic;
+using norvoTia.Objects;
+using norvoTia.Professional;
+using norvoTia.sdGeometry;
+using norvoTia.External.Rendering;
+using norvoTia.Utility;
+namespace DirectorySearch
+{
+    public class WrapDialogdrawer : ISelect
+    {
+
+        public DialogDrawer d;
+        public ExitType selectType;
+        public WrapDialogdrawer(DialogDrawer d, ExitType et)
+        {
+            this.d = d;
+            selectType = et;
+        }
+        public norvoTia.Objects.sdBase SelectTopObject(norvoTia.Main.sdDrawArea draw, sdRenderBase render, norvoTia.External.Rendering.sdPickBox pb)
+        {
+            norvoTia.sdGeometry.Point3D pos = new norvoTia.sdGeometry.Point3D(0, 0, 0);
+            // Always reports a hit because Require returns true; the pick result is only passed on
+            // for drawing.
+            if (d.Require(render.IsInBox(pos, pb), draw, render))
+                return d.objs[0];
+            else
+                return null;
+        }
+    }
+    /// <summary>
+    /// Stair stands for the escalator choice in this program.
+    /// </summary>
+    public enum ExitType
+    {
+        Stair,
+        Lift,
+        StairOrLift
+    }
+  
+    public sealed class DialogDrawer
+    {
+        public List<norvoTia.Objects.sdBase> objs = new List<norvoTia.Objects.sdBase>();
+        norvoTia.Main.sdDrawArea draw;
+        public DialogDrawer(norvoTia.Main.sdDrawArea draw)
+        {
+            this.draw = draw;
+        }
+        /// <summary>
+        /// Rebuilds the frames and redraws them into the given area; the return value is always
+        /// true.
+        /// </summary>
+        public bool Require(bool bInFrustum, norvoTia.Main.sdDrawArea draw, sdRenderBase render)
+        {
+            AssignValue();
+            this.draw = draw;
+            this.DrawBuild(draw, bInFrustum, render);
+            return true;
+        }
+        public void GenerateObject()
+        {
+            this.objs.Clear();
+            this.objs.Add(drawerFrame = new PolyFrame());
+            this.objs.Add(drawerLift = new PolyFrame());
+            this.objs.Add(drawerStair = new PolyFrame());
+            // 21 extra frames follow the three fixed ones, so objs always holds 24 entries and
+            // later loops index them as 3 + i.
+            for (int i = 0; i < 21; i++)
+            {
+                this.objs.Add(new PolyFrame());
+            }
+
+            pickBox = new norvoTia.External.Rendering.sdPickBox();
+            pickBox.Clear();
+            pickBox.Initiate();
+            Point3D p = new Point3D(0, 0);
+            this.pickBox.Reset();
+            this.pickBox.AddPoint(p);
+        }
+        public void AssignValue()
+        {
+            {
+                this.offsetPt = new norvoTia.sdGeometry.Point3D(0, 0);
+                this.drawerFrame.StrokeWidth = 1;
+                this.drawerFrame.poly.Clear();
+                // A 70 by 89 rectangle in the xz plane; the lift and stair frames reuse the same
+                // outline.
+                this.drawerFrame.poly.Add(new norvoTia.sdGeometry.Point3D(0, 0, 89));
+                this.drawerFrame.poly.Add(new norvoTia.sdGeometry.Point3D(70, 0, 89));
+                this.drawerFrame.poly.Add(new norvoTia.sdGeometry.Point3D(70, 0, 0));
+                this.drawerFrame.poly.Add(new norvoTia.sdGeometry.Point3D(0, 0, 0));
+                this.drawerFrame.LineColor.FromSystemColor(System.Drawing.Color.Black);
+                // Called on every AssignValue, which runs from both Form1 and each pick through
+                // Require.
+                new norvoTia.Utility.ObjectConstruction<norvoTia.Objects.sdBase>(this.objs).CreateParent("Exit Type");
+                this.drawerFrame.CreateChild("C4");
+                this.drawerLift.StrokeWidth = 1;
+                this.drawerLift.poly.Clear();
+                this.drawerLift.poly.Add(new norvoTia.sdGeometry.Point3D(0, 0, 89));
+                this.drawerLift.poly.Add(new norvoTia.sdGeometry.Point3D(70, 0, 89));
+                this.drawerLift.poly.Add(new norvoTia.sdGeometry.Point3D(70, 0, 0));
+                this.drawerLift.poly.Add(new norvoTia.sdGeometry.Point3D(0, 0, 0));
+                this.drawerLift.LineColor.FromSystemColor(System.Drawing.Color.Black);
+                this.drawerLift.CreateChild("C5");
+                this.drawerStair.StrokeWidth = 1;
+                this.drawerStair.poly.Clear();
+                this.drawerStair.poly.Add(new norvoTia.sdGeometry.Point3D(0, 0, 89));
+                this.drawerStair.poly.Add(new norvoTia.sdGeometry.Point3D(70, 0, 89));
+                this.drawerStair.poly.Add(new norvoTia.sdGeometry.Point3D(70, 0, 0));
+                this.drawerStair.poly.Add(new norvoTia.sdGeometry.Point3D(0, 0, 0));
+                this.drawerStair.LineColor.FromSystemColor(System.Drawing.Color.Black);
+                this.drawerStair.CreateChild("C6");
+            }
+            for (int i = 0; i < 21; i++)
+            {
+                var pf = this.objs[3 + i] as norvoTia.Objects.PolyFrame;
+                pf.StrokeWidth = 1;
+                pf.poly.Clear();
+                // Five point strip for slot i, 10 wide, spanning x from 10i to 10(i+1); for i = 20
+                // it ends at 210, past the 70 wide frame.
+                pf.poly.Add(new norvoTia.sdGeometry.Point3D(10 * (i + 1), 0, 10));
+                pf.poly.Add(new norvoTia.sdGeometry.Point3D(10 * (i + 1), 0, 20));
+                pf.poly.Add(new norvoTia.sdGeometry.Point3D(10 * i, 0, 10));
+                pf.poly.Add(new norvoTia.sdGeometry.Point3D(10 * i, 0, 0));
+                pf.poly.Add(new norvoTia.sdGeometry.Point3D(10 * (i + 1), 0, 0));
+                pf.LineColor.FromSystemColor(System.Drawing.Color.Black);
+                if (i == 0)
+                {
+                    pf.CreateChild("C1");
+                }
+                if (i == 1)
+                {
+                    pf.CreateChild("C2");
+                }
+                if (i == 2)
+                {
+                    pf.CreateChild("C3");
+                }
+            }
+        }
+        public norvoTia.Objects.PolyFrame drawerFrame;
+        public norvoTia.Objects.PolyFrame drawerLift;
+        public norvoTia.Objects.PolyFrame drawerStair;
+        public norvoTia.sdGeometry.Point3D offsetPt = new norvoTia.sdGeometry.Point3D(0, 0);
+        public norvoTia.External.Rendering.sdPickBox pickBox;
+
+
+     
+
+
+        public void Clear()
+        {
+        }
+        /// <summary>
+        /// Refits the pick box to the frame bounds before drawing; a hidden frame still updates the
+        /// pick box but draws nothing.
+        /// </summary>
+        public void DrawBuild(norvoTia.Main.sdDrawArea area, bool bInFrustum, sdRenderBase render)
+        {
+            try
+            {
+                if (this.drawerFrame == null)
+                {
+                    return;
+                }
+                this.pickBox.Reset();
+                this.pickBox.AddBox(this.drawerFrame.GetBoundingBox());
+                if (this.drawerFrame.Showable == false)
+                    return;
+                this.drawerFrame.Draw(bInFrustum, area);
+                this.drawerLift.Draw(bInFrustum, area);
+                this.drawerStair.Draw(bInFrustum, area);
+                for (int i = 0; i < 21; i++)
+                {
+                    this.objs[3 + i].Draw(bInFrustum, area);
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+        public double GetDrawerPW()
+        {
+            return 10;
+        }
+        /// <summary>
+        /// Draws the billboard at po as a quad remapped from the 70 by 89 frame to a 200 by 400
+        /// board, then the 21 slot quads with the same mapping.
+        /// </summary>
+        public void Draw(norvoTia.External.Rendering.sdRenderMisc d, norvoTia.sdGeometry.Point3D po, bool bSelect, ExitType et)
+        {
+            norvoTia.External.Rendering.ColorValue cv = new ColorValue(System.Drawing.Color.Green);
+            if (et == ExitType.Lift)
+                cv = new ColorValue(System.Drawing.Color.Blue);
+            else if (et == ExitType.Stair)
+                cv = new ColorValue(System.Drawing.Color.Red);
+            else if (et == ExitType.StairOrLift)
+                cv = new ColorValue(System.Drawing.Color.Cyan);
+
+            // Unreachable for cv, which always holds a colour here; the po check skips drawing
+            // when no position is given.
+            if (cv == null)
+                return;
+            if (po == null)
+                return;
+            norvoTia.sdGeometry.Point2DList l = new norvoTia.sdGeometry.Point2DList();
+
+            l.Add(new Point2D(0, 0));
+            l.Add(new Point2D(70, 0));
+            l.Add(new Point2D(70, 89));
+            l.Add(new Point2D(0, 89));
+
+            Transform2D tToFrame = new Transform2D();
+
+
+            tToFrame.Add(new Point2D(0, 0), new Point2D(0, 0));
+            // Scales 70 to 200 and 89 to 400, so a frame point at (35, 44.5) maps to (100, 200).
+            tToFrame.Add(new Point2D(70, 0), new Point2D(200, 0));
+            tToFrame.Add(new Point2D(70, 89), new Point2D(200, 400));
+            tToFrame.Add(new Point2D(0, 89), new Point2D(0, 400));
+            var nl = tToFrame.Transform(l);
+            nl.MoveToRange(new Point2D(0, 0), new Point2D(200, 400), Angle.HALF_PI);
+
+            d.SelectPen(System.Drawing.Color.Black, 0);
+            d.SelectBrush(cv.ToSystemColor());
+            // Draws corners in the order 1, 0, 3, 2 and outlines three of the four edges.
+            d.DrawQuad(new Point3D(nl[1]) + po, new Point3D(nl[0]) + po, new Point3D(nl[3]) + po, new Point3D(nl[2]) + po);
+            d.DrawLine(new Point3D(nl[1]) + po, new Point3D(nl[0]) + po);
+            d.DrawLine(new Point3D(nl[0]) + po, new Point3D(nl[3]) + po);
+            d.DrawLine(new Point3D(nl[3]) + po, new Point3D(nl[2]) + po);
+
+            for (int i = 0; i < 21; i++)
+            {
+                 l = new norvoTia.sdGeometry.Point2DList();
+                // Only the first four of the five slot points are drawn below; the fifth is
+                // transformed but unused.
+                l.Add(new Point2D(10 * (i + 1), 10));
+                l.Add(new Point2D(10 * (i + 1), 20));
+                l.Add(new Point2D(10 * i, 10));
+                l.Add(new Point2D(10 * i, 0));
+                l.Add(new Point2D(10 * (i + 1), 0));
+
+                nl = tToFrame.Transform(l);
+                nl.MoveToRange(new Point2D(0, 0), new Point2D(200, 400), Angle.HALF_PI);
+
+                d.DrawQuad(new Point3D(nl[1]) + po, new Point3D(nl[0]) + po, new Point3D(nl[3]) + po, new Point3D(nl[2]) + po);
+
+                d.DrawLine(new Point3D(nl[1]) + po, new Point3D(nl[0]) + po);
+                d.DrawLine(new Point3D(nl[0]) + po, new Point3D(nl[3]) + po);
+                d.DrawLine(new Point3D(nl[3]) + po, new Point3D(nl[2]) + po);
+            }
+
+            // Lighting is switched back on at the end, which the caller also does after its own
+            // drawing.
+            d.EnableLight();
+        }
+
+    }
+}

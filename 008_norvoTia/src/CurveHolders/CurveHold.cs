@@ -1,0 +1,232 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using norvoTia.Constants;
+using norvoTia.External.Rendering;
+using norvoTia.Objects;
+using norvoTia.sdGeometry;
+
+namespace CurveHolders
+{
+	/// <summary>
+	/// Display holder for one sdCurve: draws it under its placement matrix, picks its segments and
+	/// exports it as coloured wire lines.
+	/// </summary>
+	[Serializable]
+	[LicenseProvider(typeof(Licensing3.LicenseKeyProvider))]
+	internal class CurveHold : sdHoldObj
+	{
+		public static int CurveCount;
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		static CurveHold()
+		{
+			LicenseManager.Validate(typeof(CurveHold));
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public CurveHold(sdBase parent, sdBase top) : base(parent, top)
+		{
+			CurveHold.CurveCount++;
+			this.parentObj = parent;
+			this.topParent = top;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal override void DrawBody(IRenderer renderer)
+		{
+			if (this.IsEffectivelyFrozen())
+			{
+				return;
+			}
+			// This overload draws only curves wider than one pixel or with a line pattern; thin
+			// solid curves fall through and draw nothing here.
+			if (this.pObj.PenWidth > 1f || this.pObj.LineTypePtr.linePattern != null)
+			{
+				sdCurve sdCurve = this.pObj as sdCurve;
+				if (!this.CheckFrustumStatus(renderer))
+				{
+					return;
+				}
+				// Items whose projected size is below the renderer's limit are drawn as one point
+				// at their middle instead of the full shape.
+				if (this.screenSize < renderer.TooSmallLimit)
+				{
+					renderer.DrawSinglePoint(this.middlePoint);
+					return;
+				}
+				// Push and pop must stay paired so the placement matrix does not leak into the
+				// next item drawn.
+				renderer.PushMatrix();
+				renderer.MultMatrix16(this.displayMat);
+				sdCurve.DrawWithLimit(renderer);
+				renderer.PopMatrix();
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal override void DrawBody(IRenderer renderer, bool applyColor)
+		{
+			if (this.IsEffectivelyFrozen())
+			{
+				return;
+			}
+			if (this.HasComplexLineStyle())
+			{
+				sdCurve sdCurve = this.pObj as sdCurve;
+				if (applyColor)
+				{
+					this.SetColor(renderer);
+				}
+				renderer.PushMatrix();
+				renderer.MultMatrix16(this.displayMat);
+				renderer.DrawLine(sdCurve.VertexList, sdCurve.Closed);
+				// By-block styles use the precomputed dash segments when both arrays exist;
+				// otherwise the curve draws its own pattern.
+				if (sdCurve.LineTypePtr.ByLineType == ByType.ByBlock)
+				{
+					if (this.patternStartPoints != null && this.patternEndPoints != null)
+					{
+						renderer.DrawLines(this.patternStartPoints, this.patternEndPoints);
+					}
+					else
+					{
+						// Start or end array missing: draw from the curve instead of the cached
+						// dashes.
+						sdCurve.DrawWithLimit(renderer);
+					}
+				}
+				else if (sdCurve.LineTypePtr.ByLineType == ByType.ByLayer)
+				{
+					sdCurve.DrawWithLimit(renderer);
+				}
+				else
+				{
+					sdCurve.DrawWithLimit(renderer);
+				}
+				renderer.PopMatrix();
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal override void DrawLeader(IRenderer renderer, bool applyColor)
+		{
+			if (this.IsEffectivelyFrozen())
+			{
+				return;
+			}
+			if (this.HasComplexLineStyle())
+			{
+				sdCurve sdCurve = this.pObj as sdCurve;
+				if (!this.CheckFrustumStatus(renderer))
+				{
+					return;
+				}
+				if (applyColor)
+				{
+					this.SetColor(renderer);
+				}
+				// Colour is set before the tiny-item test, so the single point is drawn in the
+				// item's colour too.
+				if (this.screenSize < renderer.TooSmallLimit)
+				{
+					renderer.DrawSinglePoint(this.middlePoint);
+					return;
+				}
+				renderer.PushMatrix();
+				renderer.MultMatrix16(this.displayMat);
+				renderer.DrawLine(sdCurve.VertexList, sdCurve.Closed);
+				if (sdCurve.LineTypePtr.ByLineType == ByType.ByBlock)
+				{
+					if (this.patternStartPoints != null && this.patternEndPoints != null)
+					{
+						renderer.DrawLines(this.patternStartPoints, this.patternEndPoints);
+					}
+					else
+					{
+						sdCurve.DrawWithLimit(renderer);
+					}
+				}
+				else if (sdCurve.LineTypePtr.ByLineType == ByType.ByLayer)
+				{
+					sdCurve.DrawWithLimit(renderer);
+				}
+				else
+				{
+					sdCurve.DrawWithLimit(renderer);
+				}
+				renderer.PopMatrix();
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal override void DrawForSelectionPoint(IRenderer renderer, List<sdSelectBase> selection)
+		{
+			if (this.InteractionAttributes.DispStatus != DisplayStatus.fail)
+			{
+				// An open curve of n vertices has n-1 segments; a closed one adds the segment from
+				// the last vertex back to the first.
+				int num = (this.pObj as sdCurve).VertexList.Count - 1;
+				if ((this.pObj as sdCurve).Closed)
+				{
+					num++;
+				}
+				sdMatrix sdMatrix = this.GetDisplayMatrix();
+				for (int i = 0; i < num; i++)
+				{
+					Point3D[] array = new Point3D[2];
+					array[0] = (this.pObj as sdCurve).VertexList[i];
+					// The modulo wraps the closing segment's end to vertex 0; for 4 closed
+					// vertices, segment 3 runs from vertex 3 to vertex 0.
+					array[1] = (this.pObj as sdCurve).VertexList[(i + 1) % (this.pObj as sdCurve).VertexList.Count];
+					// Segment ends are moved into display space before picking so they match what
+					// is on screen.
+					sdMatrix.TransFormPts(array);
+					sdSelectLine sdSelectLine = new sdSelectLine(array[0], array[1]);
+					sdSelectLine.PickExtra(renderer, selection);
+				}
+				return;
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal override void BuildWireLines(float[] vertices, float[] colors, ref int offset, ref int lineCount, sdMatrix parentMatrix)
+		{
+			if (!this.IsEffectivelyFrozen())
+			{
+				try
+				{
+					float[] array = this.GetEffectiveColor();
+					Point3D[] array2 = null;
+					this.pObj.CopyVerticesTo(ref array2);
+					if (array2 != null)
+					{
+						parentMatrix.TransFormPts(array2, array2.Length);
+						// A curve with fewer than two vertices adds no segments.
+						for (int i = 0; i < array2.Length - 1; i++)
+						{
+							int num = offset;
+							vertices[num] = (float)array2[i].x;
+							vertices[num + 1] = (float)array2[i].y;
+							vertices[num + 2] = (float)array2[i].Z;
+							vertices[num + 3] = (float)array2[i + 1].x;
+							vertices[num + 4] = (float)array2[i + 1].y;
+							vertices[num + 5] = (float)array2[i + 1].Z;
+							Array.Copy(array, 0, colors, num, 3);
+							Array.Copy(array, 0, colors, num + 3, 3);
+							offset += 6;
+						}
+						// lineCount grows by two per segment, one per end point, while offset
+						// grows by six floats per segment.
+						lineCount += 2 * (array2.Length - 1);
+					}
+				}
+				catch
+				{
+				}
+				return;
+			}
+		}
+	}
+}

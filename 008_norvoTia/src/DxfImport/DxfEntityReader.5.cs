@@ -1,0 +1,595 @@
+using norvoTia.sdGeometry;
+using norvoTia.Objects;
+using norvoTia.SymbolTable;
+using norvoTia.Interface;
+using DxfEntityStore;
+using Resources;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using norvoTia.Main;
+
+namespace DxfImport
+{
+	internal partial class DxfEntityReader
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public sdAttribute ReadAttribute(StreamReader a)
+		{
+			new Point3D(1.0, 1.0, 1.0);
+			Point3D pos = new Point3D(0.0, 0.0, 0.0);
+			Point3D dir = new Point3D(0.0, 0.0, 1.0);
+			string value = "";
+			string prompt = "";
+			string tag = "";
+			string style = "";
+			double widthFactor = 1.0;
+			double rotation = 0.0;
+			double height = 1.0;
+			string text = "";
+			string value2 = "";
+			int flags = 256;
+			ColorApplier colorApplier = new ColorApplier();
+			int visability = 0;
+			int backwardsFlag = 0;
+			bool flag = true;
+			do
+			{
+				value2 = ReadCleanLine(a);
+				// Each code line is followed by its value line. Clearing value2 after a value is
+				// consumed keeps a value that happens to equal the terminator code from ending the
+				// loop early.
+				if (value2 == StringTable.GetString2(11014))
+				{
+					text = ReadRawLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(12174))
+				{
+					value2 = ReadRawLine(a);
+					if (ParseInt(value2) == 1)
+					{
+						flag = false;
+					}
+					continue;
+				}
+				if (value2 == StringTable.GetString2(11026))
+				{
+					value2 = ReadRawLine(a);
+					backwardsFlag = ParseInt(value2);
+					continue;
+				}
+				if (value2 == StringTable.GetString2(11242))
+				{
+					value2 = ReadCleanLine(a);
+					flags = ParseInt(value2);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(11896))
+				{
+					value2 = ReadCleanLine(a);
+					pos.x = ParseDouble(value2);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(11904))
+				{
+					value2 = ReadCleanLine(a);
+					pos.y = ParseDouble(value2);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(12252))
+				{
+					value2 = ReadCleanLine(a);
+					pos.z = ParseDouble(value2);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(11912))
+				{
+					value2 = ReadCleanLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(11920))
+				{
+					value2 = ReadCleanLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(12260))
+				{
+					value2 = ReadCleanLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(11260))
+				{
+					value2 = ReadCleanLine(a);
+					height = ParseDouble(value2);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(11268))
+				{
+					value2 = ReadCleanLine(a);
+					widthFactor = ParseDouble(value2);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(11276))
+				{
+					value2 = ReadCleanLine(a);
+					rotation = ParseDouble(value2);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(12040))
+				{
+					value2 = ReadCleanLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(11008))
+				{
+					style = ReadRawLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(10414))
+				{
+					value2 = ReadCleanLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(11284))
+				{
+					value2 = ReadCleanLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(11336))
+				{
+					value2 = ReadCleanLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(11344))
+				{
+					value2 = ReadCleanLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(11360))
+				{
+					value2 = ReadCleanLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(12182))
+				{
+					value2 = ReadCleanLine(a);
+					dir.x = ParseDouble(value2);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(12192))
+				{
+					value2 = ReadCleanLine(a);
+					dir.y = ParseDouble(value2);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(12202))
+				{
+					value2 = ReadCleanLine(a);
+					dir.z = ParseDouble(value2);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(10370))
+				{
+					value2 = ReadCleanLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(4816))
+				{
+					value = ReadRawLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(10978))
+				{
+					tag = ReadRawLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(10984))
+				{
+					prompt = ReadRawLine(a);
+					value2 = "";
+					continue;
+				}
+				if (value2 == StringTable.GetString2(12236))
+				{
+					value2 = ReadCleanLine(a);
+					visability = ParseInt(value2);
+					value2 = "";
+					continue;
+				}
+				// Any code not matched above goes to the shared color and variable reader. A
+				// return of 1 means it consumed the value line.
+				if (ReadIntVariable(value2, a, colorApplier) == 1)
+				{
+					value2 = "";
+				}
+			}
+			while (!(value2 == StringTable.GetString2(3172)));
+			// When the entry is flagged to be skipped, null is returned only after the whole entry
+			// has been read, so the stream stays aligned on the next entry.
+			if (!flag)
+			{
+				return null;
+			}
+			sdAttribute sdAttribute = new sdAttribute();
+			sdAttribute.pendingIndex = visability;
+			sdAttribute.viewport = FindLayoutByNumber(backwardsFlag);
+			sdAttribute.document = drawArea;
+			// A style that is found also becomes the drawing's active style, so it carries over to
+			// later entities. An unknown or empty style name leaves the previous active style in
+			// force.
+			sdTextStyle sdTextStyle = drawArea.TextStyles.Find(style);
+			if (sdTextStyle != null)
+			{
+				drawArea.ActiveTextStyle = sdTextStyle;
+			}
+			sdAttribute.ApplyTextStyle(drawArea.ActiveTextStyle);
+			sdAttribute.Tag = tag;
+			sdAttribute.Prompt = prompt;
+			sdAttribute.Value = value;
+			sdAttribute.TextHeight = height;
+			sdMatrix sdMatrix = new sdMatrix();
+			sdMatrix.SetIdentity();
+			// The text's four corner points are first rotated in their own plane about corner 3,
+			// by the negated rotation angle.
+			sdMatrix.Rotate(sdAttribute.ocsPoints[3], sdAttribute.ocsPoints[2], 0.0 - rotation);
+			sdMatrix.TransFormPts(sdAttribute.ocsPoints, 4);
+			// The matrix is then set from the extrusion direction. The same matrix maps both the
+			// corners and the insertion point, so they end up in one coordinate frame before the
+			// offset is added.
+			sdMath.GetMatrixDxf(dir, sdMatrix);
+			sdMatrix.TransFormPts(sdAttribute.ocsPoints, 4);
+			sdMatrix.TransFormPts(ref pos);
+			// The corners are translated last, so the rotation and direction mapping act about the
+			// origin and not about the insertion point.
+			for (int i = 0; i < 4; i++)
+			{
+				sdAttribute.ocsPoints[i].x += pos.x;
+				sdAttribute.ocsPoints[i].y += pos.y;
+				sdAttribute.ocsPoints[i].z += pos.z;
+			}
+			// Corner 3 after transformation is the attribute's single vertex.
+			sdAttribute.VertexList.Add(sdAttribute.ocsPoints[3]);
+			sdAttribute.Rotation = rotation;
+			sdAttribute.WidthFactor = widthFactor;
+			sdAttribute.Style = style;
+			sdAttribute.Height = height;
+			sdAttribute.LayerName = text;
+			// The flags-based color is applied first, so colors gathered by colorApplier during
+			// the read can override it.
+			SetEntityColor(sdAttribute, flags);
+			colorApplier.ApplyLineColor(sdAttribute);
+			return sdAttribute;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public sdBlock ReadBlock(StreamReader a)
+		{
+			string text;
+			Point3D pos = new Point3D(0.0, 0.0, 0.0);
+			// The block is filled while reading. If reading fails, the exception is swallowed and
+			// the partly filled block is still returned.
+			sdBlock BlockFather = new sdBlock();
+			BlockFather.document = drawArea;
+			BlockFather.BlockName = "";
+			ColorApplier colorApplier = new ColorApplier();
+			List<string> list = new List<string>();
+			try
+			{
+				do
+				{
+					text = ReadCleanLine(a);
+					list.Add(text);
+					// Only the first name seen becomes the block name. ActiveSymbol follows every
+					// name line.
+					if (text == StringTable.GetString2(10978))
+					{
+						text = ReadRawLine(a);
+						ActiveSymbol = text;
+						if (BlockFather.BlockName == "")
+						{
+							BlockFather.BlockName = text;
+						}
+					}
+					else if (text == StringTable.GetString2(10996))
+					{
+						text = ReadRawLine(a);
+						text = "";
+					}
+					else if (text == StringTable.GetString2(11026))
+					{
+						text = ReadRawLine(a);
+						BlockFather.OwnerHandle = text;
+						text = "";
+					}
+					else if (text == StringTable.GetString2(11896))
+					{
+						text = ReadRawLine(a);
+						pos.x = ParseDouble(text);
+						text = "";
+					}
+					else if (text == StringTable.GetString2(11904))
+					{
+						text = ReadCleanLine(a);
+						pos.y = ParseDouble(text);
+					}
+					else if (text == StringTable.GetString2(12252))
+					{
+						text = ReadCleanLine(a);
+						pos.z = ParseDouble(text);
+					}
+					else if (text == StringTable.GetString2(10414))
+					{
+						text = ReadRawLine(a);
+						ParseInt(text);
+					}
+					else if (text == StringTable.GetString2(11284))
+					{
+						text = ReadRawLine(a);
+					}
+					else if (text == StringTable.GetString2(11014))
+					{
+						string text2 = ReadRawLine(a);
+						if (BlockFather != null)
+						{
+							BlockFather.LayerName = text2;
+						}
+					}
+					else if (text == StringTable.GetString2(11002))
+					{
+						string text3 = ReadRawLine(a);
+						if (BlockFather != null)
+						{
+							BlockFather.LineType = text3;
+						}
+					}
+					else if (text == StringTable.GetString2(12346))
+					{
+						// ActiveText records the kind of entity being read while its reader runs.
+						ActiveText = StringTable.GetString2(12346);
+						ReadLineObject(a);
+					}
+					else if (text == StringTable.GetString2(12364))
+					{
+						ActiveText = StringTable.GetString2(12364);
+						sdBase sdBase = ReadEntity(a);
+						if (sdBase != null)
+						{
+							BlockFather.AddObject(sdBase);
+						}
+					}
+					else if (text == StringTable.GetString2(12384))
+					{
+						ActiveText = StringTable.GetString2(12384);
+						sdBase sdBase2 = ReadCurve(a);
+						if (sdBase2 != null)
+						{
+							BlockFather.AddObject(sdBase2);
+						}
+					}
+					else if (text == StringTable.GetString2(12400))
+					{
+						ActiveText = StringTable.GetString2(12400);
+						sd3DFace sd3DFace = Read3DFace(a);
+						if (sd3DFace != null)
+						{
+							BlockFather.AddObject(sd3DFace);
+						}
+					}
+					else if (text == StringTable.GetString2(12416))
+					{
+						ActiveText = StringTable.GetString2(12416);
+						sdSolid sdSolid = ReadSolid(a);
+						if (sdSolid != null)
+						{
+							BlockFather.AddObject(sdSolid);
+						}
+					}
+					else if (text == StringTable.GetString2(12430))
+					{
+						ActiveText = StringTable.GetString2(12430);
+						sdArc sdArc = ReadArc(a);
+						// The arc is regenerated after it is added to the block, while the
+						// polyline below is regenerated before it is added. Keep each order as it
+						// is.
+						if (sdArc != null)
+						{
+							BlockFather.AddObject(sdArc);
+							sdArc.Regen();
+						}
+					}
+					else if (text == StringTable.GetString2(12440))
+					{
+						ActiveText = StringTable.GetString2(12440);
+						sdCircle sdCircle = ReadCircle(a);
+						if (sdCircle != null)
+						{
+							BlockFather.AddObject(sdCircle);
+						}
+					}
+					else if (text == StringTable.GetString2(12456))
+					{
+						ActiveText = StringTable.GetString2(12456);
+						sdInsert sdInsert = ReadInsert(a, drawArea);
+						if (sdInsert != null)
+						{
+							// Inserts without an owner block are also collected in PendingInserts,
+							// and they are added to this block either way.
+							if (sdInsert.ownerBlock == null)
+							{
+								PendingInserts.Add(sdInsert);
+							}
+							BlockFather.AddObject(sdInsert);
+						}
+					}
+					else if (text == StringTable.GetString2(12472))
+					{
+						ActiveText = StringTable.GetString2(12472);
+						sdBase sdBase3 = ReadPolyline(a);
+						if (sdBase3 != null)
+						{
+							sdBase3.Regen();
+							BlockFather.AddObject(sdBase3);
+						}
+					}
+					else if (text == StringTable.GetString2(12496))
+					{
+						ActiveText = StringTable.GetString2(12496);
+						sdLine sdLine = ReadLine(a);
+						if (sdLine != null)
+						{
+							BlockFather.AddObject(sdLine);
+						}
+					}
+					else if (text == StringTable.GetString2(12508))
+					{
+						ActiveText = StringTable.GetString2(12508);
+						sdBase sdBase4 = ReadRay(a);
+						if (sdBase4 != null)
+						{
+							BlockFather.AddObject(sdBase4);
+						}
+					}
+					else if (text == StringTable.GetString2(12518))
+					{
+						ActiveText = StringTable.GetString2(12518);
+						sdBase sdBase5 = ReadConstructionLine(a);
+						if (sdBase5 != null)
+						{
+							BlockFather.AddObject(sdBase5);
+						}
+					}
+					else if (text == StringTable.GetString2(12532))
+					{
+						ActiveText = StringTable.GetString2(12532);
+						sdText sdText = ReadText(a);
+						if (sdText != null)
+						{
+							sdText.UpdateBounds();
+							BlockFather.AddObject(sdText);
+						}
+					}
+					else if (text == StringTable.GetString2(12544))
+					{
+						ActiveText = StringTable.GetString2(12544);
+						sdMText sdMText = ReadMText(a);
+						if (sdMText != null)
+						{
+							sdMText.UpdateBounds();
+							BlockFather.AddObject(sdMText);
+						}
+					}
+					else if (text == StringTable.GetString2(12558))
+					{
+						ActiveText = StringTable.GetString2(12558);
+						sdLeader sdLeader = ReadLeader(a);
+						if (sdLeader != null)
+						{
+							sdLeader.UpdateBounds();
+							BlockFather.AddObject(sdLeader);
+						}
+					}
+					else if (text == StringTable.GetString2(12574))
+					{
+						ActiveText = StringTable.GetString2(12574);
+						sdBase sdBase6 = ReadPoint(a);
+						if (sdBase6 != null)
+						{
+							sdBase6.UpdateBounds();
+							BlockFather.AddObject(sdBase6);
+						}
+					}
+					else if (text == StringTable.GetString2(12588))
+					{
+						ActiveText = StringTable.GetString2(12588);
+						sdPolyhatch sdPolyhatch = ReadHatch(a);
+						if (sdPolyhatch != null)
+						{
+							BlockFather.AddObject(sdPolyhatch);
+						}
+					}
+					else if (text == StringTable.GetString2(12602))
+					{
+						ActiveText = StringTable.GetString2(12602);
+						sdBase sdBase7 = ReadDimension(a);
+						if (sdBase7 != null)
+						{
+							((IRegenAll)sdBase7).RegenAll();
+							BlockFather.AddObject(sdBase7);
+						}
+					}
+					else if (text == StringTable.GetString2(12624))
+					{
+						ActiveText = StringTable.GetString2(12624);
+						sdBase attribute = ReadAttribute(a);
+						if (attribute != null)
+						{
+							// Attribute definitions go into the block's Attributes list, not into
+							// its drawable objects.
+							BlockFather.Attributes.Add(attribute);
+						}
+					}
+					else if (text == StringTable.GetString2(12640))
+					{
+						ActiveText = StringTable.GetString2(12640);
+						sdBase sdBase8 = ReadEllipse(a);
+						if (sdBase8 != null)
+						{
+							BlockFather.AddObject(sdBase8);
+						}
+					}
+					else if (text == StringTable.GetString2(12658))
+					{
+						// A layout entry inside a block is read but nothing is attached to the
+						// block.
+						ReadLayout(a);
+					}
+					else if (ReadIntVariable(text, a, colorApplier) == 1)
+					{
+						text = "";
+					}
+				}
+				while (text != StringTable.GetString2(12678));
+			}
+			catch (Exception)
+			{
+			}
+			// The base point read from the file is discarded. The block's vertex is always the
+			// origin.
+			pos = new Point3D(0.0, 0.0, 0.0);
+			BlockFather.VertexList.Add(pos);
+			return BlockFather;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private sdBlock FindBlock(string a)
+		{
+			return drawArea.Blocks.Find(a);
+		}
+	}
+}

@@ -1,0 +1,129 @@
+	using System.Collections;
+	using System.Collections.Generic;
+	using System.Runtime.CompilerServices;
+	using Export;
+	using norvoTia.Main;
+	using norvoTia.Objects;
+	using norvoTia.View;
+
+	namespace DxfImport
+	{
+		internal partial class DxfEntityReader
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal void WriteDrawing(DxfWriter writer, sdDrawArea area)
+			{
+				// Emits the table header, one entry per viewport, then per non-reserved block,
+				// then per extra block record, then closes the table; entry order follows these
+				// three loops.
+				writer.WriteStringValue(0, Resources.StringTable.GetString2(10342));
+				writer.WriteStringValue(2, Resources.StringTable.GetString2(13846));
+				bool flag = this.IsTablesOrBlocksSection();
+				if (flag)
+				{
+					// The returned id is discarded here; the call only advances the writer's
+					// handle counter so later handles stay in sequence.
+					writer.NextEntityId();
+				}
+				bool flag2 = this.IsTablesOrBlocksSection();
+				if (flag2)
+				{
+					writer.WriteStringValue(100, Resources.StringTable.GetString2(10380));
+				}
+				writer.WriteIntValue(70, 1);
+				List<sdViewport> list = area.GetViewports();
+				for (int i = 0; i < list.Count; i++)
+				{
+					string text = Resources.StringTable.GetString2(11090);
+					bool flag3 = i == 0;
+					if (flag3)
+					{
+						text = Resources.StringTable.GetString2(14620);
+					}
+					else
+					{
+						// Index 1 keeps the base name with no suffix; from index 2 on the suffix
+						// is i - 2, so index 2 gets "0", index 3 gets "1".
+						bool flag4 = i > 1 && i > 0;
+						if (flag4)
+						{
+							text += (i - 2).ToString();
+						}
+					}
+					list[i].WriteBlockBegin(this, writer, text);
+				}
+				IDictionaryEnumerator enumerator = area.Blocks.m_blocks.GetEnumerator();
+				while (enumerator.MoveNext())
+				{
+					sdBlock sdBlock = enumerator.Value as sdBlock;
+					// Reserved names are skipped so they are not written twice alongside the
+					// viewport entries.
+					bool flag5 = !this.IsNameReserved(sdBlock.Name, area);
+					if (flag5)
+					{
+						writer.WriteStringValue(0, Resources.StringTable.GetString2(13846));
+						bool flag6 = this.IsTablesOrBlocksSection();
+						if (flag6)
+						{
+							int num = writer.NextEntityId();
+							// Stores the handle one below the id returned by NextEntityId,
+							// formatted with the string-table format; blocks are left unchanged
+							// outside the tables or blocks section.
+							sdBlock.OwnerHandle = (num - 1).ToString(Resources.StringTable.GetString2(14870));
+						}
+						bool flag7 = this.IsTablesOrBlocksSection();
+						if (flag7)
+						{
+							writer.WriteStringValue(100, Resources.StringTable.GetString2(10530));
+							writer.WriteStringValue(100, Resources.StringTable.GetString2(14876));
+						}
+						writer.WriteStringValue(2, sdBlock.BlockName);
+						writer.WriteIntegerCode(340, 0);
+						writer.WriteStringValue(102, Resources.StringTable.GetString2(14920));
+						writer.WriteStringValue(331, Resources.StringTable.GetString2(14940));
+						writer.WriteStringValue(102, Resources.StringTable.GetString2(10852));
+					}
+				}
+				// Extra records get only a name and a zero 340 code, unlike user blocks, which
+				// also get the 102/331 group.
+				for (int j = 0; j < area.BlockRecords.Records.Count; j++)
+				{
+					writer.WriteStringValue(0, Resources.StringTable.GetString2(13846));
+					bool flag8 = this.IsTablesOrBlocksSection();
+					if (flag8)
+					{
+						writer.NextEntityId();
+					}
+					bool flag9 = this.IsTablesOrBlocksSection();
+					if (flag9)
+					{
+						writer.WriteStringValue(100, Resources.StringTable.GetString2(10530));
+						writer.WriteStringValue(100, Resources.StringTable.GetString2(14876));
+					}
+					writer.WriteStringValue(2, area.BlockRecords.Records[j].Name);
+					writer.WriteIntegerCode(340, 0);
+				}
+				writer.WriteStringValue(0, Resources.StringTable.GetString2(10422));
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal void WriteLineStyles(DxfWriter writer)
+			{
+				writer.WriteStringValue(0, Resources.StringTable.GetString2(10790));
+				writer.WriteStringValue(5, Resources.StringTable.GetString2(12016));
+				writer.WriteStringValue(102, Resources.StringTable.GetString2(10814));
+				writer.WriteStringValue(330, Resources.StringTable.GetString2(10846));
+				writer.WriteStringValue(102, Resources.StringTable.GetString2(10852));
+				writer.WriteStringValue(330, Resources.StringTable.GetString2(10846));
+				writer.WriteStringValue(100, Resources.StringTable.GetString2(10858));
+				writer.WriteStringValue(281, Resources.StringTable.GetString2(4816));
+				// Each style name (code 3) is immediately followed by its handle (code 350); the
+				// pairs must stay adjacent and in list order.
+				for (int i = 0; i < this.drawArea.MlineStyles.MLineStyles.Count; i++)
+				{
+					writer.WriteStringValue(3, this.drawArea.MlineStyles.MLineStyles[i].Style);
+					writer.WriteIntegerCode(350, this.drawArea.MlineStyles.MLineStyles[i].Handle);
+				}
+			}
+		}
+	}

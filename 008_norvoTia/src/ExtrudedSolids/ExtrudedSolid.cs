@@ -1,0 +1,261 @@
+namespace ExtrudedSolids
+{
+	using System;
+	using System.ComponentModel;
+	using System.IO;
+
+	using norvoTia.Objects;
+	using norvoTia.Objects.Solid;
+	using norvoTia.sdGeometry;
+
+	using SolidModels;
+
+	[LicenseProvider(typeof(Licensing3.LicenseKeyProvider))]
+
+	internal class ExtrudedSolid : SolidBase
+	{
+		#region Variable Declaration
+
+		internal sdBase Profile;
+		internal double Height;
+		internal double Twist;
+
+		#endregion
+
+		#region Methods
+
+		internal override sd3dSolid ToSolid()
+		{
+			// A twist of exactly zero takes the plain extrusion; any nonzero value, however small,
+			// uses the tapered build.
+			if (Twist == 0.0)
+				return ExtrudeProfile(Profile, Height);
+			else
+				return TwistExtrudeProfile(Profile, Height, Twist);
+		}
+		internal override SolidBase Clone()
+		{
+			// The clone shares the same Profile object rather than a copy, so changes to the
+			// outline show in both.
+			ExtrudedSolid clone = new ExtrudedSolid(Profile, Height, Twist);
+			return clone;
+		}
+
+		/// <summary>
+		/// Profile writes its own tag and body, which ReadVersion1 reads back through CreateShape.
+		/// </summary>
+		internal override void Serialize(BinaryWriter writer)
+		{
+			writer.Write(Resources.StringTable.GetString2(19658));
+			int version = 1;
+			
+			writer.Write(version);
+			
+			// A null Profile throws here.
+			Profile.Serialize(writer);
+			writer.Write(Height);
+			writer.Write(Twist);
+		}
+
+		internal override void Deserialize(BinaryReader reader)
+		{
+			int value = reader.ReadInt32();
+			int version = value;
+			if (version == 1)
+			{
+				ReadVersion1(reader);
+				return;
+			};
+			throw new Exception(Resources.StringTable.GetString2(16));
+		}
+		private void ReadVersion1(BinaryReader reader)
+		{
+			// The shape's tag is read first to pick its class; an unrecognised tag leaves Profile
+			// null.
+			Profile = CreateShape(reader.ReadString(), reader);
+			Height = reader.ReadDouble();
+			Twist = reader.ReadDouble();
+		}
+
+		#endregion
+
+		#region Construction / Destruction
+
+		static ExtrudedSolid()
+		{
+			LicenseManager.Validate(typeof(ExtrudedSolid));
+		}
+
+		internal ExtrudedSolid(sdBase profile, double height, double twist)
+		{
+			Profile = profile;
+			Height = height;
+			Twist = twist;
+		}
+		#endregion
+
+		#region Static Methods
+
+		/// <summary>
+		/// Returns null for unsupported outlines, fewer than three points, or a self-intersecting
+		/// outline.
+		/// </summary>
+		internal static sd3dSolid ExtrudeProfile(sdBase profile, double height)
+		{
+			if (!(profile is sdLwPolyline) && !(profile is sdCircle) && !(profile is sdEllipse) && !(profile is ArcEntity))
+				return null;
+			
+			Point3DList point3DList = new Point3DList();
+			if (profile is sdLwPolyline)
+			{
+				sdLwPolyline sdLwPolyline = profile as sdLwPolyline;
+				point3DList = sdLwPolyline.GetSamplePoints();
+			}
+			else
+				profile.GetAllPoint(point3DList);
+			
+			// Three points are the least that can enclose an area.
+			if (point3DList.Count < 3)
+				return null;
+			
+			sd3dSolid sd3DSolid = new sd3dSolid();
+			sdMatrix ocsmatrix = profile.GetOCSMatrix();
+			// Points are moved into the outline's own plane so they can be treated as 2D; the
+			// matrix is applied back at the end.
+			sdMatrix sdMatrix = ocsmatrix.Inverse();
+			sdMatrix.TransFormPts(point3DList, point3DList.Count);
+			
+			Polygon polygon = new Polygon();
+			int i;
+			for (i = 0; i < point3DList.Count; i++)
+				polygon.profile.Add(point3DList[i].To2D);
+			
+			// A closed outline repeats its first point at the end; the duplicate is dropped so no
+			// zero-length side is extruded.
+			if (polygon.profile[0].Equal(polygon.profile[polygon.profile.Count - 1]))
+				polygon.profile.Remove(polygon.profile[polygon.profile.Count - 1]);
+			
+			if (!sd3dSolid.IgnoreSolidExtrudedSelfIntersectCheck && polygon.IsSelfIntersected())
+				return null;
+			
+			// Extrusion expects clockwise order.
+			polygon = polygon.GetClockWise();
+			sd3DSolid.BuildExtrusion(new Point2DList(polygon.profile.ToArray()), height);
+			
+			// Two centre points, at the base and at the top, are appended after the extruded
+			// vertices.
+			Point3D point3D = sd3DSolid.maxBoundPoint.midPoint(sd3DSolid.minBoundPoint);
+			sd3DSolid.VertexList.Add(new Point3D(point3D.x, point3D.y, 0.0));
+			sd3DSolid.VertexList.Add(new Point3D(point3D.x, point3D.y, height));
+			
+			// Side edges start at index 2n for an outline of n points; for curves all are hidden
+			// except four. With n = 40 the visible ones are 80, 90, 100 and 110.
+			if (profile is sdEllipse || profile is sdCircle)
+			{
+				for (i = 0; i < polygon.profile.Count; i++)
+				{
+					int num = i + polygon.profile.Count * 2;
+					sd3DSolid.Edges[num].Visible = false;
+				}
+				
+				sd3DSolid.Edges[polygon.profile.Count * 2].Visible = true;
+				sd3DSolid.Edges[polygon.profile.Count / 4 + polygon.profile.Count * 2].Visible = true;
+				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Visible = true;
+				sd3DSolid.Edges[(int)(polygon.profile.Count * 0.75) + polygon.profile.Count * 2].Visible = true;
+			}
+			else if (profile is ArcEntity)
+			{
+				for (i = 0; i < polygon.profile.Count; i++)
+				{
+					int num = i + polygon.profile.Count * 2;
+					sd3DSolid.Edges[num].Visible = false;
+				}
+				
+				sd3DSolid.Edges[polygon.profile.Count * 2].Visible = true;
+				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Visible = true;
+				sd3DSolid.Edges[polygon.profile.Count * 3 - 1].Visible = true;
+			}
+			
+			// Lifts the solid to the outline's elevation, which the 2D points dropped.
+			sd3DSolid.Move(new Point3D(0.0, 0.0, point3DList[0].z));
+			sd3DSolid.ApplyMatrix(ocsmatrix);
+			return sd3DSolid;
+		}
+		
+		/// <summary>
+		/// Same steps as ExtrudeProfile but built with a twist, and without the move to the
+		/// outline's elevation before the matrix is applied.
+		/// </summary>
+		internal static sd3dSolid TwistExtrudeProfile(sdBase profile, double height, double twist)
+		{
+			if (!(profile is sdLwPolyline) && !(profile is sdCircle) && !(profile is sdEllipse) && !(profile is ArcEntity))
+				return null;
+			
+			Point3DList point3DList = new Point3DList();
+			if (profile is sdLwPolyline)
+			{
+				sdLwPolyline sdLwPolyline = profile as sdLwPolyline;
+				point3DList = sdLwPolyline.GetSamplePoints();
+			}
+			else
+				profile.GetAllPoint(point3DList);
+			
+			if (point3DList.Count < 3)
+				return null;
+			
+			sd3dSolid sd3DSolid = new sd3dSolid();
+			sdMatrix ocsmatrix = profile.GetOCSMatrix();
+			sdMatrix sdMatrix = ocsmatrix.Inverse();
+			sdMatrix.TransFormPts(point3DList, point3DList.Count);
+			
+			Polygon polygon = new Polygon();
+			int i;
+			for (i = 0; i < point3DList.Count; i++)
+				polygon.profile.Add(new Point2D(point3DList[i]));
+			
+			if (polygon.profile[0].Equal(polygon.profile[polygon.profile.Count - 1]))
+				polygon.profile.Remove(polygon.profile[polygon.profile.Count - 1]);
+			
+			if (!sd3dSolid.IgnoreSolidExtrudedSelfIntersectCheck && polygon.IsSelfIntersected())
+				return null;
+			
+			polygon = polygon.GetClockWise();
+			sd3DSolid.BuildTaperedPrism(new Point2DList(polygon.profile.ToArray()), height, twist);
+			
+			Point3D point3D = sd3DSolid.maxBoundPoint.midPoint(sd3DSolid.minBoundPoint);
+			sd3DSolid.VertexList.Add(new Point3D(point3D.x, point3D.y, 0.0));
+			sd3DSolid.VertexList.Add(new Point3D(point3D.x, point3D.y, height));
+			
+			if (profile is sdEllipse || profile is sdCircle)
+			{
+				for (i = 0; i < polygon.profile.Count; i++)
+				{
+					int num = i + polygon.profile.Count * 2;
+					sd3DSolid.Edges[num].Visible = false;
+				}
+				
+				sd3DSolid.Edges[polygon.profile.Count * 2].Visible = true;
+				sd3DSolid.Edges[polygon.profile.Count / 4 + polygon.profile.Count * 2].Visible = true;
+				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Visible = true;
+				sd3DSolid.Edges[(int)(polygon.profile.Count * 0.75) + polygon.profile.Count * 2].Visible = true;
+			}
+			else if (profile is ArcEntity)
+			{
+				for (i = 0; i < polygon.profile.Count; i++)
+				{
+					int num = i + polygon.profile.Count * 2;
+					sd3DSolid.Edges[num].Visible = false;
+				}
+				
+				sd3DSolid.Edges[polygon.profile.Count * 2].Visible = true;
+				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Visible = true;
+				sd3DSolid.Edges[polygon.profile.Count * 3 - 1].Visible = true;
+			}
+			
+			sd3DSolid.ApplyMatrix(ocsmatrix);
+			return sd3DSolid;
+		}
+
+		#endregion
+	}
+}

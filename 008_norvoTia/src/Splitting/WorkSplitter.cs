@@ -1,0 +1,52 @@
+using norvoTia.Objects;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+
+namespace Splitting
+{
+  [LicenseProvider(typeof (Licensing3.LicenseKeyProvider))]
+  internal class WorkSplitter
+  {
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public WorkSplitter()
+    {
+      Runtime.NoOpHelper.Noop();
+    }
+
+    /// <summary>
+    /// Splits other into cpu consecutive batches of Count / cpu objects, and the last batch takes
+    /// the remainder. For example 10 objects on 3 workers gives 3, 3 and 4. cpu must be at least 1;
+    /// zero throws on the division.
+    /// </summary>
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public static Regeneration.RegenWorker[] SplitIntoBatches(List<sdBase> other, int cpu)
+    {
+      int num1 = other.Count / cpu;
+      Regeneration.RegenWorker[] workers = new Regeneration.RegenWorker[cpu];
+      int index1 = 0;
+      List<sdBase> a = new List<sdBase>();
+      for (int index2 = 0; index2 < cpu - 1; ++index2)
+      {
+        // Reusing one list is valid only because each RegenWorker copies it in its constructor.
+        a.Clear();
+        a.AddRange((IEnumerable<sdBase>) other.GetRange(index1, num1));
+        workers[index2] = new Regeneration.RegenWorker(a);
+        index1 += num1;
+      }
+      a.Clear();
+      a.AddRange((IEnumerable<sdBase>) other.GetRange(index1, other.Count - index1));
+      workers[cpu - 1] = new Regeneration.RegenWorker(a);
+      return workers;
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    static WorkSplitter()
+    {
+      LicenseManager.Validate(typeof (WorkSplitter));
+    }
+  }
+}

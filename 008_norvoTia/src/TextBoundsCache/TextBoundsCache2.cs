@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using norvoTia.Objects;
+using norvoTia.sdGeometry;
+
+using norvoTia.External;
+using norvoTia.External.Rendering;
+
+using norvoTia.Foundation;
+using norvoTia.Runtime;
+using norvoTia.Utility;
+using norvoTia.SymbolTable;
+
+
+namespace TextBoundsCache
+{
+    /// <summary>
+    /// Caches text measurements in two lists: one for bounding boxes keyed by size and one for
+    /// string extents.
+    /// </summary>
+    class TextBoundsCache2
+    {
+        public List<TextBoundsEntries.TextBoundsEntry> ExtentEntries = new List<TextBoundsEntries.TextBoundsEntry>();
+        public List<TextBoundsEntries.TextBoundsEntry> BoxEntries = new List<TextBoundsEntries.TextBoundsEntry>();
+
+        /// <summary>
+        /// Clears only the box cache; cached extents are kept.
+        /// </summary>
+        public void ClearBoxes()
+        {
+            BoxEntries.Clear();
+        }
+        public void ClearAll()
+        {
+            ExtentEntries.Clear();
+            BoxEntries.Clear();
+        }
+
+        /// <summary>
+        /// Looks up a bounding box by text size. Lookup matches on Size alone, so style and width
+        /// play no part in choosing an entry, only in measuring one on a miss.
+        /// </summary>
+        public sdBox GetCachedBox(sdTextStyle style, double size, double width)
+        {
+            sdBox ret;
+             
+            // On an empty cache the first box is measured and stored here. The loop below then
+            // finds it by the same size.
+            if (BoxEntries.Count == 0)
+            {
+                ret = style.GetBoundingBox(Strings.StringTable.StringThree, size, width);                
+                BoxEntries.Add(new TextBoundsEntries.TextBoundsEntry(style, ret, 0, size));
+            }
+            TextBoundsEntries.TextBoundsEntry stord = null;
+            for (int i = 0; i < BoxEntries.Count; i++)
+            {
+                // Exact double equality is used, so sizes such as 2.5 and 2.5000001 get separate
+                // entries.
+                if (BoxEntries[i].Size == size)
+                {
+                    stord = BoxEntries[i];
+                    break;
+                }
+            }
+
+            // On a miss the box is measured once and appended, so a later call with the same size
+            // returns this same stored box.
+            if (stord == null)
+            {
+
+                ret = style.GetBoundingBox(Strings.StringTable.StringThree, size, width);
+                stord = new TextBoundsEntries.TextBoundsEntry(style, ret, 0, size);
+                BoxEntries.Add(stord);
+            }
+            return stord.Box;
+        }
+
+        /// <summary>
+        /// Once the first extent is stored, every later call returns that entry's box and width,
+        /// whatever text, style or boxOnly is passed. Call ClearAll to force a new measurement.
+        /// </summary>
+        public sdBox GetCachedExtent(sdTextStyle style, string text, out double stringWidth, bool boxOnly)
+        {
+
+            if (ExtentEntries.Count == 0)
+            {
+                sdBox box = style.MeasureTextBox(text, boxOnly, out stringWidth);
+                ExtentEntries.Add(new TextBoundsEntries.TextBoundsEntry(style, box, stringWidth, 0));
+            }
+
+            // This also covers the first call, where the value equals the width just measured.
+            stringWidth = ExtentEntries[0].Extent;
+            return ExtentEntries[0].Box;
+        }
+    }
+}

@@ -1,0 +1,1109 @@
+using norvoTia.sdGeometry;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+namespace Transforms
+{
+	/// <summary>
+	/// Matrices are stored as decimal[4,4] indexed [row, column]. Points are column vectors with
+	/// the translation in column 3. Every Apply/Rotate/Translate call left-multiplies, so each new
+	/// step acts after the steps already held.
+	/// </summary>
+	[Serializable, LicenseProvider(typeof(Licensing3.LicenseKeyProvider))]
+	internal class TransformMatrix
+	{
+		/// <summary>
+		/// Shared by every caller and only ever copied from. Writing into it would change what
+		/// IsIdentity, ResetToIdentity and every builder below start from.
+		/// </summary>
+		internal static decimal[,] Identity;
+
+		public decimal[,] Elements;
+
+		/// <summary>
+		/// The license check runs before Identity is built. If it throws, the type fails to
+		/// initialise and no member of this class can be used.
+		/// </summary>
+		static TransformMatrix()
+		{
+			LicenseManager.Validate(typeof(TransformMatrix));
+			decimal[,] array = new decimal[4, 4];
+			array[0, 0] = 1m;
+			array[1, 1] = 1m;
+			array[2, 2] = 1m;
+			array[3, 3] = 1m;
+			TransformMatrix.Identity = array;
+		}
+
+		public TransformMatrix()
+		{
+			this.Elements = new decimal[4, 4];
+		}
+
+		public TransformMatrix(decimal[,] a)
+		{
+			this.Elements = new decimal[4, 4];
+			// Copies the first 16 elements of the source. A source smaller than 4x4 throws, and a
+			// larger one is read in row order, not by 4x4 position.
+			Array.Copy(a, 0, this.Elements, 0, 16);
+		}
+
+		public TransformMatrix(double[,] a)
+		{
+			this.Elements = new decimal[4, 4];
+			for (int i = 0; i < 4; i++)
+			{
+				for (int j = 0; j < 4; j++)
+				{
+					// Each double goes through the decimal cast, so NaN, infinity or magnitudes
+					// beyond decimal range throw OverflowException.
+					this.Elements[i, j] = (decimal)a[i, j];
+				}
+			}
+		}
+
+		internal static decimal Determinant2x2(decimal a, decimal b, decimal c, decimal d)
+		{
+			return a * d - b * c;
+		}
+
+		/// <summary>
+		/// Cofactor expansion down the first column. (a,b,c), (d,e,f) and (g,h,i) are the three
+		/// rows.
+		/// </summary>
+		internal static decimal Determinant3x3(decimal a, decimal b, decimal c, decimal d, decimal e, decimal f, decimal g, decimal h, decimal i)
+		{
+			return a * TransformMatrix.Determinant2x2(e, f, h, i) - d * TransformMatrix.Determinant2x2(b, c, h, i) + g * TransformMatrix.Determinant2x2(b, c, e, f);
+		}
+
+		internal static void CopyMatrix(decimal[,] a, decimal[,] b)
+		{
+			Array.Copy(a, 0, b, 0, 16);
+		}
+
+		/// <summary>
+		/// Writes the adjugate (the transposed cofactor matrix) into b. b[i,j] is the signed minor
+		/// of a[j,i]: for example b[0,1] uses rows 0, 2 and 3 without column 1. b must be a
+		/// different array from a only if the caller needs a afterwards; all inputs are read into
+		/// locals first.
+		/// </summary>
+		internal static void Adjugate(decimal[,] a, decimal[,] b)
+		{
+			decimal num = a[0, 0];
+			decimal num2 = a[0, 1];
+			decimal num3 = a[0, 2];
+			decimal num4 = a[0, 3];
+			decimal num5 = a[1, 0];
+			decimal num6 = a[1, 1];
+			decimal num7 = a[1, 2];
+			decimal num8 = a[1, 3];
+			decimal num9 = a[2, 0];
+			decimal num10 = a[2, 1];
+			decimal num11 = a[2, 2];
+			decimal num12 = a[2, 3];
+			decimal num13 = a[3, 0];
+			decimal num14 = a[3, 1];
+			decimal num15 = a[3, 2];
+			decimal num16 = a[3, 3];
+			b[0, 0] = TransformMatrix.Determinant3x3(num6, num7, num8, num10, num11, num12, num14, num15, num16);
+			b[0, 1] = -TransformMatrix.Determinant3x3(num2, num3, num4, num10, num11, num12, num14, num15, num16);
+			b[0, 2] = TransformMatrix.Determinant3x3(num2, num3, num4, num6, num7, num8, num14, num15, num16);
+			b[0, 3] = -TransformMatrix.Determinant3x3(num2, num3, num4, num6, num7, num8, num10, num11, num12);
+			b[1, 0] = -TransformMatrix.Determinant3x3(num5, num7, num8, num9, num11, num12, num13, num15, num16);
+			b[1, 1] = TransformMatrix.Determinant3x3(num, num3, num4, num9, num11, num12, num13, num15, num16);
+			b[1, 2] = -TransformMatrix.Determinant3x3(num, num3, num4, num5, num7, num8, num13, num15, num16);
+			b[1, 3] = TransformMatrix.Determinant3x3(num, num3, num4, num5, num7, num8, num9, num11, num12);
+			b[2, 0] = TransformMatrix.Determinant3x3(num5, num6, num8, num9, num10, num12, num13, num14, num16);
+			b[2, 1] = -TransformMatrix.Determinant3x3(num, num2, num4, num9, num10, num12, num13, num14, num16);
+			b[2, 2] = TransformMatrix.Determinant3x3(num, num2, num4, num5, num6, num8, num13, num14, num16);
+			b[2, 3] = -TransformMatrix.Determinant3x3(num, num2, num4, num5, num6, num8, num9, num10, num12);
+			b[3, 0] = -TransformMatrix.Determinant3x3(num5, num6, num7, num9, num10, num11, num13, num14, num15);
+			b[3, 1] = TransformMatrix.Determinant3x3(num, num2, num3, num9, num10, num11, num13, num14, num15);
+			b[3, 2] = -TransformMatrix.Determinant3x3(num, num2, num3, num5, num6, num7, num13, num14, num15);
+			b[3, 3] = TransformMatrix.Determinant3x3(num, num2, num3, num5, num6, num7, num9, num10, num11);
+		}
+
+		/// <summary>
+		/// Reads a transposed into locals. The transpose has the same determinant, so the result is
+		/// det(a).
+		/// </summary>
+		internal static decimal Determinant(decimal[,] a)
+		{
+			decimal num = a[0, 0];
+			decimal num2 = a[1, 0];
+			decimal num3 = a[2, 0];
+			decimal num4 = a[3, 0];
+			decimal num5 = a[0, 1];
+			decimal num6 = a[1, 1];
+			decimal num7 = a[2, 1];
+			decimal num8 = a[3, 1];
+			decimal num9 = a[0, 2];
+			decimal num10 = a[1, 2];
+			decimal num11 = a[2, 2];
+			decimal num12 = a[3, 2];
+			decimal num13 = a[0, 3];
+			decimal num14 = a[1, 3];
+			decimal num15 = a[2, 3];
+			decimal num16 = a[3, 3];
+			return num * TransformMatrix.Determinant3x3(num6, num7, num8, num10, num11, num12, num14, num15, num16) - num5 * TransformMatrix.Determinant3x3(num2, num3, num4, num10, num11, num12, num14, num15, num16) + num9 * TransformMatrix.Determinant3x3(num2, num3, num4, num6, num7, num8, num14, num15, num16) - num13 * TransformMatrix.Determinant3x3(num2, num3, num4, num6, num7, num8, num10, num11, num12);
+		}
+
+		/// <summary>
+		/// Product for the case where a holds only a diagonal and translation column and b only a
+		/// diagonal scale. Off-diagonal terms of either input are ignored, and row 3 is forced to
+		/// 0,0,0,1. The result replaces b.
+		/// </summary>
+		private void MultiplyScaleTranslate(decimal[,] a, decimal[,] b)
+		{
+			decimal[,] array = new decimal[4, 4];
+			array[0, 0] = a[0, 0] * b[0, 0];
+			array[0, 1] = 0m;
+			array[0, 2] = 0m;
+			array[0, 3] = a[0, 3] * b[3, 3];
+			array[1, 0] = 0m;
+			array[1, 1] = a[1, 1] * b[1, 1];
+			array[1, 2] = 0m;
+			array[1, 3] = a[1, 3] * b[3, 3];
+			array[2, 0] = 0m;
+			array[2, 1] = 0m;
+			array[2, 2] = a[2, 2] * b[2, 2];
+			array[2, 3] = a[2, 3] * b[3, 3];
+			array[3, 0] = 0m;
+			array[3, 1] = 0m;
+			array[3, 2] = 0m;
+			array[3, 3] = 1m;
+			Array.Copy(array, 0, b, 0, 16);
+		}
+
+		/// <summary>
+		/// Computes a*b into a temporary before copying it into b, so the terms are never read
+		/// after being overwritten, even if a and b are the same array.
+		/// </summary>
+		public void MultiplyInto(decimal[,] a, decimal[,] b)
+		{
+			decimal[,] array = new decimal[4, 4];
+			array[0, 0] = a[0, 0] * b[0, 0] + a[0, 1] * b[1, 0] + a[0, 2] * b[2, 0] + a[0, 3] * b[3, 0];
+			array[0, 1] = a[0, 0] * b[0, 1] + a[0, 1] * b[1, 1] + a[0, 2] * b[2, 1] + a[0, 3] * b[3, 1];
+			array[0, 2] = a[0, 0] * b[0, 2] + a[0, 1] * b[1, 2] + a[0, 2] * b[2, 2] + a[0, 3] * b[3, 2];
+			array[0, 3] = a[0, 0] * b[0, 3] + a[0, 1] * b[1, 3] + a[0, 2] * b[2, 3] + a[0, 3] * b[3, 3];
+			array[1, 0] = a[1, 0] * b[0, 0] + a[1, 1] * b[1, 0] + a[1, 2] * b[2, 0] + a[1, 3] * b[3, 0];
+			array[1, 1] = a[1, 0] * b[0, 1] + a[1, 1] * b[1, 1] + a[1, 2] * b[2, 1] + a[1, 3] * b[3, 1];
+			array[1, 2] = a[1, 0] * b[0, 2] + a[1, 1] * b[1, 2] + a[1, 2] * b[2, 2] + a[1, 3] * b[3, 2];
+			array[1, 3] = a[1, 0] * b[0, 3] + a[1, 1] * b[1, 3] + a[1, 2] * b[2, 3] + a[1, 3] * b[3, 3];
+			array[2, 0] = a[2, 0] * b[0, 0] + a[2, 1] * b[1, 0] + a[2, 2] * b[2, 0] + a[2, 3] * b[3, 0];
+			array[2, 1] = a[2, 0] * b[0, 1] + a[2, 1] * b[1, 1] + a[2, 2] * b[2, 1] + a[2, 3] * b[3, 1];
+			array[2, 2] = a[2, 0] * b[0, 2] + a[2, 1] * b[1, 2] + a[2, 2] * b[2, 2] + a[2, 3] * b[3, 2];
+			array[2, 3] = a[2, 0] * b[0, 3] + a[2, 1] * b[1, 3] + a[2, 2] * b[2, 3] + a[2, 3] * b[3, 3];
+			array[3, 0] = a[3, 0] * b[0, 0] + a[3, 1] * b[1, 0] + a[3, 2] * b[2, 0] + a[3, 3] * b[3, 0];
+			array[3, 1] = a[3, 0] * b[0, 1] + a[3, 1] * b[1, 1] + a[3, 2] * b[2, 1] + a[3, 3] * b[3, 1];
+			array[3, 2] = a[3, 0] * b[0, 2] + a[3, 1] * b[1, 2] + a[3, 2] * b[2, 2] + a[3, 3] * b[3, 2];
+			array[3, 3] = a[3, 0] * b[0, 3] + a[3, 1] * b[1, 3] + a[3, 2] * b[2, 3] + a[3, 3] * b[3, 3];
+			Array.Copy(array, 0, b, 0, 16);
+		}
+
+		internal static void ToRowMajorArray(decimal[,] a, decimal[] b)
+		{
+			b[0] = a[0, 0];
+			b[1] = a[0, 1];
+			b[2] = a[0, 2];
+			b[3] = a[0, 3];
+			b[4] = a[1, 0];
+			b[5] = a[1, 1];
+			b[6] = a[1, 2];
+			b[7] = a[1, 3];
+			b[8] = a[2, 0];
+			b[9] = a[2, 1];
+			b[10] = a[2, 2];
+			b[11] = a[2, 3];
+			b[12] = a[3, 0];
+			b[13] = a[3, 1];
+			b[14] = a[3, 2];
+			b[15] = a[3, 3];
+		}
+
+		public static void ToRowMajor(decimal[,] a, decimal[] b)
+		{
+			b[0] = a[0, 0];
+			b[1] = a[0, 1];
+			b[2] = a[0, 2];
+			b[3] = a[0, 3];
+			b[4] = a[1, 0];
+			b[5] = a[1, 1];
+			b[6] = a[1, 2];
+			b[7] = a[1, 3];
+			b[8] = a[2, 0];
+			b[9] = a[2, 1];
+			b[10] = a[2, 2];
+			b[11] = a[2, 3];
+			b[12] = a[3, 0];
+			b[13] = a[3, 1];
+			b[14] = a[3, 2];
+			b[15] = a[3, 3];
+		}
+
+		/// <summary>
+		/// Column-major layout: element [r,c] goes to index c*4+r, so the translation lands at 12,
+		/// 13 and 14.
+		/// </summary>
+		internal static void ToColumnMajor(decimal[,] a, decimal[] b)
+		{
+			b[0] = a[0, 0];
+			b[4] = a[0, 1];
+			b[8] = a[0, 2];
+			b[12] = a[0, 3];
+			b[1] = a[1, 0];
+			b[5] = a[1, 1];
+			b[9] = a[1, 2];
+			b[13] = a[1, 3];
+			b[2] = a[2, 0];
+			b[6] = a[2, 1];
+			b[10] = a[2, 2];
+			b[14] = a[2, 3];
+			b[3] = a[3, 0];
+			b[7] = a[3, 1];
+			b[11] = a[3, 2];
+			b[15] = a[3, 3];
+		}
+
+		internal static Point3DEx GetTranslation(decimal[,] a)
+		{
+			return new Point3DEx
+			{
+				x = a[0, 3],
+				y = a[1, 3],
+				z = a[2, 3]
+			};
+		}
+
+		internal static void FromColumnMajor(decimal[] a, decimal[,] b)
+		{
+			b[0, 0] = a[0];
+			b[0, 1] = a[4];
+			b[0, 2] = a[8];
+			b[0, 3] = a[12];
+			b[1, 0] = a[1];
+			b[1, 1] = a[5];
+			b[1, 2] = a[9];
+			b[1, 3] = a[13];
+			b[2, 0] = a[2];
+			b[2, 1] = a[6];
+			b[2, 2] = a[10];
+			b[2, 3] = a[14];
+			b[3, 0] = a[3];
+			b[3, 1] = a[7];
+			b[3, 2] = a[11];
+			b[3, 3] = a[15];
+		}
+
+		public static void FromRowMajor(decimal[] a, decimal[,] b)
+		{
+			b[0, 0] = a[0];
+			b[0, 1] = a[1];
+			b[0, 2] = a[2];
+			b[0, 3] = a[3];
+			b[1, 0] = a[4];
+			b[1, 1] = a[5];
+			b[1, 2] = a[6];
+			b[1, 3] = a[7];
+			b[2, 0] = a[8];
+			b[2, 1] = a[9];
+			b[2, 2] = a[10];
+			b[2, 3] = a[11];
+			b[3, 0] = a[12];
+			b[3, 1] = a[13];
+			b[3, 2] = a[14];
+			b[3, 3] = a[15];
+		}
+
+		/// <summary>
+		/// Reads the three columns of the upper 3x3 from a row-major array (indices 0/4/8, 1/5/9,
+		/// 2/6/10), normalises each, and returns them as the columns of a fresh matrix with no
+		/// translation.
+		/// </summary>
+		internal static decimal[] BasisToArray(decimal[] a)
+		{
+			decimal[] array = new decimal[16];
+			Point3DEx point3DEx = new Point3DEx(0m, 0m, 0m);
+			Point3DEx point3DEx2 = new Point3DEx(0m, 0m, 0m);
+			Point3DEx point3DEx3 = new Point3DEx(0m, 0m, 0m);
+			point3DEx.X = a[0];
+			point3DEx.Y = a[4];
+			point3DEx.Z = a[8];
+			point3DEx2.X = a[1];
+			point3DEx2.Y = a[5];
+			point3DEx2.Z = a[9];
+			point3DEx3.X = a[2];
+			point3DEx3.Y = a[6];
+			point3DEx3.Z = a[10];
+			point3DEx.Normalize();
+			point3DEx2.Normalize();
+			point3DEx3.Normalize();
+			TransformMatrix sdMatrix = new TransformMatrix();
+			sdMatrix.SetFromColumns(point3DEx, point3DEx2, point3DEx3);
+			TransformMatrix.ToRowMajor(sdMatrix.Elements, array);
+			return array;
+		}
+
+		/// <summary>
+		/// Same column extraction as BasisToArray. Scaling is removed by normalising each axis.
+		/// </summary>
+		internal static void ExtractBasis(decimal[] a, out Point3DEx pt0, out Point3DEx pt1, out Point3DEx pt2)
+		{
+			pt0 = new Point3DEx(0m, 0m, 0m);
+			pt1 = new Point3DEx(0m, 0m, 0m);
+			pt2 = new Point3DEx(0m, 0m, 0m);
+			pt0.X = a[0];
+			pt0.Y = a[4];
+			pt0.Z = a[8];
+			pt1.X = a[1];
+			pt1.Y = a[5];
+			pt1.Z = a[9];
+			pt2.X = a[2];
+			pt2.Y = a[6];
+			pt2.Z = a[10];
+			pt0.Normalize();
+			pt1.Normalize();
+			pt2.Normalize();
+		}
+
+		/// <summary>
+		/// Affine transform in place. Row 3 of the matrix is not used, so no perspective divide is
+		/// done.
+		/// </summary>
+		internal static void TransformPointArray(Point3DEx[] srcpt, decimal[,] transmatrix)
+		{
+			decimal num = 0m;
+			decimal num2 = 0m;
+			decimal num3 = 0m;
+			for (int i = 0; i < srcpt.Length; i++)
+			{
+				num = transmatrix[0, 0] * srcpt[i].x + transmatrix[0, 1] * srcpt[i].y + transmatrix[0, 2] * srcpt[i].z + transmatrix[0, 3];
+				num2 = transmatrix[1, 0] * srcpt[i].x + transmatrix[1, 1] * srcpt[i].y + transmatrix[1, 2] * srcpt[i].z + transmatrix[1, 3];
+				num3 = transmatrix[2, 0] * srcpt[i].x + transmatrix[2, 1] * srcpt[i].y + transmatrix[2, 2] * srcpt[i].z + transmatrix[2, 3];
+				srcpt[i].x = num;
+				srcpt[i].y = num2;
+				srcpt[i].z = num3;
+			}
+		}
+
+		/// <summary>
+		/// Transforms only the first dstpt entries. dstpt above srcpt.Length throws
+		/// IndexOutOfRangeException partway, after earlier points were already changed.
+		/// </summary>
+		internal static void TransformPointArrayCount(Point3DEx[] srcpt, decimal[,] transmatrix, int dstpt)
+		{
+			decimal num = 0m;
+			decimal num2 = 0m;
+			decimal num3 = 0m;
+			for (int i = 0; i < dstpt; i++)
+			{
+				num = transmatrix[0, 0] * srcpt[i].x + transmatrix[0, 1] * srcpt[i].y + transmatrix[0, 2] * srcpt[i].z + transmatrix[0, 3];
+				num2 = transmatrix[1, 0] * srcpt[i].x + transmatrix[1, 1] * srcpt[i].y + transmatrix[1, 2] * srcpt[i].z + transmatrix[1, 3];
+				num3 = transmatrix[2, 0] * srcpt[i].x + transmatrix[2, 1] * srcpt[i].y + transmatrix[2, 2] * srcpt[i].z + transmatrix[2, 3];
+				srcpt[i].x = num;
+				srcpt[i].y = num2;
+				srcpt[i].z = num3;
+			}
+		}
+
+		internal static void TransformPointListCount(Point3DExList srcpt, decimal[,] transmatrix, int dstpt)
+		{
+			decimal num = 0m;
+			decimal num2 = 0m;
+			decimal num3 = 0m;
+			for (int i = 0; i < dstpt; i++)
+			{
+				num = transmatrix[0, 0] * srcpt._array[i].x + transmatrix[0, 1] * srcpt._array[i].y + transmatrix[0, 2] * srcpt._array[i].z + transmatrix[0, 3];
+				num2 = transmatrix[1, 0] * srcpt._array[i].x + transmatrix[1, 1] * srcpt._array[i].y + transmatrix[1, 2] * srcpt._array[i].z + transmatrix[1, 3];
+				num3 = transmatrix[2, 0] * srcpt._array[i].x + transmatrix[2, 1] * srcpt._array[i].y + transmatrix[2, 2] * srcpt._array[i].z + transmatrix[2, 3];
+				// A new Point3DEx is stored so the list's backing array holds the transformed
+				// value.
+				srcpt._array[i] = new Point3DEx(num, num2, num3);
+			}
+		}
+
+		internal static void TransformPointRef(ref Point3DEx srcpt, decimal[,] transmatrix)
+		{
+			decimal[] array = new decimal[3];
+			for (int i = 0; i < 3; i++)
+			{
+				array[i] = transmatrix[i, 0] * srcpt.X + transmatrix[i, 1] * srcpt.Y + transmatrix[i, 2] * srcpt.Z + transmatrix[i, 3];
+			}
+			srcpt = new Point3DEx(array[0], array[1], array[2]);
+		}
+
+		/// <summary>
+		/// Builds the axis matrix for pt0 through sdMath and keeps its inverse. This throws if that
+		/// matrix is singular.
+		/// </summary>
+		internal void SetTranslationInverse(Point3DEx pt0)
+		{
+			TransformMatrix sdMatrix = new TransformMatrix();
+			sdMath.BuildDecimalAxisMatrix(new Point3DEx(pt0.x, pt0.y, pt0.z), sdMatrix);
+			sdMatrix = sdMatrix.Inverse();
+			this.Elements = (decimal[,])sdMatrix.Elements.Clone();
+		}
+
+		internal bool IsEqualTo(decimal[,] b)
+		{
+			return this.Elements[0, 0] == b[0, 0] && this.Elements[0, 1] == b[0, 1] && this.Elements[0, 2] == b[0, 2] && this.Elements[0, 3] == b[0, 3] && this.Elements[1, 0] == b[1, 0] && this.Elements[1, 1] == b[1, 1] && this.Elements[1, 2] == b[1, 2] && this.Elements[1, 3] == b[1, 3] && this.Elements[2, 0] == b[2, 0] && this.Elements[2, 1] == b[2, 1] && this.Elements[2, 2] == b[2, 2] && this.Elements[2, 3] == b[2, 3] && this.Elements[3, 0] == b[3, 0] && this.Elements[3, 1] == b[3, 1] && this.Elements[3, 2] == b[3, 2] && this.Elements[3, 3] == b[3, 3];
+		}
+
+		internal void PrintMatrix()
+		{
+			Console.WriteLine("[" + this.Elements[0, 0] + "," + this.Elements[0, 1] + "," + this.Elements[0, 2] + "," + this.Elements[0, 3] + "]");
+			Console.WriteLine("[" + this.Elements[1, 0] + "," + this.Elements[1, 1] + "," + this.Elements[1, 2] + "," + this.Elements[1, 3] + "]");
+			Console.WriteLine("[" + this.Elements[2, 0] + "," + this.Elements[2, 1] + "," + this.Elements[2, 2] + "," + this.Elements[2, 3] + "]");
+			Console.WriteLine("[" + this.Elements[3, 0] + "," + this.Elements[3, 1] + "," + this.Elements[3, 2] + "," + this.Elements[3, 3] + "]");
+		}
+
+		/// <summary>
+		/// Same product as MultiplyInto. b receives a*b.
+		/// </summary>
+		internal static void MultiplyMatrices(decimal[,] a, decimal[,] b)
+		{
+			decimal[,] array = new decimal[4, 4];
+			array[0, 0] = a[0, 0] * b[0, 0] + a[0, 1] * b[1, 0] + a[0, 2] * b[2, 0] + a[0, 3] * b[3, 0];
+			array[0, 1] = a[0, 0] * b[0, 1] + a[0, 1] * b[1, 1] + a[0, 2] * b[2, 1] + a[0, 3] * b[3, 1];
+			array[0, 2] = a[0, 0] * b[0, 2] + a[0, 1] * b[1, 2] + a[0, 2] * b[2, 2] + a[0, 3] * b[3, 2];
+			array[0, 3] = a[0, 0] * b[0, 3] + a[0, 1] * b[1, 3] + a[0, 2] * b[2, 3] + a[0, 3] * b[3, 3];
+			array[1, 0] = a[1, 0] * b[0, 0] + a[1, 1] * b[1, 0] + a[1, 2] * b[2, 0] + a[1, 3] * b[3, 0];
+			array[1, 1] = a[1, 0] * b[0, 1] + a[1, 1] * b[1, 1] + a[1, 2] * b[2, 1] + a[1, 3] * b[3, 1];
+			array[1, 2] = a[1, 0] * b[0, 2] + a[1, 1] * b[1, 2] + a[1, 2] * b[2, 2] + a[1, 3] * b[3, 2];
+			array[1, 3] = a[1, 0] * b[0, 3] + a[1, 1] * b[1, 3] + a[1, 2] * b[2, 3] + a[1, 3] * b[3, 3];
+			array[2, 0] = a[2, 0] * b[0, 0] + a[2, 1] * b[1, 0] + a[2, 2] * b[2, 0] + a[2, 3] * b[3, 0];
+			array[2, 1] = a[2, 0] * b[0, 1] + a[2, 1] * b[1, 1] + a[2, 2] * b[2, 1] + a[2, 3] * b[3, 1];
+			array[2, 2] = a[2, 0] * b[0, 2] + a[2, 1] * b[1, 2] + a[2, 2] * b[2, 2] + a[2, 3] * b[3, 2];
+			array[2, 3] = a[2, 0] * b[0, 3] + a[2, 1] * b[1, 3] + a[2, 2] * b[2, 3] + a[2, 3] * b[3, 3];
+			array[3, 0] = a[3, 0] * b[0, 0] + a[3, 1] * b[1, 0] + a[3, 2] * b[2, 0] + a[3, 3] * b[3, 0];
+			array[3, 1] = a[3, 0] * b[0, 1] + a[3, 1] * b[1, 1] + a[3, 2] * b[2, 1] + a[3, 3] * b[3, 1];
+			array[3, 2] = a[3, 0] * b[0, 2] + a[3, 1] * b[1, 2] + a[3, 2] * b[2, 2] + a[3, 3] * b[3, 2];
+			array[3, 3] = a[3, 0] * b[0, 3] + a[3, 1] * b[1, 3] + a[3, 2] * b[2, 3] + a[3, 3] * b[3, 3];
+			Array.Copy(array, 0, b, 0, 16);
+		}
+
+		/// <summary>
+		/// Model-view and projection arrive row-major. The view-projection product is VpMtx*PrjMtx,
+		/// applied to (x,y,z,1).
+		/// </summary>
+		internal static bool ProjectPoint(Point3DEx ipt, decimal[] VpMtx, decimal[] PrjMtx, int[] ViewPort, out Point3DEx wndpt)
+		{
+			decimal[] array = new decimal[4];
+			array[0] = ipt.x;
+			array[1] = ipt.y;
+			array[2] = ipt.z;
+			array[3] = 1.0m;
+			decimal[,] a = new decimal[4, 4];
+			decimal[,] a2 = new decimal[4, 4];
+			TransformMatrix.FromRowMajor(VpMtx, a);
+			TransformMatrix.FromRowMajor(PrjMtx, a2);
+			TransformMatrix.MultiplyMatrices(a, a2);
+			TransformMatrix.TransformVector4(array, a2);
+			// A zero w cannot be divided out. The raw clip coordinates are returned with false.
+			if (array[3] == 0m)
+			{
+				wndpt.x = array[0];
+				wndpt.y = array[1];
+				wndpt.z = array[2];
+				return false;
+			}
+			array[0] /= array[3];
+			array[1] /= array[3];
+			array[2] /= array[3];
+			// Maps normalised coordinates from [-1,1] to [0,1]. With x=0 and ViewPort
+			// {10,20,800,600}, x becomes 0.5*800+10=410. z stays in [0,1] as depth.
+			array[0] = array[0] * 0.5m + 0.5m;
+			array[1] = array[1] * 0.5m + 0.5m;
+			array[2] = array[2] * 0.5m + 0.5m;
+			array[0] = array[0] * (decimal)ViewPort[2] + (decimal)ViewPort[0];
+			array[1] = array[1] * (decimal)ViewPort[3] + (decimal)ViewPort[1];
+			wndpt.x = array[0];
+			wndpt.y = array[1];
+			wndpt.z = array[2];
+			return true;
+		}
+
+		/// <summary>
+		/// Applies VpMtx first and then PrjMtx to the point, instead of multiplying the matrices
+		/// together. The divide, the w==0 rule and the viewport mapping match ProjectPoint.
+		/// </summary>
+		internal static bool ProjectPointPair(decimal ipt1, decimal ipt2, decimal ipt3, decimal[] VpMtx, decimal[] PrjMtx, int[] ViewPort, out decimal outpt1, out decimal outpt2, out decimal outpt3)
+		{
+			decimal[] array = new decimal[4];
+			array[0] = ipt1;
+			array[1] = ipt2;
+			array[2] = ipt3;
+			array[3] = 1.0m;
+			decimal[,] a = new decimal[4, 4];
+			decimal[,] a2 = new decimal[4, 4];
+			TransformMatrix.FromRowMajor(VpMtx, a2);
+			TransformMatrix.TransformVector4(array, a2);
+			TransformMatrix.FromRowMajor(PrjMtx, a);
+			TransformMatrix.TransformVector4(array, a);
+			if (array[3] == 0m)
+			{
+				outpt1 = array[0];
+				outpt2 = array[1];
+				outpt3 = array[2];
+				return false;
+			}
+			array[0] /= array[3];
+			array[1] /= array[3];
+			array[2] /= array[3];
+			array[0] = array[0] * 0.5m + 0.5m;
+			array[1] = array[1] * 0.5m + 0.5m;
+			array[2] = array[2] * 0.5m + 0.5m;
+			array[0] = array[0] * (decimal)ViewPort[2] + (decimal)ViewPort[0];
+			array[1] = array[1] * (decimal)ViewPort[3] + (decimal)ViewPort[1];
+			outpt1 = array[0];
+			outpt2 = array[1];
+			outpt3 = array[2];
+			return true;
+		}
+
+		/// <summary>
+		/// Reverses the viewport mapping: sx=410 with ViewPort {10,20,800,600} gives
+		/// (400*2/800)-1=0. A zero viewport width or height throws DivideByZeroException.
+		/// </summary>
+		internal static bool UnprojectPoint(decimal sx, decimal sy, decimal sz, decimal[] VpMtx, decimal[] PrjMtx, int[] ViewPort, out decimal outpt1, out decimal outpt2, out decimal outpt3)
+		{
+			decimal[,] array = new decimal[4, 4];
+			decimal[] array2 = new decimal[4];
+			array2[0] = (sx - (decimal)ViewPort[0]) * 2m / (decimal)ViewPort[2] - 1m;
+			array2[1] = (sy - (decimal)ViewPort[1]) * 2m / (decimal)ViewPort[3] - 1m;
+			array2[2] = 2m * sz - 1m;
+			array2[3] = 1m;
+			decimal[,] a3 = new decimal[4, 4];
+			decimal[,] a4 = new decimal[4, 4];
+			TransformMatrix.FromRowMajor(VpMtx, a3);
+			TransformMatrix.FromRowMajor(PrjMtx, a4);
+			array = (decimal[,])a3.Clone();
+			// The product PrjMtx*VpMtx is inverted here, so a singular combination throws inside
+			// Inverse.
+			TransformMatrix.MultiplyMatrices(a4, array);
+			TransformMatrix sdMatrix = new TransformMatrix();
+			sdMatrix.Elements = array;
+			TransformMatrix sdMatrix2 = sdMatrix.Inverse();
+			TransformMatrix.TransformVector4(array2, sdMatrix2.Elements);
+			// w of zero means the screen point has no finite world position. Zero is returned with
+			// false.
+			if (array2[3] == 0m)
+			{
+				outpt1 = 0m;
+				outpt2 = 0m;
+				outpt3 = 0m;
+				return false;
+			}
+			outpt1 = array2[0] / array2[3];
+			outpt2 = array2[1] / array2[3];
+			outpt3 = array2[2] / array2[3];
+			return true;
+		}
+
+		public static void CopyIdentity(decimal[,] arrOutMatrix)
+		{
+			Array.Copy(TransformMatrix.Identity, 0, arrOutMatrix, 0, 16);
+		}
+
+		public bool IsIdentity()
+		{
+			return this.IsEqualTo(TransformMatrix.Identity);
+		}
+
+		public void ResetToIdentity()
+		{
+			TransformMatrix.CopyIdentity(this.Elements);
+		}
+
+		/// <summary>
+		/// Returns adjugate / determinant and leaves this matrix unchanged. A singular matrix has
+		/// determinant 0m, and decimal division by zero throws DivideByZeroException here rather
+		/// than yielding infinities.
+		/// </summary>
+		public TransformMatrix Inverse()
+		{
+			TransformMatrix sdMatrix = new TransformMatrix();
+			TransformMatrix.Adjugate(this.Elements, sdMatrix.Elements);
+			decimal num = TransformMatrix.Determinant(this.Elements);
+			for (int i = 0; i < 4; i++)
+			{
+				for (int j = 0; j < 4; j++)
+				{
+					sdMatrix.Elements[i, j] /= num;
+				}
+			}
+			return sdMatrix;
+		}
+
+		/// <summary>
+		/// The three points become rows. SetFromColumns is the transpose of this.
+		/// </summary>
+		internal void SetFromAxes(Point3DEx m0, Point3DEx m1, Point3DEx m2)
+		{
+			this.Elements[0, 0] = m0.x;
+			this.Elements[0, 1] = m0.y;
+			this.Elements[0, 2] = m0.z;
+			this.Elements[0, 3] = 0m;
+			this.Elements[1, 0] = m1.x;
+			this.Elements[1, 1] = m1.y;
+			this.Elements[1, 2] = m1.z;
+			this.Elements[1, 3] = 0m;
+			this.Elements[2, 0] = m2.x;
+			this.Elements[2, 1] = m2.y;
+			this.Elements[2, 2] = m2.z;
+			this.Elements[2, 3] = 0m;
+			this.Elements[3, 0] = 0m;
+			this.Elements[3, 1] = 0m;
+			this.Elements[3, 2] = 0m;
+			this.Elements[3, 3] = 1m;
+		}
+
+		public void SetFromColumns(Point3DEx x, Point3DEx y, Point3DEx z)
+		{
+			this.Elements[0, 0] = x.x;
+			this.Elements[0, 1] = y.x;
+			this.Elements[0, 2] = z.x;
+			this.Elements[0, 3] = 0m;
+			this.Elements[1, 0] = x.y;
+			this.Elements[1, 1] = y.y;
+			this.Elements[1, 2] = z.y;
+			this.Elements[1, 3] = 0m;
+			this.Elements[2, 0] = x.z;
+			this.Elements[2, 1] = y.z;
+			this.Elements[2, 2] = z.z;
+			this.Elements[2, 3] = 0m;
+			this.Elements[3, 0] = 0m;
+			this.Elements[3, 1] = 0m;
+			this.Elements[3, 2] = 0m;
+			this.Elements[3, 3] = 1m;
+		}
+
+		/// <summary>
+		/// Prepends a translation, so it moves the result of everything already in the matrix.
+		/// </summary>
+		public void TranslateBy(decimal x, decimal y, decimal z)
+		{
+			decimal[,] array = new decimal[4, 4];
+			Array.Copy(TransformMatrix.Identity, 0, array, 0, 16);
+			array[0, 3] = x;
+			array[1, 3] = y;
+			array[2, 3] = z;
+			this.MultiplyInto(array, this.Elements);
+		}
+
+		internal void SetTranslation(decimal x, decimal y, decimal z)
+		{
+			// Replaces the whole matrix, discarding any earlier rotation or scale.
+			Array.Copy(TransformMatrix.Identity, 0, this.Elements, 0, 16);
+			this.Elements[0, 3] = x;
+			this.Elements[1, 3] = y;
+			this.Elements[2, 3] = z;
+		}
+
+		/// <summary>
+		/// Scales about ref_pt so that point stays fixed. With x=2 and ref_pt.x=5 the offset is
+		/// (1-2)*5=-5, and 5 maps to 2*5-5=5.
+		/// </summary>
+		public void ApplyScalingAbout(decimal x, decimal y, decimal z, Point3DEx ref_pt)
+		{
+			decimal[,] array = new decimal[4, 4];
+			array[0, 0] = x;
+			array[0, 1] = 0m;
+			array[0, 2] = 0m;
+			array[0, 3] = (1m - x) * ref_pt.x;
+			array[1, 0] = 0m;
+			array[1, 1] = y;
+			array[1, 2] = 0m;
+			array[1, 3] = (1m - y) * ref_pt.y;
+			array[2, 0] = 0m;
+			array[2, 1] = 0m;
+			array[2, 2] = z;
+			array[2, 3] = (1m - z) * ref_pt.z;
+			array[3, 0] = 0m;
+			array[3, 1] = 0m;
+			array[3, 2] = 0m;
+			array[3, 3] = 1m;
+			decimal[,] a = array;
+			this.MultiplyInto(a, this.Elements);
+		}
+
+		internal void ApplyScale(decimal x, decimal y, decimal z)
+		{
+			decimal[,] array = new decimal[4, 4];
+			array[0, 0] = x;
+			array[0, 1] = 0m;
+			array[0, 2] = 0m;
+			array[0, 3] = 0m;
+			array[1, 0] = 0m;
+			array[1, 1] = y;
+			array[1, 2] = 0m;
+			array[1, 3] = 0m;
+			array[2, 0] = 0m;
+			array[2, 1] = 0m;
+			array[2, 2] = z;
+			array[2, 3] = 0m;
+			array[3, 0] = 0m;
+			array[3, 1] = 0m;
+			array[3, 2] = 0m;
+			array[3, 3] = 1m;
+			this.MultiplyInto(array, this.Elements);
+		}
+
+		/// <summary>
+		/// Writes only the diagonal and the translation column. Off-diagonal entries keep their old
+		/// values.
+		/// </summary>
+		internal void SetScale(decimal x, decimal y, decimal z)
+		{
+			this.Elements[0, 0] = x;
+			this.Elements[0, 3] = 0m;
+			this.Elements[1, 1] = y;
+			this.Elements[1, 3] = 0m;
+			this.Elements[2, 2] = z;
+			this.Elements[2, 3] = 0m;
+			this.Elements[3, 3] = 1m;
+		}
+
+		/// <summary>
+		/// Same partial write as SetScale, with the fixed-point offset of ApplyScalingAbout.
+		/// </summary>
+		internal void SetScalingAbout(decimal x, decimal y, decimal z, Point3DEx ref_pt)
+		{
+			this.Elements[0, 0] = x;
+			this.Elements[0, 3] = (1m - x) * ref_pt.x;
+			this.Elements[1, 1] = y;
+			this.Elements[1, 3] = (1m - y) * ref_pt.y;
+			this.Elements[2, 2] = z;
+			this.Elements[2, 3] = (1m - z) * ref_pt.z;
+			this.Elements[3, 3] = 1m;
+		}
+
+		/// <summary>
+		/// The scale is written first, then MultiplyScaleTranslate replaces the matrix with
+		/// translate*scale. Any off-diagonal content is dropped at that point.
+		/// </summary>
+		internal void SetTransformAndTranslate(decimal x, decimal y, decimal z, decimal delx, decimal dely, decimal delz)
+		{
+			this.Elements[0, 0] = x;
+			this.Elements[0, 3] = 0m;
+			this.Elements[1, 1] = y;
+			this.Elements[1, 3] = 0m;
+			this.Elements[2, 2] = z;
+			this.Elements[2, 3] = 0m;
+			this.Elements[3, 3] = 1m;
+			decimal[,] array = new decimal[4, 4];
+			Array.Copy(TransformMatrix.Identity, 0, array, 0, 16);
+			array[0, 3] = delx;
+			array[1, 3] = dely;
+			array[2, 3] = delz;
+			this.MultiplyScaleTranslate(array, this.Elements);
+		}
+
+		/// <summary>
+		/// The angle is in degrees. The rotation is built from a unit quaternion with half-angle
+		/// cos and negated sin, scaled by the axis direction. Start and end points that coincide
+		/// make num zero and throw DivideByZeroException.
+		/// </summary>
+		public void RotateAroundLine(Point3DEx ptStart, Point3DEx ptEnd, decimal s_angle)
+		{
+			decimal d = sdMath.ToradianD(s_angle);
+			// The length goes through double, so the axis and the result are only as exact as
+			// double, not decimal.
+			decimal num = (decimal)Math.Sqrt((double)((ptEnd.x - ptStart.x) * (ptEnd.x - ptStart.x) + (ptEnd.y - ptStart.y) * (ptEnd.y - ptStart.y) + (ptEnd.z - ptStart.z) * (ptEnd.z - ptStart.z)));
+			decimal num2 = (decimal)Math.Cos((double)d / 2d);
+			decimal num3 = -(decimal)Math.Sin((double)d / 2d);
+			decimal num4 = num3 * (ptEnd.x - ptStart.x) / num;
+			decimal num5 = num3 * (ptEnd.y - ptStart.y) / num;
+			decimal num6 = num3 * (ptEnd.z - ptStart.z) / num;
+			decimal[,] array = new decimal[4, 4];
+			// Moving the axis start to the origin first, then rotating, then moving back makes the
+			// rotation pivot about the line rather than the origin.
+			this.TranslateBy(-ptStart.x, -ptStart.y, -ptStart.z);
+			array[0, 0] = 1m - 2m * num5 * num5 - 2m * num6 * num6;
+			array[0, 1] = 2m * num4 * num5 - 2m * num2 * num6;
+			array[0, 2] = 2m * num4 * num6 + 2m * num2 * num5;
+			array[1, 0] = 2m * num4 * num5 + 2m * num2 * num6;
+			array[1, 1] = 1m - 2m * num4 * num4 - 2m * num6 * num6;
+			array[1, 2] = 2m * num5 * num6 - 2m * num2 * num4;
+			array[2, 0] = 2m * num4 * num6 - 2m * num2 * num5;
+			array[2, 1] = 2m * num5 * num6 + 2m * num2 * num4;
+			array[2, 2] = 1m - 2m * num4 * num4 - 2m * num5 * num5;
+			array[3, 3] = 1m;
+			this.MultiplyInto(array, this.Elements);
+			this.TranslateBy(ptStart.x, ptStart.y, ptStart.z);
+		}
+
+		/// <summary>
+		/// Rodrigues form with the angle in degrees. num is 1-cos, and the diagonal num*(u*u-1)+1
+		/// equals cos+u*u*(1-cos).
+		/// </summary>
+		internal void RotateAboutAxis(Point3DEx ptStart, Point3DEx ptEnd, decimal s_angle)
+		{
+			decimal d = sdMath.ToradianD(s_angle);
+			Point3DEx point3DEx = ptEnd - ptStart;
+			point3DEx.Normalize();
+			decimal num = 1m - (decimal)Math.Cos((double)d);
+			decimal num2 = (decimal)Math.Sin((double)d);
+			decimal[,] array = new decimal[4, 4];
+			this.TranslateBy(-ptStart.x, -ptStart.y, -ptStart.z);
+			array[0, 0] = num * (point3DEx.x * point3DEx.x - 1m) + 1m;
+			array[0, 1] = num * point3DEx.x * point3DEx.y - point3DEx.z * num2;
+			array[0, 2] = num * point3DEx.x * point3DEx.z + point3DEx.y * num2;
+			array[1, 0] = num * point3DEx.x * point3DEx.y + point3DEx.z * num2;
+			array[1, 1] = num * (point3DEx.y * point3DEx.y - 1m) + 1m;
+			array[1, 2] = num * point3DEx.y * point3DEx.z - point3DEx.x * num2;
+			array[2, 0] = num * point3DEx.x * point3DEx.z - point3DEx.y * num2;
+			array[2, 1] = num * point3DEx.y * point3DEx.z + point3DEx.x * num2;
+			array[2, 2] = num * (point3DEx.z * point3DEx.z - 1m) + 1m;
+			array[3, 3] = 1m;
+			this.MultiplyInto(array, this.Elements);
+			this.TranslateBy(ptStart.x, ptStart.y, ptStart.z);
+		}
+
+		/// <summary>
+		/// The line direction is turned onto the z axis, mirrored on the chosen axis, and turned
+		/// back. AxisOrder 1, 2 or 3 negates x, y or z. Any other value leaves all three factors at
+		/// 0, so the middle matrix collapses the linear part.
+		/// </summary>
+		public void ReflectAboutAxis(Point3DEx start, Point3DEx end, int AxisOrder)
+		{
+			Point3DEx point3DEx = sdMath.Vector(start, end);
+			point3DEx.Normalize();
+			// Length of the direction's projection onto the y-z plane. It is zero when the line
+			// runs along x, and then the x rotation is skipped.
+			decimal num = (decimal)Math.Pow(Math.Pow((double)point3DEx.Y, 2.0) + Math.Pow((double)point3DEx.Z, 2.0), 0.5);
+			decimal num2;
+			if (num == 0m)
+			{
+				num2 = 0m;
+			}
+			else
+			{
+				num2 = (decimal)Math.Acos((double)(point3DEx.Z / num));
+			}
+			decimal num3 = (decimal)Math.Asin((double)point3DEx.X);
+			// Both angles are turned into degrees because RotateAroundLine converts from degrees.
+			num2 = num2 * 180m / 3.14159265359979m;
+			num3 = num3 * 180m / 3.14159265359979m;
+			decimal[,] array = new decimal[4, 4];
+			int num4 = 0;
+			int num5 = 0;
+			int num6 = 0;
+			Point3DEx pt = new Point3DEx(0m, 0m, 0m);
+			Point3DEx pt2 = new Point3DEx(0m, 0m, 0m);
+			if (AxisOrder == 1)
+			{
+				num4 = -1;
+				num5 = 1;
+				num6 = 1;
+			}
+			else if (AxisOrder == 2)
+			{
+				num4 = 1;
+				num5 = -1;
+				num6 = 1;
+			}
+			else if (AxisOrder == 3)
+			{
+				num4 = 1;
+				num5 = 1;
+				num6 = -1;
+			}
+			this.TranslateBy(-start.X, -start.Y, -start.Z);
+			pt.X = 0m;
+			pt.Y = 0m;
+			pt.Z = 0m;
+			pt2.X = 1m;
+			pt2.Y = 0m;
+			pt2.Z = 0m;
+			// The undo rotations further down use the same angles with the opposite sign in
+			// reverse axis order. Keeping that order is what returns the line to its place.
+			this.RotateAroundLine(pt, pt2, -num2);
+			pt.X = 0m;
+			pt.Y = 0m;
+			pt.Z = 0m;
+			pt2.X = 0m;
+			pt2.Y = 1m;
+			pt2.Z = 0m;
+			this.RotateAroundLine(pt, pt2, -num3);
+			TransformMatrix.CopyIdentity(array);
+			array[0, 0] = (decimal)num4;
+			array[0, 1] = 0m;
+			array[0, 2] = 0m;
+			array[1, 0] = 0m;
+			array[1, 1] = (decimal)num5;
+			array[1, 2] = 0m;
+			array[2, 0] = 0m;
+			array[2, 1] = 0m;
+			array[2, 2] = (decimal)num6;
+			this.MultiplyInto(array, this.Elements);
+			pt.X = 0m;
+			pt.Y = 0m;
+			pt.Z = 0m;
+			pt2.X = 1m;
+			pt2.Y = 0m;
+			pt2.Z = 0m;
+			this.RotateAroundLine(pt, pt2, num2);
+			pt.X = 0m;
+			pt.Y = 0m;
+			pt.Z = 0m;
+			pt2.X = 0m;
+			pt2.Y = 1m;
+			pt2.Z = 0m;
+			this.RotateAroundLine(pt, pt2, num3);
+			this.TranslateBy(start.X, start.Y, start.Z);
+		}
+
+		/// <summary>
+		/// Full 4-component product, including w. The results are held in locals until all four
+		/// rows are done, because pt is overwritten.
+		/// </summary>
+		public static void TransformVector4(decimal[] pt, decimal[,] setLine)
+		{
+			decimal num = 0m;
+			decimal num2 = 0m;
+			decimal num3 = 0m;
+			decimal num4 = 0m;
+			num = setLine[0, 0] * pt[0] + setLine[0, 1] * pt[1] + setLine[0, 2] * pt[2] + setLine[0, 3] * pt[3];
+			num2 = setLine[1, 0] * pt[0] + setLine[1, 1] * pt[1] + setLine[1, 2] * pt[2] + setLine[1, 3] * pt[3];
+			num3 = setLine[2, 0] * pt[0] + setLine[2, 1] * pt[1] + setLine[2, 2] * pt[2] + setLine[2, 3] * pt[3];
+			num4 = setLine[3, 0] * pt[0] + setLine[3, 1] * pt[1] + setLine[3, 2] * pt[2] + setLine[3, 3] * pt[3];
+			pt[0] = num;
+			pt[1] = num2;
+			pt[2] = num3;
+			pt[3] = num4;
+		}
+
+		public void TransformPointsInPlace(Point3DEx[] srcpt)
+		{
+			decimal num = 0m;
+			decimal num2 = 0m;
+			decimal num3 = 0m;
+			for (int i = 0; i < srcpt.Length; i++)
+			{
+				num = this.Elements[0, 0] * srcpt[i].x + this.Elements[0, 1] * srcpt[i].y + this.Elements[0, 2] * srcpt[i].z + this.Elements[0, 3];
+				num2 = this.Elements[1, 0] * srcpt[i].x + this.Elements[1, 1] * srcpt[i].y + this.Elements[1, 2] * srcpt[i].z + this.Elements[1, 3];
+				num3 = this.Elements[2, 0] * srcpt[i].x + this.Elements[2, 1] * srcpt[i].y + this.Elements[2, 2] * srcpt[i].z + this.Elements[2, 3];
+				srcpt[i].x = num;
+				srcpt[i].y = num2;
+				srcpt[i].z = num3;
+			}
+		}
+
+		/// <summary>
+		/// Only the first dstpt points are changed. dstpt must not exceed srcpt.Length.
+		/// </summary>
+		public void TransformPointArrayInPlace(Point3DEx[] srcpt, int dstpt)
+		{
+			decimal num = 0m;
+			decimal num2 = 0m;
+			decimal num3 = 0m;
+			for (int i = 0; i < dstpt; i++)
+			{
+				num = this.Elements[0, 0] * srcpt[i].x + this.Elements[0, 1] * srcpt[i].y + this.Elements[0, 2] * srcpt[i].z + this.Elements[0, 3];
+				num2 = this.Elements[1, 0] * srcpt[i].x + this.Elements[1, 1] * srcpt[i].y + this.Elements[1, 2] * srcpt[i].z + this.Elements[1, 3];
+				num3 = this.Elements[2, 0] * srcpt[i].x + this.Elements[2, 1] * srcpt[i].y + this.Elements[2, 2] * srcpt[i].z + this.Elements[2, 3];
+				srcpt[i].x = num;
+				srcpt[i].y = num2;
+				srcpt[i].z = num3;
+			}
+		}
+
+		/// <summary>
+		/// Writes through the list's backing array for indices below Count.
+		/// </summary>
+		public void TransformPointListInPlace(Point3DExList srcpt)
+		{
+			decimal num = 0m;
+			decimal num2 = 0m;
+			decimal num3 = 0m;
+			for (int i = 0; i < srcpt.Count; i++)
+			{
+				num = this.Elements[0, 0] * srcpt._array[i].x + this.Elements[0, 1] * srcpt._array[i].y + this.Elements[0, 2] * srcpt._array[i].z + this.Elements[0, 3];
+				num2 = this.Elements[1, 0] * srcpt._array[i].x + this.Elements[1, 1] * srcpt._array[i].y + this.Elements[1, 2] * srcpt._array[i].z + this.Elements[1, 3];
+				num3 = this.Elements[2, 0] * srcpt._array[i].x + this.Elements[2, 1] * srcpt._array[i].y + this.Elements[2, 2] * srcpt._array[i].z + this.Elements[2, 3];
+				srcpt._array[i].x = num;
+				srcpt._array[i].y = num2;
+				srcpt._array[i].z = num3;
+			}
+		}
+
+		public void TransformPointListCountInPlace(Point3DExList srcpt, int dstpt)
+		{
+			decimal num = 0m;
+			decimal num2 = 0m;
+			decimal num3 = 0m;
+			for (int i = 0; i < dstpt; i++)
+			{
+				num = this.Elements[0, 0] * srcpt._array[i].x + this.Elements[0, 1] * srcpt._array[i].y + this.Elements[0, 2] * srcpt._array[i].z + this.Elements[0, 3];
+				num2 = this.Elements[1, 0] * srcpt._array[i].x + this.Elements[1, 1] * srcpt._array[i].y + this.Elements[1, 2] * srcpt._array[i].z + this.Elements[1, 3];
+				num3 = this.Elements[2, 0] * srcpt._array[i].x + this.Elements[2, 1] * srcpt._array[i].y + this.Elements[2, 2] * srcpt._array[i].z + this.Elements[2, 3];
+				srcpt._array[i].x = num;
+				srcpt._array[i].y = num2;
+				srcpt._array[i].z = num3;
+			}
+		}
+
+		public void TransformPoints2D(List<Point2DEx> srcpt)
+		{
+			decimal num = 0m;
+			decimal num2 = 0m;
+			for (int i = 0; i < srcpt.Count; i++)
+			{
+				num = this.Elements[0, 0] * srcpt[i].x + this.Elements[0, 1] * srcpt[i].y + this.Elements[0, 2] + this.Elements[0, 3];
+				num2 = this.Elements[1, 0] * srcpt[i].x + this.Elements[1, 1] * srcpt[i].y + this.Elements[1, 2] + this.Elements[1, 3];
+				srcpt[i] = new Point2DEx(num, num2);
+			}
+		}
+
+		/// <summary>
+		/// Only x and y are updated, from x and y alone. z is neither read nor changed.
+		/// </summary>
+		public void TransformPointList2DCount(Point3DExList srcpt, int dstpt)
+		{
+			decimal num = 0m;
+			decimal num2 = 0m;
+			for (int i = 0; i < dstpt; i++)
+			{
+				num = this.Elements[0, 0] * srcpt._array[i].x + this.Elements[0, 1] * srcpt._array[i].y + this.Elements[0, 3];
+				num2 = this.Elements[1, 0] * srcpt._array[i].x + this.Elements[1, 1] * srcpt._array[i].y + this.Elements[1, 3];
+				srcpt._array[i].x = num;
+				srcpt._array[i].y = num2;
+			}
+		}
+
+		/// <summary>
+		/// The source is copied before Clear, because the output is rebuilt into the same list. The
+		/// first n copied points are transformed and appended. Points past n are dropped.
+		/// </summary>
+		public void TransformPointListRef(ref Point3DExList srcpt, int n)
+		{
+			Point3DExList point3DExList = new Point3DExList(srcpt);
+			srcpt.Clear();
+			decimal num = 0m;
+			decimal num2 = 0m;
+			decimal num3 = 0m;
+			for (int i = 0; i < n; i++)
+			{
+				num = this.Elements[0, 0] * point3DExList[i].x + this.Elements[0, 1] * point3DExList[i].y + this.Elements[0, 2] * point3DExList[i].z + this.Elements[0, 3];
+				num2 = this.Elements[1, 0] * point3DExList[i].x + this.Elements[1, 1] * point3DExList[i].y + this.Elements[1, 2] * point3DExList[i].z + this.Elements[1, 3];
+				num3 = this.Elements[2, 0] * point3DExList[i].x + this.Elements[2, 1] * point3DExList[i].y + this.Elements[2, 2] * point3DExList[i].z + this.Elements[2, 3];
+				srcpt.Add(new Point3DEx(num, num2, num3));
+			}
+		}
+
+		/// <summary>
+		/// The new coordinates are computed before any are assigned, since each row reads the
+		/// original x, y and z.
+		/// </summary>
+		public void TransformPointInPlace(ref Point3DEx srcpt)
+		{
+			decimal num = this.Elements[0, 0] * srcpt.x + this.Elements[0, 1] * srcpt.y + this.Elements[0, 2] * srcpt.z + this.Elements[0, 3];
+			decimal num2 = this.Elements[1, 0] * srcpt.x + this.Elements[1, 1] * srcpt.y + this.Elements[1, 2] * srcpt.z + this.Elements[1, 3];
+			decimal num3 = this.Elements[2, 0] * srcpt.x + this.Elements[2, 1] * srcpt.y + this.Elements[2, 2] * srcpt.z + this.Elements[2, 3];
+			srcpt.x = num;
+			srcpt.y = num2;
+			srcpt.z = num3;
+		}
+	}
+}

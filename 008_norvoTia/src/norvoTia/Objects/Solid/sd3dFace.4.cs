@@ -1,0 +1,826 @@
+using App.Geometry.Splitting;
+using norvoTia.External.Rendering;
+using norvoTia.Objects;
+using norvoTia.sdGeometry;
+using Mathematics.RationalNumbers;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Security;
+using System.Security.Permissions;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+
+namespace norvoTia.Objects.Solid
+{
+	public partial class sd3dFace
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal Point3DRat[] ProjectVertices(sdMatrixRat toWorld, sdMatrixRat toLocal, List<sd3dVertex> vertices)
+		{
+			Point3DRat[] result;
+			try
+			{
+				Point3DRatList point3DRatList = new Point3DRatList();
+				for (int i = 0; i < vertices.Count; i++)
+				{
+					point3DRatList.Add(vertices[i].rationalPoint);
+				}
+				toLocal.TransFormPts(point3DRatList, point3DRatList.Count);
+				// toLocal is expected to flatten the face so that every point shares one z. The
+				// first point's z is kept so the 2D profile can be lifted back onto that plane.
+				Rational planeZ = (Rational)0;
+				if (point3DRatList.Count > 0)
+				{
+					planeZ = point3DRatList[0].z;
+				}
+				int topIndex = 0;
+				Rational topY = new Rational(-999999.0);
+				PolygonRat polygonRat = new PolygonRat();
+				for (int j = 0; j < point3DRatList.Count; j++)
+				{
+					polygonRat.Add(point3DRatList[j].To2DRat);
+				}
+				// Collinear points are dropped here so that the chosen corner cannot be a
+				// straight-through vertex.
+				polygonRat.RemoveStraightRedundantPts();
+				point3DRatList.Clear();
+				for (int k = 0; k < polygonRat.profile.Count; k++)
+				{
+					point3DRatList.Add(new Point3DRat(polygonRat.profile[k].x, polygonRat.profile[k].y, planeZ));
+				}
+				// If every point was removed, the untransformed input vertices are used as they
+				// are.
+				if (point3DRatList.Count == 0)
+				{
+					for (int l = 0; l < vertices.Count; l++)
+					{
+						point3DRatList.Add(vertices[l].rationalPoint);
+					}
+				}
+				if (point3DRatList.Count == 0)
+				{
+					// An empty polygon yields a three-slot array of default entries rather than
+					// null, so callers always receive three slots. The catch block below returns
+					// the same shape.
+					Point3DRat[] emptyPoints = new Point3DRat[3];
+					result = emptyPoints;
+					return result;
+				}
+				topY = point3DRatList[0].y;
+				for (int m = 0; m < point3DRatList.Count; m++)
+				{
+					if (m == 0)
+					{
+						// A vertex replaces the current pick only when its y is strictly greater
+						// than the best so far, the test against its predecessor holds, and it is
+						// not lower than its successor. The first vertex's predecessor wraps to
+						// the last point.
+						if (point3DRatList[m].y > topY && Heqwvm7qsfY(point3DRatList[point3DRatList.Count - 1].y, point3DRatList[m].y) && point3DRatList[m].y >= point3DRatList[(m + 1) % point3DRatList.Count].y)
+						{
+							topIndex = m;
+							topY = point3DRatList[m].y;
+						}
+					}
+					else if (point3DRatList[m].y > topY && Heqwvm7qsfY(point3DRatList[m - 1].y, point3DRatList[m].y) && point3DRatList[m].y >= point3DRatList[(m + 1) % point3DRatList.Count].y)
+					{
+						topIndex = m;
+						topY = point3DRatList[m].y;
+					}
+				}
+				// These are the three consecutive points around the chosen vertex: predecessor,
+				// vertex and successor, with indices wrapping at both ends.
+				Point3DRat[] corner = new Point3DRat[3];
+				if (topIndex == 0)
+				{
+					corner[0] = point3DRatList[point3DRatList.Count - 1];
+					corner[1] = point3DRatList[topIndex];
+					corner[2] = point3DRatList[(topIndex + 1) % point3DRatList.Count];
+				}
+				else
+				{
+					corner[0] = point3DRatList[topIndex - 1];
+					corner[1] = point3DRatList[topIndex];
+					corner[2] = point3DRatList[(topIndex + 1) % point3DRatList.Count];
+				}
+				// Only the three corner points are mapped back to world space. The rest of the
+				// work stays in local coordinates.
+				toWorld.TransFormPts(corner);
+				result = corner;
+			}
+			catch (Exception)
+			{
+				Point3DRat[] emptyPoints = new Point3DRat[3];
+				result = emptyPoints;
+			}
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal Point3DRat FindInteriorPoint(List<sd3dVertex> vertices, Point3DRat normal)
+		{
+			sdMatrixRat sdMatrixRat = new sdMatrixRat();
+			sdMath.BuildRationalAxisMatrix(normal, sdMatrixRat);
+			sdMatrixRat sdMatrixRat2 = sdMatrixRat.Inverse();
+			Point3DRat[] corner = this.ProjectVertices(sdMatrixRat, sdMatrixRat2, vertices);
+			return sdMath.NormalSolid(corner);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void ClearEdges()
+		{
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				this.EdgePointers2[i].X9jwQUaXmcc();
+			}
+			this.VertexList.Clear();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void AddVertex(sd3dVertex vertex)
+		{
+			this.VertexList.Add(vertex);
+			vertex.AddFace(this);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void AddEdge(sd3dEdge edge, bool forward)
+		{
+			sd3dEdgePointer item = new sd3dEdgePointer(edge, forward);
+			this.EdgePointers2.Add(item);
+			// The intersect value is copied when the use is created. Later changes to the edge are
+			// not reflected in it.
+			item.intersect = edge.intersect;
+			item.AFHwDgkr3BZ = false;
+			edge.AddFacePointer(this, forward);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void RemoveEdgeUse(sd3dEdgePointer edgePointer)
+		{
+			// Matches by reference and removes only the first occurrence.
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				if (this.EdgePointers2[i] == edgePointer)
+				{
+					this.EdgePointers2.RemoveAt(i);
+					break;
+				}
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void Detach()
+		{
+			this.OwnerSolid.RemoveFace(this);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal sd3dVertex FindNeighborVertex(sd3dVertex vertex, sd3dEdge excludedEdge, ref sd3dEdgePointer foundPointer)
+		{
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				// The first matching use wins. foundPointer is left untouched when nothing matches
+				// and null is returned.
+				if (this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[0] == vertex && this.EdgePointers2[i].Iq8wDfU8h0n != excludedEdge)
+				{
+					foundPointer = this.EdgePointers2[i];
+					return this.EdgePointers2[i].PBKwQ5wv76U();
+				}
+				if (this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[1] == vertex && this.EdgePointers2[i].Iq8wDfU8h0n != excludedEdge)
+				{
+					foundPointer = this.EdgePointers2[i];
+					return this.EdgePointers2[i].tdOwQy3aEwn();
+				}
+			}
+			return null;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal List<sd3dVertex> FindNeighborVertices(sd3dVertex vertex, sd3dEdge excludedEdge, ref sd3dEdgePointer foundPointer)
+		{
+			List<sd3dVertex> list = new List<sd3dVertex>();
+			// foundPointer ends up holding the last matching use.
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				if (this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[0] == vertex && this.EdgePointers2[i].Iq8wDfU8h0n != excludedEdge)
+				{
+					foundPointer = this.EdgePointers2[i];
+					list.Add(this.EdgePointers2[i].PBKwQ5wv76U());
+				}
+				else if (this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[1] == vertex && this.EdgePointers2[i].Iq8wDfU8h0n != excludedEdge)
+				{
+					foundPointer = this.EdgePointers2[i];
+					list.Add(this.EdgePointers2[i].tdOwQy3aEwn());
+				}
+			}
+			return list;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void DetachFromEdges()
+		{
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				this.EdgePointers2[i].GetEdge().RemoveFacePointer(this);
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void DetachFromVertices()
+		{
+			for (int i = 0; i < this.VertexList.Count; i++)
+			{
+				this.VertexList[i].RemoveFace(this);
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void Draw(IRenderer renderer)
+		{
+			for (int i = 0; i < this.DisplayFaceList.Count; i++)
+			{
+				Point3DList point3DList = new Point3DList();
+				for (int j = 0; j < this.DisplayFaceList[i].VertexList.Count; j++)
+				{
+					point3DList.Add(this.DisplayFaceList[i].VertexList[j].rationalPoint.To3D);
+				}
+				// The normal is reversed before it is passed to the renderer.
+				renderer.DrawPolygonEx(point3DList, this.LUYws75tBn5().InverseVec().To3D, new float[]
+				{
+					1f,
+					1f,
+					0f,
+					0f
+				});
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool ContainsEdge2(sd3dEdge edge)
+		{
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				if (this.EdgePointers2[i].GetEdge() == edge)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void ResetEdgeUseFlags()
+		{
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				sd3dEdgePointer sd3dEdgePointer = this.EdgePointers2[i];
+				sd3dEdgePointer.AFHwDgkr3BZ = false;
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool IsPointOutside(Point3DRat point)
+		{
+			sdMatrixRat sdMatrixRat = new sdMatrixRat();
+			sdMath.BuildRationalAxisMatrix(this.Plane2.normal(), sdMatrixRat);
+			sdMatrixRat sdMatrixRat2 = sdMatrixRat.Inverse();
+			sdMatrixRat2.TransFormPts(ref point);
+			Point3DRatList point3DRatList = new Point3DRatList();
+			for (int i = 0; i < this.VertexList.Count; i++)
+			{
+				point3DRatList.Add(this.VertexList[i].rationalPoint);
+			}
+			sdMatrixRat2.TransFormPts(point3DRatList._array);
+			PolygonRat polygonRat = new PolygonRat();
+			for (int i = 0; i < point3DRatList.Count; i++)
+			{
+				polygonRat.profile.Add(point3DRatList[i].To2DRat);
+			}
+			PolygonContainSts polygonContainSts = polygonRat.InsidePolygon(point.To2DRat);
+			return polygonContainSts == PolygonContainSts.IN;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal PolygonContainSts ClassifyPoint(Point3DRat point)
+		{
+			sdMatrixRat sdMatrixRat = new sdMatrixRat();
+			sdMath.BuildRationalAxisMatrix(this.Plane2.normal(), sdMatrixRat);
+			sdMatrixRat sdMatrixRat2 = sdMatrixRat.Inverse();
+			sdMatrixRat2.TransFormPts(ref point);
+			Point3DRatList point3DRatList = new Point3DRatList();
+			for (int i = 0; i < this.VertexList.Count; i++)
+			{
+				point3DRatList.Add(this.VertexList[i].rationalPoint);
+			}
+			sdMatrixRat2.TransFormPts(point3DRatList._array);
+			PolygonRat polygonRat = new PolygonRat();
+			for (int i = 0; i < point3DRatList.Count; i++)
+			{
+				polygonRat.profile.Add(point3DRatList[i].To2DRat);
+			}
+			return polygonRat.InsidePolygon(point.To2DRat);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool AllEdgesMarked()
+		{
+			int markedCount = 0;
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				sd3dEdgePointer sd3dEdgePointer = this.EdgePointers2[i];
+				if (sd3dEdgePointer.GetEdge().Marked)
+				{
+					markedCount++;
+				}
+			}
+			// A face with no edge uses counts as all marked.
+			return this.EdgePointers2.Count == markedCount;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool CheckEdgeCrossing(sd3dSolid solid, out bool decided)
+		{
+			// decided stays false when no edge meets the even-count rule. The false return value
+			// is then not an answer.
+			decided = false;
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				sd3dEdgePointer sd3dEdgePointer = this.EdgePointers2[i];
+				List<sd3dFacePointer> list = new List<sd3dFacePointer>();
+				for (int j = 0; j < sd3dEdgePointer.GetEdge().FacePointers.Count; j++)
+				{
+					sd3dFace sd3dFace = sd3dEdgePointer.GetEdge().FacePointers[j].GetFace();
+					if (!(sd3dFace.jK7wsdWFIET == null) && (object)sd3dFace.jK7wsdWFIET != (object)solid && sd3dFace.jK7wsdWFIET.Kind != sd3dSolid.EnumStatus.Deleted)
+					{
+						list.Add(sd3dEdgePointer.GetEdge().FacePointers[j]);
+					}
+				}
+				// The edge counts as decisive only when it is shared by an even, non-zero number
+				// of faces from other solids that are not deleted. Odd counts and zero fall
+				// through to the next edge.
+				if (list.Count >= 2 && list.Count % 2 == 0)
+				{
+					decided = true;
+					sd3dEdge edge = sd3dEdgePointer.GetEdge();
+					Point3DRat direction = sd3dEdgePointer.SecondVertex().rationalPoint - sd3dEdgePointer.FirstVertex().rationalPoint;
+					bool result = edge.IsVisibleFrom(this, list, direction);
+					return result;
+				}
+			}
+			return false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal List<sd3dFacePointer> GetValidFaceUses(sd3dEdge edge, sd3dSolid solid)
+		{
+			List<sd3dFacePointer> list = new List<sd3dFacePointer>();
+			for (int i = 0; i < edge.FacePointerSnapshot.Count; i++)
+			{
+				sd3dFace sd3dFace = edge.FacePointerSnapshot[i].GetFace();
+				if (!(sd3dFace.jK7wsdWFIET == null) && (object)sd3dFace.jK7wsdWFIET != (object)solid && sd3dFace.jK7wsdWFIET.Kind != sd3dSolid.EnumStatus.Deleted)
+				{
+					list.Add(edge.FacePointerSnapshot[i]);
+				}
+			}
+			return list;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal sd3dEdge FindConnectedEdge(sd3dEdgePointer edgePointer)
+		{
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				// An exception from the comparison skips that edge use instead of ending the
+				// search.
+				try
+				{
+					if (edgePointer.GetEdge().HasEqualCoordinates(this.EdgePointers2[i].GetEdge()))
+					{
+						return this.EdgePointers2[i].GetEdge();
+					}
+				}
+				catch
+				{
+				}
+			}
+			return null;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool HasIntersectingEdge()
+		{
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				sd3dEdgePointer sd3dEdgePointer = this.EdgePointers2[i];
+				if (sd3dEdgePointer.intersect == 2)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool IsOnOuterSide(sd3dFace otherFace)
+		{
+			bool decided;
+			// The edge-sharing test takes priority. The later tests run only when it leaves the
+			// question undecided.
+			bool result = this.CheckEdgeCrossing(this.jK7wsdWFIET, out decided);
+			if (decided)
+			{
+				return result;
+			}
+			sd3dEdgePointer sd3dEdgePointer = null;
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				sd3dEdgePointer sd3dEdgePointer2 = this.EdgePointers2[i];
+				// Only the first edge use that matches is kept; later matches never replace it.
+				// Edges whose own intersect value is 5 or 6 are skipped.
+				if (sd3dEdgePointer == null && sd3dEdgePointer2.intersect == 2 && sd3dEdgePointer2.GetEdge().intersect != 6 && sd3dEdgePointer2.GetEdge().intersect != 5)
+				{
+					sd3dEdgePointer = sd3dEdgePointer2;
+				}
+			}
+			if (sd3dEdgePointer != null && sd3dEdgePointer.yyIwDQXYu0L != null)
+			{
+				sd3dEdge sd3dEdge = sd3dEdgePointer.yyIwDQXYu0L.FindConnectedEdge(sd3dEdgePointer);
+				if (sd3dEdge != null)
+				{
+					List<sd3dFacePointer> list = new List<sd3dFacePointer>();
+					list = this.GetValidFaceUses(sd3dEdge, this.jK7wsdWFIET);
+					if (list.Count >= 2 && list.Count % 2 == 0)
+					{
+						decided = true;
+						result = sd3dEdge.IsVisibleFrom(this, list, sd3dEdgePointer.SecondVertex().rationalPoint - sd3dEdgePointer.FirstVertex().rationalPoint);
+						return result;
+					}
+				}
+			}
+			if (sd3dEdgePointer != null)
+			{
+				// When the owning solid needs repair, the test switches to whether the other solid
+				// contains this face's centroid, taken in the other face's frame.
+				if (this.jK7wsdWFIET.needsRepair)
+				{
+					Point3DRat[] transformed = this.GetTransformedVertices(otherFace.ForwardMatrix, otherFace.InverseMatrix);
+					Point3DRat center = this.AveragePoint(transformed);
+					if (sd3dEdgePointer.yyIwDQXYu0L.jK7wsdWFIET.IsContain(center))
+					{
+						return true;
+					}
+					return false;
+				}
+				else if (sd3dEdgePointer.yyIwDQXYu0L != null)
+				{
+					Point3DRat start = sd3dEdgePointer.FirstVertex().rationalPoint;
+					Point3DRat end = sd3dEdgePointer.SecondVertex().rationalPoint;
+					Point3DRat otherNormal = sd3dEdgePointer.yyIwDQXYu0L.LUYws75tBn5();
+					Point3DRat side = sdMath.Vector(end, start);
+					// The edge direction crossed with this face's normal gives an in-plane vector.
+					// Its dot product with the other face's normal is then compared against zero.
+					side = sdMath.CrossProduct(side, this.LUYws75tBn5());
+					Rational dot = sdMath.Dot(otherNormal, side);
+					// For these intersect states the sign test is reversed: a positive dot means
+					// outer, otherwise a negative dot does. A zero dot is never outer.
+					if (sd3dEdgePointer.GetEdge().intersect == 6 || sd3dEdgePointer.intersect == 3)
+					{
+						if (dot > (Rational)0)
+						{
+							return true;
+						}
+					}
+					else if (dot < (Rational)0)
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal Point3DRat AveragePoint(Point3DRat[] points)
+		{
+			Point3DRat point3DRat = new Point3DRat((Rational)0, (Rational)0, (Rational)0);
+			try
+			{
+				// An empty array leads to a division by zero. If that division throws, the
+				// exception is swallowed and the zero point is returned.
+				decimal d = (decimal)points.Length;
+				for (int i = 0; i < (int)d; i++)
+				{
+					point3DRat += points[i];
+				}
+				point3DRat /= (Rational)d;
+			}
+			catch
+			{
+			}
+			return point3DRat;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool AreIntersectionVerticesOutside(sd3dSolid solidA, sd3dSolid solidB)
+		{
+			sd3dSolid sd3dSolid = null;
+			bool faceFound = false;
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				if (this.EdgePointers2[i].GetEdge().Visited)
+				{
+					if (this.EdgePointers2[i].intersect == 2)
+					{
+						if ((object)this.jK7wsdWFIET == (object)solidA)
+						{
+							sd3dSolid = solidB;
+						}
+						else
+						{
+							sd3dSolid = solidA;
+						}
+					}
+					else
+					{
+						sd3dSolid = this.jK7wsdWFIET;
+					}
+					sd3dEdge sd3dEdge = this.EdgePointers2[i].GetEdge();
+					sd3dVertex sd3dVertex = null;
+					if (sd3dEdge.Vertices[0].Intersect)
+					{
+						sd3dVertex = sd3dEdge.Vertices[0];
+						if (this.IsInsideOpposingFace(sd3dVertex, sd3dEdge, sd3dSolid, ref faceFound))
+						{
+							return false;
+						}
+					}
+					if (sd3dEdge.Vertices[1].Intersect)
+					{
+						sd3dVertex = sd3dEdge.Vertices[1];
+						if (this.IsInsideOpposingFace(sd3dVertex, sd3dEdge, sd3dSolid, ref faceFound))
+						{
+							return false;
+						}
+					}
+				}
+			}
+			// false is returned both when no opposing face was found and when one was found but no
+			// vertex lay inside it.
+			return faceFound;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool IsInsideOpposingFace(sd3dVertex vertex, sd3dEdge edge, sd3dSolid solid, ref bool faceFound)
+		{
+			if (vertex != null)
+			{
+				sd3dFace sd3dFace = vertex.FindOtherFace(edge.GetDirectionVector(), solid, null);
+				if (sd3dFace != null)
+				{
+					faceFound = true;
+					// Any result other than -1 for the edge midpoint, including 0 for on the
+					// plane, counts as inside.
+					if (sd3dFace.GetSideOf(edge.Vertices[0].rationalPoint.midPoint(edge.Vertices[1].rationalPoint)) != -1)
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void MarkForRemoval(sd3dSolid targetSolid)
+		{
+			// The IsClipped guard makes repeat calls do nothing, so the face is moved to the
+			// target solid at most once.
+			if (this.IsClipped)
+			{
+				return;
+			}
+			this.IsClipped = true;
+			this.IsFlagged = true;
+			this.OwnerSolid.RemoveFace(this);
+			targetSolid.AddFace(this);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool IsOnPlane()
+		{
+			for (int i = 0; i < this.VertexList.Count; i++)
+			{
+				if (this.GetSideOf(this.VertexList[i].rationalPoint) != 0)
+				{
+					return false;
+				}
+			}
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				if (this.GetSideOf(this.EdgePointers2[i].zmswDSOugcb()[0].rationalPoint) != 0)
+				{
+					return false;
+				}
+				if (this.GetSideOf(this.EdgePointers2[i].zmswDSOugcb()[1].rationalPoint) != 0)
+				{
+					return false;
+				}
+			}
+			for (int i = 0; i < this.EdgePointers.Count; i++)
+			{
+				if (this.GetSideOf(this.EdgePointers[i].zmswDSOugcb()[0].rationalPoint) != 0)
+				{
+					return false;
+				}
+				if (this.GetSideOf(this.EdgePointers[i].zmswDSOugcb()[1].rationalPoint) != 0)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool IsPointInFace(Point3DRat point)
+		{
+			// The point must lie exactly on the plane. Rational arithmetic allows no tolerance
+			// here. Boundary points count as in.
+			int side = this.GetSideOf(point);
+			if (side != 0)
+			{
+				return false;
+			}
+			PolygonContainSts polygonContainSts = this.ClassifyPoint(point);
+			return polygonContainSts != PolygonContainSts.OUT;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static List<sd3dVertex> FindVerticesAboveDegree(List<sd3dEdgePointer> edgePointers, int degree)
+		{
+			List<sd3dVertex> list = new List<sd3dVertex>();
+			List<sd3dVertex> list2 = new List<sd3dVertex>();
+			for (int i = 0; i < edgePointers.Count; i++)
+			{
+				if (!list2.Contains(edgePointers[i].FirstVertex()))
+				{
+					list2.Add(edgePointers[i].FirstVertex());
+				}
+				if (!list2.Contains(edgePointers[i].SecondVertex()))
+				{
+					list2.Add(edgePointers[i].SecondVertex());
+				}
+			}
+			for (int i = 0; i < list2.Count; i++)
+			{
+				// Only uses that start at the vertex are counted. For example, with degree 1, a
+				// vertex that begins two edge uses is returned, and one that only ends them is
+				// not.
+				int count = 0;
+				for (int j = 0; j < edgePointers.Count; j++)
+				{
+					if (edgePointers[j].FirstVertex() == list2[i])
+					{
+						count++;
+					}
+				}
+				if (count > degree)
+				{
+					list.Add(list2[i]);
+				}
+			}
+			return list;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static List<sd3dEdgePointer> MergeEdgeUses(List<sd3dEdgePointer> edgePointers, int degree, List<sd3dEdgePointer> extraEdgePointers)
+		{
+			List<sd3dEdgePointer> list = new List<sd3dEdgePointer>();
+			list.AddRange(edgePointers);
+			if (extraEdgePointers != null)
+			{
+				list.AddRange(extraEdgePointers);
+			}
+			List<sd3dEdgePointer> list2 = new List<sd3dEdgePointer>();
+			List<sd3dVertex> list3 = FindVerticesAboveDegree(list, degree);
+			// Extra edge uses count toward each vertex's degree but are never returned. Walking
+			// backwards keeps removal indices valid. The moved uses are appended in reverse order,
+			// and the input list itself is modified.
+			for (int i = edgePointers.Count - 1; i >= 0; i--)
+			{
+				if (list3.Contains(edgePointers[i].FirstVertex()))
+				{
+					list2.Add(edgePointers[i]);
+					edgePointers.RemoveAt(i);
+				}
+			}
+			edgePointers.AddRange(list2);
+			return edgePointers;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void Print()
+		{
+			StreamWriter streamWriter = new StreamWriter(Resources.StringTable.GetString2(2124));
+			streamWriter.WriteLine(Resources.StringTable.GetString2(2014));
+			for (int i = 0; i < this.DisplayFaceList[0].VertexList.Count; i++)
+			{
+				Point3D point3D = this.DisplayFaceList[0].VertexList[i].ToPoint3D();
+				streamWriter.WriteLine(Resources.StringTable.GetString2(2072) + point3D.x.ToString() + Resources.StringTable.GetString2(78) + point3D.y.ToString() + Resources.StringTable.GetString2(2114));
+			}
+			streamWriter.Close();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private bool HasUnmarkedEdgeUse(sd3dFace face)
+		{
+			for (int i = 0; i < face.EdgePointers2.Count; i++)
+			{
+				if (!face.EdgePointers2[i].AFHwDgkr3BZ)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool ProcessFace(sd3dSolid targetSolid, List<sd3dFace> keptFaces, BooleanOperations.BooleanOperation2 operation, FaceRegistry registry, sd3dSolid solidA, sd3dSolid solidB, List<sd3dFace> faces, ObjectListRat objects)
+		{
+			// The IsProcessed flag ensures each face is handled once even when it is reached
+			// again.
+			if (this.IsProcessed)
+			{
+				return true;
+			}
+			// A face with no edge uses has no crossing. It is dropped for Subtract and Intersect
+			// and kept for every other operation.
+			if (this.EdgePointers2.Count == 0)
+			{
+				if (operation == BooleanOperations.BooleanOperation2.Subtract || operation == BooleanOperations.BooleanOperation2.Intersect)
+				{
+					this.OwnerSolid.RemoveFace(this);
+					this.DetachFromEdges();
+				}
+				else
+				{
+					keptFaces.Add(this);
+				}
+				this.IsProcessed = true;
+				return true;
+			}
+			// Returning true means the face is finished here. A false return means entries remain
+			// in EdgePointers and the caller must handle the face further.
+			if (this.EdgePointers.Count == 0)
+			{
+				bool allMarked = this.AllEdgesMarked();
+				// An IntersectionCount of -1 combined with any unmarked edge flags the face.
+				if (!allMarked && this.IntersectionCount == -1)
+				{
+					this.IsFlagged = true;
+				}
+				if (this.InnerFaces.Count > 0)
+				{
+					registry.GetBucket(this);
+					this.IsInside = false;
+					for (int i = 0; i < this.EdgePointers2.Count; i++)
+					{
+						this.EdgePointers2[i].rELwD1XSAU2 = this.OwnerSolid;
+					}
+					if (this.IsFlagged)
+					{
+						this.MarkForRemoval(targetSolid);
+					}
+					else
+					{
+						this.RepairFace();
+					}
+				}
+				else
+				{
+					bool decided;
+					bool crossing = this.CheckEdgeCrossing(this.jK7wsdWFIET, out decided);
+					if (decided)
+					{
+						this.IsFlagged = crossing;
+					}
+					if (this.IsFlagged)
+					{
+						// MarkForRemoval removes the face from OwnerSolid, so OwnerSolid must be
+						// reassigned only after that call.
+						this.jK7wsdWFIET = this.OwnerSolid;
+						this.MarkForRemoval(targetSolid);
+						this.OwnerSolid = targetSolid;
+					}
+					this.RepairFace();
+				}
+				return true;
+			}
+			if (this.InnerFaces.Count > 0)
+			{
+				registry.RemoveFace(this);
+			}
+			return false;
+		}
+	}
+}

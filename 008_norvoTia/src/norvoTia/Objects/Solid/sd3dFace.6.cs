@@ -1,0 +1,861 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Mathematics.RationalNumbers;
+using Support;
+using norvoTia.sdGeometry;
+using norvoTia.Objects.Solid;
+
+namespace norvoTia.Objects.Solid
+{
+	public partial class sd3dFace
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private sd3dEdgePointer PickNextEdge(List<sd3dEdgePointer> candidates, sd3dEdgePointer current)
+		{
+			gbbwxFtGMGq();
+			sdMatrix matrix = this.DxfInverseMatrix;
+			double angleDiff;
+			int index;
+			Point3D start;
+			Point3D end;
+			if (candidates.Count > 0)
+			{
+				if (candidates.Count != 1)
+				{
+					sd3dEdgePointer result = candidates[0];
+					double angleTol = faceTol;
+					double lengthTol = 1E-10;
+					Point3DRat startRat = current.TJEwQiy1vdN();
+					start = startRat.To3D;
+					Point3DRat endRat = current.ShnwQeQvIso();
+					end = endRat.To3D;
+					// A current or first candidate shorter than 1E-10 has no usable direction;
+					// falling through returns null. A first candidate within angleTol of the base
+					// does the same.
+					if (start.Distance(end) >= lengthTol)
+					{
+						double baseAngle = wrUwvWnC3Eq(start, end, matrix);
+						Point3DRat firstStartRat = candidates[0].TJEwQiy1vdN();
+						start = firstStartRat.To3D;
+						Point3DRat firstEndRat = candidates[0].ShnwQeQvIso();
+						end = firstEndRat.To3D;
+						if (start.Distance(end) >= lengthTol)
+						{
+							double angle = wrUwvWnC3Eq(end, start, matrix);
+							if (Math.Abs(angle - baseAngle) >= angleTol)
+							{
+								if (angle < baseAngle)
+								{
+									angle += 360.0;
+								}
+								double bestDiff = angle - baseAngle;
+								for (index = 1; index < candidates.Count; index++)
+								{
+									Point3DRat candidateStartRat = candidates[index].TJEwQiy1vdN();
+									start = candidateStartRat.To3D;
+									end = candidates[index].ShnwQeQvIso().To3D;
+									if (start.Distance(end) < lengthTol)
+									{
+										// A degenerate candidate, one lying along the base within
+										// angleTol, or two candidates tied within angleTol make
+										// the turn ambiguous, so the whole pick gives up with null
+										// rather than guess.
+										return null;
+									}
+									angle = wrUwvWnC3Eq(end, start, matrix);
+									if (Math.Abs(angle - baseAngle) < angleTol)
+									{
+										return null;
+									}
+									if (angle < baseAngle)
+									{
+										angle += 360.0;
+									}
+									angleDiff = angle - baseAngle;
+									if (Math.Abs(angleDiff - bestDiff) < angleTol)
+									{
+										return null;
+									}
+									if (angleDiff < bestDiff)
+									{
+										bestDiff = angleDiff;
+										result = candidates[index];
+									}
+								}
+								result.mKIwDvlYQ76 = true;
+								return result;
+							}
+						}
+					}
+				}
+				else
+				{
+					// With a single candidate there is no angle to compare, so it is taken and
+					// marked without any length or angle test.
+					candidates[0].mKIwDvlYQ76 = true;
+					return candidates[0];
+				}
+			}
+			return null;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static sd3dEdgePointer SelectNextEdgeByAngle(sd3dEdgePointer current, List<sd3dEdgePointer> edges, Point3DRat normal)
+		{
+			List<sd3dEdgePointer> candidates = new List<sd3dEdgePointer>();
+			for (int i = 0; i < edges.Count; i++)
+			{
+				if (!edges[i].mKIwDvlYQ76 && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()))
+				{
+					candidates.Add(edges[i]);
+				}
+			}
+			// A candidate must start where the current use ends, be unmarked, and lie on a
+			// different edge; the marks keep an edge from being taken twice in one walk.
+			if (candidates.Count <= 0)
+			{
+				return null;
+			}
+			sd3dEdgePointer best = null;
+			Point3DRat startPoint = current.TJEwQiy1vdN();
+			Point3DRat endPoint = current.ShnwQeQvIso();
+			// Each angle is measured around the given normal; the current edge is measured start
+			// to end and candidates end to start, so both rays leave the shared vertex. A
+			// candidate below the base gets 360 added, so the smallest difference is the first
+			// turn in one rotational direction. Example: base 350, candidate 10 becomes 370,
+			// difference 20.
+			double baseAngle = xG4wv1ZAKSy(startPoint, endPoint, normal);
+			startPoint = candidates[0].TJEwQiy1vdN();
+			endPoint = candidates[0].ShnwQeQvIso();
+			double angle = xG4wv1ZAKSy(endPoint, startPoint, normal);
+			if (angle < baseAngle)
+			{
+				angle += 360.0;
+			}
+			double bestDiff = angle - baseAngle;
+			best = candidates[0];
+			for (int i = 1; i < candidates.Count; i++)
+			{
+				startPoint = candidates[i].TJEwQiy1vdN();
+				endPoint = candidates[i].ShnwQeQvIso();
+				angle = xG4wv1ZAKSy(endPoint, startPoint, normal);
+				if (angle < baseAngle)
+				{
+					angle += 360.0;
+				}
+				double diff = angle - baseAngle;
+				if (diff < bestDiff)
+				{
+					bestDiff = diff;
+					best = candidates[i];
+				}
+			}
+			// The winner is marked so later walks skip it; the losing candidates stay unmarked.
+			best.mKIwDvlYQ76 = true;
+			return best;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static sd3dEdgePointer SelectNextEdgeByNormal(sd3dEdgePointer current, List<sd3dEdgePointer> edges)
+		{
+			current.vfewDuP3qvc.LUYws75tBn5();
+			List<sd3dEdgePointer> candidates = new List<sd3dEdgePointer>();
+			for (int i = 0; i < edges.Count; i++)
+			{
+				// Only edges whose faces give a vector equal to the current face's are candidates;
+				// the angles are then measured in that face's own frame through its inverse
+				// matrix.
+				if (!edges[i].mKIwDvlYQ76 && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()) && edges[i].vfewDuP3qvc.LUYws75tBn5().EqualVec(current.vfewDuP3qvc.LUYws75tBn5()))
+				{
+					candidates.Add(edges[i]);
+				}
+			}
+			if (candidates.Count <= 0)
+			{
+				return null;
+			}
+			if (candidates.Count == 1)
+			{
+				candidates[0].mKIwDvlYQ76 = true;
+				return candidates[0];
+			}
+			current.vfewDuP3qvc.bnVwxqSWKoA();
+			sd3dEdgePointer best = null;
+			Point3DRat startPoint = current.TJEwQiy1vdN();
+			Point3DRat endPoint = current.ShnwQeQvIso();
+			double baseAngle = OkTwvu4ebP6(startPoint, endPoint, current.vfewDuP3qvc.InverseMatrix);
+			startPoint = candidates[0].TJEwQiy1vdN();
+			endPoint = candidates[0].ShnwQeQvIso();
+			double angle = OkTwvu4ebP6(endPoint, startPoint, current.vfewDuP3qvc.InverseMatrix);
+			if (angle < baseAngle)
+			{
+				angle += 360.0;
+			}
+			double bestDiff = angle - baseAngle;
+			best = candidates[0];
+			for (int i = 1; i < candidates.Count; i++)
+			{
+				startPoint = candidates[i].TJEwQiy1vdN();
+				endPoint = candidates[i].ShnwQeQvIso();
+				angle = OkTwvu4ebP6(endPoint, startPoint, current.vfewDuP3qvc.InverseMatrix);
+				if (angle < baseAngle)
+				{
+					angle += 360.0;
+				}
+				double diff = angle - baseAngle;
+				if (diff < bestDiff)
+				{
+					bestDiff = diff;
+					best = candidates[i];
+				}
+			}
+			best.mKIwDvlYQ76 = true;
+			return best;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static sd3dEdgePointer FindMatchingEdge(sd3dEdgePointer current, List<sd3dEdgePointer> edges)
+		{
+			for (int i = 0; i < edges.Count; i++)
+			{
+				// The first unmarked match wins; unlike the angle pickers, there is no comparison
+				// when several edges qualify.
+				if (!edges[i].mKIwDvlYQ76 && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()) && edges[i].vfewDuP3qvc.LUYws75tBn5().Equal(current.vfewDuP3qvc.LUYws75tBn5()))
+				{
+					edges[i].mKIwDvlYQ76 = true;
+					return edges[i];
+				}
+			}
+			return null;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void ResetEdgeMarks()
+		{
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				this.EdgePointers2[i].mKIwDvlYQ76 = false;
+			}
+			for (int i = 0; i < this.EdgePointers.Count; i++)
+			{
+				this.EdgePointers[i].mKIwDvlYQ76 = false;
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void AttachVertices(sd3dSolid solid)
+		{
+			Dictionary<sd3dVertex, bool> dictionary = new Dictionary<sd3dVertex, bool>();
+			int i = 0;
+			while (i < this.VertexList.Count)
+			{
+				// The dictionary makes each distinct vertex get processed once even if it appears
+				// several times in the list.
+				if (!dictionary.ContainsKey(this.VertexList[i]))
+				{
+					dictionary.Add(this.VertexList[i], true);
+					this.VertexList[i].AddFacesToSolid(solid);
+				}
+				i++;
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void IntersectVertices(sd3dSolid solid, ObjectListRat objects)
+		{
+			Dictionary<sd3dVertex, bool> dictionary = new Dictionary<sd3dVertex, bool>();
+			int i = 0;
+			while (i < this.VertexList.Count)
+			{
+				// Vertices already marked as intersecting are skipped.
+				if (!dictionary.ContainsKey(this.VertexList[i]) && !this.VertexList[i].Intersect)
+				{
+					dictionary.Add(this.VertexList[i], true);
+					this.VertexList[i].CollectFaces(solid, objects);
+				}
+				i++;
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void ResetIntersectionState()
+		{
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				this.EdgePointers2[i].mKIwDvlYQ76 = false;
+				this.EdgePointers2[i].intersect = 0;
+				this.EdgePointers2[i].d5mwDDDBBOm = false;
+			}
+			// Every intersection flag and collection is reset so a new boolean operation starts
+			// from the face's own edges and owner solid; the bounds are recomputed last from the
+			// current vertices.
+			this.Intersections = new FaceRegion();
+			this.IntersectionCount = 0;
+			this.FaceId = -1;
+			this.IsInside = false;
+			this.jK7wsdWFIET = this.OwnerSolid;
+			this.InnerFaces = new List<sd3dFace>();
+			this.IsBuilt = false;
+			this.IsProcessed = false;
+			this.EdgePointers = new List<sd3dEdgePointer>();
+			this.SetEdgeSolid(this.OwnerSolid);
+			this.HasCachedData = false;
+			this.IsFlagged = false;
+			this.IsClipped = false;
+			this.ComputeBounds();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void AssignEdgeOwners()
+		{
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				this.EdgePointers2[i].vfewDuP3qvc = this;
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void SetEdgeSolid(sd3dSolid solid)
+		{
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				this.EdgePointers2[i].rELwD1XSAU2 = solid;
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void ReverseWinding()
+		{
+			// A triangle's plane is rebuilt from its three points in reverse order, which flips
+			// the normal exactly; other faces invert the stored plane.
+			if (this.CandidateVertices.Count == 3)
+			{
+				Point3DRat[] array = new Point3DRat[3];
+				for (int i = 0; i < 3; i++)
+				{
+					array[i] = this.CandidateVertices[i].rationalPoint;
+				}
+				this.Plane2.Set(array[2], array[1], array[0]);
+			}
+			else
+			{
+				this.Plane2 = this.Plane2.Inverse();
+			}
+			// Every edge use flips its direction flag and its edge is told, so the edges stay
+			// consistent with the reversed face.
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				this.EdgePointers2[i].VgrwDxjfK6y = !this.EdgePointers2[i].VgrwDxjfK6y;
+				this.EdgePointers2[i].Iq8wDfU8h0n.ToggleFaceFlag(this);
+			}
+			List<sd3dVertex> list = new List<sd3dVertex>();
+			List<sd3dEdgePointer> list2 = new List<sd3dEdgePointer>();
+			// The vertex list, the outer loop and every hole loop are reversed so their walking
+			// order matches the flipped normal.
+			for (int i = this.VertexList.Count - 1; i >= 0; i--)
+			{
+				list.Add(this.VertexList[i]);
+			}
+			this.VertexList.Clear();
+			for (int i = 0; i < list.Count; i++)
+			{
+				this.VertexList.Add(list[i]);
+			}
+			if (this.DisplayFaceList.Count > 0)
+			{
+				list.Clear();
+				for (int i = this.DisplayFaceList[0].VertexList.Count - 1; i >= 0; i--)
+				{
+					list.Add(this.DisplayFaceList[0].VertexList[i]);
+				}
+				this.DisplayFaceList[0].VertexList.Clear();
+				for (int i = 0; i < list.Count; i++)
+				{
+					this.DisplayFaceList[0].VertexList.Add(list[i]);
+				}
+				list2.Clear();
+				for (int i = this.DisplayFaceList[0].EdgePointers.Count - 1; i >= 0; i--)
+				{
+					list2.Add(this.DisplayFaceList[0].EdgePointers[i]);
+				}
+				this.DisplayFaceList[0].EdgePointers.Clear();
+				for (int i = 0; i < list2.Count; i++)
+				{
+					this.DisplayFaceList[0].EdgePointers.Add(list2[i]);
+				}
+			}
+			int count = this.HoleList.Count;
+			int num = 0;
+			while (num < count)
+			{
+				list.Clear();
+				int count2 = this.HoleList[num].VertexList.Count;
+				for (int i = count2 - 1; i >= 0; i--)
+				{
+					list.Add(this.HoleList[num].VertexList[i]);
+				}
+				this.HoleList[num].VertexList.Clear();
+				int count3 = list.Count;
+				for (int i = 0; i < count3; i++)
+				{
+					this.HoleList[num].VertexList.Add(list[i]);
+				}
+				list2.Clear();
+				for (int i = this.HoleList[num].EdgePointers2.Count - 1; i >= 0; i--)
+				{
+					list2.Add(this.HoleList[num].EdgePointers2[i]);
+				}
+				this.HoleList[num].EdgePointers2.Clear();
+				for (int i = 0; i < list2.Count; i++)
+				{
+					this.HoleList[num].EdgePointers2.Add(list2[i]);
+				}
+				num++;
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void CollectEdgesAndHoles(List<sd3dEdgePointer> outerEdges, List<List<sd3dEdgePointer>> holeEdges)
+		{
+			if (this.DisplayFaceList.Count == 0)
+			{
+				return;
+			}
+			outerEdges.AddRange(this.DisplayFaceList[0].EdgePointers);
+			for (int i = 0; i < this.HoleList.Count; i++)
+			{
+				holeEdges.Add(new List<sd3dEdgePointer>(this.HoleList[i].EdgePointers2));
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool RebuildLoops()
+		{
+			if (this.DisplayFaceList.Count == 0)
+			{
+				return false;
+			}
+			List<sd3dEdgePointer> list = new List<sd3dEdgePointer>();
+			List<sd3dEdgePointer> loop = new List<sd3dEdgePointer>();
+			int holeIndex = 0;
+			// Marks are cleared and the face's edge list and vertex list are emptied here, because
+			// AddEdgePointer below refills EdgePointers2 loop by loop.
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				this.EdgePointers2[i].mKIwDvlYQ76 = false;
+				list.Add(this.EdgePointers2[i]);
+			}
+			this.EdgePointers2.Clear();
+			this.VertexList.Clear();
+			list = MergeEdgeUses(list, 1, null);
+			for (int i = 0; i < list.Count; i++)
+			{
+				if (!list[i].mKIwDvlYQ76)
+				{
+					sd3dEdgePointer current = list[i];
+					list[i].mKIwDvlYQ76 = true;
+					for (;;)
+					{
+						// A walk that reaches no next edge cannot close a loop, so the face is
+						// left partly rebuilt and false is returned.
+						if (current == null)
+						{
+							return false;
+						}
+						loop.Add(current);
+						// A loop closes when the walk returns to the start vertex of the edge that
+						// began it.
+						if (ReferenceEquals(current.SecondVertex(), list[i].FirstVertex()))
+						{
+							break;
+						}
+						current = biFwvSlNuHG(current, list);
+					}
+					List<sd3dVertex> loopVertices = new List<sd3dVertex>();
+					for (int j = 0; j < loop.Count; j++)
+					{
+						loopVertices.Add(loop[j].FirstVertex());
+					}
+					// Fewer than three vertices cannot bound a planar region.
+					if (loopVertices.Count < 3)
+					{
+						return false;
+					}
+					bool isOuter = true;
+					// When one loop uses every edge it must be the outer boundary; only when there
+					// are several is an interior point tested against the face normal to tell
+					// outer from hole.
+					if (loop.Count != list.Count)
+					{
+						Point3DRat interiorPoint = FindInteriorPoint(loopVertices, this.LUYws75tBn5());
+						isOuter = sdMath.DotProductDirection(this.LUYws75tBn5(), interiorPoint);
+					}
+					if (isOuter)
+					{
+						this.DisplayFaceList[0].EdgePointers.Clear();
+						this.DisplayFaceList[0].VertexList.Clear();
+						for (int j = 0; j < loop.Count; j++)
+						{
+							this.AddEdgePointer(loop[j].GetEdge(), loop[j].O8ywQEQUMim(), false);
+							if (!this.VertexList.Contains(loop[j].FirstVertex()))
+							{
+								this.VertexList.Add(loop[j].FirstVertex());
+							}
+							this.DisplayFaceList[0].VertexList.Add(loop[j].FirstVertex());
+						}
+						this.DisplayFaceList[0].EdgePointers.AddRange(loop);
+					}
+					else
+					{
+						// Holes fill the existing HoleList entries in discovery order, so there
+						// must already be an entry for each hole loop found.
+						if (this.HoleList.Count == 0)
+						{
+							return false;
+						}
+						this.HoleList[holeIndex].EdgePointers2.Clear();
+						this.HoleList[holeIndex].VertexList.Clear();
+						for (int j = 0; j < loop.Count; j++)
+						{
+							this.AddEdgePointer(loop[j].GetEdge(), loop[j].O8ywQEQUMim(), true);
+							if (!this.VertexList.Contains(loop[j].FirstVertex()))
+							{
+								this.VertexList.Add(loop[j].FirstVertex());
+							}
+							if (!this.HoleList[holeIndex].VertexList.Contains(loop[j].FirstVertex()))
+							{
+								this.HoleList[holeIndex].VertexList.Add(loop[j].FirstVertex());
+							}
+						}
+						this.HoleList[holeIndex].EdgePointers2.AddRange(loop);
+						holeIndex++;
+					}
+					loop.Clear();
+				}
+			}
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public bool RepairFace()
+		{
+			bool result = this.RebuildLoops();
+			uAYwxHLjffZ();
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal sd3dEdgePointer AddEdgePointer(sd3dEdge edge, bool orientation)
+		{
+			sd3dEdgePointer pointer = new sd3dEdgePointer(edge, orientation);
+			// Pointers built here are flagged and registered on the edge, so the edge knows this
+			// face uses it; AddEdgePointerWithFlag does neither registration nor default flagging.
+			pointer.AFHwDgkr3BZ = true;
+			this.EdgePointers2.Add(pointer);
+			pointer.intersect = edge.intersect;
+			edge.AddFacePointer(this, orientation);
+			return pointer;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void AddEdgePointerWithFlag(sd3dEdge edge, bool orientation, bool flag)
+		{
+			sd3dEdgePointer pointer = new sd3dEdgePointer(edge, orientation);
+			this.EdgePointers2.Add(pointer);
+			pointer.intersect = edge.intersect;
+			pointer.AFHwDgkr3BZ = flag;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool ContainsVertex2(sd3dVertex vertex)
+		{
+			for (int i = 0; i < this.VertexList.Count; i++)
+			{
+				if (ReferenceEquals(vertex, this.VertexList[i]))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void MarkHoleEdges()
+		{
+			int count = this.EdgePointers2.Count;
+			int count2 = this.HoleList.Count;
+			for (int i = 0; i < count2; i++)
+			{
+				for (int j = 0; j < count; j++)
+				{
+					if (this.HoleList[i].ContainsEdge(this.EdgePointers2[j].GetEdge()))
+					{
+						this.EdgePointers2[j].AFHwDgkr3BZ = true;
+					}
+				}
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool ContainsEdge(sd3dEdge edge)
+		{
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				if (ReferenceEquals(edge, this.EdgePointers2[i].GetEdge()))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal Point3DRat GetOppositeVertexPoint(sd3dVertex vertex, sd3dEdge excludedEdge)
+		{
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				if (ReferenceEquals(this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[0], vertex) && !ReferenceEquals(this.EdgePointers2[i].Iq8wDfU8h0n, excludedEdge))
+				{
+					return this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[1].rationalPoint;
+				}
+				if (ReferenceEquals(this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[1], vertex) && !ReferenceEquals(this.EdgePointers2[i].Iq8wDfU8h0n, excludedEdge))
+				{
+					return this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[0].rationalPoint;
+				}
+			}
+			// When no other edge at the vertex is found, a fixed point of (-100, -100, -100) is
+			// returned instead of null.
+			Point3DRat result = new Point3DRat((Rational)(-100), (Rational)(-100), (Rational)(-100));
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void RemoveEdge(sd3dEdge edge)
+		{
+			for (int i = 0; i < this.EdgePointers2.Count; i++)
+			{
+				if (ReferenceEquals(this.EdgePointers2[i].GetEdge(), edge))
+				{
+					// Only the first use of the edge is removed.
+					this.EdgePointers2.RemoveAt(i);
+					return;
+				}
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void GroupCollinearEdges(List<sd3dFace> newFaces)
+		{
+			if (this.EdgePointers2.Count == 0)
+			{
+				return;
+			}
+			List<EdgeRings.EdgeRing> rings = new List<EdgeRings.EdgeRing>();
+			EdgeRings.EdgeRing ring = new EdgeRings.EdgeRing();
+			rings.Add(ring);
+			ring.Pk5wfuprQQ8.Add(this.EdgePointers2[0]);
+			// The loop runs to Count inclusive and uses num % Count so the pair of last edge and
+			// first edge is also checked, closing the ring.
+			for (int num = 1; num <= this.EdgePointers2.Count; num++)
+			{
+				Point3DRat previousVector = sdMath.Vector(this.EdgePointers2[num - 1].tPWwQ3h0duk(), this.EdgePointers2[num - 1].FjxwQLTLsMS());
+				Point3DRat nextVector = sdMath.Vector(this.EdgePointers2[num % this.EdgePointers2.Count].FjxwQLTLsMS(), this.EdgePointers2[num % this.EdgePointers2.Count].tPWwQ3h0duk());
+				// Two neighbours are collinear when their direction vectors are equal or opposite.
+				if (previousVector.EqualVec(nextVector) || previousVector.EqualVec(nextVector.InverseVec()))
+				{
+					// Edges are only joined across a vertex with at most two edges; a vertex
+					// shared with more edges must stay.
+					if (this.EdgePointers2[num - 1].SecondVertex().EdgeList.Count <= 2)
+					{
+						for (int j = 0; j < rings.Count; j++)
+						{
+							// At the wraparound the first ring is removed and its edge appended
+							// here, so the last and first rings join into one.
+							if (rings[j].Pk5wfuprQQ8.Contains(this.EdgePointers2[num % this.EdgePointers2.Count]))
+							{
+								rings.RemoveAt(j);
+								break;
+							}
+						}
+						ring.Pk5wfuprQQ8.Add(this.EdgePointers2[num % this.EdgePointers2.Count]);
+						continue;
+					}
+				}
+				if (num != this.EdgePointers2.Count)
+				{
+					ring = new EdgeRings.EdgeRing();
+					rings.Add(ring);
+					ring.Pk5wfuprQQ8.Add(this.EdgePointers2[num]);
+				}
+			}
+			List<sd3dFace> joinedFaces = new List<sd3dFace>();
+			for (int j = 0; j < rings.Count; j++)
+			{
+				rings[j].JoinFace(this, joinedFaces);
+			}
+			for (int j = 0; j < joinedFaces.Count; j++)
+			{
+				joinedFaces[j].RepairFace();
+			}
+			this.RepairFace();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void MergeCollinearSegments(List<sd3dFace> changedFaces)
+		{
+			bool changed = false;
+			int num = 1;
+			// num is not increased after a merge, because the merged use now sits at num - 1 and
+			// must be tested against the next one.
+			while (num < this.EdgePointers2.Count)
+			{
+				Point3DRat previousVector = sdMath.Vector(this.EdgePointers2[num - 1].tPWwQ3h0duk(), this.EdgePointers2[num - 1].FjxwQLTLsMS());
+				Point3DRat nextVector = sdMath.Vector(this.EdgePointers2[num].FjxwQLTLsMS(), this.EdgePointers2[num].tPWwQ3h0duk());
+				if (previousVector.EqualVec(nextVector) || previousVector.EqualVec(nextVector.InverseVec()))
+				{
+					sd3dEdgePointer firstPointer = this.EdgePointers2[num - 1];
+					sd3dEdgePointer secondPointer = this.EdgePointers2[num];
+					sd3dEdge newEdge = new sd3dEdge(this.EdgePointers2[num - 1].FirstVertex(), this.EdgePointers2[num].SecondVertex());
+					changed = true;
+					firstPointer.tD9wQ9UXAHi(newEdge);
+					firstPointer.E9IwQHxUKmk(firstPointer.SecondVertex());
+					firstPointer.MZtwQ2JU3oX(changedFaces, this);
+					firstPointer.FirstVertex().RemoveEdge(firstPointer.GetEdge());
+					secondPointer.SecondVertex().RemoveEdge(secondPointer.GetEdge());
+					if (this.OwnerSolid != null)
+					{
+						this.OwnerSolid.MF4wGAUxlQO(firstPointer.SecondVertex());
+					}
+					firstPointer.eXXwQPCv3Zh();
+					secondPointer.eXXwQPCv3Zh();
+				}
+				else
+				{
+					num++;
+				}
+			}
+			// The last-to-first pair is checked once after the loop, since the scan above never
+			// compares it.
+			int count = this.EdgePointers2.Count;
+			Point3DRat lastVector = sdMath.Vector(this.EdgePointers2[count - 1].tPWwQ3h0duk(), this.EdgePointers2[count - 1].FjxwQLTLsMS());
+			Point3DRat firstVector = sdMath.Vector(this.EdgePointers2[0].FjxwQLTLsMS(), this.EdgePointers2[0].tPWwQ3h0duk());
+			if (lastVector.EqualVec(firstVector) || lastVector.EqualVec(firstVector.InverseVec()))
+			{
+				sd3dEdgePointer lastPointer = this.EdgePointers2[count - 1];
+				sd3dEdgePointer firstPointer = this.EdgePointers2[0];
+				sd3dEdge newEdge = new sd3dEdge(this.EdgePointers2[count - 1].FirstVertex(), this.EdgePointers2[0].SecondVertex());
+				changed = true;
+				lastPointer.tD9wQ9UXAHi(newEdge);
+				lastPointer.E9IwQHxUKmk(lastPointer.SecondVertex());
+				lastPointer.MZtwQ2JU3oX(changedFaces, this);
+				lastPointer.FirstVertex().RemoveEdge(lastPointer.GetEdge());
+				firstPointer.SecondVertex().RemoveEdge(firstPointer.GetEdge());
+				if (this.OwnerSolid != null)
+				{
+					this.OwnerSolid.MF4wGAUxlQO(lastPointer.SecondVertex());
+				}
+				lastPointer.eXXwQPCv3Zh();
+				firstPointer.eXXwQPCv3Zh();
+			}
+			if (changed)
+			{
+				changedFaces.Add(this);
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool ContainsSecondaryEdge(sd3dEdge edge)
+		{
+			for (int i = this.EdgePointers.Count, j = 0; j < i; j++)
+			{
+				if (ReferenceEquals(edge, this.EdgePointers[j].GetEdge()))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void ComputeBounds()
+		{
+			int count = this.VertexList.Count;
+			if (count == 0)
+			{
+				return;
+			}
+			Point3D point3D = this.VertexList[0].Point;
+			this.BoundsMax = point3D;
+			this.Chiw4glomxr = point3D;
+			for (int i = 1; i < count; i++)
+			{
+				point3D = this.VertexList[i].Point;
+				// else if is enough here because both bounds start at the first vertex: a value
+				// above the maximum cannot also be below the minimum.
+				if (this.BoundsMax.x < point3D.x)
+				{
+					this.BoundsMax.x = point3D.x;
+				}
+				else if (this.Chiw4glomxr.x > point3D.x)
+				{
+					this.Chiw4glomxr.x = point3D.x;
+				}
+				if (this.BoundsMax.y < point3D.y)
+				{
+					this.BoundsMax.y = point3D.y;
+				}
+				else if (this.Chiw4glomxr.y > point3D.y)
+				{
+					this.Chiw4glomxr.y = point3D.y;
+				}
+				if (this.BoundsMax.z < point3D.z)
+				{
+					this.BoundsMax.z = point3D.z;
+				}
+				else if (this.Chiw4glomxr.z > point3D.z)
+				{
+					this.Chiw4glomxr.z = point3D.z;
+				}
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool IsPointInBounds(Point3D point)
+		{
+			// Only x and y are tested, widened by the shared intersection tolerance, so z does not
+			// affect the result.
+			if (point.x < this.Chiw4glomxr.x - sdInterectPairRat.Tolerance || point.x > this.BoundsMax.x + sdInterectPairRat.Tolerance)
+			{
+				return false;
+			}
+			if (point.y < this.Chiw4glomxr.y - sdInterectPairRat.Tolerance || point.y > this.BoundsMax.y + sdInterectPairRat.Tolerance)
+			{
+				return false;
+			}
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal bool IsFaceInBounds(Point3D min, Point3D max, sd3dFace other)
+		{
+			// The boxes are tested on all three axes with the tolerance; only when they overlap
+			// are both faces prepared for intersection.
+			if (max.x < this.Chiw4glomxr.x - sdInterectPairRat.Tolerance || min.x > this.BoundsMax.x + sdInterectPairRat.Tolerance)
+			{
+				return false;
+			}
+			if (max.y < this.Chiw4glomxr.y - sdInterectPairRat.Tolerance || min.y > this.BoundsMax.y + sdInterectPairRat.Tolerance)
+			{
+				return false;
+			}
+			if (max.z < this.Chiw4glomxr.z - sdInterectPairRat.Tolerance || min.z > this.BoundsMax.z + sdInterectPairRat.Tolerance)
+			{
+				return false;
+			}
+			this.l21wsKfLFCV();
+			other.l21wsKfLFCV();
+			return true;
+		}
+	}
+}

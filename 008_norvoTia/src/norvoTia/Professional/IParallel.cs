@@ -1,0 +1,13 @@
+namespace norvoTia.Professional
+{
+    /// <summary>
+    /// Parallel for
+    /// </summary>
+    public interface IParallel
+    {
+        /// <summary>
+        /// Parallel for
+        /// </summary>
+        void RunParallel();
+    }
+}

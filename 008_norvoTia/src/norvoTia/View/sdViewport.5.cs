@@ -1,0 +1,885 @@
+using System;
+using System.Windows.Forms;
+using norvoTia;
+using norvoTia.Script.Wrappers;
+using norvoTia.sdGeometry;
+using norvoTia.Objects;
+using norvoTia.View;
+using norvoTia.External.Rendering;
+using norvoTia.DataStruct;
+using norvoTia.Dialogs;
+using System.IO;
+using System.Runtime.CompilerServices;
+
+namespace norvoTia.View
+{
+    /// <summary>
+    /// the view port
+    /// </summary>
+    public partial class sdViewport : IViewPort
+    {
+        /// <summary>
+        /// osnap has two phases:
+        ///     first, search object inside a range for possible objects to do the OSNAP
+        ///     then, from the possible objects, do OSNAP
+        /// </summary>
+        /// <param name="p"></param>
+        /// <param name="inRange"></param>
+        /// <param name="selObjs"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+	    internal void DrOsnap(global::norvoTia.sdGeometry.Point2D p, int inRange, global::System.Collections.ArrayList selObjs)
+	    {
+		    // Snap runs in two phases: the caller first gathers candidate objects within range,
+		    // and this method then picks the single closest snap point among them. The result is
+		    // left in DrawArea.Osnap. If no enabled kind yields a point, Type stays none and
+		    // WorldPoint keeps whatever value it had before.
+		    this.DrawArea.Osnap.Type = OSnapType.none;
+		    int i;
+		    Point3D point3D;
+		    sdGeometry.Point2D point2D;
+		    // num holds the best screen distance found so far, in window pixels, and is shared by
+		    // every snap kind below. A later kind replaces the current pick only when it is
+		    // strictly closer. On a tie, the kind tested earlier wins, so changing the order of
+		    // these blocks changes the snap priority.
+		    double num = 0.0;
+		    // flag stays true until the first candidate point is seen. The first point is always
+		    // accepted without a comparison, because num starts at 0 and no real distance could
+		    // beat that.
+		    bool flag = true;
+		    bool flag2 = this.DrawArea.Osnap.EndPoint;
+		    if (flag2)
+		    {
+			    Point3DList point3DList = new Point3DList();
+			    i = 0;
+			    while (i < selObjs.Count)
+			    {
+				    Objects.sdBase @base = selObjs[i] as Objects.sdBase;
+				    bool flag3 = @base != null;
+				    if (flag3)
+				    {
+					    // Every item in selObjs must be either an sdBase or an sdSelectLine. In
+					    // the end and mid passes, anything else falls into the cast in the else
+					    // branch, and the call on its null result throws.
+					    @base.AppendVertices(point3DList);
+				    }
+				    else
+				    {
+					    (selObjs[i] as sdSelectLine).CollectSnapEnd(point3DList);
+				    }
+				    i++;
+			    }
+			    for (int j = 0; j < point3DList.Count; j++)
+			    {
+				    // Candidates are compared on screen, after projecting each one to window
+				    // coordinates. WorldPoint still records the unprojected world point.
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList[j]);
+				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
+				    double num2 = point2D.Distance(p);
+				    bool flag4 = flag;
+				    if (flag4)
+				    {
+					    num = num2;
+					    this.DrawArea.Osnap.Type = OSnapType.end;
+					    this.DrawArea.Osnap.WorldPoint = point3DList[j];
+					    flag = false;
+				    }
+				    else
+				    {
+					    bool flag5 = num2 < num;
+					    if (flag5)
+					    {
+						    num = num2;
+						    this.DrawArea.Osnap.Type = OSnapType.end;
+						    this.DrawArea.Osnap.WorldPoint = point3DList[j];
+					    }
+				    }
+			    }
+		    }
+		    bool flag6 = this.DrawArea.Osnap.Center;
+		    if (flag6)
+		    {
+			    Point3DList point3DList2 = new Point3DList();
+			    i = 0;
+			    while (i < selObjs.Count)
+			    {
+				    Objects.sdBase @base = selObjs[i] as Objects.sdBase;
+				    bool flag7 = @base != null;
+				    if (flag7)
+				    {
+					    @base.AppendTangentPoints(point3DList2);
+				    }
+				    i++;
+			    }
+			    for (int j = 0; j < point3DList2.Count; j++)
+			    {
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList2[j]);
+				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
+				    double num2 = point2D.Distance(p);
+				    bool flag8 = flag;
+				    if (flag8)
+				    {
+					    num = num2;
+					    this.DrawArea.Osnap.Type = OSnapType.center;
+					    this.DrawArea.Osnap.WorldPoint = point3DList2[j];
+					    flag = false;
+				    }
+				    else
+				    {
+					    bool flag9 = num2 < num;
+					    if (flag9)
+					    {
+						    num = num2;
+						    this.DrawArea.Osnap.Type = OSnapType.center;
+						    this.DrawArea.Osnap.WorldPoint = point3DList2[j];
+					    }
+				    }
+			    }
+		    }
+		    bool flag10 = this.DrawArea.Osnap.MidPoint;
+		    if (flag10)
+		    {
+			    Point3DList point3DList3 = new Point3DList();
+			    i = 0;
+			    while (i < selObjs.Count)
+			    {
+				    Objects.sdBase base2 = selObjs[i] as Objects.sdBase;
+				    bool flag11 = base2 != null;
+				    if (flag11)
+				    {
+					    base2.AppendNearestPoints(point3DList3);
+				    }
+				    else
+				    {
+					    (selObjs[i] as sdSelectLine).CollectSnapMid(point3DList3);
+				    }
+				    i++;
+			    }
+			    for (int j = 0; j < point3DList3.Count; j++)
+			    {
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList3[j]);
+				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
+				    double num2 = point2D.Distance(p);
+				    bool flag12 = flag;
+				    if (flag12)
+				    {
+					    num = num2;
+					    this.DrawArea.Osnap.Type = OSnapType.mid;
+					    this.DrawArea.Osnap.WorldPoint = point3DList3[j];
+					    flag = false;
+				    }
+				    else
+				    {
+					    bool flag13 = num2 < num;
+					    if (flag13)
+					    {
+						    num = num2;
+						    this.DrawArea.Osnap.Type = OSnapType.mid;
+						    this.DrawArea.Osnap.WorldPoint = point3DList3[j];
+					    }
+				    }
+			    }
+		    }
+		    // Tangent and perpendicular candidates are only considered while IsPanActive is true.
+		    bool flag14 = this.DrawArea.Osnap.Tangent && this.DrawArea.IsPanActive;
+		    if (flag14)
+		    {
+			    Point3DList point3DList4 = new Point3DList();
+			    i = 0;
+			    while (i < selObjs.Count)
+			    {
+				    Objects.sdBase base3 = selObjs[i] as Objects.sdBase;
+				    bool flag15 = base3 != null;
+				    if (flag15)
+				    {
+					    base3.AppendQuadrantPoints(point3DList4);
+				    }
+				    i++;
+			    }
+			    for (int j = 0; j < point3DList4.Count; j++)
+			    {
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList4[j]);
+				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
+				    double num2 = point2D.Distance(p);
+				    bool flag16 = flag;
+				    if (flag16)
+				    {
+					    num = num2;
+					    this.DrawArea.Osnap.Type = OSnapType.tangent;
+					    this.DrawArea.Osnap.WorldPoint = point3DList4[j];
+					    flag = false;
+				    }
+				    else
+				    {
+					    bool flag17 = num2 < num;
+					    if (flag17)
+					    {
+						    num = num2;
+						    this.DrawArea.Osnap.Type = OSnapType.tangent;
+						    this.DrawArea.Osnap.WorldPoint = point3DList4[j];
+					    }
+				    }
+			    }
+		    }
+		    bool flag18 = this.DrawArea.Osnap.Perpendicular && this.DrawArea.IsPanActive;
+		    if (flag18)
+		    {
+			    Point3DList point3DList5 = new Point3DList();
+			    i = 0;
+			    while (i < selObjs.Count)
+			    {
+				    Objects.sdBase base4 = selObjs[i] as Objects.sdBase;
+				    bool flag19 = base4 != null;
+				    if (flag19)
+				    {
+					    base4.AppendCenterPoints(point3DList5);
+				    }
+				    i++;
+			    }
+			    for (int j = 0; j < point3DList5.Count; j++)
+			    {
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList5[j]);
+				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
+				    double num2 = point2D.Distance(p);
+				    bool flag20 = flag;
+				    if (flag20)
+				    {
+					    num = num2;
+					    this.DrawArea.Osnap.Type = OSnapType.perpendicular;
+					    this.DrawArea.Osnap.WorldPoint = point3DList5[j];
+					    flag = false;
+				    }
+				    else
+				    {
+					    bool flag21 = num2 < num;
+					    if (flag21)
+					    {
+						    num = num2;
+						    this.DrawArea.Osnap.Type = OSnapType.perpendicular;
+						    this.DrawArea.Osnap.WorldPoint = point3DList5[j];
+					    }
+				    }
+			    }
+		    }
+		    bool flag22 = this.DrawArea.Osnap.Nearest;
+		    if (flag22)
+		    {
+			    Point3DList point3DList6 = new Point3DList();
+			    i = 0;
+			    while (i < selObjs.Count)
+			    {
+				    Objects.sdBase base5 = selObjs[i] as Objects.sdBase;
+				    bool flag23 = base5 != null;
+				    if (flag23)
+				    {
+					    // Unlike the other passes, this call is given the cursor position, so the
+					    // candidates it returns depend on where p is.
+					    base5.AppendIntersectionPoints(point3DList6, p);
+				    }
+				    i++;
+			    }
+			    for (int j = 0; j < point3DList6.Count; j++)
+			    {
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList6[j]);
+				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
+				    double num2 = point2D.Distance(p);
+				    // The nearest pass is the only one that rejects points farther than inRange
+				    // pixels from the cursor. Every other kind can snap to a point at any
+				    // distance, as long as its object is in selObjs.
+				    bool flag24 = num2 > (double)inRange;
+				    if (!flag24)
+				    {
+					    bool flag25 = flag;
+					    if (flag25)
+					    {
+						    num = num2;
+						    this.DrawArea.Osnap.Type = OSnapType.nearest;
+						    this.DrawArea.Osnap.WorldPoint = point3DList6[j];
+						    flag = false;
+					    }
+					    else
+					    {
+						    bool flag26 = num2 < num;
+						    if (flag26)
+						    {
+							    num = num2;
+							    this.DrawArea.Osnap.Type = OSnapType.nearest;
+							    this.DrawArea.Osnap.WorldPoint = point3DList6[j];
+						    }
+					    }
+				    }
+			    }
+		    }
+		    bool flag27 = this.DrawArea.Osnap.Insertion;
+		    if (flag27)
+		    {
+			    Point3DList point3DList7 = new Point3DList();
+			    i = 0;
+			    while (i < selObjs.Count)
+			    {
+				    // Insertion points come only from held objects whose topParent is an sdInsert.
+				    // Plain sdBase items add nothing to this pass.
+				    bool flag28 = selObjs[i] is sdHoldObj;
+				    if (flag28)
+				    {
+					    global::norvoTia.Objects.sdInsert sdInsert = (selObjs[i] as sdHoldObj).topParent as global::norvoTia.Objects.sdInsert;
+					    bool flag29 = sdInsert != null;
+					    if (flag29)
+					    {
+						    sdInsert.AppendMidPoints(point3DList7);
+					    }
+				    }
+				    i++;
+			    }
+			    for (int j = 0; j < point3DList7.Count; j++)
+			    {
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList7[j]);
+				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
+				    double num2 = point2D.Distance(p);
+				    bool flag30 = flag;
+				    if (flag30)
+				    {
+					    num = num2;
+					    this.DrawArea.Osnap.Type = OSnapType.insertion;
+					    this.DrawArea.Osnap.WorldPoint = point3DList7[j];
+					    flag = false;
+				    }
+				    else
+				    {
+					    bool flag31 = num2 < num;
+					    if (flag31)
+					    {
+						    num = num2;
+						    this.DrawArea.Osnap.Type = OSnapType.insertion;
+						    this.DrawArea.Osnap.WorldPoint = point3DList7[j];
+					    }
+				    }
+			    }
+		    }
+		    bool flag32 = this.DrawArea.Osnap.Node;
+		    if (flag32)
+		    {
+			    Point3DList point3DList8 = new Point3DList();
+			    i = 0;
+			    while (i < selObjs.Count)
+			    {
+				    Objects.sdBase base6 = selObjs[i] as Objects.sdBase;
+				    bool flag33 = base6 != null;
+				    if (flag33)
+				    {
+					    base6.AppendEndPoints(point3DList8);
+				    }
+				    i++;
+			    }
+			    for (int j = 0; j < point3DList8.Count; j++)
+			    {
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList8[j]);
+				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
+				    double num2 = point2D.Distance(p);
+				    bool flag34 = flag;
+				    if (flag34)
+				    {
+					    num = num2;
+					    this.DrawArea.Osnap.Type = OSnapType.node;
+					    this.DrawArea.Osnap.WorldPoint = point3DList8[j];
+					    flag = false;
+				    }
+				    else
+				    {
+					    bool flag35 = num2 < num;
+					    if (flag35)
+					    {
+						    num = num2;
+						    this.DrawArea.Osnap.Type = OSnapType.node;
+						    this.DrawArea.Osnap.WorldPoint = point3DList8[j];
+					    }
+				    }
+			    }
+		    }
+		    bool flag36 = this.DrawArea.Osnap.Quadrant;
+		    if (flag36)
+		    {
+			    Point3DList point3DList9 = new Point3DList();
+			    i = 0;
+			    while (i < selObjs.Count)
+			    {
+				    Objects.sdBase base7 = selObjs[i] as Objects.sdBase;
+				    bool flag37 = base7 != null;
+				    if (flag37)
+				    {
+					    base7.AppendSnapPoints(point3DList9);
+				    }
+				    i++;
+			    }
+			    for (int j = 0; j < point3DList9.Count; j++)
+			    {
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList9[j]);
+				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
+				    double num2 = point2D.Distance(p);
+				    bool flag38 = flag;
+				    if (flag38)
+				    {
+					    num = num2;
+					    this.DrawArea.Osnap.Type = OSnapType.quadrant;
+					    this.DrawArea.Osnap.WorldPoint = point3DList9[j];
+					    flag = false;
+				    }
+				    else
+				    {
+					    bool flag39 = num2 < num;
+					    if (flag39)
+					    {
+						    num = num2;
+						    this.DrawArea.Osnap.Type = OSnapType.quadrant;
+						    this.DrawArea.Osnap.WorldPoint = point3DList9[j];
+					    }
+				    }
+			    }
+		    }
+	    }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void ApplyViewTransform()
+        {
+            // The four anchors are transformed in place. Anchors[3] serves as the origin, and
+            // Anchors[0..2] are the axis tips that the vectors below are measured from.
+            sdMatrix.TransFormPts(this.Anchors, Setwl9Z0xNj, 4);
+            Point3D point3D = new Point3D(0.0, 0.0, 0.0);
+            Point3D point3D2 = new Point3D(0.0, 0.0, 0.0);
+            Point3D point3D3 = new Point3D(0.0, 0.0, 0.0);
+            this.UCSform.SetIdentity();
+            point3D = sdMath.Vector(this.Anchors[0], this.Anchors[3]);
+            point3D2 = sdMath.Vector(this.Anchors[1], this.Anchors[3]);
+            point3D3 = sdMath.Vector(this.Anchors[2], this.Anchors[3]);
+            point3D.Normalize();
+            point3D2.Normalize();
+            point3D3.Normalize();
+            // CameraMatrix is rebuilt only after the anchors have moved, so it reflects the
+            // transformed state.
+            this.CameraMatrix = this.GetMatrix();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void ResetAnchors()
+        {
+            // Each anchor gets a new Point3D built from AxisNormals, so later in-place transforms
+            // of Anchors are applied to these new objects.
+            for (int i = 0; i < 4; i++)
+            {
+                this.Anchors[i] = new Point3D(this.AxisNormals[i]);
+            }
+            this.UCSform.SetIdentity();
+        }
+
+        /// <summary>
+        /// View port is axis aligned by default.
+        /// </summary>
+        /// <param name="pointUCS"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetUCS(Point3D[] pointUCS)
+        {
+            // The anchors are reset first so the new UCS transform is applied to the default
+            // axis-aligned anchors, not on top of a previous UCS. Calling this twice with the same
+            // points therefore gives the same result.
+            this.ResetAnchors();
+
+            sdMatrix m = new sdMatrix();
+            // pointUCS supplies the plane. Its first point becomes the UCS origin through the
+            // translation below, and the normal computed from the points fixes the orientation.
+            Point3D pNormal = sdMath.Normal(pointUCS);
+            sdMath.GetMatrixDxf(pNormal, m);
+            m.Translate(pointUCS[0].x, pointUCS[0].y, pointUCS[0].z);
+
+            m.TransFormPts(this.Anchors);
+
+            Point3D point3D = new Point3D(0.0, 0.0, 0.0);
+            Point3D point3D2 = new Point3D(0.0, 0.0, 0.0);
+            Point3D point3D3 = new Point3D(0.0, 0.0, 0.0);
+            this.UCSform.SetIdentity();
+            // Each axis direction is taken from the origin anchor (index 3) to one of the tip
+            // anchors. The directions are normalized, so UCSform ends up holding unit axes even if
+            // the transform scaled the anchors.
+            point3D = sdMath.Vector(this.Anchors[0], this.Anchors[3]);
+            point3D2 = sdMath.Vector(this.Anchors[1], this.Anchors[3]);
+            point3D3 = sdMath.Vector(this.Anchors[2], this.Anchors[3]);
+            point3D.Normalize();
+            point3D2.Normalize();
+            point3D3.Normalize();
+            this.UCSform.SetMatrix(point3D, point3D2, point3D3);
+        }
+
+        /// <summary>
+        /// Calibrate the view.
+        /// </summary>
+        /// <param name="g"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void Calibrate(IRenderer g)
+        {
+            g.DrawCalibrate(this);
+        }
+
+        
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void ZoomWindow(global::norvoTia.sdGeometry.Point2D pt1, global::norvoTia.sdGeometry.Point2D pt2, sdViewport tView)
+        {
+            IRenderer window = this.DrawArea.Renderer;
+            // Both picked corners are placed at depth 0.5. Only their X and Y values are used
+            // below.
+            Point3D point3D = new Point3D((double)pt1.X, (double)pt1.Y, 0.5);
+            Point3D point3D2 = new Point3D((double)pt2.X, (double)pt2.Y, 0.5);
+            double num = Math.Abs((double)(pt1.Y - pt2.Y));
+            double num2 = Math.Abs((double)(pt1.X - pt2.X));
+            // Each factor is the viewport size divided by the picked size. A zero-width or
+            // zero-height pick divides by zero and gives infinity for that axis, and the other
+            // axis then wins the comparison below.
+            num = (double)this.ViewHeight2 / num;
+            num2 = (double)this.iu1wldy41yl / num2;
+            double num3;
+            // The smaller factor is used so the whole picked window fits in both directions. For
+            // example, an 800-pixel-high view with a 200-pixel pick gives 4, and a width ratio of
+            // 3 gives 3, so the scale is 3.
+            bool flag = num < num2;
+            if (flag)
+            {
+                num3 = num;
+            }
+            else
+            {
+                num3 = num2;
+            }
+            // num4 is the gap between the viewport's top edge and the top of the client area.
+            // Subtracting it, and MagnifierX, moves the picked points into viewport-local pixels
+            // before the centre offset is measured.
+            double num4 = (double)(this.DrawArea.ClientHeight - (this.MagnifierY + this.ViewHeight2));
+            point3D.X -= (double)this.MagnifierX;
+            point3D2.X -= (double)this.MagnifierX;
+            point3D.Y -= num4;
+            point3D2.Y -= num4;
+            Point3D point3D3 = new Point3D(0.0, 0.0, 0.0);
+            point3D3 = point3D.midPoint(point3D2);
+            double num5 = (double)(this.iu1wldy41yl / 2);
+            double num6 = (double)(this.ViewHeight2 / 2);
+            // These values are the pixel offsets from the viewport centre to the centre of the
+            // picked rectangle.
+            double num7 = num5 - point3D3.X;
+            double num8 = num6 - point3D3.Y;
+            bool flag2 = this.iu1wldy41yl <= this.ViewHeight2;
+            // The offsets are converted from pixels to world units. The view spans 2 * OrthoSize
+            // across its shorter side, so with OrthoSize 10 on a 500-pixel side, one pixel equals
+            // 0.04 units.
+            if (flag2)
+            {
+                num7 = num7 * this.DrawArea.OrthoSize * 2.0 / (double)this.iu1wldy41yl;
+                num8 = num8 * this.DrawArea.OrthoSize * 2.0 / (double)this.iu1wldy41yl;
+            }
+            else
+            {
+                num7 = num7 * this.DrawArea.OrthoSize * 2.0 / (double)this.ViewHeight2;
+                num8 = num8 * this.DrawArea.OrthoSize * 2.0 / (double)this.ViewHeight2;
+            }
+            // Push and Pop leave the renderer's own matrix unchanged. The zoomed result is written
+            // only to tView.GlMatrix.
+            window.PushMatrix();
+            window.LoadIdentity();
+            window.Scale(num3, num3, num3);
+            // Y is negated because window Y grows downward, while the view's Y grows upward.
+            window.Translate(num7, -num8, 0.0);
+            // The scale and translation are multiplied in before the existing GlMatrix, so the
+            // zoom is applied on top of the current view rather than replacing it.
+            window.MultMatrix16(this.GlMatrix);
+            tView.GlMatrix = window.GetCurrentMatrix();
+            window.PopMatrix();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void CalCubeMapMatrix()
+        {
+            sdMatrix m1 = new sdMatrix();
+
+            double[] modelView = this.DrawArea.GetCurrentMatrix();
+            sdMatrix.PastOpenGL16to4x4Matrix(modelView, m1.mat);
+            sdMatrix m0 = m1.Inverse();
+            sdMatrix.Past4x4to16MatrixOpenGL(m0.mat, this.InverseCubeMapMatrix);
+            // The translation part of the inverse is cleared so only the rotation remains in
+            // InverseCubeMapMatrix. As a result, the cube map follows the view direction and not
+            // the camera position.
+            this.InverseCubeMapMatrix[12] = 0.0;
+            this.InverseCubeMapMatrix[13] = 0.0;
+            this.InverseCubeMapMatrix[14] = 0.0;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void CalCombineMatrix()
+        {
+            // Combine projection matrix, viewing matrix, and modelling matrix
+            // for helping calculating xyz from window2d
+            sdMatrix m2 = new sdMatrix();
+            sdMatrix.PastOpenGL16to4x4Matrix(ProjMatrix, m2.mat);
+            sdMatrix m1 = new sdMatrix();
+            sdMatrix.PastOpenGL16to4x4Matrix(ModelMatrix, m1.mat);
+            // After this call, m1 holds the projection times the model matrix. That combined
+            // product is what ModelViewMatrixF receives.
+            sdMatrix.matrixPreMultiply(m2.mat, m1.mat);
+            double[] transform = new double[16];
+            sdMatrix.Past4x4to16MatrixOpenGL(m1.mat, transform);
+
+
+            this.ModelViewMatrixF = sdMatrix.ConvertToFloat(transform);
+
+            // The light matrix is built only when at least one light exists. Otherwise
+            // InverseMatrixF keeps its previous value.
+            if (this.DrawArea.Lights != null && this.DrawArea.Lights.Length > 0)
+            {
+                float[] LookAtLight = this.DrawArea.Renderer.LookAt(this.DrawArea.Light1.VertexList[0],
+                    new Point3D(0, 0, 0), new Point3D(0, 0, 1.0));
+                sdMatrix InverseLookAt = new sdMatrix();
+                sdMatrix.PastOpenGL16to4x4Matrix(sdMatrix.ConvertToDouble(LookAtLight), InverseLookAt.mat);
+                // InverseLookAt ends up as the projection times the light's look-at matrix. It is
+                // then reused to build the light's model matrix below.
+                sdMatrix.matrixPreMultiply(m2.mat, InverseLookAt.mat);
+
+                // Model matrix for light
+                sdMatrix.PastOpenGL16to4x4Matrix(ModelMatrix, m1.mat);
+                sdMatrix.matrixPreMultiply(InverseLookAt.mat, m1.mat);
+                transform = new double[16];
+                sdMatrix.Past4x4to16MatrixOpenGL(m1.mat, transform);
+
+                this.InverseMatrixF = sdMatrix.ConvertToFloat(transform);
+            }
+
+            // Combine cubemap matrix and modelling matrix
+            sdMatrix m3 = new sdMatrix();
+            // When lights exist, m1 at this point is the light product, not the plain model
+            // matrix. The cube map combination therefore depends on whether the lights branch ran.
+            sdMatrix.PastOpenGL16to4x4Matrix(this.CubeMapMatrix, m3.mat);
+            // Here, since CubeMapMatrix is OpenGL Matrix, but we use row major matrix
+            // OpenGL transposed matrix is X * R(M), so M.preMultiply(m3);
+            sdMatrix.matrixPreMultiply(m3.mat, m1.mat);
+            transform = new double[16];
+            sdMatrix.Past4x4to16MatrixOpenGL(m1.mat, transform);
+            this.ProjectionMatrixF = sdMatrix.ConvertToFloat(transform);
+
+            // Identity matrix
+            m2.SetIdentity();
+            // The transform array is reused, so ViewMatrixF is an identity matrix regardless of
+            // the earlier contents.
+            sdMatrix.Past4x4to16MatrixOpenGL(m2.mat, transform);
+            this.ViewMatrixF = sdMatrix.ConvertToFloat(transform);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void GetCenter()
+        {
+            IRenderer window = this.DrawArea.Renderer;
+            // p4Point is the viewport's centre pixel, using the same top-edge offset from
+            // ClientHeight as ZoomWindow.
+            this.p4Point = new Point3D((double)(this.MagnifierX + this.iu1wldy41yl / 2), (double)(this.MagnifierY + (this.DrawArea.ClientHeight - this.ViewHeight2 / 2)), 0.0);
+            this.or3Point = window.GetWorldPoint(new Point3D(this.p4Point.x, this.p4Point.y, 0.0));
+            Point3D a = window.GetWorldPointEx(new Point3D((double)this.MagnifierX, (double)this.MagnifierY, 0.0));
+            // r2Value is the world distance from the view centre to the MagnifierX/MagnifierY
+            // pixel. IsInViewRange uses it as the radius of the visible circle.
+            this.r2Value = this.or3Point.Distance(a);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal bool IsInViewRange(Point3D p2D, double mul)
+        {
+            IRenderer window = this.DrawArea.Renderer;
+            Point3D windowPointEx = window.GetWindowPointEx(p2D);
+            // Depth is cleared so that points at different depths are compared on the same plane
+            // as the centre, which was also computed at Z 0.
+            windowPointEx.Z = 0.0;
+            Point3D windowPointEx2 = window.GetWorldPointEx(windowPointEx);
+            // The visibility test is a circle, not a rectangle. mul widens the radius in world
+            // units, and a point exactly on the edge counts as inside.
+            double num = this.r2Value + mul;
+            double num2 = this.or3Point.Distance(windowPointEx2);
+            return num2 <= num;
+        }
+
+        // get vertical and horizontal point, convenience for drawing line
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Point3D GetOrthoPoint(Point3D prePt, Point3D pt)
+        {
+            sdMatrix m0 = new sdMatrix();
+            // Both points are moved into the plane frame built from AxisZ, so "horizontal" and
+            // "vertical" follow the current axes rather than the world X and Y.
+            sdMath.GetMatrixDxf(AxisZ, m0);
+            Point3D[] vt_ori = new Point3D[2];
+            vt_ori[0] = new Point3D(0.0, 0.0, 0.0);
+            vt_ori[1] = AxisX;
+            Point3D[] vt_orj = new Point3D[2];
+            vt_orj[0] = new Point3D(0.0, 0.0, 0.0);
+            vt_orj[1] = AxisY;
+            sdMatrix m1 = m0.Inverse();
+            m1.TransFormPts(vt_ori);
+            m1.TransFormPts(vt_orj);
+            m1.TransFormPts(ref prePt);
+            m1.TransFormPts(ref pt);
+            Line3D l1 = new Line3D(vt_ori[0], vt_ori[1]);
+            // Two lines pass through prePt, one along X and one along Y. pt is projected onto
+            // whichever line it is closer to, and on a tie the Y line is used.
+            l1.Move(prePt);
+            Line3D l2 = new Line3D(vt_orj[0], vt_orj[1]);
+            l2.Move(prePt);
+            double dl1 = l1.distance(pt);
+            double dl2 = l2.distance(pt);
+            if (dl1 < dl2)
+            {
+                Point3D p3d = l1.MapPointToLine(pt);
+                // The projected point is mapped back to world space with m0 before it is returned.
+                m0.TransFormPts(ref p3d);
+                return p3d;
+            }
+            else
+            {
+                Point3D p3d = l2.MapPointToLine(pt);
+                m0.TransFormPts(ref p3d);
+                return p3d;
+            }
+
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal double GetOrthoDistance(Point3D p1w, Point3D p2w)
+        {
+            sdMatrix m = new sdMatrix();
+            sdMath.GetMatrixDxf(this.AxisZ, m);
+            Point3D[] start0 = new Point3D[2];
+            start0[0] = new Point3D(0.0, 0.0, 0.0);
+            start0[1] = this.AxisX;
+            Point3D[] start1 = new Point3D[2];
+            start1[0] = new Point3D(0.0, 0.0, 0.0);
+            start1[1] = this.AxisY;
+            sdMatrix minverse = m.Inverse();
+            minverse.TransFormPts(start0);
+            minverse.TransFormPts(start1);
+            minverse.TransFormPts(ref p1w);
+            minverse.TransFormPts(ref p2w);
+            Line3D l0 = new Line3D(start0[0], start0[1]);
+            l0.Move(p1w);
+            Line3D l1 = new Line3D(start1[0], start1[1]);
+            l1.Move(p1w);
+            double d1 = l0.distance(p2w);
+            double d2 = l1.distance(p2w);
+            // This returns pt's distance to the closer of the two axis lines through p1w. It is
+            // the same measure GetOrthoPoint uses to choose a line.
+            if (d1 < d2)
+                return d1;
+            else
+                return d2;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void WriteDxf(StreamWriter sw, Export.DxfWriter dxf)
+        {
+            dxf.WriteStringValue(0, Resources.StringTable.GetString2(10342));
+            dxf.WriteStringValue(2, Resources.StringTable.GetString2(13766));
+            bool flag = dxf.IsSupportedVersion();
+            if (flag)
+            {
+                // Output that depends on the format version is written only when
+                // IsSupportedVersion is true, so older files leave out the handle, subclass and
+                // UCS codes.
+                dxf.WriteIntegerCode(5, 8);
+            }
+            bool flag2 = dxf.IsSupportedVersion();
+            if (flag2)
+            {
+                dxf.WriteStringValue(100, Resources.StringTable.GetString2(10380));
+            }
+            // Each write pairs a group code with its value. The codes must stay in this order for
+            // readers that parse the table sequentially.
+            dxf.WriteIntValue(70, 1);
+            dxf.WriteStringValue(0, Resources.StringTable.GetString2(13766));
+            bool flag3 = dxf.IsSupportedVersion();
+            if (flag3)
+            {
+                dxf.NextEntityId();
+            }
+            bool flag4 = dxf.IsSupportedVersion();
+            if (flag4)
+            {
+                dxf.WriteStringValue(100, Resources.StringTable.GetString2(10530));
+                dxf.WriteStringValue(100, Resources.StringTable.GetString2(14792));
+            }
+            dxf.WriteStringValue(2, Resources.StringTable.GetString2(14842));
+            dxf.WriteIntValue(70, 0);
+            dxf.WriteDoubleValue(10, 0.0);
+            dxf.WriteDoubleValue(20, 0.0);
+            dxf.WriteDoubleValue(11, 1.0);
+            dxf.WriteDoubleValue(21, 1.0);
+            dxf.WriteDoubleValue(12, this.ViewCenter.x);
+            dxf.WriteDoubleValue(22, this.ViewCenter.y);
+            dxf.WriteDoubleValue(13, this.Origin.x);
+            dxf.WriteDoubleValue(23, this.Origin.y);
+            dxf.WriteDoubleValue(14, this.SnapXSpace);
+            dxf.WriteDoubleValue(24, this.SnapYSpace);
+            dxf.WriteDoubleValue(15, this.GridXSpace);
+            dxf.WriteDoubleValue(25, this.GridYSpace);
+            dxf.WriteDoubleValue(16, 0.0);
+            dxf.WriteDoubleValue(26, 0.0);
+            dxf.WriteDoubleValue(36, 1.0);
+            dxf.WriteDoubleValue(17, 0.0);
+            dxf.WriteDoubleValue(27, 0.0);
+            dxf.WriteDoubleValue(37, 0.0);
+            dxf.WriteDoubleValue(40, this.ViewHeight);
+            dxf.WriteDoubleValue(41, 1.9279835390946499);
+            dxf.WriteDoubleValue(42, 50.0);
+            dxf.WriteDoubleValue(43, 0.0);
+            dxf.WriteDoubleValue(44, 0.0);
+            dxf.WriteDoubleValue(50, 0.0);
+            dxf.WriteDoubleValue(51, 0.0);
+            dxf.WriteIntValue(71, 0);
+            dxf.WriteIntValue(72, 100);
+            dxf.WriteIntValue(73, 1);
+            dxf.WriteIntValue(74, 3);
+            // Code 75 is written as 1 only when snapEnabled is set. Code 76 is 1 for any nonzero
+            // GridDisp value.
+            bool snapUCS = this.snapEnabled;
+            if (snapUCS)
+            {
+                dxf.WriteIntValue(75, 1);
+            }
+            else
+            {
+                dxf.WriteIntValue(75, 0);
+            }
+            int gridDisp = (int)this.GridDisp;
+            if (gridDisp != 0)
+            {
+                dxf.WriteIntValue(76, 1);
+            }
+            else
+            {
+                dxf.WriteIntValue(76, 0);
+            }
+            dxf.WriteIntValue(77, 0);
+            dxf.WriteIntValue(78, 0);
+            bool flag5 = dxf.IsSupportedVersion();
+            if (flag5)
+            {
+                dxf.WriteIntValue(281, 0);
+                dxf.WriteIntValue(65, 1);
+                dxf.WriteDoubleValue(110, 0.0);
+                dxf.WriteDoubleValue(120, 0.0);
+                dxf.WriteDoubleValue(130, 0.0);
+                dxf.WriteDoubleValue(111, 1.0);
+                dxf.WriteDoubleValue(121, 0.0);
+                dxf.WriteDoubleValue(131, 0.0);
+                dxf.WriteDoubleValue(112, 0.0);
+                dxf.WriteDoubleValue(122, 1.0);
+                dxf.WriteDoubleValue(132, 0.0);
+                dxf.WriteIntValue(79, 0);
+                dxf.WriteDoubleValue(146, 0.0);
+            }
+            dxf.WriteStringValue(0, Resources.StringTable.GetString2(10422));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal bool IsPointInView(Point3D p2D, double mul)
+        {
+            return this.IsInViewRange(p2D, mul);
+        }
+
+    }
+}

@@ -1,0 +1,25 @@
+using Transforms;
+
+namespace norvoTia.sdGeometry
+{
+    public partial class Line3DEx
+    {
+        /// <summary>
+        /// The inverse transform brings this segment and a into b's axis frame, the 2D projection
+        /// runs there, and tm1 maps the result back.
+        /// </summary>
+        internal Point3DEx ProjectOntoLine(Point3DEx a, Point3DEx b)
+        {
+            TransformMatrix tm1 = new TransformMatrix();
+            sdMath.BuildDecimalAxisMatrix(b, tm1);
+            TransformMatrix tm = tm1.Inverse();
+            Point3DEx[] trt = new Point3DEx[] { p0, p1 };
+            tm.TransformPointsInPlace(trt);
+            tm.TransformPointInPlace(ref a);
+            Line3DEx line = new Line3DEx(trt[0], trt[1]);
+            Point3DEx onLn = line.MapPointToLine(a);
+            tm1.TransformPointInPlace(ref onLn);
+            return onLn;
+        }
+    }
+}

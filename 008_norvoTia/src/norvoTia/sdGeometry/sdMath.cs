@@ -1,0 +1,4688 @@
+namespace norvoTia.sdGeometry
+{
+    using Drawing.Clipping;
+    using Mathematics.RationalNumbers;
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Runtime.CompilerServices;
+    using Transforms;
+
+    /// <summary>
+    /// The static constructor runs the license check before it sets the two tolerances, so a failed
+    /// check leaves every member of this class unusable.
+    /// </summary>
+    [LicenseProvider(typeof(Licensing3.LicenseKeyProvider))]
+    public abstract class sdMath
+    {
+        /// <summary>
+        /// Largest distance, in drawing units, that a point may lie off a plane and still count as
+        /// in it. The static constructor sets it to 1E-08 and both IsInTheSamePlane overloads read
+        /// it.
+        /// </summary>
+        public static decimal gPlaneDistTol;
+        /// <summary>
+        /// Denominators smaller than this (1E-10 by default) count as zero, and SafeRatio and
+        /// SafeDivideEx then return the sentinel 100 instead of dividing.
+        /// </summary>
+        public static decimal gPointDis;
+
+        /// <summary>
+        /// Takes the first three columns of a 4x4 or larger matrix as the X, Y and Z axis
+        /// directions and scales each to unit length, so any scale in the matrix is dropped.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void MatrixColumnsToNormalizedVectors(double[,] matrix, ref Point3D xAxis, ref Point3D yAxis, ref Point3D zAxis)
+        {
+            xAxis = new Point3D(matrix[0, 0], matrix[1, 0], matrix[2, 0]);
+            yAxis = new Point3D(matrix[0, 1], matrix[1, 1], matrix[2, 1]);
+            zAxis = new Point3D(matrix[0, 2], matrix[1, 2], matrix[2, 2]);
+            xAxis.Normalize();
+            yAxis.Normalize();
+            zAxis.Normalize();
+        }
+
+        /// <summary>
+        /// Reports the length of each of the first three matrix columns, which is the scale along
+        /// that axis. A column (2, 0, 0) gives scale.x = 2.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void MatrixColumnMagnitudes(double[,] matrix, ref Point3D scale)
+        {
+            Point3D point3d = new Point3D(matrix[0, 0], matrix[1, 0], matrix[2, 0]);
+            Point3D point3d2 = new Point3D(matrix[0, 1], matrix[1, 1], matrix[2, 1]);
+            Point3D point3d3 = new Point3D(matrix[0, 2], matrix[1, 2], matrix[2, 2]);
+            scale.x = Magnitude(point3d);
+            scale.y = Magnitude(point3d2);
+            scale.z = Magnitude(point3d3);
+        }
+
+        /// <summary>
+        /// Same column extraction as MatrixColumnsToNormalizedVectors, but without normalizing, so
+        /// the column lengths (the scale) are kept.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void MatrixColumnsToPoints(double[,] matrix, ref Point3D xAxis, ref Point3D yAxis, ref Point3D zAxis)
+        {
+            xAxis = new Point3D(matrix[0, 0], matrix[1, 0], matrix[2, 0]);
+            yAxis = new Point3D(matrix[0, 1], matrix[1, 1], matrix[2, 1]);
+            zAxis = new Point3D(matrix[0, 2], matrix[1, 2], matrix[2, 2]);
+        }
+
+        /// <summary>
+        /// Builds an object coordinate system from an extrusion normal using the DXF arbitrary axis
+        /// rule. The X axis comes from a world axis crossed with N, Y = N x X, and Z = N.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void GetMatrixDxf(Point3D N, sdMatrix MatrixForm)
+        {
+            Point3D v = new Point3D(0.0, 1.0, 0.0);
+            Point3D v2 = new Point3D(0.0, 0.0, 1.0);
+            Point3D A_ = new Point3D(0.0, 1.0, 0.0);
+            Point3D A_2 = new Point3D(1.0, 0.0, 0.0);
+            N.Normalize();
+            // 1/64. When both |N.x| and |N.y| are below it, N is within about 0.9 degrees of the Z
+            // axis. Crossing world Z with N would then give a vector close to zero, so world Y is
+            // used as the helper axis instead.
+            double num = 0.015625;
+            if ((Math.Abs(N.x) < num) && (Math.Abs(N.y) < num))
+            {
+                A_2.crossProd(v, N);
+            }
+            else
+            {
+                A_2.crossProd(v2, N);
+            }
+            // Y completes the right-handed frame. A_2 is not normalized here, so the X and Y
+            // columns have unit length only when the helper axis and N are perpendicular.
+            A_.crossProd(N, A_2);
+            MatrixForm.SetMatrix(A_2, A_, N);
+        }
+
+        /// <summary>
+        /// Frame with N as Z and Ax as X. Ax is only normalized, not made perpendicular to N, so
+        /// the result is orthonormal only if the caller passes an Ax that is already perpendicular
+        /// to N.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void GetMatrixAx(Point3D N, Point3D Ax, sdMatrix MatrixForm)
+        {
+            Point3D v = new Point3D(0.0, 0.0, 0.0);
+            N.Normalize();
+            Ax.Normalize();
+            // Y = N x Ax, so for N = (0,0,1) and Ax = (1,0,0) the Y column is (0,1,0).
+            v.crossProd(N, Ax);
+            v.Normalize();
+            MatrixForm.SetMatrix(Ax, v, N);
+        }
+
+        /// <summary>
+        /// Frame with N as Z and Ay as Y. X = Ay x N, which for Ay = (0,1,0) and N = (0,0,1) gives
+        /// (1,0,0). Ay must already be perpendicular to N.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void GetMatrixAy(Point3D N, Point3D Ay, sdMatrix MatrixForm)
+        {
+            Point3D v = new Point3D(0.0, 0.0, 0.0);
+            N.Normalize();
+            Ay.Normalize();
+            v.crossProd(Ay, N);
+            v.Normalize();
+            MatrixForm.SetMatrix(v, Ay, N);
+        }
+
+        /// <summary>
+        /// Exact rational version of the Y-and-normal frame. No normalization is done, so the
+        /// columns keep the lengths of the inputs and X's length is |yAxis|*|normal|*sin of the
+        /// angle between them.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void BuildRationalMatrixFromVectors(Point3DRat normal, Point3DRat yAxis, sdMatrixRat matrix)
+        {
+            Point3DRat pointdrat = new Point3DRat((Rational)0, (Rational)0, (Rational)0);
+            pointdrat.crossProd(yAxis, normal);
+            matrix.SetMatrix(pointdrat, yAxis, normal);
+        }
+
+        /// <summary>
+        /// Frame from given X and Y directions, with Z = Ax x Ay. Ax and Ay are not orthogonalized
+        /// against each other.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void GetMatrixAxAy(Point3D Ax, Point3D Ay, sdMatrix MatrixForm)
+        {
+            Point3D v = new Point3D(0.0, 0.0, 0.0);
+            Ax.Normalize();
+            Ay.Normalize();
+            v.crossProd(Ax, Ay);
+            v.Normalize();
+            MatrixForm.SetMatrix(Ax, Ay, v);
+        }
+
+        /// <summary>
+        /// True only when the two ends of the segment lie strictly on opposite sides of the plane
+        /// of the first three points. An end lying exactly on the plane gives a product of 0 and so
+        /// reports no crossing. offset receives D of the plane equation N.P + D = 0.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool AreEndpointsOnOppositeSides(Point3D[] plane, Point3D[] line, ref double offset)
+        {
+            double num = 0.0, num2 = 0.0;
+            Point3D N = Normal(plane);
+            offset = PlaneOffset(N, plane[0]);
+            // Signed distance of each end from the plane. Normal returns a unit vector, so the
+            // value is in drawing units.
+            num = (((N.X * line[0].X) + (N.Y * line[0].Y)) + (N.Z * line[0].Z)) + offset;
+            num2 = (((N.X * line[1].X) + (N.Y * line[1].Y)) + (N.Z * line[1].Z)) + offset;
+            // A negative product means the signs differ. NaN, which comes from a degenerate plane,
+            // also gives false.
+            return !((num * num2) >= 0.0);
+        }
+
+        /// <summary>
+        /// Same test as AreEndpointsOnOppositeSides, but also returns the unit plane normal so
+        /// callers can go straight to LinePlaneIntersectionPoint.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool AreEndpointsOnOppositeSidesWithNormal(Point3D[] plane, Point3D[] line, ref Point3D normal, ref double offset)
+        {
+            double num = 0.0, num2 = 0.0;
+            normal = Normal(plane);
+            offset = PlaneOffset(normal, plane[0]);
+            num = (((normal.X * line[0].X) + (normal.Y * line[0].Y)) + (normal.Z * line[0].Z)) + offset;
+            num2 = (((normal.X * line[1].X) + (normal.Y * line[1].Y)) + (normal.Z * line[1].Z)) + offset;
+            return !((num * num2) >= 0.0);
+        }
+
+        /// <summary>
+        /// Rotates v0 about +Z by half the signed angle from v0 to v1, as GetAngle measures it,
+        /// which gives the direction halfway between the two.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point2D GetMidVec(Point2D v0, Point2D v1)
+        {
+            double num = GetAngle(v0.To3D, v1.To3D);
+            double num2 = num / 2.0;
+            double num3 = FindAngle(v0);
+            num3 += num2;
+            Point3D pointd = v0.To3D;
+            sdMatrix matrixform = new sdMatrix();
+            matrixform.SetIdentity();
+            matrixform.Rotate(Point3D.Zero, Point3D.UnitZ, num2);
+            matrixform.TransFormPts(ref pointd);
+            return pointd.To2D;
+        }
+
+        /// <summary>
+        /// Samples a polyline at every multiple of d[0] along its length. For each sample it also
+        /// records points 0.1 units before and after on the same segment, which callers can use to
+        /// get the local direction. Only d[0] is read.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void GenerateSameDistancePoint3D(double[] d, Point3DList point, bool closed, Point3DList pList, Point3DList preTemp, Point3DList postTemp)
+        {
+            int index = 0;
+            List<Line3D> list = new List<Line3D>();
+            for (index = 0; index < (point.Count - 1); index++)
+            {
+                Line3D item = new Line3D(point[index], point[index + 1]);
+                list.Add(item);
+            }
+            // After the first loop, index equals Count - 1, so this adds the closing segment from
+            // the last point back to the first.
+            if (closed)
+            {
+                Line3D line2 = new Line3D(point[index], point[0]);
+                list.Add(line2);
+            }
+            double num2 = 0.0;
+            for (index = 0; index < list.Count; index++)
+            {
+                Line3D line3 = list[index];
+                num2 += line3.Length;
+            }
+            // Number of whole steps along the total length. For a total of 10 and d[0] = 3 this is
+            // 3, and the loop below samples distances 0, 3, 6 and 9.
+            int num3 = (int) (num2 / d[0]);
+            for (int i = 0; i <= num3; i++)
+            {
+                double num4 = 0.0;
+                double num5 = i * d[0];
+                for (index = 0; index < list.Count; index++)
+                {
+                    // The half-open range means a distance that falls exactly on a segment joint
+                    // is taken once, by the later segment. A distance equal to the full length
+                    // matches no segment and adds nothing.
+                    if ((num5 >= num4) && (num5 < (num4 + list[index].Length)))
+                    {
+                        pList.Add(list[index].GetPointAbs(num5 - num4));
+                        // The 0.1 offsets are absolute lengths and are not limited to the segment,
+                        // so near a joint these points fall outside the segment they are measured
+                        // on.
+                        preTemp.Add(list[index].GetPointAbs((num5 - num4) - 0.1));
+                        postTemp.Add(list[index].GetPointAbs((num5 - num4) + 0.1));
+                    }
+                    num4 += list[index].Length;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Signed angle in degrees from vek1 to vek2, with its sign taken from the direction of
+        /// rotation about world Z. Both arguments are normalized in place first.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double GetAngle(Point3D vek1, Point3D vek2)
+        {
+            vek1.Normalize();
+            vek2.Normalize();
+            double d = vek1.Length();
+            double num2 = vek2.Length();
+            // After normalizing, the lengths are 1 unless a vector was zero, so this returns 0 for
+            // a zero-length input.
+            if ((d * num2) <= 0.0001)
+            {
+                return 0.0;
+            }
+            // No clamping is done, so rounding that pushes the cosine past +1 or -1 gives NaN from
+            // Acos. Any such NaN is reported as 180.
+            double num3 = Math.Acos(Dot(vek1, vek2) / (d * num2));
+            if (double.IsNaN(num3))
+            {
+                return 180.0;
+            }
+            // Radians to degrees, 180/pi.
+            num3 = num3 * 57.29577951308232;
+            // The sign test rotates a copy of vek1 by the angle about -Z, which is a clockwise
+            // turn seen from +Z. If that lands on vek2 within 1E-06, the turn from vek1 to vek2 is
+            // clockwise and the angle is returned negative. pointd2 is rotated about +Z but never
+            // compared.
+            Point3D pointd = new Point3D(vek1);
+            Point3D pointd2 = new Point3D(vek1);
+            pointd.Normalize();
+            pointd2.Normalize();
+            Point3D A_ = new Point3D(0.0, 0.0, 0.0);
+            Point3D A_3 = new Point3D(0.0, 0.0, 1.0);
+            sdMatrix matrixform = new sdMatrix();
+            matrixform.SetIdentity();
+            matrixform.Rotate(A_, A_3, num3);
+            sdMatrix.TransformPointRef(ref pointd2, matrixform.mat);
+            A_3.Z = -1.0;
+            matrixform.SetIdentity();
+            matrixform.Rotate(A_, A_3, num3);
+            sdMatrix.TransformPointRef(ref pointd, matrixform.mat);
+            vek2.Normalize();
+            double tol = 0.000001;
+            if (pointd.Equal(vek2, tol))
+            {
+                return -num3;
+            }
+            return num3;
+        }
+
+        /// <summary>
+        /// Intersects two lines using only their X and Y. Z of the hit is interpolated along b. ub
+        /// and ua are the parameters along b and a, where 0 is the start and 1 the end, and true
+        /// means both lie in [0, 1].
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool SegmentIntersection3D(Point3D a0, Point3D a1, Point3D b0, Point3D b1, out Point3D intersection, out double ua, out double ub)
+        {
+            intersection = new Point3D(0.0, 0.0, 0.0);
+            // Cramer's rule on the 2D line equations. For parallel lines the denominator is 0, so
+            // ub becomes infinite or NaN, and the range checks below then fail.
+            ub = 1.0 * (((((b0.Y - a0.Y) * (a1.X - a0.X)) - ((b0.X - a0.X) * (a1.Y - a0.Y))) / (((b1.X - b0.X) * (a1.Y - a0.Y)) - ((b1.Y - b0.Y) * (a1.X - a0.X)))));
+            intersection.X = ((b1.X - b0.X) * ub) + b0.X;
+            intersection.Y = ((b1.Y - b0.Y) * ub) + b0.Y;
+            intersection.Z = ((b1.Z - b0.Z) * ub) + b0.Z;
+            // ua is recovered from whichever coordinate of a has a span of at least 0.1 units,
+            // which avoids dividing by a nearly vertical or nearly horizontal span. If both X and
+            // Y spans are small, Z is used.
+            if (Math.Abs((double) (a1.X - a0.X)) < 0.1)
+            {
+                if (Math.Abs((double) (a1.Y - a0.Y)) < 0.1)
+                {
+                    ua = 1.0 * ((intersection.Z - a0.Z) / (a1.Z - a0.Z));
+                }
+                else
+                {
+                    ua = 1.0 * ((intersection.Y - a0.Y) / (a1.Y - a0.Y));
+                }
+            }
+            else
+            {
+                ua = 1.0 * ((intersection.X - a0.X) / (a1.X - a0.X));
+            }
+            // The margin is 0, so hits exactly at segment ends count as intersections.
+            double num = 0.0;
+            return (((ub >= num) && (ub <= (1.0 - num))) && ((ua >= num) && (ua <= (1.0 - num))));
+        }
+
+        /// <summary>
+        /// 2D form of SegmentIntersection3D. It has the same formula and the same 0.1 span rule for
+        /// choosing the coordinate that gives ua.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool SegmentIntersection2D(Point2D a0, Point2D a1, Point2D b0, Point2D b1, out Point2D intersection, out double ua, out double ub)
+        {
+            ua = 10.0;
+            ub = 10.0;
+            ub = 1.0 * (((((b0.y - a0.y) * (a1.x - a0.x)) - ((b0.x - a0.x) * (a1.y - a0.y))) / (((b1.x - b0.x) * (a1.y - a0.y)) - ((b1.y - b0.y) * (a1.x - a0.x)))));
+            intersection.x = ((b1.x - b0.x) * ub) + b0.x;
+            intersection.y = ((b1.y - b0.y) * ub) + b0.y;
+            if (Math.Abs((double) (a1.x - a0.x)) < 0.1)
+            {
+                ua = 1.0 * ((intersection.y - a0.y) / (a1.y - a0.y));
+            }
+            else
+            {
+                ua = 1.0 * ((intersection.x - a0.x) / (a1.x - a0.x));
+            }
+            double num = 0.0;
+            return (((ub >= num) && (ub <= (1.0 - num))) && ((ua >= num) && (ua <= (1.0 - num))));
+        }
+
+        /// <summary>
+        /// Like SegmentIntersection2D but returns early when the hit is off segment b. ub may
+        /// overshoot [0, 1] by 1E-07 to absorb rounding, while ua is checked exactly.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool BoundedSegmentIntersection2D(Point2D a0, Point2D a1, Point2D b0, Point2D b1, out Point2D intersection, out double ua, out double ub)
+        {
+            double num = 1E-07;
+            ub = 1.0 * (((((b0.y - a0.y) * (a1.x - a0.x)) - ((b0.x - a0.x) * (a1.y - a0.y))) / (((b1.x - b0.x) * (a1.y - a0.y)) - ((b1.y - b0.y) * (a1.x - a0.x)))));
+            // On rejection all outputs are zeroed, so callers must not read the intersection when
+            // false is returned.
+            if ((ub < -num) || (ub > (1.0 + num)))
+            {
+                ua = 0.0;
+                ub = 0.0;
+                intersection = new Point2D();
+                return false;
+            }
+            intersection.x = ((b1.x - b0.x) * ub) + b0.x;
+            intersection.y = ((b1.y - b0.y) * ub) + b0.y;
+            if (Math.Abs((double) (a1.x - a0.x)) < 0.1)
+            {
+                ua = 1.0 * ((intersection.y - a0.y) / (a1.y - a0.y));
+            }
+            else
+            {
+                ua = 1.0 * ((intersection.x - a0.x) / (a1.x - a0.x));
+            }
+            return ((ua >= 0.0) && (ua <= 1.0));
+        }
+
+        /// <summary>
+        /// Variant where the caller passes dx and dy (the span of segment a) already computed, so a
+        /// can be tested against many b segments without recomputing it. dx and dy must equal a1 -
+        /// a0.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool BoundedSegmentIntersection2DWithDelta(Point2D a0, Point2D a1, Point2D b0, Point2D b1, out Point2D intersection, out double ua, out double ub, ref double dx, ref double dy)
+        {
+            ub = 1.0 * (((((b0.y - a0.y) * dx) - ((b0.x - a0.x) * dy)) / (((b1.x - b0.x) * dy) - ((b1.y - b0.y) * dx))));
+            // Unlike BoundedSegmentIntersection2D, there is no tolerance on ub here.
+            if ((ub < 0.0) || (ub > 1.0))
+            {
+                ua = 0.0;
+                ub = 0.0;
+                intersection = new Point2D();
+                return false;
+            }
+            intersection.x = ((b1.x - b0.x) * ub) + b0.x;
+            intersection.y = ((b1.y - b0.y) * ub) + b0.y;
+            if (Math.Abs(dx) < 0.1)
+            {
+                ua = 1.0 * ((intersection.y - a0.y) / dy);
+            }
+            else
+            {
+                ua = 1.0 * ((intersection.x - a0.x) / dx);
+            }
+            return ((ua >= 0.0) && (ua <= 1.0));
+        }
+
+        /// <summary>
+        /// True 3D intersection of segments a and b. Each segment is widened into a plane that
+        /// contains it and the common perpendicular, and each plane is intersected with the other
+        /// segment. If the two resulting points coincide, the lines really meet.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool LineSegmentIntersectionPlanar(Point3D a0, Point3D a1, Point3D b0, Point3D b1, ref Point3D intersection)
+        {
+            Line3D line = new Line3D(a0, a1);
+            Line3D line2 = new Line3D(b0, b1);
+            // Segments whose directions differ by less than 0.01 degree are treated as parallel
+            // and have no single intersection.
+            if (GetAngleBetween2Vec(line.Vec, line2.Vec) < 0.01)
+            {
+                return false;
+            }
+            Point3D ptd = new Point3D(0);
+            // Direction perpendicular to both segments. Adding it to a0 gives the third point that
+            // fixes the plane through segment a.
+            ptd.crossProd(line.Vec, line2.Vec);
+            sdPlane plane = new sdPlane();
+            plane.Set(a0, a1, a0 + ptd);
+            Point3D ptd2 = plane.intersectPoint(b0, b1);
+            sdPlane plane2 = new sdPlane();
+            plane2.Set(b0, b1, b0 + ptd);
+            Point3D ptd3 = plane2.intersectPoint(a0, a1);
+            // The two closest points must agree within 1E-04. Otherwise the lines are skew and
+            // pass each other without meeting.
+            if (ptd2.Distance(ptd3) < 0.0001)
+            {
+                // Both parameters must lie in [0, 1], ends included, for the hit to be on both
+                // segments.
+                double num = line.GetIpos(ptd2);
+                double num2 = line2.GetIpos(ptd2);
+                if ((num < 0.0) || (num > 1.0))
+                {
+                    return false;
+                }
+                if ((num2 < 0.0) || (num2 > 1.0))
+                {
+                    return false;
+                }
+                intersection = ptd2;
+            }
+            else
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Same construction as LineSegmentIntersectionPlanar. Here skew only reports whether the
+        /// closest points differ. The segment range test still runs on the point found on b, so
+        /// skew lines can still return true with that point.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool LineSegmentIntersectionWithFlag(Point3D a0, Point3D a1, Point3D b0, Point3D b1, ref Point3D intersection, out bool skew)
+        {
+            Line3D line = new Line3D(a0, a1);
+            Line3D line2 = new Line3D(b0, b1);
+            if (GetAngleBetween2Vec(line.Vec, line2.Vec) < 0.01)
+            {
+                skew = false;
+                return false;
+            }
+            Point3D ptd = new Point3D(0);
+            ptd.crossProd(line.Vec, line2.Vec);
+            sdPlane plane = new sdPlane();
+            plane.Set(a0, a1, a0 + ptd);
+            Point3D ptd2 = plane.intersectPoint(b0, b1);
+            sdPlane plane2 = new sdPlane();
+            plane2.Set(b0, b1, b0 + ptd);
+            Point3D ptd3 = plane2.intersectPoint(a0, a1);
+            if (ptd2.Distance(ptd3) < 0.0001)
+            {
+                skew = false;
+            }
+            else
+            {
+                skew = true;
+            }
+            double num = line.GetIpos(ptd2);
+            double num2 = line2.GetIpos(ptd2);
+            if ((num < 0.0) || (num > 1.0))
+            {
+                return false;
+            }
+            if ((num2 < 0.0) || (num2 > 1.0))
+            {
+                return false;
+            }
+            intersection = ptd2;
+            return true;
+        }
+
+        /// <summary>
+        /// Same as LineSegmentIntersectionPlanar except that intersection is written before the
+        /// range checks, so callers also get the point of the infinite lines when the hit lies off
+        /// a segment.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool LineSegmentIntersectionOrdered(Point3D a0, Point3D a1, Point3D b0, Point3D b1, ref Point3D intersection)
+        {
+            Line3D line = new Line3D(a0, a1);
+            Line3D line2 = new Line3D(b0, b1);
+            if (GetAngleBetween2Vec(line.Vec, line2.Vec) < 0.01)
+            {
+                return false;
+            }
+            Point3D ptd = new Point3D(0);
+            ptd.crossProd(line.Vec, line2.Vec);
+            sdPlane plane = new sdPlane();
+            plane.Set(a0, a1, a0 + ptd);
+            Point3D ptd2 = plane.intersectPoint(b0, b1);
+            sdPlane plane2 = new sdPlane();
+            plane2.Set(b0, b1, b0 + ptd);
+            Point3D ptd3 = plane2.intersectPoint(a0, a1);
+            if (ptd2.Distance(ptd3) < 0.0001)
+            {
+                double num = line.GetIpos(ptd2);
+                double num2 = line2.GetIpos(ptd2);
+                intersection = ptd2;
+                if ((num < 0.0) || (num > 1.0))
+                {
+                    return false;
+                }
+                if ((num2 < 0.0) || (num2 > 1.0))
+                {
+                    return false;
+                }
+            }
+            else
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Forwards to LineEllipseIntersection, which solves against an axis-aligned ellipse
+        /// centred on the origin. p0 and p1 must therefore already be expressed relative to the
+        /// centre.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool LineCircleIntersectionPoints2D(Point3D p0, Point3D p1, Point3D center, double radiusX, double radiusY, Point3DList points)
+        {
+            return LineEllipseIntersection(p0, p1, radiusX, radiusY, points);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double Magnitude(Point3D vector)
+        {
+            return Math.Sqrt(((vector.X * vector.X) + (vector.Y * vector.Y)) + (vector.Z * vector.Z));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3D CrossProduct(Point3D Vector1, Point3D Vector2)
+        {
+            Point3D pointd = new Point3D(0.0, 0.0, 0.0);
+            pointd.x = (Vector1.y * Vector2.z) - (Vector1.z * Vector2.y);
+            pointd.y = (Vector1.z * Vector2.x) - (Vector1.x * Vector2.z);
+            pointd.z = (Vector1.x * Vector2.y) - (Vector1.y * Vector2.x);
+            return pointd;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double Distance(Point3D a, Point3D b)
+        {
+            return Math.Sqrt(Math.Pow(a.X - b.X, 2.0) + Math.Pow(a.Y - b.Y, 2.0) + Math.Pow(a.Z - b.Z, 2.0));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3D Vector(Point3D Point1, Point3D Point2)
+        {
+            return Point1 - Point2;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point2D Vector2D(Point2D Point1, Point2D Point2)
+        {
+            return Point1 - Point2;
+        }
+
+        /// <summary>
+        /// Arithmetic mean of the points. An empty list divides 0 by 0 and yields NaN in every
+        /// component.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Point3D PointListCentroid(Point3DList points)
+        {
+            Point3D ptd = new Point3D(0.0, 0.0, 0.0);
+            for (int i = 0; i < points.Count; i++)
+            {
+                ptd += points[i];
+            }
+            ptd.x = ptd.x / ((double) points.Count);
+            ptd.y = ptd.y / ((double) points.Count);
+            ptd.z = ptd.z / ((double) points.Count);
+            return ptd;
+        }
+
+        /// <summary>
+        /// Unit normal (T2 - T1) x (T0 - T1). For T0 = (0,0,0), T1 = (1,0,0), T2 = (0,1,0), which
+        /// is counter-clockwise seen from +Z, it gives (0,0,1). Collinear points give a zero vector
+        /// before normalizing.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3D Normal(Point3D[] Triangle)
+        {
+            Point3D vector = Vector(Triangle[2], Triangle[1]);
+            Point3D point2 = Vector(Triangle[0], Triangle[1]);
+            Point3D ptd3 = new Point3D(0.0, 0.0, 0.0);
+            ptd3 = CrossProduct(vector, point2);
+            ptd3.Normalize();
+            return ptd3;
+        }
+
+        /// <summary>
+        /// Unit normal (T2 - T0) x (T1 - T0). For the same counter-clockwise triangle as in Normal
+        /// it gives (0,0,-1), so the two methods point opposite ways for one winding.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Point3D TriangleUnitNormal(Point3D[] triangle)
+        {
+            Point3D vector = Vector(triangle[2], triangle[0]);
+            Point3D point2 = Vector(triangle[1], triangle[0]);
+            Point3D ptd3 = new Point3D(0.0, 0.0, 0.0);
+            ptd3 = CrossProduct(vector, point2);
+            ptd3.Normalize();
+            return ptd3;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static int intersect_RayTriangleNoRayLimit(Point3D P0, Point3D P1, Point3D[] T, ref Point3D I)
+        {
+            Point3D ptd = new Point3D();
+            Point3D ptd2 = new Point3D();
+            Point3D ptd3 = new Point3D();
+            Point3D ptd4 = new Point3D();
+            Point3D ptd5 = new Point3D();
+            Point3D ptd6 = new Point3D();
+            ptd = T[1] - T[0];
+            ptd2 = T[2] - T[0];
+            // ptd3 serves as the plane normal. When it is the origin, the edges are parallel and
+            // the triangle is degenerate.
+            if ((ptd3 = ptd * ptd2).IsOrigin())
+            {
+                return -1;
+            }
+            ptd4 = P1 - P0;
+            ptd5 = P0 - T[0];
+            double num = -Dot(ptd3, ptd5);
+            double num2 = Dot(ptd3, ptd4);
+            // A line parallel to the plane either lies in it (num is also 0, so 2) or misses it
+            // (0). These comparisons are exact, not toleranced.
+            if (num2 == 0.0)
+            {
+                if (num == 0.0)
+                {
+                    return 2;
+                }
+                return 0;
+            }
+            // Parameter along P0 to P1 where the plane is met. It is not limited to [0, 1], so the
+            // whole infinite line is tested.
+            double num3 = num / num2;
+            I = P0 + (num3 * ptd4);
+            // The barycentric test runs in Rational so that the boundary comparisons below are
+            // exact for the values converted from double.
+            Rational rational = (Rational) Dot(ptd, ptd);
+            Rational rational2 = (Rational) Dot(ptd, ptd2);
+            Rational rational3 = (Rational) Dot(ptd2, ptd2);
+            ptd6 = I - T[0];
+            Rational rational4 = (Rational) Dot(ptd6, ptd);
+            Rational rational5 = (Rational) Dot(ptd6, ptd2);
+            // Denominator uv*uv - uu*vv of the barycentric solve. It is non-zero because the
+            // triangle has area.
+            Rational rational6 = (rational2 * rational2) - (rational * rational3);
+            // First barycentric coordinate, the weight of edge T2 - T0. A hit needs it in [0, 1].
+            Rational rational7 = ((rational2 * rational5) - (rational3 * rational4)) / rational6;
+            if ((rational7 < (Rational) 0.0) || (rational7 > (Rational) 1.0))
+            {
+                return 0;
+            }
+            // Second coordinate, the weight of edge T1 - T0. The point is inside when both
+            // coordinates are non-negative and their sum is at most 1.
+            Rational rational8 = ((rational2 * rational4) - (rational * rational5)) / rational6;
+            if ((rational8 < (Rational) 0.0) || ((rational7 + rational8) > (Rational) 1.0))
+            {
+                return 0;
+            }
+            // Any coordinate exactly at 0 or 1, or a sum exactly 1, puts the point on the
+            // triangle's border.
+            if (((rational7 == (Rational) 0) || (rational7 == (Rational) 1)) || ((rational8 == (Rational) 0) || ((rational7 + rational8) == (Rational) 1)))
+            {
+                return 2;
+            }
+            return 1;
+        }
+
+        /// <summary>
+        /// Fully rational form of intersect_RayTriangleNoRayLimit with the same return codes. Every
+        /// comparison is exact and the line is unbounded.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int RayTriangleRational(Point3DRat p0, Point3DRat p1, Point3DRat[] triangle, ref Point3DRat intersection)
+        {
+            Point3DRat pointdrat = new Point3DRat();
+            Point3DRat pointdrat2 = new Point3DRat();
+            Point3DRat pointdrat3 = new Point3DRat();
+            Point3DRat pointdrat4 = new Point3DRat();
+            Point3DRat pointdrat5 = new Point3DRat();
+            Point3DRat pointdrat6 = new Point3DRat();
+            pointdrat = triangle[1] - triangle[0];
+            pointdrat2 = triangle[2] - triangle[0];
+            if ((pointdrat3 = pointdrat * pointdrat2).IsOrigin())
+            {
+                return -1;
+            }
+            pointdrat4 = p1 - p0;
+            pointdrat5 = p0 - triangle[0];
+            Rational rational = -Dot(pointdrat3, pointdrat5);
+            Rational rational2 = Dot(pointdrat3, pointdrat4);
+            if (rational2 == (Rational) 0)
+            {
+                if (rational == (Rational) 0)
+                {
+                    return 2;
+                }
+                return 0;
+            }
+            Rational rational3 = rational / rational2;
+            intersection = p0 + (rational3 * pointdrat4);
+            Rational rational4 = Dot(pointdrat, pointdrat);
+            Rational rational5 = Dot(pointdrat, pointdrat2);
+            Rational rational6 = Dot(pointdrat2, pointdrat2);
+            pointdrat6 = intersection - triangle[0];
+            Rational rational7 = Dot(pointdrat6, pointdrat);
+            Rational rational8 = Dot(pointdrat6, pointdrat2);
+            Rational rational9 = (rational5 * rational5) - (rational4 * rational6);
+            Rational rational10 = ((rational5 * rational8) - (rational6 * rational7)) / rational9;
+            if ((rational10 < (Rational) 0.0) || (rational10 > (Rational) 1.0))
+            {
+                return 0;
+            }
+            Rational rational11 = ((rational5 * rational7) - (rational4 * rational8)) / rational9;
+            if ((rational11 < (Rational) 0.0) || ((rational10 + rational11) > (Rational) 1.0))
+            {
+                return 0;
+            }
+            if (((rational10 == (Rational) 0) || (rational10 == (Rational) 1)) || ((rational11 == (Rational) 0) || ((rational10 + rational11) == (Rational) 1)))
+            {
+                return 2;
+            }
+            return 1;
+        }
+
+        /// <summary>
+        /// Rational ray-triangle test with the hit restricted to the segment P0..P1, ends included.
+        /// The return codes are the same as for intersect_RayTriangleNoRayLimit.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static int intersect_RayTriangle(Point3DRat P0, Point3DRat P1, Point3DRat[] T, ref Point3DRat I)
+        {
+            Point3DRat pointdrat = new Point3DRat();
+            Point3DRat pointdrat2 = new Point3DRat();
+            Point3DRat pointdrat3 = new Point3DRat();
+            Point3DRat pointdrat4 = new Point3DRat();
+            Point3DRat pointdrat5 = new Point3DRat();
+            Point3DRat pointdrat6 = new Point3DRat();
+            pointdrat = T[1] - T[0];
+            pointdrat2 = T[2] - T[0];
+            if ((pointdrat3 = pointdrat * pointdrat2).IsOrigin())
+            {
+                return -1;
+            }
+            pointdrat4 = P1 - P0;
+            pointdrat5 = P0 - T[0];
+            Rational rational = -Dot(pointdrat3, pointdrat5);
+            Rational rational2 = Dot(pointdrat3, pointdrat4);
+            if (rational2 == (Rational) 0)
+            {
+                if (rational == (Rational) 0)
+                {
+                    return 2;
+                }
+                return 0;
+            }
+            Rational rational3 = rational / rational2;
+            if (rational3 < (Rational) 0.0)
+            {
+                return 0;
+            }
+            if (rational3 > (Rational) 1.0)
+            {
+                return 0;
+            }
+            I = P0 + (rational3 * pointdrat4);
+            Rational rational4 = Dot(pointdrat, pointdrat);
+            Rational rational5 = Dot(pointdrat, pointdrat2);
+            Rational rational6 = Dot(pointdrat2, pointdrat2);
+            pointdrat6 = I - T[0];
+            Rational rational7 = Dot(pointdrat6, pointdrat);
+            Rational rational8 = Dot(pointdrat6, pointdrat2);
+            Rational rational9 = (rational5 * rational5) - (rational4 * rational6);
+            Rational rational10 = ((rational5 * rational8) - (rational6 * rational7)) / rational9;
+            if ((rational10 < (Rational) 0.0) || (rational10 > (Rational) 1.0))
+            {
+                return 0;
+            }
+            Rational rational11 = ((rational5 * rational7) - (rational4 * rational8)) / rational9;
+            if ((rational11 < (Rational) 0.0) || ((rational10 + rational11) > (Rational) 1.0))
+            {
+                return 0;
+            }
+            if (((rational10 == (Rational) 0) || (rational10 == (Rational) 1)) || ((rational11 == (Rational) 0) || ((rational10 + rational11) == (Rational) 1)))
+            {
+                return 2;
+            }
+            return 1;
+        }
+
+        /// <summary>
+        /// Double version restricted to the open segment. A hit on a triangle edge returns 1, not
+        /// 2. Code 2 comes only from a segment lying in the plane.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static int intersect_RayTriangle(Point3D P0, Point3D P1, Point3D[] T, ref Point3D I)
+        {
+            Point3D ptd = new Point3D();
+            Point3D ptd2 = new Point3D();
+            Point3D ptd3 = new Point3D();
+            Point3D ptd4 = new Point3D();
+            Point3D ptd5 = new Point3D();
+            Point3D ptd6 = new Point3D();
+            double num3;
+            double num4;
+            double num5;
+            double num6 = 1E-08;
+            ptd = T[1] - T[0];
+            ptd2 = T[2] - T[0];
+            if ((ptd3 = ptd * ptd2).IsOrigin())
+            {
+                return -1;
+            }
+            ptd4 = P1 - P0;
+            ptd5 = P0 - T[0];
+            num4 = -Dot(ptd3, ptd5);
+            num5 = Dot(ptd3, ptd4);
+            // Plane parallelism is judged with a tolerance of 1E-08 on the dot product, but
+            // coplanarity is still tested with exact zero.
+            if (Math.Abs(num5) < num6)
+            {
+                if (num4 == 0.0)
+                {
+                    return 2;
+                }
+                return 0;
+            }
+            // Hits within 1E-05 of either end of the segment, in parameter units, are rejected, so
+            // a segment that only touches the triangle at an end point does not count.
+            double num7 = 0.00001;
+            num3 = num4 / num5;
+            if (num3 < (0.0 + num7))
+            {
+                return 0;
+            }
+            if (num3 > (1.0 - num7))
+            {
+                return 0;
+            }
+            I = P0 + (num3 * ptd4);
+            double num8 = Dot(ptd, ptd);
+            double num9 = Dot(ptd, ptd2);
+            double num10 = Dot(ptd2, ptd2);
+            ptd6 = I - T[0];
+            double num11 = Dot(ptd6, ptd);
+            double num12 = Dot(ptd6, ptd2);
+            double num13 = (num9 * num9) - (num8 * num10);
+            double num14 = ((num9 * num12) - (num10 * num11)) / num13;
+            if ((num14 < 0.0) || (num14 > 1.0))
+            {
+                return 0;
+            }
+            double num15 = ((num9 * num11) - (num8 * num12)) / num13;
+            if ((num15 < 0.0) || ((num14 + num15 )> 1.0))
+            {
+                return 0;
+            }
+            return 1;
+        }
+
+        /// <summary>
+        /// Ray-triangle test that reports 3 when the hit lies within tolerance of a triangle edge.
+        /// tolerance is in barycentric units, not in length. The other codes match
+        /// intersect_RayTriangle, and the segment ends are included.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int RayTriangleWithTolerance(Point3D p0, Point3D p1, Point3D[] triangle, ref Point3D intersection, double tolerance)
+        {
+            Point3D ptd = new Point3D();
+            Point3D ptd2 = new Point3D();
+            Point3D ptd3 = new Point3D();
+            Point3D ptd4 = new Point3D();
+            Point3D ptd5 = new Point3D();
+            Point3D ptd6 = new Point3D();
+            double num5;
+            double num6;
+            double num7;
+            double num8 = 1E-08;
+            ptd = triangle[1] - triangle[0];
+            ptd2 = triangle[2] - triangle[0];
+            if ((ptd3 = ptd * ptd2).IsOrigin())
+            {
+                return -1;
+            }
+            ptd4 = p1 - p0;
+            ptd5 = p0 - triangle[0];
+            num6 = -Dot(ptd3, ptd5);
+            num7 = Dot(ptd3, ptd4);
+            if (Math.Abs(num7) < num8)
+            {
+                if (num6 == 0.0)
+                {
+                    return 2;
+                }
+                return 0;
+            }
+            num5 = num6 / num7;
+            if (num5 < 0.0)
+            {
+                return 0;
+            }
+            if (num5 > 1.0)
+            {
+                return 0;
+            }
+            intersection = p0 + (num5 * ptd4);
+            double num9 = Dot(ptd, ptd);
+            double num10 = Dot(ptd, ptd2);
+            double num11 = Dot(ptd2, ptd2);
+            ptd6 = intersection - triangle[0];
+            double num12 = Dot(ptd6, ptd);
+            double num13 = Dot(ptd6, ptd2);
+            double num14 = (num10 * num10) - (num9 * num11);
+            double num15 = ((num10 * num13) - (num11 * num12)) / num14;
+            // Which edges are checked for nearness depends on whether the first coordinate is
+            // below 0.5.
+            if (num15 < 0.5)
+            {
+                if ((Math.Abs(num15) < tolerance) || (Math.Abs(num15 - 1.0) < tolerance))
+                {
+                    return 3;
+                }
+            }
+            else if (Math.Abs(num15) < tolerance)
+            {
+                return 3;
+            }
+            if ((num15 < 0.0) || (num15 > 1.0))
+            {
+                return 0;
+            }
+            double num16 = ((num10 * num12) - (num9 * num13)) / num14;
+            if (num15 < 0.5)
+            {
+                if ((Math.Abs(num16) < tolerance) || (Math.Abs((num15 + num16) - 1.0) < tolerance))
+                {
+                    return 3;
+                }
+            }
+            else if (Math.Abs(num16) < tolerance)
+            {
+                return 3;
+            }
+            if ((num16 < 0.0) || ((num15 + num16) > 1.0))
+            {
+                return 0;
+            }
+            return 1;
+        }
+
+        /// <summary>
+        /// Foot of the perpendicular from point onto the triangle's plane.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Point3D ProjectPointToTrianglePlane(Point3D point, Point3D[] triangle)
+        {
+            Point3D vek = Normal(triangle);
+            return (point - TriangleOffsetAlongNormal(point, triangle, vek));
+        }
+
+        /// <summary>
+        /// Returns the displacement from the triangle's plane to point, measured along normal. Its
+        /// length is the distance from the plane and its direction follows the sign of that
+        /// distance. The triangle is read in whichever winding has its normal closer to the given
+        /// one, so the sign agrees with normal.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Point3D TriangleOffsetAlongNormal(Point3D point, Point3D[] triangle, Point3D normal)
+        {
+            double num = 0.0;
+            Point3D[] T = new Point3D[3];
+            Point3D[] T2 = new Point3D[3];
+            Point3D[] T3 = new Point3D[3];
+            T2[0] = triangle[0];
+            T2[1] = triangle[1];
+            T2[2] = triangle[2];
+            T3[0] = triangle[2];
+            T3[1] = triangle[1];
+            T3[2] = triangle[0];
+            Point3D point1 = Normal(T2);
+            Point3D point2 = Normal(T3);
+            Point3D pointd3 = normal;
+            pointd3.Normalize();
+            Point3D pointd4 = new Point3D(0.0, 0.0, 0.0);
+            // If any component of the reversed-winding normal is closer to normal, the reversed
+            // order is used.
+            if ((((Math.Abs((double) (point1.x - pointd3.x)) > Math.Abs((double) (point2.x - pointd3.x))) || (Math.Abs((double) (point1.y - pointd3.y)) > Math.Abs((double) (point2.y - pointd3.y)))) || (Math.Abs((double) (point1.Z - pointd3.Z)) > Math.Abs((double) (point2.Z - pointd3.Z)))))
+            {
+                T[0] = T3[0];
+                T[1] = T3[1];
+                T[2] = T3[2];
+            }
+            else
+            {
+                T[0] = T2[0];
+                T[1] = T2[1];
+                T[2] = T2[2];
+            }
+            pointd4 = Normal(T);
+            double num2 = PlaneOffset(pointd4, T[0]);
+            num = ((((pointd4.x * point.x) + (pointd4.y * point.y)) + (pointd4.Z * point.Z)) + num2);
+            Point3D pointd = new Point3D(0.0, 0.0, 0.0);
+            // Length of normal. The result is scaled by distance / length so that a non-unit
+            // normal still gives the true distance. A zero normal yields a zero vector.
+            double num3 = Math.Pow((Math.Pow(normal.x, 2.0) + Math.Pow(normal.y, 2.0)) + Math.Pow(normal.Z, 2.0), 0.5);
+            double num4 = 0.0;
+            if (num3 != 0.0)
+            {
+                num4 = num / num3;
+            }
+            pointd.x = num4 * normal.X;
+            pointd.y = num4 * normal.y;
+            pointd.Z = num4 * normal.Z;
+            return pointd;
+        }
+
+        /// <summary>
+        /// Signed distance of pt from the plane through the first three points of vPoly, positive
+        /// on the side its Normal points to.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double PointDistanceFromPlane(Point3D[] vPoly, Point3D pt)
+        {
+            double num = 0.0;
+            Point3D point = Normal(vPoly);
+            double num2 = PlaneOffset(point, vPoly[0]);
+            num = ((((point.x * pt.x) + (point.y * pt.y)) + (point.z * pt.z)) + num2);
+            return num;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Rational Dot(Point3DRat Vector1, Point3DRat Vector2)
+        {
+            return (((Vector1.x * Vector2.x) + (Vector1.y * Vector2.y)) + (Vector1.z * Vector2.z));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double Dot(Point3D Vector1, Point3D Vector2)
+        {
+            return (((Vector1.x * Vector2.x) + (Vector1.y * Vector2.y)) + (Vector1.z * Vector2.z));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double Dot(Point2D Vector1, Point2D Vector2)
+        {
+            return ((Vector1.x * Vector2.x) + (Vector1.y * Vector2.y));
+        }
+
+        /// <summary>
+        /// Treats profile as closed and removes any vertex whose incoming and outgoing edges are
+        /// collinear, including a 180-degree reversal. The scan restarts after each removal because
+        /// indices shift.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void RemoveStraightRedundantPts(Point3DList profile)
+        {
+            bool flag = true;
+            while (flag)
+            {
+                flag = false;
+                for (int i = 0; i < profile.Count; i++)
+                {
+                    // The modulo wraps indices, so the last two checks look at the closing edge
+                    // and the first edge.
+                    Point3D vek = profile[(i + 1) % profile.Count] - profile[i];
+                    Point3D vek2 = profile[(i + 2) % profile.Count] - profile[(i + 1) % profile.Count];
+                    double angle = GetAngleBetween2Vec(vek, vek2);
+                    // Tolerance of 0.001 degree. A zero-length edge from duplicate points gives
+                    // NaN here, and NaN never passes this test, so duplicate points are not
+                    // removed.
+                    if ((Math.Abs(angle) < 0.001) || (Math.Abs((double) (angle - 180.0)) < 0.001))
+                    {
+                        profile.RemoveAt((i + 1) % profile.Count);
+                        flag = true;
+                        break;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Unsigned angle between two 3D vectors, in degrees from 0 to 180. A zero vector gives NaN
+        /// because the clamps below do not catch NaN.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double GetAngleBetween2Vec(Point3D vek1, Point3D vek2)
+        {
+            double d = vek1.Length();
+            double num2 = vek2.Length();
+            double num3 = Dot(vek1, vek2) / (d * num2);
+            // Rounding can push the cosine slightly past plus or minus 1. Without the clamp, Acos
+            // would return NaN for nearly parallel vectors.
+            if (num3 > 1.0)
+            {
+                num3 = 1.0;
+            }
+            else if (num3 < -1.0)
+            {
+                num3 = -1.0;
+            }
+            double num4 = Math.Acos(num3);
+            return (num4 * 57.29577951308232);
+        }
+
+        /// <summary>
+        /// Smaller angle between two 2D directions, from 0 to 180 degrees. It is built from their
+        /// polar angles, so 350 and 10 first differ by 340, and adding 360 to 10 gives 370 - 350 =
+        /// 20.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double GetAngleBetween2Vec(Point2D vek1, Point2D vek2)
+        {
+            double num = FindAngle(vek1);
+            double num2 = FindAngle(vek2);
+            double num3 = Math.Abs(num - num2);
+            if (num3 > 180.0)
+            {
+                if (num < num2)
+                {
+                    num += 360.0;
+                }
+                else
+                {
+                    num2 += 360.0;
+                }
+            }
+            return Math.Abs(num - num2);
+        }
+
+        /// <summary>
+        /// Same formula as TriangleUnitNormal, applied to the double projection of decimal points.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3D NormalSolidFast(Point3DEx[] Triangle)
+        {
+            Point3D vector = Vector(Triangle[2].To3D, Triangle[0].To3D);
+            Point3D point2 = Vector(Triangle[1].To3D, Triangle[0].To3D);
+            Point3D ptd3 = new Point3D(0.0, 0.0, 0.0);
+            ptd3 = CrossProduct(vector, point2);
+            ptd3.Normalize();
+            return ptd3;
+        }
+
+        /// <summary>
+        /// Rational form. (T2 - T0) x (T1 - T0) is computed exactly, then scaled to unit length.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3DRat NormalSolidFast(Point3DRat[] Triangle)
+        {
+            Point3DRat vector = Vector(Triangle[2], Triangle[0]);
+            Point3DRat point2 = Vector(Triangle[1], Triangle[0]);
+            Point3DRat ptdrat3 = CrossProduct(vector, point2);
+            ptdrat3.Normalize();
+            return ptdrat3;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal Dot(Point3DEx Vector1, Point3DEx Vector2)
+        {
+            return (((Vector1.x * Vector2.x) + (Vector1.y * Vector2.y)) + (Vector1.z * Vector2.z));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal Dot(Point2DEx Vector1, Point2DEx Vector2)
+        {
+            return ((Vector1.x * Vector2.x) + (Vector1.y * Vector2.y));
+        }
+
+        /// <summary>
+        /// Decimal form of the unsigned angle. Acos itself runs in double, so precision is limited
+        /// to double.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal GetAngleBetween2Vec(Point3DEx vek1, Point3DEx vek2)
+        {
+            decimal d = vek1.Length();
+            decimal num2 = vek2.Length();
+            decimal num3 = Dot(vek1, vek2) / (d * num2);
+            if (num3 > 1m)
+            {
+                num3 = 1m;
+            }
+            else if (num3 < -1m)
+            {
+                num3 = -1m;
+            }
+            // A zero vector makes the ratio a division by decimal zero, which throws
+            // DivideByZeroException before this point.
+            decimal num4 = (decimal) Math.Acos((double) num3);
+            num4 *= 57.29577951308237993927443245m;
+            return num4;
+        }
+
+        /// <summary>
+        /// Decimal form of the 2D smaller-angle rule, from 0 to 180 degrees.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal GetAngleBetween2Vec(Point2DEx vek1, Point2DEx vek2)
+        {
+            decimal angle = FindAngle(vek1);
+            decimal num2 = FindAngle(vek2);
+            decimal d = Math.Abs(angle - num2);
+            if (d > 180m)
+            {
+                if (angle < num2)
+                {
+                    angle += 360m;
+                }
+                else
+                {
+                    num2 += 360m;
+                }
+            }
+            return Math.Abs(angle - num2);
+        }
+
+        /// <summary>
+        /// Decimal form of the signed angle about world Z.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal GetAngle(Point3DEx vek1, Point3DEx vek2)
+        {
+            vek1.Normalize();
+            vek2.Normalize();
+            decimal d = vek1.Length();
+            decimal num2 = vek2.Length();
+            if ((d * num2) <= 0.0001m)
+            {
+                return 0m;
+            }
+            decimal num3 = 0;
+            try
+            {
+                // A zero-length vector or any other failure inside this block leaves the angle at
+                // 0. Casting a NaN from Acos to decimal throws OverflowException, which the catch
+                // absorbs.
+                double y = (double) (Dot(vek1, vek2) / (d * num2));
+                // Cosines within 1E-09 of plus or minus 1 are snapped, so nearly parallel vectors
+                // give 0 or 180 instead of NaN.
+                if (Math.Abs((double) (y - 1.0)) < 1E-09)
+                {
+                    y = 1.0;
+                }
+                else if (Math.Abs((double) (y + 1.0)) < 1E-09)
+                {
+                    y = -1.0;
+                }
+                num3 = (decimal) Math.Acos(y);
+            }
+            catch
+            {
+            }
+            num3 *= 57.29577951308237993927443245m;
+            Point3DEx vek = new Point3DEx(vek1);
+            Point3DEx vek3 = new Point3DEx(vek1);
+            vek.Normalize();
+            vek3.Normalize();
+            Point3DEx tEx = new Point3DEx(0, 0, 0);
+            Point3DEx tEx2 = new Point3DEx(0, 0, 1);
+            TransformMatrix transform = new TransformMatrix();
+            transform.ResetToIdentity();
+            transform.Rotate(tEx, tEx2, num3);
+            TransformMatrix.TransformPointRef(ref vek3, transform.Elements);
+            tEx2.Z = -1m;
+            transform.ResetToIdentity();
+            transform.Rotate(tEx, tEx2, num3);
+            TransformMatrix.TransformPointRef(ref vek, transform.Elements);
+            vek2.Normalize();
+            decimal num4 = 0.000001m;
+            if (vek.Equal(vek2, num4))
+            {
+                return -num3;
+            }
+            return num3;
+        }
+
+        /// <summary>
+        /// Signed angle like GetAngle, but the rotation axis is vek1 x vek2 instead of world Z, so
+        /// vectors in any plane are handled.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal GetAngleAnyAxis(Point3DEx vek1, Point3DEx vek2)
+        {
+            vek1.Normalize();
+            vek2.Normalize();
+            decimal d = vek1.Length();
+            decimal num2 = vek2.Length();
+            if ((d * num2) <= 0.0001m)
+            {
+                return 0m;
+            }
+            decimal num3 = 0;
+            try
+            {
+                double y = (double) (Dot(vek1, vek2) / (d * num2));
+                if (Math.Abs((double) (y - 1.0)) < 1E-09)
+                {
+                    y = 1.0;
+                }
+                else if (Math.Abs((double) (y + 1.0)) < 1E-09)
+                {
+                    y = -1.0;
+                }
+                num3 = (decimal) Math.Acos(y);
+            }
+            catch
+            {
+            }
+            num3 *= 57.29577951308237993927443245m;
+            Point3DEx vek = new Point3DEx(vek1);
+            Point3DEx vek3 = new Point3DEx(vek1);
+            vek.Normalize();
+            vek3.Normalize();
+            Point3DEx tEx = new Point3DEx(0, 0, 0);
+            Point3DEx tEx2 = CrossProduct(vek1, vek2);
+            // When the decimal Normalize reports failure, the axis is normalized again through
+            // double. It is kept only if that gives a number.
+            bool flag = tEx2.Normalize();
+            if (!flag)
+            {
+                Point3D pointd = tEx2.To3D;
+                pointd.Normalize();
+                if (!double.IsNaN(pointd.x))
+                {
+                    tEx2 = pointd.To3DEx;
+                }
+            }
+            TransformMatrix transform = new TransformMatrix();
+            transform.ResetToIdentity();
+            transform.Rotate(tEx, tEx2, num3);
+            TransformMatrix.TransformPointRef(ref vek3, transform.Elements);
+            tEx2.Z = -1m;
+            transform.ResetToIdentity();
+            transform.Rotate(tEx, tEx2, num3);
+            TransformMatrix.TransformPointRef(ref vek, transform.Elements);
+            vek2.Normalize();
+            decimal num4 = 0.000001m;
+            if (vek.Equal(vek2, num4))
+            {
+                return -num3;
+            }
+            return num3;
+        }
+
+        /// <summary>
+        /// Decimal signed distance of point from the plane of vPoly's first three points.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal DistanceFromPlane(Point3DEx[] vPoly, Point3DEx point)
+        {
+            decimal num2 = 0;
+            Point3DEx tEx = new Point3DEx(0, 0, 0);
+            decimal num3 = 0;
+            tEx = Normal(vPoly);
+            num3 = PlaneDistance(tEx, vPoly[0]);
+            num2 = (((tEx.x * point.x) + (tEx.y * point.y)) + (tEx.z * point.z)) + num3;
+            return num2;
+        }
+
+        /// <summary>
+        /// Decimal frame with xAxis as X, normal x xAxis as Y, and normal as Z. xAxis must already
+        /// be perpendicular to normal for the result to be orthonormal.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void BuildDecimalBasisMatrix(Point3DEx normal, Point3DEx xAxis, TransformMatrix matrix)
+        {
+            Point3DEx tEx = new Point3DEx(0, 0, 0);
+            normal.Normalize();
+            xAxis.Normalize();
+            tEx.crossProd(normal, xAxis);
+            tEx.Normalize();
+            matrix.SetFromColumns(xAxis, tEx, normal);
+        }
+
+        /// <summary>
+        /// Degrees to radians with pi cut to 14 decimals, so 180 gives 3.14159265358979.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal ToradianD(decimal degree)
+        {
+            return ((degree / 180.0m) * 3.14159265358979m);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3DEx Normal(Point3DEx[] Triangle)
+        {
+            Point3DEx point = Vector(Triangle[2], Triangle[1]);
+            Point3DEx tEx2 = Vector(Triangle[0], Triangle[1]);
+            Point3DEx tEx3 = new Point3DEx(0, 0, 0);
+            tEx3 = CrossProduct(point, tEx2);
+            tEx3.Normalize();
+            return tEx3;
+        }
+
+        /// <summary>
+        /// True when the first NumOfPoint entries of point all lie within gPlaneDistTol of the
+        /// plane through vPoly's first three points. NumOfPoint = 0 gives true.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool IsInTheSamePlane(Point3DEx[] vPoly, Point3DEx[] point, int NumOfPoint)
+        {
+            decimal num = gPlaneDistTol;
+            decimal d = 0;
+            Point3DEx tEx = new Point3DEx(0, 0, 0);
+            decimal num3 = 0;
+            tEx = Normal(vPoly);
+            num3 = PlaneDistance(tEx, vPoly[0]);
+            for (int i = 0; i < NumOfPoint; i++)
+            {
+                d = (((tEx.x * point[i].x) + (tEx.y * point[i].y)) + (tEx.z * point[i].z)) + num3;
+                if ((d > num) || (d < -num))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The square root runs in double, so the result carries only double precision.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal Magnitude(Point3DEx vector)
+        {
+            return (decimal) Math.Sqrt((double) (((vector.X * vector.X) + (vector.Y * vector.Y)) + (vector.Z * vector.Z)));
+        }
+
+        /// <summary>
+        /// Component-wise maximum, as used for the upper corner of a bounding box.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3D Max(Point3D p, Point3D p1)
+        {
+            return new Point3D { x = Math.Max(p.x, p1.x), y = Math.Max(p.y, p1.y), z = Math.Max(p.z, p1.z) };
+        }
+
+        /// <summary>
+        /// Component-wise minimum, as used for the lower corner of a bounding box.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3D Min(Point3D p, Point3D p1)
+        {
+            return new Point3D { x = Math.Min(p.x, p1.x), y = Math.Min(p.y, p1.y), z = Math.Min(p.z, p1.z) };
+        }
+
+        /// <summary>
+        /// Unsigned angle in degrees between decimal vectors. A zero-length vector returns 0
+        /// instead of failing.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static decimal AngleBetweenVectorsDecimal(Point3DEx vector1, Point3DEx vector2)
+        {
+            decimal num = Dot(vector1, vector2);
+            decimal d = Magnitude(vector1) * Magnitude(vector2);
+            if (d == 0)
+            {
+                return 0;
+            }
+            decimal num3 = num / d;
+            if (num3 > 1m)
+            {
+                num3 = 1;
+            }
+            else if (num3 < -1m)
+            {
+                num3 = -1;
+            }
+            decimal num4 = (decimal) Math.Acos((double) num3);
+            num4 *= 57.29577951308237993927443245m;
+            return num4;
+        }
+
+        /// <summary>
+        /// Classifies point against a closed polygon using a vertical scanline through point.x. It
+        /// returns 1 inside, 0 outside and -1 on the boundary. The first count vertices are used
+        /// and count must be at least 3. All comparisons are exact.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int ClassifyPointInPolygonRat(Point2DRat point, Point2DRat[] polygon, int count)
+        {
+            if (polygon.Length < 3)
+            {
+                return -1;
+            }
+            List<Point2DRat> list = new List<Point2DRat>();
+            int num = 0;
+            // Upward direction (0, 10) of the scanline. The vertex classifiers use it and its
+            // inverse to decide whether the polygon passes through a vertex or only touches it.
+            Point2DRat yEx = new Point2DRat((Rational) 0, (Rational) 10);
+            int i = 1;
+            // Each call handles the edge from polygon[i] to polygon[i+1], and its neighbours
+            // supply the incoming and outgoing directions. This loop covers the edges 1..count-3.
+            for (; i < (count - 2); i++)
+            {
+                CollectScanlineCrossingRat(list, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[i + 2], yEx);
+                // -100 means the point lies on a vertical edge, which is the boundary.
+                if (num == -100)
+                {
+                    return -1;
+                }
+            }
+            // The three calls after the loop handle the last three edges, wrapping through
+            // polygon[0], so every edge is visited exactly once. For count = 3 the loop is skipped
+            // and these calls cover edges 1-2, 2-0 and 0-1.
+            CollectScanlineCrossingRat(list, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[0], yEx);
+            i++;
+            if (num == -100)
+            {
+                return -1;
+            }
+            CollectScanlineCrossingRat(list, ref num, point, polygon[i - 1], polygon[i], polygon[0], polygon[1], yEx);
+            i++;
+            if (num == -100)
+            {
+                return -1;
+            }
+            CollectScanlineCrossingRat(list, ref num, point, polygon[i - 1], polygon[0], polygon[1], polygon[2], yEx);
+            i++;
+            if (num == -100)
+            {
+                return -1;
+            }
+            num = list.Count;
+            // Sorts the crossings by Y. Consecutive pairs (0,1), (2,3) and so on then bound the
+            // parts of the scanline that lie inside the polygon.
+            for (i = 1; i < num; i++)
+            {
+                for (int j = 0; j < (num - 1); j++)
+                {
+                    if (list[j].Y > list[j + 1].Y)
+                    {
+                        Point2DRat yEx3 = list[j];
+                        list[j] = list[j + 1];
+                        list[j + 1] = yEx3;
+                    }
+                }
+            }
+            if (num == -100)
+            {
+                return -1;
+            }
+            // Fewer than two crossings means the scanline never enters the polygon.
+            if (num < 2)
+            {
+                return 0;
+            }
+            return ClassifyScanlineRat(num, list, point);
+        }
+
+        /// <summary>
+        /// Walks the sorted crossings in pairs. The point is inside when its Y lies strictly
+        /// between a pair, and on the boundary when it equals a crossing's Y.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int ClassifyScanlineRat(int count, List<Point2DRat> crossings, Point2DRat point)
+        {
+            for (int i = 0; i < count; i += 2)
+            {
+                if ((i + 1) >= crossings.Count)
+                {
+                    break;
+                }
+                if ((point.Y == crossings[i].Y) || (point.Y == crossings[i + 1].Y))
+                {
+                    return -1;
+                }
+                if (point.Y > crossings[i].Y)
+                {
+                    if (point.Y < crossings[i + 1].Y)
+                    {
+                        return 1;
+                    }
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Decimal form of the scanline classification. Boundary tests use tolerance instead of
+        /// exact equality.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int ClassifyPointInPolygonEx(Point2DEx point, Point2DEx[] polygon, int count, decimal tolerance)
+        {
+            List<Point2DEx> list = new List<Point2DEx>();
+            int num = 0;
+            Point2DEx tEx = new Point2DEx(0, 10);
+            int i = 1;
+            for (; i < (count - 2); i++)
+            {
+                CollectScanlineCrossingEx(list, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[i + 2], tEx, tolerance);
+                if (num == -100)
+                {
+                    return -1;
+                }
+            }
+            CollectScanlineCrossingEx(list, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[0], tEx, tolerance);
+            i++;
+            if (num == -100)
+            {
+                return -1;
+            }
+            CollectScanlineCrossingEx(list, ref num, point, polygon[i - 1], polygon[i], polygon[0], polygon[1], tEx, tolerance);
+            i++;
+            if (num == -100)
+            {
+                return -1;
+            }
+            CollectScanlineCrossingEx(list, ref num, point, polygon[i - 1], polygon[0], polygon[1], polygon[2], tEx, tolerance);
+            i++;
+            if (num == -100)
+            {
+                return -1;
+            }
+            num = list.Count;
+            for (i = 1; i < num; i++)
+            {
+                for (int j = 0; j < (num - 1); j++)
+                {
+                    if (list[j].Y > list[j + 1].Y)
+                    {
+                        Point2DEx tEx4 = list[j];
+                        list[j] = list[j + 1];
+                        list[j + 1] = tEx4;
+                    }
+                }
+            }
+            if (num == -100)
+            {
+                return -1;
+            }
+            if (num < 2)
+            {
+                return 0;
+            }
+            return ClassifyScanlineEx(num, list, point, tolerance);
+        }
+
+        /// <summary>
+        /// Decimal pair walk. A point within tolerance of a crossing is reported as boundary. The
+        /// inside test runs first, so a point inside an earlier pair wins.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int ClassifyScanlineEx(int count, List<Point2DEx> crossings, Point2DEx point, decimal tolerance)
+        {
+            for (int i = 0; i < count; i += 2)
+            {
+                if ((i + 1) >= crossings.Count)
+                {
+                    break;
+                }
+                if (point.Y > (crossings[i].Y + tolerance))
+                {
+                    if (point.Y < (crossings[i + 1].Y - tolerance))
+                    {
+                        return 1;
+                    }
+                }
+                if ((Math.Abs(point.Y - crossings[i].Y) < tolerance) || (Math.Abs(point.Y - crossings[i + 1].Y) < tolerance))
+                {
+                    return -1;
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Divides numerator by denominator, but returns the sentinel 100 when the denominator's
+        /// magnitude is below gPointDis. Callers read 100 as a vertical edge. tolerance is not
+        /// used.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static decimal SafeDivideEx(decimal numerator, decimal denominator, decimal tolerance)
+        {
+            decimal num = gPointDis;
+            if (Math.Abs(denominator) < num)
+            {
+                return new decimal(100);
+            }
+            return (numerator / denominator);
+        }
+
+        /// <summary>
+        /// Tells whether direction lies in the angular sweep going counter-clockwise from the from
+        /// direction to the to direction. It returns 2 when direction coincides with either edge, 1
+        /// when strictly inside, and 0 otherwise. Angles come from FindAngle in degrees.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int ClassifyDirectionRat(Point2DRat from, Point2DRat to, Point2DRat direction)
+        {
+            double num = FindAngle(from.To2D);
+            double num2 = FindAngle(to.To2D);
+            double num3 = FindAngle(direction.To2D);
+            // A to direction at angle 0 is moved to 360 so the sweep from from to to stays
+            // increasing.
+            if (Math.Abs(num2) == 0.0)
+            {
+                num2 += 360.0;
+            }
+            // Unwraps to so it lies above from. For from = 300 and to = 30 the sweep becomes 300
+            // to 390.
+            if (num2 < num)
+            {
+                num2 += 360.0;
+            }
+            // Directions a hair below from, by up to 0.001 degree, are not wrapped, so they still
+            // compare as close to from.
+            if (num3 < (num - 0.001))
+            {
+                num3 += 360.0;
+            }
+            if (direction.EqualVec(from) || direction.EqualVec(to))
+            {
+                return 2;
+            }
+            if ((num3 < num2) && (num3 > num))
+            {
+                return 1;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Decimal form of the sweep test, with angle differences compared against tolerance in
+        /// degrees.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int ClassifyDirectionExTol(Point2DEx from, Point2DEx to, Point2DEx direction, decimal tolerance)
+        {
+            decimal angle = FindAngle(from);
+            decimal num2 = FindAngle(to);
+            decimal num3 = FindAngle(direction);
+            if (Math.Abs(num2) < tolerance)
+            {
+                num2 += 360m;
+            }
+            if (num2 < angle)
+            {
+                num2 += 360;
+            }
+            if (num3 < (angle - 0.001m))
+            {
+                num3 += 360m;
+            }
+            if ((Math.Abs(num3 - angle) < tolerance) || (Math.Abs(num3 - num2) < tolerance))
+            {
+                return 2;
+            }
+            if ((num3 < num2) && (num3 > angle))
+            {
+                return 1;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Decimal form of the sweep test with a fixed tolerance of 1E-09 degree.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int ClassifyDirectionEx(Point2DEx from, Point2DEx to, Point2DEx direction)
+        {
+            double num = 1E-09;
+            decimal angle = FindAngle(from);
+            decimal num3 = FindAngle(to);
+            decimal num4 = FindAngle(direction);
+            if (Math.Abs((double) num3) < num)
+            {
+                num3 += 360m;
+            }
+            if (num3 < angle)
+            {
+                num3 += 360m;
+            }
+            if (num4 < (angle - 0.001m))
+            {
+                num4 += 360m;
+            }
+            if ((Math.Abs((double) (num4 - angle)) < num) || (Math.Abs((double) (num4 - num3)) < num))
+            {
+                return 2;
+            }
+            if ((num4 < num3) && (num4 > angle))
+            {
+                return 1;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Adds the places where the vertical scanline through point.x meets the edge start..end.
+        /// prev and next are the neighbouring vertices, used when the scanline hits a vertex. It
+        /// sets state to -100 when the point lies on a vertical edge.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void CollectScanlineCrossingEx(List<Point2DEx> crossings, ref int state, Point2DEx point, Point2DEx prev, Point2DEx start, Point2DEx end, Point2DEx next, Point2DEx direction, decimal tolerance)
+        {
+            decimal num = end.x - start.x;
+            decimal num2 = point.x - start.x;
+            // Fraction of the way along the edge, in X, at which the scanline crosses it. It is
+            // 100 when the edge is vertical.
+            decimal num3 = SafeDivideEx(num2, num, tolerance);
+            // A scanline through the edge's end vertex is left for the next edge, where that
+            // vertex is the start. Otherwise the vertex would be counted twice.
+            if ((Math.Abs(end.X - point.X) < tolerance) && (num3 != 100))
+            {
+                return;
+            }
+            // Scanline through the start vertex. The polygon is counted as crossing the scanline
+            // there only if the upward or the downward direction falls between the incoming and
+            // outgoing edges. A direction lying on an edge gives no crossing.
+            if ((Math.Abs(num2) < tolerance) && (num3 != 100))
+            {
+                Point2DEx u = Vector2D(prev, start);
+                Point2DEx tEx2 = Vector2D(end, start);
+                int num4 = ClassifyDirectionExTol(u, tEx2, direction, tolerance);
+                Point2DEx tEx3 = new Point2DEx(0, 0);
+                tEx3 = direction.Inverse();
+                int num5 = ClassifyDirectionExTol(u, tEx2, tEx3, tolerance);
+                if ((num4 == 2) || (num5 == 2))
+                {
+                    return;
+                }
+                if (num4 == 1)
+                {
+                    crossings.Add(start);
+                }
+                if (num5 == 1)
+                {
+                    crossings.Add(start);
+                }
+            }
+            else if ((num3 > 0) && (num3 < 1))
+            {
+                Line2DEx tex = new Line2DEx(start, end);
+                tex.MapPointToLine(point);
+                Point2DEx tex2 = tex.GetPoint(num3);
+                crossings.Add(new Point2DEx(tex2));
+            }
+            else if ((num3 == 100) && (Math.Abs(start.X - point.X) < tolerance))
+            {
+                decimal num6;
+                decimal num7;
+                if (start.Y > end.Y)
+                {
+                    num6 = start.Y;
+                    num7 = end.Y;
+                }
+                else
+                {
+                    num6 = end.Y;
+                    num7 = start.Y;
+                }
+                if ((point.Y > (num7 + tolerance)) && (point.Y < (num6 - tolerance)))
+                {
+                    state = -100;
+                    return;
+                }
+                Point2DEx u = Vector2D(prev, start);
+                Point2DEx tEx5 = Vector2D(end, start);
+                int num9 = ClassifyDirectionEx(u, tEx5, direction);
+                Point2DEx tEx6 = new Point2DEx(0, 0);
+                tEx6 = direction.Inverse();
+                int num10 = ClassifyDirectionEx(u, tEx5, tEx6);
+                // Both ends of the vertical edge are added, plus an extra copy of an end wherever
+                // the neighbouring edges make that end a real crossing. This keeps the pairs in
+                // the sorted list consistent.
+                if ((num9 == 1) || (num10 == 1))
+                {
+                    crossings.Add(start);
+                }
+                crossings.Add(start);
+                crossings.Add(end);
+                u = Vector2D(start, end);
+                tEx5 = Vector2D(next, end);
+                num9 = ClassifyDirectionEx(u, tEx5, direction);
+                tEx6 = direction.Inverse();
+                num10 = ClassifyDirectionEx(u, tEx5, tEx6);
+                if ((num9 == 1) || (num10 == 1))
+                {
+                    crossings.Add(end);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Rational form of CollectScanlineCrossingEx with exact comparisons. A vertical edge is
+        /// detected by a zero X span instead of by the sentinel ratio.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void CollectScanlineCrossingRat(List<Point2DRat> crossings, ref int state, Point2DRat point, Point2DRat prev, Point2DRat start, Point2DRat end, Point2DRat next, Point2DRat direction)
+        {
+            Rational num = end.x - start.x;
+            Rational num2 = point.x - start.x;
+            Rational num3;
+            if (num == (Rational) 0)
+            {
+                num3 = (Rational) 100;
+                if (start.x == point.x)
+                {
+                    Rational num4;
+                    Rational num5;
+                    if (start.Y > end.Y)
+                    {
+                        num4 = start.Y;
+                        num5 = end.Y;
+                    }
+                    else
+                    {
+                        num4 = end.Y;
+                        num5 = start.Y;
+                    }
+                    if ((point.Y > num5) && (point.Y < num4))
+                    {
+                        state = -100;
+                        return;
+                    }
+                    Point2DRat yEx = Rational.Vector2D(prev, start);
+                    Point2DRat yEx2 = Rational.Vector2D(end, start);
+                    int num6 = ClassifyDirectionRat(yEx, yEx2, direction);
+                    Point2DRat yEx3 = new Point2DRat((Rational) 0, (Rational) 0);
+                    yEx3 = direction.Inverse();
+                    int num7 = ClassifyDirectionRat(yEx, yEx2, yEx3);
+                    if ((num6 == 1) || (num7 == 1))
+                    {
+                        crossings.Add(start);
+                    }
+                    crossings.Add(start);
+                    crossings.Add(end);
+                    yEx = Rational.Vector2D(start, end);
+                    yEx2 = Rational.Vector2D(next, end);
+                    num6 = ClassifyDirectionRat(yEx, yEx2, direction);
+                    yEx3 = direction.Inverse();
+                    num7 = ClassifyDirectionRat(yEx, yEx2, yEx3);
+                    if ((num6 == 1) || (num7 == 1))
+                    {
+                        crossings.Add(end);
+                    }
+                    return;
+                }
+            }
+            else
+            {
+                num3 = num2 / num;
+                if (end.x == point.x)
+                {
+                    return;
+                }
+                if (num2 == (Rational) 0)
+                {
+                    Point2DRat yEx4 = Rational.Vector2D(prev, start);
+                    Point2DRat yEx5 = Rational.Vector2D(end, start);
+                    int num8 = ClassifyDirectionRat(yEx4, yEx5, direction);
+                    Point2DRat yEx6 = new Point2DRat((Rational) 0, (Rational) 0);
+                    yEx6 = direction.Inverse();
+                    int num9 = ClassifyDirectionRat(yEx4, yEx5, yEx6);
+                    if ((num8 == 2) || (num9 == 2))
+                    {
+                        return;
+                    }
+                    if (num8 == 1)
+                    {
+                        crossings.Add(start);
+                    }
+                    if (num9 == 1)
+                    {
+                        crossings.Add(start);
+                    }
+                    return;
+                }
+                if ((num3 > (Rational) 0) && (num3 < (Rational) 1))
+                {
+                    Line2DRat yEx7 = new Line2DRat(start, end);
+                    Point2DRat yEx8 = yEx7.GetPoint(num3);
+                    crossings.Add(new Point2DRat(yEx8));
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal ToDegreeD(decimal radian)
+        {
+            return ((radian * 180.0m) / 3.14159265358979m);
+        }
+
+        /// <summary>
+        /// Signed perpendicular distance of point from the line through p0, given the line's span
+        /// bx_ax and by_ay and its length l, so that many points can be tested against one line
+        /// cheaply. l2 is not used. A zero length returns a very large sentinel instead of
+        /// dividing.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal PendDistToLine(Point2DEx p0, Point2DEx point, decimal l2, decimal l, decimal bx_ax, decimal by_ay)
+        {
+            decimal num = p0.y - point.y;
+            decimal num2 = p0.x - point.x;
+            if (l == 0)
+            {
+                return 79228162514264337593543950.34m;
+            }
+            return ((((num * bx_ax) - (num2 * by_ay)) / l));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal PendDistToLine(Point2DEx p0, Point3DEx point, decimal l2, decimal l, decimal bx_ax, decimal by_ay)
+        {
+            decimal num = p0.y - point.y;
+            decimal num2 = p0.x - point.x;
+            if (l == 0)
+            {
+                return 79228162514264337593543950.34m;
+            }
+            return ((((num * bx_ax) - (num2 * by_ay)) / l));
+        }
+
+        /// <summary>
+        /// D of the plane equation N.P + D = 0 for a plane through Point with normal Normal.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal PlaneDistance(Point3DEx Normal, Point3DEx Point)
+        {
+            decimal num = 0;
+            num = -((((Normal.X * Point.X) + (Normal.Y * Point.Y)) + (Normal.Z * Point.Z)));
+            return num;
+        }
+
+        /// <summary>
+        /// Decimal frame with yAxis as Y, yAxis x normal as X, and normal as Z.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void BuildDecimalBasisMatrixReversed(Point3DEx normal, Point3DEx yAxis, TransformMatrix matrix)
+        {
+            Point3DEx tEx = new Point3DEx(0, 0, 0);
+            normal.Normalize();
+            yAxis.Normalize();
+            tEx.crossProd(yAxis, normal);
+            tEx.Normalize();
+            matrix.SetFromColumns(tEx, yAxis, normal);
+        }
+
+        /// <summary>
+        /// Decimal normal (T2 - T0) x (T1 - T0), scaled to unit length.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3DEx NormalSolid(Point3DEx[] Triangle)
+        {
+            Point3DEx point = Vector(Triangle[2], Triangle[0]);
+            Point3DEx tEx2 = Vector(Triangle[1], Triangle[0]);
+            Point3DEx tEx3 = new Point3DEx(0, 0, 0);
+            tEx3 = CrossProduct(point, tEx2);
+            tEx3.Normalize();
+            return tEx3;
+        }
+
+        /// <summary>
+        /// Rational normal (T2 - T0) x (T1 - T0), left unnormalized so it stays exact.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3DRat NormalSolid(Point3DRat[] Triangle)
+        {
+            Point3DRat point = Vector(Triangle[2], Triangle[0]);
+            Point3DRat point2 = Vector(Triangle[1], Triangle[0]);
+            Point3DRat ptdrat3 = new Point3DRat((Rational) 0, (Rational) 0, (Rational) 0);
+            return (ptdrat3 = CrossProduct(point, point2));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3DEx CrossProduct(Point3DEx Vector1, Point3DEx Vector2)
+        {
+            return new Point3DEx(0, 0, 0) { X = (Vector1.Y * Vector2.Z) - (Vector1.Z * Vector2.Y), Y = (Vector1.Z * Vector2.X) - (Vector1.X * Vector2.Z), Z = (Vector1.X * Vector2.Y) - (Vector1.Y * Vector2.X) };
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3DRat CrossProduct(Point3DRat Vector1, Point3DRat Vector2)
+        {
+            return new Point3DRat((Rational) 0, (Rational) 0, (Rational) 0) { X = (Vector1.Y * Vector2.Z) - (Vector1.Z * Vector2.Y), Y = (Vector1.Z * Vector2.X) - (Vector1.X * Vector2.Z), Z = (Vector1.X * Vector2.Y) - (Vector1.Y * Vector2.X) };
+        }
+
+        /// <summary>
+        /// True only for a strictly positive dot product. Perpendicular vectors give false.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool DotProductDirection(Point3DEx vek1, Point3DEx vek2)
+        {
+            decimal num = Dot(vek1, vek2);
+            if (num > 0m)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool DotProductDirection(Point3DRat vek1, Point3DRat vek2)
+        {
+            Rational rational = Dot(vek1, vek2);
+            if (rational > (Rational) 0)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Point where the line through vLine[0] and vLine[1] meets the plane N.P + distance = 0. A
+        /// line parallel to the plane returns vLine[0].
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3DEx IntersectionPoint(Point3DEx vNormal, Point3DEx[] vLine, decimal distance)
+        {
+            Point3DEx tEx = new Point3DEx(0, 0, 0);
+            Point3DEx tEx2 = new Point3DEx(0, 0, 0);
+            decimal num = 0.0m;
+            decimal num2 = 0.0m;
+            decimal num3 = 0.0m;
+            tEx2 = Vector(vLine[1], vLine[0]);
+            // With a unit direction, num3 is a distance in drawing units along the line instead of
+            // a fraction of the segment.
+            tEx2.Normalize();
+            num = -((((vNormal.X * vLine[0].X) + (vNormal.Y * vLine[0].Y)) + (vNormal.Z * vLine[0].Z)) + distance);
+            num2 = Dot(vNormal, tEx2);
+            if (num2 == 0.0m)
+            {
+                return vLine[0];
+            }
+            num3 = num / num2;
+            tEx.X = vLine[0].X + (tEx2.X * num3);
+            tEx.Y = vLine[0].Y + (tEx2.Y * num3);
+            tEx.Z = vLine[0].Z + (tEx2.Z * num3);
+            return tEx;
+        }
+
+        /// <summary>
+        /// Decimal form of SegmentIntersection3D. Parallel lines make the decimal division by zero
+        /// throw DivideByZeroException instead of producing infinity.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool LineIntersection(Point3DEx a0, Point3DEx a1, Point3DEx b0, Point3DEx b1, ref Point3DEx silang, out decimal Ua, out decimal Ub)
+        {
+            Ub = ((((b0.Y - a0.Y) * (a1.X - a0.X)) - ((b0.X - a0.X) * (a1.Y - a0.Y))) / (((b1.X - b0.X) * (a1.Y - a0.Y)) - ((b1.Y - b0.Y) * (a1.X - a0.X))));
+            silang.X = ((b1.X - b0.X) * Ub) + b0.X;
+            silang.Y = ((b1.Y - b0.Y) * Ub) + b0.Y;
+            silang.Z = ((b1.Z - b0.Z) * Ub) + b0.Z;
+            if (Math.Abs((double) (a1.X - a0.X)) < 0.1)
+            {
+                if (Math.Abs((double) (a1.Y - a0.Y)) < 0.1)
+                {
+                    Ua = (silang.Z - a0.Z) / (a1.Z - a0.Z);
+                }
+                else
+                {
+                    Ua = (silang.Y - a0.Y) / (a1.Y - a0.Y);
+                }
+            }
+            else
+            {
+                Ua = (silang.X - a0.X) / (a1.X - a0.X);
+            }
+            decimal num = 0.0000m;
+            return (((Ub >= num) && (Ub <= (1 - num))) && ((Ua >= num) && (Ua <= (1 - num))));
+        }
+
+        /// <summary>
+        /// Decimal 2D form. It throws DivideByZeroException for parallel lines.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool LineIntersection(Point2DEx a0, Point2DEx a1, Point2DEx b0, Point2DEx b1, out Point2DEx silang, out decimal Ua, out decimal Ub)
+        {
+            Ua = 10m;
+            Ub = 10m;
+            Ub = ((((b0.y - a0.y) * (a1.x - a0.x)) - ((b0.x - a0.x) * (a1.y - a0.y))) / (((b1.x - b0.x) * (a1.y - a0.y)) - ((b1.y - b0.y) * (a1.x - a0.x))));
+            silang.x = ((b1.x - b0.x) * Ub) + b0.x;
+            silang.y = ((b1.y - b0.y) * Ub) + b0.y;
+            if (Math.Abs((double) (a1.x - a0.x)) < 0.1)
+            {
+                Ua = (silang.y - a0.y) / (a1.y - a0.y);
+            }
+            else
+            {
+                Ua = (silang.x - a0.x) / (a1.x - a0.x);
+            }
+            decimal num = 0.0000m;
+            return (((Ub >= num) && (Ub <= (1 - num))) && ((Ua >= num) && (Ua <= (1 - num))));
+        }
+
+        /// <summary>
+        /// Decimal form with an early exit when the hit lies off segment b. There is no tolerance.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool LineIntersectionLimit(Point2DEx a0, Point2DEx a1, Point2DEx b0, Point2DEx b1, out Point2DEx silang, out decimal Ua, out decimal Ub)
+        {
+            Ub = ((((b0.y - a0.y) * (a1.x - a0.x)) - ((b0.x - a0.x) * (a1.y - a0.y))) / (((b1.x - b0.x) * (a1.y - a0.y)) - ((b1.y - b0.y) * (a1.x - a0.x))));
+            if ((Ub < 0m) || (Ub > 1m))
+            {
+                Ua = 0m;
+                Ub = 0m;
+                silang = new Point2DEx(0, 0);
+                return false;
+            }
+            silang.x = ((b1.x - b0.x) * Ub) + b0.x;
+            silang.y = ((b1.y - b0.y) * Ub) + b0.y;
+            if (Math.Abs((double) (a1.x - a0.x)) < 0.1)
+            {
+                Ua = (silang.y - a0.y) / (a1.y - a0.y);
+            }
+            else
+            {
+                Ua = (silang.x - a0.x) / (a1.x - a0.x);
+            }
+            return ((Ua >= 0m) && (Ua <= 1m));
+        }
+
+        /// <summary>
+        /// As the overload above, with a's span (a10x, a10y) supplied by the caller. The span must
+        /// equal a1 - a0.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool LineIntersectionLimit(Point2DEx a0, Point2DEx a1, Point2DEx b0, Point2DEx b1, out Point2DEx silang, out decimal Ua, out decimal Ub, ref decimal a10x, ref decimal a10y)
+        {
+            Ub = ((((b0.y - a0.y) * a10x) - ((b0.x - a0.x) * a10y)) / (((b1.x - b0.x) * a10y) - ((b1.y - b0.y) * a10x)));
+            if ((Ub < 0m) || (Ub > 1m))
+            {
+                Ua = 0m;
+                Ub = 0m;
+                silang = new Point2DEx(0, 0);
+                return false;
+            }
+            silang.x = ((b1.x - b0.x) * Ub) + b0.x;
+            silang.y = ((b1.y - b0.y) * Ub) + b0.y;
+            if (Math.Abs((double) a10x) < 0.1)
+            {
+                Ua = (silang.y - a0.y) / a10y;
+            }
+            else
+            {
+                Ua = (silang.x - a0.x) / a10x;
+            }
+            return ((Ua >= 0m) && (Ua <= 1m));
+        }
+
+        /// <summary>
+        /// Decimal arbitrary axis frame. The helper-axis choice is made in double with the same
+        /// 1/64 threshold as GetMatrixDxf.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void BuildDecimalAxisMatrix(Point3DEx normal, TransformMatrix matrix)
+        {
+            Point3DEx tEx = new Point3DEx(0, 1, 0);
+            Point3DEx tEx2 = new Point3DEx(0, 0, 1);
+            Point3DEx tEx3 = new Point3DEx(0, 1, 0);
+            Point3DEx tEx4 = new Point3DEx(1, 0, 0);
+            normal.Normalize();
+            double num = 0.015625;
+            if ((Math.Abs((double) normal.x) < num) && (Math.Abs((double) normal.y) < num))
+            {
+                tEx4.crossProd(tEx, normal);
+            }
+            else
+            {
+                tEx4.crossProd(tEx2, normal);
+            }
+            tEx3.crossProd(normal, tEx4);
+            matrix.SetFromColumns(tEx4, tEx3, normal);
+        }
+
+        /// <summary>
+        /// Rational arbitrary axis frame. The 1/64 choice is made on a normalized double copy so
+        /// the rational normal stays exact until the final Normalize.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void BuildRationalAxisMatrix(Point3DRat normal, sdMatrixRat matrix)
+        {
+            Point3DRat pointdrat = new Point3DRat((Rational) 0, (Rational) 1, (Rational) 0);
+            Point3DRat pointdrat2 = new Point3DRat((Rational) 0, (Rational) 0, (Rational) 1);
+            Point3DRat pointdrat3 = new Point3DRat((Rational) 0, (Rational) 1, (Rational) 0);
+            Point3DRat pointdrat4 = new Point3DRat((Rational) 1, (Rational) 0, (Rational) 0);
+            double num = 0.015625;
+            Point3D pointd = normal.To3D;
+            pointd.Normalize();
+            if ((Math.Abs(pointd.x) < num) && (Math.Abs(pointd.y) < num))
+            {
+                pointdrat4.crossProd(pointdrat, normal);
+            }
+            else
+            {
+                pointdrat4.crossProd(pointdrat2, normal);
+            }
+            pointdrat3.crossProd(normal, pointdrat4);
+            pointdrat4.Normalize();
+            pointdrat3.Normalize();
+            normal.Normalize();
+            matrix.SetMatrix(pointdrat4, pointdrat3, normal);
+        }
+
+        /// <summary>
+        /// Like BuildRationalAxisMatrix, but the normal is normalized first and the X and Y axes
+        /// are not normalized.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void BuildRationalAxisMatrixAbs(Point3DRat normal, sdMatrixRat matrix)
+        {
+            Point3DRat pointdrat = new Point3DRat((Rational) 0, (Rational) 1, (Rational) 0);
+            Point3DRat pointdrat2 = new Point3DRat((Rational) 0, (Rational) 0, (Rational) 1);
+            Point3DRat pointdrat3 = new Point3DRat((Rational) 0, (Rational) 1, (Rational) 0);
+            Point3DRat pointdrat4 = new Point3DRat((Rational) 1, (Rational) 0, (Rational) 0);
+            double num = 0.015625;
+            normal.Normalize();
+            if ((Rational.Abs(normal.x) < (Rational) num) && (Rational.Abs(normal.y) < (Rational) num))
+            {
+                pointdrat4.crossProd(pointdrat, normal);
+            }
+            else
+            {
+                pointdrat4.crossProd(pointdrat2, normal);
+            }
+            pointdrat3.crossProd(normal, pointdrat4);
+            matrix.SetMatrix(pointdrat4, pointdrat3, normal);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3DEx Vector(Point3DEx Point1, Point3DEx Point2)
+        {
+            return Point1 - Point2;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3DRat Vector(Point3DRat Point1, Point3DRat Point2)
+        {
+            return Point1 - Point2;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point2DRat Vector2D(Point3DRat Point1, Point3DRat Point2)
+        {
+            return new Point2DRat(Point1.x - Point2.x, Point1.y - Point2.y);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point2DEx Vector2D(Point2DEx Point1, Point2DEx Point2)
+        {
+            return Point1 - Point2;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point2DRat Vector2D(Point2DRat Point1, Point2DRat Point2)
+        {
+            return Point1 - Point2;
+        }
+
+        /// <summary>
+        /// Degrees to radians. 90 gives 1.5707963267948966.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double Toradian(double degree)
+        {
+            return (((degree / 180.0) * 3.1415926535897931));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double ToDegree(double radian)
+        {
+            return (((radian * 180.0) / 3.1415926535897931));
+        }
+
+        /// <summary>
+        /// Newton iteration for a decimal square root, starting from number / 2. The first step may
+        /// rise above the root, and from then on each step falls. The loop stops once a step no
+        /// longer decreases, or after 100 steps. For 1 the estimates go 0.5, 1.25, 1.025, and so on
+        /// toward 1.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal Sqrt(decimal number)
+        {
+            decimal d = number / 2;
+            decimal lastCalculationValue = d;
+            // A zero input returns 0 at once, which avoids dividing by zero in the first step.
+            if (d == 0)
+            {
+                return 0;
+            }
+            for (int i = 0; i < 100; i++)
+            {
+                d = (d + (number / d)) / 2;
+                if ((d >= lastCalculationValue) && (i > 0))
+                {
+                    return d;
+                }
+                lastCalculationValue = d;
+            }
+            return d;
+        }
+
+        /// <summary>
+        /// Same arbitrary axis construction as GetMatrixDxf.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void GetOcsMatrix(Point3D N, sdMatrix MatrixForm)
+        {
+            Point3D v = new Point3D(0.0, 1.0, 0.0);
+            Point3D v2 = new Point3D(0.0, 0.0, 1.0);
+            Point3D A_ = new Point3D(0.0, 1.0, 0.0);
+            Point3D A_2 = new Point3D(1.0, 0.0, 0.0);
+            N.Normalize();
+            double num = 0.015625;
+            if ((Math.Abs(N.X) < num) && (Math.Abs(N.Y) < num))
+            {
+                A_2.crossProd(v, N);
+            }
+            else
+            {
+                A_2.crossProd(v2, N);
+            }
+            A_.crossProd(N, A_2);
+            MatrixForm.SetMatrix(A_2, A_, N);
+        }
+
+        /// <summary>
+        /// Polar angle of a 2D decimal vector in degrees, in the range [0, 360). Axis directions
+        /// are exact. The zero vector returns the sentinel 1000.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal FindAngle(Point2DEx vector)
+        {
+            if (vector.x == 0m && vector.y == 0m)
+            {
+                return 1000;
+            }
+            if ((vector.x == 0m) && (vector.y > 0m))
+            {
+                return 90;
+            }
+            if ((vector.x == 0m) && (vector.y < 0m))
+            {
+                return 270;
+            }
+            if ((vector.x < 0m) && (vector.y == 0m))
+            {
+                return 180;
+            }
+            if ((vector.x > 0m) && (vector.y == 0m))
+            {
+                return 0;
+            }
+            // Atan only covers -90 to 90, so the quadrant decides how its magnitude is turned into
+            // the full angle. (-1,-1) gives 180 + 45 = 225.
+            if ((vector.x > 0m) && (vector.y > 0m))
+            {
+                return ToDegreeD((decimal) Math.Atan((double) vector.y / (double) vector.x));
+            }
+            if ((vector.x < 0m) && (vector.y < 0m))
+            {
+                return (180 + Math.Abs(ToDegreeD((decimal) Math.Atan((double) vector.y / (double) vector.x))));
+            }
+            if ((vector.x < 0m) && (vector.y > 0m))
+            {
+                return (180 - Math.Abs(ToDegreeD((decimal) Math.Atan((double) vector.y / (double) vector.x))));
+            }
+            return (360 - Math.Abs(ToDegreeD((decimal) Math.Atan((double) vector.y / (double) vector.x))));
+        }
+
+        /// <summary>
+        /// Decimal polar angle of the X and Y components. A zero vector reaches Atan(NaN), and
+        /// casting that to decimal throws, so the handler logs the error and 0 is returned.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal FindAngle(Point3DEx vector)
+        {
+            try
+            {
+                if ((vector.x == 0m) && (vector.y > 0m))
+                {
+                    return 90;
+                }
+                if ((vector.x == 0m) && (vector.y < 0m))
+                {
+                    return 270;
+                }
+                if ((vector.x < 0m) && (vector.y == 0m))
+                {
+                    return 180;
+                }
+                if ((vector.x > 0m) && (vector.y == 0m))
+                {
+                    return 0;
+                }
+                if ((vector.x > 0m) && (vector.y > 0m))
+                {
+                    return ToDegreeD((decimal) Math.Atan((double) vector.y / (double) vector.x));
+                }
+                if ((vector.x < 0m) && (vector.y < 0m))
+                {
+                    return (180 + Math.Abs(ToDegreeD((decimal) Math.Atan((double) vector.y / (double) vector.x))));
+                }
+                if ((vector.x < 0m) && (vector.y > 0m))
+                {
+                    return (180 - Math.Abs(ToDegreeD((decimal) Math.Atan((double) vector.y / (double) vector.x))));
+                }
+                return (360 - Math.Abs(ToDegreeD((decimal) Math.Atan((double) vector.y / (double) vector.x))));
+            }
+            catch (Exception exception)
+            {
+                Console.WriteLine(Resources.StringTable.GetString2(0xa7c) + exception.ToString());
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Polar angle in degrees, in the range [0, 360). The zero vector falls through every test
+        /// and returns NaN.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double FindAngle(Point2D vector)
+        {
+            if ((vector.x == 0.0) && (vector.y > 0.0))
+            {
+                return 90.0;
+            }
+            if ((vector.x == 0.0) && (vector.y < 0.0))
+            {
+                return 270.0;
+            }
+            if ((vector.x < 0.0) && (vector.y == 0.0))
+            {
+                return 180.0;
+            }
+            if ((vector.x > 0.0) && (vector.y == 0.0))
+            {
+                return 0.0;
+            }
+            if ((vector.x > 0.0) && (vector.y > 0.0))
+            {
+                return ToDegree(Math.Atan(vector.y / vector.x));
+            }
+            if ((vector.x < 0.0) && (vector.y < 0.0))
+            {
+                return (180.0 + Math.Abs(ToDegree(Math.Atan(vector.y / vector.x))));
+            }
+            if ((vector.x < 0.0) && (vector.y > 0.0))
+            {
+                return (180.0 - Math.Abs(ToDegree(Math.Atan(vector.y / vector.x))));
+            }
+            return (360.0 - Math.Abs(ToDegree(Math.Atan(vector.y / vector.x))));
+        }
+
+        /// <summary>
+        /// Polar angle of a 3D vector's X and Y components only. Z is ignored.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double FindAngle(Point3D vector)
+        {
+            if ((vector.X == 0.0) && (vector.Y > 0.0))
+            {
+                return 90.0;
+            }
+            if ((vector.X == 0.0) && (vector.Y < 0.0))
+            {
+                return 270.0;
+            }
+            if ((vector.X < 0.0) && (vector.Y == 0.0))
+            {
+                return 180.0;
+            }
+            if ((vector.X > 0.0) && (vector.Y == 0.0))
+            {
+                return 0.0;
+            }
+            if ((vector.X > 0.0) && (vector.Y > 0.0))
+            {
+                return ToDegree(Math.Atan(vector.Y / vector.X));
+            }
+            if ((vector.X < 0.0) && (vector.Y < 0.0))
+            {
+                return (180.0 + Math.Abs(ToDegree(Math.Atan(vector.Y / vector.X))));
+            }
+            if ((vector.X < 0.0) && (vector.Y > 0.0))
+            {
+                return (180.0 - Math.Abs(ToDegree(Math.Atan(vector.Y / vector.X))));
+            }
+            return (360.0 - Math.Abs(ToDegree(Math.Atan(vector.Y / vector.X))));
+        }
+
+        /// <summary>
+        /// Unsigned angle from 0 to 180 degrees, clamped against rounding. A zero vector gives NaN.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double AngleBetweenVectors(Point3D Vector1, Point3D Vector2)
+        {
+            double num = Dot(Vector1, Vector2);
+            double d = Magnitude(Vector1) * Magnitude(Vector2);
+            double num3 = num / d;
+            if (num3 > 1.0)
+            {
+                num3 = 1.0;
+            }
+            else if (num3 < -1.0)
+            {
+                num3 = -1.0;
+            }
+            double num4 = Math.Acos(num3);
+            return (num4 * 57.29577951308232);
+        }
+
+        /// <summary>
+        /// Signed distance of point from the line through StartPoint and EndPoint. Start (0,0), end
+        /// (2,0) and point (1,3) give (-3*2 - (-1)*0) / 4 * 2 = -3, so points to the left of the
+        /// direction are negative.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double PendDistToLine(Point2D point, Point2D StartPoint, Point2D EndPoint)
+        {
+            double x = EndPoint.x - StartPoint.x;
+            double num2 = EndPoint.y - StartPoint.y;
+            double num3 = StartPoint.y - point.y;
+            double num4 = StartPoint.x - point.x;
+            double num5 = Math.Sqrt((x * x) + (num2 * num2));
+            double num6 = ((num3 * x) - (num4 * num2)) / (num5 * num5);
+            return (num6 * num5);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static decimal PendDistToLine(Point2DEx point, Point2DEx p0, Point2DEx EndPoint)
+        {
+            decimal num = EndPoint.x - p0.x;
+            decimal num2 = EndPoint.y - p0.y;
+            decimal num3 = p0.y - point.y;
+            decimal num4 = p0.x - point.x;
+            decimal num5 = (decimal) Math.Sqrt((double) ((num * num) + (num2 * num2)));
+            decimal num6 = ((num3 * num) - (num4 * num2)) / (num5 * num5);
+            return (num6 * num5);
+        }
+
+        /// <summary>
+        /// Unsigned distance from point to its projection on the infinite line. A zero-length line
+        /// divides 0 by 0.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double PendDistToLineTest(Point2D point, Point2D p0, Point2D EndPoint)
+        {
+            Point2D u = EndPoint - p0;
+            Point2D v = point - p0;
+            double num = Dot(v, u);
+            double num2 = Dot(u, u);
+            double num3 = num / num2;
+            Point2D tDd5 = p0 + (num3 * u);
+            Point2D tDd6 = point - tDd5;
+            return Math.Sqrt(Dot(tDd6, tDd6));
+        }
+
+        /// <summary>
+        /// Signed distance with the line's squared length l2 and length l precomputed by the
+        /// caller. Dividing by l2 and multiplying by l equals dividing by l.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double PendDistToLine(Point2D p0, Point2D point, double l2, double l, double bx_ax, double by_ay)
+        {
+            double num = p0.y - point.y;
+            double num2 = p0.x - point.x;
+            double num3 = ((num * bx_ax) - (num2 * by_ay)) / l2;
+            return (num3 * l);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double PendDistToLine(Point2D p0, Point3D point, double l2, double l, double bx_ax, double by_ay)
+        {
+            double num = p0.y - point.y;
+            double num2 = p0.x - point.x;
+            double num3 = ((num * bx_ax) - (num2 * by_ay)) / l2;
+            return (num3 * l);
+        }
+
+        /// <summary>
+        /// Vector from the plane to point along the unit normal: the normal scaled by the signed
+        /// distance.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Point3D PlaneScaledNormal(Point3D[] plane, Point3D point)
+        {
+            Point3D N = Normal(plane);
+            double num = 0.0;
+            double vSelf = PlaneOffset(N, plane[0]);
+            num = (((N.X * point.X) + (N.Y * point.Y)) + (N.Z * point.Z)) + vSelf;
+            double num3 = Magnitude(N);
+            if (num3 != 0.0)
+            {
+                N.X *= num / num3;
+                N.Y *= num / num3;
+                N.Z *= num / num3;
+            }
+            return N;
+        }
+
+        /// <summary>
+        /// Points on an arc from start to end in the XY plane, at start's Z. bulge is the ratio of
+        /// the arc's height to half the chord, so 1 gives a half circle. A negative bulge swaps the
+        /// angles so the arc turns the other way. Coincident ends give null.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Point3D[] ArcThroughTwoPoints(Point3D start, Point3D end, double bulge, int count)
+        {
+            Line2D tD = new Line2D(new Point2D(start.x, start.y), new Point2D(end.x, end.y));
+            Point3D item = new Point3D();
+            double num = 0.0, num2 = 0.0;
+            double num3 = 0.0;
+            double num4 = start.Distance(end);
+            if (num4 == 0.0)
+            {
+                return null;
+            }
+            Point3D ptd2 = start.midPoint(end);
+            // Height of the arc above the chord. For a chord of 2 and a bulge of 1 it is 1.
+            double num5 = (bulge * num4) / 2.0;
+            // Radius from half-chord c and height s: r = (c*c + s*s) / (2s). For c = 1 and s = 1
+            // the radius is 1.
+            num = ((((num4 / 2.0) * (num4 / 2.0)) + (num5 * num5)) / (num5 * 2.0));
+            // The end of the chord line rotated by 90 degrees and sized to r - s, then moved to
+            // the chord's midpoint, is taken as the centre.
+            Line2D tD3 = tD.Rotate(90.0, num - num5);
+            tD3.Move(new Point2D(ptd2.x - start.x, ptd2.Y - start.Y));
+            item = new Point3D(tD3.End.x, tD3.End.Y, start.z);
+            Point3D ptd3 = start - item;
+            Point3D ptd4 = end - item;
+            num2 = FindAngle(ptd3);
+            num3 = FindAngle(ptd4);
+            double num6 = 0.0;
+            if (bulge < 0.0)
+            {
+                num6 = num2;
+                num2 = num3;
+                num3 = num6;
+            }
+            Point3D[] pointdArray = new Point3D[count];
+            // count must be at least 2, because FillArcPoints divides by count - 1.
+            FillArcPoints(num2, num3, Math.Abs(num), count, pointdArray);
+            for (int i = 0; i < pointdArray.Length; i++)
+            {
+                pointdArray[i] += item;
+            }
+            return pointdArray;
+        }
+
+        /// <summary>
+        /// count points from startAngle through startAngle + sweep, in degrees, centred on the
+        /// origin. Start 0, sweep 90 and count 5 give angles 0, 22.5, 45, 67.5 and 90. Fewer than 5
+        /// points returns null.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Point3DList GenerateArcPoints(double startAngle, double sweep, double radius, int count)
+        {
+            double num;
+            if (count < 5)
+            {
+                return null;
+            }
+            double num2 = startAngle;
+            Point3DList list = new Point3DList();
+            int num3 = count;
+            num = sweep / ((double) (count - 1));
+            for (int i = 0; i < num3; i++)
+            {
+                Point3D ptd = new Point3D(0.0, 0.0, 0.0);
+                ptd.X = radius * Math.Cos(Toradian(num2));
+                ptd.Y = radius * Math.Sin(Toradian(num2));
+                ptd.Z = 0.0;
+                num2 += num;
+                list.Add(ptd);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// Fills points with count positions around the origin, from startAngle to endAngle, with
+        /// the angles in degrees.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void FillArcPoints(double startAngle, double endAngle, double radius, int count, Point3D[] points)
+        {
+            double num;
+            double num2 = startAngle;
+            int num3 = 0;
+            // An end angle below the start is moved up by 360, so the sweep always runs
+            // counter-clockwise. Start 300 and end 30 become a 90-degree sweep.
+            if (endAngle < startAngle)
+            {
+                endAngle += 360.0;
+            }
+            num = (endAngle - startAngle) / ((double) (count - 1));
+            if (startAngle > endAngle)
+            {
+                num = Math.Abs(num);
+            }
+            int num4 = 0;
+            while (true)
+            {
+                // At most 33 points are written in the loop. For a larger count, the next slot
+                // receives the exact end angle and later slots stay as they were.
+                if (num3 >= 0x21)
+                {
+                    break;
+                }
+                points[num3].X = radius * Math.Cos(Toradian(num2));
+                points[num3].Y = radius * Math.Sin(Toradian(num2));
+                points[num3++].Z = 0.0;
+                num2 += num;
+                num4++;
+                if (num4 >= count)
+                {
+                    break;
+                }
+            }
+            if (num3 < count)
+            {
+                points[num3].X = radius * Math.Cos(Toradian(endAngle));
+                points[num3].Y = radius * Math.Sin(Toradian(endAngle));
+                points[num3++].Z = 0.0;
+            }
+        }
+
+        /// <summary>
+        /// As GenerateArcPoints, but with an end angle instead of a sweep. An end below the start
+        /// runs clockwise and is not wrapped.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Point3DList GenerateArcPointsRange(double startAngle, double endAngle, double radius, int count)
+        {
+            double num;
+            if (count < 5)
+            {
+                return null;
+            }
+            double num2 = startAngle;
+            Point3DList list = new Point3DList();
+            int num3 = count;
+            num = (endAngle - startAngle) / ((double) (count - 1));
+            for (int i = 0; i < num3; i++)
+            {
+                Point3D ptd = new Point3D(0.0, 0.0, 0.0);
+                ptd.X = radius * Math.Cos(Toradian(num2));
+                ptd.Y = radius * Math.Sin(Toradian(num2));
+                ptd.Z = 0.0;
+                num2 += num;
+                list.Add(ptd);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// As GenerateArcPointsRange, with the points offset by center.X and center.Y. Z is always
+        /// 0.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Point3DList GenerateArcPointsAroundCenter(double startAngle, double endAngle, double radius, int count, Point3D center)
+        {
+            double num;
+            if (count < 5)
+            {
+                return null;
+            }
+            double num2 = startAngle;
+            Point3DList list = new Point3DList();
+            int num3 = count;
+            num = (endAngle - startAngle) / ((double) (count - 1));
+            for (int i = 0; i < num3; i++)
+            {
+                Point3D ptd = new Point3D(0.0, 0.0, 0.0);
+                ptd.X = center.x + (radius * Math.Cos(Toradian(num2)));
+                ptd.Y = center.Y + (radius * Math.Sin(Toradian(num2)));
+                ptd.Z = 0.0;
+                num2 += num;
+                list.Add(ptd);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// 2D pie outline points around ctr from start to end degrees. At least 5 points are
+        /// required, or null is returned.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<Point2D> GenerateArcPie(double start, double end, double radius, int numOfPoints, Point2D ctr)
+        {
+            double num;
+            List<Point2D> list;
+            if (numOfPoints < 5)
+            {
+                return null;
+            }
+            double num2 = start;
+            list = new List<Point2D>();
+            int num3 = numOfPoints;
+            num = (end - start) / ((double) (numOfPoints - 1));
+            for (int i = 0; i < num3; i++)
+            {
+                Point2D tDd = new Point2D(0.0, 0.0);
+                tDd.X = ctr.x + (radius * Math.Cos(Toradian(num2)));
+                tDd.Y = ctr.Y + (radius * Math.Sin(Toradian(num2)));
+                num2 += num;
+                list.Add(tDd);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// 3D form. Only 4 points are required. Z is left at 0.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3DList GenerateArcPie(double start, double end, double radius, int numOfPoints, Point3D ctr)
+        {
+            double num;
+            Point3DList list;
+            if (numOfPoints < 4)
+            {
+                return null;
+            }
+            double num2 = start;
+            list = new Point3DList();
+            int num3 = numOfPoints;
+            num = (end - start) / ((double) (numOfPoints - 1));
+            for (int i = 0; i < num3; i++)
+            {
+                Point3D ptd = new Point3D(0.0, 0.0, 0.0);
+                ptd.X = ctr.x + (radius * Math.Cos(Toradian(num2)));
+                ptd.Y = ctr.Y + (radius * Math.Sin(Toradian(num2)));
+                num2 += num;
+                list.Add(ptd);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// Elliptical form with separate X and Y radii. The angle is the parametric angle, not the
+        /// polar angle of the resulting point.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Point3DList GenerateArcPie(double start, double end, double radiusX, double radiusY, int numOfPoints, Point3D ctr)
+        {
+            double num;
+            Point3DList list;
+            if (numOfPoints < 4)
+            {
+                return null;
+            }
+            double num2 = start;
+            list = new Point3DList();
+            int num3 = numOfPoints;
+            num = (end - start) / ((double) (numOfPoints - 1));
+            for (int i = 0; i < num3; i++)
+            {
+                Point3D ptd = new Point3D(0.0, 0.0, 0.0);
+                ptd.X = ctr.x + (radiusX * Math.Cos(Toradian(num2)));
+                ptd.Y = ctr.Y + (radiusY * Math.Sin(Toradian(num2)));
+                num2 += num;
+                list.Add(ptd);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// Splits a polyline into dashes of a line type and turns each dash into a quad whose width
+        /// tapers along the whole length. Positive pattern entries are dashes, negative entries are
+        /// gaps and zero entries are dots. Dots become a pair of points across the line in markers.
+        /// A null or empty pattern copies the points unchanged.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void GenerateDashedLineSegments(double[] pattern, Point3DList points, bool closed, Point3DList segments, Point3DList markers, double startWidth, double endWidth, double z)
+        {
+            int index;
+            if (pattern == null)
+            {
+                segments.AddRange(points);
+            }
+            else if (pattern.Length <= 0)
+            {
+                segments.AddRange(points);
+            }
+            else
+            {
+                ArrayList list = new ArrayList();
+                index = 0;
+                Line3D line;
+                for (; index < (points.Count - 1); index++)
+                {
+                    line = new Line3D(points[index], points[index + 1]);
+                    list.Add(line);
+                }
+                if (closed)
+                {
+                    Line3D line2 = new Line3D(points[index], points[0]);
+                    list.Add(line2);
+                }
+                int length = pattern.Length;
+                // Length of one pattern repeat, the sum of absolute entries.
+                double num3 = 0.0;
+                foreach (double num4 in pattern)
+                {
+                    double num5 = num4;
+                    num3 += Math.Abs(num5);
+                }
+                index = 0;
+                while (index < list.Count)
+                {
+                    Line3D line3 = list[index] as Line3D;
+                    double length3 = line3.Length / num3;
+                    // If any segment would hold more than 150 repeats, the whole polyline is drawn
+                    // solid as start and end pairs, which bounds the output. A pattern summing to
+                    // 0 gives an infinite ratio and also takes this path, so the dash loop below
+                    // never runs without advancing.
+                    if (length3 > 150.0)
+                    {
+                        for (int i = 0; i < list.Count; i++)
+                        {
+                            Line3D line4 = list[i] as Line3D;
+                            segments.Add(line4.Start);
+                            segments.Add(line4.End);
+                        }
+                        return;
+                    }
+                    index++;
+                }
+                ArrayList list2 = new ArrayList();
+                double num6 = 0.0;
+                for (index = 0; index < list.Count; index++)
+                {
+                    Line3D line5 = list[index] as Line3D;
+                    double num8 = num6;
+                    double num9 = num6 + line5.Length;
+                    // Each clipper covers the segment's span of distance along the whole polyline,
+                    // so a dash can cross joints and is clipped piece by piece.
+                    LineClipper3D clipper = new LineClipper3D(line5, num8, num9);
+                    list2.Add(clipper);
+                    num6 = num9;
+                }
+                double num10 = 0.0;
+                double num11 = 0.0;
+                new Point3DList();
+                // The pattern repeats until the running distance passes the total length. The last
+                // dash is clipped at the end by the clippers.
+                while (num11 < num6)
+                {
+                    for (int j = 0; j < length; j++)
+                    {
+                        num11 += Math.Abs(pattern[j]);
+                        if (pattern[j] >= 0.0)
+                        {
+                            if (num10 == num11)
+                            {
+                                foreach (LineClipper3D clipper2 in list2)
+                                {
+                                    if (clipper2.IsInRange(num10))
+                                    {
+                                        double num12 = (num10 - clipper2.StartDistance) / clipper2.Segment.Length;
+                                        Point3D ptd = clipper2.Segment.GetPoint(num12);
+                                        Point2D[] tDdArray = new Point2D[2];
+                                        // The width offset grows linearly from startWidth at
+                                        // distance 0 to (startWidth + endWidth) / 2 at the end.
+                                        // With start 2 and end 6, the offset halfway along is 2 +
+                                        // 1 = 3.
+                                        double alfa = ((endWidth - startWidth) / 2.0) * num10 / num6;
+                                        Line2D tDd = new Line2D(clipper2.Segment.Start, clipper2.Segment.End);
+                                        tDdArray[0] = tDd.PerpendicularPoint(startWidth + alfa, true) + new Point2D(ptd);
+                                        tDdArray[1] = tDd.PerpendicularPoint(startWidth + alfa, false) + new Point2D(ptd);
+                                        markers.Add(new Point3D(tDdArray[0].x, tDdArray[0].y, z));
+                                        markers.Add(new Point3D(tDdArray[1].x, tDdArray[1].y, z));
+                                        break;
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                foreach (LineClipper3D clipper3 in list2)
+                                {
+                                    Point3DList item = clipper3.Clip(num10, num11);
+                                    if ((item != null) && (item.Count > 0))
+                                    {
+                                        double num13 = ((endWidth - startWidth) / 2.0) * num10 / num6;
+                                        double num14 = ((endWidth - startWidth) / 2.0) * num11 / num6;
+                                        Point3D[] pointdArray = BuildTaperedQuad(item[0], item[1], startWidth + num13, startWidth + num14, z);
+                                        segments.AddRange(pointdArray);
+                                    }
+                                }
+                            }
+                        }
+                        num10 = num11;
+                        if (num11 > num6)
+                        {
+                            break;
+                        }
+                    }
+                }
+                for (index = 0; index < list2.Count; index++)
+                {
+                    LineClipper3D clipper4 = list2[index] as LineClipper3D;
+                    clipper4.Release();
+                    clipper4 = null;
+                }
+                list2.Clear();
+                list2 = null;
+                list.Clear();
+                list = null;
+            }
+        }
+
+        /// <summary>
+        /// Overload with a limit of 100 pattern repeats per segment before falling back to solid
+        /// lines.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void GenerateStraightPatternLine(double[] d, Point3DList point, bool closed, Point3DList points, Point3DList pts)
+        {
+            GenerateStraightPatternLine(d, point, closed, points, pts, 100);
+        }
+
+        /// <summary>
+        /// Splits a polyline into dash end-point pairs in points and zero-length dots in pts,
+        /// carrying the pattern phase across joints. It keeps the same sign rules as
+        /// GenerateDashedLineSegments.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void GenerateStraightPatternLine(double[] d, Point3DList point, bool closed, Point3DList points, Point3DList pts, int lineLimit)
+        {
+            if (d == null)
+            {
+                points.AddRange(point);
+            }
+            else if (d.Length <= 0)
+            {
+                points.AddRange(point);
+            }
+            else
+            {
+                ArrayList list = new ArrayList();
+                int index = 0;
+                Line3D line;
+                for (; index < (point.Count - 1); index++)
+                {
+                    line = new Line3D(point[index], point[index + 1]);
+                    list.Add(line);
+                }
+                if (closed)
+                {
+                    Line3D line2 = new Line3D(point[index], point[0]);
+                    list.Add(line2);
+                }
+                int length = d.Length;
+                double num3 = 0.0;
+                foreach (double num4 in d)
+                {
+                    double num5 = num4;
+                    num3 += Math.Abs(num5);
+                }
+                index = 0;
+                while (index < list.Count)
+                {
+                    Line3D line3 = list[index] as Line3D;
+                    double num6 = line3.Length / num3;
+                    // A segment holding more than lineLimit repeats makes the whole polyline
+                    // solid, which keeps the point count bounded.
+                    if (num6 > lineLimit)
+                    {
+                        for (int i = 0; i < list.Count; i++)
+                        {
+                            Line3D line4 = list[i] as Line3D;
+                            points.Add(line4.Start);
+                            points.Add(line4.End);
+                        }
+                        return;
+                    }
+                    index++;
+                }
+                ArrayList list2 = new ArrayList();
+                double num7 = 0.0;
+                for (index = 0; index < list.Count; index++)
+                {
+                    Line3D line5 = list[index] as Line3D;
+                    double from = num7;
+                    double to = num7 + line5.Length;
+                    LineClipper3D item = new LineClipper3D(line5, from, to);
+                    list2.Add(item);
+                    num7 = to;
+                }
+                double num9 = 0.0;
+                double num10 = 0.0;
+                new Point3DList();
+                while (num10 < num7)
+                {
+                    for (int j = 0; j < length; j++)
+                    {
+                        num10 += Math.Abs(d[j]);
+                        if (d[j] >= 0.0)
+                        {
+                            if (num9 == num10)
+                            {
+                                foreach (LineClipper3D clipper2 in list2)
+                                {
+                                    if (clipper2.IsInRange(num9))
+                                    {
+                                        double num11 = (num9 - clipper2.StartDistance) / clipper2.Segment.Length;
+                                        Point3D ptd = clipper2.Segment.GetPoint(num11);
+                                        pts.Add(ptd);
+                                        break;
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                foreach (LineClipper3D clipper3 in list2)
+                                {
+                                    clipper3.ClipInto(num9, num10, points);
+                                }
+                            }
+                        }
+                        num9 = num10;
+                        if (num10 > num7)
+                        {
+                            break;
+                        }
+                    }
+                }
+                for (index = 0; index < list2.Count; index++)
+                {
+                    LineClipper3D clipper4 = list2[index] as LineClipper3D;
+                    clipper4.Release();
+                    clipper4 = null;
+                }
+                list2.Clear();
+                list2 = null;
+                list.Clear();
+                list = null;
+            }
+        }
+
+        /// <summary>
+        /// Matrix whose columns are the unit directions from quad[3] to quad[0], quad[1] and
+        /// quad[2]. They are not orthogonalized, so the result is a rotation only when those
+        /// directions are perpendicular.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void BuildMatrixFromQuad(Point3D[] quad, sdMatrix matrix)
+        {
+            Point3D ptd = new Point3D(0.0, 0.0, 0.0);
+            Point3D ptd2 = new Point3D(0.0, 0.0, 0.0);
+            Point3D ptd3 = new Point3D(0.0, 0.0, 0.0);
+            matrix.SetIdentity();
+            ptd = Vector(quad[0], quad[3]);
+            ptd2 = Vector(quad[1], quad[3]);
+            ptd3 = Vector(quad[2], quad[3]);
+            ptd.Normalize();
+            ptd2.Normalize();
+            ptd3.Normalize();
+            matrix.SetMatrix(ptd, ptd2, ptd3);
+        }
+
+        /// <summary>
+        /// Points where the lines from point touch the circle. It returns false when point is on or
+        /// inside the circle. Centre (0,0), radius 1 and point (2,0) give Acos(0.5) = 60 degrees
+        /// and tangent points (0.5, 0.866) and (0.5, -0.866).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool TangentPointsFromCircle(Point2D center, double radius, Point2D point, out Point2D[] tangents)
+        {
+            double num = radius;
+            double num2 = center.Distance(point);
+
+            if (num2 <= num)
+            {
+                tangents = new Point2D[2];
+                return false;
+            }
+
+            point -= center;
+            double num3 = Math.Acos(num / num2);
+            // Atan gives only -90 to 90 degrees. Points in the left half, with a polar angle
+            // between 90 and 270, get 180 degrees added below. For x = 0, Atan of plus or minus
+            // infinity gives plus or minus 90 degrees, which needs no correction.
+            double num4 = Math.Atan(point.y / point.x);
+            double num5 = 0.0;
+            double num6 = FindAngle(point);
+            if ((num6 > 90.0) && (num6 < 270.0))
+            {
+                num5 = Toradian(180.0);
+            }
+            double x = (num3 + num4) + num5;
+            double num8 = (-num3 + num4) + num5;
+            tangents = new Point2D[2];
+            tangents[0].x = num * Math.Cos(x);
+            tangents[0].y = num * Math.Sin(x);
+            tangents[1].x = num * Math.Cos(num8);
+            tangents[1].y = num * Math.Sin(num8);
+            tangents[0] += center;
+            tangents[1] += center;
+            return true;
+        }
+
+        /// <summary>
+        /// Foot of the perpendicular from point onto the plane. Normal is unit length, so
+        /// subtracting distance times normal lands exactly on the plane.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Point3D ProjectPointOntoPlane(Point3D[] plane, Point3D point)
+        {
+            double vSelf = 0.0;
+            Point3D vek = Normal(plane);
+            double vAdd = PlaneOffset(vek, plane[0]);
+            vSelf = (((vek.X * point.X) + (vek.Y * point.Y)) + (vek.Z * point.Z)) + vAdd;
+            return new Point3D(0.0, 0.0, 0.0) { X = point.X - (vek.X * vSelf), Y = point.Y - (vek.Y * vSelf), Z = point.Z - (vek.Z * vSelf) };
+        }
+
+        /// <summary>
+        /// Double frame with yAxis as Y, yAxis x normal as X, and normal as Z, written column-wise.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void BuildBasisMatrix(Point3D normal, Point3D yAxis, sdMatrix matrix)
+        {
+            Point3D ptd = new Point3D(0.0, 0.0, 0.0);
+            normal.Normalize();
+            yAxis.Normalize();
+            ptd.crossProd(yAxis, normal);
+            ptd.Normalize();
+            matrix.SetFromColumns(ptd, yAxis, normal);
+        }
+
+        /// <summary>
+        /// Double form of the scanline point-in-polygon test, with a tolerance of 1E-08 on Y. It
+        /// returns 1 inside, 0 outside and -1 on the boundary. Any exception in the final walk
+        /// gives 0.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int ClassifyPointInPolygon3D(Point3D point, Point3D[] polygon, int count)
+        {
+            Point3DList list = new Point3DList();
+            int num = 0;
+            Point3D ptd = new Point3D(0.0, 10.0, 0.0);
+            double num2 = 1E-08;
+            int num3 = 1;
+            while (num3 < (count - 2))
+            {
+                CollectScanlineCrossing3D(list, ref num, point, polygon[num3 - 1], polygon[num3], polygon[num3 + 1], polygon[num3 + 2], ptd);
+                if (num == -100)
+                {
+                    return -1;
+                }
+                num3++;
+            }
+            CollectScanlineCrossing3D(list, ref num, point, polygon[num3 - 1], polygon[num3], polygon[num3 + 1], polygon[0], ptd);
+            num3++;
+            if (num == -100)
+            {
+                return -1;
+            }
+            CollectScanlineCrossing3D(list, ref num, point, polygon[num3 - 1], polygon[num3], polygon[0], polygon[1], ptd);
+            num3++;
+            if (num == -100)
+            {
+                return -1;
+            }
+            CollectScanlineCrossing3D(list, ref num, point, polygon[num3 - 1], polygon[0], polygon[1], polygon[2], ptd);
+            num3++;
+            if (num == -100)
+            {
+                return -1;
+            }
+            num = list.Count;
+            for (num3 = 1; num3 < num; num3++)
+            {
+                for (int j = 0; j < (num - 1); j++)
+                {
+                    if (list[j].Y > list[j + 1].Y)
+                    {
+                        Point3D ptd2 = list[j];
+                        list[j] = list[j + 1];
+                        list[j + 1] = ptd2;
+                    }
+                }
+            }
+            if (num == -100)
+            {
+                return -1;
+            }
+            if (num < 2)
+            {
+                return 0;
+            }
+            try
+            {
+                num3 = 0;
+                while (num3 < num)
+                {
+                    if ((num3 + 1) >= list.Count)
+                    {
+                        break;
+                    }
+                    if (point.Y > (list[num3].Y + num2))
+                    {
+                        if (point.Y < (list[num3 + 1].Y - num2))
+                        {
+                            return 1;
+                        }
+                    }
+                    if ((Math.Abs((double) (point.Y - list[num3].Y)) < num2) || (Math.Abs((double) (point.Y - list[num3 + 1].Y)) < num2))
+                    {
+                        return -1;
+                    }
+                    num3 += 2;
+                }
+            }
+            catch
+            {
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Midpoint between the two lowest crossings of the vertical scanline through point.x. It
+        /// returns the origin when there are fewer than two, and a vertical edge on the scanline
+        /// does not stop the search.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Point3D PolygonMidpointOfScanline(Point3D point, Point3D[] polygon, int count)
+        {
+            Point3DList list = new Point3DList();
+            int num = 0;
+            Point3D ptd = new Point3D(0.0, 10.0, 0.0);
+            int i = 1;
+            for (; i < (count - 2); i++)
+            {
+                CollectScanlineCrossing3D(list, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[i + 2], ptd);
+            }
+            CollectScanlineCrossing3D(list, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[0], ptd);
+            i++;
+            CollectScanlineCrossing3D(list, ref num, point, polygon[i - 1], polygon[i], polygon[0], polygon[1], ptd);
+            i++;
+            CollectScanlineCrossing3D(list, ref num, point, polygon[i - 1], polygon[0], polygon[1], polygon[2], ptd);
+            i++;
+            num = list.Count;
+            for (i = 1; i < num; i++)
+            {
+                for (int j = 0; j < (num - 1); j++)
+                {
+                    if (list[j].Y > list[j + 1].Y)
+                    {
+                        Point3D ptd2 = list[j];
+                        list[j] = list[j + 1];
+                        list[j + 1] = ptd2;
+                    }
+                }
+            }
+            if (num < 2)
+            {
+                return new Point3D(0.0, 0.0, 0.0);
+            }
+            return list[0].midPoint(list[1]);
+        }
+
+        /// <summary>
+        /// Double form of the coplanarity check, using gPlaneDistTol converted to double.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool IsInTheSamePlane(Point3D[] vPoly, Point3D[] point, int NumOfPoint)
+        {
+            double num = (double) gPlaneDistTol;
+            double num2 = 0.0, num3 = 0.0;
+            Point3D N = Normal(vPoly);
+            num3 = PlaneOffset(N, vPoly[0]);
+            for (int i = 0; i < NumOfPoint; i++)
+            {
+                num2 = (((N.x * point[i].x) + (N.y * point[i].y)) + (N.z * point[i].z)) + num3;
+                if ((num2 > num) || (num2 < -num))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static double PlanePointDistance(Point3D[] plane, Point3D point)
+        {
+            double num = 0.0;
+            Point3D N = new Point3D(0.0, 0.0, 0.0);
+            double vSelf = 0.0;
+            N = Normal(plane);
+            vSelf = PlaneOffset(N, plane[0]);
+            num = (((N.x * point.x) + (N.y * point.y)) + (N.z * point.z)) + vSelf;
+            return num;
+        }
+
+        /// <summary>
+        /// Scales a copy of the pattern, so the caller's array is not changed, splits an open
+        /// polyline with it, and copies the results into exact-length arrays.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SplitPatternLines(ref Point3D[] segments, ref Point3D[] dots, Point3DList points, double[] pattern, double scale)
+        {
+            Point3DList list = new Point3DList();
+            Point3DList list2 = new Point3DList();
+            double[] d = new double[pattern.Length];
+            Array.Copy(pattern, d, pattern.Length);
+            for (int i = 0; i < d.Length; i++)
+            {
+                d[i] *= scale;
+            }
+            GenerateStraightPatternLine(d, points, false, list, list2);
+            segments = new Point3D[list.Count];
+            // Copies only Count entries from the list's backing array, which may be longer.
+            Array.Copy(list._array, segments, list.Count);
+            dots = new Point3D[list2.Count];
+            Array.Copy(list2._array, dots, list2.Count);
+        }
+
+        /// <summary>
+        /// Draws the pattern only within parameter ranges of the first segment of points. Ranges
+        /// come as pairs (from, to), and the pattern is divided by that segment's length so
+        /// everything is in fractions of it. points needs at least two entries.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void GenerateDashedArcSegments(double[] pattern, Point3D[] points, Point3DList segments, Point3DList dots, List<double> ranges)
+        {
+            if (ranges.Count == 0)
+            {
+                return;
+            }
+            int index;
+            ArrayList list = new ArrayList();
+            index = 0;
+            Line3D line;
+            for (; index < (points.Length - 1); index++)
+            {
+                line = new Line3D(points[index], points[index + 1]);
+                list.Add(line);
+            }
+            Line3D line3 = list[0] as Line3D;
+            double length = line3.Length;
+            // With an empty pattern each range is drawn as one solid piece.
+            if (pattern.Length <= 0)
+            {
+                index = 0;
+                while (index < (ranges.Count - 1))
+                {
+                    Point3D p0 = line3.GetPoint(ranges[index]);
+                    Point3D p2 = line3.GetPoint(ranges[index + 1]);
+                    segments.Add(p0);
+                    segments.Add(p2);
+                    index += 2;
+                }
+                return;
+            }
+            double[] numArray = new double[pattern.Length];
+            double num6 = 0.0;
+            for (index = 0; index < numArray.Length; index++)
+            {
+                numArray[index] = pattern[index] / length;
+                num6 += Math.Abs(numArray[index]);
+            }
+            if (num6 <= 0.0)
+            {
+                return;
+            }
+            index = 0;
+            while (index < (ranges.Count - 1))
+            {
+                // Starts at the last whole repeat before the range, so the dash phase is the same
+                // in every range. Period 0.25 and a range start of 0.6 give int(2.4) = 2, so the
+                // start is 0.5.
+                int num8 = (int)(ranges[index] / num6);
+                double num10 = 0.0;
+                double num11 = 0.0;
+                num11 = num8 * num6;
+                num10 = num11;
+                while (num11 < ranges[index + 1])
+                {
+                    for (int i = 0; i < numArray.Length; i++)
+                    {
+                        num11 += Math.Abs(numArray[i]);
+                        if (numArray[i] >= 0.0)
+                        {
+                            if (num10 == num11)
+                            {
+                                Point3D item = line3.GetPoint(num11);
+                                dots.Add(item);
+                            }
+                            else
+                            {
+                                Point3D ptd2 = line3.GetPoint(num10);
+                                Point3D ptd3 = line3.GetPoint(num11);
+                                segments.Add(ptd2);
+                                segments.Add(ptd3);
+                            }
+                            if (num11 >= ranges[index + 1])
+                            {
+                                break;
+                            }
+                        }
+                        num10 = num11;
+                    }
+                }
+                index += 2;
+            }
+        }
+
+        /// <summary>
+        /// Restarts the pattern on each segment and keeps a dash when either of its ends, as a
+        /// fraction of the segment, lies strictly inside one of the open ranges. Dots are kept
+        /// under the same rule.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void FilterSegmentsByDashRanges(double[] pattern, Point3D[] points, Point3DList segments, Point3DList dots, List<double> ranges)
+        {
+            if (pattern.Length <= 0)
+            {
+                segments.AddRange(points);
+            }
+            else
+            {
+                ArrayList list = new ArrayList();
+                int index = 0;
+                Line3D line;
+                for (; index < (points.Length - 1); index++)
+                {
+                    line = new Line3D(points[index], points[index + 1]);
+                    list.Add(line);
+                }
+                int length = pattern.Length;
+                index = 0;
+                while (index < list.Count)
+                {
+                    Line3D line3 = list[index] as Line3D;
+                    double num2 = line3.Length;
+                    double num3 = 0.0;
+                    double num4 = 0.0;
+                    while (num4 < num2)
+                    {
+                        for (int i = 0; i < length; i++)
+                        {
+                            num4 += Math.Abs(pattern[i]);
+                            if (pattern[i] >= 0.0)
+                            {
+                                if (num3 == num4)
+                                {
+                                    double num5 = num3 / num2;
+                                    bool flag = IsInRangeList(ranges, num5);
+                                    if (flag)
+                                    {
+                                        Point3D item = line3.GetPoint(num5);
+                                        dots.Add(item);
+                                    }
+                                }
+                                else
+                                {
+                                    double startRatio = num3 / num2;
+                                    double endRatio = num4 / num2;
+                                    bool startInRange = IsInRangeList(ranges, startRatio);
+                                    bool endInRange = IsInRangeList(ranges, endRatio);
+                                    if (startInRange || endInRange)
+                                    {
+                                        Point3D ptd2 = line3.GetPoint(startRatio);
+                                        Point3D ptd3 = line3.GetPoint(endRatio);
+                                        segments.Add(ptd2);
+                                        segments.Add(ptd3);
+                                    }
+                                }
+                                if (num4 >= num2)
+                                {
+                                    break;
+                                }
+                            }
+                            num3 = num4;
+                        }
+                    }
+                    index++;
+                }
+                list.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Dashes each segment separately, restarting the pattern at every vertex. A dash running
+        /// past the segment end is cut at the end.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void GenerateDashedPoints(double[] pattern, Point3DList points, bool closed, Point3DList segments, Point3DList dots, List<double> ranges)
+        {
+            if (pattern == null)
+            {
+                segments.AddRange(points);
+            }
+            else if (pattern.Length <= 0)
+            {
+                segments.AddRange(points);
+            }
+            else
+            {
+                ArrayList list = new ArrayList();
+                int index = 0;
+                Line3D line;
+                for (; index < (points.Count - 1); index++)
+                {
+                    line = new Line3D(points[index], points[index + 1]);
+                    list.Add(line);
+                }
+                if (closed)
+                {
+                    Line3D line2 = new Line3D(points[index], points[0]);
+                    list.Add(line2);
+                }
+                int length = pattern.Length;
+                index = 0;
+                while (index < list.Count)
+                {
+                    Line3D line3 = list[index] as Line3D;
+                    double num2 = line3.Length;
+                    double num3 = 0.0;
+                    double num4 = 0.0;
+                    while (num4 < num2)
+                    {
+                        for (int i = 0; i < length; i++)
+                        {
+                            num4 += Math.Abs(pattern[i]);
+                            if (pattern[i] >= 0.0)
+                            {
+                                if (num4 > line3.Length)
+                                {
+                                    num4 = line3.Length;
+                                }
+                                if (num3 == num4)
+                                {
+                                    Point3D item = line3.GetPoint(num3 / line3.Length);
+                                    dots.Add(item);
+                                }
+                                else
+                                {
+                                    Point3D ptd2 = line3.GetPoint(num3 / line3.Length);
+                                    Point3D ptd3 = line3.GetPoint(num4 / line3.Length);
+                                    segments.Add(ptd2);
+                                    segments.Add(ptd3);
+                                }
+                                if (num4 >= line3.Length)
+                                {
+                                    break;
+                                }
+                            }
+                            num3 = num4;
+                        }
+                    }
+                    index++;
+                }
+                list.Clear();
+                list = null;
+            }
+        }
+
+        /// <summary>
+        /// Dashes each segment separately like GenerateDashedPoints, but first falls back to solid
+        /// lines when a segment would hold more than numberOfLineLimit repeats.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void GeneratePatternLine(double[] d, Point3DList point, bool closed, Point3DList points, Point3DList pts, int numberOfLineLimit)
+        {
+            if (d == null)
+            {
+                points.AddRange(point);
+            }
+            else if (d.Length <= 0)
+            {
+                points.AddRange(point);
+            }
+            else
+            {
+                ArrayList list = new ArrayList();
+                int index = 0;
+                Line3D line;
+                for (; index < (point.Count - 1); index++)
+                {
+                    line = new Line3D(point[index], point[index + 1]);
+                    list.Add(line);
+                }
+                if (closed)
+                {
+                    Line3D line2 = new Line3D(point[index], point[0]);
+                    list.Add(line2);
+                }
+                int length = d.Length;
+                double num3 = 0.0;
+                foreach (double num4 in d)
+                {
+                    double num5 = num4;
+                    num3 += Math.Abs(num5);
+                }
+                index = 0;
+                while (index < list.Count)
+                {
+                    Line3D line3 = list[index] as Line3D;
+                    double num6 = line3.Length / num3;
+                    if (num6 > numberOfLineLimit)
+                    {
+                        for (int i = 0; i < list.Count; i++)
+                        {
+                            Line3D line4 = list[i] as Line3D;
+                            points.Add(line4.Start);
+                            points.Add(line4.End);
+                        }
+                        return;
+                    }
+                    index++;
+                }
+                for (index = 0; index < list.Count; index++)
+                {
+                    Line3D line5 = list[index] as Line3D;
+                    double lineLength = line5.Length;
+                    double num7 = 0.0;
+                    double num8 = 0.0;
+                    while (num8 < lineLength)
+                    {
+                        for (int j = 0; j < length; j++)
+                        {
+                            num8 += Math.Abs(d[j]);
+                            if (d[j] >= 0.0)
+                            {
+                                if (num8 > line5.Length)
+                                {
+                                    num8 = line5.Length;
+                                }
+                                if (num7 == num8)
+                                {
+                                    Point3D ptd = line5.GetPoint(num7 / line5.Length);
+                                    pts.Add(ptd);
+                                }
+                                else
+                                {
+                                    Point3D ptd2 = line5.GetPoint(num7 / line5.Length);
+                                    Point3D ptd3 = line5.GetPoint(num8 / line5.Length);
+                                    points.Add(ptd2);
+                                    points.Add(ptd3);
+                                }
+                                if (num8 >= line5.Length)
+                                {
+                                    break;
+                                }
+                            }
+                            num7 = num8;
+                        }
+                    }
+                }
+                list.Clear();
+                list = null;
+            }
+        }
+
+        /// <summary>
+        /// Quad around the segment from start to end, in the order start-left, start-right,
+        /// end-right, end-left, so the four points trace its outline. A width of 0 or less
+        /// collapses that end to the centre point and yields a triangle.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static Point3D[] BuildTaperedQuad(Point3D start, Point3D end, double startWidth, double endWidth, double z)
+        {
+            Line2D tD = new Line2D(new Point2D(start.x, start.y), new Point2D(end.x, end.y));
+            Point2D[] tDdArray = new Point2D[4];
+            Point3D[] ptdArray = null;
+            if (startWidth > 0.0)
+            {
+                tDdArray[0] = tD.PerpendicularPoint(startWidth, true) + tD.Start;
+                tDdArray[1] = tD.PerpendicularPoint(startWidth, false) + tD.Start;
+            }
+            else
+            {
+                tDdArray[0] = new Point2D(start.x, start.y);
+                tDdArray[1] = new Point2D(start.x, start.y);
+            }
+            if (endWidth > 0.0)
+            {
+                tDdArray[2] = tD.PerpendicularPoint(endWidth, false) + tD.End;
+                tDdArray[3] = tD.PerpendicularPoint(endWidth, true) + tD.End;
+            }
+            else
+            {
+                tDdArray[2] = new Point2D(end.x, end.y);
+                tDdArray[3] = new Point2D(end.x, end.y);
+            }
+            ptdArray = new Point3D[4];
+            for (int i = 0; i < 4; i++)
+            {
+                ptdArray[i] = new Point3D(tDdArray[i].x, tDdArray[i].y, z);
+            }
+            return ptdArray;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void FilterSegmentsByRangeArray(double[] pattern, Point3D[] points, Point3DList segments, Point3DList dots, double[] ranges)
+        {
+            if (pattern.Length <= 0)
+            {
+                segments.AddRange(points);
+            }
+            else
+            {
+                ArrayList list = new ArrayList();
+                int index = 0;
+                Line3D line;
+                for (; index < (points.Length - 1); index++)
+                {
+                    line = new Line3D(points[index], points[index + 1]);
+                    list.Add(line);
+                }
+                int length = pattern.Length;
+                index = 0;
+                while (index < list.Count)
+                {
+                    Line3D line3 = list[index] as Line3D;
+                    double num2 = line3.Length;
+                    double num3 = 0.0;
+                    double num4 = 0.0;
+                    while (num4 < num2)
+                    {
+                        for (int i = 0; i < length; i++)
+                        {
+                            num4 += Math.Abs(pattern[i]);
+                            if (pattern[i] >= 0.0)
+                            {
+                                if (num3 == num4)
+                                {
+                                    double num5 = num3 / num2;
+                                    bool flag = IsInRangeArray(ranges, num3);
+                                    if (flag)
+                                    {
+                                        Point3D item = line3.GetPoint(num5);
+                                        dots.Add(item);
+                                    }
+                                }
+                                else
+                                {
+                                    double startRatio = num3 / num2;
+                                    double endRatio = num4 / num2;
+                                    bool flag = IsInRangeArray(ranges, startRatio);
+                                    bool w = IsInRangeArray(ranges, endRatio);
+                                    if (flag || w)
+                                    {
+                                        Point3D ptd2 = line3.GetPoint(startRatio);
+                                        Point3D ptd3 = line3.GetPoint(endRatio);
+                                        segments.Add(ptd2);
+                                        segments.Add(ptd3);
+                                    }
+                                }
+                                if (num4 >= num2)
+                                {
+                                    break;
+                                }
+                            }
+                            num3 = num4;
+                        }
+                    }
+                    index++;
+                }
+                list.Clear();
+                list = null;
+            }
+        }
+
+        /// <summary>
+        /// True when value lies strictly inside any (ranges[i], ranges[i+1]) pair. Interval ends
+        /// are excluded, and a trailing unpaired entry is ignored.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool IsInRangeArray(double[] ranges, double value)
+        {
+            int length = ranges.Length;
+            for (int i = 0; i < length - 1; i += 2)
+            {
+                if ((value > ranges[i]) && (value < ranges[i + 1]))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool IsInRangeList(List<double> ranges, double value)
+        {
+            int count = ranges.Count;
+            for (int i = 0; i < count - 1; i += 2)
+            {
+                if ((value > ranges[i]) && (value < ranges[i + 1]))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Dashes each segment separately, with the pattern restarted at every vertex. It has no
+        /// repeat limit and does not cut the last dash at the segment end.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void GenerateSegmentsWithGaps(double[] pattern, Point3D[] points, bool closed, Point3DList segments, Point3DList dots)
+        {
+            if (pattern.Length <= 0)
+            {
+                segments.AddRange(points);
+            }
+            else
+            {
+                ArrayList list = new ArrayList();
+                int index = 0;
+                while (index < (points.Length - 1))
+                {
+                    Line3D item = new Line3D(points[index], points[index + 1]);
+                    list.Add(item);
+                    index++;
+                }
+                if (closed)
+                {
+                    Line3D line2 = new Line3D(points[index], points[0]);
+                    list.Add(line2);
+                }
+                for (index = 0; index < list.Count; index++)
+                {
+                    Line3D line3 = list[index] as Line3D;
+                    double num2 = 0.0;
+                    double num3 = 0.0;
+                    while (num3 < line3.Length)
+                    {
+                        for (int i = 0; i < pattern.Length; i++)
+                        {
+                            num3 += Math.Abs(pattern[i]);
+                            if (pattern[i] >= 0.0)
+                            {
+                                if (num2 == num3)
+                                {
+                                    Point3D ptd = line3.GetPoint(num2 / line3.Length);
+                                    dots.Add(ptd);
+                                }
+                                else
+                                {
+                                    Point3D ptd2 = line3.GetPoint(num2 / line3.Length);
+                                    Point3D ptd3 = line3.GetPoint(num3 / line3.Length);
+                                    segments.Add(ptd2);
+                                    segments.Add(ptd3);
+                                }
+                                if (num3 >= line3.Length)
+                                {
+                                    break;
+                                }
+                            }
+                            num2 = num3;
+                        }
+                    }
+                }
+
+                list.Clear();
+            }
+        }
+
+        /// <summary>
+        /// True only for a strictly positive dot product, which means the angle is under 90
+        /// degrees.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool IsSameDirection(Point3D vector1, Point3D vector2)
+        {
+            double num = Dot(vector1, vector2);
+            if (num > 0.0)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void AddCircleIntersections(Point3D p0, Point3D p1, Point3D center, double radius, bool checkSegment, Point3DList points)
+        {
+            LineCircleIntersection(p0, p1, points, checkSegment, center, radius);
+        }
+
+        /// <summary>
+        /// Adds where the line p0..p1 meets the sphere of radius rad around ctr, which is a circle
+        /// for points in a plane through ctr. With CheckSegment only hits on the segment are kept.
+        /// A tangent line adds the same point twice.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool LineCircleIntersection(Point3D p0, Point3D p1, Point3DList pList, bool CheckSegment, Point3D ctr, double rad)
+        {
+            double num = 0.0;
+            double num2 = 0.0;
+            bool flag = RaySphere(p0, p1, ctr, rad, ref num, ref num2);
+            if (!flag)
+            {
+                return false;
+            }
+            Line3D line = new Line3D(p0, p1);
+            if (CheckSegment)
+            {
+                if ((num >= 0.0) && (num <= 1.0))
+                {
+                    pList.Add(line.GetPoint(num));
+                }
+                if ((num2 >= 0.0) && (num2 <= 1.0))
+                {
+                    pList.Add(line.GetPoint(num2));
+                }
+            }
+            else
+            {
+                pList.Add(line.GetPoint(num));
+                pList.Add(line.GetPoint(num2));
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Array form. count is added to, not reset, when CheckSegment is set, so it must start at
+        /// 0, and pList needs room for two points.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool LineCircleIntersection(Point3D p0, Point3D p1, Point3D[] pList, bool CheckSegment, Point3D ctr, double rad, ref int count)
+        {
+            double num = 0.0;
+            double num2 = 0.0;
+            bool flag = RaySphere(p0, p1, ctr, rad, ref num, ref num2);
+            if (!flag)
+            {
+                return false;
+            }
+            Point3D ptd = p1 - p0;
+            if (CheckSegment)
+            {
+                if ((num >= 0.0) && (num <= 1.0))
+                {
+                    count++;
+                    pList[0] = new Point3D(p0 + (ptd * num));
+                }
+                if ((num2 >= 0.0) && (num2 <= 1.0))
+                {
+                    count++;
+                    pList[count - 1] = new Point3D(p0 + (ptd * num2));
+                }
+            }
+            else
+            {
+                count = 2;
+                pList[0] = new Point3D(p0 + (ptd * num));
+                pList[1] = new Point3D(p0 + (ptd * num2));
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Intersects circle 0 with circle 1 and circle 0 with circle 2, and returns the point of
+        /// the first pair that also appears in the second pair. If neither matches, the second
+        /// point of the first pair is returned.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool CircleCircleCommonPoint(double x0, double y0, double r0, double x1, double y1, double r1, double x2, double y2, double r2, ref Point2D point)
+        {
+            double num = 0.0;
+            double num2 = 0.0;
+            double num3 = 0.0;
+            double num4 = 0.0;
+            if (circle_circle_intersection(x0, y0, r0, x1, y1, r1, ref num, ref num2, ref num3, ref num4) == 1)
+            {
+                double num5 = 0.0;
+                double num6 = 0.0;
+                double num7 = 0.0;
+                double num8 = 0.0;
+                if (circle_circle_intersection(x0, y0, r0, x2, y2, r2, ref num5, ref num6, ref num7, ref num8) == 1)
+                {
+                    Point2D tDd = new Point2D(num, num2);
+                    Point2D tDd2 = new Point2D(num3, num4);
+                    Point2D tDd3 = new Point2D(num5, num6);
+                    Point2D tDd4 = new Point2D(num7, num8);
+                    if (tDd.Equal(tDd3))
+                    {
+                        point = tDd;
+                    }
+                    else if (tDd.Equal(tDd4))
+                    {
+                        point = tDd;
+                    }
+                    else
+                    {
+                        point = tDd2;
+                    }
+                    return true;
+                }
+                return false;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Returns 1 and the two meeting points, which coincide when the circles touch. It returns
+        /// 0 when the circles are apart or one lies inside the other. Centres (0,0) and (8,0) with
+        /// radii 5 and 5 give a = 4, h = 3, and points (4,3) and (4,-3).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static int circle_circle_intersection(double x0, double y0, double r0, double x1, double y1, double r1, ref double xi, ref double yi, ref double xi_prime, ref double yi_prime)
+        {
+            double num5;
+            double num = x1 - x0;
+            double num2 = y1 - y0;
+            double z = Math.Sqrt((num2 * num2) + (num * num));
+            if (z > (r0 + r1))
+            {
+                return 0;
+            }
+            if (z < Math.Abs((double) (r0 - r1)))
+            {
+                return 0;
+            }
+            // Distance from centre 0 along the line of centres to the chord joining the two
+            // points.
+            double num4 = (((r0 * r0) - (r1 * r1)) + (z * z)) / (2.0 * z);
+            double num6 = Math.Sqrt((r0 * r0) - (num4 * num4));
+            double num7 = -num2 * (num6 / z);
+            double num8 = num * (num6 / z);
+            num5 = x0 + ((num * num4) / z);
+            xi = num5 + num7;
+            xi_prime = num5 - num7;
+            num5 = y0 + ((num2 * num4) / z);
+            yi = num5 + num8;
+            yi_prime = num5 - num8;
+            return 1;
+        }
+
+        /// <summary>
+        /// Solves |p1 + mu*(p2 - p1) - sc| = r for mu. mu1 is never below mu2. Values 0 and 1 are
+        /// the segment ends.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool RaySphere(Point3D p1, Point3D p2, Point3D sc, double r, ref double mu1, ref double mu2)
+        {
+            double num;
+            double num2;
+            double num3;
+            double num4;
+            Point3D dir = new Point3D(p2.x - p1.x, p2.y - p1.y, p2.z - p1.z);
+            num = ((dir.x * dir.x) + (dir.y * dir.y)) + (dir.z * dir.z);
+            num2 = 2.0 * (((dir.x * (p1.x - sc.x)) + (dir.y * (p1.y - sc.y))) + (dir.z * (p1.z - sc.z)));
+            num3 = (((((((sc.x * sc.x) + (sc.y * sc.y)) + (sc.z * sc.z)) + (p1.x * p1.x)) + (p1.y * p1.y)) + (p1.z * p1.z)) - (2.0 * (((sc.x * p1.x) + (sc.y * p1.y)) + (sc.z * p1.z)))) - (r * r);
+            num4 = (num2 * num2) - ((4.0 * num) * num3);
+            // A segment shorter than about 0.0316, whose squared length is under 0.001, is treated
+            // as degenerate. A negative discriminant means the line misses the sphere.
+            if ((Math.Abs(num) < 0.001) || (num4 < 0.0))
+            {
+                mu1 = 0.0;
+                mu2 = 0.0;
+                return false;
+            }
+            mu1 = (-num2 + Math.Sqrt(num4)) / (2.0 * num);
+            mu2 = (-num2 - Math.Sqrt(num4)) / (2.0 * num);
+            return true;
+        }
+
+        /// <summary>
+        /// XY-only form of RaySphere. It intersects with a circle and ignores Z.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool RaySphereSolve(Point3D p1, Point3D p2, Point3D center, double radius, ref double mu1, ref double mu2)
+        {
+            double num;
+            double num2;
+            double num3;
+            double num4;
+            Point3D ptd = new Point3D(0.0, 0.0, 0.0);
+            ptd.X = p2.X - p1.X;
+            ptd.Y = p2.Y - p1.Y;
+            num = (ptd.X * ptd.X) + (ptd.Y * ptd.Y);
+            num2 = 2.0 * ((ptd.X * (p1.X - center.X)) + (ptd.Y * (p1.Y - center.Y)));
+            num3 = (center.X * center.X) + (center.Y * center.Y);
+            num3 += (p1.X * p1.X) + (p1.Y * p1.Y);
+            num3 -= 2.0 * ((center.X * p1.X) + (center.Y * p1.Y));
+            num3 -= radius * radius;
+            num4 = (num2 * num2) - ((4.0 * num) * num3);
+            if ((Math.Abs(num) < 0.001) || (num4 < 0.0))
+            {
+                mu1 = 0.0;
+                mu2 = 0.0;
+                return false;
+            }
+            mu1 = (-num2 + Math.Sqrt(num4)) / (2.0 * num);
+            mu2 = (-num2 - Math.Sqrt(num4)) / (2.0 * num);
+            return true;
+        }
+
+        /// <summary>
+        /// Point where line crosses the plane of the first three points. Unless noBoundary is set,
+        /// the ends must lie strictly on opposite sides. Hits within tol of either end, in
+        /// parameter units, are rejected.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool LinePlaneIntersection(Point3D[] plane, Line3D line, ref Point3D intersection, bool noBoundary, double tol)
+        {
+            Point3D N = new Point3D(0.0, 0.0, 0.0);
+            double num = 0.0;
+            Point3D[] pointdArray = new Point3D[2];
+            pointdArray[0] = line.Start;
+            pointdArray[1] = line.End;
+            bool flag = AreEndpointsOnOppositeSidesWithNormal(plane, pointdArray, ref N, ref num);
+            if (!noBoundary && !flag)
+            {
+                return false;
+            }
+            intersection = LinePlaneIntersectionPoint(N, pointdArray, num);
+            double iPos = line.GetIpos(intersection);
+            if ((Math.Abs(iPos) < tol) || (Math.Abs((double) (iPos - 1.0)) < tol))
+            {
+                return false;
+            }
+            if ((iPos > 0.0) && (iPos < 1.0))
+            {
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// D of the plane equation N.P + D = 0, so that N.P + D gives the signed distance when N is
+        /// unit length.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static double PlaneOffset(Point3D normal, Point3D point)
+        {
+            double num = 0.0;
+            num = -((((normal.X * point.X) + (normal.Y * point.Y)) + (normal.Z * point.Z)));
+            return num;
+        }
+
+        /// <summary>
+        /// Point where the line through line[0] and line[1] meets the plane N.P + offset = 0. A
+        /// line exactly parallel to the plane returns line[0].
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Point3D LinePlaneIntersectionPoint(Point3D normal, Point3D[] line, double offset)
+        {
+            Point3D ptd = new Point3D(0.0, 0.0, 0.0);
+            Point3D ptd2 = new Point3D(0.0, 0.0, 0.0);
+            double num = 0.0, num2 = 0.0, num3 = 0.0;
+            ptd2 = Vector(line[1], line[0]);
+            ptd2.Normalize();
+            num = -((((normal.X * line[0].X) + (normal.Y * line[0].Y)) + (normal.Z * line[0].Z)) + offset);
+            num2 = Dot(normal, ptd2);
+            if (num2 == 0.0)
+            {
+                return line[0];
+            }
+            num3 = num / num2;
+            ptd.X = line[0].X + (ptd2.X * num3);
+            ptd.Y = line[0].Y + (ptd2.Y * num3);
+            ptd.Z = line[0].Z + (ptd2.Z * num3);
+            return ptd;
+        }
+
+        /// <summary>
+        /// Fraction of the way from start to end at which value lies. It returns the sentinel 100
+        /// when the span is below gPointDis, meaning a vertical edge.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static double SafeRatio(double value, double start, double end)
+        {
+            double num = (double) gPointDis;
+            if (Math.Abs((double) (end - start)) < num)
+            {
+                return 100;
+            }
+            return ((value - start) / (end - start));
+        }
+
+        /// <summary>
+        /// Double form of the sweep test with a tolerance of 1E-08 degree. Angles use only X and Y.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int ClassifyDirection3D(Point3D from, Point3D to, Point3D direction)
+        {
+            double num = 1E-08;
+            double angle = FindAngle(from);
+            double num3 = FindAngle(to);
+            double num4 = FindAngle(direction);
+            if (Math.Abs(num3) < num)
+            {
+                num3 += 360.0;
+            }
+            if (num3 < angle)
+            {
+                num3 += 360.0;
+            }
+            if (num4 < (angle - 0.001))
+            {
+                num4 += 360.0;
+            }
+            if ((Math.Abs((double) (num4 - angle)) < num) || (Math.Abs((double) (num4 - num3)) < num))
+            {
+                return 2;
+            }
+            if ((num4 < num3) && (num4 > angle))
+            {
+                return 1;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Parameters ua and ub of the crossing of line a with line b, with a's span dx and dy
+        /// supplied by the caller. Below 1E-07 in X, ua is taken from Y. No range check is made.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SolveLinearPair2D(Point2D a0, Point2D a1, Point3D b0, Point3D b1, out double ua, out double ub, double dx, double dy)
+        {
+            ub = ((((b0.y - a0.y) * dx) - ((b0.x - a0.x) * dy)) / (((b1.x - b0.x) * dy) - ((b1.y - b0.y) * dx)));
+            if (Math.Abs(dx) <= 1E-07)
+            {
+                double num = ((b1.y - b0.y) * ub) + b0.y;
+                ua = (num - a0.y) / dy;
+            }
+            else
+            {
+                double num2 = ((b1.x - b0.x) * ub) + b0.x;
+                ua = (num2 - a0.x) / dx;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SolveLinearPair3D(Point3D a0, Point3D a1, Point3D b0, Point3D b1, out double ua, out double ub, double dx, double dy)
+        {
+            ub = ((((b0.y - a0.y) * dx) - ((b0.x - a0.x) * dy)) / (((b1.x - b0.x) * dy) - ((b1.y - b0.y) * dx)));
+            if (Math.Abs(dx) <= 1E-07)
+            {
+                double num = ((b1.y - b0.y) * ub) + b0.y;
+                ua = (num - a0.y) / dy;
+            }
+            else
+            {
+                double num2 = ((b1.x - b0.x) * ub) + b0.x;
+                ua = (num2 - a0.x) / dx;
+            }
+        }
+
+        /// <summary>
+        /// Parameters of the crossing of two segments, in X and Y. It is true only when both lie in
+        /// [0, 1].
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool SegmentIntersectionParameters(Point3D a0, Point3D a1, Point3D b0, Point3D b1, out double ua, out double ub)
+        {
+            ub = ((((b0.y - a0.y) * (a1.x - a0.x)) - ((b0.x - a0.x) * (a1.y - a0.y))) / (((b1.x - b0.x) * (a1.y - a0.y)) - ((b1.y - b0.y) * (a1.x - a0.x))));
+            if ((ub < 0.0) || (ub > 1.0))
+            {
+                ua = 0.0;
+                return false;
+            }
+            double num = ((b1.x - b0.x) * ub) + b0.x;
+            double num2 = ((b1.y - b0.y) * ub) + b0.y;
+            if (Math.Abs((double) (a1.x - a0.x)) < 0.1)
+            {
+                ua = (num2 - a0.y) / (a1.y - a0.y);
+            }
+            else
+            {
+                ua = (num - a0.x) / (a1.x - a0.x);
+            }
+            if ((ua < 0.0) || (ua > 1.0))
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Double form of the scanline crossing collector with a tolerance of 1E-10 in ratio and
+        /// position.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void CollectScanlineCrossing3D(Point3DList crossings, ref int state, Point3D point, Point3D prev, Point3D start, Point3D end, Point3D next, Point3D direction)
+        {
+            double num = 1E-10;
+            double a = SafeRatio(point.X, start.X, end.X);
+            // The crossing lies strictly inside the edge. A crossing at the end vertex is left for
+            // the next edge.
+            if ((a > (0.0 + num)) && (a < (1.0 - num)))
+            {
+                Line2D tD = new Line2D(start, end);
+                tD.MapPointToLine(point);
+                Point2D tDd2 = tD.GetPoint(a);
+                crossings.Add(new Point3D(tDd2));
+            }
+            else if ((a > -num) && (a < num))
+            {
+                Point3D tEx = Vector(prev, start);
+                Point3D tEx2 = Vector(end, start);
+                int num2 = ClassifyDirection3D(tEx, tEx2, direction);
+                Point3D tEx3 = new Point3D(0, 0, 0);
+                tEx3 = direction.InverseVec();
+                int num3 = ClassifyDirection3D(tEx, tEx2, tEx3);
+                if ((num2 == 2) || (num3 == 2))
+                {
+                    return;
+                }
+                if (num2 == 1)
+                {
+                    crossings.Add(start);
+                }
+                if (num3 == 1)
+                {
+                    crossings.Add(start);
+                }
+            }
+            else if ((a == 100) && (Math.Abs((double) (start.X - point.X)) < num))
+            {
+                double num9;
+                double num10;
+                if (start.Y > end.Y)
+                {
+                    num9 = start.Y;
+                    num10 = end.Y;
+                }
+                else
+                {
+                    num9 = end.Y;
+                    num10 = start.Y;
+                }
+                if ((point.Y > (num10 + num)) && (point.Y < (num9 - num)))
+                {
+                    state = -100;
+                    return;
+                }
+                Point3D tEx4 = Vector(prev, start);
+                Point3D tEx5 = Vector(end, start);
+                int num12 = ClassifyDirection3D(tEx4, tEx5, direction);
+                Point3D tEx6 = new Point3D(0, 0, 0);
+                tEx6 = direction.InverseVec();
+                int num13 = ClassifyDirection3D(tEx4, tEx5, tEx6);
+                if ((num12 == 1) || (num13 == 1))
+                {
+                    crossings.Add(start);
+                }
+                crossings.Add(start);
+                crossings.Add(end);
+                tEx4 = Vector(start, end);
+                tEx5 = Vector(next, end);
+                num12 = ClassifyDirection3D(tEx4, tEx5, direction);
+                tEx6 = direction.InverseVec();
+                num13 = ClassifyDirection3D(tEx4, tEx5, tEx6);
+                if ((num12 == 1) || (num13 == 1))
+                {
+                    crossings.Add(end);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Meets the line through p0 and p1 with the axis-aligned ellipse x*x/(a*a) + y*y/(b*b) = 1
+        /// centred on the origin.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool LineEllipseIntersection(Point3D p0, Point3D p1, double radiusX, double radiusY, Point3DList points)
+        {
+            double num = (p1.y - p0.y) / (p1.x - p0.x);
+            // A vertical line has infinite slope and is solved directly at x = p1.x. |x| <=
+            // radiusX gives two points, equal when the line is tangent.
+            if (double.IsInfinity(num))
+            {
+                if ((p1.x > radiusX) || (p1.x < -radiusX))
+                {
+                    return false;
+                }
+                double num2 = Math.Pow((1.0 - ((p1.x * p1.x) / (radiusX * radiusX))) * (radiusY * radiusY), 0.5);
+                points.Add(new Point3D(p1.x, num2, 0.0));
+                points.Add(new Point3D(p1.x, -num2, 0.0));
+                return true;
+            }
+            double num3 = radiusX;
+            double num4 = radiusY;
+            // Substituting y = m*x + c gives (b*b + m*m*a*a)x*x + 2*m*c*a*a*x + a*a*c*c - a*a*b*b
+            // = 0, and these are its coefficients.
+            double num5 = p1.y - (num * p1.x);
+            double num6 = (num4 * num4) + ((num * num) * (num3 * num3));
+            double num7 = ((2.0 * num) * num5) * (num3 * num3);
+            double num8 = ((num3 * num3) * (num5 * num5)) - ((num3 * num3) * (num4 * num4));
+            double num9 = (num7 * num7) - ((4.0 * num6) * num8);
+            if (num9 < 0.0)
+            {
+                return false;
+            }
+            if (num9 == 0.0)
+            {
+                Point3D item = new Point3D(num7, 0.0, 0.0);
+                item.y = (num * item.x) + num5;
+                points.Add(item);
+                return true;
+            }
+            Point3D ptd2 = new Point3D(0.0, 0.0, 0.0);
+            Point3D ptd3 = new Point3D(0.0, 0.0, 0.0);
+            ptd2.x = (-num7 + Math.Pow(num9, 0.5)) / (2.0 * num6);
+            ptd3.x = (-num7 - Math.Pow(num9, 0.5)) / (2.0 * num6);
+            ptd2.y = (num * ptd2.x) + num5;
+            ptd3.y = (num * ptd3.x) + num5;
+            points.Add(ptd2);
+            points.Add(ptd3);
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static sdMath()
+        {
+            // Validation runs before the tolerances are set. If it throws, the type cannot be
+            // used.
+            LicenseManager.Validate(typeof(sdMath));
+            gPlaneDistTol = 0.00000001m;
+            gPointDis = 0.0000000001m;
+        }
+    }
+}

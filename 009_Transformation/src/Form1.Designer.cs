@@ -1,0 +1,43 @@
+namespace Transformation
+{
+    partial class Form1
+    {
+        private norvoTia.Professional.norvoTiaCtrl norvoTiaCtrl1;
+
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.norvoTiaCtrl1 = new norvoTia.Professional.norvoTiaCtrl();
+            this.SuspendLayout();
+            // 
+            // norvoTiaCtrl1
+            // 
+            this.norvoTiaCtrl1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.norvoTiaCtrl1.Location = new System.Drawing.Point(0, 0);
+            this.norvoTiaCtrl1.Name = "norvoTiaCtrl1";
+            this.norvoTiaCtrl1.Size = new System.Drawing.Size(599, 481);
+            this.norvoTiaCtrl1.TabIndex = 0;
+            // 
+            // Form1
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(599, 481);
+            this.Controls.Add(this.norvoTiaCtrl1);
+            this.Name = "Form1";
+            this.Text = "Form1";
+            this.Load += new System.EventHandler(this.Form1_Load);
+            this.ResumeLayout(false);
+        }
+    }
+}
