@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using norvoTia.sdGeometry;
-using norvoTia.WinDocking;
 using norvoTia.Time;
-using norvoTia.sdFile;
-using norvoTia.Base;
 using System.Threading;
 
 namespace ImageMapper

@@ -1,5 +1,4 @@
 using norvoTia.External.Rendering;
-using norvoTia.Foundation;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.sdGeometry;
@@ -12,7 +11,6 @@ using Licensing3;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using hNjfMCYdvLxCklyGrsy;
 using CircleCommandTools;
 
 namespace AlignedDimension

@@ -1,9 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Forms;
-using norvoTia.External.Action;
-using norvoTia.sdCollection;
 using norvoTia.sdGeometry;
-using norvoTia.OpenGLSupport;
 using norvoTia.Main;
 using norvoTia.Constants;
 using norvoTia.External.Rendering;

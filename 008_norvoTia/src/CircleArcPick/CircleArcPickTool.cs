@@ -1,5 +1,4 @@
 using norvoTia.External.Rendering;
-using norvoTia.Foundation;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.Tools;

@@ -6,12 +6,8 @@ using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.Tools;
 using norvoTia.Visual;
-using norvoTia.Foundation;
-using norvoTia.Foundation.Enum;
 using norvoTia.External;
 using norvoTia.External.Rendering;
-using norvoTia.External.Define;
-using hNjfMCYdvLxCklyGrsy;
 
 namespace CircleCommandTools
 {

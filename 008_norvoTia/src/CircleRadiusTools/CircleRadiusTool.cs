@@ -8,14 +8,8 @@ using norvoTia.Main;
 using norvoTia.Tools;
 using norvoTia.Utility;
 using norvoTia.Visual;
-using norvoTia.Foundation;
-using norvoTia.Foundation.Enum;
 using norvoTia.External;
-using norvoTia.External.Utility;
 using norvoTia.External.Rendering;
-using norvoTia.External.Define;
-using norvoTia.External.Object;
-using norvoTia.External.Visual;
 
 namespace CircleRadiusTools
 {

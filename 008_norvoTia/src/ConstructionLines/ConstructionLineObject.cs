@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using norvoTia.Constants;
 using norvoTia.External;
 using norvoTia.External.External;
-using norvoTia.Interact;
 using norvoTia.sdGeometry;
 using Licensing3;
 

@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using norvoTia.External.Rendering;
-using norvoTia.Foundation;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.Objects.Solid;

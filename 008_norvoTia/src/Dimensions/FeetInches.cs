@@ -1,11 +1,7 @@
 using System.ComponentModel;
-using norvoTia.Interfaces.Proprietary.Serialization;
 using norvoTia.Professional.Misc;
-using norvoTia.Core;
 using norvoTia.Constants;
-using norvoTia.SolidworksIntegration;
 using System.Windows.Forms;
-using norvoTia.Constants.Core;
 using System.Runtime.CompilerServices;
 using Licensing3;
 namespace Dimensions

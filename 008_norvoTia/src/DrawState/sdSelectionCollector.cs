@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Collections.Generic;
 
-using norvoTia.Foundation;
 using norvoTia.Objects;
-using norvoTia.Forms;
 using norvoTia.Tools;
 using norvoTia.Main;
 using norvoTia.External.Rendering;

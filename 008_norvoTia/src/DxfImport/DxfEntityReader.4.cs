@@ -1,9 +1,7 @@
 using norvoTia;
 using norvoTia.Constants;
-using norvoTia.IO;
 using norvoTia.Objects;
 using norvoTia.sdGeometry;
-using norvoTia.Undo;
 using System;
 using System.Collections.Generic;
 using System.IO;

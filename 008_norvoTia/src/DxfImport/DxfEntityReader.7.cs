@@ -5,7 +5,6 @@ using norvoTia.Objects;
 using norvoTia.SymbolTable;
 using norvoTia.Constants;
 using DxfEntityStore;
-using K53AKhJ9qhWct2ATfs5;
 using VWT8dfFo0FgqyRI6Im1;
 
 namespace DxfImport

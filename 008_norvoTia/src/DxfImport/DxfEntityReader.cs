@@ -9,7 +9,6 @@ using DxfEntityStore;
 using Licensing3;
 using VWT8dfFo0FgqyRI6Im1;
 using Resources;
-using DxfBlocks;
 
 namespace DxfImport
 {

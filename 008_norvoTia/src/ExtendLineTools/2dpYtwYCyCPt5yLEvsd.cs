@@ -13,7 +13,6 @@ using System.Runtime.CompilerServices;
 using MoveObjectUndo;
 using TrimTools;
 using App.Transforms;
-using z20Nviv2Xci0xstOG1I;
 namespace ExtendLineTools
 {
     [LicenseProvider(typeof(Licensing3.LicenseKeyProvider))]

@@ -5,10 +5,8 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using norvoTia.Constants;
 using norvoTia.External.Rendering;
-using norvoTia.Foundation;
 using norvoTia.sdGeometry;
 using TextFormatting;
-using WX6Ru69Jq8Fmt6xb2pJ;
 
 namespace FontGlyphs {
   [LicenseProvider(typeof( Licensing3.LicenseKeyProvider ))]

@@ -1,4 +1,3 @@
-using norvoTia.Misc;
 using norvoTia.Constants;
 using norvoTia.Objects;
 using norvoTia.SymbolTable;

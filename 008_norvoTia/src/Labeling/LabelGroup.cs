@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Design;
 using Microsoft.Win32;
 using System.Windows.Forms;
-using norvoTia.Foundation;
 namespace Labeling {
     [System.ComponentModel.LicenseProviderAttribute(typeof(Licensing3.LicenseKeyProvider))]
     internal class LabelGroup {

@@ -1,5 +1,3 @@
-using norvoTia.Objects.Connectors;
-using norvoTia.Foundation;
 using norvoTia.SymbolTable;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ namespace Pens {
     using System.Drawing;
     using System.IO;
     using norvoTia.Constants;
-    using norvoTia.Auxiliary;
     using norvoTia.Professional.Misc;
     using norvoTia.sdGeometry;
     using Licensing3;

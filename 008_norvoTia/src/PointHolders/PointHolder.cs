@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 
 
-using norvoTia.Foundation;
 using norvoTia.External.External;
 using norvoTia.External.Rendering;
 using norvoTia.Objects;

@@ -8,13 +8,11 @@ using System.Drawing;
 using System.Numerics;
 using Color = System.Drawing.Color;
 
-using norvoTia.Attribute;
 using norvoTia.External;
 using norvoTia.External.Rendering;
 using norvoTia.MeshIndex;
 using norvoTia.Objects;
 using norvoTia.sdGeometry;
-using norvoTia.vlProperty;
 using Licensing3;
 using DrawState;
 

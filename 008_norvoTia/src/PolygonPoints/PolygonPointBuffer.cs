@@ -4,8 +4,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using norvoTia.Objects;
 using norvoTia.sdGeometry;
-using norvoTia.Foundation;
-using norvoTia.Runtime;
 using norvoTia.Utility;
 
 using norvoTia.SymbolTable;

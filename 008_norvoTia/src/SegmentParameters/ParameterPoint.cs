@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using System.Numerics;
 using Mathematics.RationalNumbers;
-using norvoTia.Foundation;
 using norvoTia.Utility;
 using norvoTia.Objects.Solid;
 using norvoTia.sdGeometry;

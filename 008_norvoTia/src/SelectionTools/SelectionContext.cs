@@ -5,7 +5,6 @@ using System.Drawing.Printing;
 using norvoTia.sdGeometry;
 using norvoTia.Utility;
 using norvoTia.External;
-using norvoTia.Operations;
 using norvoTia.Main;
 
 

@@ -3,10 +3,8 @@ using System.Windows.Forms;
 using System.Drawing.Imaging;
 using System.ComponentModel;
 
-using norvoTia.Foundation;
 using norvoTia.Objects;
 
-using norvoTia.External.Configuration;
 
 namespace Strings {
     [LicenseProvider(typeof(Licensing3.LicenseKeyProvider))]

@@ -8,8 +8,6 @@ using norvoTia.sdGeometry;
 using norvoTia.External;
 using norvoTia.External.Rendering;
 
-using norvoTia.Foundation;
-using norvoTia.Runtime;
 using norvoTia.Utility;
 using norvoTia.SymbolTable;
 

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using Microsoft.Win32.SafeHandles;
 
-using norvoTia.Foundation;
 using norvoTia.External.Rendering;
 using norvoTia.Objects;
 

@@ -8,11 +8,7 @@ using norvoTia.Objects;
 using norvoTia.Interface;
 using norvoTia.sdGeometry;
 using norvoTia;
-using norvoTia.Var;
 using norvoTia.SymbolTable;
-using norvoTia.Base;
-using norvoTia.Property;
-using norvoTia.Declarations;
 
 namespace VertexEdit
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Numerics;
 using Mathematics.RationalNumbers;
-using norvoTia.Foundation;
 using norvoTia.Utility;
 using norvoTia.Objects.Solid;
 using norvoTia.sdGeometry;

@@ -6,7 +6,6 @@ using System.CodeDom.Compiler;
 using System.Windows.Forms;
 using System.Resources;
 using norvoTia.Main;
-using norvoTia.Declarations;
 using ViewState;
 using System.Collections.Generic;
 

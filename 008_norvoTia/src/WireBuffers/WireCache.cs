@@ -1,4 +1,3 @@
-using norvoTia.Attributes;
 using norvoTia.Main;
 using norvoTia.Utility;
 using norvoTia.sdGeometry;

@@ -10,7 +10,6 @@ global using System.Resources;
 global using System.Windows.Forms;
 global using System.Threading;
 global using System.Linq;
-global using norvoTia.Foundation;
 using Resources;
 using System.Numerics;
 using System.Diagnostics.CodeAnalysis;

@@ -6,13 +6,9 @@ using norvoTia.MeshIndex;
 using norvoTia.sdGeometry;
 using norvoTia.SymbolTable;
 using norvoTia.SymbolTable.Collections;
-using norvoTia.SymbolTable.Injects;
-using norvoTia.SymbolTable.Models;
-using norvoTia.SymbolTable.v2;
 using norvoTia.Main;
 using norvoTia.Objects.Solid;
 using OpenGl;
-using norvoTia.Foundation.Lib;
 using System.Runtime.CompilerServices;
 
 namespace norvoTia.RenderEngine

@@ -2,7 +2,6 @@
 
 using norvoTia.External.Rendering;
 using System;
-using OpenTK;
 using OpenGl;
 using norvoTia.sdGeometry;
 using System.Runtime.InteropServices;

@@ -4,11 +4,7 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using norvoTia.Main;
 using norvoTia.RenderEngine;
-using norvoTia.Geometry;
-using norvoTia.Geometry.Meshes;
 using norvoTia.Utility;
-using norvoTia.RenderEngine.Commands;
-using OpenTK.Graphics.OpenGL;
 using norvoTia.Professional;
 using norvoTia.Diagnostics;
 

@@ -14,9 +14,7 @@ using norvoTia.External.Rendering;
 
 using norvoTia.Main;
 using norvoTia.View;
-using norvoTia.Foundation;
 using norvoTia.sdGeometry;
-using norvoTia.Base;
 using norvoTia.Professional;
 
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using norvoTia.External.Rendering;
-using norvoTia.Foundation;
 using norvoTia.sdGeometry;
-using norvoTia.Extension.ExtensionMethods;
 
 using System.Runtime.CompilerServices;
 using OpenGL = OpenGl.Gl;

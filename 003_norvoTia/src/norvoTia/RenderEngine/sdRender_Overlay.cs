@@ -3,12 +3,10 @@ using System.Drawing.Imaging;
 
 using OpenGl;
 using norvoTia.Main;
-using norvoTia.sdCore;
 using norvoTia.View;
 using norvoTia.sdGeometry;
 using norvoTia.Frustum;
 using norvoTia.Objects;
-using norvoTia.sdBackEnd;
 
 namespace norvoTia.RenderEngine
 {

@@ -6,14 +6,11 @@ using System.Drawing.Imaging;
 using OpenGl;
 using norvoTia.Main;
 using norvoTia.Objects;
-using norvoTia.sdCore;
 using norvoTia.View;
 using norvoTia.sdGeometry;
 using norvoTia.Frustum;
-using norvoTia.Foundation;
 using norvoTia.External;
 using norvoTia.External.Rendering;
-using norvoTia.sdBackEnd;
 using norvoTia.Professional.Misc;
 namespace norvoTia.RenderEngine
 {

@@ -1,10 +1,8 @@
 using norvoTia.Constants;
 using norvoTia.External.Rendering;
-using norvoTia.Global;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.Tools;
-using norvoTia.Undo;
 using norvoTia.Visual;
 using System.Collections.Generic;
 using System.ComponentModel;

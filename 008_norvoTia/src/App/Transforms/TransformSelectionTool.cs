@@ -1,10 +1,8 @@
 using norvoTia.Constants;
 using norvoTia.External.Rendering;
-using norvoTia.Global;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.Tools;
-using norvoTia.Undo;
 using norvoTia.Utility;
 using norvoTia.View;
 using norvoTia.Visual;
@@ -16,7 +14,6 @@ using System.Runtime.CompilerServices;
 using App.Transforms;
 using sdGeometry = norvoTia.sdGeometry;
 
-[assembly: AssemblyVersion("4.0.1.0")]
 namespace App.Transforms
 {
 	/// <summary>

@@ -1,7 +1,6 @@
 using norvoTia;
 using norvoTia.Constants;
 using norvoTia.External.Rendering;
-using norvoTia.Foundation;
 using norvoTia.Main;
 using norvoTia.Professional.Misc;
 using norvoTia.sdGeometry;

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using norvoTia.Interface.Object;
 using norvoTia.Objects;
 using norvoTia.External.Rendering;
 using norvoTia.External.External;
 using norvoTia.sdGeometry;
 using System.Windows.Forms;
-using norvoTia.My.External;
 using norvoTia.Constants;
 namespace Drawing.Lines
 {

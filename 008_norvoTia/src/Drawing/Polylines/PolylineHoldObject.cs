@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using norvoTia.Interface.Object;
 using norvoTia.Objects;
 using norvoTia.External.Rendering;
 using norvoTia.sdGeometry;
-using norvoTia.My.External;
 
 namespace Drawing.Polylines
 {

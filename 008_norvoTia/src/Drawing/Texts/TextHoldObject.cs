@@ -1,10 +1,7 @@
 using System;
-using norvoTia.Interface.Object;
 using norvoTia.Objects;
 using norvoTia.External.Rendering;
 using norvoTia.sdGeometry;
-using norvoTia.My._Base;
-using norvoTia.My.External;
 
 namespace Drawing.Texts
 {

@@ -11,7 +11,6 @@ using System.Numerics ;
 
 using norvoTia.External.Rendering;
 using norvoTia.Objects;
-using norvoTia.Objects.Parameters;
 using norvoTia.sdGeometry;
 
 #region Entities

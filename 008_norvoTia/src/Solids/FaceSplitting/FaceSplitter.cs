@@ -11,14 +11,12 @@ namespace Solids.FaceSplitting
 	using System.Drawing.Printing;
 	using System.Windows.Forms;
 	using System.Runtime.CompilerServices;
-	using norvoTia.Foundation;
 	using norvoTia.sdGeometry;
 	using Licensing3;
 	using norvoTia.Objects.Solid;
 	using App.Geometry.Grouping;
 	using BooleanOperations;
 	using App.Geometry.Merging;
-	using norvoTia.Objects.Basic;
 	
 	#endregion
 

@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using norvoTia.Constants;
 using norvoTia.External.Rendering;
 using norvoTia.External;
-using norvoTia.External.Manipulation;
 using norvoTia.Frustum;
 using norvoTia.Objects;
 using norvoTia.Professional;

@@ -1,7 +1,6 @@
 using System;
 using norvoTia.Constants;
 using norvoTia.Objects;
-using norvoTia.Output;
 using norvoTia.Tools;
 using norvoTia.View;
 using norvoTia.Visual;
@@ -11,7 +10,6 @@ using norvoTia.Professional.Misc;
 using norvoTia.External.Rendering;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
-using ObjectHelper;
 using App.RubberBand;
 using Drawing2;
 

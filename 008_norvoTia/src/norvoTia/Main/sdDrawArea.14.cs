@@ -14,8 +14,6 @@ using norvoTia.sdGeometry;
 using norvoTia.Utility;
 using norvoTia.Hatch;
 using norvoTia.Objects;
-using norvoTia.Mesh;
-using norvoTia.Dim;
 using norvoTia.Frustum;
 using norvoTia.View;
 using norvoTia.Diagnostics;

@@ -13,15 +13,11 @@ namespace norvoTia.Main
     using norvoTia;
     using norvoTia.Constants;
     using norvoTia.External.Rendering;
-    using norvoTia.Main.Undo;
     using norvoTia.Objects;
-    using norvoTia.Objects.CMesh;
     using norvoTia.Objects.Solid;
-    using norvoTia.Professional.CAD3D;
     using norvoTia.Professional.Misc;
     using norvoTia.sdGeometry;
     using norvoTia.Tools;
-    using norvoTia.UI;
     using norvoTia.Utility;
     using norvoTia.View;
     using Drawing2;

@@ -5,21 +5,12 @@ using norvoTia.sdGeometry;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using norvoTia.Events;
 using System.Dynamic;
 using norvoTia.Time;
 using System.Runtime.CompilerServices;
-using Dong_math2d;
 using norvoTia.Objects.Solid;
 using norvoTia.Objects;
-using norvoTia.Objects.Surface;
-using norvoTia.Visualization;
-using norvoTia.Objects.Manager.LayerDialog;
-using norvoTia.Base.Point;
-using norvoTia.Base.Vector;
 using System.Linq;
-using norvoTia.Objects.Manager.Object_Management;
-using norvoTia.Api.Math2D;
 
 
 namespace norvoTia.Main

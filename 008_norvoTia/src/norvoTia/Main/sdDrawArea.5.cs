@@ -7,9 +7,7 @@ using System.Xml.Serialization;
 
 using norvoTia.Constants;
 using norvoTia.Objects;
-using norvoTia.Event;
 using norvoTia.sdGeometry;
-using norvoTia.Professional.Control;
 using norvoTia.Professional.Misc;
 using norvoTia.Visual;
 using norvoTia.Utility;
@@ -19,7 +17,6 @@ using norvoTia.SymbolTable.Collections;
 using norvoTia.View;
 using norvoTia.Diagnostics;
 using norvoTia.External.Rendering;
-using norvoTia.Professional.Pattern;
 
 namespace norvoTia.Main
 {

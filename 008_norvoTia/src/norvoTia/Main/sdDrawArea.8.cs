@@ -4,29 +4,17 @@ using System.Runtime.CompilerServices;
 using System.Collections;
 using System.IO;
 using System.Numerics;
-using norvoTia.Annotation;
 using norvoTia.Constants;
 using norvoTia.External.Rendering;
-using norvoTia.Formats;
-using norvoTia.Helper;
 using norvoTia.Interface;
-using norvoTia.MultiDocument;
 using norvoTia.Objects;
 using norvoTia.sdGeometry;
 using norvoTia.SymbolTable;
 using norvoTia.SymbolTable.Collections;
 using norvoTia.View;
-using norvoTia.Helper.MutipleDocument;
-using norvoTia.Objects.Constraints;
-using norvoTia.Formats.CAD;
-using norvoTia.Foundation;
-using norvoTia.Constants.MutipleDocument;
-using norvoTia.Main.Datum;
 using Drawing.Transforms;
 using ObjectListUndo;
 using SwapListUndo;
-using qnUa0PshAjD4bm1rGHy;
-using w6nRW1setZsachh8wmQ;
 
 namespace norvoTia.Main
 {

@@ -25,7 +25,6 @@ using Culling;
 using TemporaryObjects;
 using TextBoundsCache;
 using DimensionNumbering;
-using Commands;
 using Licensing;
 using NorvoTia.RubberBand;
 namespace norvoTia.Main

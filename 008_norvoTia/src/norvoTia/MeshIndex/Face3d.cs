@@ -5,7 +5,6 @@ using System.IO;
 
 using norvoTia.sdGeometry;
 using norvoTia.Objects ;  
-using norvoTia.Objects.Imaging ;
 using norvoTia.Objects.Solid;
 using norvoTia.External.Rendering;
 

@@ -5,8 +5,6 @@ using norvoTia.External.Rendering;
 using norvoTia.Objects;
 using norvoTia.Objects.Solid;
 using norvoTia.sdGeometry;
-using norvoTia.sdGeometry.GeometryInfo;
-using norvoTia.sdGeometry.Intersection2D;
 using System;
 using System.Collections;
 using System.ComponentModel;

@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using norvoTia.Objects;
 using norvoTia.sdGeometry;
-using norvoTia.Runtime;
 using norvoTia.Utility;
 using norvoTia.External;
 using norvoTia.External.Rendering;

@@ -5,8 +5,6 @@ using System.Drawing.Drawing2D;
 using System.IO;
 using norvoTia.Constants;
 using norvoTia.External.Rendering;
-using norvoTia.External.Tools;
-using norvoTia.Foundation;
 using norvoTia.Interface;
 using norvoTia.sdGeometry;
 using CullingLines;

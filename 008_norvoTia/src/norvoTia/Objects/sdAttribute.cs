@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using norvoTia.sdGeometry;
 using norvoTia.Frustum;
 using norvoTia.External.Rendering;
-using norvoTia.Attributes;
 using norvoTia.Main;
 using norvoTia.Utility;
 using Export;

@@ -4,14 +4,10 @@ using System.Xml.Serialization;
 using System.Numerics;
 using System.ComponentModel;
 
-using norvoTia.Attribute;
 using norvoTia.External;
 using norvoTia.External.Rendering;
-using norvoTia.Interfaces;
 using norvoTia.MeshIndex;
 using norvoTia.sdGeometry;
-using norvoTia.vlProperty;
-using norvoTia.Foundation;
 using Licensing3;
 using DrawState;
 

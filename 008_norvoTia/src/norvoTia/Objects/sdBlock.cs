@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 using norvoTia.Constants;
 using norvoTia.Diagnostics;
 using norvoTia.External.Rendering;
-using norvoTia.Foundation;
 using norvoTia.Frustum;
 using norvoTia.Interface;
 using norvoTia.Main;

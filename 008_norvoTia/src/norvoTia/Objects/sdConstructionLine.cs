@@ -3,7 +3,6 @@ namespace norvoTia.Objects
 	using norvoTia.Frustum;
 	using norvoTia.External.External;
 	using norvoTia.External.Rendering;
-	using norvoTia.Foundation;
 	using norvoTia.Interface;
 	using norvoTia.Objects;
 	using norvoTia.sdGeometry;

@@ -12,7 +12,6 @@ using System.Runtime.CompilerServices;
 using norvoTia.Interface;
 using norvoTia.External.Rendering;
 using norvoTia.sdGeometry;
-using norvoTia.Professional.Dialogs;
 using norvoTia.Professional.Misc;
 using norvoTia.Constants;
 using norvoTia.Main;

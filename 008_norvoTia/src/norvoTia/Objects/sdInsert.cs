@@ -9,13 +9,10 @@ using SceneObjects;
 using OffsetTools;
 using norvoTia.Interface;
 using norvoTia.Main;
-using norvoTia.Layer;
 using norvoTia.External.Rendering;
 using norvoTia.Diagnostics;
 using norvoTia.Utility;
 using norvoTia.Frustum;
-using norvoTia.Ansi;
-using norvoTia.Utility.Dxf;
 using norvoTia.sdGeometry;
 
 namespace norvoTia.Objects

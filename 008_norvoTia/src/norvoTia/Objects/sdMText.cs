@@ -29,7 +29,6 @@ namespace norvoTia.Objects
     using SceneObjects;
     using sdGeometry;
     using SymbolTable;
-    using TextMarkers;
     using Utility;
 
     #endregion

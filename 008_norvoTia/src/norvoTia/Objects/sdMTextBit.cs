@@ -24,7 +24,6 @@ using SceneObjects;
 using DrawState;
 using Export;
 using Converters.TextStyle;
-using TextMarkup;
 using Licensing3;
 using Resources;
 #pragma warning disable 0168,1591,0664

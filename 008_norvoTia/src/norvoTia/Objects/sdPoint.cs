@@ -12,7 +12,6 @@ using norvoTia.Main;
 using norvoTia.sdGeometry;
 using norvoTia.View;
 using Microsoft.Win32;
-using norvoTia.Foundation;
 namespace norvoTia.Objects
 {
     /// <summary>

@@ -11,10 +11,8 @@ using norvoTia.Objects.Solid;
 using norvoTia.SymbolTable;
 using norvoTia.MeshIndex;
 using norvoTia.Professional.Shader;
-using norvoTia.ProjectDependent;
 using System.Runtime.InteropServices;
 using OffsetTools;
-using norvoTia.Foundation;
 
 namespace norvoTia.Objects
 {

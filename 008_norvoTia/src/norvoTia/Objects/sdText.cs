@@ -16,7 +16,6 @@ namespace norvoTia.Objects
     using TextHolders;
     using DrawState;
     using OffsetTools;
-    using TextMarkup;
     using Export;
     using CullingLines;
     using FrustumCulling;

@@ -9,7 +9,6 @@ using System.Security.Permissions;
 using norvoTia.External.Rendering;
 using norvoTia.Main;
 using norvoTia.View;
-using norvoTia.External.OpenGL;
 
 
 

@@ -1,12 +1,7 @@
 using System.Windows.Forms;
 using System.ComponentModel;
-using system;
 using norvoTia.Utility;
-using norvoTia.Foundation;
-using norvoTia.External.Geometry;
-using norvoTia.FileIo;
 using norvoTia.sdGeometry;
-using norvoTia.DataIO;
 namespace NorvoTia.Portions
 {
     /// <summary>

@@ -1,7 +1,5 @@
-using norvoTia.Foundation;
 using norvoTia.Main;
 using norvoTia.Objects;
-using norvoTia.Objects.fVector;
 using norvoTia.Objects.Solid;
 using norvoTia.Professional;
 using norvoTia.SymbolTable;

@@ -2,11 +2,8 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using system;
 using norvoTia.sdGeometry;
 using norvoTia.External.Rendering;
-using norvoTia.MD3;
-using norvoTia.Foundation;
 using norvoTia.Main;
 namespace NorvoTia.RubberBand
 {

@@ -1,4 +1,3 @@
-using norvoTia.Misc;
 using norvoTia.Constants;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

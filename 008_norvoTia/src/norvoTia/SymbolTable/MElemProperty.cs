@@ -4,15 +4,12 @@ using System.ComponentModel;
 using norvoTia.Interface;
 
 using norvoTia.Constants;
-using norvoTia.Misc;
 using System.IO;
 using norvoTia.SymbolTable;
 using System.Drawing.Drawing2D;
 using norvoTia.Objects;
 using System.Drawing.Imaging;
 using System.Drawing.Text;
-using norvoTia.Actions;
-using norvoTia.Geometry;
 using norvoTia.Main;
 using Export;
 using System.Runtime.CompilerServices;

@@ -8,22 +8,12 @@ using System.Text;
 using sap.ftgl;
 using FontGlyphs;
 using norvoTia.sdGeometry;
-using norvoTia.External.Tools;
 using norvoTia.Utility;
 using norvoTia.External.Rendering;
-using norvoTia.External.Database;
 using norvoTia.Objects;
-using norvoTia.Data;
-using norvoTia.DrawingEntity;
-using norvoTia.External.CAD3D;
 using norvoTia.Constants;
 using norvoTia.Main;
-using norvoTia.External.Layout;
 using norvoTia.SymbolTable.Collections;
-using norvoTia.Command;
-using norvoTia.Win;
-using norvoTia.Win.Dialog;
-using norvoTia.Macro.Script.Editor;
 
 namespace norvoTia.SymbolTable
 {

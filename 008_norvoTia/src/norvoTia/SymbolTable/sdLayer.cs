@@ -8,12 +8,9 @@ using System.ComponentModel;
 using System.Xml.Serialization;
 
 using norvoTia.Constants;
-using norvoTia.Misc;
 using norvoTia.Professional.Misc;
 using norvoTia.Objects;
-using norvoTia.Professional.Objects;
 using norvoTia.SymbolTable.Collections;
-using norvoTia.External.Collections;
 using norvoTia.External.Rendering;
 using norvoTia.Main;
 

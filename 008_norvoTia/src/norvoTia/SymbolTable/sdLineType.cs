@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.ComponentModel;
 using norvoTia.External.Rendering;
 using norvoTia.Constants;
-using norvoTia.Misc;
 using norvoTia.Interface;
 using norvoTia.Objects;
 using norvoTia.Main;

@@ -1,9 +1,7 @@
 using norvoTia.Constants;
 using norvoTia.External.Rendering;
-using norvoTia.Global;
 using norvoTia.Main;
 using norvoTia.Tools;
-using norvoTia.Undo;
 using norvoTia.Utility;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

@@ -1,12 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using norvoTia.Options;
 using norvoTia.Objects;
 using norvoTia.Main;
 using norvoTia.Constants;
 using norvoTia.Time;
-using norvoTia.Data;
 using norvoTia.sdGeometry;
 using FilterData;
 using wf = System.Windows.Forms;

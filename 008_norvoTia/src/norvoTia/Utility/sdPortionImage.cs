@@ -1,14 +1,10 @@
 using System.ComponentModel;
 using System.Drawing.Drawing2D;
 using System.Runtime.CompilerServices;
-using norvoTia.Foundation;
-using norvoTia.External.Geometry;
 using norvoTia.Main;
-using norvoTia.DataIO;
 using norvoTia.sdGeometry;
 using norvoTia.External.Rendering;
 using norvoTia.Utility;
-using system;
 using sdEx = norvoTia.Util.sdExtent;
 
 namespace norvoTia.Utility

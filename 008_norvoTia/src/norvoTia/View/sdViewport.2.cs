@@ -4,32 +4,23 @@ namespace norvoTia.View
 
 
 
-    using norvoTia.Foundation;
     using norvoTia;
     using norvoTia.Main;
     using norvoTia.Utility;
     using norvoTia.sdGeometry;
 
-    using norvoTia.Utility.Dialog;
-    using norvoTia.Foundation.Action;
     using norvoTia.External.Rendering;
     using System.Drawing.Drawing2D;
-    using norvoTia.Act;
-    using EjPlotter;
 
 
 
 
     using System.Drawing.Design;
     
-    using norvoTia.Destance;
     using System.IO;
-    using norvoTia.External.Dxf;
 
 
 
-    using norvoTia.Utility.Progress;
-    using norvoTia.Utility.Register;
 
     using norvoTia.Objects;
 

@@ -1,6 +1,5 @@
 using OffsetTools;
 using norvoTia.Utility;
-using norvoTia.Base;
 using norvoTia.Objects;
 using norvoTia.Main;
 using norvoTia.sdGeometry;

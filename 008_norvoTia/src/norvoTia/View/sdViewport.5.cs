@@ -1,13 +1,10 @@
 using System;
 using System.Windows.Forms;
 using norvoTia;
-using norvoTia.Script.Wrappers;
 using norvoTia.sdGeometry;
 using norvoTia.Objects;
 using norvoTia.View;
 using norvoTia.External.Rendering;
-using norvoTia.DataStruct;
-using norvoTia.Dialogs;
 using System.IO;
 using System.Runtime.CompilerServices;
 

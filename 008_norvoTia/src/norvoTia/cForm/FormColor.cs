@@ -1,16 +1,5 @@
 #pragma warning disable SYSLIB0044
 #pragma warning disable SYSLIB0003
-global using System;
-global using System.Collections.Generic;
-global using System.Drawing;
-global using System.Drawing.Drawing2D;
-global using System.IO;
-global using System.Reflection;
-global using System.Resources;
-global using System.Windows.Forms;
-global using System.Threading;
-global using System.Linq;
-global using norvoTia.Foundation;
 using Resources;
 using System.Numerics;
 using System.Diagnostics.CodeAnalysis;

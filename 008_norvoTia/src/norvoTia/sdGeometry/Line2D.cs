@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 
-using norvoTia.sdUtil;
 
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

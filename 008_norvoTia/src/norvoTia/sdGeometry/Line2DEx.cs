@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 
-using norvoTia.Foundation;
 
 using System.Drawing;
 using System.ComponentModel;

@@ -1,5 +1,4 @@
 using System;
-using MemStates.RationalZ;
 using Mathematics.RationalNumbers;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;

@@ -4,7 +4,6 @@ using System.IO;
 
 using norvoTia.MeshIndex;
 using norvoTia.Utility;
-using TriangleNetR.Meshing;
 using TriangleNetR.Geometry;
 using Mathematics.RationalNumbers;
 using Ordering;

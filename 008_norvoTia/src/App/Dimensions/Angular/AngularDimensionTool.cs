@@ -6,7 +6,6 @@ using norvoTia.Utility;
 using norvoTia.Visual;
 using norvoTia.Constants;
 using norvoTia.External.Rendering;
-using VCGfLg2nYlKGQlwWW4T;
 
 
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using norvoTia.Tools;
-using norvoTia.Plot;
 using norvoTia.sdGeometry;
 using norvoTia.Objects;
 using norvoTia.Main;

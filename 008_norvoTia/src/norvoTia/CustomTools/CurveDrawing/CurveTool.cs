@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using norvoTia.Tools;
-using norvoTia.Plot;
 using norvoTia.sdGeometry;
 using norvoTia.Objects;
 using norvoTia.Main;
@@ -8,8 +7,6 @@ using System.Windows.Forms;
 using norvoTia.External.Rendering;
 using norvoTia.Visual;
 using norvoTia.Utility;
-using norvoTia.ModifyTool;
-using norvoTia.Environment;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using norvoTia.Tools;
-using norvoTia.Plot;
 using norvoTia.sdGeometry;
 using norvoTia.Objects;
 using norvoTia.Main;
@@ -9,7 +8,6 @@ using System.Windows.Forms;
 using norvoTia.External.Rendering;
 using norvoTia.Utility;
 using norvoTia.Visual;
-using norvoTia.ModifyTool;
 using norvoTia.View;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

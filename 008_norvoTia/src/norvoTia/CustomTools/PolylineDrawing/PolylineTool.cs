@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using norvoTia.Tools;
-using norvoTia.Plot;
 using norvoTia.sdGeometry;
 using norvoTia.Objects;
 using norvoTia.Main;
@@ -8,7 +7,6 @@ using System.Windows.Forms;
 using norvoTia.External.Rendering;
 using norvoTia.Utility;
 using norvoTia.Visual;
-using norvoTia.ModifyTool;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 

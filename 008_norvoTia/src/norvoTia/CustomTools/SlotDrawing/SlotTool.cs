@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using norvoTia.Tools;
-using norvoTia.Plot;
 using norvoTia.sdGeometry;
 using norvoTia.Objects;
 using norvoTia.Main;
@@ -9,8 +8,6 @@ using System.Windows.Forms;
 using norvoTia.External.Rendering;
 using norvoTia.Utility;
 using norvoTia.Visual;
-using norvoTia.Environment;
-using norvoTia.ModifyTool;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 

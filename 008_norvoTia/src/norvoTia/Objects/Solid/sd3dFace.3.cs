@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using norvoTia.External.Rendering;
-using norvoTia.External.Rendering.Wpfg;
 using norvoTia.MeshIndex;
 using norvoTia.sdGeometry;
 using Mathematics.RationalNumbers;

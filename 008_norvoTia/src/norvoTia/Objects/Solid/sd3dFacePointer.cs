@@ -1,6 +1,4 @@
 using norvoTia.sdGeometry;
-using norvoTia.sdGeometry.Algorithms;
-using norvoTia.sdGeometry.Solid;
 using System;
 using System.ComponentModel;
 

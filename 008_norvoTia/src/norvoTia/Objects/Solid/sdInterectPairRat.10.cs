@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Numerics;
 using Mathematics.RationalNumbers;
 
-using norvoTia.Foundation;
 using norvoTia.Utility;
 using norvoTia.Objects.Solid;
 using norvoTia.sdGeometry;

@@ -2,7 +2,6 @@ using norvoTia.sdGeometry;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using norvoTia.Foundation;
 using norvoTia.Main;
 
 namespace norvoTia.Objects.Solid

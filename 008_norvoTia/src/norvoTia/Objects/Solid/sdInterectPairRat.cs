@@ -8,7 +8,6 @@ using System.Dynamic;
 using norvoTia.Main;
 using Mathematics.RationalNumbers;
 using System.ComponentModel;
-using norvoTia.Foundation;
 using IntersectionEvents;
 using VertexLabeling;
 using IntersectionRecords;

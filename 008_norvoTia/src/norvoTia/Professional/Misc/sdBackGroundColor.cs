@@ -4,14 +4,11 @@ using System.IO;
 using System.Drawing.Printing;
 using System.ComponentModel;
 using Microsoft.Win32;
-using norvoTia.External.CAD3D;
 using norvoTia.Utility;
 using norvoTia.Tools;
 using norvoTia.SymbolTable;
-using norvoTia.DrawingEntity;
 using norvoTia.External.Rendering;
 using norvoTia.Main;
-using norvoTia.External.Database;
 using norvoTia.SymbolTable.Collections;
 
 namespace norvoTia.Professional.Misc

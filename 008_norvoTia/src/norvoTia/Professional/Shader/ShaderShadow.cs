@@ -3,7 +3,6 @@ using System.IO;
 
 using OpenGl;
 
-using norvoTia.Foundation;
 
 namespace norvoTia.Professional.Shader
 {

@@ -7,13 +7,7 @@ using norvoTia.Objects;
 using norvoTia.Main;
 using norvoTia.Diagnostics;
 using System.Runtime.CompilerServices;
-using norvoTia.Geometry;
-using norvoTia.Foundation.UndoRedo;
-using norvoTia.Objects.View;
-using norvoTia.Enums;
-using norvoTia.Mathematics;
 using Export;
-using norvoTia.Foundation;
 
 namespace norvoTia.SymbolTable.Collections
 {

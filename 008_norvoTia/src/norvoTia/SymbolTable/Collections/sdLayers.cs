@@ -7,13 +7,7 @@ using System.Drawing.Design;
 using norvoTia;
 using System.IO;
 using norvoTia.Objects;
-using norvoTia.Geom;
-using norvoTia.Presentation;
-using norvoTia.External.Presentation;
-using norvoTia.External.Rendering.GDI;
-using norvoTia.External.Rendering.Skia;
 using norvoTia.External.Rendering;
-using norvoTia.Pub;
 using norvoTia.Main;
 using Comparers;
 

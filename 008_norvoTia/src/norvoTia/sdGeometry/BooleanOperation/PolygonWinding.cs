@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using norvoTia.sdGeometry;
 using System.Collections.Concurrent;
-using norvoTia.Foundation;
-using norvoTia.sdGeometry.Network;
 using PolygonRecords;
 using PolygonComparers;
 

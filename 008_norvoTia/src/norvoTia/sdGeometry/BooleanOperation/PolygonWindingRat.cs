@@ -1,4 +1,3 @@
-using norvoTia.Mathematics.RationalNumbers;
 using SweepComparers;
 using SweepLine;
 using System;
