@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using norvoTia.sdGeometry;
 
-[LicenseProvider(typeof(LicensedComponent))]
+[LicenseProvider(typeof(Licensing3.LicenseKeyProvider))]
 internal class PolygonRecord
 {
 	public double Measure;

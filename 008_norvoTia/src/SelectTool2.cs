@@ -198,7 +198,7 @@ using norvoTia.Utility; namespace App.SelectTool
 				}
 				else
 				{
-					area.GetBoundaryProfile().Reset();
+					area.GetBoundaryProfile().ClearGuides();
 					area.DrawOSnapObject = false;
 					vertexEditing = false;
 					DragMode = DrawStateHolder.DragModeType.None;

@@ -5,6 +5,7 @@ using norvoTia.sdGeometry;
 using norvoTia.Tools;
 using norvoTia.Utility;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using DrawStateHolder;
 using Resources;
 using Licensing3;
@@ -64,7 +65,7 @@ namespace AlignedDimension
         public void AddAlignedPoint(norvoTia.sdGeometry.Point3D a, sdDrawArea b)
         {
             // An active object snap replaces the given point with the snapped world point.
-            if (b.Osnap.SnapType != SnapType.Nothing)
+            if (b.Osnap.SnapType != OSnapType.none)
             {
                 a = b.Osnap.WorldPoint;
             }
@@ -77,7 +78,7 @@ namespace AlignedDimension
                 bool snapGrid = b.ActiveView.SnapGrid;
                 b.ActiveView.SnapGrid = false;
                 b.ActiveView.SnapGrid = snapGrid;
-                if (b.Osnap.SnapType != SnapType.Nothing)
+                if (b.Osnap.SnapType != OSnapType.none)
                 {
                     a = b.Osnap.WorldPoint;
                 }
@@ -175,7 +176,7 @@ namespace AlignedDimension
         {
             // The last snap result is written into the dragged vertex, so the final placement
             // honours the snap even if the mouse never moved onto it.
-            if (a.Osnap.SnapType != SnapType.Nothing)
+            if (a.Osnap.SnapType != OSnapType.none)
             {
                 this.dimension.SetWorldVertex(this.pDragHandleNum, a.Osnap.WorldPoint);
             }

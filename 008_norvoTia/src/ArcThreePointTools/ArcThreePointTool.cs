@@ -8,6 +8,7 @@ using norvoTia.Main;
 using norvoTia.Tools;
 using norvoTia.Utility;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using norvoTia.External;
 using norvoTia.External.Rendering;
 
@@ -60,7 +61,7 @@ namespace ArcThreePointTools
             {
                 SnapGrid aa = pView.ActiveView.SnapGrid;
                 EnablePolar(pView);
-                if (pView.Osnap.SnapType != eSnapType.Default)
+                if (pView.Osnap.SnapType != OSnapType.none)
                     pt = pView.Osnap.WorldPoint;
 
                 // Slots 0 and 2 stay fixed after this. Slot 1 is a duplicate that the preview
@@ -90,7 +91,7 @@ namespace ArcThreePointTools
             // the count to 1, and the increment further down raises it to 2.
             if (circle == null)
             {
-                if (pView.Osnap.SnapType != eSnapType.Default)
+                if (pView.Osnap.SnapType != OSnapType.none)
                     pt = pView.Osnap.WorldPoint;
                 m_Nclick = 0;
                 m_Nclick++;
@@ -131,7 +132,7 @@ namespace ArcThreePointTools
         private void FinishCircle(sdDrawArea pView, Point3D pt)
         {           
             circle.SetWorldVertex(pDragHandleNum, pt);
-            if (pView.Osnap.SnapType != eSnapType.Default)
+            if (pView.Osnap.SnapType != OSnapType.none)
                 circle.SetWorldVertex(pDragHandleNum, pView.Osnap.WorldPoint);
             pt3DList.Clear();
             pView.AddObject(circle);

@@ -28,7 +28,7 @@ namespace Arcs
 
 		public override void GetAllPoint(Point3DList points)
 		{
-			var dArc = (norvoTia.Objects.sdArc)pObj;
+			var dArc = (norvoTia.Objects.ArcEntity)pObj;
 			dArc.GetAllPoint(points);
 			var sdM = new sdMatrix();
             // The 16-value matrix is turned back into 4x4 form so the arc's own points can be
@@ -41,7 +41,7 @@ namespace Arcs
 		{
 			if (IsEffectivelyFrozen())
 				return;
-            var dArc = (norvoTia.Objects.sdArc)pObj;
+            var dArc = (norvoTia.Objects.ArcEntity)pObj;
             if (!CheckFrustumStatus(renderer))
                 return;
 			if (screenSize < renderer.TooSmallLimit)
@@ -59,7 +59,7 @@ namespace Arcs
 		{
             if (IsEffectivelyFrozen())
                 return;
-            var dArc = (norvoTia.Objects.sdArc)pObj;
+            var dArc = (norvoTia.Objects.ArcEntity)pObj;
 			if (applyColor)
                 SetColor(renderer);
             renderer.PushMatrix();
@@ -88,7 +88,7 @@ namespace Arcs
 		{
             if (IsEffectivelyFrozen())
                 return;
-            var dArc = (norvoTia.Objects.sdArc)pObj;
+            var dArc = (norvoTia.Objects.ArcEntity)pObj;
 			if (!CheckFrustumStatus(renderer))
 				return;
 			if (applyColor)
@@ -132,7 +132,7 @@ namespace Arcs
 		{
 			if (needsRegen2)
 				return;
-			count += (norvoTia.Objects.sdArc.SegmentCount - 1) * 2;
+			count += (norvoTia.Objects.ArcEntity.SegmentCount - 1) * 2;
 		}
         
 		/// <summary>

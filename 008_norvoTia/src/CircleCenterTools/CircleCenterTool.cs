@@ -8,6 +8,7 @@ using norvoTia.Main;
 using norvoTia.Tools;
 using norvoTia.Utility;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using norvoTia.External;
 using norvoTia.External.Rendering;
 
@@ -80,7 +81,7 @@ namespace CircleCenterTools
                 pView.Noop();
                 // An active object snap overrides the point that was passed in, so the diameter
                 // starts exactly on the snapped feature.
-                if (pView.Osnap.SnapType != eSnapType.Default)
+                if (pView.Osnap.SnapType != OSnapType.none)
                     pt = pView.Osnap.WorldPoint;
                 circle = pView.CreateCircle(pt,0);
                 HandleMoveLine = CreateLine(pt, pt, pView);
@@ -102,7 +103,7 @@ namespace CircleCenterTools
                 // The snap override is applied after the raw point, so a snapped location wins
                 // over the typed one.
                 circle.SetWorldVertex(pDragHandleNum, pt);
-                if (pView.Osnap.SnapType != eSnapType.Default)
+                if (pView.Osnap.SnapType != OSnapType.none)
                 {
                     circle.SetWorldVertex(pDragHandleNum, pView.Osnap.WorldPoint);
                 }

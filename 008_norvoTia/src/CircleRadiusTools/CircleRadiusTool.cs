@@ -8,6 +8,7 @@ using norvoTia.Main;
 using norvoTia.Tools;
 using norvoTia.Utility;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using norvoTia.External;
 using norvoTia.External.Rendering;
 
@@ -81,7 +82,7 @@ namespace CircleRadiusTools
                 pView.Noop();
 
                 ptWorld = pView.GetMapPoint(ptScreen);
-                if (pView.Osnap.SnapType != eSnapType.Default)
+                if (pView.Osnap.SnapType != OSnapType.none)
                     ptWorld = pView.Osnap.WorldPoint;
                 
 
@@ -100,7 +101,7 @@ namespace CircleRadiusTools
             {
                 // On the second click, the only point applied is the snapped one. Without a snap,
                 // the rim keeps the position of the last rubber-band move.
-                if (pView.Osnap.SnapType != eSnapType.Default)
+                if (pView.Osnap.SnapType != OSnapType.none)
                     circle.SetWorldVertex(pDragHandleNum, pView.Osnap.WorldPoint);
 
                 

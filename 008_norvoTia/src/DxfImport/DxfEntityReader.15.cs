@@ -164,7 +164,7 @@ namespace DxfImport
                 // Viewports are numbered before everything else. From here on, all objects share
                 // dxf.EntityIdCounter by reference, so every handle is unique. Changing the order
                 // of the AssignId calls changes every handle number in the file.
-                List<sdViewport> viewports = area.GetViewports();
+                List<sdViewport> viewports = area.GetAllViewports();
                 for (int k = 0; k < viewports.Count; k++)
                 {
                     viewports[k].AssignNextId(ref dxf.EntityIdCounter);

@@ -169,7 +169,7 @@ namespace DxfImport
 			writer.WriteLine(GetString2(4816));
 			// Writes one name/handle pair per viewport, in the order GetViewports returns them. No
 			// viewports means no pairs, and the surrounding fixed lines are still written.
-			List<sdViewport> viewports = drawArea.GetViewports();
+			List<sdViewport> viewports = drawArea.GetAllViewports();
 			for (int j = 0; j < viewports.Count; j++)
 			{
 				// The viewport Name goes out as code 3 and its CurrentId as code 350. A reader
@@ -347,7 +347,7 @@ namespace DxfImport
 			// The viewport list is fetched again here. Settings sections follow the same order as
 			// the name/handle pairs written earlier, as long as the list has not changed between
 			// the two calls.
-			List<sdViewport> viewports2 = drawArea.GetViewports();
+			List<sdViewport> viewports2 = drawArea.GetAllViewports();
 			for (int k = 0; k < viewports2.Count; k++)
 			{
 				// Each viewport writes its own settings section, passing this reader, the dxf

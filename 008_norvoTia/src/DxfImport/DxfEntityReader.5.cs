@@ -413,7 +413,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12430))
 					{
 						ActiveText = StringTable.GetString2(12430);
-						sdArc sdArc = ReadArc(a);
+						ArcEntity sdArc = ReadArc(a);
 						// The arc is regenerated after it is added to the block, while the
 						// polyline below is regenerated before it is added. Keep each order as it
 						// is.

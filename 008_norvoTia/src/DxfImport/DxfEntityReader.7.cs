@@ -6,6 +6,7 @@ using norvoTia.SymbolTable;
 using norvoTia.Constants;
 using DxfEntityStore;
 using VWT8dfFo0FgqyRI6Im1;
+using Resources;
 
 namespace DxfImport
 {

@@ -31,7 +31,7 @@
 					writer.WriteStringValue(100, Resources.StringTable.GetString2(10380));
 				}
 				writer.WriteIntValue(70, 1);
-				List<sdViewport> list = area.GetViewports();
+				List<sdViewport> list = area.GetAllViewports();
 				for (int i = 0; i < list.Count; i++)
 				{
 					string text = Resources.StringTable.GetString2(11090);

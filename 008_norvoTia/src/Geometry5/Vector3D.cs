@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using norvoTia.sdGeometry;
-using GeometryMath;
+using Functions;
 using System.ComponentModel;
 using Licensing3;
 

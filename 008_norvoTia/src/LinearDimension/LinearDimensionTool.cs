@@ -4,6 +4,7 @@ using norvoTia.Objects;
 using norvoTia.sdGeometry;
 using norvoTia.Tools;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using DrawStateHolder;
 using Licensing3;
 using System.Collections.Generic;
@@ -37,7 +38,7 @@ namespace LinearDimension
             norvoTia.sdGeometry.Point2D Point2Dobj = new norvoTia.sdGeometry.Point2D(b.X, b.Y);
             norvoTia.sdGeometry.Point3D Point3Dobj = a.GetMapPoint(Point2Dobj);
             // An active object snap replaces the clicked point with the snapped world point.
-            if (a.Osnap.SnapType != SnapType.Nothing)
+            if (a.Osnap.SnapType != OSnapType.none)
             {
                 Point3Dobj = a.Osnap.WorldPoint;
             }
@@ -51,7 +52,7 @@ namespace LinearDimension
                 Point2Dobj.X = Point2Dobj.X + 2e-001;
                 Point3Dobj = a.GetMapPoint(Point2Dobj);
                 a.ActiveView.SnapGrid = snapGrid;
-                if (a.Osnap.SnapType != SnapType.Nothing)
+                if (a.Osnap.SnapType != OSnapType.none)
                 {
                     Point3Dobj = a.Osnap.WorldPoint;
                 }
@@ -131,7 +132,7 @@ namespace LinearDimension
         {
             // The last snap result is written into the dragged vertex, so the finished dimension
             // honours the snap.
-            if (a.Osnap.SnapType != SnapType.Nothing)
+            if (a.Osnap.SnapType != OSnapType.none)
             {
                 this.dimension.SetWorldVertex(this.pDragHandleNum, a.Osnap.WorldPoint);
             }

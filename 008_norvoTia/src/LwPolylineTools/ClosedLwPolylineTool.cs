@@ -9,6 +9,7 @@ using norvoTia.External.Rendering;
 using norvoTia.sdGeometry;
 using norvoTia.Constants;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using norvoTia.View;
 
 namespace LwPolylineTools

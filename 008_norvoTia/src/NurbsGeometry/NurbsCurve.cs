@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using norvoTia.sdGeometry;
-using GeometryHelper = GeometryMath.GeometryHelper;
+using GeometryHelper = Functions.GeometryHelper;
 using LicenseKeyProvider = Licensing3.LicenseKeyProvider;
 using Vector3D = Geometry5.Vector3D;
 

@@ -32,7 +32,7 @@ namespace OrbitTools
 			// The orbit center is worked out again at each press, so it follows objects added or
 			// moved since the last orbit.
 			v.OrbitCtr = v.ActiveView.GetCenterPoint(v.Objects2);
-			v.ViewNavigationBegin(e, ViewNavigation.ROTATE);
+			v.BeginViewNavigation(e, ViewNavigation.ROTATE);
 			// Spin is off while the button is held and on again at release.
 			v.ActiveView.Spin = false;
 			v.Refresh();
@@ -44,7 +44,7 @@ namespace OrbitTools
 		/// </summary>
 		public override void OnMouseUp(sdDrawArea v, sdMouseEventArgs e)
 		{
-			v.ViewNavigationEnd(e, ViewNavigation.ROTATE);
+			v.EndViewNavigation(e, ViewNavigation.ROTATE);
 			// Spin turns back on at release, matching the off set at press.
 			v.ActiveView.Spin = true;
 		}
@@ -59,7 +59,7 @@ namespace OrbitTools
 			{
 				// Spin is on while dragging, unlike at press where it is turned off.
 				v.ActiveView.Spin = true;
-				v.ViewNavigationMove(e, ViewNavigation.ROTATE);				
+				v.ContinueViewNavigation(e, ViewNavigation.ROTATE);				
 				v.Refresh();
 			}
 		}

@@ -34,7 +34,7 @@ namespace PanTools
 				// ViewTransform is set only for a left press, while release ends the pan for any
 				// button.
 				v.ViewTransform = ViewNavigation.PAN;
-				v.ViewNavigationBegin(e, ViewNavigation.PAN);			
+				v.BeginViewNavigation(e, ViewNavigation.PAN);			
 			}
 		}
 
@@ -45,7 +45,7 @@ namespace PanTools
 		public override void OnMouseUp(sdDrawArea v, sdMouseEventArgs e)
 		{
 			// Ends the pan even if it was started by a button other than the left one.
-			v.ViewNavigationEnd(e, ViewNavigation.PAN);
+			v.EndViewNavigation(e, ViewNavigation.PAN);
 		}
 
 
@@ -56,7 +56,7 @@ namespace PanTools
 		{
 			if (e.Button == ButtonEnum.Left)
 			{
-				v.ViewNavigationMove(e, ViewNavigation.PAN);
+				v.ContinueViewNavigation(e, ViewNavigation.PAN);
 				v.Refresh();
 			}
 		}

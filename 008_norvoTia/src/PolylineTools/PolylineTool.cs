@@ -9,6 +9,7 @@ using norvoTia.External.Rendering;
 using norvoTia.sdGeometry;
 using norvoTia.Constants;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 
 namespace PolylineTools
 {
@@ -64,9 +65,9 @@ namespace PolylineTools
             worldPoint = a.GetMapPoint(point2D);
             // With a snap active, the trailing vertex is moved to the snap point before the next
             // vertex is added at the same place.
-            if (a.Osnap.SnapType != EnumSnapType.NONE)
+            if (a.Osnap.SnapType != OSnapType.none)
             {
-                if (pDragHandleNum != -1 && a.Osnap.SnapType != EnumSnapType.NONE)
+                if (pDragHandleNum != -1 && a.Osnap.SnapType != OSnapType.none)
                 {
                     // The XOR preview is erased before the vertex moves and redrawn after it, so
                     // no stale outline is left on screen.

@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using norvoTia.Main;
 using norvoTia.Constants;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 
 namespace PolylineTools2
 {
@@ -99,7 +100,7 @@ namespace PolylineTools2
                 m_KCanvas.AddObject(line);
                 m_KCanvas.EventRouter.AddedObjects.Add(line);
                 p = line.VertexList[1];
-                m_KCanvas.GetBoundaryProfile().Update();
+                m_KCanvas.GetBoundaryProfile().DeactivateGuides();
                 m_KCanvas.LastSnapPoint = p;
             }
             else
@@ -124,7 +125,7 @@ namespace PolylineTools2
 
             // An active object snap overrides both the polar point and the committed point. The
             // end vertex of the pending line is moved to the snap point before this.
-            if (m_KCanvas.Osnap.SnapType != SnapType.None)
+            if (m_KCanvas.Osnap.SnapType != OSnapType.none)
             {
                 if (pDragHandleNum != -1)
                 {

@@ -9,6 +9,7 @@ using norvoTia.External.Rendering;
 using norvoTia.sdGeometry;
 using norvoTia.Constants;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 namespace RayTools
 {
     [LicenseProviderAttribute(typeof(Licensing3.LicenseKeyProvider))]
@@ -51,7 +52,7 @@ namespace RayTools
             a.Selections.Initialize();
             Point2D point2D = new Point2D((double) b.X, (double) b.Y);
             Point3D worldPoint = a.GetMapPoint(point2D);
-            if (a.Osnap.SnapType != EnumSnapType.NONE)
+            if (a.Osnap.SnapType != OSnapType.none)
             {
                 // Vertex 1 of the ray is its free end; with a snap active it is moved to the snap
                 // point before the next ray is created.

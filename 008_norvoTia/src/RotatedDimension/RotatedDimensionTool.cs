@@ -5,6 +5,7 @@ using norvoTia.sdGeometry;
 using norvoTia.Tools;
 using norvoTia.Utility;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using DrawStateHolder;
 using Resources;
 using Licensing3;
@@ -83,7 +84,7 @@ namespace RotatedDimension
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddRotatedPoint(norvoTia.sdGeometry.Point3D a, sdDrawArea b)
         {
-            if (b.Osnap.SnapType != SnapType.Nothing)
+            if (b.Osnap.SnapType != OSnapType.none)
             {
                 a = b.Osnap.WorldPoint;
             }
@@ -92,7 +93,7 @@ namespace RotatedDimension
                 bool snapGrid = b.ActiveView.SnapGrid;
                 b.ActiveView.SnapGrid = false;
                 b.ActiveView.SnapGrid = snapGrid;
-                if (b.Osnap.SnapType != SnapType.Nothing)
+                if (b.Osnap.SnapType != OSnapType.none)
                 {
                     a = b.Osnap.WorldPoint;
                 }
@@ -197,7 +198,7 @@ namespace RotatedDimension
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void FinishDimension(sdDrawArea a)
         {
-            if (a.Osnap.SnapType != SnapType.Nothing)
+            if (a.Osnap.SnapType != OSnapType.none)
             {
                 this.dimension.SetWorldVertex(this.pDragHandleNum, a.Osnap.WorldPoint);
             }

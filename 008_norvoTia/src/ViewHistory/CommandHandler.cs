@@ -35,7 +35,7 @@ namespace ViewHistory
 		public bool SaveView(double[] matrix)
 		{
 			// Isometric views are never saved; false tells the caller nothing was pushed.
-			if (this.drawArea.ActiveView.Projection == ViewAlignment.ali_Isometric)
+			if (this.drawArea.ActiveView.Projection == norvoTia.External.Rendering.ProjType.Perspective)
 			{
 				return false;
 			}
@@ -68,7 +68,7 @@ namespace ViewHistory
 		public void RestoreView()
 		{
 			// Isometric views are not restored either, and the stack is left as it is.
-			if (this.drawArea.ActiveView.Projection == ViewAlignment.ali_Isometric)
+			if (this.drawArea.ActiveView.Projection == norvoTia.External.Rendering.ProjType.Perspective)
 			{
 				return;
 			}

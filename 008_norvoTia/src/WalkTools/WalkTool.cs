@@ -30,7 +30,7 @@ namespace WalkTools
 		public override void OnMouseDown(sdDrawArea v, sdMouseEventArgs e)
 		{
 			// Walk starts on any button, but only left or middle drags move the view.
-			v.ViewNavigationBegin(e, ViewNavigation.WALK);
+			v.BeginViewNavigation(e, ViewNavigation.WALK);
 			v.Refresh();
 		}
 
@@ -40,7 +40,7 @@ namespace WalkTools
 		/// </summary>
 		public override void OnMouseUp(sdDrawArea v, sdMouseEventArgs e)
 		{
-			v.ViewNavigationEnd(e, ViewNavigation.WALK);
+			v.EndViewNavigation(e, ViewNavigation.WALK);
 		}
 
 
@@ -51,13 +51,13 @@ namespace WalkTools
 		{
 			if (e.Button == ButtonEnum.Left)
 			{
-				v.ViewNavigationMove(e, ViewNavigation.WALK);
+				v.ContinueViewNavigation(e, ViewNavigation.WALK);
 				// The left and middle buttons give the same walk motion.
 				v.Refresh();
 			}
 			else if (e.Button == ButtonEnum.Middle)
 			{
-				v.ViewNavigationMove(e, ViewNavigation.WALK);
+				v.ContinueViewNavigation(e, ViewNavigation.WALK);
 				v.Refresh();
 			}
 		}

@@ -33,7 +33,7 @@ namespace ZoomTools
 			{
 				// Left press only; other buttons do not start a zoom.
 				v.ViewTransform = ViewNavigation.ZOOM;
-				v.ViewNavigationBegin(e, ViewNavigation.ZOOM);
+				v.BeginViewNavigation(e, ViewNavigation.ZOOM);
 			}
 		}
 
@@ -44,7 +44,7 @@ namespace ZoomTools
 		public override void OnMouseUp(sdDrawArea v, sdMouseEventArgs e)
 		{
 			// Runs for any button, matching the end call in the other navigation tools.
-			v.ViewNavigationEnd(e, ViewNavigation.ZOOM);
+			v.EndViewNavigation(e, ViewNavigation.ZOOM);
 		}
 
 
@@ -56,7 +56,7 @@ namespace ZoomTools
 			// Zoom follows only left drags.
 			if (e.Button == ButtonEnum.Left)
 			{
-				v.ViewNavigationMove(e, ViewNavigation.ZOOM);
+				v.ContinueViewNavigation(e, ViewNavigation.ZOOM);
 				v.Refresh();
 			}
 		}

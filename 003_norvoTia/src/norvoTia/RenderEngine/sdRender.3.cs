@@ -270,7 +270,7 @@ namespace norvoTia.RenderEngine
                     OpenGl.Gl.glViewport(0, 0, (int)imageWidth, (int)imageHeight);
                     OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_PROJECTION);
                     OpenGl.Gl.glLoadIdentity();
-                    if (RealCurrentView.Projection == External.Rendering.ProjType.ORTHO)
+                    if (RealCurrentView.Projection == External.Rendering.ProjType.Orthographic)
                     {
                         orthographic((int)imageWidth, (int)imageHeight);
                         OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_MODELVIEW);
@@ -317,7 +317,7 @@ namespace norvoTia.RenderEngine
                     OpenGl.Gl.glViewport(0, 0, (int)imageWidth, (int)imageHeight);
                     OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_PROJECTION);
                     OpenGl.Gl.glLoadIdentity();
-                    if (RealCurrentView.Projection == External.Rendering.ProjType.ORTHO)
+                    if (RealCurrentView.Projection == External.Rendering.ProjType.Orthographic)
                     {
                         orthographic((int)imageWidth, (int)imageHeight);
                         OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_MODELVIEW);
@@ -584,7 +584,7 @@ namespace norvoTia.RenderEngine
                     OpenGl.Gl.glViewport(0, 0, (int)imageWidth, (int)imageHeight);
                     OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_PROJECTION);
                     OpenGl.Gl.glLoadIdentity();
-                    if (RealCurrentView.Projection == External.Rendering.ProjType.ORTHO)
+                    if (RealCurrentView.Projection == External.Rendering.ProjType.Orthographic)
                     {
                         orthographic((int)imageWidth, (int)imageHeight);
                         OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_MODELVIEW);
@@ -623,7 +623,7 @@ namespace norvoTia.RenderEngine
                     OpenGl.Gl.glViewport(0, 0, (int)imageWidth, (int)imageHeight);
                     OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_PROJECTION);
                     OpenGl.Gl.glLoadIdentity();
-                    if (RealCurrentView.Projection == External.Rendering.ProjType.ORTHO)
+                    if (RealCurrentView.Projection == External.Rendering.ProjType.Orthographic)
                     {
                         orthographic((int)imageWidth, (int)imageHeight);
                         OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_MODELVIEW);

@@ -734,7 +734,7 @@ namespace norvoTia.RenderEngine
             Gl.glLoadIdentity();
             // Orthographic views use the pixel-sized ortho box; other views get a perspective eye
             // matrix and frustum. Both then load the viewport's object matrix into the modelview.
-            if (sdViewport.Projection == ProjType.Orthogonal)
+            if (sdViewport.Projection == ProjType.Orthographic)
             {
                 orthographic(sdViewport.Width, sdViewport.Height);
 

@@ -187,7 +187,7 @@ namespace norvoTia.RenderEngine
 		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void ConfigureProjection(sdViewport a, bool b, int c, int d)
 		{
-			if (a.Projection == ProjType.ORTHOGONAL)
+			if (a.Projection == ProjType.Orthographic)
 			{
 				orthographic(c, d);
 
@@ -206,7 +206,7 @@ namespace norvoTia.RenderEngine
 					UpdateAutoSpin(a);
 				}
 			}
-			else if (a.Projection == ProjType.PERSPECTIVE)
+			else if (a.Projection == ProjType.Perspective)
 			{
 				int x, y, w, h;
 				int m_ndelta = xcFovy5oMn;

@@ -6,6 +6,7 @@ using norvoTia.Tools;
 using norvoTia.Utility;
 using norvoTia.View;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -122,12 +122,12 @@ namespace norvoTia.Main
 
 		internal RenderMode.ToolHandler GetCurrentTool()
 		{
-			return doc.currentTool;
+			return doc.toolHandler;
 		}
 
 		internal void SetCurrentTool(RenderMode.ToolHandler value)
 		{
-			doc.currentTool = value;
+			doc.toolHandler = value;
 		}
 
 		/// <summary>

@@ -632,7 +632,7 @@ namespace norvoTia.Main
             Tools[7] = new PolylineTools.PolylineTool();
             Tools[2] = new norvoTia.Tools.Circle.CircleTool();
             Tools[1] = new App.Arcs.DrawArcTool();
-            Tools[5] = new LoOjRRvBYi2jELDh1nV.EllipseTool();
+            Tools[5] = new norvoTia.CustomTools.EllipseDrawing.EllipseTool();
             Tools[10] = new App.Tools.Image.ImageTool();
             Tools[15] = new App.Dimensions.Angular.AngularDimensionTool();
             Tools[3] = new App.SelectTool.SelectTool2();
@@ -645,7 +645,7 @@ namespace norvoTia.Main
             Tools[12] = new AlignedDimension.AlignedDimensionTool(null);
             Tools[17] = new CircleArcPick.CircleArcPickTool();
             Tools[16] = new App.Dimensions.Radial.RadialDimensionTool();
-            Tools[24] = new QMXv3qvHdxIo2FigH6o.CurveTool();
+            Tools[24] = new norvoTia.CustomTools.CurveDrawing.CurveTool();
             Tools[25] = new ObjectEditTools.ObjectEditTool();
             Tools[26] = new App.Transforms.TransformSelectionTool();
             Tools[9] = new App.Tools.Point.PointTool();
@@ -657,10 +657,10 @@ namespace norvoTia.Main
             Tools[43] = new PanTools.PanTool();
             Tools[45] = new OrbitTools.OrbitTool();
             Tools[46] = new WalkTools.WalkTool();
-            Tools[28] = new iKWm2OvRJUtPLAQrk8M.PolylineTool();
-            Tools[29] = new fwhAvjvTpP4fOV6Bqev.SlotTool();
+            Tools[28] = new norvoTia.CustomTools.PolylineDrawing.PolylineTool();
+            Tools[29] = new norvoTia.CustomTools.SlotDrawing.SlotTool();
             Tools[30] = new RayTools.RayTool();
-            Tools[31] = new jUWvRJvLOejSZhpGf0n.ConstructionLineTool();
+            Tools[31] = new norvoTia.CustomTools.ConstructionLineDrawing.ConstructionLineTool();
             Tools[32] = new ExtendLineTools.ExtendLineTool();
             Tools[36] = new App.Tools.Mline.MlineTool();
             Tools[33] = new FilletTools.FilletTool();

@@ -5,6 +5,7 @@ using norvoTia.sdGeometry;
 using norvoTia.Constants;
 using norvoTia.View;
 using norvoTia.External.Rendering;
+using norvoTia.CustomTools.SlotDrawing;
 
 namespace norvoTia.Main
 {
@@ -542,10 +543,10 @@ namespace norvoTia.Main
 
             // The test uses the raw cursor pixel and the snap box size from the visual properties,
             // not the projected point.
-            if (HitTestSnap(curpos, this.visualProperty.OsnapSize)) ax = this.Osnap.WorldPoint;
+            if (SnapToObjects(curpos, this.visualProperty.OsnapSize, new System.Collections.Generic.List<norvoTia.Objects.sdSelectBase>(Objects2))) ax = this.Osnap.WorldPoint;
             // When no snap type is set, the plain mapped point is written back into Osnap, so
             // later readers of Osnap.WorldPoint see the current cursor point and not a stale snap.
-            if (Osnap.Type == OSnapType.None) Osnap.WorldPoint = ax;
+            if (Osnap.Type == OSnapType.none) Osnap.WorldPoint = ax;
 
             return ax;
         }

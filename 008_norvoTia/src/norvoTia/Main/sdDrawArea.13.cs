@@ -119,7 +119,7 @@ namespace norvoTia.Main
 
             // With no object snap found, the snap point becomes the grid-snapped plane point so
             // later reads of Osnap.WorldPoint still give this result.
-            if (Osnap.Type == OsnapType.none)
+            if (Osnap.Type == OSnapType.none)
             {
                 Osnap.WorldPoint = result;
             }
@@ -284,7 +284,7 @@ namespace norvoTia.Main
                 }
             }
 
-            if (!IsDraggingSelection && DrawOSnapObject)
+            if (!IsXorMotion && DrawOSnapObject)
             {
                 if (SnapOnRedraw)
                 {
@@ -512,13 +512,13 @@ namespace norvoTia.Main
                 }
             }
 
-            if (!IsDraggingSelection && DrawOSnapObject)
+            if (!IsXorMotion && DrawOSnapObject)
             {
                 if (SnapOnRedraw)
                 {
                     // Unlike ResizeAndRedraw, the snap marker is only redrawn when a snap type is
                     // set.
-                    if (Osnap.Type != OsnapType.none)
+                    if (Osnap.Type != OSnapType.none)
                     {
                         Osnap.RedrawCurrentSnap();
                     }
@@ -674,7 +674,7 @@ namespace norvoTia.Main
                 return false;
             }
 
-            if (IsDraggingSelection)
+            if (IsXorMotion)
             {
                 if (selection == null)
                     return false;
@@ -730,10 +730,10 @@ namespace norvoTia.Main
                     // Drawing returns to the back buffer before the snap marker is refreshed or
                     // cleared.
                     Renderer.DrawBackBuffer();
-                    if (ObjectSnap2.Type != OsnapType.none && DrawOSnapObject == true)
+                    if (ObjectSnap2.Type != OSnapType.none && DrawOSnapObject == true)
                         RefreshObjectSnap();
 
-                    if (ObjectSnap2.Type == OsnapType.none && DrawOSnapObject == true)
+                    if (ObjectSnap2.Type == OSnapType.none && DrawOSnapObject == true)
                         ClearObjectSnap();
                 }
 

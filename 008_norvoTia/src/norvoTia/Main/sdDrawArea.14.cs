@@ -412,7 +412,7 @@ namespace norvoTia.Main
 			sdViewport vp = Viewports[ActiveViewIndex];
 			// In perspective view while dimensioning, the press picks an object for orbiting with
 			// a 10 by 10 pick area. The view itself is not rotated or panned.
-			if (IsDimensioning && vp.Projection == VIEW_TYPE.PERSPECTIVE)
+			if (IsDimensioning && vp.Projection == ProjType.Perspective)
 			{
 				vp.perspectView.pickingOrbitSelectedObject(new Point2D(ev.X, ev.Y), false, 10, 10);
 			}
@@ -439,7 +439,7 @@ namespace norvoTia.Main
 		internal void ContinueViewNavigation(sdMouseEventArgs ev, ViewNavigation vn)
 		{
 			sdViewport vp = Viewports[ActiveViewIndex];
-			if (vp.Projection == VIEW_TYPE.PERSPECTIVE && IsDimensioning)
+			if (vp.Projection == ProjType.Perspective && IsDimensioning)
 			{
 				vp.perspectView.DragSelectedObjectRotation(new Point2D(ev.X, ev.Y));
 			}
@@ -645,7 +645,7 @@ namespace norvoTia.Main
 
 			bool result = false;
 
-			if(Osnap.Type != OSNAP_TYPE.NONE)
+			if(Osnap.Type != OSnapType.none)
 			{
 				SelectPoint.Add(Osnap.WorldPoint);
 				snaps.Add(Osnap);

@@ -441,7 +441,7 @@ public partial class sdDrawArea : IDrawArea
 			{
 				IsInitialized = true;
 				ViewTransform = ViewNavigation.ROTATE;
-				BeginNavigation(e, NavigationMode);
+				BeginViewNavigation(e, NavigationMode);
 				naviBox.PressPoint = new Point2D(e.X, e.Y);
 				Tools[(int)ActiveToolType].Initialize(this);
 				return;
@@ -460,7 +460,7 @@ public partial class sdDrawArea : IDrawArea
 				}
 				if (!flag)
 				{
-					BeginNavigation(e, NavigationMode);
+					BeginViewNavigation(e, NavigationMode);
 				}
 				flag = true;
 			}
@@ -479,14 +479,14 @@ public partial class sdDrawArea : IDrawArea
 				}
 				if (!flag)
 				{
-					BeginNavigation(e, NavigationMode);
+					BeginViewNavigation(e, NavigationMode);
 				}
 			}
 		}
 		else if (GetViewNavigation() != ViewNavigation.NONE)
 		{
 			isCommandActive = true;
-			BeginNavigation(e, ToolNavigation);
+			BeginViewNavigation(e, ToolNavigation);
 			Document.PushViewMatrix(GetCurrentMatrix());
 			return;
 		}
@@ -548,14 +548,14 @@ public partial class sdDrawArea : IDrawArea
 						SelectionRenderer selectionRenderer = selected as SelectionRenderer;
 						IsInitialized = false;
 						SetCommandDrawEx(selectionRenderer.Target.Label);
-						EndNavigation(e, NavigationMode);
+						EndViewNavigation(e, NavigationMode);
 						Tools[(int)ActiveToolType].Initialize(this);
 						return;
 					}
 				}
 				else
 				{
-					EndNavigation(e, NavigationMode);
+					EndViewNavigation(e, NavigationMode);
 					return;
 				}
 			}
@@ -564,14 +564,14 @@ public partial class sdDrawArea : IDrawArea
 		{
 			if (NavigationMode == ViewNavigation.PAN)
 			{
-				EndNavigation(e, NavigationMode);
+				EndViewNavigation(e, NavigationMode);
 				return;
 			}
 		}
 		else if (GetViewNavigation() == ViewNavigation.ROTATE && e.Button == ButtonEnum.Left)
 		{
-			EndNavigation(e, GetViewNavigation());
-			EndNavigation(e, NavigationMode);
+			EndViewNavigation(e, GetViewNavigation());
+			EndViewNavigation(e, NavigationMode);
 			IsAutoScale = true;
 			ActiveView.Spin = true;
 			return;
@@ -579,7 +579,7 @@ public partial class sdDrawArea : IDrawArea
 		if (AutoOrbit && NavigationMode == ViewNavigation.ROTATE)
 		{
 			IsAutoScale = true;
-			EndNavigation(e, NavigationMode);
+			EndViewNavigation(e, NavigationMode);
 			ActiveView.Spin = true;
 		}
 		if (AutoInput || IsToolNavigating())
@@ -665,7 +665,7 @@ public partial class sdDrawArea : IDrawArea
 		// A view-cube drag owns the mouse until release, so snapping and tools are bypassed.
 		if (IsInitialized)
 		{
-			UpdateNavigation(e, ViewTransform);
+			ContinueViewNavigation(e, ViewTransform);
 			Refresh();
 			return;
 		}
@@ -676,12 +676,12 @@ public partial class sdDrawArea : IDrawArea
 				if (AutoPan && e.Button == ButtonEnum.Middle)
 				{
 					isCommandActive = true;
-					UpdateNavigation(e, ViewTransform);
+					ContinueViewNavigation(e, ViewTransform);
 					flag = true;
 				}
 				if (AutoOrbit && e.Button == ButtonEnum.Right)
 				{
-					UpdateNavigation(e, ViewTransform);
+					ContinueViewNavigation(e, ViewTransform);
 					flag = true;
 				}
 			}
@@ -691,7 +691,7 @@ public partial class sdDrawArea : IDrawArea
 				// moves update it.
 				if (!isCommandActive)
 				{
-					BeginNavigation(e, GetViewNavigation());
+					BeginViewNavigation(e, GetViewNavigation());
 					isCommandActive = true;
 					if (GetViewNavigation() == ViewNavigation.ROTATE && !AutoCalCenterOfOrbit)
 					{
@@ -700,7 +700,7 @@ public partial class sdDrawArea : IDrawArea
 				}
 				else
 				{
-					UpdateNavigation(e, GetViewNavigation());
+					ContinueViewNavigation(e, GetViewNavigation());
 				}
 				Refresh();
 				return;
@@ -751,13 +751,13 @@ public partial class sdDrawArea : IDrawArea
 					}
 				}
 				ObjectSnap2.Type = Osnap.Type;
-				if (ObjectSnap2.Type == OsnapType.None && !IsSnapSuspended && DrawOSnapObject && !SnapOnRedraw)
+				if (ObjectSnap2.Type == OSnapType.none && !IsSnapSuspended && DrawOSnapObject && !SnapOnRedraw)
 				{
 					ClearObjectSnap();
 				}
 				if (isBackgroundSet)
 				{
-					FrameNotifierField.Update(Renderer, point3D);
+					FrameNotifierField.UpdateSnapState(Renderer, point3D);
 				}
 			}
 		}

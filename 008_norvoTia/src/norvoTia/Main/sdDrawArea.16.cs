@@ -141,7 +141,7 @@ namespace norvoTia.Main
         /// </summary>
         internal void SnapToGrid(ref sdGeometry.Point3D point)
         {
-            if (ActiveView.Projection == ViewportProjection.PERSPECTIVE)
+            if (ActiveView.Projection == ProjType.Perspective)
             {
                 return;
             }

@@ -47,18 +47,18 @@ namespace norvoTia.Main
             // The render cache is emptied on every redraw, so entries never outlive one frame.
             RenderCache.Entries.Clear();
             IsDrawingOverlay = true;
-            if (DrawAfterEventHandler != null)
+            if (drawAfterHandler != null)
             {
-                DrawAfterEventHandler(this, renderer);
+                drawAfterHandler(this, renderer);
             }
             IsDrawingOverlay = false;
             // Without a before-draw handler the frame is always drawn; a handler returning false
             // skips the scene and selection but not the after-draw hook, the clip marker or the
             // tool's DrawAfter.
             bool b = true;
-            if (DrawBeforeEventHandler != null)
+            if (drawBeforeHandler != null)
             {
-                b = DrawBeforeEventHandler(this, renderer);
+                b = drawBeforeHandler(this, renderer);
             }
             if (b)
             {
@@ -99,9 +99,9 @@ namespace norvoTia.Main
                     }
                 }
             }
-            if (DrawAfterEventHandler != null)
+            if (drawAfterHandler != null)
             {
-                DrawAfterEventHandler(this, renderer);
+                drawAfterHandler(this, renderer);
             }
             if (IsClipped)
             {
@@ -120,18 +120,18 @@ namespace norvoTia.Main
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void InvokeDrawAfter()
         {
-            if (DrawAfterEventHandler != null)
+            if (drawAfterHandler != null)
             {
-                DrawAfterEventHandler(this, renderer);
+                drawAfterHandler(this, renderer);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void DrawOverlay(sdBox a)
         {
-            if (DrawOverlayEventHandler != null)
+            if (drawOverlayHandler != null)
             {
-                DrawOverlayEventHandler(this, renderer, a);
+                drawOverlayHandler(this, renderer, a);
             }
             if (OverlayItem != null && OverlayEnabled)
             {
@@ -196,17 +196,17 @@ namespace norvoTia.Main
         internal void DrawGround(int a, int b)
         {
             bool c = true;
-            if (DrawBeforeEventHandler != null)
+            if (drawBeforeHandler != null)
             {
-                c = DrawBeforeEventHandler(this, renderer);
+                c = drawBeforeHandler(this, renderer);
             }
             if (c)
             {
                 DrawPolyfaces(a, b);
             }
-            if (DrawAfterEventHandler != null)
+            if (drawAfterHandler != null)
             {
-                DrawAfterEventHandler(this, renderer);
+                drawAfterHandler(this, renderer);
             }
             Ground.DrawBlendingFloor(Renderer);
         }

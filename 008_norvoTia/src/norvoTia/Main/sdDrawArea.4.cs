@@ -82,18 +82,18 @@ namespace norvoTia.Main
         }
         public event DrawBeforeEventHandler OnDrawBefore
         {
-            add { DrawBeforeEventHandler = (DrawBeforeEventHandler)Delegate.Combine(DrawBeforeEventHandler, value); }
-            remove { DrawBeforeEventHandler = (DrawBeforeEventHandler)Delegate.Remove(DrawBeforeEventHandler, value); }
+            add { drawBeforeHandler = (DrawBeforeEventHandler)Delegate.Combine(drawBeforeHandler, value); }
+            remove { drawBeforeHandler = (DrawBeforeEventHandler)Delegate.Remove(drawBeforeHandler, value); }
         }
         public event DrawAfterEventHandler OnDrawAfter
         {
-            add { DrawAfterEventHandler = (DrawAfterEventHandler)Delegate.Combine(DrawAfterEventHandler, value); }
-            remove { DrawAfterEventHandler = (DrawAfterEventHandler)Delegate.Remove(DrawAfterEventHandler, value); }
+            add { drawAfterHandler = (DrawAfterEventHandler)Delegate.Combine(drawAfterHandler, value); }
+            remove { drawAfterHandler = (DrawAfterEventHandler)Delegate.Remove(drawAfterHandler, value); }
         }
         public event DrawOverlayEventHandler OnDrawOverlay
         {
-            add { DrawOverlayEventHandler = (DrawOverlayEventHandler)Delegate.Combine(DrawOverlayEventHandler, value); }
-            remove { DrawOverlayEventHandler = (DrawOverlayEventHandler)Delegate.Remove(DrawOverlayEventHandler, value); }
+            add { drawOverlayHandler = (DrawOverlayEventHandler)Delegate.Combine(drawOverlayHandler, value); }
+            remove { drawOverlayHandler = (DrawOverlayEventHandler)Delegate.Remove(drawOverlayHandler, value); }
         }
         public event AddObjectEventHandler OnAddObject
         {

@@ -17,6 +17,7 @@ using norvoTia.SymbolTable.Collections;
 using norvoTia.View;
 using norvoTia.Diagnostics;
 using norvoTia.External.Rendering;
+using GuideSnapping;
 
 namespace norvoTia.Main
 {

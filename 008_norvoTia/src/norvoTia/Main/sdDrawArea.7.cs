@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using norvoTia.External.Rendering;
+using GuideSnapping;
 using norvoTia.sdGeometry;
 using norvoTia.Utility;
 using norvoTia.Professional.Misc;
@@ -286,7 +287,7 @@ namespace norvoTia.Main
             drawingStates = new bool[2];
             drawingStates[0] = false;
             Selections = new sdSelection(this);
-            activeToolHandler = RenderMode.ToolHandler.Select;
+            toolHandler = RenderMode.ToolHandler.Select;
 
             #region Commands
 

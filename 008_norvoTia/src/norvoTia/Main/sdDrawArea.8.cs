@@ -15,6 +15,8 @@ using norvoTia.View;
 using Drawing.Transforms;
 using ObjectListUndo;
 using SwapListUndo;
+using TableImport;
+using VertexEdit;
 
 namespace norvoTia.Main
 {

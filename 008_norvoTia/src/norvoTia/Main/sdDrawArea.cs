@@ -1,6 +1,7 @@
 using norvoTia;
 using norvoTia.Constants;
 using norvoTia.External.Rendering;
+using GuideSnapping;
 using norvoTia.Hatch;
 using norvoTia.MeshIndex;
 using norvoTia.Objects;
@@ -165,7 +166,7 @@ namespace norvoTia.Main
         private bool isCursorVisible;
         private bool IsPanEnabled2;
         internal sdOwnCursor ArrowCursor;
-        internal sdOwnCursor SelectCursor;
+        internal sdOwnCursor CustomCursor;
         internal sdOwnCursor PanCursor;
         private bool isBackgroundSet;
         private sdBackGroundColor backgroundColor;

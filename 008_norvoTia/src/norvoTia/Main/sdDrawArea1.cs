@@ -141,9 +141,9 @@ namespace norvoTia.Main
 			rendererInterpreter = new RendererInterpreter();
 
 			userControl = uc;
-			OwnerHandle = userControl.HandleOwn;
+			hostHandle = userControl.HandleOwn;
 
-			DimensionLabels = new DimensionLabelManager(this);
+			dimensionLabels = new DimensionLabelManager(this);
 			Document = new CommandHandler(this);
 
 
@@ -328,7 +328,7 @@ namespace norvoTia.Main
 			viewport.GetSnapToEx(point, aperture, lst);
 
 			bool snapped = false;
-			if (Osnap.Type != OSnapType.None)
+			if (Osnap.Type != OSnapType.none)
 			{
 				lstPoint.Add(Osnap.WorldPoint);
 				lstOSnap.Add(Osnap);

@@ -238,7 +238,7 @@ namespace norvoTia.Main
 
             line.SetDimStyle(this.ActiveDimStyle);
 
-            ApplyActiveProperties(line);
+            ApplyLineColor(line);
 
             // dimLinePoints is sized one larger than the input, so three points give four slots.
             // An empty array gives one slot and no vertices. A null array throws on Length.
@@ -330,7 +330,7 @@ namespace norvoTia.Main
 
             dim.dimKind = DimType.aligned;
 
-            ApplyActiveProperties(dim);
+            ApplyLineColor(dim);
 
             sdVertex pt0 = new sdVertex(extPt0, dim);
             dim.AddMeshVertex(pt0);
@@ -375,7 +375,7 @@ namespace norvoTia.Main
 
             dim.Text.document = this;
 
-            ApplyActiveProperties(dim);
+            ApplyLineColor(dim);
 
             dim.AddVertex2(pt0);
             dim.AddVertex2(pt1);
@@ -404,7 +404,7 @@ namespace norvoTia.Main
 
             dim.Text.document = this;
 
-            ApplyActiveProperties(dim);
+            ApplyLineColor(dim);
 
             dim.AddVertex2(pt0);
             dim.AddVertex2(pt1);
@@ -446,9 +446,9 @@ namespace norvoTia.Main
                 pointArray = cir.ocsPoints;
 
             }
-            else if (entityBase is sdArc)
+            else if (entityBase is ArcEntity)
             {
-                sdArc arc = entityBase as sdArc;
+                ArcEntity arc = entityBase as ArcEntity;
                 arc.ComputeWindowRayEnds(ref cenExt1, ref cenExt2, cen);
                 // For an arc, the second extension point is the arc centre, and the text sits
                 // halfway between the first ray end and the centre.
@@ -527,9 +527,9 @@ namespace norvoTia.Main
 
                 pointArray = cir.ocsPoints;
             }
-            else if (entityBase is sdArc)
+            else if (entityBase is ArcEntity)
             {
-                sdArc arc = entityBase as sdArc;
+                ArcEntity arc = entityBase as ArcEntity;
                 arc.ComputeWindowRayEnds(ref cenExt1, ref cenExt2, cen);
                 cenText = arc.center;
 
@@ -604,7 +604,7 @@ namespace norvoTia.Main
         public sdImage CreateImage(sdTextureItem item, Point3D pos, double scale)
         {
             sdImage image = new sdImage();
-            ApplyActiveProperties(image);
+            ApplyLineColor(image);
 
             if (!image.InitializeTexture(item, pos, scale, this, true, item.Width, item.Height))
             {

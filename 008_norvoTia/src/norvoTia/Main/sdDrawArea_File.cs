@@ -110,7 +110,7 @@ namespace norvoTia.Main
                 }
 				else if (strtype == "sdRay")
 				{
-					sdRay temp = new sdRay();
+					RayObject temp = new RayObject();
 					if (c != null)
 					{ 
 						temp.document = this;
@@ -142,7 +142,7 @@ namespace norvoTia.Main
 
 				else if (strtype == "Arc")
                 {
-                    sdArc temp = new sdArc();
+                    ArcEntity temp = new ArcEntity();
                     if (c != null)
                     { 
                         temp.document = this;

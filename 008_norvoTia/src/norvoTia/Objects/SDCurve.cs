@@ -9,6 +9,7 @@ using norvoTia.Interface;
 using norvoTia.sdGeometry;
 using CullingLines;
 using CurveHolders;
+using Curves;
 using DrawState;
 using Export;
 using FrustumCulling;
@@ -355,7 +356,7 @@ namespace norvoTia.Objects
             var bsCurve = new CatmullRomCurve();
             for (int i = 0; i < VertexList.Count; i++) bsCurve.AddPoint(VertexList[i]);
 
-            bsCurve.GeneratePoints(N_Num, m_Vertices);
+            bsCurve.BuildPoints(N_Num, m_Vertices);
         }
 
         internal sdMatrix BuildPlaneMatrix(Point3DList pts)

@@ -2908,7 +2908,7 @@ namespace norvoTia.Objects
             // point is used only when neither applies. The undo record receives the final world
             // point.
             Point3D op = VertexList[motionState.Index];
-            if (document.ObjectSnap && document.Osnap.SnapType != Snapping.OsnapMode.unChecked)
+            if (document.ObjectSnap && document.Osnap.SnapType != OSnapType.none)
             {
                 op = document.Osnap.WorldPoint;
                 SetWorldVertex(motionState.Index, document.Osnap.WorldPoint);
@@ -3029,7 +3029,7 @@ namespace norvoTia.Objects
             if (editEntities == null)
                 return ;
             Point3D op = GetVertex(motionState.Index);
-            if (document.ObjectSnap && document.Osnap.SnapType != Snapping.OsnapMode.unChecked)
+            if (document.ObjectSnap && document.Osnap.SnapType != OSnapType.none)
             {
                 op = document.Osnap.WorldPoint;
                 SetWorldVertex(motionState.Index, document.Osnap.WorldPoint);

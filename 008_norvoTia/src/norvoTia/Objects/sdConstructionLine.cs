@@ -138,7 +138,7 @@ namespace norvoTia.Objects
 				(pObj as sdBase).AddSnapPoints(this, pList);
 				return;
 			}
-			if (pObj is sdArc)
+			if (pObj is ArcEntity)
 			{
 				(pObj as sdBase).AddSnapPoints(this, pList);
 				return;

@@ -1918,7 +1918,7 @@ namespace norvoTia.Objects
 				return;
 			}
 			Point3D v = this.VertexList[this.motionState.VertexIndex];
-			if (this.document.ObjectSnap && this.document.Osnap.SnapType != default(OsnapModeType))
+			if (this.document.ObjectSnap && this.document.Osnap.SnapType != OSnapType.none)
 			{
 				v = this.document.Osnap.WorldPoint;
 				this.SetWorldVertex(this.motionState.VertexIndex, this.document.Osnap.WorldPoint);

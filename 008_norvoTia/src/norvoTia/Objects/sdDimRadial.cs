@@ -1708,7 +1708,7 @@ namespace norvoTia.Objects
             if (editEntities == null)
                 return;
             Point3D cp1 = VertexList[motionState.VertexIndex];
-            if (document.ObjectSnap && (document.Osnap.SnapType != OsnapMode.None))
+            if (document.ObjectSnap && (document.Osnap.SnapType != OSnapType.none))
             {
                 cp1 = document.Osnap.WorldPoint;
                 SetWorldVertex(motionState.VertexIndex, document.Osnap.WorldPoint);

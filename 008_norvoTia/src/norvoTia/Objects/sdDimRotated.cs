@@ -2268,7 +2268,7 @@ namespace norvoTia.Objects
             // The vertex is finally placed from the object snap if one is active, else from the
             // polar point, else from the last screen point.
             Point3D aa1 = VertexList[motionState.VertexIndex];
-            if (document.ObjectSnap && document.Osnap.SnapType != sdObjectSnap.osType.osNONE)
+            if (document.ObjectSnap && document.Osnap.SnapType != OSnapType.none)
             {
                 aa1 = document.Osnap.WorldPoint;
                 SetWorldVertex(motionState.VertexIndex, document.Osnap.WorldPoint);

@@ -1537,7 +1537,7 @@ namespace norvoTia.Objects
 		/// <param name="topPa"></param>
 		internal override void AddToHold(SceneObjects.ObjectGroups list, sdMatrix mat, sdBase p, sdBase topPa)
 		{
-			QWALHv0mdbGaJanfogg.EllipseHold qp = new QWALHv0mdbGaJanfogg.EllipseHold(p, topPa);
+			EllipseHolders.EllipseHold qp = new EllipseHolders.EllipseHold(p, topPa);
 			qp.pObj = this;
 			qp.transform = mat;
 			list.Objects.Add(qp);

@@ -298,9 +298,9 @@ namespace norvoTia.Objects
         #endregion
         #region IFillet Members
 
-        public sdArc Fillet(IFillet pObj, double radius)
+        public ArcEntity Fillet(IFillet pObj, double radius)
         {
-            sdArc Arc = null;
+            ArcEntity Arc = null;
             if (pObj is sdLine) {
                 sdLine line = pObj as sdLine;
                 Point3DList pickList = new Point3DList();

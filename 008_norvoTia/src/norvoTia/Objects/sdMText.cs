@@ -16,6 +16,7 @@ namespace norvoTia.Objects
     using DrawState;
     using Export;
     using External.Rendering;
+    using DxfText;
     using Frustum;
     using FrustumCulling;
     using norvoTia;

@@ -8,6 +8,7 @@ using norvoTia.SymbolTable;
 using norvoTia.Frustum;
 using norvoTia.Interface;
 using norvoTia.External.Rendering;
+using DxfText;
 using System.Drawing;
 using norvoTia.Professional.Misc;
 using norvoTia.sdGeometry;
@@ -1065,7 +1066,7 @@ namespace norvoTia.Objects
       Point3D point3D = this.VertexList[this.motionState.VertexIndex];
       // An active object snap wins over the raw screen position, and the vertex is set directly in
       // world space.
-      if (this.document.ObjectSnap && this.document.Osnap.SnapType != OsnapType.None)
+      if (this.document.ObjectSnap && this.document.Osnap.SnapType != OSnapType.none)
       {
         point3D = this.document.Osnap.WorldPoint;
         this.SetWorldVertex(this.motionState.VertexIndex, this.document.Osnap.WorldPoint);

@@ -963,7 +963,7 @@ namespace norvoTia.Objects
             try
             {
                 TriangleNet.Meshing.ConstraintOptions constraints = new TriangleNet.Meshing.ConstraintOptions();
-                TriangleNet.Meshing.QualityOptions quality = new TriangleNet.Meshing.QualityOptions();
+                global::Meshing.Quality.QualityOptions quality = new global::Meshing.Quality.QualityOptions(false, 0);
                 // SegmentSplitting = 2 keeps the triangulator from splitting the boundary
                 // segments, so every output vertex is one of the input points and can be mapped
                 // through vertexMap.

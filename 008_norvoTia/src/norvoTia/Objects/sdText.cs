@@ -7,6 +7,7 @@ namespace norvoTia.Objects
     using System.Runtime.CompilerServices;
 
     using norvoTia.External.Rendering;
+    using DxfText;
     using norvoTia.Frustum;
     using norvoTia.Interface;
     using norvoTia.SymbolTable;

@@ -165,7 +165,7 @@ namespace NorvoTia.RubberBand
             {
                 drawArea.Renderer.EnableRubberBand();
                 drawArea.Renderer.DrawFrontBuffer();
-                if (drawArea.ActiveView.Projection == sdProjectionType.stPerspective)
+                if (drawArea.ActiveView.Projection == ProjType.Perspective)
                     DrawXorAt2D(LastPoint2D);
                 else
                     DrawXorAt3D(LastPoint3D);
@@ -231,7 +231,7 @@ namespace NorvoTia.RubberBand
                 // draws at the new mouse point and stores both its 3D and screen positions for the
                 // next erase.
                 if (IsXorShown)
-                    if (drawArea.ActiveView.Projection == sdProjectionType.stPerspective)
+                    if (drawArea.ActiveView.Projection == ProjType.Perspective)
                         DrawXorAt2D(LastPoint2D);
                     else
                         DrawXorAt3D(LastPoint3D);
@@ -277,14 +277,14 @@ namespace NorvoTia.RubberBand
                 drawArea.Renderer.EnableRubberBand();
                 drawArea.Renderer.DrawFrontBuffer();
                 if (IsXorShown)
-                    if (drawArea.ActiveView.Projection == sdProjectionType.stPerspective)
+                    if (drawArea.ActiveView.Projection == ProjType.Perspective)
                         DrawXorAt2D(LastPoint2D);
                     else
                         DrawXorAt3D(LastPoint3D);
                 Point3D point = a;
                 // In perspective, drawing goes through the window point from the renderer, which
                 // keeps the drawing consistent with how DrawXorAt2D erases it.
-                if (drawArea.ActiveView.Projection == sdProjectionType.stPerspective)
+                if (drawArea.ActiveView.Projection == ProjType.Perspective)
                 {
                     Point3D xyz = drawArea.Renderer.GetWindowPointEx(point, drawArea.ActiveView);
                     DrawXorAt2D(new Point2D(xyz.x, xyz.y));

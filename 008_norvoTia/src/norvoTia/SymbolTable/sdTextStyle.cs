@@ -7,6 +7,7 @@ using norvoTia.Utility;
 using System.Windows.Forms;
 
 using norvoTia.External.Rendering;
+using DxfText;
 using norvoTia.SymbolTable.Collections;
 using norvoTia.Main;
 using norvoTia.Constants;
@@ -320,7 +321,7 @@ namespace norvoTia.SymbolTable
                     a.RemoveFontEx(FontId, GlyphSet.Glyphs.Count);
                 }
 
-                GlyphSet = FontFileHandler.Layout.MakeGlyphList(null, a);
+                GlyphSet = FontFileHandler.Layout.CompileDisplayLists(null, a);
                 FontId = GlyphSet.BaseListId;
             }
         }

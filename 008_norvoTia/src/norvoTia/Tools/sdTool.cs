@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 
 using norvoTia;
+using norvoTia.Constants;
 
 namespace norvoTia.Tools
 {
@@ -310,7 +311,7 @@ namespace norvoTia.Tools
 
                 // Only a real snap hit (anything other than RawPoint) can pull the vertex onto the
                 // snapped world point.
-                if (doc.Osnap.SnapType != Constants.OsnapType.RawPoint)
+                if (doc.Osnap.SnapType != norvoTia.External.Rendering.OSnapType.none)
                 {
                     norvoTia.sdGeometry.Point3D tmpPt = doc.RenderGraphic.GetWindowPointEx(doc.Osnap.WorldPoint, doc.ActiveView);
 
@@ -332,7 +333,7 @@ namespace norvoTia.Tools
                         m_pDrawObj.SetWorldVertex(pDragHandleNum, doc.Osnap.WorldPoint);
 
                         if (doc.DynInput())
-                            doc.GetBoundaryProfile().SetPoint_OSNAP(doc.Osnap.WorldPoint);
+                            doc.GetBoundaryProfile().AddGuide(doc.Osnap.WorldPoint);
 
                         return;
                     }
@@ -353,9 +354,9 @@ namespace norvoTia.Tools
                            return;
                        }
                 }
-                else if (m_pDrawObj.Document.DynInput() && m_pDrawObj.Document.GetBoundaryProfile().DynLength)
+                else if (m_pDrawObj.Document.DynInput() && m_pDrawObj.Document.GetBoundaryProfile().IsSnapped)
                 {
-                    m_pDrawObj.SetWorldVertex(pDragHandleNum, m_pDrawObj.Document.GetBoundaryProfile().Point);
+                    m_pDrawObj.SetWorldVertex(pDragHandleNum, m_pDrawObj.Document.GetBoundaryProfile().LastSnapPoint);
                     return;
                 }
                 else if (m_pDrawObj.Document.Polar.PolarStatus)

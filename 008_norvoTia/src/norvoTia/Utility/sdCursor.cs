@@ -327,7 +327,7 @@ namespace norvoTia.Utility
 				drawArea.Renderer.DrawFrontBuffer();
 				// The erase uses the same branch choice as the draw, window or world position, so
 				// the XOR pass lands on the same pixels.
-				if (drawArea.ActiveView.Projection == CProjectionType2.Parallel2D)
+				if (drawArea.ActiveView.Projection == ProjType.Orthographic)
 				{
 					DrawCursorWindow(windowPosition);
 				}
@@ -354,7 +354,7 @@ namespace norvoTia.Utility
 			}
 			drawArea.Renderer.EnableRubberBand();
 			drawArea.Renderer.DrawFrontBuffer();
-			if (drawArea.ActiveView.Projection == CProjectionType2.Parallel2D)
+			if (drawArea.ActiveView.Projection == ProjType.Orthographic)
 			{
 				DrawCursorWindow(windowPosition);
 			}
@@ -394,7 +394,7 @@ namespace norvoTia.Utility
 			drawArea.Renderer.DrawFrontBuffer();
 			if (isCursorDrawn)
 			{
-				if (drawArea.ActiveView.Projection == CProjectionType2.Parallel2D)
+				if (drawArea.ActiveView.Projection == ProjType.Orthographic)
 				{
 					DrawCursorWindow(windowPosition);
 				}
@@ -410,7 +410,7 @@ namespace norvoTia.Utility
 			Point3D point2 = point;
 			// In 2D parallel projection the cursor is placed in window coordinates, and the window
 			// position is stored so a later erase can repeat it exactly.
-			if (drawArea.ActiveView.Projection == CProjectionType2.Parallel2D)
+			if (drawArea.ActiveView.Projection == ProjType.Orthographic)
 			{
 				Point3D windowPointEx = drawArea.Renderer.GetWindowPointEx(point2, drawArea.ActiveView);
 				DrawCursorWindow(new Point2D(windowPointEx.x, windowPointEx.y));

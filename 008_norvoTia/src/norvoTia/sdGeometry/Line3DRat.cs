@@ -438,8 +438,8 @@ namespace norvoTia.sdGeometry
             // start (0,0,0), end (2,0,0), P (1,1,0) gives t = 0.5 and distance 1.
             Point3DRat SP1 = P - Start;
 
-            Rational dot1 = Rational.Dot(SP1, SP); // SとP1の内積      
-            Rational dot2 = Rational.Dot(SP, SP); // Sの大きさの２乗
+            Rational dot1 = sdMath.Dot(SP1, SP); // SとP1の内積      
+            Rational dot2 = sdMath.Dot(SP, SP); // Sの大きさの２乗
 
             Rational t = dot1 / dot2; //(内積 S・P1 = |S||P1|cosθ )
 
@@ -447,7 +447,7 @@ namespace norvoTia.sdGeometry
             Point3DRat Pcol = this.Start + (t * SP);
             Point3DRat S2P = P - Pcol;
 
-            return Rational.Sqrt(Rational.Dot(S2P, S2P));
+            return Rational.Sqrt(sdMath.Dot(S2P, S2P));
         }
         /// <summary>
         /// 現在の位置を指定距離移動させる

@@ -13,6 +13,7 @@ using TriangleNet.Topology;
 using TriangleNet.Geometry;
 using TriangleNet.Meshing;
 using TriangleNet;
+using Meshing.Quality;
 
 namespace norvoTia.sdGeometry
 {
@@ -292,7 +293,7 @@ namespace norvoTia.sdGeometry
             try
             {
                 ConstraintOptions constraintOptions = new ConstraintOptions();
-                QualityOptions qualityOptions = new QualityOptions();
+                QualityOptions qualityOptions = new QualityOptions(false, 0);
                 // Default constraint and quality options add no area or angle limits. Any
                 // exception from the mesher is reported as failure instead of being propagated.
                 mesh = (TriangleNet.Mesh)polygon2.Triangulate(constraintOptions, qualityOptions, (ITriangulator)new TriangleNet.Meshing.Algorithm.Incremental());
@@ -304,7 +305,7 @@ namespace norvoTia.sdGeometry
                 return list;
             }
             triangulationSuccess = true;
-            foreach (TriangleNet.Topology.Triangle triangle in mesh.Triangles.Values)
+            foreach (TriangleNet.Topology.Triangle triangle in mesh.Triangles)
             {
                 // A triangle that uses a vertex beyond OutLineIndex, for example one added by the
                 // mesher, marks the result unsuccessful and is dropped. The other triangles are

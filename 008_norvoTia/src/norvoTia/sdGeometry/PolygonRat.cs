@@ -5,6 +5,8 @@ using System.IO;
 using norvoTia.MeshIndex;
 using norvoTia.Utility;
 using TriangleNetR.Geometry;
+using TriangleNetR.Meshing;
+using Meshing.Quality;
 using Mathematics.RationalNumbers;
 using Ordering;
 using Edges;
@@ -501,11 +503,11 @@ namespace norvoTia.sdGeometry
             TriangleNetR.Geometry.IPolygon mPolygon = new TriangleNetR.Geometry.Polygon();
             for (i = 0; i < nPoints * 2; i += 2)
             {
-                mPolygon.Points.Add(new TriangleNetR.Geometry.Vertex(pPoints[i], pPoints[i + 1]));
+                mPolygon.Points.Add(new TriangleNetR.Geometry.Vertex((double)pPoints[i], (double)pPoints[i + 1]));
             }
             for (i = 0; i < nHoles * 2; i += 2)
             {
-                mPolygon.Holes.Add(new TriangleNetR.Geometry.Point(pHoles[i], pHoles[i + 1]));
+                mPolygon.Holes.Add(new TriangleNetR.Geometry.Point((double)pHoles[i], (double)pHoles[i + 1]));
             }
 
             for (i = 0; i < nSegments * 2; i += 2)
@@ -518,7 +520,7 @@ namespace norvoTia.sdGeometry
             {
 
                 ConstraintOptions options = new ConstraintOptions();
-                QualityOptions quality = new QualityOptions();
+                QualityOptions quality = new QualityOptions(false, 0);
                 mesh = (TriangleNetR.Mesh)TriangleNetR.Geometry.ExtensionMethods.Triangulate(mPolygon, options, quality, new TriangleNetR.Meshing.Algorithm.Incremental());
             }
             catch (Exception)
@@ -546,7 +548,7 @@ namespace norvoTia.sdGeometry
                         {
                             for (int k1 = 0; k1 < pnts.Count; k1++)
                             {
-                                if (mPolygon.Segments[k].P1 == pnts[(k1 + 1) % 3] && mPolygon.Segments[k].P0 == pnts[k1])
+                                if (mPolygon.Segments[k].Vertex1 == pnts[(k1 + 1) % 3] && mPolygon.Segments[k].Vertex0 == pnts[k1])
                                 {
                                     bb = false;
                                     break;

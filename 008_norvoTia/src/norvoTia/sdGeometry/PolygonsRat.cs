@@ -20,6 +20,8 @@ namespace norvoTia.sdGeometry
         [NonSerialized]
         private int version;
 
+        private enum ConstructorMarker { }
+
         /// <summary>
         /// Used only by the wrapper views. It allocates no array, so every view must override each
         /// member that would otherwise read its own empty data field.

@@ -1993,8 +1993,8 @@ namespace norvoTia.sdGeometry
                         state = -100;
                         return;
                     }
-                    Point2DRat yEx = Rational.Vector2D(prev, start);
-                    Point2DRat yEx2 = Rational.Vector2D(end, start);
+                    Point2DRat yEx = Vector2D(prev, start);
+                    Point2DRat yEx2 = Vector2D(end, start);
                     int num6 = ClassifyDirectionRat(yEx, yEx2, direction);
                     Point2DRat yEx3 = new Point2DRat((Rational) 0, (Rational) 0);
                     yEx3 = direction.Inverse();
@@ -2005,8 +2005,8 @@ namespace norvoTia.sdGeometry
                     }
                     crossings.Add(start);
                     crossings.Add(end);
-                    yEx = Rational.Vector2D(start, end);
-                    yEx2 = Rational.Vector2D(next, end);
+                    yEx = Vector2D(start, end);
+                    yEx2 = Vector2D(next, end);
                     num6 = ClassifyDirectionRat(yEx, yEx2, direction);
                     yEx3 = direction.Inverse();
                     num7 = ClassifyDirectionRat(yEx, yEx2, yEx3);
@@ -2026,8 +2026,8 @@ namespace norvoTia.sdGeometry
                 }
                 if (num2 == (Rational) 0)
                 {
-                    Point2DRat yEx4 = Rational.Vector2D(prev, start);
-                    Point2DRat yEx5 = Rational.Vector2D(end, start);
+                    Point2DRat yEx4 = Vector2D(prev, start);
+                    Point2DRat yEx5 = Vector2D(end, start);
                     int num8 = ClassifyDirectionRat(yEx4, yEx5, direction);
                     Point2DRat yEx6 = new Point2DRat((Rational) 0, (Rational) 0);
                     yEx6 = direction.Inverse();

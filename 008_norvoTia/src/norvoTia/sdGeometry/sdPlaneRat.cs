@@ -285,9 +285,9 @@ namespace norvoTia.sdGeometry
             Rational Numerator = (Rational)0;
             Rational Denominator = (Rational)0;
             Rational dist = (Rational)0;
-            vLineDir = Rational.Vector(vLine[1], vLine[0]);
+            vLineDir = sdMath.Vector(vLine[1], vLine[0]);
             Numerator = -(vNormal.X * vLine[0].X + vNormal.Y * vLine[0].Y + vNormal.Z * vLine[0].Z + distance);
-            Denominator = Rational.Dot(vNormal, vLineDir);
+            Denominator = sdMath.Dot(vNormal, vLineDir);
             // A line parallel to the plane has no single crossing point, so the first point is
             // returned as is. Callers cannot tell this case apart from a real hit at vLine[0].
             if (Denominator == (Rational)0.0)

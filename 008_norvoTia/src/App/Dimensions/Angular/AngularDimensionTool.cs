@@ -4,6 +4,7 @@ using norvoTia.Objects;
 using norvoTia.sdGeometry;
 using norvoTia.Utility;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using norvoTia.Constants;
 using norvoTia.External.Rendering;
 
@@ -83,7 +84,7 @@ public void ProcessPick(sdDrawArea a, sdMouseEventArgs b)
             // the cursor are enough to build the dimension.
             if (EntitySet.Count == 1 && angularType == DimAngularType.ThreePoint)
             {
-                if (a.Osnap.SnapType != SdOsnapType.NONE)
+                if (a.Osnap.SnapType != OSnapType.none)
                 {
                     m_WorldPoint = a.Osnap.WorldPoint;
                 }                
@@ -142,7 +143,7 @@ public void ProcessPick(sdDrawArea a, sdMouseEventArgs b)
                             a.Inter.RaiseUpdateInputWithoutCommand(Resources.StringTable.GetString2(41042));
                             return;
                         }
-                        if (a.Osnap.SnapType != SdOsnapType.NONE)//Ƿ׽ҲеͨĺdzȨѳ˽
+                        if (a.Osnap.SnapType != OSnapType.none)//Ƿ׽ҲеͨĺdzȨѳ˽
                         {
                             m_WorldPoint = a.Osnap.WorldPoint;
                         }
@@ -269,7 +270,7 @@ public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
 [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 private void FinishDimension(sdDrawArea a)
         {
-            if (a.Osnap.SnapType != SdOsnapType.NONE)
+            if (a.Osnap.SnapType != OSnapType.none)
             {
                 // A snap active at the committing click overrides the last dragged position.
                 m_DimAngular.SetWorldVertex(pDragHandleNum, a.Osnap.WorldPoint);

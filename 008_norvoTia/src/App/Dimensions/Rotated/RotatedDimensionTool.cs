@@ -4,6 +4,7 @@ using norvoTia.Objects;
 using norvoTia.sdGeometry;
 using norvoTia.Utility;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using norvoTia.Constants;
 using norvoTia.External.Rendering;
 
@@ -59,7 +60,7 @@ public override void OnMouseDown(sdDrawArea a, sdMouseEventArgs b)
             // Every click resolves to an object snap point when one is active; otherwise the raw
             // mapped point is used.
             Point3D m_WorldPoint = a.GetMapPoint(m_Point);            
-            if (a.Osnap.SnapType != SdOsnapType.NONE)
+            if (a.Osnap.SnapType != OSnapType.none)
             {
                 m_WorldPoint = a.Osnap.WorldPoint;
             }
@@ -77,7 +78,7 @@ public override void OnMouseDown(sdDrawArea a, sdMouseEventArgs b)
                 m_WorldPoint = a.GetMapPoint(m_Point);
                 a.ActiveView.SnapGrid = flag;
 
-                if (a.Osnap.SnapType != SdOsnapType.NONE)
+                if (a.Osnap.SnapType != OSnapType.none)
                 {
                     m_WorldPoint = a.Osnap.WorldPoint;
                 }
@@ -179,7 +180,7 @@ public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
 private void FinishDimension(sdDrawArea a)
         {
             // The last snapped point overrides the dragged handle position.
-            if (a.Osnap.SnapType != SdOsnapType.NONE)
+            if (a.Osnap.SnapType != OSnapType.none)
             {
                 m_DimRotated.SetWorldVertex(pDragHandleNum, a.Osnap.WorldPoint);
             }

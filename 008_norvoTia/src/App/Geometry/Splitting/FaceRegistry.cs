@@ -4,6 +4,7 @@ using norvoTia.Objects.Solid;
 
 namespace App.Geometry.Splitting
 {
+    using Solids = global::Solids;
     [System.ComponentModel.LicenseProviderAttribute(typeof(Licensing3.LicenseKeyProvider))]
     internal class FaceRegistry
     {

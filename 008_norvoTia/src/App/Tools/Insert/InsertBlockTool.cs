@@ -62,7 +62,7 @@ namespace App.Tools.Insert {
 
 				// A snapped point replaces the cursor position only when snapping is on and
 				// something was actually hit.
-				if (a.ObjectSnap && a.Osnap.SnapType != SnapType.none) {
+				if (a.ObjectSnap && a.Osnap.SnapType != OSnapType.none) {
 					this.insert.SetWorldVertex(0, a.Osnap.WorldPoint);
 				}
 				a.AddObject(this.insert);

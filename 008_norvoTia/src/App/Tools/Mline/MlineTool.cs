@@ -10,6 +10,7 @@ using norvoTia.sdGeometry;
 using norvoTia.External.Rendering;
 using norvoTia.Tools;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using System.Xml.Serialization;
 using sdGeometry = norvoTia.sdGeometry;
 
@@ -62,9 +63,9 @@ namespace App.Tools.Mline {
 
 			point3d = a.GetMapPoint(point2d);
 
-			if (a.Osnap.SnapType != SnapType.none) {
+			if (a.Osnap.SnapType != OSnapType.none) {
 				if (pDragHandleNum != -1) {
-					if (a.Osnap.SnapType != SnapType.none) {
+					if (a.Osnap.SnapType != OSnapType.none) {
 						
 						a.GetRubberXorTool().RemoveExisting();
 						// A snap pins the moving vertex to the snapped point before a new moving

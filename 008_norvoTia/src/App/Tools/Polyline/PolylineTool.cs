@@ -11,6 +11,7 @@ using norvoTia.sdGeometry;
 using norvoTia.External.Rendering;
 using norvoTia.Tools;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using System.Xml.Serialization;
 using sdGeometry = norvoTia.sdGeometry;
 
@@ -82,10 +83,10 @@ namespace App.Tools.Polyline {
 
 			point3d = a.GetMapPoint(point2d);
 
-			if (a.Osnap.SnapType != SnapType.none) {
+			if (a.Osnap.SnapType != OSnapType.none) {
 				// Snapping is ignored for the very first vertex, when the counter is still -1.
 				if (pDragHandleNum != -1) {
-					if (a.Osnap.SnapType != SnapType.none) {
+					if (a.Osnap.SnapType != OSnapType.none) {
 						point3d = a.Osnap.WorldPoint;
 						a.GetRubberXorTool().RemoveExisting();
 						sdGeometry.Point3D pointVec = a.GetWindowPoint(point3d);

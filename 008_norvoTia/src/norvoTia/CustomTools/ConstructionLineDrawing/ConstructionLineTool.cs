@@ -6,6 +6,7 @@ using norvoTia.Main;
 using System.Windows.Forms;
 using norvoTia.External.Rendering;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using norvoTia.Utility;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -59,7 +60,7 @@ namespace norvoTia.CustomTools.ConstructionLineDrawing
       sdGeometry.Point2D PickPt2D = new sdGeometry.Point2D(b.X, b.Y);
       sdGeometry.Point3D pPoint = a.GetMapPoint(PickPt2D);
 
-      if (a.Osnap.SnapType != sdOsnap.SnapTypeKind.None)
+      if (a.Osnap.SnapType != OSnapType.none)
       {
         if (pDragHandleNum != -1)
         {

@@ -6,6 +6,7 @@ using norvoTia.Main;
 using System.Windows.Forms;
 using norvoTia.External.Rendering;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using norvoTia.Utility;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -53,7 +54,7 @@ namespace norvoTia.CustomTools.CurveDrawing
       }
 
       sdGeometry.Point3D tmpPoint = a.GetMapPoint(PickPt2D);
-      if (sdOsnap.SnapTypeKind.None != a.Osnap.SnapType)
+      if (OSnapType.none != a.Osnap.SnapType)
       {
         if (pDragHandleNum != -1)
         {

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using norvoTia.External.Rendering;
 using norvoTia.Utility;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using norvoTia.View;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -54,7 +55,7 @@ namespace norvoTia.CustomTools.EllipseDrawing
 
         sdViewport Viewport = a.GetActiveViewport();
 
-        if (a.Osnap.SnapType != sdOsnap.SnapTypeKind.None)
+        if (a.Osnap.SnapType != OSnapType.none)
         {
           pPoint = a.Osnap.WorldPoint;
         }
@@ -103,7 +104,7 @@ namespace norvoTia.CustomTools.EllipseDrawing
         return;
       }
 
-      if (a.Osnap.SnapType != sdOsnap.SnapTypeKind.None)
+      if (a.Osnap.SnapType != OSnapType.none)
       {
         mEllipse.SetWorldVertex(pDragHandleNum, a.Osnap.WorldPoint);
       }

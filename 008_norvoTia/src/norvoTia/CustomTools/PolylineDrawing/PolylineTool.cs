@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using norvoTia.External.Rendering;
 using norvoTia.Utility;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
@@ -74,13 +75,13 @@ namespace norvoTia.CustomTools.PolylineDrawing
       }
 
       sdGeometry.Point3D pPoint = a.GetMapPoint(PickPt2D);
-      if (sdOsnap.SnapTypeKind.None != a.Osnap.SnapType)
+      if (OSnapType.none != a.Osnap.SnapType)
       {
         // pDragHandleNum indexes the trailing vertex; the snapped point replaces it before a fresh
         // trailing vertex is appended.
         if (pDragHandleNum != -1)
         {
-          if (a.Osnap.SnapType != sdOsnap.SnapTypeKind.None)
+          if (a.Osnap.SnapType != OSnapType.none)
           {
             a.GetRubberXorTool().RemoveExisting();
             mPolyline.SetWorldVertex(pDragHandleNum, a.Osnap.WorldPoint);

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using norvoTia.External.Rendering;
 using norvoTia.Utility;
 using norvoTia.Visual;
+using static norvoTia.Visual.RubberXor;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
@@ -96,7 +97,7 @@ namespace norvoTia.CustomTools.SlotDrawing
       sdGeometry.Point2D PickPt2D = new sdGeometry.Point2D(b.X, b.Y);
 
       sdGeometry.Point3D pPoint = a.GetMapPoint(PickPt2D);
-      if (sdOsnap.SnapTypeKind.None != a.Osnap.SnapType)
+      if (OSnapType.none != a.Osnap.SnapType)
       {
         pPoint = a.Osnap.WorldPoint;
       }

@@ -414,9 +414,9 @@ namespace norvoTia.Objects.Solid
                     dw.WriteStringValue(100, StringTable.GetString2(21634));
                 }
 
-                dw.WriteDoubleValue(10, Vertices[i].rationalPoint.x);
-                dw.WriteDoubleValue(20, Vertices[i].rationalPoint.y);
-                dw.WriteDoubleValue(30, Vertices[i].rationalPoint.z);
+                dw.WriteDoubleValue(10, (double)Vertices[i].rationalPoint.x);
+                dw.WriteDoubleValue(20, (double)Vertices[i].rationalPoint.y);
+                dw.WriteDoubleValue(30, (double)Vertices[i].rationalPoint.z);
                 // Each vertex is flagged 192 and each face record 128, which tells a reader which
                 // records are mesh vertices and which are face definitions.
                 dw.WriteIntValue(70, 192);
@@ -590,9 +590,9 @@ namespace Volume
             this.VertexCoords = new double[Solid.Vertices.Count, 3];
             for (int i = 0; i < Solid.Vertices.Count; i++)
             {
-                this.VertexCoords[i, 0] = Solid.Vertices[i].rationalPoint.x;
-                this.VertexCoords[i, 1] = Solid.Vertices[i].rationalPoint.y;
-                this.VertexCoords[i, 2] = Solid.Vertices[i].rationalPoint.z;
+                this.VertexCoords[i, 0] = (double)Solid.Vertices[i].rationalPoint.x;
+                this.VertexCoords[i, 1] = (double)Solid.Vertices[i].rationalPoint.y;
+                this.VertexCoords[i, 2] = (double)Solid.Vertices[i].rationalPoint.z;
             }
             for (int i = 0; i < Solid.Triangles.Count; i++)
             {

@@ -145,7 +145,7 @@ namespace norvoTia.Objects.Solid
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal void AddEdge(sd3dEdge edge, bool forward)
+		internal sd3dEdgePointer AddEdge(sd3dEdge edge, bool forward)
 		{
 			sd3dEdgePointer item = new sd3dEdgePointer(edge, forward);
 			this.EdgePointers2.Add(item);
@@ -154,6 +154,7 @@ namespace norvoTia.Objects.Solid
 			item.intersect = edge.intersect;
 			item.AFHwDgkr3BZ = false;
 			edge.AddFacePointer(this, forward);
+			return item;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -344,21 +344,6 @@ namespace norvoTia.Objects.Solid
             }
         }
 
-        /// <summary>
-        /// Adds a pointer without telling the edge about this face; AddAttachedEdge and
-        /// AddEdgeUnique also link the edge back.
-        /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal void AddEdge(sd3dEdge edge, bool edgedir)
-        {
-            sd3dEdgePointer edge_ptr = new sd3dEdgePointer(edge, edgedir);
-            EdgePointers2.Add(edge_ptr);
-
-            // The pointer starts with the edge's current intersection value, so later changes to
-            // the edge do not reach it.
-            edge_ptr.intersect = edge.IntersectionValue;
-        }
-
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal void AddAttachedEdge(sd3dEdge edge, bool edgedir)
         {

@@ -145,18 +145,6 @@ namespace norvoTia.Objects.Solid
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-
-        internal sd3dEdgePointer FindEdgePointer(sd3dEdge edge)
-        {
-            for (int i = 0; i < EdgePointers.Count; i++)
-            {
-                if ((object)EdgePointers[i].GetEdge() == (object)edge)
-                    return EdgePointers[i];
-            }
-            return null;
-        }
-
         /// <summary>
         /// Adds the edge twice, once per direction, both marked with intersect value 2 and linked
         /// to the adjacent face. Both end vertices are flagged as intersection vertices.

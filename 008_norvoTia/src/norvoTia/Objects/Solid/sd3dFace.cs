@@ -962,16 +962,6 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
             // back to null.
             Intersections.TransformPoints(c);
         }
-        /// <summary>
-        /// Check each of the triangle to find out the relationship with a point.
-        /// </summary>
-        /// <param name="a"></param>
-        /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal int ClassifyPoint(norvoTia.sdGeometry.Point3DRat a)
-        {
-            return Intersections.ClassifyPoint(a);
-        }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal bool IntersectsLine(norvoTia.sdGeometry.Line2DRat a)
         {

@@ -6,7 +6,7 @@ using System.ComponentModel;
 namespace norvoTia.Objects.Solid 
 {
     [Serializable]
-    [LicenseProvider(typeof(LicenseChecker))]
+    [LicenseProvider(typeof(Licensing3.LicenseChecker))]
     public class sd3dFacePointer
     {
         internal sd3dFace   face;

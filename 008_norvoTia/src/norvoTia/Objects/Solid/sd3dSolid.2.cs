@@ -16,7 +16,7 @@ using Geometry.Topology;
 
 namespace norvoTia.Objects.Solid
 {
-    public partial class sd3dSolid : sdBase, ILit, IShadingstatus, Drawing2.IDrawable3d, IParallel
+    public partial class sd3dSolid : sdBase, ILit, IShadingstatus, Drawing2.GouraudObject, IParallel
     {
         #region Extrusion Algorithms
 
@@ -662,7 +662,7 @@ namespace norvoTia.Objects.Solid
 
             // Lighting is on only for the shaded and smooth modes and is turned off again before
             // any wireframe drawing. With PrintTraditional the triangles are drawn one by one
-            // instead of through the IDrawable3d path.
+            // instead of through the GouraudObject path.
             if (ShadedOn || GouraudOn)
             {
                 render.EnableLight();
@@ -682,7 +682,7 @@ namespace norvoTia.Objects.Solid
                         }
                     }
                     else
-                        ((Drawing2.IDrawable3d)this).DrawShadedObj(render);
+                        ((Drawing2.GouraudObject)this).DrawShadedObj(render);
                 }
                 else if (GouraudOn)
                 {
@@ -694,7 +694,7 @@ namespace norvoTia.Objects.Solid
                         }
                     }
                     else
-                        ((Drawing2.IDrawable3d)this).DrawGouroundObj(render);
+                        ((Drawing2.GouraudObject)this).DrawGouroundObj(render);
                 }
                 
                 render.DisableLight();

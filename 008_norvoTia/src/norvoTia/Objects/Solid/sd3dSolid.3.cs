@@ -14,10 +14,10 @@ using OpenGl;
 
 namespace norvoTia.Objects.Solid
 {
-	public partial class sd3dSolid : sdBase, ILit, IShadingstatus, Drawing2.IDrawable3d, IParallel
+	public partial class sd3dSolid : sdBase, ILit, IShadingstatus, Drawing2.GouraudObject, IParallel
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal override void FindExtremeVertices(OffsetTools.BoundingExtreme mostLeft, OffsetTools.BoundingExtreme mostRight, OffsetTools.BoundingExtreme mostTop, OffsetTools.BoundingExtreme mostBottom, sdFrustum frus)
+		internal override void FindExtremeVertices(OffsetTools.BoundsProbe mostLeft, OffsetTools.BoundsProbe mostRight, OffsetTools.BoundsProbe mostTop, OffsetTools.BoundsProbe mostBottom, sdFrustum frus)
 		{
 			double zoomX = 0.0;
 			double zoomY = 0.0;
@@ -516,11 +516,11 @@ namespace norvoTia.Objects.Solid
 				}
 				if (ShadedOn)
 				{
-					((Drawing2.IDrawable3d)this).DrawShadedObj(render);
+					((Drawing2.GouraudObject)this).DrawShadedObj(render);
 				}
 				else if (GouraudOn)
 				{
-					((Drawing2.IDrawable3d)this).DrawGouroundObj(render);
+					((Drawing2.GouraudObject)this).DrawGouroundObj(render);
 				}
 				render.DisableLight();
 			}

@@ -14,7 +14,7 @@ using System.Xml.Serialization;
 
 namespace norvoTia.Objects.Solid
 {
-    public partial class sd3dSolid : sdBase, ILit, IShadingstatus, IDrawable3d, IParallel
+    public partial class sd3dSolid : sdBase, ILit, IShadingstatus, Drawing2.GouraudObject, IParallel
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Fillet(int edgeIndex, double radius)
@@ -89,8 +89,8 @@ namespace norvoTia.Objects.Solid
             // overwrites AuxiliaryData.
             if (save)
             {
-                this.AuxiliaryData = new ModelOperation();
-                this.AuxiliaryData.Leaf = new RevolveParams(Diameter, depth, sides, resolution);
+                this.AuxiliaryData = new App.Solids.Csg.SolidNode();
+                this.AuxiliaryData.Leaf = new TiledSolids.TiledSolid(Diameter, depth, sides, resolution);
             }
             // A depth equal to or larger than the diameter is rejected and no mesh is built.
             if (depth >= Diameter)
@@ -111,8 +111,8 @@ namespace norvoTia.Objects.Solid
         {
             if (save)
             {
-                this.AuxiliaryData = new ModelOperation();
-                this.AuxiliaryData.Leaf = new BoxParams(width, height, depth);
+                this.AuxiliaryData = new App.Solids.Csg.SolidNode();
+                this.AuxiliaryData.Leaf = new BoxSolids.BoxSolid(width, height, depth);
             }
             // Halving centres the box on the origin. For example, a width of 10 gives x from -5 to
             // 5. The depth is doubled back for the extrusion, so the extruded length is the full
@@ -351,8 +351,8 @@ namespace norvoTia.Objects.Solid
         {
             if (save)
             {
-                this.AuxiliaryData = new ModelOperation();
-                this.AuxiliaryData.Leaf = new CylinderParams(Diameter, poleLength, subdivisions);
+                this.AuxiliaryData = new App.Solids.Csg.SolidNode();
+                this.AuxiliaryData.Leaf = new PyramidSolids.PyramidSolid(Diameter, poleLength, subdivisions);
             }
             List<Point2D> circlePoint = sdCircle.GetCirclePoint(subdivisions, new Point2D(0.0, 0.0), Diameter, true);
             Point2DList point2DList = new Point2DList(circlePoint.ToArray());

@@ -6,7 +6,7 @@ using norvoTia.Professional;
 using Mathematics.RationalNumbers;
 namespace norvoTia.Objects.Solid
 {
-public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Interface.IShadingstatus, Drawing2.IDrawable3d, IParallel
+public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Interface.IShadingstatus, Drawing2.GouraudObject, IParallel
 {
 #region "Data Structures and Variables of Structures"
 
@@ -18,7 +18,7 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
 #region "Subroutines Procedures Functions et cetera"
 
    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-   internal override void ExportTo(DrawState.ShapeCollector collector)
+   internal override void ExportTo(DrawState.DrawLists collector)
    {
    }
    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -11,7 +11,7 @@ using Mathematics.RationalNumbers;
 
 namespace norvoTia.Objects.Solid
 {
-	public partial class sd3dSolid : sdBase, ILit, IShadingstatus, IDrawable3d, IParallel
+	public partial class sd3dSolid : sdBase, ILit, IShadingstatus, Drawing2.GouraudObject, IParallel
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void RevolveAroundAxis(Point3D[] profile, int profileCount, int segments, double sweepAngle, Point3D axisStart, Point3D axisEnd)
@@ -785,14 +785,6 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void OnVertexMoved(sd3dVertex vertex, Point3D position)
 		{
-		}
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal void RemoveFace(sd3dFace face)
-		{
-			face.Detach();
-			face.DetachFromEdges();
-			face.DetachFromVertices();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

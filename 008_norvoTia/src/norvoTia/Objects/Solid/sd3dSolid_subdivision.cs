@@ -552,7 +552,7 @@ namespace norvoTia.Objects.Solid
             Point3D p2 = GetVertex(motionState.VertexIndex);
             // Object snap wins over polar tracking, and both win over the raw window point; p2
             // stays the current vertex when neither applies.
-            if (document.ObjectSnap && document.Osnap.SnapType != OsnapType.None)
+            if (document.ObjectSnap && document.Osnap.SnapType != norvoTia.External.Rendering.OSnapType.none)
             {
                 p2 = document.Osnap.WorldPoint;
                 SetWorldVertex(motionState.VertexIndex, document.Osnap.WorldPoint);

@@ -151,7 +151,7 @@ namespace norvoTia.Objects.Solid
                     norvoTia.sdGeometry.Point3DRat midPoint = edge.Vertices[0].rationalPoint.midPoint(edge.Vertices[1].rationalPoint);
                     if (this.Box.IsInBox(midPoint.To3D, 0.0001))
                     {
-                        j = InterFace.ClassifyPoint(midPoint);
+                        j = InterFace.Intersections.ClassifyPoint(midPoint);
                         this.edgeSts[edgePointer] = j;
                     }
                 }

@@ -249,12 +249,12 @@ namespace norvoTia.Objects.Solid
             if (FaceB.VertexList.Count > 0
                && FaceB.Plane2.Dot == 0)
             {
-                FaceB.Plane2.Dot = -Rational.Dot(FaceB.Plane2.normal(), FaceB.VertexList[0].rationalPoint);
+                FaceB.Plane2.Dot = -sdMath.Dot(FaceB.Plane2.normal(), FaceB.VertexList[0].rationalPoint);
             }
             if (FaceA.VertexList.Count > 0
                && FaceA.Plane2.Dot == 0)
             {
-                FaceA.Plane2.Dot = -Rational.Dot(FaceA.Plane2.normal(), FaceA.VertexList[0].rationalPoint);
+                FaceA.Plane2.Dot = -sdMath.Dot(FaceA.Plane2.normal(), FaceA.VertexList[0].rationalPoint);
             }
             Point3DRat point = new Point3DRat(0, 0, 0);
             Rational dotB = FaceB.Plane2.Dot;

@@ -318,7 +318,7 @@ namespace norvoTia.Professional.Misc
 			}
 			else if (this.AnimationMode == AnimateMode.ZoomWindow)
 			{
-				this.Animations.Add(new LicensedAnimateZoom());
+				this.Animations.Add(new Animation.LicensedAnimateZoom());
 			}
 			else
 			{

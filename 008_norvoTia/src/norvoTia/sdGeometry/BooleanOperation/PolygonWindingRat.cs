@@ -1,3 +1,4 @@
+using Mathematics.RationalNumbers;
 using SweepComparers;
 using SweepLine;
 using System;

@@ -1,0 +1,10 @@
+namespace norvoTia.Interface
+{
+    /// <summary>
+    /// Marks line-like geometry drawn with lighting off (lines, arcs, polylines, dimensions,
+    /// ...).
+    /// </summary>
+    public interface IUnlitGeometry
+    {
+    }
+}

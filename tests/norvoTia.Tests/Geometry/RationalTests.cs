@@ -1,0 +1,157 @@
+using System;
+using System.IO;
+using Mathematics.RationalNumbers;
+using norvoTia.sdGeometry;
+using Xunit;
+
+namespace norvoTia.Tests
+{
+	public class RationalTests
+	{
+		[Fact]
+		public void ArithmeticIsExactWhereDoublesRound()
+		{
+			Rational third = new Rational(1, 3);
+			Assert.True(third * 3 == 1);
+			Assert.True(third + third + third == Rational.One);
+
+			// 0.1 + 0.2 != 0.3 in double, but the conversion takes each double at its decimal value.
+			Assert.NotEqual(0.3, 0.1 + 0.2);
+			Assert.True((Rational)0.1 + (Rational)0.2 == (Rational)0.3);
+			Rational sum = 0;
+			for (int i = 0; i < 10; i++)
+				sum += (Rational)0.1;
+			Assert.True(sum == 1);
+
+			// 1e16 + 1 is lost in double, not in a rational.
+			Rational big = (Rational)1e16;
+			Assert.True(big + 1 > big);
+			Assert.True(big + 1 - big == 1);
+		}
+
+		[Fact]
+		public void EqualValuesWithDifferentFormsAreEqualAndHashAlike()
+		{
+			Assert.Equal(new Rational(1, 2), new Rational(2, 4));
+			Assert.Equal(new Rational(1, 2).GetHashCode(), new Rational(50, 100).GetHashCode());
+			Assert.True(new Rational(1, -2) == new Rational(-1, 2));
+			Assert.True(new Rational(3, 6) == (Rational)0.5m);
+			Assert.True(new Rational(0, 5) == Rational.Zero);
+
+			// default(Rational), as in a new Rational[] array, is zero and usable.
+			Rational[] cells = new Rational[2];
+			Assert.True(cells[0] == 0);
+			Assert.Equal(Rational.Zero.GetHashCode(), cells[0].GetHashCode());
+			Assert.True(cells[0] + new Rational(1, 4) == new Rational(1, 4));
+			Assert.Equal(0.0, (double)cells[1]);
+		}
+
+		[Fact]
+		public void ComparisonFollowsSignAndMagnitude()
+		{
+			Assert.True(new Rational(-1, 2) < new Rational(1, 3));
+			Assert.True(new Rational(-3, 4) < 0);
+			Assert.True(new Rational(-1, 3) > new Rational(-1, 2));
+			Assert.True(new Rational(2, 3) >= new Rational(4, 6));
+			Assert.False(new Rational(2, 3) > new Rational(4, 6));
+			Assert.True(new Rational(1, 3) != (Rational)(1.0 / 3));
+			Assert.Equal(new Rational(3, 4), Rational.Abs(new Rational(-3, 4)));
+			Assert.Equal(new Rational(1, 2), Rational.Max(new Rational(-1, 1), new Rational(1, 2)));
+			Assert.True(new Rational(-7, 2).CompareTo(new Rational(-3, 1)) < 0);
+		}
+
+		[Theory]
+		[InlineData(0.1)]
+		[InlineData(-123456.789)]
+		[InlineData(1.0 / 3)]
+		[InlineData(1e-300)]
+		[InlineData(6.02214076e23)]
+		public void DoubleRoundTripsThroughRational(double value)
+		{
+			Assert.Equal(value, (double)(Rational)value);
+		}
+
+		[Fact]
+		public void ConversionsOutTruncateOrRoundAsDocumented()
+		{
+			Assert.Equal(1.0 / 3, (double)new Rational(1, 3));
+			Assert.Equal(-3, (int)new Rational(-7, 2));
+			Assert.Equal(0.375m, (decimal)new Rational(3, 8));
+			Assert.Equal(new Rational(333333, 1000000), Rational.RoundEx(new Rational(1, 3), 6));
+			Assert.Equal(new Rational(-1, 1000000), Rational.RoundEx((Rational)(-0.0000005), 6));
+		}
+
+		[Fact]
+		public void PowSqrtAndDivisionByZero()
+		{
+			Assert.Equal(new Rational(4, 9), Rational.Pow(new Rational(2, 3), 2));
+			Assert.Equal(new Rational(9, 4), Rational.Pow(new Rational(2, 3), -2));
+			Assert.Equal(new Rational(3, 2), Rational.Sqrt(new Rational(9, 4)));
+			Assert.Equal(Math.Sqrt(2), (double)Rational.Sqrt(2), 12);
+			Assert.Throws<DivideByZeroException>(() => new Rational(1, 2) / Rational.Zero);
+		}
+
+		[Fact]
+		public void SerializeThenDeserializeGivesTheSameValue()
+		{
+			Rational value = new Rational(-22, 7) * (Rational)1e20;
+			MemoryStream stream = new MemoryStream();
+			value.Serialize(new BinaryWriter(stream));
+			stream.Position = 0;
+			Rational read = new Rational();
+			read.deserialize(new BinaryReader(stream));
+			Assert.Equal(value, read);
+		}
+
+		[Fact]
+		public void Point3DRatReducesDirectionsToOneFormAndComparesDirections()
+		{
+			// Callers reduce segment directions so that parallel, same-sense directions compare Equal.
+			Point3DRat a = new Point3DRat(new Rational(1, 2), new Rational(3, 4), 0);
+			Point3DRat b = new Point3DRat(4, 6, 0);
+			a.ReduceVectorSize();
+			b.ReduceVectorSize();
+			Assert.True(a.Equal(b));
+			Assert.True(a.Equal(new Point3DRat(2, 3, 0)));
+			Point3DRat opposite = new Point3DRat(-2, -3, 0) * 5;
+			opposite.ReduceVectorSize();
+			Assert.False(opposite.Equal(a));
+			Assert.True(opposite.Equal(a.InverseVec()));
+
+			Assert.True(new Point3DRat(1, 2, 0).EqualVec(new Point3DRat(3, 6, 0)));
+			Assert.False(new Point3DRat(1, 2, 0).EqualVec(new Point3DRat(-1, -2, 0)));
+			Assert.False(new Point3DRat(1, 2, 0).EqualVec(new Point3DRat(1, 3, 0)));
+
+			Assert.True((Point3DRat.UnitX * Point3DRat.UnitY).Equal(Point3DRat.UnitZ));
+			Assert.True(new Point3DRat(1, 2, 3) % new Point3DRat(4, 5, 6) == 32);
+		}
+
+		[Fact]
+		public void Point3DRatListGrowsAndKeepsItemsInItsArray()
+		{
+			Point3DRatList list = new Point3DRatList();
+			for (int i = 0; i < 40; i++)
+				list.Add(new Point3DRat(i, 0, 0));
+			Assert.Equal(40, list.Count);
+			Assert.True(list._array[39].Equal(new Point3DRat(39, 0, 0)));
+			Assert.True(new Point3DRatList(list)[20].Equal(list[20]));
+			list.RemoveAt(0);
+			Assert.True(list[0].Equal(new Point3DRat(1, 0, 0)));
+			Assert.Equal(1, list.IndexOf(new Point3DRat(new Rational(4, 2), 0, 0)));
+		}
+
+		[Fact]
+		public void FractionIsTheReducedExactDecimal()
+		{
+			Fraction f = Fraction.ToFraction(3.5m);
+			Assert.Equal(7, f.Numerator);
+			Assert.Equal(2, f.Denominator);
+			f = Fraction.ToFraction(-1.250m);
+			Assert.Equal(-5, f.Numerator);
+			Assert.Equal(4, f.Denominator);
+			f = Fraction.ToFraction(0m);
+			Assert.Equal(0, f.Numerator);
+			Assert.Equal(1, f.Denominator);
+		}
+	}
+}
