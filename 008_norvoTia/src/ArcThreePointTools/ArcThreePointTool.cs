@@ -59,7 +59,7 @@ namespace ArcThreePointTools
         {
             if (m_Nclick == 2)
             {
-                SnapGrid aa = pView.ActiveView.SnapGrid;
+                bool aa = pView.ActiveView.SnapGrid;
                 EnablePolar(pView);
                 if (pView.Osnap.SnapType != OSnapType.none)
                     pt = pView.Osnap.WorldPoint;

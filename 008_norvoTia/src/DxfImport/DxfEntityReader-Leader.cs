@@ -439,7 +439,7 @@ namespace DxfImport
             cur.SetDimStyle(style);
             // The chosen arrow is applied only when the leader's first arrow block is still unset
             // after SetDimStyle.
-            if (cur.arrowBlocks[0].Pc7HtC7sPf() == null) cur.arrowBlocks[0].C8bHwhKUwt(_dimArrow);
+            if (cur.arrowBlocks[0].BlockName == null) cur.arrowBlocks[0].BlockName = _dimArrow;
 
             cur.LayerName = layer;
             cur.Label = txt;

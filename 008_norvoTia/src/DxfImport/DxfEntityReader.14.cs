@@ -510,11 +510,11 @@ namespace DxfImport
             // factor. For example, 10 becomes 254. Views with any other flag keep their values.
             for (int viewIndex = 0; viewIndex < drawArea.GetViewList().Count; viewIndex++)
             {
-                if (drawArea.GetViewList()[viewIndex].N2CwlgLFA2g == 0)
+                if (drawArea.GetViewList()[viewIndex].ClickCount == 0)
                 {
-                    drawArea.GetViewList()[viewIndex].iDdwl48Vt2e *= 25.4;
-                    drawArea.GetViewList()[viewIndex].bqdwlssEgrN *= 25.4;
-                    drawArea.GetViewList()[viewIndex].sbcwlG3bV8v *= 25.4;
+                    drawArea.GetViewList()[viewIndex].BoxWidth *= 25.4;
+                    drawArea.GetViewList()[viewIndex].BoxHeight *= 25.4;
+                    drawArea.GetViewList()[viewIndex].BaseScale *= 25.4;
                 }
             }
 
@@ -540,7 +540,7 @@ namespace DxfImport
                 {
                     if (spaceBlock.Children[childIndex].viewport != null)
                     {
-                        if (spaceBlock.Children[childIndex].viewport.N2CwlgLFA2g == 0)
+                        if (spaceBlock.Children[childIndex].viewport.ClickCount == 0)
                         {
                             sdMatrix scaleMatrix = new sdMatrix();
 
@@ -551,7 +551,7 @@ namespace DxfImport
                                 scaleMatrix);
                         }
 
-                        spaceBlock.Children[childIndex].viewport.tl5wR9kH28R.Add(
+                        spaceBlock.Children[childIndex].viewport.Objects.Add(
                             spaceBlock.Children[childIndex]);
                     }
                 }

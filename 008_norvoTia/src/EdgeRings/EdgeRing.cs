@@ -60,7 +60,7 @@ namespace EdgeRings
             for (i = 0; i < WireEdges.Count; i++)
             {
 
-                WireEdges[i].CollectFaces(wirefaces);
+                WireEdges[i].builtListOfFaces(wirefaces);
             }
 
             // The faces collected over all edges are counted here; more than two faces sharing the
@@ -138,7 +138,7 @@ namespace EdgeRings
                 }
             }
 
-            FoundFirst.AttachScanFile(CE);
+            FoundFirst.NewNewOppsiteFrontFaceFrontC(CE);
 
 
             //Remove from vertices
@@ -151,7 +151,7 @@ namespace EdgeRings
             }
 
 
-            WireEdges[0].AttachScanFace(_faces, _newface);
+            WireEdges[0].buildListOfFacesExcept(_faces, _newface);
 
             //Add temp newface to the faces
             _faces.Add(_newface);

@@ -7,6 +7,7 @@ using PolygonComparers;
 
 namespace PolygonBuilding
 {
+    using PolygonRecord = PolygonRecords.PolygonRecord;
     /// <summary>
     /// bool运算的函数集
     /// </summary>

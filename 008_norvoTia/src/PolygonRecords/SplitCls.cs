@@ -58,6 +58,7 @@ namespace PolygonRecords
 
 namespace PolygonComparers
 {
+    using PolygonRecord = PolygonRecords.PolygonRecord;
     /// <summary>
     /// 同样是一个辅助类
     /// </summary>

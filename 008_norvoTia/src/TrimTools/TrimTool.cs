@@ -174,8 +174,8 @@ namespace TrimTools
 				TrimObjects.AddRange(newAdded2);
 				// Undo records the original and its replacements so the change can be reversed as
 				// one step.
-				var com = new Undo.AddTrimReplaceObjectsCommand(boundary, newAdded2, v);
-				com.Excute();
+				var com = new ObjectEdit.ObjectReplaceUndo(boundary, newAdded2, v);
+				com.Register();
 				v.Refresh();
 			}
 		}

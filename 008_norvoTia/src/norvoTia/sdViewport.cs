@@ -63,7 +63,7 @@ namespace norvoTia
                 GridDisp = norvoTia.External.Rendering.GridDisplay.None;
 
                 perspectView = new PerspectiveClass(draw);
-                TrackBall = new norvoTia.View.VirtualTrackBall();
+                vtb = new norvoTia.View.VirtualTrackBall();
 
             }
             /// <summary>
@@ -301,7 +301,7 @@ namespace norvoTia
                 {
                     // The trackball is given the current control height, which it can use to map
                     // mouse positions to rotation.
-                    TrackBall.Setviewport(Viewport, DrawArea.Height);
+                    vtb.Setviewport(Viewport, DrawArea.Height);
                     renderObj.DrawNorViewEx(this);
                 }
             }

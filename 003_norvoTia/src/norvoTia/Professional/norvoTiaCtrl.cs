@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using norvoTia.External.Rendering;
 using norvoTia.Main;
+using norvoTia.Professional.Misc;
 using norvoTia.RenderEngine;
 using norvoTia.sdGeometry;
 using norvoTia.Utility;
@@ -24,7 +25,7 @@ namespace norvoTia.Professional
 
 		private PrinterAttribute printerAtt;
 
-		private Timer frameTimer;
+		private System.Windows.Forms.Timer frameTimer;
 
 		private bool isStarted;
 
@@ -48,7 +49,7 @@ namespace norvoTia.Professional
 			document.DocInter.InitializationFormApp(true, new sdRender());
 			isStarted = true;
 
-			frameTimer = new Timer();
+			frameTimer = new System.Windows.Forms.Timer();
 			frameTimer.Interval = 10;
 			frameTimer.Tick += OnFrameTimerTick;
 			frameTimer.Start();

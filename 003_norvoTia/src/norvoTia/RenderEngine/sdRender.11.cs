@@ -346,7 +346,7 @@ namespace norvoTia.RenderEngine
                     }
                 }
                 mDocInter.DocInter.OnRender(false);
-                if (vp.GridDisp != GridDisplay.Off)
+                if (vp.GridDisp != GridDisplay.None)
                 {
                     DrawGrid(vp, mDocInter);
                 }
@@ -495,7 +495,7 @@ namespace norvoTia.RenderEngine
             mDocInter.DocInter.OnRender(false);
             this.DrawOverlayWithOrtho(vp.Width, vp.Height, false);
             this.drawArea.Ground.DrawBlendingFloor(this);
-            if (vp.GridDisp != GridDisplay.Off)
+            if (vp.GridDisp != GridDisplay.None)
             {
                 DrawGrid(vp, mDocInter);
             }

@@ -184,7 +184,7 @@ namespace norvoTia.RenderEngine
                     printingMemSize.Height = viewSize.Height;
                 }
                 bitmapInfo = new BitmapInfoHeader();
-                bitmapInfo.Y7D66Vues8 = 40;
+                bitmapInfo.Size = 40;
                 bitmapInfo.Width = printingMemSize.Width;
                 bitmapInfo.Height = printingMemSize.Height;
                 bitmapInfo.Planes = 1;
@@ -218,7 +218,7 @@ namespace norvoTia.RenderEngine
 
                 // This is called on the memory DC before wglCreateContext, which requires a pixel
                 // format to be set on the DC first.
-                cAjqVooxp3(memoryDc);
+                set_pixel(memoryDc);
                 glContext = Platform.Windows.Wgl.wglCreateContext(memoryDc);
                 if (glContext == IntPtr.Zero)
                 {
@@ -524,7 +524,7 @@ namespace norvoTia.RenderEngine
                     printingMemSize.Height = viewSize.Height;
                 }
                 bitmapInfo = new BitmapInfoHeader();
-                bitmapInfo.Y7D66Vues8 = 40;
+                bitmapInfo.Size = 40;
                 bitmapInfo.Width = printingMemSize.Width;
                 bitmapInfo.Height = printingMemSize.Height;
                 bitmapInfo.Planes = 1;
@@ -544,7 +544,7 @@ namespace norvoTia.RenderEngine
 
                 Platform.Windows.Gdi.SelectObject(memoryDc, hBitmap);
 
-                cAjqVooxp3(memoryDc);
+                set_pixel(memoryDc);
                 glContext = Platform.Windows.Wgl.wglCreateContext(memoryDc);
                 if (glContext == IntPtr.Zero)
                 {

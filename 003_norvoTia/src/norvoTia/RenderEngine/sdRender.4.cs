@@ -61,7 +61,7 @@ namespace norvoTia.RenderEngine
             // the render is left to Generate_Image.
             if (useBitmapRendering)
             {
-                image = Generate_Image(null, PrinterAttWidth, PrinterAttHeight, true, ref PrinterAttWorldLen);
+                image = RA6WusSoWY(null, PrinterAttWidth, PrinterAttHeight, true, ref PrinterAttWorldLen);
 
                 ImageGeneral gdiImage = new ImageGeneral(image);
                 return gdiImage;
@@ -211,7 +211,7 @@ namespace norvoTia.RenderEngine
             // The DIB header is 40 bytes, with one plane, 24 bits per pixel and uncompressed data.
             // ImageSize is counted as three bytes per pixel.
             bitmapInfo = new BitmapInfoHeader();
-            bitmapInfo.HeaderSize = 40;
+            bitmapInfo.Size = 40;
             bitmapInfo.Width = videoResoluton.Width;
             bitmapInfo.Height = videoResoluton.Height;
             bitmapInfo.Planes = 1;
@@ -323,7 +323,7 @@ namespace norvoTia.RenderEngine
                     }
                     else
                     {
-                        int offset = this.viewportOffset;
+                        int offset = this.xcFovy5oMn;
                         int left = view.X;
                         int bttom = view.Y;
                         int width = view.Width - offset - offset;
@@ -371,7 +371,7 @@ namespace norvoTia.RenderEngine
                     }
                     else
                     {
-                        int offset = this.viewportOffset;
+                        int offset = this.xcFovy5oMn;
                         int left = view.X;
                         int bttom = view.Y;
                         int width = view.Width - offset - offset;
@@ -479,7 +479,7 @@ namespace norvoTia.RenderEngine
                 double zNear1;
                 double zFar1;
 
-                int offset = this.viewportOffset;
+                int offset = this.xcFovy5oMn;
 
 
                 int left = view.X;
@@ -544,7 +544,7 @@ namespace norvoTia.RenderEngine
                     }
                 }
                 bitmapInfo = new BitmapInfoHeader();
-                bitmapInfo.HeaderSize = 40;
+                bitmapInfo.Size = 40;
                 bitmapInfo.Width = videoResoluton.Width;
                 bitmapInfo.Height = videoResoluton.Height;
                 bitmapInfo.Planes = 1;
@@ -718,7 +718,7 @@ namespace norvoTia.RenderEngine
             Gl.glGetDoublev(Gl.GL_MODELVIEW_MATRIX, rotationMatrix);
             Gl.glGetDoublev(Gl.GL_MODELVIEW_MATRIX, panMatrix);
             Gl.glGetDoublev(Gl.GL_MODELVIEW_MATRIX, zoomMatrix);
-            Movement = ViewNavigation.Scene;
+            Movement = ViewNavigation.NONE;
 
             float[] mat_shininess = { 100.0f };
 

@@ -357,7 +357,7 @@ namespace norvoTia.RenderEngine
 			}
 		}
 
-		internal void RenderFrameBuffer(norvoTia.Main.sdDrawArea area, norvoTia.View.sdViewport viewport, norvoTia.Professional.Shader.FrameBuffer frameBuffer, bool blur, float factor, int level, int viewWidth, int viewHeight)
+		internal void RenderFrameBuffer(norvoTia.Main.sdDrawArea area, norvoTia.View.sdViewport viewport, norvoTia.Professional.Shader.Fbo frameBuffer, bool blur, float factor, int level, int viewWidth, int viewHeight)
 		{
 			Gl.glDisable(2929);
 			int x;

@@ -182,7 +182,7 @@ namespace norvoTia.RenderEngine
             OpenGl.Gl.glMultMatrixd(view.Object16form);
             sdMatrix.Past4x4to16MatrixOpenGL(view.UCSform.mat, ucsMatrix);
             OpenGl.Gl.glMultMatrixd(ucsMatrix);
-            if(view.GridDisp == GridDisplay.LinesXY)
+            if(view.GridDisp == GridDisplay.GridLine)
             {
                 if(this.drawArea.BackgroundColor.SynColor == Color.White)
                 {

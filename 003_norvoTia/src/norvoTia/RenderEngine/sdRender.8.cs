@@ -166,7 +166,7 @@ namespace norvoTia.RenderEngine
 		
 			switch (Move) {
 
-					case norvoTia.External.Rendering.ViewNavigation.Zoom:
+					case norvoTia.External.Rendering.ViewNavigation.ZOOM:
 						// Dragging upward (smaller Y) zooms in one step and any other move zooms
 						// out. Only the direction counts, not the distance.
 						if (lastMousePosition.Y>e.Y)
@@ -176,7 +176,7 @@ namespace norvoTia.RenderEngine
 							ZoomCamera (-1);
 						}
 						break;
-				case norvoTia.External.Rendering.ViewNavigation.Rotate:
+				case norvoTia.External.Rendering.ViewNavigation.ROTATE:
 					int MouseX1 = e.X;
 					int MouseY1 = drawArea.Height - e.Y;
 	
@@ -238,7 +238,7 @@ namespace norvoTia.RenderEngine
 									
 					break;
 					
-				case norvoTia.External.Rendering.ViewNavigation.Pan:
+				case norvoTia.External.Rendering.ViewNavigation.PAN:
 					double dx = e.X - lastMousePosition.X;
 					double dy = e.Y - lastMousePosition.Y;
 					int[] viewportSize = new int[4];
@@ -299,8 +299,8 @@ namespace norvoTia.RenderEngine
 						}
 					}
 					break;
-				case norvoTia.External.Rendering.ViewNavigation.Walk:
-					if (e.Button == norvoTia.External.Rendering.ButtonEnum.LeftButton)
+				case norvoTia.External.Rendering.ViewNavigation.WALK:
+					if (e.Button == norvoTia.External.Rendering.ButtonEnum.Left)
 					{
 						norvoTia.sdGeometry.Point3D current = new norvoTia.sdGeometry.Point3D(e.X, e.Y, 0);
 						norvoTia.sdGeometry.Point3D previous = new norvoTia.sdGeometry.Point3D(lastMousePosition.X, lastMousePosition.Y, 0);
@@ -324,7 +324,7 @@ namespace norvoTia.RenderEngine
 							}
 						}
 					}
-					else if (e.Button == norvoTia.External.Rendering.ButtonEnum.MiddleButton)
+					else if (e.Button == norvoTia.External.Rendering.ButtonEnum.Middle)
 					{
 						norvoTia.sdGeometry.Point3D current = new norvoTia.sdGeometry.Point3D(e.X, e.Y, 0);
 						norvoTia.sdGeometry.Point3D previous = new norvoTia.sdGeometry.Point3D(lastMousePosition.X, lastMousePosition.Y, 0);
@@ -775,7 +775,7 @@ namespace norvoTia.RenderEngine
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
 		public void DrawTriangles(norvoTia.sdGeometry.Point3D[] vertList, float[] color)
 		{
-			if (CurrentDisplayMode == norvoTia.Constants.DisplayType.Light)
+			if (CurrentDisplayMode == norvoTia.Constants.DisplayType.SHADED)
 			{
 				// A single normal from the vertex list is used for every triangle in the batch, so
 				// this suits flat, coplanar faces.
@@ -807,7 +807,7 @@ namespace norvoTia.RenderEngine
 				Gl.glDisable(Gl.GL_BLEND);
 				Gl.glEnable(Gl.GL_DEPTH_TEST);
 			}
-			else if (CurrentDisplayMode == norvoTia.Constants.DisplayType.Wire)
+			else if (CurrentDisplayMode == norvoTia.Constants.DisplayType.WIRE)
 			{
 				Gl.glDisable(Gl.GL_LIGHTING);
 				Gl.glColor4d(color[0], color[1], color[2], color[3]);

@@ -46,8 +46,8 @@ namespace norvoTia.RenderEngine
 
 		// Pixel format asked for the window context.
 		internal byte colorBits = 32;
-		internal byte accumBits = 0;
-		internal byte depthBits = 32;
+		internal byte accumBits = 48;
+		internal byte depthBits = 24;
 		internal byte stencilBits = 8;
 		internal int pixelFormatIndex;
 		internal bool multisampleReady;
@@ -78,9 +78,9 @@ namespace norvoTia.RenderEngine
 
 		#region shaders, frame buffers and textures
 
-		internal FrameBuffer depthFb0;
-		internal FrameBuffer DepthFrameBuffer;
-		internal FrameBuffer ColorFrameBuffer;
+		internal Fbo depthFb0;
+		internal Fbo DepthFrameBuffer;
+		internal Fbo ColorFrameBuffer;
 		internal ShaderShadowMap ShadowMapShd;
 		internal BlurShaders BlurShader;
 		internal ShaderDepthTest DepthShaders;
@@ -137,8 +137,8 @@ namespace norvoTia.RenderEngine
 		private bool reCalculateViewCube = true;
 		private ViewNavigation movement;
 		private Point3D spherePoint = new Point3D(0.0, 0.0, 0.0);
-		private Point2D lastP;
 		internal Point3D LastTrackBallPoint = new Point3D(0.0, 0.0, 0.0);
+		/// <summary>Last mouse position of a navigation drag (LastP).</summary>
 		internal Point lastMousePosition;
 		internal Point3D depthReference = new Point3D(0.5, 0.5, 0.0);
 		internal Point3D worldOrigin = new Point3D(0.0, 0.0, 0.0);
@@ -290,11 +290,14 @@ namespace norvoTia.RenderEngine
 			set { userLineType = value; }
 		}
 
-		/// <summary>Last mouse position of a view-cube rotation, in window pixels.</summary>
+		/// <summary>
+		/// Anchor of the next navigation drag step, in window pixels. The draw area sets it when
+		/// the button goes down and after every step; RotateAndPan measures the drag from it.
+		/// </summary>
 		public Point2D LastP
 		{
-			get { return lastP; }
-			set { lastP = value; }
+			get { return new Point2D(lastMousePosition.X, lastMousePosition.Y); }
+			set { lastMousePosition = new Point((int)value.x, (int)value.y); }
 		}
 
 		public IShaderDepthTest DepthShadersEx

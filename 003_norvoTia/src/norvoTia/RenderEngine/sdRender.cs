@@ -101,9 +101,9 @@ namespace norvoTia.RenderEngine
 			
 			this.QueryExtensions();
 
-			this.depthFb0 = new FrameBuffer();
-			this.DepthFrameBuffer = new FrameBuffer();
-			this.ColorFrameBuffer = new FrameBuffer();
+			this.depthFb0 = new Fbo();
+			this.DepthFrameBuffer = new Fbo();
+			this.ColorFrameBuffer = new Fbo();
 			this.ShadowMapShd = new ShaderShadowMap();
 			this.BlurShader = new BlurShaders();
 			this.DepthShaders = new ShaderDepthTest();

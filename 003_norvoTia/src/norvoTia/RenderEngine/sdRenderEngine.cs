@@ -468,7 +468,7 @@ namespace norvoTia.RenderEngine
             drawArea.ClipPlanes.Draw(this);
             UpdateScaleLimits();
             frustum.CalculateFrustum(projectionMatrix, modelViewMatrix);
-            drawArea.DocInter.OnRender(notSelect: false);
+            drawArea.DocInter.OnRender(false);
             Gl.glDisable(Gl.GL_LINE_STIPPLE);
             if (view.GridDisp != 0)
             {
@@ -549,7 +549,7 @@ namespace norvoTia.RenderEngine
                     drawArea.Lights[i].DrawLight(this);
                 }
             }
-            area.DocInter.OnRender(notSelect: false);
+            area.DocInter.OnRender(false);
             area.Ground.DrawBlendingFloor(this);
 
             if (view.GridDisp != 0)
@@ -765,7 +765,7 @@ namespace norvoTia.RenderEngine
                     drawArea.Lights[i].DrawLight(this);
                 }
             }
-            drawArea.DocInter.OnRender(notSelect: false);
+            drawArea.DocInter.OnRender(false);
             Gl.glDisable(Gl.GL_LINE_STIPPLE);
 
             if (sdViewport.GridDisp != 0)

@@ -175,11 +175,11 @@ namespace norvoTia.RenderEngine
 
 		//$ 뷰포트 ProjectionMatrix & Model-View 업데이트
 		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal void ApplyViewPortMatrix(IViewPort a, bool b)
+		internal void ApplyViewPortMatrix(IViewPort a, bool projection)
 		{
 			// ConfigureProjection has to run first, because CopyCurrentMatrix reads back the GL
 			// matrices that it sets.
-			ConfigureProjection(a as sdViewport, b, a.Width, a.Height);
+			ConfigureProjection(a as sdViewport, projection, a.Width, a.Height);
 			CopyCurrentMatrix(a);
 		}
 

@@ -326,7 +326,7 @@ namespace Solids.FaceSplitting
 				{
 					// New pointers are made here so these snapshots keep the original edge and
 					// direction after the faces are reversed or removed further on.
-					sd3dEdgePointer pointer = new sd3dEdgePointer(firstFaces[i].EdgePointers2[j].GetEdge(), firstFaces[i].EdgePointers2[j].GetDirection());
+					sd3dEdgePointer pointer = new sd3dEdgePointer(firstFaces[i].EdgePointers2[j].GetEdge(), firstFaces[i].EdgePointers2[j].get_dir());
 					firstEdges.Add(pointer);
 				}
 			}
@@ -334,7 +334,7 @@ namespace Solids.FaceSplitting
 			{
 				for (int j = 0; j < otherFaces[i].EdgePointers2.Count; j++)
 				{
-					sd3dEdgePointer pointer = new sd3dEdgePointer(otherFaces[i].EdgePointers2[j].GetEdge(), otherFaces[i].EdgePointers2[j].GetDirection());
+					sd3dEdgePointer pointer = new sd3dEdgePointer(otherFaces[i].EdgePointers2[j].GetEdge(), otherFaces[i].EdgePointers2[j].get_dir());
 					otherEdges.Add(pointer);
 				}
 			}
@@ -449,11 +449,11 @@ namespace Solids.FaceSplitting
 						// plane of the face owning the first edge is copied as it is.
 						if (hasHoles)
 						{
-							newFace.BuildPlane(newFace.EdgePointers2[0].Face.GetNormal());
+							newFace.BuildPlane(newFace.EdgePointers2[0].lf.GetNormal());
 						}
 						else
 						{
-							newFace.Plane2.CopyFrom(newFace.EdgePointers2[0].Face.Plane2);
+							newFace.Plane2.CopyFrom(newFace.EdgePointers2[0].lf.Plane2);
 						}
 						newFace.IsBuilt = true;
 						groups.AddToGroups(newFace);
@@ -580,7 +580,7 @@ namespace Solids.FaceSplitting
 				{
 					// A match needs both the same edge object and the same direction, so an edge
 					// used in reverse does not count.
-					if (face.EdgePointers2[i].GetEdge() == edges[j].GetEdge() && face.EdgePointers2[i].GetDirection() == edges[j].GetDirection())
+					if (face.EdgePointers2[i].GetEdge() == edges[j].GetEdge() && face.EdgePointers2[i].get_dir() == edges[j].get_dir())
 					{
 						return true;
 					}
@@ -597,7 +597,7 @@ namespace Solids.FaceSplitting
 				{
 					for (int k = 0; k < faces[j].EdgePointers2.Count; k++)
 					{
-						if (face.EdgePointers2[i].GetEdge() == faces[j].EdgePointers2[k].GetEdge() && face.EdgePointers2[i].GetDirection() == faces[j].EdgePointers2[k].GetDirection())
+						if (face.EdgePointers2[i].GetEdge() == faces[j].EdgePointers2[k].GetEdge() && face.EdgePointers2[i].get_dir() == faces[j].EdgePointers2[k].get_dir())
 						{
 							return true;
 						}
@@ -718,7 +718,7 @@ namespace Solids.FaceSplitting
 					// replacing the fallback.
 					if (newFace.EdgePointers2.Count > 0)
 					{
-						normal = newFace.EdgePointers2[0].Face.GetNormal();
+						normal = newFace.EdgePointers2[0].lf.GetNormal();
 					}
 					newFace.BuildPlane(normal);
 					newFace.IsBuilt = true;

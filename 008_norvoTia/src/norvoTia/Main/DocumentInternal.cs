@@ -403,7 +403,7 @@ namespace norvoTia.Main
 
 		public void DrawPickEx(List<norvoTia.Objects.sdSelectBase> m_objects, norvoTia.Frustum.sdFrustumClass frus)
 		{
-			doc.DrawPickEx(m_objects, frus);
+			doc.DrawPickExt(m_objects, frus);
 		}
 
 		public void DrawPickExtra(norvoTia.Frustum.sdFrustumClass frus)
@@ -446,7 +446,7 @@ namespace norvoTia.Main
 
 		public void RecreateRenderingContext()
 		{
-			doc.RecreateRenderingContext();
+			doc.RecreateRenderContexts();
 		}
 	}
 }

@@ -365,7 +365,7 @@ namespace norvoTia.Main
 
         internal bool IsAnimating()
         {
-            return e6NwCuuspCR.On;
+            return animateOrientation.On;
         }
 
         public void ZoomAll()
@@ -374,8 +374,8 @@ namespace norvoTia.Main
             // touched directly here.
             if (IsAnimating())
             {
-                e6NwCuuspCR.AnimationMode = AnimateMode.ZoomAll;
-                e6NwCuuspCR.Start(this);
+                animateOrientation.AnimationMode = AnimateMode.ZoomAll;
+                animateOrientation.Start(this);
                 return;
             }
             norvoTia.View.sdViewport sdViewport = GetActiveViewport();
@@ -419,8 +419,8 @@ namespace norvoTia.Main
             {
                 LastViewPoint = GetWorldPoint(pt1.To3D);
                 LastWorldPoint = GetWorldPoint(pt2.To3D);
-                e6NwCuuspCR.AnimationMode = AnimateMode.ZoomWindow;
-                e6NwCuuspCR.Start(this);
+                animateOrientation.AnimationMode = AnimateMode.ZoomWindow;
+                animateOrientation.Start(this);
             }
         }
 

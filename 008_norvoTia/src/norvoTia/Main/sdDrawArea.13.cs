@@ -578,7 +578,7 @@ namespace norvoTia.Main
             // counter appended, so the final text reads like "60 | 12".
             userControl.SetParentText(title);
 
-            title = title + " | " + DisplayCounter;
+            title = title + " | " + visibleObjectCount;
             userControl.SetParentText(title);
         }
 
@@ -667,9 +667,9 @@ namespace norvoTia.Main
 
             // While an animation runs, it advances one step per frame and nothing else is
             // processed; returns false.
-            if (Animation.AnimateOn)
+            if (animateOrientation.AnimateOn)
             {
-                Animation.Advance();
+                animateOrientation.Advance();
                 IsFlyNavigating = true;
                 return false;
             }

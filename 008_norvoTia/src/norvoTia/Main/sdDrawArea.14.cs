@@ -224,7 +224,7 @@ namespace norvoTia.Main
 				depthShader.Destroy();
 				quadShader.Destroy();
 				quadDepthShader.Destroy();
-				lineShader.Destroy();
+				shadowShader.Destroy();
 				shadedShader.Destroy();
 			}
 			
@@ -476,7 +476,7 @@ namespace norvoTia.Main
 
 				if (XORMode == false)
 				{
-					RedrawPending = true;
+					IsRedrawPending = true;
 				}
 			}
 			
@@ -641,7 +641,7 @@ namespace norvoTia.Main
 			sdViewport VP = GetActiveViewport(); //ActiveViewport
 			// CollectObjectSnap fills Osnap, and when it finds something, that point goes first
 			// among the candidates.
-			VP.CollectObjectSnap(mousePoint, pickSize, select);
+			VP.DrOsnap(mousePoint, pickSize, select);
 
 			bool result = false;
 
@@ -874,7 +874,7 @@ namespace norvoTia.Main
 			}
 			sdViewport vp = GetActiveViewport();
 			obj.ResetAxes();
-			Point3D[] axis = vp.GetUcsAxes();
+			Point3D[] axis = vp.GetV_ii();
 			obj.ocsPoints[0] = axis[0];
 			obj.ocsPoints[1] = axis[1];
 			obj.ocsPoints[2] = axis[2];

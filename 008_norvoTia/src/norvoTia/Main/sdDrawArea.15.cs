@@ -274,8 +274,8 @@ public partial class sdDrawArea : IDrawArea
 		sdViewport sdViewport = GetActiveViewport();
 		if (IsAnimating())
 		{
-			animator.Mode = AnimateMode.ZoomWindow;
-			animator.Start(this);
+			animateOrientation.mode = AnimateMode.ZoomWindow;
+			animateOrientation.Start(this);
 		}
 		else
 		{
@@ -352,7 +352,7 @@ public partial class sdDrawArea : IDrawArea
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	internal void ResetSelections()
 	{
-		snapSettings = DrawStateHolder.DragModeType.None;
+		DragMode = DrawStateHolder.DragModeType.None;
 		Selections.Initialize();
 	}
 
@@ -535,7 +535,7 @@ public partial class sdDrawArea : IDrawArea
 		if (naviBox != null)
 		{
 			Point2D p = new Point2D(e.X, e.Y);
-			if (IsInitialized && !animator.AnimateOn)
+			if (IsInitialized && !animateOrientation.AnimateOn)
 			{
 				// Releasing within 1 pixel of the press counts as a cube click and animates to the
 				// face's label. A longer move ends the drag as a plain rotate.
@@ -544,7 +544,7 @@ public partial class sdDrawArea : IDrawArea
 					ISelect selected = naviBox.HitTest(new Point2D(e.X, e.Y));
 					if (selected != null)
 					{
-						animator.Mode = AnimateMode.View;
+						animateOrientation.mode = AnimateMode.View;
 						SelectionRenderer selectionRenderer = selected as SelectionRenderer;
 						IsInitialized = false;
 						SetCommandDrawEx(selectionRenderer.Target.Label);
@@ -712,10 +712,10 @@ public partial class sdDrawArea : IDrawArea
 		if (NavigationMode == ViewNavigation.NONE && !XORMode)
 		{
 			hasSnapPoint = false;
-			if (FindSnapPoint(point2D, visualProperty.OsnapSize))
+			if (SnapToObjects(point2D, visualProperty.OsnapSize, new List<sdSelectBase>(Objects2)))
 			{
 				ObjectSnap2.Type = Osnap.Type;
-				if (!IsSnapSuspended && DrawOSnapObject)
+				if (!isSuspended && DrawOSnapObject)
 				{
 					ObjectSnap2.WorldPoint = Osnap.WorldPoint;
 					ObjectSnap2.Type = Osnap.Type;
@@ -742,16 +742,16 @@ public partial class sdDrawArea : IDrawArea
 			}
 			else
 			{
-				if (FindSnapPoint(point2D, visualProperty.OsnapSize))
+				if (SnapToObjects(point2D, visualProperty.OsnapSize, new List<sdSelectBase>(Objects2)))
 				{
 					ObjectSnap2.Type = Osnap.Type;
-					if (!IsSnapSuspended && DrawOSnapObject && !SnapOnRedraw)
+					if (!isSuspended && DrawOSnapObject && !SnapOnRedraw)
 					{
 						RefreshObjectSnap();
 					}
 				}
 				ObjectSnap2.Type = Osnap.Type;
-				if (ObjectSnap2.Type == OSnapType.none && !IsSnapSuspended && DrawOSnapObject && !SnapOnRedraw)
+				if (ObjectSnap2.Type == OSnapType.none && !isSuspended && DrawOSnapObject && !SnapOnRedraw)
 				{
 					ClearObjectSnap();
 				}

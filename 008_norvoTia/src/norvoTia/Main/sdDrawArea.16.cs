@@ -64,7 +64,7 @@ namespace norvoTia.Main
                 // because XOR previews are redrawn by replaying the last mouse move below.
                 if (this.userControl.GetCursor() == this.ArrowCursor.cursor && !XORMode)
                 {
-                    zoomRedrawPending = true;
+                    IsZoomed = true;
                 }
                 this.Refresh();
                 // lastMouseArgs can be null before any move has been recorded, so the replay is

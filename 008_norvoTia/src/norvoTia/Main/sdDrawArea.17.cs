@@ -262,7 +262,7 @@ namespace norvoTia.Main
             {
                 a.AddRange(Objects2);
             }
-            ActiveView.CollectExtents(a, ref b, ref c, d);
+            ActiveView.GetObjectsBounds(a, ref b, ref c, d);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -285,7 +285,7 @@ namespace norvoTia.Main
                 PrintMaxMinWinHandler(this, a, ref b, ref c);
             }
             a.AddRange(Objects2);
-            ActiveView.CollectExtents(a, ref b, ref c, d);
+            ActiveView.GetObjectsBounds(a, ref b, ref c, d);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

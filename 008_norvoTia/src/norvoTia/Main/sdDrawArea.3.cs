@@ -440,7 +440,7 @@ namespace norvoTia.Main
                 // The vertical edge at the head of the boundary edge must come next for the loop
                 // to be continuous. This picks ve[i] or ve[i+1] and adds the other one last,
                 // reversed.
-                bool isTailHeadAttached = EdgeContainsVertex(ve[i], face.EdgePointers2[0].HeadVertex());
+                bool isTailHeadAttached = EdgeContainsVertex(ve[i], face.EdgePointers2[0].SecondVertex());
                 if (isTailHeadAttached)
                 {
                     sd3dEdgePointer edgePointer = face.AddEdge(ve[i], true);
@@ -469,7 +469,7 @@ namespace norvoTia.Main
                 // vertex order follows the edge order.
                 for (int j = 0; j < face.EdgePointers2.Count; j++)
                 {
-                    face.AddVertex(face.EdgePointers2[j].TailVertex());
+                    face.AddVertex(face.EdgePointers2[j].FirstVertex());
                 }
             }
             // Cap face closing the new ring of bVerts. It is added to the same list as the walls
@@ -479,7 +479,7 @@ namespace norvoTia.Main
             // The sign of this dot product between be[0]'s direction and its pointer direction in
             // the first wall decides the order the cap walks the ring. A negative value keeps
             // index order; otherwise the ring is walked backwards.
-            Rational n = sdMath.Dot(be[0].Vertices[1].rationalPoint - be[0].Vertices[0].rationalPoint, be[0].FacePointers[0].GetFace().FindEdgePointer(be[0]).GetDirection());
+            Rational n = sdMath.Dot(be[0].Vertices[1].rationalPoint - be[0].Vertices[0].rationalPoint, be[0].FacePointers[0].GetFace().FindEdgePointer(be[0]).first_side_direction());
             if (n < 0)
             {
                 for (int i = 0; i < be.Length; i++)
@@ -496,7 +496,7 @@ namespace norvoTia.Main
             }
             for (int j = 0; j < face.EdgePointers2.Count; j++)
             {
-                face.AddVertex(face.EdgePointers2[j].TailVertex());
+                face.AddVertex(face.EdgePointers2[j].FirstVertex());
             }
             // The new faces, edges and vertices are registered only after every face is built. The
             // cap is the last entry of wallFaceList.
@@ -508,7 +508,7 @@ namespace norvoTia.Main
             {
                 // GetNormal is called on every new face before its display coordinate system is
                 // filled.
-                wallFaceList[i].GetNormal();
+                wallFaceList[i].UpdateNormal();
                 wallFaceList[i].OwnerSolid = solid;
                 var faceCsRat = new DisplayFaceCsRat();
                 wallFaceList[i].DisplayFaceList.Add(faceCsRat);

@@ -490,12 +490,12 @@ namespace norvoTia.Main
 
         internal ViewNavigation GetViewNavigation()
         {
-            return viewNavigation;
+            return previousNavigation;
         }
 
         internal void SetViewNavigation(ViewNavigation value)
         {
-            viewNavigation = value;
+            previousNavigation = value;
             // Leaving navigation mode (none) also ends the active command flag. Other modes leave
             // isCommandActive unchanged.
             if (value == ViewNavigation.none)
@@ -645,7 +645,7 @@ namespace norvoTia.Main
                 {
                     // For any other mode, the cursor the user control reports at this moment is
                     // saved into controlCursor.
-                    controlCursor.cursor = userControl.GetCursor();
+                    PanCursor.cursor = userControl.GetCursor();
                 }
             }
         }

@@ -690,12 +690,12 @@ namespace norvoTia.Main
             PromptText = "";
             DirtyItems = new List<RubberBandTool>();
             IsAutoScale = true;
-            ScaleFactor = 1;
+            savedScale = 1;
             CommandInterpreter = new sdInterpreter();
             ZoomInward = true;
             IsPanEnabled2 = true;
             ArrowCursor = new sdOwnCursor();
-            CrossCursor = new sdOwnCursor();
+            CustomCursor = new sdOwnCursor();
             PanCursor = new sdOwnCursor();
             BoundsDirty = true;
             // NaN coordinates mark that no point has been picked yet; any comparison with NaN is
@@ -732,12 +732,12 @@ namespace norvoTia.Main
             DisplayTimer = new TimeGetTimeObj();
             SelectionList = new List<sdSelectBase>();
             AnimationDuration = 3000;
-            OrientationAnimator = new AnimateOrientation();
+            animateOrientation = new AnimateOrientation();
             DefaultLineWidth = 1f;
             ZoomRate = 0.25;
             OrbitSpeed = 10f;
             DampingFactor = 0.3f;
-            RotationCenter = new Point3D(0, 0, 0);
+            orbitCenter = new Point3D(0, 0, 0);
             FieldOfView = 30;
             CursorPosition = new Point2D(0, 0);
             IsPerspective = true;

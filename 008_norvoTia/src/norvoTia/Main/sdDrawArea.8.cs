@@ -536,8 +536,8 @@ namespace norvoTia.Main
 
             // The arrow block names come from CurrentDimStyle, while SetDimStyle below uses
             // ActiveDimStyle.
-            sdDimRadial.arrowBlocks[0].SetBlockName(CurrentDimStyle.Dimblk1Name);
-            sdDimRadial.arrowBlocks[1].SetBlockName(CurrentDimStyle.Dimblk2Name);
+            sdDimRadial.arrowBlocks[0].BlockName = CurrentDimStyle.Dimblk1Name;
+            sdDimRadial.arrowBlocks[1].BlockName = CurrentDimStyle.Dimblk2Name;
             if (overrideText != "")
             {
                 sdDimRadial.TextOverride = overrideText;
@@ -586,8 +586,8 @@ namespace norvoTia.Main
         {
             sdDimDiameter sdDimDiameter = new sdDimDiameter(this);
             this.AttachEntity(sdDimDiameter);
-            sdDimDiameter.arrowBlocks[0].SetBlockName(this.CurrentDimStyle.Dimblk1Name);
-            sdDimDiameter.arrowBlocks[1].SetBlockName(this.CurrentDimStyle.Dimblk2Name);
+            sdDimDiameter.arrowBlocks[0].BlockName = this.CurrentDimStyle.Dimblk1Name;
+            sdDimDiameter.arrowBlocks[1].BlockName = this.CurrentDimStyle.Dimblk2Name;
             if (overrideText != "")
             {
                 sdDimDiameter.TextOverride = overrideText;

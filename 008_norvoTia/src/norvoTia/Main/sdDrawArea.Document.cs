@@ -263,8 +263,9 @@ namespace norvoTia.Main
 		}
 
 		/// <summary>
-		/// After the entity list changed: the bounds, the render cache and the spatial index
-		/// (rebuilt from pageSetup's dirty mark) are stale, and the colour picker is rebuilt.
+		/// After the entity list changed: the bounds, the render cache and the culling cache in
+		/// pageSetup (from which the spatial index is rebuilt) are stale, and the colour picker is
+		/// rebuilt.
 		/// </summary>
 		private void MarkEntitiesChanged()
 		{
@@ -272,11 +273,11 @@ namespace norvoTia.Main
 			MarkSceneDirty();
 			if (RenderCache != null)
 			{
-				RenderCache.Invalidate(true);
+				RenderCache.rebuildPending = true;
 			}
 			if (pageSetup != null)
 			{
-				pageSetup.SetDirty(true);
+				pageSetup.rebuildPending = true;
 			}
 			if (Renderer != null)
 			{
@@ -387,6 +388,49 @@ namespace norvoTia.Main
 				tool.Initialize(this);
 			}
 			Refresh();
+		}
+
+		/// <summary>
+		/// Colour-pick pass: every object gets the next identity colour and is listed in
+		/// SelectionList, so a colour read back maps to its object.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void DrawPickExt(List<sdSelectBase> objects)
+		{
+			for (int i = 0; i < objects.Count; i++)
+			{
+				document.PickExtra(objects[i]);
+			}
+		}
+
+		/// <summary>
+		/// As DrawPickExt, for the objects inside the pick frustum only.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void DrawPickExt(List<sdSelectBase> objects, Frustum.sdFrustumClass frus)
+		{
+			for (int i = 0; i < objects.Count; i++)
+			{
+				if (document.InFrustumEx(objects[i], frus))
+				{
+					document.PickExtra(objects[i]);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Pick pass over the drawing's unfrozen entities inside the pick frustum.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void DrawPickExtra(Frustum.sdFrustumClass frus)
+		{
+			for (int i = 0; i < Objects2.Count; i++)
+			{
+				if (!Objects2[i].Frozen && document.InFrustumEx(Objects2[i], frus))
+				{
+					document.PickExtra(Objects2[i]);
+				}
+			}
 		}
 
 		/// <summary>

@@ -222,7 +222,7 @@ namespace norvoTia.Main
         private sdLayers LayerTable;
         private Point3D DisplayOrigin;
         internal bool[] drawingStates;
-        internal DrawStateHolder.DragModeType snapSettings;
+        internal DrawStateHolder.DragModeType DragMode;
         internal sdVertex hoverVertex;
         internal DrawToolType ActiveToolType;
         internal sdTool[] Tools;

@@ -74,7 +74,7 @@ namespace norvoTia.Main
 			DirtyItems = new List<RubberBandTool>();
 
 			IsAutoScale = true;
-			ViewScale = 1;
+			savedScale = 1;
 			CommandInterpreter = new sdInterpreter();
 
 			HatchSpacing = 10.0f;
@@ -120,14 +120,14 @@ namespace norvoTia.Main
 			SelectionList = new List<sdSelectBase>();
 
 			AnimationDuration = 3000;
-			OrientationAnimation = new AnimateOrientation();
+			animateOrientation = new AnimateOrientation();
 
 			DefaultLineWidth = 1f;
 			ZoomRate = 0.25;
 			OrbitSpeed = 10f;
 
 			DampingFactor = 0.3f;
-			OrbitTarget = new sdGeometry.Point3D(0, 0, 0);
+			orbitCenter = new sdGeometry.Point3D(0, 0, 0);
 			FieldOfView = 30;
 			CursorPosition = new sdGeometry.Point2D(0, 0);
 			IsPerspective = true;
@@ -643,7 +643,7 @@ namespace norvoTia.Main
 					currentBitTextStyle.ReleaseFromRenderer(Renderer);
 					currentBitTextStyle = null;
 				}
-				ReleaseResources();
+				ReleaseAll();
 				if (Renderer != null)
 					Renderer.Dispose(true);
 				Renderer = null;

@@ -27,8 +27,8 @@ namespace norvoTia.Main
             // step below runs on an entity that already belongs to this drawing area.
             AttachEntity(dim);
 
-            dim.arrowBlocks[0].LoadFrom(arrowBlk1);
-            dim.arrowBlocks[1].LoadFrom(arrowBlk2);
+            dim.arrowBlocks[0].BlockName = arrowBlk1;
+            dim.arrowBlocks[1].BlockName = arrowBlk2;
 
             dim.SetDimStyle(ActiveDimStyle);
 
@@ -96,8 +96,8 @@ namespace norvoTia.Main
             sdDimRotated dim = new sdDimRotated(this);
             AttachEntity(dim);
 
-            dim.arrowBlocks[0].LoadFrom(ActiveDimStyle.Dimblk1);
-            dim.arrowBlocks[1].LoadFrom(ActiveDimStyle.Dimblk2);
+            dim.arrowBlocks[0].BlockName = ActiveDimStyle.Dimblk1;
+            dim.arrowBlocks[1].BlockName = ActiveDimStyle.Dimblk2;
 
             if (overrideText != "")
             {
@@ -155,8 +155,8 @@ namespace norvoTia.Main
             sdDimRotated dim = new sdDimRotated(this);
             AttachEntity(dim);
 
-            dim.arrowBlocks[0].LoadFrom(CurrentDimStyle.Dimblk1Name);
-            dim.arrowBlocks[1].LoadFrom(CurrentDimStyle.Dimblk2Name);
+            dim.arrowBlocks[0].BlockName = CurrentDimStyle.Dimblk1Name;
+            dim.arrowBlocks[1].BlockName = CurrentDimStyle.Dimblk2Name;
 
             if (overrideText != "")
             {
@@ -233,7 +233,7 @@ namespace norvoTia.Main
             sdLeader line = new sdLeader(this);
             AttachEntity(line);
 
-            line.arrowBlocks[0].LoadFrom(ActiveDimStyle.Dimblk1);
+            line.arrowBlocks[0].BlockName = ActiveDimStyle.Dimblk1;
             line.arrowBlocks[1] = null;
 
             line.SetDimStyle(this.ActiveDimStyle);
@@ -266,8 +266,8 @@ namespace norvoTia.Main
             sdDimRotated dim = new sdDimRotated(this);
             AttachEntity(dim);
 
-            dim.arrowBlocks[0].LoadFrom(ActiveDimStyle.Dimblk1);
-            dim.arrowBlocks[1].LoadFrom(ActiveDimStyle.Dimblk2);
+            dim.arrowBlocks[0].BlockName = ActiveDimStyle.Dimblk1;
+            dim.arrowBlocks[1].BlockName = ActiveDimStyle.Dimblk2;
 
             dim.SetDimStyle(ActiveDimStyle);
 
@@ -321,8 +321,8 @@ namespace norvoTia.Main
             sdDimRotated dim = new sdDimRotated(this);
             AttachEntity(dim);
 
-            dim.arrowBlocks[0].LoadFrom(arrowblk1);
-            dim.arrowBlocks[1].LoadFrom(arrowblk2);
+            dim.arrowBlocks[0].BlockName = arrowblk1;
+            dim.arrowBlocks[1].BlockName = arrowblk2;
 
             dim.SetDimStyle(ActiveDimStyle);
 
@@ -368,8 +368,8 @@ namespace norvoTia.Main
             sdDimAngular dim = new sdDimAngular(this);
             AttachEntity(dim);
 
-            dim.arrowBlocks[0].LoadFrom(ActiveDimStyle.Dimblk1);
-            dim.arrowBlocks[1].LoadFrom(ActiveDimStyle.Dimblk2);
+            dim.arrowBlocks[0].BlockName = ActiveDimStyle.Dimblk1;
+            dim.arrowBlocks[1].BlockName = ActiveDimStyle.Dimblk2;
 
             dim.SetDimStyle(ActiveDimStyle);
 
@@ -397,8 +397,8 @@ namespace norvoTia.Main
             sdDimAngular dim = new sdDimAngular(this);
             AttachEntity(dim);
 
-            dim.arrowBlocks[0].LoadFrom(arrowBlk1);
-            dim.arrowBlocks[1].LoadFrom(arrowBlk2);
+            dim.arrowBlocks[0].BlockName = arrowBlk1;
+            dim.arrowBlocks[1].BlockName = arrowBlk2;
 
             dim.SetDimStyle(ActiveDimStyle);
 
@@ -467,8 +467,8 @@ namespace norvoTia.Main
             sdDimRotated dim = new sdDimRotated(this);
             AttachEntity(dim);
 
-            dim.arrowBlocks[0].LoadFrom(ActiveDimStyle.Dimblk1);
-            dim.arrowBlocks[1].LoadFrom(ActiveDimStyle.Dimblk2);
+            dim.arrowBlocks[0].BlockName = ActiveDimStyle.Dimblk1;
+            dim.arrowBlocks[1].BlockName = ActiveDimStyle.Dimblk2;
 
             dim.SetDimStyle(ActiveDimStyle);
 
@@ -543,8 +543,8 @@ namespace norvoTia.Main
             sdDimRotated dim = new sdDimRotated(this);
             AttachEntity(dim);
 
-            dim.arrowBlocks[0].LoadFrom(ActiveDimStyle.Dimblk1);
-            dim.arrowBlocks[1].LoadFrom(ActiveDimStyle.Dimblk2);
+            dim.arrowBlocks[0].BlockName = ActiveDimStyle.Dimblk1;
+            dim.arrowBlocks[1].BlockName = ActiveDimStyle.Dimblk2;
 
             dim.SetDimStyle(ActiveDimStyle);
 

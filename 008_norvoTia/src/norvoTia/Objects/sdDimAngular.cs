@@ -247,7 +247,7 @@ namespace norvoTia.Objects
                 {
                     cullInfo.Lines.Add(new CullingLines.LineItem(dimArc1[i], dimArc1[i + 1]));
                 }
-                arrowBlocks[1].AddCullLines(cullInfo);
+                arrowBlocks[1].ExportEdges(cullInfo);
             }
             if (DimLine2)
             {
@@ -255,7 +255,7 @@ namespace norvoTia.Objects
                 {
                     cullInfo.Lines.Add(new CullingLines.LineItem(dimArc2[i], dimArc2[i + 1]));
                 }
-                arrowBlocks[0].AddCullLines(cullInfo);
+                arrowBlocks[0].ExportEdges(cullInfo);
             }
             return cullInfo;
         }
@@ -399,13 +399,13 @@ namespace norvoTia.Objects
             if (dimArc1.Count > 2)
             {
                 arrowDirection = sdMath.Vector(dimArc1[1], dimArc1[0]);
-                arrowBlocks[0].Place(dimDirection, arrowDirection, dimArc1[0], LineColor.RGBColor,
+                arrowBlocks[0].Configure(dimDirection, arrowDirection, dimArc1[0], LineColor.RGBColor,
                                          dimStyleData.ArrowSize * OverallScale);
             }
             if (dimArc2.Count > 2)
             {
                 arrowDirection = sdMath.Vector(dimArc2[dimArc2.Count - 2], dimArc2[dimArc2.Count - 1]);
-                arrowBlocks[1].Place(dimDirection, arrowDirection, dimArc2[dimArc2.Count - 1], LineColor.RGBColor,
+                arrowBlocks[1].Configure(dimDirection, arrowDirection, dimArc2[dimArc2.Count - 1], LineColor.RGBColor,
                                          dimStyleData.ArrowSize * OverallScale);
             }
         }
@@ -954,11 +954,11 @@ namespace norvoTia.Objects
             }
             if (DimLine1)
             {
-                arrowBlocks[1].Render(render, false); //화살표 출력 
+                arrowBlocks[1].DrawInsert(render, false); //화살표 출력 
             }
             if (DimLine2)
             {
-                arrowBlocks[0].Render(render, false);
+                arrowBlocks[0].DrawInsert(render, false);
             }
         }
 
@@ -971,12 +971,12 @@ namespace norvoTia.Objects
             if (DimLine1)
             {
                 render.DrawLine(dimArc1, false);
-                arrowBlocks[1].RenderBody(render);
+                arrowBlocks[1].HideInsert(render);
             }
             if (DimLine2)
             {
                 render.DrawLine(dimArc2, false);
-                arrowBlocks[0].RenderBody(render);
+                arrowBlocks[0].HideInsert(render);
             }
         }
         #endregion
@@ -1536,8 +1536,8 @@ namespace norvoTia.Objects
             base.Serialize(writer);
             textObject.Serialize(writer);
             writer.Write(dimStyleData.Name);
-            writer.Write(arrowBlocks[0].GetBlockName());
-            writer.Write(arrowBlocks[1].GetBlockName());
+            writer.Write(arrowBlocks[0].BlockName);
+            writer.Write(arrowBlocks[1].BlockName);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1598,8 +1598,8 @@ namespace norvoTia.Objects
             textObject.document = document;
             textObject.Deserialize(reader);
             DimStyle = reader.ReadString();
-            arrowBlocks[0].SetBlockName(reader.ReadString());
-            arrowBlocks[1].SetBlockName(reader.ReadString());
+            arrowBlocks[0].BlockName = reader.ReadString();
+            arrowBlocks[1].BlockName = reader.ReadString();
             RegenAll();
         }
         #endregion
@@ -1614,8 +1614,8 @@ namespace norvoTia.Objects
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal override void ExpandBounds(ref Point3D max, ref Point3D min, IRenderer render)
         {
-            arrowBlocks[0].ExpandBounds(ref max, ref min, render);
-            arrowBlocks[1].ExpandBounds(ref max, ref min, render);
+            arrowBlocks[0].UpdateBounds(ref max, ref min, render);
+            arrowBlocks[1].UpdateBounds(ref max, ref min, render);
             base.ExpandBounds(ref max, ref min, render);
             var index = 0;
             var points = new Point3D[dimArc1.Count + dimArc2.Count + 4];
@@ -1821,9 +1821,9 @@ namespace norvoTia.Objects
                 polyline.Dispose();
                 // Arrows are moved into the DXF frame only for writing, then moved back by the
                 // forward matrix.
-                arrowBlocks[0].Transform(inverse);
-                arrowBlocks[0].WriteDxf(sw, dw);
-                arrowBlocks[0].Transform(dxfMatrix);
+                arrowBlocks[0].ApplyTransform(inverse);
+                arrowBlocks[0].ExportToStream(sw, dw);
+                arrowBlocks[0].ApplyTransform(dxfMatrix);
             }
             if (dimStyleData.DimLine2)
             {
@@ -1840,9 +1840,9 @@ namespace norvoTia.Objects
                 dw.EntityIdCounter++;
                 polyline.WriteDxfBody(sw, dw);
                 polyline.Dispose();
-                arrowBlocks[1].Transform(inverse);
-                arrowBlocks[1].WriteDxf(sw, dw);
-                arrowBlocks[1].Transform(dxfMatrix);
+                arrowBlocks[1].ApplyTransform(inverse);
+                arrowBlocks[1].ExportToStream(sw, dw);
+                arrowBlocks[1].ApplyTransform(dxfMatrix);
             }
             var textLayerName = Text.LayerName;
             var textEntityId = Text.EntityId;
@@ -2092,15 +2092,15 @@ namespace norvoTia.Objects
             dw.WriteIntValue(1070, dw.ResolveColorIndex(TextColor, Document));
             // A custom arrow is written only when it differs from the default, and it refers to
             // its block by owner handle.
-            if (arrowBlocks[0].GetBlockName() != sdDrawArea.ConstantDefaultDimArrow)
+            if (arrowBlocks[0].BlockName != sdDrawArea.ConstantDefaultDimArrow)
             {
                 dw.WriteIntValue(1070, 343);
-                dw.WriteStringValue(1005, arrowBlocks[0].Arrow.Block.OwnerHandle);
+                dw.WriteStringValue(1005, arrowBlocks[0].Insert.Block.OwnerHandle);
             }
-            if (arrowBlocks[1].GetBlockName() != sdDrawArea.ConstantDefaultDimArrow)
+            if (arrowBlocks[1].BlockName != sdDrawArea.ConstantDefaultDimArrow)
             {
                 dw.WriteIntValue(1070, 344);
-                dw.WriteStringValue(1005, arrowBlocks[1].Arrow.Block.OwnerHandle);
+                dw.WriteStringValue(1005, arrowBlocks[1].Insert.Block.OwnerHandle);
             }
             dw.WriteIntValue(1070, 287);
             if (DimFit == DimFitEnum.Both)

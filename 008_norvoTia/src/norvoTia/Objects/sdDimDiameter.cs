@@ -136,20 +136,20 @@ namespace norvoTia.Objects
 			Point3DList point3DList = new Point3DList();
 			if (this.DimLine1)
 			{
-				if (this.arrowBlocks[0].BlockRef != null)
+				if (this.arrowBlocks[0].Insert != null)
 				{
-					point3DList.Add(this.arrowBlocks[0].BlockRef.maxBoundPoint);
-					point3DList.Add(this.arrowBlocks[0].BlockRef.minBoundPoint);
+					point3DList.Add(this.arrowBlocks[0].Insert.maxBoundPoint);
+					point3DList.Add(this.arrowBlocks[0].Insert.minBoundPoint);
 				}
 				point3DList.Add(this.DimLine1Points[0]);
 				point3DList.Add(this.DimLine1Points[1]);
 			}
 			if (this.DimLine2)
 			{
-				if (this.arrowBlocks[1].BlockRef != null)
+				if (this.arrowBlocks[1].Insert != null)
 				{
-					point3DList.Add(this.arrowBlocks[1].BlockRef.maxBoundPoint);
-					point3DList.Add(this.arrowBlocks[1].BlockRef.minBoundPoint);
+					point3DList.Add(this.arrowBlocks[1].Insert.maxBoundPoint);
+					point3DList.Add(this.arrowBlocks[1].Insert.minBoundPoint);
 				}
 				point3DList.Add(this.DimLine2Points[0]);
 				point3DList.Add(this.DimLine2Points[1]);
@@ -325,12 +325,12 @@ namespace norvoTia.Objects
 			p.WireObjects.Add(this);
 			if (this.DimLine1)
 			{
-				this.arrowBlocks[0].IsHidden = this.IsHidden;
+				this.arrowBlocks[0].IsActive = this.IsHidden;
 				p.Annotations.Add(this.arrowBlocks[0]);
 			}
 			if (this.DimLine2)
 			{
-				this.arrowBlocks[1].IsHidden = this.IsHidden;
+				this.arrowBlocks[1].IsActive = this.IsHidden;
 				p.Annotations.Add(this.arrowBlocks[1]);
 			}
 		}
@@ -358,8 +358,8 @@ namespace norvoTia.Objects
 		/// </summary>
 		internal override void ExpandBounds(ref Point3D max, ref Point3D min, IRenderer render)
 		{
-			this.arrowBlocks[0].ExpandBounds(ref max, ref min, render);
-			this.arrowBlocks[1].ExpandBounds(ref max, ref min, render);
+			this.arrowBlocks[0].UpdateBounds(ref max, ref min, render);
+			this.arrowBlocks[1].UpdateBounds(ref max, ref min, render);
 			Point3D[] array = new Point3D[8];
 			array[0] = this.DimLine1Points[0];
 			array[1] = this.DimLine1Points[1];
@@ -743,7 +743,7 @@ namespace norvoTia.Objects
 				{
 					shape.Lines.Add(new LineItem(this.DimLine1Points[i], this.DimLine1Points[i + 1]));
 				}
-				this.arrowBlocks[1].AddCullLines(shape);
+				this.arrowBlocks[1].ExportEdges(shape);
 			}
 			if (this.DimLine2)
 			{
@@ -751,7 +751,7 @@ namespace norvoTia.Objects
 				{
 					shape.Lines.Add(new LineItem(this.DimLine2Points[j], this.DimLine2Points[j + 1]));
 				}
-				this.arrowBlocks[0].AddCullLines(shape);
+				this.arrowBlocks[0].ExportEdges(shape);
 			}
 			return shape;
 		}
@@ -1150,8 +1150,8 @@ namespace norvoTia.Objects
 					Point3D pointAbs4 = point3D.midPoint(this.VertexList[1]);
 					pointAbs2 = sdMath.Vector(this.VertexList[0], pointAbs4);
 					pointAbs3 = sdMath.Vector(this.VertexList[1], pointAbs4);
-					this.arrowBlocks[0].Place(pointAbs, pointAbs2, this.VertexList[0], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
-					this.arrowBlocks[1].Place(pointAbs, pointAbs3, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+					this.arrowBlocks[0].Configure(pointAbs, pointAbs2, this.VertexList[0], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+					this.arrowBlocks[1].Configure(pointAbs, pointAbs3, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
 					sdBox boundingBox = this.Text.GetBoundingBox();
 					Line3D line3D = new Line3D(this.VertexList[0], this.VertexList[1]);
 					double width = boundingBox.GetWidth();
@@ -1176,8 +1176,8 @@ namespace norvoTia.Objects
 				Point3D pointAbs7 = this.VertexList[0].midPoint(this.VertexList[1]);
 				pointAbs2 = sdMath.Vector(pointAbs7, this.VertexList[0]);
 				pointAbs3 = sdMath.Vector(pointAbs7, this.VertexList[1]);
-				this.arrowBlocks[0].Place(pointAbs, pointAbs2, this.VertexList[0], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
-				this.arrowBlocks[1].Place(pointAbs, pointAbs3, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+				this.arrowBlocks[0].Configure(pointAbs, pointAbs2, this.VertexList[0], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+				this.arrowBlocks[1].Configure(pointAbs, pointAbs3, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
 				this.DimLine1Points[0] = this.VertexList[0];
 				this.DimLine1Points[1] = pointAbs7;
 				if (this.textOutsideLine)
@@ -1263,7 +1263,7 @@ namespace norvoTia.Objects
 			{
 				pointAbs2 = sdMath.Vector(this.DimLine1Points[0], this.DimLine1Points[1]);
 			}
-			this.arrowBlocks[0].Place(pointAbs, pointAbs2, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+			this.arrowBlocks[0].Configure(pointAbs, pointAbs2, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
 			if (this.TextMovement == TextMoveEnum.MoveTextNoLeader)
 			{
 				Point3D pointAbs3 = pointAbs2.InverseVec();
@@ -1281,7 +1281,7 @@ namespace norvoTia.Objects
 					this.DimLine2Points[0] = this.VertexList[2];
 					this.DimLine2Points[1] = this.FindNearestIntersection(this.DimLine2Points[0], this.VertexList[0], true);
 				}
-				this.arrowBlocks[1].Place(pointAbs, pointAbs3, this.VertexList[2], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+				this.arrowBlocks[1].Configure(pointAbs, pointAbs3, this.VertexList[2], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
 			}
 		}
 		internal override void UpdateArrows()
@@ -1320,8 +1320,8 @@ namespace norvoTia.Objects
 			// Turning off the first dimension line here also changes what later bounds, cull and
 			// draw passes include.
 			this.DimLine1 = false;
-			this.arrowBlocks[0].Place(pointAbs2, pointAbs3, this.VertexList[0], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
-			this.arrowBlocks[1].Place(pointAbs2, pointAbs4, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+			this.arrowBlocks[0].Configure(pointAbs2, pointAbs3, this.VertexList[0], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+			this.arrowBlocks[1].Configure(pointAbs2, pointAbs4, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
 		}
 		private bool ArrowsOutside()
 		{
@@ -1634,12 +1634,12 @@ namespace norvoTia.Objects
 			if (this.DimLine1)
 			{
 				render.DrawLine(this.DimLine1Points, false);
-				this.arrowBlocks[1].DrawOutline(render);
+				this.arrowBlocks[1].HideInsert(render);
 			}
 			if (this.DimLine2)
 			{
 				render.DrawLine(this.DimLine2Points, false);
-				this.arrowBlocks[0].DrawOutline(render);
+				this.arrowBlocks[0].HideInsert(render);
 			}
 		}
 		/// <summary>
@@ -1683,11 +1683,11 @@ namespace norvoTia.Objects
 				}
 				if (this.DimLine1)
 				{
-					this.arrowBlocks[0].DrawArrow(render, color);
+					this.arrowBlocks[0].DrawInsert(render, color);
 				}
 				if (this.TextMovement == TextMoveEnum.MoveTextNoLeader && this.DimLine2)
 				{
-					this.arrowBlocks[1].DrawArrow(render, color);
+					this.arrowBlocks[1].DrawInsert(render, color);
 				}
 			}
 			if (this.dimLineWeight != 0f)
@@ -1817,8 +1817,8 @@ namespace norvoTia.Objects
 			writer.Write((short)this.DimensionType);
 			this.dimStyleData.Serialize(writer);
 			writer.Write(this.TextOverride);
-			writer.Write(this.arrowBlocks[0].GetBlockName());
-			writer.Write(this.arrowBlocks[1].GetBlockName());
+			writer.Write(this.arrowBlocks[0].BlockName);
+			writer.Write(this.arrowBlocks[1].BlockName);
 		}
 		/// <summary>
 		/// Versions 1 to 3 chain, each reading the earlier layout first. Any other version throws.
@@ -1864,15 +1864,15 @@ namespace norvoTia.Objects
 			this.TextOverride = reader.ReadString();
 			string filePath = reader.ReadString();
 			string filePath2 = reader.ReadString();
-			this.arrowBlocks[0].SetBlockName(filePath);
-			this.arrowBlocks[1].SetBlockName(filePath2);
+			this.arrowBlocks[0].BlockName = filePath;
+			this.arrowBlocks[1].BlockName = filePath2;
 			// Arrow blocks that cannot be resolved yet are queued by name, so they can be linked
 			// once the blocks are loaded.
-			if (this.arrowBlocks[0].GetBlockName() == null)
+			if (this.arrowBlocks[0].BlockName == null)
 			{
 				sdDrawArea.PendingLinks.Add(this.arrowBlocks[0], filePath);
 			}
-			if (this.arrowBlocks[1].GetBlockName() == null)
+			if (this.arrowBlocks[1].BlockName == null)
 			{
 				sdDrawArea.PendingLinks.Add(this.arrowBlocks[1], filePath2);
 			}
@@ -2166,9 +2166,9 @@ namespace norvoTia.Objects
 				dw.EntityIdCounter++;
 				sdLine.WriteDxfBody(sw, dw);
 				sdLine.Dispose();
-				this.arrowBlocks[0].Transform(sdMatrix2);
-				this.arrowBlocks[0].WriteDxf(sw, dw);
-				this.arrowBlocks[0].Transform(sdMatrix);
+				this.arrowBlocks[0].ApplyTransform(sdMatrix2);
+				this.arrowBlocks[0].ExportToStream(sw, dw);
+				this.arrowBlocks[0].ApplyTransform(sdMatrix);
 			}
 			if (this.dimStyleData.DimLine2)
 			{
@@ -2184,9 +2184,9 @@ namespace norvoTia.Objects
 				dw.EntityIdCounter++;
 				sdLine.WriteDxfBody(sw, dw);
 				sdLine.Dispose();
-				this.arrowBlocks[1].Transform(sdMatrix2);
-				this.arrowBlocks[1].WriteDxf(sw, dw);
-				this.arrowBlocks[1].Transform(sdMatrix);
+				this.arrowBlocks[1].ApplyTransform(sdMatrix2);
+				this.arrowBlocks[1].ExportToStream(sw, dw);
+				this.arrowBlocks[1].ApplyTransform(sdMatrix);
 			}
 			string textLayerName = this.Text.LayerName;
 			int entityId = this.Text.EntityId;
@@ -2389,9 +2389,9 @@ namespace norvoTia.Objects
 			dw.WriteIntValue(1070, dw.ResolveColorIndex(this.TextColor, this.Document));
 			dw.WriteIntValue(1070, 343);
 			// Both arrow blocks must have a resolved block reference here, or these lookups throw.
-			dw.WriteStringValue(1005, this.arrowBlocks[0].BlockRef.Block.OwnerHandle);
+			dw.WriteStringValue(1005, this.arrowBlocks[0].Insert.Block.OwnerHandle);
 			dw.WriteIntValue(1070, 344);
-			dw.WriteStringValue(1005, this.arrowBlocks[1].BlockRef.Block.OwnerHandle);
+			dw.WriteStringValue(1005, this.arrowBlocks[1].Insert.Block.OwnerHandle);
 			dw.WriteIntValue(1070, 287);
 			if (this.DimFit == default(DimFitEnum))
 			{

@@ -125,20 +125,20 @@ namespace norvoTia.Objects
             Point3DList pts = new Point3DList();
             if (DimLine1)
             {
-                if (arrowBlocks[0].RefBlock != null)
+                if (arrowBlocks[0].Insert != null)
                 {
-                    pts.Add(arrowBlocks[0].RefBlock.maxBoundPoint);
-                    pts.Add(arrowBlocks[0].RefBlock.minBoundPoint);
+                    pts.Add(arrowBlocks[0].Insert.maxBoundPoint);
+                    pts.Add(arrowBlocks[0].Insert.minBoundPoint);
                 }
                 pts.Add(DimLine1Points[0]);
                 pts.Add(DimLine1Points[1]);
             }
             if (DimLine2)
             {
-                if (arrowBlocks[1].RefBlock != null)
+                if (arrowBlocks[1].Insert != null)
                 {
-                    pts.Add(arrowBlocks[1].RefBlock.maxBoundPoint);
-                    pts.Add(arrowBlocks[1].RefBlock.minBoundPoint);
+                    pts.Add(arrowBlocks[1].Insert.maxBoundPoint);
+                    pts.Add(arrowBlocks[1].Insert.minBoundPoint);
                 }
                 pts.Add(DimLine2Points[0]);
                 pts.Add(DimLine2Points[1]);
@@ -234,12 +234,12 @@ namespace norvoTia.Objects
             p.WireObjects.Add(this);
             if (DimLine1)
             {
-                arrowBlocks[0].Hidden = IsHidden;
+                arrowBlocks[0].IsActive = IsHidden;
                 p.Annotations.Add(arrowBlocks[0]);
             }
             if (DimLine2)
             {
-                arrowBlocks[1].Hidden = IsHidden;
+                arrowBlocks[1].IsActive = IsHidden;
                 p.Annotations.Add(arrowBlocks[1]);
             }
         }
@@ -271,8 +271,8 @@ namespace norvoTia.Objects
 
         internal override void ExpandBounds(ref Point3D max, ref Point3D min, IRenderer render)
         {
-            arrowBlocks[0].ExpandBounds(ref max, ref min, render);
-            arrowBlocks[1].ExpandBounds(ref max, ref min, render);
+            arrowBlocks[0].UpdateBounds(ref max, ref min, render);
+            arrowBlocks[1].UpdateBounds(ref max, ref min, render);
 
             Point3D[] tmp = new Point3D[8];
 
@@ -563,13 +563,13 @@ namespace norvoTia.Objects
             {
                 for (int i = 0; i < DimLine1Points.Length - 1; i++)
                     txtBox1.Lines.Add(new LineItem(DimLine1Points[i], DimLine1Points[i + 1]));
-                arrowBlocks[1].AddToBoundingBox(txtBox1);
+                arrowBlocks[1].ExportEdges(txtBox1);
             }
             if (DimLine2)
             {
                 for (int i = 0; i < DimLine2Points.Length - 1; i++)
                     txtBox1.Lines.Add(new LineItem(DimLine2Points[i], DimLine2Points[i + 1]));
-                arrowBlocks[0].AddToBoundingBox(txtBox1);
+                arrowBlocks[0].ExportEdges(txtBox1);
             }
             return txtBox1;
         }
@@ -960,10 +960,10 @@ namespace norvoTia.Objects
                     DimAxis = sdMath.Vector(VertexList[0], midPoint);
                     AA1 = sdMath.Vector(VertexList[1], midPoint);
 
-                    arrowBlocks[0].GetAllArrows(normv, DimAxis, VertexList[0], LineColor.RGBColor,
+                    arrowBlocks[0].Configure(normv, DimAxis, VertexList[0], LineColor.RGBColor,
                         dimStyleData.ArrowSize * OverallScale);
 
-                    arrowBlocks[1].GetAllArrows(normv, AA1, VertexList[1], LineColor.RGBColor,
+                    arrowBlocks[1].Configure(normv, AA1, VertexList[1], LineColor.RGBColor,
                          dimStyleData.ArrowSize * OverallScale);
 
                     sdBox box = Text.GetBoundingBox();
@@ -989,10 +989,10 @@ namespace norvoTia.Objects
                     DimAxis = sdMath.Vector(midPoint, VertexList[0]);
                     AA1 = sdMath.Vector(midPoint, VertexList[1]);
 
-                    arrowBlocks[0].GetAllArrows(normv, DimAxis, VertexList[0], LineColor.RGBColor,
+                    arrowBlocks[0].Configure(normv, DimAxis, VertexList[0], LineColor.RGBColor,
                         dimStyleData.ArrowSize * OverallScale);
 
-                    arrowBlocks[1].GetAllArrows(normv, AA1, VertexList[1], LineColor.RGBColor,
+                    arrowBlocks[1].Configure(normv, AA1, VertexList[1], LineColor.RGBColor,
                         dimStyleData.ArrowSize * OverallScale);
 
                     DimLine1Points[0] = VertexList[0];
@@ -1073,7 +1073,7 @@ namespace norvoTia.Objects
             // arrow points back into the circle.
             if (RadInside == false && TextMovement == TextMoveEnum.MoveTextNoLeader)
                 DimAxis = sdMath.Vector(DimLine1Points[0], DimLine1Points[1]);
-            arrowBlocks[0].GetAllArrows(normv, DimAxis, VertexList[1], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
+            arrowBlocks[0].Configure(normv, DimAxis, VertexList[1], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
 
 
             if (TextMovement == TextMoveEnum.MoveTextNoLeader)
@@ -1091,7 +1091,7 @@ namespace norvoTia.Objects
                     DimLine2Points[0] = VertexList[0];
                     DimLine2Points[1] = FindIntersection(DimLine2Points[0], VertexList[0], true);
                 }
-                arrowBlocks[1].GetAllArrows(normv, ex_dimAxis, VertexList[2], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
+                arrowBlocks[1].Configure(normv, ex_dimAxis, VertexList[2], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
             }
         }
 
@@ -1135,8 +1135,8 @@ namespace norvoTia.Objects
             // DimLine1 is turned off here, so line 1 and arrow 0 are not drawn after this layout,
             // even though their points were computed.
             DimLine1 = false;
-            arrowBlocks[0].GetAllArrows(normv, DimAxis, VertexList[0], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
-            arrowBlocks[1].GetAllArrows(normv, AA1, VertexList[1], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
+            arrowBlocks[0].Configure(normv, DimAxis, VertexList[0], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
+            arrowBlocks[1].Configure(normv, AA1, VertexList[1], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
         }
 
         //Check if arrows are able to fit in the circle area
@@ -1420,12 +1420,12 @@ namespace norvoTia.Objects
             if (DimLine1)
             {
                 render.DrawLine(DimLine1Points, false);
-                arrowBlocks[1].DrawArrow(render);
+                arrowBlocks[1].HideInsert(render);
             }
             if (DimLine2)
             {
                 render.DrawLine(DimLine2Points, false);
-                arrowBlocks[0].DrawArrow(render);
+                arrowBlocks[0].HideInsert(render);
             }
         }
 
@@ -1460,7 +1460,7 @@ namespace norvoTia.Objects
                     }
                 }
                 if (DimLine1)
-                    arrowBlocks[0].Draw(render, color);
+                    arrowBlocks[0].DrawInsert(render, color);
             }
             if (dimLineWeight != 0)
                 render.SetLineWidth(1);
@@ -1576,8 +1576,8 @@ namespace norvoTia.Objects
             writer.Write((Int16)DimensionType);
             dimStyleData.Serialize(writer);
             writer.Write(TextOverride);
-            writer.Write(arrowBlocks[0].GetRefBlockName());
-            writer.Write(arrowBlocks[1].GetRefBlockName());         
+            writer.Write(arrowBlocks[0].BlockName);
+            writer.Write(arrowBlocks[1].BlockName);         
         }
 
         public override void Deserialize(BinaryReader reader)
@@ -1636,13 +1636,13 @@ namespace norvoTia.Objects
             TextOverride = reader.ReadString();
             String LN1 = reader.ReadString();
             String LN2 = reader.ReadString();
-            arrowBlocks[0].SetRefBlockName(LN1);
-            arrowBlocks[1].SetRefBlockName(LN2);
+            arrowBlocks[0].BlockName = LN1;
+            arrowBlocks[1].BlockName = LN2;
             // When a name does not resolve yet, the arrow is queued in PendingLinks to be linked
             // once the blocks exist.
-            if (arrowBlocks[0].GetRefBlockName() == null)
+            if (arrowBlocks[0].BlockName == null)
                 sdDrawArea.PendingLinks.Add(arrowBlocks[0], LN1);
-            if (arrowBlocks[1].GetRefBlockName() == null)
+            if (arrowBlocks[1].BlockName == null)
                 sdDrawArea.PendingLinks.Add(arrowBlocks[1], LN2);
 
             RegenAll();
@@ -1954,9 +1954,9 @@ namespace norvoTia.Objects
                 dw.EntityIdCounter++;
                 l.WriteDxfBody(sw, dw);
                 l.Dispose();
-                arrowBlocks[0].ApplyMatrix(ocsMatInv);
-                arrowBlocks[0].WriteDxf(sw, dw);
-                arrowBlocks[0].ApplyMatrix(ocs);
+                arrowBlocks[0].ApplyTransform(ocsMatInv);
+                arrowBlocks[0].ExportToStream(sw, dw);
+                arrowBlocks[0].ApplyTransform(ocs);
             }
             if (dimStyleData.DimLine2)
             {
@@ -1972,9 +1972,9 @@ namespace norvoTia.Objects
                 dw.EntityIdCounter++;
                 l.WriteDxfBody(sw, dw);
                 l.Dispose();
-                arrowBlocks[1].ApplyMatrix(ocsMatInv);
-                arrowBlocks[1].WriteDxf(sw, dw);
-                arrowBlocks[1].ApplyMatrix(ocs);
+                arrowBlocks[1].ApplyTransform(ocsMatInv);
+                arrowBlocks[1].ExportToStream(sw, dw);
+                arrowBlocks[1].ApplyTransform(ocs);
             }
 
             // The text's layer, id and origin are saved and restored around the temporary OCS
@@ -2141,9 +2141,9 @@ namespace norvoTia.Objects
             dw.WriteIntValue(1070, dw.ResolveColorIndex(TextColor, Document));
             dw.WriteIntValue(1070, 343);
             // Both arrow blocks must have a RefBlock here; no null check is made.
-            dw.WriteStringValue(1005, arrowBlocks[0].RefBlock.Block.OwnerHandle);
+            dw.WriteStringValue(1005, arrowBlocks[0].Insert.Block.OwnerHandle);
             dw.WriteIntValue(1070, 344);
-            dw.WriteStringValue(1005, arrowBlocks[1].RefBlock.Block.OwnerHandle);
+            dw.WriteStringValue(1005, arrowBlocks[1].Insert.Block.OwnerHandle);
             dw.WriteIntValue(1070, 287);
             if (DimFit == DimFitEnum.None)
                 dw.WriteDoubleValue(1070, 0);

@@ -146,20 +146,20 @@ namespace norvoTia.Objects
             // line is shown. A suppressed side does not enlarge the box.
             if (DimLine1)
             {
-                if (arrowBlocks[0].BlockRef != null)
+                if (arrowBlocks[0].Insert != null)
                 {
-                    ptlstDimLines.Add(arrowBlocks[0].BlockRef.maxBoundPoint);
-                    ptlstDimLines.Add(arrowBlocks[0].BlockRef.minBoundPoint);
+                    ptlstDimLines.Add(arrowBlocks[0].Insert.maxBoundPoint);
+                    ptlstDimLines.Add(arrowBlocks[0].Insert.minBoundPoint);
                 }
                 ptlstDimLines.Add(DimLinePoints1[0]);
                 ptlstDimLines.Add(DimLinePoints1[1]);
             }
             if (DimLine2)
             {
-                if (arrowBlocks[1].BlockRef != null)
+                if (arrowBlocks[1].Insert != null)
                 {
-                    ptlstDimLines.Add(arrowBlocks[1].BlockRef.maxBoundPoint);
-                    ptlstDimLines.Add(arrowBlocks[1].BlockRef.minBoundPoint);
+                    ptlstDimLines.Add(arrowBlocks[1].Insert.maxBoundPoint);
+                    ptlstDimLines.Add(arrowBlocks[1].Insert.minBoundPoint);
                 }
                 ptlstDimLines.Add(DimLinePoints2[0]);
                 ptlstDimLines.Add(DimLinePoints2[1]);
@@ -289,12 +289,12 @@ namespace norvoTia.Objects
             p.WireObjects.Add(this);
             if (DimLine1)
             {
-                arrowBlocks[0].IsHidden = IsHidden;
+                arrowBlocks[0].IsActive = IsHidden;
                 p.Annotations.Add(arrowBlocks[0]);
             }
             if (DimLine2)
             {
-                arrowBlocks[1].IsHidden = IsHidden;
+                arrowBlocks[1].IsActive = IsHidden;
                 p.Annotations.Add(arrowBlocks[1]);
             }
         }
@@ -441,8 +441,8 @@ namespace norvoTia.Objects
             outputVectors.Lines.Add(new LineItem(DimLinePoints1[0], DimLinePoints1[1]));
             outputVectors.Lines.Add(new LineItem(DimLinePoints2[0], DimLinePoints2[1]));
 
-            arrowBlocks[0].AddCullLines(outputVectors);
-            arrowBlocks[1].AddCullLines(outputVectors);
+            arrowBlocks[0].ExportEdges(outputVectors);
+            arrowBlocks[1].ExportEdges(outputVectors);
             return outputVectors;
         }
         #endregion
@@ -467,8 +467,8 @@ namespace norvoTia.Objects
         {
             // The arrows expand the window bounds first. The line ends and text corners are then
             // projected to window coordinates before being compared.
-            arrowBlocks[0].ExpandWindowBounds(ref max, ref min, render);
-            arrowBlocks[1].ExpandWindowBounds(ref max, ref min, render);
+            arrowBlocks[0].UpdateBounds(ref max, ref min, render);
+            arrowBlocks[1].UpdateBounds(ref max, ref min, render);
             List<Point3D> lst = new List<Point3D>();
             lst.Add(ExtLinePoints1[0]);
             lst.Add(ExtLinePoints1[1]);
@@ -1310,8 +1310,8 @@ namespace norvoTia.Objects
 
                     vecL = sdMath.Vector(VertexList[3], mid);
                     vecR = sdMath.Vector(VertexList[4], mid);
-                    arrowBlocks[0].Setup(vbb, vecL, VertexList[3], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
-                    arrowBlocks[1].Setup(vbb, vecR, VertexList[4], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
+                    arrowBlocks[0].Configure(vbb, vecL, VertexList[3], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
+                    arrowBlocks[1].Configure(vbb, vecR, VertexList[4], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
 
                     sdBox re = Text.GetBoundingBox();
 
@@ -1337,8 +1337,8 @@ namespace norvoTia.Objects
                     mid4dimline = VertexList[3].midPoint(VertexList[4]);
                     vecL = sdMath.Vector(mid4dimline, VertexList[3]);
                     vecR = sdMath.Vector(mid4dimline, VertexList[4]);
-                    arrowBlocks[0].Setup(vbb, vecL, VertexList[3], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
-                    arrowBlocks[1].Setup(vbb, vecR, VertexList[4], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
+                    arrowBlocks[0].Configure(vbb, vecL, VertexList[3], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
+                    arrowBlocks[1].Configure(vbb, vecR, VertexList[4], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
                     DimLinePoints1[0] = VertexList[3];
                     DimLinePoints1[1] = mid4dimline;
                     if (textMovedOutside)
@@ -1463,8 +1463,8 @@ namespace norvoTia.Objects
                         DimLinePoints1[0] = VertexList[3];
                         DimLinePoints1[1] = VertexList[4];
                     }
-                    arrowBlocks[0].Setup(vbb, vecL, VertexList[3], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
-                    arrowBlocks[1].Setup(vbb, vecR, VertexList[4], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
+                    arrowBlocks[0].Configure(vbb, vecL, VertexList[3], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
+                    arrowBlocks[1].Configure(vbb, vecR, VertexList[4], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
                 }
                 else
                 {
@@ -1472,8 +1472,8 @@ namespace norvoTia.Objects
                     mid = mid.midPoint(VertexList[4]);
                     vecL = sdMath.Vector(mid, VertexList[3]);
                     vecR = sdMath.Vector(mid, VertexList[4]);
-                    arrowBlocks[0].Setup(vbb, vecL, VertexList[3], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
-                    arrowBlocks[1].Setup(vbb, vecR, VertexList[4], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
+                    arrowBlocks[0].Configure(vbb, vecL, VertexList[3], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
+                    arrowBlocks[1].Configure(vbb, vecR, VertexList[4], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
                     DimLinePoints1[0] = VertexList[3];
                     DimLinePoints1[1] = mid;
                     if (textMovedOutside)
@@ -1530,8 +1530,8 @@ namespace norvoTia.Objects
                 DimLinePoints2[0] = VertexList[4];
                 DimLinePoints2[1] = FindNearestIntersection(VertexList[4], VertexList[2], true);
             }
-            arrowBlocks[0].Setup(vbb, vecL, VertexList[3], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
-            arrowBlocks[1].Setup(vbb, vecR, VertexList[4], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
+            arrowBlocks[0].Configure(vbb, vecL, VertexList[3], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
+            arrowBlocks[1].Configure(vbb, vecR, VertexList[4], LineColor.RGBColor, dimStyleData.ArrowSize * OverallScale);
         }
         #endregion
 
@@ -1570,12 +1570,12 @@ namespace norvoTia.Objects
             lst.Add(veee);
 
             List<sdBase> aa = new List<sdBase>();
-            aa = arrowBlocks[0].Explode();
+            aa = arrowBlocks[0].ExplodeToList();
             for (int ind = 0; ind < aa.Count; ind++)
                 aa[ind].LineColor.FromSystemColor(dimStyleData.DimLineColor.RGBColor);
             lst.AddRange(aa);
 
-            aa = arrowBlocks[1].Explode();
+            aa = arrowBlocks[1].ExplodeToList();
             for (int ind = 0; ind < aa.Count; ind++)
                 aa[ind].LineColor.FromSystemColor(dimStyleData.DimLineColor.RGBColor);
             lst.AddRange(aa);
@@ -1936,13 +1936,13 @@ namespace norvoTia.Objects
             if(DimLine1)
             {
                 render.DrawLine(DimLinePoints1, false);
-                arrowBlocks[0].DrawPlain(render);
+                arrowBlocks[0].HideInsert(render);
             }
 
             if(DimLine2)
             {
                 render.DrawLine(DimLinePoints2, false);
-                arrowBlocks[1].DrawPlain(render);
+                arrowBlocks[1].HideInsert(render);
             }
         }
         #endregion
@@ -1974,9 +1974,9 @@ namespace norvoTia.Objects
                         render.DrawLine(DimLinePoints2, false);
                 }
                 if (DimLine1)
-                    arrowBlocks[0].Draw(render, selected);
+                    arrowBlocks[0].DrawInsert(render, selected);
                 if (DimLine2)
-                    arrowBlocks[1].Draw(render, selected);
+                    arrowBlocks[1].DrawInsert(render, selected);
             }
             if (dimLineWeight != 0)
                 render.SetLineWidth(1);
@@ -2147,8 +2147,8 @@ namespace norvoTia.Objects
             writer.Write((Int16)DimensionType);
             dimStyleData.Serialize(writer);
             writer.Write(TextOverride);
-            writer.Write(arrowBlocks[0].GetBlockName());
-            writer.Write(arrowBlocks[1].GetBlockName());
+            writer.Write(arrowBlocks[0].BlockName);
+            writer.Write(arrowBlocks[1].BlockName);
         }
         #endregion
 
@@ -2211,13 +2211,13 @@ namespace norvoTia.Objects
             TextOverride = reader.ReadString();
             string bb1 = reader.ReadString();
             string bb2 = reader.ReadString();
-            arrowBlocks[0].SetBlockName(bb1);
-            arrowBlocks[1].SetBlockName(bb2);
+            arrowBlocks[0].BlockName = bb1;
+            arrowBlocks[1].BlockName = bb2;
             // An arrow block that cannot be resolved yet is queued by name, to be linked after
             // loading.
-            if (arrowBlocks[0].GetBlockName() == null)
+            if (arrowBlocks[0].BlockName == null)
                 sdDrawArea.PendingLinks.Add(arrowBlocks[0], bb1);
-            if (arrowBlocks[1].GetBlockName() == null)
+            if (arrowBlocks[1].BlockName == null)
                 sdDrawArea.PendingLinks.Add(arrowBlocks[1], bb2);
             RegenAll();
         }
@@ -2610,9 +2610,9 @@ namespace norvoTia.Objects
 
                 // Arrows are taken into the OCS, written, then transformed back. Both transforms
                 // must stay paired.
-                arrowBlocks[0].Transform(invMat);
-                arrowBlocks[0].WriteDxf(sw, dw);
-                arrowBlocks[0].Transform(mat);
+                arrowBlocks[0].ApplyTransform(invMat);
+                arrowBlocks[0].ExportToStream(sw, dw);
+                arrowBlocks[0].ApplyTransform(mat);
             }
             if (dimStyleData.DimLine2)
             {
@@ -2626,9 +2626,9 @@ namespace norvoTia.Objects
                 aa.EntityId = dw.EntityIdCounter; dw.EntityIdCounter++;
                 aa.WriteDxfBody(sw, dw);
                 aa.Dispose();
-                arrowBlocks[1].Transform(invMat);
-                arrowBlocks[1].WriteDxf(sw, dw);
-                arrowBlocks[1].Transform(mat);
+                arrowBlocks[1].ApplyTransform(invMat);
+                arrowBlocks[1].ExportToStream(sw, dw);
+                arrowBlocks[1].ApplyTransform(mat);
             }
             //text position update...
             string tempTextStr = Text.LayerName;
@@ -2798,9 +2798,9 @@ namespace norvoTia.Objects
             dw.WriteIntValue(1070, dw.ResolveColorIndex(TextColor, Document));
             dw.WriteIntValue(1070, 343);
             // Both arrows must have a block reference here.
-            dw.WriteStringValue(1005, arrowBlocks[0].BlockRef.Block.OwnerHandle);
+            dw.WriteStringValue(1005, arrowBlocks[0].Insert.Block.OwnerHandle);
             dw.WriteIntValue(1070, 344);
-            dw.WriteStringValue(1005, arrowBlocks[1].BlockRef.Block.OwnerHandle);
+            dw.WriteStringValue(1005, arrowBlocks[1].Insert.Block.OwnerHandle);
 
             dw.WriteIntValue(1070, 287);
             if (DimFit == DimFitEnum.NONE)

@@ -1815,7 +1815,7 @@ namespace norvoTia.Objects
             {
                 if (viewport != null)
                 {
-                    dw.WriteIntegerCode(330, viewport.Handle);
+                    dw.WriteIntegerCode(330, viewport.DrawOrder);
                 }
             }
 
@@ -1887,7 +1887,7 @@ namespace norvoTia.Objects
                 {
                     if (viewport != null)
                     {
-                        dw.WriteIntegerCode(330, viewport.Handle);
+                        dw.WriteIntegerCode(330, viewport.DrawOrder);
                     }
                 }
 

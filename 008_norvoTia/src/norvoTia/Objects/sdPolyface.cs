@@ -2265,7 +2265,7 @@ namespace norvoTia.Objects
             }
             for (i = 0; i < s.Faces.Count; i++)
             {
-                s.Faces[i].GetNormal();
+                s.Faces[i].UpdateNormal();
                 s.Faces[i].OwnerSolid = s;
                 norvoTia.Objects.Solid.DisplayFaceCsRat disp = new norvoTia.Objects.Solid.DisplayFaceCsRat();
                 s.Faces[i].DisplayFaceList.Add(disp);

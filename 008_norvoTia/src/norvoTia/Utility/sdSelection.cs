@@ -486,7 +486,7 @@ namespace norvoTia.Utility
 			}
 			// Lit drawing is done only in the Wireframe2Dx view. In every other view this method
 			// does nothing.
-			if (DrawArea.ShadedView != ToolHandler.Wireframe2Dx)
+			if (DrawArea.toolHandler != ToolHandler.Wireframe2Dx)
 			{
 				return;
 			}
@@ -563,7 +563,7 @@ namespace norvoTia.Utility
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void RefreshObjects()
 		{
-			if (DrawArea.ShadedView != ToolHandler.Wireframe2Dx)
+			if (DrawArea.toolHandler != ToolHandler.Wireframe2Dx)
 			{
 				return;
 			}
@@ -572,7 +572,7 @@ namespace norvoTia.Utility
 			{
 				return;
 			}
-			if (DrawArea.ShadedView != ToolHandler.Wireframe2Dx)
+			if (DrawArea.toolHandler != ToolHandler.Wireframe2Dx)
 			{
 				return;
 			}
@@ -654,7 +654,7 @@ namespace norvoTia.Utility
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void RecomputeNormals()
 		{
-			if (DrawArea.ShadedView == ToolHandler.Wireframe2Dx)
+			if (DrawArea.toolHandler == ToolHandler.Wireframe2Dx)
 			{
 				int count = m_sObject.Count;
 				for (int i = 0; i < count; i++)
@@ -751,7 +751,7 @@ namespace norvoTia.Utility
 		{
 			// The direct transforms act only in the Wireframe2Dx view. Scaling and Translation do
 			// not regenerate the objects, while Reflection and Rotation do.
-			if (DrawArea.ShadedView != ToolHandler.Wireframe2Dx)
+			if (DrawArea.toolHandler != ToolHandler.Wireframe2Dx)
 			{
 				return;
 			}
@@ -772,7 +772,7 @@ namespace norvoTia.Utility
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Reflection(Point3D p1, Point3D p2, int option)
 		{
-			if (DrawArea.ShadedView != ToolHandler.Wireframe2Dx)
+			if (DrawArea.toolHandler != ToolHandler.Wireframe2Dx)
 			{
 				return;
 			}
@@ -794,7 +794,7 @@ namespace norvoTia.Utility
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Rotation(Point3D p1, Point3D p2, double sudut)
 		{
-			if (DrawArea.ShadedView != ToolHandler.Wireframe2Dx)
+			if (DrawArea.toolHandler != ToolHandler.Wireframe2Dx)
 			{
 				return;
 			}
@@ -843,7 +843,7 @@ namespace norvoTia.Utility
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void MultiMatrixMotion(sdMatrix mat)
 		{
-			if (DrawArea.ShadedView != ToolHandler.Wireframe2Dx)
+			if (DrawArea.toolHandler != ToolHandler.Wireframe2Dx)
 			{
 				return;
 			}
@@ -856,7 +856,7 @@ namespace norvoTia.Utility
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void ScalingMotion(double sx, double sy, double sz, Point3D ctr)
 		{
-			if (DrawArea.ShadedView != ToolHandler.Wireframe2Dx)
+			if (DrawArea.toolHandler != ToolHandler.Wireframe2Dx)
 			{
 				return;
 			}
@@ -869,7 +869,7 @@ namespace norvoTia.Utility
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void TranslationMotion(Point3D vector)
 		{
-			if (IsInMotion && DrawArea.ShadedView == ToolHandler.Wireframe2Dx)
+			if (IsInMotion && DrawArea.toolHandler == ToolHandler.Wireframe2Dx)
 			{
 				// Translations build on m_matrix through the whole motion, so vector must be the
 				// step since the last call, not the total move. Nothing happens unless StartMotion
@@ -882,7 +882,7 @@ namespace norvoTia.Utility
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetMatrixMotion(sdMatrix mat)
 		{
-			if (IsInMotion && DrawArea.ShadedView == ToolHandler.Wireframe2Dx)
+			if (IsInMotion && DrawArea.toolHandler == ToolHandler.Wireframe2Dx)
 			{
 				m_matrix.SetIdentity();
 				// Resetting to identity first means the preview matrix is replaced by mat, not
@@ -896,7 +896,7 @@ namespace norvoTia.Utility
 		[Obsolete]
 		internal void RotateMotionAboutAxis(double angle)
 		{
-			if (DrawArea.ShadedView == ToolHandler.Wireframe2Dx)
+			if (DrawArea.toolHandler == ToolHandler.Wireframe2Dx)
 			{
 				DrawArea.RedrawWithMatrix(m_matrix);
 				m_matrix.Rotate(motionAxisStart, motionAxisEnd, angle);
@@ -912,7 +912,7 @@ namespace norvoTia.Utility
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void RotationMotion(Point3D pt0, Point3D pt1, double angle)
 		{
-			if (DrawArea.ShadedView == ToolHandler.Wireframe2Dx)
+			if (DrawArea.toolHandler == ToolHandler.Wireframe2Dx)
 			{
 				// The first redraw uses the matrix as it stood before this step. The second uses
 				// it with the rotation added, so each step draws the old and then the new image.
@@ -928,7 +928,7 @@ namespace norvoTia.Utility
 		{
 			if (IsInMotion)
 			{
-				if (DrawArea.ShadedView == ToolHandler.Wireframe2Dx)
+				if (DrawArea.toolHandler == ToolHandler.Wireframe2Dx)
 				{
 					int count = m_sObject.Count;
 					for (int i = 0; i < count; i++)
@@ -964,7 +964,7 @@ namespace norvoTia.Utility
 		{
 			if (IsInMotion)
 			{
-				if (DrawArea.ShadedView == ToolHandler.Wireframe2Dx && Apply)
+				if (DrawArea.toolHandler == ToolHandler.Wireframe2Dx && Apply)
 				{
 					int count = m_sObject.Count;
 					for (int i = 0; i < count; i++)
@@ -994,7 +994,7 @@ namespace norvoTia.Utility
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Translation(Point3D vector)
 		{
-			if (DrawArea.ShadedView != ToolHandler.Wireframe2Dx)
+			if (DrawArea.toolHandler != ToolHandler.Wireframe2Dx)
 			{
 				return;
 			}

@@ -26,6 +26,11 @@ namespace norvoTia.View
       left = top = right = bottom = 0f;
     }
 
+    public CRectD(double l, double t, double r, double b)
+    {
+      left = l; top = t; right = r; bottom = b;
+    }
+
     static CRectD()
     {
       System.ComponentModel.LicenseManager.Validate(typeof(CRectD));

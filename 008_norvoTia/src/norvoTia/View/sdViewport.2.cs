@@ -148,7 +148,7 @@ namespace norvoTia.View
             BoxOrigin = boundingBox.MidPoint();
             sdBox sdBox = GetBoundingBox();
             // The casts truncate toward zero, so a width of 199.9 stores 199.
-            iu1wldy41yl = (int)sdBox.GetWidth();
+            ViewWidth2 = (int)sdBox.GetWidth();
             ViewHeight2 = (int)sdBox.GetHeight();
             // BaseScale is the drawing height, which WriteViewport later exports under group 45.
             BaseScale = boundingBox.GetHeight();
@@ -239,8 +239,8 @@ namespace norvoTia.View
             writer.WriteStringValue(6, "");
             // These four margins are the same values the point builders subtract from the page
             // size.
-            writer.WriteDoubleValue(40, U6ewRpbRifb);
-            writer.WriteDoubleValue(41, qVJwRArimBQ);
+            writer.WriteDoubleValue(40, MarginLeft);
+            writer.WriteDoubleValue(41, MajorGridStepX);
             writer.WriteDoubleValue(42, MajorGridStepY);
             writer.WriteDoubleValue(43, MarginTop);
             writer.WriteDoubleValue(44, PageWidth);
@@ -268,11 +268,11 @@ namespace norvoTia.View
             stream.WriteLine(Resources.StringTable.GetString2(11526));
             stream.WriteLine(Resources.StringTable.GetString2(19896));
             // This is the same offset that TransformPoints subtracts from every page point.
-            writer.WriteDoubleValue(148, h50wlcJcirT.x);
-            writer.WriteDoubleValue(149, h50wlcJcirT.y);
+            writer.WriteDoubleValue(148, StartCorner.x);
+            writer.WriteDoubleValue(149, StartCorner.y);
             stream.WriteLine(Resources.StringTable.GetString2(10370));
             stream.WriteLine(Resources.StringTable.GetString2(13092));
-            writer.WriteStringValue(1, s8Rw0xqVpay);
+            writer.WriteStringValue(1, Name);
             stream.WriteLine(Resources.StringTable.GetString2(10414));
             stream.WriteLine(Resources.StringTable.GetString2(4816));
             stream.WriteLine(Resources.StringTable.GetString2(11284));
@@ -284,9 +284,9 @@ namespace norvoTia.View
             writer.WriteDoubleValue(12, CameraPosition.x);
             writer.WriteDoubleValue(22, CameraPosition.y);
             writer.WriteDoubleValue(32, CameraPosition.y);
-            writer.WriteDoubleValue(14, EC7wlWsPGOD.x);
-            writer.WriteDoubleValue(24, EC7wlWsPGOD.y);
-            writer.WriteDoubleValue(34, EC7wlWsPGOD.y);
+            writer.WriteDoubleValue(14, CameraTarget.x);
+            writer.WriteDoubleValue(24, CameraTarget.y);
+            writer.WriteDoubleValue(34, CameraTarget.y);
             writer.WriteDoubleValue(15, LightPosition.x);
             writer.WriteDoubleValue(25, LightPosition.y);
             writer.WriteDoubleValue(35, LightPosition.y);
@@ -331,10 +331,10 @@ namespace norvoTia.View
 
             collPolyLine.Add(new Point3D(0, 0, 0));
 
-            collPolyLine.Add(new Point3D(PageWidth - U6ewRpbRifb - MajorGridStepY, 0, 0));
-            collPolyLine.Add(new Point3D(PageWidth - U6ewRpbRifb - MajorGridStepY, PageHeight - qVJwRArimBQ - MarginTop, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft - MajorGridStepY, 0, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft - MajorGridStepY, PageHeight - MajorGridStepX - MarginTop, 0));
 
-            collPolyLine.Add(new Point3D(0, PageHeight - qVJwRArimBQ - MarginTop, 0));
+            collPolyLine.Add(new Point3D(0, PageHeight - MajorGridStepX - MarginTop, 0));
             // Points are built in unrotated page space and only then moved to the page
             // orientation, so all the point builders share one transform.
             TransformPoints(collPolyLine);
@@ -351,12 +351,12 @@ namespace norvoTia.View
 
 
 
-            collPolyLine.Add(new Point3D(-U6ewRpbRifb, -qVJwRArimBQ, 0));
+            collPolyLine.Add(new Point3D(-MarginLeft, -MajorGridStepX, 0));
 
-            collPolyLine.Add(new Point3D(PageWidth - U6ewRpbRifb, -qVJwRArimBQ, 0));
-            collPolyLine.Add(new Point3D(PageWidth - U6ewRpbRifb, PageHeight - qVJwRArimBQ, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft, -MajorGridStepX, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft, PageHeight - MajorGridStepX, 0));
 
-            collPolyLine.Add(new Point3D(-U6ewRpbRifb, PageHeight - qVJwRArimBQ, 0));
+            collPolyLine.Add(new Point3D(-MarginLeft, PageHeight - MajorGridStepX, 0));
 
             TransformPoints(collPolyLine);
 
@@ -379,11 +379,11 @@ namespace norvoTia.View
 
 
             // The ruler strip lies below the frame, from its bottom edge down by num2.
-            collPolyLine.Add(new Point3D(-U6ewRpbRifb + num, -qVJwRArimBQ, 0));
-            collPolyLine.Add(new Point3D(-U6ewRpbRifb + num, -qVJwRArimBQ - num2, 0));
+            collPolyLine.Add(new Point3D(-MarginLeft + num, -MajorGridStepX, 0));
+            collPolyLine.Add(new Point3D(-MarginLeft + num, -MajorGridStepX - num2, 0));
 
-            collPolyLine.Add(new Point3D(PageWidth - MajorGridStepY + num, -qVJwRArimBQ - num2, 0));
-            collPolyLine.Add(new Point3D(PageWidth - MajorGridStepY + num, -qVJwRArimBQ, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MajorGridStepY + num, -MajorGridStepX - num2, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MajorGridStepY + num, -MajorGridStepX, 0));
 
             TransformPoints(collPolyLine);
 
@@ -403,12 +403,12 @@ namespace norvoTia.View
 
             Point3DList collPolyLine = new Point3DList();
 
-            collPolyLine.Add(new Point3D(PageWidth - U6ewRpbRifb, PageHeight, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft, PageHeight, 0));
 
-            collPolyLine.Add(new Point3D(PageWidth - U6ewRpbRifb + num, PageHeight, 0));
-            collPolyLine.Add(new Point3D(PageWidth - U6ewRpbRifb + num, -qVJwRArimBQ - num, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft + num, PageHeight, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft + num, -MajorGridStepX - num, 0));
 
-            collPolyLine.Add(new Point3D(PageWidth - U6ewRpbRifb, -qVJwRArimBQ - num, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft, -MajorGridStepX - num, 0));
 
             TransformPoints(collPolyLine);
 
@@ -466,8 +466,8 @@ namespace norvoTia.View
             }
 
 
-            // The offset is negated, so h50wlcJcirT of (5, 3) moves every point by (-5, -3).
-            Point2D point2D = new Point2D(0, 0) - h50wlcJcirT;
+            // The offset is negated, so StartCorner of (5, 3) moves every point by (-5, -3).
+            Point2D point2D = new Point2D(0, 0) - StartCorner;
             sdMatrix.Translate(((double)point2D.x), ((double)point2D.y), 0);
             // Points are changed in place; callers get back the same list they passed in.
             sdMatrix.TransFormPts(points);

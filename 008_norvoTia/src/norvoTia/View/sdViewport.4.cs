@@ -12,10 +12,10 @@ namespace norvoTia.View
             int s = 0;
             if (value > 0)
             {
-                int s1 = (int)( iu1wldy41yl - iu1wldy41yl / ScalingFactor);
+                int s1 = (int)( ViewWidth2 - ViewWidth2 / ScalingFactor);
                 int s2 = (int)(ViewHeight2 - ViewHeight2 / ScalingFactor);
                 // The inset with the smaller magnitude is used for both axes so the rectangle
-                // keeps the same margin on every side. For example, with iu1wldy41yl = 800,
+                // keeps the same margin on every side. For example, with ViewWidth2 = 800,
                 // ViewHeight2 = 600 and ScalingFactor = 1.25, zooming in gives s1 = 160 and s2 =
                 // 120, so s = 120.
                 if(Math.Abs(s1)<Math.Abs(s2))
@@ -29,7 +29,7 @@ namespace norvoTia.View
             }
             else
             {
-                int s1 = (int)(iu1wldy41yl - iu1wldy41yl * ScalingFactor);
+                int s1 = (int)(ViewWidth2 - ViewWidth2 * ScalingFactor);
                 int s2 = (int)(ViewHeight2 - ViewHeight2 * ScalingFactor);
                 // Zooming out with the same numbers gives s1 = -200 and s2 = -150, so s = -150 and
                 // the rectangle grows by 150 on each side.
@@ -52,8 +52,8 @@ namespace norvoTia.View
             // Y2 converts the viewport's bottom-based MagnifierY into a top-based window row, so
             // the rectangle lines up with the window coordinates used by wp.
             var Y2=DrawArea.ClientHeight - (MagnifierY + ViewHeight2);
-            var recta = new  norvoTia.Utility.sdRect(MagnifierX + s, Y2+ s, MagnifierX + iu1wldy41yl - s, Y2 + ViewHeight2 -s);
-            var rcCentered = new norvoTia.sdGeometry.CRectD();
+            var recta = new  norvoTia.Utility.sdRect(MagnifierX + s, Y2+ s, MagnifierX + ViewWidth2 - s, Y2 + ViewHeight2 -s);
+            var rcCentered = new CRectD();
             rcCentered.left = recta.left - MagnifierX;
             rcCentered.right = recta.right - MagnifierX;
             rcCentered.bottom = recta.bottom - Y2;
@@ -64,9 +64,9 @@ namespace norvoTia.View
            var shifting=new norvoTia.sdGeometry.Point2D(wp.x-rcCentered.Center.x, wp.y - rcCentered.Center.y);
            rcCentered.Move(shifting);
 
-            var rcFull = new norvoTia.sdGeometry.CRectD();
+            var rcFull = new CRectD();
             rcFull.left = 0;
-            rcFull.right = iu1wldy41yl;
+            rcFull.right = ViewWidth2;
             rcFull.top = 0 ;
             rcFull.bottom = ViewHeight2;
                     
@@ -92,16 +92,16 @@ namespace norvoTia.View
             var Y2=DrawArea.ClientHeight - (MagnifierY + ViewHeight2);
             // The rectangle keeps its size and is only shifted by (X, Y) window pixels, so mapping
             // it moves m_rcCurrent without changing the zoom.
-            var RectAngle = new norvoTia.Utility.sdRect(MagnifierX + X, Y2 + Y, MagnifierX + iu1wldy41yl + X, Y2 + ViewHeight2 + Y);
-            var rcCentered = new norvoTia.sdGeometry.CRectD();         
+            var RectAngle = new norvoTia.Utility.sdRect(MagnifierX + X, Y2 + Y, MagnifierX + ViewWidth2 + X, Y2 + ViewHeight2 + Y);
+            var rcCentered = new CRectD();         
             rcCentered.left = RectAngle.left - MagnifierX;
             rcCentered.right = RectAngle.right - MagnifierX;
             rcCentered.bottom = RectAngle.bottom - Y2;
             rcCentered.top = RectAngle.top - Y2;
 
-            norvoTia.sdGeometry.CRectD rcFull = new norvoTia.sdGeometry.CRectD();
+            CRectD rcFull = new CRectD();
             rcFull.left = 0;
-            rcFull.right = iu1wldy41yl;
+            rcFull.right = ViewWidth2;
             rcFull.top = 0;
             rcFull.bottom = ViewHeight2;
             MapCurrentRect(rcFull, rcCentered);
@@ -123,7 +123,7 @@ namespace norvoTia.View
             m_rcFull.right = m_rcFull.bottom;
 
             // Copying the full rectangle into m_rcCurrent discards any zoom or pan.
-            m_rcCurrent.Set((norvoTia.sdGeometry.CRectD)m_rcFull);
+            m_rcCurrent.Set((CRectD)m_rcFull);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void SetPerspectiveZNearFar(double angle, double zNear,double zFar)
@@ -141,7 +141,7 @@ namespace norvoTia.View
             this.farPlane = zFar;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal void MapCurrentRect(norvoTia.sdGeometry.CRectD w1, norvoTia.sdGeometry.CRectD w2)
+        internal void MapCurrentRect(CRectD w1, CRectD w2)
         {
             // m_rcCurrent is mapped onto w1, and w2 is then unmapped, so w2 is read in w1's
             // coordinates and converted back into m_rcCurrent's space.
@@ -163,7 +163,7 @@ namespace norvoTia.View
             m_rcCurrent.bottom = Math.Max(Y1,Y2);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal double[] BuildViewMatrixForRect(norvoTia.sdGeometry.CRectD rect)
+        internal double[] BuildViewMatrixForRect(CRectD rect)
         {
             int[] vpO = new int[4];
             DrawArea.Renderer.GetViewport(vpO);
@@ -334,7 +334,7 @@ namespace norvoTia.View
             if(DrawArea.ObjectSnap==false || isLinked==false){return;}
             isLinked=false;
 
-            int w= iu1wldy41yl, h= ViewHeight2;
+            int w= ViewWidth2, h= ViewHeight2;
             int viewX = MagnifierX, viewY = MagnifierY;
    
             int off_y = 0;
@@ -405,7 +405,7 @@ namespace norvoTia.View
             if (DrawArea.ObjectSnap == false) { return; }
             isLinked = false;
 
-            int w = iu1wldy41yl, h = ViewHeight2;
+            int w = ViewWidth2, h = ViewHeight2;
             int viewX = MagnifierX, viewY = MagnifierY;
 
             int off_y = 0;
@@ -464,7 +464,7 @@ namespace norvoTia.View
             // Without a built buffer there is nowhere to add the point.
             if (RXVPoints == null || AMCValues == null) { return; }
 
-            int w = iu1wldy41yl, h = ViewHeight2;
+            int w = ViewWidth2, h = ViewHeight2;
             int viewX = MagnifierX, viewY = MagnifierY;
 
             int off_y = 0;
@@ -524,7 +524,7 @@ namespace norvoTia.View
                     return new norvoTia.sdGeometry.Point3D(0, 0, 0); 
                 }
 
-                var w = iu1wldy41yl;
+                var w = ViewWidth2;
                 var h = ViewHeight2;
                 int viewX = MagnifierX, viewY = MagnifierY;
                 int sz = h * w;

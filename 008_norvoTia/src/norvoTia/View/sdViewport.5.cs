@@ -439,7 +439,7 @@ namespace norvoTia.View
         {
             // The four anchors are transformed in place. Anchors[3] serves as the origin, and
             // Anchors[0..2] are the axis tips that the vectors below are measured from.
-            sdMatrix.TransFormPts(this.Anchors, Setwl9Z0xNj, 4);
+            sdMatrix.TransFormPts(this.Anchors, TransformMatrix, 4);
             Point3D point3D = new Point3D(0.0, 0.0, 0.0);
             Point3D point3D2 = new Point3D(0.0, 0.0, 0.0);
             Point3D point3D3 = new Point3D(0.0, 0.0, 0.0);
@@ -529,7 +529,7 @@ namespace norvoTia.View
             // zero-height pick divides by zero and gives infinity for that axis, and the other
             // axis then wins the comparison below.
             num = (double)this.ViewHeight2 / num;
-            num2 = (double)this.iu1wldy41yl / num2;
+            num2 = (double)this.ViewWidth2 / num2;
             double num3;
             // The smaller factor is used so the whole picked window fits in both directions. For
             // example, an 800-pixel-high view with a 200-pixel pick gives 4, and a width ratio of
@@ -553,20 +553,20 @@ namespace norvoTia.View
             point3D2.Y -= num4;
             Point3D point3D3 = new Point3D(0.0, 0.0, 0.0);
             point3D3 = point3D.midPoint(point3D2);
-            double num5 = (double)(this.iu1wldy41yl / 2);
+            double num5 = (double)(this.ViewWidth2 / 2);
             double num6 = (double)(this.ViewHeight2 / 2);
             // These values are the pixel offsets from the viewport centre to the centre of the
             // picked rectangle.
             double num7 = num5 - point3D3.X;
             double num8 = num6 - point3D3.Y;
-            bool flag2 = this.iu1wldy41yl <= this.ViewHeight2;
+            bool flag2 = this.ViewWidth2 <= this.ViewHeight2;
             // The offsets are converted from pixels to world units. The view spans 2 * OrthoSize
             // across its shorter side, so with OrthoSize 10 on a 500-pixel side, one pixel equals
             // 0.04 units.
             if (flag2)
             {
-                num7 = num7 * this.DrawArea.OrthoSize * 2.0 / (double)this.iu1wldy41yl;
-                num8 = num8 * this.DrawArea.OrthoSize * 2.0 / (double)this.iu1wldy41yl;
+                num7 = num7 * this.DrawArea.OrthoSize * 2.0 / (double)this.ViewWidth2;
+                num8 = num8 * this.DrawArea.OrthoSize * 2.0 / (double)this.ViewWidth2;
             }
             else
             {
@@ -623,7 +623,7 @@ namespace norvoTia.View
             this.ModelViewMatrixF = sdMatrix.ConvertToFloat(transform);
 
             // The light matrix is built only when at least one light exists. Otherwise
-            // InverseMatrixF keeps its previous value.
+            // DepthMatrix keeps its previous value.
             if (this.DrawArea.Lights != null && this.DrawArea.Lights.Length > 0)
             {
                 float[] LookAtLight = this.DrawArea.Renderer.LookAt(this.DrawArea.Light1.VertexList[0],
@@ -640,7 +640,7 @@ namespace norvoTia.View
                 transform = new double[16];
                 sdMatrix.Past4x4to16MatrixOpenGL(m1.mat, transform);
 
-                this.InverseMatrixF = sdMatrix.ConvertToFloat(transform);
+                this.DepthMatrix = sdMatrix.ConvertToFloat(transform);
             }
 
             // Combine cubemap matrix and modelling matrix
@@ -653,7 +653,7 @@ namespace norvoTia.View
             sdMatrix.matrixPreMultiply(m3.mat, m1.mat);
             transform = new double[16];
             sdMatrix.Past4x4to16MatrixOpenGL(m1.mat, transform);
-            this.ProjectionMatrixF = sdMatrix.ConvertToFloat(transform);
+            this.DepthBiasMatrix = sdMatrix.ConvertToFloat(transform);
 
             // Identity matrix
             m2.SetIdentity();
@@ -669,7 +669,7 @@ namespace norvoTia.View
             IRenderer window = this.DrawArea.Renderer;
             // p4Point is the viewport's centre pixel, using the same top-edge offset from
             // ClientHeight as ZoomWindow.
-            this.p4Point = new Point3D((double)(this.MagnifierX + this.iu1wldy41yl / 2), (double)(this.MagnifierY + (this.DrawArea.ClientHeight - this.ViewHeight2 / 2)), 0.0);
+            this.p4Point = new Point3D((double)(this.MagnifierX + this.ViewWidth2 / 2), (double)(this.MagnifierY + (this.DrawArea.ClientHeight - this.ViewHeight2 / 2)), 0.0);
             this.or3Point = window.GetWorldPoint(new Point3D(this.p4Point.x, this.p4Point.y, 0.0));
             Point3D a = window.GetWorldPointEx(new Point3D((double)this.MagnifierX, (double)this.MagnifierY, 0.0));
             // r2Value is the world distance from the view centre to the MagnifierX/MagnifierY

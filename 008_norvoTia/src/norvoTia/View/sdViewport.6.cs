@@ -134,7 +134,7 @@ namespace norvoTia.View
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void SetMagnifierSize(int width, int height)
 		{
-			Magnifier.iu1wldy41yl = width;
+			Magnifier.ViewWidth2 = width;
 			Magnifier.ViewHeight2 = height;
 		}
 
@@ -159,16 +159,16 @@ namespace norvoTia.View
 			// without arguments.
 			DragStartPoint = center;
 			Magnifier.LensRadius = aperture;
-			Magnifier.iu1wldy41yl = sz;
+			Magnifier.ViewWidth2 = sz;
 			Magnifier.ViewHeight2 = sz;
 			Magnifier.DrawPass = sz;
 
 			// The lens frustum must use the same projection type as the main view, or the
 			// magnified image would not match it.
 			if (Projection == External.Rendering.ProjType.Orthographic)
-				this.SetOrtho(topleft, btmright, Magnifier);
+				this.ZoomWindow(topleft, btmright, Magnifier);
 			else
-				this.SetPerspective(topleft, btmright, Magnifier);
+				this.ZoomWindowInto(topleft, btmright, Magnifier);
 		}
         
 		//step 1.21
@@ -522,7 +522,7 @@ namespace norvoTia.View
 			// same pivot.
 			sdMatrix.Translate(this.RotationPivot);
 			// A clone is stored so later changes to sdMatrix do not alter the saved copy.
-			Setwl9Z0xNj = (double[,])sdMatrix.mat.Clone();
+			TransformMatrix = (double[,])sdMatrix.mat.Clone();
 			sdGeometry.sdMatrix.Past4x4to16MatrixOpenGL(sdMatrix.mat, GlMatrix);
 
 			drawArea.IsLayoutActive = true;
@@ -531,9 +531,9 @@ namespace norvoTia.View
 			// orientation.
 			if (zoomExtend) this.ZoomExtend();
 
-			this.ResetVXii();
+			this.ResetAnchors();
 
-			if (!callSdMatrix) this.SetV_ii();
+			if (!callSdMatrix) this.ApplyViewTransform();
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -587,8 +587,8 @@ namespace norvoTia.View
             }
 			DrawArea.IsLayoutActive = true;
 			this.ZoomExtend();
-			this.ResetVXii();
-			this.SetV_ii();
+			this.ResetAnchors();
+			this.ApplyViewTransform();
 	    }
 
 		#endregion Transformation methods

@@ -18,7 +18,7 @@ namespace norvoTia.View
 	[LicenseProvider(typeof(Licensing3.LicenseKeyProvider))]
 	public partial class sdViewport : IViewPort
 	{
-		public VirtualTrackBall TrackBall = new VirtualTrackBall();
+		public VirtualTrackBall vtb = new VirtualTrackBall();
 
 		internal int CurrentId;
 
@@ -146,7 +146,7 @@ namespace norvoTia.View
 
 		internal sdBox ClipBox;
 
-		public PerspectiveClass perspectView = new PerspectiveClass();
+		public PerspectiveClass perspectView;
 
 		private double[] ModelMatrixValues;
 
@@ -252,11 +252,11 @@ namespace norvoTia.View
 
 		internal float[] ViewMatrixF;
 
-		internal float[] ProjectionMatrixF;
+		internal float[] DepthBiasMatrix;
 
-		private float[] ScaleFactors;
+		private float[] FrustumValues = new float[7];
 
-		internal float[] InverseMatrixF;
+		internal float[] DepthMatrix;
 
 		private double[] CubeMapMatrix;
 
@@ -319,7 +319,7 @@ namespace norvoTia.View
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal float[] GetColorBuffer()
+		internal float[] GetMvpMatrix()
 		{
 			return ModelViewMatrixF;
 		}
@@ -476,7 +476,7 @@ namespace norvoTia.View
 			}
 		}
 
-		public double FarPlane
+		public double zFar
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get

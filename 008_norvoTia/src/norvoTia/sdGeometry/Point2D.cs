@@ -85,6 +85,13 @@ namespace norvoTia.sdGeometry
 		{
 			return Math.Sqrt(Math.Pow(x - b.x, 2) + Math.Pow(y - b.y, 2));
 		}
+		/// <summary>
+		/// Distance to b seen from above: b's z is ignored.
+		/// </summary>
+		public double Distance(Point3D b)
+		{
+			return Math.Sqrt(Math.Pow(x - b.x, 2) + Math.Pow(y - b.y, 2));
+		}
 
 		/// <summary>
 		/// This compares the distance against a fixed tolerance of 1e-8, as Point3D.Equal does.

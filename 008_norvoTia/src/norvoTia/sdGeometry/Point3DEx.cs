@@ -32,6 +32,13 @@ namespace norvoTia.sdGeometry
 			this.x = k.x; this.y = k.y; this.z = k.z;
 		}
 		/// <summary>
+		/// The point in the XY plane, with z = 0.
+		/// </summary>
+		public Point3DEx(Point2DEx k)
+		{
+			this.x = k.x; this.y = k.y; this.z = 0;
+		}
+		/// <summary>
 		/// Each component goes through the explicit decimal conversion, which throws
 		/// OverflowException for NaN, infinity or values beyond the decimal range.
 		/// </summary>

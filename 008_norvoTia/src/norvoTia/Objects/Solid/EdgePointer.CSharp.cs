@@ -14,7 +14,7 @@ namespace norvoTia.Objects.Solid
     [TypeConverter(typeof(ExpandableObjectConverter))]
     [LicenseProvider(typeof(Licensing3.LicenseKeyProvider))]
     [Serializable]
-    public class sd3dEdgePointer
+    public partial class sd3dEdgePointer
     {
         internal sd3dFace lf;
         internal sd3dSolid s;

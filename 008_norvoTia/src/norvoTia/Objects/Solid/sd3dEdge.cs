@@ -429,7 +429,7 @@ namespace norvoTia.Objects.Solid
 		internal bool TestVisibilityAngular(sd3dFace a, List<sd3dFacePointer> b, Point3DRat c)
 		{
 			bool flag = false;
-			a.GetNormal();
+			a.UpdateNormal();
 			visibilityTestCount++;
 			List<RayHitRecord> list = new List<RayHitRecord>();
 			for (int j = 0; j < b.Count; j++)
@@ -538,7 +538,7 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal bool TestVisibilityChecked(sd3dFace a, List<sd3dFacePointer> b, Point3DRat c, out bool d)
 		{
-			a.GetNormal();
+			a.UpdateNormal();
 			visibilityTestCount++;
 			// Any two angles closer than 0.1 make the floating point order unreliable, so the
 			// method reports d = true and returns early.

@@ -103,7 +103,7 @@ namespace norvoTia.Objects.Solid
                     // that it is not chosen twice. If none is found, the result is null.
                     if (face3dedgelst[i].FirstVertex() == a.SecondVertex() && face3dedgelst[i].GetEdge() != a.GetEdge())
                     {
-                        if (face3dedgelst[i].Face.GetNormal().EqualVec(a.Face.GetNormal()))
+                        if (face3dedgelst[i].lf.GetNormal().EqualVec(a.lf.GetNormal()))
                         {
                             face3dedgelst[i].IsVisited = true;
                             return face3dedgelst[i];
@@ -151,7 +151,7 @@ namespace norvoTia.Objects.Solid
                     {
                         if (!tmpEdgeList[j].IsVisited)
                         {
-                            if (tmpEdgeList[i].GetEdge() == tmpEdgeList[j].GetEdge() && tmpEdgeList[i].GetDirection() != tmpEdgeList[j].GetDirection())
+                            if (tmpEdgeList[i].GetEdge() == tmpEdgeList[j].GetEdge() && tmpEdgeList[i].get_dir() != tmpEdgeList[j].get_dir())
                             {
                                 // Both pointers of a matched pair are marked, so each pointer is
                                 // paired at most once. A third pointer on the same edge is left
@@ -194,7 +194,7 @@ namespace norvoTia.Objects.Solid
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int CanMoveFurther(norvoTia.sdGeometry.Point3D vec)
         {
-            Point3DRat faceNormal = GetNormal();
+            Point3DRat faceNormal = GetRationalNormal();
             //check if the face can move without problem
             for (int j = 0; j < EdgePointers2.Count; ++j)
             {
@@ -210,7 +210,7 @@ namespace norvoTia.Objects.Solid
                         otherFace = edge.FacePointers[1].GetFace();
                     }
                     sd3dEdgePointer otherEdgePointer = otherFace.FindEdgePointer(edge);
-                    Point3DRat otherFaceNormal = otherFace.GetCornerNormal(otherEdgePointer.GetCorner());
+                    Point3DRat otherFaceNormal = otherFace.GetCornerNormal(otherEdgePointer.FirstVertex());
                     if (faceNormal.EqualVec(otherFaceNormal))
                     {
                         return 1;
@@ -297,7 +297,7 @@ namespace norvoTia.Objects.Solid
     	    // with LMatrix afterwards. Both transforms must always run as a pair, because the
     	    // shared vertices are changed in place and other faces see them too.
     	    sdGeometry.sdMatrixRat LMatrix = new sdGeometry.sdMatrixRat();
-            sdGeometry.sdMath.BuildRationalAxisMatrix(GetNormal(), LMatrix);
+            sdGeometry.sdMath.BuildRationalAxisMatrix(GetRationalNormal(), LMatrix);
             sdGeometry.sdMatrixRat TMatrix = LMatrix.Inverse();
 
 	        Rational span, pos;
@@ -307,12 +307,12 @@ namespace norvoTia.Objects.Solid
             bool bIntersect = false;
             for (int i = 0; i < EdgePointers2.Count; ++i)
             {
-                sdGeometry.Line2DRat edg1 = new sdGeometry.Line2DRat(EdgePointers2[i].GetVertices()[0].rationalPoint, EdgePointers2[i].GetVertices()[1].rationalPoint);
+                sdGeometry.Line2DRat edg1 = new sdGeometry.Line2DRat(EdgePointers2[i].VertexList[0].rationalPoint, EdgePointers2[i].VertexList[1].rationalPoint);
                 for (int j = i + 1; j < EdgePointers2.Count; ++j)
                 {
                     if (i != j)
                     {
-                        sdGeometry.Line2DRat edg2 = new sdGeometry.Line2DRat(EdgePointers2[j].GetVertices()[0].rationalPoint, EdgePointers2[j].GetVertices()[1].rationalPoint);
+                        sdGeometry.Line2DRat edg2 = new sdGeometry.Line2DRat(EdgePointers2[j].VertexList[0].rationalPoint, EdgePointers2[j].VertexList[1].rationalPoint);
                         edg1.LineIntersection(edg2, ref interPt, out span, out pos, true);
                         // A crossing counts only when at least one segment is hit strictly inside
                         // its span. Neighbouring edges meet at a common endpoint where span or pos
@@ -357,7 +357,7 @@ namespace norvoTia.Objects.Solid
             for (int j = 0; j < otherVertexLst.Count; ++j)
             {
                 Point3DRat vec1 = vertex.rationalPoint - otherVertexLst[j].rationalPoint;
-                if (!GetNormal().EqualVec(vec1))
+                if (!GetRationalNormal().EqualVec(vec1))
                 {
                     return true;
                 }
@@ -379,7 +379,7 @@ namespace norvoTia.Objects.Solid
                     // The offset is normalized before it is compared with the normal, so only its
                     // direction matters. The parameter is changed for the caller as well.
                     offset.Normalize();
-                    if (offset.Equal(GetNormal().To3D, 0.0001))
+                    if (offset.Equal(GetRationalNormal().To3D, 0.0001))
                     {
                         return false;
                     }
@@ -504,7 +504,7 @@ namespace norvoTia.Objects.Solid
             sdGeometry.sdMatrix m = new sdGeometry.sdMatrix();
             // The face is flattened into its own plane with the inverse of the normal's frame
             // matrix, so the triangulation can work in 2D.
-            sdGeometry.sdMath.GetMatrixDxf(GetNormal().To3D, m);
+            sdGeometry.sdMath.GetMatrixDxf(GetRationalNormal().To3D, m);
             sdGeometry.sdMatrix TMatrix = m.Inverse();
             List<int> vertexIdLst = new List<int>();
             List<sdGeometry.Point2D> prof = new List<sdGeometry.Point2D>();
@@ -583,7 +583,7 @@ namespace norvoTia.Objects.Solid
         internal void CalculateAreaRat()
         {
             sdGeometry.sdMatrixRat LMatrix = new sdGeometry.sdMatrixRat();
-            sdGeometry.sdMath.BuildRationalAxisMatrix(GetNormal(), LMatrix);
+            sdGeometry.sdMath.BuildRationalAxisMatrix(GetRationalNormal(), LMatrix);
             sdGeometry.sdMatrixRat TMatrix = LMatrix.Inverse();
                                 
             List<int> vertexIdLst = new List<int>();
@@ -638,7 +638,7 @@ namespace norvoTia.Objects.Solid
         public sdGeometry.Point3D GetInternalPoint()
         {
             sdGeometry.sdMatrix LMatrix = new sdGeometry.sdMatrix();
-            sdGeometry.sdMath.GetMatrixDxf(GetNormal().To3D, LMatrix);
+            sdGeometry.sdMath.GetMatrixDxf(GetRationalNormal().To3D, LMatrix);
             sdGeometry.sdMatrix TMatrix = LMatrix.Inverse();
             List<int> vertexIdLst = new List<int>();
             List<sdGeometry.Point2D> prof = new List<sdGeometry.Point2D>();
@@ -694,7 +694,7 @@ namespace norvoTia.Objects.Solid
             {
                 // The display face is valid only while every one of its edges is still in the
                 // owner solid.
-                if (OwnerSolid.Edges.IndexOf(DisplayFaceList[0].EdgePointers[i].Edge) == -1)
+                if (OwnerSolid.Edges.IndexOf(DisplayFaceList[0].EdgePointers[i].GetEdge()) == -1)
                 {
                     return false;
                 }
@@ -731,7 +731,7 @@ namespace norvoTia.Objects.Solid
                 {
                     if (EdgePointers2[i].GetEdge() == face3d.EdgePointers2[j].GetEdge())
                     {
-                        if (EdgePointers2[i].GetDirection() == face3d.EdgePointers2[j].GetDirection())
+                        if (EdgePointers2[i].get_dir() == face3d.EdgePointers2[j].get_dir())
                         {
                             hasMatch = true;
                             ++count;
@@ -768,7 +768,7 @@ namespace norvoTia.Objects.Solid
                     {
                         // The faces match when every edge is shared and runs the other way, which
                         // is how two faces seen from opposite sides look.
-                        if (EdgePointers2[i].GetDirection() != face3d.EdgePointers2[j].GetDirection())
+                        if (EdgePointers2[i].get_dir() != face3d.EdgePointers2[j].get_dir())
                         {
                             hasMatch = true;
                             ++count;

@@ -57,7 +57,7 @@ namespace norvoTia.Objects.Solid
 				// The loop below only ever sets IsShared to true, so the flags are reset here.
 				// Otherwise a value left over from an earlier call would drop an edge that is no
 				// longer shared.
-				pointers[i].IsShared = false;
+				pointers[i].IsPaired = false;
 			}
 			for (int i = 0;i<pointers.Count; i++)
 			{
@@ -65,14 +65,14 @@ namespace norvoTia.Objects.Solid
 				{
 					if (ReferenceEquals(pointers[i].GetEdge(), pointers[j].GetEdge()))
 					{
-						pointers[i].IsShared = true;
-						pointers[j].IsShared = true;
+						pointers[i].IsPaired = true;
+						pointers[j].IsPaired = true;
 					}
 				}
 			}
 			for (int k = 0;k<pointers.Count; k++)
 			{
-				if (!pointers[k].IsShared)
+				if (!pointers[k].IsPaired)
 				{
 					result.Add(pointers[k]);
 				}
@@ -225,7 +225,7 @@ namespace norvoTia.Objects.Solid
 			List<Triangle3d> triangles = new List<Triangle3d>();
 			List<int> indices = new List<int>();
 			sdMatrixRat axisMatrix = new sdMatrixRat();
-			sdMath.BuildRationalAxisMatrix(GetNormalRat(), axisMatrix);
+			sdMath.BuildRationalAxisMatrix(GetRationalNormal(), axisMatrix);
 			sdMatrixRat toPlane = axisMatrix.Inverse();
 			List<Point2DRat> outline = new List<Point2DRat>();
 			if (DisplayFaceList.Count == 0)
@@ -307,11 +307,11 @@ namespace norvoTia.Objects.Solid
 				List<Point2D> outline = new List<Point2D>();
 				List<int> indices = new List<int>();
 				sdMatrixRat axisMatrix = new sdMatrixRat();
-				sdMath.BuildRationalAxisMatrix(GetNormalRat(), axisMatrix);
+				sdMath.BuildRationalAxisMatrix(GetRationalNormal(), axisMatrix);
 				sdMatrixRat toPlane = axisMatrix.Inverse();
 				// A NaN component or a normal shorter than 1E-08 gives no usable plane, so nothing
 				// is produced.
-				if (double.IsNaN((double)GetNormalRat().x) || double.IsNaN((double)GetNormalRat().y) || double.IsNaN((double)GetNormalRat().z) || VertexList.Count < 3 || Math.Abs((double)GetNormalRat().Length()) < 1E-08)
+				if (double.IsNaN((double)GetRationalNormal().x) || double.IsNaN((double)GetRationalNormal().y) || double.IsNaN((double)GetRationalNormal().z) || VertexList.Count < 3 || Math.Abs((double)GetRationalNormal().Length()) < 1E-08)
 				{
 					return result;
 				}
@@ -353,7 +353,7 @@ namespace norvoTia.Objects.Solid
 					// triangulator's winding is taken as opposite to the face, and every triangle
 					// is reversed.
 					bool reversed = false;
-					if (!firstNormal.Equal(GetNormalRat()))
+					if (!firstNormal.Equal(GetRationalNormal()))
 					{
 						reversed = true;
 						for (int v = 0;v<faces.Count; v++)
@@ -395,7 +395,7 @@ namespace norvoTia.Objects.Solid
 		{
 			List<Point2DRat> points = new List<Point2DRat>();
 			sdMatrixRat axisMatrix = new sdMatrixRat();
-			sdMath.BuildRationalAxisMatrix(GetNormalRat(), axisMatrix);
+			sdMath.BuildRationalAxisMatrix(GetRationalNormal(), axisMatrix);
 			sdMatrixRat toPlane = axisMatrix.Inverse();
 			for (int i = 0;i<DisplayFaceList[0].VertexList.Count; i++)
 			{
@@ -455,7 +455,7 @@ namespace norvoTia.Objects.Solid
 		internal void AppendTextureCoords(List<float> coords, double textureScale)
 		{
 			sdMatrixRat axisMatrix = new sdMatrixRat();
-			sdMath.BuildRationalAxisMatrix(GetNormalRat(), axisMatrix);
+			sdMath.BuildRationalAxisMatrix(GetRationalNormal(), axisMatrix);
 			sdMatrixRat toPlane = axisMatrix.Inverse();
 			VertexTransforms.VertexTransformer.TransformParallel(VertexList, toPlane);
 			for (int e = 0;e<Triangles.Count; e++)
@@ -475,7 +475,7 @@ namespace norvoTia.Objects.Solid
         internal List<Face3d> ToFace3dList(double textureScale)
 		{
 			sdMatrixRat axisMatrix = new sdMatrixRat();
-			sdMath.BuildRationalAxisMatrix(GetNormalRat(), axisMatrix);
+			sdMath.BuildRationalAxisMatrix(GetRationalNormal(), axisMatrix);
 			sdMatrixRat toPlane = axisMatrix.Inverse();
 			VertexTransforms.VertexTransformer.TransformParallel(VertexList, toPlane);
 			List<Face3d> faces = new List<Face3d>();
@@ -518,7 +518,7 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0;i<EdgePointers2.Count; i++)
 			{
-				EdgePointers2[i].GetEdge().AddFacePointer(this, EdgePointers2[i].IsForward());
+				EdgePointers2[i].GetEdge().AddFacePointer(this, EdgePointers2[i].get_dir());
 			}
 		}
 
@@ -528,7 +528,7 @@ namespace norvoTia.Objects.Solid
 			sd3dEdgePointer pointer = new sd3dEdgePointer(edge, forward);
 			EdgePointers2.Add(pointer);
 			pointer.intersect = edge.intersect;
-			pointer.Marked = marked;
+			pointer.onFace = marked;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -537,7 +537,7 @@ namespace norvoTia.Objects.Solid
 			for (int i = 0;i<EdgePointers2.Count; i++)
 			{
 				// Only the first pointer that accepts the replacement is changed.
-				if (EdgePointers2[i].ReplaceEdge(oldEdge, newEdge))
+				if (EdgePointers2[i].Replace(oldEdge, newEdge))
 				{
 					return;
 				}
@@ -608,7 +608,7 @@ namespace norvoTia.Objects.Solid
 					{
 						renderer.Set2DColor(0f, 0f, 1f, 0f);
 					}
-					EdgePointers[e].Edge.DrawEdge(renderer);
+					EdgePointers[e].GetEdge().DrawEdge(renderer);
 				}
 			}
 		}
@@ -632,7 +632,7 @@ namespace norvoTia.Objects.Solid
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void GetNormal()
+		public void UpdateNormal()
 		{
 			// With fewer than 3 vertices, the stored normal is left unchanged.
 			if (VertexList.Count < 3)

@@ -132,7 +132,7 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				this.EdgePointers2[i].X9jwQUaXmcc();
+				this.EdgePointers2[i].ReleaseReferences();
 			}
 			this.VertexList.Clear();
 		}
@@ -152,7 +152,7 @@ namespace norvoTia.Objects.Solid
 			// The intersect value is copied when the use is created. Later changes to the edge are
 			// not reflected in it.
 			item.intersect = edge.intersect;
-			item.AFHwDgkr3BZ = false;
+			item.onFace = false;
 			edge.AddFacePointer(this, forward);
 			return item;
 		}
@@ -184,15 +184,15 @@ namespace norvoTia.Objects.Solid
 			{
 				// The first matching use wins. foundPointer is left untouched when nothing matches
 				// and null is returned.
-				if (this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[0] == vertex && this.EdgePointers2[i].Iq8wDfU8h0n != excludedEdge)
+				if (this.EdgePointers2[i].GetEdge().Vertices[0] == vertex && this.EdgePointers2[i].GetEdge() != excludedEdge)
 				{
 					foundPointer = this.EdgePointers2[i];
-					return this.EdgePointers2[i].PBKwQ5wv76U();
+					return this.EdgePointers2[i].get_first_vertex_by_using_point();
 				}
-				if (this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[1] == vertex && this.EdgePointers2[i].Iq8wDfU8h0n != excludedEdge)
+				if (this.EdgePointers2[i].GetEdge().Vertices[1] == vertex && this.EdgePointers2[i].GetEdge() != excludedEdge)
 				{
 					foundPointer = this.EdgePointers2[i];
-					return this.EdgePointers2[i].tdOwQy3aEwn();
+					return this.EdgePointers2[i].get_last_vertex_by_using_point();
 				}
 			}
 			return null;
@@ -205,15 +205,15 @@ namespace norvoTia.Objects.Solid
 			// foundPointer ends up holding the last matching use.
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				if (this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[0] == vertex && this.EdgePointers2[i].Iq8wDfU8h0n != excludedEdge)
+				if (this.EdgePointers2[i].GetEdge().Vertices[0] == vertex && this.EdgePointers2[i].GetEdge() != excludedEdge)
 				{
 					foundPointer = this.EdgePointers2[i];
-					list.Add(this.EdgePointers2[i].PBKwQ5wv76U());
+					list.Add(this.EdgePointers2[i].get_first_vertex_by_using_point());
 				}
-				else if (this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[1] == vertex && this.EdgePointers2[i].Iq8wDfU8h0n != excludedEdge)
+				else if (this.EdgePointers2[i].GetEdge().Vertices[1] == vertex && this.EdgePointers2[i].GetEdge() != excludedEdge)
 				{
 					foundPointer = this.EdgePointers2[i];
-					list.Add(this.EdgePointers2[i].tdOwQy3aEwn());
+					list.Add(this.EdgePointers2[i].get_last_vertex_by_using_point());
 				}
 			}
 			return list;
@@ -277,7 +277,7 @@ namespace norvoTia.Objects.Solid
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
 				sd3dEdgePointer sd3dEdgePointer = this.EdgePointers2[i];
-				sd3dEdgePointer.AFHwDgkr3BZ = false;
+				sd3dEdgePointer.onFace = false;
 			}
 		}
 
@@ -445,9 +445,9 @@ namespace norvoTia.Objects.Solid
 					sd3dEdgePointer = sd3dEdgePointer2;
 				}
 			}
-			if (sd3dEdgePointer != null && sd3dEdgePointer.yyIwDQXYu0L != null)
+			if (sd3dEdgePointer != null && sd3dEdgePointer.hf != null)
 			{
-				sd3dEdge sd3dEdge = sd3dEdgePointer.yyIwDQXYu0L.FindConnectedEdge(sd3dEdgePointer);
+				sd3dEdge sd3dEdge = sd3dEdgePointer.hf.FindConnectedEdge(sd3dEdgePointer);
 				if (sd3dEdge != null)
 				{
 					List<sd3dFacePointer> list = new List<sd3dFacePointer>();
@@ -468,17 +468,17 @@ namespace norvoTia.Objects.Solid
 				{
 					Point3DRat[] transformed = this.GetTransformedVertices(otherFace.ForwardMatrix, otherFace.InverseMatrix);
 					Point3DRat center = this.AveragePoint(transformed);
-					if (sd3dEdgePointer.yyIwDQXYu0L.jK7wsdWFIET.IsContain(center))
+					if (sd3dEdgePointer.hf.jK7wsdWFIET.IsContain(center))
 					{
 						return true;
 					}
 					return false;
 				}
-				else if (sd3dEdgePointer.yyIwDQXYu0L != null)
+				else if (sd3dEdgePointer.hf != null)
 				{
 					Point3DRat start = sd3dEdgePointer.FirstVertex().rationalPoint;
 					Point3DRat end = sd3dEdgePointer.SecondVertex().rationalPoint;
-					Point3DRat otherNormal = sd3dEdgePointer.yyIwDQXYu0L.LUYws75tBn5();
+					Point3DRat otherNormal = sd3dEdgePointer.hf.LUYws75tBn5();
 					Point3DRat side = sdMath.Vector(end, start);
 					// The edge direction crossed with this face's normal gives an in-plane vector.
 					// Its dot product with the other face's normal is then compared against zero.
@@ -619,22 +619,22 @@ namespace norvoTia.Objects.Solid
 			}
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				if (this.GetSideOf(this.EdgePointers2[i].zmswDSOugcb()[0].rationalPoint) != 0)
+				if (this.GetSideOf(this.EdgePointers2[i].VertexList[0].rationalPoint) != 0)
 				{
 					return false;
 				}
-				if (this.GetSideOf(this.EdgePointers2[i].zmswDSOugcb()[1].rationalPoint) != 0)
+				if (this.GetSideOf(this.EdgePointers2[i].VertexList[1].rationalPoint) != 0)
 				{
 					return false;
 				}
 			}
 			for (int i = 0; i < this.EdgePointers.Count; i++)
 			{
-				if (this.GetSideOf(this.EdgePointers[i].zmswDSOugcb()[0].rationalPoint) != 0)
+				if (this.GetSideOf(this.EdgePointers[i].VertexList[0].rationalPoint) != 0)
 				{
 					return false;
 				}
-				if (this.GetSideOf(this.EdgePointers[i].zmswDSOugcb()[1].rationalPoint) != 0)
+				if (this.GetSideOf(this.EdgePointers[i].VertexList[1].rationalPoint) != 0)
 				{
 					return false;
 				}
@@ -737,7 +737,7 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0; i < face.EdgePointers2.Count; i++)
 			{
-				if (!face.EdgePointers2[i].AFHwDgkr3BZ)
+				if (!face.EdgePointers2[i].onFace)
 				{
 					return true;
 				}
@@ -786,7 +786,7 @@ namespace norvoTia.Objects.Solid
 					this.IsInside = false;
 					for (int i = 0; i < this.EdgePointers2.Count; i++)
 					{
-						this.EdgePointers2[i].rELwD1XSAU2 = this.OwnerSolid;
+						this.EdgePointers2[i].s = this.OwnerSolid;
 					}
 					if (this.IsFlagged)
 					{

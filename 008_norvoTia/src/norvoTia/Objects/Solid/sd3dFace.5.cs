@@ -30,9 +30,9 @@ namespace norvoTia.Objects.Solid
                     // The marks were cleared by ResetEdgeMarks. A use already consumed by an
                     // earlier loop is skipped, so each boundary use ends up in at most one new
                     // face.
-                    if (!EdgePointers2[index].mKIwDvlYQ76)
+                    if (!EdgePointers2[index].IsVisited)
                     {
-                        EdgePointers2[index].mKIwDvlYQ76 = true;
+                        EdgePointers2[index].IsVisited = true;
                         face = new sd3dFace();
                         face.IsFlipped = true;
                         face.Intersections = new Support.FaceRegion();
@@ -50,9 +50,9 @@ namespace norvoTia.Objects.Solid
                             {
                                 return false;
                             }
-                            face.AddEdgePointer(edgePointer.GetEdge(), edgePointer.O8ywQEQUMim(), edgePointer.AFHwDgkr3BZ);
+                            face.AddEdgePointer(edgePointer.GetEdge(), edgePointer.get_dir(), edgePointer.onFace);
                             face.EdgePointers2[face.EdgePointers2.Count - 1].intersect = edgePointer.intersect;
-                            face.EdgePointers2[face.EdgePointers2.Count - 1].cc3wQINSCRP(edgePointer);
+                            face.EdgePointers2[face.EdgePointers2.Count - 1].copyNewEdge(edgePointer);
                             bool found = false;
                             // A vertex is added only once per loop, even when the trace passes
                             // through it again.
@@ -123,9 +123,9 @@ namespace norvoTia.Objects.Solid
                 EdgePointers = MergeEdgeUses(EdgePointers, 2, null);
                 for (int index = 0; index < EdgePointers.Count; index++)
                 {
-                    if (!EdgePointers[index].mKIwDvlYQ76)
+                    if (!EdgePointers[index].IsVisited)
                     {
-                        EdgePointers[index].mKIwDvlYQ76 = true;
+                        EdgePointers[index].IsVisited = true;
                         HasOpenLoop = false;
                         face = new sd3dFace();
                         face.IsFlipped = true;
@@ -217,7 +217,7 @@ namespace norvoTia.Objects.Solid
                     var face = OuterFaces[faceIndex];
                     for (int edgeIndex = 0; edgeIndex < face.EdgePointers2.Count; edgeIndex++)
                     {
-                        face.EdgePointers2[edgeIndex].QLBwQRR6ZqU(this);
+                        face.EdgePointers2[edgeIndex].set_color_status(this);
                         face.EdgePointers2[edgeIndex].FirstVertex().RemoveFace(this);
                     }
                     face.WZWwsu1T8De();
@@ -227,7 +227,7 @@ namespace norvoTia.Objects.Solid
                     var face = InvertedFaces[faceIndex];
                     for (int edgeIndex = 0; edgeIndex < face.EdgePointers2.Count; edgeIndex++)
                     {
-                        face.EdgePointers2[edgeIndex].QLBwQRR6ZqU(this);
+                        face.EdgePointers2[edgeIndex].set_color_status(this);
                         face.EdgePointers2[edgeIndex].FirstVertex().RemoveFace(this);
                     }
                 }
@@ -272,7 +272,7 @@ namespace norvoTia.Objects.Solid
                     var face = OuterFaces[faceIndex];
                     for (int edgeIndex = 0; edgeIndex < face.EdgePointers2.Count; edgeIndex++)
                     {
-                        face.EdgePointers2[edgeIndex].QLBwQRR6ZqU(this);
+                        face.EdgePointers2[edgeIndex].set_color_status(this);
                         face.EdgePointers2[edgeIndex].FirstVertex().RemoveFace(this);
                     }
                     // An intersection count of -1 with no visited or fresh edge forces the piece
@@ -352,7 +352,7 @@ namespace norvoTia.Objects.Solid
                         IsInside = false;
                         for (int index = 0; index < EdgePointers2.Count; index++)
                         {
-                            EdgePointers2[index].rELwD1XSAU2 = OwnerSolid;
+                            EdgePointers2[index].s = OwnerSolid;
                         }
                         if (IsFlagged)
                         {
@@ -400,9 +400,9 @@ namespace norvoTia.Objects.Solid
                 var invertedFaces = new List<sd3dFace>();
                 for (int index = 0; index < EdgePointers2.Count; index++)
                 {
-                    if (!EdgePointers2[index].mKIwDvlYQ76)
+                    if (!EdgePointers2[index].IsVisited)
                     {
-                        EdgePointers2[index].mKIwDvlYQ76 = true;
+                        EdgePointers2[index].IsVisited = true;
                         face = new sd3dFace();
                         face.IsFlipped = true;
                         face.Intersections = new Support.FaceRegion();
@@ -419,10 +419,10 @@ namespace norvoTia.Objects.Solid
                             }
                             // Unlike BuildFaces, this method unlinks the uses and vertices from
                             // this face while it traces.
-                            edgePointer.QLBwQRR6ZqU(this);
-                            face.AddEdgePointer(edgePointer.GetEdge(), edgePointer.O8ywQEQUMim(), edgePointer.AFHwDgkr3BZ);
+                            edgePointer.set_color_status(this);
+                            face.AddEdgePointer(edgePointer.GetEdge(), edgePointer.get_dir(), edgePointer.onFace);
                             face.EdgePointers2[face.EdgePointers2.Count - 1].intersect = edgePointer.intersect;
-                            face.EdgePointers2[face.EdgePointers2.Count - 1].cc3wQINSCRP(edgePointer);
+                            face.EdgePointers2[face.EdgePointers2.Count - 1].copyNewEdge(edgePointer);
                             edgePointer.FirstVertex().RemoveFace(this);
                             bool found = false;
                             for (int vertexIndex = 0; vertexIndex < face.VertexList.Count; vertexIndex++)
@@ -482,9 +482,9 @@ namespace norvoTia.Objects.Solid
                 EdgePointers = MergeEdgeUses(EdgePointers, 2, null);
                 for (int index = 0; index < EdgePointers.Count; index++)
                 {
-                    if (!EdgePointers[index].mKIwDvlYQ76)
+                    if (!EdgePointers[index].IsVisited)
                     {
-                        EdgePointers[index].mKIwDvlYQ76 = true;
+                        EdgePointers[index].IsVisited = true;
                         HasOpenLoop = false;
                         face = new sd3dFace();
                         face.IsFlipped = true;
@@ -499,7 +499,7 @@ namespace norvoTia.Objects.Solid
                             {
                                 return false;
                             }
-                            edgePointer.QLBwQRR6ZqU(this);
+                            edgePointer.set_color_status(this);
                             face.EdgePointers2.Add(edgePointer);
                             edgePointer.FirstVertex().RemoveFace(this);
                             face.AddVertexUnique(edgePointer.FirstVertex());
@@ -638,9 +638,9 @@ namespace norvoTia.Objects.Solid
                 var invertedFaces = new List<sd3dFace>();
                 for (int index = 0; index < EdgePointers2.Count; index++)
                 {
-                    if (!EdgePointers2[index].mKIwDvlYQ76)
+                    if (!EdgePointers2[index].IsVisited)
                     {
-                        EdgePointers2[index].mKIwDvlYQ76 = true;
+                        EdgePointers2[index].IsVisited = true;
                         face = new sd3dFace();
                         face.IsFlipped = true;
                         face.Intersections = new Support.FaceRegion();
@@ -655,9 +655,9 @@ namespace norvoTia.Objects.Solid
                             {
                                 return null;
                             }
-                            face.AddEdgePointer(edgePointer.GetEdge(), edgePointer.O8ywQEQUMim(), edgePointer.AFHwDgkr3BZ);
+                            face.AddEdgePointer(edgePointer.GetEdge(), edgePointer.get_dir(), edgePointer.onFace);
                             face.EdgePointers2[face.EdgePointers2.Count - 1].intersect = edgePointer.intersect;
-                            face.EdgePointers2[face.EdgePointers2.Count - 1].cc3wQINSCRP(edgePointer);
+                            face.EdgePointers2[face.EdgePointers2.Count - 1].copyNewEdge(edgePointer);
                             bool found = false;
                             for (int vertexIndex = 0; vertexIndex < face.VertexList.Count; vertexIndex++)
                             {
@@ -686,7 +686,7 @@ namespace norvoTia.Objects.Solid
                                 }
                                 // The probe marked the continuation as taken, so the mark is
                                 // cleared here and the real step below can select it.
-                                continuation.mKIwDvlYQ76 = false;
+                                continuation.IsVisited = false;
                                 if (face.HasIntersectingEdge() || face.EdgePointers2.Count == EdgePointers2.Count)
                                 {
                                     break;
@@ -725,9 +725,9 @@ namespace norvoTia.Objects.Solid
                 }
                 for (int index = 0; index < EdgePointers.Count; index++)
                 {
-                    if (!EdgePointers[index].mKIwDvlYQ76)
+                    if (!EdgePointers[index].IsVisited)
                     {
-                        EdgePointers[index].mKIwDvlYQ76 = true;
+                        EdgePointers[index].IsVisited = true;
                         HasOpenLoop = false;
                         face = new sd3dFace();
                         face.IsFlipped = true;
@@ -802,7 +802,7 @@ namespace norvoTia.Objects.Solid
                     for (int edgeIndex = 0; edgeIndex < outerFace.EdgePointers2.Count; edgeIndex++)
                     {
                         sd3dEdgePointer edgePointer = outerFace.EdgePointers2[edgeIndex];
-                        edgePointer.QLBwQRR6ZqU(this);
+                        edgePointer.set_color_status(this);
                         edgePointer.FirstVertex().RemoveFace(this);
                     }
                     outerFace.OwnerSolid = OwnerSolid;
@@ -841,9 +841,9 @@ namespace norvoTia.Objects.Solid
                     // The first free use starting at the current end vertex is returned, as long
                     // as it is not the same edge. There is no angle test, so the result depends on
                     // list order.
-                    if (!candidate.mKIwDvlYQ76 && candidate.FirstVertex() == current.SecondVertex() && candidate.GetEdge() != current.GetEdge())
+                    if (!candidate.IsVisited && candidate.FirstVertex() == current.SecondVertex() && candidate.GetEdge() != current.GetEdge())
                     {
-                        candidate.mKIwDvlYQ76 = true;
+                        candidate.IsVisited = true;
                         return candidate;
                     }
                 }
@@ -858,14 +858,14 @@ namespace norvoTia.Objects.Solid
                 {
                     for (int index = 0; index < primary.Count; index++)
                     {
-                        if (!primary[index].mKIwDvlYQ76 && primary[index].FirstVertex() == current.SecondVertex() && primary[index].GetEdge() != current.GetEdge())
+                        if (!primary[index].IsVisited && primary[index].FirstVertex() == current.SecondVertex() && primary[index].GetEdge() != current.GetEdge())
                         {
                             candidates.Add(primary[index]);
                         }
                     }
                     for (int index = 0; index < secondary.Count; index++)
                     {
-                        if (!secondary[index].mKIwDvlYQ76 && secondary[index].FirstVertex() == current.SecondVertex() && secondary[index].GetEdge() != current.GetEdge())
+                        if (!secondary[index].IsVisited && secondary[index].FirstVertex() == current.SecondVertex() && secondary[index].GetEdge() != current.GetEdge())
                         {
                             candidates.Add(secondary[index]);
                         }
@@ -877,7 +877,7 @@ namespace norvoTia.Objects.Solid
                     {
                         for (int index = 0; index < secondary.Count; index++)
                         {
-                            if (!secondary[index].mKIwDvlYQ76 && secondary[index].FirstVertex() == current.SecondVertex())
+                            if (!secondary[index].IsVisited && secondary[index].FirstVertex() == current.SecondVertex())
                             {
                                 candidates.Add(secondary[index]);
                             }
@@ -889,7 +889,7 @@ namespace norvoTia.Objects.Solid
                     {
                         for (int index = 0; index < primary.Count; index++)
                         {
-                            if (!primary[index].mKIwDvlYQ76 && primary[index].FirstVertex() == current.SecondVertex())
+                            if (!primary[index].IsVisited && primary[index].FirstVertex() == current.SecondVertex())
                             {
                                 candidates.Add(primary[index]);
                             }
@@ -901,7 +901,7 @@ namespace norvoTia.Objects.Solid
                         // and the angle calls run only at real branch points.
                         if (candidates.Count == 1)
                         {
-                            candidates[0].mKIwDvlYQ76 = true;
+                            candidates[0].IsVisited = true;
                             return candidates[0];
                         }
                         // This refreshes the matrices before reading InverseMatrix. The angles are
@@ -909,11 +909,11 @@ namespace norvoTia.Objects.Solid
                         bnVwxqSWKoA();
                         sdMatrixRat matrix = InverseMatrix;
                         sd3dEdgePointer best = candidates[0];
-                        Point3DRat start = current.TJEwQiy1vdN();
-                        Point3DRat end = current.ShnwQeQvIso();
+                        Point3DRat start = current.GetFirstVertex();
+                        Point3DRat end = current.GetSecondVertex();
                         double referenceAngle = OkTwvu4ebP6(start, end, matrix);
-                        start = candidates[0].TJEwQiy1vdN();
-                        end = candidates[0].ShnwQeQvIso();
+                        start = candidates[0].GetFirstVertex();
+                        end = candidates[0].GetSecondVertex();
                         // The reverse angle of each candidate, from end to start, is measured
                         // against the incoming edge's forward angle. The difference is then the
                         // turn at the shared vertex. Example: an incoming angle of 90 and a
@@ -929,8 +929,8 @@ namespace norvoTia.Objects.Solid
                         double bestTurn = angle - referenceAngle;
                         for (int index = 1; index < candidates.Count; index++)
                         {
-                            start = candidates[index].TJEwQiy1vdN();
-                            end = candidates[index].ShnwQeQvIso();
+                            start = candidates[index].GetFirstVertex();
+                            end = candidates[index].GetSecondVertex();
                             angle = OkTwvu4ebP6(end, start, matrix);
                             if (angle < referenceAngle)
                             {
@@ -947,7 +947,7 @@ namespace norvoTia.Objects.Solid
                         }
                         // The chosen use is marked taken so later traces never reuse it.
                         // Candidates that were not chosen stay free.
-                        best.mKIwDvlYQ76 = true;
+                        best.IsVisited = true;
                         return best;
                     }
                 }

@@ -26,9 +26,9 @@ namespace norvoTia.Objects.Solid
 					sd3dEdgePointer result = candidates[0];
 					double angleTol = faceTol;
 					double lengthTol = 1E-10;
-					Point3DRat startRat = current.TJEwQiy1vdN();
+					Point3DRat startRat = current.GetFirstVertex();
 					start = startRat.To3D;
-					Point3DRat endRat = current.ShnwQeQvIso();
+					Point3DRat endRat = current.GetSecondVertex();
 					end = endRat.To3D;
 					// A current or first candidate shorter than 1E-10 has no usable direction;
 					// falling through returns null. A first candidate within angleTol of the base
@@ -36,9 +36,9 @@ namespace norvoTia.Objects.Solid
 					if (start.Distance(end) >= lengthTol)
 					{
 						double baseAngle = wrUwvWnC3Eq(start, end, matrix);
-						Point3DRat firstStartRat = candidates[0].TJEwQiy1vdN();
+						Point3DRat firstStartRat = candidates[0].GetFirstVertex();
 						start = firstStartRat.To3D;
-						Point3DRat firstEndRat = candidates[0].ShnwQeQvIso();
+						Point3DRat firstEndRat = candidates[0].GetSecondVertex();
 						end = firstEndRat.To3D;
 						if (start.Distance(end) >= lengthTol)
 						{
@@ -52,9 +52,9 @@ namespace norvoTia.Objects.Solid
 								double bestDiff = angle - baseAngle;
 								for (index = 1; index < candidates.Count; index++)
 								{
-									Point3DRat candidateStartRat = candidates[index].TJEwQiy1vdN();
+									Point3DRat candidateStartRat = candidates[index].GetFirstVertex();
 									start = candidateStartRat.To3D;
-									end = candidates[index].ShnwQeQvIso().To3D;
+									end = candidates[index].GetSecondVertex().To3D;
 									if (start.Distance(end) < lengthTol)
 									{
 										// A degenerate candidate, one lying along the base within
@@ -83,7 +83,7 @@ namespace norvoTia.Objects.Solid
 										result = candidates[index];
 									}
 								}
-								result.mKIwDvlYQ76 = true;
+								result.IsVisited = true;
 								return result;
 							}
 						}
@@ -93,7 +93,7 @@ namespace norvoTia.Objects.Solid
 				{
 					// With a single candidate there is no angle to compare, so it is taken and
 					// marked without any length or angle test.
-					candidates[0].mKIwDvlYQ76 = true;
+					candidates[0].IsVisited = true;
 					return candidates[0];
 				}
 			}
@@ -106,7 +106,7 @@ namespace norvoTia.Objects.Solid
 			List<sd3dEdgePointer> candidates = new List<sd3dEdgePointer>();
 			for (int i = 0; i < edges.Count; i++)
 			{
-				if (!edges[i].mKIwDvlYQ76 && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()))
+				if (!edges[i].IsVisited && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()))
 				{
 					candidates.Add(edges[i]);
 				}
@@ -118,16 +118,16 @@ namespace norvoTia.Objects.Solid
 				return null;
 			}
 			sd3dEdgePointer best = null;
-			Point3DRat startPoint = current.TJEwQiy1vdN();
-			Point3DRat endPoint = current.ShnwQeQvIso();
+			Point3DRat startPoint = current.GetFirstVertex();
+			Point3DRat endPoint = current.GetSecondVertex();
 			// Each angle is measured around the given normal; the current edge is measured start
 			// to end and candidates end to start, so both rays leave the shared vertex. A
 			// candidate below the base gets 360 added, so the smallest difference is the first
 			// turn in one rotational direction. Example: base 350, candidate 10 becomes 370,
 			// difference 20.
 			double baseAngle = xG4wv1ZAKSy(startPoint, endPoint, normal);
-			startPoint = candidates[0].TJEwQiy1vdN();
-			endPoint = candidates[0].ShnwQeQvIso();
+			startPoint = candidates[0].GetFirstVertex();
+			endPoint = candidates[0].GetSecondVertex();
 			double angle = xG4wv1ZAKSy(endPoint, startPoint, normal);
 			if (angle < baseAngle)
 			{
@@ -137,8 +137,8 @@ namespace norvoTia.Objects.Solid
 			best = candidates[0];
 			for (int i = 1; i < candidates.Count; i++)
 			{
-				startPoint = candidates[i].TJEwQiy1vdN();
-				endPoint = candidates[i].ShnwQeQvIso();
+				startPoint = candidates[i].GetFirstVertex();
+				endPoint = candidates[i].GetSecondVertex();
 				angle = xG4wv1ZAKSy(endPoint, startPoint, normal);
 				if (angle < baseAngle)
 				{
@@ -152,21 +152,21 @@ namespace norvoTia.Objects.Solid
 				}
 			}
 			// The winner is marked so later walks skip it; the losing candidates stay unmarked.
-			best.mKIwDvlYQ76 = true;
+			best.IsVisited = true;
 			return best;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static sd3dEdgePointer SelectNextEdgeByNormal(sd3dEdgePointer current, List<sd3dEdgePointer> edges)
 		{
-			current.vfewDuP3qvc.LUYws75tBn5();
+			current.lf.LUYws75tBn5();
 			List<sd3dEdgePointer> candidates = new List<sd3dEdgePointer>();
 			for (int i = 0; i < edges.Count; i++)
 			{
 				// Only edges whose faces give a vector equal to the current face's are candidates;
 				// the angles are then measured in that face's own frame through its inverse
 				// matrix.
-				if (!edges[i].mKIwDvlYQ76 && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()) && edges[i].vfewDuP3qvc.LUYws75tBn5().EqualVec(current.vfewDuP3qvc.LUYws75tBn5()))
+				if (!edges[i].IsVisited && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()) && edges[i].lf.LUYws75tBn5().EqualVec(current.lf.LUYws75tBn5()))
 				{
 					candidates.Add(edges[i]);
 				}
@@ -177,17 +177,17 @@ namespace norvoTia.Objects.Solid
 			}
 			if (candidates.Count == 1)
 			{
-				candidates[0].mKIwDvlYQ76 = true;
+				candidates[0].IsVisited = true;
 				return candidates[0];
 			}
-			current.vfewDuP3qvc.bnVwxqSWKoA();
+			current.lf.bnVwxqSWKoA();
 			sd3dEdgePointer best = null;
-			Point3DRat startPoint = current.TJEwQiy1vdN();
-			Point3DRat endPoint = current.ShnwQeQvIso();
-			double baseAngle = OkTwvu4ebP6(startPoint, endPoint, current.vfewDuP3qvc.InverseMatrix);
-			startPoint = candidates[0].TJEwQiy1vdN();
-			endPoint = candidates[0].ShnwQeQvIso();
-			double angle = OkTwvu4ebP6(endPoint, startPoint, current.vfewDuP3qvc.InverseMatrix);
+			Point3DRat startPoint = current.GetFirstVertex();
+			Point3DRat endPoint = current.GetSecondVertex();
+			double baseAngle = OkTwvu4ebP6(startPoint, endPoint, current.lf.InverseMatrix);
+			startPoint = candidates[0].GetFirstVertex();
+			endPoint = candidates[0].GetSecondVertex();
+			double angle = OkTwvu4ebP6(endPoint, startPoint, current.lf.InverseMatrix);
 			if (angle < baseAngle)
 			{
 				angle += 360.0;
@@ -196,9 +196,9 @@ namespace norvoTia.Objects.Solid
 			best = candidates[0];
 			for (int i = 1; i < candidates.Count; i++)
 			{
-				startPoint = candidates[i].TJEwQiy1vdN();
-				endPoint = candidates[i].ShnwQeQvIso();
-				angle = OkTwvu4ebP6(endPoint, startPoint, current.vfewDuP3qvc.InverseMatrix);
+				startPoint = candidates[i].GetFirstVertex();
+				endPoint = candidates[i].GetSecondVertex();
+				angle = OkTwvu4ebP6(endPoint, startPoint, current.lf.InverseMatrix);
 				if (angle < baseAngle)
 				{
 					angle += 360.0;
@@ -210,7 +210,7 @@ namespace norvoTia.Objects.Solid
 					best = candidates[i];
 				}
 			}
-			best.mKIwDvlYQ76 = true;
+			best.IsVisited = true;
 			return best;
 		}
 
@@ -221,9 +221,9 @@ namespace norvoTia.Objects.Solid
 			{
 				// The first unmarked match wins; unlike the angle pickers, there is no comparison
 				// when several edges qualify.
-				if (!edges[i].mKIwDvlYQ76 && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()) && edges[i].vfewDuP3qvc.LUYws75tBn5().Equal(current.vfewDuP3qvc.LUYws75tBn5()))
+				if (!edges[i].IsVisited && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()) && edges[i].lf.LUYws75tBn5().Equal(current.lf.LUYws75tBn5()))
 				{
-					edges[i].mKIwDvlYQ76 = true;
+					edges[i].IsVisited = true;
 					return edges[i];
 				}
 			}
@@ -235,11 +235,11 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				this.EdgePointers2[i].mKIwDvlYQ76 = false;
+				this.EdgePointers2[i].IsVisited = false;
 			}
 			for (int i = 0; i < this.EdgePointers.Count; i++)
 			{
-				this.EdgePointers[i].mKIwDvlYQ76 = false;
+				this.EdgePointers[i].IsVisited = false;
 			}
 		}
 
@@ -283,9 +283,9 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				this.EdgePointers2[i].mKIwDvlYQ76 = false;
+				this.EdgePointers2[i].IsVisited = false;
 				this.EdgePointers2[i].intersect = 0;
-				this.EdgePointers2[i].d5mwDDDBBOm = false;
+				this.EdgePointers2[i].status = false;
 			}
 			// Every intersection flag and collection is reset so a new boolean operation starts
 			// from the face's own edges and owner solid; the bounds are recomputed last from the
@@ -311,7 +311,7 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				this.EdgePointers2[i].vfewDuP3qvc = this;
+				this.EdgePointers2[i].lf = this;
 			}
 		}
 
@@ -320,7 +320,7 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				this.EdgePointers2[i].rELwD1XSAU2 = solid;
+				this.EdgePointers2[i].s = solid;
 			}
 		}
 
@@ -346,8 +346,8 @@ namespace norvoTia.Objects.Solid
 			// consistent with the reversed face.
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				this.EdgePointers2[i].VgrwDxjfK6y = !this.EdgePointers2[i].VgrwDxjfK6y;
-				this.EdgePointers2[i].Iq8wDfU8h0n.ToggleFaceFlag(this);
+				this.EdgePointers2[i].on = !this.EdgePointers2[i].on;
+				this.EdgePointers2[i].GetEdge().ToggleFaceFlag(this);
 			}
 			List<sd3dVertex> list = new List<sd3dVertex>();
 			List<sd3dEdgePointer> list2 = new List<sd3dEdgePointer>();
@@ -443,7 +443,7 @@ namespace norvoTia.Objects.Solid
 			// AddEdgePointer below refills EdgePointers2 loop by loop.
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				this.EdgePointers2[i].mKIwDvlYQ76 = false;
+				this.EdgePointers2[i].IsVisited = false;
 				list.Add(this.EdgePointers2[i]);
 			}
 			this.EdgePointers2.Clear();
@@ -451,10 +451,10 @@ namespace norvoTia.Objects.Solid
 			list = MergeEdgeUses(list, 1, null);
 			for (int i = 0; i < list.Count; i++)
 			{
-				if (!list[i].mKIwDvlYQ76)
+				if (!list[i].IsVisited)
 				{
 					sd3dEdgePointer current = list[i];
-					list[i].mKIwDvlYQ76 = true;
+					list[i].IsVisited = true;
 					for (;;)
 					{
 						// A walk that reaches no next edge cannot close a loop, so the face is
@@ -497,7 +497,7 @@ namespace norvoTia.Objects.Solid
 						this.DisplayFaceList[0].VertexList.Clear();
 						for (int j = 0; j < loop.Count; j++)
 						{
-							this.AddEdgePointer(loop[j].GetEdge(), loop[j].O8ywQEQUMim(), false);
+							this.AddEdgePointer(loop[j].GetEdge(), loop[j].get_dir(), false);
 							if (!this.VertexList.Contains(loop[j].FirstVertex()))
 							{
 								this.VertexList.Add(loop[j].FirstVertex());
@@ -518,7 +518,7 @@ namespace norvoTia.Objects.Solid
 						this.HoleList[holeIndex].VertexList.Clear();
 						for (int j = 0; j < loop.Count; j++)
 						{
-							this.AddEdgePointer(loop[j].GetEdge(), loop[j].O8ywQEQUMim(), true);
+							this.AddEdgePointer(loop[j].GetEdge(), loop[j].get_dir(), true);
 							if (!this.VertexList.Contains(loop[j].FirstVertex()))
 							{
 								this.VertexList.Add(loop[j].FirstVertex());
@@ -551,7 +551,7 @@ namespace norvoTia.Objects.Solid
 			sd3dEdgePointer pointer = new sd3dEdgePointer(edge, orientation);
 			// Pointers built here are flagged and registered on the edge, so the edge knows this
 			// face uses it; AddEdgePointerWithFlag does neither registration nor default flagging.
-			pointer.AFHwDgkr3BZ = true;
+			pointer.onFace = true;
 			this.EdgePointers2.Add(pointer);
 			pointer.intersect = edge.intersect;
 			edge.AddFacePointer(this, orientation);
@@ -564,7 +564,7 @@ namespace norvoTia.Objects.Solid
 			sd3dEdgePointer pointer = new sd3dEdgePointer(edge, orientation);
 			this.EdgePointers2.Add(pointer);
 			pointer.intersect = edge.intersect;
-			pointer.AFHwDgkr3BZ = flag;
+			pointer.onFace = flag;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -591,7 +591,7 @@ namespace norvoTia.Objects.Solid
 				{
 					if (this.HoleList[i].ContainsEdge(this.EdgePointers2[j].GetEdge()))
 					{
-						this.EdgePointers2[j].AFHwDgkr3BZ = true;
+						this.EdgePointers2[j].onFace = true;
 					}
 				}
 			}
@@ -615,13 +615,13 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				if (ReferenceEquals(this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[0], vertex) && !ReferenceEquals(this.EdgePointers2[i].Iq8wDfU8h0n, excludedEdge))
+				if (ReferenceEquals(this.EdgePointers2[i].GetEdge().Vertices[0], vertex) && !ReferenceEquals(this.EdgePointers2[i].GetEdge(), excludedEdge))
 				{
-					return this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[1].rationalPoint;
+					return this.EdgePointers2[i].GetEdge().Vertices[1].rationalPoint;
 				}
-				if (ReferenceEquals(this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[1], vertex) && !ReferenceEquals(this.EdgePointers2[i].Iq8wDfU8h0n, excludedEdge))
+				if (ReferenceEquals(this.EdgePointers2[i].GetEdge().Vertices[1], vertex) && !ReferenceEquals(this.EdgePointers2[i].GetEdge(), excludedEdge))
 				{
-					return this.EdgePointers2[i].Iq8wDfU8h0n.Vertices[0].rationalPoint;
+					return this.EdgePointers2[i].GetEdge().Vertices[0].rationalPoint;
 				}
 			}
 			// When no other edge at the vertex is found, a fixed point of (-100, -100, -100) is
@@ -659,8 +659,8 @@ namespace norvoTia.Objects.Solid
 			// first edge is also checked, closing the ring.
 			for (int num = 1; num <= this.EdgePointers2.Count; num++)
 			{
-				Point3DRat previousVector = sdMath.Vector(this.EdgePointers2[num - 1].tPWwQ3h0duk(), this.EdgePointers2[num - 1].FjxwQLTLsMS());
-				Point3DRat nextVector = sdMath.Vector(this.EdgePointers2[num % this.EdgePointers2.Count].FjxwQLTLsMS(), this.EdgePointers2[num % this.EdgePointers2.Count].tPWwQ3h0duk());
+				Point3DRat previousVector = sdMath.Vector(this.EdgePointers2[num - 1].get_FirstVertex(), this.EdgePointers2[num - 1].get_lastvertex());
+				Point3DRat nextVector = sdMath.Vector(this.EdgePointers2[num % this.EdgePointers2.Count].get_lastvertex(), this.EdgePointers2[num % this.EdgePointers2.Count].get_FirstVertex());
 				// Two neighbours are collinear when their direction vectors are equal or opposite.
 				if (previousVector.EqualVec(nextVector) || previousVector.EqualVec(nextVector.InverseVec()))
 				{
@@ -710,25 +710,25 @@ namespace norvoTia.Objects.Solid
 			// must be tested against the next one.
 			while (num < this.EdgePointers2.Count)
 			{
-				Point3DRat previousVector = sdMath.Vector(this.EdgePointers2[num - 1].tPWwQ3h0duk(), this.EdgePointers2[num - 1].FjxwQLTLsMS());
-				Point3DRat nextVector = sdMath.Vector(this.EdgePointers2[num].FjxwQLTLsMS(), this.EdgePointers2[num].tPWwQ3h0duk());
+				Point3DRat previousVector = sdMath.Vector(this.EdgePointers2[num - 1].get_FirstVertex(), this.EdgePointers2[num - 1].get_lastvertex());
+				Point3DRat nextVector = sdMath.Vector(this.EdgePointers2[num].get_lastvertex(), this.EdgePointers2[num].get_FirstVertex());
 				if (previousVector.EqualVec(nextVector) || previousVector.EqualVec(nextVector.InverseVec()))
 				{
 					sd3dEdgePointer firstPointer = this.EdgePointers2[num - 1];
 					sd3dEdgePointer secondPointer = this.EdgePointers2[num];
 					sd3dEdge newEdge = new sd3dEdge(this.EdgePointers2[num - 1].FirstVertex(), this.EdgePointers2[num].SecondVertex());
 					changed = true;
-					firstPointer.tD9wQ9UXAHi(newEdge);
-					firstPointer.E9IwQHxUKmk(firstPointer.SecondVertex());
-					firstPointer.MZtwQ2JU3oX(changedFaces, this);
+					firstPointer.NewNewOppsiteFrontFaceFrontC(newEdge);
+					firstPointer.ReplaceClosestVertex(firstPointer.SecondVertex());
+					firstPointer.buildListOfFacesExcept(changedFaces, this);
 					firstPointer.FirstVertex().RemoveEdge(firstPointer.GetEdge());
 					secondPointer.SecondVertex().RemoveEdge(secondPointer.GetEdge());
 					if (this.OwnerSolid != null)
 					{
 						this.OwnerSolid.MF4wGAUxlQO(firstPointer.SecondVertex());
 					}
-					firstPointer.eXXwQPCv3Zh();
-					secondPointer.eXXwQPCv3Zh();
+					firstPointer.updateGeometryPreserveColor();
+					secondPointer.updateGeometryPreserveColor();
 				}
 				else
 				{
@@ -738,25 +738,25 @@ namespace norvoTia.Objects.Solid
 			// The last-to-first pair is checked once after the loop, since the scan above never
 			// compares it.
 			int count = this.EdgePointers2.Count;
-			Point3DRat lastVector = sdMath.Vector(this.EdgePointers2[count - 1].tPWwQ3h0duk(), this.EdgePointers2[count - 1].FjxwQLTLsMS());
-			Point3DRat firstVector = sdMath.Vector(this.EdgePointers2[0].FjxwQLTLsMS(), this.EdgePointers2[0].tPWwQ3h0duk());
+			Point3DRat lastVector = sdMath.Vector(this.EdgePointers2[count - 1].get_FirstVertex(), this.EdgePointers2[count - 1].get_lastvertex());
+			Point3DRat firstVector = sdMath.Vector(this.EdgePointers2[0].get_lastvertex(), this.EdgePointers2[0].get_FirstVertex());
 			if (lastVector.EqualVec(firstVector) || lastVector.EqualVec(firstVector.InverseVec()))
 			{
 				sd3dEdgePointer lastPointer = this.EdgePointers2[count - 1];
 				sd3dEdgePointer firstPointer = this.EdgePointers2[0];
 				sd3dEdge newEdge = new sd3dEdge(this.EdgePointers2[count - 1].FirstVertex(), this.EdgePointers2[0].SecondVertex());
 				changed = true;
-				lastPointer.tD9wQ9UXAHi(newEdge);
-				lastPointer.E9IwQHxUKmk(lastPointer.SecondVertex());
-				lastPointer.MZtwQ2JU3oX(changedFaces, this);
+				lastPointer.NewNewOppsiteFrontFaceFrontC(newEdge);
+				lastPointer.ReplaceClosestVertex(lastPointer.SecondVertex());
+				lastPointer.buildListOfFacesExcept(changedFaces, this);
 				lastPointer.FirstVertex().RemoveEdge(lastPointer.GetEdge());
 				firstPointer.SecondVertex().RemoveEdge(firstPointer.GetEdge());
 				if (this.OwnerSolid != null)
 				{
 					this.OwnerSolid.MF4wGAUxlQO(lastPointer.SecondVertex());
 				}
-				lastPointer.eXXwQPCv3Zh();
-				firstPointer.eXXwQPCv3Zh();
+				lastPointer.updateGeometryPreserveColor();
+				firstPointer.updateGeometryPreserveColor();
 			}
 			if (changed)
 			{

@@ -159,11 +159,11 @@ namespace norvoTia.Objects.Solid
         {
             for(int g = 0; g < EdgePointers2.Count; g++)
             {
-                if(EdgePointers2[g].Iq8wDfU8h0n.Vertices[0] == vertex && EdgePointers2[g].Iq8wDfU8h0n != edge)
+                if(EdgePointers2[g].GetEdge().Vertices[0] == vertex && EdgePointers2[g].GetEdge() != edge)
                 {
                     return EdgePointers2[g].GetEdge();
                 }
-                else if(EdgePointers2[g].Iq8wDfU8h0n.Vertices[1] == vertex && EdgePointers2[g].Iq8wDfU8h0n != edge)
+                else if(EdgePointers2[g].GetEdge().Vertices[1] == vertex && EdgePointers2[g].GetEdge() != edge)
                 {
                     return EdgePointers2[g].GetEdge();
                 }
@@ -213,7 +213,7 @@ namespace norvoTia.Objects.Solid
             // face that uses it.
             for(int i = 0; i < EdgePointers2.Count; i++)
             {
-                EdgePointers2[i].GetEdge().AddFacePointer(this, EdgePointers2[i].O8ywQEQUMim());
+                EdgePointers2[i].GetEdge().AddFacePointer(this, EdgePointers2[i].get_dir());
                 EdgePointers2[i].GetEdge().jAdwxts800H();
             }
             displayFace.EdgePointers.AddRange(EdgePointers2);
@@ -257,8 +257,8 @@ namespace norvoTia.Objects.Solid
             for(int g = 0; g < face.EdgePointers2.Count; g++)
             {
                 face.EdgePointers2[g].GetEdge().jAdwxts800H();
-                sd3dEdgePointer placeholder = AddEdgePointer(face.EdgePointers2[g].GetEdge(), face.EdgePointers2[g].O8ywQEQUMim());
-                placeholder.cc3wQINSCRP(face.EdgePointers2[g]);
+                sd3dEdgePointer placeholder = AddEdgePointer(face.EdgePointers2[g].GetEdge(), face.EdgePointers2[g].get_dir());
+                placeholder.copyNewEdge(face.EdgePointers2[g]);
             }
 
             for(int g = 0; g < face.VertexList.Count; g++)
@@ -292,7 +292,7 @@ namespace norvoTia.Objects.Solid
         {
             for(int g = 0; g < EdgePointers2.Count; g++)
             {
-                EdgePointers2[g].ApkwQ683mK7(false);
+                EdgePointers2[g].set_AMBIENT_OR_MATERIAL_ENERGY(false);
             }
 
             for(int g = 0; g < VertexList.Count; g++)
@@ -349,7 +349,7 @@ namespace norvoTia.Objects.Solid
         {
             sd3dEdgePointer edge_ptr = new sd3dEdgePointer(edge, edgedir);
 
-            edge_ptr.AFHwDgkr3BZ = true;
+            edge_ptr.onFace = true;
             EdgePointers2.Add(edge_ptr);
             edge_ptr.intersect = edge.IntersectionValue;
 
@@ -362,7 +362,7 @@ namespace norvoTia.Objects.Solid
             sd3dEdgePointer edge_ptr = new sd3dEdgePointer(edge, edgedir);
             EdgePointers2.Add(edge_ptr);
             edge_ptr.intersect = edge.IntersectionValue;
-            edge_ptr.AFHwDgkr3BZ = attedge;
+            edge_ptr.onFace = attedge;
         }
 
         /// <summary>
@@ -377,7 +377,7 @@ namespace norvoTia.Objects.Solid
             EdgePointers2.Add(edge_ptr);
             edge_ptr.intersect = edge.IntersectionValue;
 
-            edge_ptr.AFHwDgkr3BZ = false;
+            edge_ptr.onFace = false;
 
             edge.AddFacePointerUnique(this, edgedir);
 
@@ -442,7 +442,7 @@ namespace norvoTia.Objects.Solid
         {
             for(int i = 0; i < EdgePointers.Count; i++)
             {
-                if(EdgePointers[i].zmswDSOugcb()[0] == EdgePointers[i].zmswDSOugcb()[1])
+                if(EdgePointers[i].VertexList[0] == EdgePointers[i].VertexList[1])
                 {
                     return true;
                 }
@@ -491,7 +491,7 @@ namespace norvoTia.Objects.Solid
                 sd3dEdge edge = pointers[g].GetEdge();
                 if(edge.Vertices[0].rationalPoint.Equal(edge.Vertices[1].rationalPoint))
                 {
-                    pointers[g].gsMwQzpYii5();
+                    pointers[g].updateGeometryPreserveColor();
                     subItem.Add(pointers[g]);
                 }
             }
@@ -580,11 +580,11 @@ namespace norvoTia.Objects.Solid
 
             sd3dEdgePointer item = new sd3dEdgePointer(edge, true);
             item.intersect = 2;
-            item.yyIwDQXYu0L = splitedge.yyIwDQXYu0L;
+            item.hf = splitedge.hf;
             EdgePointers.Add(item);
             item = new sd3dEdgePointer(edge, false);
             item.intersect = 2;
-            item.yyIwDQXYu0L = splitedge.yyIwDQXYu0L;
+            item.hf = splitedge.hf;
             EdgePointers.Add(item);
         }
 
@@ -610,13 +610,13 @@ namespace norvoTia.Objects.Solid
 
             for(int i = 0; i < pointers.Count; i++)
             {
-                sd3dVertex vertex = pointers[i].zmswDSOugcb()[0];
+                sd3dVertex vertex = pointers[i].VertexList[0];
                 if(!seen.ContainsKey(vertex))
                 {
                     vertices.Add(vertex);
                     seen.Add(vertex, true);
                 }
-                vertex = pointers[i].zmswDSOugcb()[1];
+                vertex = pointers[i].VertexList[1];
                 if(!seen.ContainsKey(vertex))
                 {
                     vertices.Add(vertex);
@@ -707,15 +707,15 @@ namespace norvoTia.Objects.Solid
                 ContourNode sdlsv2 = new ContourNode();
                 ContourNode sdlsv3 = new ContourNode();
 
-                sdlsv0.AD8wB5Ux43g = pairs[g].EdgePointers[0].FirstVertex();
-                sdlsv1.AD8wB5Ux43g = pairs[g].EdgePointers[0].SecondVertex();
-                sdlsv0.Ea7wBTmURXK = pairs[g].EdgePointers[0];
-                sdlsv1.Ea7wBTmURXK = pairs[g].EdgePointers[0];
+                sdlsv0.Vertex = pairs[g].EdgePointers[0].FirstVertex();
+                sdlsv1.Vertex = pairs[g].EdgePointers[0].SecondVertex();
+                sdlsv0.EdgePointer = pairs[g].EdgePointers[0];
+                sdlsv1.EdgePointer = pairs[g].EdgePointers[0];
 
-                sdlsv2.AD8wB5Ux43g = pairs[g].EdgePointers[1].FirstVertex();
-                sdlsv3.AD8wB5Ux43g = pairs[g].EdgePointers[1].SecondVertex();
-                sdlsv2.Ea7wBTmURXK = pairs[g].EdgePointers[1];
-                sdlsv3.Ea7wBTmURXK = pairs[g].EdgePointers[1];
+                sdlsv2.Vertex = pairs[g].EdgePointers[1].FirstVertex();
+                sdlsv3.Vertex = pairs[g].EdgePointers[1].SecondVertex();
+                sdlsv2.EdgePointer = pairs[g].EdgePointers[1];
+                sdlsv3.EdgePointer = pairs[g].EdgePointers[1];
 
                 MergeEdgePair(sdlsv0, sdlsv1, sdlsv2, sdlsv3, faces, inout);
             }
@@ -811,28 +811,28 @@ namespace norvoTia.Objects.Solid
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal void MergeEdgePair(ContourNode first, ContourNode second, ContourNode third, ContourNode fourth, List<sd3dFace> faces, ObjectListRat inout)
         {
-            if(first.Ea7wBTmURXK.GetEdge() == third.Ea7wBTmURXK.GetEdge())
+            if(first.EdgePointer.GetEdge() == third.EdgePointer.GetEdge())
             {
                 return;
             }
 
-            sd3dEdge markedEdge = fourth.Ea7wBTmURXK.GetEdge();
+            sd3dEdge markedEdge = fourth.EdgePointer.GetEdge();
             markedEdge.Marked = true;
 
-            first.Ea7wBTmURXK.FWawQFVsnWy(markedEdge);
+            first.EdgePointer.FrontalColorStatus(markedEdge);
 
-            if(first.AD8wB5Ux43g == third.AD8wB5Ux43g)
+            if(first.Vertex == third.Vertex)
             {
-                first.AD8wB5Ux43g.MergeInto(third.AD8wB5Ux43g);
-                second.AD8wB5Ux43g.MergeInto(fourth.AD8wB5Ux43g);
+                first.Vertex.MergeInto(third.Vertex);
+                second.Vertex.MergeInto(fourth.Vertex);
             }
-            else if(first.AD8wB5Ux43g == fourth.AD8wB5Ux43g)
+            else if(first.Vertex == fourth.Vertex)
             {
-                first.AD8wB5Ux43g.MergeInto(fourth.AD8wB5Ux43g);
-                second.AD8wB5Ux43g.MergeInto(third.AD8wB5Ux43g);
+                first.Vertex.MergeInto(fourth.Vertex);
+                second.Vertex.MergeInto(third.Vertex);
             }
 
-            first.Ea7wBTmURXK.eXXwQPCv3Zh();
+            first.EdgePointer.updateGeometryPreserveColor();
         }
 
         /// <summary>
@@ -848,13 +848,13 @@ namespace norvoTia.Objects.Solid
             sd3dVertex vex = null;
             for(int i = 0; i < pointers.Count; i++)
             {
-                vex = pointers[i].zmswDSOugcb()[0];
+                vex = pointers[i].VertexList[0];
                 if(!seen.ContainsKey(vex))
                 {
                     vertices.Add(vex);
                     seen.Add(vex, true);
                 }
-                vex = pointers[i].zmswDSOugcb()[1];
+                vex = pointers[i].VertexList[1];
                 if(!seen.ContainsKey(vex))
                 {
                     vertices.Add(vex);
@@ -887,14 +887,14 @@ namespace norvoTia.Objects.Solid
 		{
 			for(int g = 0; g < EdgePointers2.Count; g++)
 			{
-				if(EdgePointers2[g].zmswDSOugcb()[0].rationalPoint.Equal(p0) &&
-					EdgePointers2[g].zmswDSOugcb()[1].rationalPoint.Equal(p1))
+				if(EdgePointers2[g].VertexList[0].rationalPoint.Equal(p0) &&
+					EdgePointers2[g].VertexList[1].rationalPoint.Equal(p1))
 				{
 					return true;
 				}
 
-				if(EdgePointers2[g].zmswDSOugcb()[0].rationalPoint.Equal(p1) &&
-					EdgePointers2[g].zmswDSOugcb()[1].rationalPoint.Equal(p0))
+				if(EdgePointers2[g].VertexList[0].rationalPoint.Equal(p1) &&
+					EdgePointers2[g].VertexList[1].rationalPoint.Equal(p0))
 				{
 					return true;
 				}

@@ -103,9 +103,9 @@ namespace norvoTia.Objects.Solid
                 // face is still scanned.
                 try
                 {
-                    if (EdgePointers[i].LinkedFace != null)
+                    if (EdgePointers[i].hf != null)
                     {//look for a intersection edge that intersect edge of this face
-                        sd3dEdge sharededge = EdgePointers[i].LinkedFace.FindSharedEdge(EdgePointers[i].GetEdge());
+                        sd3dEdge sharededge = EdgePointers[i].hf.FindSharedEdge(EdgePointers[i].GetEdge());
                         if (sharededge != null)
                         {
                             sd3dEdgePointerList.Add(EdgePointers[i]);
@@ -139,8 +139,8 @@ namespace norvoTia.Objects.Solid
                 IntersectionEvents.ContourNode junction = new IntersectionEvents.ContourNode();
                 // The adjacent face is taken from the first face pointer of the shared edge, so
                 // the edge must have at least one face pointer.
-                junction.AdjacentFace = sd3dEdgeList[u].FacePointers[0].GetFace();
-                junction.TargetFace = this;
+                junction.OtherFace = sd3dEdgeList[u].FacePointers[0].GetFace();
+                junction.Face = this;
                 AddEdgeSplitPointers(junction, sd3dEdgeList[u]);
             }
         }
@@ -157,12 +157,12 @@ namespace norvoTia.Objects.Solid
             edge.Vertices[1].Intersect = true;
             sd3dEdgePointer epointer = new sd3dEdgePointer(edge, true);
             epointer.intersect = 2;
-            epointer.LinkedFace = junction.AdjacentFace;
-            junction.TargetFace.EdgePointers.Add(epointer);
+            epointer.hf = junction.OtherFace;
+            junction.Face.EdgePointers.Add(epointer);
             epointer = new sd3dEdgePointer(edge, false);
             epointer.intersect = 2;
-            epointer.LinkedFace = junction.AdjacentFace;
-            junction.TargetFace.EdgePointers.Add(epointer);
+            epointer.hf = junction.OtherFace;
+            junction.Face.EdgePointers.Add(epointer);
         }
 
 
@@ -267,9 +267,9 @@ namespace norvoTia.Objects.Solid
             Plane2.Serialize(Bw);
             for (int i = 0; i < EdgePointers2.Count; i++)
             {
-                Bw.Write(EdgePointers2[i].GetEdgeIndex());
-                Bw.Write(EdgePointers2[i].GetDirection());
-                Bw.Write(EdgePointers2[i].IsOtherFace);
+                Bw.Write(EdgePointers2[i].GetEdge().GetIndex());
+                Bw.Write(EdgePointers2[i].get_dir());
+                Bw.Write(EdgePointers2[i].onFace);
             }
             for (int i = 0; i < VertexList.Count; i++)
                 Bw.Write(VertexList[i].GetId());
@@ -394,7 +394,7 @@ namespace norvoTia.Objects.Solid
             copyobj.IsFlipped = IsFlipped;
             copyobj.Plane2.CopyFrom(Plane2);
             for (int i = 0; i < EdgePointers2.Count; i++)
-                copyobj.AddEdgePointer(copyobj.OwnerSolid.Edges[EdgePointers2[i].Edge.Index], EdgePointers2[i].Direction, EdgePointers2[i].IsOtherFace);
+                copyobj.AddEdgePointer(copyobj.OwnerSolid.Edges[EdgePointers2[i].GetEdge().Index], EdgePointers2[i].Direction, EdgePointers2[i].onFace);
             for (int i = 0; i < VertexList.Count; i++)
                 copyobj.VertexList.Add(copyobj.OwnerSolid.Vertices[VertexList[i].GetId()]);
         }
@@ -412,8 +412,8 @@ namespace norvoTia.Objects.Solid
             Bw.Write((int)EdgePointers2.Count);
             for (int i = 0; i < EdgePointers2.Count; i++)
             {
-                Bw.Write(EdgePointers2[i].GetEdgeIndex());
-                Bw.Write(EdgePointers2[i].GetDirection());
+                Bw.Write(EdgePointers2[i].GetEdge().GetIndex());
+                Bw.Write(EdgePointers2[i].get_dir());
             }
         }
 
@@ -444,7 +444,7 @@ namespace norvoTia.Objects.Solid
         internal void CopyBoundaryTo(sd3dFace copyobj)
         {
             for (int i = 0; i < EdgePointers2.Count; i++)
-                copyobj.AddEdgePointer(copyobj.OwnerSolid.Edges[EdgePointers2[i].GetEdgeIndex()], EdgePointers2[i].GetDirection(), false);
+                copyobj.AddEdgePointer(copyobj.OwnerSolid.Edges[EdgePointers2[i].GetEdge().GetIndex()], EdgePointers2[i].get_dir(), false);
             for (int i = 0; i < EdgePointers2.Count; i++)
                 copyobj.AddVertexUnique(copyobj.EdgePointers2[i].FirstVertex());
         }
@@ -504,7 +504,7 @@ namespace norvoTia.Objects.Solid
                 return false;
             for (int i = 0; i < EdgePointers2.Count; i++)
             {
-                if (!v.EdgePointers2[i].IsEquivalentTo(EdgePointers2[i]))
+                if (!v.EdgePointers2[i].isLikeTwin(EdgePointers2[i]))
                     return false;
             }
             for (int i = 0; i < VertexList.Count; i++)
@@ -705,8 +705,8 @@ namespace norvoTia.Objects.Solid
             Bw.Write((int)EdgePointers.Count);
             for (int i = 0; i < EdgePointers.Count; i++)
             {
-                Bw.Write(EdgePointers[i].GetEdgeIndex());
-                Bw.Write(EdgePointers[i].GetDirection());
+                Bw.Write(EdgePointers[i].GetEdge().GetIndex());
+                Bw.Write(EdgePointers[i].get_dir());
             }
         }
 
@@ -739,7 +739,7 @@ namespace norvoTia.Objects.Solid
             sd3dEdgePointer epointer = new sd3dEdgePointer(edge, dir);
             EdgePointers.Add(epointer);
             epointer.intersect = edge.IntersectionValue;
-            epointer.IsOtherFace = otherface;
+            epointer.onFace = otherface;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -799,7 +799,7 @@ namespace norvoTia.Objects.Solid
         internal void CopyTo(DisplayFaceCsRat copyobj)
         {
             for (int i = 0; i < EdgePointers.Count; i++)
-                copyobj.AddEdgePointer(copyobj.OwnerSolid.Edges[EdgePointers[i].Edge.Index], EdgePointers[i].Direction, EdgePointers[i].IsOtherFace);
+                copyobj.AddEdgePointer(copyobj.OwnerSolid.Edges[EdgePointers[i].GetEdge().Index], EdgePointers[i].Direction, EdgePointers[i].onFace);
             for (int i = 0; i < VertexList.Count; i++)
                 copyobj.VertexList.Add(copyobj.OwnerSolid.Vertices[VertexList[i].GetId()]);
         }

@@ -427,24 +427,24 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
             System.Collections.Hashtable mtbl= new System.Collections.Hashtable();
             for(int i= 0; i < a.EdgePointers2.Count; i++)
             {
-                if(mtbl.Contains(a.EdgePointers2[i].GetVertices()[0]))
+                if(mtbl.Contains(a.EdgePointers2[i].VertexList[0]))
                 {
-                    d= (double)mtbl[a.EdgePointers2[i].GetVertices()[0]];
+                    d= (double)mtbl[a.EdgePointers2[i].VertexList[0]];
                 }
                 else
                 {
-                    d= fa.DisFromPlane(a.EdgePointers2[i].GetVertices()[0].ToPoint3D());
-                    mtbl.Add(a.EdgePointers2[i].GetVertices()[0],d);
+                    d= fa.DisFromPlane(a.EdgePointers2[i].VertexList[0].ToPoint3D());
+                    mtbl.Add(a.EdgePointers2[i].VertexList[0],d);
                 }
                 double e;
-                if(mtbl.Contains(a.EdgePointers2[i].GetVertices()[1]))
+                if(mtbl.Contains(a.EdgePointers2[i].VertexList[1]))
                 {
-                    e= (double)mtbl[a.EdgePointers2[i].GetVertices()[1]];
+                    e= (double)mtbl[a.EdgePointers2[i].VertexList[1]];
                 }
                 else
                 {
-                    e= fa.DisFromPlane(a.EdgePointers2[i].GetVertices()[1].ToPoint3D());
-                    mtbl.Add(a.EdgePointers2[i].GetVertices()[1],e);
+                    e= fa.DisFromPlane(a.EdgePointers2[i].VertexList[1].ToPoint3D());
+                    mtbl.Add(a.EdgePointers2[i].VertexList[1],e);
                 }
                 if(d * e < 0 || System.Math.Abs(d) < t || System.Math.Abs(e) < t)
                 {
@@ -480,27 +480,27 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
             System.Collections.Hashtable mtbl= new System.Collections.Hashtable();
             for(int i= 0; i < a.EdgePointers2.Count; i++)
             {
-                if(mtbl.Contains(a.EdgePointers2[i].GetVertices()[0]))
+                if(mtbl.Contains(a.EdgePointers2[i].VertexList[0]))
                 {
-                    d= (Mathematics.RationalNumbers.Rational)mtbl[a.EdgePointers2[i].GetVertices()[0]];
+                    d= (Mathematics.RationalNumbers.Rational)mtbl[a.EdgePointers2[i].VertexList[0]];
                 }
                 else
                 {
                     // The plane is not normalized, so this value is only a scaled distance. Its
                     // sign is reliable for the test below, but its size is not a true distance.
-                    d= fa.PointDistanceFromNonnormalizePlane(a.EdgePointers2[i].GetVertices()[0].rationalPoint);
+                    d= fa.PointDistanceFromNonnormalizePlane(a.EdgePointers2[i].VertexList[0].rationalPoint);
 
-                    mtbl.Add(a.EdgePointers2[i].GetVertices()[0],d);
+                    mtbl.Add(a.EdgePointers2[i].VertexList[0],d);
                 }
-                if(mtbl.Contains(a.EdgePointers2[i].GetVertices()[1]))
+                if(mtbl.Contains(a.EdgePointers2[i].VertexList[1]))
                 {
-                    e= (Mathematics.RationalNumbers.Rational)mtbl[a.EdgePointers2[i].GetVertices()[1]];
+                    e= (Mathematics.RationalNumbers.Rational)mtbl[a.EdgePointers2[i].VertexList[1]];
                 }
                 else
                 {
-                    e= fa.PointDistanceFromNonnormalizePlane(a.EdgePointers2[i].GetVertices()[1].rationalPoint);
+                    e= fa.PointDistanceFromNonnormalizePlane(a.EdgePointers2[i].VertexList[1].rationalPoint);
 
-                    mtbl.Add(a.EdgePointers2[i].GetVertices()[1],e);
+                    mtbl.Add(a.EdgePointers2[i].VertexList[1],e);
                 }
                 if(d * e < (Mathematics.RationalNumbers.Rational)0)
                 {
@@ -532,7 +532,7 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
             }
             for(j= 0; j < EdgePointers2.Count; j++)
             {
-                EdgePointers2[j].Clear();
+                EdgePointers2[j].ReleaseReferences();
             }
             DisplayFaceList.Clear();
             HoleList.Clear();
@@ -544,7 +544,7 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
             {
                 for(j= 0; j < EdgePointers.Count; j++)
                 {
-                    EdgePointers[j].Clear();
+                    EdgePointers[j].ReleaseReferences();
                 }
                 EdgePointers.Clear();
             }
@@ -834,13 +834,13 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
                 double maxAngle;
 
                 norvoTia.sdGeometry.Point3DRat vp0w, vp1w;
-                vp0w= a.FirstPoint();
-                vp1w= a.SecondPoint();
+                vp0w= a.GetFirstVertex();
+                vp1w= a.GetSecondVertex();
                 // Heading of the incoming edge, from its first point to its second.
                 double vangl= GetAngleRat(vp0w,vp1w,csTransform);
 
-                vp0w= candidate[0].FirstPoint();
-                vp1w= candidate[0].SecondPoint();
+                vp0w= candidate[0].GetFirstVertex();
+                vp1w= candidate[0].GetSecondVertex();
                 // Each candidate is measured the other way round, from its second point back to
                 // its first. This is the direction pointing back from the shared vertex, so its
                 // difference from the incoming heading gives the turn at that vertex.
@@ -858,8 +858,8 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
                 //Find the maximum angle.
                 for(int i= 1; i < candidate.Count; i++)
                 {
-                    vp0w= candidate[i].FirstPoint();
-                    vp1w= candidate[i].SecondPoint();
+                    vp0w= candidate[i].GetFirstVertex();
+                    vp1w= candidate[i].GetSecondVertex();
                     tangl= GetAngleRat(vp1w,vp0w,csTransform);
                     if(tangl < vangl)
                         tangl= tangl + 360;

@@ -662,7 +662,7 @@ namespace norvoTia.Objects.Solid
                 {
                     // The fillet is extruded for the length of the edge, along the inverted normal
                     // of the face, starting at the first vertex.
-                    sd3dSolid rt = this.CreateFillet(cvertex.rationalPoint.To3D, EdgePointe1.GetDirection().To3D, EdgePointe2.GetDirection().InverseVec().To3D, cvertex.FaceList[fIdx].GetNormal().InverseVec().To3D, (double)Edges[edge].GetEndpointDistance(), radius);
+                    sd3dSolid rt = this.CreateFillet(cvertex.rationalPoint.To3D, EdgePointe1.first_side_direction().To3D, EdgePointe2.first_side_direction().InverseVec().To3D, cvertex.FaceList[fIdx].GetNormal().InverseVec().To3D, (double)Edges[edge].GetEndpointDistance(), radius);
                     if (rt != null)
                         return rt;
                     break;
@@ -689,7 +689,7 @@ namespace norvoTia.Objects.Solid
 
             // Unions this solid with every fillet body built from the chosen edges. When the union
             // returns null, the solid is left untouched.
-            sd3dSolid solid0 = BooleanOperations.Union(this, solids, true, false, null, false);
+            sd3dSolid solid0 = document.ExecuteBoolean(this, solids, BooleanOperations.BooleanOperation2.Union, true, false, null, false);
             if (solid0 != null)
             {
                 // Releases the old faces, edges, vertices and triangles first, so that the union

@@ -55,14 +55,14 @@ namespace norvoTia.Objects.Solid
                     {
                         // The cutter is sized by the edge's endpoint distance, so it spans the
                         // whole edge.
-                        var sd3dsolid = CreateFillet(Vertex.rationalPoint.To3D, edge1.n2XwQhPA9R2().To3D, edge2.n2XwQhPA9R2().InverseVec().To3D, Vertex.FaceList[i].LUYws75tBn5().InverseVec().To3D, (double)this.Edges[edgeIndex].GetEndpointDistance(), radius);
+                        var sd3dsolid = CreateFillet(Vertex.rationalPoint.To3D, edge1.first_side_direction().To3D, edge2.first_side_direction().InverseVec().To3D, Vertex.FaceList[i].LUYws75tBn5().InverseVec().To3D, (double)this.Edges[edgeIndex].GetEndpointDistance(), radius);
                         if (sd3dsolid == null)
                         {
                             // Only the first face that matches is tried. A failed cutter or a
                             // failed subtraction leaves this solid unchanged.
                             break;
                         }
-                        var Solid2 = BooleanOperations.fJSwLbUiU9P(this, sd3dsolid, true, false, null); 
+                        var Solid2 = document.ApplyBooleanOperation(this, sd3dsolid, BooleanOperations.BooleanOperation2.Subtract, true, false, null, false); 
                         if (Solid2 == null)
                         {
                             break;
@@ -547,7 +547,7 @@ namespace norvoTia.Objects.Solid
             // vertices and edge pointers. This must happen before the triangles are rebuilt.
             for (j = 0; j < this.Faces.Count; j++)
             {
-                this.Faces[j].GetNormal();
+                this.Faces[j].UpdateNormal();
                 this.Faces[j].OwnerSolid = this;
                 DisplayFaceCsRat displayFaceCsRat = new DisplayFaceCsRat();
                 this.Faces[j].DisplayFaceList.Add(displayFaceCsRat);

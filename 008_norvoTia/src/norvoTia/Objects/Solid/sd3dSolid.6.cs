@@ -377,7 +377,7 @@ namespace norvoTia.Objects.Solid
             {
                 if (sweep == 360)
                 {
-                    Faces[idx].GetNormal();
+                    Faces[idx].UpdateNormal();
 
                 }
                 else
@@ -386,7 +386,7 @@ namespace norvoTia.Objects.Solid
                     // Recomputing them here would overwrite those normals.
                     if (idx < Faces.Count - 2)
                     {
-                        Faces[idx].GetNormal();
+                        Faces[idx].UpdateNormal();
 
                     }
                 }
@@ -567,7 +567,7 @@ namespace norvoTia.Objects.Solid
             // far. Each side face below computes its own normal as it is added.
             for (int faceIndex = 0; faceIndex < Faces.Count; faceIndex++)
             {
-                Faces[faceIndex].GetNormal();
+                Faces[faceIndex].UpdateNormal();
             }
             for (int level = 0; level < points.Count - 3; level++)
             {
@@ -597,7 +597,7 @@ namespace norvoTia.Objects.Solid
                         firstFace.AddEdge(Edges[(divisions) * (points.Count - 1) + (divisions) * level + idx], false);
 
                         Faces.Add(firstFace);
-                        firstFace.GetNormal();
+                        firstFace.UpdateNormal();
 
                     }
                     else
@@ -614,7 +614,7 @@ namespace norvoTia.Objects.Solid
                         firstFace.AddEdge(edge, false);
 
                         Faces.Add(firstFace);
-                        firstFace.GetNormal();
+                        firstFace.UpdateNormal();
                         sd3dFace secondFace = new sd3dFace();
                         secondFace.AddVertex(quad[0]);
                         secondFace.AddVertex(quad[2]);
@@ -624,7 +624,7 @@ namespace norvoTia.Objects.Solid
                         secondFace.AddEdge(Edges[(idx + 1) % divisions * (points.Count - 1) + level + 1], false);
                         secondFace.AddEdge(Edges[(divisions) * (points.Count - 1) + (divisions) * level + idx], false);
                         Faces.Add(secondFace);
-                        secondFace.GetNormal();
+                        secondFace.UpdateNormal();
                     }
                 }
             }
@@ -791,7 +791,7 @@ namespace norvoTia.Objects.Solid
             }
             for (int faceIndex = 0; faceIndex < Faces.Count; faceIndex++)
             {
-                Faces[faceIndex].GetNormal();
+                Faces[faceIndex].UpdateNormal();
                 Faces[faceIndex].OwnerSolid = this;
 
                 // ここからDisplayFaceを生成する

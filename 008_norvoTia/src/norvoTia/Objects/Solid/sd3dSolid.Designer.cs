@@ -122,7 +122,7 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
       vaA.EdgePointers.AddRange(Faces[1].EdgePointers2);
       for (int i17 = 2; i17 <= va.Count + 1; i17++)
       {
-         Faces[i17].GetNormal(); Faces[i17].OwnerSolid = this;
+         Faces[i17].UpdateNormal(); Faces[i17].OwnerSolid = this;
          vaA = new DisplayFaceCsRat(); Faces[i17].DisplayFaceList.Add(vaA);
          vaB = Faces[i17].VertexList.Count;
          for (int i18 = 0; i18 <= vaB - 1; i18++)
@@ -233,7 +233,7 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
       vaD.EdgePointers.AddRange(Faces[1].EdgePointers2);
       for (int i24 = 2; i24 <= va16 - 1; i24++)
       {
-         Faces[i24].GetNormal(); Faces[i24].OwnerSolid = this;
+         Faces[i24].UpdateNormal(); Faces[i24].OwnerSolid = this;
          vaD = new DisplayFaceCsRat(); Faces[i24].DisplayFaceList.Add(vaD);
          vaE = Faces[i24].VertexList.Count;
          for (int i25 = 0; i25 <= vaE - 1; i25++)
@@ -350,7 +350,7 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
       va9.EdgePointers.AddRange(Faces[1].EdgePointers2);
       for (int i18 = 2; i18 <= va.Count + 1; i18++)
       {
-         Faces[i18].GetNormal(); Faces[i18].OwnerSolid = this;
+         Faces[i18].UpdateNormal(); Faces[i18].OwnerSolid = this;
          va9 = new DisplayFaceCsRat(); Faces[i18].DisplayFaceList.Add(va9);
          va10 = Faces[i18].VertexList.Count;
          for (int i17 = 0; i17 <= va10 - 1; i17++)

@@ -393,7 +393,7 @@ namespace norvoTia.Objects.Solid
 					face.AddEdge(edgeSets[i * 2 + 1 % ringCount].Edges[0], bRight: true);
 					edgeSets[i * 2 + 1 % ringCount].Edges[0].Flagged = true;
 				}
-				face.GetNormal();
+				face.UpdateNormal();
 				face = new sd3dFace();
 				Faces.Add(face);
 				for (int i = ringCount - 1; i >= 0; i--)
@@ -405,7 +405,7 @@ namespace norvoTia.Objects.Solid
 					face.AddEdge(edgeSets[i * 2 + 1 % ringCount].Edges[count - 1], bRight: false);
 					edgeSets[i * 2 + 1 % ringCount].Edges[count - 1].Flagged = true;
 				}
-				face.GetNormal();
+				face.UpdateNormal();
 			}
 		}
 

@@ -52,8 +52,8 @@ namespace norvoTia.Objects.Solid
                 solid.Edges.Add(secondEdge);
                 solid.Vertices.Add(node.Vertex);
             }
-            node.EdgePointer.AddSplitEdge(firstEdge);
-            node.EdgePointer.AddSplitEdge(secondEdge);
+            node.EdgePointer.FrontalColorStatus(firstEdge);
+            node.EdgePointer.FrontalColorStatus(secondEdge);
             // At most one half is marked on the face; the first half wins when both carry
             // intersect == 1.
             if (firstEdge.intersect == 1)
@@ -67,7 +67,7 @@ namespace norvoTia.Objects.Solid
             // After RefreshEdges, GetEdge returns a different edge than before, so the
             // ReplaceEndpoint below and the degenerate branch read that edge, not the one just
             // split.
-            node.EdgePointer.RefreshEdges();
+            node.EdgePointer.updateGeometryPreserveColor();
             node.EdgePointer.GetEdge().ReplaceEndpoint(node.Vertex);
             // Only for degenerate pairs with Kind 1: nodes on the same edge pointer that still
             // point at the replaced end vertex are moved onto the split vertex and given its
@@ -91,13 +91,13 @@ namespace norvoTia.Objects.Solid
                 }
                 //The next step is to adjust the sort results of other segments.
                 sd3dEdgePointer edgePointer = node.EdgePointer;
-                for (int i = 0; i < node.NodeCount; i++)
+                for (int i = 0; i < node.LinkCount; i++)
                 {
-                    if (edgePointer == node.Nodes[i].EdgePointer && node.Nodes[i].Vertex == replacedVertex)
+                    if (edgePointer == node.Links[i].EdgePointer && node.Links[i].Vertex == replacedVertex)
                     {
-                        node.Nodes[i].Vertex = node.Vertex;
+                        node.Links[i].Vertex = node.Vertex;
 
-                        node.Nodes[i].Parameter = splitParameter;
+                        node.Links[i].Parameter = splitParameter;
                     }
                 }
             }

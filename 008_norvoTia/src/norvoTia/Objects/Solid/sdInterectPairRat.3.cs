@@ -117,210 +117,210 @@ namespace norvoTia.Objects.Solid
                         }
                         // These flags are cleared for every pair so that a value copied for an
                         // earlier pair cannot decide this one.
-                        pairB.N2twBMRT5fN = -1;
-                        objD.N2twBMRT5fN = -1;
+                        pairB.Kind = -1;
+                        objD.Kind = -1;
                         // When both stretches start at exactly the same rational point, the flags
                         // and not the order value decide which node becomes the start (pairB) and
                         // which becomes its partner (objE).
-                        if (objs1[this.EdgeIndexA].AD8wB5Ux43g.rationalPoint.Equal(objs2[this.EdgeIndexB2].AD8wB5Ux43g.rationalPoint))
+                        if (objs1[this.EdgeIndexA].Vertex.rationalPoint.Equal(objs2[this.EdgeIndexB2].Vertex.rationalPoint))
                         {
-                            if ((objs1[this.EdgeIndexA].N2twBMRT5fN == 1) && (objs2[this.EdgeIndexB2].N2twBMRT5fN == 0))
+                            if ((objs1[this.EdgeIndexA].Kind == 1) && (objs2[this.EdgeIndexB2].Kind == 0))
                             {
-                                pairB.igswBi4YAWX(objs1[this.EdgeIndexA]);
-                                pairB.U8twBFrEApr = objs1;
-                                pairB.bGJwBqxptFD = count;
-                                objE.igswBi4YAWX(objs2[this.EdgeIndexB2]);
-                                objE.U8twBFrEApr = objs2;
-                                objE.bGJwBqxptFD = num7;
-                                objE.AD8wB5Ux43g = pairB.AD8wB5Ux43g;
+                                pairB.CopyFrom(objs1[this.EdgeIndexA]);
+                                pairB.Links = objs1;
+                                pairB.LinkCount = count;
+                                objE.CopyFrom(objs2[this.EdgeIndexB2]);
+                                objE.Links = objs2;
+                                objE.LinkCount = num7;
+                                objE.Vertex = pairB.Vertex;
                             }
-                            else if ((objs1[this.EdgeIndexA].N2twBMRT5fN == 0) && (objs2[this.EdgeIndexB2].N2twBMRT5fN == 1))
+                            else if ((objs1[this.EdgeIndexA].Kind == 0) && (objs2[this.EdgeIndexB2].Kind == 1))
                             {
-                                objE.igswBi4YAWX(objs1[this.EdgeIndexA]);
-                                objE.U8twBFrEApr = objs1;
-                                objE.bGJwBqxptFD = count;
-                                pairB.igswBi4YAWX(objs2[this.EdgeIndexB2]);
-                                pairB.U8twBFrEApr = objs2;
-                                pairB.bGJwBqxptFD = num7;
-                                objE.AD8wB5Ux43g = pairB.AD8wB5Ux43g;
+                                objE.CopyFrom(objs1[this.EdgeIndexA]);
+                                objE.Links = objs1;
+                                objE.LinkCount = count;
+                                pairB.CopyFrom(objs2[this.EdgeIndexB2]);
+                                pairB.Links = objs2;
+                                pairB.LinkCount = num7;
+                                objE.Vertex = pairB.Vertex;
                             }
-                            else if ((objs1[this.EdgeIndexA].N2twBMRT5fN == 0) && (objs2[this.EdgeIndexB2].N2twBMRT5fN == 0))
+                            else if ((objs1[this.EdgeIndexA].Kind == 0) && (objs2[this.EdgeIndexB2].Kind == 0))
                             {
-                                if (objs1[this.EdgeIndexA].QeCwBypoucS == 1)
+                                if (objs1[this.EdgeIndexA].State == 1)
                                 {
-                                    pairB.igswBi4YAWX(objs1[this.EdgeIndexA]);
-                                    pairB.U8twBFrEApr = objs1;
-                                    pairB.bGJwBqxptFD = count;
-                                    objE.igswBi4YAWX(objs2[this.EdgeIndexB2]);
-                                    objE.U8twBFrEApr = objs2;
-                                    objE.bGJwBqxptFD = num7;
+                                    pairB.CopyFrom(objs1[this.EdgeIndexA]);
+                                    pairB.Links = objs1;
+                                    pairB.LinkCount = count;
+                                    objE.CopyFrom(objs2[this.EdgeIndexB2]);
+                                    objE.Links = objs2;
+                                    objE.LinkCount = num7;
                                 }
-                                else if (objs2[this.EdgeIndexB2].QeCwBypoucS == 1)
+                                else if (objs2[this.EdgeIndexB2].State == 1)
                                 {
-                                    objE.igswBi4YAWX(objs1[this.EdgeIndexA]);
-                                    objE.U8twBFrEApr = objs1;
-                                    objE.bGJwBqxptFD = count;
-                                    pairB.igswBi4YAWX(objs2[this.EdgeIndexB2]);
-                                    pairB.U8twBFrEApr = objs2;
-                                    pairB.bGJwBqxptFD = num7;
+                                    objE.CopyFrom(objs1[this.EdgeIndexA]);
+                                    objE.Links = objs1;
+                                    objE.LinkCount = count;
+                                    pairB.CopyFrom(objs2[this.EdgeIndexB2]);
+                                    pairB.Links = objs2;
+                                    pairB.LinkCount = num7;
                                 }
                                 else
                                 {
-                                    pairB.igswBi4YAWX(objs1[this.EdgeIndexA]);
-                                    pairB.U8twBFrEApr = objs1;
-                                    pairB.bGJwBqxptFD = count;
-                                    objE.igswBi4YAWX(objs2[this.EdgeIndexB2]);
-                                    objE.U8twBFrEApr = objs2;
-                                    objE.bGJwBqxptFD = num7;
+                                    pairB.CopyFrom(objs1[this.EdgeIndexA]);
+                                    pairB.Links = objs1;
+                                    pairB.LinkCount = count;
+                                    objE.CopyFrom(objs2[this.EdgeIndexB2]);
+                                    objE.Links = objs2;
+                                    objE.LinkCount = num7;
                                 }
                                 // A QeCwBypoucS value of 1 on the chosen start node is raised to 2
                                 // so that later steps can tell a shared start apart.
-                                if (pairB.QeCwBypoucS == 1)
+                                if (pairB.State == 1)
                                 {
-                                    pairB.QeCwBypoucS = 2;
+                                    pairB.State = 2;
                                 }
                                 // This makes both nodes refer to one AD8wB5Ux43g instead of two
                                 // equal copies. The direction depends on xsjwB8bqKep of the
                                 // partner.
-                                if (objE.xsjwB8bqKep)
+                                if (objE.VertexFlag)
                                 {
-                                    pairB.AD8wB5Ux43g = objE.AD8wB5Ux43g;
+                                    pairB.Vertex = objE.Vertex;
                                 }
                                 else
                                 {
-                                    objE.AD8wB5Ux43g = pairB.AD8wB5Ux43g;
+                                    objE.Vertex = pairB.Vertex;
                                 }
                             }
-                            else if ((objs1[this.EdgeIndexA].N2twBMRT5fN == 1) && (objs2[this.EdgeIndexB2].N2twBMRT5fN == 1))
+                            else if ((objs1[this.EdgeIndexA].Kind == 1) && (objs2[this.EdgeIndexB2].Kind == 1))
                             {
-                                pairB.igswBi4YAWX(objs1[this.EdgeIndexA]);
-                                pairB.U8twBFrEApr = objs1;
-                                pairB.bGJwBqxptFD = count;
-                                objE.igswBi4YAWX(objs2[this.EdgeIndexB2]);
-                                objE.U8twBFrEApr = objs2;
-                                objE.bGJwBqxptFD = num7;
+                                pairB.CopyFrom(objs1[this.EdgeIndexA]);
+                                pairB.Links = objs1;
+                                pairB.LinkCount = count;
+                                objE.CopyFrom(objs2[this.EdgeIndexB2]);
+                                objE.Links = objs2;
+                                objE.LinkCount = num7;
                             }
                         }
-                        else if (objs1[this.EdgeIndexA].hgdwBHtn1U6 > objs2[this.EdgeIndexB2].hgdwBHtn1U6)
+                        else if (objs1[this.EdgeIndexA].Parameter > objs2[this.EdgeIndexB2].Parameter)
                         {
-                            pairB.igswBi4YAWX(objs1[this.EdgeIndexA]);
-                            pairB.U8twBFrEApr = objs1;
-                            pairB.bGJwBqxptFD = count;
-                            objE.igswBi4YAWX(objs2[this.EdgeIndexB2]);
-                            objE.U8twBFrEApr = objs2;
-                            objE.bGJwBqxptFD = num7;
+                            pairB.CopyFrom(objs1[this.EdgeIndexA]);
+                            pairB.Links = objs1;
+                            pairB.LinkCount = count;
+                            objE.CopyFrom(objs2[this.EdgeIndexB2]);
+                            objE.Links = objs2;
+                            objE.LinkCount = num7;
                         }
-                        else if (objs1[this.EdgeIndexA].hgdwBHtn1U6 < objs2[this.EdgeIndexB2].hgdwBHtn1U6)
+                        else if (objs1[this.EdgeIndexA].Parameter < objs2[this.EdgeIndexB2].Parameter)
                         {
-                            pairB.igswBi4YAWX(objs2[this.EdgeIndexB2]);
-                            pairB.U8twBFrEApr = objs2;
-                            pairB.bGJwBqxptFD = num7;
-                            objE.igswBi4YAWX(objs1[this.EdgeIndexA]);
-                            objE.U8twBFrEApr = objs1;
-                            objE.bGJwBqxptFD = count;
+                            pairB.CopyFrom(objs2[this.EdgeIndexB2]);
+                            pairB.Links = objs2;
+                            pairB.LinkCount = num7;
+                            objE.CopyFrom(objs1[this.EdgeIndexA]);
+                            objE.Links = objs1;
+                            objE.LinkCount = count;
                         }
                         // The end side mirrors the start side. Equal end points are resolved by
                         // the flags, and otherwise the earlier end is kept.
-                        if (objs1[this.EdgeIndexA + 1].AD8wB5Ux43g.rationalPoint.Equal(objs2[this.EdgeIndexB2 + 1].AD8wB5Ux43g.rationalPoint))
+                        if (objs1[this.EdgeIndexA + 1].Vertex.rationalPoint.Equal(objs2[this.EdgeIndexB2 + 1].Vertex.rationalPoint))
                         {
-                            if ((objs1[this.EdgeIndexA + 1].N2twBMRT5fN == 1) && (objs2[this.EdgeIndexB2 + 1].N2twBMRT5fN == 0))
+                            if ((objs1[this.EdgeIndexA + 1].Kind == 1) && (objs2[this.EdgeIndexB2 + 1].Kind == 0))
                             {
-                                objD.igswBi4YAWX(objs1[this.EdgeIndexA + 1]);
-                                objD.U8twBFrEApr = objs1;
-                                objD.bGJwBqxptFD = count;
-                                objF.igswBi4YAWX(objs2[this.EdgeIndexB2 + 1]);
-                                objF.U8twBFrEApr = objs2;
-                                objF.bGJwBqxptFD = num7;
-                                objF.AD8wB5Ux43g = objD.AD8wB5Ux43g;
+                                objD.CopyFrom(objs1[this.EdgeIndexA + 1]);
+                                objD.Links = objs1;
+                                objD.LinkCount = count;
+                                objF.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
+                                objF.Links = objs2;
+                                objF.LinkCount = num7;
+                                objF.Vertex = objD.Vertex;
                             }
-                            else if ((objs1[this.EdgeIndexA + 1].N2twBMRT5fN == 0) && (objs2[this.EdgeIndexB2 + 1].N2twBMRT5fN == 1))
+                            else if ((objs1[this.EdgeIndexA + 1].Kind == 0) && (objs2[this.EdgeIndexB2 + 1].Kind == 1))
                             {
-                                objF.igswBi4YAWX(objs1[this.EdgeIndexA + 1]);
-                                objF.U8twBFrEApr = objs1;
-                                objF.bGJwBqxptFD = count;
-                                objD.igswBi4YAWX(objs2[this.EdgeIndexB2 + 1]);
-                                objD.U8twBFrEApr = objs2;
-                                objD.bGJwBqxptFD = num7;
-                                objF.AD8wB5Ux43g = objD.AD8wB5Ux43g;
+                                objF.CopyFrom(objs1[this.EdgeIndexA + 1]);
+                                objF.Links = objs1;
+                                objF.LinkCount = count;
+                                objD.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
+                                objD.Links = objs2;
+                                objD.LinkCount = num7;
+                                objF.Vertex = objD.Vertex;
                             }
-                            else if ((objs1[this.EdgeIndexA + 1].N2twBMRT5fN == 0) && (objs2[this.EdgeIndexB2 + 1].N2twBMRT5fN == 0))
+                            else if ((objs1[this.EdgeIndexA + 1].Kind == 0) && (objs2[this.EdgeIndexB2 + 1].Kind == 0))
                             {
-                                if (objs1[this.EdgeIndexA + 1].QeCwBypoucS == 1)
+                                if (objs1[this.EdgeIndexA + 1].State == 1)
                                 {
-                                    objD.igswBi4YAWX(objs1[this.EdgeIndexA + 1]);
-                                    objD.U8twBFrEApr = objs1;
-                                    objD.bGJwBqxptFD = count;
-                                    objF.igswBi4YAWX(objs2[this.EdgeIndexB2 + 1]);
-                                    objF.U8twBFrEApr = objs2;
-                                    objF.bGJwBqxptFD = num7;
+                                    objD.CopyFrom(objs1[this.EdgeIndexA + 1]);
+                                    objD.Links = objs1;
+                                    objD.LinkCount = count;
+                                    objF.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
+                                    objF.Links = objs2;
+                                    objF.LinkCount = num7;
                                 }
-                                else if (objs2[this.EdgeIndexB2 + 1].QeCwBypoucS == 1)
+                                else if (objs2[this.EdgeIndexB2 + 1].State == 1)
                                 {
-                                    objF.igswBi4YAWX(objs1[this.EdgeIndexA + 1]);
-                                    objF.U8twBFrEApr = objs1;
-                                    objF.bGJwBqxptFD = count;
-                                    objD.igswBi4YAWX(objs2[this.EdgeIndexB2 + 1]);
-                                    objD.U8twBFrEApr = objs2;
-                                    objD.bGJwBqxptFD = num7;
+                                    objF.CopyFrom(objs1[this.EdgeIndexA + 1]);
+                                    objF.Links = objs1;
+                                    objF.LinkCount = count;
+                                    objD.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
+                                    objD.Links = objs2;
+                                    objD.LinkCount = num7;
                                 }
                                 else
                                 {
-                                    objD.igswBi4YAWX(objs1[this.EdgeIndexA + 1]);
-                                    objD.U8twBFrEApr = objs1;
-                                    objD.bGJwBqxptFD = count;
-                                    objF.igswBi4YAWX(objs2[this.EdgeIndexB2 + 1]);
-                                    objF.U8twBFrEApr = objs2;
-                                    objF.bGJwBqxptFD = num7;
+                                    objD.CopyFrom(objs1[this.EdgeIndexA + 1]);
+                                    objD.Links = objs1;
+                                    objD.LinkCount = count;
+                                    objF.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
+                                    objF.Links = objs2;
+                                    objF.LinkCount = num7;
                                 }
-                                if (objD.QeCwBypoucS == 1)
+                                if (objD.State == 1)
                                 {
-                                    objD.QeCwBypoucS = 2;
+                                    objD.State = 2;
                                 }
-                                if (objF.xsjwB8bqKep)
+                                if (objF.VertexFlag)
                                 {
-                                    objD.AD8wB5Ux43g = objF.AD8wB5Ux43g;
+                                    objD.Vertex = objF.Vertex;
                                 }
                                 else
                                 {
-                                    objF.AD8wB5Ux43g = objD.AD8wB5Ux43g;
+                                    objF.Vertex = objD.Vertex;
                                 }
                             }
-                            else if ((objs1[this.EdgeIndexA + 1].N2twBMRT5fN == 1) && (objs2[this.EdgeIndexB2 + 1].N2twBMRT5fN == 1))
+                            else if ((objs1[this.EdgeIndexA + 1].Kind == 1) && (objs2[this.EdgeIndexB2 + 1].Kind == 1))
                             {
-                                objD.igswBi4YAWX(objs1[this.EdgeIndexA + 1]);
-                                objD.U8twBFrEApr = objs1;
-                                objD.bGJwBqxptFD = count;
-                                objF.igswBi4YAWX(objs2[this.EdgeIndexB2 + 1]);
-                                objF.U8twBFrEApr = objs2;
-                                objF.bGJwBqxptFD = num7;
+                                objD.CopyFrom(objs1[this.EdgeIndexA + 1]);
+                                objD.Links = objs1;
+                                objD.LinkCount = count;
+                                objF.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
+                                objF.Links = objs2;
+                                objF.LinkCount = num7;
                             }
                         }
-                        else if (objs1[this.EdgeIndexA + 1].hgdwBHtn1U6 < objs2[this.EdgeIndexB2 + 1].hgdwBHtn1U6)
+                        else if (objs1[this.EdgeIndexA + 1].Parameter < objs2[this.EdgeIndexB2 + 1].Parameter)
                         {
-                            objD.igswBi4YAWX(objs1[this.EdgeIndexA + 1]);
-                            objD.U8twBFrEApr = objs1;
-                            objD.bGJwBqxptFD = count;
-                            objF.igswBi4YAWX(objs2[this.EdgeIndexB2 + 1]);
-                            objF.U8twBFrEApr = objs2;
-                            objF.bGJwBqxptFD = num7;
+                            objD.CopyFrom(objs1[this.EdgeIndexA + 1]);
+                            objD.Links = objs1;
+                            objD.LinkCount = count;
+                            objF.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
+                            objF.Links = objs2;
+                            objF.LinkCount = num7;
                         }
-                        else if (objs1[this.EdgeIndexA + 1].hgdwBHtn1U6 > objs2[this.EdgeIndexB2 + 1].hgdwBHtn1U6)
+                        else if (objs1[this.EdgeIndexA + 1].Parameter > objs2[this.EdgeIndexB2 + 1].Parameter)
                         {
-                            objD.igswBi4YAWX(objs2[this.EdgeIndexB2 + 1]);
-                            objD.U8twBFrEApr = objs2;
-                            objD.bGJwBqxptFD = num7;
-                            objF.igswBi4YAWX(objs1[this.EdgeIndexA + 1]);
-                            objF.U8twBFrEApr = objs1;
-                            objF.bGJwBqxptFD = count;
+                            objD.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
+                            objD.Links = objs2;
+                            objD.LinkCount = num7;
+                            objF.CopyFrom(objs1[this.EdgeIndexA + 1]);
+                            objF.Links = objs1;
+                            objF.LinkCount = count;
                         }
                         // Both points are written on every attempt. When no overlap is found they
                         // still hold the start and end of the last pair tried.
-                        this.lastPointA = pairB.AD8wB5Ux43g.rationalPoint;
-                        this.lastPointB = objD.AD8wB5Ux43g.rationalPoint;
+                        this.lastPointA = pairB.Vertex.rationalPoint;
+                        this.lastPointB = objD.Vertex.rationalPoint;
                         // The overlap is real only if the start lies strictly before the end. 4 <
                         // 6 passes, while [2,3] against [4,9] gives a start of 4 and an end of 3,
                         // which fails. Touching stretches with start equal to end also fail.
-                        if (pairB.hgdwBHtn1U6 < objD.hgdwBHtn1U6)
+                        if (pairB.Parameter < objD.Parameter)
                         {
                             this.IsEnabled = true;
                             break;

@@ -155,20 +155,20 @@ namespace norvoTia.Objects.Solid
 							if (facetIntersections[EdgeIndexA].Kind == 1 && objIntersections[EdgeIndexB2].Kind == 0)
 							{
 								intersectA.CopyFrom(facetIntersections[EdgeIndexA]);
-								intersectA.SourceList = facetIntersections;
-								intersectA.SourceCount = count;
+								intersectA.Links = facetIntersections;
+								intersectA.LinkCount = count;
 								intersectB.CopyFrom(objIntersections[EdgeIndexB2]);
-								intersectB.SourceList = objIntersections;
-								intersectB.SourceCount = objcount;
+								intersectB.Links = objIntersections;
+								intersectB.LinkCount = objcount;
 								intersectB.Vertex = intersectA.Vertex;
 							}else if (facetIntersections[EdgeIndexA].Kind == 0 && objIntersections[EdgeIndexB2].Kind == 1)
 							{
 								intersectB.CopyFrom(facetIntersections[EdgeIndexA]);
-								intersectB.SourceList = facetIntersections;
-								intersectB.SourceCount = count;
+								intersectB.Links = facetIntersections;
+								intersectB.LinkCount = count;
 								intersectA.CopyFrom(objIntersections[EdgeIndexB2]);
-								intersectA.SourceList = objIntersections;
-								intersectA.SourceCount = objcount;
+								intersectA.Links = objIntersections;
+								intersectA.LinkCount = objcount;
 								intersectB.Vertex = intersectA.Vertex;
 							}else if (facetIntersections[EdgeIndexA].Kind == 0 && objIntersections[EdgeIndexB2].Kind == 0)
 							{
@@ -179,34 +179,34 @@ namespace norvoTia.Objects.Solid
 								if (facetIntersections[EdgeIndexA].State == 1)
 								{
 									intersectA.CopyFrom(facetIntersections[EdgeIndexA]);
-									intersectA.SourceList = facetIntersections;
-									intersectA.SourceCount = count;
+									intersectA.Links = facetIntersections;
+									intersectA.LinkCount = count;
 									intersectB.CopyFrom(objIntersections[EdgeIndexB2]);
-									intersectB.SourceList = objIntersections;
-									intersectB.SourceCount = objcount;
+									intersectB.Links = objIntersections;
+									intersectB.LinkCount = objcount;
 								}
 								else if (objIntersections[EdgeIndexB2].State == 1)
 								{
 									intersectB.CopyFrom(facetIntersections[EdgeIndexA]);
-									intersectB.SourceList = facetIntersections;
-									intersectB.SourceCount = count;
+									intersectB.Links = facetIntersections;
+									intersectB.LinkCount = count;
 									intersectA.CopyFrom(objIntersections[EdgeIndexB2]);
-									intersectA.SourceList = objIntersections;
-									intersectA.SourceCount = objcount;
+									intersectA.Links = objIntersections;
+									intersectA.LinkCount = objcount;
 								}else
 								{
 									intersectA.CopyFrom(facetIntersections[EdgeIndexA]);
-									intersectA.SourceList = facetIntersections;
-									intersectA.SourceCount = count;
+									intersectA.Links = facetIntersections;
+									intersectA.LinkCount = count;
 									intersectB.CopyFrom(objIntersections[EdgeIndexB2]);
-									intersectB.SourceList = objIntersections;
-									intersectB.SourceCount = objcount;
+									intersectB.Links = objIntersections;
+									intersectB.LinkCount = objcount;
 								}
 								if (intersectA.State == 1)
 								{
 									intersectA.State = 2;
 								}
-								if (intersectB.IsShared)
+								if (intersectB.VertexFlag)
 								{
 									intersectA.Vertex = intersectB.Vertex;
 								}else
@@ -216,50 +216,50 @@ namespace norvoTia.Objects.Solid
 							}else if(facetIntersections[EdgeIndexA].Kind == 1 && objIntersections[EdgeIndexB2].Kind == 1)
 							{
 								intersectA.CopyFrom(facetIntersections[EdgeIndexA]);
-								intersectA.SourceList = facetIntersections;
-								intersectA.SourceCount = count;
+								intersectA.Links = facetIntersections;
+								intersectA.LinkCount = count;
 								intersectB.CopyFrom(objIntersections[EdgeIndexB2]);
-								intersectB.SourceList = objIntersections;
-								intersectB.SourceCount = objcount;
+								intersectB.Links = objIntersections;
+								intersectB.LinkCount = objcount;
 							}
 							addA = true;
-						}else if (facetIntersections[EdgeIndexA].Position > objIntersections[EdgeIndexB2].Position)
+						}else if (facetIntersections[EdgeIndexA].Parameter > objIntersections[EdgeIndexB2].Parameter)
 						{
 							intersectA.CopyFrom(facetIntersections[EdgeIndexA]);
-							intersectA.SourceList = facetIntersections;
-							intersectA.SourceCount = count;
+							intersectA.Links = facetIntersections;
+							intersectA.LinkCount = count;
 							intersectB.CopyFrom(objIntersections[EdgeIndexB2]);
-							intersectB.SourceList = objIntersections;
-							intersectB.SourceCount = objcount;
-						}else if (facetIntersections[EdgeIndexA].Position < objIntersections[EdgeIndexB2].Position)
+							intersectB.Links = objIntersections;
+							intersectB.LinkCount = objcount;
+						}else if (facetIntersections[EdgeIndexA].Parameter < objIntersections[EdgeIndexB2].Parameter)
 						{
 							intersectA.CopyFrom(objIntersections[EdgeIndexB2]);
-							intersectA.SourceList = objIntersections;
-							intersectA.SourceCount = objcount;
+							intersectA.Links = objIntersections;
+							intersectA.LinkCount = objcount;
 							intersectB.CopyFrom(facetIntersections[EdgeIndexA]);
-							intersectB.SourceList = facetIntersections;
-							intersectB.SourceCount = count;
+							intersectB.Links = facetIntersections;
+							intersectB.LinkCount = count;
 						}
 						if (facetIntersections[EdgeIndexA + 1].Vertex.rationalPoint.Equal(objIntersections[EdgeIndexB2 + 1].Vertex.rationalPoint))
 						{
 							if (facetIntersections[EdgeIndexA + 1].Kind == 1 && objIntersections[EdgeIndexB2 + 1].Kind == 0)
 							{
 								intersectC.CopyFrom(facetIntersections[EdgeIndexA + 1]);
-								intersectC.SourceList = facetIntersections;
-								intersectC.SourceCount = count;
+								intersectC.Links = facetIntersections;
+								intersectC.LinkCount = count;
 								intersectD.CopyFrom(objIntersections[EdgeIndexB2 + 1]);
-								intersectD.SourceList = objIntersections;
-								intersectD.SourceCount = objcount;
+								intersectD.Links = objIntersections;
+								intersectD.LinkCount = objcount;
 								intersectD.Vertex = intersectC.Vertex;
 							}
 							else if (facetIntersections[EdgeIndexA + 1].Kind == 0 && objIntersections[EdgeIndexB2 + 1].Kind == 1)
 							{
 								intersectD.CopyFrom(facetIntersections[EdgeIndexA + 1]);
-								intersectD.SourceList = facetIntersections;
-								intersectD.SourceCount = count;
+								intersectD.Links = facetIntersections;
+								intersectD.LinkCount = count;
 								intersectC.CopyFrom(objIntersections[EdgeIndexB2 + 1]);
-								intersectC.SourceList = objIntersections;
-								intersectC.SourceCount = objcount;
+								intersectC.Links = objIntersections;
+								intersectC.LinkCount = objcount;
 								intersectD.Vertex = intersectC.Vertex;
 							}
 							else if (facetIntersections[EdgeIndexA + 1].Kind == 0 && objIntersections[EdgeIndexB2 + 1].Kind == 0)
@@ -267,35 +267,35 @@ namespace norvoTia.Objects.Solid
 								if (facetIntersections[EdgeIndexA + 1].State == 1)
 								{
 									intersectC.CopyFrom(facetIntersections[EdgeIndexA + 1]);
-									intersectC.SourceList = facetIntersections;
-									intersectC.SourceCount = count;
+									intersectC.Links = facetIntersections;
+									intersectC.LinkCount = count;
 									intersectD.CopyFrom(objIntersections[EdgeIndexB2 + 1]);
-									intersectD.SourceList = objIntersections;
-									intersectD.SourceCount = objcount;
+									intersectD.Links = objIntersections;
+									intersectD.LinkCount = objcount;
 								}
 								else if (objIntersections[EdgeIndexB2 + 1].State == 1)
 								{
 									intersectD.CopyFrom(facetIntersections[EdgeIndexA + 1]);
-									intersectD.SourceList = facetIntersections;
-									intersectD.SourceCount = count;
+									intersectD.Links = facetIntersections;
+									intersectD.LinkCount = count;
 									intersectC.CopyFrom(objIntersections[EdgeIndexB2 + 1]);
-									intersectC.SourceList = objIntersections;
-									intersectC.SourceCount = objcount;
+									intersectC.Links = objIntersections;
+									intersectC.LinkCount = objcount;
 								}
 								else
 								{
 									intersectC.CopyFrom(facetIntersections[EdgeIndexA + 1]);
-									intersectC.SourceList = facetIntersections;
-									intersectC.SourceCount = count;
+									intersectC.Links = facetIntersections;
+									intersectC.LinkCount = count;
 									intersectD.CopyFrom(objIntersections[EdgeIndexB2 + 1]);
-									intersectD.SourceList = objIntersections;
-									intersectD.SourceCount = objcount;
+									intersectD.Links = objIntersections;
+									intersectD.LinkCount = objcount;
 								}
 								if (intersectC.State == 1)
 								{
 									intersectC.State = 2;
 								}
-								if (intersectD.IsShared)
+								if (intersectD.VertexFlag)
 								{
 									intersectC.Vertex = intersectD.Vertex;
 								}
@@ -307,31 +307,31 @@ namespace norvoTia.Objects.Solid
 							else if (facetIntersections[EdgeIndexA + 1].Kind == 1 && objIntersections[EdgeIndexB2 + 1].Kind == 1)
 							{
 								intersectC.CopyFrom(facetIntersections[EdgeIndexA + 1]);
-								intersectC.SourceList = facetIntersections;
-								intersectC.SourceCount = count;
+								intersectC.Links = facetIntersections;
+								intersectC.LinkCount = count;
 								intersectD.CopyFrom(objIntersections[EdgeIndexB2 + 1]);
-								intersectD.SourceList = objIntersections;
-								intersectD.SourceCount = objcount;
+								intersectD.Links = objIntersections;
+								intersectD.LinkCount = objcount;
 							}
 							addC = true;
 						}
-						else if (facetIntersections[EdgeIndexA + 1].Position < objIntersections[EdgeIndexB2 + 1].Position)
+						else if (facetIntersections[EdgeIndexA + 1].Parameter < objIntersections[EdgeIndexB2 + 1].Parameter)
 						{
 							intersectC.CopyFrom(facetIntersections[EdgeIndexA + 1]);
-							intersectC.SourceList = facetIntersections;
-							intersectC.SourceCount = count;
+							intersectC.Links = facetIntersections;
+							intersectC.LinkCount = count;
 							intersectD.CopyFrom(objIntersections[EdgeIndexB2 + 1]);
-							intersectD.SourceList = objIntersections;
-							intersectD.SourceCount = objcount;
+							intersectD.Links = objIntersections;
+							intersectD.LinkCount = objcount;
 						}
-						else if (facetIntersections[EdgeIndexA + 1].Position > objIntersections[EdgeIndexB2 + 1].Position)
+						else if (facetIntersections[EdgeIndexA + 1].Parameter > objIntersections[EdgeIndexB2 + 1].Parameter)
 						{
 							intersectC.CopyFrom(objIntersections[EdgeIndexB2 + 1]);
-							intersectC.SourceList = objIntersections;
-							intersectC.SourceCount = objcount;
+							intersectC.Links = objIntersections;
+							intersectC.LinkCount = objcount;
 							intersectD.CopyFrom(facetIntersections[EdgeIndexA + 1]);
-							intersectD.SourceList = facetIntersections;
-							intersectD.SourceCount = count;
+							intersectD.Links = facetIntersections;
+							intersectD.LinkCount = count;
 						}
 						lastPointA = intersectA.Vertex.rationalPoint;
 						lastPointB = intersectC.Vertex.rationalPoint;
@@ -339,7 +339,7 @@ namespace norvoTia.Objects.Solid
 						// earlier end. Example: facet span [2,6] and object span [4,9] give the
 						// overlap [4,6]; spans [2,3] and [4,9] give start 4 and end 3, so nothing
 						// is split.
-						if (intersectA.Position < intersectC.Position)
+						if (intersectA.Parameter < intersectC.Parameter)
 						{
 							HasOverlap = true;
 							sdMatrixRat TareObjOutSimple = new sdMatrixRat();

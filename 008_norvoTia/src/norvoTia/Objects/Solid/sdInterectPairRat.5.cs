@@ -191,11 +191,11 @@ namespace norvoTia.Objects.Solid
 
             // The endpoints are read before the edge is replaced so that their positions along the
             // cutting line can be compared.
-            norvoTia.sdGeometry.Point3DRat v1 = right.m_edgepointer.StartPoint();
-            norvoTia.sdGeometry.Point3DRat v2 = right.m_edgepointer.EndPoint();
+            norvoTia.sdGeometry.Point3DRat v1 = right.EdgePointer.get_second_vertex();
+            norvoTia.sdGeometry.Point3DRat v2 = right.EdgePointer.get_last_vertex();
 
-            vertex2.m_vertex.Intersect = true;
-            vertex.m_vertex.Intersect = true;
+            vertex2.Vertex.Intersect = true;
+            vertex.Vertex.Intersect = true;
 
             // Positions along the cutting line decide which of the two new vertices comes first
             // from Vertices[0]. The insertion order differs between the branches to match.
@@ -204,30 +204,30 @@ namespace norvoTia.Objects.Solid
 
             if (iPos1 > iPos2)
             {
-                edge1 = new sd3dEdge(right.m_edgepointer.GetEdge().Vertices[0], vertex.m_vertex);
-                edge2 = new sd3dEdge(vertex.m_vertex, vertex2.m_vertex);
-                edge3 = new sd3dEdge(vertex2.m_vertex, right.m_edgepointer.GetEdge().Vertices[1]);
+                edge1 = new sd3dEdge(right.EdgePointer.GetEdge().Vertices[0], vertex.Vertex);
+                edge2 = new sd3dEdge(vertex.Vertex, vertex2.Vertex);
+                edge3 = new sd3dEdge(vertex2.Vertex, right.EdgePointer.GetEdge().Vertices[1]);
 
-                right.m_edgepointer.InsertEdge(edge3);
-                right.m_edgepointer.InsertEdge(edge2);
-                right.m_edgepointer.InsertEdge(edge1);
+                right.EdgePointer.NewNewOppsiteFrontFaceFrontC(edge3);
+                right.EdgePointer.NewNewOppsiteFrontFaceFrontC(edge2);
+                right.EdgePointer.NewNewOppsiteFrontFaceFrontC(edge1);
             }
             else
             {
-                edge1 = new sd3dEdge(right.m_edgepointer.GetEdge().Vertices[0], vertex2.m_vertex);
-                edge2 = new sd3dEdge(vertex2.m_vertex, vertex.m_vertex);
-                edge3 = new sd3dEdge(vertex.m_vertex, left.m_edgepointer.GetEdge().Vertices[1]);
+                edge1 = new sd3dEdge(right.EdgePointer.GetEdge().Vertices[0], vertex2.Vertex);
+                edge2 = new sd3dEdge(vertex2.Vertex, vertex.Vertex);
+                edge3 = new sd3dEdge(vertex.Vertex, left.EdgePointer.GetEdge().Vertices[1]);
 
-                right.m_edgepointer.InsertEdge(edge1);
-                right.m_edgepointer.InsertEdge(edge2);
-                right.m_edgepointer.InsertEdge(edge3);
+                right.EdgePointer.NewNewOppsiteFrontFaceFrontC(edge1);
+                right.EdgePointer.NewNewOppsiteFrontFaceFrontC(edge2);
+                right.EdgePointer.NewNewOppsiteFrontFaceFrontC(edge3);
             }
 
             // The three pieces inherit the flags of the edge they replace and share its Index
             // below, so they still count as parts of that edge.
-            right.m_edgepointer.GetEdge().CopyFlagTo(edge1);
-            right.m_edgepointer.GetEdge().CopyFlagTo(edge2);
-            right.m_edgepointer.GetEdge().CopyFlagTo(edge3);
+            right.EdgePointer.GetEdge().CopyFlagTo(edge1);
+            right.EdgePointer.GetEdge().CopyFlagTo(edge2);
+            right.EdgePointer.GetEdge().CopyFlagTo(edge3);
 
             // Marks the pieces as new, so later passes can tell them apart from edges that existed
             // before the split.
@@ -235,60 +235,60 @@ namespace norvoTia.Objects.Solid
             edge2.IsFresh = true;
             edge3.IsFresh = true;
 
-            sd3dEdgePointer lastSectionPointer = right.m_pSection.EdgePointers2[right.m_pSection.EdgePointers2.Count - 1];
+            sd3dEdgePointer lastSectionPointer = right.OtherFace.EdgePointers2[right.OtherFace.EdgePointers2.Count - 1];
 
             // Crossing entries that still refer to this edge pointer and its old vertex are
             // redirected to the new vertex before the pointer is detached. Otherwise they would
             // point into the removed edge.
-            for (int i = 0; i < right.intpointcount; i++)
+            for (int i = 0; i < right.LinkCount; i++)
             {
-                if (right.m_edgepointer == right.crossp[i].m_edgepointer && right.crossp[i].m_vertex == right.m_vertex)
+                if (right.EdgePointer == right.Links[i].EdgePointer && right.Links[i].Vertex == right.Vertex)
                 {
-                    right.crossp[i].m_vertex = vertex.m_vertex;
-                    right.crossp[i].pos4int = vertex.pos4int;
+                    right.Links[i].Vertex = vertex.Vertex;
+                    right.Links[i].Parameter = vertex.Parameter;
                 }
             }
 
-            right.m_edgepointer.Detach();
+            right.EdgePointer.updateGeometryPreserveColor();
 
-            right.m_edgepointer.GetEdge().ReplaceEndpoint(vertex2.m_vertex);
-            right.m_edgepointer.GetEdge().ReplaceEndpoint(vertex.m_vertex);
-            edge1.Index = right.m_edgepointer.GetEdge().Index;
-            edge2.Index = right.m_edgepointer.GetEdge().Index;
-            edge3.Index = right.m_edgepointer.GetEdge().Index;
+            right.EdgePointer.GetEdge().ReplaceEndpoint(vertex2.Vertex);
+            right.EdgePointer.GetEdge().ReplaceEndpoint(vertex.Vertex);
+            edge1.Index = right.EdgePointer.GetEdge().Index;
+            edge2.Index = right.EdgePointer.GetEdge().Index;
+            edge3.Index = right.EdgePointer.GetEdge().Index;
 
             // In the degenerate case the middle piece is split off but not linked to the
             // neighbouring face.
             if (!IsDegenerate)
             {
-                edge2.NotifyFace(right.m_leftFace);
+                edge2.NotifyFace(right.Face);
                 edge2.Flagged = true;
 
                 // The middle piece is added to the neighbouring face twice, once in each
                 // orientation, and both pointers toggle back to this section.
                 sd3dEdgePointer sp = new sd3dEdgePointer(edge2, true);
-                sp.toggle = right.m_pSection;
+                sp.hf = right.OtherFace;
 
-                right.m_leftFace.EdgePointers.Add(sp);
+                right.Face.EdgePointers.Add(sp);
 
                 sp.intersect = 2;
 
                 sp = new sd3dEdgePointer(edge2, false);
-                sp.toggle = right.m_pSection;
-                right.m_leftFace.EdgePointers.Add(sp);
+                sp.hf = right.OtherFace;
+                right.Face.EdgePointers.Add(sp);
                 sp.intersect = 2;
 
-                right.m_leftFace.IsBuilt = true;
+                right.Face.IsBuilt = true;
             }
 
             // Only nodes marked 1 go through the single-node split. The trace loop sets the mark
             // to 2 when it merges shared vertices, so those nodes are skipped here.
-            if (vertex2.Isc4ivect == 1)
+            if (vertex2.State == 1)
             {
                 SplitEdgeAtIntersection(vertex2);
             }
 
-            if (vertex.Isc4ivect == 1)
+            if (vertex.State == 1)
             {
                 SplitEdgeAtIntersection(vertex);
             }
@@ -329,15 +329,15 @@ namespace norvoTia.Objects.Solid
                 {
                     // Orients the edge so that v[0] to v[1] follows its direction in this face;
                     // the cutting line and every position test depend on this order.
-                    if (eps[epsIndex].isEndVertex)
+                    if (eps[epsIndex].Direction)
                     {
-                        v[0] = eps[epsIndex].StartPoint();
-                        v[1] = eps[epsIndex].EndPoint();
+                        v[0] = eps[epsIndex].get_second_vertex();
+                        v[1] = eps[epsIndex].get_last_vertex();
                     }
                     else
                     {
-                        v[0] = eps[epsIndex].EndPoint();
-                        v[1] = eps[epsIndex].StartPoint();
+                        v[0] = eps[epsIndex].get_last_vertex();
+                        v[1] = eps[epsIndex].get_second_vertex();
                     }
 
                     EdgePointer = eps[epsIndex];
@@ -378,9 +378,9 @@ namespace norvoTia.Objects.Solid
                                 // left[1] is used as the template node for the split, and only its
                                 // vertex is replaced by the found one.
                                 vertex2.CopyFrom(left[1]);
-                                vertex2.m_vertex = vsd3dVertex[0];
-                                vertex2.crossp = left;
-                                vertex2.intpointcount = leftcrosscount;
+                                vertex2.Vertex = vsd3dVertex[0];
+                                vertex2.Links = left;
+                                vertex2.LinkCount = leftcrosscount;
 
                                 SplitEdgeAtIntersection(vertex2);
 
@@ -419,8 +419,8 @@ namespace norvoTia.Objects.Solid
                                     break;
                                 }
 
-                                vertex1.InOut = -1;
-                                vertex2.InOut = -1;
+                                vertex1.Kind = -1;
+                                vertex2.Kind = -1;
 
                                 processedLeft = false;
                                 processedRight = false;
@@ -429,72 +429,72 @@ namespace norvoTia.Objects.Solid
                                 // which node becomes the vertex and which the crossing partner.
                                 // Both must then share one sd3dVertex so the point is not
                                 // duplicated.
-                                if (left[EdgeIndexA].m_vertex.rationalPoint.Equal(right[EdgeIndexB2].m_vertex.rationalPoint))
+                                if (left[EdgeIndexA].Vertex.rationalPoint.Equal(right[EdgeIndexB2].Vertex.rationalPoint))
                                 {
-                                    lastPointA = left[EdgeIndexA].m_vertex.rationalPoint;
+                                    lastPointA = left[EdgeIndexA].Vertex.rationalPoint;
 
-                                    if (left[EdgeIndexA].InOut == 1 && right[EdgeIndexB2].InOut == 0)
+                                    if (left[EdgeIndexA].Kind == 1 && right[EdgeIndexB2].Kind == 0)
                                     {
                                         vertex1.CopyFrom(left[EdgeIndexA]);
-                                        vertex1.crossp = left;
-                                        vertex1.intpointcount = leftcrosscount;
+                                        vertex1.Links = left;
+                                        vertex1.LinkCount = leftcrosscount;
 
                                         rcross.CopyFrom(right[EdgeIndexB2]);
-                                        rcross.crossp = right;
-                                        rcross.intpointcount = rightcrosscount;
-                                        rcross.m_vertex = vertex1.m_vertex;
+                                        rcross.Links = right;
+                                        rcross.LinkCount = rightcrosscount;
+                                        rcross.Vertex = vertex1.Vertex;
                                     }
-                                    else if (left[EdgeIndexA].InOut == 0 && right[EdgeIndexB2].InOut == 1)
+                                    else if (left[EdgeIndexA].Kind == 0 && right[EdgeIndexB2].Kind == 1)
                                     {
-                                        lastPointA = left[EdgeIndexA].m_vertex.rationalPoint;
+                                        lastPointA = left[EdgeIndexA].Vertex.rationalPoint;
 
                                         rcross.CopyFrom(left[EdgeIndexA]);
-                                        rcross.crossp = left;
-                                        rcross.intpointcount = leftcrosscount;
+                                        rcross.Links = left;
+                                        rcross.LinkCount = leftcrosscount;
 
                                         vertex1.CopyFrom(right[EdgeIndexB2]);
-                                        vertex1.crossp = right;
-                                        vertex1.intpointcount = rightcrosscount;
-                                        rcross.m_vertex = vertex1.m_vertex;
+                                        vertex1.Links = right;
+                                        vertex1.LinkCount = rightcrosscount;
+                                        rcross.Vertex = vertex1.Vertex;
                                     }
-                                    else if (left[EdgeIndexA].InOut == 0 && right[EdgeIndexB2].InOut == 0)
+                                    else if (left[EdgeIndexA].Kind == 0 && right[EdgeIndexB2].Kind == 0)
                                     {
                                         vertex1.CopyFrom(left[EdgeIndexA]);
-                                        vertex1.crossp = left;
-                                        vertex1.intpointcount = leftcrosscount;
+                                        vertex1.Links = left;
+                                        vertex1.LinkCount = leftcrosscount;
 
                                         rcross.CopyFrom(right[EdgeIndexB2]);
-                                        rcross.crossp = right;
-                                        rcross.intpointcount = rightcrosscount;
+                                        rcross.Links = right;
+                                        rcross.LinkCount = rightcrosscount;
 
                                         // Setting the mark to 2 keeps the later single-node split
                                         // from running again on a vertex that has just been
                                         // merged.
-                                        if (left[EdgeIndexA].Isc4ivect == 1)
+                                        if (left[EdgeIndexA].State == 1)
                                         {
-                                            vertex1.Isc4ivect = 2;
+                                            vertex1.State = 2;
 
                                             // Whichever side already owns a flagged vertex keeps
                                             // it, and the other side adopts that vertex.
-                                            if (rcross.m_vertexflag)
+                                            if (rcross.VertexFlag)
                                             {
-                                                vertex1.m_vertex = rcross.m_vertex;
+                                                vertex1.Vertex = rcross.Vertex;
                                             }
                                             else
                                             {
-                                                rcross.m_vertex = vertex1.m_vertex;
+                                                rcross.Vertex = vertex1.Vertex;
                                             }
                                         }
                                     }
-                                    else if (left[EdgeIndexA].InOut == 1 && right[EdgeIndexB2].InOut == 1)
+                                    else if (left[EdgeIndexA].Kind == 1 && right[EdgeIndexB2].Kind == 1)
                                     {
                                         vertex1.CopyFrom(left[EdgeIndexA]);
-                                        vertex1.crossp = left;
-                                        vertex1.intpointcount = leftcrosscount;
+                                        vertex1.Links = left;
+                                        vertex1.LinkCount = leftcrosscount;
 
                                         rcross.CopyFrom(right[EdgeIndexB2]);
-                                        rcross.crossp = right;
-                                        rcross.intpointcount = rightcrosscount;
+                                        rcross.Links = right;
+                                        rcross.LinkCount = rightcrosscount;
                                     }
 
                                     processedLeft = true;
@@ -504,29 +504,29 @@ namespace norvoTia.Objects.Solid
                                     // With distinct points, the later start (larger pos4int)
                                     // bounds the overlap from below. Equal positions at distinct
                                     // points give no usable overlap, so the pair is skipped.
-                                    if (left[EdgeIndexA].pos4int > right[EdgeIndexB2].pos4int)
+                                    if (left[EdgeIndexA].Parameter > right[EdgeIndexB2].Parameter)
                                     {
-                                        lastPointA = left[EdgeIndexA].m_vertex.rationalPoint;
+                                        lastPointA = left[EdgeIndexA].Vertex.rationalPoint;
 
                                         vertex1.CopyFrom(left[EdgeIndexA]);
-                                        vertex1.crossp = left;
-                                        vertex1.intpointcount = leftcrosscount;
+                                        vertex1.Links = left;
+                                        vertex1.LinkCount = leftcrosscount;
 
                                         rcross.CopyFrom(right[EdgeIndexB2]);
-                                        rcross.crossp = right;
-                                        rcross.intpointcount = rightcrosscount;
+                                        rcross.Links = right;
+                                        rcross.LinkCount = rightcrosscount;
                                     }
-                                    else if (left[EdgeIndexA].pos4int < right[EdgeIndexB2].pos4int)
+                                    else if (left[EdgeIndexA].Parameter < right[EdgeIndexB2].Parameter)
                                     {
-                                        lastPointA = right[EdgeIndexB2].m_vertex.rationalPoint;
+                                        lastPointA = right[EdgeIndexB2].Vertex.rationalPoint;
 
                                         vertex1.CopyFrom(right[EdgeIndexB2]);
-                                        vertex1.crossp = right;
-                                        vertex1.intpointcount = rightcrosscount;
+                                        vertex1.Links = right;
+                                        vertex1.LinkCount = rightcrosscount;
 
                                         rcross.CopyFrom(left[EdgeIndexA]);
-                                        rcross.crossp = left;
-                                        rcross.intpointcount = leftcrosscount;
+                                        rcross.Links = left;
+                                        rcross.LinkCount = leftcrosscount;
                                     }
                                     else
                                     {
@@ -534,66 +534,66 @@ namespace norvoTia.Objects.Solid
                                     }
                                 }
 
-                                if (left[EdgeIndexA + 1].m_vertex.rationalPoint.Equal(right[EdgeIndexB2 + 1].m_vertex.rationalPoint))
+                                if (left[EdgeIndexA + 1].Vertex.rationalPoint.Equal(right[EdgeIndexB2 + 1].Vertex.rationalPoint))
                                 {
-                                    lastPointB = left[EdgeIndexA + 1].m_vertex.rationalPoint;
-                                    lastPointB.y = left[EdgeIndexA + 1].m_vertex.rationalPoint.y;
+                                    lastPointB = left[EdgeIndexA + 1].Vertex.rationalPoint;
+                                    lastPointB.y = left[EdgeIndexA + 1].Vertex.rationalPoint.y;
 
-                                    if (left[EdgeIndexA + 1].InOut == 1 && right[EdgeIndexB2 + 1].InOut == 0)
+                                    if (left[EdgeIndexA + 1].Kind == 1 && right[EdgeIndexB2 + 1].Kind == 0)
                                     {
                                         vertex2.CopyFrom(left[EdgeIndexA + 1]);
-                                        vertex2.crossp = left;
-                                        vertex2.intpointcount = leftcrosscount;
+                                        vertex2.Links = left;
+                                        vertex2.LinkCount = leftcrosscount;
 
                                         lcross.CopyFrom(right[EdgeIndexB2 + 1]);
-                                        lcross.crossp = right;
-                                        lcross.intpointcount = rightcrosscount;
-                                        lcross.m_vertex = vertex2.m_vertex;
+                                        lcross.Links = right;
+                                        lcross.LinkCount = rightcrosscount;
+                                        lcross.Vertex = vertex2.Vertex;
                                     }
-                                    else if (left[EdgeIndexA + 1].InOut == 0 && right[EdgeIndexB2 + 1].InOut == 1)
+                                    else if (left[EdgeIndexA + 1].Kind == 0 && right[EdgeIndexB2 + 1].Kind == 1)
                                     {
                                         lcross.CopyFrom(left[EdgeIndexA + 1]);
-                                        lcross.crossp = left;
-                                        lcross.intpointcount = leftcrosscount;
+                                        lcross.Links = left;
+                                        lcross.LinkCount = leftcrosscount;
 
                                         vertex2.CopyFrom(right[EdgeIndexB2 + 1]);
-                                        vertex2.crossp = right;
-                                        vertex2.intpointcount = rightcrosscount;
-                                        lcross.m_vertex = vertex2.m_vertex;
+                                        vertex2.Links = right;
+                                        vertex2.LinkCount = rightcrosscount;
+                                        lcross.Vertex = vertex2.Vertex;
                                     }
-                                    else if (left[EdgeIndexA + 1].InOut == 0 && right[EdgeIndexB2 + 1].InOut == 0)
+                                    else if (left[EdgeIndexA + 1].Kind == 0 && right[EdgeIndexB2 + 1].Kind == 0)
                                     {
                                         vertex2.CopyFrom(left[EdgeIndexA + 1]);
-                                        vertex2.crossp = left;
-                                        vertex2.intpointcount = leftcrosscount;
+                                        vertex2.Links = left;
+                                        vertex2.LinkCount = leftcrosscount;
 
                                         lcross.CopyFrom(right[EdgeIndexB2 + 1]);
-                                        lcross.crossp = right;
-                                        lcross.intpointcount = rightcrosscount;
+                                        lcross.Links = right;
+                                        lcross.LinkCount = rightcrosscount;
 
-                                        if (left[EdgeIndexA + 1].Isc4ivect == 1)
+                                        if (left[EdgeIndexA + 1].State == 1)
                                         {
-                                            vertex2.Isc4ivect = 2;
+                                            vertex2.State = 2;
 
-                                            if (lcross.m_vertexflag)
+                                            if (lcross.VertexFlag)
                                             {
-                                                vertex2.m_vertex = lcross.m_vertex;
+                                                vertex2.Vertex = lcross.Vertex;
                                             }
                                             else
                                             {
-                                                lcross.m_vertex = vertex2.m_vertex;
+                                                lcross.Vertex = vertex2.Vertex;
                                             }
                                         }
                                     }
-                                    else if (left[EdgeIndexA + 1].InOut == 1 && right[EdgeIndexB2 + 1].InOut == 1)
+                                    else if (left[EdgeIndexA + 1].Kind == 1 && right[EdgeIndexB2 + 1].Kind == 1)
                                     {
                                         vertex2.CopyFrom(left[EdgeIndexA + 1]);
-                                        vertex2.crossp = left;
-                                        vertex2.intpointcount = leftcrosscount;
+                                        vertex2.Links = left;
+                                        vertex2.LinkCount = leftcrosscount;
 
                                         lcross.CopyFrom(right[EdgeIndexB2 + 1]);
-                                        lcross.crossp = right;
-                                        lcross.intpointcount = rightcrosscount;
+                                        lcross.Links = right;
+                                        lcross.LinkCount = rightcrosscount;
                                     }
 
                                     processedRight = true;
@@ -602,29 +602,29 @@ namespace norvoTia.Objects.Solid
                                 {
                                     // For the end of the overlap the earlier position wins, which
                                     // is the mirror of the start rule above.
-                                    if (left[EdgeIndexA + 1].pos4int < right[EdgeIndexB2 + 1].pos4int)
+                                    if (left[EdgeIndexA + 1].Parameter < right[EdgeIndexB2 + 1].Parameter)
                                     {
-                                        lastPointB = left[EdgeIndexA + 1].m_vertex.rationalPoint;
+                                        lastPointB = left[EdgeIndexA + 1].Vertex.rationalPoint;
 
                                         vertex2.CopyFrom(left[EdgeIndexA + 1]);
-                                        vertex2.crossp = left;
-                                        vertex2.intpointcount = leftcrosscount;
+                                        vertex2.Links = left;
+                                        vertex2.LinkCount = leftcrosscount;
 
                                         lcross.CopyFrom(right[EdgeIndexB2 + 1]);
-                                        lcross.crossp = right;
-                                        lcross.intpointcount = rightcrosscount;
+                                        lcross.Links = right;
+                                        lcross.LinkCount = rightcrosscount;
                                     }
-                                    else if (left[EdgeIndexA + 1].pos4int > right[EdgeIndexB2 + 1].pos4int)
+                                    else if (left[EdgeIndexA + 1].Parameter > right[EdgeIndexB2 + 1].Parameter)
                                     {
-                                        lastPointB = right[EdgeIndexB2 + 1].m_vertex.rationalPoint;
+                                        lastPointB = right[EdgeIndexB2 + 1].Vertex.rationalPoint;
 
                                         vertex2.CopyFrom(right[EdgeIndexB2 + 1]);
-                                        vertex2.crossp = right;
-                                        vertex2.intpointcount = rightcrosscount;
+                                        vertex2.Links = right;
+                                        vertex2.LinkCount = rightcrosscount;
 
                                         lcross.CopyFrom(left[EdgeIndexA + 1]);
-                                        lcross.crossp = left;
-                                        lcross.intpointcount = leftcrosscount;
+                                        lcross.Links = left;
+                                        lcross.LinkCount = leftcrosscount;
                                     }
                                     else
                                     {
@@ -634,22 +634,22 @@ namespace norvoTia.Objects.Solid
 
                                 // A start beyond the end means the two intervals do not overlap
                                 // and nothing is done.
-                                if (vertex1.pos4int <= vertex2.pos4int)
+                                if (vertex1.Parameter <= vertex2.Parameter)
                                 {
                                     // A zero-length overlap is a single touching point. It is
                                     // handled only when the left start vertex was chosen, and it
                                     // splits only if the other edge passes through the sector
                                     // around that vertex.
-                                    if (vertex1.pos4int == vertex2.pos4int)
+                                    if (vertex1.Parameter == vertex2.Parameter)
                                     {
-                                        if (vertex1.m_vertex != left[EdgeIndexA].m_vertex)
+                                        if (vertex1.Vertex != left[EdgeIndexA].Vertex)
                                         {
                                             continue;
                                         }
 
                                         sd3dEdgePointer f = null;
 
-                                        List<sd3dVertex> si = FaceA.FindNeighborVertices(vertex1.m_vertex, vertex1.m_edgepointer.GetEdge(), ref f);
+                                        List<sd3dVertex> si = FaceA.FindNeighborVertices(vertex1.Vertex, vertex1.EdgePointer.GetEdge(), ref f);
 
                                         // With a single neighbour, the sector is spanned by two
                                         // vectors. The direction of the other edge is tested both
@@ -661,7 +661,7 @@ namespace norvoTia.Objects.Solid
 
                                             norvoTia.sdGeometry.Point3DRat v1 = norvoTia.sdGeometry.sdMath.Vector(sd3dVertex.rationalPoint, v[0]);
                                             norvoTia.sdGeometry.Point3DRat v2 = norvoTia.sdGeometry.sdMath.Vector(v[1], v[0]);
-                                            norvoTia.sdGeometry.Point3DRat v3 = norvoTia.sdGeometry.sdMath.Vector(vertex2.m_edgepointer.GetVertices()[0].rationalPoint, vertex2.m_edgepointer.GetVertices()[1].rationalPoint);
+                                            norvoTia.sdGeometry.Point3DRat v3 = norvoTia.sdGeometry.sdMath.Vector(vertex2.EdgePointer.VertexList[0].rationalPoint, vertex2.EdgePointer.VertexList[1].rationalPoint);
 
                                             int hit = SplitEnclosingArea(v1, v2, v3);
 
@@ -674,14 +674,14 @@ namespace norvoTia.Objects.Solid
                                                 continue;
                                             }
 
-                                            norvoTia.sdGeometry.Line2DRat lss = new norvoTia.sdGeometry.Line2DRat(vertex2.m_edgepointer.GetVertices()[0].rationalPoint.To2DRat, vertex2.m_edgepointer.GetVertices()[1].rationalPoint.To2DRat);
+                                            norvoTia.sdGeometry.Line2DRat lss = new norvoTia.sdGeometry.Line2DRat(vertex2.EdgePointer.VertexList[0].rationalPoint.To2DRat, vertex2.EdgePointer.VertexList[1].rationalPoint.To2DRat);
 
-                                            Rational RireEx = lss.GetIpos(vertex1.m_vertex.rationalPoint.To2DRat);
+                                            Rational RireEx = lss.GetIpos(vertex1.Vertex.rationalPoint.To2DRat);
 
                                             // The split is made only when the touching point lies
                                             // strictly inside the other edge and the pair is an
                                             // inside-to-outside crossing.
-                                            if (RireEx > 0 && RireEx < 1 && left[EdgeIndexA].InOut == 1 && right[EdgeIndexB2].InOut == 0)
+                                            if (RireEx > 0 && RireEx < 1 && left[EdgeIndexA].Kind == 1 && right[EdgeIndexB2].Kind == 0)
                                             {
                                                 SplitEdgeAtIntersection(vertex2);
 
@@ -707,7 +707,7 @@ namespace norvoTia.Objects.Solid
 
                                             List<sdInterectPairRat.AngleSortedPoint> anglePairList = BuildAngularSegments(point3DList, v[0], si, mat, FaceA);
 
-                                            norvoTia.sdGeometry.Point3DRat v3 = norvoTia.sdGeometry.sdMath.Vector(vertex2.m_edgepointer.GetVertices()[0].rationalPoint, vertex2.m_edgepointer.GetVertices()[1].rationalPoint);
+                                            norvoTia.sdGeometry.Point3DRat v3 = norvoTia.sdGeometry.sdMath.Vector(vertex2.EdgePointer.VertexList[0].rationalPoint, vertex2.EdgePointer.VertexList[1].rationalPoint);
 
                                             int hit = FindEnclosingSide(anglePairList, v3);
 
@@ -720,11 +720,11 @@ namespace norvoTia.Objects.Solid
                                                 continue;
                                             }
 
-                                            norvoTia.sdGeometry.Line2DRat l = new norvoTia.sdGeometry.Line2DRat(vertex2.m_edgepointer.GetVertices()[0].rationalPoint.To2DRat, vertex2.m_edgepointer.GetVertices()[1].rationalPoint.To2DRat);
+                                            norvoTia.sdGeometry.Line2DRat l = new norvoTia.sdGeometry.Line2DRat(vertex2.EdgePointer.VertexList[0].rationalPoint.To2DRat, vertex2.EdgePointer.VertexList[1].rationalPoint.To2DRat);
 
-                                            Rational Rire = l.GetIpos(vertex1.m_vertex.rationalPoint.To2DRat);
+                                            Rational Rire = l.GetIpos(vertex1.Vertex.rationalPoint.To2DRat);
 
-                                            if (Rire > 0 && Rire < 1 && left[EdgeIndexA].InOut == 1 && right[EdgeIndexB2].InOut == 0)
+                                            if (Rire > 0 && Rire < 1 && left[EdgeIndexA].Kind == 1 && right[EdgeIndexB2].Kind == 0)
                                             {
                                                 SplitEdgeAtIntersection(vertex2);
 

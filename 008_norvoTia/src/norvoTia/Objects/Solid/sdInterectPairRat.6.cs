@@ -57,15 +57,15 @@ namespace norvoTia.Objects.Solid
                 for (edgeIndex = 0; edgeIndex < edgePointers.Count; edgeIndex++)
                 {
                     //寻找面相交边
-                    if (edgePointers[edgeIndex].EdgeInFaceOrNot)
+                    if (edgePointers[edgeIndex].Direction)
                     {
-                        endPoints[0] = edgePointers[edgeIndex].FirstVertexPoint();
-                        endPoints[1] = edgePointers[edgeIndex].SecondVertexPoint();
+                        endPoints[0] = edgePointers[edgeIndex].get_second_vertex();
+                        endPoints[1] = edgePointers[edgeIndex].get_last_vertex();
                     }
                     else
                     {
-                        endPoints[0] = edgePointers[edgeIndex].SecondVertexPoint();
-                        endPoints[1] = edgePointers[edgeIndex].FirstVertexPoint();
+                        endPoints[0] = edgePointers[edgeIndex].get_last_vertex();
+                        endPoints[1] = edgePointers[edgeIndex].get_second_vertex();
                     }
                     // The current edge pointer is kept in a field, so the helpers called below
                     // work on this edge.
@@ -105,10 +105,10 @@ namespace norvoTia.Objects.Solid
                         {
                             // This reads nodesA[1], so it assumes AddEdgeEndpoints has put at
                             // least two nodes in nodesA for this edge.
-                            secondNode.setRato(nodesA[1]);
-                            secondNode.IFace1FirstVertex = insideVertices[0];
-                            secondNode.IFace1List = nodesA;
-                            secondNode.InsideVertexCount = nodeCountA;
+                            secondNode.CopyFrom(nodesA[1]);
+                            secondNode.Vertex = insideVertices[0];
+                            secondNode.Links = nodesA;
+                            secondNode.LinkCount = nodeCountA;
 
                             SplitEdgeAtIntersection(secondNode);
                         }
@@ -133,8 +133,8 @@ namespace norvoTia.Objects.Solid
                                 {
                                     break;
                                 }
-                                firstNode.Ratio2 = -1;
-                                secondNode.Ratio2 = -1;
+                                firstNode.Kind = -1;
+                                secondNode.Kind = -1;
                                 firstOnBoundary = false;
                                 secondOnBoundary = false;
 
@@ -142,97 +142,97 @@ namespace norvoTia.Objects.Solid
                                 // values (0 or 1) decide which node leads, and the shared first
                                 // vertex is copied across so both sides refer to one vertex object
                                 // instead of two equal ones.
-                                if (nodesA[EdgeIndexA].IFace1FirstVertex.rationalPoint.Equal(nodesB[EdgeIndexB2].IFace1FirstVertex.rationalPoint))
+                                if (nodesA[EdgeIndexA].Vertex.rationalPoint.Equal(nodesB[EdgeIndexB2].Vertex.rationalPoint))
                                 {
-                                    lastPointA = nodesA[EdgeIndexA].IFace1FirstVertex.rationalPoint;
-                                    if (nodesA[EdgeIndexA].Ratio2 == 1 && nodesB[EdgeIndexB2].Ratio2 == 0)
+                                    lastPointA = nodesA[EdgeIndexA].Vertex.rationalPoint;
+                                    if (nodesA[EdgeIndexA].Kind == 1 && nodesB[EdgeIndexB2].Kind == 0)
                                     {
-                                        firstNode.setRato(nodesA[EdgeIndexA]);
-                                        firstNode.IFace1List = nodesA;
-                                        firstNode.InsideVertexCount = nodeCountA;
+                                        firstNode.CopyFrom(nodesA[EdgeIndexA]);
+                                        firstNode.Links = nodesA;
+                                        firstNode.LinkCount = nodeCountA;
 
-                                        firstOther.setRato(nodesB[EdgeIndexB2]);
-                                        firstOther.IFace1List = nodesB;
-                                        firstOther.InsideVertexCount = nodeCountB;
+                                        firstOther.CopyFrom(nodesB[EdgeIndexB2]);
+                                        firstOther.Links = nodesB;
+                                        firstOther.LinkCount = nodeCountB;
 
-                                        firstOther.IFace1FirstVertex = firstNode.IFace1FirstVertex;
+                                        firstOther.Vertex = firstNode.Vertex;
                                     }
-                                    else if (nodesA[EdgeIndexA].Ratio2 == 0 && nodesB[EdgeIndexB2].Ratio2 == 1)
+                                    else if (nodesA[EdgeIndexA].Kind == 0 && nodesB[EdgeIndexB2].Kind == 1)
                                     {
-                                        lastPointA = nodesA[EdgeIndexA].IFace1FirstVertex.rationalPoint;
-                                        firstOther.setRato(nodesA[EdgeIndexA]);
-                                        firstOther.IFace1List = nodesA;
-                                        firstOther.InsideVertexCount = nodeCountA;
+                                        lastPointA = nodesA[EdgeIndexA].Vertex.rationalPoint;
+                                        firstOther.CopyFrom(nodesA[EdgeIndexA]);
+                                        firstOther.Links = nodesA;
+                                        firstOther.LinkCount = nodeCountA;
 
-                                        firstNode.setRato(nodesB[EdgeIndexB2]);
-                                        firstNode.IFace1List = nodesB;
-                                        firstNode.InsideVertexCount = nodeCountB;
+                                        firstNode.CopyFrom(nodesB[EdgeIndexB2]);
+                                        firstNode.Links = nodesB;
+                                        firstNode.LinkCount = nodeCountB;
 
-                                        firstOther.IFace1FirstVertex = firstNode.IFace1FirstVertex;
+                                        firstOther.Vertex = firstNode.Vertex;
                                     }
-                                    else if (nodesA[EdgeIndexA].Ratio2 == 0 && nodesB[EdgeIndexB2].Ratio2 == 0)
+                                    else if (nodesA[EdgeIndexA].Kind == 0 && nodesB[EdgeIndexB2].Kind == 0)
                                     {
-                                        firstNode.setRato(nodesA[EdgeIndexA]);
-                                        firstNode.IFace1List = nodesA;
-                                        firstNode.InsideVertexCount = nodeCountA;
+                                        firstNode.CopyFrom(nodesA[EdgeIndexA]);
+                                        firstNode.Links = nodesA;
+                                        firstNode.LinkCount = nodeCountA;
 
-                                        firstOther.setRato(nodesB[EdgeIndexB2]);
-                                        firstOther.IFace1List = nodesB;
-                                        firstOther.InsideVertexCount = nodeCountB;
+                                        firstOther.CopyFrom(nodesB[EdgeIndexB2]);
+                                        firstOther.Links = nodesB;
+                                        firstOther.LinkCount = nodeCountB;
 
                                         // An OutsideFaceOrNot of 1 on the A node marks the first
                                         // node with 2; whichever side owns the first vertex gives
                                         // its vertex to the other.
-                                        if (nodesA[EdgeIndexA].OutsideFaceOrNot == 1)
+                                        if (nodesA[EdgeIndexA].State == 1)
                                         {
-                                            firstNode.OutsideFaceOrNot = 2;               //边在面内部
-                                            if (firstOther.FirstVertexOrNot)
+                                            firstNode.State = 2;               //边在面内部
+                                            if (firstOther.VertexFlag)
                                             {
-                                                firstNode.IFace1FirstVertex = firstOther.IFace1FirstVertex;
+                                                firstNode.Vertex = firstOther.Vertex;
 
                                             }
                                             else
                                             {
-                                                firstOther.IFace1FirstVertex = firstNode.IFace1FirstVertex;
+                                                firstOther.Vertex = firstNode.Vertex;
                                             }
                                         }
 
 
                                     }
-                                    else if (nodesA[EdgeIndexA].Ratio2 == 1 && nodesB[EdgeIndexB2].Ratio2 == 1)
+                                    else if (nodesA[EdgeIndexA].Kind == 1 && nodesB[EdgeIndexB2].Kind == 1)
                                     {
-                                        firstNode.setRato(nodesA[EdgeIndexA]);
-                                        firstNode.IFace1List = nodesA;
-                                        firstNode.InsideVertexCount = nodeCountA;
+                                        firstNode.CopyFrom(nodesA[EdgeIndexA]);
+                                        firstNode.Links = nodesA;
+                                        firstNode.LinkCount = nodeCountA;
 
-                                        firstOther.setRato(nodesB[EdgeIndexB2]);
-                                        firstOther.IFace1List = nodesB;
-                                        firstOther.InsideVertexCount = nodeCountB;
+                                        firstOther.CopyFrom(nodesB[EdgeIndexB2]);
+                                        firstOther.Links = nodesB;
+                                        firstOther.LinkCount = nodeCountB;
                                     }
 
                                     firstOnBoundary = true;
                                 }
-                                else if (nodesA[EdgeIndexA].Ratio1 > nodesB[EdgeIndexB2].Ratio1)
+                                else if (nodesA[EdgeIndexA].Parameter > nodesB[EdgeIndexB2].Parameter)
                                 {
-                                    lastPointA = nodesA[EdgeIndexA].IFace1FirstVertex.rationalPoint;
-                                    firstNode.setRato(nodesA[EdgeIndexA]);
-                                    firstNode.IFace1List = nodesA;
-                                    firstNode.InsideVertexCount = nodeCountA;
+                                    lastPointA = nodesA[EdgeIndexA].Vertex.rationalPoint;
+                                    firstNode.CopyFrom(nodesA[EdgeIndexA]);
+                                    firstNode.Links = nodesA;
+                                    firstNode.LinkCount = nodeCountA;
 
-                                    firstOther.setRato(nodesB[EdgeIndexB2]);
-                                    firstOther.IFace1List = nodesB;
-                                    firstOther.InsideVertexCount = nodeCountB;
+                                    firstOther.CopyFrom(nodesB[EdgeIndexB2]);
+                                    firstOther.Links = nodesB;
+                                    firstOther.LinkCount = nodeCountB;
                                 }
-                                else if (nodesA[EdgeIndexA].Ratio1 < nodesB[EdgeIndexB2].Ratio1)
+                                else if (nodesA[EdgeIndexA].Parameter < nodesB[EdgeIndexB2].Parameter)
                                 {
-                                    lastPointA = nodesB[EdgeIndexB2].IFace1FirstVertex.rationalPoint;
-                                    firstNode.setRato(nodesB[EdgeIndexB2]);
-                                    firstNode.IFace1List = nodesB;
-                                    firstNode.InsideVertexCount = nodeCountB;
+                                    lastPointA = nodesB[EdgeIndexB2].Vertex.rationalPoint;
+                                    firstNode.CopyFrom(nodesB[EdgeIndexB2]);
+                                    firstNode.Links = nodesB;
+                                    firstNode.LinkCount = nodeCountB;
 
-                                    firstOther.setRato(nodesA[EdgeIndexA]);
-                                    firstOther.IFace1List = nodesA;
-                                    firstOther.InsideVertexCount = nodeCountA;
+                                    firstOther.CopyFrom(nodesA[EdgeIndexA]);
+                                    firstOther.Links = nodesA;
+                                    firstOther.LinkCount = nodeCountA;
                                 }
                                 else
                                 {
@@ -241,96 +241,96 @@ namespace norvoTia.Objects.Solid
                                 // The end of the span follows the same rules as the start, but
                                 // here the earlier end (the smaller Ratio1) is taken, so the
                                 // overlap ends where either span ends.
-                                if (nodesA[EdgeIndexA + 1].IFace1FirstVertex.rationalPoint.Equal(nodesB[EdgeIndexB2 + 1].IFace1FirstVertex.rationalPoint))
+                                if (nodesA[EdgeIndexA + 1].Vertex.rationalPoint.Equal(nodesB[EdgeIndexB2 + 1].Vertex.rationalPoint))
                                 {
-                                    lastPointB = nodesA[EdgeIndexA + 1].IFace1FirstVertex.rationalPoint;
+                                    lastPointB = nodesA[EdgeIndexA + 1].Vertex.rationalPoint;
                                     // The y is set again from the same vertex point as the line
                                     // above.
-                                    lastPointB.y = nodesA[EdgeIndexA + 1].IFace1FirstVertex.rationalPoint.y;
+                                    lastPointB.y = nodesA[EdgeIndexA + 1].Vertex.rationalPoint.y;
 
-                                    if (nodesA[EdgeIndexA + 1].Ratio2 == 1 && nodesB[EdgeIndexB2 + 1].Ratio2 == 0)
+                                    if (nodesA[EdgeIndexA + 1].Kind == 1 && nodesB[EdgeIndexB2 + 1].Kind == 0)
                                     {
-                                        secondNode.setRato(nodesA[EdgeIndexA + 1]);
-                                        secondNode.IFace1List = nodesA;
-                                        secondNode.InsideVertexCount = nodeCountA;
+                                        secondNode.CopyFrom(nodesA[EdgeIndexA + 1]);
+                                        secondNode.Links = nodesA;
+                                        secondNode.LinkCount = nodeCountA;
 
-                                        secondOther.setRato(nodesB[EdgeIndexB2 + 1]);
-                                        secondOther.IFace1List = nodesB;
-                                        secondOther.InsideVertexCount = nodeCountB;
+                                        secondOther.CopyFrom(nodesB[EdgeIndexB2 + 1]);
+                                        secondOther.Links = nodesB;
+                                        secondOther.LinkCount = nodeCountB;
 
-                                        secondOther.IFace1FirstVertex = secondNode.IFace1FirstVertex;
+                                        secondOther.Vertex = secondNode.Vertex;
                                     }
-                                    else if (nodesA[EdgeIndexA + 1].Ratio2 == 0 && nodesB[EdgeIndexB2 + 1].Ratio2 == 1)
+                                    else if (nodesA[EdgeIndexA + 1].Kind == 0 && nodesB[EdgeIndexB2 + 1].Kind == 1)
                                     {
-                                        secondOther.setRato(nodesA[EdgeIndexA + 1]);
-                                        secondOther.IFace1List = nodesA;
-                                        secondOther.InsideVertexCount = nodeCountA;
+                                        secondOther.CopyFrom(nodesA[EdgeIndexA + 1]);
+                                        secondOther.Links = nodesA;
+                                        secondOther.LinkCount = nodeCountA;
 
-                                        secondNode.setRato(nodesB[EdgeIndexB2 + 1]);
-                                        secondNode.IFace1List = nodesB;
-                                        secondNode.InsideVertexCount = nodeCountB;
+                                        secondNode.CopyFrom(nodesB[EdgeIndexB2 + 1]);
+                                        secondNode.Links = nodesB;
+                                        secondNode.LinkCount = nodeCountB;
 
-                                        secondOther.IFace1FirstVertex = secondNode.IFace1FirstVertex;
+                                        secondOther.Vertex = secondNode.Vertex;
                                     }
-                                    else if (nodesA[EdgeIndexA + 1].Ratio2 == 0 && nodesB[EdgeIndexB2 + 1].Ratio2 == 0)
+                                    else if (nodesA[EdgeIndexA + 1].Kind == 0 && nodesB[EdgeIndexB2 + 1].Kind == 0)
                                     {
-                                        secondNode.setRato(nodesA[EdgeIndexA + 1]);
-                                        secondNode.IFace1List = nodesA;
-                                        secondNode.InsideVertexCount = nodeCountA;
+                                        secondNode.CopyFrom(nodesA[EdgeIndexA + 1]);
+                                        secondNode.Links = nodesA;
+                                        secondNode.LinkCount = nodeCountA;
 
-                                        secondOther.setRato(nodesB[EdgeIndexB2 + 1]);
-                                        secondOther.IFace1List = nodesB;
-                                        secondOther.InsideVertexCount = nodeCountB;
+                                        secondOther.CopyFrom(nodesB[EdgeIndexB2 + 1]);
+                                        secondOther.Links = nodesB;
+                                        secondOther.LinkCount = nodeCountB;
 
-                                        if (nodesA[EdgeIndexA + 1].OutsideFaceOrNot == 1)
+                                        if (nodesA[EdgeIndexA + 1].State == 1)
                                         {
-                                            secondNode.OutsideFaceOrNot = 2;
-                                            if (secondOther.FirstVertexOrNot)
+                                            secondNode.State = 2;
+                                            if (secondOther.VertexFlag)
                                             {
-                                                secondNode.IFace1FirstVertex = secondOther.IFace1FirstVertex;
+                                                secondNode.Vertex = secondOther.Vertex;
 
                                             }
                                             else
                                             {
-                                                secondOther.IFace1FirstVertex = secondNode.IFace1FirstVertex;
+                                                secondOther.Vertex = secondNode.Vertex;
                                             }
                                         }
                                     }
-                                    else if (nodesA[EdgeIndexA + 1].Ratio2 == 1 && nodesB[EdgeIndexB2 + 1].Ratio2 == 1)
+                                    else if (nodesA[EdgeIndexA + 1].Kind == 1 && nodesB[EdgeIndexB2 + 1].Kind == 1)
                                     {
-                                        secondNode.setRato(nodesA[EdgeIndexA + 1]);
-                                        secondNode.IFace1List = nodesA;
-                                        secondNode.InsideVertexCount = nodeCountA;
+                                        secondNode.CopyFrom(nodesA[EdgeIndexA + 1]);
+                                        secondNode.Links = nodesA;
+                                        secondNode.LinkCount = nodeCountA;
 
-                                        secondOther.setRato(nodesB[EdgeIndexB2 + 1]);
-                                        secondOther.IFace1List = nodesB;
-                                        secondOther.InsideVertexCount = nodeCountB;
+                                        secondOther.CopyFrom(nodesB[EdgeIndexB2 + 1]);
+                                        secondOther.Links = nodesB;
+                                        secondOther.LinkCount = nodeCountB;
                                     }
                                     secondOnBoundary = true;
                                 }
-                                else if (nodesA[EdgeIndexA + 1].Ratio1 < nodesB[EdgeIndexB2 + 1].Ratio1)
+                                else if (nodesA[EdgeIndexA + 1].Parameter < nodesB[EdgeIndexB2 + 1].Parameter)
                                 {
-                                    lastPointB = nodesA[EdgeIndexA + 1].IFace1FirstVertex.rationalPoint;
+                                    lastPointB = nodesA[EdgeIndexA + 1].Vertex.rationalPoint;
 
-                                    secondNode.setRato(nodesA[EdgeIndexA + 1]);
-                                    secondNode.IFace1List = nodesA;
-                                    secondNode.InsideVertexCount = nodeCountA;
+                                    secondNode.CopyFrom(nodesA[EdgeIndexA + 1]);
+                                    secondNode.Links = nodesA;
+                                    secondNode.LinkCount = nodeCountA;
 
-                                    secondOther.setRato(nodesB[EdgeIndexB2 + 1]);
-                                    secondOther.IFace1List = nodesB;
-                                    secondOther.InsideVertexCount = nodeCountB;
+                                    secondOther.CopyFrom(nodesB[EdgeIndexB2 + 1]);
+                                    secondOther.Links = nodesB;
+                                    secondOther.LinkCount = nodeCountB;
                                 }
-                                else if (nodesA[EdgeIndexA + 1].Ratio1 > nodesB[EdgeIndexB2 + 1].Ratio1)
+                                else if (nodesA[EdgeIndexA + 1].Parameter > nodesB[EdgeIndexB2 + 1].Parameter)
                                 {
-                                    lastPointB = nodesB[EdgeIndexB2 + 1].IFace1FirstVertex.rationalPoint;
+                                    lastPointB = nodesB[EdgeIndexB2 + 1].Vertex.rationalPoint;
 
-                                    secondNode.setRato(nodesB[EdgeIndexB2 + 1]);
-                                    secondNode.IFace1List = nodesB;
-                                    secondNode.InsideVertexCount = nodeCountB;
+                                    secondNode.CopyFrom(nodesB[EdgeIndexB2 + 1]);
+                                    secondNode.Links = nodesB;
+                                    secondNode.LinkCount = nodeCountB;
 
-                                    secondOther.setRato(nodesA[EdgeIndexA + 1]);
-                                    secondOther.IFace1List = nodesA;
-                                    secondOther.InsideVertexCount = nodeCountA;
+                                    secondOther.CopyFrom(nodesA[EdgeIndexA + 1]);
+                                    secondOther.Links = nodesA;
+                                    secondOther.LinkCount = nodeCountA;
                                 }
                                 else
                                 {
@@ -342,16 +342,16 @@ namespace norvoTia.Objects.Solid
                                 // chosen end. A start equal to the end is a touch at one point and
                                 // goes to the vertex-touch test; a start before the end is a real
                                 // overlap.
-                                if (!(firstNode.Ratio1 > secondNode.Ratio1))
+                                if (!(firstNode.Parameter > secondNode.Parameter))
                                 {
-                                    if (firstNode.Ratio1 == secondNode.Ratio1)
+                                    if (firstNode.Parameter == secondNode.Parameter)
                                     {
                                         // The touch case is only handled when the touching vertex
                                         // came from this face's own node list.
-                                        if (firstNode.IFace1FirstVertex == nodesA[EdgeIndexA].IFace1FirstVertex)
+                                        if (firstNode.Vertex == nodesA[EdgeIndexA].Vertex)
                                         {
                                             sd3dEdgePointer foundPointer = null;
-                                            List<sd3dVertex> neighbors = FaceA.FindNeighborVertices(firstNode.IFace1FirstVertex, firstNode.IFace2Edge.GetEdge(), ref foundPointer);
+                                            List<sd3dVertex> neighbors = FaceA.FindNeighborVertices(firstNode.Vertex, firstNode.EdgePointer.GetEdge(), ref foundPointer);
                                             // With a single neighbour, the edge, the neighbour
                                             // vector and the other face's edge are compared
                                             // directly. Both directions of the other edge are
@@ -362,22 +362,22 @@ namespace norvoTia.Objects.Solid
                                                 sd3dVertex neighbor = neighbors[0];
                                                 Point3DRat toNeighbor = sdMath.Vector(neighbor.rationalPoint, endPoints[0]);
                                                 Point3DRat edgeDirection = sdMath.Vector(endPoints[1], endPoints[0]);
-                                                Point3DRat otherDirection = sdMath.Vector(secondNode.IFace2Edge.GetVertices()[0].rationalPoint, secondNode.IFace2Edge.GetVertices()[1].rationalPoint);
+                                                Point3DRat otherDirection = sdMath.Vector(secondNode.EdgePointer.VertexList[0].rationalPoint, secondNode.EdgePointer.VertexList[1].rationalPoint);
                                                 int side = SplitEnclosingArea(toNeighbor, edgeDirection, otherDirection);
                                                 Point3DRat inverseDirection = otherDirection.InverseVec();
                                                 int inverseSide = SplitEnclosingArea(toNeighbor, edgeDirection, inverseDirection);
                                                 if (side == 1 || inverseSide == 1)
                                                 {
                                                     //判断边与线的关系
-                                                    Line2DRat otherLine = new Line2DRat(secondNode.IFace2Edge.GetVertices()[0].rationalPoint.To2DRat, secondNode.IFace2Edge.GetVertices()[1].rationalPoint.To2DRat);
-                                                    Rational position = otherLine.GetIpos(firstNode.IFace1FirstVertex.rationalPoint.To2DRat);
+                                                    Line2DRat otherLine = new Line2DRat(secondNode.EdgePointer.VertexList[0].rationalPoint.To2DRat, secondNode.EdgePointer.VertexList[1].rationalPoint.To2DRat);
+                                                    Rational position = otherLine.GetIpos(firstNode.Vertex.rationalPoint.To2DRat);
                                                     // The touching vertex must lie strictly inside the
                                                     // other face's edge, and the A node must be an edge
                                                     // end (Ratio2 1) meeting a B start (Ratio2 0),
                                                     // before that edge is split.
                                                     if (0 < position && position < 1)
                                                     {
-                                                        if (nodesA[EdgeIndexA].Ratio2 == 1 && nodesB[EdgeIndexB2].Ratio2 == 0)
+                                                        if (nodesA[EdgeIndexA].Kind == 1 && nodesB[EdgeIndexB2].Kind == 0)
                                                         {
                                                             SplitEdgeAtIntersection(secondNode);
                                                         }
@@ -399,17 +399,17 @@ namespace norvoTia.Objects.Solid
                                                 }
                                                 List<AngleSortedPoint> segments = BuildAngularSegments(points, endPoints[0], neighbors, matrix, FaceA);
                                                 Point3DRat edgeVector = new Point3DRat();
-                                                edgeVector = sdMath.Vector(secondNode.IFace2Edge.GetVertices()[0].rationalPoint, secondNode.IFace2Edge.GetVertices()[1].rationalPoint);
+                                                edgeVector = sdMath.Vector(secondNode.EdgePointer.VertexList[0].rationalPoint, secondNode.EdgePointer.VertexList[1].rationalPoint);
                                                 int segmentSide = FindEnclosingSide(segments, edgeVector);
                                                 Point3DRat inverseVector = edgeVector.InverseVec();
                                                 int inverseSegmentSide = FindEnclosingSide(segments, inverseVector);
                                                 if (segmentSide == 1 || inverseSegmentSide == 1)
                                                 {
-                                                    Line2DRat segmentLine = new Line2DRat(secondNode.IFace2Edge.GetVertices()[0].rationalPoint.To2DRat, secondNode.IFace2Edge.GetVertices()[1].rationalPoint.To2DRat);
-                                                    Rational segmentPosition = segmentLine.GetIpos(firstNode.IFace1FirstVertex.rationalPoint.To2DRat);
+                                                    Line2DRat segmentLine = new Line2DRat(secondNode.EdgePointer.VertexList[0].rationalPoint.To2DRat, secondNode.EdgePointer.VertexList[1].rationalPoint.To2DRat);
+                                                    Rational segmentPosition = segmentLine.GetIpos(firstNode.Vertex.rationalPoint.To2DRat);
                                                     if (0 < segmentPosition && segmentPosition < 1)
                                                     {
-                                                        if (nodesA[EdgeIndexA].Ratio2 == 1 && nodesB[EdgeIndexB2].Ratio2 == 0)
+                                                        if (nodesA[EdgeIndexA].Kind == 1 && nodesB[EdgeIndexB2].Kind == 0)
                                                         {
                                                             SplitEdgeAtIntersection(secondNode);
                                                         }
@@ -483,11 +483,11 @@ namespace norvoTia.Objects.Solid
             {
                 for (int second = first + 1; second < edgeList.Count; second++)
                 {
-                    if (edgeList[first].GetEdge().Vertices[0] == edgeList[second].GetVertices()[0] && edgeList[first].GetEdge().Vertices[1] == edgeList[second].GetVertices()[1])
+                    if (edgeList[first].GetEdge().Vertices[0] == edgeList[second].VertexList[0] && edgeList[first].GetEdge().Vertices[1] == edgeList[second].VertexList[1])
                     {
                         return true;
                     }
-                    if (edgeList[first].GetEdge().Vertices[0] == edgeList[second].GetVertices()[1] && edgeList[first].GetEdge().Vertices[1] == edgeList[second].GetVertices()[0])
+                    if (edgeList[first].GetEdge().Vertices[0] == edgeList[second].VertexList[1] && edgeList[first].GetEdge().Vertices[1] == edgeList[second].VertexList[0])
                     {
                         return true;
                     }
@@ -503,7 +503,7 @@ namespace norvoTia.Objects.Solid
             // gives false.
             for (int nodeIndex = 0; nodeIndex < nodes.Count; nodeIndex++)
             {
-                bool containsEdge = nodes[nodeIndex].IFace2.ContainsEdge(nodes[nodeIndex].IFace2Edge.GetEdge());
+                bool containsEdge = nodes[nodeIndex].OtherFace.ContainsEdge(nodes[nodeIndex].EdgePointer.GetEdge());
                 if (containsEdge == false)
                 {
                     return true;

@@ -29,7 +29,7 @@ namespace norvoTia.Objects.Solid
             double TempDir2D_x = 0d;
             double TempDir2D_y = 0d;
             bool flag2 = true;
-            sd3dFace otherFace = fLref.GetOtherFace(face);
+            sd3dFace otherFace = fLref.get_other_face_in_pointer(face);
             Rational rt_OneSideHIT1 = (Rational)(-1);
             Rational rt_OneSideHIT2 = (Rational)(-1);
             for (int i = 0; i < FindCount; i++)
@@ -61,7 +61,7 @@ namespace norvoTia.Objects.Solid
                     sd3dEdge tmpE = FindItems[i].GetEdge();
                     sd3dVertex FoundEndV0;
                     sd3dVertex FoundEndV1;
-                    if (FindItems[i].IsForward)
+                    if (FindItems[i].Direction)
                     {
                         FoundEndV0 = tmpE.Vertices[0];
                         FoundEndV1 = tmpE.Vertices[1];

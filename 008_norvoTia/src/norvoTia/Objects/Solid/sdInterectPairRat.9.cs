@@ -24,13 +24,13 @@ namespace norvoTia.Objects.Solid
 			{
 				for (int i = 0; i < LogIntersectionPair.Count - 1; i++)
 				{
-					if (LogIntersectionPair[i].Position > LogIntersectionPair[i + 1].Position)
+					if (LogIntersectionPair[i].Parameter > LogIntersectionPair[i + 1].Parameter)
 					{
 						temp = LogIntersectionPair[i];
 						LogIntersectionPair[i] = LogIntersectionPair[i + 1];
 						LogIntersectionPair[i + 1] = temp;
 					}
-					else if (LogIntersectionPair[i].Position == LogIntersectionPair[i + 1].Position)
+					else if (LogIntersectionPair[i].Parameter == LogIntersectionPair[i + 1].Parameter)
 					{
 
 						// Equal positions are reordered by Offset only when both nodes have a
@@ -40,7 +40,7 @@ namespace norvoTia.Objects.Solid
 						{
 							if ((LogIntersectionPair[i].Reference != null) && (LogIntersectionPair[i + 1].Reference != null))
 							{
-								if (LogIntersectionPair[i].Offset > LogIntersectionPair[i + 1].Offset)
+								if (LogIntersectionPair[i].EndParameter > LogIntersectionPair[i + 1].EndParameter)
 								{
 									temp = LogIntersectionPair[i];
 									LogIntersectionPair[i] = LogIntersectionPair[i + 1];
@@ -61,17 +61,17 @@ namespace norvoTia.Objects.Solid
 			{
 				for (int i = 0; i < LogIntersectionPair.Count - 1; i++)
 				{
-					if (LogIntersectionPair[i].Position > LogIntersectionPair[i + 1].Position)
+					if (LogIntersectionPair[i].Parameter > LogIntersectionPair[i + 1].Parameter)
 					{
 						temp = LogIntersectionPair[i];
 						LogIntersectionPair[i] = LogIntersectionPair[i + 1];
 						LogIntersectionPair[i + 1] = temp;
 					}
-					else if (LogIntersectionPair[i].Position == LogIntersectionPair[i + 1].Position)
+					else if (LogIntersectionPair[i].Parameter == LogIntersectionPair[i + 1].Parameter)
 					{
 						// Unlike SortNodesByPosition, every tie on Position is ordered by Offset,
 						// whatever the Reference or index.
-						if (LogIntersectionPair[i].Offset > LogIntersectionPair[i + 1].Offset)
+						if (LogIntersectionPair[i].EndParameter > LogIntersectionPair[i + 1].EndParameter)
 						{
 							temp = LogIntersectionPair[i];
 							LogIntersectionPair[i] = LogIntersectionPair[i + 1];
@@ -109,7 +109,7 @@ namespace norvoTia.Objects.Solid
 			sd3dEdge edge = Edges1Ptr.GetEdge();
 			// Vertex order follows the pointer direction, so vertex1 is the end the face traverses
 			// the edge from.
-			if (Edges1Ptr.IsForward)
+			if (Edges1Ptr.Direction)
 			{
 				vertex1 = edge.Vertices[0];
 				vertex2 = edge.Vertices[1];
@@ -137,20 +137,20 @@ namespace norvoTia.Objects.Solid
 				{
 					if (((IPOnvertexEdge1Vertex2.State == 1) && (IPOnEdge2Vertex1.State == 0)) || ((IPOnvertexEdge1Vertex2.State == 0) && (IPOnEdge2Vertex1.State == 1)))
 					{
-						if (IPOnvertexEdge1Vertex2.SplitFlag == 1)
+						if (IPOnvertexEdge1Vertex2.Kind == 1)
 						{
 							SplitEdgeAtIntersection(IPOnvertexEdge1Vertex2);
 						}
-						if (IPOnEdge1Vertex1.SplitFlag == 1)
+						if (IPOnEdge1Vertex1.Kind == 1)
 						{
 							SplitEdgeAtIntersection(IPOnEdge1Vertex1);
 						}
 
-						if (IPOnvertexEdge1Vertex1.SplitFlag == 1)
+						if (IPOnvertexEdge1Vertex1.Kind == 1)
 						{
 							// Link is copied before SplitEdgeAtIntersection so the split node
 							// carries the same Link as IPOnEdge1Vertex1.
-							IPOnvertexEdge1Vertex1.Link = IPOnEdge1Vertex1.Link;
+							IPOnvertexEdge1Vertex1.Links = IPOnEdge1Vertex1.Links;
 							SplitEdgeAtIntersection(IPOnvertexEdge1Vertex1);
 						}
 
@@ -162,16 +162,16 @@ namespace norvoTia.Objects.Solid
 
 					if (((IPOnEdge1Vertex1.State == 1) && (IPOnvertexEdge1Vertex1.State == 0)) || ((IPOnEdge1Vertex1.State == 0) && (IPOnvertexEdge1Vertex1.State == 1)))
 					{
-						if (IPOnvertexEdge1Vertex1.SplitFlag == 1)
+						if (IPOnvertexEdge1Vertex1.Kind == 1)
 						{
 							SplitEdgeAtIntersection(IPOnvertexEdge1Vertex1);
 						}
-						IPOnvertexEdge1Vertex2.Link = IPOnEdge2Vertex1.Link;
-						if (IPOnEdge2Vertex1.SplitFlag == 1)
+						IPOnvertexEdge1Vertex2.Links = IPOnEdge2Vertex1.Links;
+						if (IPOnEdge2Vertex1.Kind == 1)
 						{
 							SplitEdgeAtIntersection(IPOnEdge2Vertex1);
 						}
-						if (IPOnvertexEdge1Vertex2.SplitFlag == 1)
+						if (IPOnvertexEdge1Vertex2.Kind == 1)
 						{
 							SplitEdgeAtIntersection(IPOnvertexEdge1Vertex2);
 						}
@@ -181,14 +181,14 @@ namespace norvoTia.Objects.Solid
 				if ((IPOnEdge1Vertex1.State == 1) && (IPOnEdge2Vertex1.State == 1))
 				{
 					// IsSplit keeps an end-point node from being split a second time.
-					if ((endPointOnEdge1Vertex1 == true) && (IPOnvertexEdge1Vertex1.SplitFlag == 1) && (IPOnvertexEdge1Vertex1.IsSplit == false))
+					if ((endPointOnEdge1Vertex1 == true) && (IPOnvertexEdge1Vertex1.Kind == 1) && (IPOnvertexEdge1Vertex1.IsSplit == false))
 					{
-						IPOnvertexEdge1Vertex1.Link = IPOnEdge1Vertex1.Link;
+						IPOnvertexEdge1Vertex1.Links = IPOnEdge1Vertex1.Links;
 						SplitEdgeAtIntersection(IPOnvertexEdge1Vertex1);
 					}
-					if ((endPointOnEdge1Vertex2 == true) && (IPOnvertexEdge1Vertex2.SplitFlag == 1) && (IPOnvertexEdge1Vertex2.IsSplit == false))
+					if ((endPointOnEdge1Vertex2 == true) && (IPOnvertexEdge1Vertex2.Kind == 1) && (IPOnvertexEdge1Vertex2.IsSplit == false))
 					{
-						IPOnvertexEdge1Vertex2.Link = IPOnEdge2Vertex1.Link;
+						IPOnvertexEdge1Vertex2.Links = IPOnEdge2Vertex1.Links;
 						SplitEdgeAtIntersection(IPOnvertexEdge1Vertex2);
 					}
 					return 1;
@@ -202,26 +202,26 @@ namespace norvoTia.Objects.Solid
 				}
 				if ((IPOnEdge1Vertex1.State == 1) && (IPOnEdge2Vertex1.State == 0) && (endPointOnEdge1Vertex1 == false) && (endPointOnEdge1Vertex2 == false))
 				{
-					if (IPOnEdge2Vertex1.SplitFlag == 1)
+					if (IPOnEdge2Vertex1.Kind == 1)
 					{
 						SplitEdgeAtIntersection(IPOnEdge2Vertex1);
 					}
-					if (IPOnvertexEdge1Vertex2.SplitFlag == 1)
+					if (IPOnvertexEdge1Vertex2.Kind == 1)
 					{
-						IPOnvertexEdge1Vertex2.Link = IPOnEdge2Vertex1.Link;
+						IPOnvertexEdge1Vertex2.Links = IPOnEdge2Vertex1.Links;
 						SplitEdgeAtIntersection(IPOnvertexEdge1Vertex2);
 					}
 					return 1;
 				}
 				if ((IPOnEdge1Vertex1.State == 0) && (IPOnEdge2Vertex1.State == 1) && (endPointOnEdge1Vertex1 == false) && (endPointOnEdge1Vertex2 == false))
 				{
-					if (IPOnEdge1Vertex1.SplitFlag == 1)
+					if (IPOnEdge1Vertex1.Kind == 1)
 					{
 						SplitEdgeAtIntersection(IPOnEdge1Vertex1);
 					}
-					if (IPOnvertexEdge1Vertex1.SplitFlag == 1)
+					if (IPOnvertexEdge1Vertex1.Kind == 1)
 					{
-						IPOnvertexEdge1Vertex1.Link = IPOnEdge1Vertex1.Link;
+						IPOnvertexEdge1Vertex1.Links = IPOnEdge1Vertex1.Links;
 						SplitEdgeAtIntersection(IPOnvertexEdge1Vertex1);
 					}
 					return 1;
@@ -242,7 +242,7 @@ namespace norvoTia.Objects.Solid
 				edge.Vertices[0].Intersect = true;
 				edge.Vertices[1].Intersect = true;
 				//将StartPair存入edge的FirstFacePair中,因为很多时候InterPiared和StartPair可以自动匹配,这样可优化效率;
-				theEdges[i].FirstFacePair = theEdges[i].FindStartPair(theFace, theInterFace.ParentSolid);
+				theEdges[i].hf = theEdges[i].getOtherFace(theFace, theInterFace.ParentSolid);
 				// Edge and pointer always receive the same intersect code, 3 or 4, chosen by
 				// pPrwbmU3AeJ.
 				if (pPrwbmU3AeJ)
@@ -303,7 +303,7 @@ namespace norvoTia.Objects.Solid
 					if (!loop.InterFace.ContainsEdge(edge))
 					{
 						sd3dFace theNewVertex = null;
-						theNewVertex = item.FindStartPair(Face1, loop.InterFace.ParentSolid);
+						theNewVertex = item.getOtherFace(Face1, loop.InterFace.ParentSolid);
 						if (pPrwbmU3AeJ)
 						{
 							edge.intersect = 6;
@@ -315,12 +315,12 @@ namespace norvoTia.Objects.Solid
 						// The edge goes into InterFace twice, once per direction. Both pointers
 						// share the same FirstFacePair and intersect value 2.
 						sd3dEdgePointer coItemPointer = new sd3dEdgePointer(edge, true);
-						coItemPointer.FirstFacePair = theNewVertex;
+						coItemPointer.hf = theNewVertex;
 						loop.InterFace.EdgePointers.Add(coItemPointer);
 						coItemPointer.intersect = 2;
 						sd3dEdgePointer interItemPointer = new sd3dEdgePointer(edge, false);
 						loop.InterFace.EdgePointers.Add(interItemPointer);
-						interItemPointer.FirstFacePair = theNewVertex;
+						interItemPointer.hf = theNewVertex;
 						interItemPointer.intersect = 2;
 						loop.InterFace.IsBuilt = true;
 						gPos[0] = edge.Vertices[0].rationalPoint;
@@ -338,7 +338,7 @@ namespace norvoTia.Objects.Solid
 					edge.Vertices[0].Intersect = true;
 					edge.Vertices[1].Intersect = true;
 					//将startpair存入edge.FirstFacePair中,因为很多时候startPair和interPaired可自动匹配,这样哦能优化效率;
-					item.FirstFacePair = item.FindStartPair(Face1, loop.InterFace.ParentSolid);
+					item.hf = item.getOtherFace(Face1, loop.InterFace.ParentSolid);
 					if (pPrwbmU3AeJ)
 					{
 						edge.intersect = 3;
@@ -407,7 +407,7 @@ namespace norvoTia.Objects.Solid
 					sd3dEdgePointer Edges1Ptr = F1_edges[i];
 					sd3dEdge edge = F1_edges[i].GetEdge();
 					sd3dVertex Vertex1 = null, Vertex2 = null;
-					if (F1_edges[i].IsForward)
+					if (F1_edges[i].Direction)
 					{
 						Vertex1 = edge.Vertices[0];
 						Vertex2 = edge.Vertices[1];

@@ -103,18 +103,18 @@ namespace norvoTia.Objects.Solid
         /// </summary>
         private void SplitEdge(ContourNode a, ContourNode b)
         {
-            var pt1 = a.EdgeRef.GetEdge().Vertices[0];
-            var pt2 = a.EdgeRef.GetEdge().Vertices[1];
+            var pt1 = a.EdgePointer.GetEdge().Vertices[0];
+            var pt2 = a.EdgePointer.GetEdge().Vertices[1];
             sd3dEdge firstEdge;
             sd3dEdge secondEdge;
             Point3DRat p1 = pt1.rationalPoint, p2 = pt2.rationalPoint;
             firstEdge = new sd3dEdge(pt1, b.Vertex);
             b.Vertex.Intersect = true;
             secondEdge = new sd3dEdge(b.Vertex, pt2);
-            firstEdge.Index = b.EdgeRef.GetEdge().Index;
-            secondEdge.Index = b.EdgeRef.GetEdge().Index;
-            b.EdgeRef.GetEdge().CopyFlagTo(firstEdge);
-            b.EdgeRef.GetEdge().CopyFlagTo(secondEdge);
+            firstEdge.Index = b.EdgePointer.GetEdge().Index;
+            secondEdge.Index = b.EdgePointer.GetEdge().Index;
+            b.EdgePointer.GetEdge().CopyFlagTo(firstEdge);
+            b.EdgePointer.GetEdge().CopyFlagTo(secondEdge);
             firstEdge.IsFresh = true;
             secondEdge.IsFresh = true;
             sd3dEdge changedEdge;
@@ -137,11 +137,11 @@ namespace norvoTia.Objects.Solid
             // entries carry intersect=2 and the other face.
             edgePointer = new sd3dEdgePointer(changedEdge, true);
             edgePointer.intersect = 2;
-            edgePointer.OtherFace = a.OtherFace;
+            edgePointer.hf = a.OtherFace;
             a.Face.EdgePointers.Add(edgePointer);
             edgePointer = new sd3dEdgePointer(changedEdge, false);
             edgePointer.intersect = 2;
-            edgePointer.OtherFace = a.OtherFace;
+            edgePointer.hf = a.OtherFace;
             a.Face.EdgePointers.Add(edgePointer);
             Rational startParam, endParam;
             startParam = cuttingLine.GetIposNonNormalize(p1);
@@ -151,20 +151,20 @@ namespace norvoTia.Objects.Solid
             // first.
             if (startParam < endParam)
             {
-                a.EdgeRef.AddSubEdge(firstEdge);
-                a.EdgeRef.AddSubEdge(secondEdge);
+                a.EdgePointer.FrontalColorStatus(firstEdge);
+                a.EdgePointer.FrontalColorStatus(secondEdge);
             }
             else
             {
-                a.EdgeRef.AddSubEdge(secondEdge);
-                a.EdgeRef.AddSubEdge(firstEdge);
+                a.EdgePointer.FrontalColorStatus(secondEdge);
+                a.EdgePointer.FrontalColorStatus(firstEdge);
             }
 			var lastPair = a.OtherFace.EdgePointers2[a.OtherFace.EdgePointers2.Count - 1];
             int i;
             // Links on the same edge that still point at a's vertex are moved to b's vertex and
             // parameter, so they follow the split point.
             for (i = 0; i < a.LinkCount; i++)
-                if ((a.EdgeRef == a.Links[i].EdgeRef) &&
+                if ((a.EdgePointer == a.Links[i].EdgePointer) &&
                     (a.Links[i].Vertex == a.Vertex))
                 {
                     a.Links[i].Vertex = b.Vertex;
@@ -173,8 +173,8 @@ namespace norvoTia.Objects.Solid
 
             // This comes after AddSubEdge and the link updates, and only then is the original
             // edge's endpoint replaced by b's vertex.
-            a.EdgeRef.Invalidate();
-            a.EdgeRef.GetEdge().ReplaceEndpoint(b.Vertex);
+            a.EdgePointer.updateGeometryPreserveColor();
+            a.EdgePointer.GetEdge().ReplaceEndpoint(b.Vertex);
             return;
         }
         /// <summary>

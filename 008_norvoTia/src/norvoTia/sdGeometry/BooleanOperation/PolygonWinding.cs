@@ -8,6 +8,7 @@ using PolygonComparers;
 
 namespace norvoTia.sdGeometry.BooleanOperation
 {
+    using PolygonRecord = PolygonRecords.PolygonRecord;
     public class PolygonWinding
     {
         public List<Wall> lines;

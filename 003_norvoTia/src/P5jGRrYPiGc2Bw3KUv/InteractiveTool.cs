@@ -1,0 +1,51 @@
+using norvoTia.External.Rendering;
+using norvoTia.Main;
+
+namespace P5jGRrYPiGc2Bw3KUv
+{
+	/// <summary>
+	/// Base of the mouse-driven tools that act on one drawing area: the area receives the mouse
+	/// events and the render pass, and the tool reports when it is finished.
+	/// </summary>
+	internal abstract class InteractiveTool
+	{
+		internal sdDrawArea DrawArea;
+
+		private bool done;
+
+		internal InteractiveTool(sdDrawArea drawArea)
+		{
+			DrawArea = drawArea;
+		}
+
+		/// <summary>True once the tool has finished its job.</summary>
+		internal bool IsDone()
+		{
+			return done;
+		}
+
+		internal void SetDone(bool value)
+		{
+			done = value;
+		}
+
+		internal virtual void OnMouseDown(sdMouseEventArgs a)
+		{
+		}
+
+		internal virtual void OnMouseMove(sdMouseEventArgs a)
+		{
+		}
+
+		internal virtual void OnMouseUp(sdMouseEventArgs a)
+		{
+		}
+
+		/// <summary>
+		/// Called during drawing so the tool can add its own marks.
+		/// </summary>
+		internal virtual void OnRender(sdRenderMisc a)
+		{
+		}
+	}
+}

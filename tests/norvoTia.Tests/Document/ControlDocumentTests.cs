@@ -1,0 +1,49 @@
+using System.Drawing;
+using System.Windows.Forms;
+using norvoTia.Main;
+using norvoTia.Objects;
+using norvoTia.Professional;
+using norvoTia.sdGeometry;
+using norvoTia.Utility;
+using Xunit;
+
+namespace norvoTia.Tests
+{
+	public class ControlDocumentTests
+	{
+		[Fact]
+		public void EntitiesAddedAndRemovedThroughTheControlKeepListAndBounds()
+		{
+			using (Form form = new Form())
+			using (norvoTiaCtrl control = new norvoTiaCtrl())
+			{
+				control.Size = new Size(400, 300);
+				form.Controls.Add(control);
+				form.Show();
+
+				// The document is started by the constructor, before any Load handler.
+				sdDrawArea doc = control.Document;
+				Assert.NotNull(doc.RenderGraphic);
+
+				sdLine line = doc.AddLine(new Point3D(0, 0, 0), new Point3D(10, 0, 0));
+				sdCircle circle = doc.AddCircle(new Point3D(20, 5, 0), 5);
+				sdLine far = doc.AddLine(new Point3D(-100, -100, 0), new Point3D(-90, -100, 0));
+				Assert.Equal(3, doc.Entities.Count);
+
+				doc.RemoveObj(far);
+				Assert.Equal(new sdBase[] { line, circle }, doc.Entities);
+
+				// Removing marks the bounds stale, so they are recomputed without the far line.
+				doc.DocInter.CalBoundingBox();
+				sdBox box = doc.BoundingBox;
+				Assert.Equal(0, box.min.x, 3);
+				Assert.Equal(0, box.min.y, 3);
+				Assert.Equal(25, box.max.x, 3);
+				Assert.Equal(10, box.max.y, 3);
+
+				// Painting goes through DrawScene.
+				control.Refresh();
+			}
+		}
+	}
+}

@@ -1,0 +1,172 @@
+using System;
+using norvoTia.sdGeometry;
+using Xunit;
+
+namespace norvoTia.Tests
+{
+	public class MatrixTests
+	{
+		const double Tol = 1e-9;
+
+		static void AssertPoint(double x, double y, double z, Point3D p)
+		{
+			Assert.Equal(x, p.x, 9);
+			Assert.Equal(y, p.y, 9);
+			Assert.Equal(z, p.z, 9);
+		}
+
+		[Fact]
+		public void RotateTakesDegreesAndTurnsClockwiseAboutTheAxisFromP1ToP2()
+		{
+			// 90 (degrees, not radians) about +Z: (1,0,0) goes to (0,-1,0). The view animation
+			// relies on this sign: it passes the negated angle to turn one axis onto another.
+			sdMatrix m = new sdMatrix();
+			m.Rotate(Point3D.Zero, Point3D.UnitZ, 90);
+			Point3D p = new Point3D(1, 0, 0);
+			m.TransFormPts(ref p);
+			AssertPoint(0, -1, 0, p);
+
+			// Swapping p1 and p2 reverses the axis and so the direction.
+			m.SetIdentity();
+			m.Rotate(Point3D.UnitZ, Point3D.Zero, 90);
+			p = new Point3D(1, 0, 0);
+			m.TransFormPts(ref p);
+			AssertPoint(0, 1, 0, p);
+
+			// The axis passes through p1, not the origin: the pivot itself stays put.
+			Point3D pivot = new Point3D(5, 5, 0);
+			m.SetIdentity();
+			m.Rotate(pivot, pivot + Point3D.UnitZ, 180);
+			Point3D q = new Point3D(6, 5, 3);
+			Point3D c = pivot;
+			m.TransFormPts(ref q);
+			m.TransFormPts(ref c);
+			AssertPoint(4, 5, 3, q);
+			AssertPoint(5, 5, 0, c);
+		}
+
+		[Fact]
+		public void StepsApplyInCallOrderAndInverseUndoesThem()
+		{
+			// Each call acts after the ones before: rotate first, then translate.
+			sdMatrix m = new sdMatrix();
+			m.Rotate(Point3D.Zero, Point3D.UnitZ, 90);
+			m.Translate(10, 0, 0);
+			Point3D p = new Point3D(1, 0, 0);
+			m.TransFormPts(ref p);
+			AssertPoint(10, -1, 0, p);
+
+			m.Rotate(new Point3D(1, 2, 3), new Point3D(-2, 4, 7), 33.3);
+			m.Scale(2, 3, 0.5, new Point3D(1, 1, 1));
+			sdMatrix inv = m.Inverse();
+			Point3DList pts = new Point3DList();
+			pts.Add(new Point3D(1.5, -2, 7));
+			pts.Add(new Point3D(-3, 0.25, 4));
+			Point3D[] original = pts.ToArray();
+			m.TransFormPts(pts);
+			Assert.False(pts[0].Equal(original[0], 1e-3));
+			inv.TransFormPts(pts);
+			for (int i = 0; i < original.Length; i++)
+				Assert.True(pts[i].Equal(original[i], Tol));
+
+			// M × M⁻¹ is the identity.
+			sdMatrix.matrixPreMultiply(m.mat, inv.mat);
+			for (int r = 0; r < 4; r++)
+				for (int col = 0; col < 4; col++)
+					Assert.Equal(r == col ? 1.0 : 0.0, inv.mat[r, col], 9);
+		}
+
+		[Fact]
+		public void OpenGlOrderIsColumnMajorWithTranslationAt12To14()
+		{
+			sdMatrix m = new sdMatrix();
+			m.Rotate(Point3D.Zero, Point3D.UnitZ, 90);
+			m.Translate(7, 8, 9);
+			double[] gl = new double[16];
+			sdMatrix.Past4x4to16MatrixOpenGL(m.mat, gl);
+			Assert.Equal(7, gl[12], 12);
+			Assert.Equal(8, gl[13], 12);
+			Assert.Equal(9, gl[14], 12);
+			Assert.Equal(0, gl[3]);
+			Assert.Equal(1, gl[15]);
+			// The first four values are the image of the X axis: (0,-1,0).
+			Assert.Equal(-1, gl[1], 12);
+			Assert.Equal(m.mat[1, 0], gl[1]);
+			Assert.Equal(m.mat[0, 1], gl[4]);
+
+			// The row-major form keeps the translation in the last column instead.
+			double[] rows = new double[16];
+			sdMatrix.Past4x4to16Matrix(m.mat, rows);
+			Assert.Equal(7, rows[3], 12);
+			Assert.Equal(8, rows[7], 12);
+
+			// Both round trips give the matrix back, and GetTranslationVec reads the same column.
+			double[,] back = new double[4, 4];
+			sdMatrix.PastOpenGL16to4x4Matrix(gl, back);
+			Assert.Equal(m.mat, back);
+			sdMatrix.Past16to4x4Matrix(rows, back);
+			Assert.Equal(m.mat, back);
+			AssertPoint(7, 8, 9, sdMatrix.GetTranslationVec(back));
+		}
+
+		[Fact]
+		public void UniUcsMatrixDropsScaleAndTranslation()
+		{
+			sdMatrix m = new sdMatrix();
+			m.Rotate(Point3D.Zero, Point3D.UnitZ, 30);
+			m.Scale(4, 4, 4);
+			m.Translate(1, 2, 3);
+			double[] gl = new double[16];
+			sdMatrix.Past4x4to16MatrixOpenGL(m.mat, gl);
+			double[] uni = sdMatrix.GetUniUCSMatrix(gl);
+			Assert.Equal(0, uni[12]);
+			Assert.Equal(0, uni[13]);
+			Assert.Equal(0, uni[14]);
+			Assert.Equal(1, uni[15]);
+			Point3D x, y, z;
+			sdMatrix.GetUCSAxis(uni, out x, out y, out z, false);
+			Assert.Equal(1, x.Length(), 12);
+			Assert.Equal(1, y.Length(), 12);
+			AssertPoint(0, 0, 1, z);
+			Assert.Equal(4, gl[0] / uni[0], 9);
+		}
+
+		[Fact]
+		public void Point3DListGrowsPastItsCapacityAndKeepsCountSeparateFromTheArray()
+		{
+			Point3DList list = new Point3DList(2);
+			Assert.Equal(0, list.Count);
+			Assert.Equal(2, list._array.Length);
+			for (int i = 0; i < 5; i++)
+				Assert.Equal(i, list.Add(new Point3D(i, 0, 0)));
+			Assert.Equal(5, list.Count);
+			// The array is replaced on growth and keeps spare slots beyond Count.
+			Assert.True(list._array.Length >= 5);
+			for (int i = 0; i < 5; i++)
+				Assert.Equal(i, list._array[i].x);
+			Assert.Throws<ArgumentOutOfRangeException>(() => list[5]);
+
+			// A list made empty by Clear or RemoveAt keeps working; AddRange copies only Count items.
+			Point3DList other = new Point3DList();
+			other.AddRange(list);
+			other.RemoveAt(0);
+			Assert.Equal(4, other.Count);
+			Assert.Equal(1, other[0].x);
+			list.Clear();
+			Assert.Equal(0, list.Count);
+			Assert.Equal(4, other.Count);
+
+			// The copy constructor does not share storage with its source.
+			Point3DList copy = new Point3DList(other);
+			copy[0] = new Point3D(99, 0, 0);
+			Assert.Equal(1, other[0].x);
+
+			// The matrix transforms only the listed points, through _array.
+			sdMatrix t = new sdMatrix();
+			t.Translate(0, 0, 5);
+			t.TransFormPts(other);
+			Assert.Equal(5, other[3].z);
+			Assert.Equal(0, other._array[4].z);
+		}
+	}
+}
