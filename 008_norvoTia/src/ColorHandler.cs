@@ -12,13 +12,6 @@ public class ColorHandler
 		public int Red;
 		public int Green;
 		public int Blue;
-
-		public RGB(int R, int G, int B)
-		{
-			Red = R;
-			Green = G;
-			Blue = B;
-		}
 	}
 
 	/// <summary>
@@ -29,12 +22,5 @@ public class ColorHandler
 		public int Hue;
 		public int Saturation;
 		public int value;
-
-		public HSV(int H, int S, int V)
-		{
-			Hue = H;
-			Saturation = S;
-			value = V;
-		}
 	}
 }

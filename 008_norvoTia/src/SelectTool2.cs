@@ -137,7 +137,7 @@ using norvoTia.Utility; namespace App.SelectTool
 				}
 				else
 				{
-					area.SelectWithinRect(rect);
+					area.SelectRect(rect);
 				}
 				area.Refresh();
 				if (area.PanCursor == null)
@@ -219,7 +219,7 @@ using norvoTia.Utility; namespace App.SelectTool
 			if ((DragMode == DrawStateHolder.DragModeType.None))
 			{
 				// The pick area is twice the normal pick size.
-				selected = area.SelectTopObject(mousePoint, area.GlobalVisualProperty.GetPickSize() * 2);
+				selected = area.SelectTopObject(mousePoint, area.GlobalVisualProperty.GetPickTolerance() * 2);
 				if (selected != null)
 				{
 					norvoTia.Objects.sdBase hit = selected;

@@ -511,6 +511,7 @@ namespace OpenGl
 
 		public static void glGenFramebuffersEXT(int n, out int framebuffer) { framebuffer = NewName(); }
 		public static void glGenRenderbuffersEXT(int n, out int renderbuffer) { renderbuffer = NewName(); }
+		public static void glGenBuffersARB(int n, out int buffer) { buffer = NewName(); }
 		public static void glDeleteFramebuffersEXT(int n, ref int framebuffer) { }
 		public static void glDeleteRenderbuffersEXT(int n, ref int renderbuffer) { }
 		public static int glCheckFramebufferStatusEXT(int target) { return GL_FRAMEBUFFER_COMPLETE_EXT; }
@@ -606,6 +607,9 @@ namespace OpenGl
 		public static void glAlphaFunc(int func, float reference) { }
 		public static void glLogicOp(int opcode) { }
 		public static void glCullFace(int mode) { }
+		public static void glFrontFace(int mode) { }
+		public static void glClipPlane(int plane, double[] equation) { }
+		public static void glBufferDataARB(int target, IntPtr size, object data, int usage) { }
 		public static void glShadeModel(int mode) { }
 		public static void glPolygonMode(int face, int mode) { }
 		public static void glPolygonOffset(float factor, float units) { }
@@ -641,6 +645,7 @@ namespace OpenGl
 		public static void glUseProgramObjectARB(int program) { }
 		public static void glDeleteObjectARB(int obj) { }
 		public static void glUniform1fARB(int location, float v0) { }
+		public static void glUniform2fARB(int location, float v0, float v1) { }
 		public static void glUniform1iARB(int location, int v0) { }
 		public static void glUniform3f(int location, float v0, float v1, float v2) { }
 		public static void glUniformMatrix4fv(int location, int count, int transpose, float[] value) { }

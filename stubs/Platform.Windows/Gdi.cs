@@ -47,6 +47,7 @@ namespace Platform.Windows
 		private static readonly Dictionary<IntPtr, Tuple<string, FontStyle>> objects = new Dictionary<IntPtr, Tuple<string, FontStyle>>();
 		private static readonly Dictionary<IntPtr, IntPtr> selected = new Dictionary<IntPtr, IntPtr>();
 		private static readonly Dictionary<IntPtr, int> pixelFormats = new Dictionary<IntPtr, int>();
+		private static readonly Dictionary<IntPtr, IntPtr> sections = new Dictionary<IntPtr, IntPtr>();
 
 		public static IntPtr CreateFont(int height, int width, int escapement, int orientation, int weight, bool italic, bool underline, bool strikeOut, int charSet, int outputPrecision, int clipPrecision, int quality, int pitchAndFamily, string faceName)
 		{
@@ -78,7 +79,36 @@ namespace Platform.Windows
 
 		public static bool DeleteObject(IntPtr obj)
 		{
+			IntPtr bits;
+			if (sections.TryGetValue(obj, out bits))
+			{
+				Marshal.FreeHGlobal(bits);
+				return sections.Remove(obj);
+			}
 			return objects.Remove(obj);
+		}
+
+		/// <summary>A bottom-up DIB of width x height pixels at bitCount bits: its rows are padded to four bytes
+		/// and its memory, cleared to zero, is handed back in bits.</summary>
+		public static IntPtr CreateDIBSection(IntPtr hdc, int width, int height, short bitCount, out IntPtr bits)
+		{
+			int size = ((width * bitCount + 31) / 32) * 4 * Math.Abs(height);
+			bits = Marshal.AllocHGlobal(Math.Max(size, 1));
+			Marshal.Copy(new byte[Math.Max(size, 1)], 0, bits, Math.Max(size, 1));
+			IntPtr bitmap = new IntPtr(++lastHandle);
+			sections[bitmap] = bits;
+			return bitmap;
+		}
+
+		public static IntPtr CreateCompatibleDC(IntPtr hdc)
+		{
+			return new IntPtr(++lastHandle);
+		}
+
+		public static bool DeleteDC(IntPtr hdc)
+		{
+			pixelFormats.Remove(hdc);
+			return selected.Remove(hdc);
 		}
 
 		/// <summary>Format 1 (double-buffered RGBA) matches any descriptor the library asks for.</summary>

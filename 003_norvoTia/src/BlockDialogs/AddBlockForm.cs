@@ -110,9 +110,9 @@ namespace BlockDialogs
         {
             // Cleared first so OnClosed does not reset the tool that is being handed the pick.
             restoreToolOnClose = false;
-            drawArea.ActiveTool = DrawToolType.ADD_BLOCK;
+            drawArea.ActiveTool = DrawToolType.AddBlock;
             toolAddBlock.Initialize(drawArea);
-            toolAddBlock.abst = AddBlockSelectType.POINT;
+            toolAddBlock.abst = AddBlockSelectType.pickPt;
             // Must run before Dispose, while the name box and radios can still be read.
             ApplyToTool();
             drawArea.Refresh();
@@ -126,9 +126,9 @@ namespace BlockDialogs
         private void selectObjectsButton_Click(object sender, EventArgs e)
         {
             restoreToolOnClose = false;
-            drawArea.ActiveTool = DrawToolType.ADD_BLOCK;
+            drawArea.ActiveTool = DrawToolType.AddBlock;
             toolAddBlock.Initialize(drawArea);
-            toolAddBlock.abst = AddBlockSelectType.OBJECTS;
+            toolAddBlock.abst = AddBlockSelectType.selectObjs;
             ApplyToTool();
             drawArea.Refresh();
             Dispose(true);
@@ -142,7 +142,7 @@ namespace BlockDialogs
         private void ApplyToTool()
         {
             SyncBlockTypeFromRadios();
-            toolAddBlock.abt = blockType;
+            toolAddBlock.BlockType = blockType;
             toolAddBlock.blkName = nameTextBox.Text;
         }
 

@@ -78,7 +78,7 @@ namespace ImageMapper
             double delta_x = 1.0 / width;
 
             Point3D old_start = new Point3D(0, 0, 0);
-            Point3D start = l0.P0;
+            Point3D start = l0.Start;
             Point3D sub = new Point3D(0, 0, 0);
             Point3D[] it = new Point3D[2];
             Point3D org = new Point3D(0, 0, 0);
@@ -227,7 +227,7 @@ namespace ImageMapper
 
             double delta_x = 1.0 / width;
 
-            Point3D start = l0.P0;
+            Point3D start = l0.Start;
             Point3D sub = new Point3D(0, 0, 0);
             Point3D[] it = new Point3D[2];
             it[0] = new Point3D(0, 0, 0);
@@ -254,15 +254,15 @@ namespace ImageMapper
            
             // The face's vertical edge runs along either y or z. Only that coordinate is stepped
             // per row, and the rest of the point stays on the column line.
-            if (Math.Abs(l1.m.y) > 0)
+            if (Math.Abs(l1.Delta.y) > 0)
             {
                 yLine = true;
             }
             Point3D ptLine = new Point3D();
             // The step uses delta_x, which is 1/width, for rows too. This only covers the whole
             // edge when width equals height, as it does for the 600×600 faces.
-            double dlx = l1.m.y * delta_x;
-            double dly = l1.m.z * delta_x;
+            double dlx = l1.Delta.y * delta_x;
+            double dly = l1.Delta.z * delta_x;
 
             for (int i = 0; i < width; i++)
             {
@@ -273,9 +273,9 @@ namespace ImageMapper
                 // begins at its point on the top edge.
                 l1.Move(sub);
                 start = dest;
-                vecInter = l1.P0;
+                vecInter = l1.Start;
 
-                 ptLine = l1.P0;
+                 ptLine = l1.Start;
                 
                  for (int j = 0; j < height; j++)
                  {

@@ -1,5 +1,6 @@
 using norvoTia.Constants;
 using norvoTia.sdGeometry;
+using SelectionMode = norvoTia.Constants.SelectionMode;
 
 namespace Interaction
 {
@@ -26,7 +27,7 @@ namespace Interaction
 		internal RectangleSelectTool(norvoTia.Main.sdDrawArea a)
 			: base(a)
 		{
-			Mode = SelectionMode.sdSELECTION_WINDOW;
+			Mode = SelectionMode.AllInWindow;
 			startPoint = default(Point2D);
 			endPoint = default(Point2D);
 			SetDone(false);
@@ -51,7 +52,7 @@ namespace Interaction
 				Selector.SelectRect(Mode, startPoint, endPoint);
 			}
 			rubberRecord = null;
-			DrawArea.Enable(DrawingState.sdDRAW_READY);
+			DrawArea.Enable(DrawingState.RubberbandRect);
 			startPoint = new Point2D(a.X, a.Y);
 			endPoint = new Point2D(a.X, a.Y);
 		}

@@ -11,17 +11,12 @@ namespace P5jGRrYPiGc2Bw3KUv
 	{
 		internal sdDrawArea DrawArea;
 
-		private bool done;
+		/// <summary>True once the tool has finished its job.</summary>
+		internal bool done;
 
 		internal InteractiveTool(sdDrawArea drawArea)
 		{
 			DrawArea = drawArea;
-		}
-
-		/// <summary>True once the tool has finished its job.</summary>
-		internal bool IsDone()
-		{
-			return done;
 		}
 
 		internal void SetDone(bool value)

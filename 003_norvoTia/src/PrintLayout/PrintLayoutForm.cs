@@ -111,10 +111,10 @@ Bootstrapper.Initialize();
 
             // In this constructor the dialogs and document come from drawControl.PrinterAtt and
             // are shared. Page settings changed here therefore persist in the control.
-            printPreviewDialog   = drawControl.PrinterAtt.liKqB6xQpS;
+            printPreviewDialog   = drawControl.PrinterAtt.previewDialog;
             pageSetupDialog = drawControl.PrinterAtt.setupDlg;
             printDialog = drawControl.PrinterAtt.printDlg;
-			printDocument = drawControl.PrinterAtt.A0Aq9BcDK1;
+			printDocument = drawControl.PrinterAtt.document;
 
             portraitRadioButton.Checked = true;
 
@@ -712,12 +712,12 @@ Bootstrapper.Initialize();
 
             imageScale = 1 / imageScale;
 
-            // Ratio of printer output to page size. rVeqTMwKvC is treated as millimetres and
+            // Ratio of printer output to page size. PrinterAtt.scale is treated as millimetres and
             // converted to points (×72/25.4), then divided by the longest page side in hundredths
             // of an inch. The same expression appears in OnFormPaint, OnCenterMarginsButtonClick
             // and ApplyStandardScale, and all four must stay alike for the preview, the centring
             // and the default scale to agree.
-            double pageResolution = drawControl.PrinterAtt.rVeqTMwKvC * 72.0 / (maxSide * 25.4);
+            double pageResolution = drawControl.PrinterAtt.scale * 72.0 / (maxSide * 25.4);
 			
 			// double.Parse throws on empty or non-numeric text in the scale boxes. A drawing value
 			// of zero gives an infinite unitRatio and a zero resolutionScale.
@@ -825,7 +825,7 @@ Bootstrapper.Initialize();
 
             imageScale = 1 / imageScale;
 
-            double pageResolution = drawControl.PrinterAtt.rVeqTMwKvC * 72.0 / (maxSide * 25.4);
+            double pageResolution = drawControl.PrinterAtt.scale * 72.0 / (maxSide * 25.4);
 			
 			double drawingValue = double.Parse(drawingUnitsTextBox.Text);
 			double paperValue = double.Parse(paperUnitsTextBox.Text);
@@ -924,9 +924,9 @@ Bootstrapper.Initialize();
 				// that null would throw when .image is read.
 				renderedImage = drawArea.RenderGraphic.PrintingEx(
                     false,
-					ref drawControl.PrinterAtt.ET2q8n5m1U,
-					ref drawControl.PrinterAtt.X3HqykcsOJ,
-					ref drawControl.PrinterAtt.rVeqTMwKvC);
+					ref drawControl.PrinterAtt.paperWidth,
+					ref drawControl.PrinterAtt.paperHeight,
+					ref drawControl.PrinterAtt.scale);
 
 				System.Drawing.Image image = 
                     (renderedImage as norvoTia.Professional.ImageGeneral).image;
@@ -1027,7 +1027,7 @@ Bootstrapper.Initialize();
 			}
 
             double imageScale = 1;
-            double pageResolution = drawControl.PrinterAtt.rVeqTMwKvC * 72.0 / (maxSide * 25.4);
+            double pageResolution = drawControl.PrinterAtt.scale * 72.0 / (maxSide * 25.4);
 			
 			double drawingValue = double.Parse(drawingUnitsTextBox.Text);
 			double paperValue = double.Parse(paperUnitsTextBox.Text);
@@ -1108,9 +1108,9 @@ Bootstrapper.Initialize();
 				norvoTia.External.Rendering.IImageGeneral renderedImage;
 				renderedImage = drawArea.RenderGraphic.PrintingEx(
                     false,
-					ref drawControl.PrinterAtt.ET2q8n5m1U,
-					ref drawControl.PrinterAtt.X3HqykcsOJ,
-					ref drawControl.PrinterAtt.rVeqTMwKvC);
+					ref drawControl.PrinterAtt.paperWidth,
+					ref drawControl.PrinterAtt.paperHeight,
+					ref drawControl.PrinterAtt.scale);
 
 				System.Drawing.Image image = 
                     (renderedImage as norvoTia.Professional.ImageGeneral).image;
@@ -1156,7 +1156,7 @@ Bootstrapper.Initialize();
             // When the standard scale is on, the paper-unit box receives the page resolution ratio
             // and the drawing-unit box receives the resource default. In the paint code this makes
             // resolutionScale depend only on that pair.
-            double pageResolution = drawControl.PrinterAtt.rVeqTMwKvC * 72.0 / (maxSide * 25.4);
+            double pageResolution = drawControl.PrinterAtt.scale * 72.0 / (maxSide * 25.4);
 
 			drawingUnitsTextBox.Text = ResourceStrings.bhHy6ay5Vn(3096);
 			paperUnitsTextBox.Text = pageResolution.ToString(ResourceStrings.bhHy6ay5Vn(3102));

@@ -77,7 +77,7 @@ namespace Algorithms
                 {
                     FoundEntry.TriangleCount = 10;
 
-                    Working3dFace.AttachHole(FoundEntry);
+                    Working3dFace.AddHole(FoundEntry);
 
                     // Clearing Loaded and transforming again brings the classification data up to
                     // date with the new hole.

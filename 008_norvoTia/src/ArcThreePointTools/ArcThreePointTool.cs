@@ -39,14 +39,14 @@ namespace ArcThreePointTools
             System.ComponentModel.LicenseManager.Validate(typeof(ArcThreePointTool));
         }
         sdCircle circle = null;
-        Point3D P3 = null;
+        Point3D P3 = default(Point3D);
         sdTool CurTools;
         /// <summary>
         /// m_Nclick counts collected points. It is reset to 0 on commit and by Escape when fewer
         /// than 3 points were collected.
         /// </summary>
         int m_Nclick = 0;
-        Point3D ptCenter = null;
+        Point3D ptCenter = default(Point3D);
         Point3DList pt3DList = null;
         double R = 0;
 

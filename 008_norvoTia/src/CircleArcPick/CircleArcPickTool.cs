@@ -33,7 +33,7 @@ namespace CircleArcPick
             {
                 norvoTia.sdGeometry.Point3D Point3D;
                 // The pick tolerance is twice the value read from the view's visual properties.
-                var obj = a.SelectTopObject(Point2D, (a.GlobalVisualProperty.SL1qnv9hsB() * 2));
+                var obj = a.SelectTopObject(Point2D, (a.GlobalVisualProperty.GetPickTolerance() * 2));
 
                 if (obj is sdCircle || obj is ArcEntity)
                 {

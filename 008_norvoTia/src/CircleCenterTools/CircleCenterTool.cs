@@ -43,7 +43,7 @@ namespace CircleCenterTools
         }
 
         sdCircle circle = null;
-        Point3D MidPoint = null;
+        Point3D MidPoint = default(Point3D);
         sdTool CurTools;
 
         /// <summary>

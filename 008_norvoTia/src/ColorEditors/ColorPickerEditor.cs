@@ -80,7 +80,7 @@ namespace ColorEditors
 				else if (context.Instance is sdLayer)
 				{
 					sdLayer sdLayer = context.Instance as sdLayer;
-					Color color2 = this.GetContrastColor(sdLayer.parent.DrawArea);
+					Color color2 = this.GetContrastColor(sdLayer.parent.drawArea);
 					this.colors = new Color[]
 					{
 						Color.Red,
@@ -419,7 +419,7 @@ namespace ColorEditors
 			if (obj is sdLayer)
 			{
 				sdLayer sdLayer = obj as sdLayer;
-				return sdLayer.parent.DrawArea;
+				return sdLayer.parent.drawArea;
 			}
 			if (obj is sdDrawArea)
 			{

@@ -78,9 +78,9 @@ namespace CommandInputTools
 			else if (InputString == Resources.StringTable.GetString2(41820)
 				|| InputString == Resources.StringTable.GetString2(23262))
 			{
-				// ZoomWindow hands over to the document and skips the refresh the other zoom
-				// commands do.
-				v.Document.ZoomWindow();
+				// Goes back to the view saved in the document's view history before the last
+				// zoom or pan; RestoreView redraws itself, so the refresh the others do is skipped.
+				v.Document.RestoreView();
 			}
 			else if (InputString == Resources.StringTable.GetString2(37012)
 				|| InputString == Resources.StringTable.GetString2(23262))

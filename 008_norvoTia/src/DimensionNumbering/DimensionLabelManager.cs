@@ -53,7 +53,7 @@ internal class DimensionLabelManager
         }
 
         List<sdDimBase> dims = new List<sdDimBase>();
-        DrawArea.Blocks.LXmUz5teyp(dims);
+        DrawArea.Blocks.CollectDimensions(dims);
         for (i = 0; i < dims.Count; i++)
         {
             var item = new DimensionLabels.DimensionLabel();

@@ -418,13 +418,13 @@ namespace DxfImport
             // each taken only if the block exists in the drawing.
             if (curStyle != null && curStyle.Dimblk1Name != "")
             {
-                sdBlock block1 = drawArea.Blocks.VxDU96CKCR(curStyle.Dimblk1Name);
+                sdBlock block1 = drawArea.Blocks.Find(curStyle.Dimblk1Name);
                 if (block1 != null) _dimArrow = block1.Name;
             }
             if (Dim_blockoverride != "")
             {
                 //override dimarrow
-                sdBlock block1 = drawArea.Blocks.VxDU96CKCR(Dim_blockoverride);
+                sdBlock block1 = drawArea.Blocks.Find(Dim_blockoverride);
                 if (block1 != null) _dimArrow = block1.Name;
             }
 

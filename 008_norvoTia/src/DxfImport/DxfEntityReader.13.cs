@@ -266,21 +266,21 @@ namespace DxfImport
 				// value.
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
-				VO6InraaKb.TextHeight = ParseDouble(MetinSatiri);
+				SecondaryDimStyle.TextHeight = ParseDouble(MetinSatiri);
 			}
 			else
 				if (MetinSatiri == Resources.StringTable.GetString2(13304))
 			{
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
-				VO6InraaKb.OverallScale = ParseDouble(MetinSatiri);
+				SecondaryDimStyle.OverallScale = ParseDouble(MetinSatiri);
 			}
 			else
 					if (MetinSatiri == Resources.StringTable.GetString2(13326))
 			{
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
-				VO6InraaKb.ArrowSize = ParseDouble(MetinSatiri);
+				SecondaryDimStyle.ArrowSize = ParseDouble(MetinSatiri);
 				return true;
 			}
 			else
@@ -288,14 +288,14 @@ namespace DxfImport
 			{
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
-				VO6InraaKb.ExtLineExt = ParseDouble(MetinSatiri);
+				SecondaryDimStyle.ExtLineExt = ParseDouble(MetinSatiri);
 			}
 			else
 						if (MetinSatiri == Resources.StringTable.GetString2(13362))
 			{
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
-				VO6InraaKb.Suffix = MetinSatiri;
+				SecondaryDimStyle.Suffix = MetinSatiri;
 				return true;
 			}
 			else
@@ -303,7 +303,7 @@ namespace DxfImport
 			{
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
-				VO6InraaKb.DimGap = ParseDouble(MetinSatiri);
+				SecondaryDimStyle.DimGap = ParseDouble(MetinSatiri);
 				return true;
 			}
 			else
@@ -314,7 +314,7 @@ namespace DxfImport
 				int value = ParseInt(MetinSatiri);
 				// A value of 1 turns the extension line off, and any other value, including 0 or
 				// an unparsable line, leaves it on.
-				VO6InraaKb.ExtLine1 = value == 1 ? false : true;
+				SecondaryDimStyle.ExtLine1 = value == 1 ? false : true;
 				return true;
 			}
 			else
@@ -323,7 +323,7 @@ namespace DxfImport
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
 				int value = ParseInt(MetinSatiri);
-				VO6InraaKb.ExtLine2 = value == 1 ? false : true;
+				SecondaryDimStyle.ExtLine2 = value == 1 ? false : true;
 				return true;
 			}
 			else
@@ -334,10 +334,10 @@ namespace DxfImport
 				int value = ParseInt(MetinSatiri);
 				// Only 1 selects Above, and every other value falls back to Center.
 				if (value == 1)
-					VO6InraaKb.TextVerJust =
+					SecondaryDimStyle.TextVerJust =
 					 norvoTia.Constants.DimTextVerJust.Above;
 				else
-					VO6InraaKb.TextVerJust =
+					SecondaryDimStyle.TextVerJust =
 					 norvoTia.Constants.DimTextVerJust.Center;
 				return true;
 			}
@@ -348,7 +348,7 @@ namespace DxfImport
 				MetinSatiri = ReadCleanLine(reader);
 				int value = ParseInt(MetinSatiri);
 				// The flag is true only when the value is exactly 1.
-				VO6InraaKb.DimLineForce = value == 1;
+				SecondaryDimStyle.DimLineForce = value == 1;
 				return true;
 			}
 			else
@@ -357,7 +357,7 @@ namespace DxfImport
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
 				int value = ParseInt(MetinSatiri);
-				VO6InraaKb.TextInside = value == 1;
+				SecondaryDimStyle.TextInside = value == 1;
 				return true;
 			}
 			else
@@ -366,7 +366,7 @@ namespace DxfImport
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
 				int value = ParseInt(MetinSatiri);
-				VO6InraaKb.SuppressArrows = value == 1;
+				SecondaryDimStyle.SuppressArrows = value == 1;
 				return true;
 			}
 			else
@@ -377,7 +377,7 @@ namespace DxfImport
 				int value = ParseInt(MetinSatiri);
 				// The integer is cast straight to the enum without a range check, so a value
 				// outside the defined members is stored as is.
-				VO6InraaKb.TextMovement = (norvoTia.Constants.TextMoveEnum)value;
+				SecondaryDimStyle.TextMovement = (norvoTia.Constants.TextMoveEnum)value;
 				return true;
 			}
 			else
@@ -386,7 +386,7 @@ namespace DxfImport
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
 				int value = ParseInt(MetinSatiri);
-				VO6InraaKb.DimLine1 = value == 1 ? false : true;
+				SecondaryDimStyle.DimLine1 = value == 1 ? false : true;
 				return true;
 			}
 			else
@@ -395,7 +395,7 @@ namespace DxfImport
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
 				int value = ParseInt(MetinSatiri);
-				VO6InraaKb.DimLine1 = value == 1 ? false : true;
+				SecondaryDimStyle.DimLine1 = value == 1 ? false : true;
 				return true;
 			}
 			else
@@ -404,7 +404,7 @@ namespace DxfImport
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
 				int value = ParseInt(MetinSatiri);
-				// This value is written to DimStyle, not to VO6InraaKb like the neighbouring keys.
+				// This value is written to DimStyle, not to SecondaryDimStyle like the neighbouring keys.
 				DimStyle.DimFit = (norvoTia.Constants.DimFitEnum)value;
 				return true;
 			}
@@ -416,7 +416,7 @@ namespace DxfImport
 				int value = ParseInt(MetinSatiri);
 				// Colour values go through SetColorIndex, so 0 gives by-block, -1 or 256 gives
 				// by-layer, and anything else gives an own colour index.
-				SetColorIndex(VO6InraaKb.DimLineColor, value);
+				SetColorIndex(SecondaryDimStyle.DimLineColor, value);
 				return true;
 			}
 			else
@@ -425,7 +425,7 @@ namespace DxfImport
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
 				int value = ParseInt(MetinSatiri);
-				SetColorIndex(VO6InraaKb.ExtLineColor, value);
+				SetColorIndex(SecondaryDimStyle.ExtLineColor, value);
 				return true;
 			}
 			else
@@ -434,7 +434,7 @@ namespace DxfImport
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
 				int value = ParseInt(MetinSatiri);
-				SetColorIndex(VO6InraaKb.TextColor, value);
+				SetColorIndex(SecondaryDimStyle.TextColor, value);
 				return true;
 			}
 			else
@@ -443,7 +443,7 @@ namespace DxfImport
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
 				// The value line is stored as the name verbatim, with no parsing.
-				VO6InraaKb.Name = MetinSatiri;
+				SecondaryDimStyle.Name = MetinSatiri;
 				return true;
 			}
 			else
@@ -451,7 +451,7 @@ namespace DxfImport
 			{
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
-				VO6InraaKb.Precision = ParseInt(MetinSatiri);
+				SecondaryDimStyle.Precision = ParseInt(MetinSatiri);
 				return true;
 			}
 			else
@@ -459,7 +459,7 @@ namespace DxfImport
 			{
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
-				VO6InraaKb.Precision = ParseInt(MetinSatiri);
+				SecondaryDimStyle.Precision = ParseInt(MetinSatiri);
 				return true;
 			}
 			else
@@ -467,7 +467,7 @@ namespace DxfImport
 			{
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
-				VO6InraaKb.ExtLineOffset = ParseDouble(MetinSatiri);
+				SecondaryDimStyle.ExtLineOffset = ParseDouble(MetinSatiri);
 				return true;
 			}
 			else
@@ -501,14 +501,14 @@ namespace DxfImport
 			{
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
-				MLDI0GJEnQ = MetinSatiri;
+				CurrentLayerName = MetinSatiri;
 			}
 			else
 					if (MetinSatiri == Resources.StringTable.GetString2(11206))
 			{
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
-				C81IiPoogn = MetinSatiri;
+				CurrentTextStyleName = MetinSatiri;
 			}
 			else
 			if (MetinSatiri == Resources.StringTable.GetString2(13730))

@@ -50,7 +50,7 @@ namespace DxfImport
             // Resets the area's per-drawing tables before filling them from the file.
             drawArea.MLineTypes.zR36yEyuxD();
             DimStyle = new sdDimStyle(drawArea);
-            VO6InraaKb = new sdDimStyle(drawArea);
+            SecondaryDimStyle = new sdDimStyle(drawArea);
 
             drawArea.StringItems.Clear();
 
@@ -59,8 +59,8 @@ namespace DxfImport
 
             string code = StringTable.GetString2(16716);
 
-            drawArea.TextStyles.oaI6AmNAN8();
-            drawArea.TextStyles.cRY62JmZ9g();
+            drawArea.TextStyles.RemoveAll();
+            drawArea.TextStyles.ResetToDefaultStyle();
             drawArea.GetViewList().Clear();
 
             do
@@ -154,7 +154,7 @@ namespace DxfImport
             int index = 0;
             for (index = 0; index < DeferredEntities.Count; index++)
             {
-                DeferredEntities[index].y6FYMSSrac(drawArea);
+                DeferredEntities[index].ResolveArrowBlocks(drawArea);
             }
 
             try
@@ -183,7 +183,7 @@ namespace DxfImport
                         }
                         else if (code == StringTable.GetString2(12588))
                         {
-                            sdPolyhatch hatch = gdBOVDD15B(reader);
+                            sdPolyhatch hatch = ReadPolyhatch(reader);
                             if (hatch != null)
                             {
                                 entities.Add((sdBase)hatch);
@@ -199,7 +199,7 @@ namespace DxfImport
                         }
                         else if (code == StringTable.GetString2(12544))
                         {
-                            sdMText mtext = mwWOlqreAg(reader);
+                            sdMText mtext = ReadMText(reader);
                             if (mtext != null)
                             {
                                 entities.Add((sdBase)mtext);
@@ -234,7 +234,7 @@ namespace DxfImport
                         }
                         else if (code == StringTable.GetString2(12364))
                         {
-                            sdBase polyline = EpeO8NR6xP(reader);
+                            sdBase polyline = ReadPolyline(reader);
 
                             if (polyline != null)
                             {
@@ -319,7 +319,7 @@ namespace DxfImport
                         }
                         else if (code == StringTable.GetString2(12472))
                         {
-                            sdBase lwPolyline = RUjOyWT6fC(reader);
+                            sdBase lwPolyline = ReadLwPolyline(reader);
 
                             if (lwPolyline != null)
                             {
@@ -486,9 +486,9 @@ namespace DxfImport
 
             // Restores the active layer and text style recorded while reading the file. The text
             // style changes only if a style with that name exists.
-            drawArea.ActiveLayerStr = MLDI0GJEnQ;
+            drawArea.ActiveLayerStr = CurrentLayerName;
 
-            sdTextStyle textStyle = drawArea.TextStyles.Find(C81IiPoogn);
+            sdTextStyle textStyle = drawArea.TextStyles.Find(CurrentTextStyleName);
 
             if (textStyle != null)
             {

@@ -114,7 +114,7 @@ namespace DxfImport
             }
             this.LayoutsByName.Clear();
             this.drawArea = area;
-            this.drawArea.Blocks.PrepareExport(this);
+            this.drawArea.Blocks.ApplyToAll(this);
             // The count is read once, before the loop. Hatches and children appended by AddObject
             // are therefore not visited again in this loop, and they cannot generate further
             // helpers.
@@ -153,7 +153,7 @@ namespace DxfImport
                 this.WriteHeaderVariables(dxf);
                 area.LineTypes.WriteDxf(writer, dxf);
                 area.Layers.WriteDxf(writer, dxf);
-                area.TextStyles.WriteDxf(writer, dxf);
+                area.TextStyles.WriteTableSection(writer, dxf);
                 this.WriteUcsTable(dxf);
                 this.WriteAppIdTable(dxf);
                 this.WriteViewTable(dxf);
@@ -192,7 +192,7 @@ namespace DxfImport
                 // The ids are assigned here, after the viewport block definitions and before any
                 // block or entity is written, so cross-references written later can use these
                 // handles.
-                this.drawArea.Blocks.AssignIds(ref dxf.EntityIdCounter);
+                this.drawArea.Blocks.NumberAll(ref dxf.EntityIdCounter);
                 this.drawArea.LabelManager.AssignIds(ref dxf.EntityIdCounter);
                 this.drawArea.MlineStyles.AssignIds(ref dxf.EntityIdCounter);
                 List<sdImage> images = new List<sdImage>();

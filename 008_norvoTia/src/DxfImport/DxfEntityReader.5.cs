@@ -377,7 +377,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12364))
 					{
 						ActiveText = StringTable.GetString2(12364);
-						sdBase sdBase = ReadEntity(a);
+						sdBase sdBase = ReadPolyline(a);
 						if (sdBase != null)
 						{
 							BlockFather.AddObject(sdBase);
@@ -450,7 +450,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12472))
 					{
 						ActiveText = StringTable.GetString2(12472);
-						sdBase sdBase3 = ReadPolyline(a);
+						sdBase sdBase3 = ReadLwPolyline(a);
 						if (sdBase3 != null)
 						{
 							sdBase3.Regen();
@@ -527,7 +527,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12588))
 					{
 						ActiveText = StringTable.GetString2(12588);
-						sdPolyhatch sdPolyhatch = ReadHatch(a);
+						sdPolyhatch sdPolyhatch = ReadPolyhatch(a);
 						if (sdPolyhatch != null)
 						{
 							BlockFather.AddObject(sdPolyhatch);

@@ -393,7 +393,7 @@ namespace DxfImport
         // default, and one that does not resolve is recorded as missing.
         if (baseStyle.Dimblk1Name != "")
         {
-          sdBlock block = drawArea.Blocks.VxDU96CKCR(baseStyle.Dimblk1Name);
+          sdBlock block = drawArea.Blocks.Find(baseStyle.Dimblk1Name);
           if (block != null)
             arrow1Name = block.Name;
           else
@@ -401,7 +401,7 @@ namespace DxfImport
         }
         if (baseStyle.Dimblk2Name != "")
         {
-          sdBlock block = drawArea.Blocks.VxDU96CKCR(baseStyle.Dimblk2Name);
+          sdBlock block = drawArea.Blocks.Find(baseStyle.Dimblk2Name);
           if (block != null)
             arrow2Name = block.Name;
           else
@@ -411,7 +411,7 @@ namespace DxfImport
         // both when resolved and when recorded as missing.
         if (arrow1BlockName != "")
         {
-          sdBlock block = drawArea.Blocks.VxDU96CKCR(arrow1BlockName);
+          sdBlock block = drawArea.Blocks.Find(arrow1BlockName);
           if (block != null)
             arrow1Name = block.Name;
           else
@@ -419,7 +419,7 @@ namespace DxfImport
         }
         if (arrow2BlockName != "")
         {
-          sdBlock block = drawArea.Blocks.VxDU96CKCR(arrow2BlockName);
+          sdBlock block = drawArea.Blocks.Find(arrow2BlockName);
           if (block != null)
             arrow2Name = block.Name;
           else
@@ -458,7 +458,7 @@ namespace DxfImport
         {
           // Arrow blocks not yet defined are queued with the dimension so they can be linked once
           // those blocks have been read.
-          DeferredEntities.Add(new Wesug79z5qFi5hdwmhr(missingArrow1, missingArrow2, dimension));
+          DeferredEntities.Add(new DimensionArrowBlocks(missingArrow1, missingArrow2, dimension));
         }
         // The entity's own style copy, including overrides, is assigned here, after creation with
         // the active style.
@@ -468,7 +468,7 @@ namespace DxfImport
         // name leaves the style's own text style in place.
         if (textStyleName != "")
         {
-          sdTextStyle textStyle = drawArea.TextStyles.clo6z7nsmA(textStyleName);
+          sdTextStyle textStyle = drawArea.TextStyles.Find(textStyleName);
           if (textStyle != null)
           {
             dimension.dimStyleData.SetTextStyle(textStyle);
@@ -488,7 +488,7 @@ namespace DxfImport
         {
           // The dimension's block, if it exists, is shifted along z by the z of defPoints[2], the
           // point taken from points[3] in object coordinates.
-          sdBlock dimBlock = drawArea.Blocks.pvi6w2vBrB[(object) blockName] as sdBlock;
+          sdBlock dimBlock = drawArea.Blocks.Blocks[(object) blockName] as sdBlock;
           if (dimBlock != null)
           {
             dimBlock.Move(new norvoTia.sdGeometry.Point3D(0.0, 0.0, defPoints[2].z));

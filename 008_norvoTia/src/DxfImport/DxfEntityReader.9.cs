@@ -897,7 +897,7 @@ namespace DxfImport
             sdMText.WidthScale = drawArea.ActiveTextStyle.WidthFactor;
             sdMText.LineSpacingValue = reactorScale;
             sdMText.Label = label;
-            sdMText.TextLayout.vR3w52K9neH = drawArea;
+            sdMText.TextLayout.DrawArea = drawArea;
             sdMText.Justification = justification;
             sdMText.Content = text3;
             sdMText.VertexList[0] = point3D;

@@ -15,7 +15,7 @@ namespace DxfImport
 	[LicenseProvider(typeof(LicenseKeyProvider))]
 	internal partial class DxfEntityReader
 	{
-		internal List<DeferredEntity> DeferredEntities;
+		internal List<DimensionArrowBlocks> DeferredEntities;
 
 		private norvoTia.SymbolTable.sdDimStyle DimStyle;
 
@@ -60,7 +60,7 @@ namespace DxfImport
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DxfEntityReader()
 		{
-			DeferredEntities = new List<DeferredEntity>();
+			DeferredEntities = new List<DimensionArrowBlocks>();
 			MlinesByStyleName = new Hashtable();
 			Leaders = new List<norvoTia.Objects.sdLeader>();
 			LineTypeCache = new Hashtable();

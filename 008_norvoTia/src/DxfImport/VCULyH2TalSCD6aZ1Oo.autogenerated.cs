@@ -122,7 +122,7 @@
 				for (int i = 0; i < this.drawArea.MlineStyles.MLineStyles.Count; i++)
 				{
 					writer.WriteStringValue(3, this.drawArea.MlineStyles.MLineStyles[i].Style);
-					writer.WriteIntegerCode(350, this.drawArea.MlineStyles.MLineStyles[i].Handle);
+					writer.WriteIntegerCode(350, this.drawArea.MlineStyles.MLineStyles[i].handle);
 				}
 			}
 		}

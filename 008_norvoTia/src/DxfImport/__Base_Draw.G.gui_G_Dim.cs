@@ -511,7 +511,7 @@ namespace DxfImport
                 // resolution.
                 if (dwgDimStyle.Dimblk1Name != "")
                 {
-                    sdBlock pDimBlock = drawArea.Blocks.VxDU96CKCR(dwgDimStyle.Dimblk1Name);
+                    sdBlock pDimBlock = drawArea.Blocks.Find(dwgDimStyle.Dimblk1Name);
                     if (pDimBlock != null)
                     {
                         dim1BlkName = pDimBlock.Name;
@@ -524,7 +524,7 @@ namespace DxfImport
 
                 if (dwgDimStyle.Dimblk2Name != "")
                 {
-                    sdBlock pDimBlock = drawArea.Blocks.VxDU96CKCR(dwgDimStyle.Dimblk2Name);
+                    sdBlock pDimBlock = drawArea.Blocks.Find(dwgDimStyle.Dimblk2Name);
                     if (pDimBlock != null)
                     {
                         dim2BlkName = pDimBlock.Name;
@@ -539,7 +539,7 @@ namespace DxfImport
                 // over them. This holds for both the resolved name and the pending one.
                 if (dimBlockName != "")
                 {
-                    sdBlock pDimBlock2 = drawArea.Blocks.VxDU96CKCR(dimBlockName);
+                    sdBlock pDimBlock2 = drawArea.Blocks.Find(dimBlockName);
                     if (pDimBlock2 != null)
                     {
                         dim1BlkName = pDimBlock2.Name;
@@ -552,7 +552,7 @@ namespace DxfImport
 
                 if (dimBlockName1 != "")
                 {
-                    sdBlock pDimBlock2 = drawArea.Blocks.VxDU96CKCR(dimBlockName1);
+                    sdBlock pDimBlock2 = drawArea.Blocks.Find(dimBlockName1);
                     if (pDimBlock2 != null)
                     {
                         dim2BlkName = pDimBlock2.Name;
@@ -642,7 +642,7 @@ namespace DxfImport
                 // blocks have been read later in the file.
                 if (sDimBlockName1 != "" || sDimBlockName2 != "")
                 {
-                    DeferredEntities.Add(new Wesug79z5qFi5hdwmhr(sDimBlockName1, sDimBlockName2, pDimension));
+                    DeferredEntities.Add(new DimensionArrowBlocks(sDimBlockName1, sDimBlockName2, pDimension));
                 }
 
 
@@ -656,7 +656,7 @@ namespace DxfImport
                 // tmpDimStyle stays in force.
                 if (textStyleName != "")
                 {
-                    sdTextStyle txtStyle = drawArea.TextStyles.clo6z7nsmA(textStyleName);
+                    sdTextStyle txtStyle = drawArea.TextStyles.Find(textStyleName);
                     if (txtStyle != null)
                     {
                         pDimension.dimStyleData.SetTextStyle(txtStyle);
@@ -694,7 +694,7 @@ namespace DxfImport
                 // uses buffer's own lookup, not a later change to blockName.
                 if (pDimension.blockName != "")
                 {
-                    sdBlock pBlk = drawArea.Blocks.pvi6w2vBrB[buffer] as sdBlock;
+                    sdBlock pBlk = drawArea.Blocks.Blocks[buffer] as sdBlock;
                     if (pBlk != null)
                     {
                         pBlk.Move(new Point3D(0, 0, dimVertices[2].z));

@@ -146,7 +146,7 @@ namespace Export
         }
 
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void SetLastObjectHandle(int handle)
+        public void WriteHandle(int handle)
         {
             WriteIntegerCode(5, handle);
             this.LastObjectHandle = handle;

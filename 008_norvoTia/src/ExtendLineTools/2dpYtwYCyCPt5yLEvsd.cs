@@ -50,7 +50,7 @@ namespace ExtendLineTools
         public override void OnMouseDown(sdDrawArea a, sdMouseEventArgs b)
         {
 			// The hit tolerance is twice the value from the global visual property.
-			sdBase obj = a.SelectTopObject(new Point2D(b.X, b.Y), a.GlobalVisualProperty.SL1qnv9hsB() * 2);
+			sdBase obj = a.SelectTopObject(new Point2D(b.X, b.Y), a.GlobalVisualProperty.GetPickTolerance() * 2);
 			if(obj == null)
 				return;
 
@@ -191,7 +191,7 @@ namespace FilletTools
     		[MethodImpl(MethodImplOptions.NoInlining)]
 			public override void OnMouseDown(sdDrawArea a, sdMouseEventArgs b)
 			{
-				sdBase obj = a.SelectTopObject(new Point2D(b.X, b.Y), a.GlobalVisualProperty.SL1qnv9hsB() * 2);
+				sdBase obj = a.SelectTopObject(new Point2D(b.X, b.Y), a.GlobalVisualProperty.GetPickTolerance() * 2);
 				if(obj == null || obj is IFillet == false)
 					return;
 					
@@ -309,7 +309,7 @@ namespace ObjectEditTools
 
             if( DragMode == DrawStateHolder.DragModeType.None )
 			{
-				sdBase obj = a.SelectTopObject(pt, a.GlobalVisualProperty.SL1qnv9hsB() * 2);
+				sdBase obj = a.SelectTopObject(pt, a.GlobalVisualProperty.GetPickTolerance() * 2);
 				if(obj != null)
 				{
 					DragMode = DrawStateHolder.DragModeType.Object;
@@ -629,7 +629,7 @@ namespace OffsetTools2
 			// offset.
 			if(sourceObject == null)
 			{
-				sourceObject = a.SelectTopObject(new Point2D(b.X, b.Y), a.GlobalVisualProperty.SL1qnv9hsB() * 2);
+				sourceObject = a.SelectTopObject(new Point2D(b.X, b.Y), a.GlobalVisualProperty.GetPickTolerance() * 2);
 				if(sourceObject == null)
 					return;
 					

@@ -155,25 +155,25 @@ namespace ExtrudedSolids
 				for (i = 0; i < polygon.profile.Count; i++)
 				{
 					int num = i + polygon.profile.Count * 2;
-					sd3DSolid.Edges[num].Visible = false;
+					sd3DSolid.Edges[num].Flagged = false;
 				}
 				
-				sd3DSolid.Edges[polygon.profile.Count * 2].Visible = true;
-				sd3DSolid.Edges[polygon.profile.Count / 4 + polygon.profile.Count * 2].Visible = true;
-				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Visible = true;
-				sd3DSolid.Edges[(int)(polygon.profile.Count * 0.75) + polygon.profile.Count * 2].Visible = true;
+				sd3DSolid.Edges[polygon.profile.Count * 2].Flagged = true;
+				sd3DSolid.Edges[polygon.profile.Count / 4 + polygon.profile.Count * 2].Flagged = true;
+				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Flagged = true;
+				sd3DSolid.Edges[(int)(polygon.profile.Count * 0.75) + polygon.profile.Count * 2].Flagged = true;
 			}
 			else if (profile is ArcEntity)
 			{
 				for (i = 0; i < polygon.profile.Count; i++)
 				{
 					int num = i + polygon.profile.Count * 2;
-					sd3DSolid.Edges[num].Visible = false;
+					sd3DSolid.Edges[num].Flagged = false;
 				}
 				
-				sd3DSolid.Edges[polygon.profile.Count * 2].Visible = true;
-				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Visible = true;
-				sd3DSolid.Edges[polygon.profile.Count * 3 - 1].Visible = true;
+				sd3DSolid.Edges[polygon.profile.Count * 2].Flagged = true;
+				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Flagged = true;
+				sd3DSolid.Edges[polygon.profile.Count * 3 - 1].Flagged = true;
 			}
 			
 			// Lifts the solid to the outline's elevation, which the 2D points dropped.
@@ -231,25 +231,25 @@ namespace ExtrudedSolids
 				for (i = 0; i < polygon.profile.Count; i++)
 				{
 					int num = i + polygon.profile.Count * 2;
-					sd3DSolid.Edges[num].Visible = false;
+					sd3DSolid.Edges[num].Flagged = false;
 				}
 				
-				sd3DSolid.Edges[polygon.profile.Count * 2].Visible = true;
-				sd3DSolid.Edges[polygon.profile.Count / 4 + polygon.profile.Count * 2].Visible = true;
-				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Visible = true;
-				sd3DSolid.Edges[(int)(polygon.profile.Count * 0.75) + polygon.profile.Count * 2].Visible = true;
+				sd3DSolid.Edges[polygon.profile.Count * 2].Flagged = true;
+				sd3DSolid.Edges[polygon.profile.Count / 4 + polygon.profile.Count * 2].Flagged = true;
+				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Flagged = true;
+				sd3DSolid.Edges[(int)(polygon.profile.Count * 0.75) + polygon.profile.Count * 2].Flagged = true;
 			}
 			else if (profile is ArcEntity)
 			{
 				for (i = 0; i < polygon.profile.Count; i++)
 				{
 					int num = i + polygon.profile.Count * 2;
-					sd3DSolid.Edges[num].Visible = false;
+					sd3DSolid.Edges[num].Flagged = false;
 				}
 				
-				sd3DSolid.Edges[polygon.profile.Count * 2].Visible = true;
-				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Visible = true;
-				sd3DSolid.Edges[polygon.profile.Count * 3 - 1].Visible = true;
+				sd3DSolid.Edges[polygon.profile.Count * 2].Flagged = true;
+				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Flagged = true;
+				sd3DSolid.Edges[polygon.profile.Count * 3 - 1].Flagged = true;
 			}
 			
 			sd3DSolid.ApplyMatrix(ocsmatrix);

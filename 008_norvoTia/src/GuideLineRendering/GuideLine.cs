@@ -59,7 +59,7 @@ namespace GuideLineRendering {
             return view.GetOrthoDistance(AnchorPoint, pt);
         }
 
-        public override void Draw(IRenderer renderer, Point3D cursor)
+        public void Draw(IRenderer renderer, Point3D cursor)
         {
             sdViewport view = OwnerDrawArea.ActiveView;
             Point3D pt = view.GetOrthoPoint(AnchorPoint, cursor);

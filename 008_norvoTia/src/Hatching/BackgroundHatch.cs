@@ -59,19 +59,19 @@ namespace Hatching
         {
             // The order is models, then plain objects, then transformed objects, so each group
             // draws over the one before it.
-            for (int i = 0; i < renderCache.Models.Count; i++)
+            for (int i = 0; i < renderCache.gouraudObjects.Count; i++)
             {
-                renderCache.Models[i].DrawReflection(renderer);
+                renderCache.gouraudObjects[i].DrawReflection(renderer);
             }
 
-            for (int i = 0; i < renderCache.Objects.Count; i++)
+            for (int i = 0; i < renderCache.inserts.Count; i++)
             {
-                ((GouraudObject)renderCache.Objects[i]).DrawReflection(renderer);
+                ((GouraudObject)renderCache.inserts[i]).DrawReflection(renderer);
             }
 
-            for (int i = 0; i < renderCache.TransformedObjects.Count; i++)
+            for (int i = 0; i < renderCache.reflectionDrawables.Count; i++)
             {
-                renderCache.TransformedObjects[i].DrawTransformed(renderer);
+                renderCache.reflectionDrawables[i].DrawTransformed(renderer);
             }
         }
     }

@@ -97,7 +97,7 @@ namespace Helpers2
                 }
                 if (Owner is sdLayer)
                 {
-                    drawArea = (Owner as sdLayer).parent.DrawArea;
+                    drawArea = (Owner as sdLayer).parent.drawArea;
                 }
                 // If no drawing area or list can be found, the result stays null.
                 if (drawArea != null && drawArea.LineTypes != null)

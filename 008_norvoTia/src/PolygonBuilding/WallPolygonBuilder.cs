@@ -303,7 +303,7 @@ namespace PolygonBuilding
                         // it, so larger outlines that hold smaller rooms are dropped and the
                         // smallest loops are kept.
                         norvoTia.sdGeometry.PolygonContainSts polygonContainSts = list5[l].Polygon.ContainTest(list5[m].InternalPoint);
-                        if (polygonContainSts == norvoTia.sdGeometry.PolygonContainSts.Inside)
+                        if (polygonContainSts == norvoTia.sdGeometry.PolygonContainSts.IN)
                         {
                             flag = true;
                             break;

@@ -58,10 +58,10 @@ namespace PolylineTools
                 list.Add(polyline);
                 list.Add(HandleMoveLine);
                 a.GetRubberXorTool().Start(list);
-                a.EventRouter.ActiveObjects.Clear();
-                a.EventRouter.ActiveObjects.Add(polyline);
+                a.EventRouter.Items.Clear();
+                a.EventRouter.Items.Add(polyline);
             }
-            sdBase m_sObject = a.Selections.m_sObject;
+            List<sdBase> m_sObject = a.Selections.m_sObject;
             worldPoint = a.GetMapPoint(point2D);
             // With a snap active, the trailing vertex is moved to the snap point before the next
             // vertex is added at the same place.

@@ -98,7 +98,7 @@ namespace PolylineTools2
             {
                 line.Regen();
                 m_KCanvas.AddObject(line);
-                m_KCanvas.EventRouter.AddedObjects.Add(line);
+                m_KCanvas.EventRouter.Items.Add(line);
                 p = line.VertexList[1];
                 m_KCanvas.GetBoundaryProfile().DeactivateGuides();
                 m_KCanvas.LastSnapPoint = p;

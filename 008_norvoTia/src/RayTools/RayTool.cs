@@ -70,7 +70,7 @@ namespace RayTools
             a.GetRubberXorTool().Start(list);
             // Vertex 1 is the free end that OnRubberMouseMove moves with the cursor.
             pDragHandleNum = 1;
-            sdBase m_sObject = a.Selections.m_sObject;
+            List<sdBase> m_sObject = a.Selections.m_sObject;
             pDragHandleNum = 1;
             DragMode = DrawStateHolder.DragModeType.POLAR;
         }

@@ -46,7 +46,7 @@ namespace RevolveSurfaceTools
             if (profileObject == null)
             {
                 // The pick box is doubled, making thin curves easier to hit.
-                profileObject = a.SelectTopObject(point, a.GlobalVisualProperty.GetPickBoxSize() * 2d);
+                profileObject = a.SelectTopObject(point, a.GlobalVisualProperty.GetPickTolerance() * 2d);
                 if (profileObject == null)
                 {
                     return;
@@ -59,7 +59,7 @@ namespace RevolveSurfaceTools
                 a.Refresh();
                 return;
             }
-            sdBase sdbase = a.SelectTopObject(point, a.GlobalVisualProperty.GetPickBoxSize() * 2d);
+            sdBase sdbase = a.SelectTopObject(point, a.GlobalVisualProperty.GetPickTolerance() * 2d);
             // Only a line is taken as the axis; any other pick is ignored and the profile stays
             // selected.
             if (sdbase is sdLine)

@@ -81,7 +81,7 @@ namespace TableImport
 				// Name, and their visibility flag is cleared as for other restored objects.
 				for (int i = 0; i < this.blocks.Count; i++)
 				{
-					this.drawArea.Blocks.pvi6w2vBrB.Add(this.blocks[i].Name, this.blocks[i]);
+					this.drawArea.Blocks.Blocks.Add(this.blocks[i].Name, this.blocks[i]);
 					this.blocks[i].SetVisibilityFlag(false);
 				}
 				for (int i = 0; i < this.dimStyles.Count; i++)
@@ -98,7 +98,7 @@ namespace TableImport
 				}
 				for (int i = 0; i < this.textStyles.Count; i++)
 				{
-					this.drawArea.TextStyles.rDLo1XMxQs.Add(this.textStyles[i]);
+					this.drawArea.TextStyles.FontStyles.Add(this.textStyles[i]);
 				}
 			}
 			else
@@ -123,7 +123,7 @@ namespace TableImport
 				}
 				for (int i = 0; i < this.textStyles.Count; i++)
 				{
-					this.drawArea.TextStyles.rDLo1XMxQs.Remove(this.textStyles[i]);
+					this.drawArea.TextStyles.FontStyles.Remove(this.textStyles[i]);
 				}
 			}
 			// One refresh after all tables have changed, not one per entry.

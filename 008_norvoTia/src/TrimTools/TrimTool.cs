@@ -65,7 +65,7 @@ namespace TrimTools
 		{
 			// The pick tolerance is twice the normal selection range, so a click near a thin edge
 			// still finds an object.
-			sdBase obj = v.SelectTopObject(new Point2D(e.X, e.Y), v.GlobalVisualProperty.SelectionRange * 2);
+			sdBase obj = v.SelectTopObject(new Point2D(e.X, e.Y), v.GlobalVisualProperty.GetPickTolerance() * 2);
 			if (obj != null)
 			{
 				TrimObject(obj, v, new Point2D(e.X, e.Y));

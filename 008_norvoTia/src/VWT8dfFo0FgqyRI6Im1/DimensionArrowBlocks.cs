@@ -30,12 +30,12 @@ namespace VWT8dfFo0FgqyRI6Im1
         public void ResolveArrowBlocks(norvoTia.Main.sdDrawArea drawArea)
         {
             norvoTia.Objects.sdBlock block;
-            block = drawArea.Blocks.VxDU96CKCR(StartBlockName);
+            block = drawArea.Blocks.Find(StartBlockName);
             if (block != null)
             {
                 Dimension.ArrowBlock1 = block.Name;
             }
-            block = drawArea.Blocks.VxDU96CKCR(EndBlockName);
+            block = drawArea.Blocks.Find(EndBlockName);
             if (block != null)
             {
                 Dimension.ArrowBlock2 = block.Name;

@@ -58,6 +58,19 @@ namespace ViewHistory
 			return true;
 		}
 
+		/// <summary>
+		/// The mirror command. Like the other edit actions it runs through the object edit tool
+		/// in the MainEx slot: the tool takes the Mirror action, and once the selection is
+		/// confirmed (Enter) it hands the selected objects to the transform tool in mirror mode.
+		/// ExecuteCommand returns right after this, so the interpreter makes that tool active.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void Mirror()
+		{
+			this.drawArea.ActiveTool = norvoTia.Constants.DrawToolType.MainEx;
+			this.drawArea.Tools[(int)norvoTia.Constants.DrawToolType.MainEx].Attach(norvoTia.Constants.ExAction.Mirror, this.drawArea);
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool CanUndo()
 		{

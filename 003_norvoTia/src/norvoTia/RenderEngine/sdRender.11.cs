@@ -2,6 +2,7 @@
 
 using norvoTia.External.Rendering;
 using System;
+using OpenTK;
 using OpenGl;
 using norvoTia.sdGeometry;
 using System.Runtime.InteropServices;

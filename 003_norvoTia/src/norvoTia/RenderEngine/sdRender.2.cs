@@ -57,7 +57,7 @@ namespace norvoTia.RenderEngine
 
 					// 先创建6个临时的bmp文件
 					string faceTempFolder = CreateTempFolder();
-					sdRender.ImageMapper.PRojectionTransformation.SphereToCube(faceTempFolder, filename, r);
+					global::ImageMapper.PRojectionTransformation.SphereToCube(faceTempFolder, filename, r);
 
 					string[] names = new string[] { ResourceStrings.bhHy6ay5Vn(4488), 
 						ResourceStrings.bhHy6ay5Vn(4502), 
@@ -459,30 +459,30 @@ namespace norvoTia.RenderEngine
 		public int Build2DFont(norvoTia.SymbolTable.sdBitTextStyle f)
 		{
 			MakeCurrent();
-			if (f.ID != 0)
+			if (f.FontId != 0)
 			{
 				// The old lists are freed before new ones are generated, so rebuilding a style
 				// does not leak display lists.
-				DeleteDisplayLists(f.ID, f.numList);				
+				DeleteDisplayLists(f.FontId, f.numList);				
 			}
-			f.ID = Gl.glGenLists(f.numList);
+			f.FontId = Gl.glGenLists(f.numList);
 
 			IntPtr	hFont, oldhFont;
 			int		fHeight = (int)f.Height;
-			hFont = Gdi.CreateFont(fHeight, 0, 0, 0, 0, f.font.Italic,
-				f.font.Underline, f.font.Strikeout, 0/*ANSI character set*/,
-				4, 0, 1, 0, f.font.Name);
+			hFont = Gdi.CreateFont(fHeight, 0, 0, 0, 0, f.Font.Italic,
+				f.Font.Underline, f.Font.Strikeout, 0/*ANSI character set*/,
+				4, 0, 1, 0, f.Font.Name);
 			// The previous font is selected back before DeleteObject, because a GDI font must not
 			// be deleted while still selected into the DC.
 			oldhFont = Gdi.SelectObject(DeviceContext2, hFont);
-			Wgl.wglUseFontBitmapsA(DeviceContext2, 0, f.numList, f.ID);
+			Wgl.wglUseFontBitmapsA(DeviceContext2, 0, f.numList, f.FontId);
 			Gdi.SelectObject(DeviceContext2, oldhFont);
 			Gdi.DeleteObject(hFont);
 			// Any error raised by building the lists is read and discarded here, so later
 			// glGetError checks do not report it.
 			Gl.glGetError();
 
-			return f.ID;
+			return f.FontId;
 		}
 
 		/// <summary>
@@ -492,34 +492,34 @@ namespace norvoTia.RenderEngine
 		public int Build2DFont(ITextStyle f)
 		{
 			GraphicsUnit unit = GraphicsUnit.Pixel;
-			float gdi_fontSize = (float)f.font.Size;
-			Font gdiFont = new Font(f.font.Name, (float)f.Height, unit);
+			float gdi_fontSize = (float)f.Font.Size;
+			Font gdiFont = new Font(f.Font.Name, (float)f.Height, unit);
 			int gdi_lineSpacing = gdiFont.FontFamily.GetLineSpacing(FontStyle.Regular);
 			float gdi_emHeight = gdiFont.FontFamily.GetEmHeight(FontStyle.Regular);
 			float gdi_scale = gdi_fontSize *gdi_emHeight / gdi_lineSpacing;
 
 			MakeCurrent();
-			if (f.ID != 0)
+			if (f.FontId != 0)
 			{
-				DeleteDisplayLists(f.ID, f.NumList);
+				DeleteDisplayLists(f.FontId, f.NumList);
 			}
-			f.ID = Gl.glGenLists(f.NumList);
+			f.FontId = Gl.glGenLists(f.NumList);
 
 			IntPtr	hFont, oldhFont;
 			int		fHeight = (int)f.Height;
 			// The requested height is replaced by the pixel line height of the GDI font built from
 			// the same name and size.
 			fHeight = gdiFont.Height;
-			hFont = Gdi.CreateFont(fHeight, 0, 0, 0, 0, f.font.Italic, 
-				f.font.Underline, f.font.Strikeout, 0/*ANSI character set*/, 
+			hFont = Gdi.CreateFont(fHeight, 0, 0, 0, 0, f.Font.Italic, 
+				f.Font.Underline, f.Font.Strikeout, 0/*ANSI character set*/, 
 				4, 0, 1, 0, f.FontFamilyName);
 			oldhFont = Gdi.SelectObject(DeviceContext2, hFont);
-			Wgl.wglUseFontBitmapsW(DeviceContext2, 0, (int)f.NumList, f.ID);
+			Wgl.wglUseFontBitmapsW(DeviceContext2, 0, (int)f.NumList, f.FontId);
 			Gdi.SelectObject(DeviceContext2, oldhFont);
 			Gdi.DeleteObject(hFont);
 			Gl.glGetError();
 
-			return f.ID;
+			return f.FontId;
 		}
 
 		/// <summary>
@@ -529,10 +529,10 @@ namespace norvoTia.RenderEngine
 		public int Build3DFont(ITextStyle fs, ITextStyle uniFont)
 		{
 			MakeCurrent();
-			if (fs.ID != 0)
+			if (fs.FontId != 0)
 			{
-				DeleteDisplayLists(fs.ID, fs.Gmf.Length);
-				DeleteDisplayLists(fs.IDWireFont, fs.Gmf.Length);
+				DeleteDisplayLists(fs.FontId, fs.GlyphMetrics.Length);
+				DeleteDisplayLists(fs.IDWireFont, fs.GlyphMetrics.Length);
 			}
 
 			IntPtr hDC = Wgl.wglGetCurrentDC();
@@ -541,9 +541,9 @@ namespace norvoTia.RenderEngine
 			// glyph metrics are copied from uniFont, so the text can still be measured.
 			if (!Wgl.wglMakeCurrent(hDC, hGLRC))
 			{
-				fs.ID = 0;
+				fs.FontId = 0;
 				fs.IDWireFont = 0;
-				fs.Gmf = (GLYPHMETRICSFLOAT[])uniFont.Gmf.Clone();
+				fs.GlyphMetrics = (GLYPHMETRICSFLOAT[])uniFont.GlyphMetrics.Clone();
 				fs.FillText();
 			}
 			else
@@ -551,7 +551,7 @@ namespace norvoTia.RenderEngine
 				// Two bases of 256 lists: ID holds filled polygon glyphs, IDWireFont holds outline
 				// (line) glyphs built from the same font.
 				fs.IDWireFont = Gl.glGenLists(256);
-				fs.ID = Gl.glGenLists(256);
+				fs.FontId = Gl.glGenLists(256);
 				// A negative height asks GDI to match the character height rather than the cell
 				// height.
 				IntPtr hFont = Gdi.CreateFont(-10, 0, 0, 0,
@@ -566,19 +566,19 @@ namespace norvoTia.RenderEngine
 							0,
 							fs.FontFamilyName);
 				IntPtr oldhFont = Gdi.SelectObject(DeviceContext2, hFont);
-				Wgl.wglUseFontOutlinesA(DeviceContext2, 0, fs.NumList, fs.ID, 0f,0f,
+				Wgl.wglUseFontOutlinesA(DeviceContext2, 0, fs.NumList, fs.FontId, 0f,0f,
 					1 /*WGL_FONT_POLYGONS*/,
-					fs.Gmf);
+					fs.GlyphMetrics);
 				Gdi.SelectObject(DeviceContext2, hFont);
 				Wgl.wglUseFontOutlinesA(DeviceContext2, 0, fs.NumList, fs.IDWireFont, 0f,0f,
 					0 /*WGL_FONT_LINES*/,
-					fs.Gmf);
+					fs.GlyphMetrics);
 			
 				fs.FillText();
 				Gdi.DeleteObject(hFont);
 			}
 			fs.ReOpenFreeType = true;
-			return fs.ID;
+			return fs.FontId;
 		}
 
 		/// <summary>
@@ -820,7 +820,7 @@ namespace norvoTia.RenderEngine
 		{			
 			Set2DColor(this.LineColor.R / 255f, this.LineColor.G / 255f, this.LineColor.B / 255f, 1f);
 			Gl.glRasterPos3d(pos.x, pos.y, pos.z);
-			DrawBitmapString(text, fontstyle.ID);
+			DrawBitmapString(text, fontstyle.FontId);
 		}
 
 		/// <summary>
@@ -831,7 +831,7 @@ namespace norvoTia.RenderEngine
 		{			
 			Set2DColor(this.LineColor.R / 255f, this.LineColor.G / 255f, this.LineColor.B / 255f, 1f);
 			Gl.glRasterPos3d(pos.x, pos.y, pos.z);
-			DrawBitmapString(text, drawArea.ActiveBitmapFont.ID);
+			DrawBitmapString(text, drawArea.ActiveBitmapFont.FontId);
 		}
 
 		/// <summary>
@@ -845,7 +845,7 @@ namespace norvoTia.RenderEngine
 			// drawing, so the text is aligned around pos rather than starting at it.
 			Point3D actualPos = drawArea.ActiveBitmapFont.GetActualPos(pos, just, text);
 			Gl.glRasterPos3d(actualPos.x, actualPos.y, actualPos.z);
-			DrawBitmapString(text, drawArea.ActiveBitmapFont.ID);
+			DrawBitmapString(text, drawArea.ActiveBitmapFont.FontId);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

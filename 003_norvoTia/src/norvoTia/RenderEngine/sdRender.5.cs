@@ -695,7 +695,7 @@ namespace norvoTia.RenderEngine
 			// When idle or when XOR mode is off, the saved image is redrawn first so leftover
 			// overlays are erased. Under XOR drawing the screen is left as is, because XOR strokes
 			// erase themselves when drawn twice.
-			if (sdDrawArea.GetDrawingState(norvoTia.Constants.DrawingState.sdIdle) || !norvoTia.Main.sdDrawArea.XORMode)
+			if (sdDrawArea.GetDrawingState(norvoTia.Constants.DrawingState.DrawSelectObjectOnly) || !norvoTia.Main.sdDrawArea.XORMode)
 			{
 				Gl.glDisable(2929);
 				this.RestoreCurrentView(viewport);

@@ -817,7 +817,7 @@ namespace norvoTia.RenderEngine
 
             // The texture must be bound before its parameters are set and before the copy, since
             // both act on the bound texture.
-            Gl.glBindTexture(Gl.GL_TEXTURE_2D, portionImage.id[0]);
+            Gl.glBindTexture(Gl.GL_TEXTURE_2D, portionImage.TextureIds[0]);
 
 
             Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_WRAP_S, Gl.GL_REPEAT);
@@ -858,20 +858,20 @@ namespace norvoTia.RenderEngine
             Gl.glGetIntegerv(Gl.GL_VIEWPORT, viewportParams);
             int i = 0;
             for (; i < 4; ++i)
-                portionImage.A[i] = new norvoTia.sdGeometry.Point3D(0, 0, 0);
+                portionImage.Vertices[i] = new norvoTia.sdGeometry.Point3D(0, 0, 0);
 
 
 
             // World corners go in the order (X,Y), (X,Y+H), (X+W,Y+H), (X+W,Y), matching the
             // texture corners in pt.
-            portionImage.A[0] = this.GetWorldPointEx(new norvoTia.sdGeometry.Point3D(portionImage.rect.X, portionImage.rect.Y, 0));
-            portionImage.A[1] = this.GetWorldPointEx(new norvoTia.sdGeometry.Point3D(portionImage.rect.X, portionImage.rect.Y + portionImage.rect.Height, 0));
-            portionImage.A[2] = this.GetWorldPointEx(new norvoTia.sdGeometry.Point3D(portionImage.rect.X + portionImage.rect.Width, portionImage.rect.Y + portionImage.rect.Height, 0));
-            portionImage.A[3] = this.GetWorldPointEx(new norvoTia.sdGeometry.Point3D(portionImage.rect.X + portionImage.rect.Width, portionImage.rect.Y, 0));
+            portionImage.Vertices[0] = this.GetWorldPointEx(new norvoTia.sdGeometry.Point3D(portionImage.rect.X, portionImage.rect.Y, 0));
+            portionImage.Vertices[1] = this.GetWorldPointEx(new norvoTia.sdGeometry.Point3D(portionImage.rect.X, portionImage.rect.Y + portionImage.rect.Height, 0));
+            portionImage.Vertices[2] = this.GetWorldPointEx(new norvoTia.sdGeometry.Point3D(portionImage.rect.X + portionImage.rect.Width, portionImage.rect.Y + portionImage.rect.Height, 0));
+            portionImage.Vertices[3] = this.GetWorldPointEx(new norvoTia.sdGeometry.Point3D(portionImage.rect.X + portionImage.rect.Width, portionImage.rect.Y, 0));
 
 
             for (i = 0; i < 4; ++i)
-                portionImage.pt[i] = new Point3D(0, 0, 0);
+                portionImage.Points[i] = new Point3D(0, 0, 0);
 
 
             {
@@ -881,21 +881,21 @@ namespace norvoTia.RenderEngine
 
                 // Texture coordinates are pixel positions divided by the texture side; X 100 with
                 // saizView 1024 gives about 0.098.
-                portionImage.pt[0].x = (double)portionImage.rect.X / portionImage.saizView;
+                portionImage.Points[0].x = (double)portionImage.rect.X / portionImage.saizView;
                 // The y coordinate is flipped against TopOffset because the copied texture starts
                 // from the bottom row; TopOffset 600, Y 100, saizView 1024 gives about 0.488.
-                portionImage.pt[0].y = (double)(TopOffset - offsetY) / portionImage.saizView;
+                portionImage.Points[0].y = (double)(TopOffset - offsetY) / portionImage.saizView;
 
-                portionImage.pt[1].x = (double)viewportParams[0] / portionImage.saizView;
+                portionImage.Points[1].x = (double)viewportParams[0] / portionImage.saizView;
                 // The lower edge uses Y+Height, so the flipped value is smaller than the top
                 // corner's.
-                portionImage.pt[1].y = (double)(TopOffset - (offsetY + viewportParams[3])) / portionImage.saizView;
+                portionImage.Points[1].y = (double)(TopOffset - (offsetY + viewportParams[3])) / portionImage.saizView;
 
-                portionImage.pt[2].x = (double)(viewportParams[0] + viewportParams[2]) / portionImage.saizView;
-                portionImage.pt[2].y = (double)(TopOffset - (offsetY + viewportParams[3])) / portionImage.saizView;
+                portionImage.Points[2].x = (double)(viewportParams[0] + viewportParams[2]) / portionImage.saizView;
+                portionImage.Points[2].y = (double)(TopOffset - (offsetY + viewportParams[3])) / portionImage.saizView;
 
-                portionImage.pt[3].x = (double)(viewportParams[0] + viewportParams[2]) / portionImage.saizView;
-                portionImage.pt[3].y = (double)(TopOffset - offsetY) / portionImage.saizView;
+                portionImage.Points[3].x = (double)(viewportParams[0] + viewportParams[2]) / portionImage.saizView;
+                portionImage.Points[3].y = (double)(TopOffset - offsetY) / portionImage.saizView;
             }
         }
     }

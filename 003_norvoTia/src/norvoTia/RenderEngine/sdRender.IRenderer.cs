@@ -749,7 +749,7 @@ namespace norvoTia.RenderEngine
 			Gl.glTranslated(pt.x, pt.y, pt.z);
 			Gl.glRotated(angle * 180.0 / Math.PI, 0.0, 0.0, 1.0);
 			Gl.glScaled(height, height, height);
-			this.DrawListText(text, fs.ID);
+			this.DrawListText(text, fs.FontId);
 			Gl.glPopMatrix();
 		}
 

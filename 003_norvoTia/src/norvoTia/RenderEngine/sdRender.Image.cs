@@ -96,7 +96,8 @@ namespace norvoTia.RenderEngine
 
 			if (offScreen)
 			{
-				if (!this.ColorFrameBuffer.InitializeColor(renderWidth, renderHeight))
+				// The frame buffers exist only on the legacy context path (InitializeContext).
+				if (this.ColorFrameBuffer == null || !this.ColorFrameBuffer.InitializeColor(renderWidth, renderHeight))
 				{
 					return null;
 				}

@@ -675,7 +675,7 @@ namespace norvoTia.RenderEngine
 		{
 			foreach (sdTextureItem textItem in this.drawArea.TextureMng.Items)
 			{
-				Gl.glDeleteTextures(1, textItem._id);
+				Gl.glDeleteTextures(1, textItem.Ids);
 			}
 		}
 
@@ -689,7 +689,7 @@ namespace norvoTia.RenderEngine
 		{
 			foreach (sdTextureItem textItem in this.drawArea.TextureMng.Items)
 			{
-				Gl.glDeleteTextures(1, textItem._id);
+				Gl.glDeleteTextures(1, textItem.Ids);
 			}
 
 			drawArea.TextureMng.Reloadtexture();
@@ -727,7 +727,7 @@ namespace norvoTia.RenderEngine
 				if (!System.IO.Directory.Exists(outfolder))
 					System.IO.Directory.CreateDirectory(outfolder);
 
-				PRojectionTransformation.SphereToCube(outfolder, filename, size);
+				global::ImageMapper.PRojectionTransformation.SphereToCube(outfolder, filename, size);
 				string[] extensionName = new string[] {
 					Resources.ResourceStrings.GetString(4488),
 					Resources.ResourceStrings.GetString(4502),

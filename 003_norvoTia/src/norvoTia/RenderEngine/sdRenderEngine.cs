@@ -228,7 +228,7 @@ namespace norvoTia.RenderEngine
             Gl.glLoadIdentity();
             // While capturing, the active view is skipped so the rubber-band overlay does not end
             // up in the captured image; other views get no XOR drawing at all in this state.
-            if (area.GetDrawingState(DrawingState.Capturing))
+            if (area.GetDrawingState(DrawingState.DrawSelectObjectOnly))
             {
                 if (view == area.ActiveView)
                 {
@@ -288,8 +288,8 @@ namespace norvoTia.RenderEngine
         public void DrawXorObjectViewMatrix(IViewPort view, sdMatrix mymatrix, List<sdSelectBase> objList, ref int counter, int number, bool once)
         {
             int offset = xcFovy5oMn;
-            int x = view.X + offset;
-            int y = view.Y + offset;
+            int x = view.OriginX + offset;
+            int y = view.OriginY + offset;
             int width = view.Width - offset - offset;
             int height = view.Height - offset - offset;
             Gl.glScissor(x, y, width, height);

@@ -129,7 +129,7 @@ namespace norvoTia.RenderEngine
 
 			Gl.glEnable(OpenGl.GlTarget.GL_TEXTURE_2D);
 			Gl.glTexEnvf(TextureEnvTarget.TEXTURE_ENV, TextureEnvParameter.TEXTURE_ENV_MODE, Gl.GL_DECAL);
-			Gl.glBindTexture(GlTarget.GL_TEXTURE_2D, b.id[0]);
+			Gl.glBindTexture(GlTarget.GL_TEXTURE_2D, b.TextureIds[0]);
 			Gl.glBegin(OpenGl.PrimitiveType.POLYGON);
 			Gl.glTexCoord2d(B[0].x, B[0].y);
 			Gl.glVertex3d(tex[0].x, tex[0].y, tex[0].z);

@@ -75,7 +75,7 @@ namespace norvoTia.RenderEngine
 				if (drawArea.Entities[i].Frozen == false && (drawArea.Entities[i] is sdPolyhatch) == false)
 				{
 					sdSelectBase a = drawArea.Entities[i];
-					if (a.IntAtt.DispStatus != DisplayStatus.drawNONE)
+					if (a.InteractionAttributes.DispStatus != DisplayStatus.fail)
 					{
 						if (a is sdInsert)
 						{

@@ -135,7 +135,7 @@ public override void InputText(string str, sdInterpreter in_interpreter)
 [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 public override void OnMouseDown(sdDrawArea a, sdMouseEventArgs b)
         {
-            sdBase m_Entity = a.SelectTopObject(new Point2D(b.X, b.Y), a.GlobalVisualProperty.GetPickBoxSize() * 2);
+            sdBase m_Entity = a.SelectTopObject(new Point2D(b.X, b.Y), a.GlobalVisualProperty.GetPickTolerance() * 2);
             if ((m_Entity == null) || !(m_Entity is norvoTia.Interface.IChamfer))
             {
                 return;

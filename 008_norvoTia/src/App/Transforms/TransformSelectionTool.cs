@@ -170,7 +170,7 @@ namespace App.Transforms
 			// With no base point yet, typed text only shows a prompt.
 			if (Stage == 0 && guideLine == null)
 			{
-				inter.UpdateCommandText(global::Resources.StringTable.GetString2(42266), inHistory: true);
+				inter.UpdateCommandText(global::Resources.StringTable.GetString2(42266), true);
 				return;
 			}
 			if (Mode == 1)
@@ -252,7 +252,7 @@ namespace App.Transforms
 			// guide line are all left in place.
 			if (this.Mode == 3)
 			{
-				drawArea.Inter.UpdateCommandText(global::Resources.StringTable.GetString2(42342), inHistory: false);
+				drawArea.Inter.UpdateCommandText(global::Resources.StringTable.GetString2(42342), false);
 				this.Stage = 0;
 				return;
 			}
@@ -340,7 +340,7 @@ namespace App.Transforms
 				drawArea.Selections.StartMotion();
 				if (Mode == 1)
 				{
-					drawArea.Inter.UpdateCommandText(global::Resources.StringTable.GetString2(42416), inHistory: true);
+					drawArea.Inter.UpdateCommandText(global::Resources.StringTable.GetString2(42416), true);
 				}
 				if (Mode == 2)
 				{

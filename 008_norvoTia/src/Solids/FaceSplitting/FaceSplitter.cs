@@ -34,7 +34,7 @@ namespace Solids.FaceSplitting
 			this.Faces = new List<sd3dFace>();
 			// The first vertex serves as the reference point, so the face must have at least one
 			// vertex.
-			this.planePoint = face.VertexList[0].Position;
+			this.planePoint = face.VertexList[0].rationalPoint;
 			this.plane.CopyFrom(face.Plane2);
 			this.PlaneNormal = this.plane.normal();
 			this.InversePlaneNormal = this.PlaneNormal.InverseVec();
@@ -50,7 +50,7 @@ namespace Solids.FaceSplitting
 			{
 				return false;
 			}
-			Rational distance = this.plane.PointDistanceFromNonnormalizePlane(face.VertexList[0].Position);
+			Rational distance = this.plane.PointDistanceFromNonnormalizePlane(face.VertexList[0].rationalPoint);
 			return distance == 0;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -58,7 +58,7 @@ namespace Solids.FaceSplitting
 		{
 			// This checks distance only, so a face that merely touches the plane at its first
 			// vertex also passes.
-			Rational distance = this.plane.PointDistanceFromNonnormalizePlane(face.VertexList[0].Position);
+			Rational distance = this.plane.PointDistanceFromNonnormalizePlane(face.VertexList[0].rationalPoint);
 			return distance == 0;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -449,7 +449,7 @@ namespace Solids.FaceSplitting
 						// plane of the face owning the first edge is copied as it is.
 						if (hasHoles)
 						{
-							newFace.BuildPlane(newFace.EdgePointers2[0].lf.GetNormal());
+							newFace.CalculatePlaneFromNormal(newFace.EdgePointers2[0].lf.GetNormal());
 						}
 						else
 						{
@@ -467,7 +467,7 @@ namespace Solids.FaceSplitting
 					for (int i = 0; i < groups.Groups[0].Faces.Count; i++)
 					{
 						sd3dFace face = groups.Groups[0].Faces[i];
-						face.BuildDisplayFaces();
+						face.BuildDisplayFace();
 						newFaces.Add(face);
 						face.FaceId = this.Faces[0].FaceId;
 						face.IsProcessed = false;
@@ -480,7 +480,7 @@ namespace Solids.FaceSplitting
 					for (int i = 0; i < groups.Groups[0].Faces.Count; i++)
 					{
 						sd3dFace face = groups.Groups[0].Faces[i];
-						face.BuildDisplayFaces();
+						face.BuildDisplayFace();
 						// In a subtraction, a face that shares no directed edge with the first
 						// solid's original edges is reversed and repaired, so its winding agrees
 						// with the first solid.
@@ -500,7 +500,7 @@ namespace Solids.FaceSplitting
 					for (int i = 0; i < groups.Groups[0].Faces.Count; i++)
 					{
 						sd3dFace face = groups.Groups[0].Faces[i];
-						face.BuildDisplayFaces();
+						face.BuildDisplayFace();
 						newFaces.Add(face);
 						face.FaceId = this.Faces[0].FaceId;
 						face.OwnerSolid = first;
@@ -545,7 +545,7 @@ namespace Solids.FaceSplitting
 				remainingFaces[i].FaceId = this.Faces[0].FaceId;
 				if (remainingFaces[i].DisplayFaceList.Count == 0)
 				{
-					remainingFaces[i].BuildDisplayFaces();
+					remainingFaces[i].BuildDisplayFace();
 				}
 				newFaces.Add(remainingFaces[i]);
 				if (operation == BooleanOperation2.Union)
@@ -615,7 +615,7 @@ namespace Solids.FaceSplitting
 				// The point is transformed on a local copy, so the caller's point is left
 				// unchanged for the next face.
 				faces[i].InverseMatrix.TransFormPts(ref p);
-				if (faces[i].LocatePoint(p) == 1)
+				if (faces[i].Intersections.ClassifyPoint(p) == 1)
 				{
 					return true;
 				}
@@ -680,7 +680,7 @@ namespace Solids.FaceSplitting
 			}
 			for (int i = 0; i < this.Faces.Count; i++)
 			{
-				solid.DetachFace(this.Faces[i]);
+				solid.RemoveFace(this.Faces[i]);
 			}
 			// Edges that were paired lie inside the merged region, so they are removed from the
 			// solid.
@@ -720,7 +720,7 @@ namespace Solids.FaceSplitting
 					{
 						normal = newFace.EdgePointers2[0].lf.GetNormal();
 					}
-					newFace.BuildPlane(normal);
+					newFace.CalculatePlaneFromNormal(normal);
 					newFace.IsBuilt = true;
 					groups.AddToGroups(newFace);
 				}
@@ -733,7 +733,7 @@ namespace Solids.FaceSplitting
 					for (int i = 0; i < groups.Groups[0].Faces.Count; i++)
 					{
 						sd3dFace face = groups.Groups[0].Faces[i];
-						face.BuildDisplayFaces();
+						face.BuildDisplayFace();
 						newFaces.Add(face);
 						face.FaceId = this.Faces[0].FaceId;
 						face.OwnerSolid = solid;
@@ -769,7 +769,7 @@ namespace Solids.FaceSplitting
 				remainingFaces[i].FaceId = this.Faces[0].FaceId;
 				if (remainingFaces[i].DisplayFaceList.Count == 0)
 				{
-					remainingFaces[i].BuildDisplayFaces();
+					remainingFaces[i].BuildDisplayFace();
 				}
 				newFaces.Add(remainingFaces[i]);
 				// With two groups, the remaining faces are attached to the solid only for union.
@@ -788,7 +788,7 @@ namespace Solids.FaceSplitting
 			for (int i = 0; i < group.Faces.Count; i++)
 			{
 				sd3dFace face = group.Faces[i];
-				Point3DRat point = face.VertexList[0].Position;
+				Point3DRat point = face.VertexList[0].rationalPoint;
 				for (int j = 0; j < otherGroup.Faces.Count; j++)
 				{
 					sd3dFace otherFace = otherGroup.Faces[j];
@@ -796,9 +796,9 @@ namespace Solids.FaceSplitting
 					{
 						if (otherFace.DisplayFaceList.Count == 0)
 						{
-							otherFace.BuildDisplayFaces();
+							otherFace.BuildDisplayFace();
 						}
-						otherFace.BuildIntersections();
+						otherFace.EnsureIntersections();
 						sdMatrixRat matrix = new sdMatrixRat();
 						sdMath.BuildRationalAxisMatrix(otherFace.GetNormal(), matrix);
 						// The axis matrix is inverted so the other face and the test point are
@@ -817,7 +817,7 @@ namespace Solids.FaceSplitting
 							otherFace.AddHole(face);
 							// The hole just added changes the outline, so the cached intersection
 							// data is marked invalid before any later classification.
-							otherFace.Intersections.IsValid = false;
+							otherFace.Intersections.Loaded = false;
 							break;
 						}
 					}

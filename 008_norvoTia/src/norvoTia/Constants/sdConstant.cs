@@ -226,7 +226,7 @@ namespace norvoTia.Constants
         }
 
     public enum SelectionMode{ 
-        None,All,AllInWindow,CrossWindow
+        None,All,AllInWindow,CrossWindow,Auto
     }
 
     public enum SmoothSurType{
@@ -312,6 +312,8 @@ namespace norvoTia.Constants
     public enum PrintDisplay{
              Window,
              Display,    // Display Area
-		     Extend      // Extent
+		     Extend,      // Extent
+             PD_PIXEL,   // print preview rendered as a bitmap
+             PD_CAD      // print preview drawn to scale
         }
 }

@@ -102,17 +102,17 @@ namespace norvoTia.Hatch {
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void RebuildPoints()
 		{
-			// CreateArcPoints replaces pList with a new list rather than filling the existing one.
+			// GenerateArcPointsAroundCenter replaces pList with a new list rather than filling the existing one.
 			if (counterClockWiseFlag)
 			{
-				pList = norvoTia.sdGeometry.sdMath.CreateArcPoints(StartAngle, EndAngle, Radius, SegmentCount,
+				pList = norvoTia.sdGeometry.sdMath.GenerateArcPointsAroundCenter(StartAngle, EndAngle, Radius, SegmentCount,
 					new norvoTia.sdGeometry.Point3D(center.x, center.y, 0));
 			}
 			else
 			{
 				// For clockwise arcs the angles are mirrored, e.g. 30..90 becomes 270..330, and
 				// the result is then reversed to run in edge order.
-				pList = norvoTia.sdGeometry.sdMath.CreateArcPoints(360 - EndAngle, 360 - StartAngle, Radius, SegmentCount,
+				pList = norvoTia.sdGeometry.sdMath.GenerateArcPointsAroundCenter(360 - EndAngle, 360 - StartAngle, Radius, SegmentCount,
 					new norvoTia.sdGeometry.Point3D(center.x, center.y, 0));
 			}
 

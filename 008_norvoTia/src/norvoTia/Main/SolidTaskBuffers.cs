@@ -111,7 +111,8 @@ namespace norvoTia.Main
 	}
 
 	/// <summary>
-	/// Faces touched by the pair passes, each processed once.
+	/// Faces the pair passes found needing their coordinate system, each listed once.
+	/// ParentContext is the pass context they came from.
 	/// </summary>
 	internal class FaceBatch
 	{
@@ -119,12 +120,13 @@ namespace norvoTia.Main
 		internal List<sd3dFace> fList;
 
 		/// <summary>
-		/// Links the vertices of face i to the faces of the result that meet them.
+		/// Builds the coordinate system (plane matrices) of face i, which the intersection
+		/// passes found it needs, so the serial pass finds it ready.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void ProcessFaceBatch(int i)
 		{
-			fList[i].IntersectVertices(ParentContext.andSolid, ParentContext.InterSegObj);
+			fList[i].BuildCoordinateSystem();
 		}
 	}
 }

@@ -165,7 +165,7 @@ namespace norvoTia.Main
             if (intBuffer == null)
                 intBuffer = new ObjectListRat();
 
-            return ExecuteBoolean(a, b, BooleanOperations.BooleanOperation2.Union,
+            return ExecuteBoolean(a, b, BooleanOperations.BooleanOperation2.Intersection,
                 keepA, keepBs, intBuffer, true);
         }
 
@@ -204,7 +204,7 @@ namespace norvoTia.Main
 
             ComputeInterferencePairs(intr, a, b, aL);
 
-            if (!ProcessInterferencePairs(intr, a, b, c, aL, BooleanOperations.BooleanOperation2.Union))
+            if (!ProcessInterferencePairs(intr, a, b, c, aL, BooleanOperations.BooleanOperation2.Intersection))
             {
                 return null;
             }
@@ -241,7 +241,7 @@ namespace norvoTia.Main
 
             AddObject(c1);
 
-            SetBooleanResult(a, b, c1, BooleanOperations.BooleanOperation2.Union);
+            SetBooleanResult(a, b, c1, BooleanOperations.BooleanOperation2.Intersection);
             return c1;
         }
 
@@ -276,7 +276,7 @@ namespace norvoTia.Main
             var aL = new ObjectListRat(intBuffer);
 
             ComputeInterferencePairs(intr, a, b, aL);
-            if (!ProcessInterferencePairs(intr, a, b, c, aL, BooleanOperations.BooleanOperation2.Union))
+            if (!ProcessInterferencePairs(intr, a, b, c, aL, BooleanOperations.BooleanOperation2.Intersection))
             {
                 return null;
             }
@@ -316,7 +316,7 @@ namespace norvoTia.Main
                 AddObject(c1);
             }
 
-            SetBooleanResult(a, b, c1, BooleanOperations.BooleanOperation2.Union);
+            SetBooleanResult(a, b, c1, BooleanOperations.BooleanOperation2.Intersection);
             return c1;
         }
 
@@ -339,7 +339,7 @@ namespace norvoTia.Main
 
             ComputeInterferencePairs(intr, a, b, aL);
             var ll = new List<sd3dSolid>();
-            if (!ProcessInterferencePairs(intr, a, b, c, aL, BooleanOperations.BooleanOperation2.Union))
+            if (!ProcessInterferencePairs(intr, a, b, c, aL, BooleanOperations.BooleanOperation2.Intersection))
             {
                 return null;
             }
@@ -426,7 +426,7 @@ namespace norvoTia.Main
             var lst = new List<sd3dSolid>();
             lst.Add(b);
 
-            var u = ExecuteBoolean(a, lst, BooleanOperations.BooleanOperation2.Subtract,
+            var u = ExecuteBoolean(a, lst, BooleanOperations.BooleanOperation2.Union,
                 keepA, keepBs, intBuffer, true);
 
             if (u == null)
@@ -492,14 +492,14 @@ namespace norvoTia.Main
             var intr = new List<sdInterectPairRat>();
 
             ComputeInterferencePairs(intr, a, b, intBuffer);
-            if (!ProcessInterferencePairs(intr, a, b, c, intBuffer, BooleanOperations.BooleanOperation2.Subtract))
+            if (!ProcessInterferencePairs(intr, a, b, c, intBuffer, BooleanOperations.BooleanOperation2.Union))
             {
                 return null;
             }
 
             // The remaining faces of b are merged into a, which holds the result. c is only a
             // scratch output here.
-            b.MergeFacesInto(a);
+            b.MoveFacesTo(a);
 
             a.RebuildTopology();
             intBuffer.ClearFaceData();

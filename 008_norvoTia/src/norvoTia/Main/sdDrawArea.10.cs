@@ -192,7 +192,7 @@ namespace norvoTia.Main
             Objects.sdLwPolyline lw = new Objects.sdLwPolyline();
             // Preparation runs before any vertex is added, so the vertices are added to an already
             // prepared polyline.
-            PrepareLwPolyline(lw);
+            InitDrawing(lw);
             AttachEntity(lw);
             return lw;
         }
@@ -214,7 +214,7 @@ namespace norvoTia.Main
         public Objects.sdLwPolyline CreateLwPolyline(sdGeometry.Point3DList pList, bool closed)
         {
             Objects.sdLwPolyline lwPolyline = new Objects.sdLwPolyline();
-            PrepareLwPolyline(lwPolyline);
+            InitDrawing(lwPolyline);
 
             for (int j = 0; j < pList.Count; j++)
             {

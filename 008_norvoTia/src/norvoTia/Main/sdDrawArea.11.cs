@@ -387,7 +387,7 @@ namespace norvoTia.Main
             }
             // The current matrix is handed to the document before zooming, ahead of the view
             // change.
-            Document.l98wpvdLeu1(GetCurrentMatrix());
+            Document.SaveView(GetCurrentMatrix());
             sdViewport.ZoomAll();
             this.SupwYv3M7Q9 = false;
         }
@@ -399,7 +399,7 @@ namespace norvoTia.Main
             {
                 return;
             }
-            Document.l98wpvdLeu1(GetCurrentMatrix());
+            Document.SaveView(GetCurrentMatrix());
             sdViewport.ZoomExtend();
             this.SupwYv3M7Q9 = false;
         }

@@ -357,7 +357,7 @@ namespace norvoTia.Main
             {
                 // The current matrix is stored on the document before the zoom-window tool starts,
                 // so the view in place before the zoom is kept.
-                this.Document.SetViewMatrix(this.GetCurrentMatrix());
+                this.Document.SaveView(this.GetCurrentMatrix());
                 this.ActiveTool = DrawToolType.ZoomWindow;
             }
             else if (draw == "revolve")

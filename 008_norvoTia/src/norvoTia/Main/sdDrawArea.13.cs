@@ -311,13 +311,13 @@ namespace norvoTia.Main
             if (userControl.GetCursor() == ArrowCursor.cursor && IsCursorMoved)
             {
                 var worldPoint = GetWorldPoint(new Point3D(CursorPosition.x, CursorPosition.y, 0));
-                GetCursorObject().MoveTo(worldPoint);
-                GetCursorObject().IsVisible = true;
-                GetCursorObject().WorldPosition = worldPoint;
+                GetCursorObject().DrawCursorAt(worldPoint);
+                GetCursorObject().isCursorDrawn = true;
+                GetCursorObject().worldPosition = worldPoint;
             }
             else
             {
-                GetCursorObject().Hide();
+                GetCursorObject().HideCursor();
             }
             // The buffers are swapped before per-frame flags are cleared, so drawn state set
             // during this frame does not survive into the next one.
@@ -538,13 +538,13 @@ namespace norvoTia.Main
             if (userControl.GetCursor() == ArrowCursor.cursor && IsCursorMoved)
             {
                 var worldPoint = GetWorldPoint(new Point3D(CursorPosition.x, CursorPosition.y, 0));
-                GetCursorObject().MoveTo(worldPoint);
-                GetCursorObject().IsVisible = true;
-                GetCursorObject().WorldPosition = worldPoint;
+                GetCursorObject().DrawCursorAt(worldPoint);
+                GetCursorObject().isCursorDrawn = true;
+                GetCursorObject().worldPosition = worldPoint;
             }
             else
             {
-                GetCursorObject().Hide();
+                GetCursorObject().HideCursor();
             }
 
             Renderer.SwapBuffers();

@@ -97,7 +97,7 @@ namespace norvoTia.Main
 			Objects2.Clear();
 			Objects2 = null;
 
-			Blocks.ReleaseResources();
+			Blocks.DisposeBlocks();
 			Blocks = null;
 			if (Layers != null)
 			{
@@ -105,7 +105,7 @@ namespace norvoTia.Main
 			}
 			LayerTable = null;
 
-			TextStyles.ReleaseResources();
+			TextStyles.DisposeStyles();
 			TextStyleTable = null;
 			
 			if(DimStyles != null)
@@ -126,10 +126,10 @@ namespace norvoTia.Main
 			TextureMng.ReleaseResources();
 			TextureMng = null;
 
-			pageSetup.ReleaseResources();
+			pageSetup.Release();
 			pageSetup = null;
 
-			RenderCache.ReleaseResources();
+			RenderCache.Release();
 			RenderCache = null;
 
 			RubberBand.ReleaseResources();
@@ -192,7 +192,7 @@ namespace norvoTia.Main
 			HatchPatternTable = null;
 			windowSelectionRect = null;
 
-			UndoManager.ReleaseResources();
+			UndoManager.ClearHistory();
 			UndoManager = null;
 			
 			if (LineTypes != null)
@@ -500,7 +500,7 @@ namespace norvoTia.Main
 				// The saved front buffer is drawn first, then the cursor is drawn on top of it,
 				// and only after that is the back buffer used again.
 				Renderer.DrawFrontBuffer();
-				GetCursorObject().Redraw(GetCursorObject().CurrentPoint);
+				GetCursorObject().DrawCursorAt(GetCursorObject().worldPosition);
 				Renderer.DrawBackBuffer();
 
 				Renderer.Flush();

@@ -92,7 +92,7 @@ public partial class sdDrawArea : IDrawArea
 			}
 			else
 			{
-				pObj.LineColor.ColorIndex = ActiveLineColor.IndexValue;
+				pObj.LineColor.ColorIndex = ActiveLineColor.ColorIndex;
 			}
 		}
 		pObj.ApplyBackgroundColor();
@@ -134,7 +134,7 @@ public partial class sdDrawArea : IDrawArea
 			}
 			else
 			{
-				obj.LineColor.ColorIndex = ActiveLineColor.IndexValue;
+				obj.LineColor.ColorIndex = ActiveLineColor.ColorIndex;
 			}
 		}
 		obj.ApplyBackgroundColor();
@@ -167,7 +167,7 @@ public partial class sdDrawArea : IDrawArea
 			}
 			else
 			{
-				obj.LineColor.ColorIndex = ActiveLineColor.IndexValue;
+				obj.LineColor.ColorIndex = ActiveLineColor.ColorIndex;
 			}
 		}
 		obj.ApplyBackgroundColor();
@@ -456,7 +456,7 @@ public partial class sdDrawArea : IDrawArea
 				if (e.Button == ButtonEnum.Middle)
 				{
 					ViewTransform = ViewNavigation.PAN;
-					Document.PushViewMatrix(GetCurrentMatrix());
+					Document.SaveView(GetCurrentMatrix());
 				}
 				if (!flag)
 				{
@@ -487,7 +487,7 @@ public partial class sdDrawArea : IDrawArea
 		{
 			isCommandActive = true;
 			BeginViewNavigation(e, ToolNavigation);
-			Document.PushViewMatrix(GetCurrentMatrix());
+			Document.SaveView(GetCurrentMatrix());
 			return;
 		}
 		ActivateViewportAt(e);

@@ -39,7 +39,7 @@ namespace norvoTia.Main
         {
             // Flagging the cursor object first makes it redraw on the next pass, so the swap below
             // does not show a stale cursor.
-            GetCursorObject().NeedsRepaint = true;
+            GetCursorObject().drawCursor = true;
             this.Renderer.SwapBuffers();
         }
         /// <summary>
@@ -58,7 +58,7 @@ namespace norvoTia.Main
             {
                 // The view matrix is saved before ZoomAtPoint changes it, so the document keeps
                 // the pre-zoom view.
-                Document.SaveViewMatrix(GetCurrentMatrix());
+                Document.SaveView(GetCurrentMatrix());
                 ZoomAtPoint(e, ActiveView);
                 // A full zoom redraw is queued only for the plain arrow cursor outside XOR mode,
                 // because XOR previews are redrawn by replaying the last mouse move below.
@@ -483,13 +483,13 @@ namespace norvoTia.Main
             else if (isShiftPressed)
             {
                 // Both key-driven modes regather the cache from all objects before drawing.
-                RenderCache.Collect(Objects2, true);
-                RenderCache.DrawWire(Renderer, WireFrameOn);
+                RenderCache.Build(Objects2, Objects2, true);
+                RenderCache.DrawWires(Renderer, WireFrameOn);
             }
             else if (isAltPressed)
             {
-                RenderCache.Collect(Objects2, true);
-                RenderCache.DrawLit(Renderer, WireFrameOn, ShadedOn);
+                RenderCache.Build(Objects2, Objects2, true);
+                RenderCache.DrawAll(Renderer, WireFrameOn, ShadedOn);
             }
         }
         /// <summary>
@@ -506,7 +506,7 @@ namespace norvoTia.Main
                 Objects2[i] = null;
             }
             Objects2.Clear();
-            RenderCache.Reset();
+            RenderCache.ClearLists();
             for (int i = 0; i < lineCount; i++)
             {
                 AddLine(new sdGeometry.Point3D(0, 0, 0), new sdGeometry.Point3D(10, 0, 0));
@@ -592,11 +592,11 @@ namespace norvoTia.Main
                         ((Objects2[i] as sdInsert).RebuildBlock());
                     }
                 }
-                RenderCache.Build(Objects2, true);
+                RenderCache.BuildAll(Objects2, true);
                 // Clearing the flag means the costly rebuild runs only once per change.
                 RenderCache.NeedsRebuild = false;
             }
-            RenderCache.Render(Renderer);
+            RenderCache.DrawAll(Renderer, WireFrameOn, ShadedOn);
         }
         internal void FlushInserts()
         {
@@ -610,7 +610,7 @@ namespace norvoTia.Main
                         ((Objects2[i] as sdInsert).RebuildBlock());
                     }
                 }
-                RenderCache.Build(Objects2, true);
+                RenderCache.BuildAll(Objects2, true);
                 RenderCache.NeedsRebuild = false;
             }
         }
@@ -623,22 +623,22 @@ namespace norvoTia.Main
                 return;
             }
             FlushInserts();
-            RenderCache.RenderArea(this, full);
+            RenderCache.Draw(this, full);
         }
         private void DrawCulledObjects()
         {
             List<sdBase> test = new List<sdBase>();
             // The selection model and object flags are rebuilt only when the page setup is marked
             // dirty, and the dirty mark is cleared after.
-            if (pageSetup.IsDirty())
+            if (pageSetup.NeedsRebuild)
             {
                 SelectionModel.RebuildFromDrawArea(this);
                 for (int i = 0; i < Objects2.Count; i++)
                 {
                     Objects2[i].isFlagged = false;
                 }
-                pageSetup.LoadObjects(Objects2);
-                pageSetup.SetDirty(false);
+                pageSetup.SortObjects(Objects2);
+                pageSetup.NeedsRebuild = false;
             }
             test.AddRange(SelectionModel.GetFrustumObjects(Renderer.Frustum));
             visibleObjectCount = test.Count;

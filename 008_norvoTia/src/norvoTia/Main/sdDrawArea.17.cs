@@ -45,7 +45,7 @@ namespace norvoTia.Main
                 return;
             }
             // The render cache is emptied on every redraw, so entries never outlive one frame.
-            RenderCache.Entries.Clear();
+            RenderCache.reflectionDrawables.Clear();
             IsDrawingOverlay = true;
             if (drawAfterHandler != null)
             {

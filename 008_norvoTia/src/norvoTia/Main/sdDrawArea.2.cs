@@ -429,7 +429,7 @@ namespace norvoTia.Main
                 cList = s2.Registry.GetIncludeElements(pnt, r, f.BoundsMin, f.BoundsMax);
                 for (j = 0; j < cList.Count; j++)
                 {
-                    if ((f.IntersectsBounds(cList[j].BoundsMin, cList[j].BoundsMax, cList[j]) != false))
+                    if ((f.BoundsOverlap(cList[j].BoundsMin, cList[j].BoundsMax, cList[j]) != false))
                     {
                         newPair = new norvoTia.Objects.Solid.sdInterectPairRat(f, cList[j]);
                         newPair.EdgeIndexA2 = f.FaceId;
@@ -519,11 +519,11 @@ namespace norvoTia.Main
 
             for (i = 0; i < InterPair.Count; i++)
             {
-                InterPair[i].FaceA.floatSafeVertexDirection();
-                InterPair[i].FaceB.floatSafeVertexDirection();
+                InterPair[i].FaceA.BuildCoordinateSystem();
+                InterPair[i].FaceB.BuildCoordinateSystem();
 
-                InterPair[i].FaceA.SetLinkedNodesFlag();
-                InterPair[i].FaceB.SetLinkedNodesFlag();
+                InterPair[i].FaceA.EnsureIntersections();
+                InterPair[i].FaceB.EnsureIntersections();
             }
 
             // The vertex index maps are cleared for every face in a pair before any intersection
@@ -620,8 +620,8 @@ namespace norvoTia.Main
                 {
                     if (InterPair[i].IsEnabled == true)
                     {
-                        InterPair[i].FaceA.SetLinkedNodesFlag();
-                        InterPair[i].FaceB.SetLinkedNodesFlag();
+                        InterPair[i].FaceA.EnsureIntersections();
+                        InterPair[i].FaceB.EnsureIntersections();
                     }
                 }
 
@@ -687,8 +687,8 @@ namespace norvoTia.Main
 
             for (i = 0; i < InterPair.Count; i++)
             {
-                InterPair[i].FaceA.floatSafeVertexDirection();
-                InterPair[i].FaceB.floatSafeVertexDirection();
+                InterPair[i].FaceA.BuildCoordinateSystem();
+                InterPair[i].FaceB.BuildCoordinateSystem();
             }
 
             // When the operation fails, the partial result andSolid is discarded and both operands

@@ -106,7 +106,7 @@ namespace norvoTia.Main
             }
             solid.Faces.Add(face);
             // The normal is always +Z, whatever the winding of the profile.
-            face.SetNormal(new Point3DRat(0, 0, 1));
+            face.CalculatePlaneFromNormal(new Point3DRat(0, 0, 1));
             face.OwnerSolid = solid;
             // The display coordinate system gets each face vertex once, plus the face's edge
             // pointers.
@@ -436,7 +436,7 @@ namespace norvoTia.Main
                 // The wall's orientation flag is the negation of how the first adjacent face uses
                 // this edge. The shared edge is therefore entered with the opposite flag on each
                 // side.
-                face.AddEdge(olEdge[i], !olEdge[i].FacePointers[0].IsReversed());
+                face.AddEdge(olEdge[i], !olEdge[i].FacePointers[0].IsOn());
                 // The vertical edge at the head of the boundary edge must come next for the loop
                 // to be continuous. This picks ve[i] or ve[i+1] and adds the other one last,
                 // reversed.
@@ -484,14 +484,14 @@ namespace norvoTia.Main
             {
                 for (int i = 0; i < be.Length; i++)
                 {
-                    face.AddEdge(be[i], !be[0].FacePointers[0].IsReversed());
+                    face.AddEdge(be[i], !be[0].FacePointers[0].IsOn());
                 }
             }
             else
             {
                 for (int i = be.Length - 1; i >= 0; i--)
                 {
-                    face.AddEdge(be[i], !be[0].FacePointers[0].IsReversed());
+                    face.AddEdge(be[i], !be[0].FacePointers[0].IsOn());
                 }
             }
             for (int j = 0; j < face.EdgePointers2.Count; j++)
@@ -521,7 +521,7 @@ namespace norvoTia.Main
             }
             // Set after the loop so the cap's normal stays -Z. This is the last face added, the
             // cap.
-            wallFaceList[wallFaceList.Count - 1].SetNormal(new Point3DRat(0, 0, -1));
+            wallFaceList[wallFaceList.Count - 1].CalculatePlaneFromNormal(new Point3DRat(0, 0, -1));
             // Topology is rebuilt once, after all new elements are in place, then the solid is
             // reinitialised.
             solid.RebuildTopology();

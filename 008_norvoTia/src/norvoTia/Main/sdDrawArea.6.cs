@@ -691,7 +691,7 @@ namespace norvoTia.Main
             DirtyItems = new List<RubberBandTool>();
             IsAutoScale = true;
             savedScale = 1;
-            CommandInterpreter = new sdInterpreter();
+            CommandInterpreter = new sdInterpreter { doc = this };
             ZoomInward = true;
             IsPanEnabled2 = true;
             ArrowCursor = new sdOwnCursor();

@@ -200,7 +200,7 @@ namespace norvoTia.Main
             {
                 // The loop runs backwards for the same reason as the line type loop. A style is
                 // removed when this drawing finds one with the same style name.
-                if (this.MLineTypes.Find(a.MLineTypes.MLineStyles[i].StyleName) != null)
+                if (this.MLineTypes.Find(a.MLineTypes.MLineStyles[i].Style) != null)
                     a.MLineTypes.MLineStyles.RemoveAt(i);
             }
         }
@@ -406,7 +406,7 @@ namespace norvoTia.Main
                                     Lights[0].PDiffuse = new float[] { 0.5f, 0.5f, 0.5f, 1.0f };
                                     Light0.CastLightFromCenter = true; Light0.Enable = true;
                                     currentMultiLineStyle = MlineStyles.Add("Standard");
-                                    ActiveMLineStyle.Initialize();
+                                    ActiveMLineStyle.AddDefaultElements();
                                     // If hatch patterns fail to load, or the list is empty, the
                                     // error is logged and CurrentHatchPattern is left unset.
                                     try

@@ -97,7 +97,7 @@ namespace norvoTia.Main
             switch (num)
             {
                 case 1:
-                    this.ReadLegacyDocument(binaryReader);
+                    this.ReadDocument(binaryReader);
                     break;
                 case 2:
                     ReadDocumentSettings(binaryReader);
@@ -403,7 +403,7 @@ namespace norvoTia.Main
             // Every insert starts at the origin. Its single vertex is the insertion point, and it
             // is placed later by Move.
             insert.VertexList.Add(new Point3D(0.0, 0.0, 0.0));
-            this.InitializeInsert(insert);
+            this.InitDrawing(insert);
             this.AttachEntity(insert);
             for (int i = 0; i < blk.Attributes.Count; i++)
             {
@@ -479,7 +479,7 @@ namespace norvoTia.Main
             insert.ownerBlock = blk;
             blk.InsertRefs.Add(insert);
             insert.VertexList.Add(new Point3D(0.0, 0.0, 0.0));
-            this.InitializeInsert(insert);
+            this.InitDrawing(insert);
             this.AttachEntity(insert);
             for (int i = 0; i < blk.Attributes.Count; i++)
             {
@@ -559,7 +559,7 @@ namespace norvoTia.Main
             // to (3,4,0) gives 5.
             sdDimRadial.Radius = center.Distance(extPt1);
             sdDimRadial.VertexList[1] = extPt1;
-            this.ComputeDimensionPoints(sdDimRadial, 0.0);
+            this.SetupRotatedDimension(sdDimRadial, 0.0);
             // The helper places the points relative to its own reference point, so the offset from
             // ocsPoints[3] to the real center is worked out once. Adding it to all four points
             // moves the set rigidly, keeping point 3 on the center. For example, with the center
@@ -606,7 +606,7 @@ namespace norvoTia.Main
             sdDimDiameter.VertexList[0] = center;
             sdDimDiameter.Radius = center.Distance(extPt1);
             sdDimDiameter.VertexList[1] = extPt1;
-            this.ComputeDimensionPoints(sdDimDiameter, 0.0);
+            this.SetupRotatedDimension(sdDimDiameter, 0.0);
             // The same shift as in the radial case: all four ocsPoints move by one vector, so
             // point 3 lands on the center and the shape of the set is unchanged.
             Point3D vector = center - sdDimDiameter.ocsPoints[3];

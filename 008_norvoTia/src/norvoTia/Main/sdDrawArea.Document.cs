@@ -35,6 +35,33 @@ namespace norvoTia.Main
 		/// </summary>
 		private int lastEntityId;
 
+		/// <summary>
+		/// Backs SerializedFlag (DocumentInternal.Multisampling).
+		/// </summary>
+		private bool serializedFlag;
+
+		/// <summary>
+		/// Backs gLineTypeScale, the scale applied to every line type pattern.
+		/// </summary>
+		private double globalLineTypeScale = 1;
+
+		/// <summary>
+		/// Set during a mouse move when an object snap point was found and is to be drawn.
+		/// </summary>
+		private bool hasSnapPoint;
+
+		/// <summary>
+		/// Read when a frame ends: the drawing's own cursor is shown only after the mouse moved;
+		/// cleared after every frame.
+		/// </summary>
+		internal bool IsCursorMoved;
+
+		/// <summary>
+		/// Number of objects the culled draw pass drew in the last frame; shown in the frame-rate
+		/// title.
+		/// </summary>
+		internal int visibleObjectCount;
+
 		public IRenderer ActiveRenderer
 		{
 			get { return Renderer; }
@@ -375,6 +402,26 @@ namespace norvoTia.Main
 		}
 
 		/// <summary>
+		/// Gives a new text the drawing's active justification; the caller sets the height and
+		/// regenerates it after.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal void ApplyActiveTextSettings(sdText text)
+		{
+			text.HorizJustification = ActiveTextHoriJustification;
+			text.VertJustification = ActiveTextVertJustification;
+		}
+
+		/// <summary>
+		/// Adds one entity to the selection, the way SelectRect adds each entity it finds.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void SelectObject(sdBase obj)
+		{
+			Selections.Add(obj, true);
+		}
+
+		/// <summary>
 		/// Makes the tool chosen by ActiveTool the interpreter's active tool; with initialize the
 		/// tool is also reset to its starting state.
 		/// </summary>
@@ -388,6 +435,14 @@ namespace norvoTia.Main
 				tool.Initialize(this);
 			}
 			Refresh();
+		}
+
+		/// <summary>
+		/// The entities as the list type the renderer's pick and XOR passes take.
+		/// </summary>
+		private List<sdSelectBase> ConvertTosdSelectBase(List<sdBase> objects)
+		{
+			return new List<sdSelectBase>(objects);
 		}
 
 		/// <summary>

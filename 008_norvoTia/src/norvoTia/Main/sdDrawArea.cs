@@ -103,7 +103,7 @@ namespace norvoTia.Main
         private bool SnapEnabled;
         private SpatialIndexer SelectionModel;
         private bool isCameraMoving;
-        internal CommandHandler Document;
+        internal ViewHistory.CommandHandler Document;
         private int cursorStyle;
         internal Hashtable PropertyTable;
         internal bool IsSnapEnabled;

@@ -75,7 +75,7 @@ namespace norvoTia.Main
 
 			IsAutoScale = true;
 			savedScale = 1;
-			CommandInterpreter = new sdInterpreter();
+			CommandInterpreter = new sdInterpreter { doc = this };
 
 			HatchSpacing = 10.0f;
 			CurrentTextHeight = 0.2;
@@ -144,7 +144,7 @@ namespace norvoTia.Main
 			hostHandle = userControl.HandleOwn;
 
 			dimensionLabels = new DimensionLabelManager(this);
-			Document = new CommandHandler(this);
+			Document = new ViewHistory.CommandHandler(this);
 
 
 			document = new DocumentInternal(this);
@@ -511,16 +511,16 @@ namespace norvoTia.Main
 		{
 			sdGeometry.Point3D point1;
 			sdGeometry.Point3D point2;
-			for (int i = 0; i < TextStyles.Items.Count; i++)
+			for (int i = 0; i < TextStyles.FontStyles.Count; i++)
 			{
-				sdTextStyle style = TextStyles.Items[i];
+				sdTextStyle style = TextStyles.FontStyles[i];
 				point1 = GetWorldPoint(new sdGeometry.Point3D(0, 0, 0));
 				point2 = GetWorldPoint(new sdGeometry.Point3D(0, style.WireSize, 0));
 				style.SmallLimitWireTextSize = point1.Distance(point2);
 			}
-			for (int i = 0; i < defaultTextStyles.Items.Count; i++)
+			for (int i = 0; i < defaultTextStyles.FontStyles.Count; i++)
 			{
-				sdTextStyle style = defaultTextStyles.Items[i];
+				sdTextStyle style = defaultTextStyles.FontStyles[i];
 				point1 = GetWorldPoint(new sdGeometry.Point3D(0, 0, 0));
 				point2 = GetWorldPoint(new sdGeometry.Point3D(0, style.WireSize, 0));
 				style.SmallLimitWireTextSize = point1.Distance(point2);
@@ -562,7 +562,7 @@ namespace norvoTia.Main
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void CollectObjectsOfType(Type type, List<sdBase> l)
 		{
-			Blocks.CollectObjectsOfType(type, l);
+			Blocks.CollectByType(type, l);
 
 			for (int i = 0; i < Objects2.Count; i++)
 			 {
@@ -671,7 +671,7 @@ namespace norvoTia.Main
 		{
 			if (userControl.GetCursor() == ArrowCursor.cursor)
 			{
-				GetCursorObject().SetPosition(point);
+				GetCursorObject().worldPosition = point;
 				GetCursorObject().drawCursor = false;
 			}
 		}

@@ -30,7 +30,7 @@ namespace norvoTia.Main
             for(int i=0;i<a;i++)
             {
                 string strtype=b.ReadString();
-                if (strtype == "Circle")
+                if (strtype == "circle")
                 {
                     sdCircle temp = new sdCircle(5);
                     // With a block c the entity is added to the block and only given this
@@ -48,7 +48,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "sdPolyhatch")
+                else if (strtype == Resources.StringTable.GetString2(21714))
                 {
                     sdPolyhatch temp = new sdPolyhatch();
                     if (c != null)
@@ -63,7 +63,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "sdSurface")
+                else if (strtype == Resources.StringTable.GetString2(22014))
                 {
                     sdSurface temp = new sdSurface();
                     if (c != null)
@@ -93,7 +93,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "Line")
+                else if (strtype == Resources.StringTable.GetString2(20022))
                 {
                     sdLine temp = new sdLine();
                     if (c != null)
@@ -108,7 +108,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-				else if (strtype == "sdRay")
+				else if (strtype == Resources.StringTable.GetString2(21942))
 				{
 					RayObject temp = new RayObject();
 					if (c != null)
@@ -124,7 +124,7 @@ namespace norvoTia.Main
 					temp.Deserialize(b);
 				}
 
-				else if (strtype == "sdConstructionLine")
+				else if (strtype == Resources.StringTable.GetString2(21112))
 				{
 					sdConstructionLine temp = new sdConstructionLine();
 					if (c != null)
@@ -140,7 +140,7 @@ namespace norvoTia.Main
 					temp.Deserialize(b);
 				}
 
-				else if (strtype == "Arc")
+				else if (strtype == Resources.StringTable.GetString2(19472))
                 {
                     ArcEntity temp = new ArcEntity();
                     if (c != null)
@@ -155,7 +155,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "Text")
+                else if (strtype == Resources.StringTable.GetString2(20892))
                 {
                     sdText temp = new sdText();
                     if (c != null)
@@ -170,7 +170,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "MText")
+                else if (strtype == Resources.StringTable.GetString2(21446))
                 {
                     sdMText temp = new sdMText(this);
                     if (c != null)
@@ -185,7 +185,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "BitmapText")
+                else if (strtype == Resources.StringTable.GetString2(21030))
                 {
                     sdBitmapText temp = new sdBitmapText();
                     if (c != null)
@@ -200,7 +200,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "Ellipse")
+                else if (strtype == Resources.StringTable.GetString2(19486))
                 {
                     sdEllipse temp = new sdEllipse(5);
                     if (c != null)
@@ -215,7 +215,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "Polyface")
+                else if (strtype == "sdPolyface")
                 {
                     sdPolyface temp = new sdPolyface();
                     if (c != null)
@@ -230,7 +230,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "DimRotated")
+                else if (strtype == Resources.StringTable.GetString2(19352))
                 {
                     sdDimRotated temp = new sdDimRotated(this);
                     if (c != null)
@@ -245,7 +245,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-				else if (strtype == "sdDimAngular")
+				else if (strtype == Resources.StringTable.GetString2(20194))
 				{
 					sdDimAngular temp = new sdDimAngular(this);
 					if (c != null)
@@ -260,7 +260,7 @@ namespace norvoTia.Main
 					}
 					temp.Deserialize(b);
 				}
-				else if (strtype == "Insert")
+				else if (strtype == Resources.StringTable.GetString2(21306))
                 {
                     sdInsert temp = new sdInsert();
                     if (c != null)
@@ -278,7 +278,7 @@ namespace norvoTia.Main
                     // read.
                     temp.BuildSubEntities(this);
                 }
-                else if (strtype == "Point")
+                else if (strtype == Resources.StringTable.GetString2(21510))
                 {
                     sdPoint temp = new sdPoint();
                     if (c != null)
@@ -293,7 +293,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "sdPolyline3D")
+                else if (strtype == Resources.StringTable.GetString2(21782))
                 {
                     sdPolyline temp = new sdPolyline();
                     if (c != null)
@@ -308,7 +308,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "Curve")
+                else if (strtype == Resources.StringTable.GetString2(21174))
                 {
                     sdCurve temp = new sdCurve();
                     if (c != null)
@@ -323,7 +323,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "LwPolyline")
+                else if (strtype == Resources.StringTable.GetString2(19508))
                 {
                     sdLwPolyline temp = new sdLwPolyline();
                     if (c != null)
@@ -341,7 +341,7 @@ namespace norvoTia.Main
                     // was already added to loadedObjects, though, and it stays in that list.
                     if (temp.VertexList.Count == 0) { RemoveObj(temp); }
                 }
-                else if (strtype == "Solid")
+                else if (strtype == Resources.StringTable.GetString2(21974))
                 {
                     sdSolid temp = new sdSolid();
                     if (c != null)
@@ -356,7 +356,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "Leader")
+                else if (strtype == Resources.StringTable.GetString2(20422))
                 {
                     sdLeader temp = new sdLeader(this);
                     if (c != null)
@@ -388,7 +388,7 @@ namespace norvoTia.Main
                     // from the drawing at once.
                     temp.Deserialize(b);RemoveObj(temp);
                 }
-                else if (strtype == "Attributes")
+                else if (strtype == Resources.StringTable.GetString2(20954))
                 {
                     sdAttribute temp = new sdAttribute();
                     if (c != null)
@@ -403,7 +403,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "Mline")
+                else if (strtype == Resources.StringTable.GetString2(21398))
                 {
                     sdMline temp = new sdMline();
                     if (c != null)
@@ -418,7 +418,7 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(b);
                 }
-                else if (strtype == "sd3dSolid")
+                else if (strtype == Resources.StringTable.GetString2(22248))
                 {
                     sd3dSolid temp = new sd3dSolid();
                     if (c != null)
@@ -451,23 +451,13 @@ namespace norvoTia.Main
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool OpenFile(string filename)
         {
-            if (filename.ToLower().EndsWith(".sat"))
-            { return LoadSat(filename); }
-            else if (filename.ToLower().EndsWith(".dwg"))
-            { LoadDrawing(filename); return true; }
-            else if (filename.ToLower().EndsWith(".xml"))
-            { LoadXML(filename); return true;}
-            else if (filename.ToLower().EndsWith(".98"))
-            { Load98(filename); return true; }
+            if (filename.ToLower().EndsWith(".sd"))
+            { LoadFile(filename); return true; }
+            else if (filename.ToLower().EndsWith(".dxf"))
+            { List<sdBase> items = new DxfImport.DxfEntityReader().ReadEntities(filename, this); AddObjects(items); return true; }
             else if (filename.ToLower().EndsWith(".obj"))
             { List<sdBase> items= ReadObj(filename); AddObjects(items);  return true; }
             else { return false; }
-        }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void LoadDrawing(string a)
-        {
-            NewDocument();
-            OpenDWG(a);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public List<sdBase> ReadObj(string filename)

@@ -436,9 +436,9 @@ namespace norvoTia.Main
         {
             MarkSceneDirty();
             InvalidateViews();
-            RenderCache.Clear();
+            RenderCache.ClearLists();
             Renderer.RegenerateColorPicker = true;
-            Selections.SelectionBox.Update(true);
+            Selections.SelectionBox.NeedsRebuild = true;
             // This only sets flags and clears caches. The actual redraw happens later.
             IsDrawingBlocked = true;
             BoundsDirty = true;

@@ -162,7 +162,7 @@ namespace norvoTia.MeshIndex {
 			// Writes only the first three vertices, so the STL output holds one triangle per face
 			// and the fourth corner is left out.
 			for (int i = 0 ; i < 3; i++){
-				norvoTia.sdGeometry.Point3D pt = pObj.Vertices[Math.Abs(_index[i])-1].GetPoint();
+				norvoTia.sdGeometry.Point3D pt = pObj.Vertices[Math.Abs(_index[i])-1].ToPoint3D();
 				pf.WriteLine("vertex "+pt.X.ToString()+" "+pt.Y.ToString()+" "+pt.Z.ToString()) ;
 			}
 			pf.WriteLine("endloop");
@@ -323,7 +323,7 @@ namespace norvoTia.MeshIndex {
 				double div = _realIndex.Length;
                 for (int i = 0; i < _realIndex.Length; i++){
 					int t = _realIndex[i];
-					ptRat += pObj.Vertices[Math.Abs(t)].Pt ;
+					ptRat += pObj.Vertices[Math.Abs(t)].RationalPoint ;
 				}                          
 				ptRat /= (Mathematics.RationalNumbers.Rational)div;
 			}catch{}
@@ -421,7 +421,7 @@ namespace norvoTia.MeshIndex {
 				return ;
 				Point3DList data = new Point3DList();
 				for (int i = 0 ; i < _index.Length ; i++)
-					data.Add(parent.Vertices[Math.Abs(_index[i])-1].GetPoint()) ;
+					data.Add(parent.Vertices[Math.Abs(_index[i])-1].ToPoint3D()) ;
 					pRenderer.DrawPolygon(data,Normal) ;
 			DrawCount++ ;
 		}
@@ -593,7 +593,7 @@ namespace norvoTia.MeshIndex {
 						list.Add(pObj.VertexList[RealIndex[i]]);
 						break;
 					case sd3dSolid pSolid:
-						list.Add(((sd3dSolid)pObj).EVertices[RealIndex[i]].GetPoint());
+						list.Add(((sd3dSolid)pObj).EVertices[RealIndex[i]].ToPoint3D());
 						break;
 				}
 			}

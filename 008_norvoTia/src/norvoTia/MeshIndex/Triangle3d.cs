@@ -144,9 +144,9 @@ namespace norvoTia.MeshIndex
 		internal sdGeometry.Point3DRat[] GetRationalPoints(sd3dSolid a)
 		{
 			sdGeometry.Point3DRat[] pts = new sdGeometry.Point3DRat[3];
-			pts[0] = new sdGeometry.Point3DRat(a.Vertices[Math.Abs(this.indices[0])].tMswBOQj8Qm);
-			pts[1] = new sdGeometry.Point3DRat(a.Vertices[Math.Abs(this.indices[1])].tMswBOQj8Qm);
-			pts[2] = new sdGeometry.Point3DRat(a.Vertices[Math.Abs(this.indices[2])].tMswBOQj8Qm);
+			pts[0] = new sdGeometry.Point3DRat(a.Vertices[Math.Abs(this.indices[0])].RationalPoint);
+			pts[1] = new sdGeometry.Point3DRat(a.Vertices[Math.Abs(this.indices[1])].RationalPoint);
+			pts[2] = new sdGeometry.Point3DRat(a.Vertices[Math.Abs(this.indices[2])].RationalPoint);
 			return pts;
 		}
 
@@ -172,7 +172,7 @@ namespace norvoTia.MeshIndex
 			sw.WriteLine(StringTable.GetString2(20502));
 			for (int j = 0; j < 3; j++)
 			{
-				sdGeometry.Point3D Pt = solid.Vertices[Math.Abs(this.RealIndex[j])].rIfwBjuM8pv();
+				sdGeometry.Point3D Pt = solid.Vertices[Math.Abs(this.RealIndex[j])].ToPoint3D();
 				sw.WriteLine(StringTable.GetString2(20530) + Pt.x.ToString() + StringTable.GetString2(
 					90) + Pt.y.ToString() + StringTable.GetString2(90) + Pt.z.ToString());
 			}
@@ -219,7 +219,7 @@ namespace norvoTia.MeshIndex
 				for (int i = 0; i < this.indices.Length; i++)
 				{
 					int id = this.indices[i];
-					this.GetSurface().Vertices[Math.Abs(id)].DBGw1oTnpBG().Add(this);
+					this.GetSurface().Vertices[Math.Abs(id)].GetFaces().Add(this);
 				}
 			}
 			catch
@@ -255,16 +255,16 @@ namespace norvoTia.MeshIndex
 				if (this.RealIndex[i] >= 0)
 				{
 					pPointS.Clear();
-					pPointS.Add(pObj.Vertices[Math.Abs(this.RealIndex[i])].tMswBOQj8Qm.To3D);
-					pPointS.Add(pObj.Vertices[Math.Abs(this.RealIndex[i + 1])].tMswBOQj8Qm.To3D);
+					pPointS.Add(pObj.Vertices[Math.Abs(this.RealIndex[i])].RationalPoint.To3D);
+					pPointS.Add(pObj.Vertices[Math.Abs(this.RealIndex[i + 1])].RationalPoint.To3D);
 					pRenderer.DrawLine(pPointS, false);
 				}
 			}
 			if (this.RealIndex[i] >= 0)
 			{
 				pPointS.Clear();
-				pPointS.Add(pObj.Vertices[Math.Abs(this.RealIndex[i])].tMswBOQj8Qm.To3D);
-				pPointS.Add(pObj.Vertices[Math.Abs(this.RealIndex[0])].tMswBOQj8Qm.To3D);
+				pPointS.Add(pObj.Vertices[Math.Abs(this.RealIndex[i])].RationalPoint.To3D);
+				pPointS.Add(pObj.Vertices[Math.Abs(this.RealIndex[0])].RationalPoint.To3D);
 				pRenderer.DrawLine(pPointS, false);
 			}
 		}
@@ -281,7 +281,7 @@ namespace norvoTia.MeshIndex
 			sdGeometry.Point3DList pPointS = new sdGeometry.Point3DList();
 			for (int i = 0; i < this.RealIndex.Length; i++)
 			{
-				pPointS.Add(pObj.Vertices[Math.Abs(this.RealIndex[i])].rIfwBjuM8pv());
+				pPointS.Add(pObj.Vertices[Math.Abs(this.RealIndex[i])].ToPoint3D());
 			}
 			pRenderer.DrawPolygon(pPointS, GetSolidNormal(pObj));
 			// A shared static counter, incremented once per polygon drawn.
@@ -298,7 +298,7 @@ namespace norvoTia.MeshIndex
 			sdGeometry.Point3DList pNormals = new sdGeometry.Point3DList();
 			for (int i = 0; i < this.RealIndex.Length; i++)
 			{
-				pPointS.Add(pObj.Vertices[Math.Abs(this.RealIndex[i])].rIfwBjuM8pv());
+				pPointS.Add(pObj.Vertices[Math.Abs(this.RealIndex[i])].ToPoint3D());
 				pNormals.Add(new sdGeometry.Point3D(0, 0, 1));
 			}
 			pRenderer.DrawPolygonVertexNormal(pPointS, pNormals);
@@ -351,7 +351,7 @@ namespace norvoTia.MeshIndex
 				for (int i = 0; i < this.indices.Length; i++)
 				{
 					int idx = this.indices[i];
-					Centroid += solid.Vertices[Math.Abs(idx)].Pt;
+					Centroid += solid.Vertices[Math.Abs(idx)].RationalPoint;
 				}
 				Centroid /= (Rational)PolyVCount;
 			}
@@ -546,7 +546,7 @@ namespace norvoTia.MeshIndex
 			{
 				return new sdGeometry.Point3D(0, 0, 0);
 			}
-			return sdGeometry.sdMath.Normal(this.GetSurface().Vertices[Math.Abs(this.indices[0])].Pt, this.GetSurface().Vertices[Math.Abs(this.indices[1])].Pt, this.GetSurface().Vertices[Math.Abs(this.indices[2])].Pt);
+			return sdGeometry.sdMath.Normal(new sdGeometry.Point3D[] { this.GetSurface().Vertices[Math.Abs(this.indices[0])].Pt, this.GetSurface().Vertices[Math.Abs(this.indices[1])].Pt, this.GetSurface().Vertices[Math.Abs(this.indices[2])].Pt });
 		}
 
 		/// <summary>
@@ -559,7 +559,7 @@ namespace norvoTia.MeshIndex
 			{
 				return new sdGeometry.Point3D(0, 0, 0);
 			}
-			return sdGeometry.sdMath.Normal(obj.Vertices[Math.Abs(this.indices[0])].Point, obj.Vertices[Math.Abs(this.indices[1])].Point, obj.Vertices[Math.Abs(this.indices[2])].Point);
+			return sdGeometry.sdMath.Normal(new sdGeometry.Point3D[] { obj.Vertices[Math.Abs(this.indices[0])].Point, obj.Vertices[Math.Abs(this.indices[1])].Point, obj.Vertices[Math.Abs(this.indices[2])].Point });
 		}
 
 		/// <summary>

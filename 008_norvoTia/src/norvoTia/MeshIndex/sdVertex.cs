@@ -235,6 +235,27 @@ namespace norvoTia.MeshIndex
             }
         }
 
+        /// <summary>
+        /// Rebuilds the smoothing groups (OffsetCalculator.NormalGroups) from the normals of the
+        /// adjacent faces, merging normals that lie within angle degrees of a group. The normals
+        /// are computed the way the shading code compares against them (Face3d.ComputeNormal).
+        /// With no faces, the normals are cleared and Build is not called.
+        /// </summary>
+        internal void ComputeFaceNormVertexList(double angle)
+        {
+            OffsetCalculator.Normals.Clear();
+            if (GetFaces().Count != 0)
+            {
+                int lcc = GetFaces().Count;
+                for (int i = 0; i < lcc; i++)
+                {
+                    Face3d face = GetFaces()[i] as Face3d;
+                    OffsetCalculator.Add(face.ComputeNormal(), angle);
+                }
+                OffsetCalculator.Build();
+            }
+        }
+
         
         /// <summary>
         /// Collects the distinct edges at this vertex across all adjacent faces, using Line3D.Equal

@@ -166,7 +166,7 @@ namespace norvoTia.Objects
                 if (status == false)
                 {
                     // if x,y off, only z changed
-                    Point3D offset = this.GetLocalPoint(this.VertexList[vertexNum]); //offset to add
+                    Point3D offset = this.GetOcsOffset(this.VertexList[vertexNum]); //offset to add
                     // There are four OCS points here, matching the count of 4 used in Scaling and
                     // Rotate.
                     for (int i=0; i<4; i++)
@@ -197,7 +197,7 @@ namespace norvoTia.Objects
 			{
 				// With fewer than three vertices there is no arc plane yet, so the point is mapped
 				// directly through the drawing context.
-				Point3D vertexPoint=DrawingContext.GetMapPoint(new Point2D(pt1.X , pt1.Y)) ;
+				Point3D vertexPoint=document.GetMapPoint(new Point2D(pt1.X , pt1.Y)) ;
 				this.SetWorldVertex (vertexNum , vertexPoint ) ;
 			}
 			this.NotifyChanged () ;
@@ -318,7 +318,7 @@ namespace norvoTia.Objects
 			// added.
 			mat1.TransFormPts (points , points.Count );
 			mat1.TransFormPts (ref cen) ;
-			Point3D offset = this.GetLocalPoint (cen);
+			Point3D offset = this.GetOcsOffset(cen);
 			cen.X -= offset.X ;
 			cen.Y -= offset.Y ;
 			cen.Z -= offset.Z ;
@@ -427,7 +427,7 @@ namespace norvoTia.Objects
 			}
 			mat1.TransFormPts (points , points.Count );
 			mat1.TransFormPts (ref cen) ;
-			Point3D offset = this.GetLocalPoint (cen);
+			Point3D offset = this.GetOcsOffset(cen);
 			cen.X -= offset.X ;
 			cen.Y -= offset.Y ;
 			cen.Z -= offset.Z ;
@@ -549,14 +549,14 @@ namespace norvoTia.Objects
                     Point3D worldPoint = CopyPt;
                     bool status = false;
 
-                    Point3D pp = DrawingContext.GetWindowPoint(worldPoint);//GETPOINT 2D
+                    Point3D pp = document.GetWindowPoint(worldPoint);//GETPOINT 2D
 
                     Point3D windowPoint = this.ScreenToWorld(new Point2D(pp.X, pp.Y), ref status);//CONVRERT TO WCS
 
                     if (status == false)
                     {
                         // if x,y off, only z changed
-                        Point3D offset = this.GetLocalPoint(CopyPt); //offset to add
+                        Point3D offset = this.GetOcsOffset(CopyPt); //offset to add
                         for (int i = 0; i < 4; i++)
                         {
                             this.ocsPoints[i].X += offset.X;
@@ -572,8 +572,8 @@ namespace norvoTia.Objects
                     }
                     else
                     {
-                        DrawingContext.SetNamedPoint(Resources.StringTable.GetString2(20802), CopyPt);
-                        DrawingContext.SetNamedPoint(Resources.StringTable.GetString2(20818), windowPoint);
+                        document.SetNamedPoint(Resources.StringTable.GetString2(20802), CopyPt);
+                        document.SetNamedPoint(Resources.StringTable.GetString2(20818), windowPoint);
                         CopyPt = windowPoint;
 
                         if (windowPoint.IsNaN())//STOPS ERROR
@@ -688,7 +688,7 @@ namespace norvoTia.Objects
 			// mat is the OCS matrix object itself, not a copy.
 			mat = mat1 ;
 			mat.TransFormPts (curvePoints , curvePoints.Length );
-			Point3D offset = this.GetLocalPoint (ctr);
+			Point3D offset = this.GetOcsOffset(ctr);
 			ctr.X -= offset.X ;
 			ctr.Y -= offset.Y ;
 			ctr.Z -= offset.Z ;
@@ -975,7 +975,7 @@ namespace norvoTia.Objects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void ComputeWindowRayEnds(ref Point3D v0, ref Point3D v1, Point3D Point)
 		{
-			Point3D temp = DrawingContext.GetWindowPoint (Point);
+			Point3D temp = document.GetWindowPoint (Point);
 			bool status = false;
 			
 			Point3D transPoint = this.ScreenToWorld (new Point2D (temp.X , temp.Y ) , ref status);
@@ -1184,7 +1184,7 @@ namespace norvoTia.Objects
 		{
 			if( this.Frozen )
 				return ;
-			External.Rendering.IRenderer g = DrawingContext.ActiveRenderer;
+			External.Rendering.IRenderer g = document.ActiveRenderer;
 			if (color)
 			{
 				this.SetDrawColors (g);
@@ -1221,7 +1221,7 @@ namespace norvoTia.Objects
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal override void OnMoveEnd()
         {
-            DrawingContext.ActiveRenderer.DrawSphere(this.mRadius * 1.2, this.center, true);
+            document.ActiveRenderer.DrawSphere(this.mRadius * 1.2, this.center, true);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal override void DrawBody(External.Rendering.IRenderer render)
@@ -1293,7 +1293,7 @@ namespace norvoTia.Objects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal override void DrawWireframe()
 		{
-			External.Rendering.IRenderer g = DrawingContext.ActiveRenderer;
+			External.Rendering.IRenderer g = document.ActiveRenderer;
 			DrawCurve (g);
 		}
 
@@ -1568,7 +1568,7 @@ namespace norvoTia.Objects
                 // point.
                 mat.TransFormPts(curvePoints, curvePoints.Length);
                 mat.TransFormPts(ref this.center);
-                Point3D offset = this.GetLocalPoint(this.center);
+                Point3D offset = this.GetOcsOffset(this.center);
                 this.center.X -= offset.X;
                 this.center.Y -= offset.Y;
                 this.center.Z -= offset.Z;
@@ -1753,7 +1753,7 @@ namespace norvoTia.Objects
 			}
 			Point3DList verts = new Point3DList();
 			CopyVerticesTo(verts);
-            sdMath.SplitPatternLines(ref lineStartPoints, ref lineEndPoints, verts, LineTypePtr.linePattern, LineTypeScale * DrawingContext.gLineTypeScale);
+            sdMath.SplitPatternLines(ref lineStartPoints, ref lineEndPoints, verts, LineTypePtr.linePattern, LineTypeScale * document.gLineTypeScale);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -203,20 +203,20 @@ namespace norvoTia.Objects
             if (Frozen)
                 return;
             render.SetXORBackgroundColor(LineColor._colorOgl);
-            IRenderer hardware = DrawingContext.ActiveRenderer;
+            IRenderer hardware = document.ActiveRenderer;
             hardware.DrawLine(m_Vertices, false);
         }
 
         internal override void RenderOverlay(IRenderer render)
         {
             render.SetXorColor(LineColor._colorOgl);
-            IRenderer hardware = DrawingContext.ActiveRenderer;
+            IRenderer hardware = document.ActiveRenderer;
             hardware.DrawLine(m_Vertices, false);
         }
 
         internal override void DrawColored(bool color)
         {
-            IRenderer hardware = DrawingContext.ActiveRenderer;
+            IRenderer hardware = document.ActiveRenderer;
             if (Frozen) return;
             SetDrawColors(hardware);
             hardware.DrawLine(m_Vertices, false);
@@ -234,7 +234,7 @@ namespace norvoTia.Objects
                 return;
             }
 
-            var hardware = DrawingContext.ActiveRenderer;
+            var hardware = document.ActiveRenderer;
             hardware.DrawLine(m_Vertices, false);
         }
 
@@ -243,7 +243,7 @@ namespace norvoTia.Objects
             if (Frozen) return;
 
             render.Set2DColor(1, 1, 1, 0);
-            IRenderer hardware = DrawingContext.ActiveRenderer;
+            IRenderer hardware = document.ActiveRenderer;
             hardware.DrawLine(m_Vertices, false);
         }
 
@@ -251,7 +251,7 @@ namespace norvoTia.Objects
         {
             if (Frozen) return;
             SetDrawColors(render);
-            IRenderer hardware = DrawingContext.ActiveRenderer;
+            IRenderer hardware = document.ActiveRenderer;
             hardware.DrawLine(m_Vertices, false);
         }
 
@@ -259,13 +259,13 @@ namespace norvoTia.Objects
         {
             if (Frozen) return;
             SetDrawColors(render);
-            IRenderer hardware = DrawingContext.ActiveRenderer;
+            IRenderer hardware = document.ActiveRenderer;
             hardware.DrawLine(m_Vertices, false);
         }
 
         internal override void DrawWireframe()
         {
-            IRenderer hardware = DrawingContext.ActiveRenderer;
+            IRenderer hardware = document.ActiveRenderer;
             hardware.DrawLine(m_Vertices, false);
         }
 

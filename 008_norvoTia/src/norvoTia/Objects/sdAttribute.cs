@@ -219,7 +219,7 @@ namespace norvoTia.Objects
         {
             // Writes the type tag and then the version, but Deserialize reads the version first,
             // so the caller must consume the tag string beforehand.
-            writer.Write("Attribute");
+            writer.Write(Resources.StringTable.GetString2(20954));
             int version = 1;
             writer.Write(version);
 

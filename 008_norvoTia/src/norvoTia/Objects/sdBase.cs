@@ -807,8 +807,8 @@ namespace norvoTia.Objects
         {
             if (document != null)
             {
-                document.RenderCache.Invalidate(true);
-                document.RenderCache.Rebuild();
+                document.RenderCache.NeedsRebuild = true;
+                document.RenderCache.UpdateLists();
                 document.SceneDirty = true;
             }
         }
@@ -1840,7 +1840,7 @@ namespace norvoTia.Objects
         }
 		[MethodImpl(MethodImplOptions.NoInlining)]
         internal virtual void ApplyBackgroundColor() {
-            document.BackgroundColor.AssignTo(LineColor);
+            document.BackgroundColor.ApplyContrastTo(LineColor);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal virtual void SetDrawColors(IRenderer render)
@@ -2058,7 +2058,7 @@ namespace norvoTia.Objects
                     tx.FontType = style;
                 else
                 {
-                    if (tx.FontType.UsesFontFile)
+                    if (tx.FontType.m_UseFTFont)
                     {
                         String fontFile =System.IO.Path.GetFileName( tx.FontType.FontFile);
                         tx.FontType = d.TextStyles.Add(fontFile, tx.Style, tx.FontType.FontFileHandler.GetFontName(), tx.FontType.WidthFactor, tx.FontType.Height);
@@ -2411,6 +2411,18 @@ namespace norvoTia.Objects
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The common entity codes that follow the layer name in records written without
+        /// WriteDxfBody: line weight (370) and colour (62, or 420 for true colour). The line type
+        /// is left to the caller.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void WriteDxfCommon(System.IO.StreamWriter sw, Export.DxfWriter dw)
+        {
+            dw.WriteStringValue(0x172, ((int)LineWeight).ToString());
+            WriteDxfColor(sw, dw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

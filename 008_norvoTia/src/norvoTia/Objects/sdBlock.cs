@@ -153,7 +153,7 @@ namespace norvoTia.Objects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void CheckNesting()
 		{
-			IDictionaryEnumerator enumerator = document.Blocks.BlockTable.GetEnumerator();
+			IDictionaryEnumerator enumerator = document.Blocks.Blocks.GetEnumerator();
 			while (enumerator.MoveNext())
 			{
 				sdBlock sdBlock = enumerator.Value as sdBlock;
@@ -328,7 +328,7 @@ namespace norvoTia.Objects
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal override void UpdateTextStyle(sdTextStyle ft)
+		internal override void ApplyTextStyle(sdTextStyle ft)
 		{
 			for (int i = 0; i < Children.Count; i++)
 			{
@@ -337,7 +337,7 @@ namespace norvoTia.Objects
 				{
 					if (sdBase is sdInsert)
 					{
-						sdBase.UpdateTextStyle(ft);
+						sdBase.ApplyTextStyle(ft);
 					}
 					else if (sdBase is sdText && (sdBase as sdText).FontType == ft)
 					{

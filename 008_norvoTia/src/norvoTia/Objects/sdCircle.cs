@@ -2160,7 +2160,7 @@ namespace norvoTia.Objects
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        internal override bool C0AWUqnFNEN(sdBase pObj)
+        internal override bool IsCompatibleWith(sdBase pObj)
         {
             var other = pObj as sdCircle;
             // Two circles match only if every outline point agrees within 1e-7, so the same circle

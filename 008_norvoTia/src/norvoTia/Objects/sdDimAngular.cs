@@ -34,9 +34,9 @@ namespace norvoTia.Objects
         {
             // Two arrow slots. The draw and cull code pairs arrowBlocks[1] with dimArc1 and
             // arrowBlocks[0] with dimArc2.
-            arrowBlocks = new DimArrowInfoEx[2];
-            arrowBlocks[0] = new DimArrowInfoEx(this);
-            arrowBlocks[1] = new DimArrowInfoEx(this);
+            arrowBlocks = new ArrowSymbols.Primary.DimensionArrow[2];
+            arrowBlocks[0] = new ArrowSymbols.Primary.DimensionArrow(this, d);
+            arrowBlocks[1] = new ArrowSymbols.Primary.DimensionArrow(this, d);
 
             // arcPoints below is sized to match. Change both together, because TryBuildArc and
             // ApplyMatrix index arcPoints up to arcSegmentCount.
@@ -109,13 +109,13 @@ namespace norvoTia.Objects
                 else
                 {
                     Text.Text = TextOverride;
-                    layerLink = Text.TextLayout.GetMeasurementField();
+                    layerLink = Text.TextLayout.GetFirstSegment();
                     if (layerLink != null)
                     {
                         // Here the field shows Measurement times LinearScale. AlignText writes the
                         // unscaled measuredAngle into the same field.
-                        layerLink.MeasureText = FormatMeasurement(Measurement * LinearScale);
-                        layerLink.TextRun.Text = layerLink.MeasureText;
+                        layerLink.Text = FormatMeasurement(Measurement * LinearScale);
+                        layerLink.TextObject.Text = layerLink.Text;
                         Text.UpdateGeometry();
                     }
                 }
@@ -152,13 +152,13 @@ namespace norvoTia.Objects
             // Align Dimension text
             dimDirection = sdMath.Vector(ocsPoints[2], ocsPoints[3]);
             Text.VertexList[0] = new Point3D(0, 0, 0);
-            if (dimStyleData.TextVerticalJust == DimTextVerJust.Above)
+            if (dimStyleData.TextVerJust == DimTextVerJust.Above)
             {
                 textDirection = sdMath.Vector(p1, p2);
             }
             else
             {
-                if (dimStyleData.TextHorizontalJust == DimTextHorJust.Centered)
+                if (dimStyleData.TextHorJust == DimTextHorJust.Centered)
                 {
                     textDirection = sdMath.Vector(p1, p2);
                 }
@@ -186,7 +186,7 @@ namespace norvoTia.Objects
             {
                 Text.SetOcsOrigin(new Point3D(0, 0, 0));
                 Text.AlignToAxis(dimDirection, textDirection);
-                if (dimStyleData.TextVerticalJust == DimTextVerJust.Above)
+                if (dimStyleData.TextVerJust == DimTextVerJust.Above)
                 {
                     // Line from text corner 3 to corner 1, moved so it starts at vertex 3.
                     // GetPoint(Height / Length) lies one text height along it. For example, height
@@ -209,11 +209,11 @@ namespace norvoTia.Objects
                 {
                     Text.Text = TextOverride;
 
-                    layerLink = Text.TextLayout.GetMeasurementField();
+                    layerLink = Text.TextLayout.GetFirstSegment();
                     if (layerLink != null)
                     {
-                        layerLink.MeasureText = FormatMeasurement(measuredAngle); //Real 값 (스케일은 별도), 
-                        layerLink.TextRun.Text = layerLink.MeasureText;
+                        layerLink.Text = FormatMeasurement(measuredAngle); //Real 값 (스케일은 별도), 
+                        layerLink.TextObject.Text = layerLink.Text;
                         Text.UpdateGeometry();
                     }
                 }
@@ -545,7 +545,7 @@ namespace norvoTia.Objects
             var gapPoints = new Point3DList();
             // With text above the line the gap collapses to vertex 3 itself, so the two arcs meet
             // under the text with no break.
-            if (dimStyleData.TextVerticalJust == DimTextVerJust.Above)
+            if (dimStyleData.TextVerJust == DimTextVerJust.Above)
             {
                 gapPoints.Add(source[3]);
                 gapPoints.Add(source[3]);
@@ -724,7 +724,7 @@ namespace norvoTia.Objects
             {
                 if (blockName != "")
                 {
-                    var block = Document.Blocks.Items[blockName] as sdBlock;
+                    var block = Document.Blocks.Blocks[blockName] as sdBlock;
                     render.Set2DColor(LineColor._colorOgl);
                     if (block != null)
                     {
@@ -799,7 +799,7 @@ namespace norvoTia.Objects
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void AddTextGapPoints(Point3D newMiddle, double dist, Point3DList gapPoints, Point3D[] vertexList)
         {
-            if (dimStyleData.TextVerticalJust == DimTextVerJust.Above)
+            if (dimStyleData.TextVerJust == DimTextVerJust.Above)
             {
                 return;
             }
@@ -1172,7 +1172,7 @@ namespace norvoTia.Objects
             {
                 if (blockName != "")
                 {
-                    var block = Document.Blocks.Items[blockName] as sdBlock;
+                    var block = Document.Blocks.Blocks[blockName] as sdBlock;
                     render.SetXORBackgroundColor(LineColor._colorOgl);
                     if (block != null)
                     {
@@ -2012,7 +2012,7 @@ namespace norvoTia.Objects
                 dw.WriteIntValue(1070, 1);
             }
             dw.WriteIntValue(1070, 40);
-            dw.WriteDoubleValue(1040, dimStyleData.DimScale);
+            dw.WriteDoubleValue(1040, dimStyleData.OverallScaleValue);
             dw.WriteIntValue(1070, 281);
             if (dimStyleData.DimLine1)
             {
@@ -2032,7 +2032,7 @@ namespace norvoTia.Objects
                 dw.WriteIntValue(1070, 1);
             }
             dw.WriteIntValue(1070, 73);
-            if (dimStyleData.TextHorizontalJust == DimTextHorJust.Centered)
+            if (dimStyleData.TextHorJust == DimTextHorJust.Centered)
             {
                 dw.WriteIntValue(1070, 0);
             }
@@ -2041,7 +2041,7 @@ namespace norvoTia.Objects
                 dw.WriteIntValue(1070, 1);
             }
             dw.WriteIntValue(1070, 77);
-            if (dimStyleData.TextVerticalJust == DimTextVerJust.Above)
+            if (dimStyleData.TextVerJust == DimTextVerJust.Above)
             {
                 dw.WriteIntValue(1070, 1);
             }
@@ -2136,7 +2136,7 @@ namespace norvoTia.Objects
             arrowBlocks = null;
             if (dimStyleData != null)
             {
-                dimStyleData.Release();
+                dimStyleData.ReleaseReferences();
             }
             dimStyleData = null;
             if (textObject != null)

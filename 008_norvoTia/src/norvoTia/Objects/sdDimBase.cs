@@ -224,7 +224,7 @@ namespace norvoTia.Objects
       if (Text != null)
         Text.AttachToDocument(d);
 
-      this.dimStyleData.drawArea = d;
+      this.dimStyleData.DrawArea = d;
     }
 
     /// <summary>
@@ -276,7 +276,7 @@ namespace norvoTia.Objects
       if (this.blockName != "")
       {
         sdBlock sdb =
-           this.Document.Blocks.blockTable[blockName] as sdBlock;
+           this.Document.Blocks.Blocks[blockName] as sdBlock;
 
         if (sdb != null)
         {
@@ -487,7 +487,7 @@ RenderGeometry(norvoTia.External.Rendering.IRenderer render)
 
         Precision = this.dimStyleData.Precision;
         Text.document = document;
-        Text.Style = this.dimStyleData.GetTextStyle().StyleName;
+        Text.Style = this.dimStyleData.GetTextStyle().Style;
 
         // A text style height of zero means the style does not fix a height, so the dimension
         // style's TextHeight is used instead.
@@ -1128,11 +1128,11 @@ RenderGeometry(norvoTia.External.Rendering.IRenderer render)
     public norvoTia.Constants.TextMoveEnum TextMovement
     {
       [MethodImpl(MethodImplOptions.NoInlining)]
-      get { return dimStyleData.TextMoveValue; }
+      get { return dimStyleData.TextMovementValue; }
       [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
-        dimStyleData.TextMoveValue = value;
+        dimStyleData.TextMovementValue = value;
         this.needsRegen = true;
       }
     }

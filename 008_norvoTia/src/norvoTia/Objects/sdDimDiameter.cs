@@ -585,7 +585,7 @@ namespace norvoTia.Objects
 			{
 				if (this.blockName != "")
 				{
-					sdBlock sdBlock = this.Document.Blocks.BlockTable[this.blockName] as sdBlock;
+					sdBlock sdBlock = this.Document.Blocks.Blocks[this.blockName] as sdBlock;
 					if (sdBlock != null)
 					{
 						if (drawColor)
@@ -763,7 +763,7 @@ namespace norvoTia.Objects
 			}
 			if (this.ownsBlock && this.blockName != "")
 			{
-				sdBlock sdBlock = this.Document.Blocks.BlockTable[this.blockName] as sdBlock;
+				sdBlock sdBlock = this.Document.Blocks.Blocks[this.blockName] as sdBlock;
 				if (sdBlock != null)
 				{
 					Point3D point3D = this.ocsPoints[2] - this.ocsPoints[3];
@@ -985,11 +985,11 @@ namespace norvoTia.Objects
 					this.Text.Text = this.TextOverride;
 					// An override may contain a field link. Its value is refreshed with the
 					// current scaled measurement so the field stays in step with the geometry.
-					this.layerLink = this.Text.TextLayout.FindFieldLink();
+					this.layerLink = this.Text.TextLayout.GetFirstSegment();
 					if (this.layerLink != null)
 					{
-						this.layerLink.ValueText = this.FormatMeasurement(measurement * (double)this.LinearScale);
-						this.layerLink.Label.Text = this.layerLink.ValueText;
+						this.layerLink.Text = this.FormatMeasurement(measurement * (double)this.LinearScale);
+						this.layerLink.TextObject.Text = this.layerLink.Text;
 					}
 				}
 				sdUnits units = new sdUnits();
@@ -1917,30 +1917,30 @@ namespace norvoTia.Objects
 			{
 				return;
 			}
-			Point3D v = this.VertexList[this.motionState.VertexIndex];
+			Point3D v = this.VertexList[this.motionState.Index];
 			if (this.document.ObjectSnap && this.document.Osnap.SnapType != OSnapType.none)
 			{
 				v = this.document.Osnap.WorldPoint;
-				this.SetWorldVertex(this.motionState.VertexIndex, this.document.Osnap.WorldPoint);
+				this.SetWorldVertex(this.motionState.Index, this.document.Osnap.WorldPoint);
 			}
 			else
 			{
 				if (this.document.Polar.PolarStatus)
 				{
 					v = this.document.Polar.LastPoint;
-					this.SetWorldVertex(this.motionState.VertexIndex, v);
+					this.SetWorldVertex(this.motionState.Index, v);
 				}
 				else
 				{
-					this.SetWindowVertex(this.motionState.VertexIndex, this.motionState.WindowPoint);
+					this.SetWindowVertex(this.motionState.Index, this.motionState.ScreenPoint);
 				}
 			}
 			if (undo)
 			{
-				this.document.MoveObject(this, v, this.motionState.VertexIndex);
+				this.document.MoveObject(this, v, this.motionState.Index);
 			}
 			// Setting this to 10000 marks the stored window point as no longer current.
-			this.motionState.WindowPoint.X = 10000.0;
+			this.motionState.ScreenPoint.X = 10000.0;
 			if (this.editEntities != null)
 			{
 				sdDimRotated sdDimRotated = null;
@@ -1952,7 +1952,7 @@ namespace norvoTia.Objects
 						break;
 					}
 				}
-				if (this.DimensionType == default(DimType) && this.motionState.VertexIndex != 2)
+				if (this.DimensionType == default(DimType) && this.motionState.Index != 2)
 				{
 					this.SetWorldVertex(2, sdDimRotated.VertexList[2]);
 				}

@@ -450,7 +450,7 @@ namespace norvoTia.Objects
             {
                 if (blockName != "")
                 {
-                    sdBlock inse = Document.Blocks.Items[blockName] as sdBlock;
+                    sdBlock inse = Document.Blocks.Blocks[blockName] as sdBlock;
                     if (inse != null)
                     {
                         if (drawColor == true)
@@ -580,7 +580,7 @@ namespace norvoTia.Objects
                 return;
             if (ownsBlock && blockName != "")
             {
-                sdBlock inse = Document.Blocks.Items[blockName] as sdBlock;
+                sdBlock inse = Document.Blocks.Blocks[blockName] as sdBlock;
                 if (inse != null)
                 {
                     Point3D vec = ocsPoints[2] - ocsPoints[3];
@@ -792,11 +792,11 @@ namespace norvoTia.Objects
                 else
                 {
                     Text.Text = TextOverride;
-                    layerLink = Text.TextLayout.GetFieldLink();
+                    layerLink = Text.TextLayout.GetFirstSegment();
                     if (layerLink != null)
                     { 
-                        layerLink.Value = FormatMeasurement(meas * LinearScale);
-                        layerLink.Target.Text = layerLink.Value;
+                        layerLink.Text = FormatMeasurement(meas * LinearScale);
+                        layerLink.TextObject.Text = layerLink.Text;
                     }
                 }
                 sdUnits units = new sdUnits();
@@ -1707,27 +1707,27 @@ namespace norvoTia.Objects
         {
             if (editEntities == null)
                 return;
-            Point3D cp1 = VertexList[motionState.VertexIndex];
+            Point3D cp1 = VertexList[motionState.Index];
             if (document.ObjectSnap && (document.Osnap.SnapType != OSnapType.none))
             {
                 cp1 = document.Osnap.WorldPoint;
-                SetWorldVertex(motionState.VertexIndex, document.Osnap.WorldPoint);
+                SetWorldVertex(motionState.Index, document.Osnap.WorldPoint);
             }
             else
             {
                 if (document.Polar.PolarStatus)
                 {
                     cp1 = document.Polar.LastPoint;
-                    SetWorldVertex(motionState.VertexIndex, cp1);
+                    SetWorldVertex(motionState.Index, cp1);
                 }
                 else
-                    SetWindowVertex(motionState.VertexIndex, motionState.WindowPoint);
+                    SetWindowVertex(motionState.Index, motionState.ScreenPoint);
             }
             if (undo)
-                document.MoveObject(this, cp1, motionState.VertexIndex);
+                document.MoveObject(this, cp1, motionState.Index);
             // Pushing WindowPoint X far off screen marks the motion as finished for any code that
             // still reads it.
-            motionState.WindowPoint.X = 10000;
+            motionState.ScreenPoint.X = 10000;
             if (editEntities != null)
             {
                 //this will move the second generated dimension entity to the first
@@ -1741,7 +1741,7 @@ namespace norvoTia.Objects
                         break;
                     }
                 }
-                if (DimensionType == DimType.Linear && motionState.VertexIndex != 2)
+                if (DimensionType == DimType.Linear && motionState.Index != 2)
                     SetWorldVertex(2, dimRotatedAlias.VertexList[2]);
                 for (int i = 0; i < editEntities.Count; i++)
                 {

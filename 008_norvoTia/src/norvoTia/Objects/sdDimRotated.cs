@@ -615,7 +615,7 @@ namespace norvoTia.Objects
         {
             // The first plain or multiline text found in the dimension's block gives the height.
             // If there is no block or no text in it, the dimension's own TextHeight is used.
-            sdBlock block = Document.Blocks.Items[blockName] as sdBlock;
+            sdBlock block = Document.Blocks.Blocks[blockName] as sdBlock;
 
             if (block != null)
             {
@@ -711,7 +711,7 @@ namespace norvoTia.Objects
             {
                 if (blockName != "")
                 {
-                    sdBlock block = Document.Blocks.Items[blockName] as sdBlock;
+                    sdBlock block = Document.Blocks.Blocks[blockName] as sdBlock;
                     if (block != null)
                     {
                         if (drawColor)
@@ -862,7 +862,7 @@ namespace norvoTia.Objects
             {
                 if (blockName != "")
                 {
-                    sdBlock block = Document.Blocks.Items[blockName] as sdBlock;
+                    sdBlock block = Document.Blocks.Blocks[blockName] as sdBlock;
                     if (block != null)
                     {
                         Point3D v = ocsPoints[2] - ocsPoints[3];
@@ -1109,11 +1109,11 @@ namespace norvoTia.Objects
                 {
                     if (Text.Text != TextOverride)
                         Text.Text = TextOverride;
-                    layerLink = Text.TextLayout.GetMText();
+                    layerLink = Text.TextLayout.GetFirstSegment();
                     if (layerLink != null)
                     {
-                        layerLink.MeasurementText = FormatMeasurement(Measurement2);
-                        layerLink.Run.Text = layerLink.MeasurementText;
+                        layerLink.Text = FormatMeasurement(Measurement2);
+                        layerLink.TextObject.Text = layerLink.Text;
                     }
                 }
                 sdUnits units = new sdUnits();
@@ -2267,21 +2267,21 @@ namespace norvoTia.Objects
                 return;
             // The vertex is finally placed from the object snap if one is active, else from the
             // polar point, else from the last screen point.
-            Point3D aa1 = VertexList[motionState.VertexIndex];
+            Point3D aa1 = VertexList[motionState.Index];
             if (document.ObjectSnap && document.Osnap.SnapType != OSnapType.none)
             {
                 aa1 = document.Osnap.WorldPoint;
-                SetWorldVertex(motionState.VertexIndex, document.Osnap.WorldPoint);
+                SetWorldVertex(motionState.Index, document.Osnap.WorldPoint);
             }
             else if (document.Polar.PolarStatus)
             {
                 aa1 = document.Polar.LastPoint;
-                SetWorldVertex(motionState.VertexIndex, aa1);
+                SetWorldVertex(motionState.Index, aa1);
             }
             else
-                SetWindowVertex(motionState.VertexIndex, motionState.ScreenPoint);
+                SetWindowVertex(motionState.Index, motionState.ScreenPoint);
             if (undo)
-                document.MoveObject(this, aa1, motionState.VertexIndex);
+                document.MoveObject(this, aa1, motionState.Index);
             motionState.ScreenPoint.X = 10000;
             if (editEntities != null)
             {
@@ -2294,7 +2294,7 @@ namespace norvoTia.Objects
                     }
                 // For rotated dimensions, the anchor is taken from the first rotated dimension
                 // among the edit copies, so the dimension line keeps its dragged position.
-                if (DimensionType == DimType.Rotated && motionState.VertexIndex != 2)
+                if (DimensionType == DimType.Rotated && motionState.Index != 2)
                     SetWorldVertex(2, fdma.VertexList[2]);
                 // The temporary edit copies are disposed and all motion state is cleared.
                 for (int ind = 0; ind < editEntities.Count; ind++)

@@ -214,7 +214,7 @@ namespace norvoTia.Objects
 			int i;
 
 			// Only the first pointCount + 10 slots are filled. The rest of the 50-entry array
-			// stays null, and the compare loop in C0AWUqnFNEN walks the full length.
+			// stays null, and the compare loop in IsCompatibleWith walks the full length.
 			for (i = 0; i < pointCount + 10; i++)
 			{
 				ellipsePoints[i] = new Point3D(0, 0, 0);
@@ -571,7 +571,7 @@ namespace norvoTia.Objects
 		/// </summary>
 		/// <param name="pObj"></param>
 		/// <returns></returns>
-		internal override bool C0AWUqnFNEN(sdBase pObj)
+		internal override bool IsCompatibleWith(sdBase pObj)
 		{
 			sdEllipse p = pObj as sdEllipse;
 

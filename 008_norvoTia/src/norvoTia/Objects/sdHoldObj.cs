@@ -628,7 +628,7 @@ namespace norvoTia.Objects
             // colour is refreshed first, so a colour changed on the block is picked up here.
             if (pObj.HasDefaultAppearance())
             {
-                parentObj.LineColor.RefreshOglColor(ref parentObj.LineColor._colorOgl);
+                parentObj.LineColor.WriteComponents(ref parentObj.LineColor._colorOgl);
                 return parentObj.LineColor._colorOgl;
             }
 
@@ -743,6 +743,54 @@ namespace norvoTia.Objects
             }
 
             return;
+        }
+        #endregion
+
+        #region sdBase drawing
+        // A held object is drawn through its own DrawBody overloads, which push the display
+        // matrix; the renderer is the one of the drawing that owns the containing block.
+        internal override void RenderGeometry(IRenderer render)
+        {
+            DrawBody(render);
+        }
+
+        internal override void RenderShaded(IRenderer render)
+        {
+            DrawBody(render, true);
+        }
+
+        internal override void RenderOverlay(IRenderer render)
+        {
+            render.SetXorColor(GetEffectiveColor());
+            DrawBody(render, false);
+        }
+
+        internal override void DrawWireframe()
+        {
+            DrawBody(parentObj.document.Renderer, false);
+        }
+
+        internal override void DrawColored(bool color)
+        {
+            DrawBody(parentObj.document.Renderer, color);
+        }
+
+        internal override void ExportTo(DrawState.DrawLists p)
+        {
+            p.WireObjects.Add(this);
+        }
+
+        /// <summary>
+        /// The held object's points, mapped through the display matrix like CollectPoints.
+        /// </summary>
+        internal override void CollectPointArray(ref Point3D[] Allpts)
+        {
+            if (pObj == null)
+            {
+                return;
+            }
+            pObj.CollectPointArray(ref Allpts);
+            GetDisplayMatrix().TransFormPts(Allpts);
         }
         #endregion
     }
@@ -974,6 +1022,55 @@ namespace norvoTia.Objects
             DrawWithLod(render, true);
 
             return true;
+        }
+
+        // The other passes draw the wrapped sdPolyface under this holder's display matrix;
+        // reflection and shadow use the holder's own overloads, which place the mirrored or
+        // projected mesh with the display matrix themselves.
+        public void DrawGouroundObj(IRenderer render)
+        {
+            if (IsEffectivelyFrozen()) return;
+            render.PushMatrix();
+            render.MultMatrix16(displayMat);
+            ((Drawing2.GouraudObject)pObj).DrawGouroundObj(render);
+            render.PopMatrix();
+        }
+
+        public void DrawShadedObj(IRenderer render)
+        {
+            if (IsEffectivelyFrozen()) return;
+            render.PushMatrix();
+            render.MultMatrix16(displayMat);
+            ((Drawing2.GouraudObject)pObj).DrawShadedObj(render);
+            render.PopMatrix();
+        }
+
+        public void DrawWireEx(IRenderer render)
+        {
+            if (IsEffectivelyFrozen()) return;
+            render.PushMatrix();
+            render.MultMatrix16(displayMat);
+            ((Drawing2.GouraudObject)pObj).DrawWireEx(render);
+            render.PopMatrix();
+        }
+
+        public void DrawShadowStencil(IRenderer render)
+        {
+            if (IsEffectivelyFrozen()) return;
+            render.PushMatrix();
+            render.MultMatrix16(displayMat);
+            ((Drawing2.GouraudObject)pObj).DrawShadowStencil(render);
+            render.PopMatrix();
+        }
+
+        public void DrawReflection(IRenderer render)
+        {
+            DrawReflection(render, true);
+        }
+
+        public void DrawShadow(IRenderer render)
+        {
+            DrawShadow(render, true, GroundShaReflIdx);
         }
         #endregion
     }

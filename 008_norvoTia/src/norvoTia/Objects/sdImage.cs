@@ -33,15 +33,6 @@ namespace norvoTia.Objects
 		}
 
 		/// <summary>
-		/// The texture shown by this image.
-		/// </summary>
-		public sdTextureItem TextureItem
-		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			get { return textureItem; }
-		}
-
-		/// <summary>
 		/// Binds the image to item and builds its rectangle with the lower left corner at pos,
 		/// width*scale wide and height*scale high along the image's own X and Y axes. With
 		/// register set the image is entered in item.Images. Returns false, leaving the image

@@ -1833,7 +1833,7 @@ namespace norvoTia.Objects
             }
 
             dw.WriteStringValue(8, LayerName);
-            WriteDxfStyle(sw, dw);
+            WriteDxfCommon(sw, dw);
             if (LineType != "")
             {
                 dw.WriteStringValue(6, LineType);
@@ -1905,7 +1905,7 @@ namespace norvoTia.Objects
                 }
 
                 dw.WriteStringValue(8, sdA.LayerName);
-                sdA.WriteDxfStyle(sw, dw);
+                sdA.WriteDxfCommon(sw, dw);
 
                 if (dw.IsSupportedVersion())
                 {

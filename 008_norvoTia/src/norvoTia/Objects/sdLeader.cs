@@ -228,24 +228,24 @@ namespace norvoTia.Objects
         internal override void EndCopyMotion(bool undo)
         {
             if (editEntities == null) return;
-            Point3D P1 = VertexList[motionState.VertexIndex];
+            Point3D P1 = VertexList[motionState.Index];
             
             if (document.ObjectSnap && document.Osnap.SnapType != 0)
             {
                 P1 = document.Osnap.WorldPoint;
-                SetWorldVertex(motionState.VertexIndex, document.Osnap.WorldPoint);
+                SetWorldVertex(motionState.Index, document.Osnap.WorldPoint);
             }
-            else SetWindowVertex(motionState.VertexIndex, motionState.P1);
+            else SetWindowVertex(motionState.Index, motionState.ScreenPoint);
 
             // With undo set, the drag is recorded against the final point, which is the snap point
             // when object snap is active.
             if (undo == true)
             {
-                document.MoveObject(this, P1, motionState.VertexIndex); //drag vertex
+                document.MoveObject(this, P1, motionState.Index); //drag vertex
             }
-            // 10000 appears to act as a marker on motionState.P1 for the finished motion;
+            // 10000 appears to act as a marker on motionState.ScreenPoint for the finished motion;
             // motionState is cleared a few lines later.
-            motionState.P1.X = 10000;
+            motionState.ScreenPoint.X = 10000;
 
             if (editEntities != null)
             {
@@ -769,7 +769,7 @@ namespace norvoTia.Objects
             {
                 // When screen-to-world fails, the whole leader, OCS frame included, is shifted by
                 // the translation instead, and only the dragged vertex is left unchanged.
-                Point3D translate = getTransPt(VertexList[vertexNum]);
+                Point3D translate = GetOcsOffset(VertexList[vertexNum]);
                 for (int j = 0; j < 4; j++)
                 {
                     ocsPoints[j].X += translate.X;
@@ -893,12 +893,12 @@ namespace norvoTia.Objects
         internal override void WriteDxfBody(StreamWriter sw, DxfWriter dw)
         {
             dw.WriteStringValue(0, Resources.StringTable.GetString2(12558));
-            dw.AddLong(EntityId);
+            dw.WriteHandle(EntityId);
             if (dw.IsSupportedVersion())
                 dw.WriteStringValue(100, Resources.StringTable.GetString2(12990));
             dw.WriteStringValue(8, LayerName);
 
-            writedxf_extdata(sw, dw);
+            WriteDxfCommon(sw, dw);
 
             if (dw.IsSupportedVersion())
                 dw.WriteStringValue(100, Resources.StringTable.GetString2(20442));

@@ -124,17 +124,17 @@ namespace norvoTia.Objects
             }
             // create new lines
             for (int iPosIndex = 0; iPosIndex < pickedList.Count - 1; iPosIndex++) {
-                sdLine newLine = DrawingContext.CreateLine(pickedList[iPosIndex], pickedList[iPosIndex + 1]);
+                sdLine newLine = document.CreateLine(pickedList[iPosIndex], pickedList[iPosIndex + 1]);
                 // The label records the piece index so the picked piece can be mapped back to its
                 // parameter range. It is parsed as Int16, so the index must stay below 32768.
                 newLine.Label = iPosIndex + "";
                 ObjList.Add(newLine);
             }
 
-            Point3D pointDC = DrawingContext.GetWindowPoint(pt);
+            Point3D pointDC = document.GetWindowPoint(pt);
             // Picking uses a 5-pixel window at the screen position of pt, tested against the
             // temporary pieces only.
-            sdSelectBase selectedObject = DrawingContext.ActiveRenderer.colorPickingDynamic(new Point2D(pointDC.x, pointDC.y), 5, ObjList);
+            sdSelectBase selectedObject = document.ActiveRenderer.colorPickingDynamic(new Point2D(pointDC.x, pointDC.y), 5, ObjList);
 
 
             if (selectedObject == null) {
@@ -160,16 +160,16 @@ namespace norvoTia.Objects
                 // copy
 
                 if (SelectedIndex == 0) {
-                    sdLine NLine = DrawingContext.CreateLine(Ln0.GetPoint(iPosList[1]), Ln0.End);
+                    sdLine NLine = document.CreateLine(Ln0.GetPoint(iPosList[1]), Ln0.End);
                     ObjList.Add(NLine);
                 }
                 else if (SelectedIndex == iPosList.Count - 2) {
-                    sdLine NLine = DrawingContext.CreateLine(Ln0.Start, Ln0.GetPoint(iPosList[iPosList.Count - 2]));
+                    sdLine NLine = document.CreateLine(Ln0.Start, Ln0.GetPoint(iPosList[iPosList.Count - 2]));
                     ObjList.Add(NLine);
                 }
                 else {
-                    sdLine NLine0 = DrawingContext.CreateLine(Ln0.Start, Ln0.GetPoint(iPosList[SelectedIndex]));
-                    sdLine NLine1 = DrawingContext.CreateLine(Ln0.GetPoint(iPosList[SelectedIndex + 1]), Ln0.End);
+                    sdLine NLine0 = document.CreateLine(Ln0.Start, Ln0.GetPoint(iPosList[SelectedIndex]));
+                    sdLine NLine1 = document.CreateLine(Ln0.GetPoint(iPosList[SelectedIndex + 1]), Ln0.End);
 
                     ObjList.Add(NLine0);
                     ObjList.Add(NLine1);
@@ -233,10 +233,10 @@ namespace norvoTia.Objects
             lnPt[1] = this.VertexList[1];
             // The third point is only used to fill the array; just the first two points are
             // transformed.
-            lnPt[2] = this.VertexList[1] + DrawingContext.ActiveView.AxisZ;
+            lnPt[2] = this.VertexList[1] + document.ActiveView.AxisZ;
             Point3D disp = sdMath.Vector(lnPt[0], lnPt[1]);
             Point3D v = new Point3D(0.0, 0.0, 0.0);
-            v.crossProd(DrawingContext.ActiveView.AxisZ, disp);
+            v.crossProd(document.ActiveView.AxisZ, disp);
             Point3D w = new Point3D(0.0, 0.0, 0.0);
             w.crossProd(v, disp);
             sdMatrix M = new sdMatrix();
@@ -326,7 +326,7 @@ namespace norvoTia.Objects
                     // The arc points are still in the local frame here and must be mapped to world
                     // coordinates before the arc is created.
                     M.TransFormPts(pickList._array);
-                    Arc = DrawingContext.AddArc(pickList[0], pickList[1], pickList[2]);
+                    Arc = document.AddArc(pickList[0], pickList[1], pickList[2]);
                 }
                 // This restores world coordinates for both lines. It runs whether or not the
                 // fillet succeeded, so it must stay outside the success branch.
@@ -334,7 +334,7 @@ namespace norvoTia.Objects
                 M.TransFormPts(line.VertexList._array);
                 this.UpdateBounds();
                 line.UpdateBounds();
-                DrawingContext.Refresh();
+                document.Refresh();
                 return Arc;
 
             }
@@ -513,8 +513,8 @@ namespace norvoTia.Objects
         public void Chamfer1(IChamfer pObj, Point3DList pickList)
         {
             if (pObj is sdLine) {
-                double ChamferDist = DrawingContext.ChamferDistance1;
-                double ChamferDist1 = DrawingContext.ChamferDistance2;
+                double ChamferDist = document.ChamferDistance1;
+                double ChamferDist1 = document.ChamferDistance2;
                 Point3D p3 = new Point3D(0);
                 sdLine line = pObj as sdLine;
                 if (line.VertexList == null)
@@ -567,9 +567,9 @@ namespace norvoTia.Objects
                 // With either distance zero, the lines are only trimmed or extended to meet, and
                 // no connecting chamfer line is added.
                 if (ChamferDist != 0.0 && ChamferDist1 != 0.0) {
-                    DrawingContext.AddLine(ptChamfer0, ptChamfer1);
+                    document.AddLine(ptChamfer0, ptChamfer1);
                 }
-                DrawingContext.Refresh();
+                document.Refresh();
 			
             }
         }
@@ -699,7 +699,7 @@ namespace norvoTia.Objects
             // the shared pattern is left untouched. For example, [0.5, -0.25] with scales 2 and 1
             // becomes [1, -0.5].
             for (int i = 0; i < tempLinePattern.Length; i++) {
-                tempLinePattern[i] *= base.LineTypeScale * DrawingContext.gLineTypeScale;
+                tempLinePattern[i] *= base.LineTypeScale * document.gLineTypeScale;
             }
             sdMath.GenerateStraightPatternLine(tempLinePattern, base.VertexList, false, tpList, bypList);
 
@@ -734,7 +734,7 @@ namespace norvoTia.Objects
 
         internal override void DrawColored(bool color)
         {
-            IRenderer render = DrawingContext.ActiveRenderer;
+            IRenderer render = document.ActiveRenderer;
             if (this.Frozen) {
                 return;
             }
@@ -820,7 +820,7 @@ namespace norvoTia.Objects
             if (this.Frozen) {
                 return;
             }
-            IRenderer render = DrawingContext.ActiveRenderer;
+            IRenderer render = document.ActiveRenderer;
             if (this.LineTypePtr.linePattern == null) {
                 render.DrawLine(this.VertexList, false);
             }

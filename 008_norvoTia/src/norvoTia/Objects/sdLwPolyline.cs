@@ -881,18 +881,18 @@ namespace norvoTia.Objects
             for (int i = 0; i < Lin.Count; i++)
             {
                 Lin[i].StartIndex = i;
-                Lin[i].EndIndex = i + 1;
+                Lin[i].mP1Index = i + 1;
             }
             if (Closed)
             {
                 // On a closed polyline the last segment runs back to vertex 0.
-                Lin[Lin.Count - 1].EndIndex = 0;
+                Lin[Lin.Count - 1].mP1Index = 0;
             }
             // A single segment always spans vertices 0 to 1, whatever the closed flag set above.
             if (Lin.Count == 1)
             {
                 Lin[0].StartIndex = 0;
-                Lin[0].EndIndex = 1;
+                Lin[0].mP1Index = 1;
             }
 
             for (int i = 0; i < Lin.Count; i++)
@@ -988,17 +988,17 @@ namespace norvoTia.Objects
             for (i = 0; i < Lin.Count; i++)
             {
                 Lin[i].StartIndex = i;
-                Lin[i].EndIndex = i + 1;
+                Lin[i].mP1Index = i + 1;
             }
             if (Closed)
             {
-                Lin[Lin.Count - 1].EndIndex = 0;
+                Lin[Lin.Count - 1].mP1Index = 0;
             }
 
             if (Lin.Count == 1)
             {
                 Lin[0].StartIndex = 0;
-                Lin[0].EndIndex = 1;
+                Lin[0].mP1Index = 1;
             }
 
             for (i = 0; i < Lin.Count; i++)
@@ -1106,16 +1106,16 @@ namespace norvoTia.Objects
             for (int i = 0; i < LineSections.Count; i++)
             {
                 LineSections[i].StartIndex = i;
-                LineSections[i].EndIndex = i + 1;
+                LineSections[i].mP1Index = i + 1;
             }
             if (Closed)
             {
-                LineSections[LineSections.Count - 1].EndIndex = 0;
+                LineSections[LineSections.Count - 1].mP1Index = 0;
             }
             if (LineSections.Count == 1)
             {
                 LineSections[0].StartIndex = 0;
-                LineSections[0].EndIndex = 1;
+                LineSections[0].mP1Index = 1;
             }
             for (int i = 0; i < LineSections.Count; i++)
             {
@@ -1180,17 +1180,17 @@ namespace norvoTia.Objects
             for (int i = 0; i < Lin.Count; i++)
             {
                 Lin[i].StartIndex = i;
-                Lin[i].EndIndex = i + 1;
+                Lin[i].mP1Index = i + 1;
             }
             if (Closed)
             {
-                Lin[Lin.Count - 1].EndIndex = 0;
+                Lin[Lin.Count - 1].mP1Index = 0;
             }
 
             if (Lin.Count == 1)
             {
                 Lin[0].StartIndex = 0;
-                Lin[0].EndIndex = 1;
+                Lin[0].mP1Index = 1;
             }
 
             // The pattern is copied before scaling so the shared line type stays unscaled. For

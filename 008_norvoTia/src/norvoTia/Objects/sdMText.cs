@@ -792,7 +792,7 @@ namespace norvoTia.Objects
         {
             render.PushMatrix();
             render.MultMatrix16(this.m_matrix16);
-            this.TextLayout.DrawBackground(render);
+            this.TextLayout.Render(render);
             render.PopMatrix();
 
             if (this.m_fill)
@@ -1086,7 +1086,7 @@ namespace norvoTia.Objects
 
                 if (!re)
                 {
-                    Point3D vdVer = this.ProjectToWorkPlane(this.VertexList[vertexNum]);
+                    Point3D vdVer = this.GetOcsOffset(this.VertexList[vertexNum]);
 
                     for (int i = 0; i < 4; i++)
                     {
@@ -1192,7 +1192,7 @@ namespace norvoTia.Objects
 
             // Dragging any grip but 0 takes the corners of the first sdMText preview. If there is
             // no such preview, this throws.
-            if (this.motionState.VertexIndex != 0)
+            if (this.motionState.Index != 0)
             {
                 for (cnt = 0; cnt < 4; cnt++)
                 {
@@ -1200,24 +1200,24 @@ namespace norvoTia.Objects
                 }
             }
 
-            Point3D nob = this.VertexList[this.motionState.VertexIndex];
+            Point3D nob = this.VertexList[this.motionState.Index];
             if (this.document.ObjectSnap && this.document.Osnap.SnapType != 0)
             {
                 nob = this.document.Osnap.WorldPoint;
-                this.SetWorldVertex(this.motionState.VertexIndex, this.document.Osnap.WorldPoint);
+                this.SetWorldVertex(this.motionState.Index, this.document.Osnap.WorldPoint);
             }
             else
             {
-                this.SetWindowVertex(this.motionState.VertexIndex, this.motionState.WindowPoint);
+                this.SetWindowVertex(this.motionState.Index, this.motionState.ScreenPoint);
             }
 
-            if (undo && this.motionState.VertexIndex == 0)
+            if (undo && this.motionState.Index == 0)
             {
-                this.document.MoveObject(this, nob, this.motionState.VertexIndex);
+                this.document.MoveObject(this, nob, this.motionState.Index);
             }
 
             // The window point is set to 10000 so that a stale drag position is not reused.
-            this.motionState.WindowPoint.x = 10000;
+            this.motionState.ScreenPoint.x = 10000;
 
             if (this.editEntities != null)
             {
@@ -1483,7 +1483,7 @@ namespace norvoTia.Objects
             for (cnt = 0; cnt < this.TextLayout.Segments.Count; cnt++)
             {
                 mcc2 = this.TextLayout.Segments[cnt] as MTextNode;
-                tmpString += mcc2.RawText;
+                tmpString += mcc2.Text;
             }
 
             // The raw text of all segments is measured as a single line with the first segment's

@@ -1056,29 +1056,29 @@ namespace norvoTia.Objects
           break;
         }
       }
-      if (this.motionState.VertexIndex != 0)
+      if (this.motionState.Index != 0)
       {
         for (int j = 0; j < 4; j++)
         {
           this.Corners[j] = sdMTextBit.Corners[j];
         }
       }
-      Point3D point3D = this.VertexList[this.motionState.VertexIndex];
+      Point3D point3D = this.VertexList[this.motionState.Index];
       // An active object snap wins over the raw screen position, and the vertex is set directly in
       // world space.
       if (this.document.ObjectSnap && this.document.Osnap.SnapType != OSnapType.none)
       {
         point3D = this.document.Osnap.WorldPoint;
-        this.SetWorldVertex(this.motionState.VertexIndex, this.document.Osnap.WorldPoint);
+        this.SetWorldVertex(this.motionState.Index, this.document.Osnap.WorldPoint);
       }
       else
       {
-        this.SetWindowVertex(this.motionState.VertexIndex, this.motionState.ScreenPoint);
+        this.SetWindowVertex(this.motionState.Index, this.motionState.ScreenPoint);
       }
       // Only an anchor move is recorded for undo.
-      if (undo && this.motionState.VertexIndex == 0)
+      if (undo && this.motionState.Index == 0)
       {
-        this.document.MoveObject(this, point3D, this.motionState.VertexIndex);
+        this.document.MoveObject(this, point3D, this.motionState.Index);
       }
       // The motion state's screen point is set to 10000.0 just before the motion state is
       // released.

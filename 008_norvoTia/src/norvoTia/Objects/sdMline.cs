@@ -94,7 +94,7 @@ namespace norvoTia.Objects
 			// The shift is computed from the new point and then applied to the four ocsPoints and
 			// to every vertex, so the whole entity moves rather than a single vertex. Shifts of
 			// length 0.001 or less are ignored.
-			sdGeo.Point3D pt3 = _calcCOPSCS(newPt);
+			sdGeo.Point3D pt3 = GetOcsOffset(newPt);
 			double len = pt3.Length();
 			if (len > 1.0e-3)
 			{
@@ -137,7 +137,7 @@ namespace norvoTia.Objects
 			{
 				// The shift comes from the existing vertex, and the dragged vertex itself is left
 				// out of the loop below.
-				sdGeo.Point3D newCOP = _calcCOPSCS(VertexList[vertexNum]);
+				sdGeo.Point3D newCOP = GetOcsOffset(VertexList[vertexNum]);
 				for (int i = 0; i < 4; i++)
 				{
 					ocsPoints[i].X += newCOP.X;
@@ -455,13 +455,13 @@ namespace norvoTia.Objects
 			if (!IsVisibleIn(render))
 				return;
 			//print center line
-			if (IsWhiteColor(Style._list[0].ElemColor.RGBColor))
+			if (IsWhiteColor(Style.elemProperties[0].ElemColor.RGBColor))
 			{
 				render.Set2DColor(new float[4] { 0, 0, 0, 0 });
 			}
 			else
 			{
-				render.Set2DColor(Style._list[0].ElemColor._colorOgl);
+				render.Set2DColor(Style.elemProperties[0].ElemColor._colorOgl);
 			}
 
 			render.DrawLine(VertexList, false);
@@ -469,13 +469,13 @@ namespace norvoTia.Objects
 			//print outer lines
 			for (int i = 0; i < _vertexLineList.Count; i++)
 			{
-				if (IsWhiteColor(Style._list[i + 1].ElemColor.RGBColor))
+				if (IsWhiteColor(Style.elemProperties[i + 1].ElemColor.RGBColor))
 				{
 					render.Set2DColor(new float[4] { 0, 0, 0, 0 });
 				}
 				else
 				{
-					render.Set2DColor(Style._list[i + 1].ElemColor._colorOgl);
+					render.Set2DColor(Style.elemProperties[i + 1].ElemColor._colorOgl);
 				}
 				render.DrawLine(_vertexLineList[i], false);
 			}
@@ -517,13 +517,13 @@ namespace norvoTia.Objects
 			{
 				render.SetLineWidth(PenWidth);
 			}
-			render.Set2DColor(Style._list[0].ElemColor._colorOgl);
+			render.Set2DColor(Style.elemProperties[0].ElemColor._colorOgl);
 			render.DrawLine(VertexList, false);
 
 			//print outer lines
 			for (int i = 0; i < _vertexLineList.Count; i++)
 			{
-				render.Set2DColor(Style._list[i + 1].ElemColor._colorOgl);
+				render.Set2DColor(Style.elemProperties[i + 1].ElemColor._colorOgl);
 				render.DrawLine(_vertexLineList[i], false);
 			}
 			base.ApplyLineWidth();
@@ -936,8 +936,8 @@ namespace norvoTia.Objects
 			// Offsets are measured from element 0, which is drawn as the centre line; element i (i
 			// >= 1) becomes _vertexLineList[i - 1]. Example: offsets 0.5 and -0.5 give one offset
 			// line at distance -1.0 from the vertex path.
-			double origOffset = Style._list[0].ElemOffset;
-			for (int i = 1; i < Style._list.Count; i++)
+			double origOffset = Style.elemProperties[0].ElemOffset;
+			for (int i = 1; i < Style.elemProperties.Count; i++)
 			{
 				sdGeo.Point3DList pts = new sdGeo.Point3DList();
 				// With exactly two vertices there are no corners to join, so the single segment is
@@ -945,7 +945,7 @@ namespace norvoTia.Objects
 				if (VertexList.Count == 2)
 				{
 					sdGeo.Line2D line1oo = new sdGeo.Line2D(VertexList[0], VertexList[1]);
-					double dist = Style._list[i].ElemOffset - origOffset;
+					double dist = Style.elemProperties[i].ElemOffset - origOffset;
 					sdGeo.Line2D tmline = line1oo.GetParallelLine(dist);
 					pts.Add(new sdGeo.Point3D(tmline.Start.x, tmline.Start.y, oz));
 					pts.Add(new sdGeo.Point3D(tmline.End.x, tmline.End.y, oz));
@@ -964,7 +964,7 @@ namespace norvoTia.Objects
 						// unstable for a parallel offset or an intersection.
 						if (line1.Length < 1.0e-2 || line2.Length < 1.0e-2)
 							continue;
-						double dist = Style._list[i].ElemOffset - origOffset;
+						double dist = Style.elemProperties[i].ElemOffset - origOffset;
 						sdGeo.Line2D parallelLine1 = line1.GetParallelLine(dist);
 						sdGeo.Line2D parallelLine2 = line2.GetParallelLine(dist);
 
@@ -1095,14 +1095,14 @@ namespace norvoTia.Objects
 				dw.WriteStringValue(100, Resources.StringTable.GetString2(21424));
 			}
 			dw.WriteStringValue(2, Style.Style);
-			dw.WriteIntegerCode(340, Style.Handle);
+			dw.WriteIntegerCode(340, Style.handle);
 			// Scale is always 1 and group 71 is always 1; closed state is not written.
 			dw.WriteDoubleValue(40, 1.0);
 
 			dw.WriteIntValue(70, 0);
 			dw.WriteIntValue(71, 1);
 			dw.WriteIntValue(72, VertexList.Count);
-			dw.WriteIntValue(73, Style._list.Count);
+			dw.WriteIntValue(73, Style.elemProperties.Count);
 			dw.WriteDoubleValue(10, VertexList[0].x);
 			dw.WriteDoubleValue(20, VertexList[0].y);
 			dw.WriteDoubleValue(30, VertexList[0].z);
@@ -1153,7 +1153,7 @@ namespace norvoTia.Objects
 					dist = VertexList[i].Distance(_vertexLineList[j][i]);
 					// The distance is unsigned, so the sign comes from comparing the element
 					// offset with element 0. Example: offsets 0 and -0.5 give dist -0.5.
-					if (Style._list[0].ElemOffset > Style._list[j + 1].ElemOffset)
+					if (Style.elemProperties[0].ElemOffset > Style.elemProperties[j + 1].ElemOffset)
 					{
 						dist = -dist;
 					}

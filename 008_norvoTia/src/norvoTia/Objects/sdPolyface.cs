@@ -600,7 +600,7 @@ namespace norvoTia.Objects
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal override void BeginCopyMotion(int vertexNum)
         {
-            document.EditObjects.Clear();
+            document.Objects.Clear();
             editEntities = new System.Collections.Generic.List<sdBase>();
             editVertexIndices = new System.Collections.Generic.List<int>();
             motionState = new SelectionTools.SelectionContext(Document);
@@ -623,7 +623,7 @@ namespace norvoTia.Objects
             editVertexIndices.Add(1);
             ar.Clear();
 
-            document.EditObjects.Add(this);
+            document.Objects.Add(this);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -737,7 +737,7 @@ namespace norvoTia.Objects
                 {
                     mvp[k] = (float)values[k];
                 }
-                render.glUniformMatrix4fvARB(render.DepthShadersEx.ObjMVPidx, 1, mvp);
+                render.glUniformMatrix4fvARB(render.DepthShadersEx.ObjectMvpIndex, 1, mvp);
                 DrawForShadow(render);
             }
         }
@@ -755,9 +755,9 @@ namespace norvoTia.Objects
             // ShadowPass 1 renders depth from the light and returns early. Pass 2 renders with the
             // shadow shader. Any other value renders with the normal shader, using positions,
             // normals and colours.
-            if (document.ShadowPass == 1)
+            if (document.retryCount == 1)
             {
-                ShaderDepth depthShader = document.DepthShader;
+                ShaderDepth depthShader = document.depthShader;
                 depthShader.UseProgram();
                 OpenGl.Gl.glEnableVertexAttribArrayARB(0);
                 // Arrays are pinned only for the draw call so their addresses stay fixed while the
@@ -781,9 +781,9 @@ namespace norvoTia.Objects
                 return;
             }
 
-            if (document.ShadowPass == 2)
+            if (document.retryCount == 2)
             {
-                ShaderShadow shadowShader = document.ShadowShader;
+                ShaderShadow shadowShader = document.shadowShader;
                 OpenGl.Gl.glEnableVertexAttribArrayARB(0);
                 GCHandle positions = GCHandle.Alloc(VertexPositions, GCHandleType.Pinned);
                 OpenGl.Gl.glVertexAttribPointerARB(0, 3, 5126, 0, 0, positions.AddrOfPinnedObject());
@@ -795,7 +795,7 @@ namespace norvoTia.Objects
                 return;
             }
 
-            ShaderNormal normalShader = document.NormalShader;
+            ShaderNormal normalShader = document.normalShader;
             normalShader.UseProgram();
             OpenGl.Gl.glEnableVertexAttribArray(normalShader.mPositionHandle);
             GCHandle vertexHandle = GCHandle.Alloc(VertexPositions, GCHandleType.Pinned);

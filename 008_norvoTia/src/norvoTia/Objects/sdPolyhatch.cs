@@ -578,7 +578,7 @@ namespace norvoTia.Objects
 								boundaryPath = boundaryPaths[k];
 								// Paths whose stored distance value is exceeded are skipped, so
 								// only paths near the line are intersected.
-								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Tyta0jy8Rw, num4, num3, dx, num2) > boundaryPath.ohGaieC9P4))
+								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, num4, num3, dx, num2) > boundaryPath.Diameter))
 								{
 									boundaryPath.CollectVerticalIntersections(ref array[0], ref array[1], list4, ref dx, ref num2);
 								}
@@ -589,7 +589,7 @@ namespace norvoTia.Objects
 							for (int k = 0; k < boundaryPaths.Count; k++)
 							{
 								boundaryPath = boundaryPaths[k];
-								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Tyta0jy8Rw, num4, num3, dx, num2) > boundaryPath.ohGaieC9P4))
+								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, num4, num3, dx, num2) > boundaryPath.Diameter))
 								{
 									boundaryPath.CollectUniqueIntersections(ref array[0], ref array[1], list4, ref dx, ref num2);
 								}
@@ -725,7 +725,7 @@ namespace norvoTia.Objects
 							for (int k = 0; k < boundaryPaths.Count; k++)
 							{
 								boundaryPath = boundaryPaths[k];
-								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Tyta0jy8Rw, num4, num3, dx, num2) > boundaryPath.ohGaieC9P4))
+								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, num4, num3, dx, num2) > boundaryPath.Diameter))
 								{
 									boundaryPath.CollectVerticalIntersections(ref array[0], ref array[1], list4, ref dx, ref num2);
 								}
@@ -736,7 +736,7 @@ namespace norvoTia.Objects
 							for (int k = 0; k < boundaryPaths.Count; k++)
 							{
 								boundaryPath = boundaryPaths[k];
-								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Tyta0jy8Rw, num4, num3, dx, num2) > boundaryPath.ohGaieC9P4))
+								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, num4, num3, dx, num2) > boundaryPath.Diameter))
 								{
 									boundaryPath.CollectUniqueIntersections(ref array[0], ref array[1], list4, ref dx, ref num2);
 								}
@@ -870,7 +870,7 @@ namespace norvoTia.Objects
 					for (int k = 0; k < boundaryPaths.Count; k++)
 					{
 						boundaryPath = boundaryPaths[k];
-						if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Tyta0jy8Rw, num5, num4, num2, num3) > boundaryPath.ohGaieC9P4))
+						if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, num5, num4, num2, num3) > boundaryPath.Diameter))
 						{
 							boundaryPath.CollectIntersections(ref array[0], ref array[1], list, ref num2, ref num3);
 						}
@@ -1648,7 +1648,7 @@ namespace norvoTia.Objects
 			sdHatchPattern foundPattern = document.HatchPatterns.Find(text);
 			// An unknown pattern name falls back to the first pattern in the document's
 			// collection, so loading never leaves the pattern null.
-			hatchPattern = ((foundPattern != null) ? foundPattern : document.HatchPatterns.sFx6BeQdKZ[0]);
+			hatchPattern = ((foundPattern != null) ? foundPattern : document.HatchPatterns.hatchPatternList[0]);
 			SetSolidFlag(reader.ReadBoolean());
 			patternAngle = reader.ReadDouble();
 			patternScale = reader.ReadDouble();
@@ -1683,14 +1683,14 @@ namespace norvoTia.Objects
 				return;
 			}
 			dw.WriteStringValue(0, Resources.StringTable.GetString2(12588));
-			dw.GaWYtracPe(EntityId);
+			dw.WriteHandle(EntityId);
 			if (dw.IsSupportedVersion())
 			{
 				dw.WriteStringValue(100, Resources.StringTable.GetString2(12990));
 			}
 			_ = PenWidth;
 			dw.WriteStringValue(8, LayerName);
-			lTIRE6ZdQp(sw, dw);
+			WriteDxfCommon(sw, dw);
 			if (dw.IsSupportedVersion())
 			{
 				dw.WriteStringValue(100, Resources.StringTable.GetString2(21740));

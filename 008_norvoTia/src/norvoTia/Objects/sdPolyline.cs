@@ -802,7 +802,7 @@ namespace norvoTia.Objects
             base.AssignId(ref id);
             // Reserves ids for the vertices and the closing record; spline forms also reserve one
             // per interpolated point, matching the handles written in the exchange export.
-            if (zSurType == SmoothSurType.NoSur)
+            if (zSurType == SmoothSurType.NoFitted)
             {
                 id += VertexList.Count;
                 id++;
@@ -858,7 +858,7 @@ namespace norvoTia.Objects
                 {
                     b.WriteStringValue(6, LineType);
                 }
-                WriteCommonProperties(a, b);
+                WriteDxfCommon(a, b);
                 if (b.IsSupportedVersion())
                 {
                     b.WriteStringValue(100, Resources.StringTable.GetString2(21610));
@@ -886,7 +886,7 @@ namespace norvoTia.Objects
                 {
                     b.WriteStringValue(6, LineType);
                 }
-                WriteCommonProperties(a, b);
+                WriteDxfCommon(a, b);
                 if (b.IsSupportedVersion())
                 {
                     b.WriteStringValue(100, Resources.StringTable.GetString2(21610));
@@ -943,7 +943,7 @@ namespace norvoTia.Objects
                 {
                     b.WriteStringValue(6, LineType);
                 }
-                WriteCommonProperties(a, b);
+                WriteDxfCommon(a, b);
                 if (LineTypeScale != 1.0)
                 {
                     b.WriteDoubleValue(48, LineTypeScale);
@@ -974,7 +974,7 @@ namespace norvoTia.Objects
         {
             // Plain polylines and smoothed ones use different export layouts, chosen by the
             // surface type.
-            if (zSurType == SmoothSurType.NoSur)
+            if (zSurType == SmoothSurType.NoFitted)
             {
                 WritePolylineDxf(sw, dw);
             }

@@ -402,7 +402,7 @@ namespace norvoTia.Objects
 		{
 			for (int i = 0; i < base.Vertices.Count; i++)
 			{
-				base.Vertices[i].ComputeSmoothNormal(this.EdgeAngle);
+				base.Vertices[i].ComputeFaceNormVertexList(this.EdgeAngle);
 			}
 		}
 
@@ -1181,7 +1181,7 @@ namespace norvoTia.Objects
 			int millisecond2 = DateTime.Now.Millisecond;
 			double num5 = (double)(millisecond2 - millisecond) / 1000.0;
 			Console.WriteLine(Resources.StringTable.GetString2(22046) + num5);
-			this.Polyface.IsDirty = true;
+			this.Polyface.buffersDirty = true;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -1237,7 +1237,7 @@ namespace norvoTia.Objects
 			// the polyface vertices.
 			this.Polyface.BuildGridFacesSafe(q, this.Closed, false);
 			this.Polyface.DrawWithAssign(this.document.ActiveRenderer, 1);
-			this.Polyface.IsDirty = true;
+			this.Polyface.buffersDirty = true;
 		}
 
 		/// <summary>

@@ -712,7 +712,7 @@ namespace norvoTia.Objects
                 render.DrawLine(tmpPt, false);
             }
 
-            if (TextStyleData.IsVectorFont == false)
+            if (TextStyleData.m_UseFTFont == false)
             {
                 if (IsComposite) // explore text function
                 {
@@ -919,7 +919,7 @@ namespace norvoTia.Objects
             // markers.
             MarkerText.DecodeMarkers(ref text); // 可以更换段落
 
-            if (TextStyleData.IsVectorFont == false)
+            if (TextStyleData.m_UseFTFont == false)
             {
                 if (IsComposite) // explore text function
                 {
@@ -1190,7 +1190,7 @@ namespace norvoTia.Objects
             sdBox box;
             if (FastGenBound)
             {
-                box = Document.TextMetrics.MeasureText(TextStyleData,
+                box = Document.DrawState.GetCachedExtent(TextStyleData,
                     Strings.StringTable.StringThree, out baseline, true);
             }
             else
@@ -1236,7 +1236,7 @@ namespace norvoTia.Objects
                     Double xOffset = 0; // 宽度
                     // The column step is taken from the document's active text style, not this
                     // text's style, using this text's height and width factor.
-                    sdBox charBox = Document.TextMetrics.GetCharBox(Document.ActiveTextStyle,
+                    sdBox charBox = Document.DrawState.GetCachedBox(Document.ActiveTextStyle,
                         Height, WidthFactor); // 给定Height和WidthFactor计算普通字体的包围盒
                     Double charWidth = charBox.GetWidth(); // 获得普通字体的宽度
                     List<sdText> rotatedTexts = new List<sdText>();
@@ -1405,7 +1405,7 @@ namespace norvoTia.Objects
             char[] charlist = RawText.ToCharArray();
             // For vector fonts a character counts as wide when its code is beyond the glyph count
             // of the style's glyph set; for other fonts the test is a fixed code above 0x100.
-            if (TextStyleData.IsVectorFont)
+            if (TextStyleData.m_UseFTFont)
             {
                 sdTextStyle style = TextStyleData;
                 for (Int32 i = 0; i < charlist.Length; i++) // check this from unicode table
@@ -1460,7 +1460,7 @@ namespace norvoTia.Objects
             // for single-character text, so every one-character text gets the same box.
             if (FastGenBound&&srcText.Length==1)
             {
-                textBox = Document.TextMetrics.MeasureText(TextStyleData, Strings.StringTable.StringThree, out baseline, true);
+                textBox = Document.DrawState.GetCachedExtent(TextStyleData, Strings.StringTable.StringThree, out baseline, true);
             }
             else
             {

@@ -782,7 +782,7 @@ namespace norvoTia.SymbolTable
 			textStyle = value;
 			if (OwnerEntity != null && OwnerEntity is sdDimBase)
 			{
-				((sdDimBase)OwnerEntity).textObject.Style = value.E6jMOPY3Mm;
+				((sdDimBase)OwnerEntity).textObject.Style = value.Style;
 			}
 		}
 
@@ -933,7 +933,7 @@ namespace norvoTia.SymbolTable
 				// source's drawing area is used, so this style is not left without one.
 				if (GetTextStyle() == null)
 				{
-					SetTextStyle(sd.DrawArea.TextStyles.rDLo1XMxQs[0]);
+					SetTextStyle(sd.DrawArea.TextStyles.FontStyles[0]);
 				}
 			}
 			Dimblk1 = sd.Dimblk1;
@@ -942,16 +942,16 @@ namespace norvoTia.SymbolTable
 			// the colour properties have no working setters.
 			DimLineColor.RGBColor = sd.DimLineColor.RGBColor;
 			DimLineColor.ByColor = sd.DimLineColor.ByColor;
-			DimLineColor.uP7elateGe = sd.DimLineColor.uP7elateGe;
+			DimLineColor.m_nColor = sd.DimLineColor.m_nColor;
 			ExtLineColor.RGBColor = sd.ExtLineColor.RGBColor;
 			ExtLineColor.ByColor = sd.ExtLineColor.ByColor;
-			ExtLineColor.uP7elateGe = sd.ExtLineColor.uP7elateGe;
+			ExtLineColor.m_nColor = sd.ExtLineColor.m_nColor;
 			TextFillColor.RGBColor = sd.TextFillColor.RGBColor;
 			TextFillColor.ByColor = sd.TextFillColor.ByColor;
-			TextFillColor.uP7elateGe = sd.TextFillColor.uP7elateGe;
+			TextFillColor.m_nColor = sd.TextFillColor.m_nColor;
 			TextColor.RGBColor = sd.TextColor.RGBColor;
 			TextColor.ByColor = sd.TextColor.ByColor;
-			TextColor.uP7elateGe = sd.TextColor.uP7elateGe;
+			TextColor.m_nColor = sd.TextColor.m_nColor;
 			TextFill = sd.TextFill;
 			OverallScaleValue = sd.OverallScaleValue;
 			LinearScaleValue = sd.LinearScaleValue;
@@ -1061,15 +1061,15 @@ namespace norvoTia.SymbolTable
 			extLinePen.Deserialize(a);
 			ExtLine1 = a.ReadBoolean();
 			ExtLine2 = a.ReadBoolean();
-			TextColor.pggeX8yXuf(a);
+			TextColor.Deserialize(a);
 			string text = a.ReadString();
 			// If no text style in the drawing area has the stored name, textStyle ends up null.
 			textStyle = DrawArea.TextStyles.Find(text);
 			arrowSize = a.ReadDouble();
-			dimLineColor.pggeX8yXuf(a);
-			extLineColor.pggeX8yXuf(a);
+			dimLineColor.Deserialize(a);
+			extLineColor.Deserialize(a);
 			TextFill = a.ReadBoolean();
-			textFillColor.pggeX8yXuf(a);
+			textFillColor.Deserialize(a);
 			dimUnit = (DimentionUnit)a.ReadInt16();
 			// This assigns the field directly, so the Precision setter and its format rebuild are
 			// not run here.
@@ -1164,7 +1164,7 @@ namespace norvoTia.SymbolTable
 		internal void WriteDxfStyle(StreamWriter a, DxfWriter b)
 		{
 			b.WriteStringValue(0, StringTable.GetString2(10438));
-			b.HZnIdanSft();
+			b.NextHandle();
 			// The two group 100 subclass markers are only written for versions the writer reports
 			// as supported.
 			if (b.IsSupportedVersion())

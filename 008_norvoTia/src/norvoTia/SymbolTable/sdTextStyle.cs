@@ -416,7 +416,7 @@ namespace norvoTia.SymbolTable
                 else
                     view.Renderer.Build3DFont(this, this.Owner.drawArea.DefaultTextStyle);
 
-                this.Owner.drawArea.Blocks.RenewEMap();
+                this.Owner.drawArea.Blocks.RebuildAll();
 
                 return;
             }
@@ -442,7 +442,7 @@ namespace norvoTia.SymbolTable
 
                 // The block map is renewed after every change, so blocks pick up the new text
                 // extents.
-                this.Owner.drawArea.Blocks.RenewEMap();
+                this.Owner.drawArea.Blocks.RebuildAll();
 
                 return;
             }
@@ -464,7 +464,7 @@ namespace norvoTia.SymbolTable
 
             view.Renderer.Build3DFont(this, this.Owner.drawArea.DefaultTextStyle);
 
-            this.Owner.drawArea.Blocks.RenewEMap();
+            this.Owner.drawArea.Blocks.RebuildAll();
         }
 
         /// <summary>
@@ -540,7 +540,7 @@ namespace norvoTia.SymbolTable
                 else
                     view.Renderer.Build3DFont(this, this.Owner.drawArea.DefaultTextStyle);
 
-                this.Owner.drawArea.Blocks.RenewEMap();
+                this.Owner.drawArea.Blocks.RebuildAll();
 
                 return;
             }
@@ -561,7 +561,7 @@ namespace norvoTia.SymbolTable
                 RebuildGlyphs(view.Renderer);
                 FillText();
 
-                this.Owner.drawArea.Blocks.RenewEMap();
+                this.Owner.drawArea.Blocks.RebuildAll();
 
                 return;
             }
@@ -582,7 +582,7 @@ namespace norvoTia.SymbolTable
 
             view.Renderer.Build3DFont(this, this.Owner.drawArea.DefaultTextStyle);
 
-            this.Owner.drawArea.Blocks.RenewEMap();
+            this.Owner.drawArea.Blocks.RebuildAll();
         }
 
         /// <summary>

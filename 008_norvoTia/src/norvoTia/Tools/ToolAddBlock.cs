@@ -59,7 +59,7 @@ namespace norvoTia.Tools
 			sdraw.Enable(DrawingState.RubberbandRect);
 			sdraw.LastViewPoint = sdraw.GetMapPoint(e);
 			// In point mode every click sets the insert point and calls AddBlock immediately.
-			if (abst == AddBlockSelectType.BYPOINT)
+			if (abst == AddBlockSelectType.pickPt)
 			{
 				InsertPoint3 = sdraw.GetMapPoint(windowPoint);
 				AddBlock(sdraw);

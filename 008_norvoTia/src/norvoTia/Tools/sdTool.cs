@@ -147,7 +147,7 @@ namespace norvoTia.Tools
         /// </summary>
         public virtual void Initialize(norvoTia.Main.sdDrawArea sdraw)
         {
-            sdraw.EventRouter.scrollPoints.Clear();
+            sdraw.EventRouter.Items.Clear();
             End = true;
             sdraw.DrawOSnapObject = false;
         }
@@ -332,7 +332,7 @@ namespace norvoTia.Tools
 
                         m_pDrawObj.SetWorldVertex(pDragHandleNum, doc.Osnap.WorldPoint);
 
-                        if (doc.DynInput())
+                        if (doc.GetEraseMode())
                             doc.GetBoundaryProfile().AddGuide(doc.Osnap.WorldPoint);
 
                         return;
@@ -354,7 +354,7 @@ namespace norvoTia.Tools
                            return;
                        }
                 }
-                else if (m_pDrawObj.Document.DynInput() && m_pDrawObj.Document.GetBoundaryProfile().IsSnapped)
+                else if (m_pDrawObj.Document.GetEraseMode() && m_pDrawObj.Document.GetBoundaryProfile().IsSnapped)
                 {
                     m_pDrawObj.SetWorldVertex(pDragHandleNum, m_pDrawObj.Document.GetBoundaryProfile().LastSnapPoint);
                     return;

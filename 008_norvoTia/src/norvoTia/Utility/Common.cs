@@ -8,6 +8,7 @@ using norvoTia.Time;
 using norvoTia.sdGeometry;
 using FilterData;
 using wf = System.Windows.Forms;
+using SelectionMode = norvoTia.Constants.SelectionMode;
 
 namespace norvoTia.Utility
 {
@@ -431,7 +432,7 @@ namespace norvoTia.Utility
             else if (SelectionMode.AllInWindow == mode)
             {
                 sdRect rect = new sdRect(begin.x, begin.y, end.x, end.y);
-                List<sdBase> selectList = dc.SelectWithinRect(rect,dc.Objects2);
+                List<sdBase> selectList = dc.GetObjectsInRect(rect,dc.Objects2);
                 for (int i = 0; i < selectList.Count; i++)
                 {
                     //如果不存在则添加
@@ -503,7 +504,7 @@ namespace norvoTia.Utility
             else if (SelectionMode.AllInWindow == mode)
             {
                 sdRect rect = new sdRect(begin.x, begin.y, end.x, end.y);
-                List<sdBase> selectList = dc.SelectWithinRect(rect,  m_objects);
+                List<sdBase> selectList = dc.GetObjectsInRect(rect,  m_objects);
                 for (int i = 0; i < selectList.Count; i++)
                 {
                     //如果不存在则添加

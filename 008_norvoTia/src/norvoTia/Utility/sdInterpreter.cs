@@ -203,14 +203,14 @@ namespace norvoTia.Utility {
                 }
             }
 
-            // Text is a new command only when no tool is collecting input. It is translated,
-            // echoed to the input box, then run through doc.
+            // Text is a new command only when no tool is collecting input. The input box shows
+            // the command's display name from the table (command word -> name); the command word
+            // itself is what doc runs, since ExecuteCommand compares command words.
             if ((activeTool == null || activeTool is ToolNone) && !flag) {
-                str = commandParser.Translate(str);
-                FillInputBox(str);
+                FillInputBox(commandParser.Translate(str));
                 // flag2 records doc's result. It stops the unknown-command message when the
                 // command was handled but left no tool active.
-                var flag2 = doc.FUewUIMTiba(str);
+                var flag2 = doc.HandleCommandInput(str);
                 // If the command switched modes, the new tool starts with InitialAction. Select
                 // mode falls back to doc.Tools[0] without an initial action.
                 if (doc.ActiveToolType != Constants.DrawToolType.Select) {

@@ -393,7 +393,7 @@ namespace norvoTia.Utility
 		internal void RefreshSelection()
 		{
 			sdDrawArea.PrepareObjects(m_sObject);
-			SelectionBox.Rebuild();
+			SelectionBox.UpdateLists();
 			selection_selectBase_Manager.SubmitLists();
 		}
 
@@ -451,10 +451,10 @@ namespace norvoTia.Utility
 			{
 				renderer.DisablePolygonStipple();
 			}
-			SelectionBox.Build(m_sObject, false);
+			SelectionBox.BuildAll(m_sObject, false);
 			IsDrawing = false;
-			SelectionBox.DrawShaded(renderer, DrawArea.ShadedOn, true);
-			SelectionBox.DrawWireframe(renderer, DrawArea.WireFrameOn);
+			SelectionBox.DrawLitWithWireframe(renderer, DrawArea.ShadedOn, true);
+			SelectionBox.DrawWires(renderer, DrawArea.WireFrameOn);
 			selection_selectBase_Manager.RenderFlat();
 			// Both stipples are turned off again so that later drawing is not dashed or halftoned.
 			renderer.DisablePolygonStipple();
@@ -598,8 +598,8 @@ namespace norvoTia.Utility
 			{
 				return;
 			}
-			DrawArea.RenderCache.Clear();
-			DrawArea.RenderCache.Invalidate(true);
+			DrawArea.RenderCache.ClearLists();
+			DrawArea.RenderCache.NeedsRebuild = true;
 			DrawArea.MarkSceneDirty();
 			// Objects are marked as no longer selected only when clearBasePoint is true. Otherwise
 			// their flags stay as they were.
@@ -628,7 +628,7 @@ namespace norvoTia.Utility
 			// nothing was selected.
 			IsInMotion = false;
 			DrawArea.IsXorMotion = false;
-			DrawArea.RenderCache.Invalidate(true);
+			DrawArea.RenderCache.NeedsRebuild = true;
 			Modified = true;
 			int i = 0;
 			for (int count = m_sObject.Count; i < count; i++)
@@ -691,8 +691,8 @@ namespace norvoTia.Utility
 				}
 			}
 			DrawArea.MarkSceneDirty();
-			SelectionBox.Invalidate(true);
-			DrawArea.RenderCache.Invalidate(true);
+			SelectionBox.NeedsRebuild = true;
+			DrawArea.RenderCache.NeedsRebuild = true;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -705,8 +705,8 @@ namespace norvoTia.Utility
 				pObj.SetHidden(true);
 				m_sObject.Add(pObj);
 				selection_selectBase_Manager.Collect(pObj);
-				SelectionBox.Invalidate(true);
-				DrawArea.RenderCache.Invalidate(true);
+				SelectionBox.NeedsRebuild = true;
+				DrawArea.RenderCache.NeedsRebuild = true;
 				DrawArea.MarkSceneDirty();
 				if (pObj is IDynamicVertex)
 				{
@@ -732,8 +732,8 @@ namespace norvoTia.Utility
 				}
 			}
 			DrawArea.MarkSceneDirty();
-			SelectionBox.Invalidate(true);
-			DrawArea.RenderCache.Invalidate(true);
+			SelectionBox.NeedsRebuild = true;
+			DrawArea.RenderCache.NeedsRebuild = true;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -742,7 +742,7 @@ namespace norvoTia.Utility
 			// Only the list entry is removed. The object's hidden flag and the renderer's
 			// collected lists are left as they are.
 			m_sObject.Remove(pObj);
-			SelectionBox.Invalidate(true);
+			SelectionBox.NeedsRebuild = true;
 			DrawArea.MarkSceneDirty();
 		}
 
@@ -766,7 +766,7 @@ namespace norvoTia.Utility
 				sdBase sdBase2 = m_sObject[i];
 				sdBase2.ApplyMatrix(sdMatrix2);
 			}
-			DrawArea.RenderCache.Invalidate(true);
+			DrawArea.RenderCache.NeedsRebuild = true;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -788,7 +788,7 @@ namespace norvoTia.Utility
 				sdBase2.ApplyMatrix(sdMatrix2);
 				sdBase2.Regen();
 			}
-			DrawArea.RenderCache.Invalidate(true);
+			DrawArea.RenderCache.NeedsRebuild = true;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -810,7 +810,7 @@ namespace norvoTia.Utility
 				sdBase2.ApplyMatrix(sdMatrix2);
 				sdBase2.Regen();
 			}
-			DrawArea.RenderCache.Invalidate(true);
+			DrawArea.RenderCache.NeedsRebuild = true;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -952,8 +952,8 @@ namespace norvoTia.Utility
 				MatrixTransformAction transformAction = new MatrixTransformAction(m_sObject, DrawArea.Selections.m_matrix, DrawArea);
 				transformAction.Register();
 			}
-			SelectionBox.Invalidate(true);
-			DrawArea.RenderCache.Invalidate(true);
+			SelectionBox.NeedsRebuild = true;
+			DrawArea.RenderCache.NeedsRebuild = true;
 			DrawArea.ShowHatch = true;
 			IsInMotion = false;
 			DrawArea.IsXorMotion = false;
@@ -983,8 +983,8 @@ namespace norvoTia.Utility
 				}
 				// These resets run only while a motion is active, unlike the other EndMotion,
 				// which always resets.
-				SelectionBox.Invalidate(true);
-				DrawArea.RenderCache.Invalidate(true);
+				SelectionBox.NeedsRebuild = true;
+				DrawArea.RenderCache.NeedsRebuild = true;
 				DrawArea.ShowHatch = true;
 				IsInMotion = false;
 				DrawArea.IsXorMotion = false;
@@ -1007,7 +1007,7 @@ namespace norvoTia.Utility
 				sdBase sdBase2 = m_sObject[i];
 				sdBase2.ApplyMatrix(sdMatrix2);
 			}
-			DrawArea.RenderCache.Invalidate(true);
+			DrawArea.RenderCache.NeedsRebuild = true;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -83,7 +83,7 @@ namespace norvoTia.Visual
         internal void SetPickTolerance(double value)
         {
             m_sceneLight = value;
-            m_drawarea.GetCursorObject().ni4eAoSTve(m_sceneLight);
+            m_drawarea.GetCursorObject().SetPickSize(m_sceneLight);
         }
         /// <summary>
         /// The grid and background values are not stored here. Each get and set goes to the draw
@@ -91,27 +91,27 @@ namespace norvoTia.Visual
         /// </summary>
         internal double GetGridSize()
         {
-            return m_drawarea.GetCursorObject().EFoek5tqTU();
+            return m_drawarea.GetCursorObject().GetCrossSize();
         }
         internal void SetGridSize(double value)
         {
-            m_drawarea.GetCursorObject().biweds6hg5(value);
+            m_drawarea.GetCursorObject().SetCrossSize(value);
         }
         internal Color GetGridColor()
         {
-            return m_drawarea.GetCursorObject().Ht1rtaf6dp();
+            return m_drawarea.GetCursorObject().GetCrossColor();
         }
         internal void SetGridColor(Color value)
         {
-            m_drawarea.GetCursorObject().S52rwK4cbM(value);
+            m_drawarea.GetCursorObject().SetCrossColor(value);
         }
         internal Color GetBackgroundColor()
         {
-            return m_drawarea.GetCursorObject().P6yrK1sbWO();
+            return m_drawarea.GetCursorObject().GetBoxColor();
         }
         internal void SetBackgroundColor(Color value)
         {
-            m_drawarea.GetCursorObject().Qn2rmixic9(value);
+            m_drawarea.GetCursorObject().SetBoxColor(value);
         }
         /// <summary>
         /// Both snap size and snap colour live on the draw area's Osnap object, so this class adds

@@ -70,7 +70,7 @@ namespace norvoTia.sdGeometry
                         {
                             // No result with the region not outside the client: the region is kept
                             // as it is. Outside marks that the cut removed it.
-                            if (c1.IsContain(a[k]) != Polygon.inout.Outside)
+                            if (c1.IsContain(a[k]) != PolygonContainSts.OUT)
                             {
                                 c.Add(a[k]);
                             }

@@ -31,6 +31,8 @@ namespace norvoTia.sdGeometry
 
         public Point2D End { [MethodImpl(MethodImplOptions.NoInlining)] get { return EndPoint; } [MethodImpl(MethodImplOptions.NoInlining)] set { EndPoint = value; } }
 
+        public Point2D p0 { [MethodImpl(MethodImplOptions.NoInlining)] get { return StartPoint; } [MethodImpl(MethodImplOptions.NoInlining)] set { StartPoint = value; } }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool ContainPoint(Point2D pt)
         {
@@ -468,7 +470,7 @@ namespace norvoTia.sdGeometry
                 return false;
             }
 
-            return sdMath.byxSRLyeta(this.Start, this.End, line.StartPoint, line.EndPoint, out pt, out a, out b, ref a10x, ref a10y);
+            return sdMath.BoundedSegmentIntersection2DWithDelta(this.Start, this.End, line.StartPoint, line.EndPoint, out pt, out a, out b, ref a10x, ref a10y);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -225,5 +225,14 @@ namespace norvoTia.sdGeometry
 		{
 			return ((double)this.x).ToString() + "," + ((double)this.y).ToString() + "," + ((double)this.z).ToString();
 		}
+
+		/// <summary>
+		/// The exact components (Rational.ToString, numerator/denominator) joined by commas, so
+		/// equal points give the same text; used as a dictionary key.
+		/// </summary>
+		public string ToHashString()
+		{
+			return this.x.ToString() + "," + this.y.ToString() + "," + this.z.ToString();
+		}
 	}
 }

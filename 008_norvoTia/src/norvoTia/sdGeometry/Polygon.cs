@@ -907,7 +907,7 @@ namespace norvoTia.sdGeometry
         public static Polygons Break(Polygons polys, List<Line2D> lns)
         {
             PolygonBuilding.WallPolygonBuilder polygonBreaker = new PolygonBuilding.WallPolygonBuilder();
-            return polygonBreaker.PtrKmU5FFp(polys, lns);
+            return polygonBreaker.MergePolygons(polys, lns);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

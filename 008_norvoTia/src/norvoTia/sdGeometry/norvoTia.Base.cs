@@ -197,7 +197,7 @@ namespace norvoTia.Triangulation
         for (int index2 = 0; index2 < holes.Count; ++index2)
         {
           PolygonContainSts polygonContainSts = holes[index2].ContainTest(point2Dlist1[index1]);
-          if (polygonContainSts == PolygonContainSts.Inside)
+          if (polygonContainSts == PolygonContainSts.IN)
             return true;
         }
       }

@@ -1338,11 +1338,11 @@ namespace norvoTia.sdGeometry
             Point3DEx tEx2 = new Point3DEx(0, 0, 1);
             TransformMatrix transform = new TransformMatrix();
             transform.ResetToIdentity();
-            transform.Rotate(tEx, tEx2, num3);
+            transform.RotateAboutAxis(tEx, tEx2, num3);
             TransformMatrix.TransformPointRef(ref vek3, transform.Elements);
             tEx2.Z = -1m;
             transform.ResetToIdentity();
-            transform.Rotate(tEx, tEx2, num3);
+            transform.RotateAboutAxis(tEx, tEx2, num3);
             TransformMatrix.TransformPointRef(ref vek, transform.Elements);
             vek2.Normalize();
             decimal num4 = 0.000001m;
@@ -1406,11 +1406,11 @@ namespace norvoTia.sdGeometry
             }
             TransformMatrix transform = new TransformMatrix();
             transform.ResetToIdentity();
-            transform.Rotate(tEx, tEx2, num3);
+            transform.RotateAboutAxis(tEx, tEx2, num3);
             TransformMatrix.TransformPointRef(ref vek3, transform.Elements);
             tEx2.Z = -1m;
             transform.ResetToIdentity();
-            transform.Rotate(tEx, tEx2, num3);
+            transform.RotateAboutAxis(tEx, tEx2, num3);
             TransformMatrix.TransformPointRef(ref vek, transform.Elements);
             vek2.Normalize();
             decimal num4 = 0.000001m;
@@ -3125,7 +3125,7 @@ namespace norvoTia.sdGeometry
                                 {
                                     if (clipper2.IsInRange(num10))
                                     {
-                                        double num12 = (num10 - clipper2.StartDistance) / clipper2.Segment.Length;
+                                        double num12 = (num10 - clipper2.RangeStart) / clipper2.Segment.Length;
                                         Point3D ptd = clipper2.Segment.GetPoint(num12);
                                         Point2D[] tDdArray = new Point2D[2];
                                         // The width offset grows linearly from startWidth at
@@ -3271,7 +3271,7 @@ namespace norvoTia.sdGeometry
                                 {
                                     if (clipper2.IsInRange(num9))
                                     {
-                                        double num11 = (num9 - clipper2.StartDistance) / clipper2.Segment.Length;
+                                        double num11 = (num9 - clipper2.RangeStart) / clipper2.Segment.Length;
                                         Point3D ptd = clipper2.Segment.GetPoint(num11);
                                         pts.Add(ptd);
                                         break;

@@ -106,7 +106,7 @@ public void ProcessPick(sdDrawArea a, sdMouseEventArgs b)
 
             sdBase m_Entity = null;
             // The pick box is doubled so that thin lines are easier to hit.
-            m_Entity = a.SelectTopObject(new Point2D(b.X, b.Y), a.GlobalVisualProperty.GetPickBoxSize() * 2);
+            m_Entity = a.SelectTopObject(new Point2D(b.X, b.Y), a.GlobalVisualProperty.GetPickTolerance() * 2);
             if (m_Entity == null)
             {
                 return;

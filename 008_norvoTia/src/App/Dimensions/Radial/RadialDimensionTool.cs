@@ -47,7 +47,7 @@ public override void OnMouseDown(sdDrawArea a, sdMouseEventArgs b)
             {
                 Point3D m_WorldPoint;
                 sdBase m_Entity = null;
-                m_Entity = a.SelectTopObject(new Point2D(b.X, b.Y), a.GlobalVisualProperty.GetPickBoxSize() * 2);
+                m_Entity = a.SelectTopObject(new Point2D(b.X, b.Y), a.GlobalVisualProperty.GetPickTolerance() * 2);
                 // Only circles and arcs are accepted; any other click does nothing.
                 if ((m_Entity is sdCircle) || (m_Entity is ArcEntity))
                 {

@@ -119,14 +119,14 @@ namespace App.Geometry.Splitting
 
             // Orientation first, then its inverse, so faces pointing opposite ways on parallel
             // planes share one bucket list.
-            string key = face.LUYws75tBn5().ToHashString();
+            string key = face.GetNormal().ToHashString();
 
             if (splittersByNormal.ContainsKey(key))
             {
                 found = true;
             } else
             {
-                key = face.LUYws75tBn5().InverseVec().ToHashString();
+                key = face.GetNormal().InverseVec().ToHashString();
                 if (splittersByNormal.ContainsKey(key))
                 {
                     found = true;

@@ -369,7 +369,7 @@ namespace App.Rendering.Wrappers
 					sdPolyface2.VertexColorFlag = value;
 					// The extra flag is always set together with the colour flag, even when the
 					// value is unchanged.
-					sdPolyface2.bsowSLIepMj = true;
+					sdPolyface2.inicializar_bufferColor = true;
 				}
 				else if (entity as sd3dSolid is sd3dSolid sd3dSolid)
 				{

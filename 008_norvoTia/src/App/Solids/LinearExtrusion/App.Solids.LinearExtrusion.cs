@@ -168,7 +168,7 @@ namespace App.Solids.LinearExtrusion
             if (ln.distance(pts[0]) < threh && ln.distance(pts[pts.Length - 1]) < threh)
                 solid.RevolveProfile(pts.Length, sections, new Point3DList(pts), ln.Start, ln.End - ln.Start, offset);
             else
-                succ = solid.RevolveOpenProfile(pts, meshes, edgeSets, sections, offset, ln.Start, ln.End - ln.Start);
+                succ = solid.TryRevolve(pts, meshes, edgeSets, sections, offset, ln.Start, ln.End - ln.Start);
             if (!succ)
                 return null;
             if (entity is sdCircle)

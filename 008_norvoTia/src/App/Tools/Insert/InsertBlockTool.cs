@@ -15,8 +15,8 @@ namespace App.Tools.Insert {
 	[LicenseProvider(typeof(Licensing3.LicenseKeyProvider))]
 	internal class InsertBlockTool : sdTool {
 
-		internal Point3D Scale = null;
-		internal Point3D InsertPoint2 = null;
+		internal Point3D Scale = default(Point3D);
+		internal Point3D InsertPoint2 = default(Point3D);
 		internal double Rotation;
 
 		private sdSelection selection = null;

@@ -76,8 +76,8 @@ namespace App.Tools.Polyline {
 
 				a.GetRubberXorTool().Start(obList2);
 
-				a.EventRouter.ActiveEntities.Clear();
-				a.EventRouter.ActiveEntities.Add(this.polyline);
+				a.EventRouter.Items.Clear();
+				a.EventRouter.Items.Add(this.polyline);
 			}
 
 
@@ -190,8 +190,8 @@ namespace App.Tools.Polyline {
 
 				pCadView.GetRubberXorTool().Start(obList2);
 
-				pCadView.EventRouter.ActiveEntities.Clear();
-				pCadView.EventRouter.ActiveEntities.Add(this.polyline);
+				pCadView.EventRouter.Items.Clear();
+				pCadView.EventRouter.Items.Add(this.polyline);
 			}
 			pCadView.GetRubberXorTool().RedrawExistingDrawing();
 			this.polyline.AddVertex(pCurPt);

@@ -484,7 +484,7 @@ namespace norvoTia.Objects.Solid
 
                 // Assumes every adjacent face has at least one entry in DisplayFaceList; it runs
                 // after ReplaceClosestVertexImpl for that face.
-                lowest_e.FacePointers[i].GetFace().DisplayFaceList[0].set(c);
+                lowest_e.FacePointers[i].GetFace().DisplayFaceList[0].RemoveVertex(c);
 
             }
         }
@@ -570,7 +570,7 @@ namespace norvoTia.Objects.Solid
 
                 for (int j = 0; j < planeC.Count; j++)
                 {
-                    double dot = (double)sdMath.Dot(f.geocomplib2(), planeC[j].geocomplib2());
+                    double dot = (double)sdMath.Dot(f.GetNormal(), planeC[j].GetNormal());
                     // Accepts dot within 1e-7 of -1. For unit vectors that means they point
                     // opposite ways. Example: dot = -0.99999995 passes, dot = -0.9999 does not.
                     if (dot > -1 - th && dot < -1 + th)
@@ -634,7 +634,7 @@ namespace norvoTia.Objects.Solid
             {
                 // Both conditions must hold: the face differs from notf and its parent solid
                 // differs from notSolid. Returns null if no face qualifies.
-                if ((object)lowest_e.FacePointers[i].GetFace() != (object)notf && (object)lowest_e.FacePointers[i].GetFace().ParentSolid != (object)notSolid)
+                if ((object)lowest_e.FacePointers[i].GetFace() != (object)notf && (object)lowest_e.FacePointers[i].GetFace().SourceSolid != (object)notSolid)
                 {
                     return lowest_e.FacePointers[i].GetFace();
                 }

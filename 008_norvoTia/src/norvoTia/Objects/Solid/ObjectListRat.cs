@@ -107,19 +107,19 @@ namespace norvoTia.Objects.Solid
             var newFaces = new List<sd3dFace>();
             for (int b = 0; b < Faces.Count; b++)
             {
-                Faces[b].G3Lwsh4Ndpc();
+                Faces[b].MergeCoincidentEndpoints();
             }
 
             for (int b = 0; b < Faces.Count; b++)
             {
-                Faces[b].uc6wsbY4g0O();
+                Faces[b].RemoveDuplicateSplitEdges();
             }
 
             #region Void Containments
 
             for (int b = 0; b < Faces.Count; b++)
             {
-                Faces[b].m52ws3gvpWv(newFaces, this);
+                Faces[b].ResolveSplitEdges(newFaces, this);
             }
 
             for (int b = 0; b < Faces.Count; b++)
@@ -134,17 +134,17 @@ namespace norvoTia.Objects.Solid
 
             for (int b = 0; b < Faces.Count; b++)
             {
-                Faces[b].SNewsEyb3mK();
+                Faces[b].MergeCoincidentVertices();
             }
 
             for (int b = 0; b < Faces.Count; b++)
             {
-                Faces[b].uc6wsbY4g0O();
+                Faces[b].RemoveDuplicateSplitEdges();
             }
 
             for (int b = 0; b < Faces.Count; b++)
             {
-                Faces[b].m52ws3gvpWv(newFaces, this);
+                Faces[b].ResolveSplitEdges(newFaces, this);
             }
 
             #endregion Void Containments
@@ -164,7 +164,7 @@ namespace norvoTia.Objects.Solid
                 // a forward loop would skip the face after each removal.
                 for (int e = Faces.Count - 1; e >= 0; e--)
                 {
-                    if (IgnoreFailFaceSubdivision && !HalfSpaceTesting && Faces[e].jK7wsdWFIET.Kind == 11)
+                    if (IgnoreFailFaceSubdivision && !HalfSpaceTesting && Faces[e].SourceSolid.Kind == 11)
                     {
                         Faces.RemoveAt(e);
                     }
@@ -248,7 +248,7 @@ namespace norvoTia.Objects.Solid
                     // Same filter as the parallel path, inverted: kind 11 faces are skipped only
                     // when failed subdivisions are ignored and half-space testing is off. The
                     // first face that fails to split stops the whole operation.
-                    if (!IgnoreFailFaceSubdivision || HalfSpaceTesting || Faces[e].jK7wsdWFIET.Kind != 11)
+                    if (!IgnoreFailFaceSubdivision || HalfSpaceTesting || Faces[e].SourceSolid.Kind != 11)
                     {
                         if (!Faces[e].SplitFace(c, SecondaryFaces, d, SpatialIndex, a, b, pendingFaces, this))
                         {

@@ -150,7 +150,7 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0; i < FaceList.Count; i++)
 			{
-				if (!FaceList[i].ContainsEdgeDirection(a) && FaceList[i].jK7wsdWFIET != b && FaceList[i] != c)
+				if (!FaceList[i].ContainsEdgeDirection(a) && FaceList[i].SourceSolid != b && FaceList[i] != c)
 				{
 					return FaceList[i];
 				}
@@ -262,7 +262,7 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0; i < FaceList.Count; i++)
 			{
-				if (!FaceList[i].HasCachedData && (!b.IgnoreSearchingSecondaryAndFace || (FaceList[i].jK7wsdWFIET != null && FaceList[i].jK7wsdWFIET.Kind != 11)) && !FaceList[i].IsBuilt && !FaceList[i].IsClipped)
+				if (!FaceList[i].HasCachedData && (!b.IgnoreSearchingSecondaryAndFace || (FaceList[i].SourceSolid != null && FaceList[i].SourceSolid.Kind != 11)) && !FaceList[i].IsBuilt && !FaceList[i].IsClipped)
 				{
 					a.Faces.Add(FaceList[i]);
 					FaceList[i].OwnerSolid = a;
@@ -306,7 +306,7 @@ namespace norvoTia.Objects.Solid
 			{
 				int index = FaceList[i].VertexList.IndexOf(this);
 				FaceList[i].InsertVertexUnique(a, index);
-				FaceList[i].lSLwgzTIaF3(this);
+				FaceList[i].RemoveVertex(this);
 				a.AddFace(FaceList[i]);
 			}
 			for (int j = 0; j < EdgeList.Count; j++)
@@ -515,7 +515,7 @@ namespace norvoTia.Objects.Solid
 			}
 			sd3dEdge sd3dEdge2 = b;
 			sd3dEdge2.Marked = true;
-			a.CbUwDOBLKBO(sd3dEdge2);
+			a.CopyFacesTo(sd3dEdge2);
 			if (a.Vertices[0] == b.Vertices[0])
 			{
 				a.Vertices[0].MergeInto(b.Vertices[0]);
@@ -526,7 +526,7 @@ namespace norvoTia.Objects.Solid
 				a.Vertices[0].MergeInto(b.Vertices[1]);
 				a.Vertices[1].MergeInto(b.Vertices[0]);
 			}
-			a.TLAwDdlatVh();
+			a.RemoveFromSolid();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -542,7 +542,7 @@ namespace norvoTia.Objects.Solid
             public void ApplyTransform(int m)
             {
                 owner.Faces[m].UpdateOutline(transform);
-                owner.Faces[m].UpdateDisplayFaces();
+                owner.Faces[m].ClearMatrices();
             }
         }
     }

@@ -18,7 +18,7 @@ namespace norvoTia.Objects.Solid
 {
 	[Serializable]
 	[LicenseProvider(typeof(Licensing3.LicenseKeyProvider))]
-	public class sd3dEdge
+	public partial class sd3dEdge
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string ToString()
@@ -377,7 +377,7 @@ namespace norvoTia.Objects.Solid
 				// faces are never looked at.
 				if (!FacePointers[i].GetFace().Plane2.intersectEx(a.Plane2, line3DRat, FacePointers[i].GetFace().VertexList[0].rationalPoint, a.VertexList[0].rationalPoint))
 				{
-					if (a.EnclosesPoints(FacePointers[i].GetFace().Plane2.GetEnclosePoints(), 3))
+					if (a.AreAllPointsOnPlane(FacePointers[i].GetFace().Plane2.GetEnclosePoints(), 3))
 					{
 						return true;
 					}
@@ -400,7 +400,7 @@ namespace norvoTia.Objects.Solid
 				// false.
 				if (!b[i].Plane2.CheckForIntersect(a.Plane2))
 				{
-					if (a.EnclosesPoints(b[i].Plane2.GetEnclosePoints(), 3))
+					if (a.AreAllPointsOnPlane(b[i].Plane2.GetEnclosePoints(), 3))
 					{
 						return true;
 					}
@@ -466,17 +466,17 @@ namespace norvoTia.Objects.Solid
 			sdMatrixRat.TransFormPts(array, count);
 			for (int l = 0; l < b.Count; l++)
 			{
-				list[l].Angle = sdMath.FindAngle(array[l].To3D);
+				list[l].sqr = sdMath.FindAngle(array[l].To3D);
 				// A direction equal to the unit X vector is forced to angle 0, so rounding in
 				// FindAngle can't place it at the far end of the sort.
 				if (array[l].EqualVec(Point3DRat.UnitX))
 				{
-					list[l].Angle = 0.0;
+					list[l].sqr = 0.0;
 				}
-				list[l].Point = b[l].GetPoint();
-				list[l].FacePointer = b[l];
-				list[l].Direction = array[l];
-				sdMatrixRat.TransFormPts(ref list[l].Point);
+				list[l].Location = b[l].GetPoint();
+				list[l].lfp = b[l];
+				list[l].Closest = array[l];
+				sdMatrixRat.TransFormPts(ref list[l].Location);
 			}
 			RayHitRecord value = new RayHitRecord();
 			// This is a bubble sort by angle that runs count minus one passes. After it, list runs
@@ -485,7 +485,7 @@ namespace norvoTia.Objects.Solid
 			{
 				for (int n = 0; n < b.Count - 1; n++)
 				{
-					if (list[n].Angle > list[n + 1].Angle)
+					if (list[n].sqr > list[n + 1].sqr)
 					{
 						value = list[n];
 						list[n] = list[n + 1];
@@ -503,7 +503,7 @@ namespace norvoTia.Objects.Solid
 			b.Clear();
 			for (int num = 0; num < count; num++)
 			{
-				b.Add(list[num].FacePointer);
+				b.Add(list[num].lfp);
 			}
 			int num2 = 0;
 			// Sorted entries are taken in consecutive pairs (0,1), (2,3) and so on, each pair
@@ -516,8 +516,8 @@ namespace norvoTia.Objects.Solid
 					list2.Add(list[num3]);
 					list2.Add(list[num3 + 1]);
 					Point3DRat point3DRat = normalCross;
-					Point2DRat to2DRat = list2[0].Direction.To2DRat;
-					Point2DRat to2DRat2 = list2[1].Direction.To2DRat;
+					Point2DRat to2DRat = list2[0].Closest.To2DRat;
+					Point2DRat to2DRat2 = list2[1].Closest.To2DRat;
 					int num4 = sdInterectPairRat.SplitEnclosingAreaEx(to2DRat, to2DRat2, point3DRat.To2DRat);
 					// A result of 1 from SplitEnclosingAreaEx means the face's cross vector lies
 					// inside this wedge.
@@ -575,15 +575,15 @@ namespace norvoTia.Objects.Solid
 			matrix.TransFormPts(array, count);
 			for (int k = 0; k < b.Count; k++)
 			{
-				list[k].Angle = sdMath.FindAngle(array[k]);
+				list[k].sqr = sdMath.FindAngle(array[k]);
 				if (array[k].Equal(Point3D.UnitX))
 				{
-					list[k].Angle = 0.0;
+					list[k].sqr = 0.0;
 				}
-				list[k].Point = b[k].GetPoint().To3D;
-				list[k].FacePointer = b[k];
-				list[k].Direction = array[k];
-				matrix.TransFormPts(ref list[k].Point);
+				list[k].Location = b[k].GetPoint().To3D;
+				list[k].lfp = b[k];
+				list[k].Closest = array[k];
+				matrix.TransFormPts(ref list[k].Location);
 			}
 			PointHitRecord value = new PointHitRecord();
 			for (int l = 1; l < count; l++)
@@ -592,12 +592,12 @@ namespace norvoTia.Objects.Solid
 				{
 					// The closeness test runs before the swap, so every adjacent pair is checked
 					// during the sort, not just the final order.
-					if (Math.Abs(list[m].Angle - list[m + 1].Angle) < num)
+					if (Math.Abs(list[m].sqr - list[m + 1].sqr) < num)
 					{
 						d = true;
 						return true;
 					}
-					if (list[m].Angle > list[m + 1].Angle)
+					if (list[m].sqr > list[m + 1].sqr)
 					{
 						value = list[m];
 						list[m] = list[m + 1];
@@ -617,7 +617,7 @@ namespace norvoTia.Objects.Solid
 			b.Clear();
 			for (int n = 0; n < count; n++)
 			{
-				b.Add(list[n].FacePointer);
+				b.Add(list[n].lfp);
 			}
 			// d is cleared only after every earlier early return has set it, so the out parameter
 			// is assigned on every path.
@@ -633,16 +633,16 @@ namespace norvoTia.Objects.Solid
 					List<PointHitRecord> list2 = new List<PointHitRecord>();
 					list2.Add(list[num4]);
 					list2.Add(list[num4 + 1]);
-					double num5 = sdMath.FindAngle(list2[0].Direction);
-					double num6 = sdMath.FindAngle(list2[1].Direction);
+					double num5 = sdMath.FindAngle(list2[0].Closest);
+					double num6 = sdMath.FindAngle(list2[1].Closest);
 					double num7 = sdMath.FindAngle(crossNormal);
 					if (Math.Abs(num5 - num6) < num2 || Math.Abs(num5 - num7) < num2 || Math.Abs(num6 - num7) < num2)
 					{
 						d = true;
 						return false;
 					}
-					Point2DRat to2DRat = list2[0].Direction.To2DRat;
-					Point2DRat point2DRat = list2[1].Direction.To2DRat;
+					Point2DRat to2DRat = list2[0].Closest.To2DRat;
+					Point2DRat point2DRat = list2[1].Closest.To2DRat;
 					Point2DRat to2DRat2 = crossNormal.To2DRat;
 					int num8 = sdInterectPairRat.SplitEnclosingAreaEx(to2DRat, point2DRat, to2DRat2);
 					if (num8 == 1)
@@ -663,8 +663,8 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void RotateToStart(List<RayHitRecord> a)
 		{
-			Line2DRat line2DRat = new Line2DRat(new Point2DRat((Rational)0, (Rational)0), a[0].Direction.To2DRat);
-			int num = line2DRat.PositionOnLine(a[0].Point.To2DRat);
+			Line2DRat line2DRat = new Line2DRat(new Point2DRat((Rational)0, (Rational)0), a[0].Closest.To2DRat);
+			int num = line2DRat.PositionOnLine(a[0].Location.To2DRat);
 			if (num == -1)
 			{
 				RayHitRecord item = a[0];
@@ -683,8 +683,8 @@ namespace norvoTia.Objects.Solid
 		internal bool RotateEntriesToStart(List<PointHitRecord> a)
 		{
 			bool PointOnLine = false;
-			Line2D line2D = new Line2D(new Point2D(0.0, 0.0), a[0].Direction.To2D);
-			int num = line2D.PositionOnLine(a[0].Point.To2D, out PointOnLine);
+			Line2D line2D = new Line2D(new Point2D(0.0, 0.0), a[0].Closest.To2D);
+			int num = line2D.PositionOnLine(a[0].Location.To2D, out PointOnLine);
 			if (num == -1)
 			{
 				PointHitRecord item = a[0];
@@ -705,7 +705,7 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool IsInsideWedge(sd3dFace a, List<RayHitRecord> b, sdMatrixRat c, Point3DRat d, Point3DRat e)
 		{
-			Point3DRat pt = b[0].FacePointer.GetFace().GetNormal();
+			Point3DRat pt = b[0].lfp.GetFace().GetNormal();
 			c.TransFormPts(ref pt);
 			Point3DRat point3DRat = sdMath.CrossProduct(e, d);
 			c.TransFormPts(ref point3DRat);
@@ -721,15 +721,15 @@ namespace norvoTia.Objects.Solid
 			List<RayHitRecord> list = new List<RayHitRecord>();
 			if (num > 0m)
 			{
-				point3DRat2 = b[0].Direction;
-				point3DRat3 = b[1].Direction;
+				point3DRat2 = b[0].Closest;
+				point3DRat3 = b[1].Closest;
 				list.Add(b[0]);
 				list.Add(b[1]);
 			}
 			else
 			{
-				point3DRat2 = b[1].Direction;
-				point3DRat3 = b[0].Direction;
+				point3DRat2 = b[1].Closest;
+				point3DRat3 = b[0].Closest;
 				list.Add(b[1]);
 				list.Add(b[0]);
 			}
@@ -739,8 +739,8 @@ namespace norvoTia.Objects.Solid
 			if (point3DRat2.EqualVec(point3DRat))
 			{
 				List<sd3dFace> list2 = new List<sd3dFace>();
-				list2.Add(b[0].FacePointer.face);
-				list2.Add(b[1].FacePointer.face);
+				list2.Add(b[0].lfp.face);
+				list2.Add(b[1].lfp.face);
 				if (IsEnclosedByFaces(a, list2))
 				{
 					return false;
@@ -753,8 +753,8 @@ namespace norvoTia.Objects.Solid
 			else if (point3DRat3.EqualVec(point3DRat))
 			{
 				List<sd3dFace> list3 = new List<sd3dFace>();
-				list3.Add(b[0].FacePointer.face);
-				list3.Add(b[1].FacePointer.face);
+				list3.Add(b[0].lfp.face);
+				list3.Add(b[1].lfp.face);
 				if (IsEnclosedByFaces(a, list3))
 				{
 					return false;
@@ -788,7 +788,7 @@ namespace norvoTia.Objects.Solid
 			// matters.
 			Point3DRat point3DRat = Vertices[0].rationalPoint.midPoint(Vertices[1].rationalPoint) + pt;
 			bool result = false;
-			Rational distance = a.FacePointer.face.Plane2.PointDistanceFromNonnormalizePlane(point3DRat);
+			Rational distance = a.lfp.face.Plane2.PointDistanceFromNonnormalizePlane(point3DRat);
 			if (distance < (Rational)0)
 			{
 				result = true;

@@ -29,14 +29,14 @@ namespace norvoTia.Objects.Solid
                 {
                     enclosePoints[i] = CandidateVertices[i].rationalPoint;
                 }
-                SetEnclosePoints(enclosePoints);
+                SetPlane(enclosePoints);
             }
             else
             {
                 sdGeometry.Point3DRat[] enclosePoints = new sdGeometry.Point3DRat[3];
                 enclosePoints = Plane2.GetEnclosePoints();
                 R2WMatrix.TransFormPts(enclosePoints);
-                SetEnclosePoints(enclosePoints);
+                SetPlane(enclosePoints);
             }
         }
 
@@ -441,13 +441,13 @@ namespace norvoTia.Objects.Solid
             // neighbours, then this face, then the solid's triangles and bounds.
             for (int i = 0; i < otherFaceLst.Count; ++i)
             {
-                otherFaceLst[i].UpdatePlane();
-                otherFaceLst[i].UpdateDisplayFace();
-                otherFaceLst[i].UpdateEdges();
+                otherFaceLst[i].CalculatePlane();
+                otherFaceLst[i].BuildDisplayFace();
+                otherFaceLst[i].AttachEdgesToFace();
             }
-            UpdatePlane();
-            UpdateDisplayFace();
-            UpdateEdges();
+            CalculatePlane();
+            BuildDisplayFace();
+            AttachEdgesToFace();
             OwnerSolid.RebuildTriangles();
             OwnerSolid.UpdateBounds();
             createFace = false;
@@ -462,7 +462,7 @@ namespace norvoTia.Objects.Solid
             if (VertexList.Count == 0) return;
 
             BoundsMax = VertexList[0].ToPoint3D();
-            Chiw4glomxr = VertexList[0].ToPoint3D();
+            BoundsMin = VertexList[0].ToPoint3D();
             for (int i = 1; i < VertexList.Count; ++i)
             {
                 sdGeometry.Point3D pt = VertexList[i].ToPoint3D();
@@ -470,27 +470,27 @@ namespace norvoTia.Objects.Solid
                 {
                     BoundsMax.x = pt.x;
                 }
-                else if (Chiw4glomxr.x > pt.x)
+                else if (BoundsMin.x > pt.x)
                 {
-                    Chiw4glomxr.x = pt.x;
+                    BoundsMin.x = pt.x;
                 }
 
                 if (BoundsMax.y < pt.y)
                 {
                     BoundsMax.y = pt.y;
                 }
-                else if (Chiw4glomxr.y > pt.y)
+                else if (BoundsMin.y > pt.y)
                 {
-                    Chiw4glomxr.y = pt.y;
+                    BoundsMin.y = pt.y;
                 }
 
                 if (BoundsMax.z < pt.z)
                 {
                     BoundsMax.z = pt.z;
                 }
-                else if (Chiw4glomxr.z > pt.z)
+                else if (BoundsMin.z > pt.z)
                 {
-                    Chiw4glomxr.z = pt.z;
+                    BoundsMin.z = pt.z;
                 }
             }
         }

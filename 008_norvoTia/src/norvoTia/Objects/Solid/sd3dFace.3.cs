@@ -461,7 +461,7 @@ namespace norvoTia.Objects.Solid
 			for (int e = 0;e<Triangles.Count; e++)
 			{
 				Point2DList texture = new Point2DList();
-				Triangles[e].CalTextureCoorEx(BoundsMax, Chiw4glomxr, textureScale, OwnerSolid, texture);
+				Triangles[e].CalTextureCoorEx(BoundsMax, BoundsMin, textureScale, OwnerSolid, texture);
 				for (int g = 0;g<texture.Count; g++)
 				{
 					coords.Add((float)texture[g].X);
@@ -490,7 +490,7 @@ namespace norvoTia.Objects.Solid
 				if (textureScale > 0.0)
 				{
 					Point2DList texture = new Point2DList();
-					triangle.CalTextureCoorEx(BoundsMax, Chiw4glomxr, textureScale, OwnerSolid, texture);
+					triangle.CalTextureCoorEx(BoundsMax, BoundsMin, textureScale, OwnerSolid, texture);
 					face.textureCoords = new Point2DList();
 					face.textureCoords.AddRange(texture);
 					face.textureCoords.Add(texture[0]);
@@ -643,7 +643,7 @@ namespace norvoTia.Objects.Solid
 			points[0] = VertexList[0].rationalPoint;
 			points[1] = VertexList[1].rationalPoint;
 			points[2] = VertexList[2].rationalPoint;
-			SetNormalFromPoints(points);
+			SetPlane(points);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -654,7 +654,7 @@ namespace norvoTia.Objects.Solid
 			points[0] = VertexList[indices[0]].rationalPoint;
 			points[1] = VertexList[indices[1]].rationalPoint;
 			points[2] = VertexList[indices[2]].rationalPoint;
-			SetNormalFromPoints(points);
+			SetPlane(points);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

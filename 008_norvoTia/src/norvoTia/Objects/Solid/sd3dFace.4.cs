@@ -77,13 +77,13 @@ namespace norvoTia.Objects.Solid
 						// than the best so far, the test against its predecessor holds, and it is
 						// not lower than its successor. The first vertex's predecessor wraps to
 						// the last point.
-						if (point3DRatList[m].y > topY && Heqwvm7qsfY(point3DRatList[point3DRatList.Count - 1].y, point3DRatList[m].y) && point3DRatList[m].y >= point3DRatList[(m + 1) % point3DRatList.Count].y)
+						if (point3DRatList[m].y > topY && IsLessOrEqual(point3DRatList[point3DRatList.Count - 1].y, point3DRatList[m].y) && point3DRatList[m].y >= point3DRatList[(m + 1) % point3DRatList.Count].y)
 						{
 							topIndex = m;
 							topY = point3DRatList[m].y;
 						}
 					}
-					else if (point3DRatList[m].y > topY && Heqwvm7qsfY(point3DRatList[m - 1].y, point3DRatList[m].y) && point3DRatList[m].y >= point3DRatList[(m + 1) % point3DRatList.Count].y)
+					else if (point3DRatList[m].y > topY && IsLessOrEqual(point3DRatList[m - 1].y, point3DRatList[m].y) && point3DRatList[m].y >= point3DRatList[(m + 1) % point3DRatList.Count].y)
 					{
 						topIndex = m;
 						topY = point3DRatList[m].y;
@@ -248,7 +248,7 @@ namespace norvoTia.Objects.Solid
 					point3DList.Add(this.DisplayFaceList[i].VertexList[j].rationalPoint.To3D);
 				}
 				// The normal is reversed before it is passed to the renderer.
-				renderer.DrawPolygonEx(point3DList, this.LUYws75tBn5().InverseVec().To3D, new float[]
+				renderer.DrawPolygonEx(point3DList, this.GetNormal().InverseVec().To3D, new float[]
 				{
 					1f,
 					1f,
@@ -353,7 +353,7 @@ namespace norvoTia.Objects.Solid
 				for (int j = 0; j < sd3dEdgePointer.GetEdge().FacePointers.Count; j++)
 				{
 					sd3dFace sd3dFace = sd3dEdgePointer.GetEdge().FacePointers[j].GetFace();
-					if (!(sd3dFace.jK7wsdWFIET == null) && (object)sd3dFace.jK7wsdWFIET != (object)solid && sd3dFace.jK7wsdWFIET.Kind != sd3dSolid.EnumStatus.Deleted)
+					if (!(sd3dFace.SourceSolid == null) && (object)sd3dFace.SourceSolid != (object)solid && sd3dFace.SourceSolid.Kind != sd3dSolid.EnumStatus.Deleted)
 					{
 						list.Add(sd3dEdgePointer.GetEdge().FacePointers[j]);
 					}
@@ -380,7 +380,7 @@ namespace norvoTia.Objects.Solid
 			for (int i = 0; i < edge.FacePointerSnapshot.Count; i++)
 			{
 				sd3dFace sd3dFace = edge.FacePointerSnapshot[i].GetFace();
-				if (!(sd3dFace.jK7wsdWFIET == null) && (object)sd3dFace.jK7wsdWFIET != (object)solid && sd3dFace.jK7wsdWFIET.Kind != sd3dSolid.EnumStatus.Deleted)
+				if (!(sd3dFace.SourceSolid == null) && (object)sd3dFace.SourceSolid != (object)solid && sd3dFace.SourceSolid.Kind != sd3dSolid.EnumStatus.Deleted)
 				{
 					list.Add(edge.FacePointerSnapshot[i]);
 				}
@@ -429,7 +429,7 @@ namespace norvoTia.Objects.Solid
 			bool decided;
 			// The edge-sharing test takes priority. The later tests run only when it leaves the
 			// question undecided.
-			bool result = this.CheckEdgeCrossing(this.jK7wsdWFIET, out decided);
+			bool result = this.CheckEdgeCrossing(this.SourceSolid, out decided);
 			if (decided)
 			{
 				return result;
@@ -451,7 +451,7 @@ namespace norvoTia.Objects.Solid
 				if (sd3dEdge != null)
 				{
 					List<sd3dFacePointer> list = new List<sd3dFacePointer>();
-					list = this.GetValidFaceUses(sd3dEdge, this.jK7wsdWFIET);
+					list = this.GetValidFaceUses(sd3dEdge, this.SourceSolid);
 					if (list.Count >= 2 && list.Count % 2 == 0)
 					{
 						decided = true;
@@ -464,11 +464,11 @@ namespace norvoTia.Objects.Solid
 			{
 				// When the owning solid needs repair, the test switches to whether the other solid
 				// contains this face's centroid, taken in the other face's frame.
-				if (this.jK7wsdWFIET.needsRepair)
+				if (this.SourceSolid.needsRepair)
 				{
 					Point3DRat[] transformed = this.GetTransformedVertices(otherFace.ForwardMatrix, otherFace.InverseMatrix);
 					Point3DRat center = this.AveragePoint(transformed);
-					if (sd3dEdgePointer.hf.jK7wsdWFIET.IsContain(center))
+					if (sd3dEdgePointer.hf.SourceSolid.IsContain(center))
 					{
 						return true;
 					}
@@ -478,11 +478,11 @@ namespace norvoTia.Objects.Solid
 				{
 					Point3DRat start = sd3dEdgePointer.FirstVertex().rationalPoint;
 					Point3DRat end = sd3dEdgePointer.SecondVertex().rationalPoint;
-					Point3DRat otherNormal = sd3dEdgePointer.hf.LUYws75tBn5();
+					Point3DRat otherNormal = sd3dEdgePointer.hf.GetNormal();
 					Point3DRat side = sdMath.Vector(end, start);
 					// The edge direction crossed with this face's normal gives an in-plane vector.
 					// Its dot product with the other face's normal is then compared against zero.
-					side = sdMath.CrossProduct(side, this.LUYws75tBn5());
+					side = sdMath.CrossProduct(side, this.GetNormal());
 					Rational dot = sdMath.Dot(otherNormal, side);
 					// For these intersect states the sign test is reversed: a positive dot means
 					// outer, otherwise a negative dot does. A zero dot is never outer.
@@ -534,7 +534,7 @@ namespace norvoTia.Objects.Solid
 				{
 					if (this.EdgePointers2[i].intersect == 2)
 					{
-						if ((object)this.jK7wsdWFIET == (object)solidA)
+						if ((object)this.SourceSolid == (object)solidA)
 						{
 							sd3dSolid = solidB;
 						}
@@ -545,7 +545,7 @@ namespace norvoTia.Objects.Solid
 					}
 					else
 					{
-						sd3dSolid = this.jK7wsdWFIET;
+						sd3dSolid = this.SourceSolid;
 					}
 					sd3dEdge sd3dEdge = this.EdgePointers2[i].GetEdge();
 					sd3dVertex sd3dVertex = null;
@@ -800,7 +800,7 @@ namespace norvoTia.Objects.Solid
 				else
 				{
 					bool decided;
-					bool crossing = this.CheckEdgeCrossing(this.jK7wsdWFIET, out decided);
+					bool crossing = this.CheckEdgeCrossing(this.SourceSolid, out decided);
 					if (decided)
 					{
 						this.IsFlagged = crossing;
@@ -809,7 +809,7 @@ namespace norvoTia.Objects.Solid
 					{
 						// MarkForRemoval removes the face from OwnerSolid, so OwnerSolid must be
 						// reassigned only after that call.
-						this.jK7wsdWFIET = this.OwnerSolid;
+						this.SourceSolid = this.OwnerSolid;
 						this.MarkForRemoval(targetSolid);
 						this.OwnerSolid = targetSolid;
 					}

@@ -38,7 +38,7 @@ namespace norvoTia.Objects.Solid
                         face.Intersections = new Support.FaceRegion();
                         face.IsProcessed = true;
                         face.FaceId = FaceId;
-                        face.jK7wsdWFIET = OwnerSolid;
+                        face.SourceSolid = OwnerSolid;
                         HasOpenLoop = false;
                         sd3dEdgePointer edgePointer = EdgePointers2[index];
                         while (true)
@@ -83,7 +83,7 @@ namespace norvoTia.Objects.Solid
                         // piece lies on it.
                         if (HoleList.Count > 0)
                         {
-                            face.iuJwx2CSaJA(this);
+                            face.AlignPlaneWith(this);
                         }
                         else
                         {
@@ -94,7 +94,7 @@ namespace norvoTia.Objects.Solid
                         face.IsBuilt = true;
                         // Pieces whose normal agrees with the parent's normal are candidates to
                         // keep. Opposite ones are inner loops and are set aside for merging.
-                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(LUYws75tBn5(), face.LUYws75tBn5());
+                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetNormal(), face.GetNormal());
                         if (sameDirection)
                         {
                             // Both branches add to the same list. The flag chosen above by
@@ -132,7 +132,7 @@ namespace norvoTia.Objects.Solid
                         face.FaceId = FaceId;
                         face.Intersections = new Support.FaceRegion();
 
-                        face.jK7wsdWFIET = OwnerSolid;
+                        face.SourceSolid = OwnerSolid;
                         face.IsProcessed = true;
                         sd3dEdgePointer edgePointer = EdgePointers[index];
                         while (true)
@@ -147,7 +147,7 @@ namespace norvoTia.Objects.Solid
                             {
                                 break;
                             }
-                            sd3dEdgePointer nextEdge = biFwvSlNuHG(edgePointer, EdgePointers);
+                            sd3dEdgePointer nextEdge = FindNextEdgePointer(edgePointer, EdgePointers);
                             edgePointer = nextEdge;
                         }
 
@@ -156,7 +156,7 @@ namespace norvoTia.Objects.Solid
                         // as degenerate and sent to the merge list without a normal test.
                         if (face.VertexList.Count >= 3)
                         {
-                            face.iuJwx2CSaJA(this);
+                            face.AlignPlaneWith(this);
                         }
                         else
                         {
@@ -171,7 +171,7 @@ namespace norvoTia.Objects.Solid
                         }
                         else
                         {
-                            bool sameDirection = sdGeometry.sdMath.DotProductDirection(LUYws75tBn5(), face.LUYws75tBn5());
+                            bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetNormal(), face.GetNormal());
                             if (sameDirection)
                             {
                                 // With inner faces present, the flag from an earlier step is kept
@@ -220,7 +220,7 @@ namespace norvoTia.Objects.Solid
                         face.EdgePointers2[edgeIndex].set_color_status(this);
                         face.EdgePointers2[edgeIndex].FirstVertex().RemoveFace(this);
                     }
-                    face.WZWwsu1T8De();
+                    face.AttachToEdgesAndVertices();
                 }
                 for (int faceIndex = 0; faceIndex < InvertedFaces.Count; faceIndex++)
                 {
@@ -240,7 +240,7 @@ namespace norvoTia.Objects.Solid
                 // already final.
                 if (InvertedFaces.Count > 0)
                 {
-                    bnVwxqSWKoA();
+                    BuildCoordinateSystem();
                     // Inverted and outer pieces are resolved together, so overlapping pieces are
                     // combined into the final outer set.
                     InvertedFaces.AddRange(OuterFaces);
@@ -341,7 +341,7 @@ namespace norvoTia.Objects.Solid
                 // the target solid or repaired in place.
                 if (EdgePointers.Count == 0)
                 {
-                    bool result = oUawg1KZtit();
+                    bool result = RepairFace();
                     if (!result && IntersectionCount == -1)
                     {
                         IsFlagged = true;
@@ -368,14 +368,14 @@ namespace norvoTia.Objects.Solid
                         bool decided;
                         // The side from the edge crossing test is used only when it could decide.
                         // Otherwise the earlier flag stands.
-                        bool crossing = CheckEdgeCrossing(jK7wsdWFIET, out decided);
+                        bool crossing = CheckEdgeCrossing(SourceSolid, out decided);
                         if (decided)
                         {
                             IsFlagged = crossing;
                         }
                         if (IsFlagged)
                         {
-                            jK7wsdWFIET = OwnerSolid;
+                            SourceSolid = OwnerSolid;
                             MarkForRemoval(targetSolid);
                             // The previous owner is kept in jK7wsdWFIET before ownership passes to
                             // the target solid.
@@ -408,7 +408,7 @@ namespace norvoTia.Objects.Solid
                         face.Intersections = new Support.FaceRegion();
                         face.IsProcessed = true;
                         face.FaceId = FaceId;
-                        face.jK7wsdWFIET = OwnerSolid;
+                        face.SourceSolid = OwnerSolid;
                         HasOpenLoop = false;
                         sd3dEdgePointer edgePointer = EdgePointers2[index];
                         while (true)
@@ -447,7 +447,7 @@ namespace norvoTia.Objects.Solid
 
                         if (HoleList.Count > 0)
                         {
-                            face.iuJwx2CSaJA(this);
+                            face.AlignPlaneWith(this);
                         }
                         else
                         {
@@ -456,20 +456,20 @@ namespace norvoTia.Objects.Solid
                         face.IsFlagged = face.IsOnOuterSide(this);
                         face.ResetEdgeUseFlags();
                         face.IsBuilt = true;
-                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(LUYws75tBn5(), face.LUYws75tBn5());
+                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetNormal(), face.GetNormal());
                         if (sameDirection)
                         {
                             if (face.IsFlagged)
                             {
                                 face.IsFlagged = true;
-                                face.WZWwsu1T8De();
+                                face.AttachToEdgesAndVertices();
                                 outerFaces.Add(face);
                             }
                             else
                             {
                                 outerFaces.Add(face);
                                 face.IsFlagged = false;
-                                face.WZWwsu1T8De();
+                                face.AttachToEdgesAndVertices();
                             }
                         }
                         else
@@ -490,7 +490,7 @@ namespace norvoTia.Objects.Solid
                         face.IsFlipped = true;
                         face.FaceId = FaceId;
                         face.Intersections = new Support.FaceRegion();
-                        face.jK7wsdWFIET = OwnerSolid;
+                        face.SourceSolid = OwnerSolid;
                         face.IsProcessed = true;
                         sd3dEdgePointer edgePointer = EdgePointers[index];
                         while (true)
@@ -507,14 +507,14 @@ namespace norvoTia.Objects.Solid
                             {
                                 break;
                             }
-                            sd3dEdgePointer nextEdge = biFwvSlNuHG(edgePointer, EdgePointers);
+                            sd3dEdgePointer nextEdge = FindNextEdgePointer(edgePointer, EdgePointers);
                             edgePointer = nextEdge;
                         }
 
                         bool degenerate = false;
                         if (face.VertexList.Count >= 3)
                         {
-                            face.iuJwx2CSaJA(this);
+                            face.AlignPlaneWith(this);
                         }
                         else
                         {
@@ -529,21 +529,21 @@ namespace norvoTia.Objects.Solid
                         }
                         else
                         {
-                            bool sameDirection = sdGeometry.sdMath.DotProductDirection(LUYws75tBn5(), face.LUYws75tBn5());
+                            bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetNormal(), face.GetNormal());
                             if (sameDirection)
                             {
                                 face.IsFlagged = face.IsOnOuterSide(this);
                                 if (face.IsFlagged)
                                 {
                                     face.IsFlagged = true;
-                                    face.WZWwsu1T8De();
+                                    face.AttachToEdgesAndVertices();
                                     outerFaces.Add(face);
                                 }
                                 else
                                 {
                                     face.IsFlagged = false;
                                     outerFaces.Add(face);
-                                    face.WZWwsu1T8De();
+                                    face.AttachToEdgesAndVertices();
                                 }
                             }
                             else
@@ -558,7 +558,7 @@ namespace norvoTia.Objects.Solid
                 // assign.
                 if (invertedFaces.Count > 0)
                 {
-                    bnVwxqSWKoA();
+                    BuildCoordinateSystem();
                     invertedFaces.AddRange(outerFaces);
                     var faceSet = new Algorithms.FaceSet(invertedFaces);
                     outerFaces.Clear();
@@ -646,7 +646,7 @@ namespace norvoTia.Objects.Solid
                         face.Intersections = new Support.FaceRegion();
                         face.IsProcessed = true;
                         face.FaceId = FaceId;
-                        face.jK7wsdWFIET = OwnerSolid;
+                        face.SourceSolid = OwnerSolid;
                         HasOpenLoop = false;
                         sd3dEdgePointer edgePointer = EdgePointers2[index];
                         while (true)
@@ -696,24 +696,24 @@ namespace norvoTia.Objects.Solid
                             edgePointer = nextEdge;
                         }
 
-                        face.iuJwx2CSaJA(this);
+                        face.AlignPlaneWith(this);
                         face.IsFlagged = face.IsOnOuterSide(this);
                         face.ResetEdgeUseFlags();
                         face.IsBuilt = true;
-                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(LUYws75tBn5(), face.LUYws75tBn5());
+                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetNormal(), face.GetNormal());
                         if (sameDirection)
                         {
                             if (face.IsFlagged)
                             {
                                 face.IsFlagged = true;
-                                face.WZWwsu1T8De();
+                                face.AttachToEdgesAndVertices();
                                 outerFaces.Add(face);
                             }
                             else
                             {
                                 outerFaces.Add(face);
                                 face.IsFlagged = false;
-                                face.WZWwsu1T8De();
+                                face.AttachToEdgesAndVertices();
                             }
                         }
                         else
@@ -733,7 +733,7 @@ namespace norvoTia.Objects.Solid
                         face.IsFlipped = true;
                         face.FaceId = FaceId;
                         face.Intersections = new Support.FaceRegion();
-                        face.jK7wsdWFIET = OwnerSolid;
+                        face.SourceSolid = OwnerSolid;
                         face.IsProcessed = true;
                         sd3dEdgePointer edgePointer = EdgePointers[index];
                         while (true)
@@ -748,28 +748,28 @@ namespace norvoTia.Objects.Solid
                             {
                                 break;
                             }
-                            sd3dEdgePointer nextEdge = biFwvSlNuHG(edgePointer, EdgePointers);
+                            sd3dEdgePointer nextEdge = FindNextEdgePointer(edgePointer, EdgePointers);
                             edgePointer = nextEdge;
                         }
 
-                        face.iuJwx2CSaJA(this);
+                        face.AlignPlaneWith(this);
                         face.IsBuilt = true;
                         face.ResetEdgeUseFlags();
-                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(LUYws75tBn5(), face.LUYws75tBn5());
+                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetNormal(), face.GetNormal());
                         if (sameDirection)
                         {
                             face.IsFlagged = face.IsOnOuterSide(this);
                             if (face.IsFlagged)
                             {
                                 face.IsFlagged = true;
-                                face.WZWwsu1T8De();
+                                face.AttachToEdgesAndVertices();
                                 outerFaces.Add(face);
                             }
                             else
                             {
                                 face.IsFlagged = false;
                                 outerFaces.Add(face);
-                                face.WZWwsu1T8De();
+                                face.AttachToEdgesAndVertices();
                             }
                         }
                         else
@@ -787,7 +787,7 @@ namespace norvoTia.Objects.Solid
                         // Pieces with a zero normal are dropped before resolving. Unlike the other
                         // merge steps, there is no try here, so a throw from ResolveFaces reaches
                         // the caller.
-                        if (invertedFaces[index].LUYws75tBn5().IsOrigin())
+                        if (invertedFaces[index].GetNormal().IsOrigin())
                         {
                             invertedFaces.RemoveAt(index);
                         }
@@ -906,19 +906,19 @@ namespace norvoTia.Objects.Solid
                         }
                         // This refreshes the matrices before reading InverseMatrix. The angles are
                         // measured after mapping through it, so they depend on the state set here.
-                        bnVwxqSWKoA();
+                        BuildCoordinateSystem();
                         sdMatrixRat matrix = InverseMatrix;
                         sd3dEdgePointer best = candidates[0];
                         Point3DRat start = current.GetFirstVertex();
                         Point3DRat end = current.GetSecondVertex();
-                        double referenceAngle = OkTwvu4ebP6(start, end, matrix);
+                        double referenceAngle = GetAngleRat(start, end, matrix);
                         start = candidates[0].GetFirstVertex();
                         end = candidates[0].GetSecondVertex();
                         // The reverse angle of each candidate, from end to start, is measured
                         // against the incoming edge's forward angle. The difference is then the
                         // turn at the shared vertex. Example: an incoming angle of 90 and a
                         // candidate reading 30 becomes 390, a turn of 300.
-                        double angle = OkTwvu4ebP6(end, start, matrix);
+                        double angle = GetAngleRat(end, start, matrix);
                         // Wrapping by 360 keeps every turn in the range 0 to less than 360. The
                         // smallest turn then picks the tightest neighbour consistently, so loops
                         // do not cross each other at a vertex with several exits.
@@ -931,7 +931,7 @@ namespace norvoTia.Objects.Solid
                         {
                             start = candidates[index].GetFirstVertex();
                             end = candidates[index].GetSecondVertex();
-                            angle = OkTwvu4ebP6(end, start, matrix);
+                            angle = GetAngleRat(end, start, matrix);
                             if (angle < referenceAngle)
                             {
                                 angle += 360d;

@@ -13,7 +13,7 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private sd3dEdgePointer PickNextEdge(List<sd3dEdgePointer> candidates, sd3dEdgePointer current)
 		{
-			gbbwxFtGMGq();
+			BuildDxfMatrices();
 			sdMatrix matrix = this.DxfInverseMatrix;
 			double angleDiff;
 			int index;
@@ -35,14 +35,14 @@ namespace norvoTia.Objects.Solid
 					// does the same.
 					if (start.Distance(end) >= lengthTol)
 					{
-						double baseAngle = wrUwvWnC3Eq(start, end, matrix);
+						double baseAngle = GetAngle(start, end, matrix);
 						Point3DRat firstStartRat = candidates[0].GetFirstVertex();
 						start = firstStartRat.To3D;
 						Point3DRat firstEndRat = candidates[0].GetSecondVertex();
 						end = firstEndRat.To3D;
 						if (start.Distance(end) >= lengthTol)
 						{
-							double angle = wrUwvWnC3Eq(end, start, matrix);
+							double angle = GetAngle(end, start, matrix);
 							if (Math.Abs(angle - baseAngle) >= angleTol)
 							{
 								if (angle < baseAngle)
@@ -63,7 +63,7 @@ namespace norvoTia.Objects.Solid
 										// rather than guess.
 										return null;
 									}
-									angle = wrUwvWnC3Eq(end, start, matrix);
+									angle = GetAngle(end, start, matrix);
 									if (Math.Abs(angle - baseAngle) < angleTol)
 									{
 										return null;
@@ -125,10 +125,10 @@ namespace norvoTia.Objects.Solid
 			// candidate below the base gets 360 added, so the smallest difference is the first
 			// turn in one rotational direction. Example: base 350, candidate 10 becomes 370,
 			// difference 20.
-			double baseAngle = xG4wv1ZAKSy(startPoint, endPoint, normal);
+			double baseAngle = GetAngleOnPlane(startPoint, endPoint, normal);
 			startPoint = candidates[0].GetFirstVertex();
 			endPoint = candidates[0].GetSecondVertex();
-			double angle = xG4wv1ZAKSy(endPoint, startPoint, normal);
+			double angle = GetAngleOnPlane(endPoint, startPoint, normal);
 			if (angle < baseAngle)
 			{
 				angle += 360.0;
@@ -139,7 +139,7 @@ namespace norvoTia.Objects.Solid
 			{
 				startPoint = candidates[i].GetFirstVertex();
 				endPoint = candidates[i].GetSecondVertex();
-				angle = xG4wv1ZAKSy(endPoint, startPoint, normal);
+				angle = GetAngleOnPlane(endPoint, startPoint, normal);
 				if (angle < baseAngle)
 				{
 					angle += 360.0;
@@ -159,14 +159,14 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static sd3dEdgePointer SelectNextEdgeByNormal(sd3dEdgePointer current, List<sd3dEdgePointer> edges)
 		{
-			current.lf.LUYws75tBn5();
+			current.lf.GetNormal();
 			List<sd3dEdgePointer> candidates = new List<sd3dEdgePointer>();
 			for (int i = 0; i < edges.Count; i++)
 			{
 				// Only edges whose faces give a vector equal to the current face's are candidates;
 				// the angles are then measured in that face's own frame through its inverse
 				// matrix.
-				if (!edges[i].IsVisited && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()) && edges[i].lf.LUYws75tBn5().EqualVec(current.lf.LUYws75tBn5()))
+				if (!edges[i].IsVisited && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()) && edges[i].lf.GetNormal().EqualVec(current.lf.GetNormal()))
 				{
 					candidates.Add(edges[i]);
 				}
@@ -180,14 +180,14 @@ namespace norvoTia.Objects.Solid
 				candidates[0].IsVisited = true;
 				return candidates[0];
 			}
-			current.lf.bnVwxqSWKoA();
+			current.lf.BuildCoordinateSystem();
 			sd3dEdgePointer best = null;
 			Point3DRat startPoint = current.GetFirstVertex();
 			Point3DRat endPoint = current.GetSecondVertex();
-			double baseAngle = OkTwvu4ebP6(startPoint, endPoint, current.lf.InverseMatrix);
+			double baseAngle = GetAngleRat(startPoint, endPoint, current.lf.InverseMatrix);
 			startPoint = candidates[0].GetFirstVertex();
 			endPoint = candidates[0].GetSecondVertex();
-			double angle = OkTwvu4ebP6(endPoint, startPoint, current.lf.InverseMatrix);
+			double angle = GetAngleRat(endPoint, startPoint, current.lf.InverseMatrix);
 			if (angle < baseAngle)
 			{
 				angle += 360.0;
@@ -198,7 +198,7 @@ namespace norvoTia.Objects.Solid
 			{
 				startPoint = candidates[i].GetFirstVertex();
 				endPoint = candidates[i].GetSecondVertex();
-				angle = OkTwvu4ebP6(endPoint, startPoint, current.lf.InverseMatrix);
+				angle = GetAngleRat(endPoint, startPoint, current.lf.InverseMatrix);
 				if (angle < baseAngle)
 				{
 					angle += 360.0;
@@ -221,7 +221,7 @@ namespace norvoTia.Objects.Solid
 			{
 				// The first unmarked match wins; unlike the angle pickers, there is no comparison
 				// when several edges qualify.
-				if (!edges[i].IsVisited && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()) && edges[i].lf.LUYws75tBn5().Equal(current.lf.LUYws75tBn5()))
+				if (!edges[i].IsVisited && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()) && edges[i].lf.GetNormal().Equal(current.lf.GetNormal()))
 				{
 					edges[i].IsVisited = true;
 					return edges[i];
@@ -294,7 +294,7 @@ namespace norvoTia.Objects.Solid
 			this.IntersectionCount = 0;
 			this.FaceId = -1;
 			this.IsInside = false;
-			this.jK7wsdWFIET = this.OwnerSolid;
+			this.SourceSolid = this.OwnerSolid;
 			this.InnerFaces = new List<sd3dFace>();
 			this.IsBuilt = false;
 			this.IsProcessed = false;
@@ -470,7 +470,7 @@ namespace norvoTia.Objects.Solid
 						{
 							break;
 						}
-						current = biFwvSlNuHG(current, list);
+						current = FindNextEdgePointer(current, list);
 					}
 					List<sd3dVertex> loopVertices = new List<sd3dVertex>();
 					for (int j = 0; j < loop.Count; j++)
@@ -488,8 +488,8 @@ namespace norvoTia.Objects.Solid
 					// outer from hole.
 					if (loop.Count != list.Count)
 					{
-						Point3DRat interiorPoint = FindInteriorPoint(loopVertices, this.LUYws75tBn5());
-						isOuter = sdMath.DotProductDirection(this.LUYws75tBn5(), interiorPoint);
+						Point3DRat interiorPoint = FindInteriorPoint(loopVertices, this.GetNormal());
+						isOuter = sdMath.DotProductDirection(this.GetNormal(), interiorPoint);
 					}
 					if (isOuter)
 					{
@@ -541,7 +541,7 @@ namespace norvoTia.Objects.Solid
 		public bool RepairFace()
 		{
 			bool result = this.RebuildLoops();
-			uAYwxHLjffZ();
+			BuildDisplayFace();
 			return result;
 		}
 
@@ -654,7 +654,7 @@ namespace norvoTia.Objects.Solid
 			List<EdgeRings.EdgeRing> rings = new List<EdgeRings.EdgeRing>();
 			EdgeRings.EdgeRing ring = new EdgeRings.EdgeRing();
 			rings.Add(ring);
-			ring.Pk5wfuprQQ8.Add(this.EdgePointers2[0]);
+			ring.WireEdges.Add(this.EdgePointers2[0]);
 			// The loop runs to Count inclusive and uses num % Count so the pair of last edge and
 			// first edge is also checked, closing the ring.
 			for (int num = 1; num <= this.EdgePointers2.Count; num++)
@@ -672,13 +672,13 @@ namespace norvoTia.Objects.Solid
 						{
 							// At the wraparound the first ring is removed and its edge appended
 							// here, so the last and first rings join into one.
-							if (rings[j].Pk5wfuprQQ8.Contains(this.EdgePointers2[num % this.EdgePointers2.Count]))
+							if (rings[j].WireEdges.Contains(this.EdgePointers2[num % this.EdgePointers2.Count]))
 							{
 								rings.RemoveAt(j);
 								break;
 							}
 						}
-						ring.Pk5wfuprQQ8.Add(this.EdgePointers2[num % this.EdgePointers2.Count]);
+						ring.WireEdges.Add(this.EdgePointers2[num % this.EdgePointers2.Count]);
 						continue;
 					}
 				}
@@ -686,7 +686,7 @@ namespace norvoTia.Objects.Solid
 				{
 					ring = new EdgeRings.EdgeRing();
 					rings.Add(ring);
-					ring.Pk5wfuprQQ8.Add(this.EdgePointers2[num]);
+					ring.WireEdges.Add(this.EdgePointers2[num]);
 				}
 			}
 			List<sd3dFace> joinedFaces = new List<sd3dFace>();
@@ -725,7 +725,7 @@ namespace norvoTia.Objects.Solid
 					secondPointer.SecondVertex().RemoveEdge(secondPointer.GetEdge());
 					if (this.OwnerSolid != null)
 					{
-						this.OwnerSolid.MF4wGAUxlQO(firstPointer.SecondVertex());
+						this.OwnerSolid.RemoveVertex(firstPointer.SecondVertex());
 					}
 					firstPointer.updateGeometryPreserveColor();
 					secondPointer.updateGeometryPreserveColor();
@@ -753,7 +753,7 @@ namespace norvoTia.Objects.Solid
 				firstPointer.SecondVertex().RemoveEdge(firstPointer.GetEdge());
 				if (this.OwnerSolid != null)
 				{
-					this.OwnerSolid.MF4wGAUxlQO(lastPointer.SecondVertex());
+					this.OwnerSolid.RemoveVertex(lastPointer.SecondVertex());
 				}
 				lastPointer.updateGeometryPreserveColor();
 				firstPointer.updateGeometryPreserveColor();
@@ -787,7 +787,7 @@ namespace norvoTia.Objects.Solid
 			}
 			Point3D point3D = this.VertexList[0].Point;
 			this.BoundsMax = point3D;
-			this.Chiw4glomxr = point3D;
+			this.BoundsMin = point3D;
 			for (int i = 1; i < count; i++)
 			{
 				point3D = this.VertexList[i].Point;
@@ -797,25 +797,25 @@ namespace norvoTia.Objects.Solid
 				{
 					this.BoundsMax.x = point3D.x;
 				}
-				else if (this.Chiw4glomxr.x > point3D.x)
+				else if (this.BoundsMin.x > point3D.x)
 				{
-					this.Chiw4glomxr.x = point3D.x;
+					this.BoundsMin.x = point3D.x;
 				}
 				if (this.BoundsMax.y < point3D.y)
 				{
 					this.BoundsMax.y = point3D.y;
 				}
-				else if (this.Chiw4glomxr.y > point3D.y)
+				else if (this.BoundsMin.y > point3D.y)
 				{
-					this.Chiw4glomxr.y = point3D.y;
+					this.BoundsMin.y = point3D.y;
 				}
 				if (this.BoundsMax.z < point3D.z)
 				{
 					this.BoundsMax.z = point3D.z;
 				}
-				else if (this.Chiw4glomxr.z > point3D.z)
+				else if (this.BoundsMin.z > point3D.z)
 				{
-					this.Chiw4glomxr.z = point3D.z;
+					this.BoundsMin.z = point3D.z;
 				}
 			}
 		}
@@ -825,11 +825,11 @@ namespace norvoTia.Objects.Solid
 		{
 			// Only x and y are tested, widened by the shared intersection tolerance, so z does not
 			// affect the result.
-			if (point.x < this.Chiw4glomxr.x - sdInterectPairRat.Tolerance || point.x > this.BoundsMax.x + sdInterectPairRat.Tolerance)
+			if (point.x < this.BoundsMin.x - sdInterectPairRat.Tolerance || point.x > this.BoundsMax.x + sdInterectPairRat.Tolerance)
 			{
 				return false;
 			}
-			if (point.y < this.Chiw4glomxr.y - sdInterectPairRat.Tolerance || point.y > this.BoundsMax.y + sdInterectPairRat.Tolerance)
+			if (point.y < this.BoundsMin.y - sdInterectPairRat.Tolerance || point.y > this.BoundsMax.y + sdInterectPairRat.Tolerance)
 			{
 				return false;
 			}
@@ -841,20 +841,20 @@ namespace norvoTia.Objects.Solid
 		{
 			// The boxes are tested on all three axes with the tolerance; only when they overlap
 			// are both faces prepared for intersection.
-			if (max.x < this.Chiw4glomxr.x - sdInterectPairRat.Tolerance || min.x > this.BoundsMax.x + sdInterectPairRat.Tolerance)
+			if (max.x < this.BoundsMin.x - sdInterectPairRat.Tolerance || min.x > this.BoundsMax.x + sdInterectPairRat.Tolerance)
 			{
 				return false;
 			}
-			if (max.y < this.Chiw4glomxr.y - sdInterectPairRat.Tolerance || min.y > this.BoundsMax.y + sdInterectPairRat.Tolerance)
+			if (max.y < this.BoundsMin.y - sdInterectPairRat.Tolerance || min.y > this.BoundsMax.y + sdInterectPairRat.Tolerance)
 			{
 				return false;
 			}
-			if (max.z < this.Chiw4glomxr.z - sdInterectPairRat.Tolerance || min.z > this.BoundsMax.z + sdInterectPairRat.Tolerance)
+			if (max.z < this.BoundsMin.z - sdInterectPairRat.Tolerance || min.z > this.BoundsMax.z + sdInterectPairRat.Tolerance)
 			{
 				return false;
 			}
-			this.l21wsKfLFCV();
-			other.l21wsKfLFCV();
+			this.BuildCoordinateSystem();
+			other.BuildCoordinateSystem();
 			return true;
 		}
 	}

@@ -20,17 +20,17 @@ namespace norvoTia.Objects.Solid
         {
             // The x axis is checked first; any axis where the boxes are apart by more than the
             // tolerance rules out overlap without checking the others.
-            if(max.x < Chiw4glomxr.x - sdInterectPairRat.Tolerance ||
+            if(max.x < BoundsMin.x - sdInterectPairRat.Tolerance ||
                 min.x > BoundsMax.x + sdInterectPairRat.Tolerance)
             {
                 return false;
             }
-            else if(max.y < Chiw4glomxr.y - sdInterectPairRat.Tolerance ||
+            else if(max.y < BoundsMin.y - sdInterectPairRat.Tolerance ||
                 min.y > BoundsMax.y + sdInterectPairRat.Tolerance)
             {
                 return false;
             }
-            else if(max.z < Chiw4glomxr.z - sdInterectPairRat.Tolerance ||
+            else if(max.z < BoundsMin.z - sdInterectPairRat.Tolerance ||
                 min.z > BoundsMax.z + sdInterectPairRat.Tolerance)
             {
                 return false;
@@ -214,7 +214,7 @@ namespace norvoTia.Objects.Solid
             for(int i = 0; i < EdgePointers2.Count; i++)
             {
                 EdgePointers2[i].GetEdge().AddFacePointer(this, EdgePointers2[i].get_dir());
-                EdgePointers2[i].GetEdge().jAdwxts800H();
+                EdgePointers2[i].GetEdge().RegisterEndpoints();
             }
             displayFace.EdgePointers.AddRange(EdgePointers2);
 
@@ -256,7 +256,7 @@ namespace norvoTia.Objects.Solid
         {
             for(int g = 0; g < face.EdgePointers2.Count; g++)
             {
-                face.EdgePointers2[g].GetEdge().jAdwxts800H();
+                face.EdgePointers2[g].GetEdge().RegisterEndpoints();
                 sd3dEdgePointer placeholder = AddEdgePointer(face.EdgePointers2[g].GetEdge(), face.EdgePointers2[g].get_dir());
                 placeholder.copyNewEdge(face.EdgePointers2[g]);
             }
@@ -279,7 +279,7 @@ namespace norvoTia.Objects.Solid
         {
             for(int g = 0; g < EdgePointers2.Count; g++)
             {
-                solid.bdqwGH9mFlT(EdgePointers2[g].GetEdge());
+                solid.AddEdgeIfAbsent(EdgePointers2[g].GetEdge());
             }
             for(int g = 0; g < VertexList.Count; g++)
             {
@@ -677,7 +677,7 @@ namespace norvoTia.Objects.Solid
                             bool iszhl = false;
                             for(int placeholder = 0; placeholder < pairs.Count; placeholder++)
                             {
-                                if(pairs[placeholder].Ayow4YXaVme(EdgePointers2[h].GetEdge(), splitedge))
+                                if(pairs[placeholder].MatchesEdgePair(EdgePointers2[h].GetEdge(), splitedge))
                                 {
                                     iszhl = true;
                                     break;
@@ -783,11 +783,11 @@ namespace norvoTia.Objects.Solid
         {
             Rational distance;
 
-            Point3DRat normal = face.LUYws75tBn5();
-            if(!normal.EqualVec(LUYws75tBn5()))
+            Point3DRat normal = face.GetNormal();
+            if(!normal.EqualVec(GetNormal()))
             {
-                Point3DRat otherNormal = face.LUYws75tBn5();
-                if(!otherNormal.EqualVec(LUYws75tBn5().InverseVec()))
+                Point3DRat otherNormal = face.GetNormal();
+                if(!otherNormal.EqualVec(GetNormal().InverseVec()))
                 {
                     return false;
                 }

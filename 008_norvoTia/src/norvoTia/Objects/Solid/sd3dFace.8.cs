@@ -105,7 +105,7 @@ namespace norvoTia.Objects.Solid
                 {
                     if (EdgePointers[i].hf != null)
                     {//look for a intersection edge that intersect edge of this face
-                        sd3dEdge sharededge = EdgePointers[i].hf.FindSharedEdge(EdgePointers[i].GetEdge());
+                        sd3dEdge sharededge = EdgePointers[i].hf.FindMatchingBoundaryEdge(EdgePointers[i].GetEdge());
                         if (sharededge != null)
                         {
                             sd3dEdgePointerList.Add(EdgePointers[i]);

@@ -303,7 +303,7 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
             planeD= norvoTia.sdGeometry.sdMath.PlaneOffset(GetRationalNormal().To3D,VertexList[0].ToPoint3D());
             // This uses the rational normal before it is normalized, so Dis is a true distance
             // only when that normal has unit length.
-            Dis= (double)GetRationalNormal().x * p.x + (double)GetRationalNormal().y * p.y + (double)GetRationalNormal().z * p.z + planeD;//Distance of a point to Plane.
+            Dis= (double)GetRationalNormal().x * (double)p.x + (double)GetRationalNormal().y * (double)p.y + (double)GetRationalNormal().z * (double)p.z + planeD;//Distance of a point to Plane.
             if(System.Math.Abs(Dis) < DisTole)
             {
                 return true;
@@ -966,7 +966,7 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
         internal bool IntersectsLine(norvoTia.sdGeometry.Line2DRat a)
         {
 
-            return Intersections.IntersectsLine(a);
+            return Intersections.CrossesOutline(a);
         }
         /// <summary>
         /// Cache the face normal.

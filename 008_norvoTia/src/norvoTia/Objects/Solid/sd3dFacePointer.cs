@@ -16,9 +16,9 @@ namespace norvoTia.Objects.Solid
         /// </summary>
         public override string ToString()
         { 
-            if (face.edges != null)
+            if (face.EdgePointers2 != null)
             {
-                return face.FaceId.ToString() + " " + isOn.ToString() + " " + face.edges.Count.ToString();
+                return face.FaceId.ToString() + " " + isOn.ToString() + " " + face.EdgePointers2.Count.ToString();
             }
             return face.FaceId.ToString(); 
         }
@@ -125,7 +125,7 @@ namespace norvoTia.Objects.Solid
             return false;
         }
         internal int FindEdgeIndex(sd3dEdge a)
-        { return face.GetEdgeIndex(a); }
+        { return face.IndexOfEdge(a); }
         internal void InsertEdgeAt(sd3dEdge a, bool dir, bool on, int time)
         {
             sd3dEdgePointer b = new sd3dEdgePointer(a, dir);

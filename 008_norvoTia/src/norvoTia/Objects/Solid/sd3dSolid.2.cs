@@ -158,7 +158,7 @@ namespace norvoTia.Objects.Solid
                 vertexSeg[i].Index = totalSegs;
             }
 
-            linkVertex(pts, vertexSeg, ptrSeg, false);
+            BuildRevolvedTopology(pts, vertexSeg, ptrSeg, false);
 
 
             for (j = pts - 1; j >= 0; j--)
@@ -183,9 +183,9 @@ namespace norvoTia.Objects.Solid
             Point3DRat normalN;
 
             normalN = cornerTopPt.To3DRat;
-            newFace.SetNormal(normalN);
+            newFace.CalculatePlaneFromNormal(normalN);
             newFace.OwnerSolid = this;
-            newFace.CheckVertexInPlane();
+            newFace.ProjectVerticesOntoPlane();
 
             newFace = new sd3dFace();
             newFaces.Add(newFace);
@@ -201,9 +201,9 @@ namespace norvoTia.Objects.Solid
             }
 
             normalN = cornerBotPt.To3DRat;
-            newFace.SetNormal(normalN);
+            newFace.CalculatePlaneFromNormal(normalN);
             newFace.OwnerSolid = this;
-            newFace.CheckVertexInPlane();
+            newFace.ProjectVerticesOntoPlane();
 
             // These faces are subdivided before the caps are appended at the end, so the caps are
             // never subdivided. Each face gets one display face that holds its vertices once and
@@ -211,7 +211,7 @@ namespace norvoTia.Objects.Solid
             for (i = 0; i < Faces.Count; i++)
             {
                 Faces[i].OwnerSolid = this;
-                Faces[i].subdivide();
+                Faces[i].BuildDisplayFace();
 
                 DisplayFaceCsRat ss = new DisplayFaceCsRat();
                 Faces[i].DisplayFaceList.Add(ss);
@@ -501,7 +501,7 @@ namespace norvoTia.Objects.Solid
                 vertexSeg[i].Index = totalSegs;
             }
 
-            linkVertex(pts, vertexSeg, ptrSeg, false);
+            BuildRevolvedTopology(pts, vertexSeg, ptrSeg, false);
             for (j = pts - 1; j >= 0; j--)
             {
                 for (i = 0; i < parts.Count; i++)
@@ -523,9 +523,9 @@ namespace norvoTia.Objects.Solid
 
             Point3DRat normalN;
             normalN = new Point3DRat(cornerTopPt);
-            newFace.SetNormal(normalN);
+            newFace.CalculatePlaneFromNormal(normalN);
             newFace.OwnerSolid = this;
-            newFace.CheckVertexInPlane();
+            newFace.ProjectVerticesOntoPlane();
 
             newFace = new sd3dFace();
             newFaces.Add(newFace);
@@ -539,14 +539,14 @@ namespace norvoTia.Objects.Solid
             }
 
             normalN = cornerBotPt.To3DRat;
-            newFace.SetNormal(normalN);
+            newFace.CalculatePlaneFromNormal(normalN);
             newFace.OwnerSolid = this;
-            newFace.CheckVertexInPlane();
+            newFace.ProjectVerticesOntoPlane();
 
             for (i = 0; i < Faces.Count; i++)
             {
                 Faces[i].OwnerSolid = this;
-                Faces[i].subdivide();
+                Faces[i].BuildDisplayFace();
 
                 DisplayFaceCsRat ss = new DisplayFaceCsRat();
 
@@ -605,7 +605,7 @@ namespace norvoTia.Objects.Solid
             for (i = 0; i < Faces.Count; i++)
             {
                 Faces[i].OwnerSolid = this;
-                Faces[i].Parent = this;
+                Faces[i].SourceSolid = this;
                 Faces[i].ResetIntersectionState();
                 Faces[i].FaceId = i;
             }
@@ -768,14 +768,14 @@ namespace norvoTia.Objects.Solid
                 objSolid.Triangles.AddRange(objSolid.Faces[i].Triangles);
 
                 // The centroid is also refreshed on this solid's own face, not only on the copy.
-                Faces[i].CenterPoint = Faces[i].getFaceCentroid().To3D;
+                Faces[i].CenterPoint = Faces[i].ComputeCenterRat().To3D;
                 objSolid.Faces[i].CenterPoint = Faces[i].CenterPoint;
             }
             objSolid.colorData = rndList.ToArray();
 
             objSolid.NeedsRebuild = true;
             objSolid.IsSeparated = true;
-            objSolid.iuPwNs9Gboo = true;
+            objSolid.smoothNormalsDirty = true;
             objSolid.IsCached = true;
         }
 
@@ -818,7 +818,7 @@ namespace norvoTia.Objects.Solid
             colorData = rndList.ToArray();
             NeedsRebuild = true;
             IsSeparated = true;
-            iuPwNs9Gboo = true;
+            smoothNormalsDirty = true;
             IsCached = true;
             
 

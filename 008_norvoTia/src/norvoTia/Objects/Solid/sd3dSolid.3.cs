@@ -145,12 +145,12 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void BuildTextureCoords()
 		{
-			if (TextureItem != null && mesh.TextureOn)
+			if (TextureItem != null && m_draw.TextureOn)
 			{
 				List<global::System.Single> list = new List<global::System.Single>();
 				for (int i = 0; i < Faces.Count; i++)
 				{
-					Faces[i].AddTextureCoords(list, TextureSize);
+					Faces[i].AppendTextureCoords(list, TextureSize);
 				}
 				colorData = list.ToArray();
 			}
@@ -218,25 +218,25 @@ namespace norvoTia.Objects.Solid
 			indexBuffer = new uint[indicesIdx];
 			Array.Copy(indicesArray, indexBuffer, indicesIdx);
 			indicesArray = null;
-			triangleIndices = null;
+			heightIndices = null;
 			// Flat list of three vertex positions per triangle, with edge-hiding signs dropped.
-			triangleIndices = new int[m * 3];
+			heightIndices = new int[m * 3];
 			triangle3dIdx = 0;
 			for (l = 0; l < m; l++)
 			{
 				Triangle3d triangle = Triangles[l];
-				triangleIndices[triangle3dIdx++] = Math.Abs(triangle.RealIndex[0]);
-				triangleIndices[triangle3dIdx++] = Math.Abs(triangle.RealIndex[1]);
-				triangleIndices[triangle3dIdx++] = Math.Abs(triangle.RealIndex[2]);
+				heightIndices[triangle3dIdx++] = Math.Abs(triangle.RealIndex[0]);
+				heightIndices[triangle3dIdx++] = Math.Abs(triangle.RealIndex[1]);
+				heightIndices[triangle3dIdx++] = Math.Abs(triangle.RealIndex[2]);
 			}
 			// Same texture coordinate build as BuildTextureCoords, kept here so a rebuild also
 			// refreshes colorData.
-			if (TextureItem != null && mesh.TextureOn)
+			if (TextureItem != null && m_draw.TextureOn)
 			{
 				List<global::System.Single> list = new List<global::System.Single>();
 				for (l = 0; l < Faces.Count; l++)
 				{
-					Faces[l].AddTextureCoords(list, TextureSize);
+					Faces[l].AppendTextureCoords(list, TextureSize);
 				}
 				colorData = list.ToArray();
 			}
@@ -359,7 +359,7 @@ namespace norvoTia.Objects.Solid
 				if (LineTypePtr.linePattern == null)
 				{
 					ClearLineCache();
-					render.DrawWireMesh(mesh);
+					render.DrawWireMesh(m_draw);
 				}
 				else
 				{
@@ -377,22 +377,22 @@ namespace norvoTia.Objects.Solid
 				}
 				if (fast)
 				{
-					render.DrawShadeMeshFast((IMesh)mesh, true);
+					render.DrawShadeMeshFast((IMesh)m_draw, true);
 					return;
 				}
 				// A line color alpha below 1 in a non-transparent pass uses the overload that
 				// takes that color.
 				if (LineColor._colorOgl[3] < 1.0f && !transparent)
 				{
-					render.DrawShadeMesh((IMesh)mesh, true, LineColor._colorOgl);
+					render.DrawShadeMesh((IMesh)m_draw, true, LineColor._colorOgl);
 					return;
 				}
 				if (global::System.Double.Parse(render.GlVersion) >= 1.4)
 				{
-					render.DrawShadeMesh((IMesh)mesh, true, false);
+					render.DrawShadeMesh((IMesh)m_draw, true, false);
 					return;
 				}
-				render.DrawShadeMesh((IMesh)mesh, true, false);
+				render.DrawShadeMesh((IMesh)m_draw, true, false);
 			}
 			else if (renderType == 2)
 			{
@@ -405,15 +405,15 @@ namespace norvoTia.Objects.Solid
 				}
 				if (fast)
 				{
-					render.DrawShadeMeshFast((IMesh)mesh, true);
+					render.DrawShadeMeshFast((IMesh)m_draw, true);
 					return;
 				}
 				if (LineColor._colorOgl[3] < 1.0f && !transparent)
 				{
-					render.DrawShadeMesh((IMesh)mesh, true, LineColor._colorOgl);
+					render.DrawShadeMesh((IMesh)m_draw, true, LineColor._colorOgl);
 					return;
 				}
-				render.DrawShadeMesh((IMesh)mesh, true, false);
+				render.DrawShadeMesh((IMesh)m_draw, true, false);
 			}
 			else if (renderType == 3)
 			{
@@ -426,11 +426,11 @@ namespace norvoTia.Objects.Solid
 				// filled, others as wire.
 				if (ShadedOn || GouraudOn)
 				{
-					render.DrawShadeMeshSelect(mesh);
+					render.DrawShadeMeshSelect(m_draw);
 				}
 				else
 				{
-					render.DrawWireMesh(mesh);
+					render.DrawWireMesh(m_draw);
 				}
 			}
 		}
@@ -438,7 +438,7 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void DrawMeshShader()
 		{
-			ShaderNormal currentShader = document.NormalShader;
+			ShaderNormal currentShader = document.normalShader;
 			Gl.glEnableVertexAttribArray(currentShader.mPositionHandle);
 			// Both arrays stay pinned until after glDrawArrays, because the attribute pointers
 			// refer to managed memory that the collector could otherwise move.
@@ -645,13 +645,13 @@ namespace norvoTia.Objects.Solid
 								var text = pt.x + Resources.StringTable.GetString2(16458) + pt.y + Resources.StringTable.GetString2(16458) + pt.z;
 								Document.ActiveRenderer.DrawBitmapText(text, pt);
 							}
-							if (Faces[meshIndex].Holes != null)
+							if (Faces[meshIndex].HoleList != null)
 							{
-								for (pos = 0; pos < Faces[meshIndex].Holes.Count; pos++)
+								for (pos = 0; pos < Faces[meshIndex].HoleList.Count; pos++)
 								{
-									for (int i = 0; i < Faces[meshIndex].Holes[pos].GetVertices().Count; i++)
+									for (int i = 0; i < Faces[meshIndex].HoleList[pos].VertexList.Count; i++)
 									{
-										var pt = Faces[meshIndex].Holes[pos].GetVertices()[i].Point;
+										var pt = Faces[meshIndex].HoleList[pos].VertexList[i].Point;
 										Document.GetWindowPoint(pt);
 										var text = pt.x + Resources.StringTable.GetString2(16458) + pt.y + Resources.StringTable.GetString2(16458) + pt.z;
 										Document.ActiveRenderer.DrawBitmapText(text, pt);
@@ -668,19 +668,19 @@ namespace norvoTia.Objects.Solid
 						}
 						if (selfIntersecting)
 						{
-							for (int tri = 0; tri < Faces[meshIndex].EdgeUses.Count; tri++)
+							for (int tri = 0; tri < Faces[meshIndex].EdgePointers2.Count; tri++)
 							{
-								var pointA = Faces[meshIndex].EdgeUses[tri].FirstVertex().Point;
-								var pointB = Faces[meshIndex].EdgeUses[tri].SecondVertex().Point;
-								renderer.DrawCone(pointA, pointB, coneRadius);
+								var pointA = Faces[meshIndex].EdgePointers2[tri].FirstVertex().Point;
+								var pointB = Faces[meshIndex].EdgePointers2[tri].SecondVertex().Point;
+								renderer.DrawCone(pointA, pointB, tolerance);
 							}
 						}
 						if (boundaryDirty)
 						{
-							for (global::System.Int32 i = 0; i < Faces[meshIndex].EdgeUses.Count; i++)
+							for (global::System.Int32 i = 0; i < Faces[meshIndex].EdgePointers2.Count; i++)
 							{
-								var mid = Faces[meshIndex].EdgeUses[i].GetVertices()[0].Point.midPoint(Faces[meshIndex].EdgeUses[i].GetVertices()[1].Point);
-								renderer.DrawText3D(Faces[meshIndex].EdgeUses[i].GetEdge().Index.ToString(), mid, document.ActiveTextStyle.ID, tolerance, viewRotate);
+								var mid = Faces[meshIndex].EdgePointers2[i].VertexList[0].Point.midPoint(Faces[meshIndex].EdgePointers2[i].VertexList[1].Point);
+								renderer.DrawText3D(Faces[meshIndex].EdgePointers2[i].GetEdge().Index.ToString(), mid, document.ActiveTextStyle.ID, tolerance, viewRotate);
 							}
 						}
 						if (hasHoles)

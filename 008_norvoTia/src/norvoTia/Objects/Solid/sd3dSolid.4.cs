@@ -67,7 +67,7 @@ namespace norvoTia.Objects.Solid
                 if (!Faces[idx].HasCachedData)
                 {
                     // When the list asks for it, faces whose owner has Kind 11 are skipped.
-                    if (PrepareForUndoredoList.IgnoreSearchingSecondaryAndFace && Faces[idx].Owner.Kind == 11)
+                    if (PrepareForUndoredoList.IgnoreSearchingSecondaryAndFace && Faces[idx].OwnerSolid.Kind == 11)
                         continue;
                     int _idx;
                     for (_idx = 0; _idx < Faces[idx].VertexList.Count; _idx += 1)
@@ -111,7 +111,7 @@ namespace norvoTia.Objects.Solid
             for (int i = 0; i < Faces.Count; i += 1)
             {
                 // Faces already owned by the target are neither moved nor reversed.
-                if (Faces[i].Owner != a)
+                if (Faces[i].OwnerSolid != a)
                 {
                     Faces[i].OwnerSolid = a;
                     a.Faces.Add(Faces[i]);
@@ -425,13 +425,13 @@ namespace norvoTia.Objects.Solid
             for (int i = 0; i < Faces.Count; i++)
             {
                 Faces[i].OwnerSolid = this;
-                Faces[i].ClearTopology();
+                Faces[i].ClearMarks();
             }
             for (int i = 0; i < Faces.Count; i++)
             {
                 // Sets each face's TriangleCount to 2000 before its topology is collected.
                 Faces[i].TriangleCount = 2000;
-                Faces[i].CollectTopology();
+                Faces[i].MoveToOwnerSolid();
             }
             // The face and edge back-references are cleared only after every face has collected,
             // so each link is built from scratch in the passes below.
@@ -446,12 +446,12 @@ namespace norvoTia.Objects.Solid
             }
             for (int i = 0; i < Faces.Count; i++)
             {
-                Faces[i].LinkTopology();
+                Faces[i].AttachToEdgesAndVertices();
 
             }
             for (int i = 0; i < Edges.Count; i++)
             {
-                Edges[i].LinkFaces();
+                Edges[i].RegisterWithVertices();
             }
 
 
@@ -466,7 +466,7 @@ namespace norvoTia.Objects.Solid
             // The registry index is cleared before the faces it refers to are released.
             Registry.ClearIndex();
             for (int idx = 0; idx < Faces.Count; ++idx)
-                Faces[idx].ReleaseData();
+                Faces[idx].Release();
             Faces.Clear();
             for (int idx = 0; idx < Edges.Count; ++idx)
                 Edges[idx].ReleaseData();

@@ -31,7 +31,7 @@ namespace norvoTia.Objects.Solid
             var Vertex = this.Edges[edgeIndex].Vertices[0];
             for (int i = 0; i < Vertex.FaceList.Count; i++)
             {
-                var Face = Vertex.FaceList[i].LUYws75tBn5();
+                var Face = Vertex.FaceList[i].GetNormal();
                 if (Face.Equal(Line))
                 {
                     sd3dEdgePointer edge1 = null;
@@ -55,7 +55,7 @@ namespace norvoTia.Objects.Solid
                     {
                         // The cutter is sized by the edge's endpoint distance, so it spans the
                         // whole edge.
-                        var sd3dsolid = CreateFillet(Vertex.rationalPoint.To3D, edge1.first_side_direction().To3D, edge2.first_side_direction().InverseVec().To3D, Vertex.FaceList[i].LUYws75tBn5().InverseVec().To3D, (double)this.Edges[edgeIndex].GetEndpointDistance(), radius);
+                        var sd3dsolid = CreateFillet(Vertex.rationalPoint.To3D, edge1.first_side_direction().To3D, edge2.first_side_direction().InverseVec().To3D, Vertex.FaceList[i].GetNormal().InverseVec().To3D, (double)this.Edges[edgeIndex].GetEndpointDistance(), radius);
                         if (sd3dsolid == null)
                         {
                             // Only the first face that matches is tried. A failed cutter or a
@@ -98,7 +98,7 @@ namespace norvoTia.Objects.Solid
                 return false;
             }
             Point3DList point3DList = sdCircle.GetCirclePoint(sides, new Point3D(-Diameter, 0.0, 0.0), depth);
-            this.FOvwGyKBW8s(point3DList.ToArray(), sides, resolution, 360.0);
+            this.RevolveAroundZ(point3DList.ToArray(), sides, resolution, 360.0);
             return true;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -498,9 +498,9 @@ namespace norvoTia.Objects.Solid
                 sd3dFace.AddVertex(this.Vertices[0]);
                 sd3dFace.AddVertex(this.Vertices[i * (TempPoints.Count - 2) + 2]);
                 sd3dFace.AddVertex(this.Vertices[(i + 1) % Subdiv * (TempPoints.Count - 2) + 2]);
-                sd3dFace.V7TwsGNqOlA(this.Edges[i * (TempPoints.Count - 1)], true);
-                sd3dFace.V7TwsGNqOlA(this.Edges[Subdiv * (TempPoints.Count - 1) + i], true);
-                sd3dFace.V7TwsGNqOlA(this.Edges[(i + 1) % Subdiv * (TempPoints.Count - 1)], false);
+                sd3dFace.AddEdge(this.Edges[i * (TempPoints.Count - 1)], true);
+                sd3dFace.AddEdge(this.Edges[Subdiv * (TempPoints.Count - 1) + i], true);
+                sd3dFace.AddEdge(this.Edges[(i + 1) % Subdiv * (TempPoints.Count - 1)], false);
                 this.Faces.Add(sd3dFace);
             }
             // These are the fans around vertex 1, which use the last ring, index P-3. Their vertex
@@ -511,9 +511,9 @@ namespace norvoTia.Objects.Solid
                 sd3dFace2.AddVertex(this.Vertices[1]);
                 sd3dFace2.AddVertex(this.Vertices[(i + 1) % Subdiv * (TempPoints.Count - 2) + TempPoints.Count - 1]);
                 sd3dFace2.AddVertex(this.Vertices[i * (TempPoints.Count - 2) + TempPoints.Count - 1]);
-                sd3dFace2.V7TwsGNqOlA(this.Edges[(i + 1) % Subdiv * (TempPoints.Count - 1) + TempPoints.Count - 2], false);
-                sd3dFace2.V7TwsGNqOlA(this.Edges[Subdiv * (TempPoints.Count - 1) + Subdiv * (TempPoints.Count - 3) + i], false);
-                sd3dFace2.V7TwsGNqOlA(this.Edges[i * (TempPoints.Count - 1) + TempPoints.Count - 2], true);
+                sd3dFace2.AddEdge(this.Edges[(i + 1) % Subdiv * (TempPoints.Count - 1) + TempPoints.Count - 2], false);
+                sd3dFace2.AddEdge(this.Edges[Subdiv * (TempPoints.Count - 1) + Subdiv * (TempPoints.Count - 3) + i], false);
+                sd3dFace2.AddEdge(this.Edges[i * (TempPoints.Count - 1) + TempPoints.Count - 2], true);
                 this.Faces.Add(sd3dFace2);
             }
             // Each quad between rings v and v+1 is split into two triangles along a new diagonal
@@ -529,17 +529,17 @@ namespace norvoTia.Objects.Solid
                     sd3dFace3.AddVertex(this.Vertices[i * (TempPoints.Count - 2) + 2 + v]);
                     sd3dFace3.AddVertex(this.Vertices[i * (TempPoints.Count - 2) + 2 + v + 1]);
                     sd3dFace3.AddVertex(this.Vertices[(i + 1) % Subdiv * (TempPoints.Count - 2) + 2 + v + 1]);
-                    sd3dFace3.V7TwsGNqOlA(this.Edges[i * (TempPoints.Count - 1) + v + 1], true);
-                    sd3dFace3.V7TwsGNqOlA(this.Edges[Subdiv * (TempPoints.Count - 1) + Subdiv * (v + 1) + i], true);
-                    sd3dFace3.V7TwsGNqOlA(sd3dEdge3, false);
+                    sd3dFace3.AddEdge(this.Edges[i * (TempPoints.Count - 1) + v + 1], true);
+                    sd3dFace3.AddEdge(this.Edges[Subdiv * (TempPoints.Count - 1) + Subdiv * (v + 1) + i], true);
+                    sd3dFace3.AddEdge(sd3dEdge3, false);
                     this.Faces.Add(sd3dFace3);
                     sd3dFace sd3dFace4 = new sd3dFace();
                     sd3dFace4.AddVertex(this.Vertices[i * (TempPoints.Count - 2) + 2 + v]);
                     sd3dFace4.AddVertex(this.Vertices[(i + 1) % Subdiv * (TempPoints.Count - 2) + 2 + v + 1]);
                     sd3dFace4.AddVertex(this.Vertices[(i + 1) % Subdiv * (TempPoints.Count - 2) + 2 + v]);
-                    sd3dFace4.V7TwsGNqOlA(sd3dEdge3, true);
-                    sd3dFace4.V7TwsGNqOlA(this.Edges[(i + 1) % Subdiv * (TempPoints.Count - 1) + v + 1], false);
-                    sd3dFace4.V7TwsGNqOlA(this.Edges[Subdiv * (TempPoints.Count - 1) + Subdiv * v + i], false);
+                    sd3dFace4.AddEdge(sd3dEdge3, true);
+                    sd3dFace4.AddEdge(this.Edges[(i + 1) % Subdiv * (TempPoints.Count - 1) + v + 1], false);
+                    sd3dFace4.AddEdge(this.Edges[Subdiv * (TempPoints.Count - 1) + Subdiv * v + i], false);
                     this.Faces.Add(sd3dFace4);
                 }
             }

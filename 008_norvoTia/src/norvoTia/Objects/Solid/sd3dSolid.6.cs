@@ -335,8 +335,8 @@ namespace norvoTia.Objects.Solid
                 Faces.Add(firstFace);
 
 
-                firstFace.SetNormal(startNormal);
-                firstFace.ApplyNormal();
+                firstFace.CalculatePlaneFromNormal(startNormal);
+                firstFace.BuildCoordinateSystem();
 
                 seg = divisions - 1;
                 secondFace = new sd3dFace();
@@ -359,8 +359,8 @@ namespace norvoTia.Objects.Solid
                 // normal is therefore -Z turned by only one stepAngle. With divisions of 1 the
                 // matrix was never set at all.
                 matrix.TransFormPts(ref endNormal);
-                secondFace.SetNormal(endNormal);
-                secondFace.ApplyNormal();
+                secondFace.CalculatePlaneFromNormal(endNormal);
+                secondFace.BuildCoordinateSystem();
 
 
 

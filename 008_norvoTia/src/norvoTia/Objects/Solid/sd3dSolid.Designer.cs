@@ -104,7 +104,7 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
          va9[i].AddEdge(va7[(i14 + 1) % va.Count + va.Count * 2], true);
          va9[i].AddEdge(va7[i14], true); i++;
       }
-      Faces[0].SetNormal(new norvoTia.sdGeometry.Point3DRat(0, 0, -1)); Faces[0].OwnerSolid = this;
+      Faces[0].CalculatePlaneFromNormal(new norvoTia.sdGeometry.Point3DRat(0, 0, -1)); Faces[0].OwnerSolid = this;
       DisplayFaceCsRat vaA = new DisplayFaceCsRat(); Faces[0].DisplayFaceList.Add(vaA);
       int vaB = Faces[0].VertexList.Count;
       for (int i15 = 0; i15 <= vaB - 1; i15++)
@@ -112,7 +112,7 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
          vaA.AddVertexOnce(Faces[0].VertexList[i15]);
       }
       vaA.EdgePointers.AddRange(Faces[0].EdgePointers2);
-      Faces[1].SetNormal(new norvoTia.sdGeometry.Point3DRat(0, 0, 1)); Faces[1].OwnerSolid = this;
+      Faces[1].CalculatePlaneFromNormal(new norvoTia.sdGeometry.Point3DRat(0, 0, 1)); Faces[1].OwnerSolid = this;
       vaA = new DisplayFaceCsRat(); Faces[1].DisplayFaceList.Add(vaA);
       vaB = Faces[1].VertexList.Count;
       for (int i16 = 0; i16 <= vaB - 1; i16++)
@@ -213,8 +213,8 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
          va17[i].AddEdge(va14[i21 + va.Count], false);
          va17[i].AddEdge(vaB, true); i++;
       }
-      Faces[0].SetNormal(new norvoTia.sdGeometry.Point3DRat(0, 0, -1)); Faces[0].OwnerSolid = this;
-      Faces[0].PrepareFace();
+      Faces[0].CalculatePlaneFromNormal(new norvoTia.sdGeometry.Point3DRat(0, 0, -1)); Faces[0].OwnerSolid = this;
+      Faces[0].BuildCoordinateSystem();
       DisplayFaceCsRat vaD = new DisplayFaceCsRat(); Faces[0].DisplayFaceList.Add(vaD);
       int vaE = Faces[0].VertexList.Count;
       for (int i22 = 0; i22 <= vaE - 1; i22++)
@@ -222,8 +222,8 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
          vaD.AddVertexOnce(Faces[0].VertexList[i22]);
       }
       vaD.EdgePointers.AddRange(Faces[0].EdgePointers2);
-      Faces[1].SetNormal(new norvoTia.sdGeometry.Point3DRat(0, 0, 1)); Faces[1].OwnerSolid = this;
-      Faces[1].PrepareFace();
+      Faces[1].CalculatePlaneFromNormal(new norvoTia.sdGeometry.Point3DRat(0, 0, 1)); Faces[1].OwnerSolid = this;
+      Faces[1].BuildCoordinateSystem();
       vaD = new DisplayFaceCsRat(); Faces[1].DisplayFaceList.Add(vaD);
       vaE = Faces[1].VertexList.Count;
       for (int i23 = 0; i23 <= vaE - 1; i23++)
@@ -265,7 +265,7 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
          vaA.AddVertex(va2[i10]);
          vaA.AddEdge(va6[i10], true);
       }
-      Faces[0].SetNormal(new norvoTia.sdGeometry.Point3DRat(0, 0, -1)); Faces[0].OwnerSolid = this;
+      Faces[0].CalculatePlaneFromNormal(new norvoTia.sdGeometry.Point3DRat(0, 0, -1)); Faces[0].OwnerSolid = this;
       DisplayFaceCsRat vaE = new DisplayFaceCsRat(); Faces[0].DisplayFaceList.Add(vaE);
       int vaF = Faces[0].VertexList.Count;
       for (int i11 = 0; i11 <= vaF - 1; i11++)
@@ -330,8 +330,8 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
          va8[i].AddEdge(va6[(i12 + 1) % va.Count + va.Count * 2], true);
          va8[i].AddEdge(va6[i12], true); i++;
       }
-      Faces[0].SetNormal(new norvoTia.sdGeometry.Point3DRat(0, 0, -1)); Faces[0].OwnerSolid = this;
-      Faces[0].PrepareFace();
+      Faces[0].CalculatePlaneFromNormal(new norvoTia.sdGeometry.Point3DRat(0, 0, -1)); Faces[0].OwnerSolid = this;
+      Faces[0].BuildCoordinateSystem();
       DisplayFaceCsRat va9 = new DisplayFaceCsRat(); Faces[0].DisplayFaceList.Add(va9);
       int va10 = Faces[0].VertexList.Count;
       for (int i14 = 0; i14 <= va10 - 1; i14++)
@@ -339,8 +339,8 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
          va9.AddVertexOnce(Faces[0].VertexList[i14]);
       }
       va9.EdgePointers.AddRange(Faces[0].EdgePointers2);
-      Faces[1].SetNormal(new norvoTia.sdGeometry.Point3DRat(0, 0, 1)); Faces[1].OwnerSolid = this;
-      Faces[1].PrepareFace();
+      Faces[1].CalculatePlaneFromNormal(new norvoTia.sdGeometry.Point3DRat(0, 0, 1)); Faces[1].OwnerSolid = this;
+      Faces[1].BuildCoordinateSystem();
       va9 = new DisplayFaceCsRat(); Faces[1].DisplayFaceList.Add(va9);
       va10 = Faces[1].VertexList.Count;
       for (int i10 = 0; i10 <= va10 - 1; i10++)

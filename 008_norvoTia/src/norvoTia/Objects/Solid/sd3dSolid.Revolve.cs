@@ -390,7 +390,7 @@ namespace norvoTia.Objects.Solid
 					// Because % binds before +, this evaluates as i * 2 + (1 % ringCount). That is
 					// set 2i + 1 whenever ringCount > 1. The cap uses the first cross edge of each
 					// ring.
-					face.AddEdge(edgeSets[i * 2 + 1 % ringCount].Edges[0], bRight: true);
+					face.AddEdge(edgeSets[i * 2 + 1 % ringCount].Edges[0], true);
 					edgeSets[i * 2 + 1 % ringCount].Edges[0].Flagged = true;
 				}
 				face.UpdateNormal();
@@ -402,7 +402,7 @@ namespace norvoTia.Objects.Solid
 					face.AddVertex(rings[i].Vertices[rings[i].Vertices.Count - 1]);
 					// The second cap walks the rings backwards and uses each ring's last cross
 					// edge. This gives the opposite winding from the first cap.
-					face.AddEdge(edgeSets[i * 2 + 1 % ringCount].Edges[count - 1], bRight: false);
+					face.AddEdge(edgeSets[i * 2 + 1 % ringCount].Edges[count - 1], false);
 					edgeSets[i * 2 + 1 % ringCount].Edges[count - 1].Flagged = true;
 				}
 				face.UpdateNormal();
@@ -557,13 +557,13 @@ namespace norvoTia.Objects.Solid
 				for (int i = 0; i < ringCount; i++)
 				{
 					face.AddVertex(rings[i].Vertices[0]);
-					face.AddEdge(edgeSets[i * 2 + 1 % ringCount].Edges[0], bRight: true);
+					face.AddEdge(edgeSets[i * 2 + 1 % ringCount].Edges[0], true);
 					edgeSets[i * 2 + 1 % ringCount].Edges[0].Flagged = true;
 				}
 				// The first cap picks the three vertex indices whose normal is closest to +Z.
-				List<int> normalIndices = face.FindNormalIndices(new Point3DRat((Rational)0, (Rational)0, (Rational)1));
+				List<int> normalIndices = face.GetApexIndices(new Point3DRat((Rational)0, (Rational)0, (Rational)1));
 				face.UpdateNormalFromIndices(normalIndices);
-				face.FinishFace();
+				face.BuildDisplayFace();
 				face = new sd3dFace();
 				Faces.Add(face);
 				List<int> ringOrder = new List<int>();
@@ -572,7 +572,7 @@ namespace norvoTia.Objects.Solid
 					ringOrder.Add(i);
 					int count = edgeSets[i * 2 + 1 % ringCount].Edges.Count;
 					face.AddVertex(rings[i].Vertices[rings[i].Vertices.Count - 1]);
-					face.AddEdge(edgeSets[i * 2 + 1 % ringCount].Edges[count - 1], bRight: false);
+					face.AddEdge(edgeSets[i * 2 + 1 % ringCount].Edges[count - 1], false);
 					edgeSets[i * 2 + 1 % ringCount].Edges[count - 1].Flagged = true;
 				}
 				// The second cap's vertices were added in reverse ring order, so ringOrder[n] =
@@ -587,7 +587,7 @@ namespace norvoTia.Objects.Solid
 				};
 				capIndices.Reverse();
 				face.UpdateNormalFromIndices(capIndices);
-				face.FinishFace();
+				face.BuildDisplayFace();
 			}
 		}
 

@@ -282,7 +282,7 @@ namespace norvoTia.Objects.Solid
                 solid.document = document;
                 solid.NeedsRebuild = true;
                 solid.IsSeparated = true;
-                solid.iuPwNs9Gboo = true;
+                solid.smoothNormalsDirty = true;
                 solid.IsCached = true;
                 // Vertex ids are renumbered to their list position after the faces have moved.
                 for (b = 0; b < Vertices.Count; b++) Vertices[b].Id = b;
@@ -510,7 +510,7 @@ namespace norvoTia.Objects.Solid
             // wireframe mode.
             if (GouraudOn || ShadedOn)
             {
-                render.DrawShadeMesh(KFrwNT2ffed, true, true);
+                render.DrawShadeMesh(m_draw, true, true);
                 return;
             }
 
@@ -653,7 +653,7 @@ namespace norvoTia.Objects.Solid
                 List<MeshIndex.Face3d> faces = null;
                 // Texture coordinates are written only when texturing is on and a texture is set;
                 // -1 asks for faces without them.
-                if (KFrwNT2ffed.TextureOn && this.TextureItem != null)
+                if (m_draw.TextureOn && this.TextureItem != null)
                 {
                     faces = Faces[i].ToFace3dList(TextureSize);
                 }
@@ -664,7 +664,7 @@ namespace norvoTia.Objects.Solid
                 poly.AddFaces(faces);
             }
             this.LineColor.HB7eIeH3Rk(poly.LineColor);
-            if (KFrwNT2ffed.TextureOn && this.TextureItem != null)
+            if (m_draw.TextureOn && this.TextureItem != null)
             {
                 poly.MeshData.TextureID = TextureItem.ID;
                 poly.MeshData.TextureOn = true;
@@ -794,10 +794,10 @@ namespace norvoTia.Objects.Solid
             for (int j = 0; j < p2dList.Count; j++)
             {
                 face.AddVertex(vertex[j]);
-                face.V7TwsGNqOlA(edge[j], true);
+                face.AddEdge(edge[j], true);
             }
             // The face normal is fixed to +z, matching the flat outline built in the xy plane.
-            face.pDXwxdRek32(new Point3DRat((Mathematics.RationalNumbers.Rational)0, (Mathematics.RationalNumbers.Rational)0, (Mathematics.RationalNumbers.Rational)1));
+            face.CalculatePlaneFromNormal(new Point3DRat((Mathematics.RationalNumbers.Rational)0, (Mathematics.RationalNumbers.Rational)0, (Mathematics.RationalNumbers.Rational)1));
             face.OwnerSolid = this;
             DisplayFaceCsRat df1 = new DisplayFaceCsRat();
             face.DisplayFaceList.Add(df1);

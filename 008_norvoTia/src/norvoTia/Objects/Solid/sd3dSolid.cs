@@ -479,7 +479,7 @@ namespace norvoTia.Objects.Solid
             for (int i = 0; i < iFaceCount; i++)
             {
                 Faces[i].UpdateOutline(matRat);
-                Faces[i].RefreshDisplayFaces();
+                Faces[i].ClearMatrices();
             }
 
             NeedsRebuild = true;
@@ -521,7 +521,7 @@ namespace norvoTia.Objects.Solid
             // parallel.
             Parallel.For(0, iFaceCount, i =>  {
                 Faces[i].UpdateOutline(mat4x4);
-                Faces[i].RefreshDisplayFaces();
+                Faces[i].ClearMatrices();
             }
                 );
             NeedsRebuild = true;

@@ -65,7 +65,7 @@ namespace norvoTia.Objects.Solid
             }
             // The normal is taken from the original point order, so the winding of dot decides
             // which side the face faces.
-            face.SetNormal(nml);
+            face.CalculatePlaneFromNormal(nml);
             face.OwnerSolid = this;
 
             DisplayFaceCsRat ds = new DisplayFaceCsRat();
@@ -430,7 +430,7 @@ namespace norvoTia.Objects.Solid
                         Backup.PrepareFaces();
                         inced = false;
                     }
-                    f.UpdateTransform();
+                    f.BuildCoordinateSystem();
                     Point3DRat[] pw = f.GetTransformedVertices(f.ForwardMatrix, f.InverseMatrix);
                     // The average of the transformed vertices is used as one sample point, and the
                     // face moves to B when the backup contains it.
@@ -520,7 +520,7 @@ namespace norvoTia.Objects.Solid
             normals = null;
             lightValues = null;
             texture = null;
-            LlowNZ2dcvc = null;
+            indexBuffer = null;
             edgeLengths = null;
             cornerIndices = null;
         }
@@ -572,7 +572,7 @@ namespace norvoTia.Objects.Solid
             {
                 // The undo entry is recorded after the vertex has moved, with the snapped or polar
                 // point when one of them was used.
-                document.AddVertexMoveUndo(this, p2, motionState.VertexIndex);
+                document.MoveObject(this, p2, motionState.VertexIndex);
             }
 
             // The window x is set to 10000 before the state is released.
@@ -598,7 +598,7 @@ namespace norvoTia.Objects.Solid
                 editVertexIndices.Clear();
                 editVertexIndices = null;
             }
-            document.SelectedGrips.Clear();
+            document.Objects.Clear();
             Regen();
         }
 
@@ -682,7 +682,7 @@ namespace norvoTia.Objects.Solid
                 se[i].Index = c;
             }
 
-            BuildSideFaces(l, se, sv, false);
+            BuildRevolvedTopology(l, se, sv, false);
 
             // The first cap uses the bottom vertex of each column with normal +z; the second runs
             // in reverse over the top vertices with normal -z, so the caps have opposite winding.
@@ -695,7 +695,7 @@ namespace norvoTia.Objects.Solid
                 face.AddEdge(sv[i * 2 + 1 % l].Edges[0], true);
                 sv[i * 2 + 1 % l].Edges[0].Flagged = true;
             }
-            face.SetNormal(new Point3DRat(p3));
+            face.CalculatePlaneFromNormal(new Point3DRat(p3));
             face.OwnerSolid = this;
 
             face = new sd3dFace();
@@ -708,7 +708,7 @@ namespace norvoTia.Objects.Solid
                 face.AddEdge(sv[i * 2 + 1 % l].Edges[num - 1], false);
                 sv[i * 2 + 1 % l].Edges[num - 1].Flagged = true;
             }
-            face.SetNormal(new Point3DRat(p4));
+            face.CalculatePlaneFromNormal(new Point3DRat(p4));
             face.OwnerSolid = this;
 
             // Every face, side faces and caps alike, gets one display face filled with its

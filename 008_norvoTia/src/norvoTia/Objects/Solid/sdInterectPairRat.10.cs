@@ -58,11 +58,11 @@ namespace norvoTia.Objects.Solid
             // intersect == 1.
             if (firstEdge.intersect == 1)
             {
-                node.Face.MarkEdge(firstEdge, 1);
+                node.Face.SetEdgeIntersect(firstEdge, 1);
             }
             else if (secondEdge.intersect == 1)
             {
-                node.Face.MarkEdge(secondEdge, 1);
+                node.Face.SetEdgeIntersect(secondEdge, 1);
             }
             // After RefreshEdges, GetEdge returns a different edge than before, so the
             // ReplaceEndpoint below and the degenerate branch read that edge, not the one just
@@ -199,7 +199,7 @@ namespace norvoTia.Objects.Solid
                 this.Owner.ComputeRationalLine();
                 this.Corners[3] = this.Owner.cuttingLine.Start;
                 this.Corners[4] = this.Owner.cuttingLine.End;
-                this.FaceB.UpdateInverseMatrix();
+                this.FaceB.BuildCoordinateSystem();
                 // All five points, the corners and the line ends, are transformed together so the
                 // vectors below share one frame.
                 this.FaceB.InverseMatrix.TransFormPts(this.Corners);

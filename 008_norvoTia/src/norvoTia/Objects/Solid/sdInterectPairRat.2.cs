@@ -112,8 +112,8 @@ namespace norvoTia.Objects.Solid
             }
             // After sorting, index 0 is taken as the lower and index 1 as the higher parameter of
             // each face's interval on the line.
-            this.SortEntries(pointList1);
-            this.SortEntries(pointList2);
+            this.SortParameterPoints(pointList1);
+            this.SortParameterPoints(pointList2);
             // The overlap of two intervals starts at the larger of the two lower ends and stops at
             // the smaller of the two upper ends, e.g. [1,5] and [3,8] overlap on [3,5].
             if (pointList1[0].Parameter > pointList2[0].Parameter)
@@ -140,8 +140,8 @@ namespace norvoTia.Objects.Solid
         internal bool AreDisjoint(
           List<ContourNode> a,
           List<ContourNode> b,
-          List<PlaneSplitter> cc,
-          List<PlaneSplitter> c2)
+          List<PlaneSplitting.EdgeFaceCrossing> cc,
+          List<PlaneSplitting.EdgeFaceCrossing> c2)
         {
             // The splitters fill copies of the input lists, so the caller's lists are left
             // unchanged.
@@ -232,10 +232,10 @@ namespace norvoTia.Objects.Solid
             // way counts as parallel.
             Point3DRat Point3DRat2 = fc1.GetNormalVector().InverseVec();
             sdPlane plane = new sdPlane();
-            plane.NormalX = fc1.Plane2.A.ToDouble();
-            plane.NormalY = fc1.Plane2.B.ToDouble();
-            plane.NormalZ = fc1.Plane2.C.ToDouble();
-            plane.Distance = fc1.Plane2.D.ToDouble();
+            plane.NormalX = fc1.Plane2.CoeffA.ToDouble();
+            plane.NormalY = fc1.Plane2.CoeffB.ToDouble();
+            plane.NormalZ = fc1.Plane2.CoeffC.ToDouble();
+            plane.Distance = fc1.Plane2.ConstantTerm.ToDouble();
             bool flag1 = false;
             bool flag2 = false;
             int num1 = 0;
@@ -307,10 +307,10 @@ namespace norvoTia.Objects.Solid
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal bool AreNormalsParallel()
         {
-            this.H5QwbuneAnm = this.FaceB.Plane2.normal();
+            this.NormalA = this.FaceB.Plane2.normal();
             this.NormalB = this.FaceA.Plane2.normal();
             // Normals pointing the same way or opposite ways both count as parallel.
-            return this.H5QwbuneAnm.EqualVec(this.NormalB) || this.H5QwbuneAnm.EqualVec(this.NormalB.InverseVec());
+            return this.NormalA.EqualVec(this.NormalB) || this.NormalA.EqualVec(this.NormalB.InverseVec());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -329,7 +329,7 @@ namespace norvoTia.Objects.Solid
             }
             // This path handles only coplanar faces; for other faces it returns false and leaves
             // the pair unchanged.
-            if (!this.FaceA.IsCoplanarWith(Point3DRats, 1))
+            if (!this.FaceA.AreAllPointsOnPlane(Point3DRats, 1))
                 return false;
             // Marks the pair as coplanar so that later stages merge or split faces instead of
             // cutting along a line.
@@ -343,8 +343,8 @@ namespace norvoTia.Objects.Solid
                 // The timer only brackets the split and does not affect the result.
                 TimeGetTimeObj timer = new TimeGetTimeObj();
                 timer.GetBeginTime();
-                this.FaceA.PrepareForSplit();
-                this.FaceB.PrepareForSplit();
+                this.FaceA.EnsureIntersections();
+                this.FaceB.EnsureIntersections();
                 this.SplitFaces(this.solid, this.FaceA, this.FaceB);
                 timer.GetEndTime();
             }
@@ -377,7 +377,7 @@ namespace norvoTia.Objects.Solid
                 Point3DRats[index] = this.FaceB.VertexList[index].rationalPoint;
                 break;
             }
-            if (!this.FaceA.IsCoplanarWith(Point3DRats, 1))
+            if (!this.FaceA.AreAllPointsOnPlane(Point3DRats, 1))
                 return false;
             this.IsDegenerate = true;
             if (this.AreFacesIdentical(this.FaceA, this.FaceB))
@@ -390,8 +390,8 @@ namespace norvoTia.Objects.Solid
             else
             {
                 this.IsOnEdgeA = true;
-                this.FaceA.PrepareForSplit();
-                this.FaceB.PrepareForSplit();
+                this.FaceA.EnsureIntersections();
+                this.FaceB.EnsureIntersections();
                 this.InitializeFaceSplit(this.solid, this.FaceA, this.FaceB);
             }
             return true;
@@ -411,11 +411,11 @@ namespace norvoTia.Objects.Solid
             this.Phase = 0;
             this.IntersectVertices.Clear();
             this.solid = Obj1;
-            this.H5QwbuneAnm = this.FaceB.Plane2.normal();
+            this.NormalA = this.FaceB.Plane2.normal();
             this.NormalB = this.FaceA.Plane2.normal();
             // A zero normal means a degenerate face with no plane, so there is nothing to
             // intersect.
-            if (this.H5QwbuneAnm.IsOrigin() || this.NormalB.IsOrigin())
+            if (this.NormalA.IsOrigin() || this.NormalB.IsOrigin())
                 return false;
             this.IsDegenerate = false;
             int count1 = this.FaceB.VertexList.Count;
@@ -424,14 +424,14 @@ namespace norvoTia.Objects.Solid
             List<ContourNode> nodeList2 = new List<ContourNode>();
             List<sd3dVertex> sd3dVertexList3 = new List<sd3dVertex>();
             List<sd3dVertex> sd3dVertexList4 = new List<sd3dVertex>();
-            List<PlaneSplitter> splitterList1 = new List<PlaneSplitter>();
-            List<PlaneSplitter> splitterList2 = new List<PlaneSplitter>();
+            List<PlaneSplitting.EdgeFaceCrossing> splitterList1 = new List<PlaneSplitting.EdgeFaceCrossing>();
+            List<PlaneSplitting.EdgeFaceCrossing> splitterList2 = new List<PlaneSplitting.EdgeFaceCrossing>();
             List<sdInterectPairRat.Candidate> candidateList1 = new List<sdInterectPairRat.Candidate>();
             List<sdInterectPairRat.Candidate> candidateList2 = new List<sdInterectPairRat.Candidate>();
             // Each face is cut against the other in turn, filling separate node, vertex, splitter
             // and candidate lists; the counts are passed by reference so they can be updated.
-            this.CollectIntersections(this.FaceA, this.FaceB, nodeList1, ref count2, sd3dVertexList3, splitterList1, candidateList1, usePlane, this.BoundsB, this.faceList);
-            this.CollectIntersections(this.FaceB, this.FaceA, nodeList2, ref count1, sd3dVertexList4, splitterList2, candidateList2, usePlane, this.BoundsA, this.faceList);
+            this.CollectEndPointIntersections(this.FaceA, this.FaceB, nodeList1, ref count2, sd3dVertexList3, splitterList1, candidateList1, usePlane, this.BoundsB, this.faceList);
+            this.CollectEndPointIntersections(this.FaceB, this.FaceA, nodeList2, ref count1, sd3dVertexList4, splitterList2, candidateList2, usePlane, this.BoundsA, this.faceList);
             return true;
         }
     }

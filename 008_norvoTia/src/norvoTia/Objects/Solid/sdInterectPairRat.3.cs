@@ -32,11 +32,11 @@ namespace norvoTia.Objects.Solid
             this.Phase = 0;
             this.IntersectVertices.Clear();
             this.solid = a;
-            this.H5QwbuneAnm = this.FaceB.Plane2.normal();
+            this.NormalA = this.FaceB.Plane2.normal();
             this.NormalB = this.FaceA.Plane2.normal();
             // A zero normal means the face has no usable plane, so there is no line to order
             // crossings along.
-            if (this.H5QwbuneAnm.IsOrigin() || this.NormalB.IsOrigin())
+            if (this.NormalA.IsOrigin() || this.NormalB.IsOrigin())
             {
                 return false;
             }
@@ -51,27 +51,27 @@ namespace norvoTia.Objects.Solid
             ContourNode objD = new ContourNode();
             ContourNode objE = new ContourNode();
             ContourNode objF = new ContourNode();
-            List<SkkKpFwiorKGFeug41c> allBoundary = new List<SkkKpFwiorKGFeug41c>();
-            List<SkkKpFwiorKGFeug41c> list11 = new List<SkkKpFwiorKGFeug41c>();
+            List<PlaneSplitting.EdgeFaceCrossing> allBoundary = new List<PlaneSplitting.EdgeFaceCrossing>();
+            List<PlaneSplitting.EdgeFaceCrossing> list11 = new List<PlaneSplitting.EdgeFaceCrossing>();
             List<Candidate> listPair = new List<Candidate>();
             List<Candidate> list13 = new List<Candidate>();
             // Collects FaceA's crossings against FaceB. At least two points, counting both direct
             // nodes and boundary segments, are needed to form one stretch.
-            this.w6WwElshNq6(this.FaceA, this.FaceB, objs1, ref num2, list5, allBoundary, listPair, d, this.BoundsB, null);
+            this.CollectEndPointIntersections(this.FaceA, this.FaceB, objs1, ref num2, list5, allBoundary, listPair, d, this.BoundsB, null);
             if ((objs1.Count + allBoundary.Count) < 2)
             {
                 return false;
             }
             // The same collection is done for FaceB against FaceA, so each face gets its own list
             // of crossings.
-            this.w6WwElshNq6(this.FaceB, this.FaceA, objs2, ref num, list6, list11, list13, d, this.BoundsA, null);
+            this.CollectEndPointIntersections(this.FaceB, this.FaceA, objs2, ref num, list6, list11, list13, d, this.BoundsA, null);
             if ((objs2.Count + list11.Count) < 2)
             {
                 return false;
             }
             // Boundary segments of both faces record their events into EdgeList before those
             // events join the point lists below.
-            List<SkkKpFwiorKGFeug41c> segs = new List<SkkKpFwiorKGFeug41c>();
+            List<PlaneSplitting.EdgeFaceCrossing> segs = new List<PlaneSplitting.EdgeFaceCrossing>();
             segs.AddRange(allBoundary);
             segs.AddRange(list11);
             for (int i = 0; i < segs.Count; i++)
@@ -90,8 +90,8 @@ namespace norvoTia.Objects.Solid
             // values must be assigned before sorting, because the sort orders by them.
             this.ComputeRationalLine();
             this.AssignRationalValues(objs1, objs2);
-            this.SortIntersectionPointsByOrder(objs1);
-            this.SortIntersectionPointsByOrder(objs2);
+            this.SortNodesByPosition(objs1);
+            this.SortNodesByPosition(objs2);
             int count = objs1.Count;
             int num7 = objs2.Count;
             // Sorted points are taken in pairs (0,1), (2,3) and so on, each pair bounding one

@@ -28,11 +28,11 @@ namespace norvoTia.Objects.Solid
 			Phase = 0;
 			IntersectVertices.Clear();
 			solid = a;
-			H5QwbuneAnm = FaceB.Plane2.normal();
+			NormalA = FaceB.Plane2.normal();
 			NormalB = FaceA.Plane2.normal();
 			// A zero normal means a face has no usable plane, so no intersection line can be
 			// defined.
-			if (H5QwbuneAnm.IsOrigin() || NormalB.IsOrigin())
+			if (NormalA.IsOrigin() || NormalB.IsOrigin())
 			{
 				return false;
 			}
@@ -63,11 +63,11 @@ namespace norvoTia.Objects.Solid
 			IntersectionEvents.ContourNode intersectD = new IntersectionEvents.ContourNode();
 			bool addA;
 			bool addC;
-			List<PlaneSplitting.OuterIntersection> facetOuterIntersection = new List<PlaneSplitting.OuterIntersection>();
-			List<PlaneSplitting.OuterIntersection> objOuterIntersection = new List<PlaneSplitting.OuterIntersection>();
+			List<PlaneSplitting.EdgeFaceCrossing> facetOuterIntersection = new List<PlaneSplitting.EdgeFaceCrossing>();
+			List<PlaneSplitting.EdgeFaceCrossing> objOuterIntersection = new List<PlaneSplitting.EdgeFaceCrossing>();
 			List<Candidate> facettouching = new List<Candidate>();
 			List<Candidate> objtouching = new List<Candidate>();
-			CalculateIntersection(FaceA, FaceB, facetIntersections, ref objPointCount, facetInterIntersections, facetOuterIntersection, facettouching, false, null, null);
+			CollectEndPointIntersections(FaceA, FaceB, facetIntersections, ref objPointCount, facetInterIntersections, facetOuterIntersection, facettouching, false, null, null);
 			// At least two crossings are needed on each face to form a segment. FaceA is checked
 			// first so the second, reversed search is skipped when it is already known to be
 			// pointless.
@@ -75,7 +75,7 @@ namespace norvoTia.Objects.Solid
 			{
 				return false;
 			}
-			CalculateIntersection(FaceB, FaceA, objIntersections, ref facetPointCount, objInterIntersections, objOuterIntersection, objtouching, false, null, null);
+			CollectEndPointIntersections(FaceB, FaceA, objIntersections, ref facetPointCount, objInterIntersections, objOuterIntersection, objtouching, false, null, null);
 			if (objIntersections.Count + objOuterIntersection.Count < 2)
 			{
 				return false;
@@ -86,7 +86,7 @@ namespace norvoTia.Objects.Solid
 			{
 				return false;
 			}
-			List<PlaneSplitting.OuterIntersection> outers = new List<PlaneSplitting.OuterIntersection>();
+			List<PlaneSplitting.EdgeFaceCrossing> outers = new List<PlaneSplitting.EdgeFaceCrossing>();
 			outers.AddRange(facetOuterIntersection);
 			outers.AddRange(objOuterIntersection);
 			for (int i4 = 0; i4 < outers.Count; i4++)
@@ -119,8 +119,8 @@ namespace norvoTia.Objects.Solid
 			// this order.
 			ComputeRationalLine();
 			ComputeParameters(facetIntersections, objIntersections, d);
-			SortIntersectionPointsByOrder(facetIntersections);
-			SortIntersectionPointsByOrder(objIntersections);
+			SortNodesByPosition(facetIntersections);
+			SortNodesByPosition(objIntersections);
 			int count = facetIntersections.Count;
 			int objcount = objIntersections.Count;
 			if (count >= 2 && objcount >= 2)

@@ -373,7 +373,7 @@ namespace norvoTia.Objects.Solid
 
                             if (rire > 0 && rire < 1)
                             {
-                                AddEdgeEndpoints(face, m_face, left, ref insideCount, eps[epsIndex], line);
+                                AddEdgeEndNodes(face, m_face, left, ref insideCount, eps[epsIndex], line);
 
                                 // left[1] is used as the template node for the split, and only its
                                 // vertex is replaced by the found one.
@@ -395,7 +395,7 @@ namespace norvoTia.Objects.Solid
                     if (leftcrosscount >= 2 && rightcrosscount >= 2)
                     {
                         lTT.GetBeginTime();
-                        AddEdgeEndpoints(face, m_face, left, ref insideCount, eps[epsIndex], line);
+                        AddEdgeEndNodes(face, m_face, left, ref insideCount, eps[epsIndex], line);
                         lTT.GetEndTime();
                     }
 
@@ -767,7 +767,7 @@ namespace norvoTia.Objects.Solid
                                                 break;
                                             }
                                         }
-                                        else if (ResolveVertexOverlap(vertex1, vertex2, solid, rcross, lcross, lastPointA, lastPointB, left[EdgeIndexA], right[EdgeIndexB2], processedLeft, processedRight) == 1)
+                                        else if (ResolveEndPointCases(vertex1, vertex2, solid, rcross, lcross, lastPointA, lastPointB, left[EdgeIndexA], right[EdgeIndexB2], processedLeft, processedRight) == 1)
                                         {
                                             bool b = false;
 

@@ -82,7 +82,7 @@ namespace norvoTia.Objects.Solid
 
                     Line2DRat line = new Line2DRat(endPoints[0], endPoints[1]);
 
-                    AddEdgeEndpoints(face, otherFace, nodesA, ref countA, edgePointers[edgeIndex], line);
+                    AddEdgeEndNodes(face, otherFace, nodesA, ref countA, edgePointers[edgeIndex], line);
 
                     List<sd3dVertex> insideVertices = new List<sd3dVertex>();
                     CollectIntersections(otherFace, face, nodesB, endPoints, ref countB, matrix, insideVertices, vertexTable, line, edgePointers[edgeIndex]);
@@ -431,7 +431,7 @@ namespace norvoTia.Objects.Solid
                                         {
                                             if (TryResolveOverlap(firstNode, secondNode, solid, firstOther, secondOther, nodesA[EdgeIndexA], nodesB[EdgeIndexB2], firstOnBoundary, secondOnBoundary, matrix) != 1)
                                             {
-                                                ResolveVertexOverlap(firstNode, secondNode, solid, firstOther,
+                                                ResolveEndPointCases(firstNode, secondNode, solid, firstOther,
                                                             secondOther                //相交的边界线型
                                                     , lastPointA                //第一个相交点
                                                     , lastPointB                //第二个相交点
@@ -552,11 +552,11 @@ namespace norvoTia.Objects.Solid
                 edgeVertex = FindEdgeVertex(matchEdge.Vertices[1], ownEdge);
                 matchEdge.Vertices[1].MergeInto(edgeVertex);
 
-                matchEdge.UpdateEdge();
+                matchEdge.RegisterWithVertices();
             }
 
-            MarkIntersectingEdges(faceA, faceB, ref faceA.EdgePointers2);
-            MarkIntersectingEdges(faceB, faceA, ref faceB.EdgePointers2);
+            MarkCoplanarEdges(faceA, faceB, ref faceA.EdgePointers2);
+            MarkCoplanarEdges(faceB, faceA, ref faceB.EdgePointers2);
 
 
             // IsClosed is set to true just before it is tested, so the faces are always recorded
@@ -676,18 +676,18 @@ namespace norvoTia.Objects.Solid
             timer.GetBeginTime();//获取开始时间
             // Both faces are moved into faceB's frame for the edge-state pass and moved back
             // afterwards; the two calls must stay paired.
-            faceB.ApplyTransform(inverseMatrix);
-            faceA.ApplyTransform(inverseMatrix);
+            faceB.TransformBy(inverseMatrix);
+            faceA.TransformBy(inverseMatrix);
             timer.GetEndTime();
             List<sd3dEdge> stateEdgesA = new List<sd3dEdge>();
             List<sd3dEdge> stateEdgesB = new List<sd3dEdge>();
             timer.GetBeginTime();//获取开始时间
             // Each face's edge states are reset before the other face's edges are tested against
             // it.
-            faceB.ResetEdgeStates(true);
-            IsProcessed = TryProcessEdgeStates(faceA, faceB, edgesA, edgeCountA, forwardMatrix, stateEdgesA);
-            faceA.ResetEdgeStates(true);
-            IsSorted = TryProcessEdgeStates(faceB, faceA, edgesB, edgeCountB, forwardMatrix, stateEdgesB);
+            faceB.SetIncludeBoundary(true);
+            IsProcessed = ClassifyFaceEdges(faceA, faceB, edgesA, edgeCountA, forwardMatrix, stateEdgesA);
+            faceA.SetIncludeBoundary(true);
+            IsSorted = ClassifyFaceEdges(faceB, faceA, edgesB, edgeCountB, forwardMatrix, stateEdgesB);
 
             timer.GetEndTime();
 
@@ -699,8 +699,8 @@ namespace norvoTia.Objects.Solid
 
 
             timer.GetBeginTime();//获取开始时间
-            faceB.ApplyTransform(forwardMatrix);
-            faceA.ApplyTransform(forwardMatrix);
+            faceB.TransformBy(forwardMatrix);
+            faceA.TransformBy(forwardMatrix);
             timer.GetEndTime();
             // When either edge-state pass reports a change, each face's vertex list is rebuilt
             // from the first vertex of each edge pointer, so it follows the new edge loop in
@@ -850,24 +850,24 @@ namespace norvoTia.Objects.Solid
                 edgesB.Add(faceB.EdgePointers2[index]);
             }
 
-            faceB.ApplyTransform(inverseMatrix);
-            faceA.ApplyTransform(inverseMatrix);
+            faceB.TransformBy(inverseMatrix);
+            faceA.TransformBy(inverseMatrix);
 
             List<sd3dEdge> stateEdgesA = new List<sd3dEdge>();
             List<sd3dEdge> stateEdgesB = new List<sd3dEdge>();
 
-            faceB.ResetEdgeStates(true);
-            IsProcessed = TryProcessEdgeStates(faceA, faceB, edgesA, edgeCountA, forwardMatrix, stateEdgesA);
-            faceA.ResetEdgeStates(true);
+            faceB.SetIncludeBoundary(true);
+            IsProcessed = ClassifyFaceEdges(faceA, faceB, edgesA, edgeCountA, forwardMatrix, stateEdgesA);
+            faceA.SetIncludeBoundary(true);
 
-            IsSorted = TryProcessEdgeStates(faceB, faceA, edgesB, edgeCountB, forwardMatrix, stateEdgesB);
+            IsSorted = ClassifyFaceEdges(faceB, faceA, edgesB, edgeCountB, forwardMatrix, stateEdgesB);
 
 
             VertexTransforms.VertexTransformer.TransformParallel(IntersectVertices, forwardMatrix);
             VertexTransforms.VertexTransformer.TransformParallel(ExtraVertices, forwardMatrix);
 
-            faceB.ApplyTransform(forwardMatrix);
-            faceA.ApplyTransform(forwardMatrix);
+            faceB.TransformBy(forwardMatrix);
+            faceA.TransformBy(forwardMatrix);
         }
     }
 }

@@ -432,7 +432,7 @@ namespace norvoTia.Objects.Solid
             var index1 = 0;
             while (index1 < n_Edge2.FacePointers.Count)
             {
-                arrayList2.Add(n_Edge2.FacePointers[index1].AlEwxR85MMt());
+                arrayList2.Add(n_Edge2.FacePointers[index1].GetFace());
                 ++index1;
             }
 
@@ -492,11 +492,11 @@ namespace norvoTia.Objects.Solid
 
             var arrayList1 = new List<sd3dFace>();
             var n_Edge2 = first.EdgePointer.GetEdge();
-            for (index1 = 0; index1 < n_Edge2.FacePointers.Count; index1++) arrayList1.Add(n_Edge2.FacePointers[index1].AlEwxR85MMt());
+            for (index1 = 0; index1 < n_Edge2.FacePointers.Count; index1++) arrayList1.Add(n_Edge2.FacePointers[index1].GetFace());
 
             var arrayList2 = new List<sd3dFace>();
             var n_Edge3 = otherFirst.EdgePointer.GetEdge();
-            for (index1 = 0; index1 < n_Edge3.FacePointers.Count; index1++) arrayList2.Add(n_Edge3.FacePointers[index1].AlEwxR85MMt());
+            for (index1 = 0; index1 < n_Edge3.FacePointers.Count; index1++) arrayList2.Add(n_Edge3.FacePointers[index1].GetFace());
             otherFirst.EdgePointer.FrontalColorStatus(n_Edge);
             otherFirst.EdgePointer.FrontalColorStatus(sdEdge2);
             first.EdgePointer.FrontalColorStatus(sdEdge2);

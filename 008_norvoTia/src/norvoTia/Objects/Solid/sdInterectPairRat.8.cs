@@ -426,7 +426,7 @@ namespace norvoTia.Objects.Solid
 
             // The nodes are stored in edge order. Sorting them by position along the cutting line
             // is what lets later steps pair up entering and leaving points.
-            SortIntersectionPointsByOrder(InstL0Store);
+            SortNodesByPosition(InstL0Store);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -442,15 +442,15 @@ namespace norvoTia.Objects.Solid
                 int RlIdxCount = F0.Triangles[i].RealIndex.Length;
                 for (int j = 0; j < RlIdxCount; j++)
                 {
-                    Point3DRat testPt0 = F0.Body.VertexTable[F0.Triangles[i].RealIndex[j]].rationalPoint;
-                    Point3DRat testPt1 = F0.Body.VertexTable[F0.Triangles[i].RealIndex[(j + 1) % RlIdxCount]].rationalPoint;
+                    Point3DRat testPt0 = F0.OwnerSolid.Vertices[F0.Triangles[i].RealIndex[j]].rationalPoint;
+                    Point3DRat testPt1 = F0.OwnerSolid.Vertices[F0.Triangles[i].RealIndex[(j + 1) % RlIdxCount]].rationalPoint;
                     if ((items[0].Points[0].Equal(testPt0) && items[0].Points[1].Equal(testPt1)) ||
                         (items[0].Points[1].Equal(testPt0) && items[0].Points[0].Equal(testPt1)))
                     {
-                        tmpD = F0.Body.VertexTable[F0.Triangles[i].RealIndex[(j + 1 + 1) % RlIdxCount]].rationalPoint;
-                        if (tmpD.Equal(F0.Body.VertexTable[F0.Triangles[i].RealIndex[(j + 1) % RlIdxCount]].rationalPoint))
+                        tmpD = F0.OwnerSolid.Vertices[F0.Triangles[i].RealIndex[(j + 1 + 1) % RlIdxCount]].rationalPoint;
+                        if (tmpD.Equal(F0.OwnerSolid.Vertices[F0.Triangles[i].RealIndex[(j + 1) % RlIdxCount]].rationalPoint))
                         {
-                            tmpD = F0.Body.VertexTable[F0.Triangles[i].RealIndex[(j + 1 + 2) % RlIdxCount]].rationalPoint;
+                            tmpD = F0.OwnerSolid.Vertices[F0.Triangles[i].RealIndex[(j + 1 + 2) % RlIdxCount]].rationalPoint;
                         }
                         isFind = true;
                         break;

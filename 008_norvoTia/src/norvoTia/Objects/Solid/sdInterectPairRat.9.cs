@@ -119,8 +119,8 @@ namespace norvoTia.Objects.Solid
 				vertex1 = edge.Vertices[1];
 				vertex2 = edge.Vertices[0];
 			}
-			Rational v1ToL0Dis = zPgwEz6kBRK.GetIpos2DNonNormalize(vertex1.rationalPoint);
-			Rational v2ToLODis = zPgwEz6kBRK.GetIpos2DNonNormalize(vertex2.rationalPoint);
+			Rational v1ToL0Dis = cuttingLine.GetIpos2DNonNormalize(vertex1.rationalPoint);
+			Rational v2ToLODis = cuttingLine.GetIpos2DNonNormalize(vertex2.rationalPoint);
 			// Both end nodes are added every time, whether or not the ends touch the plane.
 			IntersectionPairs.Add(new IntersectionEvents.ContourNode(Face1, Face2, Edges1Ptr, vertex1, 1, true, 1, 0, v1ToL0Dis, 0, null));
 			IntersectionPairs.Add(new IntersectionEvents.ContourNode(Face1, Face2, Edges1Ptr, vertex2, 1, true, 1, 0, v2ToLODis, 0, null));
@@ -242,10 +242,10 @@ namespace norvoTia.Objects.Solid
 				edge.Vertices[0].Intersect = true;
 				edge.Vertices[1].Intersect = true;
 				//将StartPair存入edge的FirstFacePair中,因为很多时候InterPiared和StartPair可以自动匹配,这样可优化效率;
-				theEdges[i].hf = theEdges[i].getOtherFace(theFace, theInterFace.ParentSolid);
+				theEdges[i].hf = theEdges[i].getOtherFace(theFace, theInterFace.SourceSolid);
 				// Edge and pointer always receive the same intersect code, 3 or 4, chosen by
 				// pPrwbmU3AeJ.
-				if (pPrwbmU3AeJ)
+				if (!IsSwapped)
 				{
 					edge.intersect = 3;
 					theEdges[i].intersect = 3;
@@ -303,8 +303,8 @@ namespace norvoTia.Objects.Solid
 					if (!loop.InterFace.ContainsEdge(edge))
 					{
 						sd3dFace theNewVertex = null;
-						theNewVertex = item.getOtherFace(Face1, loop.InterFace.ParentSolid);
-						if (pPrwbmU3AeJ)
+						theNewVertex = item.getOtherFace(Face1, loop.InterFace.SourceSolid);
+						if (!IsSwapped)
 						{
 							edge.intersect = 6;
 						}
@@ -333,13 +333,13 @@ namespace norvoTia.Objects.Solid
 				}
 				else if (status == -1)
 				{
-					b8iwbSRBLPB = true;
+					HasOverlap = true;
 					edge.Marked = true;
 					edge.Vertices[0].Intersect = true;
 					edge.Vertices[1].Intersect = true;
 					//将startpair存入edge.FirstFacePair中,因为很多时候startPair和interPaired可自动匹配,这样哦能优化效率;
-					item.hf = item.getOtherFace(Face1, loop.InterFace.ParentSolid);
-					if (pPrwbmU3AeJ)
+					item.hf = item.getOtherFace(Face1, loop.InterFace.SourceSolid);
+					if (!IsSwapped)
 					{
 						edge.intersect = 3;
 						item.intersect = 3;
@@ -364,7 +364,7 @@ namespace norvoTia.Objects.Solid
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void CollectEndPointIntersections(sd3dFace Face1, sd3dFace Face2, List<IntersectionEvents.ContourNode> IntersectionPairs, ref int PairIndex, List<sd3dVertex> MarkVertError, List<PlaneSplitting.FaceIntersectError> FaceIntersectErrors, List<Candidate> LogIntersectionPair, bool logWhenEndPointOnMethod, VertexLabeling.VertexLabelMap TriangleErrors, List<sd3dFace> faceHasIntersect)
+		private void CollectEndPointIntersections(sd3dFace Face1, sd3dFace Face2, List<IntersectionEvents.ContourNode> IntersectionPairs, ref int PairIndex, List<sd3dVertex> MarkVertError, List<PlaneSplitting.EdgeFaceCrossing> FaceIntersectErrors, List<Candidate> LogIntersectionPair, bool logWhenEndPointOnMethod, VertexLabeling.VertexLabelMap TriangleErrors, List<sd3dFace> faceHasIntersect)
 		{
 			int F1_edgeNum = Face1.EdgePointers2.Count;
 			// Only unique edge pointers are visited, and F1_edgeNum is replaced by their count.
@@ -374,10 +374,10 @@ namespace norvoTia.Objects.Solid
 			Point3DRat L1Vertex2 = new Point3DRat(0, 0, 0);
 			sdPlane f2Plane = new sdPlane();
 			// This double copy of the exact plane serves the fast side tests below.
-			f2Plane.NormalX = Face2.Plane2.A.ToDouble();
-			f2Plane.NormalY = Face2.Plane2.B.ToDouble();
-			f2Plane.NormalZ = Face2.Plane2.C.ToDouble();
-			f2Plane.Distance = Face2.Plane2.D.ToDouble();
+			f2Plane.NormalX = Face2.Plane2.CoeffA.ToDouble();
+			f2Plane.NormalY = Face2.Plane2.CoeffB.ToDouble();
+			f2Plane.NormalZ = Face2.Plane2.CoeffC.ToDouble();
+			f2Plane.Distance = Face2.Plane2.ConstantTerm.ToDouble();
 			int s, e;
 			bool isCycled = false;
 			bool normalize1 = false, normalize2 = false;
@@ -500,7 +500,7 @@ namespace norvoTia.Objects.Solid
 						// in this method.
 						if (s != 0)
 						{
-							FaceIntersectErrors.Add(new PlaneSplitting.FaceIntersectError(Face1, Face2, F1_edges[i], L1Vertex1, L1Vertex2));
+							FaceIntersectErrors.Add(new PlaneSplitting.EdgeFaceCrossing(Face1, Face2, F1_edges[i], L1Vertex1, L1Vertex2));
 						}
 					}
 					if ((s == 0) && (!isCycled))
@@ -539,13 +539,13 @@ namespace norvoTia.Objects.Solid
 								// ComputeRationalLine and BuildInverseMatrix must run before
 								// zPgwEz6kBRK.Start/End and Face1.InverseMatrix are read below.
 								ComputeRationalLine();
-								Face1.BuildInverseMatrix();
+								Face1.BuildCoordinateSystem();
 								p2L = new Point3DRat[5];
 								p2L[0] = crossVertex.rationalPoint;
 								p2L[1] = L1Vertex1;
 								p2L[2] = Vertex2.rationalPoint;
-								p2L[3] = zPgwEz6kBRK.Start;
-								p2L[4] = zPgwEz6kBRK.End;
+								p2L[3] = cuttingLine.Start;
+								p2L[4] = cuttingLine.End;
 								//record log
 								isp = new Candidate(crossVertices, p2L, this, Face1, Face2, L1Vertex1, Vertex1, Edges1Ptr);
 								//下面存储当前的错误顶点是为了在出错的时候定位出错数据;
@@ -600,8 +600,8 @@ namespace norvoTia.Objects.Solid
 							p2L = new Point3DRat[5];
 							p2L[0] = L1Vertex1;
 							p2L[1] = L1Vertex2;
-							p2L[2] = zPgwEz6kBRK.Start;
-							p2L[3] = zPgwEz6kBRK.End;
+							p2L[2] = cuttingLine.Start;
+							p2L[3] = cuttingLine.End;
 							Face1.InverseMatrix.TransFormPts(p2L);
 							Face1.InverseMatrix.TransFormPts(crossVertices2);
 							vLF2 = p2L[3].Vector(p2L[2]);
@@ -633,13 +633,13 @@ namespace norvoTia.Objects.Solid
 								break;
 							}
 							ComputeRationalLine();
-							Face1.BuildInverseMatrix();
+							Face1.BuildCoordinateSystem();
 
 							Point3DRat[] p2LL;
 
 							p2LL = new Point3DRat[2];
-							p2LL[0] = zPgwEz6kBRK.Start;
-							p2LL[1] = zPgwEz6kBRK.End;
+							p2LL[0] = cuttingLine.Start;
+							p2LL[1] = cuttingLine.End;
 							Face1.InverseMatrix.TransFormPts(p2LL);
 							Point3DRat vv2L = p2LL[1].Vector(p2LL[0]);
 							sd3dEdgePointer vertex1_crossPtrCorss = null;

@@ -143,7 +143,7 @@ namespace norvoTia.Professional.Misc
                 {
                     norvoTia.Main.sdDrawArea draw = GetDraw();
                     if (draw != null)
-                        RGBColor = draw.BackgroundColor.ReverseColor();
+                        RGBColor = draw.BackgroundColor.GetContrastColor();
                 }
                 else
                 {
@@ -184,7 +184,7 @@ namespace norvoTia.Professional.Misc
             else if (m_Owner is sdLayer)
             {
                 sdLayer layer = m_Owner as sdLayer;
-                return layer.parent.m_Parent;
+                return layer.parent.drawArea;
             }
             return null;
         }
@@ -401,7 +401,7 @@ namespace norvoTia.Professional.Misc
             m_Owner = null;
         }
 
-        internal string GetDisplayValue()
+        internal string GetColorName()
         {
             // Inherited colours show a text label; true colours show as R,G,B; palette colours
             // show as the index number.

@@ -97,7 +97,7 @@ namespace norvoTia.Professional.Misc
             // Only index-7 colours that are not true colours are changed. They flip to show
             // against a black or white top colour. On any other background the colour is left as
             // is.
-            if(kColor.UseTrueType==false && kColor.colorIndex==7)
+            if(kColor.UseTrueType==false && kColor.m_nColor==7)
             {
                 if(this.TopColor==Color.Black)
                 {

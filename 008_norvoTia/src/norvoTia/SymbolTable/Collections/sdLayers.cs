@@ -88,7 +88,7 @@ namespace norvoTia.SymbolTable.Collections
             while (ider.MoveNext())
             {
                 sdLayer a = ider.Value as sdLayer;
-                drawArea.BackgroundColor.DetermineColor(a.LineColor);
+                drawArea.BackgroundColor.ApplyContrastTo(a.LineColor);
             }
         }
         /// <summary>

@@ -166,7 +166,7 @@ namespace norvoTia.SymbolTable.Collections
 		{
 			for (int i = 0; i < this.mLineStyles.Count; i++)
 			{
-				this.mLineStyles[i].c0Myes2Cgg = nextId;
+				this.mLineStyles[i].handle = nextId;
 				nextId++;
 			}
 		}

@@ -80,7 +80,7 @@ namespace norvoTia.SymbolTable.Collections
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Remove(sdTextStyle pFont)
         {
-            if (pFont.StyleValue.ToLower() == "standard") return;
+            if (pFont.m_style.ToLower() == "standard") return;
             drawArea.Renderer.MakeCurrent();
             styles.Remove(pFont);
             drawArea.Renderer.RemoveFontEx(pFont.FontId, pFont.ListSize);
@@ -258,7 +258,7 @@ namespace norvoTia.SymbolTable.Collections
             }
             sdTextStyle fs2 = new sdTextStyle(this);
             fs2.CurrentFont = fs;
-            fs2.StyleValue = fontName;
+            fs2.m_style = fontName;
             fs2.FontFileName = fs.Name;
             String fName = fs.Name.ToLower();
             if (fName == Resources.StringTable.GetString2(10690) || fName == Resources.StringTable.GetString2(10680) || fName == Resources.StringTable.GetString2(10706))
@@ -298,7 +298,7 @@ namespace norvoTia.SymbolTable.Collections
             }
             sdTextStyle fs2 = new sdTextStyle(this);
             fs2.CurrentFont = fs;
-            fs2.StyleValue = styleName;
+            fs2.m_style = styleName;
             fs2.FontFileName = fs.Name;
             if (bold)
             {
@@ -338,7 +338,7 @@ namespace norvoTia.SymbolTable.Collections
             }
             sdTextStyle fs2 = new sdTextStyle(this);
             fs2.CurrentFont = fs;
-            fs2.StyleValue = styleName;
+            fs2.m_style = styleName;
             fs2.FontFileName = fs.Name;
             String fName = fs.Name.ToLower();
             fs2.Height = height;
@@ -451,8 +451,8 @@ namespace norvoTia.SymbolTable.Collections
                 if (!File.Exists(fontFile))
                     return null;
                 sdTextStyle fts = new sdTextStyle(this);
-                fts.IsTrueType = true;
-                fts.StyleValue = styleName;
+                fts.m_UseFTFont = true;
+                fts.m_style = styleName;
                 fts.FontFile = fontFile;
                 fts.FontFileHandler.SetCodePage(codepage);
                 fts.WidthFactor = widthFactor;
@@ -471,9 +471,9 @@ namespace norvoTia.SymbolTable.Collections
                 // Any other existing file is treated as a vector font. The "Complex" font is only
                 // a placeholder for CurrentFont, and the file path drives rendering.
                 sdTextStyle fs2 = new sdTextStyle(this);
-                fs2.IsTrueType = false;
+                fs2.m_UseFTFont = false;
                 fs2.CurrentFont = new sdFont("Complex", 10);
-                fs2.StyleValue = styleName;
+                fs2.m_style = styleName;
                 fs2.FreeTypeFilePath = fontFile;
                 fs2.FontFileName = fontFile;
                 fs2.WidthFactor = widthFactor;
@@ -577,7 +577,7 @@ namespace norvoTia.SymbolTable.Collections
                 for (int i = 0; i < styles.Count; i++)
                 {
                     sdTextStyle fs2 = styles[i];
-                    writer.Write(fs2.StyleValue);
+                    writer.Write(fs2.m_style);
                     writer.Write(fs2.IsSerializedFlag);
                     writer.Write(fs2.Height);
                     writer.Write(fs2.FontFile);
@@ -622,7 +622,7 @@ namespace norvoTia.SymbolTable.Collections
                     // Only the font name, style name, width factor and height survive. The font is
                     // recreated at size 10, and the style is added through Add, so an existing
                     // name is skipped.
-                    Add(new sdFont(fs2.Font.Name, 10), fs2.StyleValue, fs2.WidthFactor, fs2.Height);
+                    Add(new sdFont(fs2.Font.Name, 10), fs2.m_style, fs2.WidthFactor, fs2.Height);
                 }
             }
             else
@@ -657,7 +657,7 @@ namespace norvoTia.SymbolTable.Collections
                 {
                     sdTextStyle fs2 = new sdTextStyle(this);
                     fs2.Deserialize(reader);
-                    Add(new sdFont(fs2.Font.Name, 10), fs2.StyleValue, fs2.WidthFactor, fs2.Height);
+                    Add(new sdFont(fs2.Font.Name, 10), fs2.m_style, fs2.WidthFactor, fs2.Height);
                 }
             }
             else

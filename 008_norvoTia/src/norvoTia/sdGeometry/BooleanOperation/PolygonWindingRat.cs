@@ -184,7 +184,7 @@ namespace norvoTia.sdGeometry.BooleanOperation
             {
                 bool flag;
                 List<SweepEvent> list2 = this.BuildBooleanRegions(polys, out flag);
-                if (type == BooleanOperateType.intersect)
+                if (type == BooleanOperateType.Intersect)
                 {
                     // If no edges crossed, regions come straight from the input outlines, so
                     // intersection reduces to a containment test. That test uses only polys[0] and

@@ -1,0 +1,66 @@
+using System.IO;
+using System.Runtime.CompilerServices;
+
+using norvoTia.DXF;
+
+namespace norvoTia.Main
+{
+    public partial class sdDrawArea
+    {
+        /// <summary>
+        /// Writes the drawing in the native format that OpenFile reads back through LoadFile. The
+        /// leading 1 makes LoadFile pick ReadDocument, and everything after it is written in the
+        /// order ReadDocument and its callees read it.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void WriteFile(string fileName)
+        {
+            Stream stream = File.Open(fileName, FileMode.Create);
+            BinaryWriter binaryWriter = new BinaryWriter(stream);
+            binaryWriter.Write(1);
+            WriteDocument(binaryWriter);
+            binaryWriter.Close();
+            stream.Close();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void WriteDocument(BinaryWriter a)
+        {
+            // The tables, in the order ReadTablesAndEntities reads them.
+            LineTypes.Serialize(a);
+            Layers.WriteLayers(a);
+            TextStyles.SaveBinary(a);
+            FontBitmapList.WriteStyles(a);
+            DimStyles.Save(a);
+            TextureMng.Serialize(a);
+            HatchPatterns.Serialize(a);
+            Blocks.WriteBlocks(a);
+            MlineStyles.Serialize(a);
+
+            // The entity count, then each entity with its own type tag ahead of its data.
+            a.Write(Objects2.Count);
+            for (int i = 0; i < Objects2.Count; i++)
+            {
+                Objects2[i].Serialize(a);
+            }
+
+            // ReadDocumentSettings, ReadViewSettings and ReadDocument read these in turn; the
+            // multiline styles are read a second time at the end.
+            a.Write(ActivePointSize);
+            a.Write(ActivePointStyle);
+            ActiveView.Serialize(a);
+            BackgroundColor.SerializeColors(a);
+            MlineStyles.Serialize(a);
+        }
+
+        /// <summary>
+        /// Writes the drawing as a DXF file of the given version through the DXF exporter, which
+        /// OpenFile reads back for a .dxf name.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void WriteDxf(string fileName, DXFVersion version)
+        {
+            new DxfImport.DxfEntityReader().ExportDrawing(fileName, this, version);
+        }
+    }
+}
