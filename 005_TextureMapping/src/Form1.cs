@@ -37,7 +37,7 @@ namespace TextureMapping
             //ビットマップ文字(高速描画用文字)のサイズを15に変更
             norvoTiaCtrl1.Document.ActiveBitmapFont.ChangeBitmapSize(15);
             //投影面の形式を平行投影で作成します。
-            norvoTiaCtrl1.Document.ActiveView.Projection = ProjType.Parallel;
+            norvoTiaCtrl1.Document.ActiveView.Projection = ProjType.Orthographic;
 
             Heightmap hm = new Heightmap();
             hm.LoadBmpFileTriangle("world4.jpg");

@@ -8,6 +8,7 @@ using norvoTia.sdGeometry;
 using norvoTia.Objects;
 using norvoTia.SymbolTable;
 using norvoTia.Constants;
+using sdGeometry = norvoTia.sdGeometry;
 
 namespace WindowsFormsApplication1
 {
@@ -31,7 +32,7 @@ namespace WindowsFormsApplication1
         private void buttonArc_Click(object sender, EventArgs e)
         {
 
-            sdArc arcTemp = norvoTiaCtrl1.Document.AddArc(new Point3D(0.0, 0.0, 0.0), 45.0, 270.0, 10.0);
+            ArcEntity arcTemp = norvoTiaCtrl1.Document.AddArc(new Point3D(0.0, 0.0, 0.0), 45.0, 270.0, 10.0);
             // Each sample is built at the origin and then moved by a fixed offset, which keeps the
             // samples apart on the canvas.
             arcTemp.Move(new Point3D(-54.0, -15.0, 0.0));

@@ -347,13 +347,13 @@ using norvoTia.Utility; namespace App.SelectTool
 							// Hovering a grip moves the cursor onto it and shows its dimension,
 							// then returns before lastPoint is updated.
 							area.MoveCursorTo(hit.GetVertex(vertex));
-							area.activeDimension.ShowAt(hit.GetVertex(vertex));
+							area.activeDimension.MoveTo(hit.GetVertex(vertex));
 							area.SetSnapPoint3D(hit.GetVertex(vertex));
 							return;
 						}
 					}
 				}
-				area.activeDimension.Hide();
+				area.activeDimension.RefreshXor();
 			}
 			lastWindPt = mousePoint;
 			lastPoint = mapPoint;

@@ -86,7 +86,7 @@ namespace Transformation
             // The arc and ellipse get the same matrix as the left circle below, so they are given
             // in that face's local coordinates: arc centre (0, 2), ellipse centre (6, 2) with
             // radii 3 and 2.
-            sdArc left_arc = this.norvoTiaCtrl1.Document.AddArc(new Point3D(0, circle_R-1.0, 0), 0d, 135, circle_R);
+            ArcEntity left_arc = this.norvoTiaCtrl1.Document.AddArc(new Point3D(0, circle_R-1.0, 0), 0d, 135, circle_R);
             sdEllipse left_ellipse = this.norvoTiaCtrl1.Document.AddEllipse(new Point3D(circle_R*2, circle_R - 1.0, 0), circle_R, circle_R-1.0, 360);
             left_ellipse.Regen();
 

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.Constants;
-using norvoTia.External.Printing;
+using PrintLayout;
 using norvoTia.External.Rendering;
 using System.IO;
 using norvoTia.Professional;
@@ -229,38 +229,38 @@ namespace Transformation
 
         private void butTop_Click(object sender, EventArgs e)
         {
-            norvoTiaCtrl1.Document.ActiveView.View = ViewMode.Top;
+            norvoTiaCtrl1.Document.ActiveView.View = ViewMode.TOP;
             norvoTiaCtrl1.Refresh();
         }
 
         private void buBottom_Click(object sender, EventArgs e)
         {
-            norvoTiaCtrl1.Document.ActiveView.View = ViewMode.Bottom;
+            norvoTiaCtrl1.Document.ActiveView.View = ViewMode.BOTTOM;
             norvoTiaCtrl1.Refresh();
         }
 
         private void butLeft_Click(object sender, EventArgs e)
         {
-            norvoTiaCtrl1.Document.ActiveView.View = ViewMode.Left;
+            norvoTiaCtrl1.Document.ActiveView.View = ViewMode.LEFT;
             norvoTiaCtrl1.Refresh();
         }
 
         private void butRight_Click(object sender, EventArgs e)
         {
-            norvoTiaCtrl1.Document.ActiveView.View = ViewMode.Right;
+            norvoTiaCtrl1.Document.ActiveView.View = ViewMode.RIGHT;
             norvoTiaCtrl1.Refresh();
         }
 
         private void butFront_Click(object sender, EventArgs e)
         {
-            norvoTiaCtrl1.Document.ActiveView.View = ViewMode.Front;
+            norvoTiaCtrl1.Document.ActiveView.View = ViewMode.FRONT;
             norvoTiaCtrl1.Refresh();
          
         }
 
         private void butBack_Click(object sender, EventArgs e)
         {
-            norvoTiaCtrl1.Document.ActiveView.View = ViewMode.Back;
+            norvoTiaCtrl1.Document.ActiveView.View = ViewMode.BACK;
             norvoTiaCtrl1.Refresh();
        
         }
@@ -280,7 +280,7 @@ namespace Transformation
 
         private void butPrint_Click(object sender, EventArgs e)
         {
-            PrintSave.FormPrint print = new PrintSave.FormPrint(norvoTiaCtrl1);
+            PrintLayoutForm print = new PrintLayoutForm(norvoTiaCtrl1.Document.Inter.activeTool ?? new norvoTia.Tools.ToolNone(), norvoTiaCtrl1.Document, norvoTiaCtrl1);
             print.ShowDialog();
         }
 
@@ -310,7 +310,7 @@ namespace Transformation
 
         private void button2_Click_1(object sender, EventArgs e)
         {
-            norvoTiaCtrl1.Document.ActiveView.Projection = ProjType.Parallel;
+            norvoTiaCtrl1.Document.ActiveView.Projection = ProjType.Orthographic;
             norvoTiaCtrl1.Refresh();
         }
 
@@ -362,7 +362,7 @@ namespace Transformation
 					switch (dialog.FilterIndex)
 					{
 						case 1:
-							norvoTiaCtrl1.Document.WriteDxf(dialog.FileName, norvoTia.DXF.DXFVersion.DXF2000);
+							norvoTiaCtrl1.Document.WriteDxf(dialog.FileName, norvoTia.DXF.DXFVersion.ver2000);
 							break;
 						case 2:
 							norvoTiaCtrl1.Document.WriteFile(dialog.FileName);

@@ -7,6 +7,7 @@ using System.Runtime.InteropServices;
 [assembly: System.Reflection.AssemblyProductAttribute("StyleCad BIM Pro")]
 [assembly: System.Reflection.AssemblyVersionAttribute("4.0.1.0")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("5.0.0.1")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("norvoTia.Tests")]
 
 namespace System
 {

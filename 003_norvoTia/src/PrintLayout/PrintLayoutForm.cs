@@ -15,7 +15,7 @@ namespace PrintLayout
     using norvoTia.Professional;
     using Resources;
 
-    internal class PrintLayoutForm : System.Windows.Forms.Form
+    public class PrintLayoutForm : System.Windows.Forms.Form
     {
 #region private fields
 		private System.Drawing.Image previewImage;
@@ -102,7 +102,7 @@ Bootstrapper.Initialize();
             reinitializeOnClose = true;
         }
 
-        internal PrintLayoutForm(sdTool activeTool, sdDrawArea area, norvoTiaCtrl control)
+        public PrintLayoutForm(sdTool activeTool, sdDrawArea area, norvoTiaCtrl control)
         {
 Bootstrapper.Initialize();
             drawControl = control;

@@ -418,7 +418,7 @@ namespace DxfImport
                 textEntity.UpsideDown = true;
             }
             textEntity.Label = label;
-            this.SetEntityColor(textEntity, colorIndex);
+            SetEntityColor(textEntity, colorIndex);
             colorApplier.ApplyLineColor(textEntity);
             // Unrotated text is fully regenerated. Rotated text only has its bounds recomputed,
             // since CreateText has already received the rotation.

@@ -48,7 +48,7 @@ namespace DxfImport
             drawArea = area;
 
             // Resets the area's per-drawing tables before filling them from the file.
-            drawArea.MLineTypes.zR36yEyuxD();
+            drawArea.MLineTypes.ResetToDefault();
             DimStyle = new sdDimStyle(drawArea);
             SecondaryDimStyle = new sdDimStyle(drawArea);
 

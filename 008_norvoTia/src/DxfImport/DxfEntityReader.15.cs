@@ -151,16 +151,16 @@ namespace DxfImport
                 dxf.WriteStringValue(0, Resources.StringTable.GetString2(13996));
                 dxf.WriteStringValue(2, Resources.StringTable.GetString2(14588));
                 this.WriteHeaderVariables(dxf);
-                area.LineTypes.WriteDxf(writer, dxf);
-                area.Layers.WriteDxf(writer, dxf);
+                area.LineTypes.ExportDxf(writer, dxf);
+                area.Layers.ExportDxf(writer, dxf);
                 area.TextStyles.WriteTableSection(writer, dxf);
                 this.WriteUcsTable(dxf);
                 this.WriteAppIdTable(dxf);
                 this.WriteViewTable(dxf);
                 area.DimStyles.WriteDxf(writer, dxf);
-                area.LabelManager.Items.Clear();
-                area.LabelManager.Collect();
-                area.LabelManager.Prepare();
+                area.LabelManager.Labels.Clear();
+                area.LabelManager.CollectDimensions();
+                area.LabelManager.AssignLabelText();
                 // Viewports are numbered before everything else. From here on, all objects share
                 // dxf.EntityIdCounter by reference, so every handle is unique. Changing the order
                 // of the AssignId calls changes every handle number in the file.
@@ -193,7 +193,7 @@ namespace DxfImport
                 // block or entity is written, so cross-references written later can use these
                 // handles.
                 this.drawArea.Blocks.NumberAll(ref dxf.EntityIdCounter);
-                this.drawArea.LabelManager.AssignIds(ref dxf.EntityIdCounter);
+                this.drawArea.LabelManager.NumberLabels(ref dxf.EntityIdCounter);
                 this.drawArea.MlineStyles.AssignIds(ref dxf.EntityIdCounter);
                 List<sdImage> images = new List<sdImage>();
                 this.drawArea.CollectImages(images);
@@ -201,7 +201,7 @@ namespace DxfImport
                 {
                     images[imageIndex].AssignHandle(ref dxf.EntityIdCounter);
                 }
-                this.drawArea.TextureMng.AssignIds(ref dxf.EntityIdCounter);
+                this.drawArea.TextureMng.SetFilterNo(ref dxf.EntityIdCounter);
                 for (int objectIndex = 0; objectIndex < this.drawArea.Objects2.Count; objectIndex++)
                 {
                     this.drawArea.Objects2[objectIndex].AssignId(ref dxf.EntityIdCounter);
@@ -214,10 +214,10 @@ namespace DxfImport
                         views[viewIndex].Objects[objectIndex].AssignId(ref dxf.EntityIdCounter);
                     }
                 }
-                this.drawArea.Blocks.WriteBlocks(writer, dxf, this);
-                for (int labelIndex = 0; labelIndex < this.drawArea.LabelManager.Items.Count; labelIndex++)
+                this.drawArea.Blocks.ExportBlocks(writer, dxf, this);
+                for (int labelIndex = 0; labelIndex < this.drawArea.LabelManager.Labels.Count; labelIndex++)
                 {
-                    this.WriteBlockRecord(dxf, writer, this.drawArea.LabelManager.Items[labelIndex]);
+                    this.WriteBlockRecord(dxf, writer, this.drawArea.LabelManager.Labels[labelIndex]);
                 }
                 dxf.WriteStringValue(0, Resources.StringTable.GetString2(14120));
                 // The entity section is written only when the drawing has top-level objects. In
@@ -290,9 +290,9 @@ namespace DxfImport
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal bool HasBlockNamed(string name)
         {
-            for (int i = 0; i < this.drawArea.LabelManager.Items.Count; i++)
+            for (int i = 0; i < this.drawArea.LabelManager.Labels.Count; i++)
             {
-                if (this.drawArea.LabelManager.Items[i].Label == name)
+                if (this.drawArea.LabelManager.Labels[i].Label == name)
                 {
                     return true;
                 }
@@ -307,9 +307,9 @@ namespace DxfImport
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void RemoveReferencedBlocks(sdDrawArea area)
         {
-            for (int i = 0; i < area.LabelManager.Items.Count; i++)
+            for (int i = 0; i < area.LabelManager.Labels.Count; i++)
             {
-                this.RemoveBlockByName(area.LabelManager.Items[i].Dimension.BlockName, area);
+                this.RemoveBlockByName(area.LabelManager.Labels[i].Dimension.blockName, area);
             }
         }
 

@@ -98,7 +98,7 @@ namespace DxfImport
 			}
 			// Receives the same handle as the code 350 above, so the entry it writes matches the
 			// reference written when textures exist.
-			drawArea.TextureMng.WriteDictionaryEntries(writer, dxf, handle);
+			drawArea.TextureMng.WriteNameTable(writer, dxf, handle);
 			writer.WriteLine(GetString2(3172));
 			writer.WriteLine(GetString2(10790));
 			writer.WriteLine(GetString2(10996));
@@ -307,7 +307,7 @@ namespace DxfImport
 			writer.WriteLine(GetString2(15612));
 			// Second use of the shared handle. The objects written here are the ones the earlier
 			// dictionary entries refer to.
-			drawArea.TextureMng.WriteObjects(writer, dxf, handle);
+			drawArea.TextureMng.SaveItems(writer, dxf, handle);
 			writer.WriteLine(GetString2(3172));
 			writer.WriteLine(GetString2(10790));
 			writer.WriteLine(GetString2(10996));
@@ -355,10 +355,10 @@ namespace DxfImport
 				// viewport settings come ahead of the drawing objects.
 				viewports2[k].WriteSettingsSection(this, dxf, 0, writer);
 			}
-			// The object manager writes all drawing objects here, after the viewport settings and
-			// before the closing fixed blocks. It receives drawArea so it can read the drawing
-			// state while writing.
-			drawArea.ObjectMng.WriteDxf(writer, dxf, drawArea);
+			// The multiline styles write their style objects here, after the viewport settings and
+			// before the closing fixed blocks; they are the entries of the dictionary that
+			// WriteLineStyles wrote above. drawArea gives them the drawing's colours.
+			drawArea.MlineStyles.DrawAll(writer, dxf, drawArea);
 			writer.WriteLine(GetString2(3172));
 			writer.WriteLine(GetString2(14520));
 			writer.WriteLine(GetString2(10996));

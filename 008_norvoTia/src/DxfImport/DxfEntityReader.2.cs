@@ -181,7 +181,7 @@ namespace DxfImport
 					int value = this.ParseInt(line);
 					// Only two placements are mapped: any positive value gives Above, zero or
 					// negative gives Centered.
-					dimStyle.TextVerJust = ((value > 0) ? DimTextVerJust.Above : DimTextVerJust.Centered);
+					dimStyle.TextVerJust = ((value > 0) ? DimTextVerJust.Above : DimTextVerJust.Center);
 					line = "";
 					continue;
 				}
@@ -292,7 +292,7 @@ namespace DxfImport
 				{
 					line = this.ReadRawLine(reader);
 					int colorIndex = this.ParseInt(line);
-					this.SetColorIndex(dimStyle.DimLineColor, colorIndex);
+					SetColorIndex(dimStyle.DimLineColor, colorIndex);
 					line = "";
 					continue;
 				}
@@ -300,7 +300,7 @@ namespace DxfImport
 				{
 					line = this.ReadRawLine(reader);
 					int colorIndex = this.ParseInt(line);
-					this.SetColorIndex(dimStyle.ExtLineColor, colorIndex);
+					SetColorIndex(dimStyle.ExtLineColor, colorIndex);
 					line = "";
 					continue;
 				}
@@ -308,7 +308,7 @@ namespace DxfImport
 				{
 					line = this.ReadRawLine(reader);
 					int colorIndex = this.ParseInt(line);
-					this.SetColorIndex(dimStyle.TextColor, colorIndex);
+					SetColorIndex(dimStyle.TextColor, colorIndex);
 					line = "";
 					continue;
 				}

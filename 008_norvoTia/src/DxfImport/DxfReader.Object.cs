@@ -265,7 +265,7 @@ namespace DxfImport
 
             for (int i = 0; i < lineSectionList.Count; i++)
             {
-                lwPolyline.SetLineSection(lineSectionList[i]);
+                lwPolyline.AddLineSection(lineSectionList[i]);
             }
 
             // Both ocsPoints and the vertex list are transformed only after the sections are set,

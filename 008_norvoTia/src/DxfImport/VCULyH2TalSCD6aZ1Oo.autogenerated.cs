@@ -86,7 +86,7 @@
 				}
 				// Extra records get only a name and a zero 340 code, unlike user blocks, which
 				// also get the 102/331 group.
-				for (int j = 0; j < area.BlockRecords.Records.Count; j++)
+				for (int j = 0; j < area.LabelManager.Labels.Count; j++)
 				{
 					writer.WriteStringValue(0, Resources.StringTable.GetString2(13846));
 					bool flag8 = this.IsTablesOrBlocksSection();
@@ -100,7 +100,7 @@
 						writer.WriteStringValue(100, Resources.StringTable.GetString2(10530));
 						writer.WriteStringValue(100, Resources.StringTable.GetString2(14876));
 					}
-					writer.WriteStringValue(2, area.BlockRecords.Records[j].Name);
+					writer.WriteStringValue(2, area.LabelManager.Labels[j].Label);
 					writer.WriteIntegerCode(340, 0);
 				}
 				writer.WriteStringValue(0, Resources.StringTable.GetString2(10422));

@@ -74,7 +74,7 @@ namespace GuideSnapping {
             for (int i = 0; i < GuideGroups.Count; i++)
             {
                 var guide = GuideGroups[i].XorObjects[0] as GuideLine;
-                GuideGroups[i].IsActive = false;
+                GuideGroups[i].IsXorShown = false;
             }
         }
         /// <summary>

@@ -798,7 +798,7 @@ namespace LabelModel
 			this.CollectFragments(alist);
 			foreach (TextNode sd in alist)
 			{
-				sd.AppendTo(Entries);
+				Entries.Add(sd);
 			}
 			// The loop runs backwards so RemoveAt does not shift entries not yet visited. Empty
 			// runs are dropped before any text object is built for them.
@@ -977,7 +977,7 @@ namespace LabelModel
 			this.CollectFragments(alist);
 			foreach (TextNode sd in alist)
 			{
-				sd.AppendTo(Entries);
+				Entries.Add(sd);
 			}
 			for (int i = Entries.Count-1; i >= 0; i--)
 			{

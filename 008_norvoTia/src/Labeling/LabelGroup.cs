@@ -33,7 +33,7 @@ namespace Labeling {
                 LabelModel.TextNode node = this.labels[0];
                 // Each label's bitmap text needs at least one point; the first point's y is taken
                 // as its anchor.
-                value = node.BitmapText.Points[0].y;
+                value = node.BitmapText.VertexList[0].y;
             }
 
             int i;
@@ -42,7 +42,7 @@ namespace Labeling {
                     LabelModel.TextNode node;
                     double z;
                     node = this.labels[i];
-                    z = node.BitmapText.Points[0].y;
+                    z = node.BitmapText.VertexList[0].y;
                 if(z < value)
                 {
                     value = z;

@@ -41,12 +41,12 @@ namespace Layout
 
 			// Seeded from the first item and kept when a later y is smaller, so the result is the
 			// lowest first-vertex y of all items, including negative values.
-			maxy = mtext.TextObject.v[0].y;
+			maxy = mtext.TextObject.VertexList[0].y;
 
 			for (int i = 1; i < Items.Count; i++)
 			{
 				mtext = Items[i];
-				double y = mtext.TextObject.v[0].y;
+				double y = mtext.TextObject.VertexList[0].y;
 
 				if (y < maxy)
 				{

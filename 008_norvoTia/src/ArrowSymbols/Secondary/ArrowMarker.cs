@@ -121,7 +121,7 @@ namespace ArrowSymbols.Secondary {
 			// a point puts the tip there.
 			sdDrawAr.AddBlock (test, blockName, new Point3D (0, 0, 0), AddBlockType.retain);
 			sdSolidS.SetVisibilityFlag (true);
-			sdDrawAr.RefreshBlocks();
+			sdDrawAr.Blocks.CompleteAll();
 		}
 		
 		/// <summary>

@@ -185,13 +185,13 @@ namespace DxfExport.WireMeshes
                 this.WireCount = vertexTotal;
                 if (vertexTotal == 0)
                 {
-                    // yxmz2mnteE runs on every sdInsert on both exits, even when no wire was
+                    // RebuildDisplay runs on every sdInsert on both exits, even when no wire was
                     // built.
                     for (index = 0; index < entities.Count; index++)
                     {
                         if (entities[index] is sdInsert)
                         {
-                            (entities[index] as sdInsert).yxmz2mnteE();
+                            (entities[index] as sdInsert).RebuildDisplay();
                         }
                     }
                     this.IsDirty = false;
@@ -225,7 +225,7 @@ namespace DxfExport.WireMeshes
                 {
                     if (entities[index] is sdInsert)
                     {
-                        (entities[index] as sdInsert).yxmz2mnteE();
+                        (entities[index] as sdInsert).RebuildDisplay();
                     }
                 }
             }

@@ -110,16 +110,16 @@ namespace norvoTia.Main
 			
 			if(DimStyles != null)
 			{
-				DimStyles.ReleaseResources();
+				DimStyles.ReleaseStyles();
 			}
 			DimStyleTable = null;
 
-			FontBitmapList.ReleaseResources();
+			FontBitmapList.DisposeStyles();
 			BitmapFontTable = null;
 
 			if (currentBitTextStyle != null)
 			{
-				currentBitTextStyle.ReleaseResources( Renderer );
+				currentBitTextStyle.ReleaseFont( Renderer );
 				currentBitTextStyle = null;
 			}
 
@@ -414,7 +414,7 @@ namespace norvoTia.Main
 			// a 10 by 10 pick area. The view itself is not rotated or panned.
 			if (IsDimensioning && vp.Projection == ProjType.Perspective)
 			{
-				vp.perspectView.pickingOrbitSelectedObject(new Point2D(ev.X, ev.Y), false, 10, 10);
+				vp.perspectView.ScreenToWorld3DforceGivenZ(new Point2D(ev.X, ev.Y), false, 10, 10);
 			}
 			else
 			{

@@ -61,7 +61,7 @@ public partial class sdDrawArea : IDrawArea
 			shadingstatus.WireFrameOn = value4;
 		}
 		obj.VertexOn = IsAnimationPaused;
-		UpdateDrawState();
+		UpdateEntities();
 	}
 
 	/// <summary>
@@ -191,7 +191,7 @@ public partial class sdDrawArea : IDrawArea
 		Renderer.EnableScissor();
 		ResetClippingAndDrawBorders(true);
 		Renderer.DisableRubberBand();
-		UpdateDrawState();
+		UpdateEntities();
 		for (int i = 0; i < Viewports.Count; i++)
 		{
 			sdViewport sdViewport = Viewports[i];
@@ -211,7 +211,7 @@ public partial class sdDrawArea : IDrawArea
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	internal void RenderAllViewports()
 	{
-		UpdateDrawState();
+		UpdateEntities();
 		ResetClippingAndDrawBorders(true);
 		Renderer.EnableScissor();
 		Renderer.DisableRubberBand();
@@ -367,7 +367,7 @@ public partial class sdDrawArea : IDrawArea
 	{
 		// None and Select have no tool of their own. The tool at index 3 handles the pointer in
 		// both cases, and the mouse-down, mouse-up and mouse-move handlers follow the same rule.
-		if (ActiveToolType == DrawToolType.None || ActiveToolType == DrawToolType.Select)
+		if (ActiveToolType == DrawToolType.none || ActiveToolType == DrawToolType.Select)
 		{
 			Tools[3].OnMouseLeave(this, e);
 		}
@@ -436,13 +436,13 @@ public partial class sdDrawArea : IDrawArea
 		// is kept so mouse-up can tell a click from a drag.
 		if (naviBox != null && ShowViewCube)
 		{
-			ISelect selected = naviBox.HitTest(new Point2D(e.X, e.Y));
+			ISelect selected = naviBox.SelectAt(new Point2D(e.X, e.Y));
 			if (selected != null)
 			{
 				IsInitialized = true;
 				ViewTransform = ViewNavigation.ROTATE;
 				BeginViewNavigation(e, NavigationMode);
-				naviBox.PressPoint = new Point2D(e.X, e.Y);
+				naviBox.cursorPoint = new Point2D(e.X, e.Y);
 				Tools[(int)ActiveToolType].Initialize(this);
 				return;
 			}
@@ -486,7 +486,7 @@ public partial class sdDrawArea : IDrawArea
 		else if (GetViewNavigation() != ViewNavigation.NONE)
 		{
 			isCommandActive = true;
-			BeginViewNavigation(e, ToolNavigation);
+			BeginViewNavigation(e, GetViewNavigation());
 			Document.SaveView(GetCurrentMatrix());
 			return;
 		}
@@ -504,7 +504,7 @@ public partial class sdDrawArea : IDrawArea
 				{
 					navigationHandler(this, e);
 				}
-				else if (ActiveToolType != DrawToolType.None && ActiveToolType != DrawToolType.Select)
+				else if (ActiveToolType != DrawToolType.none && ActiveToolType != DrawToolType.Select)
 				{
 					if (e.Button == ButtonEnum.Left)
 					{
@@ -539,9 +539,9 @@ public partial class sdDrawArea : IDrawArea
 			{
 				// Releasing within 1 pixel of the press counts as a cube click and animates to the
 				// face's label. A longer move ends the drag as a plain rotate.
-				if (naviBox.PressPoint.Distance(p) < 1.0)
+				if (naviBox.cursorPoint.Distance(p) < 1.0)
 				{
-					ISelect selected = naviBox.HitTest(new Point2D(e.X, e.Y));
+					ISelect selected = naviBox.SelectAt(new Point2D(e.X, e.Y));
 					if (selected != null)
 					{
 						animateOrientation.mode = AnimateMode.View;
@@ -588,7 +588,7 @@ public partial class sdDrawArea : IDrawArea
 			{
 				panHandler(this, e);
 			}
-			else if (ActiveToolType != DrawToolType.None && ActiveToolType != DrawToolType.Select)
+			else if (ActiveToolType != DrawToolType.none && ActiveToolType != DrawToolType.Select)
 			{
 				if (e.Button == ButtonEnum.Left)
 				{
@@ -633,7 +633,7 @@ public partial class sdDrawArea : IDrawArea
 		}
 		if (naviBox != null && !IsFlyNavigating && ShowViewCube)
 		{
-			ISelect selected = naviBox.HitTest(new Point2D(e.X, e.Y));
+			ISelect selected = naviBox.SelectAt(new Point2D(e.X, e.Y));
 			if (selected is SelectionRenderer selectionRenderer)
 			{
 				naviBox.highlightedObj = selectionRenderer.Target;
@@ -776,7 +776,7 @@ public partial class sdDrawArea : IDrawArea
 				{
 					viewChanged(this, e);
 				}
-				else if (ActiveToolType != DrawToolType.None && ActiveToolType != DrawToolType.Select)
+				else if (ActiveToolType != DrawToolType.none && ActiveToolType != DrawToolType.Select)
 				{
 					Tools[(int)ActiveToolType].OnMouseMove(this, e);
 				}

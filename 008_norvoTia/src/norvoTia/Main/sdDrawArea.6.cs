@@ -45,7 +45,7 @@ namespace norvoTia.Main
         /// <summary>
         /// Gets or sets the current active linecolor.
         /// </summary>
-        [TypeConverter(typeof(ColorConverter))]
+        [TypeConverter(typeof(Converters.Color.ColorConverter))]
         [Category("ActiveProperties")]
         public sdColor ActiveLineColor
         {

@@ -2,6 +2,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 
 using norvoTia.DXF;
+using norvoTia.View;
 
 namespace norvoTia.Main
 {
@@ -61,6 +62,24 @@ namespace norvoTia.Main
         public void WriteDxf(string fileName, DXFVersion version)
         {
             new DxfImport.DxfEntityReader().ExportDrawing(fileName, this, version);
+        }
+
+        /// <summary>
+        /// Gives the layout with this name, adding one through AddLayout when none has it yet, so
+        /// the DXF reader always has a layout to fill from a layout block.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal sdLayout GetLayout(string name)
+        {
+            for (int i = 0; i < Layouts.Count; i++)
+            {
+                sdLayout layout = Layouts[i] as sdLayout;
+                if (layout != null && layout.Name == name)
+                {
+                    return layout;
+                }
+            }
+            return AddLayout(name);
         }
     }
 }

@@ -640,7 +640,7 @@ namespace norvoTia.Main
 				}
 				if (currentBitTextStyle != null)
 				{
-					currentBitTextStyle.ReleaseFromRenderer(Renderer);
+					currentBitTextStyle.ReleaseFont(Renderer);
 					currentBitTextStyle = null;
 				}
 				ReleaseAll();

@@ -572,8 +572,8 @@ namespace norvoTia.Objects
                     }
                     else
                     {
-                        document.SetNamedPoint(Resources.StringTable.GetString2(20802), CopyPt);
-                        document.SetNamedPoint(Resources.StringTable.GetString2(20818), windowPoint);
+                        document.PrintPoint(Resources.StringTable.GetString2(20802), CopyPt);
+                        document.PrintPoint(Resources.StringTable.GetString2(20818), windowPoint);
                         CopyPt = windowPoint;
 
                         if (windowPoint.IsNaN())//STOPS ERROR

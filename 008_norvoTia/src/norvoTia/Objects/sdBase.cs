@@ -369,7 +369,7 @@ namespace norvoTia.Objects
                             // notification.
                             if (lineTypeResolver.GetLineType().Name == value)
                                 return;
-                            int num = document.LineTypes.IndexOf(value);
+                            int num = document.LineTypes.IndexOfName(value);
                             if (num >= 0)
                             {
                                 sdLineType lt = document.LineTypes.LineTypeList[num];
@@ -380,7 +380,7 @@ namespace norvoTia.Objects
                         }
                         else
                         {
-                            int num = document.LineTypes.IndexOf(value);
+                            int num = document.LineTypes.IndexOfName(value);
                             if (num >= 0)
                             {
                                 sdLineType lt = document.LineTypes.LineTypeList[num];
@@ -609,7 +609,7 @@ namespace norvoTia.Objects
             isPurged = value;
             // Purging also marks the entity's line type and layer with the same flag. This needs a
             // document and a resolved line type.
-            int num = document.LineTypes.IndexOf(lineTypeResolver.GetLineType().Name);
+            int num = document.LineTypes.IndexOfName(lineTypeResolver.GetLineType().Name);
             if (num >= 0)
             {
                 sdLineType lt = document.LineTypes.LineTypeList[num];
@@ -2061,7 +2061,7 @@ namespace norvoTia.Objects
                     if (tx.FontType.m_UseFTFont)
                     {
                         String fontFile =System.IO.Path.GetFileName( tx.FontType.FontFile);
-                        tx.FontType = d.TextStyles.Add(fontFile, tx.Style, tx.FontType.FontFileHandler.GetFontName(), tx.FontType.WidthFactor, tx.FontType.Height);
+                        tx.FontType = d.TextStyles.Add(fontFile, tx.Style, tx.FontType.FontFileHandler.CodePage, tx.FontType.WidthFactor, tx.FontType.Height);
                     }
                     else
                     {
@@ -2576,7 +2576,7 @@ namespace norvoTia.Objects
             t[2] += p;
             // The vertex goes to the document's world point under the cursor. The anchor points
             // computed above do not affect the result.
-            Point3D tt = document.ToWorldPoint(new Point2D(pt0.x, pt0.y));
+            Point3D tt = document.GetCurrentMapPoint(new Point2D(pt0.x, pt0.y));
             SetWorldVertex(vertexNum, tt);
 
             needsRegen = true;

@@ -1311,7 +1311,7 @@ namespace norvoTia.Objects
                 {
                     // When the screen ray fails, the centre and frame are shifted by VoiR4OLHOD of
                     // the grip, and the radius is measured to the old grip.
-                    Point3D pointEx = VoiR4OLHOD(VertexList[vertexNum]);
+                    Point3D pointEx = GetOcsOffset(VertexList[vertexNum]);
                     for (int k = 0; k < 4; k++)
                     {
                         this.ocsPoints[k].X += pointEx.X;
@@ -1413,7 +1413,7 @@ namespace norvoTia.Objects
                 Point3D d = v1 - v0;
                 p0 += d;
                 Point3D v2 = point;
-                Point3D v3 = VoiR4OLHOD(p0);
+                Point3D v3 = GetOcsOffset(p0);
                 // A shift larger than 0.001 moves the centre and frame; a smaller one only sets
                 // the radius to the distance from the centre to the point.
                 if (v3.Length() > 0.001)
@@ -1650,7 +1650,7 @@ namespace norvoTia.Objects
             Point3D rayPoint = ScreenToWorld(new Point2D(windowPoint.X, windowPoint.Y), ref ret);
             if (!ret)
             {
-                Point3D shift = VoiR4OLHOD(p1);
+                Point3D shift = GetOcsOffset(p1);
                 for (int k = 0; k < 4; k++)
                 {
                     this.ocsPoints[k].X += shift.X;
@@ -1664,11 +1664,11 @@ namespace norvoTia.Objects
             }
             else
             {
-                document.fU8w6GyNqSA(StringTable.GetString2(21096), windowPoint);
+                document.PrintPoint(StringTable.GetString2(21096), windowPoint);
                 if (!p1.Equal(rayPoint))
                 {
-                    document.fU8w6GyNqSA(StringTable.GetString2(20802), p1);
-                    document.fU8w6GyNqSA(StringTable.GetString2(20818), rayPoint);
+                    document.PrintPoint(StringTable.GetString2(20802), p1);
+                    document.PrintPoint(StringTable.GetString2(20818), rayPoint);
                 }
 
                 // A NaN ray point leaves the radius unchanged.

@@ -527,7 +527,7 @@ namespace norvoTia.Objects
             ocsMatrix.TransFormPts(ref center);
             // Removes the plane offset from the world-space center. The arc points are later
             // shifted by this center after leaving the OCS.
-            var planeOffset = GetPlaneOffset(center);
+            var planeOffset = GetOcsOffset(center);
             center.X -= planeOffset.X;
             center.Y -= planeOffset.Y;
             center.Z -= planeOffset.Z;
@@ -1326,7 +1326,7 @@ namespace norvoTia.Objects
                 var newPoint = ScreenToWorld(new Point2D(pt1.X, pt1.Y), ref f);
                 if (!f)
                 {
-                    var offsetP = GetPlaneOffset(oldPoint);
+                    var offsetP = GetOcsOffset(oldPoint);
                     for (var i = 0; i < 4; i++)
                     {
                         ocsPoints[i].X += offsetP.X;
@@ -1366,7 +1366,7 @@ namespace norvoTia.Objects
                 var newPoint = ScreenToWorld(new Point2D(pt1.X, pt1.Y), ref f);
                 if (!f)
                 {
-                    var offsetP = GetPlaneOffset(VertexList[vertexNum]);
+                    var offsetP = GetOcsOffset(VertexList[vertexNum]);
                     for (var i = 0; i < 4; i++)
                     {
                         ocsPoints[i].X += offsetP.X;

@@ -787,7 +787,7 @@ namespace norvoTia.Objects
 				if (this.isUpdating)
 				{
 					this.DrawExtensionLines(render, false);
-					if (this.Document.Selections.IsDragging)
+					if (this.Document.Selections.IsInMotion)
 					{
 						return;
 					}
@@ -1706,7 +1706,7 @@ namespace norvoTia.Objects
 			Point3D left = this.ScreenToWorld(new Point2D(wndPoint1.X, wndPoint1.Y), ref flag);
 			if (!flag)
 			{
-				Point3D pointAbs = this.ComputeDragOffset(this.VertexList[a]);
+				Point3D pointAbs = this.GetOcsOffset(this.VertexList[a]);
 				for (int i = 0; i < 4; i++)
 				{
 					this.ocsPoints[i].X += pointAbs.X;

@@ -605,7 +605,7 @@ namespace norvoTia.Objects
                 if (isUpdating == true)
                 {
                     DrawExtensionLines(render, false);
-                    if (Document.Selections.IsModifying)
+                    if (Document.Selections.IsInMotion)
                         return;
                     Text.DrawBody(render);
                 }
@@ -1476,7 +1476,7 @@ namespace norvoTia.Objects
             Point3D vertex3 = ScreenToWorld(new Point2D(t.X, t.Y), ref Outbound);
             if (Outbound == false)
             {
-                Point3D dd = GetMoveOffset(VertexList[vertexNum]);
+                Point3D dd = GetOcsOffset(VertexList[vertexNum]);
                 for (Int32 i = 0; i < 4; i++)
                 {
                     ocsPoints[i].X = ocsPoints[i].X + dd.X;

@@ -893,7 +893,7 @@ namespace norvoTia.Objects
                     DrawDimLines(render, false);
                     // While a selection is being dragged, the text body is skipped and only the
                     // lines and arrows are drawn.
-                    if (Document.Selections.IsDragging)
+                    if (Document.Selections.IsInMotion)
                         return;
                     else
                         Text.DrawBody(render);
@@ -1994,7 +1994,7 @@ namespace norvoTia.Objects
             Point3D aa = ScreenToWorld(new Point2D(pt1.X, pt1.Y), ref isPt);
             if (!isPt)
             {
-                Point3D vect = GetDragOffset(VertexList[vertexNum]);
+                Point3D vect = GetOcsOffset(VertexList[vertexNum]);
                 for (int ind = 0; ind < 4; ind++)
                 {
                     ocsPoints[ind].X += vect.X;

@@ -1715,7 +1715,7 @@ namespace norvoTia.Objects
 					// When the screen point cannot be mapped onto the ellipse plane, the whole
 					// frame is shifted by the vector VoiR4OLHOD returns instead. Every vertex
 					// except the one being dragged moves with it.
-					Point3D tv = VoiR4OLHOD(AssistPoint);
+					Point3D tv = GetOcsOffset(AssistPoint);
 
 					for (int j = 0; j < 4; j++)
 					{
@@ -1797,7 +1797,7 @@ namespace norvoTia.Objects
 			else
 			{
 				AssistPoint += vec;
-				Point3D tv = VoiR4OLHOD(AssistPoint);
+				Point3D tv = GetOcsOffset(AssistPoint);
 
 				for (i = 0; i < 4; i++)
 				{
@@ -1910,7 +1910,7 @@ namespace norvoTia.Objects
 		{
 			bool bResult = false;
 			Point3D AssistPoint = VertexList[vertexNum];
-			Point3D pGl = document.qNuwUpSglx1(new Point2D(pt1.X, pt1.Y));
+			Point3D pGl = document.GetCurrentMapPoint(new Point2D(pt1.X, pt1.Y));
 			Point3D diff = pGl - AssistPoint;
 
 			int i;
@@ -1941,7 +1941,7 @@ namespace norvoTia.Objects
 
 				if (!bResult)
 				{
-					Point3D ev = VoiR4OLHOD(VertexList[vertexNum]);
+					Point3D ev = GetOcsOffset(VertexList[vertexNum]);
 
 					for (i = 0; i < 4; i++)
 					{

@@ -157,7 +157,7 @@ namespace norvoTia.Objects
 			d.PushMatrix();
 		    d.MultMatrix16(displayMat);
 
-            thisObj.DrawGeometry(d);
+            thisObj.RenderText(d);
 			
 			d.PopMatrix();
 
@@ -385,11 +385,11 @@ namespace norvoTia.Objects
             if (!a.Frustum.SphereInFrustum((float)middlePoint.x, (float)middlePoint.y,
                 (float)middlePoint.z, (float)screenSize))
             {
-                IntAtt.DispStatus = DisplayStatus.fail;
+                InteractionAttributes.DispStatus = DisplayStatus.fail;
                 return false;
             }
 
-            IntAtt.DispStatus = DisplayStatus.pass;
+            InteractionAttributes.DispStatus = DisplayStatus.pass;
 
             return true;
 
@@ -431,7 +431,7 @@ namespace norvoTia.Objects
 
             // Objects culled during the last frustum check are left out of the selection pass, so
             // each rendering path must call CheckFrustumStatus before this runs.
-            if(IntAtt.DispStatus == DisplayStatus.fail)return;
+            if(InteractionAttributes.DispStatus == DisplayStatus.fail)return;
 
             AssignSelectionColor();
             // The selection id is stored as 0..255 bytes and scaled to 0..1 floats. For example,
@@ -440,7 +440,7 @@ namespace norvoTia.Objects
 
             // Objects reduced to a point keep a single-point pick target, so they can still be
             // picked at that size.
-            if (IntAtt.DispStatus == DisplayStatus.point)
+            if (InteractionAttributes.DispStatus == DisplayStatus.point)
             {
                 rend.DrawSinglePoint(middlePoint);
 
@@ -656,7 +656,7 @@ namespace norvoTia.Objects
 		{
             float[] colorOgl = GetEffectiveColor();
 			// In XOR draw mode, the colour is applied as an XOR against the background.
-			if (parentObj.document.XorDrawMode)
+			if (norvoTia.Main.sdDrawArea.XORMode)
             {//reverse the block color
 				render.SetXORBackgroundColor(colorOgl);
             }
@@ -920,11 +920,11 @@ namespace norvoTia.Objects
             // The too-small threshold is scaled by the document's level-of-detail factor. For
             // example, a limit of 4 with a factor of 2.5 turns anything under 10 into a point, or
             // hides it if the document hides small objects.
-            Double Multby = thisObj.document.GetLodFactor(this);
+            Double Multby = thisObj.document.GetLodScale(this);
 
             if (screenSize < render.TooSmallLimit * Multby)
             {
-                if (!thisObj.document.HidesSmallObjects(this))
+                if (!thisObj.document.ShouldSimplify(this))
                 {
                     render.DrawSinglePoint(middlePoint);
 
@@ -963,7 +963,7 @@ namespace norvoTia.Objects
             // The mirrored drawing receives the display matrix and the centre point instead of
             // having the matrix multiplied onto the stack; the push and pop only protect the
             // caller's matrix.
-            thisObj.DrawMirrored(render, middlePoint, displayMat);
+            thisObj.reflexionRender(render, middlePoint, displayMat);
 
             render.PopMatrix();
         }
@@ -986,7 +986,7 @@ namespace norvoTia.Objects
 
             // The shadow is projected using the parent's ground, shadow and reflection indices
             // passed in, not this object's own GroundShaReflIdx.
-            thisObj.DrawProjectedShadow(render, middlePoint, displayMat, ParentGroundShaReflIdx);
+            thisObj.shadowRender(render, middlePoint, displayMat, ParentGroundShaReflIdx);
 
             render.PopMatrix();  
         }

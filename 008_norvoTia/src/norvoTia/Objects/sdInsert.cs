@@ -828,7 +828,7 @@ namespace norvoTia.Objects
         /// <summary>
         /// The wire and polygon part is drawn only when not frozen. Text, hatches, dimensions,
         /// polyfaces and attribute previews draw even when frozen. display must exist once
-        /// PolygonData.Vertices is null.
+        /// PolygonData.VertexBuffer is null.
         /// </summary>
         internal override void DrawBody(norvoTia.External.Rendering.IRenderer render)
         {
@@ -836,7 +836,7 @@ namespace norvoTia.Objects
             {
                 DrawGrip(render, this.document.GripSize);
 
-                if (objectGroups.PolygonData.Vertices != null || display.WireEndPoints != null)
+                if (objectGroups.PolygonData.VertexBuffer != null || display.WireEndPoints != null)
                 {
                     render.PushMatrix();
                     render.MultMatrix44(GetTransform().mat);
@@ -889,7 +889,7 @@ namespace norvoTia.Objects
                 return;
             }
 
-            if (objectGroups.PolygonData.Vertices != null || display.WireEndPoints != null)
+            if (objectGroups.PolygonData.VertexBuffer != null || display.WireEndPoints != null)
             {
                 render.PushMatrix();
                 render.MultMatrix44(GetTransform().mat);
@@ -998,7 +998,7 @@ namespace norvoTia.Objects
         {
             try
             {
-                if (objectGroups.PolygonData.Vertices != null || display.WireEndPoints != null)
+                if (objectGroups.PolygonData.VertexBuffer != null || display.WireEndPoints != null)
                 {
                     a.PushMatrix();
                     a.MultMatrix44(GetTransform().mat);
@@ -1087,7 +1087,7 @@ namespace norvoTia.Objects
                 this.objectGroups.DrawUnlitObjects(document.Renderer, true);
                 this.objectGroups.DrawPolyfaces(document.Renderer, true);
 
-                if (objectGroups.PolygonData.Vertices != null || display.WireEndPoints != null)
+                if (objectGroups.PolygonData.VertexBuffer != null || display.WireEndPoints != null)
                 {
                     render.PushMatrix();
                     render.MultMatrix44(GetTransform().mat);
@@ -1142,7 +1142,7 @@ namespace norvoTia.Objects
                 this.objectGroups.DrawDimensions(document.Renderer, true);
                 this.objectGroups.DrawUnlitObjects(document.Renderer, true);
 
-                if (objectGroups.PolygonData.Vertices != null || display.WireEndPoints != null)
+                if (objectGroups.PolygonData.VertexBuffer != null || display.WireEndPoints != null)
                 {
                     a.PushMatrix();
                     a.MultMatrix44(GetTransform().mat);
@@ -2122,7 +2122,7 @@ namespace norvoTia.Objects
 
         internal override void DrawOverlay(IRenderer render)
         {
-            if (objectGroups.PolygonData.Vertices != null || display.WireEndPoints != null)
+            if (objectGroups.PolygonData.VertexBuffer != null || display.WireEndPoints != null)
             {
                 render.PushMatrix();
                 render.MultMatrix44(GetTransform().mat);

@@ -513,8 +513,8 @@ namespace norvoTia.Objects
         public void Chamfer1(IChamfer pObj, Point3DList pickList)
         {
             if (pObj is sdLine) {
-                double ChamferDist = document.ChamferDistance1;
-                double ChamferDist1 = document.ChamferDistance2;
+                double ChamferDist = document.zoomFactor;
+                double ChamferDist1 = document.viewCenterX;
                 Point3D p3 = new Point3D(0);
                 sdLine line = pObj as sdLine;
                 if (line.VertexList == null)

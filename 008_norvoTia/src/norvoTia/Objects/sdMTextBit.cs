@@ -1249,7 +1249,7 @@ namespace norvoTia.Objects
       for (int i = 0; i < this.Layout.Entries.Count; i++)
       {
         node = (this.Layout.Entries[i] as TextNode);
-        text += node.Content;
+        text += node.Text;
       }
       sdBox boundingBox = this.Document.TextStyles[bitmapText.Style].GetBoundingBox(text, bitmapText.Height, 1.0);
       return boundingBox.GetWidth();

@@ -1504,13 +1504,13 @@ namespace norvoTia.Objects
         {
             // While reflections are being collected, nothing is drawn. A reflective mesh is queued
             // together with the current matrix for the reflection pass.
-            if (Document.CollectingReflections)
+            if (Document.IsDrawingOverlay)
             {
                 if (ShowReflection)
                 {
                     double[] matrix = document.ActiveRenderer.GetCurrentMatrix();
                     Transforms2.TransformedDrawable item = new Transforms2.TransformedDrawable(this, matrix);
-                    document.ReflectionPass.Items.Add(item);
+                    document.RenderCache.reflectionDrawables.Add(item);
                 }
                 return;
             }
@@ -1770,7 +1770,7 @@ namespace norvoTia.Objects
 
             #endregion
 
-            double distanceZoom = document.GetZoomDistance(this);
+            double distanceZoom = document.GetLodScale(this);
 
             // Small-on-screen fallback: when the bounding sphere falls below TooSmallLimit scaled
             // by the zoom distance, only the first vertex is drawn, and only if the document has
@@ -1778,7 +1778,7 @@ namespace norvoTia.Objects
             // both cases.
             if (PointFallback && BoundingSphereRadius < a.TooSmallLimit * distanceZoom)
             {
-                if (!document.IsDrawnAsPoint(this))
+                if (!document.ShouldSimplify(this))
                 {
                     a.DrawSinglePoint(VertexList[0]);
                 }

@@ -1256,7 +1256,7 @@ namespace norvoTia.Objects
                                 xOffset += charWidth;
                         }
                         String ch = textString.Substring(ix, 1);
-                        sdText charText = Layers2.MTextNode.CreateText(ch,
+                        sdText charText = Layers2.MTextNode.CreateTextWithStyle(ch,
                                                           new Point3D(VertexList[0].x + xOffset, VertexList[0].y - yOffset, VertexList[0].z),
                                                           Height, WidthFactor,
                                                           TextHoriJustification.Left,

@@ -151,7 +151,7 @@ namespace norvoTia.SymbolTable
 					// the push to every entity are skipped.
 					if(this.lineTypeName == value) return;	//速度考量
 
-					int index = drawArea.LineTypes.IndexOf(value);
+					int index = drawArea.LineTypes.IndexOfName(value);
 					if(index >= 0)
 					{
 						this.lineTypeName = value;
@@ -167,7 +167,7 @@ namespace norvoTia.SymbolTable
 				else
 				{
 					this.lineTypeName = value;
-					int index = drawArea.LineTypes.IndexOf(value);
+					int index = drawArea.LineTypes.IndexOfName(value);
 
 					if(index >= 0)
 					{

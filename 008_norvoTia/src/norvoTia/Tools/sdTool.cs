@@ -248,7 +248,7 @@ namespace norvoTia.Tools
             sdraw.IsPanActive = false;
             // Everything is redrawn before the refresh, so leftover rubber-band or selection
             // graphics are cleared.
-            sdraw.Redraw_AllObjects(false);
+            sdraw.RenderViewports(false);
             sdraw.Refresh();
         }
 

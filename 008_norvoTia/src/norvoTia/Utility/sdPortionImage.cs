@@ -5,7 +5,6 @@ using norvoTia.Main;
 using norvoTia.sdGeometry;
 using norvoTia.External.Rendering;
 using norvoTia.Utility;
-using sdEx = norvoTia.Util.sdExtent;
 
 namespace norvoTia.Utility
 {

@@ -126,7 +126,7 @@ namespace norvoTia.Utility
 					LineType = EnumLineType.SOLID;
 					return;
 				}
-				if (highLight == HighLightConst.Dash)
+				if (highLight == HighLightConst.DASHED)
 				{
 					LineType = EnumLineType.DASHED;
 				}
@@ -520,7 +520,7 @@ namespace norvoTia.Utility
 				sdBase3.DrawWithAssign(DrawArea.Renderer, 0);
 			}
 			DrawArea.Renderer.DisableLight();
-			List<sdBase> list = selection_selectBase_Manager.Lists.WireframeObjects;
+			List<sdBase> list = selection_selectBase_Manager.Lists.WireObjects;
 			for (int i = 0; i < list.Count; i++)
 			{
 				DrawArea.Renderer.NoLightColor(list[i].LineColor._colorOgl);

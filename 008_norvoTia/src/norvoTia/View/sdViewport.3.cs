@@ -556,7 +556,7 @@ namespace norvoTia.View
             // rectangles are not changed.
             if (DrawArea.IsDimensioning)
             {
-                perspectView.ZoomRegion(point0, point1);
+                perspectView.Zoom3DRect(point0, point1);
                 DrawArea.Refresh();
             }
             else
@@ -735,10 +735,10 @@ namespace norvoTia.View
                 {
                     // 0.8333333 is 1/1.2, so one step in followed by one step out returns to about
                     // the same zoom.
-                    perspectView.ZoomAtPoint(0.8333333f, new Point2D((double)((int)win.x), (double)((int)win.y)));
+                    perspectView.ZoomFrustum(0.8333333f, new Point2D((double)((int)win.x), (double)((int)win.y)));
                     return;
                 }
-                perspectView.ZoomAtPoint(1.2f, new Point2D((double)((int)win.x), (double)((int)win.y)));
+                perspectView.ZoomFrustum(1.2f, new Point2D((double)((int)win.x), (double)((int)win.y)));
                 return;
             }
             int margin, shrinkX, shrinkY, growX, growY;

@@ -539,8 +539,8 @@ namespace norvoTia.View
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void ProjViewing(ViewMode view)
 		{
-			DrawArea.Animate_ProjectViewMode.AnimationType = Professional.Misc.AnimateMode.View;
-			if (DrawArea.Animate_ProjectViewMode.On)
+			DrawArea.animateOrientation.AnimationMode = Professional.Misc.AnimateMode.View;
+			if (DrawArea.animateOrientation.On)
 			{
 				// When animation is on, only the target view is recorded here; the animator
 				// applies the orientation, and no zoom happens in this method.

@@ -24,7 +24,7 @@ namespace norvoTia.View
 
 		internal int DrawOrder;
 
-		internal List<sdBase> Objects;
+		internal List<sdBase> Objects = new List<sdBase>();
 
 		internal double MarginLeft;
 
@@ -160,15 +160,15 @@ namespace norvoTia.View
 
 		private double[,] TransformMatrix;
 
-		private double[] GlMatrix;
+		private double[] GlMatrix = new double[16];
 
-		public double[] zoomMatrix;
+		public double[] zoomMatrix = new double[16];
 
 		internal sdMatrix CameraMatrix = new sdMatrix();
 
-		internal Point3D[] Anchors;
+		internal Point3D[] Anchors = new Point3D[4];
 
-		internal Point3D[] AxisNormals;
+		internal Point3D[] AxisNormals = new Point3D[4];
 
 		public double xr;
 
@@ -759,7 +759,7 @@ namespace norvoTia.View
 				else
 				{
 					DrawArea.userControl.SetCursor(CursorType.Arrow);
-					DrawArea.CurrentCursor.cursor = CursorType.Arrow;
+					DrawArea.PanCursor.cursor = CursorType.Arrow;
 				}
 			}
 		}

@@ -121,22 +121,22 @@ namespace norvoTia.Visual
         {
             set
             {
-                m_drawarea.Osnap.L3QykR2JpE(value);
+                m_drawarea.Osnap.SetSnapSize(value);
             }
             get
             {
-                return m_drawarea.Osnap.MiCy2YuR3g();
+                return m_drawarea.Osnap.GetSnapSize();
             }
         }
         public Color SnapColor
         {
             get
             {
-                return m_drawarea.Osnap.mrpyzCQPM1();
+                return m_drawarea.Osnap.GetSnapColor();
             }
             set
             {
-                m_drawarea.Osnap.YG28tkhE2p(value);
+                m_drawarea.Osnap.SetSnapColor(value);
             }
         }
 

@@ -75,7 +75,7 @@ namespace App.Solids.LinearExtrusion
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ReadVersion1(BinaryReader reader)
         {
-            BaseEntity = SolidModels.SolidBase.CreateShape(reader.ReadString(), reader);
+            BaseEntity = CreateShape(reader.ReadString(), reader);
             Sections = reader.ReadInt32();
             Offset = reader.ReadDouble();
             StartPoint.Deserialize(reader);

@@ -76,7 +76,7 @@ namespace App.Solids.PointSweep
         private void ReadVersion1(BinaryReader reader)
         {
             Points = new Point3DList();
-            BaseEntity = SolidModels.SolidBase.CreateShape(reader.ReadString(), reader);
+            BaseEntity = CreateShape(reader.ReadString(), reader);
             int count = reader.ReadInt32();
             for (int i = 0; i < count; i++)
             {

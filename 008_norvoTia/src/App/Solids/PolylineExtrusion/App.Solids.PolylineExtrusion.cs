@@ -72,10 +72,10 @@ namespace App.Solids.PolylineExtrusion
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ReadVersion1(BinaryReader reader)
         {
-            BaseEntity = SolidModels.SolidBase.CreateShape(reader.ReadString(), reader);
+            BaseEntity = CreateShape(reader.ReadString(), reader);
             // A shape that is not an sdLwPolyline leaves Polyline null, and ExtrudePolyline then
             // returns null.
-            Polyline = SolidModels.SolidBase.CreateShape(reader.ReadString(), reader) as sdLwPolyline;
+            Polyline = CreateShape(reader.ReadString(), reader) as sdLwPolyline;
             BaseVertexIndex = reader.ReadInt32();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -132,7 +132,7 @@ namespace App.Solids.PolylineExtrusion
             toLocal = ocs.Inverse();
             Point3DList pathPoints = path.GetSamplePoints();
             toLocal.TransFormPts(pathPoints, pathPoints.Count);
-            segs = path.GetSegmentFlags();
+            segs = path.GetVertexSampleIndices();
             sdMatrix rotation = new sdMatrix();
             rotation.SetIdentity();
             // Turns the profile 90 degrees about X so it stands across the path instead of lying

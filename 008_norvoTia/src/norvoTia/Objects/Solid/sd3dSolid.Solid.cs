@@ -527,7 +527,7 @@ namespace norvoTia.Objects.Solid
         {
             if (HasReflection)
             {
-                if (!Document.UTiwXbOnqeH.VCNCLfHuNQ)
+                if (!Document.RenderCache.reflectionDrawn)
                 {
                     return;
                 }
@@ -619,13 +619,13 @@ namespace norvoTia.Objects.Solid
         {
             // In this mode the solid is not drawn now; when it shows a reflection it is queued
             // with the current matrix so it can be drawn later.
-            if (Document.CJxwCeGNC6J)
+            if (Document.IsDrawingOverlay)
             {
                 if (ShowReflection)
                 {
                     double[] currentMat = document.ActiveRenderer.GetCurrentMatrix();
                     Transforms2.TransformedDrawable var = new Transforms2.TransformedDrawable(this, currentMat);
-                    document.UTiwXbOnqeH.hFhCCWK7s7.Add(var);
+                    document.RenderCache.reflectionDrawables.Add(var);
                 }
                 return;
             }

@@ -1,0 +1,127 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using norvoTia.DXF;
+using norvoTia.Main;
+using norvoTia.Objects;
+using norvoTia.Objects.Solid;
+using norvoTia.Professional;
+using norvoTia.sdGeometry;
+using norvoTia.Utility;
+using Xunit;
+
+namespace norvoTia.Tests
+{
+	/// <summary>
+	/// A drawing written by the library opens again in the library with the same entities: the
+	/// native .sd file through Document.WriteFile and the DXF file through Document.WriteDxf, both
+	/// read back by Document.OpenFile in a second control, as a program saving and reopening a file
+	/// does.
+	/// </summary>
+	public class FileRoundTripTests
+	{
+		private static norvoTiaCtrl ShowControl(Form form)
+		{
+			norvoTiaCtrl control = new norvoTiaCtrl();
+			control.Size = new Size(400, 300);
+			form.Controls.Add(control);
+			form.Show();
+			return control;
+		}
+
+		private static void AssertPoint(Point3D expected, Point3D actual)
+		{
+			Assert.Equal(expected.x, actual.x, 6);
+			Assert.Equal(expected.y, actual.y, 6);
+			Assert.Equal(expected.z, actual.z, 6);
+		}
+
+		private static void DrawSample(sdDrawArea doc)
+		{
+			doc.AddLine(new Point3D(0, 0, 0), new Point3D(10, 5, 0));
+			doc.AddCircle(new Point3D(20, 5, 0), 5);
+		}
+
+		private static void AssertSample(sdDrawArea doc)
+		{
+			sdLine line = Assert.IsType<sdLine>(doc.Entities[0]);
+			AssertPoint(new Point3D(0, 0, 0), line.VertexList[0]);
+			AssertPoint(new Point3D(10, 5, 0), line.VertexList[1]);
+			sdCircle circle = Assert.IsType<sdCircle>(doc.Entities[1]);
+			AssertPoint(new Point3D(20, 5, 0), circle.Center);
+			Assert.Equal(5, circle.Radius, 6);
+		}
+
+		[Fact]
+		public void DocumentWrittenWithWriteFileOpensTheSame()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
+			try
+			{
+				sdBox written;
+				int vertexCount, faceCount;
+				using (Form form = new Form())
+				using (norvoTiaCtrl control = ShowControl(form))
+				{
+					sdDrawArea doc = control.Document;
+					DrawSample(doc);
+					sd3dSolid box = doc.AddSolidBox(new Point3D(0, 0, 50), 10, 20, 30);
+					box.Label = "piston";
+					written = box.GetBoundingBox();
+					vertexCount = box.Vertices.Count;
+					faceCount = box.Faces.Count;
+					doc.WriteFile(path);
+				}
+
+				using (Form form = new Form())
+				using (norvoTiaCtrl control = ShowControl(form))
+				{
+					sdDrawArea doc = control.Document;
+					Assert.True(doc.OpenFile(path));
+					Assert.Equal(3, doc.Entities.Count);
+					AssertSample(doc);
+					sd3dSolid solid = Assert.IsType<sd3dSolid>(doc.Entities[2]);
+					Assert.Equal("piston", solid.Label);
+					Assert.Equal(vertexCount, solid.Vertices.Count);
+					Assert.Equal(faceCount, solid.Faces.Count);
+					sdBox read = solid.GetBoundingBox();
+					AssertPoint(written.min, read.min);
+					AssertPoint(written.max, read.max);
+				}
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void DocumentWrittenWithWriteDxfOpensTheSame()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".dxf");
+			try
+			{
+				using (Form form = new Form())
+				using (norvoTiaCtrl control = ShowControl(form))
+				{
+					DrawSample(control.Document);
+					control.Document.WriteDxf(path, DXFVersion.ver2000);
+				}
+
+				using (Form form = new Form())
+				using (norvoTiaCtrl control = ShowControl(form))
+				{
+					sdDrawArea doc = control.Document;
+					Assert.True(doc.OpenFile(path));
+					Assert.Equal(2, doc.Entities.Count);
+					AssertSample(doc);
+				}
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+	}
+}
