@@ -53,7 +53,7 @@ namespace BillBoard
             norvoTiaCtrl1.MouseDown += norvoTiaCtrl1_MouseDown;
             norvoTiaCtrl1.Document.OnDrawOverlay += Document_OnDrawOverlay;
             norvoTiaCtrl1.Document.UseAxis3D = true;
-            norvoTiaCtrl1.Document.ActiveView.Projection = ProjType.ptParallel;
+            norvoTiaCtrl1.Document.ActiveView.Projection = ProjType.Orthographic;
             ddrawer = new DialogDrawer(norvoTiaCtrl1.Document);
             // GenerateObject creates the PolyFrame objects that AssignValue then fills, so the
             // order of these two calls cannot be swapped.
@@ -61,20 +61,23 @@ namespace BillBoard
             ddrawer.AssignValue();
             ddrawer.Clear();
             DirBase dir = new DirBase();
+            dir.Name = Utils.Make2Digits(1);
             dir.poly.Add(new Point2D(0, 0));
             dir.poly.Add(new Point2D(10, 0));
             dir.poly.Add(new Point2D(10, 10));
             dir.poly.Add(new Point2D(0,10));
+            dir.objs.Add(norvoTiaCtrl1.Document.Create3DFace(new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0), new Point3D(0, 10, 0)));
             allDirectory.Add(dir);
             // Both areas are the same 10 by 10 square; the second is shifted 20 along x, leaving a
             // 10 unit gap between them.
             dir = new DirBase();
+            dir.Name = Utils.Make2Digits(2);
             dir.poly.Add(new Point2D(0, 0));
             dir.poly.Add(new Point2D(10, 0));
             dir.poly.Add(new Point2D(10, 10));
             dir.poly.Add(new Point2D(0, 10));
-            // Move only repositions entries of objs, which nothing here fills, so the poly points
-            // themselves stay at the origin square.
+            dir.objs.Add(norvoTiaCtrl1.Document.Create3DFace(new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0), new Point3D(0, 10, 0)));
+            // Move shifts the area's floor face and its outline together.
             dir.Move(new Point3D(20,0,0));
             allDirectory.Add(dir);
             for (int i = 0; i < allDirectory.Count; i++)

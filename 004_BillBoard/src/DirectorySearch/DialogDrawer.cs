@@ -17,15 +17,12 @@ namespace DirectorySearch
             this.d = d;
             selectType = et;
         }
-        public norvoTia.Objects.sdBase SelectTopObject(norvoTia.Main.sdDrawArea draw, sdRenderBase render, norvoTia.External.Rendering.sdPickBox pb)
+        public void DrawSelect(sdRenderMisc render)
         {
             norvoTia.sdGeometry.Point3D pos = new norvoTia.sdGeometry.Point3D(0, 0, 0);
-            // Always reports a hit because Require returns true; the pick result is only passed on
-            // for drawing.
-            if (d.Require(render.IsInBox(pos, pb), draw, render))
-                return d.objs[0];
-            else
-                return null;
+            // The renderer has set this wrapper's pick colour; what Require draws is where a click
+            // reports it. The box test is only passed on for drawing.
+            d.Require(render.IsInBox(pos, d.pickBox), d.draw, render);
         }
     }
     /// <summary>
@@ -41,7 +38,7 @@ namespace DirectorySearch
     public sealed class DialogDrawer
     {
         public List<norvoTia.Objects.sdBase> objs = new List<norvoTia.Objects.sdBase>();
-        norvoTia.Main.sdDrawArea draw;
+        internal norvoTia.Main.sdDrawArea draw;
         public DialogDrawer(norvoTia.Main.sdDrawArea draw)
         {
             this.draw = draw;
@@ -50,7 +47,7 @@ namespace DirectorySearch
         /// Rebuilds the frames and redraws them into the given area; the return value is always
         /// true.
         /// </summary>
-        public bool Require(bool bInFrustum, norvoTia.Main.sdDrawArea draw, sdRenderBase render)
+        public bool Require(bool bInFrustum, norvoTia.Main.sdDrawArea draw, sdRenderMisc render)
         {
             AssignValue();
             this.draw = draw;
@@ -81,48 +78,48 @@ namespace DirectorySearch
         {
             {
                 this.offsetPt = new norvoTia.sdGeometry.Point3D(0, 0);
-                this.drawerFrame.StrokeWidth = 1;
-                this.drawerFrame.poly.Clear();
+                this.drawerFrame.PenWidth = 1;
+                this.drawerFrame.VertexList.Clear();
                 // A 70 by 89 rectangle in the xz plane; the lift and stair frames reuse the same
                 // outline.
-                this.drawerFrame.poly.Add(new norvoTia.sdGeometry.Point3D(0, 0, 89));
-                this.drawerFrame.poly.Add(new norvoTia.sdGeometry.Point3D(70, 0, 89));
-                this.drawerFrame.poly.Add(new norvoTia.sdGeometry.Point3D(70, 0, 0));
-                this.drawerFrame.poly.Add(new norvoTia.sdGeometry.Point3D(0, 0, 0));
+                this.drawerFrame.VertexList.Add(new norvoTia.sdGeometry.Point3D(0, 0, 89));
+                this.drawerFrame.VertexList.Add(new norvoTia.sdGeometry.Point3D(70, 0, 89));
+                this.drawerFrame.VertexList.Add(new norvoTia.sdGeometry.Point3D(70, 0, 0));
+                this.drawerFrame.VertexList.Add(new norvoTia.sdGeometry.Point3D(0, 0, 0));
                 this.drawerFrame.LineColor.FromSystemColor(System.Drawing.Color.Black);
                 // Called on every AssignValue, which runs from both Form1 and each pick through
                 // Require.
                 new norvoTia.Utility.ObjectConstruction<norvoTia.Objects.sdBase>(this.objs).CreateParent("Exit Type");
                 this.drawerFrame.CreateChild("C4");
-                this.drawerLift.StrokeWidth = 1;
-                this.drawerLift.poly.Clear();
-                this.drawerLift.poly.Add(new norvoTia.sdGeometry.Point3D(0, 0, 89));
-                this.drawerLift.poly.Add(new norvoTia.sdGeometry.Point3D(70, 0, 89));
-                this.drawerLift.poly.Add(new norvoTia.sdGeometry.Point3D(70, 0, 0));
-                this.drawerLift.poly.Add(new norvoTia.sdGeometry.Point3D(0, 0, 0));
+                this.drawerLift.PenWidth = 1;
+                this.drawerLift.VertexList.Clear();
+                this.drawerLift.VertexList.Add(new norvoTia.sdGeometry.Point3D(0, 0, 89));
+                this.drawerLift.VertexList.Add(new norvoTia.sdGeometry.Point3D(70, 0, 89));
+                this.drawerLift.VertexList.Add(new norvoTia.sdGeometry.Point3D(70, 0, 0));
+                this.drawerLift.VertexList.Add(new norvoTia.sdGeometry.Point3D(0, 0, 0));
                 this.drawerLift.LineColor.FromSystemColor(System.Drawing.Color.Black);
                 this.drawerLift.CreateChild("C5");
-                this.drawerStair.StrokeWidth = 1;
-                this.drawerStair.poly.Clear();
-                this.drawerStair.poly.Add(new norvoTia.sdGeometry.Point3D(0, 0, 89));
-                this.drawerStair.poly.Add(new norvoTia.sdGeometry.Point3D(70, 0, 89));
-                this.drawerStair.poly.Add(new norvoTia.sdGeometry.Point3D(70, 0, 0));
-                this.drawerStair.poly.Add(new norvoTia.sdGeometry.Point3D(0, 0, 0));
+                this.drawerStair.PenWidth = 1;
+                this.drawerStair.VertexList.Clear();
+                this.drawerStair.VertexList.Add(new norvoTia.sdGeometry.Point3D(0, 0, 89));
+                this.drawerStair.VertexList.Add(new norvoTia.sdGeometry.Point3D(70, 0, 89));
+                this.drawerStair.VertexList.Add(new norvoTia.sdGeometry.Point3D(70, 0, 0));
+                this.drawerStair.VertexList.Add(new norvoTia.sdGeometry.Point3D(0, 0, 0));
                 this.drawerStair.LineColor.FromSystemColor(System.Drawing.Color.Black);
                 this.drawerStair.CreateChild("C6");
             }
             for (int i = 0; i < 21; i++)
             {
                 var pf = this.objs[3 + i] as norvoTia.Objects.PolyFrame;
-                pf.StrokeWidth = 1;
-                pf.poly.Clear();
+                pf.PenWidth = 1;
+                pf.VertexList.Clear();
                 // Five point strip for slot i, 10 wide, spanning x from 10i to 10(i+1); for i = 20
                 // it ends at 210, past the 70 wide frame.
-                pf.poly.Add(new norvoTia.sdGeometry.Point3D(10 * (i + 1), 0, 10));
-                pf.poly.Add(new norvoTia.sdGeometry.Point3D(10 * (i + 1), 0, 20));
-                pf.poly.Add(new norvoTia.sdGeometry.Point3D(10 * i, 0, 10));
-                pf.poly.Add(new norvoTia.sdGeometry.Point3D(10 * i, 0, 0));
-                pf.poly.Add(new norvoTia.sdGeometry.Point3D(10 * (i + 1), 0, 0));
+                pf.VertexList.Add(new norvoTia.sdGeometry.Point3D(10 * (i + 1), 0, 10));
+                pf.VertexList.Add(new norvoTia.sdGeometry.Point3D(10 * (i + 1), 0, 20));
+                pf.VertexList.Add(new norvoTia.sdGeometry.Point3D(10 * i, 0, 10));
+                pf.VertexList.Add(new norvoTia.sdGeometry.Point3D(10 * i, 0, 0));
+                pf.VertexList.Add(new norvoTia.sdGeometry.Point3D(10 * (i + 1), 0, 0));
                 pf.LineColor.FromSystemColor(System.Drawing.Color.Black);
                 if (i == 0)
                 {
@@ -155,7 +152,7 @@ namespace DirectorySearch
         /// Refits the pick box to the frame bounds before drawing; a hidden frame still updates the
         /// pick box but draws nothing.
         /// </summary>
-        public void DrawBuild(norvoTia.Main.sdDrawArea area, bool bInFrustum, sdRenderBase render)
+        public void DrawBuild(norvoTia.Main.sdDrawArea area, bool bInFrustum, sdRenderMisc render)
         {
             try
             {
@@ -165,14 +162,15 @@ namespace DirectorySearch
                 }
                 this.pickBox.Reset();
                 this.pickBox.AddBox(this.drawerFrame.GetBoundingBox());
-                if (this.drawerFrame.Showable == false)
+                if (this.drawerFrame.Frozen)
                     return;
-                this.drawerFrame.Draw(bInFrustum, area);
-                this.drawerLift.Draw(bInFrustum, area);
-                this.drawerStair.Draw(bInFrustum, area);
+                foreach (var o in this.objs) o.Document = area;
+                this.drawerFrame.Draw(bInFrustum);
+                this.drawerLift.Draw(bInFrustum);
+                this.drawerStair.Draw(bInFrustum);
                 for (int i = 0; i < 21; i++)
                 {
-                    this.objs[3 + i].Draw(bInFrustum, area);
+                    this.objs[3 + i].Draw(bInFrustum);
                 }
             }
             catch (Exception ex)
@@ -197,11 +195,9 @@ namespace DirectorySearch
             else if (et == ExitType.StairOrLift)
                 cv = new ColorValue(System.Drawing.Color.Cyan);
 
-            // Unreachable for cv, which always holds a colour here; the po check skips drawing
-            // when no position is given.
+            // Unreachable for cv, which always holds a colour here; po is a value, so a position
+            // is always given.
             if (cv == null)
-                return;
-            if (po == null)
                 return;
             norvoTia.sdGeometry.Point2DList l = new norvoTia.sdGeometry.Point2DList();
 
@@ -222,9 +218,9 @@ namespace DirectorySearch
             nl.MoveToRange(new Point2D(0, 0), new Point2D(200, 400), Angle.HALF_PI);
 
             d.SelectPen(System.Drawing.Color.Black, 0);
-            d.SelectBrush(cv.ToSystemColor());
+            d.SetColor(cv.ToSystemColor());
             // Draws corners in the order 1, 0, 3, 2 and outlines three of the four edges.
-            d.DrawQuad(new Point3D(nl[1]) + po, new Point3D(nl[0]) + po, new Point3D(nl[3]) + po, new Point3D(nl[2]) + po);
+            d.FillPolygon(cv.ToSystemColor(), new Point3DList(new[] { new Point3D(nl[1]) + po, new Point3D(nl[0]) + po, new Point3D(nl[3]) + po, new Point3D(nl[2]) + po }));
             d.DrawLine(new Point3D(nl[1]) + po, new Point3D(nl[0]) + po);
             d.DrawLine(new Point3D(nl[0]) + po, new Point3D(nl[3]) + po);
             d.DrawLine(new Point3D(nl[3]) + po, new Point3D(nl[2]) + po);
@@ -243,7 +239,7 @@ namespace DirectorySearch
                 nl = tToFrame.Transform(l);
                 nl.MoveToRange(new Point2D(0, 0), new Point2D(200, 400), Angle.HALF_PI);
 
-                d.DrawQuad(new Point3D(nl[1]) + po, new Point3D(nl[0]) + po, new Point3D(nl[3]) + po, new Point3D(nl[2]) + po);
+                d.FillPolygon(cv.ToSystemColor(), new Point3DList(new[] { new Point3D(nl[1]) + po, new Point3D(nl[0]) + po, new Point3D(nl[3]) + po, new Point3D(nl[2]) + po }));
 
                 d.DrawLine(new Point3D(nl[1]) + po, new Point3D(nl[0]) + po);
                 d.DrawLine(new Point3D(nl[0]) + po, new Point3D(nl[3]) + po);

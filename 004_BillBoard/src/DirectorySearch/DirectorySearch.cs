@@ -110,8 +110,7 @@ namespace DirectorySearch
             foreach (var w in objs)
             {
                 {
-                    w.SetFaceColor(false, c);
-                    w.SetLineColor(c);
+                    w.LineColor.FromSystemColor(c);
                 }
             }
         }
@@ -124,7 +123,7 @@ namespace DirectorySearch
             DirBase ret = new DirBase();
             ret.name = this.name;
             ret.color = this.color;
-            foreach (var w in poly)
+            foreach (var w in poly.profile)
             {
                 ret.poly.Add(w);
             }
@@ -144,11 +143,10 @@ namespace DirectorySearch
                     Point3D ses = new Point3D(0, 0, 0.2);
                     norvoTia.sdGeometry.Angle3D rotate = new Angle3D(true,0, a, 0);
                     sdText td = w as sdText;
-                    td.RotPara = rotate;
-                    td.SetPosition(td.RotPara, ses);
+                    td.SetPosition(rotate, ses);
                 }
                 else
-                    draw.ObjectList.Add(w);
+                    draw.Entities.Add(w);
             }
         }
         public void Move(Point3D p)
@@ -157,6 +155,7 @@ namespace DirectorySearch
             {
                 w.SetPosition(new Angle3D(true), p);
             }
+            poly.Move(new Point2D(p));
         }
     }
 }

@@ -112,11 +112,11 @@ namespace Rendering {
         /// </summary>
         public void SubmitLists() {
             sdDrawArea.SubmitAnnotations(Lists.Annotations);
-            sdDrawArea.SubmitList(Lists.FlatObjects);
-            sdDrawArea.SubmitList(Lists.ShadedObjects);
-            sdDrawArea.SubmitList(Lists.GouraudObjects);
-            sdDrawArea.SubmitList(Lists.WireObjects);
-            sdDrawArea.SubmitList(Lists.PlainObjects);
+            sdDrawArea.PrepareObjects(Lists.FlatObjects);
+            sdDrawArea.PrepareObjects(Lists.ShadedObjects);
+            sdDrawArea.PrepareObjects(Lists.GouraudObjects);
+            sdDrawArea.PrepareObjects(Lists.WireObjects);
+            sdDrawArea.PrepareObjects(Lists.PlainObjects);
         }
 
         /// <summary>

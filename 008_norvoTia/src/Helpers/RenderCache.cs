@@ -185,7 +185,7 @@ namespace Helpers
             ray[1] = drawArea.Renderer.GetWorldPointEx(ray[1], (norvoTia.External.Rendering.IViewPort)drawArea.ActiveView);
 
             var direction = ray[1] - ray[0];
-            var groundNormal = drawArea.Ground.Plane.normal();
+            var groundNormal = drawArea.Ground.plane.normal();
             var dot = norvoTia.sdGeometry.sdMath.Dot(direction, groundNormal);
 
             // A negative dot product means the camera looks against the ground normal, that is,
@@ -207,7 +207,7 @@ namespace Helpers
                         }
                     }
 
-                    drawArea.Grounds[groundIndex].RenderShadows(drawArea, alpha, meshes, groundInserts);
+                    drawArea.Grounds[groundIndex].RenderStencilShadows(drawArea, alpha, meshes, groundInserts);
                 }
             }
         }
@@ -225,7 +225,7 @@ namespace Helpers
             ray[1] = renderer.GetWorldPointEx(ray[1], (norvoTia.External.Rendering.IViewPort)drawArea.ActiveView);
 
             var direction = ray[1] - ray[0];
-            var groundNormal = drawArea.Ground.Plane.normal();
+            var groundNormal = drawArea.Ground.plane.normal();
             var dot = norvoTia.sdGeometry.sdMath.Dot(direction, groundNormal);
 
             // This uses the same above-the-ground test as DrawGroundShadows. lightLine and matrix
@@ -288,7 +288,7 @@ namespace Helpers
             ray[1] = renderer.GetWorldPointEx(ray[1], (norvoTia.External.Rendering.IViewPort)drawArea.ActiveView);
 
             var direction = ray[1] - ray[0];
-            var groundNormal = drawArea.Ground.Plane.normal();
+            var groundNormal = drawArea.Ground.plane.normal();
             var dot = norvoTia.sdGeometry.sdMath.Dot(direction, groundNormal);
 
             if (dot < 0)
@@ -375,7 +375,7 @@ namespace Helpers
             // between the view and the ground normal.
             direction.Normalize();
 
-            var groundNormal = drawArea.Ground.Plane.normal();
+            var groundNormal = drawArea.Ground.plane.normal();
             var dot = norvoTia.sdGeometry.sdMath.Dot(direction, groundNormal);
             reflectionDrawn = false;
 
@@ -585,10 +585,10 @@ namespace Helpers
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void UpdateLists()
         {
-            norvoTia.Main.sdDrawArea.UpdateObjectList(textObjects);
-            norvoTia.Main.sdDrawArea.UpdateObjectList(auxiliaryObjects);
-            norvoTia.Main.sdDrawArea.UpdateObjectList(unlitObjects);
-            norvoTia.Main.sdDrawArea.UpdateObjectList(litObjects);
+            textObjects.Clear();
+            auxiliaryObjects.Clear();
+            unlitObjects.Clear();
+            litObjects.Clear();
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

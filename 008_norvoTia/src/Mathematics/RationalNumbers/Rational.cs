@@ -194,6 +194,12 @@ namespace Mathematics.RationalNumbers
 			return (double)this;
 		}
 
+		/// <summary>The nearest double after rounding to the given number of decimal places.</summary>
+		public double ToDouble(int digits)
+		{
+			return (double)RoundEx(this, digits);
+		}
+
 		private static int BitLength(BigInteger value)
 		{
 			byte[] bytes = value.ToByteArray();

@@ -803,7 +803,7 @@ namespace norvoTia.Main
             {
                 base3d.Add(new sdGeometry.Point3D(base2d[i]));
             }
-            return MakePolygon(top, base3d, walk2ccw);
+            return CreateSweptPolyfaces(top, base3d, walk2ccw);
         }
         
 	}

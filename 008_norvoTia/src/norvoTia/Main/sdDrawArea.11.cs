@@ -389,7 +389,7 @@ namespace norvoTia.Main
             // change.
             Document.SaveView(GetCurrentMatrix());
             sdViewport.ZoomAll();
-            this.SupwYv3M7Q9 = false;
+            this.IsZoomed = false;
         }
 
         public void ZoomExtend()
@@ -401,14 +401,14 @@ namespace norvoTia.Main
             }
             Document.SaveView(GetCurrentMatrix());
             sdViewport.ZoomExtend();
-            this.SupwYv3M7Q9 = false;
+            this.IsZoomed = false;
         }
 
         public void ZoomWindow(norvoTia.sdGeometry.Point2D pt1, norvoTia.sdGeometry.Point2D pt2)
         {
             norvoTia.View.sdViewport sdViewport = GetActiveViewport();
             sdViewport.ZoomWindow(pt1, pt2);
-            this.SupwYv3M7Q9 = false;
+            this.IsZoomed = false;
         }
 
         public void ZoomWindowAnimate(norvoTia.sdGeometry.Point2D pt1, norvoTia.sdGeometry.Point2D pt2)
@@ -545,7 +545,7 @@ namespace norvoTia.Main
             {
                 // The full scene is rendered again only when it is dirty. Otherwise the viewports
                 // are restored from the saved view, which is the quick path.
-                W9VwUw4XZRE();
+                UpdateObjectsNoXor();
                 var startTime = DateTime.Now;
                 RenderViewports(false);
                 var elapsed = (DateTime.Now - startTime).TotalSeconds;
@@ -579,11 +579,11 @@ namespace norvoTia.Main
                     viewport.Height = (int)(viewport.hr * ClientHeight);
                     Renderer.DrawOSnap(viewport);
                 }
-                ubawYxInTRO = false;
+                hasSnapPoint = false;
             }
             if (EnablePolar && Polar.Enable && Polar.PolarStatus)
             {
-                Polar.qFx8nSrsVS();
+                Polar.RedrawSnapLines();
             }
             // Scissoring is turned off before the active view's matrix is updated, so that update
             // is not clipped to the last viewport.

@@ -329,10 +329,10 @@ namespace norvoTia.Main
             RubberBand.isDrawn = false;
             for (var lvk = 0; lvk < DirtyItems.Count; lvk++)
             {
-                DirtyItems[lvk].IsDrawn = false;
+                DirtyItems[lvk].IsXorShown = false;
             }
             FrameNotifierField.DeactivateGuides();
-            Polar.Reset();
+            Polar.drawPerpendication();
             IsCursorMoved = false;
         }
 
@@ -555,10 +555,10 @@ namespace norvoTia.Main
             RubberBand.isDrawn = false;
             for (var lvk = 0; lvk < DirtyItems.Count; lvk++)
             {
-                DirtyItems[lvk].IsDrawn = false;
+                DirtyItems[lvk].IsXorShown = false;
             }
             FrameNotifierField.DeactivateGuides();
-            Polar.Reset();
+            Polar.drawPerpendication();
             IsCursorMoved = false;
 
             RunPostRenderTool();

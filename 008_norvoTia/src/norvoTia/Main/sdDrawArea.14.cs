@@ -56,7 +56,7 @@ namespace norvoTia.Main
 			OverlayItem.ReleaseResources();
 			OverlayItem = null;
 			
-			DrawState.ReleaseResources();
+			DrawState.ClearAll();
 			CurrentMatrix = null;
 		
 			selection = null;
@@ -101,7 +101,7 @@ namespace norvoTia.Main
 			Blocks = null;
 			if (Layers != null)
 			{
-				Layers.ReleaseResources();
+				Layers.ClearAll();
 			}
 			LayerTable = null;
 
@@ -123,7 +123,7 @@ namespace norvoTia.Main
 				currentBitTextStyle = null;
 			}
 
-			TextureMng.ReleaseResources();
+			TextureMng.ReleaseItems();
 			TextureMng = null;
 
 			pageSetup.Release();
@@ -132,7 +132,7 @@ namespace norvoTia.Main
 			RenderCache.Release();
 			RenderCache = null;
 
-			RubberBand.ReleaseResources();
+			RubberBand.Release();
 			RubberBand = null;
 			
 			if (Lights != null)
@@ -181,14 +181,14 @@ namespace norvoTia.Main
 			}
 			Layouts.Clear();
 			
-			Highlighter.ReleaseResources();
+			Highlighter.Release();
 			Highlighter = null;
 
 			objectSnap.Dispose();
 			objectSnap = null;
 			ObjectSnap2 = null;
 
-			HatchPatternTable.ReleaseResources();
+			HatchPatternTable.ReleasePatterns();
 			HatchPatternTable = null;
 			windowSelectionRect = null;
 
@@ -197,7 +197,7 @@ namespace norvoTia.Main
 			
 			if (LineTypes != null)
 			{
-				LineTypes.ReleaseResources();
+				LineTypes.DisposeAll();
 			}
 			LineTypeTable = null;
 			camera2 = null;
@@ -334,7 +334,7 @@ namespace norvoTia.Main
 						// pattern in the file never gets this check.
 						if (pattern.patternLines.Count > 10)
 						{
-							HatchPatterns.hatchs.Remove(pattern);
+							HatchPatterns.hatchPatternList.Remove(pattern);
 						}
 					}
 
@@ -441,7 +441,7 @@ namespace norvoTia.Main
 			sdViewport vp = Viewports[ActiveViewIndex];
 			if (vp.Projection == ProjType.Perspective && IsDimensioning)
 			{
-				vp.perspectView.DragSelectedObjectRotation(new Point2D(ev.X, ev.Y));
+				vp.perspectView.BeginNavigation(new Point2D(ev.X, ev.Y));
 			}
 			else
 			{
@@ -466,7 +466,7 @@ namespace norvoTia.Main
 				vp.isLinked = true;
 
 				Renderer.RegenerateColorPicker = true;
-				if (Selections.HasSelection)
+				if (Selections.m_sObject.Count > 0)
 				{
 					if (GetDrawingState( DrawingState.DrawSelectObjectOnly ) || XORMode == false)
 					{
@@ -592,9 +592,9 @@ namespace norvoTia.Main
 				return false;
 			}
 
-			if (EventRouter.HatchBoundaries.Count > 0)
+			if (EventRouter.Items.Count > 0)
 			{
-				List<sdBase> boundaries = EventRouter.HatchBoundaries;
+				List<sdBase> boundaries = EventRouter.Items;
 				double halfSize = 0;
 				int x, y;
 				// Integer division: a pick size of 7 gives a half size of 3, not 3.5.

@@ -234,7 +234,7 @@ public partial class sdDrawArea : IDrawArea
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	internal void UpdateEntities()
 	{
-		RubberBand.IsValid = false;
+		RubberBand.isDrawn = false;
 		for (int i = 0; i < Objects.Count; i++)
 		{
 			Objects[i].ResetDragAnchor();
@@ -393,7 +393,7 @@ public partial class sdDrawArea : IDrawArea
 		MarkSceneDirty();
 		if (RubberBand != null)
 		{
-			RubberBand.IsValid = false;
+			RubberBand.isDrawn = false;
 			for (int i = 0; i < Objects.Count; i++)
 			{
 				Objects[i].ResetDragAnchor();

@@ -258,7 +258,7 @@ namespace norvoTia.Main
             if (!XORMode)
             {
                 // While a view navigation is in progress the non-XOR redraw is skipped entirely.
-                if (ViewTransform != ViewNavigation.NO) return;
+                if (ViewTransform != ViewNavigation.NONE) return;
                 RefreshQuick();
                 for (int i = 0; i < Viewports.Count; i++)
                 {
@@ -448,7 +448,7 @@ namespace norvoTia.Main
             bool handled = false;
             // A handler may rewrite the text or set handled to suppress the built-in tooltip.
             if (polarToolTipHandler != null) polarToolTipHandler(this, point, ref text, ref handled);
-            if (!handled) Polar.ShowToolTip(point, Renderer, text);
+            if (!handled) Polar.DrawAngleLabel(point, Renderer, text);
         }
         /// <summary>
         /// The modes are tested in order, so perspective wins over points-only, and so on. If no
@@ -589,7 +589,7 @@ namespace norvoTia.Main
                 {
                     if (Objects2[i] is sdInsert)
                     {
-                        ((Objects2[i] as sdInsert).RebuildBlock());
+                        (Objects2[i] as sdInsert).RebuildDisplay();
                     }
                 }
                 RenderCache.BuildAll(Objects2, true);
@@ -607,7 +607,7 @@ namespace norvoTia.Main
                 {
                     if (Objects2[i] is sdInsert)
                     {
-                        ((Objects2[i] as sdInsert).RebuildBlock());
+                        (Objects2[i] as sdInsert).RebuildDisplay();
                     }
                 }
                 RenderCache.BuildAll(Objects2, true);

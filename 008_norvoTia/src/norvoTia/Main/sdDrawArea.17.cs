@@ -66,7 +66,7 @@ namespace norvoTia.Main
                 // pass is skipped.
                 if (!Selections.IsInMotion || !GetDrawingState(DrawingState.DrawSelectObjectOnly))
                 {
-                    if (ViewTransform != ViewNavigation.Twisted3D)
+                    if (ViewTransform != ViewNavigation.ROTATE)
                     {
                         // A pending layout update is applied once and the flag is cleared first,
                         // so ResetScene runs at most once per request.

@@ -426,7 +426,7 @@ namespace norvoTia.Main
                 // The query uses the box centre and its full diagonal as the radius. This is a
                 // generous sphere that covers the whole face box.
                 r = f.BoundsMax.Distance(f.BoundsMin);
-                cList = s2.Registry.GetIncludeElements(pnt, r, f.BoundsMin, f.BoundsMax);
+                cList = s2.Registry.QueryFacesBetween(pnt, r, f.BoundsMin, f.BoundsMax);
                 for (j = 0; j < cList.Count; j++)
                 {
                     if ((f.BoundsOverlap(cList[j].BoundsMin, cList[j].BoundsMax, cList[j]) != false))
@@ -440,7 +440,7 @@ namespace norvoTia.Main
                 }
             }
             // The registry list is cleared so that later calls do not see stale entries.
-            s2.Registry.ClearList();
+            s2.Registry.ClearIndex();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

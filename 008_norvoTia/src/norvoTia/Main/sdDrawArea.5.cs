@@ -498,7 +498,7 @@ namespace norvoTia.Main
             previousNavigation = value;
             // Leaving navigation mode (none) also ends the active command flag. Other modes leave
             // isCommandActive unchanged.
-            if (value == ViewNavigation.none)
+            if (value == ViewNavigation.NONE)
             {
                 isCommandActive = false;
             }
@@ -628,7 +628,7 @@ namespace norvoTia.Main
                 NavigationMode = value;
                 // Choosing none puts back the pan cursor. Any exception from setting it is logged
                 // and swallowed, so the navigation mode is still changed.
-                if (value == ViewNavigation.none)
+                if (value == ViewNavigation.NONE)
                 {
                     try
                     {

@@ -416,7 +416,7 @@ namespace norvoTia.Main
                                     }
                                     catch (Exception ex) { BugLogger bugLogger = new BugLogger(ex); }
                                     visualProperty = new sdGlobalVisualProperty(this);
-                                    GlobalVisualProperty.GetVisualStyle().ApplyDefaults();
+                                    GlobalVisualProperty.GetVisualStyle().Initialize();
 
 #region //// XOR OBJECT SETTING ////
                                     // The dirty list is cleared before the rubber band tool is

@@ -339,7 +339,7 @@ namespace norvoTia.Main
                         // it stands.
                         if (entity is sdInsert && abt != AddBlockType.normal)
                         {
-                            (entity as sdInsert).PrepareForBlock();
+                            (entity as sdInsert).ApplyInverseToAttributes();
                         }
                         sdBase clone = entity.Clone();
                         if (clone is IRegenAll)

@@ -649,7 +649,7 @@ namespace norvoTia.Main
 				Renderer = null;
 				if (clipPlanes != null)
 				{
-					clipPlanes.Release();
+					clipPlanes.ReleasePlanes();
 				}
 				clipPlanes = null;
 			}
@@ -694,7 +694,7 @@ namespace norvoTia.Main
 		{
 			PanCursor.cursor = cursor;
 			CustomCursor.cursor = cursor;
-			if (CustomCursor.cursor == CursorType.Standard)
+			if (CustomCursor.cursor == CursorType.none)
 			{
 				GetCursorObject().MouseMove(lastMouseArgs);
 				userControl.SetCursor(ArrowCursor.cursor);

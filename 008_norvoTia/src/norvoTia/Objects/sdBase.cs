@@ -23,7 +23,7 @@ namespace norvoTia.Objects
 {	
 	[System.Serializable]
 	[LicenseProvider(typeof(Licensing3.LicenseKeyProvider))]
-	public abstract class sdBase : sdSelectBase
+	public abstract partial class sdBase : sdSelectBase
 	{
 		internal bool needsRegen = false;
         internal int pendingIndex = 0;

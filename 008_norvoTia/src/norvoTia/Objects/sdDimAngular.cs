@@ -158,7 +158,7 @@ namespace norvoTia.Objects
             }
             else
             {
-                if (dimStyleData.TextHorJust == DimTextHorJust.Centered)
+                if (dimStyleData.TextHorJust == DimTextHorJust.Align)
                 {
                     textDirection = sdMath.Vector(p1, p2);
                 }
@@ -580,7 +580,7 @@ namespace norvoTia.Objects
             // order: as given, end reversed, both reversed, start reversed. The first pair whose
             // angle range contains vertex 3's direction is kept. When none match, the last pair
             // tried is used.
-            if (DimAngType == DimAngularType._4p)
+            if (DimAngType == DimAngularType.normal)
             {
                 var flag = false;
                 projectVec = sdMath.Vector(source[3], source[1]);
@@ -2032,7 +2032,7 @@ namespace norvoTia.Objects
                 dw.WriteIntValue(1070, 1);
             }
             dw.WriteIntValue(1070, 73);
-            if (dimStyleData.TextHorJust == DimTextHorJust.Centered)
+            if (dimStyleData.TextHorJust == DimTextHorJust.Align)
             {
                 dw.WriteIntValue(1070, 0);
             }
@@ -2103,7 +2103,7 @@ namespace norvoTia.Objects
                 dw.WriteStringValue(1005, arrowBlocks[1].Insert.Block.OwnerHandle);
             }
             dw.WriteIntValue(1070, 287);
-            if (DimFit == DimFitEnum.Both)
+            if (DimFit == DimFitEnum.TextAndArrows)
             {
                 dw.WriteDoubleValue(1070, 0.0);
             }

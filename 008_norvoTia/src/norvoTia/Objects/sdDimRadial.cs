@@ -722,7 +722,7 @@ namespace norvoTia.Objects
             }
             else
             {
-                if (dimStyleData.TextHorJustValue == DimTextHorJust.Centered)
+                if (dimStyleData.TextHorJustValue == DimTextHorJust.Align)
                     AxisText = sdMath.Vector(VertexList[1], VertexList[0]);
             }
             Point3D per = new Point3D(0, 0, 0);
@@ -755,7 +755,7 @@ namespace norvoTia.Objects
                 if (TextDoesNotFit() == false)
                 {
                     if (dimStyleData.TextMovementValue == TextMoveEnum.MoveTextAddLeader ||
-                        dimStyleData.TextMovementValue == TextMoveEnum.MoveDimLine)
+                        dimStyleData.TextMovementValue == TextMoveEnum.KeepDimLineWithText)
                         dimStyleData.TextInsideAlign = false;
                     else
                         dimStyleData.TextInsideAlign = true;
@@ -820,7 +820,7 @@ namespace norvoTia.Objects
                     }
 
                     if (dimStyleData.TextMovementValue == TextMoveEnum.MoveTextAddLeader ||
-                        dimStyleData.TextMovementValue == TextMoveEnum.MoveDimLine)
+                        dimStyleData.TextMovementValue == TextMoveEnum.KeepDimLineWithText)
                     {
                         Point3D v = new Point3D();
                         if (dimStyleData.TextVerJustValue == DimTextVerJust.Above)
@@ -850,7 +850,7 @@ namespace norvoTia.Objects
                                 Double txtHeight = Text.BoundingCorners[0].Distance(Text.BoundingCorners[1]);
                                 Line3D DimLine = new Line3D(VertexList[0], VertexList[1]);
                                 Double val = 1;
-                                if (IsArrowsOutside() || DimFit == DimFitEnum.Arrows || DimFit == DimFitEnum.None)
+                                if (IsArrowsOutside() || DimFit == DimFitEnum.Arrows || DimFit == DimFitEnum.TextAndArrows)
                                     val = 2;
                                 Double HalfLenText = 0;
                                 // The text is pushed past the end point. The distance is the full
@@ -865,14 +865,14 @@ namespace norvoTia.Objects
                             }
                             else
                             {
-                                if (DimFit == DimFitEnum.Text || DimFit == DimFitEnum.None ||
+                                if (DimFit == DimFitEnum.Text || DimFit == DimFitEnum.TextAndArrows ||
                                         DimFit == DimFitEnum.BestFit)
                                 {
                                     Double txtHeight = Text.BoundingCorners[0].Distance(Text.BoundingCorners[1]);
                                     Line3D DimLine = new Line3D(VertexList[0], VertexList[1]);
                                     Double val = 1;
                                     if (TextOutside == false || IsArrowsOutside() || DimFit == DimFitEnum.Arrows ||
-                                        DimFit == DimFitEnum.None)
+                                        DimFit == DimFitEnum.TextAndArrows)
                                         val = 2;
                                     Double HalfLenText = 0;
                                     HalfLenText = (ArrowSize * val * OverallScale) + (txtHeight / 2) + DimLine.Length;
@@ -900,7 +900,7 @@ namespace norvoTia.Objects
                 {
                     Text.UpdateGeometry();
                     if (dimStyleData.TextMovementValue == TextMoveEnum.MoveTextAddLeader ||
-                        dimStyleData.TextMovementValue == TextMoveEnum.MoveDimLine)
+                        dimStyleData.TextMovementValue == TextMoveEnum.KeepDimLineWithText)
                     {
                         HasLeader = true;
                         // The horizontal leader hook is 0.2 drawing units scaled by OverallScale.
@@ -954,7 +954,7 @@ namespace norvoTia.Objects
                 // In this branch the arrows point inward toward the midpoint and the lines run
                 // outward. Line 2 extends past VertexList[1] by two arrow sizes, plus the text
                 // width when the text sits above.
-                if (ArrowsDontFit() || DimFit == DimFitEnum.Arrows || DimFit == DimFitEnum.None || textPushedOut == false)
+                if (ArrowsDontFit() || DimFit == DimFitEnum.Arrows || DimFit == DimFitEnum.TextAndArrows || textPushedOut == false)
                 {
                     Point3D midPoint = VertexList[0].midPoint(VertexList[1]);
                     DimAxis = sdMath.Vector(VertexList[0], midPoint);
@@ -1741,7 +1741,7 @@ namespace norvoTia.Objects
                         break;
                     }
                 }
-                if (DimensionType == DimType.Linear && motionState.Index != 2)
+                if (DimensionType == DimType.aligned && motionState.Index != 2)
                     SetWorldVertex(2, dimRotatedAlias.VertexList[2]);
                 for (int i = 0; i < editEntities.Count; i++)
                 {
@@ -1765,7 +1765,7 @@ namespace norvoTia.Objects
         {
             if (VertexList.Count >= 3)
             {
-                if (DimensionType == DimType.Linear)
+                if (DimensionType == DimType.aligned)
                 {
                     VertexList[vertexNum] = VertexList[vertexNum] + vec;
                     Point3D vertexA = new Point3D(VertexList[0]);
@@ -1836,7 +1836,7 @@ namespace norvoTia.Objects
         {
             if (VertexList.Count >= 3)
             {
-                if (DimensionType == DimType.Linear)
+                if (DimensionType == DimType.aligned)
                 {
                     VertexList[vertexNum] = VertexList[vertexNum] + vec;
                     Point3D vertexA = new Point3D(VertexList[0]);
@@ -2145,7 +2145,7 @@ namespace norvoTia.Objects
             dw.WriteIntValue(1070, 344);
             dw.WriteStringValue(1005, arrowBlocks[1].Insert.Block.OwnerHandle);
             dw.WriteIntValue(1070, 287);
-            if (DimFit == DimFitEnum.None)
+            if (DimFit == DimFitEnum.TextAndArrows)
                 dw.WriteDoubleValue(1070, 0);
             else if (DimFit == DimFitEnum.Arrows)
                 dw.WriteDoubleValue(1070, 1);

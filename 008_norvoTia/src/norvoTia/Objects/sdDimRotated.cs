@@ -1037,7 +1037,7 @@ namespace norvoTia.Objects
             // runs along the dimension line from vertex 4 to vertex 3.
             if (dimStyleData.TextVerJustValue == DimTextVerJust.Above)
                 dirX = sdMath.Vector(VertexList[4], VertexList[3]);
-            else if (dimStyleData.TextHorJustValue == DimTextHorJust.Centered)
+            else if (dimStyleData.TextHorJustValue == DimTextHorJust.Align)
                 dirX = sdMath.Vector(VertexList[4], VertexList[3]);
             Point3D dirY = new Point3D(0, 0, 0);
             normal.Normalize();
@@ -1137,7 +1137,7 @@ namespace norvoTia.Objects
                             textFits = false;
 
 
-                    if (dimStyleData.TextMovement == TextMoveEnum.MoveTextAndDimLine)
+                    if (dimStyleData.TextMovement == TextMoveEnum.KeepDimLineWithText)
                     {
                         Point3D vctAboveTxt = new Point3D();
                         if (dimStyleData.TextVerJustValue == DimTextVerJust.Above)//above.
@@ -1165,7 +1165,7 @@ namespace norvoTia.Objects
                                 double txtWdt = Text.BoundingCorners[0].Distance(Text.BoundingCorners[1]);
                                 Line3D vecf = new Line3D(VertexList[3], VertexList[4]);
                                 double factor = 1;
-                                if (IsArrowsOutside() || DimFit == DimFitEnum.Arrows || DimFit == DimFitEnum.NONE)
+                                if (IsArrowsOutside() || DimFit == DimFitEnum.Arrows || DimFit == DimFitEnum.TextAndArrows)
                                     factor = 2;
                                 double oneLen = 0;
                                 // A fraction above 1 extends past vertex 4. For example, arrow
@@ -1180,12 +1180,12 @@ namespace norvoTia.Objects
                                 // the moved text.
                                 textMovedOutside = true;
                             }
-                            else if (DimFit == DimFitEnum.Text || DimFit == DimFitEnum.NONE || DimFit == DimFitEnum.BestFit)
+                            else if (DimFit == DimFitEnum.Text || DimFit == DimFitEnum.TextAndArrows || DimFit == DimFitEnum.BestFit)
                             {
                                 double txtWdt = Text.BoundingCorners[0].Distance(Text.BoundingCorners[1]);
                                 Line3D vecf = new Line3D(VertexList[3], VertexList[4]);
                                 double factor = 1;
-                                if (!textFits || IsArrowsOutside() || DimFit == DimFitEnum.Arrows || DimFit == DimFitEnum.NONE)
+                                if (!textFits || IsArrowsOutside() || DimFit == DimFitEnum.Arrows || DimFit == DimFitEnum.TextAndArrows)
                                     factor = 2;
                                 double oneLen = 0;
                                 oneLen = ArrowSize * factor * OverallScale + txtWdt / 2 + vecf.Length;
@@ -1303,7 +1303,7 @@ namespace norvoTia.Objects
                 // Outside placement: the direction vectors run from each end toward the midpoint,
                 // the reverse of inside placement. The dimension lines are stretched beyond both
                 // ends.
-                if (IsNoEnoughRoomArrow() || DimFit == DimFitEnum.Arrows || DimFit == DimFitEnum.NONE || !textMovedOutside)
+                if (IsNoEnoughRoomArrow() || DimFit == DimFitEnum.Arrows || DimFit == DimFitEnum.TextAndArrows || !textMovedOutside)
                 {
                     Point3D mid = VertexList[3];
                     mid = mid.midPoint(VertexList[4]);
@@ -1427,7 +1427,7 @@ namespace norvoTia.Objects
 
                 // Arrows go outside when the text does not fit the fit mode, when there is no
                 // arrow room, or when the fit mode is Arrows or None.
-                if ((!xdf) || IsNoEnoughRoomArrow() || DimFit == DimFitEnum.Arrows || DimFit == DimFitEnum.NONE)
+                if ((!xdf) || IsNoEnoughRoomArrow() || DimFit == DimFitEnum.Arrows || DimFit == DimFitEnum.TextAndArrows)
                 {
                     Point3D mid = VertexList[3];
                     mid = mid.midPoint(VertexList[4]);
@@ -2803,7 +2803,7 @@ namespace norvoTia.Objects
             dw.WriteStringValue(1005, arrowBlocks[1].Insert.Block.OwnerHandle);
 
             dw.WriteIntValue(1070, 287);
-            if (DimFit == DimFitEnum.NONE)
+            if (DimFit == DimFitEnum.TextAndArrows)
                 dw.WriteDoubleValue(1070, 0);
             else if (DimFit == DimFitEnum.Arrows)
                 dw.WriteDoubleValue(1070, 1);

@@ -165,7 +165,7 @@ namespace norvoTia.SymbolTable
                 if (m_UseFTFont)
                 {
                     if (FontFileHandler != null)
-                        return FontFileHandler.GetFontFile();
+                        return FontFileHandler.Source;
 
                     return "";
                 }

@@ -1394,7 +1394,8 @@ namespace norvoTia.sdGeometry
             Point3DEx tEx2 = CrossProduct(vek1, vek2);
             // When the decimal Normalize reports failure, the axis is normalized again through
             // double. It is kept only if that gives a number.
-            bool flag = tEx2.Normalize();
+            bool flag = tEx2.Length() != 0m;
+            if (flag) tEx2.Normalize();
             if (!flag)
             {
                 Point3D pointd = tEx2.To3D;

@@ -49,7 +49,8 @@ namespace norvoTia.sdGeometry
             Point3DEx vx = (v2 - v0) * (v1 - v0);
             // When the decimal normalize reports failure, the double path is tried; if that also
             // yields NaN, as for collinear or coincident points, vx keeps its unnormalized value.
-            bool result = vx.Normalize();
+            bool result = vx.Length() != 0m;
+            if (result) vx.Normalize();
             if (!result)
             {
                 Point3D vxxx = vx.To3D;

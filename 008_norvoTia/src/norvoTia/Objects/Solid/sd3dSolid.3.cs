@@ -270,7 +270,7 @@ namespace norvoTia.Objects.Solid
 			{
 				Triangle3d triangle = Triangles[i];
 				// Flat shading: every corner of the triangle gets the same face normal.
-				Point3D normal = triangle.GetNormal(this);
+				Point3D normal = triangle.GetSolidNormal(this);
 				for (l = 0; l < triangle.RealIndex.Length; l++)
 				{
 					lightValues[n++] = ((global::System.Single)normal.x);
@@ -294,7 +294,7 @@ namespace norvoTia.Objects.Solid
 			for (i = 0; i < m; i++)
 			{
 				Triangle3d triangle = Triangles[i];
-				Point3D face = triangle.GetNormal(this);
+				Point3D face = triangle.GetSolidNormal(this);
 				for (l = 0; l < triangle.RealIndex.Length; l++)
 				{
 					int id = Math.Abs(triangle.RealIndex[l]);
@@ -680,7 +680,7 @@ namespace norvoTia.Objects.Solid
 							for (global::System.Int32 i = 0; i < Faces[meshIndex].EdgePointers2.Count; i++)
 							{
 								var mid = Faces[meshIndex].EdgePointers2[i].VertexList[0].Point.midPoint(Faces[meshIndex].EdgePointers2[i].VertexList[1].Point);
-								renderer.DrawText3D(Faces[meshIndex].EdgePointers2[i].GetEdge().Index.ToString(), mid, document.ActiveTextStyle.ID, tolerance, viewRotate);
+								renderer.DrawText3D(Faces[meshIndex].EdgePointers2[i].GetEdge().Index.ToString(), mid, document.ActiveTextStyle.FontId, tolerance, viewRotate);
 							}
 						}
 						if (hasHoles)
@@ -719,7 +719,7 @@ namespace norvoTia.Objects.Solid
 						if (Faces[i].Triangles.Count != 0)
 						{
 							var mid = Faces[i].Triangles[0].GetCentroid(this);
-							renderer.DrawText3D(i.ToString(), mid, document.ActiveTextStyle.ID, tolerance, viewRotate);
+							renderer.DrawText3D(i.ToString(), mid, document.ActiveTextStyle.FontId, tolerance, viewRotate);
 						}
 					}
 				}
@@ -760,14 +760,14 @@ namespace norvoTia.Objects.Solid
 				{
 					for (pos = 0; pos < Faces[meshItem].VertexList.Count; pos++)
 					{
-						renderer.DrawText3D(pos.ToString(), Faces[meshItem].VertexList[pos].Point, document.ActiveTextStyle.ID, tolerance, viewRotate);
+						renderer.DrawText3D(pos.ToString(), Faces[meshItem].VertexList[pos].Point, document.ActiveTextStyle.FontId, tolerance, viewRotate);
 					}
 				}
 				else
 				{
 					for (pos = 0; pos < Vertices.Count; pos++)
 					{
-						renderer.DrawText3D(pos.ToString(), Vertices[pos].Point, document.ActiveTextStyle.ID, tolerance, viewRotate);
+						renderer.DrawText3D(pos.ToString(), Vertices[pos].Point, document.ActiveTextStyle.FontId, tolerance, viewRotate);
 					}
 				}
 			}
@@ -777,7 +777,7 @@ namespace norvoTia.Objects.Solid
 				for (pos = 0; pos < Edges.Count; pos++)
 				{
 					var mid = Edges[pos].Vertices[0].Point.midPoint(Edges[pos].Vertices[1].Point);
-					renderer.DrawText3D(pos.ToString(), mid, document.ActiveTextStyle.ID, tolerance, viewRotate);
+					renderer.DrawText3D(pos.ToString(), mid, document.ActiveTextStyle.FontId, tolerance, viewRotate);
 				}
 			}
 		}

@@ -601,7 +601,7 @@ namespace norvoTia.Objects.Solid
         [MethodImpl(MethodImplOptions.NoInlining)]
         public sd3dSolid CreateFillet(Point3D corner, Point3D AxisX, Point3D AxisZ, double height, double radius)
         {
-            sdLwPolyline lwpolyline = sdLwPolyline.CreateFilletProfile(radius, this.Document);
+            sdLwPolyline lwpolyline = sdLwPolyline.CreateRightAngleFilletPreview(radius, this.Document);
             lwpolyline.Closed = true;
             sd3dSolid solid = this.Document.CreateSolidExtruded((sdBase)lwpolyline, height);
 
@@ -617,7 +617,7 @@ namespace norvoTia.Objects.Solid
             // The profile is opened by the angle between the two edge directions, not a fixed
             // right angle.
             double angle = sdMath.GetAngleBetween2Vec(AxisX, Axis2);
-            sdLwPolyline lwpolyline = sdLwPolyline.CreateFilletProfile(radius, this.Document, angle);
+            sdLwPolyline lwpolyline = sdLwPolyline.CreateFilletPreview(radius, this.Document, angle);
             lwpolyline.Closed = true;
 
             sd3dSolid solid = this.Document.CreateSolidExtruded((sdBase)lwpolyline, height);

@@ -459,7 +459,7 @@ namespace norvoTia.Objects.Solid
             }
             // The shifted matrix must be uploaded to the shader before each draw; otherwise all
             // four copies land at the same place.
-            OpenGl.Gl.glUniformMatrix4fvARB(render.DepthShadersEx.ObjMVPidx, 1, OpenGl.Gl.GL_FALSE, FMatrix);
+            OpenGl.Gl.glUniformMatrix4fvARB(render.DepthShadersEx.ObjectMvpIndex, 1, OpenGl.Gl.GL_FALSE, FMatrix);
             DrawSolidBody(render);
             norvoTia.sdGeometry.sdMatrix.Past4x4to16Matrix(matrix, DMatrix);
             RotateMat.SetIdentity();
@@ -470,7 +470,7 @@ namespace norvoTia.Objects.Solid
             {
                 FMatrix[i] = (float)DMatrix[i];
             }
-            OpenGl.Gl.glUniformMatrix4fvARB(render.DepthShadersEx.ObjMVPidx, 1, OpenGl.Gl.GL_FALSE, FMatrix);
+            OpenGl.Gl.glUniformMatrix4fvARB(render.DepthShadersEx.ObjectMvpIndex, 1, OpenGl.Gl.GL_FALSE, FMatrix);
             DrawSolidBody(render);
             norvoTia.sdGeometry.sdMatrix.Past4x4to16Matrix(matrix, DMatrix);
             RotateMat.SetIdentity();
@@ -481,7 +481,7 @@ namespace norvoTia.Objects.Solid
             {
                 FMatrix[i] = (float)DMatrix[i];
             }
-            OpenGl.Gl.glUniformMatrix4fvARB(render.DepthShadersEx.ObjMVPidx, 1, OpenGl.Gl.GL_FALSE, FMatrix);
+            OpenGl.Gl.glUniformMatrix4fvARB(render.DepthShadersEx.ObjectMvpIndex, 1, OpenGl.Gl.GL_FALSE, FMatrix);
             DrawSolidBody(render);
             norvoTia.sdGeometry.sdMatrix.Past4x4to16Matrix(matrix, DMatrix);
             RotateMat.SetIdentity();
@@ -492,7 +492,7 @@ namespace norvoTia.Objects.Solid
             {
                 FMatrix[i] = (float)DMatrix[i];
             }
-            OpenGl.Gl.glUniformMatrix4fvARB(render.DepthShadersEx.ObjMVPidx, 1, OpenGl.Gl.GL_FALSE, FMatrix);
+            OpenGl.Gl.glUniformMatrix4fvARB(render.DepthShadersEx.ObjectMvpIndex, 1, OpenGl.Gl.GL_FALSE, FMatrix);
             DrawSolidBody(render);
         }
 
@@ -531,7 +531,7 @@ namespace norvoTia.Objects.Solid
                 {
                     return;
                 }
-                double zHeight = Document.Ground.rRJiCb6ZhK;
+                double zHeight = Document.Ground.Height;
                 render.PushMatrix();
                 norvoTia.sdGeometry.sdMatrix vrrorMatirx = new norvoTia.sdGeometry.sdMatrix();
                 vrrorMatirx.SetIdentity();
@@ -663,7 +663,7 @@ namespace norvoTia.Objects.Solid
                 }
                 poly.AddFaces(faces);
             }
-            this.LineColor.HB7eIeH3Rk(poly.LineColor);
+            this.LineColor.CopyTo(poly.LineColor);
             if (m_draw.TextureOn && this.TextureItem != null)
             {
                 poly.MeshData.TextureID = TextureItem.ID;
@@ -723,7 +723,7 @@ namespace norvoTia.Objects.Solid
                 document.AddObject(ret);
                 document.WriteFile(Resources.StringTable.GetString2(22220));
             }
-            document.DWUwLhHFB5S(worldTs, ret, false, ol);
+            document.TrySubtractInPlace(worldTs, ret, false, ol);
             worldTs.ApplyMatrix(trMat);
             ret.ApplyMatrix(trMat);
 

@@ -117,9 +117,9 @@ namespace norvoTia.Objects.Solid
             // Two depths, 0.01 and 0.99, give the near and far ends of the ray through the cursor;
             // the ray runs between their world points.
             dot[0] = new Point3DEx((decimal)pnt.X, (decimal)pnt.Y, 0.01m);
-            dot[0] = new Point3DEx(Document.ViewTransform.GetWorldPointEx(dot[0].To3D, vp));
+            dot[0] = new Point3DEx(Document.Renderer.GetWorldPointEx(dot[0].To3D, vp));
             dot[1] = new Point3DEx((decimal)pnt.X, (decimal)pnt.Y, 0.99m);
-            dot[1] = new Point3DEx(Document.ViewTransform.GetWorldPointEx(dot[1].To3D, vp));
+            dot[1] = new Point3DEx(Document.Renderer.GetWorldPointEx(dot[1].To3D, vp));
 
             Point3DExList pex = new Point3DExList();
             List<sd3dFace> vstk = new List<sd3dFace>();
@@ -545,26 +545,26 @@ namespace norvoTia.Objects.Solid
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal override void EndMoveMotion(bool undo)
         {
-            motionState.Motion.m_sObject.Clear();
-            motionState.Motion.EndMotion();
+            motionState.Selection.m_sObject.Clear();
+            motionState.Selection.EndMotion();
             if (editEntities == null) { return; }
 
-            Point3D p2 = GetVertex(motionState.VertexIndex);
+            Point3D p2 = GetVertex(motionState.Index);
             // Object snap wins over polar tracking, and both win over the raw window point; p2
             // stays the current vertex when neither applies.
             if (document.ObjectSnap && document.Osnap.SnapType != norvoTia.External.Rendering.OSnapType.none)
             {
                 p2 = document.Osnap.WorldPoint;
-                SetWorldVertex(motionState.VertexIndex, document.Osnap.WorldPoint);
+                SetWorldVertex(motionState.Index, document.Osnap.WorldPoint);
             }
             else if (document.Polar.PolarStatus)
             {
                 p2 = document.Polar.LastPoint;
-                SetWorldVertex(motionState.VertexIndex, p2);
+                SetWorldVertex(motionState.Index, p2);
             }
             else
             {
-                SetWindowVertex(motionState.VertexIndex, motionState.WindowPoint);
+                SetWindowVertex(motionState.Index, motionState.ScreenPoint);
             }
 
 
@@ -572,11 +572,11 @@ namespace norvoTia.Objects.Solid
             {
                 // The undo entry is recorded after the vertex has moved, with the snapped or polar
                 // point when one of them was used.
-                document.MoveObject(this, p2, motionState.VertexIndex);
+                document.MoveObject(this, p2, motionState.Index);
             }
 
             // The window x is set to 10000 before the state is released.
-            motionState.WindowPoint.x = 10000;
+            motionState.ScreenPoint.x = 10000;
             if (editEntities != null)
             {
                 for (int i = 0; i < editEntities.Count; i++)

@@ -240,7 +240,7 @@ namespace norvoTia.Professional.Misc
 				render.PushMatrix();
 				// The shadow geometry is drawn with this offset applied, and PopMatrix below
 				// restores the matrix stack.
-				render.Translate(drawArea.rOfwCv0hoka.x, drawArea.rOfwCv0hoka.y, drawArea.rOfwCv0hoka.z);
+				render.Translate(drawArea.orbitCenter.x, drawArea.orbitCenter.y, drawArea.orbitCenter.z);
 				for (int i = 0; i < objects.Count; i++)
 					objects[i].DrawShadow(render);
 				for (int j = 0; j < inserts.Count; j++)

@@ -454,7 +454,7 @@ namespace norvoTia.SymbolTable.Collections
                 fts.m_UseFTFont = true;
                 fts.m_style = styleName;
                 fts.FontFile = fontFile;
-                fts.FontFileHandler.SetCodePage(codepage);
+                fts.FontFileHandler.CodePage = codepage;
                 fts.WidthFactor = widthFactor;
                 fts.Height = Height;
                 if (File.Exists(bigFontFile))
