@@ -158,7 +158,7 @@ namespace norvoTia.Main
             {
                 sdLayer LayerAdd = enm1.Value as sdLayer;
                 // Layer "0" is never removed from a. Every other layer of this drawing is.
-                if (LayerAdd.layerName.ToLower() != "0")
+                if (LayerAdd.layerName.ToLower() != Resources.StringTable.GetString2(3172))
                     a.Layers.Remove(LayerAdd);
             }
 
@@ -345,7 +345,7 @@ namespace norvoTia.Main
             #region Layers
             LayerTable = new sdLayers(this);
             // Initialize current layer pointer
-            CurrentLayer = Layers.Find("0"); CurrentLayer.isPlottable = true;
+            CurrentLayer = Layers.Find(Resources.StringTable.GetString2(3172)); CurrentLayer.isPlottable = true;
             this.ActiveLineTypeStr = "by Layer"; ActiveLineWidth = 1.0f;
             #endregion
 

@@ -345,13 +345,14 @@ namespace norvoTia.Main
 
 		/// <summary>
 		/// "perspective" gives the active view a perspective projection; any other word an
-		/// orthographic one.
+		/// orthographic one. The document calls it while it starts, before its selection exists,
+		/// so the projection is stored without the zoom to extents that the view's setter does.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetProjection(string projection)
 		{
 			IsPerspective = projection.ToLower() == "perspective";
-			ActiveView.Projection = IsPerspective ? ProjType.Perspective : ProjType.Orthographic;
+			ActiveView.ProjectionType = IsPerspective ? ProjType.Perspective : ProjType.Orthographic;
 			MarkSceneDirty();
 		}
 

@@ -209,7 +209,7 @@ namespace norvoTia.Objects
                     {
                     	// With no current layer, an unknown name falls back to layer "0". If "0"
                     	// is missing too, the entity stays without a layer.
-                    	sdLayer l = document.Layers.Layers["0"] as sdLayer; 
+                    	sdLayer l = document.Layers.Layers[Resources.StringTable.GetString2(3172)] as sdLayer; 
                         layerRef = l;
                         if (LayerPtr != null)
                             LayerPtr.AddObject(this);
@@ -949,7 +949,7 @@ namespace norvoTia.Objects
             bool val = false;
             // Only an entity coloured ByBlock and on layer "0" counts as default. Such an entity
             // keeps whatever colour is current in the renderer.
-            if (LineColor.ByColor == ByType.ByBlock && LayerName == "0")
+            if (LineColor.ByColor == ByType.ByBlock && LayerName == Resources.StringTable.GetString2(3172))
             {
                 val = true;
             }

@@ -636,7 +636,7 @@ namespace norvoTia.Objects
             // the colour of layer "0". When the block is the top-level parent, the top parent's
             // layer is used.
             if ((pObj.LineColor.ByColor == ByType.ByLayer) &&
-                (pObj.LayerName == "0"))
+                (pObj.LayerName == Resources.StringTable.GetString2(3172)))
             {//if layer is "0"
                 if (parentObj == topParent)
                 {
@@ -680,7 +680,7 @@ namespace norvoTia.Objects
             }
 
             if (this.pObj.LineColor.ByColor == ByType.ByLayer &&
-                this.pObj.LayerName == "0")
+                this.pObj.LayerName == Resources.StringTable.GetString2(3172))
             {//if layer is "0"
                 if (this.parentObj == this.topParent)
                 {

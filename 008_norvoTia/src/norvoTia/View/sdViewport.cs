@@ -144,7 +144,7 @@ namespace norvoTia.View
 
 		internal double SelectionTolerance;
 
-		internal sdBox ClipBox;
+		internal sdBox ClipBox = new sdBox();
 
 		public PerspectiveClass perspectView;
 
@@ -156,7 +156,7 @@ namespace norvoTia.View
 
 		private int[] ViewportBuffer;
 
-		private ProjType ProjectionType;
+		internal ProjType ProjectionType;
 
 		private double[,] TransformMatrix;
 
