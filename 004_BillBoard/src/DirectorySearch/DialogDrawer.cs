@@ -165,12 +165,14 @@ namespace DirectorySearch
                 if (this.drawerFrame.Frozen)
                     return;
                 foreach (var o in this.objs) o.Document = area;
-                this.drawerFrame.Draw(bInFrustum);
-                this.drawerLift.Draw(bInFrustum);
-                this.drawerStair.Draw(bInFrustum);
+                // Draw(false) keeps the pick colour the renderer set for the wrapper; Draw(true)
+                // would put back the frames' own black, which the pick reads as nothing.
+                this.drawerFrame.Draw(false);
+                this.drawerLift.Draw(false);
+                this.drawerStair.Draw(false);
                 for (int i = 0; i < 21; i++)
                 {
-                    this.objs[3 + i].Draw(bInFrustum);
+                    this.objs[3 + i].Draw(false);
                 }
             }
             catch (Exception ex)

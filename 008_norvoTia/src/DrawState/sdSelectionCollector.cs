@@ -112,11 +112,11 @@ namespace Rendering {
         /// </summary>
         public void SubmitLists() {
             sdDrawArea.SubmitAnnotations(Lists.Annotations);
-            sdDrawArea.PrepareObjects(Lists.FlatObjects);
-            sdDrawArea.PrepareObjects(Lists.ShadedObjects);
-            sdDrawArea.PrepareObjects(Lists.GouraudObjects);
-            sdDrawArea.PrepareObjects(Lists.WireObjects);
-            sdDrawArea.PrepareObjects(Lists.PlainObjects);
+            sdDrawArea.UpdateObjectList(Lists.FlatObjects);
+            sdDrawArea.UpdateObjectList(Lists.ShadedObjects);
+            sdDrawArea.UpdateObjectList(Lists.GouraudObjects);
+            sdDrawArea.UpdateObjectList(Lists.WireObjects);
+            sdDrawArea.UpdateObjectList(Lists.PlainObjects);
         }
 
         /// <summary>

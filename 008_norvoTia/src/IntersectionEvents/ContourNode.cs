@@ -22,11 +22,11 @@ namespace IntersectionEvents
 		internal sd3dVertex Vertex;
 		// Far end of an edge lying on the cutting line (the node spans Vertex..EndVertex).
 		internal sd3dVertex EndVertex;
-		// 1: the line crosses the interior of the edge (the edge must be split at Vertex);
-		// 0: it passes through an end vertex. Reset to -1 on working copies.
+		// 1: the edge lies on the cutting line (an overlap run, Vertex..EndVertex); 0: a single
+		// point. Reset to -1 on working copies.
 		internal int Kind;
-		// 1: the edge lies on the cutting line (an overlap run); raised to 2 once used as a
-		// shared start so that later steps skip it.
+		// 1: the line crosses the interior of the edge, which must be split at Vertex (the
+		// splitters test State == 1); raised to 2 once used as a shared start. 0: an end vertex.
 		internal int State;
 		// True when Vertex is an existing vertex of the solid, false when it was created here;
 		// where two nodes meet at one point the existing vertex is kept.
@@ -49,7 +49,7 @@ namespace IntersectionEvents
 			EndParameter = (Rational)0;
 		}
 
-		internal ContourNode(sd3dFace face, sd3dFace otherFace, sd3dEdgePointer edgePointer, sd3dVertex vertex, int kind, bool vertexFlag, int state, sd3dVertex endVertex)
+		internal ContourNode(sd3dFace face, sd3dFace otherFace, sd3dEdgePointer edgePointer, sd3dVertex vertex, int state, bool vertexFlag, int kind, sd3dVertex endVertex)
 		{
 			Face = face;
 			OtherFace = otherFace;
@@ -63,7 +63,7 @@ namespace IntersectionEvents
 			EndParameter = (Rational)0;
 		}
 
-		internal ContourNode(sd3dFace face, sd3dFace otherFace, sd3dEdgePointer edgePointer, sd3dVertex vertex, int kind, bool vertexFlag, int state, int split, Rational parameter, Rational endParameter, object reference)
+		internal ContourNode(sd3dFace face, sd3dFace otherFace, sd3dEdgePointer edgePointer, sd3dVertex vertex, int state, bool vertexFlag, int kind, int split, Rational parameter, Rational endParameter, object reference)
 		{
 			Face = face;
 			OtherFace = otherFace;

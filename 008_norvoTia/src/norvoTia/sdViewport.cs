@@ -49,7 +49,12 @@ namespace norvoTia
                 // The zoom matrix starts as identity, the same as the camera matrix.
                 sdMatrix.ConvertMatrix(Ident, zoomMatrix);
 
-                // Initialise View properties
+                // Initialise View properties. The field of view is given before the projection is
+                // built from it; nothing else gives a new view one (the view cube sets its own 30).
+                DefaultFovDegrees = 30;
+                // The factor of one zoom step (Zoomming, ZoomStep); nothing else sets it. 1.2 is the
+                // step the perspective branch of Zoomming takes (ZoomFrustum 1.2 and 1/1.2).
+                ZoomLimit = 1.2;
                 ResetProjection();
                 // If we need to create a magnifier
                 if (createMagnifier)

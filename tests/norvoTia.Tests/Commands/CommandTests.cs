@@ -1,9 +1,11 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 using norvoTia.External.Rendering;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.Professional;
+using norvoTia.sdGeometry;
 using Xunit;
 
 namespace norvoTia.Tests
@@ -35,44 +37,162 @@ namespace norvoTia.Tests
 			doc.SetCommandDrawEx("line");
 			doc.Inter.ProcessString(from);
 			doc.Inter.ProcessString(to);
-			doc.DocInter.DrawArea_KeyDown(control, new sdKeyEventArgs(27));
+			Escape(control);
 		}
 
+		private static void Escape(norvoTiaCtrl control)
+		{
+			control.Document.DocInter.DrawArea_KeyDown(control, new sdKeyEventArgs(27));
+		}
+
+		private static void Click(norvoTiaCtrl control, int x, int y)
+		{
+			sdDrawArea doc = control.Document;
+			doc.DocInter.DrawArea_MouseMove(control, new sdMouseEventArgs(ButtonEnum.none, 0, x, y, 0));
+			doc.DocInter.DrawArea_MouseDown(control, new sdMouseEventArgs(ButtonEnum.Left, 1, x, y, 0));
+			doc.DocInter.DrawArea_MouseUp(control, new sdMouseEventArgs(ButtonEnum.Left, 1, x, y, 0));
+		}
+
+		private static void Drag(norvoTiaCtrl control, int x0, int y0, int x1, int y1)
+		{
+			sdDrawArea doc = control.Document;
+			doc.DocInter.DrawArea_MouseDown(control, new sdMouseEventArgs(ButtonEnum.Left, 1, x0, y0, 0));
+			doc.DocInter.DrawArea_MouseMove(control, new sdMouseEventArgs(ButtonEnum.Left, 0, x1, y1, 0));
+			doc.DocInter.DrawArea_MouseUp(control, new sdMouseEventArgs(ButtonEnum.Left, 1, x1, y1, 0));
+		}
+
+		/// <summary>The world point under a window pixel, on the view's drawing plane.</summary>
+		private static Point3D At(sdDrawArea doc, int x, int y)
+		{
+			return doc.GetMapPoint(new Point2D(x, y), false);
+		}
+
+		private static void AssertPoint(Point3D expected, Point3D actual)
+		{
+			Assert.Equal(expected.x, actual.x, 6);
+			Assert.Equal(expected.y, actual.y, 6);
+			Assert.Equal(expected.z, actual.z, 6);
+		}
+
+		/// <summary>
+		/// Each drawing command adds its entity with the geometry it was given: the line from two
+		/// typed points, the circle from a clicked centre and a typed radius, the polyline from
+		/// clicks ended by Escape, the arc from three clicks (start, end, a point on the arc).
+		/// After each command the document is back in select mode.
+		/// </summary>
 		[Fact]
-		public void LineCommandWithTypedPointsAddsTheLine()
+		public void DrawingCommandsAddTheirEntitiesFromTypedPointsAndClicks()
 		{
 			using (Form form = new Form())
 			using (norvoTiaCtrl control = ShowControl(form))
 			{
 				sdDrawArea doc = control.Document;
-				DrawLineByCommand(control, "0 0", "10 0");
+				// An orthographic view, as the BillBoard and TextureMapping samples set it, maps
+				// every pixel to a point of the drawing plane.
+				doc.ActiveView.Projection = ProjType.Orthographic;
 
+				DrawLineByCommand(control, "0 0", "10 0");
 				sdLine line = Assert.IsType<sdLine>(Assert.Single(doc.Entities));
-				Assert.Equal(0, line.VertexList[0].x, 6);
-				Assert.Equal(0, line.VertexList[0].y, 6);
-				Assert.Equal(10, line.VertexList[1].x, 6);
-				Assert.Equal(0, line.VertexList[1].y, 6);
-				// The command is over: the document is back in select mode.
+				AssertPoint(new Point3D(0, 0, 0), line.VertexList[0]);
+				AssertPoint(new Point3D(10, 0, 0), line.VertexList[1]);
+				Assert.Equal(Constants.DrawToolType.Select, doc.ActiveTool);
+
+				doc.SetCommandDrawEx("circle");
+				Click(control, 260, 60);
+				doc.Inter.ProcessString("1.5");
+				sdCircle circle = Assert.IsType<sdCircle>(doc.Entities[1]);
+				AssertPoint(At(doc, 260, 60), circle.Center);
+				Assert.Equal(1.5, circle.Radius, 6);
+				Assert.Equal(Constants.DrawToolType.Select, doc.ActiveTool);
+
+				doc.SetCommandDrawEx("pline");
+				Click(control, 60, 60);
+				Click(control, 120, 60);
+				Click(control, 120, 100);
+				Escape(control);
+				sdLwPolyline pline = Assert.IsType<sdLwPolyline>(doc.Entities[2]);
+				Assert.Equal(3, pline.VertexList.Count);
+				AssertPoint(At(doc, 60, 60), pline.VertexList[0]);
+				AssertPoint(At(doc, 120, 60), pline.VertexList[1]);
+				AssertPoint(At(doc, 120, 100), pline.VertexList[2]);
+				Assert.Equal(Constants.DrawToolType.Select, doc.ActiveTool);
+
+				doc.SetCommandDrawEx("arc");
+				Click(control, 100, 240);
+				Click(control, 160, 200);
+				Click(control, 220, 240);
+				ArcEntity arc = Assert.IsType<ArcEntity>(doc.Entities[3]);
+				Assert.Equal(4, doc.Entities.Count);
+				AssertPoint(At(doc, 100, 240), arc.VertexList[0]);
+				// The end click is nudged a fifth of a pixel to the right.
+				Assert.Equal(At(doc, 160, 200).y, arc.VertexList[2].y, 6);
+				Assert.InRange(arc.VertexList[2].x - At(doc, 160, 200).x, 0, 0.01);
+				foreach (Point3D p in new[] { At(doc, 100, 240), At(doc, 220, 240) })
+				{
+					Assert.Equal(arc.Radius, arc.Center.Distance(p), 6);
+				}
 				Assert.Equal(Constants.DrawToolType.Select, doc.ActiveTool);
 			}
 		}
 
+		/// <summary>
+		/// Navigation commands change the view under a left drag: 3dzoom narrows the perspective
+		/// window about its centre; in an orthographic view pan shifts the view matrix by the
+		/// drag, 3dorbit turns it, and a view word sets the named orientation.
+		/// </summary>
 		[Fact]
-		public void PanCommandMovesTheViewUnderAMouseDrag()
+		public void NavigationCommandsChangeTheViewUnderMouseDrags()
 		{
 			using (Form form = new Form())
 			using (norvoTiaCtrl control = ShowControl(form))
 			{
 				sdDrawArea doc = control.Document;
+				norvoTia.View.sdViewport view = doc.ActiveView;
+
+				// Dragging upward zooms in one step.
+				doc.SetCommandDrawEx("3dzoom");
+				Assert.Equal(Constants.DrawToolType.zoomRealtime, doc.ActiveTool);
+				double width = view.m_rcCurrent.Width(), height = view.m_rcCurrent.Height();
+				double cx = (view.m_rcCurrent.left + view.m_rcCurrent.right) / 2;
+				Drag(control, 200, 150, 200, 100);
+				Assert.InRange(view.m_rcCurrent.Width(), 0.1 * width, 0.99 * width);
+				Assert.InRange(view.m_rcCurrent.Height(), 0.1 * height, 0.99 * height);
+				Assert.Equal(cx, (view.m_rcCurrent.left + view.m_rcCurrent.right) / 2, 9);
+
+				view.Projection = ProjType.Orthographic;
 				doc.SetCommandDrawEx("pan");
 				Assert.Equal(Constants.DrawToolType.Pan, doc.ActiveTool);
+				double[] before = (double[])view.Object16form.Clone();
+				Drag(control, 200, 150, 260, 170);
+				double[] panned = view.Object16form;
+				// Right and down on the screen: +x and -y in the view; the orientation is kept.
+				Assert.True(panned[12] > before[12]);
+				Assert.True(panned[13] < before[13]);
+				for (int i = 0; i < 12; i++)
+				{
+					Assert.Equal(before[i], panned[i], 9);
+				}
 
-				double[] before = (double[])doc.ActiveView.Object16form.Clone();
-				doc.DocInter.DrawArea_MouseDown(control, new sdMouseEventArgs(ButtonEnum.Left, 1, 200, 150, 0));
-				doc.DocInter.DrawArea_MouseMove(control, new sdMouseEventArgs(ButtonEnum.Left, 0, 260, 170, 0));
-				doc.DocInter.DrawArea_MouseUp(control, new sdMouseEventArgs(ButtonEnum.Left, 1, 260, 170, 0));
+				doc.SetCommandDrawEx("3dorbit");
+				Assert.Equal(Constants.DrawToolType.Orbit3D, doc.ActiveTool);
+				Drag(control, 200, 150, 260, 120);
+				double[] orbited = view.Object16form;
+				Assert.NotEqual(1.0, orbited[0], 3);
+				// A turn: the axes keep their length.
+				for (int c = 0; c < 3; c++)
+				{
+					double len = Math.Sqrt(orbited[c * 4] * orbited[c * 4] + orbited[c * 4 + 1] * orbited[c * 4 + 1] + orbited[c * 4 + 2] * orbited[c * 4 + 2]);
+					Assert.Equal(1.0, len, 6);
+				}
 
-				Assert.NotEqual(before, doc.ActiveView.Object16form);
+				// The front view looks along +y: world z is up on the screen.
+				doc.SetCommandDrawEx("front");
+				double[] front = view.Object16form;
+				double[] expected = { 1, 0, 0, 0, 0, -1, 0, 1, 0 };
+				for (int i = 0; i < 9; i++)
+				{
+					Assert.Equal(expected[i], front[(i / 3) * 4 + i % 3], 9);
+				}
 			}
 		}
 

@@ -30,8 +30,17 @@ namespace norvoTia.Tests
 				sdLine far = doc.AddLine(new Point3D(-100, -100, 0), new Point3D(-90, -100, 0));
 				Assert.Equal(3, doc.Entities.Count);
 
+				// Painting goes through DrawScene, which builds the batched wires of the two lines.
+				control.Refresh();
+				int wires = doc.RenderCache.wireMeshBuffer.WireCount;
+				Assert.True(wires > 0);
+
 				doc.RemoveObj(far);
 				Assert.Equal(new sdBase[] { line, circle }, doc.Entities);
+
+				// The next paint rebuilds them without the removed line.
+				control.Refresh();
+				Assert.Equal(wires / 2, doc.RenderCache.wireMeshBuffer.WireCount);
 
 				// Removing marks the bounds stale, so they are recomputed without the far line.
 				doc.DocInter.CalBoundingBox();
@@ -40,9 +49,6 @@ namespace norvoTia.Tests
 				Assert.Equal(0, box.min.y, 3);
 				Assert.Equal(25, box.max.x, 3);
 				Assert.Equal(10, box.max.y, 3);
-
-				// Painting goes through DrawScene.
-				control.Refresh();
 			}
 		}
 	}

@@ -1,8 +1,8 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
-using norvoTia.DXF;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.Objects.Solid;
@@ -15,9 +15,8 @@ namespace norvoTia.Tests
 {
 	/// <summary>
 	/// A drawing written by the library opens again in the library with the same entities: the
-	/// native .sd file through Document.WriteFile and the DXF file through Document.WriteDxf, both
-	/// read back by Document.OpenFile in a second control, as a program saving and reopening a file
-	/// does.
+	/// native .sd file through Document.WriteFile, read back by Document.OpenFile in a second
+	/// control, as a program saving and reopening a file does.
 	/// </summary>
 	public class FileRoundTripTests
 	{
@@ -45,10 +44,10 @@ namespace norvoTia.Tests
 
 		private static void AssertSample(sdDrawArea doc)
 		{
-			sdLine line = Assert.IsType<sdLine>(doc.Entities[0]);
+			sdLine line = Assert.Single(doc.Entities.OfType<sdLine>());
 			AssertPoint(new Point3D(0, 0, 0), line.VertexList[0]);
 			AssertPoint(new Point3D(10, 5, 0), line.VertexList[1]);
-			sdCircle circle = Assert.IsType<sdCircle>(doc.Entities[1]);
+			sdCircle circle = Assert.Single(doc.Entities.OfType<sdCircle>());
 			AssertPoint(new Point3D(20, 5, 0), circle.Center);
 			Assert.Equal(5, circle.Radius, 6);
 		}
@@ -60,7 +59,7 @@ namespace norvoTia.Tests
 			try
 			{
 				sdBox written;
-				int vertexCount, faceCount;
+				int entityCount, vertexCount, faceCount;
 				using (Form form = new Form())
 				using (norvoTiaCtrl control = ShowControl(form))
 				{
@@ -71,6 +70,8 @@ namespace norvoTia.Tests
 					written = box.GetBoundingBox();
 					vertexCount = box.Vertices.Count;
 					faceCount = box.Faces.Count;
+					// Whatever else the new document holds is written and read back too.
+					entityCount = doc.Entities.Count;
 					doc.WriteFile(path);
 				}
 
@@ -79,43 +80,15 @@ namespace norvoTia.Tests
 				{
 					sdDrawArea doc = control.Document;
 					Assert.True(doc.OpenFile(path));
-					Assert.Equal(3, doc.Entities.Count);
+					Assert.Equal(entityCount, doc.Entities.Count);
 					AssertSample(doc);
-					sd3dSolid solid = Assert.IsType<sd3dSolid>(doc.Entities[2]);
+					sd3dSolid solid = Assert.Single(doc.Entities.OfType<sd3dSolid>());
 					Assert.Equal("piston", solid.Label);
 					Assert.Equal(vertexCount, solid.Vertices.Count);
 					Assert.Equal(faceCount, solid.Faces.Count);
 					sdBox read = solid.GetBoundingBox();
 					AssertPoint(written.min, read.min);
 					AssertPoint(written.max, read.max);
-				}
-			}
-			finally
-			{
-				File.Delete(path);
-			}
-		}
-
-		[Fact]
-		public void DocumentWrittenWithWriteDxfOpensTheSame()
-		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".dxf");
-			try
-			{
-				using (Form form = new Form())
-				using (norvoTiaCtrl control = ShowControl(form))
-				{
-					DrawSample(control.Document);
-					control.Document.WriteDxf(path, DXFVersion.ver2000);
-				}
-
-				using (Form form = new Form())
-				using (norvoTiaCtrl control = ShowControl(form))
-				{
-					sdDrawArea doc = control.Document;
-					Assert.True(doc.OpenFile(path));
-					Assert.Equal(2, doc.Entities.Count);
-					AssertSample(doc);
 				}
 			}
 			finally

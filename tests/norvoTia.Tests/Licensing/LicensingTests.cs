@@ -1,9 +1,12 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
+using System.Drawing;
 using System.Reflection;
+using System.Windows.Forms;
 using norvoTia.Comparer;
 using norvoTia.Main;
+using norvoTia.Professional;
 using Xunit;
 
 namespace norvoTia.Tests
@@ -40,6 +43,30 @@ namespace norvoTia.Tests
 			using (License license = provider.GetLicense(LicenseManager.CurrentContext, typeof(DoubleComparer), null, true))
 			{
 				Assert.NotNull(license);
+			}
+		}
+
+		[Fact]
+		public void DocumentStartedByTheControlRunsUnlicensedWithTheWatermark()
+		{
+			using (Form form = new Form())
+			using (norvoTiaCtrl control = new norvoTiaCtrl())
+			{
+				control.Size = new Size(400, 300);
+				form.Controls.Add(control);
+				form.Show();
+
+				// The control builds its document with the constructor that runs the licence check;
+				// no licence file or registration passes it, so HideLabel stays false.
+				sdDrawArea doc = control.Document;
+				Assert.False(doc.IsLicense);
+				// The runtime limit is counted from the check on and is far from reached.
+				Assert.False(doc.RuntimeLimitReach);
+
+				// Unlicensed, the overlay pass builds and draws the watermark text.
+				control.Refresh();
+				object watermark = typeof(sdDrawArea).GetField("LabelText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(doc);
+				Assert.NotNull(watermark);
 			}
 		}
 

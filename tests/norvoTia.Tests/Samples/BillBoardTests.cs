@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using BillBoard;
 using DirectorySearch;
 using norvoTia.Main;
@@ -57,9 +58,10 @@ namespace norvoTia.Tests
 				Assert.Same(area, form.selected);
 				sdPolyface raised = (sdPolyface)Member(form, "selectedMesh");
 				sdBox raisedBox = raised.GetBoundingBox();
-				// Shrunk by 0.3 inside the area and extruded 8 high.
-				Assert.Equal(20.3, raisedBox.min.x, 6);
-				Assert.Equal(29.7, raisedBox.max.x, 6);
+				// Shrink(0.3) offsets the outline by 0.3 to the outside: the library's Shrink (as
+				// PolygonRat's) moves the edges outward for a positive distance. Extruded 8 high.
+				Assert.Equal(19.7, raisedBox.min.x, 6);
+				Assert.Equal(30.3, raisedBox.max.x, 6);
 				Assert.Equal(8, raisedBox.GetZWidth(), 6);
 				sdText name = Assert.IsType<sdText>(board.objs.Last());
 				Assert.Equal("02", name.Text);
@@ -73,6 +75,34 @@ namespace norvoTia.Tests
 				{
 				}
 				Assert.Equal(rest.z, drop.GetCurrent().z, 6);
+			}
+		}
+
+		[Fact]
+		public void AClickOnTheBoardIsPickedAgainstTheLiftAndEscalatorFrames()
+		{
+			using (Form1 form = new Form1())
+			{
+				form.Show();
+				norvoTiaCtrl control = form.Controls.OfType<norvoTiaCtrl>().Single();
+				sdDrawArea doc = control.Document;
+				DialogDrawer board = (DialogDrawer)Member(form, "ddrawer");
+				// Load left the pick box at the origin point only.
+				Assert.Equal(0, board.pickBox.max.z, 6);
+
+				// A left click asks SelectLogo first (MouseDown shows its answer in a message box).
+				// The pick draws each wrapper's frames in the wrapper's pick colour; under the GL
+				// stand-in the read-back finds nothing, a real driver finds the first wrapper, Lift.
+				Point3D centre = doc.RenderGraphic.GetWindowPoint(new Point3D(35, 0, 44.5), true);
+				MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, (int)centre.x, (int)(control.Height - centre.y), 0);
+				Form1.ExitTypeName hit = (Form1.ExitTypeName)typeof(Form1).GetMethod("SelectLogo", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { click });
+				Assert.True(hit == null || hit.et == ExitType.Lift);
+
+				// The pick drew both wrappers: each rebuilt the frames and refitted the board's pick
+				// box to the 70 by 89 frame.
+				Assert.Equal(70, board.pickBox.max.x, 6);
+				Assert.Equal(89, board.pickBox.max.z, 6);
+				Assert.All(board.objs, o => Assert.Same(doc, o.Document));
 			}
 		}
 

@@ -43,11 +43,15 @@ namespace norvoTia.Professional
 			cursorType = CursorType.Arrow;
 
 			// The sdGraphics measures text with a Graphics of this window; reading it creates the
-			// window handle, which the renderer needs.
+			// window handle, which the renderer needs. The handle is made while the control is
+			// hidden: Mono creates a visible control along with its handle and raises Load there,
+			// before the form has subscribed; hidden, Load comes when the form shows it.
+			Visible = false;
 			document = new sdDrawArea(this, new sdGraphics(CreateGraphics()));
 			document.DocInter.Handle = Handle;
 			document.DocInter.InitializationFormApp(true, new sdRender());
 			isStarted = true;
+			Visible = true;
 
 			frameTimer = new System.Windows.Forms.Timer();
 			frameTimer.Interval = 10;
@@ -97,7 +101,12 @@ namespace norvoTia.Professional
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public Image SaveImage(sdBox box, int width, int height)
 		{
-			IImageGeneral image = document.RenderGraphic.SaveImage(box, width, height, false, ref PrinterAtt.paperWidth, ref PrinterAtt.paperHeight, ref PrinterAtt.scale);
+			// A screen image has no page: the page size and world length the renderer reports
+			// back are not kept, so no printer is needed (PrinterAtt reads the printer's papers).
+			int pageWidth = width;
+			int pageHeight = height;
+			double worldLength = 0;
+			IImageGeneral image = document.RenderGraphic.SaveImage(box, width, height, false, ref pageWidth, ref pageHeight, ref worldLength);
 			return (image as ImageGeneral).image;
 		}
 

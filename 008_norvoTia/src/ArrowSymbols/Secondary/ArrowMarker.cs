@@ -120,7 +120,9 @@ namespace ArrowSymbols.Secondary {
 			// The block's base point is the origin, which is the arrow tip, so an insert placed at
 			// a point puts the tip there.
 			sdDrawAr.AddBlock (test, blockName, new Point3D (0, 0, 0), AddBlockType.retain);
-			sdSolidS.SetVisibilityFlag (true);
+			// The solid only served as the block's template: it is erased from the drawing (taken
+			// out of the entity list and flagged), so no stray arrow stays at the origin.
+			sdDrawAr.DeleteObj (sdSolidS);
 			sdDrawAr.Blocks.CompleteAll();
 		}
 		

@@ -298,7 +298,7 @@ namespace norvoTia.Main
             #region Initialize Line Types
             LineTypeTable = new sdLineTypes(this);
             // add Linetypes
-            sdLineType linetype = LineTypes.Add("Continuous"); linetype.IsAdaptive = true;
+            sdLineType linetype = LineTypes.Add(Resources.StringTable.GetString2(20038)); linetype.IsAdaptive = true;
             linetype = LineTypes.Add("ACAD_ISO02W100", new double[] { 0.5, -0.25 });
             linetype = LineTypes.Add("ACAD_ISO03W100", new double[] { 0.5, -0.25, 0.5, -0.25, 0, -0.25 });
             linetype = LineTypes.Add("ACAD_ISO04W100", new double[] { 0.5, -0.5 });

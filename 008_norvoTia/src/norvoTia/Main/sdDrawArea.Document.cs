@@ -298,13 +298,15 @@ namespace norvoTia.Main
 		{
 			BoundsDirty = true;
 			MarkSceneDirty();
+			// Through NeedsRebuild, as sdBase.RefreshScene does: it also marks the wire and face
+			// buffers and the batch, which otherwise keep drawing the old entity list.
 			if (RenderCache != null)
 			{
-				RenderCache.rebuildPending = true;
+				RenderCache.NeedsRebuild = true;
 			}
 			if (pageSetup != null)
 			{
-				pageSetup.rebuildPending = true;
+				pageSetup.NeedsRebuild = true;
 			}
 			if (Renderer != null)
 			{

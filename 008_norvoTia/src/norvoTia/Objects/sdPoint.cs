@@ -375,6 +375,8 @@ namespace norvoTia.Objects
             {
                 m_pEntityList[i].ExpandBounds(ref maxPoint, ref minPoint);
             }
+            maxBoundPoint = maxPoint;
+            minBoundPoint = minPoint;
             middlePoint = maxPoint.midPoint(minPoint);
             BoundingSphereRadius = middlePoint.Distance(maxPoint);
         }

@@ -392,7 +392,7 @@ namespace norvoTia.Utility
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void RefreshSelection()
 		{
-			sdDrawArea.PrepareObjects(m_sObject);
+			sdDrawArea.UpdateObjectList(m_sObject);
 			SelectionBox.UpdateLists();
 			selection_selectBase_Manager.SubmitLists();
 		}

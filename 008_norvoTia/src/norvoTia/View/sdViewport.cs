@@ -258,7 +258,10 @@ namespace norvoTia.View
 
 		internal float[] DepthMatrix;
 
-		private double[] CubeMapMatrix;
+		// Nothing else sets it: CalCombineMatrix multiplies it before the light's projection x
+		// look-at x model product to give DepthBiasMatrix, the shadow shader's depth-bias uniform, so
+		// it is the shadow-map bias matrix that takes clip coordinates [-1, 1] to texture [0, 1].
+		private double[] CubeMapMatrix = new double[] { 0.5, 0, 0, 0, 0, 0.5, 0, 0, 0, 0, 0.5, 0, 0.5, 0.5, 0.5, 1 };
 
 		public double[] InverseCubeMapMatrix = new double[16];
 

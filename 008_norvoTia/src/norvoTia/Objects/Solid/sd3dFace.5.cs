@@ -211,7 +211,8 @@ namespace norvoTia.Objects.Solid
             internal void RelinkEdges()
             {
                 // Every new piece's uses are pointed away from this face (QLBwQRR6ZqU), and the
-                // start vertex drops its link to this face. Only outer faces get WZWwsu1T8De.
+                // start vertex drops its link to this face. Only outer faces get their display face
+                // (WZWwsu1T8De: BuildDisplayFace, which also links edges and vertices back).
                 for (int faceIndex = 0; faceIndex < OuterFaces.Count; faceIndex++)
                 {
                     var face = OuterFaces[faceIndex];
@@ -220,7 +221,7 @@ namespace norvoTia.Objects.Solid
                         face.EdgePointers2[edgeIndex].set_color_status(this);
                         face.EdgePointers2[edgeIndex].FirstVertex().RemoveFace(this);
                     }
-                    face.AttachToEdgesAndVertices();
+                    face.BuildDisplayFace();
                 }
                 for (int faceIndex = 0; faceIndex < InvertedFaces.Count; faceIndex++)
                 {
@@ -462,14 +463,14 @@ namespace norvoTia.Objects.Solid
                             if (face.IsFlagged)
                             {
                                 face.IsFlagged = true;
-                                face.AttachToEdgesAndVertices();
+                                face.BuildDisplayFace();
                                 outerFaces.Add(face);
                             }
                             else
                             {
                                 outerFaces.Add(face);
                                 face.IsFlagged = false;
-                                face.AttachToEdgesAndVertices();
+                                face.BuildDisplayFace();
                             }
                         }
                         else
@@ -536,14 +537,14 @@ namespace norvoTia.Objects.Solid
                                 if (face.IsFlagged)
                                 {
                                     face.IsFlagged = true;
-                                    face.AttachToEdgesAndVertices();
+                                    face.BuildDisplayFace();
                                     outerFaces.Add(face);
                                 }
                                 else
                                 {
                                     face.IsFlagged = false;
                                     outerFaces.Add(face);
-                                    face.AttachToEdgesAndVertices();
+                                    face.BuildDisplayFace();
                                 }
                             }
                             else
@@ -706,14 +707,14 @@ namespace norvoTia.Objects.Solid
                             if (face.IsFlagged)
                             {
                                 face.IsFlagged = true;
-                                face.AttachToEdgesAndVertices();
+                                face.BuildDisplayFace();
                                 outerFaces.Add(face);
                             }
                             else
                             {
                                 outerFaces.Add(face);
                                 face.IsFlagged = false;
-                                face.AttachToEdgesAndVertices();
+                                face.BuildDisplayFace();
                             }
                         }
                         else
@@ -762,14 +763,14 @@ namespace norvoTia.Objects.Solid
                             if (face.IsFlagged)
                             {
                                 face.IsFlagged = true;
-                                face.AttachToEdgesAndVertices();
+                                face.BuildDisplayFace();
                                 outerFaces.Add(face);
                             }
                             else
                             {
                                 face.IsFlagged = false;
                                 outerFaces.Add(face);
-                                face.AttachToEdgesAndVertices();
+                                face.BuildDisplayFace();
                             }
                         }
                         else

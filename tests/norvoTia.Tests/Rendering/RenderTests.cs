@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+using norvoTia.Main;
+using norvoTia.Professional;
+using norvoTia.RenderEngine;
+using norvoTia.sdGeometry;
+using Xunit;
+
+namespace norvoTia.Tests
+{
+	public class RenderTests
+	{
+		/// <summary>
+		/// Shows a control holding a line and a circle. WinForms hands an exception thrown while
+		/// painting to Application.ThreadException instead of to the caller, so they are
+		/// collected there and must be none.
+		/// </summary>
+		private static void WithLineAndCircle(Action<norvoTiaCtrl> body)
+		{
+			List<Exception> errors = new List<Exception>();
+			ThreadExceptionEventHandler onError = (s, e) => errors.Add(e.Exception);
+			Application.ThreadException += onError;
+			try
+			{
+				using (Form form = new Form())
+				using (norvoTiaCtrl control = new norvoTiaCtrl())
+				{
+					control.Size = new Size(400, 300);
+					form.Controls.Add(control);
+					form.Show();
+					control.Document.AddLine(new Point3D(0, 0, 0), new Point3D(10, 0, 0));
+					control.Document.AddCircle(new Point3D(20, 5, 0), 5);
+					body(control);
+				}
+			}
+			finally
+			{
+				Application.ThreadException -= onError;
+			}
+			Assert.Empty(errors);
+		}
+
+		[Fact]
+		public void LineAndCirclePaintThroughTheControlAndSaveAsImageOfAskedSize()
+		{
+			WithLineAndCircle(control =>
+			{
+				sdDrawArea doc = control.Document;
+				Assert.IsType<sdRender>(doc.RenderGraphic);
+
+				int paints = 0;
+				control.Paint += (s, e) => paints++;
+				control.Refresh();
+				Assert.True(paints > 0);
+
+				doc.DocInter.CalBoundingBox();
+				Color screenBackground = doc.DocInter.BackGroundColor;
+				Bitmap image = (Bitmap)control.SaveImage(doc.BoundingBox, 320, 200);
+				Assert.Equal(new Size(320, 200), image.Size);
+				// The image is rendered on white and read back; the screen keeps its own colour.
+				Assert.Equal(Color.White.ToArgb(), image.GetPixel(0, 0).ToArgb());
+				Assert.Equal(screenBackground, doc.DocInter.BackGroundColor);
+			});
+		}
+
+		[Fact]
+		public void ImageLargerThanTheWindowIsRenderedToFitAndScaledToTheAskedSize()
+		{
+			WithLineAndCircle(control =>
+			{
+				// As sample 010 saves its picture: no box, and larger than the 400 x 300 window,
+				// so the frame is rendered at 300 x 300 and scaled up.
+				Image image = control.SaveImage(null, 1200, 1200);
+				Assert.Equal(new Size(1200, 1200), image.Size);
+			});
+		}
+	}
+}

@@ -1,0 +1,335 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using norvoTia.Constants;
+using norvoTia.External.Rendering;
+using norvoTia.Interface;
+using norvoTia.Main;
+using norvoTia.Objects;
+using norvoTia.Professional;
+using norvoTia.sdGeometry;
+using norvoTia.SymbolTable;
+using norvoTia.Utility;
+using PrintLayout;
+using Transformation;
+using Xunit;
+
+namespace norvoTia.Tests
+{
+	/// <summary>
+	/// 010_Transformation's viewer: its Form1 is shown, the control's Load sets up the scene, and
+	/// the buttons are pressed as a user presses them. The model the load names is not shipped
+	/// (and OpenFile has no .3ds reader), so the scene starts empty apart from the box lines.
+	/// </summary>
+	public class TransformationViewerTests
+	{
+		private static T Member<T>(Form1 form, string name)
+		{
+			return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+		}
+
+		private static void Press(Form1 form, string button)
+		{
+			Member<Button>(form, button).PerformClick();
+		}
+
+		private static norvoTiaCtrl Show(Form1 form)
+		{
+			form.Show();
+			norvoTiaCtrl control = form.Controls.OfType<norvoTiaCtrl>().Single();
+			// Load zooms with the orientation animation on; it runs to its end first.
+			RunAnimation(control.Document);
+			return control;
+		}
+
+		/// <summary>
+		/// The form turns the orientation animation on, so view changes and zooms are played by the
+		/// control's frame timer; the messages are pumped until the animation has ended.
+		/// </summary>
+		private static void RunAnimation(sdDrawArea doc)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (doc.AnimateOrient.AnimateOn && watch.ElapsedMilliseconds < 5000)
+			{
+				Application.DoEvents();
+			}
+			Assert.False(doc.AnimateOrient.AnimateOn);
+		}
+
+		private static sdPolyline[] BoundLines(sdDrawArea doc)
+		{
+			return doc.Entities.Where(e => e.Label == "bound").Cast<sdPolyline>().ToArray();
+		}
+
+		private static void AssertPoint(double x, double y, double z, Point3D actual)
+		{
+			Assert.Equal(x, actual.x, 6);
+			Assert.Equal(y, actual.y, 6);
+			Assert.Equal(z, actual.z, 6);
+		}
+
+		[Fact]
+		public void LoadSetsUpTheSceneAroundAnEmptyModel()
+		{
+			using (Form1 form = new Form1())
+			{
+				norvoTiaCtrl control = Show(form);
+				sdDrawArea doc = control.Document;
+
+				Assert.Contains(Path.Combine(Environment.CurrentDirectory, "Font"), doc.SupportPath.Cast<string>());
+				Assert.True(doc.Light1.Enable);
+				Assert.True(doc.ActiveView.Fly);
+				Assert.True(doc.GouroundOn);
+				Assert.False(doc.ShadedOn);
+				Assert.Equal(Color.FromArgb(121, 153, 164).ToArgb(), control.BackgroundColor.TopColor.ToArgb());
+				Assert.Equal(Color.FromArgb(255, 255, 255).ToArgb(), control.BackgroundColor.BottomColor.ToArgb());
+
+				// sky.jpg, shipped beside the program, is loaded as a cube map.
+				sdTextureItem sky = doc.TextureMng.Find("sky.jpg");
+				Assert.NotNull(sky);
+				Assert.True(sky.IsCubeMap);
+				Assert.True(sky.ID > 0);
+
+				// Perspective, with the camera put back at a finite distance by the zoom.
+				Assert.Equal(ProjType.Perspective, doc.ActiveView.Projection);
+				double depth = doc.ActiveView.Object16form[14];
+				Assert.True(depth < 0 && !double.IsInfinity(depth), "camera depth " + depth);
+
+				// The model did not load, so the box around it is four red closed lines at the origin.
+				sdPolyline[] bound = BoundLines(doc);
+				Assert.Equal(4, bound.Length);
+				Assert.Equal(doc.Entities.Count, bound.Length);
+				foreach (sdPolyline line in bound)
+				{
+					Assert.True(line.Closed);
+					Assert.Equal(Color.Red.ToArgb(), line.LineColor.RGBColor.ToArgb());
+				}
+				control.Refresh();
+			}
+		}
+
+		[Fact]
+		public void ViewButtonsTurnTheViewToTheirSide()
+		{
+			// The columns of the view's rotation for each button, as ProjViewing sets them.
+			object[][] views =
+			{
+				new object[] { "buBottom", ViewMode.BOTTOM, new double[] { 1, 0, 0, 0, -1, 0, 0, 0, -1 } },
+				new object[] { "butLeft", ViewMode.LEFT, new double[] { 0, 0, -1, -1, 0, 0, 0, 1, 0 } },
+				new object[] { "butRight", ViewMode.RIGHT, new double[] { 0, 0, 1, 1, 0, 0, 0, 1, 0 } },
+				new object[] { "butFront", ViewMode.FRONT, new double[] { 1, 0, 0, 0, 0, -1, 0, 1, 0 } },
+				new object[] { "butBack", ViewMode.BACK, new double[] { -1, 0, 0, 0, 0, 1, 0, 1, 0 } },
+				new object[] { "butTop", ViewMode.TOP, new double[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 } },
+			};
+			using (Form1 form = new Form1())
+			{
+				norvoTiaCtrl control = Show(form);
+				sdDrawArea doc = control.Document;
+				doc.AddLine(new Point3D(0, 0, 0), new Point3D(10, 5, 3));
+				Press(form, "button5");
+				RunAnimation(doc);
+
+				foreach (object[] view in views)
+				{
+					Press(form, (string)view[0]);
+					RunAnimation(doc);
+					Assert.Equal((ViewMode)view[1], doc.ActiveView.View);
+					double[] matrix = doc.ActiveView.Object16form;
+					double[] expected = (double[])view[2];
+					for (int column = 0; column < 3; column++)
+					{
+						for (int row = 0; row < 3; row++)
+						{
+							Assert.Equal(expected[column * 3 + row], matrix[column * 4 + row], 6);
+						}
+					}
+				}
+			}
+		}
+
+		[Fact]
+		public void ShadingProjectionAndMagnifierButtonsSwitchTheView()
+		{
+			using (Form1 form = new Form1())
+			{
+				norvoTiaCtrl control = Show(form);
+				sdDrawArea doc = control.Document;
+				IShadingstatus solid = (IShadingstatus)doc.AddSolidBox(new Point3D(0, 0, 0), 10, 20, 30);
+
+				Press(form, "butWire");
+				Assert.True(doc.WireFrameOn && !doc.ShadedOn && !doc.GouroundOn);
+				Assert.True(solid.WireFrameOn && !solid.ShadedOn && !solid.GouraudOn);
+				Press(form, "butShade");
+				Assert.True(!doc.WireFrameOn && doc.ShadedOn && !doc.GouroundOn);
+				Assert.True(!solid.WireFrameOn && solid.ShadedOn && !solid.GouraudOn);
+				Press(form, "butGouraud");
+				Assert.True(!doc.WireFrameOn && !doc.ShadedOn && doc.GouroundOn);
+				Assert.True(!solid.WireFrameOn && !solid.ShadedOn && solid.GouraudOn);
+
+				// Orthographic drops the camera distance; perspective puts it back.
+				Press(form, "butOrtho");
+				Assert.Equal(ProjType.Orthographic, doc.ActiveView.Projection);
+				Assert.Equal(0, doc.ActiveView.Object16form[14], 6);
+				Press(form, "butPerspective");
+				Assert.Equal(ProjType.Perspective, doc.ActiveView.Projection);
+				Assert.Equal(-doc.ActiveView.temDist, doc.ActiveView.Object16form[14], 6);
+				Assert.True(doc.ActiveView.temDist > 0 && !double.IsInfinity(doc.ActiveView.temDist));
+
+				CheckBox magnifier = Member<CheckBox>(form, "chkMagnifier");
+				magnifier.Checked = true;
+				Assert.True(doc.ActiveView.EnableMagnifierView);
+				magnifier.Checked = false;
+				Assert.False(doc.ActiveView.EnableMagnifierView);
+			}
+		}
+
+		[Fact]
+		public void BoundingBoxButtonRedrawsTheBoxAroundTheEntities()
+		{
+			using (Form1 form = new Form1())
+			{
+				norvoTiaCtrl control = Show(form);
+				sdDrawArea doc = control.Document;
+				sdLine line = doc.AddLine(new Point3D(0, -2, 0), new Point3D(10, 5, 3));
+				sdCircle circle = doc.AddCircle(new Point3D(20, 5, 0), 5);
+
+				// Pressed twice: each press removes the old lines before measuring, so the box
+				// neither doubles nor takes in its own lines.
+				Press(form, "button2");
+				Press(form, "button2");
+				sdPolyline[] bound = BoundLines(doc);
+				Assert.Equal(4, bound.Length);
+				Assert.Equal(6, doc.Entities.Count);
+
+				// The extents of the two entities: x 0..25, y -2..10, z 0..3.
+				AssertPoint(0, -2, 0, bound[0].VertexList[0]);
+				AssertPoint(0, 10, 0, bound[0].VertexList[1]);
+				AssertPoint(25, 10, 0, bound[0].VertexList[2]);
+				AssertPoint(25, -2, 0, bound[0].VertexList[3]);
+				AssertPoint(0, -2, 3, bound[1].VertexList[0]);
+				AssertPoint(25, 10, 3, bound[1].VertexList[2]);
+				AssertPoint(0, -2, 0, bound[2].VertexList[0]);
+				AssertPoint(0, 10, 3, bound[2].VertexList[2]);
+				AssertPoint(25, -2, 0, bound[3].VertexList[0]);
+				AssertPoint(25, 10, 3, bound[3].VertexList[2]);
+				foreach (sdPolyline polyline in bound)
+				{
+					Assert.True(polyline.Closed);
+					Assert.Equal(Color.Red.ToArgb(), polyline.LineColor.RGBColor.ToArgb());
+				}
+				// Later entities take blue again.
+				Assert.Equal(Color.Blue.ToArgb(), doc.AddLine(new Point3D(0, 0, 0), new Point3D(1, 0, 0)).LineColor.RGBColor.ToArgb());
+				control.Refresh();
+			}
+		}
+
+		[Fact]
+		public void SaveImageWritesA1200By1200Picture()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".bmp");
+			try
+			{
+				using (Form1 form = new Form1())
+				{
+					norvoTiaCtrl control = Show(form);
+					control.Document.AddCircle(new Point3D(0, 0, 0), 5);
+					// What butImage_Click does around its file dialog.
+					Image image = control.SaveImage(null, 1200, 1200);
+					image.Save(path);
+				}
+				using (Image saved = Image.FromFile(path))
+				{
+					Assert.Equal(1200, saved.Width);
+					Assert.Equal(1200, saved.Height);
+				}
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void PrintButtonOpensTheLayoutDialogOnTheDocument()
+		{
+			using (Form1 form = new Form1())
+			{
+				norvoTiaCtrl control = Show(form);
+				PrintLayoutForm dialog = null;
+				using (Timer timer = new Timer())
+				{
+					// The dialog is modal; a timer running inside its message loop closes it.
+					timer.Interval = 100;
+					timer.Tick += (sender, e) =>
+					{
+						dialog = Application.OpenForms.OfType<PrintLayoutForm>().FirstOrDefault();
+						if (dialog != null)
+						{
+							timer.Stop();
+							dialog.Close();
+						}
+					};
+					timer.Start();
+					Press(form, "butPrint");
+				}
+				Assert.NotNull(dialog);
+				Assert.Same(control.Document, typeof(PrintLayoutForm).GetField("drawArea", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog));
+				Assert.Same(control, typeof(PrintLayoutForm).GetField("drawControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog));
+			}
+		}
+
+		[Fact]
+		public void PanAndOrbitButtonsStartTheirTools()
+		{
+			using (Form1 form = new Form1())
+			{
+				norvoTiaCtrl control = Show(form);
+				sdDrawArea doc = control.Document;
+
+				Press(form, "button4");
+				Assert.Equal(DrawToolType.Pan, doc.ActiveTool);
+				Assert.Equal("PanTool", doc.Inter.activeTool.GetType().Name);
+
+				doc.OrbitCtr = new Point3D(5, 5, 5);
+				Press(form, "button3");
+				Assert.Equal(DrawToolType.Orbit3D, doc.ActiveTool);
+				Assert.Equal("OrbitTool", doc.Inter.activeTool.GetType().Name);
+				AssertPoint(0, 0, 0, doc.OrbitCtr);
+			}
+		}
+
+		[Fact]
+		public void MouseShowsASingleSelectionInTheGridAndTheCursorInTheStatusBar()
+		{
+			using (Form1 form = new Form1())
+			{
+				norvoTiaCtrl control = Show(form);
+				sdDrawArea doc = control.Document;
+				sdLine line = doc.AddLine(new Point3D(0, 0, 0), new Point3D(10, 0, 0));
+				sdCircle circle = doc.AddCircle(new Point3D(20, 5, 0), 5);
+				PropertyGrid grid = Member<PropertyGrid>(form, "propertyGrid1");
+				MethodInfo mouseUp = typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic);
+				MethodInfo mouseMove = typeof(Control).GetMethod("OnMouseMove", BindingFlags.Instance | BindingFlags.NonPublic);
+
+				// A picked line is the one selection; the grid shows it when the button comes up.
+				doc.Selections.Add(line, true);
+				mouseUp.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 120, 45, 0) });
+				Assert.Same(line, grid.SelectedObject);
+
+				// With two selected the grid keeps what it showed.
+				doc.Selections.Add(circle, true);
+				mouseUp.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 120, 45, 0) });
+				Assert.Same(line, grid.SelectedObject);
+
+				mouseMove.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.None, 0, 120, 45, 0) });
+				Point3D world = doc.GetMapPoint(new Point2D(120, 45));
+				string status = Member<ToolStripStatusLabel>(form, "toolStripStatusLabel1").Text;
+				Assert.Equal("120  45 world " + world.X.ToString("0.00") + " " + world.Y.ToString("0.00") + " " + world.Z.ToString("0.00"), status);
+			}
+		}
+	}
+}

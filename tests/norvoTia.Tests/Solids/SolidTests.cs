@@ -1,0 +1,128 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using norvoTia.Main;
+using norvoTia.Objects.Solid;
+using norvoTia.Professional;
+using norvoTia.sdGeometry;
+using norvoTia.Utility;
+using Xunit;
+
+namespace norvoTia.Tests
+{
+	public class SolidTests
+	{
+		// The solid's own parity test along a vertical ray (sd3dSolid.IsContain), run the way the
+		// library's callers run it: pending placement applied, face bounds computed, then the test.
+		internal static bool Inside(sd3dSolid s, double x, double y, double z)
+		{
+			s.ApplyPendingTransform();
+			s.PrepareFaces();
+			return s.IsContain(new Point3DRat(new Point3D(x, y, z)));
+		}
+
+		static void AssertBox(sd3dSolid s, double minX, double minY, double minZ, double maxX, double maxY, double maxZ)
+		{
+			sdBox b = s.GetBoundingBox();
+			Assert.Equal(minX, b.min.x, 6);
+			Assert.Equal(minY, b.min.y, 6);
+			Assert.Equal(minZ, b.min.z, 6);
+			Assert.Equal(maxX, b.max.x, 6);
+			Assert.Equal(maxY, b.max.y, 6);
+			Assert.Equal(maxZ, b.max.z, 6);
+		}
+
+		static void WithDocument(Action<sdDrawArea> body)
+		{
+			using (Form form = new Form())
+			using (norvoTiaCtrl control = new norvoTiaCtrl())
+			{
+				control.Size = new Size(400, 300);
+				form.Controls.Add(control);
+				form.Show();
+				body(control.Document);
+			}
+		}
+
+		[Fact]
+		public void BoxAndSphereAddedToTheDocumentHaveTheirFacesAndBounds()
+		{
+			WithDocument(doc =>
+			{
+				sd3dSolid box = doc.AddSolidBox(new Point3D(1, 2, 3), 10, 8, 6);
+				Assert.Contains(box, doc.Entities);
+				Assert.Equal(6, box.Faces.Count);
+				foreach (sd3dFace face in box.Faces)
+				{
+					Assert.Equal(4, face.VertexList.Count);
+				}
+				Assert.Equal(8, box.Vertices.Count);
+				AssertBox(box, -4, -2, 0, 6, 6, 6);
+				Assert.True(Inside(box, 2.3, 3.9, 1.1));
+				Assert.False(Inside(box, 7.3, 3.9, 1.1));
+				Assert.False(Inside(box, 2.3, 3.9, 6.7));
+
+				sd3dSolid sphere = doc.AddSolidSphere(new Point3D(20, 0, 0), 5);
+				AssertBox(sphere, 15, -5, -5, 25, 5, 5);
+				Assert.True(Inside(sphere, 21.1, 0.7, 1.3));
+				Assert.False(Inside(sphere, 24.1, 3.9, 0.3));
+			});
+		}
+
+		// Two 10-unit boxes: A spans [-5,5] on every axis, B spans [0,10].
+		static sd3dSolid BoxA(sdDrawArea doc) { return doc.CreateSolidBox(new Point3D(0, 0, 0), 10, 10, 10); }
+		static sd3dSolid BoxB(sdDrawArea doc) { return doc.CreateSolidBox(new Point3D(5, 5, 5), 10, 10, 10); }
+
+		[Fact]
+		public void UnionOfOverlappingBoxesCoversBoth()
+		{
+			WithDocument(doc =>
+			{
+				sd3dSolid u = doc.AddSolidOpUnion(BoxA(doc), BoxB(doc));
+				Assert.NotNull(u);
+				Assert.Contains(u, doc.Entities);
+				// Each box keeps three whole faces and three L-shaped ones.
+				Assert.Equal(12, u.Faces.Count);
+				AssertBox(u, -5, -5, -5, 10, 10, 10);
+				Assert.True(Inside(u, -4.1, -2.7, -3.3));  // only in A
+				Assert.True(Inside(u, 8.3, 8.9, 7.1));     // only in B
+				Assert.True(Inside(u, 2.3, 3.9, 1.1));     // in both
+				Assert.False(Inside(u, 8.3, -2.7, 1.1));   // in neither
+				Assert.False(Inside(u, -4.1, 8.9, 7.1));
+			});
+		}
+
+		[Fact]
+		public void SubtractionOfOverlappingBoxesCutsTheCorner()
+		{
+			WithDocument(doc =>
+			{
+				sd3dSolid d = doc.AddSolidOpSubtract(BoxA(doc), BoxB(doc));
+				Assert.NotNull(d);
+				Assert.Contains(d, doc.Entities);
+				// Three whole faces of A, three notched ones and the three walls of the notch.
+				Assert.Equal(9, d.Faces.Count);
+				AssertBox(d, -5, -5, -5, 5, 5, 5);
+				Assert.True(Inside(d, -4.1, -2.7, -3.3));
+				Assert.True(Inside(d, 2.3, 3.9, -1.1));    // under the notch
+				Assert.False(Inside(d, 2.3, 3.9, 1.1));    // in the notch
+				Assert.False(Inside(d, 8.3, 8.9, 7.1));
+			});
+		}
+
+		[Fact]
+		public void IntersectionOfOverlappingBoxesIsTheSharedCube()
+		{
+			WithDocument(doc =>
+			{
+				sd3dSolid i = doc.AddSolidOpIntersect(BoxA(doc), BoxB(doc));
+				Assert.NotNull(i);
+				Assert.Equal(6, i.Faces.Count);
+				AssertBox(i, 0, 0, 0, 5, 5, 5);
+				Assert.True(Inside(i, 2.3, 3.9, 1.1));
+				Assert.False(Inside(i, -4.1, -2.7, -3.3));
+				Assert.False(Inside(i, 8.3, 8.9, 7.1));
+			});
+		}
+	}
+}
