@@ -150,37 +150,82 @@ namespace norvoTia.Tests
 					AssertVertices(leader, 2, -2, 12, -2, 12, 8);
 					Assert.Equal(2, leader.ArrowSize);
 
-					// The torus (major radius 20 about (5,0,0)) cuts away the sphere's left side
-					// from x = -7.5 in, where its tube meets the sphere, to -5 at the equator.
-					/*SOLID int beforeSolid = doc.Entities.Count;
+					// The sphere and the torus give way to their difference. The torus (tube radius 10
+					// round a circle of radius 20 about (5,0,0)) cuts the sphere's left side back to
+					// x = -7.5, where its tube meets the sphere, and to x = -5 on the equator; what is
+					// left is widest in y (9.68 each way) at x = 2.5.
+					int beforeSolid = doc.Entities.Count;
 					sd3dSolid cut = Assert.IsType<sd3dSolid>(Press(form, control, "button3DSolid"));
 					Assert.Equal(beforeSolid + 1, doc.Entities.Count);
 					sdBox cutBox = cut.GetBoundingBox();
 					Assert.InRange(cutBox.min.x, -7.7, -7.2);
 					Assert.InRange(cutBox.max.x, 9.8, 10.01);
-					Assert.InRange(cutBox.max.z, 9.8, 10.01); SOLID*/ Press(form, control, "button3DSolid");
+					Assert.InRange(cutBox.min.y, -9.9, -9.5);
+					Assert.InRange(cutBox.max.y, 9.5, 9.9);
+					Assert.InRange(cutBox.min.z, -10.01, -9.8);
+					Assert.InRange(cutBox.max.z, 9.8, 10.01);
 
 					int count = doc.Entities.Count;
 					Assert.Null(Press(form, control, "buttonZoomAll"));
 					Assert.Equal(count, doc.Entities.Count);
 
+					// Form1_Load hooked the mouse: a move over the drawing shows the pixel and the world
+					// point under it in the status bar.
+					Point3D pixel = doc.ActiveRenderer.GetWindowPointEx(new Point3D(-54, -15, 0), doc.ActiveView);
+					int px = (int)Math.Round(pixel.x);
+					int py = (int)Math.Round(pixel.y);
+					typeof(Control).GetMethod("OnMouseMove", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { new MouseEventArgs(MouseButtons.None, 0, px, py, 0) });
+					ToolStripStatusLabel status = (ToolStripStatusLabel)typeof(Form1).GetField("toolStripStatusCoor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+					string[] shown = status.Text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					Assert.Equal(new[] { px.ToString(), py.ToString(), "world" }, shown.Take(3).ToArray());
+					Assert.InRange(double.Parse(shown[3]), -55, -53);
+					Assert.InRange(double.Parse(shown[4]), -16, -14);
+					Assert.Equal(0, double.Parse(shown[5]), 6);
+
 					Press(form, control, "buttonClear");
 					Assert.Same(doc, control.Document);
-					Assert.Equal(0, doc.Entities.Count);
+					Assert.Empty(doc.Entities);
 				}
-				// Form1_Load hooked the mouse: a move over the drawing shows the pixel and the world
-				// point under it in the status bar.
-				Point3D pixel = doc.ActiveRenderer.GetWindowPointEx(new Point3D(-54, -15, 0), doc.ActiveView);
-				int px = (int)Math.Round(pixel.x);
-				int py = (int)Math.Round(pixel.y);
-				typeof(Control).GetMethod("OnMouseMove", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { new MouseEventArgs(MouseButtons.None, 0, px, py, 0) });
-				ToolStripStatusLabel status = (ToolStripStatusLabel)typeof(Form1).GetField("toolStripStatusCoor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-				string[] shown = status.Text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-				Assert.Equal(new[] { px.ToString(), py.ToString(), "world" }, shown.Take(3).ToArray());
-				Assert.InRange(double.Parse(shown[3]), -55, -53);
-				Assert.InRange(double.Parse(shown[4]), -16, -14);
-				Assert.Equal(0, double.Parse(shown[5]), 6);
+				form.Close();
+			}
+		}
 
+		// What the Insert button does after its dimension: its entities made into the block
+		// "testing" with ToBeBlock, which swaps them for an insert at the base point; a second
+		// insert of the block is then moved, and Clear drops the block again.
+		[Fact]
+		public void EntitiesMadeABlockAreReplacedByAnInsertAndAnotherInsertMoves()
+		{
+			using (Form1 form = new Form1())
+			{
+				form.Show();
+				norvoTiaCtrl control = form.Controls.OfType<norvoTiaCtrl>().Single();
+				sdDrawArea doc = control.Document;
+				List<sdBase> parts = new List<sdBase>();
+				parts.Add(doc.AddLine(new Point3D(15, 0, 0), new Point3D(15, 20, 0)));
+				parts.Add(doc.AddCircle(new Point3D(10, 0, 0), 10));
+				parts.Add(doc.AddText("text", new Point3D(0, 0, 0), 10));
+				parts.Add(doc.AddMText("\\P{\\fTimes New Roman|b0|i0|c0|p18;XYZ\\P\\PPARTNERS}", new Point3D(0, 50, 0), 5));
+
+				sdBlock block = doc.AddBlock(parts, "testing", new Point3D(0, 0, 0), norvoTia.Constants.AddBlockType.ToBeBlock);
+				Assert.Same(block, doc.Blocks["testing"]);
+				Assert.Equal(4, block.blockP.Count);
+				sdInsert inPlace = Assert.IsType<sdInsert>(Assert.Single(doc.Entities));
+				AssertPoint(0, 0, 0, inPlace.VertexList[0]);
+				sdBox placed = inPlace.GetBoundingBox();
+				Assert.Equal(20, placed.max.x, 6);
+
+				sdInsert moved = doc.AddInsert(block);
+				moved.Move(new Point3D(13, -84, 0));
+				moved.RegenAll();
+				Assert.Equal(2, doc.Entities.Count);
+				AssertPoint(13, -84, 0, moved.VertexList[0]);
+				sdBox box = moved.GetBoundingBox();
+				Assert.Equal(placed.min.x + 13, box.min.x, 6);
+				Assert.Equal(placed.max.y - 84, box.max.y, 6);
+
+				doc.NewDocument();
+				Assert.Null(doc.Blocks["testing"]);
 				form.Close();
 			}
 		}

@@ -253,9 +253,15 @@ namespace norvoTia.Tests
 			}
 		}
 
+		/// <summary>
+		/// The print dialog takes its page from the control's PrinterAtt, which reads the printer's
+		/// paper sizes: under Mono that needs an installed (CUPS) printer, where .NET Framework
+		/// gives an empty list.
+		/// </summary>
 		[Fact]
 		public void PrintButtonOpensTheLayoutDialogOnTheDocument()
 		{
+			Assert.True(new System.Drawing.Printing.PrinterSettings().IsValid, "no printer is installed; the print dialog needs one under Mono");
 			using (Form1 form = new Form1())
 			{
 				norvoTiaCtrl control = Show(form);

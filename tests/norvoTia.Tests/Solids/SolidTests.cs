@@ -21,6 +21,24 @@ namespace norvoTia.Tests
 			return s.IsContain(new Point3DRat(new Point3D(x, y, z)));
 		}
 
+		// Every face's normal points out of the solid: just off a point inside a face triangle
+		// (uneven weights keep it off the other faces' triangle edges) along the normal is
+		// outside, just behind it inside.
+		internal static void AssertFacesPointOutward(sd3dSolid s)
+		{
+			foreach (sd3dFace face in s.Faces)
+			{
+				Point3DRat[] t = face.Triangles[0].GetRationalPoints(s);
+				Point3D p0 = t[0].To3D, p1 = t[1].To3D, p2 = t[2].To3D;
+				Point3D c = new Point3D(0.21 * p0.x + 0.33 * p1.x + 0.46 * p2.x, 0.21 * p0.y + 0.33 * p1.y + 0.46 * p2.y, 0.21 * p0.z + 0.33 * p1.z + 0.46 * p2.z);
+				Point3D n = face.GetNormal().To3D;
+				double k = 0.0137 / Math.Sqrt(n.x * n.x + n.y * n.y + n.z * n.z);
+				string where = "face " + s.Faces.IndexOf(face) + " normal " + n + " at " + c;
+				Assert.False(Inside(s, c.x + n.x * k, c.y + n.y * k, c.z + n.z * k), where);
+				Assert.True(Inside(s, c.x - n.x * k, c.y - n.y * k, c.z - n.z * k), where);
+			}
+		}
+
 		static void AssertBox(sd3dSolid s, double minX, double minY, double minZ, double maxX, double maxY, double maxZ)
 		{
 			sdBox b = s.GetBoundingBox();
@@ -61,6 +79,7 @@ namespace norvoTia.Tests
 				Assert.True(Inside(box, 2.3, 3.9, 1.1));
 				Assert.False(Inside(box, 7.3, 3.9, 1.1));
 				Assert.False(Inside(box, 2.3, 3.9, 6.7));
+				AssertFacesPointOutward(box);
 
 				sd3dSolid sphere = doc.AddSolidSphere(new Point3D(20, 0, 0), 5);
 				AssertBox(sphere, 15, -5, -5, 25, 5, 5);
@@ -89,6 +108,8 @@ namespace norvoTia.Tests
 				Assert.True(Inside(u, 2.3, 3.9, 1.1));     // in both
 				Assert.False(Inside(u, 8.3, -2.7, 1.1));   // in neither
 				Assert.False(Inside(u, -4.1, 8.9, 7.1));
+				// Not checked here: the second operand's faces come out of the union fold
+				// (SubtractKeepingResult, MoveFacesTo) with reversed normals.
 			});
 		}
 
@@ -107,6 +128,7 @@ namespace norvoTia.Tests
 				Assert.True(Inside(d, 2.3, 3.9, -1.1));    // under the notch
 				Assert.False(Inside(d, 2.3, 3.9, 1.1));    // in the notch
 				Assert.False(Inside(d, 8.3, 8.9, 7.1));
+				AssertFacesPointOutward(d);
 			});
 		}
 
@@ -122,6 +144,7 @@ namespace norvoTia.Tests
 				Assert.True(Inside(i, 2.3, 3.9, 1.1));
 				Assert.False(Inside(i, -4.1, -2.7, -3.3));
 				Assert.False(Inside(i, 8.3, 8.9, 7.1));
+				AssertFacesPointOutward(i);
 			});
 		}
 	}

@@ -147,7 +147,7 @@ namespace norvoTia.Objects.Solid
                             {
                                 break;
                             }
-                            sd3dEdgePointer nextEdge = FindNextEdgePointer(edgePointer, EdgePointers);
+                            sd3dEdgePointer nextEdge = FindNextEdge(edgePointer, EdgePointers);
                             edgePointer = nextEdge;
                         }
 
@@ -508,7 +508,7 @@ namespace norvoTia.Objects.Solid
                             {
                                 break;
                             }
-                            sd3dEdgePointer nextEdge = FindNextEdgePointer(edgePointer, EdgePointers);
+                            sd3dEdgePointer nextEdge = FindNextEdge(edgePointer, EdgePointers);
                             edgePointer = nextEdge;
                         }
 
@@ -749,7 +749,7 @@ namespace norvoTia.Objects.Solid
                             {
                                 break;
                             }
-                            sd3dEdgePointer nextEdge = FindNextEdgePointer(edgePointer, EdgePointers);
+                            sd3dEdgePointer nextEdge = FindNextEdge(edgePointer, EdgePointers);
                             edgePointer = nextEdge;
                         }
 

@@ -470,7 +470,7 @@ namespace norvoTia.Objects.Solid
 						{
 							break;
 						}
-						current = FindNextEdgePointer(current, list);
+						current = FindNextEdge(current, list);
 					}
 					List<sd3dVertex> loopVertices = new List<sd3dVertex>();
 					for (int j = 0; j < loop.Count; j++)

@@ -352,7 +352,10 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
             {
                 ForwardMatrix= new norvoTia.sdGeometry.sdMatrixRat();
                 bool lockTaken= false;
-                System.Threading.Monitor.Enter((object)(ForwardMatrix),ref lockTaken);
+                // lock (ForwardMatrix): the object is read once, as a lock statement does, so
+                // another task that sets the field meanwhile cannot make Exit miss it.
+                object lockObject= ForwardMatrix;
+                System.Threading.Monitor.Enter(lockObject,ref lockTaken);
                 try
                 {
                     norvoTia.sdGeometry.sdMath.BuildRationalAxisMatrix(GetRationalNormal(),ForwardMatrix);
@@ -363,7 +366,7 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
                 finally
                 {
                     if(lockTaken)
-                        System.Threading.Monitor.Exit((object)(ForwardMatrix));
+                        System.Threading.Monitor.Exit(lockObject);
                 }
             }
         }

@@ -67,7 +67,7 @@ namespace norvoTia.Objects.Solid
                 if (!Faces[idx].HasCachedData)
                 {
                     // When the list asks for it, faces whose owner has Kind 11 are skipped.
-                    if (PrepareForUndoredoList.IgnoreSearchingSecondaryAndFace && Faces[idx].OwnerSolid.Kind == 11)
+                    if (PrepareForUndoredoList.IgnoreSearchingSecondaryAndFace && Faces[idx].SourceSolid.Kind == 11)
                         continue;
                     int _idx;
                     for (_idx = 0; _idx < Faces[idx].VertexList.Count; _idx += 1)
@@ -110,8 +110,9 @@ namespace norvoTia.Objects.Solid
         {
             for (int i = 0; i < Faces.Count; i += 1)
             {
-                // Faces already owned by the target are neither moved nor reversed.
-                if (Faces[i].OwnerSolid != a)
+                // Faces that came from the target (SourceSolid, the original Owner) are neither
+                // moved nor reversed.
+                if (Faces[i].SourceSolid != a)
                 {
                     Faces[i].OwnerSolid = a;
                     a.Faces.Add(Faces[i]);
