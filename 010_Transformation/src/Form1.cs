@@ -281,6 +281,7 @@ namespace Transformation
         private void butPrint_Click(object sender, EventArgs e)
         {
             PrintLayoutForm print = new PrintLayoutForm(norvoTiaCtrl1.Document.Inter.activeTool ?? new norvoTia.Tools.ToolNone(), norvoTiaCtrl1.Document, norvoTiaCtrl1);
+            print.SetPreviewBitmap((Bitmap)norvoTiaCtrl1.SaveImage(null, norvoTiaCtrl1.Width, norvoTiaCtrl1.Height));
             print.ShowDialog();
         }
 

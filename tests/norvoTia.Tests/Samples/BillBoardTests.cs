@@ -45,7 +45,7 @@ namespace norvoTia.Tests
 				// The document is asked for the object under the centre of the second area, as a
 				// left click does. The GL stand-in draws nothing, so its colour pick reads back the
 				// cleared frame and finds nothing; a real driver finds the face.
-				Point3D centre = doc.RenderGraphic.GetWindowPoint(new Point3D(25, 5, 0), true);
+				Point3D centre = doc.RenderGraphic.GetWindowPoint(new Point3D(25, 5, 0), false);
 				sdBase picked = doc.SelectTopObject(new Point2D(centre.x, control.Height - centre.y), 10);
 				Assert.True(picked == null || picked == face);
 				DirBase area = form.SelectObj(picked ?? face);
@@ -93,7 +93,7 @@ namespace norvoTia.Tests
 				// A left click asks SelectLogo first (MouseDown shows its answer in a message box).
 				// The pick draws each wrapper's frames in the wrapper's pick colour; under the GL
 				// stand-in the read-back finds nothing, a real driver finds the first wrapper, Lift.
-				Point3D centre = doc.RenderGraphic.GetWindowPoint(new Point3D(35, 0, 44.5), true);
+				Point3D centre = doc.RenderGraphic.GetWindowPoint(new Point3D(35, 0, 44.5), false);
 				MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, (int)centre.x, (int)(control.Height - centre.y), 0);
 				Form1.ExitTypeName hit = (Form1.ExitTypeName)typeof(Form1).GetMethod("SelectLogo", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { click });
 				Assert.True(hit == null || hit.et == ExitType.Lift);

@@ -997,6 +997,8 @@ namespace norvoTia.RenderEngine
 		/// <summary>
 		/// Wheel zoom of the view about the window point (x, y): one step in for a positive
 		/// delta, out for a negative one. The world point ctr under the cursor stays in place.
+		/// An orthographic projection follows only OrthoSize and the view's object matrix, not
+		/// the zoom window, so there the object matrix is scaled by ScalingFactor about ctr.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void MouseWheel(IViewPort v, int delta, int x, int y, Point3D ctr)
@@ -1004,6 +1006,11 @@ namespace norvoTia.RenderEngine
 			sdViewport view = v as sdViewport;
 			if (delta == 0)
 			{
+				return;
+			}
+			if (view.Projection == ProjType.Orthographic)
+			{
+				this.ZoomInOutScale(view, delta > 0 ? view.ScalingFactor : 1.0 / view.ScalingFactor, ctr, new Point3D(x, y, ctr.z));
 				return;
 			}
 			view.Zoomming(delta > 0 ? 1 : -1, new Point3D(x, y, ctr.z));
@@ -1042,11 +1049,22 @@ namespace norvoTia.RenderEngine
 			view.Pan(moved.x - winPos.x, moved.y - winPos.y);
 		}
 
-		/// <summary>One zoom step of the active view: in for a positive direction, out otherwise.</summary>
+		/// <summary>
+		/// One zoom step of the active view about its centre: in for a positive direction, out
+		/// otherwise. An orthographic view scales its object matrix about the world point at the
+		/// view centre, as MouseWheel does.
+		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void ZoomCamera(int direction)
 		{
-			this.drawArea.ActiveView.ZoomStep(direction);
+			sdViewport view = this.drawArea.ActiveView;
+			if (view.Projection == ProjType.Orthographic)
+			{
+				Point3D centre = new Point3D(view.X + view.Width / 2.0, this.TopOffset - (view.Y + view.Height / 2.0), 0.5);
+				this.ZoomInOutScale(view, direction > 0 ? view.ScalingFactor : 1.0 / view.ScalingFactor, this.GetWorldPoint(centre, view), centre);
+				return;
+			}
+			view.ZoomStep(direction);
 		}
 
 		/// <summary>
