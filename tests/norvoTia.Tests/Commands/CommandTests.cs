@@ -1,12 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
 using norvoTia.External.Rendering;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.Professional;
 using norvoTia.sdGeometry;
 using Xunit;
+using static norvoTia.Tests.ControlHost;
 
 namespace norvoTia.Tests
 {
@@ -17,15 +16,6 @@ namespace norvoTia.Tests
 	/// </summary>
 	public class CommandTests
 	{
-		private static norvoTiaCtrl ShowControl(Form form)
-		{
-			norvoTiaCtrl control = new norvoTiaCtrl();
-			control.Size = new Size(400, 300);
-			form.Controls.Add(control);
-			form.Show();
-			return control;
-		}
-
 		/// <summary>
 		/// "line", then two typed points, then Escape. The line tool reads a typed point as
 		/// "x y" (or "x y z"); Escape ends the command, and the segment still following the
@@ -83,8 +73,7 @@ namespace norvoTia.Tests
 		[Fact]
 		public void DrawingCommandsAddTheirEntitiesFromTypedPointsAndClicks()
 		{
-			using (Form form = new Form())
-			using (norvoTiaCtrl control = ShowControl(form))
+			WithControl(control =>
 			{
 				sdDrawArea doc = control.Document;
 				// An orthographic view, as the BillBoard and TextureMapping samples set it, maps
@@ -132,7 +121,7 @@ namespace norvoTia.Tests
 					Assert.Equal(arc.Radius, arc.Center.Distance(p), 6);
 				}
 				Assert.Equal(Constants.DrawToolType.Select, doc.ActiveTool);
-			}
+			});
 		}
 
 		/// <summary>
@@ -143,8 +132,7 @@ namespace norvoTia.Tests
 		[Fact]
 		public void NavigationCommandsChangeTheViewUnderMouseDrags()
 		{
-			using (Form form = new Form())
-			using (norvoTiaCtrl control = ShowControl(form))
+			WithControl(control =>
 			{
 				sdDrawArea doc = control.Document;
 				norvoTia.View.sdViewport view = doc.ActiveView;
@@ -193,7 +181,7 @@ namespace norvoTia.Tests
 				{
 					Assert.Equal(expected[i], front[(i / 3) * 4 + i % 3], 9);
 				}
-			}
+			});
 		}
 
 		/// <summary>
@@ -204,8 +192,7 @@ namespace norvoTia.Tests
 		[Fact]
 		public void UndoBringsBackTheErasedLineAndRedoTakesItAway()
 		{
-			using (Form form = new Form())
-			using (norvoTiaCtrl control = ShowControl(form))
+			WithControl(control =>
 			{
 				sdDrawArea doc = control.Document;
 				DrawLineByCommand(control, "0 0", "10 0");
@@ -220,7 +207,7 @@ namespace norvoTia.Tests
 
 				doc.SetCommandDrawEx("redo");
 				Assert.Empty(doc.Entities);
-			}
+			});
 		}
 	}
 }

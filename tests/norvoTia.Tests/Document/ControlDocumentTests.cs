@@ -1,11 +1,9 @@
-using System.Drawing;
-using System.Windows.Forms;
 using norvoTia.Main;
 using norvoTia.Objects;
-using norvoTia.Professional;
 using norvoTia.sdGeometry;
 using norvoTia.Utility;
 using Xunit;
+using static norvoTia.Tests.ControlHost;
 
 namespace norvoTia.Tests
 {
@@ -14,13 +12,8 @@ namespace norvoTia.Tests
 		[Fact]
 		public void EntitiesAddedAndRemovedThroughTheControlKeepListAndBounds()
 		{
-			using (Form form = new Form())
-			using (norvoTiaCtrl control = new norvoTiaCtrl())
+			WithControl(control =>
 			{
-				control.Size = new Size(400, 300);
-				form.Controls.Add(control);
-				form.Show();
-
 				// The document is started by the constructor, before any Load handler.
 				sdDrawArea doc = control.Document;
 				Assert.NotNull(doc.RenderGraphic);
@@ -49,7 +42,7 @@ namespace norvoTia.Tests
 				Assert.Equal(0, box.min.y, 3);
 				Assert.Equal(25, box.max.x, 3);
 				Assert.Equal(10, box.max.y, 3);
-			}
+			});
 		}
 	}
 }

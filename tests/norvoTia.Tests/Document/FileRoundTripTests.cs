@@ -1,15 +1,13 @@
 using System;
-using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.Objects.Solid;
-using norvoTia.Professional;
 using norvoTia.sdGeometry;
 using norvoTia.Utility;
 using Xunit;
+using static norvoTia.Tests.ControlHost;
 
 namespace norvoTia.Tests
 {
@@ -20,15 +18,6 @@ namespace norvoTia.Tests
 	/// </summary>
 	public class FileRoundTripTests
 	{
-		private static norvoTiaCtrl ShowControl(Form form)
-		{
-			norvoTiaCtrl control = new norvoTiaCtrl();
-			control.Size = new Size(400, 300);
-			form.Controls.Add(control);
-			form.Show();
-			return control;
-		}
-
 		private static void AssertPoint(Point3D expected, Point3D actual)
 		{
 			Assert.Equal(expected.x, actual.x, 6);
@@ -58,12 +47,10 @@ namespace norvoTia.Tests
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
 			try
 			{
-				sdBox written;
-				int entityCount, vertexCount, faceCount;
-				using (Form form = new Form())
-				using (norvoTiaCtrl control = ShowControl(form))
+				sdBox written = null;
+				int entityCount = 0, vertexCount = 0, faceCount = 0;
+				WithDocument(doc =>
 				{
-					sdDrawArea doc = control.Document;
 					DrawSample(doc);
 					sd3dSolid box = doc.AddSolidBox(new Point3D(0, 0, 50), 10, 20, 30);
 					box.Label = "piston";
@@ -73,12 +60,10 @@ namespace norvoTia.Tests
 					// Whatever else the new document holds is written and read back too.
 					entityCount = doc.Entities.Count;
 					doc.WriteFile(path);
-				}
+				});
 
-				using (Form form = new Form())
-				using (norvoTiaCtrl control = ShowControl(form))
+				WithDocument(doc =>
 				{
-					sdDrawArea doc = control.Document;
 					Assert.True(doc.OpenFile(path));
 					Assert.Equal(entityCount, doc.Entities.Count);
 					AssertSample(doc);
@@ -89,7 +74,7 @@ namespace norvoTia.Tests
 					sdBox read = solid.GetBoundingBox();
 					AssertPoint(written.min, read.min);
 					AssertPoint(written.max, read.max);
-				}
+				});
 			}
 			finally
 			{

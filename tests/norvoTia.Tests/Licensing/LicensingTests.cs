@@ -1,13 +1,11 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
-using System.Drawing;
 using System.Reflection;
-using System.Windows.Forms;
 using norvoTia.Comparer;
 using norvoTia.Main;
-using norvoTia.Professional;
 using Xunit;
+using static norvoTia.Tests.ControlHost;
 
 namespace norvoTia.Tests
 {
@@ -49,13 +47,8 @@ namespace norvoTia.Tests
 		[Fact]
 		public void DocumentStartedByTheControlRunsUnlicensedWithTheWatermark()
 		{
-			using (Form form = new Form())
-			using (norvoTiaCtrl control = new norvoTiaCtrl())
+			WithControl(control =>
 			{
-				control.Size = new Size(400, 300);
-				form.Controls.Add(control);
-				form.Show();
-
 				// The control builds its document with the constructor that runs the licence check;
 				// no licence file or registration passes it, so HideLabel stays false.
 				sdDrawArea doc = control.Document;
@@ -67,7 +60,7 @@ namespace norvoTia.Tests
 				control.Refresh();
 				object watermark = typeof(sdDrawArea).GetField("LabelText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(doc);
 				Assert.NotNull(watermark);
-			}
+			});
 		}
 
 		[Fact]

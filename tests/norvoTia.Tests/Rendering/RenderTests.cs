@@ -1,46 +1,31 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
-using System.Threading;
-using System.Windows.Forms;
 using norvoTia.Main;
 using norvoTia.Professional;
 using norvoTia.RenderEngine;
 using norvoTia.sdGeometry;
 using Xunit;
+using static norvoTia.Tests.ControlHost;
 
 namespace norvoTia.Tests
 {
 	public class RenderTests
 	{
 		/// <summary>
-		/// Shows a control holding a line and a circle. WinForms hands an exception thrown while
-		/// painting to Application.ThreadException instead of to the caller, so they are
-		/// collected there and must be none.
+		/// Shows a control holding a line and a circle; no exception may be thrown while painting.
 		/// </summary>
 		private static void WithLineAndCircle(Action<norvoTiaCtrl> body)
 		{
-			List<Exception> errors = new List<Exception>();
-			ThreadExceptionEventHandler onError = (s, e) => errors.Add(e.Exception);
-			Application.ThreadException += onError;
-			try
+			CatchingThreadExceptions(errors =>
 			{
-				using (Form form = new Form())
-				using (norvoTiaCtrl control = new norvoTiaCtrl())
+				WithControl(control =>
 				{
-					control.Size = new Size(400, 300);
-					form.Controls.Add(control);
-					form.Show();
 					control.Document.AddLine(new Point3D(0, 0, 0), new Point3D(10, 0, 0));
 					control.Document.AddCircle(new Point3D(20, 5, 0), 5);
 					body(control);
-				}
-			}
-			finally
-			{
-				Application.ThreadException -= onError;
-			}
-			Assert.Empty(errors);
+				});
+				Assert.Empty(errors);
+			});
 		}
 
 		[Fact]

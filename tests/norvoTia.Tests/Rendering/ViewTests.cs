@@ -1,9 +1,7 @@
-using System.Linq;
 using norvoTia.External.Rendering;
-using norvoTia.Main;
-using norvoTia.Professional;
 using norvoTia.sdGeometry;
 using Xunit;
+using static norvoTia.Tests.ControlHost;
 
 namespace norvoTia.Tests
 {
@@ -17,11 +15,8 @@ namespace norvoTia.Tests
 		[Fact]
 		public void OrthographicViewIsFittedByZoomAllAndZoomedByWheelAndThreeDZoom()
 		{
-			using (BillBoard.Form1 form = new BillBoard.Form1())
+			WithForm<BillBoard.Form1>((form, control, doc) =>
 			{
-				form.Show();
-				norvoTiaCtrl control = form.Controls.OfType<norvoTiaCtrl>().Single();
-				sdDrawArea doc = control.Document;
 				norvoTia.View.sdViewport view = doc.ActiveView;
 				Assert.Equal(ProjType.Orthographic, view.Projection);
 				IRenderer renderer = doc.ActiveRenderer;
@@ -57,7 +52,7 @@ namespace norvoTia.Tests
 				Assert.Equal(1.2 * (b2.x - a2.x), b3.x - a3.x, 3);
 				Assert.Equal(view.Width / 2.0, renderer.GetWindowPointEx(centre, view).x, 3);
 				form.Close();
-			}
+			});
 		}
 	}
 }

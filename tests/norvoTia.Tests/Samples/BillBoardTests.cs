@@ -3,33 +3,23 @@ using System.Reflection;
 using System.Windows.Forms;
 using BillBoard;
 using DirectorySearch;
-using norvoTia.Main;
 using norvoTia.Objects;
-using norvoTia.Professional;
 using norvoTia.sdGeometry;
 using norvoTia.Utility;
 using Xunit;
+using static norvoTia.Tests.ControlHost;
 
 namespace norvoTia.Tests
 {
 	// Needs a ProjectReference from the test project to 004_BillBoard/BillBoard.csproj.
 	public class BillBoardTests
 	{
-		static object Member(Form1 form, string name)
-		{
-			return typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(form);
-		}
-
 		[Fact]
 		public void PickingAFloorAreaThroughTheDocumentRaisesItAndDropsTheBoard()
 		{
-			using (Form1 form = new Form1())
+			// Load builds the board and the two floor areas.
+			WithForm<Form1>((form, control, doc) =>
 			{
-				// Load builds the board and the two floor areas.
-				form.Show();
-				norvoTiaCtrl control = form.Controls.OfType<norvoTiaCtrl>().Single();
-				sdDrawArea doc = control.Document;
-
 				// The floor faces are the document's entities; the second was moved 20 along x
 				// together with its outline.
 				Assert.Equal(2, doc.Entities.Count);
@@ -37,7 +27,7 @@ namespace norvoTia.Tests
 				sdBox faceBox = face.GetBoundingBox();
 				Assert.Equal(20, faceBox.min.x, 6);
 				Assert.Equal(30, faceBox.max.x, 6);
-				DialogDrawer board = (DialogDrawer)Member(form, "ddrawer");
+				DialogDrawer board = Member<DialogDrawer>(form, "ddrawer");
 				Assert.Equal(24, board.objs.Count);
 				Assert.Equal("Exit Type/C4", board.drawerFrame.Label);
 				Assert.Equal("Exit Type/C1", board.objs[3].Label);
@@ -56,7 +46,7 @@ namespace norvoTia.Tests
 				// The click goes on to SelectDir, which raises the area.
 				typeof(Form1).GetMethod("SelectDir", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { area });
 				Assert.Same(area, form.selected);
-				sdPolyface raised = (sdPolyface)Member(form, "selectedMesh");
+				sdPolyface raised = Member<sdPolyface>(form, "selectedMesh");
 				sdBox raisedBox = raised.GetBoundingBox();
 				// Shrink(0.3) offsets the outline by 0.3 to the outside: the library's Shrink (as
 				// PolygonRat's) moves the edges outward for a positive distance. Extruded 8 high.
@@ -67,7 +57,7 @@ namespace norvoTia.Tests
 				Assert.Equal("02", name.Text);
 
 				// The board drops from 8 above its resting point, one timer step at a time.
-				SimulateTag drop = (SimulateTag)Member(form, "simTag");
+				SimulateTag drop = Member<SimulateTag>(form, "simTag");
 				Point3D rest = drop.originalPath[1];
 				Assert.Equal(raisedBox.MidPoint().z + 8 / 1.5, rest.z, 6);
 				Assert.True(drop.GetCurrent().z > rest.z);
@@ -75,18 +65,15 @@ namespace norvoTia.Tests
 				{
 				}
 				Assert.Equal(rest.z, drop.GetCurrent().z, 6);
-			}
+			});
 		}
 
 		[Fact]
 		public void AClickOnTheBoardIsPickedAgainstTheLiftAndEscalatorFrames()
 		{
-			using (Form1 form = new Form1())
+			WithForm<Form1>((form, control, doc) =>
 			{
-				form.Show();
-				norvoTiaCtrl control = form.Controls.OfType<norvoTiaCtrl>().Single();
-				sdDrawArea doc = control.Document;
-				DialogDrawer board = (DialogDrawer)Member(form, "ddrawer");
+				DialogDrawer board = Member<DialogDrawer>(form, "ddrawer");
 				// Load left the pick box at the origin point only.
 				Assert.Equal(0, board.pickBox.max.z, 6);
 
@@ -103,7 +90,7 @@ namespace norvoTia.Tests
 				Assert.Equal(70, board.pickBox.max.x, 6);
 				Assert.Equal(89, board.pickBox.max.z, 6);
 				Assert.All(board.objs, o => Assert.Same(doc, o.Document));
-			}
+			});
 		}
 
 		[Fact]

@@ -13,6 +13,7 @@ using norvoTia.sdGeometry;
 using norvoTia.Utility;
 using WindowsFormsApplication1;
 using Xunit;
+using static norvoTia.Tests.ControlHost;
 
 namespace norvoTia.Tests
 {
@@ -59,11 +60,8 @@ namespace norvoTia.Tests
 		[Fact]
 		public void EachButtonAddsItsEntityInTurnAndAgainAfterClear()
 		{
-			using (Form1 form = new Form1())
+			WithForm<Form1>((form, control, doc) =>
 			{
-				form.Show();
-				norvoTiaCtrl control = form.Controls.OfType<norvoTiaCtrl>().Single();
-				sdDrawArea doc = control.Document;
 				Assert.True(doc.AnimateOrient.On);
 
 				for (int round = 0; round < 2; round++)
@@ -175,7 +173,7 @@ namespace norvoTia.Tests
 					int px = (int)Math.Round(pixel.x);
 					int py = (int)Math.Round(pixel.y);
 					typeof(Control).GetMethod("OnMouseMove", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { new MouseEventArgs(MouseButtons.None, 0, px, py, 0) });
-					ToolStripStatusLabel status = (ToolStripStatusLabel)typeof(Form1).GetField("toolStripStatusCoor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+					ToolStripStatusLabel status = Member<ToolStripStatusLabel>(form, "toolStripStatusCoor");
 					string[] shown = status.Text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 					Assert.Equal(new[] { px.ToString(), py.ToString(), "world" }, shown.Take(3).ToArray());
 					Assert.InRange(double.Parse(shown[3]), -55, -53);
@@ -187,7 +185,7 @@ namespace norvoTia.Tests
 					Assert.Empty(doc.Entities);
 				}
 				form.Close();
-			}
+			});
 		}
 
 		// What the Insert button does after its dimension: its entities made into the block
@@ -196,11 +194,8 @@ namespace norvoTia.Tests
 		[Fact]
 		public void EntitiesMadeABlockAreReplacedByAnInsertAndAnotherInsertMoves()
 		{
-			using (Form1 form = new Form1())
+			WithForm<Form1>((form, control, doc) =>
 			{
-				form.Show();
-				norvoTiaCtrl control = form.Controls.OfType<norvoTiaCtrl>().Single();
-				sdDrawArea doc = control.Document;
 				List<sdBase> parts = new List<sdBase>();
 				parts.Add(doc.AddLine(new Point3D(15, 0, 0), new Point3D(15, 20, 0)));
 				parts.Add(doc.AddCircle(new Point3D(10, 0, 0), 10));
@@ -227,7 +222,7 @@ namespace norvoTia.Tests
 				doc.NewDocument();
 				Assert.Null(doc.Blocks["testing"]);
 				form.Close();
-			}
+			});
 		}
 	}
 }

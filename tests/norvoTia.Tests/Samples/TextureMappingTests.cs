@@ -1,18 +1,14 @@
 using System;
 using System.Diagnostics;
-using System.Drawing;
-using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
-using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.Professional;
 using norvoTia.sdGeometry;
-using norvoTia.Utility;
 using TextureMapping;
 using Xunit;
 using Xunit.Abstractions;
+using static norvoTia.Tests.ControlHost;
 
 namespace norvoTia.Tests
 {
@@ -36,71 +32,58 @@ namespace norvoTia.Tests
 		public void LoadRaisesTheGlobeByTheShippedHeightMapAndDrawsTheLegend()
 		{
 			Stopwatch watch = Stopwatch.StartNew();
-			Exception thrown = null;
-			ThreadExceptionEventHandler onThreadException = (o, e) => thrown = thrown ?? e.Exception;
-			Application.ThreadException += onThreadException;
-			try
+			// Load reads world4.jpg, builds the 500 x 500 globe and zooms to it.
+			CatchingThreadExceptions(errors => WithForm<Form1>((form, control, doc) =>
 			{
-				using (Form1 form = new Form1())
+				output.WriteLine("load: {0} ms", watch.ElapsedMilliseconds);
+				Assert.Empty(errors);
+				sdPolyface globe = Assert.IsType<sdPolyface>(Assert.Single(doc.Entities));
+
+				Heightmap map = new Heightmap();
+				map.LoadBmpFileTriangle("world4.jpg");
+				Assert.True(map.max > map.min);
+
+				// The highest point of the map stands 0.1 above the unit sphere.
+				double highest = 0;
+				for (int i = 0; i < globe.VertexList.Count; i++)
 				{
-					// Load reads world4.jpg, builds the 500 x 500 globe and zooms to it.
-					form.Show();
-					output.WriteLine("load: {0} ms", watch.ElapsedMilliseconds);
-					Assert.Null(thrown);
-					norvoTiaCtrl control = form.Controls.OfType<norvoTiaCtrl>().Single();
-					sdDrawArea doc = control.Document;
-					sdPolyface globe = Assert.IsType<sdPolyface>(Assert.Single(doc.Entities));
-
-					Heightmap map = new Heightmap();
-					map.LoadBmpFileTriangle("world4.jpg");
-					Assert.True(map.max > map.min);
-
-					// The highest point of the map stands 0.1 above the unit sphere.
-					double highest = 0;
-					for (int i = 0; i < globe.VertexList.Count; i++)
-					{
-						highest = Math.Max(highest, Radius(globe.VertexList[i]));
-					}
-					Assert.Equal(1.1, highest, 6);
-
-					// A vertex stands out from the unit sphere by the map's height under its direction.
-					Point3D vertex = globe.VertexList[globe.VertexList.Count / 3];
-					double radius = Radius(vertex);
-					Point3D onSphere = new Point3D(vertex.x / radius, vertex.y / radius, vertex.z / radius);
-					Point2D cell = form.SphericalToCylinder(form.CartesianToSpherical(onSphere), map.MAP_SIZEWIDTH, map.MAP_SIZEHEIGHT);
-					Assert.Equal(1 + 0.1 * map.Height((int)cell.x, (int)cell.y) / map.max, radius, 6);
-
-					// The orbit centre was fixed at the middle of the raised globe.
-					Assert.False(doc.AutoCalCenterOfOrbit);
-					Point3D middle = globe.GetBoundingBox().MidPoint();
-					Assert.Equal(middle.x, doc.OrbitCtr.x, 6);
-					Assert.Equal(middle.y, doc.OrbitCtr.y, 6);
-					Assert.Equal(middle.z, doc.OrbitCtr.z, 6);
-
-					// A frame draws the overlay: the form's legend handler runs before this one.
-					bool overlayDrawn = false;
-					doc.OnDrawOverlay += (sender, render, box) => overlayDrawn = true;
-					control.Refresh();
-					Assert.Null(thrown);
-					Assert.True(overlayDrawn);
-
-					// Zoomed in, a middle double-click zooms back to the whole globe.
-					Point3D edge = new Point3D(1.1, 0, 0);
-					double fitted = doc.RenderGraphic.GetWindowPoint(edge, true).x;
-					Point3D centre = doc.RenderGraphic.GetWindowPoint(Point3D.Zero, true);
-					doc.ActiveView.Zoomming(2.0, centre);
-					Assert.NotEqual(fitted, doc.RenderGraphic.GetWindowPoint(edge, true).x, 0);
-					typeof(norvoTiaCtrl).GetMethod("OnMouseDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
-						.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Middle, 2, control.Width / 2, control.Height / 2, 0) });
-					Assert.Null(thrown);
-					Assert.Equal(fitted, doc.RenderGraphic.GetWindowPoint(edge, true).x, 3);
-					output.WriteLine("total: {0} ms", watch.ElapsedMilliseconds);
+					highest = Math.Max(highest, Radius(globe.VertexList[i]));
 				}
-			}
-			finally
-			{
-				Application.ThreadException -= onThreadException;
-			}
+				Assert.Equal(1.1, highest, 6);
+
+				// A vertex stands out from the unit sphere by the map's height under its direction.
+				Point3D vertex = globe.VertexList[globe.VertexList.Count / 3];
+				double radius = Radius(vertex);
+				Point3D onSphere = new Point3D(vertex.x / radius, vertex.y / radius, vertex.z / radius);
+				Point2D cell = form.SphericalToCylinder(form.CartesianToSpherical(onSphere), map.MAP_SIZEWIDTH, map.MAP_SIZEHEIGHT);
+				Assert.Equal(1 + 0.1 * map.Height((int)cell.x, (int)cell.y) / map.max, radius, 6);
+
+				// The orbit centre was fixed at the middle of the raised globe.
+				Assert.False(doc.AutoCalCenterOfOrbit);
+				Point3D middle = globe.GetBoundingBox().MidPoint();
+				Assert.Equal(middle.x, doc.OrbitCtr.x, 6);
+				Assert.Equal(middle.y, doc.OrbitCtr.y, 6);
+				Assert.Equal(middle.z, doc.OrbitCtr.z, 6);
+
+				// A frame draws the overlay: the form's legend handler runs before this one.
+				bool overlayDrawn = false;
+				doc.OnDrawOverlay += (sender, render, box) => overlayDrawn = true;
+				control.Refresh();
+				Assert.Empty(errors);
+				Assert.True(overlayDrawn);
+
+				// Zoomed in, a middle double-click zooms back to the whole globe.
+				Point3D edge = new Point3D(1.1, 0, 0);
+				double fitted = doc.RenderGraphic.GetWindowPoint(edge, true).x;
+				Point3D centre = doc.RenderGraphic.GetWindowPoint(Point3D.Zero, true);
+				doc.ActiveView.Zoomming(2.0, centre);
+				Assert.NotEqual(fitted, doc.RenderGraphic.GetWindowPoint(edge, true).x, 0);
+				typeof(norvoTiaCtrl).GetMethod("OnMouseDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
+					.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Middle, 2, control.Width / 2, control.Height / 2, 0) });
+				Assert.Empty(errors);
+				Assert.Equal(fitted, doc.RenderGraphic.GetWindowPoint(edge, true).x, 3);
+				output.WriteLine("total: {0} ms", watch.ElapsedMilliseconds);
+			}));
 		}
 	
 		[Fact]

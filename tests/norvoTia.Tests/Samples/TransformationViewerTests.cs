@@ -13,10 +13,10 @@ using norvoTia.Objects;
 using norvoTia.Professional;
 using norvoTia.sdGeometry;
 using norvoTia.SymbolTable;
-using norvoTia.Utility;
 using PrintLayout;
 using Transformation;
 using Xunit;
+using static norvoTia.Tests.ControlHost;
 
 namespace norvoTia.Tests
 {
@@ -27,23 +27,19 @@ namespace norvoTia.Tests
 	/// </summary>
 	public class TransformationViewerTests
 	{
-		private static T Member<T>(Form1 form, string name)
-		{
-			return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-		}
-
 		private static void Press(Form1 form, string button)
 		{
 			Member<Button>(form, button).PerformClick();
 		}
 
-		private static norvoTiaCtrl Show(Form1 form)
+		private static void WithViewer(Action<Form1, norvoTiaCtrl, sdDrawArea> body)
 		{
-			form.Show();
-			norvoTiaCtrl control = form.Controls.OfType<norvoTiaCtrl>().Single();
-			// Load zooms with the orientation animation on; it runs to its end first.
-			RunAnimation(control.Document);
-			return control;
+			WithForm<Form1>((form, control, doc) =>
+			{
+				// Load zooms with the orientation animation on; it runs to its end first.
+				RunAnimation(doc);
+				body(form, control, doc);
+			});
 		}
 
 		/// <summary>
@@ -75,11 +71,8 @@ namespace norvoTia.Tests
 		[Fact]
 		public void LoadSetsUpTheSceneAroundAnEmptyModel()
 		{
-			using (Form1 form = new Form1())
+			WithViewer((form, control, doc) =>
 			{
-				norvoTiaCtrl control = Show(form);
-				sdDrawArea doc = control.Document;
-
 				Assert.Contains(Path.Combine(Environment.CurrentDirectory, "Font"), doc.SupportPath.Cast<string>());
 				Assert.True(doc.Light1.Enable);
 				Assert.True(doc.ActiveView.Fly);
@@ -109,7 +102,7 @@ namespace norvoTia.Tests
 					Assert.Equal(Color.Red.ToArgb(), line.LineColor.RGBColor.ToArgb());
 				}
 				control.Refresh();
-			}
+			});
 		}
 
 		[Fact]
@@ -125,10 +118,8 @@ namespace norvoTia.Tests
 				new object[] { "butBack", ViewMode.BACK, new double[] { -1, 0, 0, 0, 0, 1, 0, 1, 0 } },
 				new object[] { "butTop", ViewMode.TOP, new double[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 } },
 			};
-			using (Form1 form = new Form1())
+			WithViewer((form, control, doc) =>
 			{
-				norvoTiaCtrl control = Show(form);
-				sdDrawArea doc = control.Document;
 				doc.AddLine(new Point3D(0, 0, 0), new Point3D(10, 5, 3));
 				Press(form, "button5");
 				RunAnimation(doc);
@@ -148,16 +139,14 @@ namespace norvoTia.Tests
 						}
 					}
 				}
-			}
+			});
 		}
 
 		[Fact]
 		public void ShadingProjectionAndMagnifierButtonsSwitchTheView()
 		{
-			using (Form1 form = new Form1())
+			WithViewer((form, control, doc) =>
 			{
-				norvoTiaCtrl control = Show(form);
-				sdDrawArea doc = control.Document;
 				IShadingstatus solid = (IShadingstatus)doc.AddSolidBox(new Point3D(0, 0, 0), 10, 20, 30);
 
 				Press(form, "butWire");
@@ -184,16 +173,14 @@ namespace norvoTia.Tests
 				Assert.True(doc.ActiveView.EnableMagnifierView);
 				magnifier.Checked = false;
 				Assert.False(doc.ActiveView.EnableMagnifierView);
-			}
+			});
 		}
 
 		[Fact]
 		public void BoundingBoxButtonRedrawsTheBoxAroundTheEntities()
 		{
-			using (Form1 form = new Form1())
+			WithViewer((form, control, doc) =>
 			{
-				norvoTiaCtrl control = Show(form);
-				sdDrawArea doc = control.Document;
 				sdLine line = doc.AddLine(new Point3D(0, -2, 0), new Point3D(10, 5, 3));
 				sdCircle circle = doc.AddCircle(new Point3D(20, 5, 0), 5);
 
@@ -224,7 +211,7 @@ namespace norvoTia.Tests
 				// Later entities take blue again.
 				Assert.Equal(Color.Blue.ToArgb(), doc.AddLine(new Point3D(0, 0, 0), new Point3D(1, 0, 0)).LineColor.RGBColor.ToArgb());
 				control.Refresh();
-			}
+			});
 		}
 
 		[Fact]
@@ -233,14 +220,13 @@ namespace norvoTia.Tests
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".bmp");
 			try
 			{
-				using (Form1 form = new Form1())
+				WithViewer((form, control, doc) =>
 				{
-					norvoTiaCtrl control = Show(form);
-					control.Document.AddCircle(new Point3D(0, 0, 0), 5);
+					doc.AddCircle(new Point3D(0, 0, 0), 5);
 					// What butImage_Click does around its file dialog.
 					Image image = control.SaveImage(null, 1200, 1200);
 					image.Save(path);
-				}
+				});
 				using (Image saved = Image.FromFile(path))
 				{
 					Assert.Equal(1200, saved.Width);
@@ -262,9 +248,8 @@ namespace norvoTia.Tests
 		public void PrintButtonOpensTheLayoutDialogOnTheDocument()
 		{
 			Assert.True(new System.Drawing.Printing.PrinterSettings().IsValid, "no printer is installed; the print dialog needs one under Mono");
-			using (Form1 form = new Form1())
+			WithViewer((form, control, doc) =>
 			{
-				norvoTiaCtrl control = Show(form);
 				PrintLayoutForm dialog = null;
 				using (Timer timer = new Timer())
 				{
@@ -285,17 +270,14 @@ namespace norvoTia.Tests
 				Assert.NotNull(dialog);
 				Assert.Same(control.Document, typeof(PrintLayoutForm).GetField("drawArea", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog));
 				Assert.Same(control, typeof(PrintLayoutForm).GetField("drawControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog));
-			}
+			});
 		}
 
 		[Fact]
 		public void PanAndOrbitButtonsStartTheirTools()
 		{
-			using (Form1 form = new Form1())
+			WithViewer((form, control, doc) =>
 			{
-				norvoTiaCtrl control = Show(form);
-				sdDrawArea doc = control.Document;
-
 				Press(form, "button4");
 				Assert.Equal(DrawToolType.Pan, doc.ActiveTool);
 				Assert.Equal("PanTool", doc.Inter.activeTool.GetType().Name);
@@ -305,16 +287,14 @@ namespace norvoTia.Tests
 				Assert.Equal(DrawToolType.Orbit3D, doc.ActiveTool);
 				Assert.Equal("OrbitTool", doc.Inter.activeTool.GetType().Name);
 				AssertPoint(0, 0, 0, doc.OrbitCtr);
-			}
+			});
 		}
 
 		[Fact]
 		public void MouseShowsASingleSelectionInTheGridAndTheCursorInTheStatusBar()
 		{
-			using (Form1 form = new Form1())
+			WithViewer((form, control, doc) =>
 			{
-				norvoTiaCtrl control = Show(form);
-				sdDrawArea doc = control.Document;
 				sdLine line = doc.AddLine(new Point3D(0, 0, 0), new Point3D(10, 0, 0));
 				sdCircle circle = doc.AddCircle(new Point3D(20, 5, 0), 5);
 				PropertyGrid grid = Member<PropertyGrid>(form, "propertyGrid1");
@@ -335,7 +315,7 @@ namespace norvoTia.Tests
 				Point3D world = doc.GetMapPoint(new Point2D(120, 45));
 				string status = Member<ToolStripStatusLabel>(form, "toolStripStatusLabel1").Text;
 				Assert.Equal("120  45 world " + world.X.ToString("0.00") + " " + world.Y.ToString("0.00") + " " + world.Z.ToString("0.00"), status);
-			}
+			});
 		}
 	}
 }
