@@ -310,6 +310,19 @@ namespace TriangleNet
 		}
 
 		/// <summary>
+		/// The part both Triangulate stand-ins share: triangulates the polygon's points with its
+		/// segments and hole points, and adds each triangle made by newTriangle to triangles.
+		/// </summary>
+		internal static void Triangulate<T>(IEnumerable<Geometry.Point> points, IList<int[]> segments, IEnumerable<Geometry.Point> holes, ICollection<T> triangles, Func<int, int, int, T> newTriangle)
+		{
+			List<Geometry.Point> p = new List<Geometry.Point>(points);
+			foreach (int[] t in Triangulate(p.ConvertAll(v => v.X), p.ConvertAll(v => v.Y), segments, new List<Geometry.Point>(holes).ConvertAll(h => new double[] { h.X, h.Y })))
+			{
+				triangles.Add(newTriangle(t[0], t[1], t[2]));
+			}
+		}
+
+		/// <summary>
 		/// Triangulates the points (x[i], y[i]) with the given constraint segments (pairs of point
 		/// indices) and hole points. Returns counter-clockwise triangles of point indices; indices
 		/// from x.Count on are vertices added where segments cross.

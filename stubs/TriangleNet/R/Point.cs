@@ -2,15 +2,11 @@
 // also used for hole points.
 namespace TriangleNetR.Geometry
 {
-	public class Point
+	public class Point : TriangleNet.Geometry.Point
 	{
 		public Point(double x, double y)
+			: base(x, y)
 		{
-			X = x;
-			Y = y;
 		}
-
-		public double X { get; private set; }
-		public double Y { get; private set; }
 	}
 }

@@ -2,17 +2,11 @@
 // the ids of its three vertices (input vertex indices), counter-clockwise.
 namespace TriangleNetR.Topology
 {
-	public class Triangle : TriangleNetR.Geometry.ITriangle
+	public class Triangle : TriangleNet.Topology.Triangle, TriangleNetR.Geometry.ITriangle
 	{
 		public Triangle(int p0, int p1, int p2)
+			: base(p0, p1, p2)
 		{
-			P0 = p0;
-			P1 = p1;
-			P2 = p2;
 		}
-
-		public int P0 { get; private set; }
-		public int P1 { get; private set; }
-		public int P2 { get; private set; }
 	}
 }
