@@ -51,6 +51,15 @@ namespace norvoTia.Professional
 			document.DocInter.Handle = Handle;
 			document.DocInter.InitializationFormApp(true, new sdRender());
 			isStarted = true;
+			// The input goes on to the document before the form's own handlers run.
+			MouseDown += (sender, e) => { Focus(); document.DocInter.DrawArea_MouseDown(this, ToMouseEventArgs(e)); };
+			MouseUp += (sender, e) => document.DocInter.DrawArea_MouseUp(this, ToMouseEventArgs(e));
+			MouseMove += (sender, e) => document.DocInter.DrawArea_MouseMove(this, ToMouseEventArgs(e));
+			MouseWheel += (sender, e) => document.DocInter.DrawArea_MouseWheel(this, ToMouseEventArgs(e));
+			MouseDoubleClick += (sender, e) => document.DocInter.DrawArea_MouseDoubleClick(this, ToMouseEventArgs(e));
+			MouseEnter += (sender, e) => document.DocInter.DrawArea_MouseEnter(this, e);
+			MouseLeave += (sender, e) => document.DocInter.DrawArea_MouseLeave(this, e);
+			KeyDown += (sender, e) => document.DocInter.DrawArea_KeyDown(this, new sdKeyEventArgs(e.KeyValue));
 			Visible = true;
 
 			frameTimer = new System.Windows.Forms.Timer();
@@ -181,55 +190,6 @@ namespace norvoTia.Professional
 				button = ButtonEnum.Middle;
 			}
 			return new sdMouseEventArgs(button, e.Clicks, e.X, e.Y, e.Delta);
-		}
-
-		protected override void OnMouseDown(MouseEventArgs e)
-		{
-			Focus();
-			document.DocInter.DrawArea_MouseDown(this, ToMouseEventArgs(e));
-			base.OnMouseDown(e);
-		}
-
-		protected override void OnMouseUp(MouseEventArgs e)
-		{
-			document.DocInter.DrawArea_MouseUp(this, ToMouseEventArgs(e));
-			base.OnMouseUp(e);
-		}
-
-		protected override void OnMouseMove(MouseEventArgs e)
-		{
-			document.DocInter.DrawArea_MouseMove(this, ToMouseEventArgs(e));
-			base.OnMouseMove(e);
-		}
-
-		protected override void OnMouseWheel(MouseEventArgs e)
-		{
-			document.DocInter.DrawArea_MouseWheel(this, ToMouseEventArgs(e));
-			base.OnMouseWheel(e);
-		}
-
-		protected override void OnMouseDoubleClick(MouseEventArgs e)
-		{
-			document.DocInter.DrawArea_MouseDoubleClick(this, ToMouseEventArgs(e));
-			base.OnMouseDoubleClick(e);
-		}
-
-		protected override void OnMouseEnter(EventArgs e)
-		{
-			document.DocInter.DrawArea_MouseEnter(this, e);
-			base.OnMouseEnter(e);
-		}
-
-		protected override void OnMouseLeave(EventArgs e)
-		{
-			document.DocInter.DrawArea_MouseLeave(this, e);
-			base.OnMouseLeave(e);
-		}
-
-		protected override void OnKeyDown(KeyEventArgs e)
-		{
-			document.DocInter.DrawArea_KeyDown(this, new sdKeyEventArgs(e.KeyValue));
-			base.OnKeyDown(e);
 		}
 
 		protected override void OnResize(EventArgs e)

@@ -72,7 +72,6 @@ namespace norvoTia.RenderEngine
 
 		internal string GlVendor;
 		internal string GlRenderer;
-		private string glVersion;
 
 		#endregion
 
@@ -96,7 +95,6 @@ namespace norvoTia.RenderEngine
 		internal Dictionary<int, string> TextureNames = new Dictionary<int, string>();
 		internal int NextTextureKey;
 		internal FTFont[] ftglFonts = new FTFont[5];
-		private int font2D;
 
 		#endregion
 
@@ -134,9 +132,6 @@ namespace norvoTia.RenderEngine
 		/// <summary>Counter of objects drawn in the current view pass; reset at the start of each view.</summary>
 		internal int RUuLeewp8W;
 
-		private bool reCalculateViewCube = true;
-		private ViewNavigation movement;
-		private Point3D spherePoint = new Point3D(0.0, 0.0, 0.0);
 		internal Point3D LastTrackBallPoint = new Point3D(0.0, 0.0, 0.0);
 		/// <summary>Last mouse position of a navigation drag (LastP).</summary>
 		internal Point lastMousePosition;
@@ -167,7 +162,6 @@ namespace norvoTia.RenderEngine
 		internal double LineWidth = 1.0;
 		/// <summary>Line type of the current pen; null draws solid lines.</summary>
 		internal ILineType lineType;
-		private ILineType userLineType;
 		/// <summary>Line type scale of the current pen; dash and gap lengths are multiplied by it.</summary>
 		internal double VAWLExbam8 = 1.0;
 		/// <summary>Alpha used for polygons whose colour is translucent.</summary>
@@ -181,36 +175,19 @@ namespace norvoTia.RenderEngine
 
 		#region size limits
 
-		private double tooSmallLimit;
-		private double smallLimitText;
 		internal double SmallLimitLine;
-		private double smallLimitHatch;
-		private double smallLimitHatchPattern;
-		private double tooSmallPolymesh;
 
 		#endregion
 
 		#region IRenderer properties
 
-		public bool ReCalculateViewCube
-		{
-			get { return reCalculateViewCube; }
-			set { reCalculateViewCube = value; }
-		}
+		public bool ReCalculateViewCube { get; set; } = true;
 
 		/// <summary>World length of 10 pixels, below which hatch patterns are not generated.</summary>
-		public double SmallLimitHatchPattern
-		{
-			get { return smallLimitHatchPattern; }
-			set { smallLimitHatchPattern = value; }
-		}
+		public double SmallLimitHatchPattern { get; set; }
 
 		/// <summary>World length of 6 pixels, below which hatches are drawn simplified.</summary>
-		public double SmallLimitHatch
-		{
-			get { return smallLimitHatch; }
-			set { smallLimitHatch = value; }
-		}
+		public double SmallLimitHatch { get; set; }
 
 		/// <summary>
 		/// Requests a new colour-pick pass: the next pick draws the objects in their pick colours
@@ -244,25 +221,13 @@ namespace norvoTia.RenderEngine
 		}
 
 		/// <summary>World length of one pixel; objects smaller than this are drawn as a point.</summary>
-		public double TooSmallLimit
-		{
-			get { return tooSmallLimit; }
-			set { tooSmallLimit = value; }
-		}
+		public double TooSmallLimit { get; set; }
 
 		/// <summary>World length of 3 pixels, below which text is drawn as a box.</summary>
-		public double SmallLimitText
-		{
-			get { return smallLimitText; }
-			set { smallLimitText = value; }
-		}
+		public double SmallLimitText { get; set; }
 
 		/// <summary>The OpenGL version as "major.minor" (ReadGlInfo).</summary>
-		public string GlVersion
-		{
-			get { return glVersion; }
-			set { glVersion = value; }
-		}
+		public string GlVersion { get; set; }
 
 		public sdFrustum Frustum
 		{
@@ -271,24 +236,12 @@ namespace norvoTia.RenderEngine
 		}
 
 		/// <summary>Pivot of view rotations (the centre of the objects).</summary>
-		public Point3D SpherePoint
-		{
-			get { return spherePoint; }
-			set { spherePoint = value; }
-		}
+		public Point3D SpherePoint { get; set; } = new Point3D(0.0, 0.0, 0.0);
 
-		public ViewNavigation Movement
-		{
-			get { return movement; }
-			set { movement = value; }
-		}
+		public ViewNavigation Movement { get; set; }
 
 		/// <summary>The document's default line type.</summary>
-		public ILineType UserLineType
-		{
-			get { return userLineType; }
-			set { userLineType = value; }
-		}
+		public ILineType UserLineType { get; set; }
 
 		/// <summary>
 		/// Anchor of the next navigation drag step, in window pixels. The draw area sets it when
@@ -305,11 +258,7 @@ namespace norvoTia.RenderEngine
 			get { return DepthShaders; }
 		}
 
-		public double TooSmallPolymesh
-		{
-			get { return tooSmallPolymesh; }
-			set { tooSmallPolymesh = value; }
-		}
+		public double TooSmallPolymesh { get; set; }
 
 		/// <summary>The cached model-view matrix used by the window/world conversions.</summary>
 		public double[] ModelMatrix
@@ -326,23 +275,14 @@ namespace norvoTia.RenderEngine
 		}
 
 		/// <summary>Base of the 256 display lists of the 2D bitmap font (BuildFont).</summary>
-		public int Font2D
-		{
-			get { return font2D; }
-			set { font2D = value; }
-		}
+		public int Font2D { get; set; }
 
 		/// <summary>The cached model-view matrix in single precision, as shaders take it.</summary>
 		public float[] CurViewMatrix
 		{
 			get
 			{
-				float[] mat = new float[16];
-				for (int i = 0; i < 16; i++)
-				{
-					mat[i] = (float)modelViewMatrix[i];
-				}
-				return mat;
+				return sdMatrix.ConvertToFloat(modelViewMatrix);
 			}
 			set
 			{

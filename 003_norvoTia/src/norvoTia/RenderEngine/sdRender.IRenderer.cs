@@ -66,30 +66,28 @@ namespace norvoTia.RenderEngine
 		#region projection and matrices
 
 		/// <summary>
-		/// Orthographic projection matrix (column-major) for a width x height view: the shorter
-		/// side spans -OrthoSize..OrthoSize and the longer one is stretched by the aspect ratio,
-		/// for example 800 x 400 with OrthoSize 10 gives x -20..20 and y -10..10. The depth range
-		/// is -DEPTH..DEPTH.
+		/// Half width (x) and half height (y) of the orthographic view box of a width x height
+		/// view: the shorter side spans -OrthoSize..OrthoSize and the longer one is stretched by
+		/// the aspect ratio, for example 800 x 400 with OrthoSize 10 gives x 20 and y 10.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private double[] OrthographicMatrix(int width, int height)
+		private Point2D OrthoHalfSize(int width, int height)
 		{
 			double size = this.drawArea.OrthoSize;
-			double left, right, bottom, top;
 			if (width <= height)
 			{
-				left = -size;
-				right = size;
-				bottom = -size * (double)height / (double)width;
-				top = size * (double)height / (double)width;
+				return new Point2D(size, size * (double)height / (double)width);
 			}
-			else
-			{
-				left = -size * (double)width / (double)height;
-				right = size * (double)width / (double)height;
-				bottom = -size;
-				top = size;
-			}
+			return new Point2D(size * (double)width / (double)height, size);
+		}
+
+		/// <summary>
+		/// Orthographic projection matrix (column-major) of the box left..right, bottom..top with
+		/// the depth range -DEPTH..DEPTH.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private double[] OrthographicMatrix(double left, double right, double bottom, double top)
+		{
 			double near = -this.DEPTH;
 			double far = this.DEPTH;
 			double[] mat = new double[16];
@@ -101,6 +99,14 @@ namespace norvoTia.RenderEngine
 			mat[14] = -(far + near) / (far - near);
 			mat[15] = 1.0;
 			return mat;
+		}
+
+		/// <summary>Orthographic projection matrix of a width x height view (OrthoHalfSize).</summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private double[] OrthographicMatrix(int width, int height)
+		{
+			Point2D half = this.OrthoHalfSize(width, height);
+			return this.OrthographicMatrix(-half.x, half.x, -half.y, half.y);
 		}
 
 		/// <summary>
@@ -119,13 +125,7 @@ namespace norvoTia.RenderEngine
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public float[] CreateOrthographicMatrix(int width, int height)
 		{
-			double[] mat = this.OrthographicMatrix(width, height);
-			float[] result = new float[16];
-			for (int i = 0; i < 16; i++)
-			{
-				result[i] = (float)mat[i];
-			}
-			return result;
+			return sdMatrix.ConvertToFloat(this.OrthographicMatrix(width, height));
 		}
 
 		/// <summary>
@@ -221,7 +221,7 @@ namespace norvoTia.RenderEngine
 			{
 				this.UpdateCurrentMatrix();
 			}
-			return this.ProjectToWindow(point, this.modelViewMatrix, this.projectionMatrix, this.cachedViewport);
+			return this.GetWindowPointEx(point);
 		}
 
 		/// <summary>
@@ -244,34 +244,24 @@ namespace norvoTia.RenderEngine
 			return this.ProjectToWindow(point, pView.ModelMatrix, pView.ProjMatrix, pView.Viewport);
 		}
 
+		/// <summary>World length of size window pixels, with toWorld turning window points into world ones.</summary>
+		private static double WorldLength(Func<Point3D, Point3D> toWorld, double size)
+		{
+			return toWorld(new Point3D(0.0, 0.0, 0.0)).Distance(toWorld(new Point3D(size, 0.0, 0.0)));
+		}
+
 		/// <summary>World length of one window pixel under the cached matrices.</summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public double GetPixelSize()
 		{
-			Point3D origin = this.GetWorldPoint(new Point3D(0.0, 0.0, 0.0));
-			Point3D offset = this.GetWorldPoint(new Point3D(1.0, 0.0, 0.0));
-			return origin.Distance(offset);
+			return WorldLength(this.GetWorldPoint, 1.0);
 		}
 
 		/// <summary>World length of one window pixel in the overlay's orthographic projection.</summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public double GetPixelSizeFromOverlaidMatrix()
 		{
-			Point3D origin = this.GetWorldPointFromOverlaidMatrix(new Point3D(0.0, 0.0, 0.0));
-			Point3D offset = this.GetWorldPointFromOverlaidMatrix(new Point3D(1.0, 0.0, 0.0));
-			return origin.Distance(offset);
-		}
-
-		/// <summary>
-		/// World length of size pixels measured under the live GL matrices, so shapes given in
-		/// pixels can be drawn at the local origin.
-		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		private double PixelsToWorld(double size)
-		{
-			Point3D origin = this.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
-			Point3D offset = this.GetWorldPointEx(new Point3D(size, 0.0, 0.0));
-			return origin.Distance(offset);
+			return WorldLength(this.GetWorldPointFromOverlaidMatrix, 1.0);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -463,35 +453,19 @@ namespace norvoTia.RenderEngine
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void DrawPoint(Point3D vert, float PointSize)
 		{
-			Gl.glPointSize(PointSize);
-			Gl.glBegin(Gl.GL_POINTS);
-			Gl.glVertex3d(vert.x, vert.y, vert.z);
-			Gl.glEnd();
-			Gl.glPointSize(1.0f);
+			this.DrawVertex(vert, PointSize);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void DrawPoints(Point3DList point, float PointSize)
 		{
-			Gl.glPointSize(PointSize);
-			Gl.glBegin(Gl.GL_POINTS);
-			for (int i = 0; i < point.Count; i++)
-			{
-				Gl.glVertex3d(point[i].x, point[i].y, point[i].z);
-			}
-			Gl.glEnd();
-			Gl.glPointSize(1.0f);
+			this.DrawVertex(point, PointSize);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void DrawPolygon(Point3DList point)
 		{
-			Gl.glBegin(Gl.GL_POLYGON);
-			for (int i = 0; i < point.Count; i++)
-			{
-				Gl.glVertex3d(point[i].x, point[i].y, point[i].z);
-			}
-			Gl.glEnd();
+			this.Draw2DPolygon(point._array, point.Count);
 		}
 
 		/// <summary>
@@ -542,7 +516,8 @@ namespace norvoTia.RenderEngine
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void DrawGrip(Point3D pt, double BoxSize)
 		{
-			double half = this.PixelsToWorld(BoxSize) / 2.0;
+			// The size is measured under the live GL matrices, so the grip can be drawn at the local origin.
+			double half = WorldLength(this.GetWorldPointEx, BoxSize) / 2.0;
 			Gl.glDisable(Gl.GL_LIGHTING);
 			Gl.glBegin(Gl.GL_QUADS);
 			Gl.glVertex3d(pt.x - half, pt.y - half, pt.z);
@@ -708,14 +683,7 @@ namespace norvoTia.RenderEngine
 		public void FillRect2D(Color c, double x, double y, double width, double height)
 		{
 			this.BeginPixelSpace();
-			this.BeginFill(c);
-			Gl.glBegin(Gl.GL_QUADS);
-			Gl.glVertex3d(x, y, 0.0);
-			Gl.glVertex3d(x + width, y, 0.0);
-			Gl.glVertex3d(x + width, y + height, 0.0);
-			Gl.glVertex3d(x, y + height, 0.0);
-			Gl.glEnd();
-			this.EndFill(c);
+			this.FillRect(c, x, y, width, height);
 			this.EndPixelSpace();
 		}
 
@@ -771,13 +739,7 @@ namespace norvoTia.RenderEngine
 		public void DrawExtensionWire(float[] VertexColor, float[] Vertexbuffer, int numVertexFast)
 		{
 			Gl.glDisable(Gl.GL_LIGHTING);
-			Gl.glEnableClientState(Gl.GL_VERTEX_ARRAY);
-			Gl.glEnableClientState(Gl.GL_COLOR_ARRAY);
-			Gl.glColorPointer(3, Gl.GL_FLOAT, 0, VertexColor);
-			Gl.glVertexPointer(3, Gl.GL_FLOAT, 0, Vertexbuffer);
-			Gl.glDrawArrays(Gl.GL_LINES, 0, numVertexFast);
-			Gl.glDisableClientState(Gl.GL_COLOR_ARRAY);
-			Gl.glDisableClientState(Gl.GL_VERTEX_ARRAY);
+			this.DrawClientArrays(Gl.GL_LINES, null, VertexColor, Vertexbuffer, numVertexFast);
 		}
 
 		/// <summary>
@@ -787,23 +749,14 @@ namespace norvoTia.RenderEngine
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void DrawSelectExtensionWire(float[] Vertexbuffer, int numVertexFast)
 		{
-			Gl.glEnableClientState(Gl.GL_VERTEX_ARRAY);
-			Gl.glVertexPointer(3, Gl.GL_FLOAT, 0, Vertexbuffer);
-			Gl.glDrawArrays(Gl.GL_LINES, 0, numVertexFast);
-			Gl.glDisableClientState(Gl.GL_VERTEX_ARRAY);
+			this.DrawClientArrays(Gl.GL_LINES, null, null, Vertexbuffer, numVertexFast);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void DrawExtensionPoints(float[] VertexColor, float[] Vertexbuffer, int numVertexFast)
 		{
 			Gl.glDisable(Gl.GL_LIGHTING);
-			Gl.glEnableClientState(Gl.GL_VERTEX_ARRAY);
-			Gl.glEnableClientState(Gl.GL_COLOR_ARRAY);
-			Gl.glColorPointer(3, Gl.GL_FLOAT, 0, VertexColor);
-			Gl.glVertexPointer(3, Gl.GL_FLOAT, 0, Vertexbuffer);
-			Gl.glDrawArrays(Gl.GL_POINTS, 0, numVertexFast);
-			Gl.glDisableClientState(Gl.GL_COLOR_ARRAY);
-			Gl.glDisableClientState(Gl.GL_VERTEX_ARRAY);
+			this.DrawClientArrays(Gl.GL_POINTS, null, VertexColor, Vertexbuffer, numVertexFast);
 		}
 
 		/// <summary>
@@ -815,7 +768,7 @@ namespace norvoTia.RenderEngine
 		{
 			Gl.glEnable(Gl.GL_LIGHTING);
 			Gl.glPolygonMode(Gl.GL_FRONT_AND_BACK, Gl.GL_FILL);
-			this.DrawQuadArrays(VertexNormal, VertexColor, Vertexbuffer, numVertexFast, true);
+			this.DrawClientArrays(Gl.GL_QUADS, VertexNormal, VertexColor, Vertexbuffer, numVertexFast);
 		}
 
 		/// <summary>
@@ -827,12 +780,16 @@ namespace norvoTia.RenderEngine
 		{
 			Gl.glDisable(Gl.GL_LIGHTING);
 			Gl.glPolygonMode(Gl.GL_FRONT_AND_BACK, Gl.GL_LINE);
-			this.DrawQuadArrays(VertexNormal, VertexColor, Vertexbuffer, numVertexFast, drawColor);
+			this.DrawClientArrays(Gl.GL_QUADS, VertexNormal, drawColor ? VertexColor : null, Vertexbuffer, numVertexFast);
 			Gl.glPolygonMode(Gl.GL_FRONT_AND_BACK, Gl.GL_FILL);
 		}
 
+		/// <summary>
+		/// Draws count vertices as primitives of the given mode from client arrays; null normal
+		/// or colour arrays are left out, so the current normal or colour is used.
+		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void DrawQuadArrays(float[] normals, float[] colors, float[] vertices, int count, bool useColors)
+		private void DrawClientArrays(int mode, float[] normals, float[] colors, float[] vertices, int count)
 		{
 			Gl.glEnableClientState(Gl.GL_VERTEX_ARRAY);
 			Gl.glVertexPointer(3, Gl.GL_FLOAT, 0, vertices);
@@ -841,23 +798,24 @@ namespace norvoTia.RenderEngine
 				Gl.glEnableClientState(Gl.GL_NORMAL_ARRAY);
 				Gl.glNormalPointer(Gl.GL_FLOAT, 0, normals);
 			}
-			if (useColors && colors != null)
+			if (colors != null)
 			{
 				Gl.glEnableClientState(Gl.GL_COLOR_ARRAY);
 				Gl.glColorPointer(3, Gl.GL_FLOAT, 0, colors);
 			}
-			Gl.glDrawArrays(Gl.GL_QUADS, 0, count);
+			Gl.glDrawArrays(mode, 0, count);
 			Gl.glDisableClientState(Gl.GL_COLOR_ARRAY);
 			Gl.glDisableClientState(Gl.GL_NORMAL_ARRAY);
 			Gl.glDisableClientState(Gl.GL_VERTEX_ARRAY);
 		}
 
 		/// <summary>
-		/// Makes sure the mesh has its three buffer slots ([0] vertices, [1] normals, [2] wire
-		/// indices, as DrawShadeMeshVBO reads them) and a buffer name in the asked slot.
+		/// Uploads data (four bytes an element) into the mesh's buffer object of the given slot
+		/// ([0] vertices, [1] normals, [2] wire indices, as DrawShadeMeshVBO reads them), making
+		/// the three slots and the slot's buffer name first where they are missing.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private int MeshBuffer(IMesh mesh, int slot)
+		private void UploadMeshBuffer(IMesh mesh, int slot, int target, Array data)
 		{
 			if (mesh.M_nVBOVertices == null || mesh.M_nVBOVertices.Length < 3)
 			{
@@ -874,39 +832,32 @@ namespace norvoTia.RenderEngine
 				Gl.glGenBuffersARB(1, out id);
 				mesh.M_nVBOVertices[slot] = id;
 			}
-			return mesh.M_nVBOVertices[slot];
+			Gl.glBindBufferARB(target, mesh.M_nVBOVertices[slot]);
+			// 0x88E4 is GL_STATIC_DRAW_ARB.
+			Gl.glBufferDataARB(target, new IntPtr(data.Length * 4), data, 0x88E4);
+			Gl.glBindBufferARB(target, 0);
 		}
 
 		/// <summary>Uploads the mesh's vertices into its vertex buffer object.</summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void BindVBOVertex(IMesh m)
 		{
-			int id = this.MeshBuffer(m, 0);
-			Gl.glBindBufferARB(Gl.GL_ARRAY_BUFFER_ARB, id);
-			// 0x88E4 is GL_STATIC_DRAW_ARB; four bytes per float.
-			Gl.glBufferDataARB(Gl.GL_ARRAY_BUFFER_ARB, new IntPtr(m.Vertex.Length * 4), m.Vertex, 0x88E4);
-			Gl.glBindBufferARB(Gl.GL_ARRAY_BUFFER_ARB, 0);
+			this.UploadMeshBuffer(m, 0, Gl.GL_ARRAY_BUFFER_ARB, m.Vertex);
 		}
 
 		/// <summary>Uploads the mesh's normals into its normal buffer object.</summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void BindVBONormal(IMesh mesh)
 		{
-			int id = this.MeshBuffer(mesh, 1);
-			Gl.glBindBufferARB(Gl.GL_ARRAY_BUFFER_ARB, id);
-			Gl.glBufferDataARB(Gl.GL_ARRAY_BUFFER_ARB, new IntPtr(mesh.PNorList.Length * 4), mesh.PNorList, 0x88E4);
-			Gl.glBindBufferARB(Gl.GL_ARRAY_BUFFER_ARB, 0);
+			this.UploadMeshBuffer(mesh, 1, Gl.GL_ARRAY_BUFFER_ARB, mesh.PNorList);
 		}
 
 		/// <summary>Uploads the mesh's wire indices into its element buffer object.</summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void BindVBOWire(IMesh m)
 		{
-			int id = this.MeshBuffer(m, 2);
 			// 0x8893 is GL_ELEMENT_ARRAY_BUFFER_ARB.
-			Gl.glBindBufferARB(0x8893, id);
-			Gl.glBufferDataARB(0x8893, new IntPtr(m.WireIndex.Length * 4), m.WireIndex, 0x88E4);
-			Gl.glBindBufferARB(0x8893, 0);
+			this.UploadMeshBuffer(m, 2, 0x8893, m.WireIndex);
 		}
 
 		#endregion
@@ -1102,12 +1053,9 @@ namespace norvoTia.RenderEngine
 
 		#region per-view overlays
 
-		/// <summary>
-		/// Prepares drawing over one view: scissor and viewport inset by xcFovy5oMn, the view's
-		/// projection, its model-view pushed, lighting off. EndViewOverlay pops and flushes.
-		/// </summary>
+		/// <summary>Sets the scissor and the viewport to the view's rectangle inset by xcFovy5oMn.</summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void BeginViewOverlay(sdViewport view)
+		private void SetInsetViewport(sdViewport view)
 		{
 			int offset = this.xcFovy5oMn;
 			int x = view.X + offset;
@@ -1116,6 +1064,16 @@ namespace norvoTia.RenderEngine
 			int height = view.Height - offset - offset;
 			Gl.glScissor(x, y, width, height);
 			Gl.glViewport(x, y, width, height);
+		}
+
+		/// <summary>
+		/// Prepares drawing over one view: scissor and viewport inset by xcFovy5oMn, the view's
+		/// projection, its model-view pushed, lighting off. EndViewOverlay pops and flushes.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void BeginViewOverlay(sdViewport view)
+		{
+			this.SetInsetViewport(view);
 			Gl.glMatrixMode(Gl.GL_PROJECTION);
 			Gl.glLoadIdentity();
 			this.ApplyViewPortMatrix(view, true);
@@ -1205,13 +1163,7 @@ namespace norvoTia.RenderEngine
 		public void DrawAllPassEntities(IViewPort view)
 		{
 			sdViewport sdViewport = view as sdViewport;
-			int offset = this.xcFovy5oMn;
-			int x = sdViewport.X + offset;
-			int y = sdViewport.Y + offset;
-			int width = sdViewport.Width - offset - offset;
-			int height = sdViewport.Height - offset - offset;
-			Gl.glScissor(x, y, width, height);
-			Gl.glViewport(x, y, width, height);
+			this.SetInsetViewport(sdViewport);
 			this.glClear();
 			this.DrawBackground(sdViewport.Width, sdViewport.Height);
 			this.DrawNorViewExNonShadowObjects(sdViewport);

@@ -238,22 +238,8 @@ namespace norvoTia.RenderEngine
 		{
 			int[] viewport = new int[4];
 			Gl.glGetIntegerv(Gl.GL_VIEWPORT, viewport);
-			double size = this.drawArea.OrthoSize;
-			double left, right, bottom, top;
-			if (viewport[2] <= viewport[3])
-			{
-				left = -size;
-				right = size;
-				bottom = -size * (double)viewport[3] / (double)viewport[2];
-				top = size * (double)viewport[3] / (double)viewport[2];
-			}
-			else
-			{
-				left = -size * (double)viewport[2] / (double)viewport[3];
-				right = size * (double)viewport[2] / (double)viewport[3];
-				bottom = -size;
-				top = size;
-			}
+			Point2D half = this.OrthoHalfSize(viewport[2], viewport[3]);
+			double left = -half.x, right = half.x, bottom = -half.y, top = half.y;
 			m3bBox = new sdBox(new Point3D(right, top, 0.0), new Point3D(left, bottom, 0.0));
 
 			if (DrawBoundBox && !capturing)
@@ -284,21 +270,7 @@ namespace norvoTia.RenderEngine
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void BnQ4PqdUYF(int width, int height, double axisSize)
 		{
-			double left = -axisSize;
-			double right = width - axisSize;
-			double bottom = -axisSize;
-			double top = height - axisSize;
-			double near = -this.DEPTH;
-			double far = this.DEPTH;
-			double[] mat = new double[16];
-			mat[0] = 2.0 / (right - left);
-			mat[5] = 2.0 / (top - bottom);
-			mat[10] = -2.0 / (far - near);
-			mat[12] = -(right + left) / (right - left);
-			mat[13] = -(top + bottom) / (top - bottom);
-			mat[14] = -(far + near) / (far - near);
-			mat[15] = 1.0;
-			Gl.glMultMatrixd(mat);
+			Gl.glMultMatrixd(this.OrthographicMatrix(-axisSize, width - axisSize, -axisSize, height - axisSize));
 		}
 
 		#endregion
