@@ -26,8 +26,8 @@ namespace MeshExport
 
         /// <summary>
         /// These flags are shared by all parsing on this class. A "vt" line sets hasTextures, and a
-        /// face line of type "f" clears it again. Manual_Split and the "Tf" branch read a texture
-        /// index only while hasTextures is set.
+        /// group line "g" clears it again. Manual_Split and the "f" branch read a texture index
+        /// only while hasTextures is set.
         /// </summary>
         static bool hasTextures = false;
         static bool  hasVertices = false, hasNormals = false;
@@ -758,17 +758,17 @@ namespace MeshExport
                                 normals.Add(new Point3D(x, y, z));
                             }
                             break;
-                        case "f":
+                        case "g":
                             {
                                 {
-                                    // An "f" line clears the flags that say vertices, normals and
+                                    // A "g" line clears the flags that say vertices, normals and
                                     // texture coordinates have been read. Faces parsed afterwards
                                     // pick up texture indices only after another "vt" line.
                                     hasVertices = false;
                                     hasNormals = false;
                                     hasTextures = false;
-                                    // A face line with a single token selects or creates the layer
-                                    // of that name, as "usemap" does.
+                                    // A group line with a name selects or creates the layer of
+                                    // that name, as "usemap" does.
                                     if (sLine.Length == 2)
                                     {
                                         CMaterial = CMaterialMng.FindOrAddLayer(sLine[1]);
@@ -798,9 +798,9 @@ namespace MeshExport
                                     break;
                                 }
                             }
-                        // Faces are built from "Tf" lines. Each face stores four indices, and a
+                        // Faces are built from "f" lines. Each face stores four indices, and a
                         // triangle repeats its third vertex as the fourth.
-                        case "Tf":
+                        case "f":
                             {
                                 if (sLine.Length == 4)
                                 {

@@ -291,6 +291,35 @@ namespace norvoTia.Tests
 		}
 
 		[Fact]
+		public void OpenReadsBackTheFacesOfAnObjFileTheLibraryWrote()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".obj");
+			try
+			{
+				WithViewer((form, control, doc) =>
+				{
+					doc.AddBox(new Point3D(0, 0, 0), 10, 20, 30);
+					norvoTia.Utility.sdBox box = doc.GetBoundingBox();
+					doc.WriteObj(path);
+
+					// What btOpen_Click does around its file dialog.
+					doc.NewDocument();
+					Assert.True(doc.OpenFile(path));
+					sdPolyface mesh = Assert.IsType<sdPolyface>(Assert.Single(doc.Entities));
+					// The box's six sides, written as two triangles each.
+					Assert.Equal(12, mesh.FaceList.Count);
+					AssertPoint(box.min.x, box.min.y, box.min.z, doc.GetBoundingBox().min);
+					AssertPoint(box.max.x, box.max.y, box.max.z, doc.GetBoundingBox().max);
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+				File.Delete(Path.ChangeExtension(path, ".mtl"));
+			}
+		}
+
+		[Fact]
 		public void MouseShowsASingleSelectionInTheGridAndTheCursorInTheStatusBar()
 		{
 			WithViewer((form, control, doc) =>
