@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using norvoTia.External.Rendering;
 using norvoTia.Main;
 using norvoTia.Professional;
 using norvoTia.RenderEngine;
@@ -60,6 +61,26 @@ namespace norvoTia.Tests
 				// so the frame is rendered at 300 x 300 and scaled up.
 				Image image = control.SaveImage(null, 1200, 1200);
 				Assert.Equal(new Size(1200, 1200), image.Size);
+			});
+		}
+
+		/// <summary>
+		/// With the drawing's own cursor in use (custom cursor none), the frame after a mouse move
+		/// draws it at the point under the mouse; a frame without a move hides it again.
+		/// </summary>
+		[Fact]
+		public void OwnCursorIsDrawnAfterAMouseMoveAndHiddenInTheNextFrame()
+		{
+			WithDocument(doc =>
+			{
+				doc.DocInter.DrawArea_MouseMove(null, new sdMouseEventArgs(ButtonEnum.none, 0, 60, 40, 0));
+				doc.SetCustomCursor(CursorType.none);
+				doc.DocInter.DrawArea_MouseMove(null, new sdMouseEventArgs(ButtonEnum.none, 0, 120, 80, 0));
+				doc.DocInter.DrawScene();
+				Assert.True(doc.GetCursorObject().isCursorDrawn);
+				Assert.True(doc.GetWorldPoint(new Point3D(120, 80, 0)).Equal(doc.GetCursorObject().worldPosition, 1e-9));
+				doc.DocInter.DrawScene();
+				Assert.False(doc.GetCursorObject().isCursorDrawn);
 			});
 		}
 	}

@@ -626,6 +626,7 @@ public partial class sdDrawArea : IDrawArea
 	{
 		lastMouseArgs = e;
 		CursorPosition = new Point2D(e.X, e.Y);
+		IsCursorMoved = true;
 		bool flag = false;
 		if (naviBox != null)
 		{
