@@ -108,8 +108,7 @@ namespace norvoTia.Tests
 				Assert.True(Inside(u, 2.3, 3.9, 1.1));     // in both
 				Assert.False(Inside(u, 8.3, -2.7, 1.1));   // in neither
 				Assert.False(Inside(u, -4.1, 8.9, 7.1));
-				// Not checked here: the second operand's faces come out of the union fold
-				// (SubtractKeepingResult, MoveFacesTo) with reversed normals.
+				AssertFacesPointOutward(u);
 			});
 		}
 

@@ -499,7 +499,7 @@ namespace norvoTia.Main
 
             // The remaining faces of b are merged into a, which holds the result. c is only a
             // scratch output here.
-            b.MoveFacesTo(a);
+            b.TransferFacesTo(a);
 
             a.RebuildTopology();
             intBuffer.ClearFaceData();
