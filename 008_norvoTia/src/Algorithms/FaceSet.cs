@@ -49,7 +49,7 @@ namespace Algorithms
                 // 10 is absorbed as a hole.
                 FacesComb[i].TriangleCount = 0;
 
-                FacesComb[i].UpdateNormal();
+                FacesComb[i].EnsureIntersections();
                 // The faces are transformed before the loop, because the point tests below read
                 // each face's Intersections data.
                 FacesComb[i].TransformBy(_TransMat);
@@ -82,7 +82,7 @@ namespace Algorithms
                     // Clearing Loaded and transforming again brings the classification data up to
                     // date with the new hole.
                     Working3dFace.Intersections.Loaded = false;
-                    Working3dFace.UpdateNormal();
+                    Working3dFace.EnsureIntersections();
                     Working3dFace.TransformBy(_TransMat);
 
                 }

@@ -132,6 +132,26 @@ namespace norvoTia.Tests
 		}
 
 		[Fact]
+		public void SubtractingABarThatPiercesTheBoxLeavesASquareTunnel()
+		{
+			WithDocument(doc =>
+			{
+				// The bar spans x [-10,10] and y, z [-2,2], so it goes in through A's x = -5 face
+				// and out through its x = 5 face, each of which is left with a square hole.
+				sd3dSolid bar = doc.CreateSolidBox(new Point3D(0, 0, 0), 20, 4, 4);
+				sd3dSolid d = doc.AddSolidOpSubtract(BoxA(doc), bar);
+				Assert.NotNull(d);
+				// Four whole faces of A, the two holed ones and the four walls of the tunnel.
+				Assert.Equal(10, d.Faces.Count);
+				AssertBox(d, -5, -5, -5, 5, 5, 5);
+				Assert.False(Inside(d, 0.3, 0.7, 1.1));    // in the tunnel
+				Assert.True(Inside(d, 0.3, 0.7, 3.3));     // in the wall above it
+				Assert.True(Inside(d, 4.1, 3.1, -1.3));    // beside it
+				AssertFacesPointOutward(d);
+			});
+		}
+
+		[Fact]
 		public void IntersectionOfOverlappingBoxesIsTheSharedCube()
 		{
 			WithDocument(doc =>
