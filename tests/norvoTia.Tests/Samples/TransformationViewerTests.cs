@@ -299,15 +299,20 @@ namespace norvoTia.Tests
 				WithViewer((form, control, doc) =>
 				{
 					doc.AddBox(new Point3D(0, 0, 0), 10, 20, 30);
+					// The same box as a solid, whose placing move is still pending in its transform.
+					doc.AddSolidBox(new Point3D(0, 0, 0), 10, 20, 30);
 					norvoTia.Utility.sdBox box = doc.GetBoundingBox();
 					doc.WriteObj(path);
 
 					// What btOpen_Click does around its file dialog.
 					doc.NewDocument();
 					Assert.True(doc.OpenFile(path));
-					sdPolyface mesh = Assert.IsType<sdPolyface>(Assert.Single(doc.Entities));
-					// The box's six sides, written as two triangles each.
-					Assert.Equal(12, mesh.FaceList.Count);
+					Assert.Equal(2, doc.Entities.Count);
+					foreach (sdBase mesh in doc.Entities)
+					{
+						// The box's six sides, written as two triangles each.
+						Assert.Equal(12, Assert.IsType<sdPolyface>(mesh).FaceList.Count);
+					}
 					AssertPoint(box.min.x, box.min.y, box.min.z, doc.GetBoundingBox().min);
 					AssertPoint(box.max.x, box.max.y, box.max.z, doc.GetBoundingBox().max);
 				});

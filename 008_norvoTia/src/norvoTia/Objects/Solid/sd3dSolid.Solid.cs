@@ -641,6 +641,8 @@ namespace norvoTia.Objects.Solid
         public sdPolyface ConvertToPolyface()
         {
             int i;
+            // The exact vertices are read below, so a pending lazy transform is baked in first.
+            ApplyPendingTransform();
             sdPolyface poly = Document.CreatePolyface();
             for (i = 0; i < Vertices.Count; i++)
             {
