@@ -112,7 +112,7 @@ namespace norvoTia.Tests
 			a.ReduceVectorSize();
 			b.ReduceVectorSize();
 			Assert.True(a.Equal(b));
-			Assert.True(a.Equal(new Point3DRat(2, 3, 0)));
+			Assert.True(a.Equal(new Point3DRat(new Rational(2, 3), 1, 0)));
 			Point3DRat opposite = new Point3DRat(-2, -3, 0) * 5;
 			opposite.ReduceVectorSize();
 			Assert.False(opposite.Equal(a));

@@ -48,7 +48,7 @@ namespace norvoTia.Tests
 		// The calls of Form1.CreateGear, in its order, on a control's document. Showing Form1
 		// itself runs the same code from the control's Load, where a failed boolean (null) ends
 		// in an exception inside Load.
-		[Fact(Skip = "Issue 13: booleans of solids whose faces share a plane (the gear's caps at z=0 and z=50) do not work yet")]
+		[Fact]
 		public void GearBuiltAsCreateGearDoesHasTeethOnTheDiscAndTheBore()
 		{
 			using (Form form = new Form())

@@ -166,5 +166,40 @@ namespace norvoTia.Tests
 				AssertFacesPointOutward(i);
 			});
 		}
+
+		// Two 10-unit boxes standing on z = 0, so their tops and bottoms lie in the same planes:
+		// A spans [-5,5] in x and y, B spans [0,10].
+		static sd3dSolid FlatBoxA(sdDrawArea doc) { return doc.CreateSolidBox(new Point3D(0, 0, 5), 10, 10, 10); }
+		static sd3dSolid FlatBoxB(sdDrawArea doc) { return doc.CreateSolidBox(new Point3D(5, 5, 5), 10, 10, 10); }
+
+		[Fact]
+		public void UnionAndSubtractionOfBoxesSharingTopAndBottomPlanes()
+		{
+			WithDocument(doc =>
+			{
+				sd3dSolid u = doc.CreateSolidOpUnion(FlatBoxA(doc), FlatBoxB(doc));
+				Assert.NotNull(u);
+				// One top and one bottom face over both boxes, and eight walls.
+				Assert.Equal(10, u.Faces.Count);
+				AssertBox(u, -5, -5, 0, 10, 10, 10);
+				Assert.True(Inside(u, -4.1, -2.7, 3.3));   // only in A
+				Assert.True(Inside(u, 8.3, 8.9, 7.1));     // only in B
+				Assert.True(Inside(u, 2.3, 3.9, 1.1));     // in both
+				Assert.False(Inside(u, 8.3, -2.7, 1.1));   // in neither
+				Assert.False(Inside(u, 2.3, 3.9, 10.7));   // above the shared top
+				AssertFacesPointOutward(u);
+
+				sd3dSolid d = doc.CreateSolidOpSubtract(FlatBoxA(doc), FlatBoxB(doc));
+				Assert.NotNull(d);
+				// L-shaped top and bottom, A's four walls (two cut short) and the notch's two.
+				Assert.Equal(8, d.Faces.Count);
+				AssertBox(d, -5, -5, 0, 5, 5, 10);
+				Assert.True(Inside(d, -4.1, -2.7, 3.3));
+				Assert.True(Inside(d, 2.3, -3.9, 9.1));
+				Assert.False(Inside(d, 2.3, 3.9, 1.1));    // in the notch, the full height
+				Assert.False(Inside(d, 2.3, 3.9, 9.1));
+				AssertFacesPointOutward(d);
+			});
+		}
 	}
 }

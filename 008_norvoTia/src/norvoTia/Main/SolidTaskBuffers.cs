@@ -81,12 +81,14 @@ namespace norvoTia.Main
 
 		/// <summary>
 		/// Coplanar pass: merges or prepares the split of a coplanar pair and records whether
-		/// the pair was handled.
+		/// the pair was handled. Only pairs with parallel normals can be coplanar: the split
+		/// tests a single vertex of FaceB against FaceA's plane, which a vertex of a crossing
+		/// face may also lie on.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void ComputeInterPair(int i)
 		{
-			InterPair[i].HasIntersection = InterPair[i].IntersectFacesWithSplit(andSolid, InterSegObj, Owner);
+			InterPair[i].HasIntersection = InterPair[i].AreNormalsParallel() && InterPair[i].IntersectFacesWithSplit(andSolid, InterSegObj, Owner);
 		}
 
 		/// <summary>

@@ -171,29 +171,19 @@ namespace norvoTia.sdGeometry
 		}
 
 		/// <summary>
-		/// Scales the vector, keeping its direction and sense, to the smallest whole-number vector:
-		/// the components are multiplied by their common denominator and divided by the greatest
-		/// common divisor. Vectors that point the same way therefore end up equal, and the
-		/// numbers stay small. Example: (1/2, 3/4, 0) becomes (2, 3, 0). A zero vector is
-		/// unchanged.
+		/// Scales the vector, keeping its direction and sense, so that its largest component is 1
+		/// or -1. Vectors that point the same way therefore end up equal, and the components stay
+		/// small, as the double-precision side tests of planes built from such a normal need.
+		/// Example: (1/2, 3/4, 0) becomes (2/3, 1, 0). A zero vector is unchanged.
 		/// </summary>
 		public void ReduceVectorSize()
 		{
 			if (this.IsOrigin())
 				return;
-			BigInteger lcm = Lcm(Lcm(this.x.Denominator, this.y.Denominator), this.z.Denominator);
-			BigInteger a = this.x.Numerator * (lcm / this.x.Denominator);
-			BigInteger b = this.y.Numerator * (lcm / this.y.Denominator);
-			BigInteger c = this.z.Numerator * (lcm / this.z.Denominator);
-			BigInteger gcd = BigInteger.GreatestCommonDivisor(BigInteger.GreatestCommonDivisor(a, b), c);
-			this.x = new Rational(a / gcd, BigInteger.One);
-			this.y = new Rational(b / gcd, BigInteger.One);
-			this.z = new Rational(c / gcd, BigInteger.One);
-		}
-
-		private static BigInteger Lcm(BigInteger a, BigInteger b)
-		{
-			return a / BigInteger.GreatestCommonDivisor(a, b) * b;
+			Rational m = Rational.Max(Rational.Max(Rational.Abs(this.x), Rational.Abs(this.y)), Rational.Abs(this.z));
+			this.x = this.x / m;
+			this.y = this.y / m;
+			this.z = this.z / m;
 		}
 
 		//----------Method biner csharp----------------------------------------

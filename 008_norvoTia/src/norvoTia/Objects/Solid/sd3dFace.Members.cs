@@ -55,22 +55,21 @@ namespace norvoTia.Objects.Solid
 		}
 
 		/// <summary>
-		/// A point of the face (its first vertex), used as the face pointer's reference point.
+		/// The face's normal, the vector the angular wedge tests around an edge cross with the
+		/// edge direction to get the face's direction away from the edge.
 		/// </summary>
 		internal Point3DRat GetPoint()
 		{
-			return VertexList[0].rationalPoint;
+			return GetNormal();
 		}
 
 		/// <summary>
-		/// Maps a world point into the face frame (the frame in which the face lies at z = const).
+		/// Turns an edge direction a quarter turn about the face normal (normal x a): for an edge
+		/// the face's loop runs along in direction a, the direction from the edge into the face.
 		/// </summary>
 		internal Point3DRat TransformPoint(Point3DRat a)
 		{
-			BuildCoordinateSystem();
-			Point3DRat p = new Point3DRat(a.x, a.y, a.z);
-			InverseMatrix.TransFormPts(ref p);
-			return p;
+			return sdMath.CrossProduct(a, GetNormal());
 		}
 
 		/// <summary>

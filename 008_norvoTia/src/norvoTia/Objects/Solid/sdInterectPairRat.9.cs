@@ -133,95 +133,95 @@ namespace norvoTia.Objects.Solid
 				// The cases are tried in order and the first match returns 1. A result of 0 means
 				// no case matched or a split threw. The first two cases need exactly one of the
 				// end-point flags set.
-				if (IPOnEdge1Vertex1.State == 0 && endPointOnEdge1Vertex2 == true && endPointOnEdge1Vertex1 == false)
+				if (IPOnEdge1Vertex1.Kind == 0 && endPointOnEdge1Vertex2 == true && endPointOnEdge1Vertex1 == false)
 				{
-					if (((IPOnvertexEdge1Vertex2.State == 1) && (IPOnEdge2Vertex1.State == 0)) || ((IPOnvertexEdge1Vertex2.State == 0) && (IPOnEdge2Vertex1.State == 1)))
+					if (((IPOnvertexEdge1Vertex2.Kind == 1) && (IPOnEdge2Vertex1.Kind == 0)) || ((IPOnvertexEdge1Vertex2.Kind == 0) && (IPOnEdge2Vertex1.Kind == 1)))
 					{
-						if (IPOnvertexEdge1Vertex2.Kind == 1)
+						if (IPOnvertexEdge1Vertex2.State == 1)
 						{
 							SplitEdgeAtIntersection(IPOnvertexEdge1Vertex2);
 						}
-						if (IPOnEdge1Vertex1.Kind == 1)
+						if (IPOnEdge1Vertex1.State == 1)
 						{
 							SplitEdgeAtIntersection(IPOnEdge1Vertex1);
 						}
 
-						if (IPOnvertexEdge1Vertex1.Kind == 1)
+						if (IPOnvertexEdge1Vertex1.State == 1)
 						{
-							// Link is copied before SplitEdgeAtIntersection so the split node
-							// carries the same Link as IPOnEdge1Vertex1.
-							IPOnvertexEdge1Vertex1.Links = IPOnEdge1Vertex1.Links;
+							// The vertex is taken over before SplitEdgeAtIntersection, so this edge is
+							// split at the point of IPOnEdge1Vertex1.
+							IPOnvertexEdge1Vertex1.Vertex = IPOnEdge1Vertex1.Vertex;
 							SplitEdgeAtIntersection(IPOnvertexEdge1Vertex1);
 						}
 
 						return 1;
 					}
 				}
-				if (IPOnEdge2Vertex1.State == 0 && endPointOnEdge1Vertex1 == true && endPointOnEdge1Vertex2 == false)
+				if (IPOnEdge2Vertex1.Kind == 0 && endPointOnEdge1Vertex1 == true && endPointOnEdge1Vertex2 == false)
 				{
 
-					if (((IPOnEdge1Vertex1.State == 1) && (IPOnvertexEdge1Vertex1.State == 0)) || ((IPOnEdge1Vertex1.State == 0) && (IPOnvertexEdge1Vertex1.State == 1)))
+					if (((IPOnEdge1Vertex1.Kind == 1) && (IPOnvertexEdge1Vertex1.Kind == 0)) || ((IPOnEdge1Vertex1.Kind == 0) && (IPOnvertexEdge1Vertex1.Kind == 1)))
 					{
-						if (IPOnvertexEdge1Vertex1.Kind == 1)
+						if (IPOnvertexEdge1Vertex1.State == 1)
 						{
 							SplitEdgeAtIntersection(IPOnvertexEdge1Vertex1);
 						}
-						IPOnvertexEdge1Vertex2.Links = IPOnEdge2Vertex1.Links;
-						if (IPOnEdge2Vertex1.Kind == 1)
+						IPOnvertexEdge1Vertex2.Vertex = IPOnEdge2Vertex1.Vertex;
+						if (IPOnEdge2Vertex1.State == 1)
 						{
 							SplitEdgeAtIntersection(IPOnEdge2Vertex1);
 						}
-						if (IPOnvertexEdge1Vertex2.Kind == 1)
+						if (IPOnvertexEdge1Vertex2.State == 1)
 						{
 							SplitEdgeAtIntersection(IPOnvertexEdge1Vertex2);
 						}
 						return 1;
 					}
 				}
-				if ((IPOnEdge1Vertex1.State == 1) && (IPOnEdge2Vertex1.State == 1))
+				if ((IPOnEdge1Vertex1.Kind == 1) && (IPOnEdge2Vertex1.Kind == 1))
 				{
 					// IsSplit keeps an end-point node from being split a second time.
-					if ((endPointOnEdge1Vertex1 == true) && (IPOnvertexEdge1Vertex1.Kind == 1) && (IPOnvertexEdge1Vertex1.IsSplit == false))
+					if ((endPointOnEdge1Vertex1 == true) && (IPOnvertexEdge1Vertex1.State == 1) && (IPOnvertexEdge1Vertex1.IsSplit == false))
 					{
-						IPOnvertexEdge1Vertex1.Links = IPOnEdge1Vertex1.Links;
+						IPOnvertexEdge1Vertex1.Vertex = IPOnEdge1Vertex1.Vertex;
 						SplitEdgeAtIntersection(IPOnvertexEdge1Vertex1);
 					}
-					if ((endPointOnEdge1Vertex2 == true) && (IPOnvertexEdge1Vertex2.Kind == 1) && (IPOnvertexEdge1Vertex2.IsSplit == false))
+					if ((endPointOnEdge1Vertex2 == true) && (IPOnvertexEdge1Vertex2.State == 1) && (IPOnvertexEdge1Vertex2.IsSplit == false))
 					{
-						IPOnvertexEdge1Vertex2.Links = IPOnEdge2Vertex1.Links;
+						IPOnvertexEdge1Vertex2.Vertex = IPOnEdge2Vertex1.Vertex;
 						SplitEdgeAtIntersection(IPOnvertexEdge1Vertex2);
 					}
 					return 1;
 				}
-				if ((IPOnvertexEdge1Vertex1.State == 1) && (IPOnvertexEdge1Vertex2.State == 1) && (IPOnEdge1Vertex1.State == 0) && (IPOnEdge2Vertex1.State == 0))
+				if ((IPOnvertexEdge1Vertex1.Kind == 1) && (IPOnvertexEdge1Vertex2.Kind == 1) && (IPOnEdge1Vertex1.Kind == 0) && (IPOnEdge2Vertex1.Kind == 0))
 				{
 					// Both vertex nodes are active and both edge nodes are not, so all four go to
 					// a single combined split.
 					SplitEdgeAtIntersection(IPOnvertexEdge1Vertex1, IPOnvertexEdge1Vertex2, IPOnEdge1Vertex1, IPOnEdge2Vertex1, Face2, temp1, temp2);
 					return 1;
 				}
-				if ((IPOnEdge1Vertex1.State == 1) && (IPOnEdge2Vertex1.State == 0) && (endPointOnEdge1Vertex1 == false) && (endPointOnEdge1Vertex2 == false))
+				if ((IPOnEdge1Vertex1.Kind == 1) && (IPOnEdge2Vertex1.Kind == 0) && (endPointOnEdge1Vertex1 == false) && (endPointOnEdge1Vertex2 == false))
 				{
-					if (IPOnEdge2Vertex1.Kind == 1)
+					if (IPOnEdge2Vertex1.State == 1)
 					{
 						SplitEdgeAtIntersection(IPOnEdge2Vertex1);
 					}
-					if (IPOnvertexEdge1Vertex2.Kind == 1)
+					if (IPOnvertexEdge1Vertex2.State == 1)
 					{
-						IPOnvertexEdge1Vertex2.Links = IPOnEdge2Vertex1.Links;
+						IPOnvertexEdge1Vertex2.Vertex = IPOnEdge2Vertex1.Vertex;
 						SplitEdgeAtIntersection(IPOnvertexEdge1Vertex2);
 					}
 					return 1;
 				}
-				if ((IPOnEdge1Vertex1.State == 0) && (IPOnEdge2Vertex1.State == 1) && (endPointOnEdge1Vertex1 == false) && (endPointOnEdge1Vertex2 == false))
+				if ((IPOnEdge1Vertex1.Kind == 0) && (IPOnEdge2Vertex1.Kind == 1) && (endPointOnEdge1Vertex1 == false) && (endPointOnEdge1Vertex2 == false))
 				{
-					if (IPOnEdge1Vertex1.Kind == 1)
+					if (IPOnEdge1Vertex1.State == 1)
 					{
 						SplitEdgeAtIntersection(IPOnEdge1Vertex1);
 					}
-					if (IPOnvertexEdge1Vertex1.Kind == 1)
+					if (IPOnvertexEdge1Vertex1.State == 1)
 					{
-						IPOnvertexEdge1Vertex1.Links = IPOnEdge1Vertex1.Links;
+						IPOnvertexEdge1Vertex1.Vertex = IPOnEdge1Vertex1.Vertex;
 						SplitEdgeAtIntersection(IPOnvertexEdge1Vertex1);
 					}
 					return 1;
