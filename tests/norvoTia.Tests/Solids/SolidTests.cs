@@ -1,12 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
 using norvoTia.Main;
 using norvoTia.Objects.Solid;
-using norvoTia.Professional;
 using norvoTia.sdGeometry;
 using norvoTia.Utility;
 using Xunit;
+using static norvoTia.Tests.ControlHost;
 
 namespace norvoTia.Tests
 {
@@ -48,18 +46,6 @@ namespace norvoTia.Tests
 			Assert.Equal(maxX, b.max.x, 6);
 			Assert.Equal(maxY, b.max.y, 6);
 			Assert.Equal(maxZ, b.max.z, 6);
-		}
-
-		static void WithDocument(Action<sdDrawArea> body)
-		{
-			using (Form form = new Form())
-			using (norvoTiaCtrl control = new norvoTiaCtrl())
-			{
-				control.Size = new Size(400, 300);
-				form.Controls.Add(control);
-				form.Show();
-				body(control.Document);
-			}
 		}
 
 		[Fact]
@@ -168,16 +154,15 @@ namespace norvoTia.Tests
 		}
 
 		// Two 10-unit boxes standing on z = 0, so their tops and bottoms lie in the same planes:
-		// A spans [-5,5] in x and y, B spans [0,10].
+		// A spans [-5,5] in x and y, and B (the box above) [0,10].
 		static sd3dSolid FlatBoxA(sdDrawArea doc) { return doc.CreateSolidBox(new Point3D(0, 0, 5), 10, 10, 10); }
-		static sd3dSolid FlatBoxB(sdDrawArea doc) { return doc.CreateSolidBox(new Point3D(5, 5, 5), 10, 10, 10); }
-
+		
 		[Fact]
 		public void UnionAndSubtractionOfBoxesSharingTopAndBottomPlanes()
 		{
 			WithDocument(doc =>
 			{
-				sd3dSolid u = doc.CreateSolidOpUnion(FlatBoxA(doc), FlatBoxB(doc));
+				sd3dSolid u = doc.CreateSolidOpUnion(FlatBoxA(doc), BoxB(doc));
 				Assert.NotNull(u);
 				// One top and one bottom face over both boxes, and eight walls.
 				Assert.Equal(10, u.Faces.Count);
@@ -189,7 +174,7 @@ namespace norvoTia.Tests
 				Assert.False(Inside(u, 2.3, 3.9, 10.7));   // above the shared top
 				AssertFacesPointOutward(u);
 
-				sd3dSolid d = doc.CreateSolidOpSubtract(FlatBoxA(doc), FlatBoxB(doc));
+				sd3dSolid d = doc.CreateSolidOpSubtract(FlatBoxA(doc), BoxB(doc));
 				Assert.NotNull(d);
 				// L-shaped top and bottom, A's four walls (two cut short) and the notch's two.
 				Assert.Equal(8, d.Faces.Count);
