@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using norvoTia.Main;
+using norvoTia.Objects;
 using norvoTia.Objects.Solid;
 using norvoTia.sdGeometry;
 using norvoTia.Utility;
@@ -74,6 +76,23 @@ namespace norvoTia.Tests
 			});
 		}
 
+		[Fact]
+		public void EndPointSnapOnAPlacedBoxTakesTheDrawnCorner()
+		{
+			WithDocument(doc =>
+			{
+				sd3dSolid box = doc.AddSolidBox(new Point3D(1, 2, 3), 10, 8, 6);
+				doc.Osnap.EndPoint = true;
+				doc.Osnap.Center = false;
+				Point3D corner = new Point3D(6, 6, 6);
+				Point3D w = doc.Renderer.GetWindowPointEx(corner);
+				doc.GetActiveViewport().GetSnapToEx(new Point2D(w.X, w.Y), 5, new List<sdSelectBase> { box });
+				Assert.Equal(corner.x, doc.Osnap.WorldPoint.x, 6);
+				Assert.Equal(corner.y, doc.Osnap.WorldPoint.y, 6);
+				Assert.Equal(corner.z, doc.Osnap.WorldPoint.z, 6);
+			});
+		}
+
 		// Two 10-unit boxes: A spans [-5,5] on every axis, B spans [0,10].
 		static sd3dSolid BoxA(sdDrawArea doc) { return doc.CreateSolidBox(new Point3D(0, 0, 0), 10, 10, 10); }
 		static sd3dSolid BoxB(sdDrawArea doc) { return doc.CreateSolidBox(new Point3D(5, 5, 5), 10, 10, 10); }
@@ -122,17 +141,19 @@ namespace norvoTia.Tests
 		{
 			WithDocument(doc =>
 			{
-				// The bar spans x [-10,10] and y, z [-2,2], so it goes in through A's x = -5 face
-				// and out through its x = 5 face, each of which is left with a square hole.
-				sd3dSolid bar = doc.CreateSolidBox(new Point3D(0, 0, 0), 20, 4, 4);
-				sd3dSolid d = doc.AddSolidOpSubtract(BoxA(doc), bar);
+				// Box and bar are centred at z 100: the faces around the tunnel's mouth are sorted
+				// by their normals, so away from the origin the tunnel must still be cut. The bar
+				// spans x [-10,10] and y, z [-2,2] about that centre, so it goes in through the
+				// box's x = -5 face and out through its x = 5 face, each left with a square hole.
+				sd3dSolid bar = doc.CreateSolidBox(new Point3D(0, 0, 100), 20, 4, 4);
+				sd3dSolid d = doc.AddSolidOpSubtract(doc.CreateSolidBox(new Point3D(0, 0, 100), 10, 10, 10), bar);
 				Assert.NotNull(d);
-				// Four whole faces of A, the two holed ones and the four walls of the tunnel.
+				// Four whole faces of the box, the two holed ones and the four walls of the tunnel.
 				Assert.Equal(10, d.Faces.Count);
-				AssertBox(d, -5, -5, -5, 5, 5, 5);
-				Assert.False(Inside(d, 0.3, 0.7, 1.1));    // in the tunnel
-				Assert.True(Inside(d, 0.3, 0.7, 3.3));     // in the wall above it
-				Assert.True(Inside(d, 4.1, 3.1, -1.3));    // beside it
+				AssertBox(d, -5, -5, 95, 5, 5, 105);
+				Assert.False(Inside(d, 0.3, 0.7, 101.1));  // in the tunnel
+				Assert.True(Inside(d, 0.3, 0.7, 103.3));   // in the wall above it
+				Assert.True(Inside(d, 4.1, 3.1, 98.7));    // beside it
 				AssertFacesPointOutward(d);
 			});
 		}

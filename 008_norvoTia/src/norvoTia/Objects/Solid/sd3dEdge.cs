@@ -237,9 +237,9 @@ namespace norvoTia.Objects.Solid
 			{
 				return 0.0;
 			}
-			// Both faces turn the same edge vector into their own direction away from the edge.
-			// The angle between the results is the dihedral angle, and any count other than two
-			// faces gives 0.
+			// Both faces cross the same edge vector with their normals, as each uses the edge. The
+			// angle between the results is the dihedral angle, and any count other than two faces
+			// gives 0.
 			Point3DRat first = FacePointers[0].TransformPoint(Vertices[1].rationalPoint - Vertices[0].rationalPoint);
 			Point3DRat second = FacePointers[1].TransformPoint(Vertices[1].rationalPoint - Vertices[0].rationalPoint);
 			return sdMath.AngleBetweenVectors(first.To3D, second.To3D);
@@ -832,8 +832,8 @@ namespace norvoTia.Objects.Solid
 				// again.
 				if (FacePointers[i].GetFace().IntersectionCount == 0 && !FacePointers[i].GetFace().IsBuilt)
 				{
-					// The c[1] to c[0] direction is turned into each face's direction away from the
-					// edge and added to b, giving one probe point inside each face.
+					// The c[1] to c[0] direction is crossed with each face's normal and added to b,
+					// giving one probe point per face.
 					Point3DRat point3DRat = sdMath.Vector(c[1], c[0]);
 					Point3DRat point3DRat2 = FacePointers[i].TransformPoint(point3DRat);
 					Point3DRat pt;

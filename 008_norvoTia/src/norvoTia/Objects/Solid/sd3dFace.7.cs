@@ -279,7 +279,7 @@ namespace norvoTia.Objects.Solid
         {
             for(int g = 0; g < EdgePointers2.Count; g++)
             {
-                solid.AddEdgeIfAbsent(EdgePointers2[g].GetEdge());
+                solid.AddEdgeIfMissing(EdgePointers2[g].GetEdge());
             }
             for(int g = 0; g < VertexList.Count; g++)
             {

@@ -55,24 +55,6 @@ namespace norvoTia.Objects.Solid
 		}
 
 		/// <summary>
-		/// The face's normal, the vector the angular wedge tests around an edge cross with the
-		/// edge direction to get the face's direction away from the edge.
-		/// </summary>
-		internal Point3DRat GetPoint()
-		{
-			return GetNormal();
-		}
-
-		/// <summary>
-		/// Turns an edge direction a quarter turn about the face normal (normal x a): for an edge
-		/// the face's loop runs along in direction a, the direction from the edge into the face.
-		/// </summary>
-		internal Point3DRat TransformPoint(Point3DRat a)
-		{
-			return sdMath.CrossProduct(a, GetNormal());
-		}
-
-		/// <summary>
 		/// Moves the use of edge in this face's loop to position index.
 		/// </summary>
 		internal void makeNewSelectedEdge(sd3dEdge edge, int index)

@@ -47,16 +47,16 @@ namespace norvoTia.Objects.Solid
         internal int GetFaceIndex()
         { return face.FaceId; }
         internal Point3DRat GetPoint()
-        { return face.GetPoint(); }
+        { return face.GetRationalNormal(); }
         internal Point3DRat GetPointOnEdge(sd3dEdge a)
-        { return face.GetPoint(); }
+        { return face.GetRationalNormal(); }
         /// <summary>
-        /// A pointer used reversed (isOn false) mirrors the face's transformed point through the
-        /// origin, so (1, -2, 3) becomes (-1, 2, -3); a pointer used as is returns it unchanged.
+        /// The vector crossed with the face normal; a pointer used reversed (isOn false) negates
+        /// it, so (1, -2, 3) becomes (-1, 2, -3); a pointer used as is returns it unchanged.
         /// </summary>
         internal Point3DRat TransformPoint(Point3DRat a)
         { 
-            Point3DRat b = face.TransformPoint(a); 
+            Point3DRat b = face.CrossWithNormal(a); 
 
             if(isOn)
             { return b; }

@@ -398,7 +398,7 @@ namespace norvoTia.Objects.Solid
                 {
                     // Edges and vertices are added only when not already present, so sharing
                     // across faces leaves no duplicates.
-                    Locker.AddEdgeIfAbsent(Faces[fIdx].EdgePointers2[eIdx].GetEdge());
+                    Locker.AddEdgeIfMissing(Faces[fIdx].EdgePointers2[eIdx].GetEdge());
                 }
                 for (int vIdx = 0; vIdx < Faces[fIdx].VertexList.Count; ++vIdx)
                 {

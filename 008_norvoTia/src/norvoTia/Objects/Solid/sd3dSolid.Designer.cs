@@ -39,6 +39,8 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
    internal override void AppendVertices(norvoTia.sdGeometry.Point3DList pList)
    {
+      // The exact vertices are read below, so a pending lazy transform is baked in first.
+      ApplyPendingTransform();
       for (int i = 0; i <= Vertices.Count - 1; i++)
       {
          pList.Add(Vertices[i].rationalPoint.To3D);

@@ -22,17 +22,5 @@ namespace norvoTia.Objects.Solid
 		{
 			Edges.Remove(edge);
 		}
-
-		/// <summary>
-		/// Adds the edge unless the solid already holds it, so edges shared by several faces are
-		/// listed once.
-		/// </summary>
-		internal void AddEdgeIfAbsent(sd3dEdge edge)
-		{
-			if (!Edges.Contains(edge))
-			{
-				Edges.Add(edge);
-			}
-		}
 	}
 }
