@@ -351,5 +351,26 @@ namespace norvoTia.Tests
 				Assert.Equal("120  45 world " + world.X.ToString("0.00") + " " + world.Y.ToString("0.00") + " " + world.Z.ToString("0.00"), status);
 			});
 		}
+
+		/// <summary>
+		/// The viewer flies, so an orbit drag leaves the view spinning with the system arrow; the
+		/// next press stops the spin and gives back the cursor in use before it, the drawing's own.
+		/// </summary>
+		[Fact]
+		public void PressAfterAnOrbitDragStopsTheSpinAndGivesTheOwnCursorBack()
+		{
+			WithViewer((form, control, doc) =>
+			{
+				Press(form, "button3");
+				doc.DocInter.DrawArea_MouseDown(control, new sdMouseEventArgs(ButtonEnum.Left, 1, 200, 150, 0));
+				doc.DocInter.DrawArea_MouseMove(control, new sdMouseEventArgs(ButtonEnum.Left, 0, 260, 120, 0));
+				doc.DocInter.DrawArea_MouseUp(control, new sdMouseEventArgs(ButtonEnum.Left, 1, 260, 120, 0));
+				Assert.True(doc.ActiveView.Spin);
+				Assert.Equal(CursorType.Arrow, control.GetCursor());
+
+				doc.DocInter.DrawArea_MouseDown(control, new sdMouseEventArgs(ButtonEnum.Left, 1, 260, 120, 0));
+				Assert.Equal(doc.ArrowCursor.cursor, control.GetCursor());
+			});
+		}
 	}
 }

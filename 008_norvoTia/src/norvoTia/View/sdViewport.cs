@@ -762,7 +762,7 @@ namespace norvoTia.View
 				else
 				{
 					DrawArea.userControl.SetCursor(CursorType.Arrow);
-					DrawArea.PanCursor.cursor = CursorType.Arrow;
+					DrawArea.CustomCursor.cursor = CursorType.Arrow;
 				}
 			}
 		}
