@@ -212,8 +212,10 @@ namespace norvoTia.MeshIndex
 
 
         /// <summary>
-        /// Rebuilds the offset hull from the inverted normals of the adjacent faces. With no faces,
-        /// the normals are cleared and Build is not called.
+        /// Rebuilds the smoothing groups (OffsetCalculator.NormalGroups) from the normals of the
+        /// adjacent faces, merged within distance degrees. The plane normal is inverted, which
+        /// gives Face3d.ComputeNormal's direction, the one the shading compares against. With no
+        /// faces, the normals are cleared and Build is not called.
         /// </summary>
         internal void UpdateOffset(double distance)
         {
@@ -231,27 +233,6 @@ namespace norvoTia.MeshIndex
                     OffsetCalculator.Add(temppnt, distance);
                 }
                  
-                OffsetCalculator.Build();
-            }
-        }
-
-        /// <summary>
-        /// Rebuilds the smoothing groups (OffsetCalculator.NormalGroups) from the normals of the
-        /// adjacent faces, merging normals that lie within angle degrees of a group. The normals
-        /// are computed the way the shading code compares against them (Face3d.ComputeNormal).
-        /// With no faces, the normals are cleared and Build is not called.
-        /// </summary>
-        internal void ComputeFaceNormVertexList(double angle)
-        {
-            OffsetCalculator.Normals.Clear();
-            if (GetFaces().Count != 0)
-            {
-                int lcc = GetFaces().Count;
-                for (int i = 0; i < lcc; i++)
-                {
-                    Face3d face = GetFaces()[i] as Face3d;
-                    OffsetCalculator.Add(face.ComputeNormal(), angle);
-                }
                 OffsetCalculator.Build();
             }
         }

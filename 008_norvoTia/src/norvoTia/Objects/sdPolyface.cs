@@ -453,7 +453,7 @@ namespace norvoTia.Objects
         {
             for (int i = 0; i < Vertices.Count; i++)
             {
-                Vertices[i].ComputeFaceNormVertexList(EdgeAngle);
+                Vertices[i].UpdateOffset(EdgeAngle);
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -402,7 +402,7 @@ namespace norvoTia.Objects
 		{
 			for (int i = 0; i < base.Vertices.Count; i++)
 			{
-				base.Vertices[i].ComputeFaceNormVertexList(this.EdgeAngle);
+				base.Vertices[i].UpdateOffset(this.EdgeAngle);
 			}
 		}
 
