@@ -250,12 +250,12 @@ namespace RotatedDimension
                 double lLMapPointToLinePos = Line2D.MapPointToLinePos(new Point2D(Point3D1));
                 if (lLMapPointToLinePos > 0 && lLMapPointToLinePos < 1)
                 {
-                    this.dimension.Document.SetupRotatedDimension(this.dimension, 0);
+                    this.dimension.Document.SetViewAxes(this.dimension, 0);
                 }
                 lLMapPointToLinePos = line2D1.MapPointToLinePos(new Point2D(Point3D1));
                 if (lLMapPointToLinePos > 0 && lLMapPointToLinePos < 1)
                 {
-                    this.dimension.Document.SetupRotatedDimension(this.dimension, 90);
+                    this.dimension.Document.SetViewAxes(this.dimension, 90);
                 }
             }
         }

@@ -559,7 +559,7 @@ namespace norvoTia.Main
             // to (3,4,0) gives 5.
             sdDimRadial.Radius = center.Distance(extPt1);
             sdDimRadial.VertexList[1] = extPt1;
-            this.SetupRotatedDimension(sdDimRadial, 0.0);
+            this.SetViewAxes(sdDimRadial, 0.0);
             // The helper places the points relative to its own reference point, so the offset from
             // ocsPoints[3] to the real center is worked out once. Adding it to all four points
             // moves the set rigidly, keeping point 3 on the center. For example, with the center
@@ -606,7 +606,7 @@ namespace norvoTia.Main
             sdDimDiameter.VertexList[0] = center;
             sdDimDiameter.Radius = center.Distance(extPt1);
             sdDimDiameter.VertexList[1] = extPt1;
-            this.SetupRotatedDimension(sdDimDiameter, 0.0);
+            this.SetViewAxes(sdDimDiameter, 0.0);
             // The same shift as in the radial case: all four ocsPoints move by one vector, so
             // point 3 lands on the center and the shape of the set is unchanged.
             Point3D vector = center - sdDimDiameter.ocsPoints[3];

@@ -48,7 +48,7 @@ namespace norvoTia.Main
 
             // This must run before the vertices are added, because the offset step below reads
             // ocsPoints[3], which this setup is expected to have filled.
-            SetupRotatedDimension(dim, angle);
+            SetViewAxes(dim, angle);
 
             sdVertex pt0 = new sdVertex(extPt0, dim);
             dim.AddMeshVertex(pt0);
@@ -113,7 +113,7 @@ namespace norvoTia.Main
             dim.TextInsideAlign = true;
             dim.TextOutsideAlign = true;
 
-            SetupRotatedDimensionInPlane(dim, angle, triangle);
+            SetAxesFromPlane(dim, angle, triangle);
 
             sdVertex pt0 = new sdVertex(extPt0, dim);
             dim.AddMeshVertex(pt0);
@@ -146,7 +146,7 @@ namespace norvoTia.Main
         }
 
         /// <summary>
-        /// Same as the triangle variant, but uses SetupRotatedDimension and takes the arrow names
+        /// Same as the triangle variant, but uses SetViewAxes and takes the arrow names
         /// from CurrentDimStyle rather than ActiveDimStyle.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -173,7 +173,7 @@ namespace norvoTia.Main
             dim.TextInsideAlign = true;
             dim.TextOutsideAlign = true;
 
-            SetupRotatedDimension(dim, angle);
+            SetViewAxes(dim, angle);
 
             sdVertex pt0 = new sdVertex(extPt0, dim);
             dim.AddMeshVertex(pt0);
@@ -284,7 +284,7 @@ namespace norvoTia.Main
             // line. If both points are equal, dir is zero and so is dir_new.
             dir_new.crossProd(normal, dir);
 
-            SetupAlignedDimension(dim, extPt0, extPt1, extPt0 + dir_new);
+            SetOcsFromPoints(dim, extPt0, extPt1, extPt0 + dir_new);
 
             sdVertex pt0 = new sdVertex(extPt0, dim);
             dim.AddMeshVertex(pt0);
@@ -313,7 +313,7 @@ namespace norvoTia.Main
 
         /// <summary>
         /// This aligned variant takes its arrow names from the caller and uses
-        /// ApplyActiveProperties instead of SetupAlignedDimension.
+        /// ApplyLineColor instead of SetOcsFromPoints.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public sdDimRotated CreateDimensionAlign(Point3D extPt0, Point3D extPt1, Point3D textPos, string arrowblk1, string arrowblk2)

@@ -2010,9 +2010,9 @@ namespace norvoTia.Objects
                 }
                 return;
             }
-            // Rotated: vertices 3 and 4 become the definition points moved by the plane offset
+            // Aligned: vertices 3 and 4 become the definition points moved by the plane offset
             // that reaches vertex 2, so the dimension line passes through the text anchor.
-            if (this.DimensionType == DimType.Rotated)
+            if (this.DimensionType == DimType.aligned)
             {
                 VertexList[vertexNum] = aa;
                 Point3D vtt = new Point3D(VertexList[0]),
@@ -2033,7 +2033,7 @@ namespace norvoTia.Objects
             }
             else if (vertexNum == 3 || vertexNum == 4)
             {
-                // Aligned: a dragged end is projected onto both extension-line directions, so the
+                // Rotated: a dragged end is projected onto both extension-line directions, so the
                 // two ends move together.
                 Point3D vectagg2 = aa;
                 Line3D line1 = new Line3D(VertexList[0], VertexList[3]);
@@ -2322,7 +2322,7 @@ namespace norvoTia.Objects
                 // The dimension-line ends are not moved on their own here.
                 if (vertexNum == 3 || vertexNum == 4)
                     return;
-                if (this.DimensionType == DimType.Rotated)
+                if (this.DimensionType == DimType.aligned)
                 {
                     VertexList[vertexNum] += vec;
                     Point3D vtt = new Point3D(VertexList[0]), vb1 = new Point3D(VertexList[1]),
@@ -2379,7 +2379,7 @@ namespace norvoTia.Objects
 
             if (VertexList.Count >= 5)
             {
-                if (this.DimensionType == DimType.Rotated)
+                if (this.DimensionType == DimType.aligned)
                 {
                     VertexList[vertexNum] += vec;
                     Point3D vtt = new Point3D(VertexList[0]), vb1 = new Point3D(VertexList[1]),
