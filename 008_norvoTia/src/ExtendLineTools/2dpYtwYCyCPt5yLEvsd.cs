@@ -427,22 +427,22 @@ namespace ObjectEditTools
     			if(OwnerTool == ExAction.Move)
     			{
                     TransformSelectionTool c = a.Tools[26] as TransformSelectionTool;
-    				c.Mode = 1;
+    				c.Mode = 4;
     			}
     			else if(OwnerTool == ExAction.Rotate)
     			{
                     TransformSelectionTool b = a.Tools[26] as TransformSelectionTool;
-    				b.Mode = 2;
+    				b.Mode = 1;
     			}
     			else if(OwnerTool == ExAction.Scale)
     			{
                     TransformSelectionTool e = a.Tools[26] as TransformSelectionTool;
-    				e.Mode = 3;
+    				e.Mode = 2;
     			}
                 else if(OwnerTool == ExAction.Mirror)
     			{
                     TransformSelectionTool d = a.Tools[26] as TransformSelectionTool;
-    				d.Mode = 4;
+    				d.Mode = 3;
     			}
     			else if(OwnerTool == ExAction.Delete)
     			{

@@ -1,12 +1,13 @@
 namespace RenderMode
 {
 	/// <summary>
-	/// The drawing area's current handler mode: Select (its starting mode) or the 2D wireframe view
-	/// that the selection tests for.
+	/// A drawing area's handler mode. The selection moves, turns, scales and mirrors its objects
+	/// only in the 2D wireframe mode, and nothing in the library sets the field it tests
+	/// (toolHandler), so that mode is the default; the active tool handler starts as Select.
 	/// </summary>
 	public enum ToolHandler
 	{
-		Select,
-		Wireframe2Dx
+		Wireframe2Dx,
+		Select
 	}
 }

@@ -185,6 +185,34 @@ namespace norvoTia.Tests
 		}
 
 		/// <summary>
+		/// "mirror" on a selected line: Enter confirms the selection, a click sets the base point,
+		/// a second click to its right makes the mirror line horizontal through the base, and a
+		/// typed answer ends the command. The object edit tool hands the transform tool its mirror
+		/// mode (3), not move (4): the line comes out on the other side of the mirror line.
+		/// </summary>
+		[Fact]
+		public void MirrorCommandMirrorsTheSelectionAboutTheClickedLine()
+		{
+			WithControl(control =>
+			{
+				sdDrawArea doc = control.Document;
+				doc.ActiveView.Projection = ProjType.Orthographic;
+				DrawLineByCommand(control, "0 0", "10 0");
+				doc.SelectObject(doc.Entities[0]);
+
+				doc.SetCommandDrawEx("mirror");
+				doc.DocInter.DrawArea_KeyDown(control, new sdKeyEventArgs(13));
+				Click(control, 200, 100);
+				Click(control, 260, 100);
+				doc.Inter.ProcessString("n");
+
+				double y = 2 * At(doc, 200, 100).y;
+				Assert.Contains(doc.Entities, e => Math.Abs(e.VertexList[0].y - y) < 1e-6 && Math.Abs(e.VertexList[1].y - y) < 1e-6
+					&& Math.Abs(e.VertexList[0].x) < 1e-6 && Math.Abs(e.VertexList[1].x - 10) < 1e-6);
+			});
+		}
+
+		/// <summary>
 		/// The undo history records edits (erasing, moving, transforming, exploding, trimming);
 		/// here the line drawn by command is erased, undo brings it back and the "redo" command
 		/// takes it away again.

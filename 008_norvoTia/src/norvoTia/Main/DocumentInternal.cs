@@ -122,12 +122,12 @@ namespace norvoTia.Main
 
 		internal RenderMode.ToolHandler GetCurrentTool()
 		{
-			return doc.toolHandler;
+			return doc.activeToolHandler;
 		}
 
 		internal void SetCurrentTool(RenderMode.ToolHandler value)
 		{
-			doc.toolHandler = value;
+			doc.activeToolHandler = value;
 		}
 
 		/// <summary>

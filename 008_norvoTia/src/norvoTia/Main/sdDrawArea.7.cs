@@ -287,7 +287,7 @@ namespace norvoTia.Main
             drawingStates = new bool[2];
             drawingStates[0] = false;
             Selections = new sdSelection(this);
-            toolHandler = RenderMode.ToolHandler.Select;
+            activeToolHandler = RenderMode.ToolHandler.Select;
 
             #region Commands
 

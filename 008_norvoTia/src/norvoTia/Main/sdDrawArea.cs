@@ -244,6 +244,7 @@ namespace norvoTia.Main
         internal bool ShowHatch;
         internal bool IsMatrixDirty;
         internal RenderMode.ToolHandler toolHandler;
+        internal RenderMode.ToolHandler activeToolHandler;
         private sdGlobalVisualProperty visualProperty;
         private double LineScale;
         private sdLight[] lights;
