@@ -4,10 +4,6 @@ namespace norvoTia.Objects.Solid
 {
 	public partial class sd3dEdge
 	{
-		// Whether the edge is drawn as a feature line; the extrusions hide the seam edges of
-		// their curved sides and keep a few silhouette edges.
-		internal bool Visible = true;
-
 		/// <summary>
 		/// Builds the frame whose z axis runs along this edge and keeps its inverse in
 		/// MatrixInverse, keyed by the edge.
