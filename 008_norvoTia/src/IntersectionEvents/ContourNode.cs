@@ -14,9 +14,11 @@ namespace IntersectionEvents
 	/// </summary>
 	internal class ContourNode
 	{
-		// Face whose edge this node lies on; the split pieces are registered on it.
+		// The face the edge is cut against; pieces of the edge that lie in it are registered in
+		// its EdgePointers.
 		internal sd3dFace Face;
-		// The other face of the intersecting pair; given to the new edge uses as their other face.
+		// Face whose edge this node lies on; given to those edge uses as their other face, and
+		// its newest edge use stands in for a split edge.
 		internal sd3dFace OtherFace;
 		internal sd3dEdgePointer EdgePointer;
 		internal sd3dVertex Vertex;
@@ -49,10 +51,10 @@ namespace IntersectionEvents
 			EndParameter = (Rational)0;
 		}
 
-		internal ContourNode(sd3dFace face, sd3dFace otherFace, sd3dEdgePointer edgePointer, sd3dVertex vertex, int state, bool vertexFlag, int kind, sd3dVertex endVertex)
+		internal ContourNode(sd3dFace edgeFace, sd3dFace cutFace, sd3dEdgePointer edgePointer, sd3dVertex vertex, int state, bool vertexFlag, int kind, sd3dVertex endVertex)
 		{
-			Face = face;
-			OtherFace = otherFace;
+			Face = cutFace;
+			OtherFace = edgeFace;
 			EdgePointer = edgePointer;
 			Vertex = vertex;
 			Kind = kind;
@@ -63,10 +65,10 @@ namespace IntersectionEvents
 			EndParameter = (Rational)0;
 		}
 
-		internal ContourNode(sd3dFace face, sd3dFace otherFace, sd3dEdgePointer edgePointer, sd3dVertex vertex, int state, bool vertexFlag, int kind, int split, Rational parameter, Rational endParameter, object reference)
+		internal ContourNode(sd3dFace edgeFace, sd3dFace cutFace, sd3dEdgePointer edgePointer, sd3dVertex vertex, int state, bool vertexFlag, int kind, int split, Rational parameter, Rational endParameter, object reference)
 		{
-			Face = face;
-			OtherFace = otherFace;
+			Face = cutFace;
+			OtherFace = edgeFace;
 			EdgePointer = edgePointer;
 			Vertex = vertex;
 			Kind = kind;

@@ -430,7 +430,7 @@ namespace norvoTia.Objects.Solid
 		internal bool TestVisibilityAngular(sd3dFace a, List<sd3dFacePointer> b, Point3DRat c)
 		{
 			bool flag = false;
-			a.UpdateNormal();
+			a.GetNormal();
 			visibilityTestCount++;
 			List<RayHitRecord> list = new List<RayHitRecord>();
 			for (int j = 0; j < b.Count; j++)
@@ -539,7 +539,7 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal bool TestVisibilityChecked(sd3dFace a, List<sd3dFacePointer> b, Point3DRat c, out bool d)
 		{
-			a.UpdateNormal();
+			a.GetNormal();
 			visibilityTestCount++;
 			// Any two angles closer than 0.1 make the floating point order unreliable, so the
 			// method reports d = true and returns early.

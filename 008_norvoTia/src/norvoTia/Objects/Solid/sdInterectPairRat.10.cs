@@ -43,7 +43,7 @@ namespace norvoTia.Objects.Solid
             secondEdge.IsFresh = true;
             node.EdgePointer.GetEdge().CopyFlagTo(firstEdge);
             node.EdgePointer.GetEdge().CopyFlagTo(secondEdge);
-            sd3dSolid solid = node.Face.OwnerSolid;
+            sd3dSolid solid = node.OtherFace.OwnerSolid;
             if (solid != null)
             {
                 // Skipped when the face has no owner solid, so the halves then live only on the
@@ -58,11 +58,11 @@ namespace norvoTia.Objects.Solid
             // intersect == 1.
             if (firstEdge.intersect == 1)
             {
-                node.Face.SetEdgeIntersect(firstEdge, 1);
+                node.OtherFace.SetEdgeIntersect(firstEdge, 1);
             }
             else if (secondEdge.intersect == 1)
             {
-                node.Face.SetEdgeIntersect(secondEdge, 1);
+                node.OtherFace.SetEdgeIntersect(secondEdge, 1);
             }
             // After RefreshEdges, GetEdge returns a different edge than before, so the
             // ReplaceEndpoint below and the degenerate branch read that edge, not the one just
@@ -81,12 +81,12 @@ namespace norvoTia.Objects.Solid
                 // start vertex is the one replaced, otherwise the end vertex.
                 if (endParameter > splitParameter)
                 {
-                    var lastPointer = node.Face.EdgePointers2[node.Face.EdgePointers2.Count - 1];
+                    var lastPointer = node.OtherFace.EdgePointers2[node.OtherFace.EdgePointers2.Count - 1];
                     replacedVertex = node.EdgePointer.GetEdge().Vertices[0];
                 }
                 else
                 {
-                    var previousPointer = node.Face.EdgePointers2[node.Face.EdgePointers2.Count - 1 - 1];
+                    var previousPointer = node.OtherFace.EdgePointers2[node.OtherFace.EdgePointers2.Count - 1 - 1];
                     replacedVertex = node.EdgePointer.GetEdge().Vertices[1];
                 }
                 //The next step is to adjust the sort results of other segments.
