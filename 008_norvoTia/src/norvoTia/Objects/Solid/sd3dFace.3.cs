@@ -634,27 +634,15 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void UpdateNormal()
 		{
-			// With fewer than 3 vertices, the stored normal is left unchanged. The corner used is
-			// the one at the lowest vertex (by x, then y, then z), which is always convex; the
-			// first corner of a face that is not convex can be an inner one and give the
-			// reversed normal.
+			// With fewer than 3 vertices, the stored normal is left unchanged.
 			if (VertexList.Count < 3)
 			{
 				return;
 			}
-			int n = VertexList.Count, m = 0;
-			for (int i = 1; i < n; i++)
-			{
-				Point3DRat p = VertexList[i].rationalPoint, q = VertexList[m].rationalPoint;
-				if (p.x < q.x || p.x == q.x && (p.y < q.y || p.y == q.y && p.z < q.z))
-				{
-					m = i;
-				}
-			}
 			Point3DRat[] points = new Point3DRat[3];
-			points[0] = VertexList[(m + n - 1) % n].rationalPoint;
-			points[1] = VertexList[m].rationalPoint;
-			points[2] = VertexList[(m + 1) % n].rationalPoint;
+			points[0] = VertexList[0].rationalPoint;
+			points[1] = VertexList[1].rationalPoint;
+			points[2] = VertexList[2].rationalPoint;
 			SetPlane(points);
 		}
 
