@@ -274,10 +274,7 @@ namespace norvoTia.Main
 			{
 				removeObjectHandler(this, obj);
 			}
-			if (obj.LayerPtr != null)
-			{
-				obj.LayerPtr.RemoveObject(obj);
-			}
+			obj.RegisterOnLayer();
 			if (Selections != null)
 			{
 				Selections.Remove(obj);
@@ -432,7 +429,7 @@ namespace norvoTia.Main
 		internal void ActivateTool(bool initialize)
 		{
 			sdTool tool = Tools[(int)ActiveToolType];
-			Inter.activeTool = tool;
+			Inter.SetActiveTool(tool);
 			if (initialize)
 			{
 				tool.Initialize(this);

@@ -50,7 +50,7 @@ namespace norvoTia.sdGeometry
                 sux += t.x * s.x; suy += t.x * s.y; su += t.x;
                 svx += t.y * s.x; svy += t.y * s.y; sv += t.y;
             }
-            double det = Det(sxx, sxy, sx, sxy, syy, sy, sx, sy, n);
+            double det = sdMatrix.Determinant3x3(sxx, sxy, sx, sxy, syy, sy, sx, sy, n);
             if (n < 3 || Math.Abs(det) < 1e-12 * Math.Max(1.0, sxx * syy))
             {
                 double dx = n == 0 ? 0 : (su - sx) / n;
@@ -59,18 +59,13 @@ namespace norvoTia.sdGeometry
             }
             return new double[]
             {
-                Det(sux, sxy, sx, suy, syy, sy, su, sy, n) / det,
-                Det(sxx, sux, sx, sxy, suy, sy, sx, su, n) / det,
-                Det(sxx, sxy, sux, sxy, syy, suy, sx, sy, su) / det,
-                Det(svx, sxy, sx, svy, syy, sy, sv, sy, n) / det,
-                Det(sxx, svx, sx, sxy, svy, sy, sx, sv, n) / det,
-                Det(sxx, sxy, svx, sxy, syy, svy, sx, sy, sv) / det,
+                sdMatrix.Determinant3x3(sux, sxy, sx, suy, syy, sy, su, sy, n) / det,
+                sdMatrix.Determinant3x3(sxx, sux, sx, sxy, suy, sy, sx, su, n) / det,
+                sdMatrix.Determinant3x3(sxx, sxy, sux, sxy, syy, suy, sx, sy, su) / det,
+                sdMatrix.Determinant3x3(svx, sxy, sx, svy, syy, sy, sv, sy, n) / det,
+                sdMatrix.Determinant3x3(sxx, svx, sx, sxy, svy, sy, sx, sv, n) / det,
+                sdMatrix.Determinant3x3(sxx, sxy, svx, sxy, syy, svy, sx, sy, sv) / det,
             };
-        }
-
-        static double Det(double a, double b, double c, double d, double e, double f, double g, double h, double i)
-        {
-            return a * (e * i - f * h) - b * (d * i - f * g) + c * (d * h - e * g);
         }
     }
 }
