@@ -83,5 +83,26 @@ namespace norvoTia.Tests
 				Assert.False(doc.GetCursorObject().isCursorDrawn);
 			});
 		}
+
+		/// <summary>
+		/// A frame with a snap point draws the marker through the document: its OnDrawOSnapBefore
+		/// handler runs and the marker takes the size set on Osnap.
+		/// </summary>
+		[Fact]
+		public void SnapMarkerRunsTheBeforeHandlerAndTakesTheSizeSetOnOsnap()
+		{
+			WithDocument(doc =>
+			{
+				int calls = 0;
+				doc.OnDrawOSnapBefore += (sender, render, size) => { calls++; return true; };
+				doc.ObjectSnap = true;
+				doc.Osnap.Type = OSnapType.end;
+				doc.Osnap.SetSnapSize(12.0);
+				doc.DrawOSnapObject = true;
+				doc.RefreshQuick();
+				Assert.True(calls > 0);
+				Assert.Equal(12.0, doc.ObjectSnap2.GetSnapSize());
+			});
+		}
 	}
 }

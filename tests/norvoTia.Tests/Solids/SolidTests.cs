@@ -205,6 +205,17 @@ namespace norvoTia.Tests
 				Assert.False(Inside(d, 2.3, 3.9, 1.1));    // in the notch, the full height
 				Assert.False(Inside(d, 2.3, 3.9, 9.1));
 				AssertFacesPointOutward(d);
+
+				// A bar standing on A's top: the top keeps the bar's foot as a hole, and the holed
+				// face is triangulated whole (the vertical line at (0.4, -4.1) crosses it).
+				sd3dSolid t = doc.CreateSolidOpUnion(FlatBoxA(doc), doc.CreateSolidBox(new Point3D(0, 0, 15), 4, 4, 10));
+				Assert.NotNull(t);
+				Assert.Equal(11, t.Faces.Count);
+				AssertBox(t, -5, -5, 0, 5, 5, 20);
+				Assert.True(Inside(t, 0.4, -4.1, 3.3));
+				Assert.True(Inside(t, 0.3, 0.7, 15.1));    // in the bar
+				Assert.False(Inside(t, 4.1, 0.7, 15.1));   // beside it
+				AssertFacesPointOutward(t);
 			});
 		}
 	}

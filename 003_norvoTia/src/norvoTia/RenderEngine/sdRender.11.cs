@@ -451,7 +451,7 @@ namespace norvoTia.RenderEngine
         #endregion
 
         #region <<< Render functions >>>
-        public void DrawNorViewExback(IViewPort v)
+        public void DrawAllPassEntities(IViewPort v)
         {
             sdViewport vp = v as sdViewport;
             sdDrawArea mDocInter = drawArea;

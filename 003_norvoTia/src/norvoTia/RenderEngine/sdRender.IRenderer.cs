@@ -708,17 +708,13 @@ namespace norvoTia.RenderEngine
 
 		/// <summary>
 		/// Draws text with the outline font built for fs (Build3DFont): placed at pt, rotated by
-		/// angle (radians) about z and scaled to height.
+		/// angle (radians) about z and scaled to height (DrawText3D with that rotation).
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void DrawText(Point3D pt, string text, ITextStyle fs, double height, double angle)
 		{
-			Gl.glPushMatrix();
-			Gl.glTranslated(pt.x, pt.y, pt.z);
-			Gl.glRotated(angle * 180.0 / Math.PI, 0.0, 0.0, 1.0);
-			Gl.glScaled(height, height, height);
-			this.DrawListText(text, fs.FontId);
-			Gl.glPopMatrix();
+			double c = Math.Cos(angle), s = Math.Sin(angle);
+			this.DrawText3D(text, pt, fs.FontId, height, new double[] { c, s, 0, 0, -s, c, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 });
 		}
 
 		/// <summary>Draws text with the document's default text style.</summary>
@@ -1053,9 +1049,12 @@ namespace norvoTia.RenderEngine
 
 		#region per-view overlays
 
-		/// <summary>Sets the scissor and the viewport to the view's rectangle inset by xcFovy5oMn.</summary>
+		/// <summary>
+		/// Prepares drawing over one view: scissor and viewport inset by xcFovy5oMn, the view's
+		/// projection, its model-view pushed, lighting off. EndViewOverlay pops and flushes.
+		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void SetInsetViewport(sdViewport view)
+		private void BeginViewOverlay(sdViewport view)
 		{
 			int offset = this.xcFovy5oMn;
 			int x = view.X + offset;
@@ -1064,16 +1063,6 @@ namespace norvoTia.RenderEngine
 			int height = view.Height - offset - offset;
 			Gl.glScissor(x, y, width, height);
 			Gl.glViewport(x, y, width, height);
-		}
-
-		/// <summary>
-		/// Prepares drawing over one view: scissor and viewport inset by xcFovy5oMn, the view's
-		/// projection, its model-view pushed, lighting off. EndViewOverlay pops and flushes.
-		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void BeginViewOverlay(sdViewport view)
-		{
-			this.SetInsetViewport(view);
 			Gl.glMatrixMode(Gl.GL_PROJECTION);
 			Gl.glLoadIdentity();
 			this.ApplyViewPortMatrix(view, true);
@@ -1129,18 +1118,18 @@ namespace norvoTia.RenderEngine
 			this.EndViewOverlay();
 		}
 
-		/// <summary>Draws the marker of the current object snap (DocInter.OsnapDraw) in the view.</summary>
+		/// <summary>
+		/// Draws the marker of the current object snap in the view (DocInter.DrawOSnap: the
+		/// OnDrawOSnapBefore handler, then Osnap's look on the OsnapDraw point).
+		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void DrawOSnap(IViewPort view)
 		{
-			sdViewport sdViewport = view as sdViewport;
-			this.BeginViewOverlay(sdViewport);
-			norvoTia.Utility.sdObjectSnap snap = this.drawArea.DocInter.OsnapDraw;
-			Point3D pt = snap.WorldPoint;
-			// The marker is tested against the view height under the view's matrices, then drawn
-			// around the local origin moved to the snap point.
+			this.BeginViewOverlay(view as sdViewport);
+			Point3D pt = this.drawArea.DocInter.OsnapDraw.WorldPoint;
+			// The marker is drawn around the local origin moved to the snap point.
 			Gl.glTranslated(pt.x, pt.y, pt.z);
-			snap.DrawSnapMarker(this, sdViewport.Height);
+			this.drawArea.DocInter.DrawOSnap();
 			this.EndViewOverlay();
 		}
 
@@ -1152,22 +1141,6 @@ namespace norvoTia.RenderEngine
 		public void DrawPanFast(IViewPort v)
 		{
 			this.DrawSceneOnly(v as sdViewport);
-		}
-
-		/// <summary>
-		/// Draws every pass of a view in one call: the cleared background, the overlay, axes,
-		/// scene, lights, floor and grid (DrawNorViewExNonShadowObjects), then the view cube on
-		/// top.
-		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void DrawAllPassEntities(IViewPort view)
-		{
-			sdViewport sdViewport = view as sdViewport;
-			this.SetInsetViewport(sdViewport);
-			this.glClear();
-			this.DrawBackground(sdViewport.Width, sdViewport.Height);
-			this.DrawNorViewExNonShadowObjects(sdViewport);
-			this.DrawViewCube(sdViewport.Width, sdViewport.Height, false);
 		}
 
 		/// <summary>

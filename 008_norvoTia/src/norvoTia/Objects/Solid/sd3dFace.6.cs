@@ -541,7 +541,7 @@ namespace norvoTia.Objects.Solid
 		public bool RepairFace()
 		{
 			bool result = this.RebuildLoops();
-			BuildDisplayFace();
+			AttachToEdgesAndVertices();
 			return result;
 		}
 
