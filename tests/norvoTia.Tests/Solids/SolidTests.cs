@@ -218,5 +218,24 @@ namespace norvoTia.Tests
 				AssertFacesPointOutward(t);
 			});
 		}
+
+		[Fact]
+		public void SubtractingACornerNotchWhoseEdgesLieOnTheBoxEdges()
+		{
+			WithDocument(doc =>
+			{
+				// The cut [3,5]x[3,5]x[8,10] shares A's top and two of its walls, so three of its
+				// edges lie on A's edges.
+				sd3dSolid d = doc.CreateSolidOpSubtract(FlatBoxA(doc), doc.CreateSolidBox(new Point3D(4, 4, 9), 2, 2, 2));
+				Assert.NotNull(d);
+				// A's six faces (three of them notched) and the notch's two walls and floor.
+				Assert.Equal(9, d.Faces.Count);
+				AssertBox(d, -5, -5, 0, 5, 5, 10);
+				Assert.True(Inside(d, 4.1, 3.7, 7.3));     // under the notch
+				Assert.True(Inside(d, 2.3, 4.1, 9.1));     // beside it
+				Assert.False(Inside(d, 4.1, 3.7, 9.1));    // in the notch
+				AssertFacesPointOutward(d);
+			});
+		}
 	}
 }

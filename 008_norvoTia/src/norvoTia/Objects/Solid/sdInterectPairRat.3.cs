@@ -90,8 +90,8 @@ namespace norvoTia.Objects.Solid
             // values must be assigned before sorting, because the sort orders by them.
             this.ComputeRationalLine();
             this.AssignRationalValues(objs1, objs2);
-            this.SortNodesByPosition(objs1);
-            this.SortNodesByPosition(objs2);
+            this.SortNodesByPositionAndOffset(objs1);
+            this.SortNodesByPositionAndOffset(objs2);
             int count = objs1.Count;
             int num7 = objs2.Count;
             // Sorted points are taken in pairs (0,1), (2,3) and so on, each pair bounding one

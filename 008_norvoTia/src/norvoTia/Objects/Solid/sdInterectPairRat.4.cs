@@ -119,8 +119,8 @@ namespace norvoTia.Objects.Solid
 			// this order.
 			ComputeRationalLine();
 			ComputeParameters(facetIntersections, objIntersections, d);
-			SortNodesByPosition(facetIntersections);
-			SortNodesByPosition(objIntersections);
+			SortNodesByPositionAndOffset(facetIntersections);
+			SortNodesByPositionAndOffset(objIntersections);
 			int count = facetIntersections.Count;
 			int objcount = objIntersections.Count;
 			if (count >= 2 && objcount >= 2)

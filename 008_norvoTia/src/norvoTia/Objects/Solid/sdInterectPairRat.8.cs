@@ -426,7 +426,7 @@ namespace norvoTia.Objects.Solid
 
             // The nodes are stored in edge order. Sorting them by position along the cutting line
             // is what lets later steps pair up entering and leaving points.
-            SortNodesByPosition(InstL0Store);
+            SortNodesByPositionAndOffset(InstL0Store);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
