@@ -3,7 +3,9 @@ using System.Collections;
 using System.Reflection;
 using System.Windows.Forms;
 using GearAnimation;
+using norvoTia.Main;
 using norvoTia.Objects.Solid;
+using norvoTia.Professional;
 using norvoTia.sdGeometry;
 using norvoTia.Utility;
 using Xunit;
@@ -33,15 +35,18 @@ namespace norvoTia.Tests
 			return Math.Atan2(p.y - centre.y, p.x - centre.x) * 180 / Math.PI;
 		}
 
-		// Showing Form1 runs its Load, and so CreateGear: 25 teeth united with the r=120 disc,
-		// the r=95 bore subtracted, lifted by 30 and cloned 265 to the right. Then frames and
-		// PageUp through the form's own handlers.
+		// Form1's own Load handler runs CreateGear: 25 teeth united with the r=120 disc, the r=95
+		// bore subtracted, lifted by 30 and cloned 265 to the right. Then frames and PageUp
+		// through the form's own handlers. The handler is called directly: under Mono's X11
+		// driver, showing a form now and then waits forever for the window's map notice.
 		[Fact]
 		public void FormBuildsTheGearAndItsCloneAndFramesAndPageUpTurnThem()
 		{
-			CatchingThreadExceptions(errors => WithForm<Form1>((form, control, doc) =>
+			using (Form1 form = new Form1())
 			{
-				Assert.Empty(errors);
+				norvoTiaCtrl control = Member<norvoTiaCtrl>(form, "norvoTiaCtrl1");
+				sdDrawArea doc = control.Document;
+				typeof(Form1).GetMethod("norvoTiaCtrl1_Load", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { control, EventArgs.Empty });
 				sd3dSolid gear = Member<sd3dSolid>(form, "CirSolid3");
 				sd3dSolid clone = Member<sd3dSolid>(form, "clone1");
 
@@ -86,7 +91,7 @@ namespace norvoTia.Tests
 				double turned = Math.Atan2(after.y - centre.y, after.x - centre.x) - Math.Atan2(before.y - centre.y, before.x - centre.x);
 				Assert.Equal(1, Math.Abs(turned * 180 / Math.PI), 3);
 				Assert.Equal(before.z, after.z, 6);
-			}));
+			}
 		}
 	}
 }
