@@ -216,6 +216,12 @@ namespace norvoTia.Tests
 				Assert.True(Inside(t, 0.3, 0.7, 15.1));    // in the bar
 				Assert.False(Inside(t, 4.1, 0.7, 15.1));   // beside it
 				AssertFacesPointOutward(t);
+
+				// A box standing on A's whole top cuts no face: A comes back whole, triangles too.
+				sd3dSolid n = doc.CreateSolidOpSubtract(FlatBoxA(doc), doc.CreateSolidBox(new Point3D(0, 0, 15), 10, 10, 10));
+				Assert.Equal(6, n.Faces.Count);
+				AssertBox(n, -5, -5, 0, 5, 5, 10);
+				AssertFacesPointOutward(n);
 			});
 		}
 

@@ -251,9 +251,10 @@ namespace norvoTia.Main
 
                             for (j = 0; j < lists.Count; j++)
                             {
-                                // Newly split pieces need fresh bounds, because the next figure
-                                // part's split and the final merge depend on them.
-                                lists[j].UpdateBounds();
+                                // Newly split pieces need fresh triangles and bounds: a piece that
+                                // SplitSolids copied with Clone2 has no triangles, and a one-part
+                                // result below is a Clone of it.
+                                lists[j].SetInitialize();
                             }
 
                             newListSolid.AddRange(lists);
