@@ -118,7 +118,7 @@ namespace Algorithms
                     {
                         //Compare Normals for repeat
                         bool Repeats =
-                            sdMath.DotProductDirection(FacesA[j].GetNormal(), FacesB[i].GetNormal());
+                            sdMath.DotProductDirection(FacesA[j].GetRationalNormal(), FacesB[i].GetRationalNormal());
 
                         // A plain face with the same normal direction is kept; the search for this
                         // face with holes still stops.
@@ -193,11 +193,11 @@ namespace Algorithms
             for (i = 0; i < _Processed_Faces.Count; i++)
             {
                 Point3DRat V;
-                V = _ScanObject.GetNormal();
+                V = _ScanObject.GetRationalNormal();
 
                 //Normals Check (same normals)
                 bool Repeats =
-                    sdMath.DotProductDirection(_Processed_Faces[i].GetNormal(), V);
+                    sdMath.DotProductDirection(_Processed_Faces[i].GetRationalNormal(), V);
 
                 if (Repeats == false)
                 {

@@ -31,7 +31,7 @@ namespace norvoTia.Tests
 				Point3DRat[] t = face.Triangles[0].GetRationalPoints(s);
 				Point3D p0 = t[0].To3D, p1 = t[1].To3D, p2 = t[2].To3D;
 				Point3D c = new Point3D(0.21 * p0.x + 0.33 * p1.x + 0.46 * p2.x, 0.21 * p0.y + 0.33 * p1.y + 0.46 * p2.y, 0.21 * p0.z + 0.33 * p1.z + 0.46 * p2.z);
-				Point3D n = face.GetNormal().To3D;
+				Point3D n = face.GetRationalNormal().To3D;
 				double k = 0.0137 / Math.Sqrt(n.x * n.x + n.y * n.y + n.z * n.z);
 				string where = "face " + s.Faces.IndexOf(face) + " normal " + n + " at " + c;
 				Assert.False(Inside(s, c.x + n.x * k, c.y + n.y * k, c.z + n.z * k), where);

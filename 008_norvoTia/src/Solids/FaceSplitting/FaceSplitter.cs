@@ -45,7 +45,7 @@ namespace Solids.FaceSplitting
 			// A face counts as coplanar when its normal equals the plane normal or its inverse,
 			// and its first vertex lies exactly on the plane. Rational arithmetic makes the
 			// comparison with zero exact.
-			Point3DRat n = face.GetNormal();
+			Point3DRat n = face.GetRationalNormal();
 			if (!n.Equal(this.PlaneNormal) && !n.Equal(this.InversePlaneNormal))
 			{
 				return false;
@@ -449,7 +449,7 @@ namespace Solids.FaceSplitting
 						// plane of the face owning the first edge is copied as it is.
 						if (hasHoles)
 						{
-							newFace.CalculatePlaneFromNormal(newFace.EdgePointers2[0].lf.GetNormal());
+							newFace.CalculatePlaneFromNormal(newFace.EdgePointers2[0].lf.GetRationalNormal());
 						}
 						else
 						{
@@ -642,7 +642,7 @@ namespace Solids.FaceSplitting
 				{
 					if (this.Faces[i].OwnerSolid == solid && !this.Faces[i].IsInside)
 					{
-						normal = this.Faces[i].GetNormal();
+						normal = this.Faces[i].GetRationalNormal();
 						break;
 					}
 				}
@@ -653,7 +653,7 @@ namespace Solids.FaceSplitting
 				{
 					if (this.Faces[j].IsFlagged && !this.Faces[j].IsInside)
 					{
-						normal = this.Faces[j].GetNormal();
+						normal = this.Faces[j].GetRationalNormal();
 						break;
 					}
 				}
@@ -718,7 +718,7 @@ namespace Solids.FaceSplitting
 					// replacing the fallback.
 					if (newFace.EdgePointers2.Count > 0)
 					{
-						normal = newFace.EdgePointers2[0].lf.GetNormal();
+						normal = newFace.EdgePointers2[0].lf.GetRationalNormal();
 					}
 					newFace.CalculatePlaneFromNormal(normal);
 					newFace.IsBuilt = true;
@@ -800,7 +800,7 @@ namespace Solids.FaceSplitting
 						}
 						otherFace.EnsureIntersections();
 						sdMatrixRat matrix = new sdMatrixRat();
-						sdMath.BuildRationalAxisMatrix(otherFace.GetNormal(), matrix);
+						sdMath.BuildRationalAxisMatrix(otherFace.GetRationalNormal(), matrix);
 						// The axis matrix is inverted so the other face and the test point are
 						// both moved into that face's own frame before ClassifyPoint runs.
 						matrix = matrix.Inverse();

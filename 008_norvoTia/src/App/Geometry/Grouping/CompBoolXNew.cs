@@ -29,7 +29,7 @@ namespace App.Geometry.Grouping
             Faces = new List<norvoTia.Objects.Solid.sd3dFace>();
             Normal = new norvoTia.sdGeometry.Point3DRat((Rational)0, (Rational)0, (Rational)0);
             // This replaces the zero vector assigned on the line above.
-            Normal = face.GetNormal();
+            Normal = face.GetRationalNormal();
             Faces.Add(face);
         }
 
@@ -54,7 +54,7 @@ namespace App.Geometry.Grouping
         {
             // Exact vector comparison through EqualVec. A face with the opposite orientation does
             // not match here, so it starts its own group.
-            if (Normal.EqualVec(face.GetNormal()))
+            if (Normal.EqualVec(face.GetRationalNormal()))
                 return true;
             else
                 return false;

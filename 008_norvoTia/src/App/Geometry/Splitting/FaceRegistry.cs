@@ -119,14 +119,14 @@ namespace App.Geometry.Splitting
 
             // Orientation first, then its inverse, so faces pointing opposite ways on parallel
             // planes share one bucket list.
-            string key = face.GetNormal().ToHashString();
+            string key = face.GetRationalNormal().ToHashString();
 
             if (splittersByNormal.ContainsKey(key))
             {
                 found = true;
             } else
             {
-                key = face.GetNormal().InverseVec().ToHashString();
+                key = face.GetRationalNormal().InverseVec().ToHashString();
                 if (splittersByNormal.ContainsKey(key))
                 {
                     found = true;

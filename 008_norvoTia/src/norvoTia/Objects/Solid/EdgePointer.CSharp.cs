@@ -570,7 +570,7 @@ namespace norvoTia.Objects.Solid
 
                 for (int j = 0; j < planeC.Count; j++)
                 {
-                    double dot = (double)sdMath.Dot(f.GetNormal(), planeC[j].GetNormal());
+                    double dot = (double)sdMath.Dot(f.GetRationalNormal(), planeC[j].GetRationalNormal());
                     // Accepts dot within 1e-7 of -1. For unit vectors that means they point
                     // opposite ways. Example: dot = -0.99999995 passes, dot = -0.9999 does not.
                     if (dot > -1 - th && dot < -1 + th)

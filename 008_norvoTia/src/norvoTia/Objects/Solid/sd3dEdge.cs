@@ -430,7 +430,7 @@ namespace norvoTia.Objects.Solid
 		internal bool TestVisibilityAngular(sd3dFace a, List<sd3dFacePointer> b, Point3DRat c)
 		{
 			bool flag = false;
-			a.GetNormal();
+			a.GetRationalNormal();
 			visibilityTestCount++;
 			List<RayHitRecord> list = new List<RayHitRecord>();
 			for (int j = 0; j < b.Count; j++)
@@ -497,7 +497,7 @@ namespace norvoTia.Objects.Solid
 			// When the first entry's point lies on the negative side of its own direction, that
 			// entry is moved to the end. Pairs must start on a wedge's opening side.
 			RotateToStart(list);
-			Point3DRat normalCross = sdMath.CrossProduct(c, a.GetNormal());
+			Point3DRat normalCross = sdMath.CrossProduct(c, a.GetRationalNormal());
 			sdMatrixRat.TransFormPts(ref normalCross);
 			// b is reordered in place by angle, so the caller's list keeps the sorted order after
 			// this call.
@@ -539,7 +539,7 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal bool TestVisibilityChecked(sd3dFace a, List<sd3dFacePointer> b, Point3DRat c, out bool d)
 		{
-			a.GetNormal();
+			a.GetRationalNormal();
 			visibilityTestCount++;
 			// Any two angles closer than 0.1 make the floating point order unreliable, so the
 			// method reports d = true and returns early.
@@ -613,7 +613,7 @@ namespace norvoTia.Objects.Solid
 				d = true;
 				return false;
 			}
-			Point3D crossNormal = sdMath.CrossProduct(c.To3D, a.GetNormal().To3D);
+			Point3D crossNormal = sdMath.CrossProduct(c.To3D, a.GetRationalNormal().To3D);
 			matrix.TransFormPts(ref crossNormal);
 			b.Clear();
 			for (int n = 0; n < count; n++)
@@ -706,7 +706,7 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool IsInsideWedge(sd3dFace a, List<RayHitRecord> b, sdMatrixRat c, Point3DRat d, Point3DRat e)
 		{
-			Point3DRat pt = b[0].lfp.GetFace().GetNormal();
+			Point3DRat pt = b[0].lfp.GetFace().GetRationalNormal();
 			c.TransFormPts(ref pt);
 			Point3DRat point3DRat = sdMath.CrossProduct(e, d);
 			c.TransFormPts(ref point3DRat);

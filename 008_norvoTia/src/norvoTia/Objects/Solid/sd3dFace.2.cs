@@ -103,7 +103,7 @@ namespace norvoTia.Objects.Solid
                     // that it is not chosen twice. If none is found, the result is null.
                     if (face3dedgelst[i].FirstVertex() == a.SecondVertex() && face3dedgelst[i].GetEdge() != a.GetEdge())
                     {
-                        if (face3dedgelst[i].lf.GetNormal().EqualVec(a.lf.GetNormal()))
+                        if (face3dedgelst[i].lf.GetRationalNormal().EqualVec(a.lf.GetRationalNormal()))
                         {
                             face3dedgelst[i].IsVisited = true;
                             return face3dedgelst[i];

@@ -248,7 +248,7 @@ namespace norvoTia.Objects.Solid
 					point3DList.Add(this.DisplayFaceList[i].VertexList[j].rationalPoint.To3D);
 				}
 				// The normal is reversed before it is passed to the renderer.
-				renderer.DrawPolygonEx(point3DList, this.GetNormal().InverseVec().To3D, new float[]
+				renderer.DrawPolygonEx(point3DList, this.GetRationalNormal().InverseVec().To3D, new float[]
 				{
 					1f,
 					1f,
@@ -478,11 +478,11 @@ namespace norvoTia.Objects.Solid
 				{
 					Point3DRat start = sd3dEdgePointer.FirstVertex().rationalPoint;
 					Point3DRat end = sd3dEdgePointer.SecondVertex().rationalPoint;
-					Point3DRat otherNormal = sd3dEdgePointer.hf.GetNormal();
+					Point3DRat otherNormal = sd3dEdgePointer.hf.GetRationalNormal();
 					Point3DRat side = sdMath.Vector(end, start);
 					// The edge direction crossed with this face's normal gives an in-plane vector.
 					// Its dot product with the other face's normal is then compared against zero.
-					side = sdMath.CrossProduct(side, this.GetNormal());
+					side = sdMath.CrossProduct(side, this.GetRationalNormal());
 					Rational dot = sdMath.Dot(otherNormal, side);
 					// For these intersect states the sign test is reversed: a positive dot means
 					// outer, otherwise a negative dot does. A zero dot is never outer.

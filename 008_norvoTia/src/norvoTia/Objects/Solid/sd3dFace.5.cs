@@ -94,7 +94,7 @@ namespace norvoTia.Objects.Solid
                         face.IsBuilt = true;
                         // Pieces whose normal agrees with the parent's normal are candidates to
                         // keep. Opposite ones are inner loops and are set aside for merging.
-                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetNormal(), face.GetNormal());
+                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetRationalNormal(), face.GetRationalNormal());
                         if (sameDirection)
                         {
                             // Both branches add to the same list. The flag chosen above by
@@ -171,7 +171,7 @@ namespace norvoTia.Objects.Solid
                         }
                         else
                         {
-                            bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetNormal(), face.GetNormal());
+                            bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetRationalNormal(), face.GetRationalNormal());
                             if (sameDirection)
                             {
                                 // With inner faces present, the flag from an earlier step is kept
@@ -457,7 +457,7 @@ namespace norvoTia.Objects.Solid
                         face.IsFlagged = face.IsOnOuterSide(this);
                         face.ResetEdgeUseFlags();
                         face.IsBuilt = true;
-                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetNormal(), face.GetNormal());
+                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetRationalNormal(), face.GetRationalNormal());
                         if (sameDirection)
                         {
                             if (face.IsFlagged)
@@ -530,7 +530,7 @@ namespace norvoTia.Objects.Solid
                         }
                         else
                         {
-                            bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetNormal(), face.GetNormal());
+                            bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetRationalNormal(), face.GetRationalNormal());
                             if (sameDirection)
                             {
                                 face.IsFlagged = face.IsOnOuterSide(this);
@@ -701,7 +701,7 @@ namespace norvoTia.Objects.Solid
                         face.IsFlagged = face.IsOnOuterSide(this);
                         face.ResetEdgeUseFlags();
                         face.IsBuilt = true;
-                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetNormal(), face.GetNormal());
+                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetRationalNormal(), face.GetRationalNormal());
                         if (sameDirection)
                         {
                             if (face.IsFlagged)
@@ -756,7 +756,7 @@ namespace norvoTia.Objects.Solid
                         face.AlignPlaneWith(this);
                         face.IsBuilt = true;
                         face.ResetEdgeUseFlags();
-                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetNormal(), face.GetNormal());
+                        bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetRationalNormal(), face.GetRationalNormal());
                         if (sameDirection)
                         {
                             face.IsFlagged = face.IsOnOuterSide(this);
@@ -788,7 +788,7 @@ namespace norvoTia.Objects.Solid
                         // Pieces with a zero normal are dropped before resolving. Unlike the other
                         // merge steps, there is no try here, so a throw from ResolveFaces reaches
                         // the caller.
-                        if (invertedFaces[index].GetNormal().IsOrigin())
+                        if (invertedFaces[index].GetRationalNormal().IsOrigin())
                         {
                             invertedFaces.RemoveAt(index);
                         }

@@ -159,14 +159,14 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static sd3dEdgePointer SelectNextEdgeByNormal(sd3dEdgePointer current, List<sd3dEdgePointer> edges)
 		{
-			current.lf.GetNormal();
+			current.lf.GetRationalNormal();
 			List<sd3dEdgePointer> candidates = new List<sd3dEdgePointer>();
 			for (int i = 0; i < edges.Count; i++)
 			{
 				// Only edges whose faces give a vector equal to the current face's are candidates;
 				// the angles are then measured in that face's own frame through its inverse
 				// matrix.
-				if (!edges[i].IsVisited && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()) && edges[i].lf.GetNormal().EqualVec(current.lf.GetNormal()))
+				if (!edges[i].IsVisited && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()) && edges[i].lf.GetRationalNormal().EqualVec(current.lf.GetRationalNormal()))
 				{
 					candidates.Add(edges[i]);
 				}
@@ -221,7 +221,7 @@ namespace norvoTia.Objects.Solid
 			{
 				// The first unmarked match wins; unlike the angle pickers, there is no comparison
 				// when several edges qualify.
-				if (!edges[i].IsVisited && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()) && edges[i].lf.GetNormal().Equal(current.lf.GetNormal()))
+				if (!edges[i].IsVisited && ReferenceEquals(edges[i].FirstVertex(), current.SecondVertex()) && !ReferenceEquals(edges[i].GetEdge(), current.GetEdge()) && edges[i].lf.GetRationalNormal().Equal(current.lf.GetRationalNormal()))
 				{
 					edges[i].IsVisited = true;
 					return edges[i];
@@ -488,8 +488,8 @@ namespace norvoTia.Objects.Solid
 					// outer from hole.
 					if (loop.Count != list.Count)
 					{
-						Point3DRat interiorPoint = FindInteriorPoint(loopVertices, this.GetNormal());
-						isOuter = sdMath.DotProductDirection(this.GetNormal(), interiorPoint);
+						Point3DRat interiorPoint = FindInteriorPoint(loopVertices, this.GetRationalNormal());
+						isOuter = sdMath.DotProductDirection(this.GetRationalNormal(), interiorPoint);
 					}
 					if (isOuter)
 					{

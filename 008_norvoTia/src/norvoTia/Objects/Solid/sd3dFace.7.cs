@@ -783,11 +783,11 @@ namespace norvoTia.Objects.Solid
         {
             Rational distance;
 
-            Point3DRat normal = face.GetNormal();
-            if(!normal.EqualVec(GetNormal()))
+            Point3DRat normal = face.GetRationalNormal();
+            if(!normal.EqualVec(GetRationalNormal()))
             {
-                Point3DRat otherNormal = face.GetNormal();
-                if(!otherNormal.EqualVec(GetNormal().InverseVec()))
+                Point3DRat otherNormal = face.GetRationalNormal();
+                if(!otherNormal.EqualVec(GetRationalNormal().InverseVec()))
                 {
                     return false;
                 }

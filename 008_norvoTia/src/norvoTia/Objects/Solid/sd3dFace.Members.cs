@@ -7,14 +7,6 @@ namespace norvoTia.Objects.Solid
 	public partial class sd3dFace
 	{
 		/// <summary>
-		/// The face normal as stored in the plane (not normalised; exact).
-		/// </summary>
-		internal Point3DRat GetNormal()
-		{
-			return Plane2.normal();
-		}
-
-		/// <summary>
 		/// Normal of the corner at vertex: cross product of the boundary edge arriving at the
 		/// vertex and the one leaving it, in loop order. Falls back to the plane normal when the
 		/// vertex is not a corner of this face's outer loop.
@@ -36,7 +28,7 @@ namespace norvoTia.Objects.Solid
 			}
 			if (incoming == null || outgoing == null)
 			{
-				return GetNormal();
+				return GetRationalNormal();
 			}
 			return sdMath.CrossProduct(incoming.first_side_direction(), outgoing.first_side_direction());
 		}

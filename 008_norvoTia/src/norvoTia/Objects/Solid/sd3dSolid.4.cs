@@ -641,8 +641,8 @@ namespace norvoTia.Objects.Solid
             sd3dVertex cvertex = Edges[edge].Vertices[0];
             for (int fIdx = 0; fIdx < cvertex.FaceList.Count; ++fIdx)
             {
-                if (cvertex.FaceList[fIdx].GetNormal().Equal(e0) == false)
-                    if (cvertex.FaceList[fIdx].GetNormal().Equal(e0.InverseVec()) == false)
+                if (cvertex.FaceList[fIdx].GetRationalNormal().Equal(e0) == false)
+                    if (cvertex.FaceList[fIdx].GetRationalNormal().Equal(e0.InverseVec()) == false)
                         continue;
                 sd3dEdgePointer EdgePointe1 = null;
                 sd3dEdgePointer EdgePointe2 = null;
@@ -663,7 +663,7 @@ namespace norvoTia.Objects.Solid
                 {
                     // The fillet is extruded for the length of the edge, along the inverted normal
                     // of the face, starting at the first vertex.
-                    sd3dSolid rt = this.CreateFillet(cvertex.rationalPoint.To3D, EdgePointe1.first_side_direction().To3D, EdgePointe2.first_side_direction().InverseVec().To3D, cvertex.FaceList[fIdx].GetNormal().InverseVec().To3D, (double)Edges[edge].GetEndpointDistance(), radius);
+                    sd3dSolid rt = this.CreateFillet(cvertex.rationalPoint.To3D, EdgePointe1.first_side_direction().To3D, EdgePointe2.first_side_direction().InverseVec().To3D, cvertex.FaceList[fIdx].GetRationalNormal().InverseVec().To3D, (double)Edges[edge].GetEndpointDistance(), radius);
                     if (rt != null)
                         return rt;
                     break;

@@ -31,7 +31,7 @@ namespace norvoTia.Objects.Solid
             var Vertex = this.Edges[edgeIndex].Vertices[0];
             for (int i = 0; i < Vertex.FaceList.Count; i++)
             {
-                var Face = Vertex.FaceList[i].GetNormal();
+                var Face = Vertex.FaceList[i].GetRationalNormal();
                 if (Face.Equal(Line))
                 {
                     sd3dEdgePointer edge1 = null;
@@ -55,7 +55,7 @@ namespace norvoTia.Objects.Solid
                     {
                         // The cutter is sized by the edge's endpoint distance, so it spans the
                         // whole edge.
-                        var sd3dsolid = CreateFillet(Vertex.rationalPoint.To3D, edge1.first_side_direction().To3D, edge2.first_side_direction().InverseVec().To3D, Vertex.FaceList[i].GetNormal().InverseVec().To3D, (double)this.Edges[edgeIndex].GetEndpointDistance(), radius);
+                        var sd3dsolid = CreateFillet(Vertex.rationalPoint.To3D, edge1.first_side_direction().To3D, edge2.first_side_direction().InverseVec().To3D, Vertex.FaceList[i].GetRationalNormal().InverseVec().To3D, (double)this.Edges[edgeIndex].GetEndpointDistance(), radius);
                         if (sd3dsolid == null)
                         {
                             // Only the first face that matches is tried. A failed cutter or a

@@ -517,7 +517,7 @@ namespace norvoTia.Objects.Solid
         {
             // IsSwapped records whether the two face normals point against each other; the later
             // steps that depend on orientation read it.
-            if (sdMath.DotProductDirection(faceA.GetNormal(), faceB.GetNormal()) == true)   //法向形状为正
+            if (sdMath.DotProductDirection(faceA.GetRationalNormal(), faceB.GetRationalNormal()) == true)   //法向形状为正
             {
                 IsSwapped = false;
             }
@@ -648,7 +648,7 @@ namespace norvoTia.Objects.Solid
 
             timer.GetEndTime();
 
-            if (sdMath.DotProductDirection(faceA.GetNormal(), faceB.GetNormal()) == true)   //法向形状为正
+            if (sdMath.DotProductDirection(faceA.GetRationalNormal(), faceB.GetRationalNormal()) == true)   //法向形状为正
             {
                 IsSwapped = false;
             }
@@ -811,7 +811,7 @@ namespace norvoTia.Objects.Solid
             Hashtable vertexTable = new Hashtable();
             TraceIntersectionLoop(forwardMatrix, faceA, faceB, vertexTable);
 
-            if (sdMath.DotProductDirection(faceA.GetNormal(), faceB.GetNormal()) == true)   //法向形状为正
+            if (sdMath.DotProductDirection(faceA.GetRationalNormal(), faceB.GetRationalNormal()) == true)   //法向形状为正
             {
                 IsSwapped = false;
             }
