@@ -41,12 +41,6 @@ namespace Hull
 			get { return entries; }
 		}
 
-		/// <summary>The added face normals (same list as Normals).</summary>
-		internal List<NormalEntry> lpWwB04pPdA
-		{
-			get { return entries; }
-		}
-
 		/// <summary>
 		/// Adds a face normal with the smoothing angle in degrees. A zero normal is ignored.
 		/// </summary>
@@ -62,11 +56,6 @@ namespace Hull
 			entry.BAhwBPXNOUf = n;
 			entry.Angle = angle;
 			entries.Add(entry);
-		}
-
-		internal void cxcwBRonSrE(Point3D normal, double angle)
-		{
-			Add(normal, angle);
 		}
 
 		/// <summary>
@@ -107,11 +96,6 @@ namespace Hull
 					target.Normal = e.BAhwBPXNOUf;
 				}
 			}
-		}
-
-		internal void kXCwBlbHuUR()
-		{
-			Build();
 		}
 	}
 }

@@ -122,14 +122,14 @@ namespace App.MeshExport
                             // A vertex can hold several normals; only those within the polyface's
                             // EdgeAngle of this face's normal are written. This keeps smooth
                             // shading within that angle and leaves sharper corners as hard edges.
-                            for( entryIndex = 0; entryIndex < vertex.OffsetCalculator.lpWwB04pPdA.Count; entryIndex++ )
+                            for( entryIndex = 0; entryIndex < vertex.OffsetCalculator.Normals.Count; entryIndex++ )
                             {
-                                double angle = norvoTia.sdGeometry.sdMath.AngleBetweenVectors( normal, vertex.OffsetCalculator.lpWwB04pPdA[ entryIndex ].BAhwBPXNOUf );
+                                double angle = norvoTia.sdGeometry.sdMath.AngleBetweenVectors( normal, vertex.OffsetCalculator.Normals[ entryIndex ].BAhwBPXNOUf );
                                 // The comparison is strict, so a normal at exactly EdgeAngle is
                                 // not written.
                                 if( angle < polyface.EdgeAngle )
                                 {
-                                    WritePoint( writer, vertex.OffsetCalculator.lpWwB04pPdA[ entryIndex ].BAhwBPXNOUf );
+                                    WritePoint( writer, vertex.OffsetCalculator.Normals[ entryIndex ].BAhwBPXNOUf );
                                 }
                             }
                         }

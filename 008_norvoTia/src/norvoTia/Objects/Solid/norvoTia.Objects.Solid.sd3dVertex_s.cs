@@ -359,7 +359,7 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void RebuildHull(double a)
 		{
-			Hull.lpWwB04pPdA.Clear();
+			Hull.Normals.Clear();
 			if (FaceList.Count == 0)
 			{
 				return;
@@ -369,9 +369,9 @@ namespace norvoTia.Objects.Solid
 			{
 				sd3dFace sd3dFace2 = FaceList[i];
 				Point3D item2 = sd3dFace2.ComputeCornerNormal();
-				Hull.cxcwBRonSrE(item2, a);
+				Hull.Add(item2, a);
 			}
-			Hull.kXCwBlbHuUR();
+			Hull.Build();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
