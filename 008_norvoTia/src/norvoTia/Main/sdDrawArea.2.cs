@@ -251,10 +251,9 @@ namespace norvoTia.Main
 
                             for (j = 0; j < lists.Count; j++)
                             {
-                                // Newly split pieces need fresh triangles and bounds: a piece that
-                                // SplitSolids copied with Clone2 has no triangles, and a one-part
-                                // result below is a Clone of it.
-                                lists[j].SetInitialize();
+                                // Newly split pieces need fresh bounds, because the next figure
+                                // part's split and the final merge depend on them.
+                                lists[j].UpdateBounds();
                             }
 
                             newListSolid.AddRange(lists);
@@ -270,10 +269,12 @@ namespace norvoTia.Main
 
             sd3dSolid resultSolid = new sd3dSolid();
             // A single part is returned as a clone. Several parts are merged into one solid by
-            // moving their faces, vertices and edges across.
+            // moving their faces, vertices and edges across. Either way the result is initialised:
+            // a part that SplitSolids copied with Clone2 (no face was cut) has no triangles.
             if (ListSeparateTargetSolid.Count == 1)
             {
                 resultSolid = (ListSeparateTargetSolid[0].Clone() as norvoTia.Objects.Solid.sd3dSolid);
+                resultSolid.SetInitialize();
             }
             else
             {
