@@ -1,9 +1,11 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.Objects.Solid;
+using norvoTia.Constants;
 using norvoTia.sdGeometry;
 using norvoTia.Utility;
 using Xunit;
@@ -25,9 +27,17 @@ namespace norvoTia.Tests
 			Assert.Equal(expected.z, actual.z, 6);
 		}
 
+		private static readonly Color LayerColor = Color.FromArgb(200, 30, 40);
+		private static readonly Color LineColor = Color.FromArgb(10, 120, 250);
+
+		/// <summary>
+		/// A line with its own RGB colour, and a circle (ByLayer) on a layer with a true colour.
+		/// </summary>
 		private static void DrawSample(sdDrawArea doc)
 		{
-			doc.AddLine(new Point3D(0, 0, 0), new Point3D(10, 5, 0));
+			doc.AddLine(new Point3D(0, 0, 0), new Point3D(10, 5, 0)).LineColor.FromRGB(LineColor.R, LineColor.G, LineColor.B);
+			doc.Layers.Add("red").LineColor.FromRGB(LayerColor.R, LayerColor.G, LayerColor.B);
+			doc.ActiveLayerStr = "red";
 			doc.AddCircle(new Point3D(20, 5, 0), 5);
 		}
 
@@ -36,9 +46,13 @@ namespace norvoTia.Tests
 			sdLine line = Assert.Single(doc.Entities.OfType<sdLine>());
 			AssertPoint(new Point3D(0, 0, 0), line.VertexList[0]);
 			AssertPoint(new Point3D(10, 5, 0), line.VertexList[1]);
+			Assert.Equal(LineColor.ToArgb(), line.LineColor.RGBColor.ToArgb());
 			sdCircle circle = Assert.Single(doc.Entities.OfType<sdCircle>());
 			AssertPoint(new Point3D(20, 5, 0), circle.Center);
 			Assert.Equal(5, circle.Radius, 6);
+			Assert.Equal(LayerColor.ToArgb(), doc.Layers.Find("red").LineColor.RGBColor.ToArgb());
+			Assert.Equal(ByType.ByLayer, circle.LineColor.ByColor);
+			Assert.Equal(LayerColor.ToArgb(), circle.LineColor.RGBColor.ToArgb());
 		}
 
 		[Fact]
@@ -52,6 +66,7 @@ namespace norvoTia.Tests
 				WithDocument(doc =>
 				{
 					DrawSample(doc);
+					AssertSample(doc);
 					sd3dSolid box = doc.AddSolidBox(new Point3D(0, 0, 50), 10, 20, 30);
 					box.Label = "piston";
 					written = box.GetBoundingBox();

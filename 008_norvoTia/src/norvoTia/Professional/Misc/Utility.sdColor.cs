@@ -436,9 +436,9 @@ namespace norvoTia.Professional.Misc
         //增加兼容性
         public static Color ConvertFromString(string c)
         {
-            // Both comma and semicolon lists are accepted, with 3 parts as R,G,B and 4 parts as
-            // A,R,G,B; a part that is not a number throws from int.Parse.
-            string[] colors = c.Split(new char[] { ',' });
+            // Lists joined with ConvertToString's separator and semicolon lists are accepted, with
+            // 3 parts as R,G,B and 4 parts as A,R,G,B; a part that is not a number throws from int.Parse.
+            string[] colors = c.Split(new string[] { global::Resources.StringTable.GetString2(78) }, StringSplitOptions.None);
             if (colors.Length == 3)
                 return Color.FromArgb(int.Parse(colors[0]), int.Parse(colors[1]), int.Parse(colors[2]));
             else if (colors.Length == 4)
