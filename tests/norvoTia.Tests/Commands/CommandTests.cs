@@ -213,6 +213,40 @@ namespace norvoTia.Tests
 		}
 
 		/// <summary>
+		/// "chamfer" with the distances 1 and 2 typed: the tool hands the first picked line the
+		/// second and a pick point on each (IChamfer.Chamfer); each line is cut back from the
+		/// corner by its distance and a new line joins the cut points. A click picks nothing under
+		/// the GL stand-in, so the test hands on the two picks as the tool does.
+		/// </summary>
+		[Fact]
+		public void ChamferCommandCutsBothLinesBackAndJoinsTheCutPoints()
+		{
+			WithControl(control =>
+			{
+				sdDrawArea doc = control.Document;
+				DrawLineByCommand(control, "0 0", "4 0");
+				DrawLineByCommand(control, "0 0", "0 4");
+				sdLine first = (sdLine)doc.Entities[0], second = (sdLine)doc.Entities[1];
+
+				doc.SetCommandDrawEx("chamfer");
+				doc.Inter.ProcessString("1");
+				doc.Inter.ProcessString("2");
+				Point3DList picks = new Point3DList();
+				picks.Add(new Point3D(3, 0, 0));
+				picks.Add(new Point3D(0, 3, 0));
+				((Interface.IChamfer)first).Chamfer(second, picks);
+
+				AssertPoint(new Point3D(4, 0, 0), first.VertexList[0]);
+				AssertPoint(new Point3D(1, 0, 0), first.VertexList[1]);
+				AssertPoint(new Point3D(0, 4, 0), second.VertexList[0]);
+				AssertPoint(new Point3D(0, 2, 0), second.VertexList[1]);
+				sdLine chamfer = Assert.IsType<sdLine>(doc.Entities[2]);
+				AssertPoint(new Point3D(1, 0, 0), chamfer.VertexList[0]);
+				AssertPoint(new Point3D(0, 2, 0), chamfer.VertexList[1]);
+			});
+		}
+
+		/// <summary>
 		/// The undo history records edits (erasing, moving, transforming, exploding, trimming);
 		/// here the line drawn by command is erased, undo brings it back and the "redo" command
 		/// takes it away again.

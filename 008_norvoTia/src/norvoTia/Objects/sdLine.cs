@@ -24,7 +24,7 @@ namespace norvoTia.Objects
 {
     [Serializable]
     [LicenseProvider(typeof(LicenseKeyProvider))]
-    public class sdLine : sdBase, IUnlitGeometry, IBatchLineRender, IExtendableLine, IFillet, ITrim, IOffset
+    public class sdLine : sdBase, IUnlitGeometry, IBatchLineRender, IExtendableLine, IFillet, IChamfer, ITrim, IOffset
     {
         public static int Counter;
 
@@ -510,7 +510,7 @@ namespace norvoTia.Objects
         /// intersection, on the sides chosen by pickList[0] and pickList[1]. The same side rules
         /// apply as in CreateFillet. pickList must hold at least two points.
         /// </summary>
-        public void Chamfer1(IChamfer pObj, Point3DList pickList)
+        public void Chamfer(IChamfer pObj, Point3DList pickList)
         {
             if (pObj is sdLine) {
                 double ChamferDist = document.zoomFactor;
