@@ -219,10 +219,9 @@ namespace DirectorySearch
             var nl = tToFrame.Transform(l);
             nl.MoveToRange(new Point2D(0, 0), new Point2D(200, 400), Angle.HALF_PI);
 
-            d.SelectPen(System.Drawing.Color.Black, 0);
-            d.SetColor(cv.ToSystemColor());
             // Draws corners in the order 1, 0, 3, 2 and outlines three of the four edges.
             d.FillPolygon(cv.ToSystemColor(), new Point3DList(new[] { new Point3D(nl[1]) + po, new Point3D(nl[0]) + po, new Point3D(nl[3]) + po, new Point3D(nl[2]) + po }));
+            d.SelectPen(System.Drawing.Color.Black, 0);
             d.DrawLine(new Point3D(nl[1]) + po, new Point3D(nl[0]) + po);
             d.DrawLine(new Point3D(nl[0]) + po, new Point3D(nl[3]) + po);
             d.DrawLine(new Point3D(nl[3]) + po, new Point3D(nl[2]) + po);
@@ -242,6 +241,7 @@ namespace DirectorySearch
                 nl.MoveToRange(new Point2D(0, 0), new Point2D(200, 400), Angle.HALF_PI);
 
                 d.FillPolygon(cv.ToSystemColor(), new Point3DList(new[] { new Point3D(nl[1]) + po, new Point3D(nl[0]) + po, new Point3D(nl[3]) + po, new Point3D(nl[2]) + po }));
+                d.SelectPen(System.Drawing.Color.Black, 0);
 
                 d.DrawLine(new Point3D(nl[1]) + po, new Point3D(nl[0]) + po);
                 d.DrawLine(new Point3D(nl[0]) + po, new Point3D(nl[3]) + po);
