@@ -1,3 +1,4 @@
+using norvoTia.External.Rendering;
 using norvoTia.Objects;
 using norvoTia.sdGeometry;
 using Xunit;
@@ -25,6 +26,35 @@ namespace norvoTia.Tests
 				sdDimRotated aligned = doc.CreateDimensionAlign(p0, p1, text);
 				Assert.True(aligned.VertexList[3].Equal(new Point3D(-2.2, 4.4, 0)));
 				Assert.True(aligned.VertexList[4].Equal(new Point3D(7.8, 9.4, 0)));
+			});
+		}
+
+		// A grip drag as SelectTool2 runs it: the grip click calls BeginCopyMotion, each mouse move
+		// hands its window point to UpdateCopyMotion, the next click calls EndCopyMotion. The edit
+		// copy of an aligned dimension draws its line through its own anchor at each step, so
+		// dragging end 0 through (0,-20) to (0,-10) leaves the shown line at (-3.5,-6.5)-(6.5,3.5);
+		// the released dimension takes it over. Precision 0 keeps RegenAll (run by
+		// AddDimensionAlign and the copy) off the hidden number format.
+		[Fact]
+		public void AlignedDimensionKeepsTheLineItsGripDragShowed()
+		{
+			WithDocument(doc =>
+			{
+				// An orthographic view maps each window point back onto the drawing plane.
+				doc.ActiveView.Projection = ProjType.Orthographic;
+				doc.ActiveDimStyle.Precision = 0;
+				sdDimRotated aligned = doc.AddDimensionAlign(new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(5, 5, 0));
+
+				aligned.BeginCopyMotion(0);
+				foreach (Point3D p in new[] { new Point3D(0, -10, 0), new Point3D(0, -20, 0), new Point3D(0, -10, 0) })
+				{
+					Point3D w = doc.GetWindowPoint(p);
+					aligned.UpdateCopyMotion(new Point2D(w.x, w.y));
+				}
+				aligned.EndCopyMotion(true);
+
+				Assert.True(aligned.VertexList[3].Equal(new Point3D(-3.5, -6.5, 0), 1e-6));
+				Assert.True(aligned.VertexList[4].Equal(new Point3D(6.5, 3.5, 0), 1e-6));
 			});
 		}
 	}

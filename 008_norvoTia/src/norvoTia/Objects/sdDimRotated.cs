@@ -2292,9 +2292,9 @@ namespace norvoTia.Objects
                         fdma = editEntities[ind] as sdDimRotated;
                         break;
                     }
-                // For rotated dimensions, the anchor is taken from the first rotated dimension
-                // among the edit copies, so the dimension line keeps its dragged position.
-                if (DimensionType == DimType.Rotated && motionState.Index != 2)
+                // For aligned dimensions, the anchor is taken from the first dimension among the
+                // edit copies, so the dimension line keeps its dragged position.
+                if (DimensionType == DimType.aligned && motionState.Index != 2)
                     SetWorldVertex(2, fdma.VertexList[2]);
                 // The temporary edit copies are disposed and all motion state is cleared.
                 for (int ind = 0; ind < editEntities.Count; ind++)
