@@ -243,5 +243,27 @@ namespace norvoTia.Tests
 				AssertFacesPointOutward(d);
 			});
 		}
+
+		[Fact]
+		public void UnionAndSubtractionOfBoxesTouchingFaceToFace()
+		{
+			WithDocument(doc =>
+			{
+				// B spans [5,15] in x, so its x = 5 face is A's x = 5 face turned the other way.
+				sd3dSolid u = doc.CreateSolidOpUnion(FlatBoxA(doc), doc.CreateSolidBox(new Point3D(10, 0, 5), 10, 10, 10));
+				Assert.NotNull(u);
+				AssertBox(u, -5, -5, 0, 15, 5, 10);
+				Assert.True(Inside(u, 4.9, 0.3, 3.3));
+				Assert.True(Inside(u, 5.1, 0.3, 3.3));
+				Assert.False(Inside(u, 15.3, 0.3, 3.3));
+				AssertFacesPointOutward(u);
+
+				// Subtracting it cuts nothing: A comes back whole.
+				sd3dSolid d = doc.CreateSolidOpSubtract(FlatBoxA(doc), doc.CreateSolidBox(new Point3D(10, 0, 5), 10, 10, 10));
+				Assert.Equal(6, d.Faces.Count);
+				AssertBox(d, -5, -5, 0, 5, 5, 10);
+				AssertFacesPointOutward(d);
+			});
+		}
 	}
 }

@@ -538,8 +538,9 @@ namespace norvoTia.Objects.Solid
                 sd3dEdge matchEdge = matchPointer.GetEdge();
                 sd3dEdge ownEdge = faceA.EdgePointers2[edgeIndex].GetEdge();
 
-                // The face's own edge is kept and marked, and the matching edge takes its
-                // orientation and vertices, so both faces end up on one set of vertices.
+                // The face's own edge is kept and marked: it goes into the matching edge's faces,
+                // the vertices merge, and the matching edge leaves its faces, solid and vertices
+                // (as sd3dVertex.MergeEdges does), so both faces end up on one edge.
                 ownEdge.Marked = true;
                 matchEdge.PropagateOrientation(ownEdge);
 
@@ -552,7 +553,7 @@ namespace norvoTia.Objects.Solid
                 edgeVertex = FindEdgeVertex(matchEdge.Vertices[1], ownEdge);
                 matchEdge.Vertices[1].MergeInto(edgeVertex);
 
-                matchEdge.RegisterWithVertices();
+                matchEdge.RemoveFromSolid();
             }
 
             MarkCoplanarEdges(faceA, faceB, ref faceA.EdgePointers2);
