@@ -7,10 +7,12 @@ using System.Threading;
 using System.Windows.Forms;
 using norvoTia.Main;
 using norvoTia.Professional;
+using norvoTia.sdGeometry;
+using Xunit;
 
 namespace norvoTia.Tests
 {
-	/// <summary>The set-up the tests share: a control shown on a form, as a program hosts it.</summary>
+	/// <summary>The set-up the tests share: a control shown on a form, as a program hosts it; and their point check.</summary>
 	internal static class ControlHost
 	{
 		/// <summary>Runs the body on a 400 x 300 control shown on a plain form.</summary>
@@ -60,6 +62,19 @@ namespace norvoTia.Tests
 			{
 				Application.ThreadException -= onError;
 			}
+		}
+
+		/// <summary>The point has the expected coordinates to six decimals.</summary>
+		internal static void AssertPoint(Point3D expected, Point3D actual)
+		{
+			Assert.Equal(expected.x, actual.x, 6);
+			Assert.Equal(expected.y, actual.y, 6);
+			Assert.Equal(expected.z, actual.z, 6);
+		}
+
+		internal static void AssertPoint(double x, double y, double z, Point3D actual)
+		{
+			AssertPoint(new Point3D(x, y, z), actual);
 		}
 
 		/// <summary>A field of a sample's form or of the control, public or not.</summary>

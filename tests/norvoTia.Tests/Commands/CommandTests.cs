@@ -57,13 +57,6 @@ namespace norvoTia.Tests
 			return doc.GetMapPoint(new Point2D(x, y), false);
 		}
 
-		private static void AssertPoint(Point3D expected, Point3D actual)
-		{
-			Assert.Equal(expected.x, actual.x, 6);
-			Assert.Equal(expected.y, actual.y, 6);
-			Assert.Equal(expected.z, actual.z, 6);
-		}
-
 		/// <summary>
 		/// Each drawing command adds its entity with the geometry it was given: the line from two
 		/// typed points, the circle from a clicked centre and a typed radius, the polyline from

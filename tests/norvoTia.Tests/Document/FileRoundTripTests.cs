@@ -20,13 +20,6 @@ namespace norvoTia.Tests
 	/// </summary>
 	public class FileRoundTripTests
 	{
-		private static void AssertPoint(Point3D expected, Point3D actual)
-		{
-			Assert.Equal(expected.x, actual.x, 6);
-			Assert.Equal(expected.y, actual.y, 6);
-			Assert.Equal(expected.z, actual.z, 6);
-		}
-
 		private static readonly Color LayerColor = Color.FromArgb(200, 30, 40);
 		private static readonly Color LineColor = Color.FromArgb(10, 120, 250);
 

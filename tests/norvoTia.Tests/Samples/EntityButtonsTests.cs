@@ -37,13 +37,6 @@ namespace norvoTia.Tests
 			return doc.Entities.Count > before ? doc.Entities[doc.Entities.Count - 1] : null;
 		}
 
-		static void AssertPoint(double x, double y, double z, Point3D p)
-		{
-			Assert.Equal(x, p.x, 6);
-			Assert.Equal(y, p.y, 6);
-			Assert.Equal(z, p.z, 6);
-		}
-
 		static void AssertVertices(sdBase entity, params double[] xy)
 		{
 			Assert.Equal(xy.Length / 2, entity.VertexList.Count);

@@ -61,9 +61,7 @@ namespace norvoTia.Tests
 				// The orbit centre was fixed at the middle of the raised globe.
 				Assert.False(doc.AutoCalCenterOfOrbit);
 				Point3D middle = globe.GetBoundingBox().MidPoint();
-				Assert.Equal(middle.x, doc.OrbitCtr.x, 6);
-				Assert.Equal(middle.y, doc.OrbitCtr.y, 6);
-				Assert.Equal(middle.z, doc.OrbitCtr.z, 6);
+				AssertPoint(middle, doc.OrbitCtr);
 
 				// A frame draws the overlay: the form's legend handler runs before this one.
 				bool overlayDrawn = false;

@@ -6,6 +6,7 @@ using norvoTia.Professional;
 using norvoTia.sdGeometry;
 using norvoTia.Utility;
 using Xunit;
+using static norvoTia.Tests.ControlHost;
 
 namespace norvoTia.Tests
 {
@@ -13,13 +14,6 @@ namespace norvoTia.Tests
 	// these run the placements of its Form1_Load through a control's document, call for call.
 	public class TransformationPlacementTests
 	{
-		static void AssertAt(Point3D expected, Point3D actual)
-		{
-			Assert.Equal(expected.x, actual.x, 6);
-			Assert.Equal(expected.y, actual.y, 6);
-			Assert.Equal(expected.z, actual.z, 6);
-		}
-
 		// Every point of the shape lies on the face's plane: coordinate axis (0 x, 1 y, 2 z) = value.
 		static void AssertOnPlane(sdBase shape, int axis, double value)
 		{
@@ -67,8 +61,8 @@ namespace norvoTia.Tests
 				sdPolyface box = doc.AddExtrudeSurface(plane, 20.0);
 				box.Move(new Point3D(0, 0, -10));
 				sdBox extent = box.GetBoundingBox();
-				AssertAt(new Point3D(-10, -10, -10), extent.min);
-				AssertAt(new Point3D(10, 10, 10), extent.max);
+				AssertPoint(new Point3D(-10, -10, -10), extent.min);
+				AssertPoint(new Point3D(10, 10, 10), extent.max);
 
 				sdCircle top = doc.AddCircle(new Point3D(0, 0, 10), 3);
 				sdText topText = doc.AddText("Top", new Point3D(0, 0, 10));
@@ -100,28 +94,28 @@ namespace norvoTia.Tests
 				control.Refresh();
 
 				// Each circle's centre is the middle of its face, and the circle lies in the face.
-				AssertAt(new Point3D(0, 0, 10), top.Center);
-				AssertAt(new Point3D(0, 0, -10), bottom.Center);
-				AssertAt(new Point3D(0, 10, 0), back.Center);
+				AssertPoint(new Point3D(0, 0, 10), top.Center);
+				AssertPoint(new Point3D(0, 0, -10), bottom.Center);
+				AssertPoint(new Point3D(0, 10, 0), back.Center);
 				AssertOnPlane(back, 1, 10);
-				AssertAt(new Point3D(0, -10, 0), front.Center);
+				AssertPoint(new Point3D(0, -10, 0), front.Center);
 				AssertOnPlane(front, 1, -10);
-				AssertAt(new Point3D(-10, 0, 0), left.Center);
+				AssertPoint(new Point3D(-10, 0, 0), left.Center);
 				AssertOnPlane(left, 0, -10);
-				AssertAt(new Point3D(10, 0, 0), right.Center);
+				AssertPoint(new Point3D(10, 0, 0), right.Center);
 				AssertOnPlane(right, 0, 10);
 				Assert.Equal(3, back.Radius, 6);
 
 				// The labels went with their circles; on the left face the quarter turn about y takes
 				// local x to world z.
-				AssertAt(new Point3D(0, 0, 10), topText.VertexList[0]);
-				AssertAt(new Point3D(0, 10, 0), backText.VertexList[0]);
-				AssertAt(new Point3D(0, -10, 0), frontText.VertexList[0]);
-				AssertAt(new Point3D(-10, 0, 0), leftText.VertexList[0]);
-				AssertAt(new Point3D(10, 0, 0), rightText.VertexList[0]);
-				AssertAt(new Point3D(-10, 2, 0), arc.Center);
+				AssertPoint(new Point3D(0, 0, 10), topText.VertexList[0]);
+				AssertPoint(new Point3D(0, 10, 0), backText.VertexList[0]);
+				AssertPoint(new Point3D(0, -10, 0), frontText.VertexList[0]);
+				AssertPoint(new Point3D(-10, 0, 0), leftText.VertexList[0]);
+				AssertPoint(new Point3D(10, 0, 0), rightText.VertexList[0]);
+				AssertPoint(new Point3D(-10, 2, 0), arc.Center);
 				AssertOnPlane(arc, 0, -10);
-				AssertAt(new Point3D(-10, 2, 6), ellipse.Center);
+				AssertPoint(new Point3D(-10, 2, 6), ellipse.Center);
 				AssertOnPlane(ellipse, 0, -10);
 
 				// Each face keeps the line colour that was active when its shapes were added.

@@ -61,13 +61,6 @@ namespace norvoTia.Tests
 			return doc.Entities.Where(e => e.Label == "bound").Cast<sdPolyline>().ToArray();
 		}
 
-		private static void AssertPoint(double x, double y, double z, Point3D actual)
-		{
-			Assert.Equal(x, actual.x, 6);
-			Assert.Equal(y, actual.y, 6);
-			Assert.Equal(z, actual.z, 6);
-		}
-
 		[Fact]
 		public void LoadSetsUpTheSceneAroundAnEmptyModel()
 		{

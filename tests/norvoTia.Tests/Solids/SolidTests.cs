@@ -87,9 +87,7 @@ namespace norvoTia.Tests
 				Point3D corner = new Point3D(6, 6, 6);
 				Point3D w = doc.Renderer.GetWindowPointEx(corner);
 				doc.GetActiveViewport().GetSnapToEx(new Point2D(w.X, w.Y), 5, new List<sdSelectBase> { box });
-				Assert.Equal(corner.x, doc.Osnap.WorldPoint.x, 6);
-				Assert.Equal(corner.y, doc.Osnap.WorldPoint.y, 6);
-				Assert.Equal(corner.z, doc.Osnap.WorldPoint.z, 6);
+				AssertPoint(corner, doc.Osnap.WorldPoint);
 			});
 		}
 
