@@ -8,7 +8,7 @@ namespace Interaction
 	/// Window-selection tool: the first click anchors the rectangle, mouse moves stretch it, and
 	/// the second click selects what lies inside and finishes the tool.
 	/// </summary>
-	internal class RectangleSelectTool : P5jGRrYPiGc2Bw3KUv.InteractiveTool
+	internal class RectangleSelectTool : InteractiveTool
 	{
 		internal SelectionMode Mode;
 

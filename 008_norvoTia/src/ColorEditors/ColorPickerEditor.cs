@@ -13,7 +13,6 @@ using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.Professional.Misc;
 using norvoTia.SymbolTable;
-using yveMIJs6idkidrUPxNI;
 
 namespace ColorEditors
 {

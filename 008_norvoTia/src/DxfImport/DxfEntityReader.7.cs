@@ -5,7 +5,6 @@ using norvoTia.Objects;
 using norvoTia.SymbolTable;
 using norvoTia.Constants;
 using DxfEntityStore;
-using VWT8dfFo0FgqyRI6Im1;
 using Resources;
 
 namespace DxfImport

@@ -7,7 +7,6 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using DxfEntityStore;
 using Licensing3;
-using VWT8dfFo0FgqyRI6Im1;
 using Resources;
 
 namespace DxfImport

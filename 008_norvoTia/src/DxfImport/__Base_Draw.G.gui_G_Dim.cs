@@ -9,7 +9,6 @@ using norvoTia.sdGeometry;
 
 namespace DxfImport
 {
-    using VWT8dfFo0FgqyRI6Im1;
     using DxfEntityStore;
     using Resources;
 

@@ -20,7 +20,7 @@ namespace Spatial {
 		}
 
 		internal OctreeNode(float maxX, float minX, float maxY, float minY, float maxZ, float minZ, int capacity, float minNodeSize) {
-			this.Bounds = new UTxw9IpYmZasVbmxOgy.Cuboid(maxX, minX, maxY, minY, maxZ, minZ);
+			this.Bounds = new Cuboid(maxX, minX, maxY, minY, maxZ, minZ);
 			this.Capacity = capacity;
 			this.MinNodeSize = minNodeSize;
 			// Both lists are wrapped with ArrayList.Synchronized, which locks single calls.
@@ -595,7 +595,7 @@ namespace Spatial {
 
 		protected internal float MinNodeSize;
 
-		public UTxw9IpYmZasVbmxOgy.Cuboid Bounds;
+		public Cuboid Bounds;
 
 		protected internal bool AllSamePosition;
 

@@ -9,7 +9,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using norvoTia.Main;
 using ColorPalette;
-using Vgm3rQsNJpYbot1kPms;
 namespace norvoTia.cForm
 {
 /// <summary>
@@ -25,7 +24,7 @@ public class FormColor : Form
 		private TabPage paletteTabPage;
 		private TabPage trueColorTabPage;
 		private ColorPalette.ColorPaletteControl colorPalette;
-		private Vgm3rQsNJpYbot1kPms.TrueColorPanel trueColorPanel;
+		private TrueColorPanel trueColorPanel;
 		private Button okButton;
 		private Button cancelButton;
 		// The container object for designer-managed components. This member supports the Windows Forms infrastructure.
@@ -135,7 +134,7 @@ public class FormColor : Form
 			paletteTabPage = new System.Windows.Forms.TabPage();
 			colorPalette = new ColorPalette.ColorPaletteControl(drawArea);
 			trueColorTabPage = new System.Windows.Forms.TabPage();
-			trueColorPanel = new Vgm3rQsNJpYbot1kPms.TrueColorPanel();
+			trueColorPanel = new TrueColorPanel();
 			okButton = new System.Windows.Forms.Button();
 			cancelButton = new System.Windows.Forms.Button();
 			tabControl.SuspendLayout();

@@ -4,7 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 using ColorPalette;
 
-namespace Vgm3rQsNJpYbot1kPms
+namespace norvoTia.cForm
 {
 	/// <summary>
 	/// True-colour page of the colour dialog: red, green and blue boxes (0-255) with a preview of

@@ -3,7 +3,7 @@ using System;
 using System.ComponentModel;
 using norvoTia.sdGeometry;
 
-namespace UTxw9IpYmZasVbmxOgy {
+namespace Spatial {
     [Serializable]
     [LicenseProvider( typeof( LicenseKeyProvider ) )]
     class Cuboid {

@@ -1,4 +1,4 @@
-namespace yveMIJs6idkidrUPxNI
+namespace ColorEditors
 {
 	/// <summary>
 	/// Extended list-view style bits read and written with LVM_GETEXTENDEDLISTVIEWSTYLE (4151) and

@@ -18,7 +18,7 @@ using System.IO.Compression;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-namespace yveMIJs6idkidrUPxNI
+namespace ColorEditors
 {
 [LicenseProvider(typeof(Licensing3.LicenseKeyProvider))]
 partial class ColorListBox : System.Windows.Forms.ListBox

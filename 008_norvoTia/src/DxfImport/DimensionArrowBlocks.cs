@@ -1,4 +1,4 @@
-namespace VWT8dfFo0FgqyRI6Im1
+namespace DxfImport
 {
 
     using LicenseKeyProvider = Licensing3.LicenseKeyProvider;

@@ -1,7 +1,7 @@
 using norvoTia.External.Rendering;
 using norvoTia.Main;
 
-namespace P5jGRrYPiGc2Bw3KUv
+namespace Interaction
 {
 	/// <summary>
 	/// Base of the mouse-driven tools that act on one drawing area: the area receives the mouse
