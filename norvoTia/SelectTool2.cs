@@ -158,12 +158,12 @@ using norvoTia.Utility; namespace App.SelectTool
 				editedObject = selected;
 				if (!(vertexEditing))
 				{
-					norvoTia.sdGeometry.Point3D windowPoint = area.Renderer.GetWindowPointEx(mapPoint, (IViewPort) area.ActiveView);
+					norvoTia.sdGeometry.Point3D windowPoint = area.Renderer.GetWindowPointEx(mapPoint, area.ActiveView);
 					int vertex = selected.SelectVertexNum(new norvoTia.sdGeometry.Point2D(windowPoint.x, windowPoint.y), (int) gripSize);
 					if ((vertex != -1))
 					{
 						area.DrawOSnapObject = true;
-						norvoTia.sdGeometry.Point3D vertexPoint = area.Renderer.GetWindowPointEx(selected.GetVertex(vertex), (IViewPort) area.ActiveView);
+						norvoTia.sdGeometry.Point3D vertexPoint = area.Renderer.GetWindowPointEx(selected.GetVertex(vertex), area.ActiveView);
 						norvoTia.sdGeometry.Point2D cursorPoint = area.Inter.RequestMouseCursor();
 						// The screen-to-event offset is added so the screen cursor jumps onto the
 						// grip.

@@ -81,7 +81,7 @@ namespace norvoTia
                 // Get Ctrl space bounds
                 if (BoxOutline == null)
                 {
-                    BoxOutline = (norvoTia.Objects.sdPolyline)DrawArea.CreatePolyline();
+                    BoxOutline = DrawArea.CreatePolyline();
                     BoxOutline.AddVertex(new Point3D(0, 0, 0));
                     BoxOutline.AddVertex(new Point3D(BoxWidth, 0, 0));
                     BoxOutline.AddVertex(new Point3D(BoxWidth, BoxHeight, 0));

@@ -179,7 +179,7 @@ namespace Transformation
 			// showing the previous object.
 			if (etts.Count == 1) //only one object selected
 			{
-				sdBase etty = etts[0] as sdBase;
+				sdBase etty = etts[0];
 				this.propertyGrid1.SelectedObject = etty;
 			}
 		}

@@ -27,7 +27,7 @@ namespace Transformation
                 // The other two coordinates are reread from the current centre, so only X changes;
                 // setting X then Y keeps both.
                 draw.Document.ActiveView.SetViewPoint(value, draw.Document.ActiveView.ViewCenter.Y, draw.Document.ActiveView.ViewCenter.Z);
-                ((Control)draw).Refresh();
+                draw.Refresh();
             }
         }
         public double ViewPointY
@@ -36,7 +36,7 @@ namespace Transformation
             set
             {
                 draw.Document.ActiveView.SetViewPoint(draw.Document.ActiveView.ViewCenter.X, value, draw.Document.ActiveView.ViewCenter.Z);
-                ((Control)draw).Refresh();
+                draw.Refresh();
             }
         }
         public double ViewPointZ
@@ -45,7 +45,7 @@ namespace Transformation
             set
             {
                 draw.Document.ActiveView.SetViewPoint(draw.Document.ActiveView.ViewCenter.X, draw.Document.ActiveView.ViewCenter.Y, value);
-                ((Control)draw).Refresh();
+                draw.Refresh();
             }
         }
     }

@@ -85,7 +85,7 @@ namespace ArcThreePointTools
 
                 pView.DeleteObj(HandleMoveLine);
                 HandleMoveLine = null;
-                pView.Inter.UpdateCommandText((string)Resources.StringTable.GetString2(40336));
+                pView.Inter.UpdateCommandText(Resources.StringTable.GetString2(40336));
             }
             // This branch runs only on the first point, while no preview circle exists. It sets
             // the count to 1, and the increment further down raises it to 2.
@@ -102,7 +102,7 @@ namespace ArcThreePointTools
                 rubbers.Add(HandleMoveLine);
                 pView.GetRubberXorTool().Start(rubbers);
 
-                pView.Inter.UpdateCommandText((string)Resources.StringTable.GetString2(40420));
+                pView.Inter.UpdateCommandText(Resources.StringTable.GetString2(40420));
             }
             // The check runs after the m_Nclick == 2 block. That block does not change the count,
             // so it is still 2 there, and the commit happens on the following point.

@@ -96,7 +96,7 @@ namespace CircleCenterTools
                 // MidPoint holds the first diameter end. The preview derives the center from it on
                 // every move.
                 MidPoint = pt;
-                pView.Inter.UpdateCommandText((string)Resources.StringTable.GetString2(40250));
+                pView.Inter.UpdateCommandText(Resources.StringTable.GetString2(40250));
             }
             else
             {

@@ -55,7 +55,7 @@ namespace CircleCommandTools
 
         public override void InitialAction(sdInterpreter pInterpreter)
         {
-            pInterpreter.UpdateCommandText((string)Resources.StringTable.GetString2(40572));
+            pInterpreter.UpdateCommandText(Resources.StringTable.GetString2(40572));
         }
 
         public override void InputText(string strText, sdInterpreter pInterpreter)
@@ -71,17 +71,17 @@ namespace CircleCommandTools
             }
             // After this keyword there is no return, so the text is checked again below. The later
             // branches then forward the keyword itself to the new sub-tool.
-            if (strText == (string)Resources.StringTable.GetString2(27210))
+            if (strText == Resources.StringTable.GetString2(27210))
             {
                 mode = CircleCommandMode.PolyLine;
-                pInterpreter.UpdateCommandText((string)Resources.StringTable.GetString2(40588));
-                lastCommand = (string)Resources.StringTable.GetString2(27210);
+                pInterpreter.UpdateCommandText(Resources.StringTable.GetString2(40588));
+                lastCommand = Resources.StringTable.GetString2(27210);
                 subTools[(int)mode].InitialAction(pInterpreter);
             }
-            if (strText == (string)Resources.StringTable.GetString2(40668) || strText == (string)Resources.StringTable.GetString2(40682))
+            if (strText == Resources.StringTable.GetString2(40668) || strText == Resources.StringTable.GetString2(40682))
             {
                 mode = CircleCommandMode.Circle;
-                lastCommand = (string)Resources.StringTable.GetString2(40668);
+                lastCommand = Resources.StringTable.GetString2(40668);
                 subTools[(int)mode].InitialAction(pInterpreter);
                 return;
             }
@@ -94,7 +94,7 @@ namespace CircleCommandTools
             }
             else
             {
-                pInterpreter.RaiseUpdateBigDisplayBox((string)Resources.StringTable.GetString2(40700));
+                pInterpreter.RaiseUpdateBigDisplayBox(Resources.StringTable.GetString2(40700));
             }
             return;
         }

@@ -95,7 +95,7 @@ namespace CircleRadiusTools
 
                 pView.GetRubberXorTool().Start(rubbers);
                 
-                pView.Inter.UpdateCommandText((string)Resources.StringTable.GetString2(40506) + radius + (string)Resources.StringTable.GetString2(40562));
+                pView.Inter.UpdateCommandText(Resources.StringTable.GetString2(40506) + radius + Resources.StringTable.GetString2(40562));
             }
             else
             {

@@ -35,7 +35,7 @@ namespace Clustering
 				Center.Y += Samples[i].Y;
 				Center.Z += Samples[i].Z;
 			}
-			Center /= (double)Samples.Count;
+			Center /= Samples.Count;
 			Center.Normalize();
 			Samples.Clear();
 		}

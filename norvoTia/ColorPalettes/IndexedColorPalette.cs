@@ -430,9 +430,9 @@ namespace ColorPalettes
 				// (255,0,0) gives 55/255 ≈ 0.216. Against entry 12 (204,0,0) it gives 4/255 ≈
 				// 0.016, so 12 wins.
 				double num = (
-					(Math.Abs((int)col.R-(int)color.R) / 255.0) +
-					(Math.Abs((int)col.G-(int)color.G) / 255.0) +
-					(Math.Abs((int)col.B-(int)color.B) / 255.0)
+					(Math.Abs(col.R - color.R) / 255.0) +
+					(Math.Abs(col.G - color.G) / 255.0) +
+					(Math.Abs(col.B - color.B) / 255.0)
 					);
 
 				if (num < num1)

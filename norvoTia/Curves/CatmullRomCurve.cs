@@ -67,7 +67,7 @@ namespace Curves
 			// end unless it has already landed there.
 			for (int i = 0; i < numberPoints; i++)
 			{
-				float interval = ((float)i) / ((float)numberPoints);
+				float interval = i / ((float)numberPoints);
 				Point3D crPoint = PointAt(interval);
 				result.Add(crPoint);
 				// After 80% of the range, output ends early once a sample equals the last control

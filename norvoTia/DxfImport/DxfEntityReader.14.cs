@@ -186,7 +186,7 @@ namespace DxfImport
                             sdPolyhatch hatch = ReadPolyhatch(reader);
                             if (hatch != null)
                             {
-                                entities.Add((sdBase)hatch);
+                                entities.Add(hatch);
                             }
                         }
                         else if (code == StringTable.GetString2(12532))
@@ -194,7 +194,7 @@ namespace DxfImport
                             sdText text = ReadText(reader);
                             if (text != null)
                             {
-                                entities.Add((sdBase)text);
+                                entities.Add(text);
                             }
                         }
                         else if (code == StringTable.GetString2(12544))
@@ -202,7 +202,7 @@ namespace DxfImport
                             sdMText mtext = ReadMText(reader);
                             if (mtext != null)
                             {
-                                entities.Add((sdBase)mtext);
+                                entities.Add(mtext);
                             }
                         }
                         else if (code == StringTable.GetString2(12558))
@@ -210,7 +210,7 @@ namespace DxfImport
                             sdLeader leader = ReadLeader(reader);
                             if (leader != null)
                             {
-                                entities.Add((sdBase)leader);
+                                entities.Add(leader);
                             }
                         }
                         else if (code == StringTable.GetString2(12400))
@@ -218,7 +218,7 @@ namespace DxfImport
                             sd3DFace face = Read3DFace(reader);
                             if (face != null)
                             {
-                                entities.Add((sdBase)face);
+                                entities.Add(face);
                             }
                         }
                         else if (code == StringTable.GetString2(12416))
@@ -229,7 +229,7 @@ namespace DxfImport
                                 // Geometry is regenerated before the entity is stored, so its
                                 // cached shape matches the values just read.
                                 solid.Regen();
-                                entities.Add((sdBase)solid);
+                                entities.Add(solid);
                             }
                         }
                         else if (code == StringTable.GetString2(12364))
@@ -388,7 +388,7 @@ namespace DxfImport
                                 }
 
                                 attribute.RegenAll();
-                                entities.Add((sdBase)attribute);
+                                entities.Add(attribute);
                             }
                         }
                         else if (code == StringTable.GetString2(12384))
@@ -465,7 +465,7 @@ namespace DxfImport
                     sdInsert insert = entities[entityIndex] as sdInsert;
                     if (insert.ownerBlock == null)
                     {
-                        entities.Remove((sdBase)insert);
+                        entities.Remove(insert);
                     }
                 }
             }

@@ -487,7 +487,7 @@ namespace DxfImport
         {
           // The dimension's block, if it exists, is shifted along z by the z of defPoints[2], the
           // point taken from points[3] in object coordinates.
-          sdBlock dimBlock = drawArea.Blocks.Blocks[(object) blockName] as sdBlock;
+          sdBlock dimBlock = drawArea.Blocks.Blocks[blockName] as sdBlock;
           if (dimBlock != null)
           {
             dimBlock.Move(new norvoTia.sdGeometry.Point3D(0.0, 0.0, defPoints[2].z));

@@ -32,9 +32,9 @@ namespace Grips
 			renderer.DrawVertex(point, drawArea.GripSize);
 			// Converts the 0–255 colour channels to 0–1 floats; 255 gives 1.0. The fourth
 			// component is left as set.
-			gripRgb[0] = (float)(int)drawArea.GlobalVisualProperty.HoverGripColor.R / 255f;
-			gripRgb[1] = (float)(int)drawArea.GlobalVisualProperty.HoverGripColor.G / 255f;
-			gripRgb[2] = (float)(int)drawArea.GlobalVisualProperty.HoverGripColor.B / 255f;
+			gripRgb[0] = drawArea.GlobalVisualProperty.HoverGripColor.R / 255f;
+			gripRgb[1] = drawArea.GlobalVisualProperty.HoverGripColor.G / 255f;
+			gripRgb[2] = drawArea.GlobalVisualProperty.HoverGripColor.B / 255f;
 			renderer.Set2DColor(gripRgb);
 			renderer.DrawVertex(point, drawArea.GripSize);
 		}

@@ -156,7 +156,7 @@ namespace norvoTia.Hatch
                 bool trueOrFalse = false;
                 for (int o = 0; o < norepeat.Count; o++)
                 {
-                    Point3D kk = (Point3D)norepeat[o];
+                    Point3D kk = norepeat[o];
                     if (kk.Distance(this.pList[i]) < h) { trueOrFalse = true; break; }
                 }
                 if (trueOrFalse == false) { norepeat.Add(this.pList[i]); }
@@ -166,7 +166,7 @@ namespace norvoTia.Hatch
 
             for (int i = 0; i < norepeat.Count; i++)
             {
-                var tPt = (Point3D)norepeat[i];
+                var tPt = norepeat[i];
 
                 // Writes only X and Y; Z is dropped, and no bulge values are written, even when
                 // the bulge flag is 1.

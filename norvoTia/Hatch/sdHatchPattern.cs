@@ -279,7 +279,7 @@ namespace norvoTia.Hatch
             {
                 // Rows above the center; each row starts offsetX further along than the previous
                 // one, giving the pattern's stagger.
-                double y = center.Y + (double)i * spacing - margin;
+                double y = center.Y + i * spacing - margin;
                 double x = center.x - margin + shift;
                 forwardLines.Add(new Point3D(x, y, 0.0));
                 // Each row is split at the center into a forward half to the right and a backward
@@ -294,7 +294,7 @@ namespace norvoTia.Hatch
             {
                 // Rows below the center, staggered the opposite way; row 0 repeats the center row
                 // of the loop above.
-                double y = center.Y + (double)(-j) * spacing - margin;
+                double y = center.Y + -j * spacing - margin;
                 double x = center.x - margin + shift;
                 forwardLines.Add(new Point3D(x, y, 0.0));
                 forwardLines.Add(new Point3D(center.x + halfLength + margin, y, 0.0));

@@ -185,11 +185,11 @@ namespace norvoTia.Hatch
             // The leading short is always 0 and Deserialize treats it as a format tag; any other
             // value makes loading throw.
             writer.Write((short)color);
-            writer.Write((double)dAngle);
-            writer.Write((double)dbaseX);
-            writer.Write((double)dbaseY);
-            writer.Write((double)dOffsetX);
-            writer.Write((double)dOffsetY);
+            writer.Write(dAngle);
+            writer.Write(dbaseX);
+            writer.Write(dbaseY);
+            writer.Write(dOffsetX);
+            writer.Write(dOffsetY);
 
             // The count is written as a short, so more than 32767 dashes would wrap to a wrong
             // count and the data could not be read back.

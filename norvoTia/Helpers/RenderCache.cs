@@ -176,13 +176,13 @@ namespace Helpers
             // This is the centre of the view: ScaleX halved for x and ClientHeight halved for y. A
             // ray is unprojected through it from depth 0.01 to 0.99, which gives the viewing
             // direction in world space.
-            var center = new norvoTia.sdGeometry.Point2D((double)(drawArea.ScaleX / 2), (double)(drawArea.ClientHeight / 2));
+            var center = new norvoTia.sdGeometry.Point2D(drawArea.ScaleX / 2, drawArea.ClientHeight / 2);
 
             var ray = new norvoTia.sdGeometry.Point3D[2];
             ray[0] = new norvoTia.sdGeometry.Point3D(center.X, center.Y, 0.01);
-            ray[0] = drawArea.Renderer.GetWorldPointEx(ray[0], (norvoTia.External.Rendering.IViewPort)drawArea.ActiveView);
+            ray[0] = drawArea.Renderer.GetWorldPointEx(ray[0], drawArea.ActiveView);
             ray[1] = new norvoTia.sdGeometry.Point3D(center.X, center.Y, 0.99);
-            ray[1] = drawArea.Renderer.GetWorldPointEx(ray[1], (norvoTia.External.Rendering.IViewPort)drawArea.ActiveView);
+            ray[1] = drawArea.Renderer.GetWorldPointEx(ray[1], drawArea.ActiveView);
 
             var direction = ray[1] - ray[0];
             var groundNormal = drawArea.Ground.plane.normal();
@@ -216,13 +216,13 @@ namespace Helpers
         internal void DrawShadows(norvoTia.Main.sdDrawArea drawArea, float alpha)
         {
             var renderer = drawArea.Renderer;
-            var center = new norvoTia.sdGeometry.Point2D((double)(drawArea.ScaleX / 2), (double)(drawArea.ClientHeight / 2));
+            var center = new norvoTia.sdGeometry.Point2D(drawArea.ScaleX / 2, drawArea.ClientHeight / 2);
 
             var ray = new norvoTia.sdGeometry.Point3D[2];
             ray[0] = new norvoTia.sdGeometry.Point3D(center.X, center.Y, 0.01);
-            ray[0] = renderer.GetWorldPointEx(ray[0], (norvoTia.External.Rendering.IViewPort)drawArea.ActiveView);
+            ray[0] = renderer.GetWorldPointEx(ray[0], drawArea.ActiveView);
             ray[1] = new norvoTia.sdGeometry.Point3D(center.X, center.Y, 0.99);
-            ray[1] = renderer.GetWorldPointEx(ray[1], (norvoTia.External.Rendering.IViewPort)drawArea.ActiveView);
+            ray[1] = renderer.GetWorldPointEx(ray[1], drawArea.ActiveView);
 
             var direction = ray[1] - ray[0];
             var groundNormal = drawArea.Ground.plane.normal();
@@ -279,13 +279,13 @@ namespace Helpers
         public void DrawShadowGeometry(norvoTia.Main.sdDrawArea drawArea, float alpha)
         {
             var renderer = drawArea.Renderer;
-            var center = new norvoTia.sdGeometry.Point2D((double)(drawArea.ScaleX / 2), (double)(drawArea.ClientHeight / 2));
+            var center = new norvoTia.sdGeometry.Point2D(drawArea.ScaleX / 2, drawArea.ClientHeight / 2);
 
             var ray = new norvoTia.sdGeometry.Point3D[2];
             ray[0] = new norvoTia.sdGeometry.Point3D(center.X, center.Y, 0.01);
-            ray[0] = renderer.GetWorldPointEx(ray[0], (norvoTia.External.Rendering.IViewPort)drawArea.ActiveView);
+            ray[0] = renderer.GetWorldPointEx(ray[0], drawArea.ActiveView);
             ray[1] = new norvoTia.sdGeometry.Point3D(center.X, center.Y, 0.99);
-            ray[1] = renderer.GetWorldPointEx(ray[1], (norvoTia.External.Rendering.IViewPort)drawArea.ActiveView);
+            ray[1] = renderer.GetWorldPointEx(ray[1], drawArea.ActiveView);
 
             var direction = ray[1] - ray[0];
             var groundNormal = drawArea.Ground.plane.normal();
@@ -361,13 +361,13 @@ namespace Helpers
 
             var wireMeshes = new List<GouraudObject>();
 
-            var center = new norvoTia.sdGeometry.Point2D((double)(drawArea.ScaleX / 2), (double)(drawArea.ClientHeight / 2));
+            var center = new norvoTia.sdGeometry.Point2D(drawArea.ScaleX / 2, drawArea.ClientHeight / 2);
 
             var ray = new norvoTia.sdGeometry.Point3D[2];
             ray[0] = new norvoTia.sdGeometry.Point3D(center.X, center.Y, 0.01);
-            ray[0] = renderer.GetWorldPointEx(ray[0], (norvoTia.External.Rendering.IViewPort)drawArea.ActiveView);
+            ray[0] = renderer.GetWorldPointEx(ray[0], drawArea.ActiveView);
             ray[1] = new norvoTia.sdGeometry.Point3D(center.X, center.Y, 0.99);
-            ray[1] = renderer.GetWorldPointEx(ray[1], (norvoTia.External.Rendering.IViewPort)drawArea.ActiveView);
+            ray[1] = renderer.GetWorldPointEx(ray[1], drawArea.ActiveView);
 
             var direction = ray[1] - ray[0];
             // The direction is normalised here, unlike in the shadow methods, because the dot

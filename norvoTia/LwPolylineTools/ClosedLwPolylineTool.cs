@@ -35,7 +35,7 @@ namespace LwPolylineTools
         public override void OnMouseDown(sdDrawArea a, sdMouseEventArgs b)
         {
             End =  false;
-            Point2D point2D = new Point2D((double) b.X, (double) b.Y);
+            Point2D point2D = new Point2D(b.X, b.Y);
             // The first click starts the rectangle; the second commits it.
             if (rectangle == null)
             {
@@ -75,7 +75,7 @@ namespace LwPolylineTools
                 DragMode = DrawStateHolder.DragModeType.POLAR;
                 return;
             }
-            a.GetRubberXorTool().MouseMove(new Point2D((double) b.X, (double) b.Y));
+            a.GetRubberXorTool().MouseMove(new Point2D(b.X, b.Y));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

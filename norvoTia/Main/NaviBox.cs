@@ -97,7 +97,7 @@ namespace norvoTia.Main
             profile.Add(new Point2D(-a, b));
             // The profile is extruded by twice c and then shifted by -c so the bar is centred on
             // the origin in z before it is moved to d.
-            sdPolyface bar = (sdPolyface)drawArea.CreateExtrudeSurface(profile, c * 2);
+            sdPolyface bar = drawArea.CreateExtrudeSurface(profile, c * 2);
             bar.Move(new Point3D(0, 0, -c));
             bar.Move(d);
             bar.ShadedOn = true;
@@ -119,7 +119,7 @@ namespace norvoTia.Main
             profile.Add(new Point2D(-a, a));
             // Extruding by 2a and moving down by a makes the cube span -a to a on every axis,
             // centred before it is moved to b.
-            sdPolyface cube = (sdPolyface)drawArea.CreateExtrudeSurface(profile, a * 2);
+            sdPolyface cube = drawArea.CreateExtrudeSurface(profile, a * 2);
             cube.Move(new Point3D(0, 0, -a));
             cube.Move(b);
             cube.ShadedOn = true;
@@ -280,7 +280,7 @@ namespace norvoTia.Main
             drawArea.ActiveTextJustification = norvoTia.External.Rendering.TextJustification.middleCenter;
             // The top label and its patch sit textOffset above the top face so they are not hidden
             // by the cube surface at z = halfSize.
-            text = (sdText)drawArea.CreateText(Resources.StringTable.GetString2(10890), new Point3D(0, 0, halfSize + textOffset), textHeight);
+            text = drawArea.CreateText(Resources.StringTable.GetString2(10890), new Point3D(0, 0, halfSize + textOffset), textHeight);
             text.FontType = drawArea.DefaultTextStyle;// 字体类型 
 
             // Labels and face patches go into the pick list with the same label, so a hit on
@@ -297,7 +297,7 @@ namespace norvoTia.Main
 
             // The matrix is reused for the label and its patch, so both get exactly the same
             // placement.
-            text = (sdText)drawArea.CreateText(Resources.StringTable.GetString2(35220), new Point3D(0, 0, 0), textHeight);
+            text = drawArea.CreateText(Resources.StringTable.GetString2(35220), new Point3D(0, 0, 0), textHeight);
             text.FontType = drawArea.DefaultTextStyle;
             matrix.SetIdentity();
             // The bottom label is flipped 180 degrees about x before it is moved down, so it reads
@@ -316,7 +316,7 @@ namespace norvoTia.Main
             pickObjects.Add(facePatch);
             #endregion
             #region 垂直方向
-            text = (sdText)drawArea.CreateText(Resources.StringTable.GetString2(35236), new Point3D(0, 0, 0), textHeight);
+            text = drawArea.CreateText(Resources.StringTable.GetString2(35236), new Point3D(0, 0, 0), textHeight);
             text.FontType = drawArea.DefaultTextStyle;
             matrix.SetIdentity();
             // Each side label is first stood upright by -90 degrees about x, then turned about z
@@ -335,7 +335,7 @@ namespace norvoTia.Main
             facePatch.Transparency = transparency;
             pickObjects.Add(facePatch);
 
-            text = (sdText)drawArea.CreateText(Resources.StringTable.GetString2(35250), new Point3D(0, 0, 0), textHeight);
+            text = drawArea.CreateText(Resources.StringTable.GetString2(35250), new Point3D(0, 0, 0), textHeight);
             text.FontType = drawArea.DefaultTextStyle;
             matrix.SetIdentity();
             matrix.Rotate(new Point3D(0, 0, 0), new Point3D(1, 0, 0), -90.0);
@@ -353,7 +353,7 @@ namespace norvoTia.Main
             pickObjects.Add(facePatch);
 
 
-            text = (sdText)drawArea.CreateText(Resources.StringTable.GetString2(35262), new Point3D(0, 0, 0), textHeight);
+            text = drawArea.CreateText(Resources.StringTable.GetString2(35262), new Point3D(0, 0, 0), textHeight);
             text.FontType = drawArea.DefaultTextStyle;
             matrix.SetIdentity();
             matrix.Rotate(new Point3D(0, 0, 0), new Point3D(1, 0, 0), -90.0);
@@ -370,7 +370,7 @@ namespace norvoTia.Main
             facePatch.Transparency = transparency;
             pickObjects.Add(facePatch);
 
-            text = (sdText)drawArea.CreateText(Resources.StringTable.GetString2(35274), new Point3D(0, 0, 0), textHeight);
+            text = drawArea.CreateText(Resources.StringTable.GetString2(35274), new Point3D(0, 0, 0), textHeight);
             text.FontType = drawArea.DefaultTextStyle;
             matrix.SetIdentity();
             matrix.Rotate(new Point3D(0, 0, 0), new Point3D(1, 0, 0), -90.0);
@@ -429,7 +429,7 @@ namespace norvoTia.Main
         /// </summary>
         sdPolyface CreateFacePatch(Point3DList a)
         {
-            sdPolyface patch = (sdPolyface)drawArea.CreatePolyface(a);
+            sdPolyface patch = drawArea.CreatePolyface(a);
             // The face indices start at 1 here and assume exactly four points in the list.
             patch.AddFace(new MeshIndex.Face3d(1, 2, 3, 4));
 

@@ -167,7 +167,7 @@ namespace norvoTia.Main
 			{
 				// The "as" cast gives null for an entry that is not an sdViewport, and the next
 				// line would then throw, so every entry must be an sdViewport.
-				sdViewport vp = Viewports[i] as sdViewport;
+				sdViewport vp = Viewports[i];
 				vp.ReleaseResources();
 				vp = null;
 			}
@@ -629,7 +629,7 @@ namespace norvoTia.Main
 				List<sdSelectBase> hatchSelection = FilterSelectBases(pickRect, clipBase);
 
 				///@ 이 부분에서 헤치와 스냅 부분에 부합되면 select에 추가
-				select.AddRange( (ICollection) hatchSelection );
+				select.AddRange(hatchSelection);
 			}
 
 			MultiplyActiveViewMatrix(false);

@@ -296,8 +296,8 @@ public partial class sdDrawArea : IDrawArea
 		Point3D result = new Point3D(0.0, 0.0, 0.0);
 		int[] array = new int[4];
 		Renderer.GetViewport(array);
-		result.X = (2.0 * point.X - (double)array[2]) / (double)array[2];
-		result.Y = (2.0 * point.Y - (double)array[3]) / (double)array[3];
+		result.X = (2.0 * point.X - array[2]) / array[2];
+		result.Y = (2.0 * point.Y - array[3]) / array[3];
 		result.Z = 0.0;
 		double num = result.Length();
 		num = ((!(num < 1.0)) ? 1.0 : num);

@@ -254,7 +254,7 @@ namespace norvoTia.Main
                 if (ActiveSpaceView - 1 < GetViewList().Count)
                 {
                     sdLayout e = (GetViewList()[ActiveSpaceView - 1]) as sdLayout;
-                    a.Add((sdBase)e.GetBoxOutline());
+                    a.Add(e.GetBoxOutline());
                     a.AddRange(e.Objects);
                 }
             }

@@ -739,10 +739,10 @@ namespace norvoTia.Main
         {
             List<norvoTia.Objects.Solid.sd3dSolid> resultSolid = new List<norvoTia.Objects.Solid.sd3dSolid>();
             if (pSolid == null) return resultSolid;
-            Point3D pos1 = (Point3D)rotP1;
+            Point3D pos1 = rotP1;
             // rotP2 is treated as an offset from rotP1, so the axis runs from rotP1 to rotP1 +
             // rotP2.
-            Point3D pos2 = rotP1 + (Point3D)rotP2;
+            Point3D pos2 = rotP1 + rotP2;
             norvoTia.sdGeometry.sdMatrix matrix = new norvoTia.sdGeometry.sdMatrix();
             // For example, a rotation of 360 with 4 copies gives a step of 90. A count of 0
             // divides by zero but runs no iterations.
@@ -755,7 +755,7 @@ namespace norvoTia.Main
                 // NumberOfRevolveSolid - 1 rotated copies are returned.
                 if (i != 0)
                 {
-                    norvoTia.Objects.sdBase dbase = (norvoTia.Objects.sdBase)pSolid.Clone();
+                    norvoTia.Objects.sdBase dbase = pSolid.Clone();
                     dbase.ApplyMatrix(matrix);
                     resultSolid.Add((norvoTia.Objects.Solid.sd3dSolid)dbase);
                 }

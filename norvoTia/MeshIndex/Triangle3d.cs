@@ -65,7 +65,7 @@ namespace norvoTia.MeshIndex
 					point += this.GetSurface().Vertices[Math.Abs(idx)].Pt;
 				}
 				int PolyVCount = this.indices.Length;
-				point /= (double)PolyVCount;
+				point /= PolyVCount;
 				return point;
 			}
 
@@ -109,7 +109,7 @@ namespace norvoTia.MeshIndex
 					tPoint += so.Vertices[Math.Abs(idx)].Point;
 				}
 				int PolyVCount = this.indices.Length;
-				tPoint /= (double)PolyVCount;
+				tPoint /= PolyVCount;
 				return tPoint;
 			}
 		}

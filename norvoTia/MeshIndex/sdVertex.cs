@@ -152,7 +152,7 @@ namespace norvoTia.MeshIndex
             }
             this.owner = pa;
             pa.VertexList.Add(point);
-            MeshSttingIndex = (int)pa.VertexList.Count - 1 ; 
+            MeshSttingIndex = pa.VertexList.Count - 1 ; 
             this.IsStandalone = false;
         }
         
@@ -174,7 +174,7 @@ namespace norvoTia.MeshIndex
         {
             this.owner = pa;
             this.owner.VertexList.Add(new Point3D(x, y, z));
-            MeshSttingIndex = (int)pa.VertexList.Count - 1; 
+            MeshSttingIndex = pa.VertexList.Count - 1; 
         }
 
       

@@ -456,7 +456,7 @@ namespace NurbsGeometry
 				index += last;
 				periods--;
 			}
-			return knots[index] + (double)periods * knots[last];
+			return knots[index] + periods * knots[last];
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -536,7 +536,7 @@ namespace NurbsGeometry
 					{
 						result.Add(point);
 					}
-					double stepSize = (next - t) / (double)segmentsPerSpan;
+					double stepSize = (next - t) / segmentsPerSpan;
 					if (!GeometryHelper.AlmostEqual(stepSize, 0.0, 1E-08))
 					{
 						for (int i = 1; i < segmentsPerSpan; i++)
@@ -582,7 +582,7 @@ namespace NurbsGeometry
 		private double GetExtendedKnot(int index)
 		{
 			int periods = WrapKnotIndex(ref index);
-			return knots[index] + (double)periods * GetKnotRange();
+			return knots[index] + periods * GetKnotRange();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

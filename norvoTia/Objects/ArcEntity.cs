@@ -235,7 +235,7 @@ namespace norvoTia.Objects
 			bool collinear = false;
 			// This is the same collinearity test and circumcentre solve as in RebuildGeometry, but
 			// the results go into locals only, so the entity is not modified.
-			if (Math.Abs((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)) <= (decimal)0)
+			if (Math.Abs((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)) <= 0)
 			{
 				collinear = true;
 			}
@@ -353,7 +353,7 @@ namespace norvoTia.Objects
 			decimal a2 = 0;
 			Point3D cen = new Point3D (0,0,0);
 			bool collinear = false;
-			if (Math.Abs((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)) <= (decimal)0)
+			if (Math.Abs((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)) <= 0)
 			{
 				collinear = true;
 			}
@@ -1056,7 +1056,7 @@ namespace norvoTia.Objects
 			decimal a1 = 0;
 			decimal a2 = 0;
 			bool collinear = false;
-			if (Math.Abs((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)) <= (decimal)0)
+			if (Math.Abs((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)) <= 0)
 			{
 				middle.Y = 0 ;
 				collinear = true;
@@ -1329,7 +1329,7 @@ namespace norvoTia.Objects
 			decimal a1 = 0;
 			decimal a2 = 0;
 			bool collinear = false;
-			if (Math.Abs((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)) <= (decimal)0)
+			if (Math.Abs((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)) <= 0)
 			{
 				ctr.Y = 0;
 				collinear = true;
@@ -1387,7 +1387,7 @@ namespace norvoTia.Objects
             decimal a2 = 0;
             ctr = new Point3D(0, 0, 0);
             bool collinear = false;
-            if (Math.Abs((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)) <= (decimal)0)
+            if (Math.Abs((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)) <= 0)
             {
                 ctr.y = 0;
                 collinear = true;
@@ -1456,7 +1456,7 @@ namespace norvoTia.Objects
                 bool collinear = false;
                 // Zero cross product of (P1-P2) and (P3-P2) means the three points are collinear.
                 // Decimal arithmetic makes this an exact test with no tolerance.
-                if (Math.Abs((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)) <= (decimal)0)
+                if (Math.Abs((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)) <= 0)
                 {
                     this.center.y = 0;
                     collinear = true;

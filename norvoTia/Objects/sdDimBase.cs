@@ -44,12 +44,12 @@ namespace norvoTia.Objects
       // The text starts with a single vertex at the origin, owned by the text itself. Layout code
       // moves it later.
       this.textObject.AddMeshVertex(new norvoTia.MeshIndex.sdVertex(
-            new norvoTia.sdGeometry.Point3D(0.00, 0, 0.0), (norvoTia.Objects.sdBase)this.textObject));
+            new norvoTia.sdGeometry.Point3D(0.00, 0, 0.0), textObject));
       this.arrowBlocks[0] = new ArrowSymbols.Primary.DimensionArrow(this, d);
       this.arrowBlocks[1] = new ArrowSymbols.Primary.DimensionArrow(this, d);
       this.dimStyleData = new norvoTia.SymbolTable.sdDimStyle(this.document);
-      this.dimStyleData.OwnerEntity = (norvoTia.Objects.sdDimBase)this;
-      this.textObject.DimensionOwner = (norvoTia.Objects.sdDimBase)this;
+      this.dimStyleData.OwnerEntity = this;
+      this.textObject.DimensionOwner = this;
     }
     #endregion
 
@@ -78,7 +78,7 @@ namespace norvoTia.Objects
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal string FormatReducedFraction(long a, long b)
     {
-      double scale = System.Math.Pow(2.0, (double)this.Precision);
+      double scale = System.Math.Pow(2.0, Precision);
       double factor = (double)(scale / b);
       int denominator = (int)scale;
       // The cast truncates, so a part smaller than one step of 1/2^Precision becomes zero here.
@@ -595,7 +595,7 @@ RenderGeometry(norvoTia.External.Rendering.IRenderer render)
         dimStyleData.ArrowSizeLocked = false;
 
         norvoTia.SymbolTable.sdDimStyle style = document.DimStyles.Find(value);
-        SetDimStyle((norvoTia.SymbolTable.sdDimStyle)style);
+        SetDimStyle(style);
       }
     }
 
@@ -752,8 +752,8 @@ RenderGeometry(norvoTia.External.Rendering.IRenderer render)
         // ByLayer takes the layer's weight scaled by LineWeightRatio. ByBlock uses a fixed 1.0.
         // Any other value scales its own enum value by the same ratio.
         if (value == norvoTia.Constants.LineWeightEnum.ByLayer)
-          dimLineWeight = (float)((int)LayerPtr.LineWeight *
-           norvoTia.SymbolTable.LineWeightManipulate.LineWeightRatio);
+          dimLineWeight = (int)LayerPtr.LineWeight *
+           norvoTia.SymbolTable.LineWeightManipulate.LineWeightRatio;
         else
           if (value == norvoTia.Constants.LineWeightEnum.ByBlock)
           dimLineWeight = 1.0f;
@@ -783,8 +783,8 @@ RenderGeometry(norvoTia.External.Rendering.IRenderer render)
         // This follows the same rule as DimLw: the layer weight times the ratio for ByLayer, 1.0
         // for ByBlock, and otherwise the enum value times the ratio.
         if (value == norvoTia.Constants.LineWeightEnum.ByLayer)
-          extLineWeight = (float)((int)LayerPtr.LineWeight *
-           norvoTia.SymbolTable.LineWeightManipulate.LineWeightRatio);
+          extLineWeight = (int)LayerPtr.LineWeight *
+           norvoTia.SymbolTable.LineWeightManipulate.LineWeightRatio;
         else
           if (value == norvoTia.Constants.LineWeightEnum.ByBlock)
           extLineWeight = 1.0f;

@@ -724,7 +724,7 @@ namespace norvoTia.Objects
         {
             if (subEntitiesBuilt)
             {
-                col.Add((sdBase)this);
+                col.Add(this);
                 return;
             }
             ownerBlock.CollectEntities(col);

@@ -910,8 +910,8 @@ namespace norvoTia.Objects
 
             if (annotationObject is sdMText)
             {
-                dw.WriteDoubleValue(40, (double)0);
-                dw.WriteDoubleValue(41, (double)0);
+                dw.WriteDoubleValue(40, 0);
+                dw.WriteDoubleValue(41, 0);
             }
 
             {

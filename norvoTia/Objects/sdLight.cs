@@ -268,7 +268,7 @@ namespace norvoTia.Objects
             {
                 // Width and height are halved before the cast, so odd sizes round down. For
                 // example, an 801 x 601 view gives (400, 300).
-                Point2D point2D = new Point2D((double) (Document.Width / 2), (double) (Document.Height / 2));
+                Point2D point2D = new Point2D(Document.Width / 2, Document.Height / 2);
                 var array = new Point3D[2];
                 // The same screen point is unprojected at two depths, 0.01 and 0.99. This gives a
                 // ray through the view centre in world space.

@@ -878,7 +878,7 @@ namespace norvoTia.Objects
         internal override void GetTransformedBounds(ref Point3D middle, ref double boundSphere, ref double TextLen, sdMatrix mat)
         {
             Point3DList tempList = new Point3DList(this.VertexList);
-            mat.TransFormPts((Point3DList)tempList, tempList.Count);
+            mat.TransFormPts(tempList, tempList.Count);
             maxBoundPoint.x = tempList[0].x;
             maxBoundPoint.y = tempList[0].y;
             maxBoundPoint.z = tempList[0].z;

@@ -276,7 +276,7 @@ namespace norvoTia.Objects
                     {
                         // The label holds the segment index set above. Parsing it as a short caps
                         // usable segment indices at 32767.
-                        var ind = (short) Int16.Parse(selO.Label); //get label
+                        var ind = Int16.Parse(selO.Label); //get label
 
                         // One piece returned means one end of the picked segment was cut away.
                         // Comparing that piece's endpoints with the segment's vertices tells which
@@ -2613,7 +2613,7 @@ namespace norvoTia.Objects
 
             // Samples run from parameter order−1 up to poleCount in equal steps. For example, 5
             // poles, order 3 and 100 samples go from 2 to 5 in steps of 3/99.
-            step = (float) (poleCount - (order - 1))/(float) (outputCount - 1);
+            step = (poleCount - (order - 1)) / (float) (outputCount - 1);
             for (l = 1; l <= outputCount; l++)
             {
                 // Snaps to the last knot when within 5e-6, so rounding cannot carry the parameter

@@ -621,9 +621,9 @@ namespace norvoTia.Objects
       this.AssignSelectionColor();
       rend.Set2DColor(new float[]
       {
-        (float)this.selectionColorId[0] / 255f,
-        (float)this.selectionColorId[1] / 255f,
-        (float)this.selectionColorId[2] / 255f
+        this.selectionColorId[0] / 255f,
+        this.selectionColorId[1] / 255f,
+        this.selectionColorId[2] / 255f
       });
       if (this.InteractionAttributes.DispStatus == External.Rendering.DisplayStatus.point)
       {
@@ -644,9 +644,9 @@ namespace norvoTia.Objects
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal override void SetRgbColor(Color color)
     {
-      this.LineColor._colorOgl[0] = (float)color.R / 255f;
-      this.LineColor._colorOgl[1] = (float)color.G / 255f;
-      this.LineColor._colorOgl[2] = (float)color.B / 255f;
+      this.LineColor._colorOgl[0] = color.R / 255f;
+      this.LineColor._colorOgl[1] = color.G / 255f;
+      this.LineColor._colorOgl[2] = color.B / 255f;
       if (this.Layout != null)
       {
         this.Layout.RedrawAll();

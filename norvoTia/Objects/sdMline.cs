@@ -181,7 +181,7 @@ namespace norvoTia.Objects
 			mline.document = this.document;
 			mline.Style = this.Style;
 			mline.UpdateBounds();
-			return mline as sdBase;
+			return mline;
 		}
 
 		/// <summary>
@@ -748,7 +748,7 @@ namespace norvoTia.Objects
 			sdGeo.Point3D[] pts = VertexList._array;
 			maxBoundPoint = pts[0];
 			minBoundPoint = pts[0];
-			int len = (int)pts.Length;
+			int len = pts.Length;
 			for (int i = 1; i < len; i++)
 			{
 				if (maxBoundPoint.x < pts[i].x)

@@ -968,7 +968,7 @@ namespace norvoTia.Objects
                 // segments, so every output vertex is one of the input points and can be mapped
                 // through vertexMap.
                 constraints.SegmentSplitting = 2;
-                mesh = (TriangleNet.Mesh)TriangleNet.Geometry.ExtensionMethods.Triangulate(polygon, constraints, quality, new TriangleNet.Meshing.Algorithm.SweepLine());
+                mesh = TriangleNet.Geometry.ExtensionMethods.Triangulate(polygon, constraints, quality, new TriangleNet.Meshing.Algorithm.SweepLine());
             }
             catch (Exception)
             {
@@ -2125,7 +2125,7 @@ namespace norvoTia.Objects
                     // Face indices are 1-based and their sign carries an edge-visibility flag, so
                     // the absolute value minus one gives the slot in Vertices. For example, index
                     // -7 and index 7 both refer to Vertices[6].
-                    v[i] = (int)(Math.Abs(face.Index[i]) - 1);
+                    v[i] = Math.Abs(face.Index[i]) - 1;
 
                     norvoTia.MeshIndex.sdVertex vert = Vertices[v[i]];
 
@@ -2179,10 +2179,10 @@ namespace norvoTia.Objects
                 // IndexBuffer always takes exactly four entries per face. Triangles are stored
                 // with a repeated fourth index (see TriangulateRegion and BuildGridFaces), so
                 // every face has at least four slots.
-                IndexBuffer[counter4++] = (int)(Math.Abs(face.Index[0]) - 1);
-                IndexBuffer[counter4++] = (int)(Math.Abs(face.Index[1]) - 1);
-                IndexBuffer[counter4++] = (int)(Math.Abs(face.Index[2]) - 1);
-                IndexBuffer[counter4++] = (int)(Math.Abs(face.Index[3]) - 1);
+                IndexBuffer[counter4++] = Math.Abs(face.Index[0]) - 1;
+                IndexBuffer[counter4++] = Math.Abs(face.Index[1]) - 1;
+                IndexBuffer[counter4++] = Math.Abs(face.Index[2]) - 1;
+                IndexBuffer[counter4++] = Math.Abs(face.Index[3]) - 1;
             }
             BindOffsets[0] = 0;
 
@@ -2212,8 +2212,8 @@ namespace norvoTia.Objects
                 // pass a count no larger than any face's index length.
                 for (int j = 0; j < facePtNumber; j++)
                 {
-                    int indexI = (int)Math.Abs(face.Index[j]) - 1;
-                    int indexj = (int)Math.Abs(face.Index[(j + 1) % facePtNumber]) - 1;
+                    int indexI = Math.Abs(face.Index[j]) - 1;
+                    int indexj = Math.Abs(face.Index[(j + 1) % facePtNumber]) - 1;
 
                     // Degenerate edges, where both ends are the same vertex (such as the repeated
                     // fourth index of a triangle), are skipped. The face then gets only its real
@@ -2319,10 +2319,10 @@ namespace norvoTia.Objects
                 norvoTia.MeshIndex.Face3d face = FaceList[j];
                 for (int i = 0; i < face.Index.Length; i++)
                 {
-                    ColorBuffer[pos++] = (float)LineColor._colorOgl[0];
-                    ColorBuffer[pos++] = (float)LineColor._colorOgl[1];
-                    ColorBuffer[pos++] = (float)LineColor._colorOgl[2];
-                    ColorBuffer[pos++] = (float)LineColor._colorOgl[3];
+                    ColorBuffer[pos++] = LineColor._colorOgl[0];
+                    ColorBuffer[pos++] = LineColor._colorOgl[1];
+                    ColorBuffer[pos++] = LineColor._colorOgl[2];
+                    ColorBuffer[pos++] = LineColor._colorOgl[3];
                 }
             }
         }

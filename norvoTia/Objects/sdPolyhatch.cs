@@ -935,9 +935,9 @@ namespace norvoTia.Objects
 			// With offsetY 0, the division gives infinity before the cast to int.
 			double num4 = (int)Math.Abs(num2 / num);
 			double num5 = 0.0;
-			for (int i = 0; (double)i < num4; i++)
+			for (int i = 0; i < num4; i++)
 			{
-				double y = point3D.Y + (double)i * num - num3;
+				double y = point3D.Y + i * num - num3;
 				double num6 = point3D.x - num3 + num5;
 				lines.Add(new Point3D(num6, y, 0.0));
 				lines.Add(new Point3D(point3D.x + num2, y, 0.0));
@@ -946,9 +946,9 @@ namespace norvoTia.Objects
 				num5 += offsetX;
 			}
 			num5 = 0.0;
-			for (int i = 0; (double)i < num4; i++)
+			for (int i = 0; i < num4; i++)
 			{
-				double y2 = point3D.Y + (double)(-i) * num - num3;
+				double y2 = point3D.Y + -i * num - num3;
 				double num7 = point3D.x - num3 + num5;
 				lines.Add(new Point3D(num7, y2, 0.0));
 				lines.Add(new Point3D(point3D.x + num2 + num3, y2, 0.0));
@@ -987,7 +987,7 @@ namespace norvoTia.Objects
 			// in step with its dash pattern. For a length 10 and period 3, the count is 3, giving
 			// (3 + 1) * 3 = 12.
 			int num5 = (int)(num2 / dashLength);
-			double num6 = (double)(num5 + 1) * dashLength;
+			double num6 = (num5 + 1) * dashLength;
 			// A pattern with no dashes has a zero period; the plain length is used instead of the
 			// multiple computed above.
 			if (dashLength == 0.0)
@@ -995,18 +995,18 @@ namespace norvoTia.Objects
 				num6 = num2;
 			}
 			double num7 = 0.0;
-			for (int i = 0; (double)i < num4; i++)
+			for (int i = 0; i < num4; i++)
 			{
-				double y = point3D.Y + (double)i * num - num3;
+				double y = point3D.Y + i * num - num3;
 				double num8 = point3D.x - num3 + num7;
 				lines.Add(new Point3D(num8 - num6, y, 0.0));
 				lines.Add(new Point3D(num8 + num6, y, 0.0));
 				num7 += offsetX;
 			}
 			num7 = 0.0;
-			for (int i = 0; (double)i < num4; i++)
+			for (int i = 0; i < num4; i++)
 			{
-				double y2 = point3D.Y + (double)(-i) * num - num3;
+				double y2 = point3D.Y + -i * num - num3;
 				double num9 = point3D.x - num3 + num7;
 				lines.Add(new Point3D(num9 - num6, y2, 0.0));
 				lines.Add(new Point3D(num9 + num6, y2, 0.0));
@@ -1032,24 +1032,24 @@ namespace norvoTia.Objects
 			num3 = 0.0;
 			double num4 = (int)Math.Abs(num2 / num);
 			int num5 = (int)(num2 / dashLength);
-			double num6 = (double)(num5 + 1) * dashLength;
+			double num6 = (num5 + 1) * dashLength;
 			if (dashLength == 0.0)
 			{
 				num6 = num2;
 			}
 			double num7 = 0.0;
-			for (int i = 0; (double)i < num4; i++)
+			for (int i = 0; i < num4; i++)
 			{
-				double y = point3D.Y + (double)i * num - num3;
+				double y = point3D.Y + i * num - num3;
 				double num8 = point3D.x - num3 + num7;
 				lines.Add(new Point3D(num8 - num6, y, 0.0));
 				lines.Add(new Point3D(num8 + num6, y, 0.0));
 				num7 += offsetX;
 			}
 			num7 = 0.0;
-			for (int i = 0; (double)i < num4; i++)
+			for (int i = 0; i < num4; i++)
 			{
-				double y2 = point3D.Y + (double)(-i) * num - num3;
+				double y2 = point3D.Y + -i * num - num3;
 				double num9 = point3D.x - num3 + num7;
 				lines.Add(new Point3D(num9 - num6, y2, 0.0));
 				lines.Add(new Point3D(num9 + num6, y2, 0.0));

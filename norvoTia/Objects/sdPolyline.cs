@@ -1042,7 +1042,7 @@ namespace norvoTia.Objects
             k = N - 1;
             // Parameter runs from N-1 up to ctrlPoints in interpPoints-1 equal steps; e.g. 5
             // control points, order 3, 100 samples gives a step of (5-2)/99, about 0.0303.
-            num7 = (float)(ctrlPoints - (N - 1)) / (float)(interpPoints - 1);
+            num7 = (ctrlPoints - (N - 1)) / (float)(interpPoints - 1);
             for (num5 = 1; num5 <= interpPoints; num5++)
             {
                 // Float accumulation can overshoot the last knot; snapping to it keeps the final

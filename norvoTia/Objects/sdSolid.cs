@@ -306,7 +306,7 @@ namespace norvoTia.Objects
 				a.TextureType(false);
 				// Transparency runs from 0 to 255 and is scaled to 0–1, so 128 gives about 0.502.
 				// Only the first texture id of the item is used.
-				a.DrawTextureNoColor(TextureItem.Ids[0], this.VertexList, texturePoints, (float) ((double) Transparency/255.0));
+				a.DrawTextureNoColor(TextureItem.Ids[0], this.VertexList, texturePoints, (float) (Transparency / 255.0));
 			}
 			else
 			{

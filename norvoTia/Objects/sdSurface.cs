@@ -1179,7 +1179,7 @@ namespace norvoTia.Objects
 			this.EvaluateSurface(array, k, l, num2, controlCountV, p, q, this.Polyface.VertexList, num3);
 			this.Polyface.DrawWithAssign(this.document.ActiveRenderer, 1);
 			int millisecond2 = DateTime.Now.Millisecond;
-			double num5 = (double)(millisecond2 - millisecond) / 1000.0;
+			double num5 = (millisecond2 - millisecond) / 1000.0;
 			Console.WriteLine(Resources.StringTable.GetString2(22046) + num5);
 			this.Polyface.buffersDirty = true;
 		}
@@ -1276,8 +1276,8 @@ namespace norvoTia.Objects
 			// Parameter step per sample. Example: m = 4, P = 3 gives a top knot of 2, so N = 5
 			// samples step by 0.5 and land on 0, 0.5, 1, 1.5, 2. N or W equal to 1 divides by
 			// zero, which yields infinity in float and does not throw.
-			float num3 = (float)array[num] / (float)(N - 1);
-			float num4 = (float)array2[num2] / (float)(W - 1);
+			float num3 = array[num] / (float)(N - 1);
+			float num4 = array2[num2] / (float)(W - 1);
 			float num5 = 0f;
 			int num6 = 0;
 			Point3D point3D = new Point3D(0.0, 0.0, 0.0);
@@ -1286,17 +1286,17 @@ namespace norvoTia.Objects
 				// Float steps can fall just short of the top knot, so the last sample is snapped
 				// onto it. Without the snap, the half-open span test in BasisFunctions would leave
 				// every basis zero at the end.
-				if ((float)array[num] - num5 < 5E-06)
+				if (array[num] - num5 < 5E-06)
 				{
-					num5 = (float)array[num];
+					num5 = array[num];
 				}
 				this.BasisFunctions(P, num5, m, array, array3);
 				float num7 = 0f;
 				for (int j = 1; j <= W; j++)
 				{
-					if ((float)array2[num2] - num7 < 5E-06)
+					if (array2[num2] - num7 < 5E-06)
 					{
-						num7 = (float)array2[num2];
+						num7 = array2[num2];
 					}
 					this.BasisFunctions(Q, num7, M, array2, array4);
 					// The weighted sum is the divisor that makes the result rational. If every
@@ -1362,12 +1362,12 @@ namespace norvoTia.Objects
 			float num = 0f;
 			for (int i = 1; i <= r; i++)
 			{
-				if ((double)R[i] != 0.0)
+				if (R[i] != 0.0)
 				{
 					int num2 = 4 * M * (i - 1);
 					for (int j = 1; j <= M; j++)
 					{
-						if ((double)S[j] != 0.0)
+						if (S[j] != 0.0)
 						{
 							int num3 = num2 + 4 * (j - 1) + 4;
 							num += p[num3] * R[i] * S[j];
@@ -1390,7 +1390,7 @@ namespace norvoTia.Objects
 			float[] array = new float[num + 1];
 			for (int i = 1; i <= num - 1; i++)
 			{
-				if (u >= (float)Knot[i] && u < (float)Knot[i + 1])
+				if (u >= Knot[i] && u < Knot[i + 1])
 				{
 					array[i] = 1f;
 				}
@@ -1406,7 +1406,7 @@ namespace norvoTia.Objects
 					float num2;
 					if (array[i] != 0f)
 					{
-						num2 = (u - (float)Knot[i]) * array[i] / (float)(Knot[i + j - 1] - Knot[i]);
+						num2 = (u - Knot[i]) * array[i] / (Knot[i + j - 1] - Knot[i]);
 					}
 					else
 					{
@@ -1415,7 +1415,7 @@ namespace norvoTia.Objects
 					float num3;
 					if (array[i + 1] != 0f)
 					{
-						num3 = ((float)Knot[i + j] - u) * array[i + 1] / (float)(Knot[i + j] - Knot[i + 1]);
+						num3 = (Knot[i + j] - u) * array[i + 1] / (Knot[i + j] - Knot[i + 1]);
 					}
 					else
 					{
@@ -1426,7 +1426,7 @@ namespace norvoTia.Objects
 			}
 			// The half-open test misses u equal to the last knot, so the final basis is forced to
 			// 1 there. This gives the curve end on the last control point.
-			if (u == (float)Knot[num])
+			if (u == Knot[num])
 			{
 				array[m] = 1f;
 			}

@@ -31,7 +31,7 @@ namespace Outlines
       // Visited flags are never reset here, so calling this twice on the same list starts with
       // those segments already marked.
       if (segments.Count == 0)
-        return (norvoTia.sdGeometry.Point3DList) null;
+        return null;
       norvoTia.sdGeometry.Point3DList point3DList1 = new norvoTia.sdGeometry.Point3DList();
       norvoTia.sdGeometry.Point3DList point3DList2 = new norvoTia.sdGeometry.Point3DList();
       EdgeSegment segment = segments[0];
@@ -43,7 +43,7 @@ namespace Outlines
         // A null segment means no unvisited segment touched the last point, so the outline is open
         // and no partial chain is returned.
         if (segment == null)
-          return (norvoTia.sdGeometry.Point3DList) null;
+          return null;
         point = segment.GetNextPoint(point);
         // Closure is detected by point equality with the first point, so that point is not added a
         // second time; a triangle yields three points, not four.
@@ -95,7 +95,7 @@ namespace Outlines
           return otherLines[index];
         }
       }
-      return (EdgeSegment) null;
+      return null;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

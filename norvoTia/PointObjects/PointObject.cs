@@ -51,7 +51,7 @@ namespace PointObjects
         /// </summary>
         internal override void CollectPointArray(ref Point3D[] a)
         {
-            if (VertexList._array != (Point3D[])null)
+            if (VertexList._array != null)
             {
                 a = new Point3D[VertexList.Count];
                 Array.Copy(this.VertexList._array, 0, a, 0, this.VertexList.Count);

@@ -38,7 +38,7 @@ namespace PolylineTools
             // A click means the tool is active again, so clear any finished state left from the
             // last polyline.
             End =  false;
-            Point2D point2D = new Point2D((double) b.X, (double) b.Y);
+            Point2D point2D = new Point2D(b.X, b.Y);
             Point3D worldPoint;
             // The first click sets up the polyline, the rubber line and the XOR preview; later
             // clicks only add vertices.
@@ -90,7 +90,7 @@ namespace PolylineTools
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void OnMouseMove(sdDrawArea a, sdMouseEventArgs b)
         {
-            a.GetRubberXorTool().MouseMove(new Point2D((double) b.X, (double) b.Y));
+            a.GetRubberXorTool().MouseMove(new Point2D(b.X, b.Y));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

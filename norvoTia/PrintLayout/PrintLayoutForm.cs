@@ -588,8 +588,8 @@ Bootstrapper.Initialize();
 			float scaleX = 0;
 			float scaleY = 0;
 			
-			scaleX = (float)size.Width/(float)sourceWidth;
-			scaleY = (float)size.Height/(float)sourceHeight;
+			scaleX = size.Width / (float)sourceWidth;
+			scaleY = size.Height / (float)sourceHeight;
 			
 			if (scaleY < scaleX)
 			{
@@ -628,8 +628,8 @@ Bootstrapper.Initialize();
 			float scaleX = 0;
 			float scaleY = 0;
 			
-			scaleX = (float)size.Width / (float)sourceWidth;
-			scaleY = (float)size.Height / (float)sourceHeight;
+			scaleX = size.Width / (float)sourceWidth;
+			scaleY = size.Height / (float)sourceHeight;
 			
 			if (scaleY > scaleX)
 			{

@@ -12,13 +12,13 @@ namespace norvoTia.Professional
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Color ColorUniToColor(Color c)
         {
-            return Color.FromArgb((int) c.A, (int) c.R, (int) c.G, (int) c.B);
+            return Color.FromArgb(c.A, c.R, c.G, c.B);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Color ColorToColorUni(Color c)
         {
-            return Color.FromArgb((int) c.A, (int) c.R, (int) c.G, (int) c.B);
+            return Color.FromArgb(c.A, c.R, c.G, c.B);
         }
     }
 }

@@ -47,10 +47,10 @@ namespace RayTools
                 a.GetRubberXorTool().mouseMove += new RubberXorMouseMove(OnRubberMouseMove);
                 // The start point is fixed only on the first click, so all rays of one session
                 // share it.
-                startPoint = a.GetMapPoint(new Point2D((double) b.X, (double) b.Y));
+                startPoint = a.GetMapPoint(new Point2D(b.X, b.Y));
             }
             a.Selections.Initialize();
-            Point2D point2D = new Point2D((double) b.X, (double) b.Y);
+            Point2D point2D = new Point2D(b.X, b.Y);
             Point3D worldPoint = a.GetMapPoint(point2D);
             if (a.Osnap.SnapType != OSnapType.none)
             {
@@ -78,7 +78,7 @@ namespace RayTools
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void OnMouseMove(sdDrawArea a, sdMouseEventArgs b)
         {
-            a.GetRubberXorTool().MouseMove(new Point2D((double) b.X, (double) b.Y));
+            a.GetRubberXorTool().MouseMove(new Point2D(b.X, b.Y));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -31,7 +31,7 @@ namespace Regeneration
       this.MinCorner = new norvoTia.sdGeometry.Point3D();
       this.MaxCorner = new norvoTia.sdGeometry.Point3D();
       this.objects = new List<sdBase>();
-      this.objects.AddRange((IEnumerable<sdBase>) a);
+      this.objects.AddRange(a);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -59,7 +59,7 @@ namespace Regeneration
         if (!this.objects[index].Frozen)
           return this.objects[index];
       }
-      return (sdBase) null;
+      return null;
     }
 
     /// <summary>

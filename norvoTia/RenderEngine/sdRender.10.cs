@@ -29,7 +29,7 @@ namespace norvoTia.RenderEngine
                 Gl.glEnable(Gl.GL_TEXTURE_2D);
                 // The mesh colour is set only on the textured path, where it tints the texture.
                 // The untextured path relies on colour or material state set by the caller.
-                Gl.glColor4f((float)mesh.ColorOGL[0], (float)mesh.ColorOGL[1], (float)mesh.ColorOGL[2], (float)mesh.ColorOGL[3]);
+                Gl.glColor4f(mesh.ColorOGL[0], mesh.ColorOGL[1], mesh.ColorOGL[2], mesh.ColorOGL[3]);
                 Gl.glBindTexture(Gl.GL_TEXTURE_2D, mesh.TextureID); // Bind the ID texture specified by the 2nd parameter
                                                                     // Specify the texture coordinates and vertices:
                 Gl.glEnableClientState(Gl.GL_TEXTURE_COORD_ARRAY);

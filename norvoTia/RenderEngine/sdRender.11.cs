@@ -236,10 +236,10 @@ namespace norvoTia.RenderEngine
                 // Viewport pixel rectangles are rebuilt from their ratios against the full draw
                 // area, e.g. xr 0.5 with Width 800 gives X 400, so both passes use the same
                 // layout.
-                a.X = (int)(a.xr * (double)this.drawArea.Width);
-                a.Y = (int)(a.yr * (double)this.drawArea.Height);
-                a.Width = (int)(a.wr * (double)this.drawArea.Width);
-                a.Height = (int)(a.hr * (double)this.drawArea.Height);
+                a.X = (int)(a.xr * drawArea.Width);
+                a.Y = (int)(a.yr * drawArea.Height);
+                a.Width = (int)(a.wr * drawArea.Width);
+                a.Height = (int)(a.hr * drawArea.Height);
                 this.DisableAllClippingPlane();
                 // Pass 1 fills the attached depth buffer; pass 2 below reads it as a texture while
                 // drawing colour.
@@ -260,10 +260,10 @@ namespace norvoTia.RenderEngine
             for (int j = 0; j < this.drawArea.ViewList.Count; j++)
             {
                 sdViewport b = this.drawArea.ViewList[j];
-                b.X = (int)(b.xr * (double)this.drawArea.Width);
-                b.Y = (int)(b.yr * (double)this.drawArea.Height);
-                b.Width = (int)(b.wr * (double)this.drawArea.Width);
-                b.Height = (int)(b.hr * (double)this.drawArea.Height);
+                b.X = (int)(b.xr * drawArea.Width);
+                b.Y = (int)(b.yr * drawArea.Height);
+                b.Width = (int)(b.wr * drawArea.Width);
+                b.Height = (int)(b.hr * drawArea.Height);
                 this.DisableAllClippingPlane();
                 this.DrawNorViewShadowEx(b, 2);
             }

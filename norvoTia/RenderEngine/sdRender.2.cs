@@ -101,7 +101,7 @@ namespace norvoTia.RenderEngine
 					Gl.glBindTexture(Gl.GL_TEXTURE_2D, texCount[0]);
 					Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MAG_FILTER, Gl.GL_LINEAR);
 					Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MIN_FILTER, Gl.GL_LINEAR);
-					Gl.glTexImage2D(Gl.GL_TEXTURE_2D, 0, 4, (int)bitmap[0].Width, (int)bitmap[0].Height, 0, Gl.GL_BGRA, Gl.GL_UNSIGNED_BYTE, bmpData.Scan0);
+					Gl.glTexImage2D(Gl.GL_TEXTURE_2D, 0, 4, bitmap[0].Width, bitmap[0].Height, 0, Gl.GL_BGRA, Gl.GL_UNSIGNED_BYTE, bmpData.Scan0);
 					// Mipmaps are built from level 0 just uploaded, so this must follow
 					// glTexImage2D.
 					Gl.glGenerateMipmapEXT(Gl.GL_TEXTURE_2D);	//OpenGL1.4 need version support
@@ -514,7 +514,7 @@ namespace norvoTia.RenderEngine
 				f.Font.Underline, f.Font.Strikeout, 0/*ANSI character set*/, 
 				4, 0, 1, 0, f.FontFamilyName);
 			oldhFont = Gdi.SelectObject(DeviceContext2, hFont);
-			Wgl.wglUseFontBitmapsW(DeviceContext2, 0, (int)f.NumList, f.FontId);
+			Wgl.wglUseFontBitmapsW(DeviceContext2, 0, f.NumList, f.FontId);
 			Gdi.SelectObject(DeviceContext2, oldhFont);
 			Gdi.DeleteObject(hFont);
 			Gl.glGetError();
@@ -587,7 +587,7 @@ namespace norvoTia.RenderEngine
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void DeleteDisplayLists(int i, int range)
 		{
-			Gl.glDeleteLists((int)i, range);
+			Gl.glDeleteLists(i, range);
 		}
 
 		/// <summary>
@@ -596,7 +596,7 @@ namespace norvoTia.RenderEngine
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void RemoveFontEx(int i, int range)
 		{
-			Gl.glDeleteLists((int)i, range);
+			Gl.glDeleteLists(i, range);
 		}
 
 

@@ -152,7 +152,7 @@ namespace norvoTia.RenderEngine
             finalrect.Height = (int)imageHeight;
             // Height over width. A 1000 x 500 image gives 0.5, which is used below to derive the
             // memory bitmap size from the same aspect.
-            float _float = (float)finalrect.Height / (float)finalrect.Width;
+            float _float = finalrect.Height / (float)finalrect.Width;
             viewSize = new System.Drawing.Size(finalrect.Width, finalrect.Height);
 
 
@@ -170,17 +170,17 @@ namespace norvoTia.RenderEngine
                 //TO DONT DRAW THE VIEW AS WIDE AS THE SCREEN IS AND MAKE THE NECESSARY ZOOMS
                 //TO BE OBTAINED IN A FINAL PICTURE THAT IS SMALLER OR EQUAL TO THE MAX SIZE OF 
                 //THE DISPLAY
-                if (viewSize.Height > (float)_float * (float)viewSize.Width)
+                if (viewSize.Height > (float)_float * viewSize.Width)
                 {
                     // For the 1000 x 500 example, Height 500 is not greater than 0.5 x 1000, so
                     // the else branch runs and gives a width of 500 / 0.5 = 1000. The memory size
                     // therefore normally equals viewSize, apart from float rounding.
                     printingMemSize.Width = viewSize.Width;
-                    printingMemSize.Height = (int)((float)_float * (float)viewSize.Width);
+                    printingMemSize.Height = (int)((float)_float * viewSize.Width);
                 }
                 else
                 {
-                    printingMemSize.Width = (int)((float)viewSize.Height / (float)_float);
+                    printingMemSize.Width = (int)(viewSize.Height / (float)_float);
                     printingMemSize.Height = viewSize.Height;
                 }
                 bitmapInfo = new BitmapInfoHeader();
@@ -285,7 +285,7 @@ namespace norvoTia.RenderEngine
                         // The viewport size is reduced by twice xcFovy5oMn, once for each side.
                         int width = RealCurrentView.Width - fovysomething - fovysomething;
                         int height = RealCurrentView.Height - fovysomething - fovysomething;
-                        float ration = (float)width / (float)height;
+                        float ration = width / (float)height;
                         double[] f = RealCurrentView.SetPerspective();
                         OpenGl.Gl.glMultMatrixd(f);
                         OpenGl.Gl.glFrustum(RealCurrentView.m_rcFull.left, RealCurrentView.m_rcFull.right, RealCurrentView.m_rcFull.top, RealCurrentView.m_rcFull.bottom,   //left,right, top bottom
@@ -331,7 +331,7 @@ namespace norvoTia.RenderEngine
                         int y = RealCurrentView.Y;
                         int width = RealCurrentView.Width - fovysomething - fovysomething;
                         int height = RealCurrentView.Height - fovysomething - fovysomething;
-                        float ration = (float)width / (float)height;
+                        float ration = width / (float)height;
                         double[] f = RealCurrentView.SetPerspective();
                         OpenGl.Gl.glMultMatrixd(f);
                         OpenGl.Gl.glFrustum(RealCurrentView.m_rcFull.left, RealCurrentView.m_rcFull.right, RealCurrentView.m_rcFull.top, RealCurrentView.m_rcFull.bottom,   //left,right, top bottom
@@ -373,7 +373,7 @@ namespace norvoTia.RenderEngine
                 Platform.Windows.Wgl.wglMakeCurrent(new IntPtr(0), new IntPtr(0));
                 Platform.Windows.Wgl.wglDeleteContext(glContext);
                 Platform.Windows.Wgl.wglMakeCurrent(Lomolcttpp, previousContext);
-                float bitmapRatio = (float)bitmapInfo.Height / (float)bitmapInfo.Width;
+                float bitmapRatio = bitmapInfo.Height / (float)bitmapInfo.Width;
                 System.Drawing.Bitmap bitmap = null;
                 // FromHbitmap copies the pixels into a managed bitmap, so the DIB can be deleted
                 // below without invalidating the returned image.
@@ -495,7 +495,7 @@ namespace norvoTia.RenderEngine
             finalrect.Y = 0;
             finalrect.Width = (int)imageWidth;
             finalrect.Height = (int)imageHeight;
-            float _float = (float)finalrect.Height / (float)finalrect.Width;
+            float _float = finalrect.Height / (float)finalrect.Width;
             viewSize = new System.Drawing.Size(finalrect.Width, finalrect.Height);
 
 
@@ -513,14 +513,14 @@ namespace norvoTia.RenderEngine
                 //TO DONT DRAW THE VIEW AS WIDE AS THE SCREEN IS AND MAKE THE NECESSARY ZOOMS
                 //TO BE OBTAINED IN A FINAL PICTURE THAT IS SMALLER OR EQUAL TO THE MAX SIZE OF 
                 //THE DISPLAY
-                if (viewSize.Height > (float)_float * (float)viewSize.Width)
+                if (viewSize.Height > (float)_float * viewSize.Width)
                 {
                     printingMemSize.Width = viewSize.Width;
-                    printingMemSize.Height = (int)((float)_float * (float)viewSize.Width);
+                    printingMemSize.Height = (int)((float)_float * viewSize.Width);
                 }
                 else
                 {
-                    printingMemSize.Width = (int)((float)viewSize.Height / (float)_float);
+                    printingMemSize.Width = (int)(viewSize.Height / (float)_float);
                     printingMemSize.Height = viewSize.Height;
                 }
                 bitmapInfo = new BitmapInfoHeader();
@@ -598,7 +598,7 @@ namespace norvoTia.RenderEngine
                         int yy = RealCurrentView.Y;
                         int width = RealCurrentView.Width - fovysomething - fovysomething;
                         int height = RealCurrentView.Height - fovysomething - fovysomething;
-                        float ration = (float)width / (float)height;
+                        float ration = width / (float)height;
                         double[] f = RealCurrentView.SetPerspective();
                         OpenGl.Gl.glMultMatrixd(f);
                         OpenGl.Gl.glFrustum(RealCurrentView.m_rcFull.left, RealCurrentView.m_rcFull.right, RealCurrentView.m_rcFull.top, RealCurrentView.m_rcFull.bottom,   //left,right, top bottom
@@ -637,7 +637,7 @@ namespace norvoTia.RenderEngine
                         int yy = RealCurrentView.Y;
                         int width = RealCurrentView.Width - fovysomething - fovysomething;
                         int height = RealCurrentView.Height - fovysomething - fovysomething;
-                        float ration = (float)width / (float)height;
+                        float ration = width / (float)height;
                         double[] f = RealCurrentView.SetPerspective();
                         OpenGl.Gl.glMultMatrixd(f);
                         OpenGl.Gl.glFrustum(RealCurrentView.m_rcFull.left, RealCurrentView.m_rcFull.right, RealCurrentView.m_rcFull.top, RealCurrentView.m_rcFull.bottom,   //left,right, top bottom

@@ -124,7 +124,7 @@ namespace norvoTia.RenderEngine
 
                     // Example: a 200 x 100 extent with PrinterAttWidth 1000 gives a ratio of 5, so
                     // the printer area is 1000 x 500.
-                    modelRatio = (double)PrinterAttWidth / modelT;
+                    modelRatio = PrinterAttWidth / modelT;
 
                     PrinterWidth = modelW * modelRatio;
                     PrinterHeight = modelH * modelRatio;
@@ -133,7 +133,7 @@ namespace norvoTia.RenderEngine
                 }
                 else
                 {
-                    modelRatio = (double)PrinterAttWidth / (modelT);
+                    modelRatio = PrinterAttWidth / (modelT);
 
                     PrinterWidth = modelW * modelRatio;
                     PrinterHeight = modelH * modelRatio;
@@ -155,7 +155,7 @@ namespace norvoTia.RenderEngine
                     modelT = modelH;
                 }
 
-                modelRatio = (double)PrinterAttWidth / (modelT);
+                modelRatio = PrinterAttWidth / (modelT);
 
                 PrinterWidth = modelW * modelRatio;
                 PrinterHeight = modelH * modelRatio;
@@ -179,7 +179,7 @@ namespace norvoTia.RenderEngine
 
             // Height-to-width ratio of the print area. It is used below to fit the DIB to that
             // aspect.
-            modelRatioView = (float)drawRegion.Height / (float)drawRegion.Width;
+            modelRatioView = drawRegion.Height / (float)drawRegion.Width;
 
             viewSize = new Size(drawRegion.Width, drawRegion.Height);
 
@@ -328,7 +328,7 @@ namespace norvoTia.RenderEngine
                         int bttom = view.Y;
                         int width = view.Width - offset - offset;
                         int height = view.Height - offset - offset;
-                        double viewRatio = (double)width / (double)height;
+                        double viewRatio = width / (double)height;
                         double[] mat = view.SetPerspective();
 
 
@@ -376,7 +376,7 @@ namespace norvoTia.RenderEngine
                         int bttom = view.Y;
                         int width = view.Width - offset - offset;
                         int height = view.Height - offset - offset;
-                        double viewRatio = (double)width / (double)height;
+                        double viewRatio = width / (double)height;
                         double[] mat = view.SetPerspective();
 
                         Gl.glMultMatrixd(mat);
@@ -416,7 +416,7 @@ namespace norvoTia.RenderEngine
 
             }
 
-            float modelRationSave = ((float)(bitmapInfo.Height)) / ((float)(bitmapInfo.Width));
+            float modelRationSave = bitmapInfo.Height / ((float)(bitmapInfo.Width));
             Size mSizeSave = new Size(0, 0);
 
             Bitmap bitImg = null;
@@ -425,7 +425,7 @@ namespace norvoTia.RenderEngine
                 //let us save it to a file instead:
                 SaveBitmap(hbitmap, Resources.ResourceStrings.GetString(4838), System.Drawing.Imaging.ImageFormat.Bmp);
                 // The returned bitmap is five rows taller than the DIB.
-                bitImg = new Bitmap((Image)Image.FromHbitmap(hbitmap), Image.FromHbitmap(hbitmap).Width, Image.FromHbitmap(hbitmap).Height + 5);
+                bitImg = new Bitmap(Image.FromHbitmap(hbitmap), Image.FromHbitmap(hbitmap).Width, Image.FromHbitmap(hbitmap).Height + 5);
             }
             // The off-screen objects are freed, and the screen context is then rebuilt. Its GL
             // state, textures and fonts belong to the context that was replaced, so they are set
@@ -486,7 +486,7 @@ namespace norvoTia.RenderEngine
                 int bttom = view.Y;
                 int width = view.Width - offset - offset;
                 int height = view.Height - offset - offset;
-                double viewRatio = (double)width / (double)height;
+                double viewRatio = width / (double)height;
                 double[] mat = view.SetPerspective();
 
 
@@ -517,7 +517,7 @@ namespace norvoTia.RenderEngine
         {
             {
                 Rectangle drawRegion = new Rectangle(0, 0, (int)width1, (int)height1);
-                float modelRatio = (float)drawRegion.Height / (float)drawRegion.Width;
+                float modelRatio = drawRegion.Height / (float)drawRegion.Width;
                 Color memBackColor;
 
                 viewSize = new Size(drawRegion.Width, drawRegion.Height);
@@ -602,7 +602,7 @@ namespace norvoTia.RenderEngine
 
 
                 }
-                float modelRationSave = ((float)(bitmapInfo.Height)) / ((float)(bitmapInfo.Width));
+                float modelRationSave = bitmapInfo.Height / ((float)(bitmapInfo.Width));
                 Size mSizeSave = new Size(0, 0);
 
                 Bitmap bitImg = null;
@@ -610,7 +610,7 @@ namespace norvoTia.RenderEngine
                 {
                     // Unlike the print path, the bitmap keeps the exact DIB size and is not saved
                     // to disk.
-                    bitImg = new Bitmap((Image)Image.FromHbitmap(hbitmap), Image.FromHbitmap(hbitmap).Width, Image.FromHbitmap(hbitmap).Height);
+                    bitImg = new Bitmap(Image.FromHbitmap(hbitmap), Image.FromHbitmap(hbitmap).Width, Image.FromHbitmap(hbitmap).Height);
                 }
 
                 DestroyContexts();

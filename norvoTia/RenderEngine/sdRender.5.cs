@@ -255,13 +255,13 @@ namespace norvoTia.RenderEngine
 			{
 				left = -this.drawArea.OrthoSize;
 				right = this.drawArea.OrthoSize;
-				bottom = -this.drawArea.OrthoSize * (double)viewport[3] / (double)viewport[2];
-				top = this.drawArea.OrthoSize * (double)viewport[3] / (double)viewport[2];
+				bottom = -this.drawArea.OrthoSize * viewport[3] / viewport[2];
+				top = this.drawArea.OrthoSize * viewport[3] / viewport[2];
 			}
 			else
 			{
-				left = -this.drawArea.OrthoSize * (double)viewport[2] / (double)viewport[3];
-				right = this.drawArea.OrthoSize * (double)viewport[2] / (double)viewport[3];
+				left = -this.drawArea.OrthoSize * viewport[2] / viewport[3];
+				right = this.drawArea.OrthoSize * viewport[2] / viewport[3];
 				bottom = -this.drawArea.OrthoSize;
 				top = this.drawArea.OrthoSize;
 			}
@@ -286,15 +286,15 @@ namespace norvoTia.RenderEngine
 			// Texture coordinates select the viewport's own pixel rectangle inside the square
 			// canvas. For example, viewport x=10, width 600 and canvas 1024 give s from about
 			// 0.0098 to 0.596.
-			float offsetY = (float)viewport[1];
-			texCoords[0].x = (double)viewport[0] / (double)this.canvasHeight;
-			texCoords[0].y = (double)offsetY / (double)this.canvasHeight;
-			texCoords[1].x = (double)viewport[0] / (double)this.canvasHeight;
-			texCoords[1].y = (double)(offsetY + (float)viewport[3]) / (double)this.canvasHeight;
-			texCoords[2].x = (double)(viewport[0] + viewport[2]) / (double)this.canvasHeight;
-			texCoords[2].y = (double)(offsetY + (float)viewport[3]) / (double)this.canvasHeight;
-			texCoords[3].x = (double)(viewport[0] + viewport[2]) / (double)this.canvasHeight;
-			texCoords[3].y = (double)offsetY / (double)this.canvasHeight;
+			float offsetY = viewport[1];
+			texCoords[0].x = viewport[0] / (double)this.canvasHeight;
+			texCoords[0].y = (double)offsetY / canvasHeight;
+			texCoords[1].x = viewport[0] / (double)this.canvasHeight;
+			texCoords[1].y = (double)(offsetY + viewport[3]) / canvasHeight;
+			texCoords[2].x = (viewport[0] + viewport[2]) / (double)this.canvasHeight;
+			texCoords[2].y = (double)(offsetY + viewport[3]) / canvasHeight;
+			texCoords[3].x = (viewport[0] + viewport[2]) / (double)this.canvasHeight;
+			texCoords[3].y = (double)offsetY / canvasHeight;
 			Gl.glPolygonMode(1032, 6914);
 			Gl.glDrawBuffer(1029);
 			Gl.glEnable(3553);
@@ -450,13 +450,13 @@ namespace norvoTia.RenderEngine
 			{
 				left = -this.drawArea.OrthoSize;
 				right = this.drawArea.OrthoSize;
-				bottom = -this.drawArea.OrthoSize * (double)viewport[3] / (double)viewport[2];
-				top = this.drawArea.OrthoSize * (double)viewport[3] / (double)viewport[2];
+				bottom = -this.drawArea.OrthoSize * viewport[3] / viewport[2];
+				top = this.drawArea.OrthoSize * viewport[3] / viewport[2];
 			}
 			else
 			{
-				left = -this.drawArea.OrthoSize * (double)viewport[2] / (double)viewport[3];
-				right = this.drawArea.OrthoSize * (double)viewport[2] / (double)viewport[3];
+				left = -this.drawArea.OrthoSize * viewport[2] / viewport[3];
+				right = this.drawArea.OrthoSize * viewport[2] / viewport[3];
 				bottom = -this.drawArea.OrthoSize;
 				top = this.drawArea.OrthoSize;
 			}
@@ -478,15 +478,15 @@ namespace norvoTia.RenderEngine
 			{
 				texCoords[i] = new sdGeometry.Point3D(0.0, 0.0, 0.0);
 			}
-			float offsetY = (float)viewport[1];
-			texCoords[0].x = (double)viewport[0] / (double)textureWidth;
-			texCoords[0].y = (double)offsetY / (double)textureHeight;
-			texCoords[1].x = (double)viewport[0] / (double)textureWidth;
-			texCoords[1].y = (double)(offsetY + (float)viewport[3]) / (double)textureHeight;
-			texCoords[2].x = (double)(viewport[0] + viewport[2]) / (double)textureWidth;
-			texCoords[2].y = (double)(offsetY + (float)viewport[3]) / (double)textureHeight;
-			texCoords[3].x = (double)(viewport[0] + viewport[2]) / (double)textureWidth;
-			texCoords[3].y = (double)offsetY / (double)textureHeight;
+			float offsetY = viewport[1];
+			texCoords[0].x = viewport[0] / (double)textureWidth;
+			texCoords[0].y = (double)offsetY / textureHeight;
+			texCoords[1].x = viewport[0] / (double)textureWidth;
+			texCoords[1].y = (double)(offsetY + viewport[3]) / textureHeight;
+			texCoords[2].x = (viewport[0] + viewport[2]) / (double)textureWidth;
+			texCoords[2].y = (double)(offsetY + viewport[3]) / textureHeight;
+			texCoords[3].x = (viewport[0] + viewport[2]) / (double)textureWidth;
+			texCoords[3].y = (double)offsetY / textureHeight;
 			Gl.glEnable(3553);
 			Gl.glTexEnvf(8960, 8704, 8449f);
 			Gl.glBindTexture(3553, textureId);
@@ -622,19 +622,19 @@ namespace norvoTia.RenderEngine
 			points.Add(new sdGeometry.Point3D(worldPoint));
 			float[] color = new float[4]
 			{
-				(float)lineColor.R / 255f,
-				(float)lineColor.G / 255f,
-				(float)lineColor.B / 255f,
+                lineColor.R / 255f,
+                lineColor.G / 255f,
+                lineColor.B / 255f,
 				255f
 			};
 			// transparency is divided by 255. For example, the default 100 gives an alpha of about
 			// 0.39.
 			float[] fillcolor = new float[4]
 			{
-				(float)fillColor.R / 255f,
-				(float)fillColor.G / 255f,
-				(float)fillColor.B / 255f,
-				(float)transparency / 255f
+                fillColor.R / 255f,
+                fillColor.G / 255f,
+                fillColor.B / 255f,
+                transparency / 255f
 			};
 			// When dragging right to left, the outline is dashed. Pattern 170 (binary 10101010)
 			// alternates single-pixel on and off runs.

@@ -198,14 +198,14 @@ namespace norvoTia.RenderEngine
                 int i = -view.GridPointNumberX;
                 while(i <= view.GridPointNumberX)
                 {
-                    OpenGl.Gl.glVertex3d((double)i * view.GridXSpace, (double)(-(double)view.GridPointNumberY) * view.GridYSpace, 0.0);
-                    OpenGl.Gl.glVertex3d((double)i * view.GridXSpace, (double)view.GridPointNumberY * view.GridYSpace, 0.0);
+                    OpenGl.Gl.glVertex3d(i * view.GridXSpace, (double)(-(double)view.GridPointNumberY) * view.GridYSpace, 0.0);
+                    OpenGl.Gl.glVertex3d(i * view.GridXSpace, view.GridPointNumberY * view.GridYSpace, 0.0);
                     i++;
                 }
                 for(int j = -view.GridPointNumberY; j <= view.GridPointNumberY; j++)
                 {
-                    OpenGl.Gl.glVertex3d((double)(-(double)view.GridPointNumberX) * view.GridXSpace, (double)j * view.GridYSpace, 0.0);
-                    OpenGl.Gl.glVertex3d((double)view.GridPointNumberX * view.GridXSpace, (double)j * view.GridYSpace, 0.0);
+                    OpenGl.Gl.glVertex3d((double)(-(double)view.GridPointNumberX) * view.GridXSpace, j * view.GridYSpace, 0.0);
+                    OpenGl.Gl.glVertex3d(view.GridPointNumberX * view.GridXSpace, j * view.GridYSpace, 0.0);
                 }
                 OpenGl.Gl.glEnd();
                 // The origin lines are drawn on top of the grid, with full alpha, so the axes stay
@@ -220,9 +220,9 @@ namespace norvoTia.RenderEngine
                 }
                 OpenGl.Gl.glBegin(1);
                 OpenGl.Gl.glVertex3d(0.0, (double)(-(double)view.GridPointNumberY) * view.GridYSpace, 0.0);
-                OpenGl.Gl.glVertex3d(0.0, (double)view.GridPointNumberY * view.GridYSpace, 0.0);
+                OpenGl.Gl.glVertex3d(0.0, view.GridPointNumberY * view.GridYSpace, 0.0);
                 OpenGl.Gl.glVertex3d((double)(-(double)view.GridPointNumberX) * view.GridXSpace, 0.0, 0.0);
-                OpenGl.Gl.glVertex3d((double)view.GridPointNumberX * view.GridXSpace, 0.0, 0.0);
+                OpenGl.Gl.glVertex3d(view.GridPointNumberX * view.GridXSpace, 0.0, 0.0);
                 OpenGl.Gl.glEnd();
             }
             else
@@ -243,7 +243,7 @@ namespace norvoTia.RenderEngine
                     int l = -view.GridPointNumberY;
                     while(l <= view.GridPointNumberY)
                     {
-                        OpenGl.Gl.glVertex3d((double)k * view.GridXSpace, (double)l * view.GridYSpace, 0.0);
+                        OpenGl.Gl.glVertex3d(k * view.GridXSpace, l * view.GridYSpace, 0.0);
                         l++;
                     }
                     k++;
@@ -269,7 +269,7 @@ namespace norvoTia.RenderEngine
             OpenGl.Gl.glPushMatrix();
             sdXYAxis axis = new sdXYAxis();
             axis.draw3D = this.drawArea.UseAxis3D;
-            axis.DrawAxis(view, this, axisSize, (double)this.drawArea.Height);
+            axis.DrawAxis(view, this, axisSize, drawArea.Height);
             OpenGl.Gl.glPopMatrix();
         }
 
@@ -335,10 +335,10 @@ namespace norvoTia.RenderEngine
             OpenGl.Gl.glGetIntegerv(2978, this.cachedViewport);
             // Window y is flipped to GL's bottom-up rows. The 1.5-pixel inset keeps the border
             // lines inside the view so neighbouring views do not clip them.
-            corners[0] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D((double)x + inset, (double)area.Height - (double)y - inset, 0.0));
-            corners[1] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D((double)x - inset + (double)width, (double)area.Height - (double)y - inset, 0.0));
-            corners[2] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D((double)x - inset + (double)width, (double)area.Height - ((double)height + (double)y) + inset, 0.0));
-            corners[3] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D((double)x + inset, (double)area.Height - ((double)height + (double)y) + inset, 0.0));
+            corners[0] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x + inset, area.Height - (double)y - inset, 0.0));
+            corners[1] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x - inset + width, area.Height - (double)y - inset, 0.0));
+            corners[2] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x - inset + width, area.Height - (height + (double)y) + inset, 0.0));
+            corners[3] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x + inset, area.Height - (height + (double)y) + inset, 0.0));
             OpenGl.Gl.glDisable(2896);
             OpenGl.Gl.glLineWidth(1f);
             OpenGl.Gl.glColor3f(1f, 1f, 1f);
@@ -383,10 +383,10 @@ namespace norvoTia.RenderEngine
                 sdViewport view = this.drawArea.ViewList[i];
                 // Pixel rectangles are recomputed from the fractional xr/yr/wr/hr every time, so
                 // borders follow window resizes.
-                view.X = (int)(view.xr * (double)this.drawArea.Width);
-                view.Y = (int)(view.yr * (double)this.drawArea.Height);
-                view.Width = (int)(view.wr * (double)this.drawArea.Width);
-                view.Height = (int)(view.hr * (double)this.drawArea.Height);
+                view.X = (int)(view.xr * drawArea.Width);
+                view.Y = (int)(view.yr * drawArea.Height);
+                view.Width = (int)(view.wr * drawArea.Width);
+                view.Height = (int)(view.hr * drawArea.Height);
                 this.DrawViewBorder(view.X, view.Y, view.Width, view.Height, this.drawArea);
             }
         }
@@ -400,10 +400,10 @@ namespace norvoTia.RenderEngine
             int y = view.Y;
             int width = view.Width;
             int height = view.Height;
-            corners[0] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D((double)x + inset, (double)area.Height - (double)y - inset, 0.0));
-            corners[1] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D((double)x - inset + (double)width, (double)area.Height - (double)y - inset, 0.0));
-            corners[2] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D((double)x - inset + (double)width, (double)area.Height - ((double)height + (double)y) + inset, 0.0));
-            corners[3] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D((double)x + inset, (double)area.Height - ((double)height + (double)y) + inset, 0.0));
+            corners[0] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x + inset, area.Height - (double)y - inset, 0.0));
+            corners[1] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x - inset + width, area.Height - (double)y - inset, 0.0));
+            corners[2] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x - inset + width, area.Height - (height + (double)y) + inset, 0.0));
+            corners[3] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x + inset, area.Height - (height + (double)y) + inset, 0.0));
             OpenGl.Gl.glDisable(2896);
             // The active view gets a 4-pixel border to stand out from the 1-pixel ones. Width is
             // put back afterwards.
@@ -476,9 +476,9 @@ namespace norvoTia.RenderEngine
                     this.AdvancePickColor();
                     this.Set2DColor(new float[]
                     {
-                        (float)this.currentColor[0] / 255f,
-                        (float)this.currentColor[1] / 255f,
-                        (float)this.currentColor[2] / 255f
+                        this.currentColor[0] / 255f,
+                        this.currentColor[1] / 255f,
+                        this.currentColor[2] / 255f
                     });
                     sel.DrawSelect(this.drawArea.renderer);
                     this.drawnSelectables.Add(sel);
@@ -530,9 +530,9 @@ namespace norvoTia.RenderEngine
                 this.AdvancePickColor();
                 this.Set2DColor(new float[]
                 {
-                    (float)this.currentColor[0] / 255f,
-                    (float)this.currentColor[1] / 255f,
-                    (float)this.currentColor[2] / 255f
+                    this.currentColor[0] / 255f,
+                    this.currentColor[1] / 255f,
+                    this.currentColor[2] / 255f
                 });
                 sel.DrawSelect(this.drawArea.renderer);
                 this.drawnSelectables.Add(sel);
@@ -578,7 +578,7 @@ namespace norvoTia.RenderEngine
                 // The projection is built with DefaultOrthoSize so pick colours land at a fixed
                 // scale, and the real OrthoSize is put back at once so later drawing keeps the
                 // user's zoom.
-                this.drawArea.OrthoSize = (double)this.DefaultOrthoSize;
+                this.drawArea.OrthoSize = DefaultOrthoSize;
                 this.orthographic(activeView.Width, activeView.Height);
                 this.drawArea.OrthoSize = orthoSize;
                 OpenGl.Gl.glMatrixMode(5888);
@@ -677,7 +677,7 @@ namespace norvoTia.RenderEngine
             // Region origin, placing the clicked point at the centre of a RegionSize square.
             int x = (int)(point.x - halfRegion);
             int y = (int)(point.y - halfRegion);
-            this.frus = new sdFrustumClass(point, (double)x, (double)y, RegionSize, RegionSize, this);
+            this.frus = new sdFrustumClass(point, x, y, RegionSize, RegionSize, this);
             // Polygons are filled on both faces for the pick pass, so a click inside a face hits
             // it and not only its edges.
             OpenGl.Gl.glPolygonMode(1032, 6914);
@@ -691,11 +691,11 @@ namespace norvoTia.RenderEngine
             byte[] pixels = new byte[3 * size * size];
             // Integer division comes first, so an odd size such as 5 gives a half of 2 and the
             // region starts one pixel left of true centre.
-            double halfSize = (double)(size / 2);
+            double halfSize = size / 2;
             int readX = (int)(point.x - halfSize);
             // Window y grows downward but glReadPixels counts rows from the bottom, so the row is
             // taken as TopOffset minus the region's lower edge.
-            int readY = (int)((double)this.TopOffset - (point.y + halfSize));
+            int readY = (int)(TopOffset - (point.y + halfSize));
             if(this.Is32Bit)
             {
                 OpenGl.Gl.glReadPixels(readX, readY, size, size, 6407, 5121, pixels);
@@ -720,7 +720,7 @@ namespace norvoTia.RenderEngine
                     // base ColorArraySize + 1, red lowest. With a base of 256, bytes (3, 1, 0)
                     // give 3 + 1*256 - 1 = 258. The -1 pairs with picking starting at red 1, so
                     // black (0,0,0) never maps to an object.
-                    int index = (int)pixels[i] + (int)pixels[i + 1] * colorBase + (int)pixels[i + 2] * colorBase * colorBase - 1;
+                    int index = pixels[i] + pixels[i + 1] * colorBase + pixels[i + 2] * colorBase * colorBase - 1;
                     // The decoded index is checked against the list, so a colour with no entry is
                     // skipped instead of indexing out of range.
                     if(index < this.drawArea.DocInter.ColorSelectionList.Count)

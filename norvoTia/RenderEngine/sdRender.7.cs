@@ -31,7 +31,7 @@ namespace norvoTia.RenderEngine
             }
             int left = (int)(point.x - halfRegion);
             int bottom = (int)(point.y - halfRegion);
-            frus = new sdFrustumClass(point, left, bottom, RegionSize, RegionSize, (IRenderer)this);
+            frus = new sdFrustumClass(point, left, bottom, RegionSize, RegionSize, this);
             RenderSelectionPass(objs);
 
 
@@ -42,7 +42,7 @@ namespace norvoTia.RenderEngine
                 int size = (int)RegionSize; byte[] pixels = new byte[3 * size * size];
                 // Integer division happens before the cast, so an odd size reads one extra pixel
                 // above and right of the point; size 5 gives half 2.
-                double half = (((double)(size / 2)));
+                double half = size / 2;
                 int readX = (int)(point.x - half);
                 // Window y grows downward while glReadPixels counts rows from the bottom, so y is
                 // flipped against TopOffset; TopOffset 600, y 100, half 2 reads from row 498.
@@ -90,14 +90,14 @@ namespace norvoTia.RenderEngine
             }
             int left = (int)(point.x - halfRegion);
             int bottom = (int)(point.y - halfRegion);
-            frus = new sdFrustumClass(point, left, bottom, RegionSize, RegionSize, (IRenderer)this);
+            frus = new sdFrustumClass(point, left, bottom, RegionSize, RegionSize, this);
             this.RenderSelectionFullView(objs);
 
 
             {
                 Gl.glReadBuffer(Gl.GL_BACK);
                 int size = (int)RegionSize; byte[] pixels = new byte[3 * size * size];
-                double half = (((double)(size / 2)));
+                double half = size / 2;
                 int readX = (int)(point.x - half);
                 int readY = (int)(this.TopOffset - (point.y + half));
                 if (Is32Bit)
@@ -141,9 +141,9 @@ namespace norvoTia.RenderEngine
             int margin = 0;
             // The four variables hold x, y, width and height in the order glScissor and glViewport
             // expect, despite their names.
-            left = (int)viewport.X + margin; right = (int)viewport.Y + margin;
-            top = (int)viewport.Width - margin - margin;
-            bottom = (int)viewport.Height - margin - margin;
+            left = viewport.X + margin; right = viewport.Y + margin;
+            top = viewport.Width - margin - margin;
+            bottom = viewport.Height - margin - margin;
 
             Gl.glScissor(left, right, top, bottom);
 
@@ -180,7 +180,7 @@ namespace norvoTia.RenderEngine
 
                 // The colour is taken before the counter moves on, so each object gets a distinct
                 // colour, scaled from 0-255 to 0-1 for OpenGL.
-                AdvancePickColor(); Set2DColor(new float[3] { (float)(this.currentColor[0] / 255.0f), (float)(this.currentColor[1] / 255.0f), (float)(this.currentColor[2] / 255.0f) });
+                AdvancePickColor(); Set2DColor(new float[3] { this.currentColor[0] / 255.0f, this.currentColor[1] / 255.0f, this.currentColor[2] / 255.0f });
                 e.DrawSelect(drawArea.renderer);
                 drawnSelectables.Add(e);
             }
@@ -212,9 +212,9 @@ namespace norvoTia.RenderEngine
             int left, right, top, bottom;
 
             int margin = 0;
-            left = (int)viewport.X + margin; right = (int)viewport.Y + margin;
-            top = (int)viewport.Width - margin - margin;
-            bottom = (int)viewport.Height - margin - margin;
+            left = viewport.X + margin; right = viewport.Y + margin;
+            top = viewport.Width - margin - margin;
+            bottom = viewport.Height - margin - margin;
 
             Gl.glScissor(left, right, top, bottom);
 
@@ -257,9 +257,9 @@ namespace norvoTia.RenderEngine
             int left, right, top, bottom;
 
             int margin = 0;
-            left = (int)viewport.X + margin; right = (int)viewport.Y + margin;
-            top = (int)viewport.Width - margin - margin;
-            bottom = (int)viewport.Height - margin - margin;
+            left = viewport.X + margin; right = viewport.Y + margin;
+            top = viewport.Width - margin - margin;
+            bottom = viewport.Height - margin - margin;
 
             Gl.glScissor(left, right, top, bottom);
 
@@ -325,7 +325,7 @@ namespace norvoTia.RenderEngine
             int left = (int)(point.x - halfRegion);
             int bottom = (int)(point.y - halfRegion);
 
-            frus = new sdFrustumClass(point, (int)left, (int)bottom, (int)RegionSize, (int)RegionSize, (IRenderer)this);
+            frus = new sdFrustumClass(point, left, bottom, RegionSize, RegionSize, this);
 
             RenderSelectablePick(objList);
 
@@ -334,7 +334,7 @@ namespace norvoTia.RenderEngine
                 int size = RegionSize; byte[] pixels = new byte[3 * size * size];
 
 
-                double half = (((double)(size / 2)));
+                double half = size / 2;
                 int readX = (int)(point.x - half);
                 int readY = (int)(this.TopOffset - (point.y + half));
 
@@ -388,7 +388,7 @@ namespace norvoTia.RenderEngine
 
             // This overload draws through PickInFrustum and decodes against ColorSelectionList
             // rather than drawnSelectables.
-            frus = new sdFrustumClass(point, (int)left, (int)bottom, (int)RegionSize, (int)RegionSize, (IRenderer)this);
+            frus = new sdFrustumClass(point, left, bottom, RegionSize, RegionSize, this);
 
             PickInFrustum(objList);
 
@@ -397,7 +397,7 @@ namespace norvoTia.RenderEngine
                 int size = RegionSize; byte[] pixels = new byte[3 * size * size];
 
 
-                double half = (((double)(size / 2)));
+                double half = size / 2;
                 int readX = (int)(point.x - half);
                 int readY = (int)(this.TopOffset - (point.y + half));
 
@@ -447,7 +447,7 @@ namespace norvoTia.RenderEngine
 
             // The frustum here is built around the centre of the whole view, so every object in
             // the view is drawn for picking.
-            frus = new sdFrustumClass(new Point2D(ViewWidth / 2, TopOffset / 2), (double)ViewWidth, (double)TopOffset, (double)RegionSize, (double)RegionSize, (IRenderer)this);
+            frus = new sdFrustumClass(new Point2D(ViewWidth / 2, TopOffset / 2), ViewWidth, TopOffset, RegionSize, RegionSize, this);
 
             DrawPickList(objList);
 
@@ -456,7 +456,7 @@ namespace norvoTia.RenderEngine
                 int size = RegionSize; byte[] pixels = new byte[3 * size * size];
 
 
-                double half = (((double)(size / 2)));
+                double half = size / 2;
                 int readX = (int)(point.x - half);
                 int readY = (int)(this.TopOffset - (point.y + half));
                 Gl.glReadBuffer(Gl.GL_BACK);
@@ -505,7 +505,7 @@ namespace norvoTia.RenderEngine
             int left = (int)(point.x - halfRegion);
             int bottom = (int)(point.y - halfRegion);
 
-            frus = new sdFrustumClass(point, (int)left, (int)bottom, regionSize, regionSize, (IRenderer)this);
+            frus = new sdFrustumClass(point, left, bottom, regionSize, regionSize, this);
 
             this.PickInFrustum(objects);
 
@@ -514,7 +514,7 @@ namespace norvoTia.RenderEngine
                 int size = regionSize; byte[] pixels = new byte[3 * size * size];
 
 
-                double half = (((double)(size / 2)));
+                double half = size / 2;
                 int readX = (int)(point.x - half);
                 int readY = (int)(this.TopOffset - (point.y + half));
 
@@ -569,10 +569,10 @@ namespace norvoTia.RenderEngine
             // becomes 796 wide starting at x+2.
             int margin = 2;
             {
-                left = (int)viewport.X + margin;
-                right = (int)viewport.Y + margin;
-                top = (int)viewport.Width - margin - margin;
-                bottom = (int)viewport.Height - margin - margin;
+                left = viewport.X + margin;
+                right = viewport.Y + margin;
+                top = viewport.Width - margin - margin;
+                bottom = viewport.Height - margin - margin;
             }
             Gl.glViewport(left, right, top, bottom);
 
@@ -593,7 +593,7 @@ namespace norvoTia.RenderEngine
                 int size = RegionSize; byte[] pixels = new byte[3 * size * size];
 
 
-                double half = (((double)(size / 2)));
+                double half = size / 2;
                 int readX = (int)(point.x - half);
                 int readY = (int)(this.TopOffset - (point.y + half));
 
@@ -647,10 +647,10 @@ namespace norvoTia.RenderEngine
 
             int margin = 2;
             {
-                left = (int)viewport.X + margin;
-                right = (int)viewport.Y + margin;
-                top = (int)viewport.Width - margin - margin;
-                bottom = (int)viewport.Height - margin - margin;
+                left = viewport.X + margin;
+                right = viewport.Y + margin;
+                top = viewport.Width - margin - margin;
+                bottom = viewport.Height - margin - margin;
             }
             Gl.glViewport(left, right, top, bottom);
 
@@ -658,7 +658,7 @@ namespace norvoTia.RenderEngine
 
             // The frustum covers the whole view from the origin, so the pass is not limited to the
             // read region.
-            frus = new sdFrustumClass(default(Point2D), 0, 0, ViewWidth, TopOffset, (IRenderer)this);
+            frus = new sdFrustumClass(default(Point2D), 0, 0, ViewWidth, TopOffset, this);
 
             RenderFrustumPickPass();
 
@@ -673,7 +673,7 @@ namespace norvoTia.RenderEngine
                 int size = regionSize; byte[] pixels = new byte[3 * size * size];
 
 
-                double half = (((double)(size / 2)));
+                double half = size / 2;
                 int readX = (int)(point.x - half);
                 int readY = (int)(this.TopOffset - (point.y + half));
 
@@ -718,7 +718,7 @@ namespace norvoTia.RenderEngine
             System.Collections.ArrayList result = new System.Collections.ArrayList();
 
             // The frustum spans the whole view, from (0,0) to ViewWidth by TopOffset.
-            frus = new sdFrustumClass(default(Point2D), 0, 0, ViewWidth, TopOffset, (IRenderer)this);
+            frus = new sdFrustumClass(default(Point2D), 0, 0, ViewWidth, TopOffset, this);
 
             RenderColorPickPass();
 
@@ -736,7 +736,7 @@ namespace norvoTia.RenderEngine
                 Gl.glReadBuffer(Gl.GL_BACK);
                 int size = RegionSize; byte[] pixels = new byte[4 * size * size];
 
-                double half = (((double)(size / 2)));
+                double half = size / 2;
                 int readX = (int)(point.x - half);
                 int readY = (int)(this.TopOffset - (point.y + half));
 

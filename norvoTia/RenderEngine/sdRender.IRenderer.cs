@@ -76,9 +76,9 @@ namespace norvoTia.RenderEngine
 			double size = this.drawArea.OrthoSize;
 			if (width <= height)
 			{
-				return new Point2D(size, size * (double)height / (double)width);
+				return new Point2D(size, size * height / width);
 			}
-			return new Point2D(size * (double)width / (double)height, size);
+			return new Point2D(size * width / height, size);
 		}
 
 		/// <summary>

@@ -180,11 +180,11 @@ namespace norvoTia.RenderEngine
 			pfd.nVersion = 1;
 			// 0x08 is PFD_DRAW_TO_BITMAP and 0x10 PFD_SUPPORT_GDI; no double buffer for a bitmap.
 			pfd.dwFlags = 0x08 | PixelFormatDescriptorFlags.PFD_SUPPORT_OPENGL | 0x10;
-			pfd.iPixelType = (byte)PixelType.PFD_TYPE_RGBA;
+			pfd.iPixelType = PixelType.PFD_TYPE_RGBA;
 			pfd.cColorBits = 24;
 			pfd.cDepthBits = this.depthBits;
 			pfd.cStencilBits = this.stencilBits;
-			pfd.iLayerType = (byte)PixelFormatPlanes.PFD_MAIN_PLANE;
+			pfd.iLayerType = PixelFormatPlanes.PFD_MAIN_PLANE;
 			int format = Gdi.ChoosePixelFormat(hdc, ref pfd);
 			Gdi.SetPixelFormat(hdc, format, ref pfd);
 		}

@@ -49,7 +49,7 @@ namespace norvoTia.RenderEngine
 			pfd.dwFlags = PixelFormatDescriptorFlags.PFD_DRAW_TO_WINDOW |
 					PixelFormatDescriptorFlags.PFD_SUPPORT_OPENGL |
 					PixelFormatDescriptorFlags.PFD_DOUBLEBUFFER;
-			pfd.iPixelType = (byte)PixelType.PFD_TYPE_RGBA;
+			pfd.iPixelType = PixelType.PFD_TYPE_RGBA;
 			pfd.cColorBits = colorBits;
 			pfd.cRedBits = 8;
 			pfd.cRedShift = 16;
@@ -67,7 +67,7 @@ namespace norvoTia.RenderEngine
 			pfd.cDepthBits = depthBits;
 			pfd.cStencilBits = stencilBits;
 			pfd.cAuxBuffers = 0;
-			pfd.iLayerType = (byte)PixelFormatPlanes.PFD_MAIN_PLANE;
+			pfd.iLayerType = PixelFormatPlanes.PFD_MAIN_PLANE;
 			pfd.bReserved = 0;
 			pfd.dwLayerMask = 0;
 			pfd.dwVisibleMask = 0;
@@ -201,7 +201,7 @@ namespace norvoTia.RenderEngine
 				new Gdi.PIXELFORMATDESCRIPTOR();
 
 			pfd.dwFlags = descriptorFlags | attribFlags;
-			pfd.iPixelType = (byte)PixelType.PFD_TYPE_RGBA;
+			pfd.iPixelType = PixelType.PFD_TYPE_RGBA;
 			pfd.cColorBits = 24;
 			pfd.cColorBits = 0;
 
@@ -261,16 +261,16 @@ namespace norvoTia.RenderEngine
 			// so its value sits at index 19, which the 2-sample retry overwrites.
 			int[] iAttributes = new int[]
 			{
-				(int)WGL_ARB_pbuffer.WGL_DRAW_TO_WINDOW_ARB,1,
-				(int)WGL_ARB_pbuffer.WGL_SUPPORT_OPENGL_ARB,1,
-				(int)WGL_ARB_pbuffer.WGL_ACCELERATION_ARB,(int)WGL_ARB_pbuffer.WGL_FULL_ACCELERATION_ARB,
-				(int)WGL_ARB_pbuffer.WGL_COLOR_BITS_ARB, 24, 
-				(int)WGL_ARB_pbuffer.WGL_ALPHA_BITS_ARB,8, 
-				(int)WGL_ARB_pbuffer.WGL_DEPTH_BITS_ARB,16, 
-				(int)WGL_ARB_pbuffer.WGL_STENCIL_BITS_ARB,8, 
-				(int)WGL_ARB_pbuffer.WGL_DOUBLE_BUFFER_ARB,1, 
-				(int)WGL_ARB_pbuffer.WGL_SAMPLE_BUFFERS_ARB, 1,
-				(int)WGL_ARB_pbuffer.WGL_SAMPLES_ARB, 4, // Check For 4x Multisampling
+                WGL_ARB_pbuffer.WGL_DRAW_TO_WINDOW_ARB,1,
+                WGL_ARB_pbuffer.WGL_SUPPORT_OPENGL_ARB,1,
+                WGL_ARB_pbuffer.WGL_ACCELERATION_ARB,WGL_ARB_pbuffer.WGL_FULL_ACCELERATION_ARB,
+                WGL_ARB_pbuffer.WGL_COLOR_BITS_ARB, 24,
+                WGL_ARB_pbuffer.WGL_ALPHA_BITS_ARB,8,
+                WGL_ARB_pbuffer.WGL_DEPTH_BITS_ARB,16,
+                WGL_ARB_pbuffer.WGL_STENCIL_BITS_ARB,8,
+                WGL_ARB_pbuffer.WGL_DOUBLE_BUFFER_ARB,1,
+                WGL_ARB_pbuffer.WGL_SAMPLE_BUFFERS_ARB, 1,
+                WGL_ARB_pbuffer.WGL_SAMPLES_ARB, 4, // Check For 4x Multisampling
 				0, 0
 			};
 
@@ -331,7 +331,7 @@ namespace norvoTia.RenderEngine
 											PixelFormatDescriptorFlags.PFD_SUPPORT_OPENGL |
 											PixelFormatDescriptorFlags.PFD_DOUBLEBUFFER |
 											unchecked((int)0x80000000);
-			pfd.iPixelType = (byte)PixelType.PFD_TYPE_RGBA;
+			pfd.iPixelType = PixelType.PFD_TYPE_RGBA;
 			pfd.cColorBits = colorBits;
 			pfd.cRedBits = 8;
 			pfd.cRedShift = 16;
@@ -349,7 +349,7 @@ namespace norvoTia.RenderEngine
 			pfd.cDepthBits = depthBits;
 			pfd.cStencilBits = stencilBits;
 			pfd.cAuxBuffers = 0;
-			pfd.iLayerType = (byte)PixelFormatPlanes.PFD_MAIN_PLANE;
+			pfd.iLayerType = PixelFormatPlanes.PFD_MAIN_PLANE;
 			pfd.bReserved = 0;
 			pfd.dwLayerMask = 0;
 			pfd.dwVisibleMask = 0;
@@ -397,16 +397,16 @@ namespace norvoTia.RenderEngine
 			float[] fDummyAttribs = { 0.0f, 0.0f };
 			int[] iAttributes = new int[]
 			{
-				(int)WGL_ARB_pbuffer.WGL_DRAW_TO_WINDOW_ARB, 1,
-				(int)WGL_ARB_pbuffer.WGL_SUPPORT_OPENGL_ARB, 1,
-				(int)WGL_ARB_pbuffer.WGL_ACCELERATION_ARB, (int)WGL_ARB_pbuffer.WGL_FULL_ACCELERATION_ARB,
-				(int)WGL_ARB_pbuffer.WGL_COLOR_BITS_ARB, 24, 
-				(int)WGL_ARB_pbuffer.WGL_ALPHA_BITS_ARB, 8, 
-				(int)WGL_ARB_pbuffer.WGL_DEPTH_BITS_ARB, 16, 
-				(int)WGL_ARB_pbuffer.WGL_STENCIL_BITS_ARB, 0, 
-				(int)WGL_ARB_pbuffer.WGL_DOUBLE_BUFFER_ARB, 1, 
-				(int)WGL_ARB_pbuffer.WGL_SAMPLE_BUFFERS_ARB, 1, 
-				(int)WGL_ARB_pbuffer.WGL_SAMPLES_ARB, 4, // Check For 4x Multisampling
+                WGL_ARB_pbuffer.WGL_DRAW_TO_WINDOW_ARB, 1,
+                WGL_ARB_pbuffer.WGL_SUPPORT_OPENGL_ARB, 1,
+                WGL_ARB_pbuffer.WGL_ACCELERATION_ARB, WGL_ARB_pbuffer.WGL_FULL_ACCELERATION_ARB,
+                WGL_ARB_pbuffer.WGL_COLOR_BITS_ARB, 24,
+                WGL_ARB_pbuffer.WGL_ALPHA_BITS_ARB, 8,
+                WGL_ARB_pbuffer.WGL_DEPTH_BITS_ARB, 16,
+                WGL_ARB_pbuffer.WGL_STENCIL_BITS_ARB, 0,
+                WGL_ARB_pbuffer.WGL_DOUBLE_BUFFER_ARB, 1,
+                WGL_ARB_pbuffer.WGL_SAMPLE_BUFFERS_ARB, 1,
+                WGL_ARB_pbuffer.WGL_SAMPLES_ARB, 4, // Check For 4x Multisampling
 				0,0
 			};
 
@@ -507,7 +507,7 @@ namespace norvoTia.RenderEngine
 			catch { }
 
 			if (this.BlurShader != null)
-				((ShaderBase)this.BlurShader).Destroy();
+                BlurShader.Destroy();
 			
 			// Font2D is the base of 256 consecutive display lists, one per 8-bit character code.
 			Gl.glDeleteLists(Font2D, 256);
@@ -586,9 +586,9 @@ namespace norvoTia.RenderEngine
 				Point2D point = new Point2D(drawArea.Width / 2, drawArea.Height / 2);
 				Point3D[] points = new Point3D[2];
 				points[0] = new Point3D(point.X, point.Y, 0.01);
-				points[0] = drawArea.RenderGraphic.GetWorldPointEx(points[0], (IViewPort)(drawArea.ActiveView));
+				points[0] = drawArea.RenderGraphic.GetWorldPointEx(points[0], drawArea.ActiveView);
 				points[1] = new Point3D(point.X, point.Y, 0.99);
-				points[1] = drawArea.RenderGraphic.GetWorldPointEx(points[1], (IViewPort)(drawArea.ActiveView));
+				points[1] = drawArea.RenderGraphic.GetWorldPointEx(points[1], drawArea.ActiveView);
 				Line3D ray = new Line3D(points[1], points[0]);
 				pos = ray.GetPoint(10);
 

@@ -44,13 +44,13 @@ namespace norvoTia.RenderEngine
             {
                 left = -drawArea.OrthoSize;
                 right = drawArea.OrthoSize;
-                bottom = -drawArea.OrthoSize * (double) viewport[3] / (double) viewport[2];
-                top = drawArea.OrthoSize * (double) viewport[3] / (double) viewport[2];
+                bottom = -drawArea.OrthoSize * viewport[3] / viewport[2];
+                top = drawArea.OrthoSize * viewport[3] / viewport[2];
             }
             else
             {
-                left = -drawArea.OrthoSize * (double) viewport[2] / (double) viewport[3];
-                right = drawArea.OrthoSize * (double) viewport[2] / (double) viewport[3];
+                left = -drawArea.OrthoSize * viewport[2] / viewport[3];
+                right = drawArea.OrthoSize * viewport[2] / viewport[3];
                 bottom = -drawArea.OrthoSize;
                 top = drawArea.OrthoSize;
             }
@@ -78,14 +78,14 @@ namespace norvoTia.RenderEngine
             // background lines up with screen pixels. For a viewport at (0,0) of 800x600 and a
             // 1024x1024 texture, s spans 0..0.78 and t spans 0..0.59.
             float viewportY = viewport[1];
-            texCoords[0].x = (double) viewport[0] / (double) textureWidth;
-            texCoords[0].y = (double) viewportY / (double) textureHeight;
-            texCoords[1].x = (double) viewport[0] / (double) textureWidth;
-            texCoords[1].y = (double) (viewportY + viewport[3]) / (double) textureHeight;
-            texCoords[2].x = (double) (viewport[0] + viewport[2]) / (double) textureWidth;
-            texCoords[2].y = (double) (viewportY + viewport[3]) / (double) textureHeight;
-            texCoords[3].x = (double) (viewport[0] + viewport[2]) / (double) textureWidth;
-            texCoords[3].y = (double) viewportY / (double) textureHeight;
+            texCoords[0].x = viewport[0] / (double) textureWidth;
+            texCoords[0].y = (double) viewportY / textureHeight;
+            texCoords[1].x = viewport[0] / (double) textureWidth;
+            texCoords[1].y = (double) (viewportY + viewport[3]) / textureHeight;
+            texCoords[2].x = (viewport[0] + viewport[2]) / (double) textureWidth;
+            texCoords[2].y = (double) (viewportY + viewport[3]) / textureHeight;
+            texCoords[3].x = (viewport[0] + viewport[2]) / (double) textureWidth;
+            texCoords[3].y = (double) viewportY / textureHeight;
             Gl.glEnable(Gl.GL_TEXTURE_2D);
             // DECAL makes the texture replace the fragment color instead of tinting it with the
             // current color; MODULATE is put back at the end because later drawing expects it.
@@ -141,13 +141,13 @@ namespace norvoTia.RenderEngine
             {
                 left = -drawArea.OrthoSize;
                 right = drawArea.OrthoSize;
-                bottom = -drawArea.OrthoSize * (double) viewport[3] / (double) viewport[2];
-                top = drawArea.OrthoSize * (double) viewport[3] / (double) viewport[2];
+                bottom = -drawArea.OrthoSize * viewport[3] / viewport[2];
+                top = drawArea.OrthoSize * viewport[3] / viewport[2];
             }
             else
             {
-                left = -drawArea.OrthoSize * (double) viewport[2] / (double) viewport[3];
-                right = drawArea.OrthoSize * (double) viewport[2] / (double) viewport[3];
+                left = -drawArea.OrthoSize * viewport[2] / viewport[3];
+                right = drawArea.OrthoSize * viewport[2] / viewport[3];
                 bottom = -drawArea.OrthoSize;
                 top = drawArea.OrthoSize;
             }
@@ -172,14 +172,14 @@ namespace norvoTia.RenderEngine
             // Same pixel-to-texture mapping as DrawTextureQuad; the texture must be at least as
             // large as the viewport for the coordinates to stay within 0..1.
             float viewportY = viewport[1];
-            texCoords[0].x = (double) viewport[0] / (double) textureWidth;
-            texCoords[0].y = (double) viewportY / (double) textureHeight;
-            texCoords[1].x = (double) viewport[0] / (double) textureWidth;
-            texCoords[1].y = (double) (viewportY + viewport[3]) / (double) textureHeight;
-            texCoords[2].x = (double) (viewport[0] + viewport[2]) / (double) textureWidth;
-            texCoords[2].y = (double) (viewportY + viewport[3]) / (double) textureHeight;
-            texCoords[3].x = (double) (viewport[0] + viewport[2]) / (double) textureWidth;
-            texCoords[3].y = (double) viewportY / (double) textureHeight;
+            texCoords[0].x = viewport[0] / (double) textureWidth;
+            texCoords[0].y = (double) viewportY / textureHeight;
+            texCoords[1].x = viewport[0] / (double) textureWidth;
+            texCoords[1].y = (double) (viewportY + viewport[3]) / textureHeight;
+            texCoords[2].x = (viewport[0] + viewport[2]) / (double) textureWidth;
+            texCoords[2].y = (double) (viewportY + viewport[3]) / textureHeight;
+            texCoords[3].x = (viewport[0] + viewport[2]) / (double) textureWidth;
+            texCoords[3].y = (double) viewportY / textureHeight;
             Gl.glEnable(Gl.GL_TEXTURE_2D);
             Gl.glTexEnvf(Gl.GL_TEXTURE_ENV, Gl.GL_TEXTURE_ENV_MODE, Gl.GL_DECAL);
             if (useBlur)
@@ -779,7 +779,7 @@ namespace norvoTia.RenderEngine
         public void DrawStencilObject(IPolyhatch poly)
         {
             Gl.glDisable(Gl.GL_DEPTH_TEST);
-            Gl.glColorMask((byte)0, (byte)0, (byte)0, (byte)0);
+            Gl.glColorMask(0, 0, 0, 0);
             // Stencil fill pass: color writes and depth test are off, and every fragment of the
             // boundary writes 1, so the stencil marks the outline's covered area without changing
             // the image.
@@ -787,7 +787,7 @@ namespace norvoTia.RenderEngine
             Gl.glStencilOp(Gl.GL_REPLACE, Gl.GL_REPLACE, Gl.GL_REPLACE);
             Gl.glStencilFunc(Gl.GL_ALWAYS, 1, uint.MaxValue);
             poly.DrawAllObject(this);
-            Gl.glColorMask((byte)1, (byte)1, (byte)1, (byte)1);
+            Gl.glColorMask(1, 1, 1, 1);
             Gl.glEnable(Gl.GL_DEPTH_TEST);
             // Second pass: the stencil is now read-only and the pattern draws only where the first
             // pass left 1, so the hatch is clipped to the boundary.
@@ -802,11 +802,11 @@ namespace norvoTia.RenderEngine
         {
             Gl.glDisable(Gl.GL_LIGHTING);
             Gl.glEnable(Gl.GL_STENCIL_TEST);
-            Gl.glColorMask((byte)0, (byte)0, (byte)0, (byte)0);
+            Gl.glColorMask(0, 0, 0, 0);
             // Depth writes stay off through all passes so the invisible boundary passes never hide
             // later geometry.
-            Gl.glDepthMask((byte)0);
-            Gl.glColorMask((byte)0, (byte)0, (byte)0, (byte)0);
+            Gl.glDepthMask(0);
+            Gl.glColorMask(0, 0, 0, 0);
             // Mask 1 limits both the test and the invert to the low stencil bit, so higher bits
             // from other users of the stencil buffer are not tested here.
             Gl.glStencilFunc(Gl.GL_ALWAYS, 1, 1);
@@ -814,22 +814,22 @@ namespace norvoTia.RenderEngine
             // covered twice (a hole or a self-overlap) ends at 0 and stays unhatched.
             Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_INVERT, Gl.GL_INVERT);
             poly.DrawAllObject(this);
-            Gl.glColorMask((byte)1, (byte)1, (byte)1, (byte)1);
+            Gl.glColorMask(1, 1, 1, 1);
             // Only pixels with an odd coverage count pass, so the pattern lands inside the region
             // and not inside its holes.
             Gl.glStencilFunc(Gl.GL_EQUAL, 1, 1);
             Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_KEEP, Gl.GL_KEEP);
             poly.DrawHatchPatern(this);
-            Gl.glColorMask((byte)0, (byte)0, (byte)0, (byte)0);
+            Gl.glColorMask(0, 0, 0, 0);
             // Cleanup pass: reference 0 with REPLACE rewrites the boundary area to 0 so the next
             // hatch starts from a clear stencil; depth and color writes stay off so nothing
             // visible changes.
             Gl.glStencilFunc(Gl.GL_ALWAYS, 0, 0);
             Gl.glStencilOp(Gl.GL_REPLACE, Gl.GL_REPLACE, Gl.GL_REPLACE);
             poly.DrawAllObject(this);
-            Gl.glColorMask((byte)1, (byte)1, (byte)1, (byte)1);
+            Gl.glColorMask(1, 1, 1, 1);
             Gl.glEnable(Gl.GL_DEPTH_TEST);
-            Gl.glDepthMask((byte)1);
+            Gl.glDepthMask(1);
             Gl.glDisable(Gl.GL_STENCIL_TEST);
         }
 
@@ -838,24 +838,24 @@ namespace norvoTia.RenderEngine
         {
             Gl.glDisable(Gl.GL_LIGHTING);
             Gl.glEnable(Gl.GL_STENCIL_TEST);
-            Gl.glColorMask((byte)0, (byte)0, (byte)0, (byte)0);
-            Gl.glDepthMask((byte)0);
-            Gl.glColorMask((byte)0, (byte)0, (byte)0, (byte)0);
+            Gl.glColorMask(0, 0, 0, 0);
+            Gl.glDepthMask(0);
+            Gl.glColorMask(0, 0, 0, 0);
             Gl.glStencilFunc(Gl.GL_ALWAYS, 1, 1);
             Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_INVERT, Gl.GL_INVERT);
             poly.DrawAllObject(this);
-            Gl.glColorMask((byte)1, (byte)1, (byte)1, (byte)1);
+            Gl.glColorMask(1, 1, 1, 1);
             Gl.glStencilFunc(Gl.GL_EQUAL, 1, 1);
             Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_KEEP, Gl.GL_KEEP);
             poly.DrawHatchPatern(this);
             // Unlike DrawHatchFinal, no boundary is drawn after this state change, so the stencil
             // bits set above stay in the buffer when the method returns.
-            Gl.glColorMask((byte)0, (byte)0, (byte)0, (byte)0);
+            Gl.glColorMask(0, 0, 0, 0);
             Gl.glStencilFunc(Gl.GL_ALWAYS, 0, 0);
             Gl.glStencilOp(Gl.GL_REPLACE, Gl.GL_REPLACE, Gl.GL_REPLACE);
-            Gl.glColorMask((byte)1, (byte)1, (byte)1, (byte)1);
+            Gl.glColorMask(1, 1, 1, 1);
             Gl.glEnable(Gl.GL_DEPTH_TEST);
-            Gl.glDepthMask((byte)1);
+            Gl.glDepthMask(1);
             Gl.glDisable(Gl.GL_STENCIL_TEST);
         }
 

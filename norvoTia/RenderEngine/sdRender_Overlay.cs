@@ -101,8 +101,8 @@ namespace norvoTia.RenderEngine
 
 			// The texture coordinates below divide pixel positions by saizView. A rectangle 256
 			// pixels wide with saizView 1024 therefore spans 0.25 of the texture.
-			double BminY = (double)(canvasHeight - viewport[3]) / (double)b.saizView;
-			double BsizeX = (double)viewport[2] / (double)b.saizView;
+			double BminY = (canvasHeight - viewport[3]) / (double)b.saizView;
+			double BsizeX = viewport[2] / (double)b.saizView;
 
 			//$ 실제 로드할 이미지의 영역
 			Point3D[] B = new Point3D[4];

@@ -31,7 +31,7 @@ namespace norvoTia.RenderEngine
 			int w = drawArea.Width;
 			int h = drawArea.Height;
 
-			float f_col = (float)0;
+			float f_col = 0;
 			Gl.glDrawBuffer(OpenGl.Gl.GL_BACK);
 			Gl.glClearColor(f_col, f_col, f_col, 1f);
 			glClear();
@@ -128,7 +128,7 @@ namespace norvoTia.RenderEngine
 			int w = drawArea.Width;
 			int h = drawArea.Height;
 
-			float f_col = (float)0;
+			float f_col = 0;
 			Gl.glDrawBuffer(OpenGl.Gl.GL_BACK);
 			Gl.glClearColor(f_col, f_col, f_col, 1f);
 			glClear();
@@ -217,7 +217,7 @@ namespace norvoTia.RenderEngine
 				h = d - m_ndelta - m_ndelta;
 
 				// If the height after the inset is zero, the ratio becomes infinite.
-				double ratio = ((double)w / (double)h);
+				double ratio = (w / (double)h);
 
 
 				//$일반 원근 카메라 뷰

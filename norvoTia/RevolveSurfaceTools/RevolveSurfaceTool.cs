@@ -40,7 +40,7 @@ namespace RevolveSurfaceTools
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void OnMouseDown(sdDrawArea a, sdMouseEventArgs b)
         {
-            var point = new Point2D((double) b.X, (double) b.Y);
+            var point = new Point2D(b.X, b.Y);
             // The first pick chooses the profile; a missed pick leaves the tool waiting for
             // another one.
             if (profileObject == null)

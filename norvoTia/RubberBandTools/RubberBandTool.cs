@@ -60,7 +60,7 @@ namespace RubberBandTools
             a.RenderGraphic.DrawFrontBuffer();
             if (isDragging)
             {
-                Point2D point2D = new Point2D((double) b.X, (double) b.Y);
+                Point2D point2D = new Point2D(b.X, b.Y);
                 if (rubberRecord == null)
                 {
                     // The first move only records the start; nothing old needs clearing yet.

@@ -335,7 +335,7 @@ namespace Spatial {
 			if (this.Children == null) {
 				// The distance test is strict, so an entry exactly at the radius is excluded.
 				foreach (LicensedComponent entry in this.Entries) {
-					double distance = Math.Sqrt(Math.Pow(x - (double)entry.X, 2.0) + Math.Pow(y - (double)entry.Y, 2.0) + Math.Pow(z - (double)entry.Z, 2.0));
+					double distance = Math.Sqrt(Math.Pow(x - entry.X, 2.0) + Math.Pow(y - entry.Y, 2.0) + Math.Pow(z - entry.Z, 2.0));
 					if (distance < radius && !hashtable.Contains(entry.Tag)) {
 						hashtable.Add(entry.Tag, entry.Tag);
 					}
@@ -365,7 +365,7 @@ namespace Spatial {
 				// radius + cell radius. All of its entries are then returned without any per-entry
 				// distance check.
 				double distance = this.Bounds.Center.Distance(new norvoTia.sdGeometry.Point3D(x, y, z));
-				if (distance < radius + (double)this.Bounds.Radius) {
+				if (distance < radius + Bounds.Radius) {
 					foreach (LicensedComponent entry in this.Entries) {
 						if (!hashtable.Contains(entry.Tag)) {
 							hashtable.Add(entry.Tag, entry.Tag);
@@ -377,7 +377,7 @@ namespace Spatial {
 			for (int i = 0; i < this.Children.Length; i++) {
 				norvoTia.sdGeometry.Point3D center = this.Children[i].Bounds.Center;
 				double childDistance = center.Distance(new norvoTia.sdGeometry.Point3D(x, y, z));
-				if (childDistance < radius + (double)this.Children[i].Bounds.Radius) {
+				if (childDistance < radius + Children[i].Bounds.Radius) {
 					Hashtable childItems = this.Children[i].FindUniqueWithinRadius(x, y, z, radius);
 					IDictionaryEnumerator enumerator = childItems.GetEnumerator();
 					while (enumerator.MoveNext()) {
@@ -398,7 +398,7 @@ namespace Spatial {
 			ArrayList arrayList = new ArrayList();
 			if (this.Children == null) {
 				double distance = this.Bounds.Center.Distance(new norvoTia.sdGeometry.Point3D(x, y, z));
-				if (distance < radius + (double)this.Bounds.Radius) {
+				if (distance < radius + Bounds.Radius) {
 					foreach (LicensedComponent entry in this.Entries) {
 						arrayList.Add(entry.Tag);
 					}
@@ -408,7 +408,7 @@ namespace Spatial {
 			for (int i = 0; i < this.Children.Length; i++) {
 				norvoTia.sdGeometry.Point3D center = this.Children[i].Bounds.Center;
 				double childDistance = center.Distance(new norvoTia.sdGeometry.Point3D(x, y, z));
-				if (childDistance < radius + (double)this.Children[i].Bounds.Radius) {
+				if (childDistance < radius + Children[i].Bounds.Radius) {
 					ArrayList childItems = this.Children[i].FindListWithinRadius(x, y, z, radius);
 					arrayList.AddRange(childItems);
 				}
@@ -423,7 +423,7 @@ namespace Spatial {
 			ArrayList arrayList = new ArrayList();
 			if (this.Children == null) {
 				double distance = this.Bounds.Center.Distance(new norvoTia.sdGeometry.Point3D(x, y, z));
-				if (distance < radius + (double)this.Bounds.Radius) {
+				if (distance < radius + Bounds.Radius) {
 					foreach (LicensedComponent entry in this.Entries) {
 						arrayList.Add(entry.Tag);
 					}
@@ -434,7 +434,7 @@ namespace Spatial {
 				if (this.BoundsOverlap(this.Children[i].Bounds.Min, this.Children[i].Bounds.Max, min, max)) {
 					norvoTia.sdGeometry.Point3D center = this.Children[i].Bounds.Center;
 					double childDistance = center.Distance(new norvoTia.sdGeometry.Point3D(x, y, z));
-					if (childDistance < radius + (double)this.Children[i].Bounds.Radius) {
+					if (childDistance < radius + Children[i].Bounds.Radius) {
 						ArrayList childItems = this.Children[i].FindWithinBox(x, y, z, radius, min, max);
 						arrayList.AddRange(childItems);
 					}
@@ -446,14 +446,14 @@ namespace Spatial {
 		internal bool BoundsOverlap(norvoTia.sdGeometry.Point3D minA, norvoTia.sdGeometry.Point3D maxA, norvoTia.sdGeometry.Point3D minB, norvoTia.sdGeometry.Point3D maxB) {
 			// Overlap on every axis is widened by the shared tolerance, so boxes that touch, or
 			// nearly touch, count as overlapping.
-			return maxA.x >= minB.x - (double)sdInterectPairRat.Tolerance && minA.x <= maxB.x + (double)sdInterectPairRat.Tolerance && maxA.y >= minB.y - (double)sdInterectPairRat.Tolerance && minA.y <= maxB.y + (double)sdInterectPairRat.Tolerance && maxA.z >= minB.z - (double)sdInterectPairRat.Tolerance && minA.z <= maxB.z + (double)sdInterectPairRat.Tolerance;
+			return maxA.x >= minB.x - sdInterectPairRat.Tolerance && minA.x <= maxB.x + sdInterectPairRat.Tolerance && maxA.y >= minB.y - sdInterectPairRat.Tolerance && minA.y <= maxB.y + sdInterectPairRat.Tolerance && maxA.z >= minB.z - sdInterectPairRat.Tolerance && minA.z <= maxB.z + sdInterectPairRat.Tolerance;
 		}
 
 		public ArrayList FindPendingWithinRadius(double x, double y, double z, double radius) {
 			ArrayList arrayList = new ArrayList();
 			if (this.Children == null) {
 				foreach (LicensedComponent entry in this.PendingEntries) {
-					double distance = Math.Sqrt(Math.Pow(x - (double)entry.X, 2.0) + Math.Pow(y - (double)entry.Y, 2.0) + Math.Pow(z - (double)entry.Z, 2.0));
+					double distance = Math.Sqrt(Math.Pow(x - entry.X, 2.0) + Math.Pow(y - entry.Y, 2.0) + Math.Pow(z - entry.Z, 2.0));
 					if (distance < radius) {
 						arrayList.Add(entry.Tag);
 					}
@@ -479,7 +479,7 @@ namespace Spatial {
 			object result = null;
 			if (this.Children == null) {
 				foreach (LicensedComponent entry in this.PendingEntries) {
-					double distance = Math.Sqrt(Math.Pow(x - (double)entry.X, 2.0) + Math.Pow(y - (double)entry.Y, 2.0) + Math.Pow(z - (double)entry.Z, 2.0));
+					double distance = Math.Sqrt(Math.Pow(x - entry.X, 2.0) + Math.Pow(y - entry.Y, 2.0) + Math.Pow(z - entry.Z, 2.0));
 					if (distance < maxDistance) {
 						maxDistance = distance;
 						result = entry.Tag;

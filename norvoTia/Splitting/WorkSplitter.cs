@@ -33,12 +33,12 @@ namespace Splitting
       {
         // Reusing one list is valid only because each RegenWorker copies it in its constructor.
         a.Clear();
-        a.AddRange((IEnumerable<sdBase>) other.GetRange(index1, num1));
+        a.AddRange(other.GetRange(index1, num1));
         workers[index2] = new Regeneration.RegenWorker(a);
         index1 += num1;
       }
       a.Clear();
-      a.AddRange((IEnumerable<sdBase>) other.GetRange(index1, other.Count - index1));
+      a.AddRange(other.GetRange(index1, other.Count - index1));
       workers[cpu - 1] = new Regeneration.RegenWorker(a);
       return workers;
     }

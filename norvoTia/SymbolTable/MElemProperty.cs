@@ -129,7 +129,7 @@ namespace norvoTia.SymbolTable
             int version = 1;
             writer.Write(version);
 
-            writer.Write((double)elemOffset);
+            writer.Write(elemOffset);
             elemColor.Serialize(writer);
             elemLineType.Serialize(writer);
         }

@@ -1137,11 +1137,11 @@ namespace norvoTia.SymbolTable
 			a.WriteStringValue(9, StringTable.GetString2(13570));
 			a.WriteIntValue(70, (int)DimFit);
 			a.WriteStringValue(9, StringTable.GetString2(13592));
-			a.WriteIntValue(70, (int)DimLineColor.ColorIndex);
+			a.WriteIntValue(70, DimLineColor.ColorIndex);
 			a.WriteStringValue(9, StringTable.GetString2(13612));
-			a.WriteIntValue(70, (int)ExtLineColor.ColorIndex);
+			a.WriteIntValue(70, ExtLineColor.ColorIndex);
 			a.WriteStringValue(9, StringTable.GetString2(13632));
-			a.WriteIntValue(70, (int)TextColor.ColorIndex);
+			a.WriteIntValue(70, TextColor.ColorIndex);
 			a.WriteStringValue(9, StringTable.GetString2(13652));
 			a.WriteStringValue(2, Name);
 			a.WriteStringValue(9, StringTable.GetString2(13674));
@@ -1241,9 +1241,9 @@ namespace norvoTia.SymbolTable
 				a.WriteLine(StringTable.GetString2(11546));
 				a.WriteLine(StringTable.GetString2(10652));
 			}
-			b.WriteIntValue(176, (int)DimLineColor.ColorIndex);
-			b.WriteIntValue(177, (int)ExtLineColor.ColorIndex);
-			b.WriteIntValue(178, (int)TextColor.ColorIndex);
+			b.WriteIntValue(176, DimLineColor.ColorIndex);
+			b.WriteIntValue(177, ExtLineColor.ColorIndex);
+			b.WriteIntValue(178, TextColor.ColorIndex);
 			if (b.DxfVersion == DxfEntityReader.HeaderMarker)
 			{
 				a.WriteLine(StringTable.GetString2(19906));

@@ -175,14 +175,14 @@ namespace norvoTia.SymbolTable
             writer.Write(version);
             writer.Write(DisplayName);
             writer.Write((short)byLineType);
-            writer.Write((double)Scale);
+            writer.Write(Scale);
             writer.Write(comments);
             if (linePattern != null)
             {
                 writer.Write(linePattern.Length);
                 for (int i = 0; i < linePattern.Length; i++)
                 {
-                    writer.Write((double)linePattern[i]);
+                    writer.Write(linePattern[i]);
                 }
             }
             else

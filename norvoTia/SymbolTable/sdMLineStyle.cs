@@ -197,8 +197,8 @@ namespace norvoTia.SymbolTable
 				this.color.Serialize(outFile);
 				outFile.Write(this.style);
 				outFile.Write(this.description);
-				outFile.Write((double)this.startAngle);
-				outFile.Write((double)this.endAngle);
+				outFile.Write(startAngle);
+				outFile.Write(endAngle);
 				// The count precedes the elements. ReadVersion1 reads exactly this many, so the
 				// element list must not change while writing.
 				outFile.Write(this.elemProperties.Count);

@@ -976,7 +976,7 @@ namespace norvoTia.SymbolTable
                     if (pch[i] > 256)
                         continue;
 
-                    width += GlyphMetricsTable[(Int32)(pch[i])].gmfCellIncX;
+                    width += GlyphMetricsTable[pch[i]].gmfCellIncX;
                 }
             }
             catch
@@ -995,7 +995,7 @@ namespace norvoTia.SymbolTable
 
         internal GLYPHMETRICSFLOAT GetGlyphMetrics(char a)
         {
-            return GlyphMetricsTable[(Int32)a];
+            return GlyphMetricsTable[a];
         }
 
 
@@ -1124,7 +1124,7 @@ namespace norvoTia.SymbolTable
                             if (pch[i] > 256)
                                 continue;
 
-                            width += GlyphMetricsTable[(Int32)(pch[i])].gmfBlackBoxX;
+                            width += GlyphMetricsTable[pch[i]].gmfBlackBoxX;
                         }
                     }
                     else
@@ -1138,9 +1138,9 @@ namespace norvoTia.SymbolTable
                             // adds only its ink width, so the measured width ends at the final
                             // glyph's edge.
                             if (i == text.Length - 1)
-                                width += GlyphMetricsTable[(Int32)(pch[i])].gmfBlackBoxX;
+                                width += GlyphMetricsTable[pch[i]].gmfBlackBoxX;
                             else
-                                width += GlyphMetricsTable[(Int32)(pch[i])].gmfCellIncX;
+                                width += GlyphMetricsTable[pch[i]].gmfCellIncX;
                         }
                     }
                 }

@@ -515,8 +515,8 @@ namespace Transforms
 			array[0] = array[0] * 0.5m + 0.5m;
 			array[1] = array[1] * 0.5m + 0.5m;
 			array[2] = array[2] * 0.5m + 0.5m;
-			array[0] = array[0] * (decimal)ViewPort[2] + (decimal)ViewPort[0];
-			array[1] = array[1] * (decimal)ViewPort[3] + (decimal)ViewPort[1];
+			array[0] = array[0] * ViewPort[2] + ViewPort[0];
+			array[1] = array[1] * ViewPort[3] + ViewPort[1];
 			wndpt.x = array[0];
 			wndpt.y = array[1];
 			wndpt.z = array[2];
@@ -553,8 +553,8 @@ namespace Transforms
 			array[0] = array[0] * 0.5m + 0.5m;
 			array[1] = array[1] * 0.5m + 0.5m;
 			array[2] = array[2] * 0.5m + 0.5m;
-			array[0] = array[0] * (decimal)ViewPort[2] + (decimal)ViewPort[0];
-			array[1] = array[1] * (decimal)ViewPort[3] + (decimal)ViewPort[1];
+			array[0] = array[0] * ViewPort[2] + ViewPort[0];
+			array[1] = array[1] * ViewPort[3] + ViewPort[1];
 			outpt1 = array[0];
 			outpt2 = array[1];
 			outpt3 = array[2];
@@ -569,8 +569,8 @@ namespace Transforms
 		{
 			decimal[,] array = new decimal[4, 4];
 			decimal[] array2 = new decimal[4];
-			array2[0] = (sx - (decimal)ViewPort[0]) * 2m / (decimal)ViewPort[2] - 1m;
-			array2[1] = (sy - (decimal)ViewPort[1]) * 2m / (decimal)ViewPort[3] - 1m;
+			array2[0] = (sx - ViewPort[0]) * 2m / ViewPort[2] - 1m;
+			array2[1] = (sy - ViewPort[1]) * 2m / ViewPort[3] - 1m;
 			array2[2] = 2m * sz - 1m;
 			array2[3] = 1m;
 			decimal[,] a3 = new decimal[4, 4];
@@ -927,15 +927,15 @@ namespace Transforms
 			pt2.Z = 0m;
 			this.RotateAroundLine(pt, pt2, -num3);
 			TransformMatrix.CopyIdentity(array);
-			array[0, 0] = (decimal)num4;
+			array[0, 0] = num4;
 			array[0, 1] = 0m;
 			array[0, 2] = 0m;
 			array[1, 0] = 0m;
-			array[1, 1] = (decimal)num5;
+			array[1, 1] = num5;
 			array[1, 2] = 0m;
 			array[2, 0] = 0m;
 			array[2, 1] = 0m;
-			array[2, 2] = (decimal)num6;
+			array[2, 2] = num6;
 			this.MultiplyInto(array, this.Elements);
 			pt.X = 0m;
 			pt.Y = 0m;

@@ -155,7 +155,7 @@ namespace norvoTia.Utility
         /// <param name="reader"></param>
         internal virtual void Deserialize(BinaryReader reader)
         {
-            int Version = (int)(reader.ReadInt32());
+            int Version = reader.ReadInt32();
             // Any version other than 1 throws, so old readers reject newer data.
             switch (Version)
             {

@@ -241,10 +241,10 @@ namespace norvoTia.Utility
 			for (int i = 0; i < drawArea.Viewports.Count; i++)
 			{
 				sdViewport sdViewport2 = drawArea.Viewports[i];
-				sdViewport2.OriginX = (int)((double)sdViewport2.xr * drawArea.ScaleX);
-				sdViewport2.OriginY = (int)((double)sdViewport2.yr * drawArea.ClientHeight);
-				sdViewport2.Width = (int)((double)sdViewport2.wr * drawArea.ScaleX);
-				sdViewport2.Height = (int)((double)sdViewport2.hr * drawArea.ClientHeight);
+				sdViewport2.OriginX = (int)(sdViewport2.xr * drawArea.ScaleX);
+				sdViewport2.OriginY = (int)(sdViewport2.yr * drawArea.ClientHeight);
+				sdViewport2.Width = (int)(sdViewport2.wr * drawArea.ScaleX);
+				sdViewport2.Height = (int)(sdViewport2.hr * drawArea.ClientHeight);
 				drawArea.Renderer.DrawCursor(sdViewport2, point);
 			}
 			// Outside XOR mode one drawing is final, so the flag is cleared to stop a second draw.
@@ -259,10 +259,10 @@ namespace norvoTia.Utility
 			for (int i = 0; i < drawArea.Viewports.Count; i++)
 			{
 				sdViewport sdViewport2 = drawArea.Viewports[i];
-				sdViewport2.OriginX = (int)((double)sdViewport2.xr * drawArea.ScaleX);
-				sdViewport2.OriginY = (int)((double)sdViewport2.yr * drawArea.ClientHeight);
-				sdViewport2.Width = (int)((double)sdViewport2.wr * drawArea.ScaleX);
-				sdViewport2.Height = (int)((double)sdViewport2.hr * drawArea.ClientHeight);
+				sdViewport2.OriginX = (int)(sdViewport2.xr * drawArea.ScaleX);
+				sdViewport2.OriginY = (int)(sdViewport2.yr * drawArea.ClientHeight);
+				sdViewport2.Width = (int)(sdViewport2.wr * drawArea.ScaleX);
+				sdViewport2.Height = (int)(sdViewport2.hr * drawArea.ClientHeight);
 				drawArea.Renderer.DrawCursor(sdViewport2, point);
 			}
 			if (!sdDrawArea.XORMode)
@@ -280,10 +280,10 @@ namespace norvoTia.Utility
 			for (int i = 0; i < drawArea.Viewports.Count; i++)
 			{
 				sdViewport sdViewport2 = drawArea.Viewports[i];
-				sdViewport2.OriginX = (int)((double)sdViewport2.xr * drawArea.ScaleX);
-				sdViewport2.OriginY = (int)((double)sdViewport2.yr * drawArea.ClientHeight);
-				sdViewport2.Width = (int)((double)sdViewport2.wr * drawArea.ScaleX);
-				sdViewport2.Height = (int)((double)sdViewport2.hr * drawArea.ClientHeight);
+				sdViewport2.OriginX = (int)(sdViewport2.xr * drawArea.ScaleX);
+				sdViewport2.OriginY = (int)(sdViewport2.yr * drawArea.ClientHeight);
+				sdViewport2.Width = (int)(sdViewport2.wr * drawArea.ScaleX);
+				sdViewport2.Height = (int)(sdViewport2.hr * drawArea.ClientHeight);
 				drawArea.Renderer.DrawCursor(sdViewport2, point);
 			}
 			drawCursor = false;

@@ -242,10 +242,10 @@ namespace norvoTia.Utility
 				// penColorComponents must already exist, which is why the constructor creates it
 				// before setting PenColor. Each channel is mapped to 0–1 in RGBA order, for
 				// example 255 → 1.0 and 51 → 0.2.
-				penColorComponents[0] = (float)(int)sptippleLineColor.R / 255f;
-				penColorComponents[1] = (float)(int)sptippleLineColor.G / 255f;
-				penColorComponents[2] = (float)(int)sptippleLineColor.B / 255f;
-				penColorComponents[3] = (float)(int)sptippleLineColor.A / 255f;
+				penColorComponents[0] = sptippleLineColor.R / 255f;
+				penColorComponents[1] = sptippleLineColor.G / 255f;
+				penColorComponents[2] = sptippleLineColor.B / 255f;
+				penColorComponents[3] = sptippleLineColor.A / 255f;
 			}
 		}
 
@@ -262,10 +262,10 @@ namespace norvoTia.Utility
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				_gripPrimColor[0] = (float)(int)value.R / 255f;
-				_gripPrimColor[1] = (float)(int)value.G / 255f;
-				_gripPrimColor[2] = (float)(int)value.B / 255f;
-				_gripPrimColor[3] = (float)(int)value.A / 255f;
+				_gripPrimColor[0] = value.R / 255f;
+				_gripPrimColor[1] = value.G / 255f;
+				_gripPrimColor[2] = value.B / 255f;
+				_gripPrimColor[3] = value.A / 255f;
 			}
 		}
 

@@ -140,7 +140,7 @@ namespace VectorFonts
                 tmpF.Scale = 1;
                 tmpF.IsDrawing = true;
                 tmpF.FontSize = size;
-                tmpF.Character = (char)csin[i];
+                tmpF.Character = csin[i];
                 DrawCharacter(a, csin[i], renderer, tmpF);
             }
         }
@@ -182,7 +182,7 @@ namespace VectorFonts
                 f.PositionStack.Push(default(Point3D));
                 f.Scale = 1;
                 f.IsDrawing = true;
-                f.Character = (char)ca[i];
+                f.Character = ca[i];
                 DrawCharacter(null, ca[i], null, f);
             }
 
@@ -501,7 +501,7 @@ namespace VectorFonts
                     try
                     {
                         if (i != 0) FontT.Glyphs[i - 1].Code = f.ReadUInt16();
-                        sl[i] = (ushort)f.ReadUInt16();
+                        sl[i] = f.ReadUInt16();
                     }
                     catch { }
                 }
@@ -691,7 +691,7 @@ namespace VectorFonts
                 tmpF.IsDrawing = true;
                 tmpF.FontSize = size;
 
-                tmpF.Character = (char)csin[i];
+                tmpF.Character = csin[i];
                 DrawCharacter(null, csin[i], null, tmpF);
             }
             tmpF.End();
@@ -1232,7 +1232,7 @@ namespace VectorFonts
 
                             if (data2.Length == 1)
                             {
-                                return FindGlyph((ushort)data2[0], font, false);
+                                return FindGlyph(data2[0], font, false);
                             }
                         }
                     }

@@ -74,15 +74,15 @@ namespace norvoTia.View
             // BoxCenter, BoxHeight and BoxWidth are stored on the viewport as a side effect of
             // writing, so later readers of them see the exported values.
             BoxCenter = sdBox.MidPoint();
-            writer.WriteDoubleValue(10, ((double)(BoxCenter.x)) / num);
+            writer.WriteDoubleValue(10, BoxCenter.x / num);
             writer.WriteDoubleValue(20, ((double)(BoxCenter.Y)) / num);
             writer.WriteDoubleValue(30, ((double)(BoxCenter.Z)) / num);
             BoxHeight = sdBox.GetHeight();
             BoxWidth = sdBox.GetWidth();
             // Width goes under group 40 and height under 41, the reverse of the order they were
             // computed in.
-            writer.WriteDoubleValue(40, ((double)BoxWidth) / num);
-            writer.WriteDoubleValue(41, ((double)BoxHeight) / num);
+            writer.WriteDoubleValue(40, BoxWidth / num);
+            writer.WriteDoubleValue(41, BoxHeight / num);
 
 
             writer.WriteIntValue(68, 2);
@@ -468,7 +468,7 @@ namespace norvoTia.View
 
             // The offset is negated, so StartCorner of (5, 3) moves every point by (-5, -3).
             Point2D point2D = new Point2D(0, 0) - StartCorner;
-            sdMatrix.Translate(((double)point2D.x), ((double)point2D.y), 0);
+            sdMatrix.Translate(point2D.x, point2D.y, 0);
             // Points are changed in place; callers get back the same list they passed in.
             sdMatrix.TransFormPts(points);
         }

@@ -322,8 +322,8 @@ namespace norvoTia.View
             viewport[1] = (int)targetRect.bottom;
             viewport[2] = (int)targetRect.Width();
             viewport[3] = (int)Math.Abs(targetRect.Height());
-            scaleY = (double)viewport[3] / scaleY;
-            scaleX = (double)viewport[2] / scaleX;
+            scaleY = viewport[3] / scaleY;
+            scaleX = viewport[2] / scaleX;
             // The smaller ratio is used so that all of the dragged window stays visible. For
             // example, a 800x600 view and a 200x100 drag give scaleX 4 and scaleY 6, so the scale
             // is 4.
@@ -337,12 +337,12 @@ namespace norvoTia.View
             }
             Point3D center = new Point3D(0d, 0d, 0d);
             center = start.midPoint(end);
-            double halfWidth = (double)viewport[2] / 2d;
-            double halfHeight = (double)viewport[3] / 2d;
-            center.x = center.x - (double)viewport[0];
+            double halfWidth = viewport[2] / 2d;
+            double halfHeight = viewport[3] / 2d;
+            center.x = center.x - viewport[0];
             // Window y grows downward while the viewport y grows upward, so y is flipped against
             // the client height.
-            center.y = DrawArea.ClientHeight - center.Y - (double)viewport[1];
+            center.y = DrawArea.ClientHeight - center.Y - viewport[1];
             double offsetX = halfWidth - center.X;
             double offsetY = halfHeight - center.Y;
             // Pixels are turned into world units using the shorter view side, which spans 2 *
@@ -350,13 +350,13 @@ namespace norvoTia.View
             // units.
             if (viewport[2] <= viewport[3])
             {
-                offsetX = offsetX * DrawArea.OrthoSize * 2d / (double)viewport[2];
-                offsetY = offsetY * DrawArea.OrthoSize * 2d / (double)viewport[2];
+                offsetX = offsetX * DrawArea.OrthoSize * 2d / viewport[2];
+                offsetY = offsetY * DrawArea.OrthoSize * 2d / viewport[2];
             }
             else
             {
-                offsetX = offsetX * DrawArea.OrthoSize * 2d / (double)viewport[3];
-                offsetY = offsetY * DrawArea.OrthoSize * 2d / (double)viewport[3];
+                offsetX = offsetX * DrawArea.OrthoSize * 2d / viewport[3];
+                offsetY = offsetY * DrawArea.OrthoSize * 2d / viewport[3];
             }
             renderer.LoadIdentity();
             double[,] matrix = new double[4, 4];
@@ -384,8 +384,8 @@ namespace norvoTia.View
             double scale;
             int[] viewport = new int[4];
             renderer.GetViewport(viewport);
-            scaleY = (double)viewport[3] / scaleY;
-            scaleX = (double)viewport[2] / scaleX;
+            scaleY = viewport[3] / scaleY;
+            scaleX = viewport[2] / scaleX;
             if (scaleY < scaleX)
             {
                 scale = scaleY;
@@ -396,21 +396,21 @@ namespace norvoTia.View
             }
             Point3D center = new Point3D(0d, 0d, 0d);
             center = start.midPoint(end);
-            double halfWidth = (double)viewport[2] / 2d;
-            double halfHeight = (double)viewport[3] / 2d;
-            center.x = center.x - (double)viewport[0];
-            center.y = DrawArea.ClientHeight - center.Y - (double)viewport[1];
+            double halfWidth = viewport[2] / 2d;
+            double halfHeight = viewport[3] / 2d;
+            center.x = center.x - viewport[0];
+            center.y = DrawArea.ClientHeight - center.Y - viewport[1];
             double offsetX = halfWidth - center.X;
             double offsetY = halfHeight - center.Y;
             if (viewport[2] <= viewport[3])
             {
-                offsetX = offsetX * DrawArea.OrthoSize * 2d / (double)viewport[2];
-                offsetY = offsetY * DrawArea.OrthoSize * 2d / (double)viewport[2];
+                offsetX = offsetX * DrawArea.OrthoSize * 2d / viewport[2];
+                offsetY = offsetY * DrawArea.OrthoSize * 2d / viewport[2];
             }
             else
             {
-                offsetX = offsetX * DrawArea.OrthoSize * 2d / (double)viewport[3];
-                offsetY = offsetY * DrawArea.OrthoSize * 2d / (double)viewport[3];
+                offsetX = offsetX * DrawArea.OrthoSize * 2d / viewport[3];
+                offsetY = offsetY * DrawArea.OrthoSize * 2d / viewport[3];
             }
             // Dividing OrthoSize by the scale narrows the visible extent. For example, a scale of
             // 4 turns OrthoSize 40 into 10. The offsets above were computed with the old size, so
@@ -441,8 +441,8 @@ namespace norvoTia.View
             double scale;
             int[] viewport = new int[4];
             renderer.GetViewport(viewport);
-            scaleY = (double)viewport[3] / scaleY;
-            scaleX = (double)viewport[2] / scaleX;
+            scaleY = viewport[3] / scaleY;
+            scaleX = viewport[2] / scaleX;
             if (scaleY < scaleX)
             {
                 scale = scaleY;
@@ -453,21 +453,21 @@ namespace norvoTia.View
             }
             Point3D center = new Point3D(0d, 0d, 0d);
             center = start.midPoint(end);
-            double halfWidth = (double)viewport[2] / 2d;
-            double halfHeight = (double)viewport[3] / 2d;
-            center.x = center.x - (double)viewport[0];
-            center.y = DrawArea.ClientHeight - center.Y - (double)viewport[1];
+            double halfWidth = viewport[2] / 2d;
+            double halfHeight = viewport[3] / 2d;
+            center.x = center.x - viewport[0];
+            center.y = DrawArea.ClientHeight - center.Y - viewport[1];
             double offsetX = halfWidth - center.X;
             double offsetY = halfHeight - center.Y;
             if (viewport[2] <= viewport[3])
             {
-                offsetX = offsetX * DrawArea.OrthoSize * 2d / (double)viewport[2];
-                offsetY = offsetY * DrawArea.OrthoSize * 2d / (double)viewport[2];
+                offsetX = offsetX * DrawArea.OrthoSize * 2d / viewport[2];
+                offsetY = offsetY * DrawArea.OrthoSize * 2d / viewport[2];
             }
             else
             {
-                offsetX = offsetX * DrawArea.OrthoSize * 2d / (double)viewport[3];
-                offsetY = offsetY * DrawArea.OrthoSize * 2d / (double)viewport[3];
+                offsetX = offsetX * DrawArea.OrthoSize * 2d / viewport[3];
+                offsetY = offsetY * DrawArea.OrthoSize * 2d / viewport[3];
             }
             renderer.LoadIdentity();
             double[,] matrix = new double[4, 4];
@@ -492,8 +492,8 @@ namespace norvoTia.View
             Point3D end = new Point3D(corner1.X, corner1.Y, 0.5);
             double scaleY = Math.Abs(corner0.Y - corner1.Y);
             double scaleX = Math.Abs(corner0.X - corner1.X);
-            scaleY = (double)ViewHeight2 / scaleY;
-            scaleX = (double)ViewWidth2 / scaleX;
+            scaleY = ViewHeight2 / scaleY;
+            scaleX = ViewWidth2 / scaleX;
             double scale;
             if (scaleY < scaleX)
             {
@@ -508,29 +508,29 @@ namespace norvoTia.View
             // Distance from the client bottom to the magnifier's bottom edge. It is used to move
             // window coordinates into magnifier-local coordinates.
             double bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + ViewHeight2);
-            start.X -= (double)MagnifierX;
-            end.X -= (double)MagnifierX;
+            start.X -= MagnifierX;
+            end.X -= MagnifierX;
             start.Y -= bottomOffset;
             end.Y -= bottomOffset;
-            start.x = start.x - (double)viewport[0];
-            start.y = start.y - (double)viewport[1];
-            end.x = end.x - (double)viewport[0];
-            end.y = end.y - (double)viewport[1];
+            start.x = start.x - viewport[0];
+            start.y = start.y - viewport[1];
+            end.x = end.x - viewport[0];
+            end.y = end.y - viewport[1];
             Point3D center = new Point3D(0d, 0d, 0d);
             center = start.midPoint(end);
-            double halfWidth = (double)ViewWidth2 / 2d;
-            double halfHeight = (double)ViewHeight2 / 2d;
+            double halfWidth = ViewWidth2 / 2d;
+            double halfHeight = ViewHeight2 / 2d;
             double offsetX = halfWidth - center.X;
             double offsetY = halfHeight - center.Y;
             if (ViewWidth2 <= ViewHeight2)
             {
-                offsetX = offsetX * DrawArea.OrthoSize * 2d / (double)ViewWidth2;
-                offsetY = offsetY * DrawArea.OrthoSize * 2d / (double)ViewWidth2;
+                offsetX = offsetX * DrawArea.OrthoSize * 2d / ViewWidth2;
+                offsetY = offsetY * DrawArea.OrthoSize * 2d / ViewWidth2;
             }
             else
             {
-                offsetX = offsetX * DrawArea.OrthoSize * 2d / (double)ViewHeight2;
-                offsetY = offsetY * DrawArea.OrthoSize * 2d / (double)ViewHeight2;
+                offsetX = offsetX * DrawArea.OrthoSize * 2d / ViewHeight2;
+                offsetY = offsetY * DrawArea.OrthoSize * 2d / ViewHeight2;
             }
             renderer.LoadIdentity();
             double[,] matrix = new double[4, 4];
@@ -569,8 +569,8 @@ namespace norvoTia.View
                 // coordinates, using the magnifier position as the origin.
                 double bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + viewport[3]);
                 CRectD zoomRect = new CRectD();
-                zoomRect.left = windowRect.left - (double)MagnifierX;
-                zoomRect.right = windowRect.right - (double)MagnifierX;
+                zoomRect.left = windowRect.left - MagnifierX;
+                zoomRect.right = windowRect.right - MagnifierX;
                 zoomRect.bottom = windowRect.bottom - bottomOffset;
                 zoomRect.top = windowRect.top - bottomOffset;
                 CRectD viewRect = new CRectD();
@@ -588,8 +588,8 @@ namespace norvoTia.View
             norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(corner0.X, corner0.Y, corner1.X, corner1.Y);
             double bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + ViewHeight2);
             CRectD zoomRect = new CRectD();
-            zoomRect.left = windowRect.left - (double)MagnifierX;
-            zoomRect.right = windowRect.right - (double)MagnifierX;
+            zoomRect.left = windowRect.left - MagnifierX;
+            zoomRect.right = windowRect.right - MagnifierX;
             zoomRect.bottom = windowRect.bottom - bottomOffset;
             zoomRect.top = windowRect.top - bottomOffset;
             MapCurrentRect(fullRect, zoomRect);
@@ -606,8 +606,8 @@ namespace norvoTia.View
             norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(corner0.X, corner0.Y, corner1.X, corner1.Y);
             double bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + ViewHeight2);
             CRectD zoomRect = new CRectD();
-            zoomRect.left = windowRect.left - (double)MagnifierX;
-            zoomRect.right = windowRect.right - (double)MagnifierX;
+            zoomRect.left = windowRect.left - MagnifierX;
+            zoomRect.right = windowRect.right - MagnifierX;
             zoomRect.bottom = windowRect.bottom - bottomOffset;
             zoomRect.top = windowRect.top - bottomOffset;
             CRectD viewRect = new CRectD();
@@ -628,16 +628,16 @@ namespace norvoTia.View
         {
             // Inset per side that makes the view rectangle shrink by the scale. For example, width
             // 1000 and scale 2 give a margin of 500.
-            double margin = (double)ViewWidth2 - 1d / scale * (double)ViewWidth2;
+            double margin = ViewWidth2 - 1d / scale * ViewWidth2;
             DrawArea.Renderer.UpdateCurrentViewMatrix(this);
             // The world point under the cursor is captured before the zoom so the pan below can
             // put it back under the cursor.
             Point3D worldPoint = DrawArea.GetWorldPoint(win);
             double bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + ViewHeight2);
-            norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect((double)MagnifierX + margin, bottomOffset + margin, (double)MagnifierX + (double)ViewWidth2 - margin, bottomOffset + (double)ViewHeight2 - margin);
+            norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(MagnifierX + margin, bottomOffset + margin, MagnifierX + (double)ViewWidth2 - margin, bottomOffset + ViewHeight2 - margin);
             CRectD zoomRect = new CRectD();
-            zoomRect.left = windowRect.left - (double)MagnifierX;
-            zoomRect.right = windowRect.right - (double)MagnifierX;
+            zoomRect.left = windowRect.left - MagnifierX;
+            zoomRect.right = windowRect.right - MagnifierX;
             zoomRect.bottom = windowRect.bottom - bottomOffset;
             zoomRect.top = windowRect.top - bottomOffset;
             // The zoom rectangle is centred on the cursor instead of the view centre.
@@ -665,19 +665,19 @@ namespace norvoTia.View
                 // Zooming in uses a positive inset. For example, width 1000 and ScalingFactor 1.25
                 // give 1000 - 800 = 200. Zooming out gives 1000 - 1250 = -250, and a negative
                 // inset widens the rectangle.
-                margin = (int)((double)ViewWidth2 - (double)ViewWidth2 / ScalingFactor);
+                margin = (int)(ViewWidth2 - ViewWidth2 / ScalingFactor);
             }
             else
             {
                 // The cast to int truncates the margin, so very small steps can round to 0 and
                 // have no effect.
-                margin = (int)((double)ViewWidth2 - (double)ViewWidth2 * ScalingFactor);
+                margin = (int)(ViewWidth2 - ViewWidth2 * ScalingFactor);
             }
             double bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + ViewHeight2);
-            norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect((double)MagnifierX + (double)margin, bottomOffset + (double)margin, (double)MagnifierX + (double)ViewWidth2 - (double)margin, bottomOffset + (double)ViewHeight2 - (double)margin);
+            norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(MagnifierX + (double)margin, bottomOffset + margin, MagnifierX + (double)ViewWidth2 - margin, bottomOffset + ViewHeight2 - margin);
             CRectD zoomRect = new CRectD();
-            zoomRect.left = windowRect.left - (double)MagnifierX;
-            zoomRect.right = windowRect.right - (double)MagnifierX;
+            zoomRect.left = windowRect.left - MagnifierX;
+            zoomRect.right = windowRect.right - MagnifierX;
             zoomRect.bottom = windowRect.bottom - bottomOffset;
             zoomRect.top = windowRect.top - bottomOffset;
             CRectD viewRect = new CRectD();
@@ -694,17 +694,17 @@ namespace norvoTia.View
             int margin = 0;
             if (dir > 0)
             {
-                margin = (int)((double)ViewWidth2 - (double)ViewWidth2 / ScalingFactor);
+                margin = (int)(ViewWidth2 - ViewWidth2 / ScalingFactor);
             }
             else
             {
-                margin = (int)((double)ViewWidth2 - (double)ViewWidth2 * ScalingFactor);
+                margin = (int)(ViewWidth2 - ViewWidth2 * ScalingFactor);
             }
             double bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + ViewHeight2);
-            norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect((double)MagnifierX + (double)margin, bottomOffset + (double)margin, (double)MagnifierX + (double)ViewWidth2 - (double)margin, bottomOffset + (double)ViewHeight2 - (double)margin);
+            norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(MagnifierX + (double)margin, bottomOffset + margin, MagnifierX + (double)ViewWidth2 - margin, bottomOffset + ViewHeight2 - margin);
             CRectD zoomRect = new CRectD();
-            zoomRect.left = windowRect.left - (double)MagnifierX;
-            zoomRect.right = windowRect.right - (double)MagnifierX;
+            zoomRect.left = windowRect.left - MagnifierX;
+            zoomRect.right = windowRect.right - MagnifierX;
             zoomRect.bottom = windowRect.bottom - bottomOffset;
             zoomRect.top = windowRect.top - bottomOffset;
             CRectD viewRect = new CRectD();
@@ -728,17 +728,17 @@ namespace norvoTia.View
                 // steps at one spot reuse it.
                 if (LastScreenPoint.X != win.x || LastScreenPoint.Y != win.y)
                 {
-                    perspectView.PickAt(new Point2D((double)((int)win.x), (double)((int)win.y)));
+                    perspectView.PickAt(new Point2D((int)win.x, (int)win.y));
                 }
-                LastScreenPoint = new Point2D((double)((int)win.x), (double)((int)win.y));
+                LastScreenPoint = new Point2D((int)win.x, (int)win.y);
                 if (dir > 0)
                 {
                     // 0.8333333 is 1/1.2, so one step in followed by one step out returns to about
                     // the same zoom.
-                    perspectView.ZoomFrustum(0.8333333f, new Point2D((double)((int)win.x), (double)((int)win.y)));
+                    perspectView.ZoomFrustum(0.8333333f, new Point2D((int)win.x, (int)win.y));
                     return;
                 }
-                perspectView.ZoomFrustum(1.2f, new Point2D((double)((int)win.x), (double)((int)win.y)));
+                perspectView.ZoomFrustum(1.2f, new Point2D((int)win.x, (int)win.y));
                 return;
             }
             int margin, shrinkX, shrinkY, growX, growY;
@@ -754,8 +754,8 @@ namespace norvoTia.View
                 margin = 0;
                 if (dir > 0)
                 {
-                    shrinkX = (int)((double)ViewWidth2 - (double)ViewWidth2 / ScalingFactor);
-                    shrinkY = (int)((double)ViewHeight2 - (double)ViewHeight2 / ScalingFactor);
+                    shrinkX = (int)(ViewWidth2 - ViewWidth2 / ScalingFactor);
+                    shrinkY = (int)(ViewHeight2 - ViewHeight2 / ScalingFactor);
                     // The smaller absolute inset is used so both axes change by the same amount
                     // without overshooting the shorter side.
                     if (Math.Abs(shrinkX) < Math.Abs(shrinkY))
@@ -769,8 +769,8 @@ namespace norvoTia.View
                 }
                 else
                 {
-                    growX = (int)((double)ViewWidth2 - (double)ViewWidth2 * ScalingFactor);
-                    growY = (int)((double)ViewHeight2 - (double)ViewHeight2 * ScalingFactor);
+                    growX = (int)(ViewWidth2 - ViewWidth2 * ScalingFactor);
+                    growY = (int)(ViewHeight2 - ViewHeight2 * ScalingFactor);
                     if (Math.Abs(growX) < Math.Abs(growY))
                     {
                         margin = growX;
@@ -783,10 +783,10 @@ namespace norvoTia.View
                 DrawArea.Renderer.UpdateCurrentViewMatrix(this);
                 worldPoint = DrawArea.GetWorldPoint(win);
                 bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + ViewHeight2);
-                windowRect = new norvoTia.Utility.sdRect((double)MagnifierX + (double)margin, bottomOffset + (double)margin, (double)MagnifierX + (double)ViewWidth2 - (double)margin, bottomOffset + (double)ViewHeight2 - (double)margin);
+                windowRect = new norvoTia.Utility.sdRect(MagnifierX + (double)margin, bottomOffset + margin, MagnifierX + (double)ViewWidth2 - margin, bottomOffset + ViewHeight2 - margin);
                 zoomRect = new CRectD();
-                zoomRect.left = windowRect.left - (double)MagnifierX;
-                zoomRect.right = windowRect.right - (double)MagnifierX;
+                zoomRect.left = windowRect.left - MagnifierX;
+                zoomRect.right = windowRect.right - MagnifierX;
                 zoomRect.bottom = windowRect.bottom - bottomOffset;
                 zoomRect.top = windowRect.top - bottomOffset;
                 shift = new Point2D(win.x - zoomRect.Center.x, win.y - zoomRect.Center.y);
@@ -844,8 +844,8 @@ namespace norvoTia.View
             }
             // Visible width is measured along the vertical middle of the client area, from its
             // left edge to ScaleX.
-            Point3D leftPoint = DrawArea.Renderer.GetWorldPoint(new Point3D(0.0, (double)(DrawArea.ClientHeight / 2), 0.0));
-            Point3D rightPoint = DrawArea.Renderer.GetWorldPoint(new Point3D((double)DrawArea.ScaleX, (double)(DrawArea.ClientHeight / 2), 0.0));
+            Point3D leftPoint = DrawArea.Renderer.GetWorldPoint(new Point3D(0.0, DrawArea.ClientHeight / 2, 0.0));
+            Point3D rightPoint = DrawArea.Renderer.GetWorldPoint(new Point3D(DrawArea.ScaleX, DrawArea.ClientHeight / 2, 0.0));
             double width = leftPoint.Distance(rightPoint);
             Console.WriteLine(Resources.StringTable.GetString2(39866) + width);
             // When the view is narrower than the box, the existing near and far planes are kept.

@@ -123,7 +123,7 @@ namespace norvoTia.View
             m_rcFull.right = m_rcFull.bottom;
 
             // Copying the full rectangle into m_rcCurrent discards any zoom or pan.
-            m_rcCurrent.Set((CRectD)m_rcFull);
+            m_rcCurrent.Set(m_rcFull);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void SetPerspectiveZNearFar(double angle, double zNear,double zFar)
@@ -148,11 +148,11 @@ namespace norvoTia.View
             Mapping.LinearMapper r = new Mapping.LinearMapper();
             r.SetSourceRect(m_rcCurrent.left, m_rcCurrent.top, m_rcCurrent.right, m_rcCurrent.bottom);
             
-            r.SetTargetRect((double)w1.left, (double)w1.top, (double)w1.right, (double)w1.bottom);
-            var X1 = r.UnmapX((double)w2.left);
-            var Y1 = r.UnmapY((double)w2.top);
-            var X2 = r.UnmapX((double)w2.right);
-            var Y2 = r.UnmapY((double)w2.bottom);
+            r.SetTargetRect(w1.left, w1.top, w1.right, w1.bottom);
+            var X1 = r.UnmapX(w2.left);
+            var Y1 = r.UnmapY(w2.top);
+            var X2 = r.UnmapX(w2.right);
+            var Y2 = r.UnmapY(w2.bottom);
             
             // Min and max re-sort the corners because a flipped axis in the mapping can swap left
             // and right or top and bottom.
@@ -170,7 +170,7 @@ namespace norvoTia.View
 
             // sx is the viewport's width over its height, e.g. 800 / 600 = 1.333. A zero-height
             // viewport makes this and the later values non-finite.
-            double sx = (double)vpO[2] / (double)vpO[3];
+            double sx = vpO[2] / (double)vpO[3];
             double hx = 1.0;
             double hy = 1.0;
             double tx = 0;
@@ -229,7 +229,7 @@ namespace norvoTia.View
             int[] vpO = new int[4];
             DrawArea.Renderer.GetViewport(vpO);
 
-            double sx = (double)vpO[2] / (double)vpO[3];
+            double sx = vpO[2] / (double)vpO[3];
             double hx = 1.0;
             double hy = 1.0;
             double tx = 0;
@@ -280,7 +280,7 @@ namespace norvoTia.View
             int[] vpO = new int[4];
             DrawArea.Renderer.GetViewport(vpO);
 
-            double sx =  (double)vpO[2]/(double)vpO[3];
+            double sx = vpO[2] / (double)vpO[3];
             double hx = 1.0;
             double hy = 1.0;
 

@@ -282,7 +282,7 @@ namespace norvoTia.View
 				    // The nearest pass is the only one that rejects points farther than inRange
 				    // pixels from the cursor. Every other kind can snap to a point at any
 				    // distance, as long as its object is in selObjs.
-				    bool flag24 = num2 > (double)inRange;
+				    bool flag24 = num2 > inRange;
 				    if (!flag24)
 				    {
 					    bool flag25 = flag;
@@ -528,8 +528,8 @@ namespace norvoTia.View
             // Each factor is the viewport size divided by the picked size. A zero-width or
             // zero-height pick divides by zero and gives infinity for that axis, and the other
             // axis then wins the comparison below.
-            num = (double)this.ViewHeight2 / num;
-            num2 = (double)this.ViewWidth2 / num2;
+            num = ViewHeight2 / num;
+            num2 = ViewWidth2 / num2;
             double num3;
             // The smaller factor is used so the whole picked window fits in both directions. For
             // example, an 800-pixel-high view with a 200-pixel pick gives 4, and a width ratio of
@@ -546,15 +546,15 @@ namespace norvoTia.View
             // num4 is the gap between the viewport's top edge and the top of the client area.
             // Subtracting it, and MagnifierX, moves the picked points into viewport-local pixels
             // before the centre offset is measured.
-            double num4 = (double)(this.DrawArea.ClientHeight - (this.MagnifierY + this.ViewHeight2));
-            point3D.X -= (double)this.MagnifierX;
-            point3D2.X -= (double)this.MagnifierX;
+            double num4 = this.DrawArea.ClientHeight - (this.MagnifierY + this.ViewHeight2);
+            point3D.X -= MagnifierX;
+            point3D2.X -= MagnifierX;
             point3D.Y -= num4;
             point3D2.Y -= num4;
             Point3D point3D3 = new Point3D(0.0, 0.0, 0.0);
             point3D3 = point3D.midPoint(point3D2);
-            double num5 = (double)(this.ViewWidth2 / 2);
-            double num6 = (double)(this.ViewHeight2 / 2);
+            double num5 = this.ViewWidth2 / 2;
+            double num6 = this.ViewHeight2 / 2;
             // These values are the pixel offsets from the viewport centre to the centre of the
             // picked rectangle.
             double num7 = num5 - point3D3.X;
@@ -565,13 +565,13 @@ namespace norvoTia.View
             // 0.04 units.
             if (flag2)
             {
-                num7 = num7 * this.DrawArea.OrthoSize * 2.0 / (double)this.ViewWidth2;
-                num8 = num8 * this.DrawArea.OrthoSize * 2.0 / (double)this.ViewWidth2;
+                num7 = num7 * this.DrawArea.OrthoSize * 2.0 / ViewWidth2;
+                num8 = num8 * this.DrawArea.OrthoSize * 2.0 / ViewWidth2;
             }
             else
             {
-                num7 = num7 * this.DrawArea.OrthoSize * 2.0 / (double)this.ViewHeight2;
-                num8 = num8 * this.DrawArea.OrthoSize * 2.0 / (double)this.ViewHeight2;
+                num7 = num7 * this.DrawArea.OrthoSize * 2.0 / ViewHeight2;
+                num8 = num8 * this.DrawArea.OrthoSize * 2.0 / ViewHeight2;
             }
             // Push and Pop leave the renderer's own matrix unchanged. The zoomed result is written
             // only to tView.GlMatrix.
@@ -669,9 +669,9 @@ namespace norvoTia.View
             IRenderer window = this.DrawArea.Renderer;
             // p4Point is the viewport's centre pixel, using the same top-edge offset from
             // ClientHeight as ZoomWindow.
-            this.p4Point = new Point3D((double)(this.MagnifierX + this.ViewWidth2 / 2), (double)(this.MagnifierY + (this.DrawArea.ClientHeight - this.ViewHeight2 / 2)), 0.0);
+            this.p4Point = new Point3D(this.MagnifierX + this.ViewWidth2 / 2, this.MagnifierY + (this.DrawArea.ClientHeight - this.ViewHeight2 / 2), 0.0);
             this.or3Point = window.GetWorldPoint(new Point3D(this.p4Point.x, this.p4Point.y, 0.0));
-            Point3D a = window.GetWorldPointEx(new Point3D((double)this.MagnifierX, (double)this.MagnifierY, 0.0));
+            Point3D a = window.GetWorldPointEx(new Point3D(MagnifierX, MagnifierY, 0.0));
             // r2Value is the world distance from the view centre to the MagnifierX/MagnifierY
             // pixel. IsInViewRange uses it as the radius of the visible circle.
             this.r2Value = this.or3Point.Distance(a);

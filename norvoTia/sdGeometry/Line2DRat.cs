@@ -615,7 +615,7 @@ namespace norvoTia.sdGeometry
             Int32 ver = 1;			//Version
             // The version comes first, then start and end. Deserialize must read them in the same
             // order.
-            writer.Write((Int32)ver);
+            writer.Write(ver);
             StartPoint.Serialize(writer);
             EndPoint.Serialize(writer);
         }

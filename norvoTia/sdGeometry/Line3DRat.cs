@@ -419,11 +419,11 @@ namespace norvoTia.sdGeometry
                 // Removes the part of w along the line, leaving the perpendicular component. c is
                 // not clamped, so this is the distance to the infinite line, not to the segment.
                 w -= this.DirVector * c;
-                return (Rational)w.Length();
+                return w.Length();
             }
 
             Point3DRat d11 = new Point3DRat(p - this.StartPt);
-            return (Rational)d11.Length();
+            return d11.Length();
         }
         /// <summary>
         /// 指定した座標と自分までの距離。ライン上の最近位置の距離を求める

@@ -296,7 +296,7 @@ namespace norvoTia.sdGeometry
                 QualityOptions qualityOptions = new QualityOptions(false, 0);
                 // Default constraint and quality options add no area or angle limits. Any
                 // exception from the mesher is reported as failure instead of being propagated.
-                mesh = (TriangleNet.Mesh)polygon2.Triangulate(constraintOptions, qualityOptions, (ITriangulator)new TriangleNet.Meshing.Algorithm.Incremental());
+                mesh = polygon2.Triangulate(constraintOptions, qualityOptions, new TriangleNet.Meshing.Algorithm.Incremental());
             }
             catch (Exception ex)
             {
@@ -416,8 +416,8 @@ namespace norvoTia.sdGeometry
                 {
                     result += this.profile[i];
                 }
-                result.X /= (double)this.profile.Count;
-                result.Y /= (double)this.profile.Count;
+                result.X /= profile.Count;
+                result.Y /= profile.Count;
                 return result;
             }
         }

@@ -521,7 +521,7 @@ namespace norvoTia.sdGeometry
 
                 ConstraintOptions options = new ConstraintOptions();
                 QualityOptions quality = new QualityOptions(false, 0);
-                mesh = (TriangleNetR.Mesh)TriangleNetR.Geometry.ExtensionMethods.Triangulate(mPolygon, options, quality, new TriangleNetR.Meshing.Algorithm.Incremental());
+                mesh = mPolygon.Triangulate(options, quality, new TriangleNetR.Meshing.Algorithm.Incremental());
             }
             catch (Exception)
             {
@@ -1837,7 +1837,7 @@ namespace norvoTia.sdGeometry
         internal void DeserializeVersion1(BinaryReader dr)
         {
             profile.Clear();
-            int count = (int)(dr.ReadInt32());
+            int count = dr.ReadInt32();
             for (int i = 0; i < count; i++)
             {
                 Point2DRat temp = new Point2DRat();

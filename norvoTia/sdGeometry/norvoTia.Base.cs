@@ -75,12 +75,12 @@ namespace norvoTia.Triangulation
         // Each boundary edge is keyed in both directions with the same separator, so lookups
         // ignore direction. Add throws if two boundary edges produce the same key.
         string str = list[index].StartIdx.ToString() + Resources.StringTable.GetString2(78) + list[index].EndIdx.ToString();
-        lineKeys.Add(str, (object) list[index]);
+        lineKeys.Add(str, list[index]);
         string endIdx = list[index].EndIdx.ToString();
         string source = Resources.StringTable.GetString2(78);
         string startIdx = list[index].StartIdx.ToString();
         string text = endIdx + source + startIdx;
-        lineKeys.Add((object) text, (object) list[index]);
+        lineKeys.Add(text, list[index]);
       }
       // Every vertex gets an entry listing itself plus all coincident vertices. MakeDuplicate
       // relies on each index having an entry.
@@ -98,8 +98,8 @@ namespace norvoTia.Triangulation
           }
         }
         IndexContainer indexContainer = new IndexContainer();
-        indexContainer.idx.AddRange((IEnumerable<int>) intList);
-        duplicateIndex.Add((object) index1, (object) indexContainer);
+        indexContainer.idx.AddRange(intList);
+        duplicateIndex.Add(index1, indexContainer);
       }
       // Boundary lines need geometry before any IsIntersecting test runs.
       for (int index = 0; index < allLines.Count; ++index)
@@ -150,28 +150,28 @@ namespace norvoTia.Triangulation
               string str = num2.ToString() + Resources.StringTable.GetString2(78) + list[0].EndIdx.ToString();
               // Hashtable.Add throws on an existing key, so keys created by earlier triangles are
               // guarded here.
-              if (!lineKeys.Contains((object) str))
-                lineKeys.Add((object) str, (object) lineIdx);
+              if (!lineKeys.Contains(str))
+                lineKeys.Add(str, lineIdx);
               string endIdx = list[0].EndIdx.ToString();
               string source = Resources.StringTable.GetString2(78);
               string startIdx = num2.ToString();
               string text = endIdx + source + startIdx;
-              if (!lineKeys.Contains((object) text))
-                lineKeys.Add((object) text, (object) lineIdx);
+              if (!lineKeys.Contains(text))
+                lineKeys.Add(text, lineIdx);
             }
             if (!ContainsLine(list[0].StartIdx, num2, list))
             {
               LineIdx lineIdx = new LineIdx(list[0].StartIdx, num2);
               list.Add(lineIdx);
               string str = num2.ToString() + Resources.StringTable.GetString2(78) + list[0].StartIdx.ToString();
-              if (!lineKeys.Contains((object) str))
-                lineKeys.Add((object) str, (object) lineIdx);
+              if (!lineKeys.Contains(str))
+                lineKeys.Add(str, lineIdx);
               string startIdx = list[0].StartIdx.ToString();
               string source = Resources.StringTable.GetString2(78);
               string endIdx = num2.ToString();
               string text = startIdx + source + endIdx;
-              if (!lineKeys.Contains((object) text))
-                lineKeys.Add((object) text, (object) lineIdx);
+              if (!lineKeys.Contains(text))
+                lineKeys.Add(text, lineIdx);
             }
             // Sides of the accepted triangle become obstacles for later IsIntersecting checks.
             AddIntersectedLines(list[0].EndIdx, num2);
@@ -253,7 +253,7 @@ namespace norvoTia.Triangulation
     /// </summary>
     private bool IsIntersecting(int a, int b)
     {
-      if (lineKeys.Contains((object) (a.ToString() + Resources.StringTable.GetString2(78) + b.ToString())))
+      if (lineKeys.Contains(a.ToString() + Resources.StringTable.GetString2(78) + b.ToString()))
         return false;
       LineFloat a0 = new LineFloat(vertList[a], vertList[b]);
       a0.Update();
@@ -265,7 +265,7 @@ namespace norvoTia.Triangulation
         // The maxY test skips lines lying wholly at or above this segment. Ua must be strictly
         // between 0 and 1, so touching only at this segment's endpoints, such as at a shared
         // vertex, does not count.
-        if ((double) a0.maxY > (double) allLines[index].line.minY && a0.LineIntersectionLimit(allLines[index].line, ref silang, ref Ua, ref Ub) && ((double) Ua > 0.0 && (double) Ua < 1.0))
+        if (a0.maxY > (double) allLines[index].line.minY && a0.LineIntersectionLimit(allLines[index].line, ref silang, ref Ua, ref Ub) && ((double) Ua > 0.0 && (double) Ua < 1.0))
           return true;
       }
       return false;
@@ -308,8 +308,8 @@ namespace norvoTia.Triangulation
     {
       for (int index = 0; index < idx.Count; ++index)
       {
-        IndexContainer indexContainer = hash[(object) idx[index]] as IndexContainer;
-        idxDuplicate.AddRange((IEnumerable<int>) indexContainer.idx);
+        IndexContainer indexContainer = hash[idx[index]] as IndexContainer;
+        idxDuplicate.AddRange(indexContainer.idx);
       }
     }
 
@@ -455,7 +455,7 @@ namespace norvoTia.Triangulation
     {
       deltaX = End.x - Start.x;
       deltaY = End.y - Start.y;
-      if ((double) Start.y > (double) End.y)
+      if (Start.y > (double) End.y)
       {
         maxY = Start.y;
         minY = End.y;

@@ -640,9 +640,9 @@ namespace norvoTia.sdGeometry
             {
                 ptd += points[i];
             }
-            ptd.x = ptd.x / ((double) points.Count);
-            ptd.y = ptd.y / ((double) points.Count);
-            ptd.z = ptd.z / ((double) points.Count);
+            ptd.x = ptd.x / points.Count;
+            ptd.y = ptd.y / points.Count;
+            ptd.z = ptd.z / points.Count;
             return ptd;
         }
 
@@ -2833,7 +2833,7 @@ namespace norvoTia.sdGeometry
             double num2 = startAngle;
             Point3DList list = new Point3DList();
             int num3 = count;
-            num = sweep / ((double) (count - 1));
+            num = sweep / (count - 1);
             for (int i = 0; i < num3; i++)
             {
                 Point3D ptd = new Point3D(0.0, 0.0, 0.0);
@@ -2862,7 +2862,7 @@ namespace norvoTia.sdGeometry
             {
                 endAngle += 360.0;
             }
-            num = (endAngle - startAngle) / ((double) (count - 1));
+            num = (endAngle - startAngle) / (count - 1);
             if (startAngle > endAngle)
             {
                 num = Math.Abs(num);
@@ -2909,7 +2909,7 @@ namespace norvoTia.sdGeometry
             double num2 = startAngle;
             Point3DList list = new Point3DList();
             int num3 = count;
-            num = (endAngle - startAngle) / ((double) (count - 1));
+            num = (endAngle - startAngle) / (count - 1);
             for (int i = 0; i < num3; i++)
             {
                 Point3D ptd = new Point3D(0.0, 0.0, 0.0);
@@ -2937,7 +2937,7 @@ namespace norvoTia.sdGeometry
             double num2 = startAngle;
             Point3DList list = new Point3DList();
             int num3 = count;
-            num = (endAngle - startAngle) / ((double) (count - 1));
+            num = (endAngle - startAngle) / (count - 1);
             for (int i = 0; i < num3; i++)
             {
                 Point3D ptd = new Point3D(0.0, 0.0, 0.0);
@@ -2966,7 +2966,7 @@ namespace norvoTia.sdGeometry
             double num2 = start;
             list = new List<Point2D>();
             int num3 = numOfPoints;
-            num = (end - start) / ((double) (numOfPoints - 1));
+            num = (end - start) / (numOfPoints - 1);
             for (int i = 0; i < num3; i++)
             {
                 Point2D tDd = new Point2D(0.0, 0.0);
@@ -2993,7 +2993,7 @@ namespace norvoTia.sdGeometry
             double num2 = start;
             list = new Point3DList();
             int num3 = numOfPoints;
-            num = (end - start) / ((double) (numOfPoints - 1));
+            num = (end - start) / (numOfPoints - 1);
             for (int i = 0; i < num3; i++)
             {
                 Point3D ptd = new Point3D(0.0, 0.0, 0.0);
@@ -3021,7 +3021,7 @@ namespace norvoTia.sdGeometry
             double num2 = start;
             list = new Point3DList();
             int num3 = numOfPoints;
-            num = (end - start) / ((double) (numOfPoints - 1));
+            num = (end - start) / (numOfPoints - 1);
             for (int i = 0; i < num3; i++)
             {
                 Point3D ptd = new Point3D(0.0, 0.0, 0.0);

@@ -434,7 +434,7 @@ namespace norvoTia.sdGeometry
         {
             // The stream must start with the version written by Serialize; any value other than 1
             // or 2 throws.
-            int _iVersion = (int)reader.ReadInt32();
+            int _iVersion = reader.ReadInt32();
 
             switch (_iVersion)
             {

@@ -157,7 +157,7 @@ namespace BillBoard
             poly.RemoveStraightRedundantPts();
             // Insets the outline by 0.3 so the extruded highlight stays inside the area edges.
             poly = poly.Shrink(0.3,true);
-            this.selectedMesh = this.norvoTiaCtrl1.Document.CreateExtrudeSurface(poly, RB_width) as norvoTia.Objects.sdPolyface;
+            this.selectedMesh = this.norvoTiaCtrl1.Document.CreateExtrudeSurface(poly, RB_width);
              this.selectedMesh.LineColor.FromSystemColor(Color.Magenta);
             selectedMesh.WireFrameOn = false;
             // Puts the previously selected area back to the colour it had before it was
@@ -244,7 +244,7 @@ namespace BillBoard
 
             // Both wrappers share the same DialogDrawer and pick box, so whenever the picker
             // returns one, the first in the list is the one reported.
-            ISelect w = this.norvoTiaCtrl1.Document.SelectTopObject(new norvoTia.sdGeometry.Point2D(e.X, e.Y), 10, all) as ISelect;
+            ISelect w = this.norvoTiaCtrl1.Document.SelectTopObject(new norvoTia.sdGeometry.Point2D(e.X, e.Y), 10, all);
 
             if (w != null)
             {

@@ -136,14 +136,14 @@ internal class ViewRotationAnimation : AnimateBase
 		}
 		// With TotalStep = 10, a 90 degree difference between the axes gives 9 degrees per step.
 		// Step 10 then reaches the full angle.
-		angleStepX = sdMath.AngleBetweenVectors(startAxisX, endAxisX) / (double)TotalStep;
-		angleStepY = sdMath.AngleBetweenVectors(startAxisY, endAxisY) / (double)TotalStep;
-		angleStepZ = sdMath.AngleBetweenVectors(startAxisZ, endAxisZ) / (double)TotalStep;
+		angleStepX = sdMath.AngleBetweenVectors(startAxisX, endAxisX) / TotalStep;
+		angleStepY = sdMath.AngleBetweenVectors(startAxisY, endAxisY) / TotalStep;
+		angleStepZ = sdMath.AngleBetweenVectors(startAxisZ, endAxisZ) / TotalStep;
 		Point3D translationVec = sdMatrix.GetTranslationVec(EndMatrix);
 		BaseTranslation = sdMatrix.GetTranslationVec(StartMatrix);
 		TranslationDelta = translationVec - BaseTranslation;
-		TranslationStep = new Point3D(TranslationDelta.x / (double)TotalStep, TranslationDelta.y / (double)TotalStep, TranslationDelta.z / (double)TotalStep);
-		ScaleStep = new Point3D(ScaleDelta.x / (double)TotalStep, ScaleDelta.y / (double)TotalStep, ScaleDelta.z / (double)TotalStep);
+		TranslationStep = new Point3D(TranslationDelta.x / TotalStep, TranslationDelta.y / TotalStep, TranslationDelta.z / TotalStep);
+		ScaleStep = new Point3D(ScaleDelta.x / TotalStep, ScaleDelta.y / TotalStep, ScaleDelta.z / TotalStep);
 		// This restores the captured starting matrix, so the first frame draws from the original
 		// orientation and not from the target.
 		drawArea.GetActiveViewport().Object16form = OrthoMatrix;
@@ -157,7 +157,7 @@ internal class ViewRotationAnimation : AnimateBase
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public void BuildTransformMatrix(double[,] matrix, ViewMode view, int step)
 	{
-		Point3D currentScale = new Point3D(ScaleStep.x * (double)ScaleFactor + BaseScale.x, ScaleStep.y * (double)ScaleFactor + BaseScale.y, ScaleStep.z * (double)ScaleFactor + BaseScale.z);
+		Point3D currentScale = new Point3D(ScaleStep.x * ScaleFactor + BaseScale.x, ScaleStep.y * ScaleFactor + BaseScale.y, ScaleStep.z * ScaleFactor + BaseScale.z);
 		double scaleX = 1.0;
 		double scaleY = 1.0;
 		double scaleZ = 1.0;
@@ -192,9 +192,9 @@ internal class ViewRotationAnimation : AnimateBase
 		matrix[0, 2] = StartMatrix[0, 2] * scaleZ;
 		matrix[1, 2] = StartMatrix[1, 2] * scaleZ;
 		matrix[2, 2] = StartMatrix[2, 2] * scaleZ;
-		matrix[0, 3] = TranslationStep.x * (double)step + BaseTranslation.x;
-		matrix[1, 3] = TranslationStep.y * (double)step + BaseTranslation.y;
-		matrix[2, 3] = TranslationStep.z * (double)step + BaseTranslation.z;
+		matrix[0, 3] = TranslationStep.x * step + BaseTranslation.x;
+		matrix[1, 3] = TranslationStep.y * step + BaseTranslation.y;
+		matrix[2, 3] = TranslationStep.z * step + BaseTranslation.z;
 	}
 
 	/// <summary>
@@ -263,8 +263,8 @@ internal class ViewRotationAnimation : AnimateBase
 			Point3D translationVec = sdMatrix.GetTranslationVec(EndMatrix);
 			BaseTranslation = sdMatrix.GetTranslationVec(StartMatrix);
 			TranslationDelta = translationVec - BaseTranslation;
-			TranslationStep = new Point3D(TranslationDelta.x / (double)TotalStep, TranslationDelta.y / (double)TotalStep, TranslationDelta.z / (double)TotalStep);
-			ScaleStep = new Point3D(ScaleDelta.x / (double)TotalStep, ScaleDelta.y / (double)TotalStep, ScaleDelta.z / (double)TotalStep);
+			TranslationStep = new Point3D(TranslationDelta.x / TotalStep, TranslationDelta.y / TotalStep, TranslationDelta.z / TotalStep);
+			ScaleStep = new Point3D(ScaleDelta.x / TotalStep, ScaleDelta.y / TotalStep, ScaleDelta.z / TotalStep);
 			return;
 		}
 		double[] viewMatrix = DrawArea.ActiveView.BuildViewMatrixForRect(DrawArea.ActiveView.m_rcCurrent);
@@ -286,8 +286,8 @@ internal class ViewRotationAnimation : AnimateBase
 		Point3D translationVec2 = sdMatrix.GetTranslationVec(EndMatrix);
 		BaseTranslation = sdMatrix.GetTranslationVec(StartMatrix);
 		TranslationDelta = translationVec2 - BaseTranslation;
-		TranslationStep = new Point3D(TranslationDelta.x / (double)TotalStep, TranslationDelta.y / (double)TotalStep, TranslationDelta.z / (double)TotalStep);
-		ScaleStep = new Point3D(ScaleDelta.x / (double)TotalStep, ScaleDelta.y / (double)TotalStep, ScaleDelta.z / (double)TotalStep);
+		TranslationStep = new Point3D(TranslationDelta.x / TotalStep, TranslationDelta.y / TotalStep, TranslationDelta.z / TotalStep);
+		ScaleStep = new Point3D(ScaleDelta.x / TotalStep, ScaleDelta.y / TotalStep, ScaleDelta.z / TotalStep);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -298,15 +298,15 @@ internal class ViewRotationAnimation : AnimateBase
 		// Each step rotates the captured start axes by ScaleFactor times the per-step angle, so
 		// every frame starts from the same starting pose instead of adding to the previous frame,
 		// and rounding errors do not build up across frames.
-		rotation.Rotate(Point3D.Zero, rotationAxisX, (0.0 - angleStepX) * (double)ScaleFactor);
+		rotation.Rotate(Point3D.Zero, rotationAxisX, (0.0 - angleStepX) * ScaleFactor);
 		Point3D axisX = startAxisX;
 		rotation.TransFormPts(ref axisX);
 		rotation.SetIdentity();
-		rotation.Rotate(Point3D.Zero, rotationAxisY, (0.0 - angleStepY) * (double)ScaleFactor);
+		rotation.Rotate(Point3D.Zero, rotationAxisY, (0.0 - angleStepY) * ScaleFactor);
 		Point3D axisY = startAxisY;
 		rotation.TransFormPts(ref axisY);
 		rotation.SetIdentity();
-		rotation.Rotate(Point3D.Zero, rotationAxisZ, (0.0 - angleStepZ) * (double)ScaleFactor);
+		rotation.Rotate(Point3D.Zero, rotationAxisZ, (0.0 - angleStepZ) * ScaleFactor);
 		Point3D axisZ = startAxisZ;
 		rotation.TransFormPts(ref axisZ);
 		double axisLength = startAxisLength;
@@ -325,7 +325,7 @@ internal class ViewRotationAnimation : AnimateBase
 		axisZ *= axisLength;
 		Point3D endTranslation = sdMatrix.GetTranslationVec(EndMatrix);
 		Point3D startTranslation = sdMatrix.GetTranslationVec(StartMatrix);
-		TranslationDelta = (endTranslation - startTranslation) / (double)TotalStep;
+		TranslationDelta = (endTranslation - startTranslation) / TotalStep;
 		rotation.mat = (double[,])StartMatrix.Clone();
 		rotation.mat[0, 0] = axisX.x;
 		rotation.mat[0, 1] = axisX.y;

@@ -115,7 +115,7 @@ namespace ArrowSymbols.Secondary {
 			sdSolid sdSolidS = sdDrawAr.AddSolid (vertList); 
 			// ByBlock lets the solid take the colour of whichever insert shows it.
 			sdSolidS.LineColor.ByColor = ByType.ByBlock;
-			test.Add ((sdBase)sdSolidS);
+			test.Add (sdSolidS);
 
 			// The block's base point is the origin, which is the arrow tip, so an insert placed at
 			// a point puts the tip there.

@@ -274,7 +274,7 @@ namespace Drawing.Lines
             // scaled to 0..1, so 255 gives 1.0.
             this.AssignSelectionColor();//填充色
 
-            D.Set2DColor(new float[] { (float)this.selectionColorId[0] / 255.0f, (float)this.selectionColorId[1] / 255.0f, (float)this.selectionColorId[2] / 255.0f });
+            D.Set2DColor(new float[] { this.selectionColorId[0] / 255.0f, this.selectionColorId[1] / 255.0f, this.selectionColorId[2] / 255.0f });
 
             if (InteractionAttributes.DispStatus == DisplayStatus.point)
                 D.DrawSinglePoint(this.middlePoint);

@@ -157,7 +157,7 @@ namespace norvoTia.Objects.Solid
         {
             // Reference comparison, so an equal but distinct edge object is not swapped; only the
             // exact instance held here is swapped for b.
-            if ((object)lowest_e == (object)a)
+            if (lowest_e == a)
             {
                 lowest_e = b;
                 return true;
@@ -404,7 +404,7 @@ namespace norvoTia.Objects.Solid
         {
             for (int i = 0; i < lowest_e.FacePointers.Count; i++)
             {
-                if ((object)lowest_e.FacePointers[i].GetFace() == (object)face)
+                if (lowest_e.FacePointers[i].GetFace() == face)
                 {
                     return true;
                 }
@@ -605,7 +605,7 @@ namespace norvoTia.Objects.Solid
             for (int i = 0; i < lowest_e.FacePointers.Count; i++)
             {
                 // Like builtListOfFaces but never adds self.
-                if ((object)lowest_e.FacePointers[i].GetFace() != (object)self && clistFaces.Contains(lowest_e.FacePointers[i].GetFace()) == false)
+                if (lowest_e.FacePointers[i].GetFace() != self && clistFaces.Contains(lowest_e.FacePointers[i].GetFace()) == false)
                 {
                     clistFaces.Add(lowest_e.FacePointers[i].GetFace());
                 }
@@ -619,7 +619,7 @@ namespace norvoTia.Objects.Solid
             // face pointers or every one refers to notf.
             for (int i = 0; i < lowest_e.FacePointers.Count; i++)
             {
-                if ((object)lowest_e.FacePointers[i].GetFace() != (object)notf)
+                if (lowest_e.FacePointers[i].GetFace() != notf)
                 {
                     return lowest_e.FacePointers[i].GetFace();
                 }
@@ -634,7 +634,7 @@ namespace norvoTia.Objects.Solid
             {
                 // Both conditions must hold: the face differs from notf and its parent solid
                 // differs from notSolid. Returns null if no face qualifies.
-                if ((object)lowest_e.FacePointers[i].GetFace() != (object)notf && (object)lowest_e.FacePointers[i].GetFace().SourceSolid != (object)notSolid)
+                if (lowest_e.FacePointers[i].GetFace() != notf && lowest_e.FacePointers[i].GetFace().SourceSolid != notSolid)
                 {
                     return lowest_e.FacePointers[i].GetFace();
                 }

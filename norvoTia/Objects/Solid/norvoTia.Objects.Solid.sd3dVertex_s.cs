@@ -385,7 +385,7 @@ namespace norvoTia.Objects.Solid
 				Point3D.Y += a[i].Y;
 				Point3D.Z += a[i].Z;
 			}
-			Point3D /= (double)a.Count;
+			Point3D /= a.Count;
 			for (int num = a.Count - 1; num >= 0; num--)
 			{
 				double num2 = sdMath.AngleBetweenVectors(Point3D, a[num]);

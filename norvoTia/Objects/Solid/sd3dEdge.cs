@@ -943,12 +943,12 @@ namespace norvoTia.Objects.Solid
 		{
 			// Replacing the first vertex inserts at index 0, and replacing the second appends.
 			// Either way the edge's direction is kept.
-			if ((object)b == Vertices[0])
+			if (b == Vertices[0])
 			{
 				Vertices.Remove(b);
 				Vertices.Insert(0, a);
 			}
-			else if ((object)b == Vertices[1])
+			else if (b == Vertices[1])
 			{
 				Vertices.Remove(b);
 				Vertices.Add(a);
@@ -1003,7 +1003,7 @@ namespace norvoTia.Objects.Solid
 		{
 			// Any vertex that is not the first, even one not on this edge, returns the first
 			// vertex.
-			if ((object)Vertices[0] == a)
+			if (Vertices[0] == a)
 			{
 				return Vertices[1];
 			}
@@ -1121,7 +1121,7 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal bool HasSameVertexReferences(sd3dEdge a)
 		{
-			if ((object)a.Vertices[0] == Vertices[0] && (object)a.Vertices[1] == Vertices[1] || (object)a.Vertices[1] == Vertices[0] && (object)a.Vertices[0] == Vertices[1])
+			if (a.Vertices[0] == Vertices[0] && a.Vertices[1] == Vertices[1] || a.Vertices[1] == Vertices[0] && a.Vertices[0] == Vertices[1])
 			{
 				return true;
 			}
@@ -1137,7 +1137,7 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal bool ConnectsVertices(sd3dVertex a, sd3dVertex b)
 		{
-			if ((object)a == Vertices[0] && (object)b == Vertices[1] || (object)b == Vertices[0] && (object)a == Vertices[1])
+			if (a == Vertices[0] && b == Vertices[1] || b == Vertices[0] && a == Vertices[1])
 			{
 				return true;
 			}
@@ -1194,7 +1194,7 @@ namespace norvoTia.Objects.Solid
 				sd3dFace sd3dFace = FacePointers[i].GetFace();
 				for (int j = 0; j < sd3dFace.EdgePointers2.Count; j++)
 				{
-					if ((object)sd3dFace.EdgePointers2[j].GetEdge() == this)
+					if (sd3dFace.EdgePointers2[j].GetEdge() == this)
 					{
 						sd3dFace.EdgePointers2[j].intersect = a;
 					}

@@ -353,7 +353,7 @@ namespace norvoTia.Objects.Solid
 				for (int j = 0; j < sd3dEdgePointer.GetEdge().FacePointers.Count; j++)
 				{
 					sd3dFace sd3dFace = sd3dEdgePointer.GetEdge().FacePointers[j].GetFace();
-					if (!(sd3dFace.SourceSolid == null) && (object)sd3dFace.SourceSolid != (object)solid && sd3dFace.SourceSolid.Kind != sd3dSolid.EnumStatus.Deleted)
+					if (!(sd3dFace.SourceSolid == null) && sd3dFace.SourceSolid != solid && sd3dFace.SourceSolid.Kind != sd3dSolid.EnumStatus.Deleted)
 					{
 						list.Add(sd3dEdgePointer.GetEdge().FacePointers[j]);
 					}
@@ -380,7 +380,7 @@ namespace norvoTia.Objects.Solid
 			for (int i = 0; i < edge.FacePointerSnapshot.Count; i++)
 			{
 				sd3dFace sd3dFace = edge.FacePointerSnapshot[i].GetFace();
-				if (!(sd3dFace.SourceSolid == null) && (object)sd3dFace.SourceSolid != (object)solid && sd3dFace.SourceSolid.Kind != sd3dSolid.EnumStatus.Deleted)
+				if (!(sd3dFace.SourceSolid == null) && sd3dFace.SourceSolid != solid && sd3dFace.SourceSolid.Kind != sd3dSolid.EnumStatus.Deleted)
 				{
 					list.Add(edge.FacePointerSnapshot[i]);
 				}
@@ -510,7 +510,7 @@ namespace norvoTia.Objects.Solid
 			{
 				// An empty array leads to a division by zero. If that division throws, the
 				// exception is swallowed and the zero point is returned.
-				decimal d = (decimal)points.Length;
+				decimal d = points.Length;
 				for (int i = 0; i < (int)d; i++)
 				{
 					point3DRat += points[i];
@@ -534,7 +534,7 @@ namespace norvoTia.Objects.Solid
 				{
 					if (this.EdgePointers2[i].intersect == 2)
 					{
-						if ((object)this.SourceSolid == (object)solidA)
+						if (SourceSolid == solidA)
 						{
 							sd3dSolid = solidB;
 						}

@@ -126,7 +126,7 @@ namespace norvoTia.Objects.Solid
                 {
                     // The cast to object forces a reference comparison, so any overloaded equality
                     // on the edge type is bypassed.
-                    if ((object)EdgePointers[j].GetEdge() == (object)sd3dEdgeList[i])
+                    if (EdgePointers[j].GetEdge() == sd3dEdgeList[i])
                     {
                         sd3dEdgeList.RemoveAt(i);
                         break;
@@ -183,7 +183,7 @@ namespace norvoTia.Objects.Solid
         {
             for (int i = EdgePointers.Count - 1; i >= 0; i--)
             {
-                if ((object)EdgePointers[i].GetEdge() == (object)edge)
+                if (EdgePointers[i].GetEdge() == edge)
                     EdgePointers.RemoveAt(i);
             }
         }
@@ -262,8 +262,8 @@ namespace norvoTia.Objects.Solid
             int version = 3;
             Bw.Write(version);
             Bw.Write(FaceId);
-            Bw.Write((int)EdgePointers2.Count);
-            Bw.Write((int)VertexList.Count);
+            Bw.Write(EdgePointers2.Count);
+            Bw.Write(VertexList.Count);
             Plane2.Serialize(Bw);
             for (int i = 0; i < EdgePointers2.Count; i++)
             {
@@ -409,7 +409,7 @@ namespace norvoTia.Objects.Solid
         {
             int version = 2;
             Bw.Write(version);
-            Bw.Write((int)EdgePointers2.Count);
+            Bw.Write(EdgePointers2.Count);
             for (int i = 0; i < EdgePointers2.Count; i++)
             {
                 Bw.Write(EdgePointers2[i].GetEdge().GetIndex());
@@ -563,8 +563,8 @@ namespace EdgePairMatching
 
         internal bool MatchesEdgePair(norvoTia.Objects.Solid.sd3dEdge f1, norvoTia.Objects.Solid.sd3dEdge f2)
         {
-            if ((object)Edges[0] == (object)f1 && (object)Edges[1] == (object)f2 ||
-                (object)Edges[1] == (object)f1 && (object)Edges[0] == (object)f2)
+            if (Edges[0] == f1 && Edges[1] == f2 ||
+                Edges[1] == f1 && Edges[0] == f2)
                 return true;
             return false;
         }
@@ -602,8 +602,8 @@ namespace EdgePointerMatching
 
         internal bool MatchesEdgePair(norvoTia.Objects.Solid.sd3dEdge f1, norvoTia.Objects.Solid.sd3dEdge f2)
         {
-            if ((object)EdgePointers[0].GetEdge() == (object)f1 && (object)EdgePointers[1].GetEdge() == (object)f2 ||
-                (object)EdgePointers[1].GetEdge() == (object)f1 && (object)EdgePointers[0].GetEdge() == (object)f2)
+            if (EdgePointers[0].GetEdge() == f1 && EdgePointers[1].GetEdge() == f2 ||
+                EdgePointers[1].GetEdge() == f1 && EdgePointers[0].GetEdge() == f2)
                 return true;
             return false;
         }
@@ -656,7 +656,7 @@ namespace norvoTia.Objects.Solid
         {
             for (int i = 0; i < EdgePointers.Count; i++)
             {
-                if ((object)EdgePointers[i].GetEdge() == (object)e)
+                if (EdgePointers[i].GetEdge() == e)
                     return true;
             }
             return false;
@@ -668,7 +668,7 @@ namespace norvoTia.Objects.Solid
         {
             for (int i = 0; i < VertexList.Count; i++)
             {
-                if ((object)VertexList[i] == (object)vertex)
+                if (VertexList[i] == vertex)
                 {
                     VertexList.RemoveAt(i);
                     break;
@@ -702,7 +702,7 @@ namespace norvoTia.Objects.Solid
         {
             int version = 2;
             Bw.Write(version);
-            Bw.Write((int)EdgePointers.Count);
+            Bw.Write(EdgePointers.Count);
             for (int i = 0; i < EdgePointers.Count; i++)
             {
                 Bw.Write(EdgePointers[i].GetEdge().GetIndex());

@@ -793,9 +793,9 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
             {
                 if(!b[i].IsUsed)
                 {
-                    if((object)b[i].FirstVertex() == (object)a.SecondVertex())
+                    if(b[i].FirstVertex() == a.SecondVertex())
                     {
-                        if((object)b[i].GetEdge() != (object)a.GetEdge())
+                        if(b[i].GetEdge() != a.GetEdge())
                             candidate.Add(b[i]);
                     }
                 }
@@ -809,7 +809,7 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
                 {
                     if(!b[i].IsUsed)
                     {
-                        if((object)b[i].FirstVertex() == (object)a.SecondVertex())
+                        if(b[i].FirstVertex() == a.SecondVertex())
                         {
                             candidate.Add(b[i]);
                         }

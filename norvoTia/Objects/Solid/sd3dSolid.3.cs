@@ -377,22 +377,22 @@ namespace norvoTia.Objects.Solid
 				}
 				if (fast)
 				{
-					render.DrawShadeMeshFast((IMesh)m_draw, true);
+					render.DrawShadeMeshFast(m_draw, true);
 					return;
 				}
 				// A line color alpha below 1 in a non-transparent pass uses the overload that
 				// takes that color.
 				if (LineColor._colorOgl[3] < 1.0f && !transparent)
 				{
-					render.DrawShadeMesh((IMesh)m_draw, true, LineColor._colorOgl);
+					render.DrawShadeMesh(m_draw, true, LineColor._colorOgl);
 					return;
 				}
 				if (global::System.Double.Parse(render.GlVersion) >= 1.4)
 				{
-					render.DrawShadeMesh((IMesh)m_draw, true, false);
+					render.DrawShadeMesh(m_draw, true, false);
 					return;
 				}
-				render.DrawShadeMesh((IMesh)m_draw, true, false);
+				render.DrawShadeMesh(m_draw, true, false);
 			}
 			else if (renderType == 2)
 			{
@@ -405,15 +405,15 @@ namespace norvoTia.Objects.Solid
 				}
 				if (fast)
 				{
-					render.DrawShadeMeshFast((IMesh)m_draw, true);
+					render.DrawShadeMeshFast(m_draw, true);
 					return;
 				}
 				if (LineColor._colorOgl[3] < 1.0f && !transparent)
 				{
-					render.DrawShadeMesh((IMesh)m_draw, true, LineColor._colorOgl);
+					render.DrawShadeMesh(m_draw, true, LineColor._colorOgl);
 					return;
 				}
-				render.DrawShadeMesh((IMesh)m_draw, true, false);
+				render.DrawShadeMesh(m_draw, true, false);
 			}
 			else if (renderType == 3)
 			{

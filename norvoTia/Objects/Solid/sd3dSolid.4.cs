@@ -604,7 +604,7 @@ namespace norvoTia.Objects.Solid
         {
             sdLwPolyline lwpolyline = sdLwPolyline.CreateRightAngleFilletPreview(radius, this.Document);
             lwpolyline.Closed = true;
-            sd3dSolid solid = this.Document.CreateSolidExtruded((sdBase)lwpolyline, height);
+            sd3dSolid solid = this.Document.CreateSolidExtruded(lwpolyline, height);
 
             sdMatrix matrix = new sdMatrix();
             sdMath.GetMatrixAx(AxisZ, AxisX, matrix);
@@ -621,7 +621,7 @@ namespace norvoTia.Objects.Solid
             sdLwPolyline lwpolyline = sdLwPolyline.CreateFilletPreview(radius, this.Document, angle);
             lwpolyline.Closed = true;
 
-            sd3dSolid solid = this.Document.CreateSolidExtruded((sdBase)lwpolyline, height);
+            sd3dSolid solid = this.Document.CreateSolidExtruded(lwpolyline, height);
             sdMatrix matrix = new sdMatrix();
             sdMath.GetMatrixAx(AxisZ, AxisX, matrix);
             matrix.Translate(corner.x, corner.y, corner.z);

@@ -45,9 +45,9 @@ namespace norvoTia.Objects.Solid
             // the last ring links back to ring 0. A partial sweep needs both end rings, so it
             // spreads divisions-1 steps over the angle. For example, 90 degrees with 4 divisions
             // gives 30-degree steps at 0, 30, 60 and 90.
-            double stepAngle = (double)(sweep) / (double)(divisions);
+            double stepAngle = (double)(sweep) / divisions;
             // divisions of 1 with a partial sweep divides by zero here and gives an infinite step.
-            if (sweep != 360) { stepAngle = (double)(sweep) / (double)(divisions - 1); }
+            if (sweep != 360) { stepAngle = (double)(sweep) / (divisions - 1); }
 
             sdMatrixRat matrix = new sdMatrixRat();
 

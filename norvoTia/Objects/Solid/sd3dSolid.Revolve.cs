@@ -46,7 +46,7 @@ namespace norvoTia.Objects.Solid
 				// The step is always angle / segments, so an open sweep stops one step short of
 				// the full angle. For example, 90 degrees with 3 segments places points at 0, 30
 				// and 60.
-				double step = angle / (double)segments;
+				double step = angle / segments;
 				for (int j = 0; j < profileCount; j++)
 				{
 					for (int k = 0; k < segments; k++)
@@ -121,7 +121,7 @@ namespace norvoTia.Objects.Solid
 			sdMatrix matrix = new sdMatrix();
 			if (!(angle > 360.0))
 			{
-				double step = angle / (double)segments;
+				double step = angle / segments;
 				for (int j = 0; j < profileCount; j++)
 				{
 					for (int k = 0; k < segments; k++)
@@ -190,11 +190,11 @@ namespace norvoTia.Objects.Solid
 				// sweep end. For example, 90 degrees with 4 segments gives 0, 30, 60 and 90.
 				if (angle == 360.0)
 				{
-					step = angle / (double)segments;
+					step = angle / segments;
 				}
 				else
 				{
-					step = angle / (double)(segments - 1);
+					step = angle / (segments - 1);
 				}
 				for (int j = 0; j < profileCount; j++)
 				{

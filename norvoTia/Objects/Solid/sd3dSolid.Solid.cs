@@ -777,7 +777,7 @@ namespace norvoTia.Objects.Solid
             int i = 0;
             for (int j = 0; j < p2dList.Count; j++)
             {
-                vertex[i] = new sd3dVertex(new Point3DRat(p2dList[j]), (sdBase)this);
+                vertex[i] = new sd3dVertex(new Point3DRat(p2dList[j]), this);
                 AddVertex(vertex[i]);
                 i++;
             }

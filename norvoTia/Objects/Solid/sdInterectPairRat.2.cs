@@ -21,8 +21,8 @@ namespace norvoTia.Objects.Solid
           List<ContourNode> b)
         {
             List<ContourNode> nodes = new List<ContourNode>();
-            nodes.AddRange((IEnumerable<ContourNode>) a);
-            nodes.AddRange((IEnumerable<ContourNode>) b);
+            nodes.AddRange(a);
+            nodes.AddRange(b);
             for (int index = 0; index < nodes.Count; ++index)
             {
                 // Each node's position along the cutting line is taken without normalising the
@@ -43,8 +43,8 @@ namespace norvoTia.Objects.Solid
             {
                 // A vertex shared by several nodes keeps the parameter of its first occurrence,
                 // list a before list b.
-                if (!hashtable.Contains((object) nodes[index].Vertex))
-                    hashtable.Add((object) nodes[index].Vertex, (object) nodes[index].Parameter);
+                if (!hashtable.Contains(nodes[index].Vertex))
+                    hashtable.Add(nodes[index].Vertex, nodes[index].Parameter);
             }
             // End vertices reuse an already computed parameter when possible, so a start and end
             // that are the same vertex always get the same value; new end vertices are added so
@@ -54,14 +54,14 @@ namespace norvoTia.Objects.Solid
                 // Nodes without an end vertex keep whatever end parameter they already had.
                 if (a[index].EndVertex != null)
                 {
-                    if (hashtable.Contains((object) a[index].EndVertex))
+                    if (hashtable.Contains(a[index].EndVertex))
                     {
-                        a[index].EndParameter = (Rational) hashtable[(object) a[index].EndVertex];
+                        a[index].EndParameter = (Rational) hashtable[a[index].EndVertex];
                     }
                     else
                     {
                         a[index].EndParameter = this.cuttingLine.GetIposNonNormalize(a[index].EndVertex.rationalPoint);
-                        hashtable.Add((object) a[index].EndVertex, (object) a[index].EndParameter);
+                        hashtable.Add(a[index].EndVertex, a[index].EndParameter);
                     }
                 }
             }
@@ -69,14 +69,14 @@ namespace norvoTia.Objects.Solid
             {
                 if (b[index].EndVertex != null)
                 {
-                    if (hashtable.Contains((object) b[index].EndVertex))
+                    if (hashtable.Contains(b[index].EndVertex))
                     {
-                        b[index].EndParameter = (Rational) hashtable[(object) b[index].EndVertex];
+                        b[index].EndParameter = (Rational) hashtable[b[index].EndVertex];
                     }
                     else
                     {
                         b[index].EndParameter = this.cuttingLine.GetIposNonNormalize(b[index].EndVertex.rationalPoint);
-                        hashtable.Add((object) b[index].EndVertex, (object) b[index].EndParameter);
+                        hashtable.Add(b[index].EndVertex, b[index].EndParameter);
                     }
                 }
             }
@@ -147,8 +147,8 @@ namespace norvoTia.Objects.Solid
             // unchanged.
             List<ContourNode> nodesA = new List<ContourNode>();
             List<ContourNode> nodesB = new List<ContourNode>();
-            nodesA.AddRange((IEnumerable<ContourNode>) a);
-            nodesB.AddRange((IEnumerable<ContourNode>) b);
+            nodesA.AddRange(a);
+            nodesB.AddRange(b);
             sdPlane plane1 = this.FaceA.Plane2.ToPlane();
             sdPlane plane2 = this.FaceB.Plane2.ToPlane();
             for (int index = 0; index < cc.Count; ++index)
@@ -199,7 +199,7 @@ namespace norvoTia.Objects.Solid
                 if (ed1.Vertices[index].rationalPoint.Equal(v1.rationalPoint))
                     return ed1.Vertices[index];
             }
-            return (sd3dVertex) null;
+            return null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -210,7 +210,7 @@ namespace norvoTia.Objects.Solid
                 if (fc1.VertexList[index].rationalPoint.Equal(v1.rationalPoint))
                     return fc1.VertexList[index];
             }
-            return (sd3dVertex) null;
+            return null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -221,7 +221,7 @@ namespace norvoTia.Objects.Solid
                 if (fc1.EdgePointers2[index].GetEdge().HasEqualEndpoints(ed1.GetEdge()))
                     return fc1.EdgePointers2[index];
             }
-            return (sd3dEdgePointer) null;
+            return null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -270,7 +270,7 @@ namespace norvoTia.Objects.Solid
                     {
                         for (int index3 = 0; index3 < v2.FaceList.Count; ++index3)
                         {
-                            if ((object) v2.FaceList[index3] != (object) fc1 && (Point3DRat1.Equal(v2.FaceList[index3].GetNormalVector()) || Point3DRat2.Equal(v2.FaceList[index3].GetNormalVector())) && this.IsOnOneSide(plane))
+                            if (v2.FaceList[index3] != fc1 && (Point3DRat1.Equal(v2.FaceList[index3].GetNormalVector()) || Point3DRat2.Equal(v2.FaceList[index3].GetNormalVector())) && this.IsOnOneSide(plane))
                                 return true;
                         }
                     }

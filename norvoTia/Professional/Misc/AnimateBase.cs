@@ -189,8 +189,8 @@ namespace norvoTia.Professional.Misc
 				TranslationDelta = point - BaseTranslation;
 				// TotalStep must be nonzero; zero gives infinite or NaN steps. Dividing by a float
 				// still gives a double result.
-				TranslationStep = new Point3D((TranslationDelta.x / (float)TotalStep), (TranslationDelta.y / (float)TotalStep), (TranslationDelta.z / (float)TotalStep));
-				ScaleStep = new Point3D((ScaleDelta.x / (float)TotalStep), (ScaleDelta.y / (float)TotalStep), (ScaleDelta.z / (float)TotalStep));
+				TranslationStep = new Point3D((TranslationDelta.x / TotalStep), (TranslationDelta.y / TotalStep), (TranslationDelta.z / TotalStep));
+				ScaleStep = new Point3D((ScaleDelta.x / TotalStep), (ScaleDelta.y / TotalStep), (ScaleDelta.z / TotalStep));
 			}
 			else
 			{
@@ -215,8 +215,8 @@ namespace norvoTia.Professional.Misc
 				Point3D point2 = sdMatrix.GetTranslationVec(EndMatrix);
 				BaseTranslation = sdMatrix.GetTranslationVec(StartMatrix);
 				TranslationDelta = point2 - BaseTranslation;
-				TranslationStep = new Point3D((TranslationDelta.x / (float)TotalStep), (TranslationDelta.y / (float)TotalStep), (TranslationDelta.z / (float)TotalStep));
-				ScaleStep = new Point3D((ScaleDelta.x / (float)TotalStep), (ScaleDelta.y / (float)TotalStep), (ScaleDelta.z / (float)TotalStep));
+				TranslationStep = new Point3D((TranslationDelta.x / TotalStep), (TranslationDelta.y / TotalStep), (TranslationDelta.z / TotalStep));
+				ScaleStep = new Point3D((ScaleDelta.x / TotalStep), (ScaleDelta.y / TotalStep), (ScaleDelta.z / TotalStep));
 			}
 		}
 	}

@@ -123,8 +123,8 @@ namespace norvoTia.Professional.Misc
             }
             // Steps are cast to float, so TotalStep must be non-zero; at zero the steps become
             // infinite or NaN.
-            TranslationStep = new Point3D(TranslationDelta.x / (float)TotalStep, TranslationDelta.y / (float)TotalStep, TranslationDelta.z / (float)TotalStep);
-            ScaleStep = new Point3D(ScaleDelta.x / (float)TotalStep, ScaleDelta.y / (float)TotalStep, ScaleDelta.z / (float)TotalStep);
+            TranslationStep = new Point3D(TranslationDelta.x / TotalStep, TranslationDelta.y / TotalStep, TranslationDelta.z / TotalStep);
+            ScaleStep = new Point3D(ScaleDelta.x / TotalStep, ScaleDelta.y / TotalStep, ScaleDelta.z / TotalStep);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void ApplyZoomMatrix(double[,] a, ViewMode b, int c)
@@ -181,9 +181,9 @@ namespace norvoTia.Professional.Misc
             a[2, 2] = StartMatrix[2, 2];
             // The translation is interpolated linearly, so step c of TotalStep sits at c/TotalStep
             // of the way to the target.
-            a[0, 3] = TranslationStep.x * (float)c + BaseTranslation.x;
-            a[1, 3] = TranslationStep.y * (float)c + BaseTranslation.y;
-            a[2, 3] = TranslationStep.z * (float)c + BaseTranslation.z;
+            a[0, 3] = TranslationStep.x * c + BaseTranslation.x;
+            a[1, 3] = TranslationStep.y * c + BaseTranslation.y;
+            a[2, 3] = TranslationStep.z * c + BaseTranslation.z;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal Point3D GetAxisScale(ViewMode a, double[,] b)
@@ -249,24 +249,24 @@ namespace norvoTia.Professional.Misc
                 {
                     double[,] dp14 = new double[4, 4];
                     dp14 = (double[,])EndMatrix.Clone();
-                    dp14[0, 0] = ScaleStep.x * (float)ScaleFactor + BaseScale.x;
+                    dp14[0, 0] = ScaleStep.x * ScaleFactor + BaseScale.x;
                     // Each off-diagonal entry in a column is scaled by the same ratio as its
                     // diagonal, so the column keeps its direction while its length changes. A zero
                     // start diagonal gives NaN here.
                     double Sx = dp14[0, 0] / StartMatrix[0, 0];
                     dp14[1, 0] = StartMatrix[1, 0] * Sx;
                     dp14[2, 0] = StartMatrix[2, 0] * Sx;
-                    dp14[1, 1] = ScaleStep.y * (float)ScaleFactor + BaseScale.y;
+                    dp14[1, 1] = ScaleStep.y * ScaleFactor + BaseScale.y;
                     double Sy = dp14[1, 1] / StartMatrix[1, 1];
                     dp14[0, 1] = StartMatrix[0, 1] * Sy;
                     dp14[2, 1] = StartMatrix[2, 1] * Sy;
-                    dp14[2, 2] = ScaleStep.z * (float)ScaleFactor + BaseScale.z;
+                    dp14[2, 2] = ScaleStep.z * ScaleFactor + BaseScale.z;
                     double Sz = dp14[2, 2] / StartMatrix[2, 2];
                     dp14[0, 2] = StartMatrix[0, 2] * Sz;
                     dp14[1, 2] = StartMatrix[1, 2] * Sz;
-                    dp14[0, 3] = TranslationStep.x * (float)ScaleFactor + BaseTranslation.x;
-                    dp14[1, 3] = TranslationStep.y * (float)ScaleFactor + BaseTranslation.y;
-                    dp14[2, 3] = TranslationStep.z * (float)ScaleFactor + BaseTranslation.z;
+                    dp14[0, 3] = TranslationStep.x * ScaleFactor + BaseTranslation.x;
+                    dp14[1, 3] = TranslationStep.y * ScaleFactor + BaseTranslation.y;
+                    dp14[2, 3] = TranslationStep.z * ScaleFactor + BaseTranslation.z;
                     // The result is written into perspectiveMatrix, which is what the renderer
                     // reads, instead of the viewport's Object16form.
                     sdMatrix.Past4x4to16MatrixOpenGL(dp14, perspectiveMatrix);

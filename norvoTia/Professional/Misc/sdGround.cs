@@ -236,7 +236,7 @@ namespace norvoTia.Professional.Misc
 				center = new Point3D(100.0, 100.0, 100.0);
 				sdMatrix matrix = new sdMatrix();
 				matrix.SetIdentity();
-				matrix.Scale((System.Double)(drawArea.DefaultLineWidth), (System.Double)(drawArea.DefaultLineWidth), (System.Double)(drawArea.DefaultLineWidth), center);
+				matrix.Scale(drawArea.DefaultLineWidth, drawArea.DefaultLineWidth, drawArea.DefaultLineWidth, center);
 				render.PushMatrix();
 				// The shadow geometry is drawn with this offset applied, and PopMatrix below
 				// restores the matrix stack.

@@ -149,7 +149,7 @@ namespace norvoTia.Professional.Misc
             int[] vp = new int[4];
             rend.GetViewport(vp);
             // vp holds x, y, width and height, so this ratio is width over height.
-            double AspectRatio = (double)vp[2] / (double)vp[3];
+            double AspectRatio = vp[2] / (double)vp[3];
             // The identity is loaded after the push, so the flat lines are drawn in the space of
             // the anchor point. PopMatrix below restores the caller's matrix.
             rend.PushMatrix();

@@ -234,8 +234,8 @@ namespace norvoTia.SymbolTable.Collections
                     // antialiased. The default style from ResetToDefault is antialiased, so it
                     // always ends up in cantPurge. The loop runs backwards, so both lists come out
                     // in reverse table order.
-                    if ( sww.Purged && sww.isAntialiased == false ) canPurge.Add( (Object)sww );
-                    else cantPurge.Add( (Object)sww );
+                    if ( sww.Purged && sww.isAntialiased == false ) canPurge.Add(sww);
+                    else cantPurge.Add(sww);
                 }
 			}
 		}
@@ -749,10 +749,10 @@ namespace norvoTia.SymbolTable.Collections
                     sdBlock blk = enumerator.Value as sdBlock;
                     if ( blk.GetPurged() )
                     {
-                        canPurge.Add( (Object)blk );
-                        keys.Add( (Object)blk );
+                        canPurge.Add(blk);
+                        keys.Add(blk);
                     }
-                    else if ( drawArea.StringItems.Contains( blk.Name ) == false ) cantPurge.Add( (Object)blk );
+                    else if ( drawArea.StringItems.Contains( blk.Name ) == false ) cantPurge.Add(blk);
                 }
             }
         }

@@ -77,7 +77,7 @@ public void ProcessPick(sdDrawArea a, sdMouseEventArgs b)
             }
 
 
-            Point2D m_Point = new Point2D((double)b.X, (double)b.Y);
+            Point2D m_Point = new Point2D(b.X, b.Y);
             Point3D m_WorldPoint = a.GetMapPoint(m_Point);            
 
             // In circle mode the second click needs no entity. The centre and the first point plus

@@ -56,7 +56,7 @@ public RotatedDimensionTool()
 public override void OnMouseDown(sdDrawArea a, sdMouseEventArgs b)
         {            
             End = false;
-            Point2D m_Point = new Point2D((double)b.X, (double)b.Y);
+            Point2D m_Point = new Point2D(b.X, b.Y);
             // Every click resolves to an object snap point when one is active; otherwise the raw
             // mapped point is used.
             Point3D m_WorldPoint = a.GetMapPoint(m_Point);            

@@ -57,7 +57,7 @@ namespace App.Tools.Insert {
 
 		public override void OnMouseDown(sdDrawArea a, sdMouseEventArgs b)
 		{
-			sdGeometry.Point2D point2d = new sdGeometry.Point2D((double)b.X, (double)b.Y);
+			sdGeometry.Point2D point2d = new sdGeometry.Point2D(b.X, b.Y);
 			if (this.insert != null) {
 
 				// A snapped point replaces the cursor position only when snapping is on and
@@ -87,7 +87,7 @@ namespace App.Tools.Insert {
 		{
 
 
-			sdGeometry.Point2D point2d = new sdGeometry.Point2D((double)b.X, (double)b.Y);
+			sdGeometry.Point2D point2d = new sdGeometry.Point2D(b.X, b.Y);
 			Point3D wpt = a.GetMapPoint(point2d);
 
 			sdBlock blk;

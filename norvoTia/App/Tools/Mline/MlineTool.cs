@@ -40,7 +40,7 @@ namespace App.Tools.Mline {
 		public override void OnMouseDown(sdDrawArea a, sdMouseEventArgs b)
 		{
 			this.End = false;
-			sdGeometry.Point2D point2d = new sdGeometry.Point2D((double)b.X, (double)b.Y);
+			sdGeometry.Point2D point2d = new sdGeometry.Point2D(b.X, b.Y);
             sdGeometry.Point3D point3d;
 			// The multi-line gets its first vertex twice: once here and once below, so the last
 			// vertex always follows the cursor.

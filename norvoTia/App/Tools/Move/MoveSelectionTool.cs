@@ -34,7 +34,7 @@ namespace App.Tools.Move {
 
 		public override void OnMouseDown(sdDrawArea a, sdMouseEventArgs b)
 		{
-			sdGeometry.Point2D point2d = new sdGeometry.Point2D((double)b.X, (double)b.Y);
+			sdGeometry.Point2D point2d = new sdGeometry.Point2D(b.X, b.Y);
 			// Ends the drag preview, then commits clones transformed by the current matrix as new
 			// objects.
 			this.selection.EndMotion(false);
@@ -89,14 +89,14 @@ namespace App.Tools.Move {
 						// Moves the set so the first deleted entity's first point sits under the
 						// cursor.
 						sdGeometry.Point3D wps = a.deletedEntities[0].GetFirstPoint();
-						wpt = a.GetMapPoint(new sdGeometry.Point2D((double)b.X, (double)b.Y));
+						wpt = a.GetMapPoint(new sdGeometry.Point2D(b.X, b.Y));
 						sdGeometry.Point3D wmove = new sdGeometry.Point3D(wpt - wps);
 						this.selection.TranslationMotion(wmove);
 						this.lastPoint = wpt;
 					}
 
 				} else {
-					wpt = a.GetMapPoint(new Point2D((double)b.X, (double)b.Y));
+					wpt = a.GetMapPoint(new Point2D(b.X, b.Y));
 					// Later moves apply only the delta since the previous cursor position.
 					Point3D vmove = new Point3D(wpt - lastPoint);
 					this.selection.TranslationMotion(vmove);

@@ -44,7 +44,7 @@ namespace App.Tools.Point {
 		public override void OnMouseDown(sdDrawArea a, sdMouseEventArgs b)
 		{
 			this.End = false;
-			sdGeometry.Point2D point2d = new sdGeometry.Point2D((double)b.X, (double)b.Y);
+			sdGeometry.Point2D point2d = new sdGeometry.Point2D(b.X, b.Y);
 			sdGeometry.Point3D point3d = a.GetMapPoint(point2d);
 
 			a.AddPoint(point3d);

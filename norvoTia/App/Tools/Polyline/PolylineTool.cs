@@ -50,7 +50,7 @@ namespace App.Tools.Polyline {
 		public override void OnMouseDown(sdDrawArea a, sdMouseEventArgs b)
 		{
 			this.End = false;
-			sdGeometry.Point2D point2d = new sdGeometry.Point2D((double)b.X, (double)b.Y);
+			sdGeometry.Point2D point2d = new sdGeometry.Point2D(b.X, b.Y);
 
 			sdGeometry.Point3D point3d;
 
