@@ -1,4 +1,3 @@
-using Startup;
 
 namespace PrintLayout
 {
@@ -71,7 +70,6 @@ namespace PrintLayout
 #region initializing
         internal PrintLayoutForm()
 		{
-Bootstrapper.Initialize();
             InitializeComponent();
 
 			printPreviewDialog = new PrintPreviewDialog();
@@ -104,7 +102,6 @@ Bootstrapper.Initialize();
 
         public PrintLayoutForm(sdTool activeTool, sdDrawArea area, norvoTiaCtrl control)
         {
-Bootstrapper.Initialize();
             drawControl = control;
             InitializeComponent();
             drawArea = area;
