@@ -96,7 +96,7 @@ namespace norvoTia.Professional
             {
                 Initialize();
             }
-            ctrl.bD06QwqfX2(box);
+            ctrl.ShowPrintPreview(box);
         }
     }
 }

@@ -123,7 +123,7 @@ namespace norvoTia.Professional
 		/// Print preview of box on the page of PrinterAtt (PrinterAttribute.ShowPrintPreview).
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal void bD06QwqfX2(sdBox box)
+		internal void ShowPrintPreview(sdBox box)
 		{
 			IImageGeneral rendered = document.RenderGraphic.SaveImage(box, PrinterAtt.paperWidth, PrinterAtt.paperHeight, true, ref PrinterAtt.paperWidth, ref PrinterAtt.paperHeight, ref PrinterAtt.scale);
 			Image image = (rendered as ImageGeneral).image;

@@ -37,7 +37,7 @@ namespace norvoTia.RenderEngine
 		internal IntPtr currentDC;
 		internal IntPtr previousContext;
 		/// <summary>The DC that was current before an off-screen render; it is made current again afterwards.</summary>
-		internal IntPtr Lomolcttpp;
+		internal IntPtr previousDC;
 		/// <summary>Pixel memory of the last DIB section created for an off-screen render.</summary>
 		internal IntPtr bitsPointer;
 		private BitmapInfoHeader bitmapInfo;
@@ -118,7 +118,7 @@ namespace norvoTia.RenderEngine
 		/// <summary>Window width in pixels.</summary>
 		internal int ViewWidth;
 		/// <summary>Inset in pixels between a view's rectangle and the GL viewport drawn in it.</summary>
-		internal int xcFovy5oMn = 2;
+		internal int viewportInset = 2;
 		/// <summary>Extra inset of the scissor on the right and top edges for full-view quads.</summary>
 		internal int scissorInset = 1;
 		/// <summary>Depth of the captured-view quad in its orthographic projection.</summary>
@@ -130,7 +130,7 @@ namespace norvoTia.RenderEngine
 		internal double ModelVectorLength;
 		internal Point3D ViewCubeOffset = new Point3D(0.0, 0.0, 0.0);
 		/// <summary>Counter of objects drawn in the current view pass; reset at the start of each view.</summary>
-		internal int RUuLeewp8W;
+		internal int viewLineCount;
 
 		internal Point3D LastTrackBallPoint = new Point3D(0.0, 0.0, 0.0);
 		/// <summary>Last mouse position of a navigation drag (LastP).</summary>
@@ -163,13 +163,13 @@ namespace norvoTia.RenderEngine
 		/// <summary>Line type of the current pen; null draws solid lines.</summary>
 		internal ILineType lineType;
 		/// <summary>Line type scale of the current pen; dash and gap lengths are multiplied by it.</summary>
-		internal double VAWLExbam8 = 1.0;
+		internal double lineTypeScale = 1.0;
 		/// <summary>Alpha used for polygons whose colour is translucent.</summary>
 		internal double TransparentAlpha = 0.5;
 		/// <summary>Grey level and alpha of the grid on a white background (inverted on dark ones).</summary>
 		internal float gridPointAlpha = 0.3f;
 		/// <summary>Grey level of the grid's origin lines on a white background (inverted on dark ones).</summary>
-		internal float fQU1YaMbyp = 0.5f;
+		internal float gridOriginGrey = 0.5f;
 
 		#endregion
 
@@ -216,8 +216,8 @@ namespace norvoTia.RenderEngine
 		/// <summary>Line type scale of the current pen.</summary>
 		public double LineTypeScale
 		{
-			get { return VAWLExbam8; }
-			set { VAWLExbam8 = value; }
+			get { return lineTypeScale; }
+			set { lineTypeScale = value; }
 		}
 
 		/// <summary>World length of one pixel; objects smaller than this are drawn as a point.</summary>

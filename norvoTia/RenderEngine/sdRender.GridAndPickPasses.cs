@@ -212,11 +212,11 @@ namespace norvoTia.RenderEngine
                 // visible through the faint grid.
                 if(this.drawArea.BackgroundColor.SynColor == Color.White)
                 {
-                    OpenGl.Gl.glColor4f(this.fQU1YaMbyp, this.fQU1YaMbyp, this.fQU1YaMbyp, 1f);
+                    OpenGl.Gl.glColor4f(this.gridOriginGrey, this.gridOriginGrey, this.gridOriginGrey, 1f);
                 }
                 else
                 {
-                    OpenGl.Gl.glColor4f(1f - this.fQU1YaMbyp, 1f - this.fQU1YaMbyp, 1f - this.fQU1YaMbyp, 1f);
+                    OpenGl.Gl.glColor4f(1f - this.gridOriginGrey, 1f - this.gridOriginGrey, 1f - this.gridOriginGrey, 1f);
                 }
                 OpenGl.Gl.glBegin(1);
                 OpenGl.Gl.glVertex3d(0.0, (double)(-(double)view.GridPointNumberY) * view.GridYSpace, 0.0);
@@ -262,7 +262,7 @@ namespace norvoTia.RenderEngine
             OpenGl.Gl.glMatrixMode(5889);
             OpenGl.Gl.glLoadIdentity();
             double axisSize = 50.0;
-            this.BnQ4PqdUYF(view.Width, view.Height, axisSize);
+            this.ApplyAxisIconProjection(view.Width, view.Height, axisSize);
             OpenGl.Gl.glMatrixMode(5888);
             OpenGl.Gl.glLoadIdentity();
             OpenGl.Gl.glMultMatrixd(view.Object16form);

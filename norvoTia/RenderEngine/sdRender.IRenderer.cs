@@ -369,7 +369,7 @@ namespace norvoTia.RenderEngine
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SelectPen(ILineType line, Color color, double lineWidth, double lineTypeScale)
 		{
-			this.VAWLExbam8 = lineTypeScale;
+			this.lineTypeScale = lineTypeScale;
 			this.SelectPen(line, color, lineWidth);
 		}
 
@@ -416,16 +416,16 @@ namespace norvoTia.RenderEngine
 
 		/// <summary>
 		/// Draws the segment only while fewer than numberOfLineLimit objects have been drawn in
-		/// the current view pass (RUuLeewp8W, reset at the start of each view), and counts it.
+		/// the current view pass (viewLineCount, reset at the start of each view), and counts it.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void DrawLine(Point3D a, Point3D b, int numberOfLineLimit)
 		{
-			if (this.RUuLeewp8W >= numberOfLineLimit)
+			if (this.viewLineCount >= numberOfLineLimit)
 			{
 				return;
 			}
-			this.RUuLeewp8W++;
+			this.viewLineCount++;
 			this.DrawLine(a, b);
 		}
 
@@ -1050,13 +1050,13 @@ namespace norvoTia.RenderEngine
 		#region per-view overlays
 
 		/// <summary>
-		/// Prepares drawing over one view: scissor and viewport inset by xcFovy5oMn, the view's
+		/// Prepares drawing over one view: scissor and viewport inset by viewportInset, the view's
 		/// projection, its model-view pushed, lighting off. EndViewOverlay pops and flushes.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void BeginViewOverlay(sdViewport view)
 		{
-			int offset = this.xcFovy5oMn;
+			int offset = this.viewportInset;
 			int x = view.X + offset;
 			int y = view.Y + offset;
 			int width = view.Width - offset - offset;

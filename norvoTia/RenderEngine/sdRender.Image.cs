@@ -60,7 +60,7 @@ namespace norvoTia.RenderEngine
 		/// back to the DIB path.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal Image RA6WusSoWY(sdBox boundBox, int width, int height, bool IsPrinting, ref double PrinterAttWorldLen)
+		internal Image RenderOffScreenImage(sdBox boundBox, int width, int height, bool IsPrinting, ref double PrinterAttWorldLen)
 		{
 			return this.RenderToImage(boundBox, width, height, IsPrinting, true, ref PrinterAttWorldLen);
 		}
@@ -71,7 +71,7 @@ namespace norvoTia.RenderEngine
 		/// Used when frame buffers are missing or the page exceeds the GL size limits.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal Image FpXWqirdQM(sdBox boundBox, int width, int height, bool IsPrinting, ref double PrinterAttWorldLen)
+		internal Image RenderBackBufferImage(sdBox boundBox, int width, int height, bool IsPrinting, ref double PrinterAttWorldLen)
 		{
 			return this.RenderToImage(boundBox, width, height, IsPrinting, false, ref PrinterAttWorldLen);
 		}
@@ -211,7 +211,7 @@ namespace norvoTia.RenderEngine
 		/// Reads the GL error flag and logs it with the place it was checked at (where).
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal void CQM4OFFRAr(string where)
+		internal void LogGlError(string where)
 		{
 			int error = Gl.glGetError();
 			if (error != 0)
@@ -228,19 +228,19 @@ namespace norvoTia.RenderEngine
 		/// <summary>
 		/// Works out the world rectangle the current orthographic view box covers (the same
 		/// extents as orthographic: the shorter side spans ±OrthoSize) and returns it in
-		/// m3bBox, for the overlay to lay itself out against. With DrawBoundBox set, outside a
+		/// overlayBox, for the overlay to lay itself out against. With DrawBoundBox set, outside a
 		/// capture, it also fills that box at the far depth with the background gradient,
 		/// BottomColor at the bottom and TopColor at the top; a capture keeps the plain clear
 		/// colour.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal void GLsWXOiELt(out sdBox m3bBox, bool capturing, bool DrawBoundBox)
+		internal void GetOverlayBox(out sdBox overlayBox, bool capturing, bool DrawBoundBox)
 		{
 			int[] viewport = new int[4];
 			Gl.glGetIntegerv(Gl.GL_VIEWPORT, viewport);
 			Point2D half = this.OrthoHalfSize(viewport[2], viewport[3]);
 			double left = -half.x, right = half.x, bottom = -half.y, top = half.y;
-			m3bBox = new sdBox(new Point3D(right, top, 0.0), new Point3D(left, bottom, 0.0));
+			overlayBox = new sdBox(new Point3D(right, top, 0.0), new Point3D(left, bottom, 0.0));
 
 			if (DrawBoundBox && !capturing)
 			{
@@ -268,7 +268,7 @@ namespace norvoTia.RenderEngine
 		/// whatever the zoom.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal void BnQ4PqdUYF(int width, int height, double axisSize)
+		internal void ApplyAxisIconProjection(int width, int height, double axisSize)
 		{
 			Gl.glMultMatrixd(this.OrthographicMatrix(-axisSize, width - axisSize, -axisSize, height - axisSize));
 		}

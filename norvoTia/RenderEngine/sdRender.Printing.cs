@@ -61,7 +61,7 @@ namespace norvoTia.RenderEngine
             // the render is left to Generate_Image.
             if (useBitmapRendering)
             {
-                image = RA6WusSoWY(null, PrinterAttWidth, PrinterAttHeight, true, ref PrinterAttWorldLen);
+                image = RenderOffScreenImage(null, PrinterAttWidth, PrinterAttHeight, true, ref PrinterAttWorldLen);
 
                 ImageGeneral gdiImage = new ImageGeneral(image);
                 return gdiImage;
@@ -323,7 +323,7 @@ namespace norvoTia.RenderEngine
                     }
                     else
                     {
-                        int offset = this.xcFovy5oMn;
+                        int offset = this.viewportInset;
                         int left = view.X;
                         int bttom = view.Y;
                         int width = view.Width - offset - offset;
@@ -371,7 +371,7 @@ namespace norvoTia.RenderEngine
                     }
                     else
                     {
-                        int offset = this.xcFovy5oMn;
+                        int offset = this.viewportInset;
                         int left = view.X;
                         int bttom = view.Y;
                         int width = view.Width - offset - offset;
@@ -479,7 +479,7 @@ namespace norvoTia.RenderEngine
                 double zNear1;
                 double zFar1;
 
-                int offset = this.xcFovy5oMn;
+                int offset = this.viewportInset;
 
 
                 int left = view.X;

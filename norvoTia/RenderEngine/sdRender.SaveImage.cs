@@ -73,7 +73,7 @@ namespace norvoTia.RenderEngine
                 {
                     // Execution continues past this block to the off-screen DIB path only if this
                     // call returns null or throws.
-                    System.Drawing.Image image = RA6WusSoWY(boundBox, PageWidth, PageHeight, IsPrinting, ref PrinterAttWorldLen);
+                    System.Drawing.Image image = RenderOffScreenImage(boundBox, PageWidth, PageHeight, IsPrinting, ref PrinterAttWorldLen);
                     if (image != null)
                     {
                         return new ImageGeneral(image);
@@ -88,7 +88,7 @@ namespace norvoTia.RenderEngine
             {
                 // This path passes the page size unchanged and always requests the printing mode,
                 // whatever IsPrinting says.
-                System.Drawing.Image image = FpXWqirdQM(boundBox, PrinterAttWidth, PrinterAttHeight, true, ref PrinterAttWorldLen);
+                System.Drawing.Image image = RenderBackBufferImage(boundBox, PrinterAttWidth, PrinterAttHeight, true, ref PrinterAttWorldLen);
                 return new ImageGeneral(image);
             }
             if (!useSelection)
@@ -228,7 +228,7 @@ namespace norvoTia.RenderEngine
                 }
                 // The current DC and context are saved before switching, so that they can be made
                 // current again after the off-screen render.
-                Lomolcttpp = Platform.Windows.Wgl.wglGetCurrentDC();
+                previousDC = Platform.Windows.Wgl.wglGetCurrentDC();
                 previousContext = Platform.Windows.Wgl.wglGetCurrentContext();
                 Platform.Windows.Wgl.wglMakeCurrent(memoryDc, glContext);
                 System.Drawing.Color previousBackColor = drawArea.DocInter.BackGroundColor;
@@ -279,10 +279,10 @@ namespace norvoTia.RenderEngine
                     }
                     else
                     {
-                        int fovysomething = xcFovy5oMn;
+                        int fovysomething = viewportInset;
                         int x = RealCurrentView.X;
                         int y = RealCurrentView.Y;
-                        // The viewport size is reduced by twice xcFovy5oMn, once for each side.
+                        // The viewport size is reduced by twice viewportInset, once for each side.
                         int width = RealCurrentView.Width - fovysomething - fovysomething;
                         int height = RealCurrentView.Height - fovysomething - fovysomething;
                         float ration = width / (float)height;
@@ -326,7 +326,7 @@ namespace norvoTia.RenderEngine
                     }
                     else
                     {
-                        int fovysomething = xcFovy5oMn;
+                        int fovysomething = viewportInset;
                         int x = RealCurrentView.X;
                         int y = RealCurrentView.Y;
                         int width = RealCurrentView.Width - fovysomething - fovysomething;
@@ -372,7 +372,7 @@ namespace norvoTia.RenderEngine
                 // context while it is not in use. Then the saved pair is made current again.
                 Platform.Windows.Wgl.wglMakeCurrent(new IntPtr(0), new IntPtr(0));
                 Platform.Windows.Wgl.wglDeleteContext(glContext);
-                Platform.Windows.Wgl.wglMakeCurrent(Lomolcttpp, previousContext);
+                Platform.Windows.Wgl.wglMakeCurrent(previousDC, previousContext);
                 float bitmapRatio = bitmapInfo.Height / (float)bitmapInfo.Width;
                 System.Drawing.Bitmap bitmap = null;
                 // FromHbitmap copies the pixels into a managed bitmap, so the DIB can be deleted
@@ -386,7 +386,7 @@ namespace norvoTia.RenderEngine
                 hBitmap = IntPtr.Zero;
                 DeleteDC(memoryDc);
                 memoryDc = IntPtr.Zero;
-                Lomolcttpp = IntPtr.Zero;
+                previousDC = IntPtr.Zero;
 
                 // The window context is recreated before the background colour and GL state are
                 // restored, so the restoring calls act on the screen context.
@@ -424,7 +424,7 @@ namespace norvoTia.RenderEngine
                 {
                     // x and y are passed through the ref values for this call, and the page values
                     // are put back afterwards. On the other path the ref values keep x and y.
-                    System.Drawing.Image image = RA6WusSoWY(null, PrinterAttWidth, PrinterAttHeight, true, ref PrinterAttWorldLen);
+                    System.Drawing.Image image = RenderOffScreenImage(null, PrinterAttWidth, PrinterAttHeight, true, ref PrinterAttWorldLen);
                     PrinterAttWidth = PageWidth;
                     PrinterAttHeight = PageHeight;
                     if (image != null)
@@ -441,7 +441,7 @@ namespace norvoTia.RenderEngine
             {
                 // Unlike SaveImage, no page-limit check is done here. Which path runs depends only
                 // on useBitmapRendering.
-                System.Drawing.Image image = FpXWqirdQM(null, PrinterAttWidth, PrinterAttHeight, true, ref PrinterAttWorldLen);
+                System.Drawing.Image image = RenderBackBufferImage(null, PrinterAttWidth, PrinterAttHeight, true, ref PrinterAttWorldLen);
                 return image;
             }
             if (!useSelection)
@@ -552,7 +552,7 @@ namespace norvoTia.RenderEngine
                     hBitmap = IntPtr.Zero;
                     return null;
                 }
-                Lomolcttpp = Platform.Windows.Wgl.wglGetCurrentDC();
+                previousDC = Platform.Windows.Wgl.wglGetCurrentDC();
                 previousContext = Platform.Windows.Wgl.wglGetCurrentContext();
                 Platform.Windows.Wgl.wglMakeCurrent(memoryDc, glContext);
                 System.Drawing.Color previousBackColor = drawArea.DocInter.BackGroundColor;
@@ -593,7 +593,7 @@ namespace norvoTia.RenderEngine
                     }
                     else
                     {
-                        int fovysomething = xcFovy5oMn;
+                        int fovysomething = viewportInset;
                         int xx = RealCurrentView.X;
                         int yy = RealCurrentView.Y;
                         int width = RealCurrentView.Width - fovysomething - fovysomething;
@@ -632,7 +632,7 @@ namespace norvoTia.RenderEngine
                     }
                     else
                     {
-                        int fovysomething = xcFovy5oMn;
+                        int fovysomething = viewportInset;
                         int xx = RealCurrentView.X;
                         int yy = RealCurrentView.Y;
                         int width = RealCurrentView.Width - fovysomething - fovysomething;
@@ -666,7 +666,7 @@ namespace norvoTia.RenderEngine
 
                 Platform.Windows.Wgl.wglMakeCurrent(new IntPtr(0), new IntPtr(0));
                 Platform.Windows.Wgl.wglDeleteContext(glContext);
-                Platform.Windows.Wgl.wglMakeCurrent(Lomolcttpp, previousContext);
+                Platform.Windows.Wgl.wglMakeCurrent(previousDC, previousContext);
                 new System.Drawing.Size(0, 0);
                 System.Drawing.Bitmap bitmap = null;
                 if (hBitmap != IntPtr.Zero)
@@ -678,7 +678,7 @@ namespace norvoTia.RenderEngine
                 hBitmap = IntPtr.Zero;
                 DeleteDC(memoryDc);
                 memoryDc = IntPtr.Zero;
-                Lomolcttpp = IntPtr.Zero;
+                previousDC = IntPtr.Zero;
 
                 InitializeContext();
                 // The background colour is restored after InitializeContext, matching the order

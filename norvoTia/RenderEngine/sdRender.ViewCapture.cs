@@ -210,7 +210,7 @@ namespace norvoTia.RenderEngine
 			int y;
 			int width;
 			int height;
-			int border = this.xcFovy5oMn;
+			int border = this.viewportInset;
 			x = sview.X + border;
 			y = sview.Y + border;
 			width = sview.Width - border - border;
@@ -331,7 +331,7 @@ namespace norvoTia.RenderEngine
 			int y;
 			int width;
 			int height;
-			int border = this.xcFovy5oMn;
+			int border = this.viewportInset;
 			x = border;
 			y = border;
 			width = viewWidth - border - border;
@@ -364,7 +364,7 @@ namespace norvoTia.RenderEngine
 			int y;
 			int width;
 			int height;
-			int border = this.xcFovy5oMn;
+			int border = this.viewportInset;
 			x = border;
 			y = border;
 			width = viewWidth - border - border;
@@ -398,7 +398,7 @@ namespace norvoTia.RenderEngine
 			int y;
 			int width;
 			int height;
-			int border = this.xcFovy5oMn;
+			int border = this.viewportInset;
 			x = viewport.X + border;
 			y = viewport.Y + border;
 			width = viewport.Width - border - border;
@@ -687,7 +687,7 @@ namespace norvoTia.RenderEngine
 			int y;
 			int width;
 			int height;
-			int border = this.xcFovy5oMn;
+			int border = this.viewportInset;
 			x = viewport.X + border;
 			y = viewport.Y + border;
 			width = viewport.Width - border - border;
@@ -716,7 +716,7 @@ namespace norvoTia.RenderEngine
 		public void DrawRubberBand(External.Rendering.IViewPort v, sdGeometry.Point2D down, sdGeometry.Point2D last)
 		{
 			norvoTia.View.sdViewport viewport = v as norvoTia.View.sdViewport;
-			int border = this.xcFovy5oMn;
+			int border = this.viewportInset;
 			int x = viewport.X + border;
 			int y = viewport.Y + border;
 			int width = viewport.Width - border - border;

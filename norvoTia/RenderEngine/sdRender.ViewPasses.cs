@@ -69,7 +69,7 @@ namespace norvoTia.RenderEngine
                     Array.Copy(lineType.LinePattern, linePattern, lineType.LinePattern.Length);
                     // Each dash and gap length is multiplied by the same factor, e.g. 2.0 scaled
                     // by 0.5 becomes 1.0.
-                    for (int n = 0; n < linePattern.Length; n++) linePattern[n] *= VAWLExbam8;
+                    for (int n = 0; n < linePattern.Length; n++) linePattern[n] *= lineTypeScale;
                     sdMath.GeneratePatternLine(linePattern, a, b, m_X, shtMe, d);
                     DrawLines(m_X, shtMe);
                 }
@@ -300,15 +300,14 @@ namespace norvoTia.RenderEngine
                 sdDrawArea mDocInter = drawArea;
 
                 int vpLeft, vpTop, vpWidth, vpHeight;
-                int xcFovy5oMn = this.xcFovy5oMn;
                 // The viewport is inset by the same margin on every side, so width and height each
                 // shrink by twice the margin; e.g. margin 2 on a 100-wide viewport gives 96.
-                vpLeft = vp.X + xcFovy5oMn;
-                vpTop = vp.Y + xcFovy5oMn;
-                vpWidth = vp.Width - xcFovy5oMn - xcFovy5oMn;
-                vpHeight = vp.Height - xcFovy5oMn - xcFovy5oMn;
+                vpLeft = vp.X + viewportInset;
+                vpTop = vp.Y + viewportInset;
+                vpWidth = vp.Width - viewportInset - viewportInset;
+                vpHeight = vp.Height - viewportInset - viewportInset;
 
-                RUuLeewp8W = 0;
+                viewLineCount = 0;
                 Gl.glScissor(vpLeft, vpTop, vpWidth, vpHeight);
                 Gl.glViewport(vpLeft, vpTop, vpWidth, vpHeight);
 
@@ -365,13 +364,12 @@ namespace norvoTia.RenderEngine
             sdDrawArea mDocInter = drawArea;
 
             int vpLeft, vpTop, vpWidth, vpHeight;
-            int xcFovy5oMn = this.xcFovy5oMn;
-            vpLeft = vp.X + xcFovy5oMn;
-            vpTop = vp.Y + xcFovy5oMn;
-            vpWidth = vp.Width - xcFovy5oMn - xcFovy5oMn;
-            vpHeight = vp.Height - xcFovy5oMn - xcFovy5oMn;
+            vpLeft = vp.X + viewportInset;
+            vpTop = vp.Y + viewportInset;
+            vpWidth = vp.Width - viewportInset - viewportInset;
+            vpHeight = vp.Height - viewportInset - viewportInset;
 
-            RUuLeewp8W = 0;
+            viewLineCount = 0;
             Gl.glScissor(vpLeft, vpTop, vpWidth, vpHeight);
             Gl.glViewport(vpLeft, vpTop, vpWidth, vpHeight);
 
@@ -457,13 +455,12 @@ namespace norvoTia.RenderEngine
             sdDrawArea mDocInter = drawArea;
 
             int vpLeft, vpTop, vpWidth, vpHeight;
-            int xcFovy5oMn = this.xcFovy5oMn;
-            vpLeft = vp.X + xcFovy5oMn;
-            vpTop = vp.Y + xcFovy5oMn;
-            vpWidth = vp.Width - xcFovy5oMn - xcFovy5oMn;
-            vpHeight = vp.Height - xcFovy5oMn - xcFovy5oMn;
+            vpLeft = vp.X + viewportInset;
+            vpTop = vp.Y + viewportInset;
+            vpWidth = vp.Width - viewportInset - viewportInset;
+            vpHeight = vp.Height - viewportInset - viewportInset;
             
-            RUuLeewp8W = 0;
+            viewLineCount = 0;
             Gl.glScissor(vpLeft, vpTop, vpWidth, vpHeight);
             Gl.glViewport(vpLeft, vpTop, vpWidth, vpHeight);
             
@@ -507,11 +504,10 @@ namespace norvoTia.RenderEngine
         {
             sdViewport vp = v as sdViewport;
             int vpLeft, vpTop, vpWidth, vpHeight;
-            int xcFovy5oMn = this.xcFovy5oMn;
-            vpLeft = vp.X + xcFovy5oMn;
-            vpTop = vp.Y + xcFovy5oMn;
-            vpWidth = vp.Width - xcFovy5oMn - xcFovy5oMn;
-            vpHeight = vp.Height - xcFovy5oMn - xcFovy5oMn;
+            vpLeft = vp.X + viewportInset;
+            vpTop = vp.Y + viewportInset;
+            vpWidth = vp.Width - viewportInset - viewportInset;
+            vpHeight = vp.Height - viewportInset - viewportInset;
 
             Gl.glScissor(vpLeft, vpTop, vpWidth, vpHeight);
 

@@ -217,7 +217,7 @@ namespace norvoTia.RenderEngine
         {
             // The viewport is inset by the offset on every side, so width and height shrink by
             // twice the offset; an offset of 2 on a 400x300 view gives 396x296 at (X+2, Y+2).
-            int offset = xcFovy5oMn;
+            int offset = viewportInset;
             int x = view.X + offset;
             int y = view.Y + offset;
             int width = view.Width - offset - offset;
@@ -287,7 +287,7 @@ namespace norvoTia.RenderEngine
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DrawXorObjectViewMatrix(IViewPort view, sdMatrix mymatrix, List<sdSelectBase> objList, ref int counter, int number, bool once)
         {
-            int offset = xcFovy5oMn;
+            int offset = viewportInset;
             int x = view.OriginX + offset;
             int y = view.OriginY + offset;
             int width = view.Width - offset - offset;
@@ -332,7 +332,7 @@ namespace norvoTia.RenderEngine
         {
             // The cast result is not checked, so v must be an sdViewport.
             sdViewport sdViewport = v as sdViewport;
-            int offset = xcFovy5oMn;
+            int offset = viewportInset;
             int x = sdViewport.X + offset;
             int y = sdViewport.Y + offset;
             int width = sdViewport.Width - offset - offset;
@@ -355,7 +355,7 @@ namespace norvoTia.RenderEngine
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void DrawXorObjectsInViewport(sdViewport view, sdMatrix matrix, List<sdBase> objects)
         {
-            int offset = xcFovy5oMn;
+            int offset = viewportInset;
             int x = view.X + offset;
             int y = view.Y + offset;
             int width = view.Width - offset - offset;
@@ -386,13 +386,13 @@ namespace norvoTia.RenderEngine
             int y;
             int width;
             int height;
-            int offset = xcFovy5oMn;
+            int offset = viewportInset;
             x = view.X + offset;
             y = view.Y + offset;
             width = view.Width - offset - offset;
             height = view.Height - offset - offset;
             // The counter is reset at the start of every full view redraw.
-            RUuLeewp8W = 0;
+            viewLineCount = 0;
 
             Gl.glScissor(x, y, width, height);
             Gl.glViewport(x, y, width, height);
@@ -447,12 +447,12 @@ namespace norvoTia.RenderEngine
             int y;
             int width;
             int height;
-            int offset = xcFovy5oMn;
+            int offset = viewportInset;
             x = view.X + offset;
             y = view.Y + offset;
             width = view.Width - offset - offset;
             height = view.Height - offset - offset;
-            RUuLeewp8W = 0;
+            viewLineCount = 0;
 
             Gl.glScissor(x, y, width, height);
             Gl.glViewport(x, y, width, height);
@@ -520,12 +520,12 @@ namespace norvoTia.RenderEngine
             int y;
             int width;
             int height;
-            int offset = xcFovy5oMn;
+            int offset = viewportInset;
             x = view.X + offset;
             y = view.Y + offset;
             width = view.Width - offset - offset;
             height = view.Height - offset - offset;
-            RUuLeewp8W = 0;
+            viewLineCount = 0;
             Gl.glScissor(x, y, width, height);
             Gl.glViewport(x, y, width, height);
             DrawOverlayWithOrtho(view.Width, view.Height, capturing: false);
@@ -566,8 +566,8 @@ namespace norvoTia.RenderEngine
             orthographic(width, height);
             Gl.glMatrixMode(Gl.GL_MODELVIEW);
             Gl.glLoadIdentity();
-            sdBox m3bBox;
-            GLsWXOiELt(out m3bBox, capturing: capturing, DrawBoundBox: true);
+            sdBox overlayBox;
+            GetOverlayBox(out overlayBox, capturing: capturing, DrawBoundBox: true);
         }
 
         /// <summary>
@@ -586,9 +586,9 @@ namespace norvoTia.RenderEngine
             orthographic(width, height);
             Gl.glMatrixMode(Gl.GL_MODELVIEW);
             Gl.glLoadIdentity();
-            sdBox m3bBox;
-            GLsWXOiELt(out m3bBox, capturing: capturing, DrawBoundBox: false);
-            drawArea.DocInter.DrawOverlay(m3bBox);
+            sdBox overlayBox;
+            GetOverlayBox(out overlayBox, capturing: capturing, DrawBoundBox: false);
+            drawArea.DocInter.DrawOverlay(overlayBox);
             drawArea.OrthoSize = orthoSize;
             Gl.glPopMatrix();
         }
@@ -680,9 +680,9 @@ namespace norvoTia.RenderEngine
             orthographic(width, height);
             Gl.glMatrixMode(Gl.GL_MODELVIEW);
             Gl.glLoadIdentity();
-            sdBox m3bBox;
-            GLsWXOiELt(out m3bBox, capturing: capturing, DrawBoundBox: true);
-            drawArea.DocInter.DrawOverlay(m3bBox);
+            sdBox overlayBox;
+            GetOverlayBox(out overlayBox, capturing: capturing, DrawBoundBox: true);
+            drawArea.DocInter.DrawOverlay(overlayBox);
             // OrthoSize is saved and put back in case the overlay drawing changes it.
             drawArea.OrthoSize = orthoSize;
         }
@@ -699,8 +699,8 @@ namespace norvoTia.RenderEngine
             orthographic(width, height);
             Gl.glMatrixMode(Gl.GL_MODELVIEW);
             Gl.glLoadIdentity();
-            sdBox m3bBox;
-            GLsWXOiELt(out m3bBox, capturing: false, DrawBoundBox: true);
+            sdBox overlayBox;
+            GetOverlayBox(out overlayBox, capturing: false, DrawBoundBox: true);
             drawArea.OrthoSize = orthoSize;
         }
 
@@ -716,12 +716,12 @@ namespace norvoTia.RenderEngine
             int y;
             int width;
             int height;
-            int offset = xcFovy5oMn;
+            int offset = viewportInset;
             x = sdViewport.X + offset;
             y = sdViewport.Y + offset;
             width = sdViewport.Width - offset - offset;
             height = sdViewport.Height - offset - offset;
-            RUuLeewp8W = 0;
+            viewLineCount = 0;
 
             Gl.glScissor(x, y, width, height);
             Gl.glViewport(x, y, width, height);

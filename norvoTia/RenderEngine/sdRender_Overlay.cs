@@ -52,7 +52,7 @@ namespace norvoTia.RenderEngine
 			int x, y, w, h;
 			// The viewport is inset by the same margin on each side. For example, a 800x600 view
 			// with a margin of 2 becomes 796x596, starting at (X+2, Y+2).
-			int m_ndelta = xcFovy5oMn;
+			int m_ndelta = viewportInset;
 			sdViewport view;
 			view = a.ActiveView;
 			x = view.X + m_ndelta;

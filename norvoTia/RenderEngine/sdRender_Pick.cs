@@ -209,7 +209,7 @@ namespace norvoTia.RenderEngine
 			else if (a.Projection == ProjType.Perspective)
 			{
 				int x, y, w, h;
-				int m_ndelta = xcFovy5oMn;
+				int m_ndelta = viewportInset;
 
 				x = a.X + m_ndelta;
 				y = a.Y + m_ndelta;
@@ -493,7 +493,7 @@ namespace norvoTia.RenderEngine
 			int w = drawArea.Width;
 			int h = drawArea.Height;
 			int x, y, width, height;
-			int m_ndelta = xcFovy5oMn;
+			int m_ndelta = viewportInset;
 			sdViewport view;
 			view = drawArea.ActiveView;
 			x = view.X + m_ndelta;
@@ -503,7 +503,7 @@ namespace norvoTia.RenderEngine
 
 			// Unlike the other helpers, the scissor and viewport are changed here and are not put
 			// back.
-			RUuLeewp8W = 0;
+			viewLineCount = 0;
 			Gl.glScissor(x, y, width, height);
 			Gl.glViewport(x, y, width, height);
 
