@@ -1056,11 +1056,10 @@ namespace norvoTia.RenderEngine
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void BeginViewOverlay(sdViewport view)
 		{
-			int offset = this.viewportInset;
-			int x = view.X + offset;
-			int y = view.Y + offset;
-			int width = view.Width - offset - offset;
-			int height = view.Height - offset - offset;
+			int x = view.X + this.viewportInset;
+			int y = view.Y + this.viewportInset;
+			int width = view.Width - this.viewportInset - this.viewportInset;
+			int height = view.Height - this.viewportInset - this.viewportInset;
 			Gl.glScissor(x, y, width, height);
 			Gl.glViewport(x, y, width, height);
 			Gl.glMatrixMode(Gl.GL_PROJECTION);

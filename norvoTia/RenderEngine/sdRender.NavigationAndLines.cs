@@ -32,8 +32,7 @@ namespace norvoTia.RenderEngine
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
 		public void MouseDownRotatePan(norvoTia.External.Rendering.sdMouseEventArgs e, norvoTia.External.Rendering.ViewNavigation move)
 		{
-			norvoTia.Main.sdDrawArea area = drawArea;
-			norvoTia.View.sdViewport view = area.ActiveView;
+			norvoTia.View.sdViewport view = drawArea.ActiveView;
 			int height = drawArea.ActiveView.Height;
 			Movement = move;
 
@@ -56,7 +55,7 @@ namespace norvoTia.RenderEngine
 				
 				LastTrackBallPoint = drawArea.DocInter.viewCube.trackBallMapping(LastPos);
 			}
-			pressedWorldPoint = area.GetMapPoint(new norvoTia.sdGeometry.Point2D(e.X, e.Y),false);
+			pressedWorldPoint = drawArea.GetMapPoint(new norvoTia.sdGeometry.Point2D(e.X, e.Y),false);
 			UpdateWorkingBounds(new System.Drawing.Point(e.X,e.Y));
 		}
 

@@ -323,11 +323,10 @@ namespace norvoTia.RenderEngine
                     }
                     else
                     {
-                        int offset = this.viewportInset;
                         int left = view.X;
                         int bttom = view.Y;
-                        int width = view.Width - offset - offset;
-                        int height = view.Height - offset - offset;
+                        int width = view.Width - this.viewportInset - this.viewportInset;
+                        int height = view.Height - this.viewportInset - this.viewportInset;
                         double viewRatio = width / (double)height;
                         double[] mat = view.SetPerspective();
 
@@ -371,11 +370,10 @@ namespace norvoTia.RenderEngine
                     }
                     else
                     {
-                        int offset = this.viewportInset;
                         int left = view.X;
                         int bttom = view.Y;
-                        int width = view.Width - offset - offset;
-                        int height = view.Height - offset - offset;
+                        int width = view.Width - this.viewportInset - this.viewportInset;
+                        int height = view.Height - this.viewportInset - this.viewportInset;
                         double viewRatio = width / (double)height;
                         double[] mat = view.SetPerspective();
 
@@ -479,13 +477,11 @@ namespace norvoTia.RenderEngine
                 double zNear1;
                 double zFar1;
 
-                int offset = this.viewportInset;
-
 
                 int left = view.X;
                 int bttom = view.Y;
-                int width = view.Width - offset - offset;
-                int height = view.Height - offset - offset;
+                int width = view.Width - this.viewportInset - this.viewportInset;
+                int height = view.Height - this.viewportInset - this.viewportInset;
                 double viewRatio = width / (double)height;
                 double[] mat = view.SetPerspective();
 

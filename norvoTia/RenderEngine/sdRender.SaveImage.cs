@@ -279,12 +279,11 @@ namespace norvoTia.RenderEngine
                     }
                     else
                     {
-                        int fovysomething = viewportInset;
                         int x = RealCurrentView.X;
                         int y = RealCurrentView.Y;
                         // The viewport size is reduced by twice viewportInset, once for each side.
-                        int width = RealCurrentView.Width - fovysomething - fovysomething;
-                        int height = RealCurrentView.Height - fovysomething - fovysomething;
+                        int width = RealCurrentView.Width - viewportInset - viewportInset;
+                        int height = RealCurrentView.Height - viewportInset - viewportInset;
                         float ration = width / (float)height;
                         double[] f = RealCurrentView.SetPerspective();
                         OpenGl.Gl.glMultMatrixd(f);
@@ -326,11 +325,10 @@ namespace norvoTia.RenderEngine
                     }
                     else
                     {
-                        int fovysomething = viewportInset;
                         int x = RealCurrentView.X;
                         int y = RealCurrentView.Y;
-                        int width = RealCurrentView.Width - fovysomething - fovysomething;
-                        int height = RealCurrentView.Height - fovysomething - fovysomething;
+                        int width = RealCurrentView.Width - viewportInset - viewportInset;
+                        int height = RealCurrentView.Height - viewportInset - viewportInset;
                         float ration = width / (float)height;
                         double[] f = RealCurrentView.SetPerspective();
                         OpenGl.Gl.glMultMatrixd(f);
@@ -593,11 +591,10 @@ namespace norvoTia.RenderEngine
                     }
                     else
                     {
-                        int fovysomething = viewportInset;
                         int xx = RealCurrentView.X;
                         int yy = RealCurrentView.Y;
-                        int width = RealCurrentView.Width - fovysomething - fovysomething;
-                        int height = RealCurrentView.Height - fovysomething - fovysomething;
+                        int width = RealCurrentView.Width - viewportInset - viewportInset;
+                        int height = RealCurrentView.Height - viewportInset - viewportInset;
                         float ration = width / (float)height;
                         double[] f = RealCurrentView.SetPerspective();
                         OpenGl.Gl.glMultMatrixd(f);
@@ -632,11 +629,10 @@ namespace norvoTia.RenderEngine
                     }
                     else
                     {
-                        int fovysomething = viewportInset;
                         int xx = RealCurrentView.X;
                         int yy = RealCurrentView.Y;
-                        int width = RealCurrentView.Width - fovysomething - fovysomething;
-                        int height = RealCurrentView.Height - fovysomething - fovysomething;
+                        int width = RealCurrentView.Width - viewportInset - viewportInset;
+                        int height = RealCurrentView.Height - viewportInset - viewportInset;
                         float ration = width / (float)height;
                         double[] f = RealCurrentView.SetPerspective();
                         OpenGl.Gl.glMultMatrixd(f);

@@ -51,7 +51,6 @@ namespace norvoTia.RenderEngine
 		/// </summary>
 		public void SaveCurrentViewFrontBuffer()
 		{
-			norvoTia.Main.sdDrawArea sdDrawArea = this.drawArea;
 			// Sets unpack and pack alignment to 1 so row lengths that are not multiples of 4 are
 			// read without padding.
 			Gl.glPixelStorei(3317, 1);
@@ -61,7 +60,7 @@ namespace norvoTia.RenderEngine
 			// test picks the smallest size that covers the view. For example, a 700-pixel view
 			// gets 1024 when the third test holds. Anything past 1024 is clamped to 2048, so wider
 			// views are cropped.
-			if (sdDrawArea.Width <= 256 && sdDrawArea.Height <= 256)
+			if (this.drawArea.Width <= 256 && this.drawArea.Height <= 256)
 			{
 				this.canvasHeight = 256;
 			}
@@ -96,11 +95,10 @@ namespace norvoTia.RenderEngine
 		/// </summary>
 		public void SaveCurrentView()
 		{
-			norvoTia.Main.sdDrawArea sdDrawArea = this.drawArea;
 			Gl.glPixelStorei(3317, 1);
 			Gl.glPixelStorei(3333, 1);
 			Gl.glReadBuffer(1029);
-			if (sdDrawArea.Width <= 256 && sdDrawArea.Height <= 256)
+			if (this.drawArea.Width <= 256 && this.drawArea.Height <= 256)
 			{
 				this.canvasHeight = 256;
 			}
@@ -210,11 +208,10 @@ namespace norvoTia.RenderEngine
 			int y;
 			int width;
 			int height;
-			int border = this.viewportInset;
-			x = sview.X + border;
-			y = sview.Y + border;
-			width = sview.Width - border - border;
-			height = sview.Height - border - border;
+			x = sview.X + this.viewportInset;
+			y = sview.Y + this.viewportInset;
+			width = sview.Width - this.viewportInset - this.viewportInset;
+			height = sview.Height - this.viewportInset - this.viewportInset;
 			Gl.glScissor(x, y, width, height);
 			Gl.glViewport(x, y, width, height);
 			// Clears colour and depth inside the scissor only, leaving neighbouring views
@@ -331,11 +328,10 @@ namespace norvoTia.RenderEngine
 			int y;
 			int width;
 			int height;
-			int border = this.viewportInset;
-			x = border;
-			y = border;
-			width = viewWidth - border - border;
-			height = viewHeight - border - border;
+			x = this.viewportInset;
+			y = this.viewportInset;
+			width = viewWidth - this.viewportInset - this.viewportInset;
+			height = viewHeight - this.viewportInset - this.viewportInset;
 			this.EnableScissor();
 			// The scissor is inset by scissorInset on the right and top only, while the viewport
 			// keeps the full size.
@@ -364,11 +360,10 @@ namespace norvoTia.RenderEngine
 			int y;
 			int width;
 			int height;
-			int border = this.viewportInset;
-			x = border;
-			y = border;
-			width = viewWidth - border - border;
-			height = viewHeight - border - border;
+			x = this.viewportInset;
+			y = this.viewportInset;
+			width = viewWidth - this.viewportInset - this.viewportInset;
+			height = viewHeight - this.viewportInset - this.viewportInset;
 			this.EnableScissor();
 			Gl.glScissor(x, y, width - this.scissorInset, height - this.scissorInset);
 			Gl.glViewport(x, y, width, height);
@@ -398,11 +393,10 @@ namespace norvoTia.RenderEngine
 			int y;
 			int width;
 			int height;
-			int border = this.viewportInset;
-			x = viewport.X + border;
-			y = viewport.Y + border;
-			width = viewport.Width - border - border;
-			height = viewport.Height - border - border;
+			x = viewport.X + this.viewportInset;
+			y = viewport.Y + this.viewportInset;
+			width = viewport.Width - this.viewportInset - this.viewportInset;
+			height = viewport.Height - this.viewportInset - this.viewportInset;
 			this.EnableScissor();
 			Gl.glScissor(x, y, width, height);
 			Gl.glViewport(x, y, width, height);
@@ -681,21 +675,19 @@ namespace norvoTia.RenderEngine
 		public void UpdateCurrentViewMatrix(External.Rendering.IViewPort v)
 		{
 			norvoTia.View.sdViewport viewport = v as norvoTia.View.sdViewport;
-			norvoTia.Main.sdDrawArea sdDrawArea = this.drawArea;
 			this.MakeCurrent();
 			int x;
 			int y;
 			int width;
 			int height;
-			int border = this.viewportInset;
-			x = viewport.X + border;
-			y = viewport.Y + border;
-			width = viewport.Width - border - border;
-			height = viewport.Height - border - border;
+			x = viewport.X + this.viewportInset;
+			y = viewport.Y + this.viewportInset;
+			width = viewport.Width - this.viewportInset - this.viewportInset;
+			height = viewport.Height - this.viewportInset - this.viewportInset;
 			// When idle or when XOR mode is off, the saved image is redrawn first so leftover
 			// overlays are erased. Under XOR drawing the screen is left as is, because XOR strokes
 			// erase themselves when drawn twice.
-			if (sdDrawArea.GetDrawingState(norvoTia.Constants.DrawingState.DrawSelectObjectOnly) || !norvoTia.Main.sdDrawArea.XORMode)
+			if (this.drawArea.GetDrawingState(norvoTia.Constants.DrawingState.DrawSelectObjectOnly) || !norvoTia.Main.sdDrawArea.XORMode)
 			{
 				Gl.glDisable(2929);
 				this.RestoreCurrentView(viewport);
@@ -716,11 +708,10 @@ namespace norvoTia.RenderEngine
 		public void DrawRubberBand(External.Rendering.IViewPort v, sdGeometry.Point2D down, sdGeometry.Point2D last)
 		{
 			norvoTia.View.sdViewport viewport = v as norvoTia.View.sdViewport;
-			int border = this.viewportInset;
-			int x = viewport.X + border;
-			int y = viewport.Y + border;
-			int width = viewport.Width - border - border;
-			int height = viewport.Height - border - border;
+			int x = viewport.X + this.viewportInset;
+			int y = viewport.Y + this.viewportInset;
+			int width = viewport.Width - this.viewportInset - this.viewportInset;
+			int height = viewport.Height - this.viewportInset - this.viewportInset;
 			this.EnableScissor();
 			Gl.glScissor(x, y, width, height);
 			Gl.glViewport(x, y, width, height);

@@ -297,7 +297,6 @@ namespace norvoTia.RenderEngine
             else
             {
                 sdViewport vp = v as sdViewport;
-                sdDrawArea mDocInter = drawArea;
 
                 int vpLeft, vpTop, vpWidth, vpHeight;
                 // The viewport is inset by the same margin on every side, so width and height each
@@ -319,7 +318,7 @@ namespace norvoTia.RenderEngine
                 // Background and axes are drawn before the projection is loaded, so they do not
                 // use this viewport's camera matrices.
                 DrawBackground(vp.Width, vp.Height);
-                if (mDocInter.ShowUCSIcon)
+                if (drawArea.ShowUCSIcon)
                 {
                     DrawAxes(vp);
                 }
@@ -328,7 +327,7 @@ namespace norvoTia.RenderEngine
                 ApplyViewPortMatrix(vp, false);
                 // Clip planes are set after the view matrix is applied, so they are placed in the
                 // document's coordinate space.
-                mDocInter.ClipPlanes.Draw(this);
+                drawArea.ClipPlanes.Draw(this);
                 UpdateScaleLimits();
                 // The frustum is rebuilt from the current matrices before the document renders, so
                 // culling matches this viewport.
@@ -345,10 +344,10 @@ namespace norvoTia.RenderEngine
                         }
                     }
                 }
-                mDocInter.DocInter.OnRender(false);
+                drawArea.DocInter.OnRender(false);
                 if (vp.GridDisp != GridDisplay.None)
                 {
-                    DrawGrid(vp, mDocInter);
+                    DrawGrid(vp, drawArea);
                 }
                 // Floor and overlays come after the scene so they blend over the depth it has
                 // already written.
@@ -361,7 +360,6 @@ namespace norvoTia.RenderEngine
         public void DrawNorViewShadowEx(IViewPort v, int ShadowPass)
         {
             sdViewport vp = v as sdViewport;
-            sdDrawArea mDocInter = drawArea;
 
             int vpLeft, vpTop, vpWidth, vpHeight;
             vpLeft = vp.X + viewportInset;
@@ -384,9 +382,9 @@ namespace norvoTia.RenderEngine
             this.frustum.CalculateFrustum(projectionMatrix, modelViewMatrix);
             // The pass number is set only around OnRender and reset to 0 afterwards, so later
             // normal renders do not draw in shadow mode.
-            mDocInter.DocInter.bDrawShadow = ShadowPass;
-            mDocInter.DocInter.OnRender(false);
-            mDocInter.DocInter.bDrawShadow = 0;
+            drawArea.DocInter.bDrawShadow = ShadowPass;
+            drawArea.DocInter.OnRender(false);
+            drawArea.DocInter.bDrawShadow = 0;
         }
 
 
@@ -452,7 +450,6 @@ namespace norvoTia.RenderEngine
         public void DrawAllPassEntities(IViewPort v)
         {
             sdViewport vp = v as sdViewport;
-            sdDrawArea mDocInter = drawArea;
 
             int vpLeft, vpTop, vpWidth, vpHeight;
             vpLeft = vp.X + viewportInset;
@@ -469,14 +466,14 @@ namespace norvoTia.RenderEngine
             Gl.glPolygonMode(Gl.GL_FRONT_AND_BACK, Gl.GL_FILL);
 
             DrawBackground(vp.Width, vp.Height);
-            if (mDocInter.ShowUCSIcon)
+            if (drawArea.ShowUCSIcon)
             {
                 DrawAxes(vp);
             }
             Gl.glMatrixMode(Gl.GL_PROJECTION); // Select The Projection Matrix
             Gl.glLoadIdentity();
             ApplyViewPortMatrix(vp, false);
-            mDocInter.ClipPlanes.Draw(this);
+            drawArea.ClipPlanes.Draw(this);
             UpdateScaleLimits();
             this.frustum.CalculateFrustum(projectionMatrix, modelViewMatrix);
             EnableLight();
@@ -490,12 +487,12 @@ namespace norvoTia.RenderEngine
                     }
                 }
             }
-            mDocInter.DocInter.OnRender(false);
+            drawArea.DocInter.OnRender(false);
             this.DrawOverlayWithOrtho(vp.Width, vp.Height, false);
             this.drawArea.Ground.DrawBlendingFloor(this);
             if (vp.GridDisp != GridDisplay.None)
             {
-                DrawGrid(vp, mDocInter);
+                DrawGrid(vp, drawArea);
             }
         }
 

@@ -217,11 +217,10 @@ namespace norvoTia.RenderEngine
         {
             // The viewport is inset by the offset on every side, so width and height shrink by
             // twice the offset; an offset of 2 on a 400x300 view gives 396x296 at (X+2, Y+2).
-            int offset = viewportInset;
-            int x = view.X + offset;
-            int y = view.Y + offset;
-            int width = view.Width - offset - offset;
-            int height = view.Height - offset - offset;
+            int x = view.X + viewportInset;
+            int y = view.Y + viewportInset;
+            int width = view.Width - viewportInset - viewportInset;
+            int height = view.Height - viewportInset - viewportInset;
             Gl.glScissor(x, y, width, height);
             Gl.glViewport(x, y, width, height);
             Gl.glMatrixMode(Gl.GL_PROJECTION);
@@ -287,11 +286,10 @@ namespace norvoTia.RenderEngine
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DrawXorObjectViewMatrix(IViewPort view, sdMatrix mymatrix, List<sdSelectBase> objList, ref int counter, int number, bool once)
         {
-            int offset = viewportInset;
-            int x = view.OriginX + offset;
-            int y = view.OriginY + offset;
-            int width = view.Width - offset - offset;
-            int height = view.Height - offset - offset;
+            int x = view.OriginX + viewportInset;
+            int y = view.OriginY + viewportInset;
+            int width = view.Width - viewportInset - viewportInset;
+            int height = view.Height - viewportInset - viewportInset;
             Gl.glScissor(x, y, width, height);
             Gl.glViewport(x, y, width, height);
             Gl.glMatrixMode(Gl.GL_PROJECTION);
@@ -332,11 +330,10 @@ namespace norvoTia.RenderEngine
         {
             // The cast result is not checked, so v must be an sdViewport.
             sdViewport sdViewport = v as sdViewport;
-            int offset = viewportInset;
-            int x = sdViewport.X + offset;
-            int y = sdViewport.Y + offset;
-            int width = sdViewport.Width - offset - offset;
-            int height = sdViewport.Height - offset - offset;
+            int x = sdViewport.X + viewportInset;
+            int y = sdViewport.Y + viewportInset;
+            int width = sdViewport.Width - viewportInset - viewportInset;
+            int height = sdViewport.Height - viewportInset - viewportInset;
             Gl.glScissor(x, y, width, height);
             Gl.glViewport(x, y, width, height);
             Gl.glMatrixMode(Gl.GL_PROJECTION);
@@ -355,11 +352,10 @@ namespace norvoTia.RenderEngine
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void DrawXorObjectsInViewport(sdViewport view, sdMatrix matrix, List<sdBase> objects)
         {
-            int offset = viewportInset;
-            int x = view.X + offset;
-            int y = view.Y + offset;
-            int width = view.Width - offset - offset;
-            int height = view.Height - offset - offset;
+            int x = view.X + viewportInset;
+            int y = view.Y + viewportInset;
+            int width = view.Width - viewportInset - viewportInset;
+            int height = view.Height - viewportInset - viewportInset;
             Gl.glScissor(x, y, width, height);
             Gl.glViewport(x, y, width, height);
             Gl.glMatrixMode(Gl.GL_PROJECTION);
@@ -386,11 +382,10 @@ namespace norvoTia.RenderEngine
             int y;
             int width;
             int height;
-            int offset = viewportInset;
-            x = view.X + offset;
-            y = view.Y + offset;
-            width = view.Width - offset - offset;
-            height = view.Height - offset - offset;
+            x = view.X + viewportInset;
+            y = view.Y + viewportInset;
+            width = view.Width - viewportInset - viewportInset;
+            height = view.Height - viewportInset - viewportInset;
             // The counter is reset at the start of every full view redraw.
             viewLineCount = 0;
 
@@ -447,11 +442,10 @@ namespace norvoTia.RenderEngine
             int y;
             int width;
             int height;
-            int offset = viewportInset;
-            x = view.X + offset;
-            y = view.Y + offset;
-            width = view.Width - offset - offset;
-            height = view.Height - offset - offset;
+            x = view.X + viewportInset;
+            y = view.Y + viewportInset;
+            width = view.Width - viewportInset - viewportInset;
+            height = view.Height - viewportInset - viewportInset;
             viewLineCount = 0;
 
             Gl.glScissor(x, y, width, height);
@@ -514,29 +508,27 @@ namespace norvoTia.RenderEngine
         public void DrawNorViewExNonShadowObjects(IViewPort v)
         {
             sdViewport view = v as sdViewport;
-            sdDrawArea area = drawArea;
 
             int x;
             int y;
             int width;
             int height;
-            int offset = viewportInset;
-            x = view.X + offset;
-            y = view.Y + offset;
-            width = view.Width - offset - offset;
-            height = view.Height - offset - offset;
+            x = view.X + viewportInset;
+            y = view.Y + viewportInset;
+            width = view.Width - viewportInset - viewportInset;
+            height = view.Height - viewportInset - viewportInset;
             viewLineCount = 0;
             Gl.glScissor(x, y, width, height);
             Gl.glViewport(x, y, width, height);
             DrawOverlayWithOrtho(view.Width, view.Height, capturing: false);
-            if (area.ShowUCSIcon)
+            if (drawArea.ShowUCSIcon)
             {
                 DrawAxes(view);
             }
             Gl.glMatrixMode(Gl.GL_PROJECTION);
             Gl.glLoadIdentity();
             ApplyViewPortMatrix(view, projection: false);
-            area.ClipPlanes.Draw(this);
+            drawArea.ClipPlanes.Draw(this);
             UpdateScaleLimits();
             frustum.CalculateFrustum(projectionMatrix, modelViewMatrix);
             EnableLight();
@@ -549,12 +541,12 @@ namespace norvoTia.RenderEngine
                     drawArea.Lights[i].DrawLight(this);
                 }
             }
-            area.DocInter.OnRender(false);
-            area.Ground.DrawBlendingFloor(this);
+            drawArea.DocInter.OnRender(false);
+            drawArea.Ground.DrawBlendingFloor(this);
 
             if (view.GridDisp != 0)
             {
-                DrawGrid(view, area);
+                DrawGrid(view, drawArea);
             }
 
         }
@@ -566,8 +558,7 @@ namespace norvoTia.RenderEngine
             orthographic(width, height);
             Gl.glMatrixMode(Gl.GL_MODELVIEW);
             Gl.glLoadIdentity();
-            sdBox overlayBox;
-            GetOverlayBox(out overlayBox, capturing: capturing, DrawBoundBox: true);
+            GetOverlayBox(out _, capturing: capturing, DrawBoundBox: true);
         }
 
         /// <summary>
@@ -699,8 +690,7 @@ namespace norvoTia.RenderEngine
             orthographic(width, height);
             Gl.glMatrixMode(Gl.GL_MODELVIEW);
             Gl.glLoadIdentity();
-            sdBox overlayBox;
-            GetOverlayBox(out overlayBox, capturing: false, DrawBoundBox: true);
+            GetOverlayBox(out _, capturing: false, DrawBoundBox: true);
             drawArea.OrthoSize = orthoSize;
         }
 
@@ -716,11 +706,10 @@ namespace norvoTia.RenderEngine
             int y;
             int width;
             int height;
-            int offset = viewportInset;
-            x = sdViewport.X + offset;
-            y = sdViewport.Y + offset;
-            width = sdViewport.Width - offset - offset;
-            height = sdViewport.Height - offset - offset;
+            x = sdViewport.X + viewportInset;
+            y = sdViewport.Y + viewportInset;
+            width = sdViewport.Width - viewportInset - viewportInset;
+            height = sdViewport.Height - viewportInset - viewportInset;
             viewLineCount = 0;
 
             Gl.glScissor(x, y, width, height);

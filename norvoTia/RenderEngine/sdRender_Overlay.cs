@@ -52,13 +52,12 @@ namespace norvoTia.RenderEngine
 			int x, y, w, h;
 			// The viewport is inset by the same margin on each side. For example, a 800x600 view
 			// with a margin of 2 becomes 796x596, starting at (X+2, Y+2).
-			int m_ndelta = viewportInset;
 			sdViewport view;
 			view = a.ActiveView;
-			x = view.X + m_ndelta;
-			y = view.Y + m_ndelta;
-			w = view.Width - m_ndelta - m_ndelta;
-			h = view.Height - m_ndelta - m_ndelta;
+			x = view.X + viewportInset;
+			y = view.Y + viewportInset;
+			w = view.Width - viewportInset - viewportInset;
+			h = view.Height - viewportInset - viewportInset;
 			EnableScissor();
 			Gl.glScissor(x, y, w, h);
 			Gl.glViewport(x, y, w, h);

@@ -209,12 +209,11 @@ namespace norvoTia.RenderEngine
 			else if (a.Projection == ProjType.Perspective)
 			{
 				int x, y, w, h;
-				int m_ndelta = viewportInset;
 
-				x = a.X + m_ndelta;
-				y = a.Y + m_ndelta;
-				w = c - m_ndelta - m_ndelta;
-				h = d - m_ndelta - m_ndelta;
+				x = a.X + viewportInset;
+				y = a.Y + viewportInset;
+				w = c - viewportInset - viewportInset;
+				h = d - viewportInset - viewportInset;
 
 				// If the height after the inset is zero, the ratio becomes infinite.
 				double ratio = (w / (double)h);
@@ -493,13 +492,12 @@ namespace norvoTia.RenderEngine
 			int w = drawArea.Width;
 			int h = drawArea.Height;
 			int x, y, width, height;
-			int m_ndelta = viewportInset;
 			sdViewport view;
 			view = drawArea.ActiveView;
-			x = view.X + m_ndelta;
-			y = view.Y + m_ndelta;
-			width = view.Width - m_ndelta - m_ndelta;
-			height = view.Height - m_ndelta - m_ndelta;
+			x = view.X + viewportInset;
+			y = view.Y + viewportInset;
+			width = view.Width - viewportInset - viewportInset;
+			height = view.Height - viewportInset - viewportInset;
 
 			// Unlike the other helpers, the scissor and viewport are changed here and are not put
 			// back.
