@@ -48,7 +48,7 @@ namespace norvoTia.RenderEngine
             // Start3DColor turns depth writes off. End3DColor, given the same colour, restores
             // them.
             OpenGL.glEnable(OpenGl.Gl.GL_BLEND);
-            OpenGL.glDepthMask(0);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_FALSE);
             OpenGL.glBlendFunc(OpenGl.Gl.GL_SRC_ALPHA, OpenGl.Gl.GL_ONE_MINUS_SRC_ALPHA);
             OpenGL.glColor4fv(color);
         }
@@ -63,7 +63,7 @@ namespace norvoTia.RenderEngine
             if (color[3] < 0.9)
             {
                 OpenGL.glDisable(OpenGl.Gl.GL_BLEND);
-                OpenGL.glDepthMask(1);
+                OpenGL.glDepthMask(OpenGl.Gl.GL_TRUE);
             }
         }
 
@@ -164,7 +164,7 @@ namespace norvoTia.RenderEngine
             if (color[3] < 1.0f)
             {
                 OpenGL.glEnable(OpenGl.Gl.GL_BLEND);
-                OpenGL.glDepthMask(0);
+                OpenGL.glDepthMask(OpenGl.Gl.GL_FALSE);
                 OpenGL.glBlendFunc(OpenGl.Gl.GL_SRC_ALPHA, OpenGl.Gl.GL_SRC_ALPHA);
                 OpenGL.glColor4d(color[0], color[1], color[2], TransparentAlpha);
             }
@@ -180,7 +180,7 @@ namespace norvoTia.RenderEngine
             }
             OpenGL.glEnd();
             OpenGL.glDisable(OpenGl.Gl.GL_BLEND);
-            OpenGL.glDepthMask(1);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_TRUE);
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace norvoTia.RenderEngine
             if (color[3] < 1.0f)
             {
                 OpenGL.glEnable(OpenGl.Gl.GL_BLEND);
-                OpenGL.glDepthMask(0);
+                OpenGL.glDepthMask(OpenGl.Gl.GL_FALSE);
                 OpenGL.glBlendFunc(OpenGl.Gl.GL_SRC_ALPHA, OpenGl.Gl.GL_SRC_ALPHA);
                 OpenGL.glColor4d(color[0], color[1], color[2], TransparentAlpha);
             }
@@ -208,7 +208,7 @@ namespace norvoTia.RenderEngine
             }
             OpenGL.glEnd();
             OpenGL.glDisable(OpenGl.Gl.GL_BLEND);
-            OpenGL.glDepthMask(1);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_TRUE);
         }
 
         /// <summary>
@@ -246,7 +246,7 @@ namespace norvoTia.RenderEngine
                 OpenGL.glEnable(OpenGl.Gl.GL_BLEND);
                 // Depth writes stay off, so this surface does not hide surfaces drawn after it.
                 // They are not switched back on before returning, so the caller must restore them.
-                OpenGL.glDepthMask(0);
+                OpenGL.glDepthMask(OpenGl.Gl.GL_FALSE);
                 OpenGL.glBlendFunc(OpenGl.Gl.GL_SRC_ALPHA, OpenGl.Gl.GL_ONE_MINUS_SRC_ALPHA);
 
                 OpenGL.glEnableClientState(OpenGl.Gl.GL_COLOR_ARRAY);
@@ -311,7 +311,7 @@ namespace norvoTia.RenderEngine
                 }
                 OpenGL.glDisable(OpenGl.Gl.GL_LIGHTING);
                 OpenGL.glEnable(OpenGl.Gl.GL_BLEND);
-                OpenGL.glDepthMask(0);
+                OpenGL.glDepthMask(OpenGl.Gl.GL_FALSE);
                 OpenGL.glBlendFunc(OpenGl.Gl.GL_SRC_ALPHA, OpenGl.Gl.GL_ONE_MINUS_SRC_ALPHA);
 
                 OpenGL.glEnableClientState(OpenGl.Gl.GL_COLOR_ARRAY);
@@ -342,7 +342,7 @@ namespace norvoTia.RenderEngine
             OpenGL.glDisableClientState(OpenGl.Gl.GL_TEXTURE_COORD_ARRAY);
             // Unlike DrawVertexArrays, this restores blending and depth writes before returning.
             OpenGL.glDisable(OpenGl.Gl.GL_BLEND);
-            OpenGL.glDepthMask(1);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_TRUE);
         }
 
         /// <summary>
@@ -372,7 +372,7 @@ namespace norvoTia.RenderEngine
             // restored.
             OpenGL.glDisable(OpenGl.Gl.GL_LIGHTING);
             OpenGL.glEnable(OpenGl.Gl.GL_BLEND);
-            OpenGL.glDepthMask(0);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_FALSE);
             // Fragments with alpha of 0.1 or less are discarded entirely rather than blended.
             OpenGL.glEnable(OpenGl.Gl.GL_ALPHA_TEST);
             OpenGL.glAlphaFunc(OpenGl.Gl.GL_GREATER, 0.1f);
@@ -387,7 +387,7 @@ namespace norvoTia.RenderEngine
             OpenGL.glEnd();
 
             OpenGL.glDisable(OpenGl.Gl.GL_BLEND);
-            OpenGL.glDepthMask(1);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_TRUE);
             OpenGL.glDisable(OpenGl.Gl.GL_ALPHA_TEST);
         }
         #endregion
@@ -435,7 +435,7 @@ namespace norvoTia.RenderEngine
             OpenGL.glEnd();
             // This resets blending and depth writes even though this method never turned them on.
             OpenGL.glDisable(OpenGl.Gl.GL_BLEND);
-            OpenGL.glDepthMask(1);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_TRUE);
         }
 
 
@@ -449,7 +449,7 @@ namespace norvoTia.RenderEngine
         {
             OpenGL.glDisable(OpenGl.Gl.GL_LIGHTING);
             OpenGL.glEnable(OpenGl.Gl.GL_BLEND);
-            OpenGL.glDepthMask(0);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_FALSE);
             OpenGL.glBlendFunc(OpenGl.Gl.GL_SRC_ALPHA, OpenGl.Gl.GL_ONE_MINUS_SRC_ALPHA);
         }
         #endregion
@@ -496,9 +496,9 @@ namespace norvoTia.RenderEngine
         {
             // true lets drawn fragments update the depth buffer, and false keeps it unchanged.
             if (sts)
-                OpenGL.glDepthMask(1);
+                OpenGL.glDepthMask(OpenGl.Gl.GL_TRUE);
             else
-                OpenGL.glDepthMask(0);
+                OpenGL.glDepthMask(OpenGl.Gl.GL_FALSE);
         }
         #endregion
 
@@ -531,7 +531,7 @@ namespace norvoTia.RenderEngine
             {
                 OpenGL.glDisable(OpenGl.Gl.GL_LIGHTING);
                 OpenGL.glEnable(OpenGl.Gl.GL_BLEND);
-                OpenGL.glDepthMask(0);
+                OpenGL.glDepthMask(OpenGl.Gl.GL_FALSE);
                 OpenGL.glBlendFunc(OpenGl.Gl.GL_SRC_ALPHA, OpenGl.Gl.GL_SRC_ALPHA);
                 OpenGL.glColor4d(color[0], color[1], color[2], TransparentAlpha);
             }
@@ -548,7 +548,7 @@ namespace norvoTia.RenderEngine
             }
             OpenGL.glEnd();
             OpenGL.glDisable(OpenGl.Gl.GL_BLEND);
-            OpenGL.glDepthMask(1);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_TRUE);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -559,7 +559,7 @@ namespace norvoTia.RenderEngine
             {
                 OpenGL.glDisable(OpenGl.Gl.GL_LIGHTING);
                 OpenGL.glEnable(OpenGl.Gl.GL_BLEND);
-                OpenGL.glDepthMask(0);
+                OpenGL.glDepthMask(OpenGl.Gl.GL_FALSE);
                 OpenGL.glBlendFunc(OpenGl.Gl.GL_SRC_ALPHA, OpenGl.Gl.GL_ONE_MINUS_SRC_ALPHA);
                 OpenGL.glColor4d(color[0], color[1], color[2], color[3]);
             }
@@ -575,7 +575,7 @@ namespace norvoTia.RenderEngine
             }
             OpenGL.glEnd();
             OpenGL.glDisable(OpenGl.Gl.GL_BLEND);
-            OpenGL.glDepthMask(1);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_TRUE);
             // The alpha test is also cleared here, in case an earlier transparent draw left it on.
             OpenGl.Gl.glDisable(OpenGl.Gl.GL_ALPHA_TEST);
         }
@@ -588,7 +588,7 @@ namespace norvoTia.RenderEngine
             {
                 OpenGL.glDisable(OpenGl.Gl.GL_LIGHTING);
                 OpenGL.glEnable(OpenGl.Gl.GL_BLEND);
-                OpenGL.glDepthMask(0);
+                OpenGL.glDepthMask(OpenGl.Gl.GL_FALSE);
                 OpenGL.glBlendFunc(OpenGl.Gl.GL_SRC_ALPHA, OpenGl.Gl.GL_SRC_ALPHA);
                 OpenGL.glColor4d(color[0], color[1], color[2], TransparentAlpha);
             }
@@ -605,7 +605,7 @@ namespace norvoTia.RenderEngine
             }
             OpenGL.glEnd();
             OpenGL.glDisable(OpenGl.Gl.GL_BLEND);
-            OpenGL.glDepthMask(1);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_TRUE);
         }
         #endregion
 
@@ -699,7 +699,7 @@ namespace norvoTia.RenderEngine
         {
             OpenGL.glDisable(OpenGl.Gl.GL_LIGHTING);
             OpenGL.glEnable(OpenGl.Gl.GL_BLEND);
-            OpenGL.glDepthMask(0);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_FALSE);
             OpenGL.glBlendFunc(OpenGl.Gl.GL_SRC_ALPHA, OpenGl.Gl.GL_ONE_MINUS_SRC_ALPHA);
             OpenGL.glColor4f(color[0], color[1], color[2], color[3]);
         }
@@ -708,7 +708,7 @@ namespace norvoTia.RenderEngine
         internal void EndAlphaColor()
         {
             OpenGL.glDisable(OpenGl.Gl.GL_BLEND);
-            OpenGL.glDepthMask(1);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_TRUE);
         }
 
         /// <summary>
@@ -721,7 +721,7 @@ namespace norvoTia.RenderEngine
             OpenGL.glEnable(OpenGl.Gl.GL_BLEND);
             // Depth writes are off while blending so translucent faces behind this mesh still
             // show. They are switched back on at the end.
-            OpenGL.glDepthMask(0);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_FALSE);
             OpenGL.glBlendFunc(OpenGl.Gl.GL_SRC_ALPHA, OpenGl.Gl.GL_ONE_MINUS_SRC_ALPHA);
             OpenGL.glColor4f(color[0], color[1], color[2], color[3]);
             if (!mesh.TextureOn)
@@ -745,7 +745,7 @@ namespace norvoTia.RenderEngine
                 OpenGL.glDisableClientState(OpenGl.Gl.GL_VERTEX_ARRAY);
             }
             OpenGL.glDisable(OpenGl.Gl.GL_BLEND);
-            OpenGL.glDepthMask(1);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_TRUE);
         }
 
 

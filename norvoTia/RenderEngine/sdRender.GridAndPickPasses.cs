@@ -19,7 +19,7 @@ namespace norvoTia.RenderEngine
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void DrawDiamondMarker()
         {
-            OpenGl.Gl.glBegin(7);
+            OpenGl.Gl.glBegin(OpenGl.Gl.GL_QUADS);
             OpenGl.Gl.glVertex3f(0f, 0f, 0f);
             OpenGl.Gl.glVertex3f(10f, 10f, 0f);
             OpenGl.Gl.glVertex3f(20f, 0f, 0f);
@@ -57,12 +57,12 @@ namespace norvoTia.RenderEngine
             sdViewport activeView = this.drawArea.ActiveView;
             OpenGl.Gl.glViewport(0, 0, width, height);
             this.glClear();
-            OpenGl.Gl.glMatrixMode(5889);
+            OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_PROJECTION);
             OpenGl.Gl.glLoadIdentity();
             this.orthographic(width, height);
-            OpenGl.Gl.glMatrixMode(5888);
+            OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_MODELVIEW);
             OpenGl.Gl.glLoadIdentity();
-            OpenGl.Gl.glDisable(2896);
+            OpenGl.Gl.glDisable(OpenGl.Gl.GL_LIGHTING);
             norvoTia.sdGeometry.Point3D[] corners = this.GetOrthoCorners();
             norvoTia.sdGeometry.Point3D point;
             point = default(norvoTia.sdGeometry.Point3D);
@@ -135,13 +135,13 @@ namespace norvoTia.RenderEngine
             OpenGl.Gl.glScissor(x, y, width, height);
             OpenGl.Gl.glViewport(0, 0, width, height);
             this.DrawOverlayWithOrtho(viewWidth, viewHeight, overlay);
-            OpenGl.Gl.glMatrixMode(5889);
+            OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_PROJECTION);
             OpenGl.Gl.glLoadIdentity();
             this.ConfigureProjection(activeView, false, viewWidth, viewHeight);
             // The matrices are read back after the projection is set, so frustum culling and
             // CopyCurrentMatrix use the same view that DrawPrintObjs draws with.
-            OpenGl.Gl.glGetDoublev(2983, this.projectionMatrix);
-            OpenGl.Gl.glGetDoublev(2982, this.modelViewMatrix);
+            OpenGl.Gl.glGetDoublev(OpenGl.Gl.GL_PROJECTION_MATRIX, this.projectionMatrix);
+            OpenGl.Gl.glGetDoublev(OpenGl.Gl.GL_MODELVIEW_MATRIX, this.modelViewMatrix);
             this.frustum.CalculateFrustum(this.projectionMatrix, this.modelViewMatrix);
             this.CopyCurrentMatrix(this.drawArea.ActiveView);
             this.drawArea.DocInter.DrawPrintObjs(viewWidth, viewHeight);
@@ -160,11 +160,11 @@ namespace norvoTia.RenderEngine
             // The screen scene clears before the overlay; the print path does not clear here.
             this.glClear();
             this.DrawOverlayBox(viewWidth, viewHeight, overlay);
-            OpenGl.Gl.glMatrixMode(5889);
+            OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_PROJECTION);
             OpenGl.Gl.glLoadIdentity();
             this.ConfigureProjection(activeView, false, viewWidth, viewHeight);
-            OpenGl.Gl.glGetDoublev(2983, this.projectionMatrix);
-            OpenGl.Gl.glGetDoublev(2982, this.modelViewMatrix);
+            OpenGl.Gl.glGetDoublev(OpenGl.Gl.GL_PROJECTION_MATRIX, this.projectionMatrix);
+            OpenGl.Gl.glGetDoublev(OpenGl.Gl.GL_MODELVIEW_MATRIX, this.modelViewMatrix);
             this.frustum.CalculateFrustum(this.projectionMatrix, this.modelViewMatrix);
             this.CopyCurrentMatrix(this.drawArea.ActiveView);
             this.drawArea.DocInter.DrawPrintObjs(viewWidth, viewHeight);
@@ -173,7 +173,7 @@ namespace norvoTia.RenderEngine
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void DrawGrid(sdViewport view, sdDrawArea area)
         {
-            OpenGl.Gl.glDisable(2896);
+            OpenGl.Gl.glDisable(OpenGl.Gl.GL_LIGHTING);
             double[] ucsMatrix = new double[16];
             OpenGl.Gl.glPushMatrix();
             OpenGl.Gl.glLoadIdentity();
@@ -194,7 +194,7 @@ namespace norvoTia.RenderEngine
                     // contrast against the background.
                     OpenGl.Gl.glColor4f(1f - this.gridPointAlpha, 1f - this.gridPointAlpha, 1f - this.gridPointAlpha, this.gridPointAlpha);
                 }
-                OpenGl.Gl.glBegin(1);
+                OpenGl.Gl.glBegin(OpenGl.Gl.GL_LINES);
                 int i = -view.GridPointNumberX;
                 while(i <= view.GridPointNumberX)
                 {
@@ -218,7 +218,7 @@ namespace norvoTia.RenderEngine
                 {
                     OpenGl.Gl.glColor4f(1f - this.gridOriginGrey, 1f - this.gridOriginGrey, 1f - this.gridOriginGrey, 1f);
                 }
-                OpenGl.Gl.glBegin(1);
+                OpenGl.Gl.glBegin(OpenGl.Gl.GL_LINES);
                 OpenGl.Gl.glVertex3d(0.0, (double)(-(double)view.GridPointNumberY) * view.GridYSpace, 0.0);
                 OpenGl.Gl.glVertex3d(0.0, view.GridPointNumberY * view.GridYSpace, 0.0);
                 OpenGl.Gl.glVertex3d((double)(-(double)view.GridPointNumberX) * view.GridXSpace, 0.0, 0.0);
@@ -236,7 +236,7 @@ namespace norvoTia.RenderEngine
                     OpenGl.Gl.glColor4f(1f, 1f, 1f, this.gridPointAlpha);
                 }
                 OpenGl.Gl.glPointSize(view.GridPointSize);
-                OpenGl.Gl.glBegin(0);
+                OpenGl.Gl.glBegin(OpenGl.Gl.GL_POINTS);
                 int k = -view.GridPointNumberX;
                 while(k <= view.GridPointNumberX)
                 {
@@ -259,11 +259,11 @@ namespace norvoTia.RenderEngine
         internal void DrawAxes(sdViewport view)
         {
             double orthoSize = this.drawArea.OrthoSize;
-            OpenGl.Gl.glMatrixMode(5889);
+            OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_PROJECTION);
             OpenGl.Gl.glLoadIdentity();
             double axisSize = 50.0;
             this.ApplyAxisIconProjection(view.Width, view.Height, axisSize);
-            OpenGl.Gl.glMatrixMode(5888);
+            OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_MODELVIEW);
             OpenGl.Gl.glLoadIdentity();
             OpenGl.Gl.glMultMatrixd(view.Object16form);
             OpenGl.Gl.glPushMatrix();
@@ -330,20 +330,20 @@ namespace norvoTia.RenderEngine
             OpenGl.Gl.glPushMatrix();
             OpenGl.Gl.glLoadIdentity();
             norvoTia.sdGeometry.Point3D[] corners = new norvoTia.sdGeometry.Point3D[4];
-            OpenGl.Gl.glGetDoublev(2983, this.projectionMatrix);
-            OpenGl.Gl.glGetDoublev(2982, this.modelViewMatrix);
-            OpenGl.Gl.glGetIntegerv(2978, this.cachedViewport);
+            OpenGl.Gl.glGetDoublev(OpenGl.Gl.GL_PROJECTION_MATRIX, this.projectionMatrix);
+            OpenGl.Gl.glGetDoublev(OpenGl.Gl.GL_MODELVIEW_MATRIX, this.modelViewMatrix);
+            OpenGl.Gl.glGetIntegerv(OpenGl.Gl.GL_VIEWPORT, this.cachedViewport);
             // Window y is flipped to GL's bottom-up rows. The 1.5-pixel inset keeps the border
             // lines inside the view so neighbouring views do not clip them.
             corners[0] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x + inset, area.Height - (double)y - inset, 0.0));
             corners[1] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x - inset + width, area.Height - (double)y - inset, 0.0));
             corners[2] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x - inset + width, area.Height - (height + (double)y) + inset, 0.0));
             corners[3] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x + inset, area.Height - (height + (double)y) + inset, 0.0));
-            OpenGl.Gl.glDisable(2896);
+            OpenGl.Gl.glDisable(OpenGl.Gl.GL_LIGHTING);
             OpenGl.Gl.glLineWidth(1f);
             OpenGl.Gl.glColor3f(1f, 1f, 1f);
             // Line pairs are used, so each corner is sent twice to close the four edges.
-            OpenGl.Gl.glBegin(1);
+            OpenGl.Gl.glBegin(OpenGl.Gl.GL_LINES);
             OpenGl.Gl.glVertex3d(corners[0].x, corners[0].y, corners[0].z);
             OpenGl.Gl.glVertex3d(corners[1].x, corners[1].y, corners[1].z);
             OpenGl.Gl.glVertex3d(corners[1].x, corners[1].y, corners[1].z);
@@ -372,10 +372,10 @@ namespace norvoTia.RenderEngine
             {
                 this.glClear();
             }
-            OpenGl.Gl.glMatrixMode(5889);
+            OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_PROJECTION);
             OpenGl.Gl.glLoadIdentity();
             this.orthographic(this.drawArea.Width, this.drawArea.Height);
-            OpenGl.Gl.glMatrixMode(5888);
+            OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_MODELVIEW);
             OpenGl.Gl.glLoadIdentity();
             this.DisableLineStipple();
             for(int i = 0; i < this.drawArea.ViewList.Count; i++)
@@ -404,12 +404,12 @@ namespace norvoTia.RenderEngine
             corners[1] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x - inset + width, area.Height - (double)y - inset, 0.0));
             corners[2] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x - inset + width, area.Height - (height + (double)y) + inset, 0.0));
             corners[3] = this.GetWorldPoint(new norvoTia.sdGeometry.Point3D(x + inset, area.Height - (height + (double)y) + inset, 0.0));
-            OpenGl.Gl.glDisable(2896);
+            OpenGl.Gl.glDisable(OpenGl.Gl.GL_LIGHTING);
             // The active view gets a 4-pixel border to stand out from the 1-pixel ones. Width is
             // put back afterwards.
             OpenGl.Gl.glLineWidth(4f);
             OpenGl.Gl.glColor3f(1f, 1f, 1f);
-            OpenGl.Gl.glBegin(1);
+            OpenGl.Gl.glBegin(OpenGl.Gl.GL_LINES);
             OpenGl.Gl.glVertex3d(corners[0].x, corners[0].y, corners[0].z);
             OpenGl.Gl.glVertex3d(corners[1].x, corners[1].y, corners[1].z);
             OpenGl.Gl.glVertex3d(corners[1].x, corners[1].y, corners[1].z);
@@ -447,24 +447,24 @@ namespace norvoTia.RenderEngine
                 // object.
                 this.SetBackgroundColor(Color.Black);
                 this.glClear();
-                OpenGl.Gl.glDrawBuffer(1029);
-                OpenGl.Gl.glDisable(3553);
-                OpenGl.Gl.glDisable(2912);
-                OpenGl.Gl.glDisable(2896);
-                OpenGl.Gl.glDisable(3024);
+                OpenGl.Gl.glDrawBuffer(OpenGl.Gl.GL_BACK);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_TEXTURE_2D);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_FOG);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_LIGHTING);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_DITHER);
                 // Picking colours start at (1,0,0), so the first object never gets black, which
                 // would look like empty background.
                 sdSelectBase.gcolorID[0] = 1;
                 sdSelectBase.gcolorID[1] = 0;
                 sdSelectBase.gcolorID[2] = 0;
-                OpenGl.Gl.glDrawBuffer(1029);
-                OpenGl.Gl.glMatrixMode(5889);
+                OpenGl.Gl.glDrawBuffer(OpenGl.Gl.GL_BACK);
+                OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_PROJECTION);
                 OpenGl.Gl.glLoadIdentity();
                 OpenGl.Gl.glViewport(x, y, width, height);
 
                 this.orthographic(activeView.Width, activeView.Height);
 
-                OpenGl.Gl.glMatrixMode(5888);
+                OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_MODELVIEW);
                 OpenGl.Gl.glPushMatrix();
                 OpenGl.Gl.glLoadIdentity();
                 this.drawnSelectables.Clear();
@@ -513,15 +513,15 @@ namespace norvoTia.RenderEngine
             int Height = this.drawArea.Height;
             this.SetBackgroundColor(Color.Black);
             this.glClear();
-            OpenGl.Gl.glDrawBuffer(1029);
-            OpenGl.Gl.glDisable(3553);
-            OpenGl.Gl.glDisable(2912);
-            OpenGl.Gl.glDisable(2896);
-            OpenGl.Gl.glDisable(3024);
+            OpenGl.Gl.glDrawBuffer(OpenGl.Gl.GL_BACK);
+            OpenGl.Gl.glDisable(OpenGl.Gl.GL_TEXTURE_2D);
+            OpenGl.Gl.glDisable(OpenGl.Gl.GL_FOG);
+            OpenGl.Gl.glDisable(OpenGl.Gl.GL_LIGHTING);
+            OpenGl.Gl.glDisable(OpenGl.Gl.GL_DITHER);
             sdSelectBase.gcolorID[0] = 1;
             sdSelectBase.gcolorID[1] = 0;
             sdSelectBase.gcolorID[2] = 0;
-            OpenGl.Gl.glDrawBuffer(1029);
+            OpenGl.Gl.glDrawBuffer(OpenGl.Gl.GL_BACK);
             this.DrawViewCubeFrame(Width, Height, false);
             this.drawnSelectables.Clear();
             for (int i = 0; i < selectables.Count; i++)
@@ -563,16 +563,16 @@ namespace norvoTia.RenderEngine
                 int height2 = this.drawArea.Height;
                 this.SetBackgroundColor(Color.Black);
                 this.glClear();
-                OpenGl.Gl.glDrawBuffer(1029);
-                OpenGl.Gl.glDisable(3553);
-                OpenGl.Gl.glDisable(2912);
-                OpenGl.Gl.glDisable(2896);
-                OpenGl.Gl.glDisable(3024);
+                OpenGl.Gl.glDrawBuffer(OpenGl.Gl.GL_BACK);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_TEXTURE_2D);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_FOG);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_LIGHTING);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_DITHER);
                 sdSelectBase.gcolorID[0] = 1;
                 sdSelectBase.gcolorID[1] = 0;
                 sdSelectBase.gcolorID[2] = 0;
-                OpenGl.Gl.glDrawBuffer(1029);
-                OpenGl.Gl.glMatrixMode(5889);
+                OpenGl.Gl.glDrawBuffer(OpenGl.Gl.GL_BACK);
+                OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_PROJECTION);
                 OpenGl.Gl.glLoadIdentity();
                 double orthoSize = this.drawArea.OrthoSize;
                 // The projection is built with DefaultOrthoSize so pick colours land at a fixed
@@ -581,7 +581,7 @@ namespace norvoTia.RenderEngine
                 this.drawArea.OrthoSize = DefaultOrthoSize;
                 this.orthographic(activeView.Width, activeView.Height);
                 this.drawArea.OrthoSize = orthoSize;
-                OpenGl.Gl.glMatrixMode(5888);
+                OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_MODELVIEW);
                 OpenGl.Gl.glLoadIdentity();
                 OpenGl.Gl.glPushMatrix();
                 // The colour-to-object list is cleared before drawing, so the indices decoded in
@@ -615,16 +615,16 @@ namespace norvoTia.RenderEngine
                 int height2 = this.drawArea.Height;
                 this.SetBackgroundColor(Color.Black);
                 this.glClear();
-                OpenGl.Gl.glDrawBuffer(1029);
-                OpenGl.Gl.glDisable(3553);
-                OpenGl.Gl.glDisable(2912);
-                OpenGl.Gl.glDisable(2896);
-                OpenGl.Gl.glDisable(3024);
+                OpenGl.Gl.glDrawBuffer(OpenGl.Gl.GL_BACK);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_TEXTURE_2D);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_FOG);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_LIGHTING);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_DITHER);
                 sdSelectBase.gcolorID[0] = 1;
                 sdSelectBase.gcolorID[1] = 0;
                 sdSelectBase.gcolorID[2] = 0;
-                OpenGl.Gl.glDrawBuffer(1029);
-                OpenGl.Gl.glMatrixMode(5889);
+                OpenGl.Gl.glDrawBuffer(OpenGl.Gl.GL_BACK);
+                OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_PROJECTION);
                 OpenGl.Gl.glLoadIdentity();
                 this.drawArea.DocInter.ActiveViewMultiplyMatrix(true);
                 this.drawArea.DocInter.ColorSelectionList.Clear();
@@ -646,18 +646,18 @@ namespace norvoTia.RenderEngine
                 int width = this.drawArea.Width;
                 int height = this.drawArea.Height;
                 float clearShade = 0f;
-                OpenGl.Gl.glDrawBuffer(1029);
+                OpenGl.Gl.glDrawBuffer(OpenGl.Gl.GL_BACK);
                 OpenGl.Gl.glClearColor(clearShade, clearShade, clearShade, 1f);
                 this.glClear();
-                OpenGl.Gl.glDrawBuffer(1029);
-                OpenGl.Gl.glDisable(3553);
-                OpenGl.Gl.glDisable(2912);
-                OpenGl.Gl.glDisable(2896);
-                OpenGl.Gl.glDisable(3024);
+                OpenGl.Gl.glDrawBuffer(OpenGl.Gl.GL_BACK);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_TEXTURE_2D);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_FOG);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_LIGHTING);
+                OpenGl.Gl.glDisable(OpenGl.Gl.GL_DITHER);
                 sdSelectBase.gcolorID[0] = 1;
                 sdSelectBase.gcolorID[1] = 0;
                 sdSelectBase.gcolorID[2] = 0;
-                OpenGl.Gl.glMatrixMode(5889);
+                OpenGl.Gl.glMatrixMode(OpenGl.Gl.GL_PROJECTION);
                 OpenGl.Gl.glLoadIdentity();
                 this.drawArea.DocInter.ActiveViewMultiplyMatrix(true);
                 this.drawArea.DocInter.ColorSelectionList.Clear();
@@ -680,11 +680,11 @@ namespace norvoTia.RenderEngine
             this.frus = new sdFrustumClass(point, x, y, RegionSize, RegionSize, this);
             // Polygons are filled on both faces for the pick pass, so a click inside a face hits
             // it and not only its edges.
-            OpenGl.Gl.glPolygonMode(1032, 6914);
+            OpenGl.Gl.glPolygonMode(OpenGl.Gl.GL_FRONT_AND_BACK, OpenGl.Gl.GL_FILL);
             this.RenderPickSelection(objs);
             // Reads from the same buffer the pick pass drew into, so the unique colours are read
             // back before the frame is shown.
-            OpenGl.Gl.glReadBuffer(1029);
+            OpenGl.Gl.glReadBuffer(OpenGl.Gl.GL_BACK);
             int size = (int)RegionSize;
             // Three bytes per pixel, matching the RGB / unsigned-byte read below. If the format
             // changes, this size and the stride of 3 in the scan must change with it.
@@ -698,11 +698,11 @@ namespace norvoTia.RenderEngine
             int readY = (int)(TopOffset - (point.y + halfSize));
             if(this.Is32Bit)
             {
-                OpenGl.Gl.glReadPixels(readX, readY, size, size, 6407, 5121, pixels);
+                OpenGl.Gl.glReadPixels(readX, readY, size, size, OpenGl.Gl.GL_RGB, OpenGl.Gl.GL_UNSIGNED_BYTE, pixels);
             }
             else
             {
-                OpenGl.Gl.glReadPixels(readX, readY, size, size, 6407, 5121, pixels);
+                OpenGl.Gl.glReadPixels(readX, readY, size, size, OpenGl.Gl.GL_RGB, OpenGl.Gl.GL_UNSIGNED_BYTE, pixels);
             }
             int colorBase = sdSelectBase.ColorArraySize + 1;
             int byteCount = size * size * 3;

@@ -267,8 +267,8 @@ namespace norvoTia.RenderEngine
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void GetMaxTextureSize(out int maxExt, out int maxTextureSize)
 		{
-			// 34024 is GL_MAX_RENDERBUFFER_SIZE, the largest off-screen image side.
-			Gl.glGetIntegerv(34024, out maxExt);
+			// The largest off-screen image side.
+			Gl.glGetIntegerv(Gl.GL_MAX_RENDERBUFFER_SIZE_EXT, out maxExt);
 			Gl.glGetIntegerv(Gl.GL_MAX_TEXTURE_SIZE, out maxTextureSize);
 		}
 
@@ -869,8 +869,7 @@ namespace norvoTia.RenderEngine
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void glActiveTexture0()
 		{
-			// 33984 is GL_TEXTURE0.
-			Gl.glActiveTexture(33984);
+			Gl.glActiveTexture(Gl.GL_TEXTURE0);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -1162,7 +1161,7 @@ namespace norvoTia.RenderEngine
 			this.ColorFrameBuffer.Attach();
 			norvoTia.Professional.Shader.ShaderShadow shadowShd = this.drawArea.DocInter.ShadowShd;
 			shadowShd.UseProgram();
-			Gl.glActiveTexture(33984);
+			Gl.glActiveTexture(Gl.GL_TEXTURE0);
 			Gl.glBindTexture(Gl.GL_TEXTURE_2D, this.DepthFrameBuffer.GetDepthTexture());
 			Gl.glUniform1iARB(shadowShd.ShadowMapID, 0);
 			this.DisableAllClippingPlane();

@@ -47,8 +47,7 @@ namespace norvoTia.RenderEngine
             int MaxDimensionWidth = 0;
             int MaxDimensionHeight = 0;
 
-            // GL_MAX_RENDERBUFFER_SIZE
-            OpenGl.Gl.glGetIntegerv(34024, out MaxDimensionWidth);
+            OpenGl.Gl.glGetIntegerv(OpenGl.Gl.GL_MAX_RENDERBUFFER_SIZE_EXT, out MaxDimensionWidth);
             OpenGl.Gl.glGetIntegerv(OpenGl.Gl.GL_MAX_TEXTURE_SIZE, out MaxDimensionHeight);
 
             bool useAlternateDrawing = false;

@@ -14,10 +14,10 @@ namespace norvoTia.RenderEngine
 		public void RightView(double[] mat)
 		{
 			Gl.glLoadIdentity();
-			Gl.glGetDoublev(2982, mat);
+			Gl.glGetDoublev(Gl.GL_MODELVIEW_MATRIX, mat);
 			Gl.glRotatef(90f, -1f, 0f, 0f);
 			Gl.glRotatef(-90f, 0f, 0f, 1f);
-			Gl.glGetDoublev(2982, mat);
+			Gl.glGetDoublev(Gl.GL_MODELVIEW_MATRIX, mat);
 		}
 
 		/// <summary>
@@ -27,9 +27,9 @@ namespace norvoTia.RenderEngine
 		public void FrontView(double[] mat)
 		{
 			Gl.glLoadIdentity();
-			Gl.glGetDoublev(2982, mat);
+			Gl.glGetDoublev(Gl.GL_MODELVIEW_MATRIX, mat);
 			Gl.glRotatef(90f, -1f, 0f, 0f);
-			Gl.glGetDoublev(2982, mat);
+			Gl.glGetDoublev(Gl.GL_MODELVIEW_MATRIX, mat);
 		}
 
 		/// <summary>
@@ -39,10 +39,10 @@ namespace norvoTia.RenderEngine
 		public void RearView(double[] mat)
 		{
 			Gl.glLoadIdentity();
-			Gl.glGetDoublev(2982, mat);
+			Gl.glGetDoublev(Gl.GL_MODELVIEW_MATRIX, mat);
 			Gl.glRotatef(90f, -1f, 0f, 0f);
 			Gl.glRotatef(180f, 0f, 0f, 1f);
-			Gl.glGetDoublev(2982, mat);
+			Gl.glGetDoublev(Gl.GL_MODELVIEW_MATRIX, mat);
 		}
 
 		/// <summary>
@@ -53,9 +53,9 @@ namespace norvoTia.RenderEngine
 		{
 			// Sets unpack and pack alignment to 1 so row lengths that are not multiples of 4 are
 			// read without padding.
-			Gl.glPixelStorei(3317, 1);
-			Gl.glPixelStorei(3333, 1);
-			Gl.glReadBuffer(1028);
+			Gl.glPixelStorei(Gl.GL_UNPACK_ALIGNMENT, 1);
+			Gl.glPixelStorei(Gl.GL_PACK_ALIGNMENT, 1);
+			Gl.glReadBuffer(Gl.GL_FRONT);
 			// The texture is square and its size is a power of two: 256, 512, 1024 or 2048. Each
 			// test picks the smallest size that covers the view. For example, a 700-pixel view
 			// gets 1024 when the third test holds. Anything past 1024 is clamped to 2048, so wider
@@ -78,15 +78,15 @@ namespace norvoTia.RenderEngine
 			}
 			// Repeat wrap and nearest filtering keep pixels one-to-one when the copy is drawn back
 			// at the same size.
-			Gl.glBindTexture(3553, this.DisplayListIds[0]);
-			Gl.glTexParameteri(3553, 10242, 10497);
-			Gl.glTexParameteri(3553, 10243, 10497);
-			Gl.glTexParameteri(3553, 10240, 9728);
-			Gl.glTexParameteri(3553, 10241, 9728);
+			Gl.glBindTexture(Gl.GL_TEXTURE_2D, this.DisplayListIds[0]);
+			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_WRAP_S, Gl.GL_REPEAT);
+			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_WRAP_T, Gl.GL_REPEAT);
+			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MAG_FILTER, Gl.GL_NEAREST);
+			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MIN_FILTER, Gl.GL_NEAREST);
 			// Copies from the lower-left corner of the read buffer as GL_RGB. canvasHeight now
 			// records the texture size, which the texture-coordinate maths in the draw methods
 			// depends on.
-			Gl.glCopyTexImage2D(3553, 0, 6407, 0, 0, this.canvasHeight, this.canvasHeight, 0);
+			Gl.glCopyTexImage2D(Gl.GL_TEXTURE_2D, 0, Gl.GL_RGB, 0, 0, this.canvasHeight, this.canvasHeight, 0);
 		}
 
 		/// <summary>
@@ -95,9 +95,9 @@ namespace norvoTia.RenderEngine
 		/// </summary>
 		public void SaveCurrentView()
 		{
-			Gl.glPixelStorei(3317, 1);
-			Gl.glPixelStorei(3333, 1);
-			Gl.glReadBuffer(1029);
+			Gl.glPixelStorei(Gl.GL_UNPACK_ALIGNMENT, 1);
+			Gl.glPixelStorei(Gl.GL_PACK_ALIGNMENT, 1);
+			Gl.glReadBuffer(Gl.GL_BACK);
 			if (this.drawArea.Width <= 256 && this.drawArea.Height <= 256)
 			{
 				this.canvasHeight = 256;
@@ -114,12 +114,12 @@ namespace norvoTia.RenderEngine
 			{
 				this.canvasHeight = 2048;
 			}
-			Gl.glBindTexture(3553, this.DisplayListIds[0]);
-			Gl.glTexParameteri(3553, 10242, 10497);
-			Gl.glTexParameteri(3553, 10243, 10497);
-			Gl.glTexParameteri(3553, 10240, 9728);
-			Gl.glTexParameteri(3553, 10241, 9728);
-			Gl.glCopyTexImage2D(3553, 0, 6407, 0, 0, this.canvasHeight, this.canvasHeight, 0);
+			Gl.glBindTexture(Gl.GL_TEXTURE_2D, this.DisplayListIds[0]);
+			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_WRAP_S, Gl.GL_REPEAT);
+			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_WRAP_T, Gl.GL_REPEAT);
+			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MAG_FILTER, Gl.GL_NEAREST);
+			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MIN_FILTER, Gl.GL_NEAREST);
+			Gl.glCopyTexImage2D(Gl.GL_TEXTURE_2D, 0, Gl.GL_RGB, 0, 0, this.canvasHeight, this.canvasHeight, 0);
 		}
 
 		/// <summary>
@@ -138,18 +138,18 @@ namespace norvoTia.RenderEngine
 				{
 					switch (this.lastErrorCode)
 					{
-					case 1280:
+					case Gl.GL_INVALID_ENUM:
 						return;
-					case 1281:
+					case Gl.GL_INVALID_VALUE:
 						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.bhHy6ay5Vn(5096), Resources.ResourceStrings.bhHy6ay5Vn(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
 						return;
-					case 1282:
+					case Gl.GL_INVALID_OPERATION:
 						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.bhHy6ay5Vn(5320), Resources.ResourceStrings.bhHy6ay5Vn(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
 						return;
-					case 1283:
+					case Gl.GL_STACK_OVERFLOW:
 						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.bhHy6ay5Vn(5574), Resources.ResourceStrings.bhHy6ay5Vn(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
 						return;
-					case 1284:
+					case Gl.GL_STACK_UNDERFLOW:
 						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.bhHy6ay5Vn(5788), Resources.ResourceStrings.bhHy6ay5Vn(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
 						return;
 					case 1285:
@@ -170,9 +170,9 @@ namespace norvoTia.RenderEngine
 		/// </summary>
 		internal void CopyViewToTexture(norvoTia.Main.sdDrawArea area, int textureId)
 		{
-			Gl.glPixelStorei(3317, 1);
-			Gl.glPixelStorei(3333, 1);
-			Gl.glReadBuffer(1029);
+			Gl.glPixelStorei(Gl.GL_UNPACK_ALIGNMENT, 1);
+			Gl.glPixelStorei(Gl.GL_PACK_ALIGNMENT, 1);
+			Gl.glReadBuffer(Gl.GL_BACK);
 			if (area.Width <= 256 && area.Height <= 256)
 			{
 				this.canvasHeight = 256;
@@ -189,12 +189,12 @@ namespace norvoTia.RenderEngine
 			{
 				this.canvasHeight = 2048;
 			}
-			Gl.glBindTexture(3553, textureId);
-			Gl.glTexParameteri(3553, 10242, 10497);
-			Gl.glTexParameteri(3553, 10243, 10497);
-			Gl.glTexParameteri(3553, 10240, 9728);
-			Gl.glTexParameteri(3553, 10241, 9728);
-			Gl.glCopyTexImage2D(3553, 0, 6407, 0, 0, this.canvasHeight, this.canvasHeight, 0);
+			Gl.glBindTexture(Gl.GL_TEXTURE_2D, textureId);
+			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_WRAP_S, Gl.GL_REPEAT);
+			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_WRAP_T, Gl.GL_REPEAT);
+			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MAG_FILTER, Gl.GL_NEAREST);
+			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MIN_FILTER, Gl.GL_NEAREST);
+			Gl.glCopyTexImage2D(Gl.GL_TEXTURE_2D, 0, Gl.GL_RGB, 0, 0, this.canvasHeight, this.canvasHeight, 0);
 		}
 
 		/// <summary>
@@ -217,10 +217,10 @@ namespace norvoTia.RenderEngine
 			// Clears colour and depth inside the scissor only, leaving neighbouring views
 			// untouched.
 			this.glClear();
-			Gl.glMatrixMode(5889);
+			Gl.glMatrixMode(Gl.GL_PROJECTION);
 			Gl.glLoadIdentity();
 			this.orthographic(width, height);
-			Gl.glMatrixMode(5888);
+			Gl.glMatrixMode(Gl.GL_MODELVIEW);
 			Gl.glLoadIdentity();
 			this.DrawTextureToView(view, textureID);
 			this.DisableScissor();
@@ -233,7 +233,7 @@ namespace norvoTia.RenderEngine
 		internal void DrawTextureToView(norvoTia.Main.sdDrawArea area, int textureId)
 		{
 			int[] viewport = new int[4];
-			Gl.glGetIntegerv(2978, viewport);
+			Gl.glGetIntegerv(Gl.GL_VIEWPORT, viewport);
 			Gl.glPushMatrix();
 			Gl.glLoadIdentity();
 			sdGeometry.Point3D[] corners = new sdGeometry.Point3D[4];
@@ -292,17 +292,17 @@ namespace norvoTia.RenderEngine
 			texCoords[2].y = (double)(offsetY + viewport[3]) / canvasHeight;
 			texCoords[3].x = (viewport[0] + viewport[2]) / (double)this.canvasHeight;
 			texCoords[3].y = (double)offsetY / canvasHeight;
-			Gl.glPolygonMode(1032, 6914);
-			Gl.glDrawBuffer(1029);
-			Gl.glEnable(3553);
+			Gl.glPolygonMode(Gl.GL_FRONT_AND_BACK, Gl.GL_FILL);
+			Gl.glDrawBuffer(Gl.GL_BACK);
+			Gl.glEnable(Gl.GL_TEXTURE_2D);
 			// Sets the texture environment to GL_DECAL so the texture colour replaces the current
 			// colour. It is set back to GL_MODULATE at the end; other drawing relies on modulate
 			// being active.
-			Gl.glTexEnvf(8960, 8704, 8449f);
-			Gl.glBindTexture(3553, textureId);
-			// Mode 9 is GL_POLYGON. The corners run bottom-left, top-left, top-right,
+			Gl.glTexEnvf(Gl.GL_TEXTURE_ENV, Gl.GL_TEXTURE_ENV_MODE, Gl.GL_DECAL);
+			Gl.glBindTexture(Gl.GL_TEXTURE_2D, textureId);
+			// The corners run bottom-left, top-left, top-right,
 			// bottom-right.
-			Gl.glBegin(9);
+			Gl.glBegin(Gl.GL_POLYGON);
 			Gl.glTexCoord2d(texCoords[0].x, texCoords[0].y);
 			Gl.glVertex3d(corners[0].x, corners[0].y, corners[0].z);
 			Gl.glTexCoord2d(texCoords[1].x, texCoords[1].y);
@@ -312,9 +312,9 @@ namespace norvoTia.RenderEngine
 			Gl.glTexCoord2d(texCoords[3].x, texCoords[3].y);
 			Gl.glVertex3d(corners[3].x, corners[3].y, corners[3].z);
 			Gl.glEnd();
-			Gl.glDisable(3553);
+			Gl.glDisable(Gl.GL_TEXTURE_2D);
 			Gl.glPopMatrix();
-			Gl.glTexEnvf(8960, 8704, 8448f);
+			Gl.glTexEnvf(Gl.GL_TEXTURE_ENV, Gl.GL_TEXTURE_ENV_MODE, Gl.GL_MODULATE);
 		}
 
 		/// <summary>
@@ -323,7 +323,7 @@ namespace norvoTia.RenderEngine
 		/// </summary>
 		internal void RenderWithShader(norvoTia.Main.sdDrawArea area, norvoTia.View.sdViewport viewport, int textureId, norvoTia.Professional.Shader.ShaderBase shader, float factor, int level, int viewWidth, int viewHeight)
 		{
-			Gl.glDisable(2929);
+			Gl.glDisable(Gl.GL_DEPTH_TEST);
 			int x;
 			int y;
 			int width;
@@ -337,14 +337,14 @@ namespace norvoTia.RenderEngine
 			// keeps the full size.
 			Gl.glScissor(x, y, width - this.scissorInset, height - this.scissorInset);
 			Gl.glViewport(x, y, width, height);
-			Gl.glMatrixMode(5889);
+			Gl.glMatrixMode(Gl.GL_PROJECTION);
 			Gl.glLoadIdentity();
 			this.orthographic(width, height);
-			Gl.glMatrixMode(5888);
+			Gl.glMatrixMode(Gl.GL_MODELVIEW);
 			Gl.glLoadIdentity();
 			this.DrawTextureQuad(area, factor, textureId, shader, viewWidth, viewHeight);
 			this.DisableScissor();
-			Gl.glEnable(2929);
+			Gl.glEnable(Gl.GL_DEPTH_TEST);
 			// The magnifier is drawn after depth testing is restored, so it goes on top of the
 			// restored image.
 			if (viewport.EnableMagnifierView)
@@ -355,7 +355,7 @@ namespace norvoTia.RenderEngine
 
 		internal void RenderFrameBuffer(norvoTia.Main.sdDrawArea area, norvoTia.View.sdViewport viewport, norvoTia.Professional.Shader.Fbo frameBuffer, bool blur, float factor, int level, int viewWidth, int viewHeight)
 		{
-			Gl.glDisable(2929);
+			Gl.glDisable(Gl.GL_DEPTH_TEST);
 			int x;
 			int y;
 			int width;
@@ -367,14 +367,14 @@ namespace norvoTia.RenderEngine
 			this.EnableScissor();
 			Gl.glScissor(x, y, width - this.scissorInset, height - this.scissorInset);
 			Gl.glViewport(x, y, width, height);
-			Gl.glMatrixMode(5889);
+			Gl.glMatrixMode(Gl.GL_PROJECTION);
 			Gl.glLoadIdentity();
 			this.orthographic(width, height);
-			Gl.glMatrixMode(5888);
+			Gl.glMatrixMode(Gl.GL_MODELVIEW);
 			Gl.glLoadIdentity();
 			this.DrawBlurredTextureQuad(area, factor, frameBuffer.GetColorTexture(), blur, viewWidth, viewHeight);
 			this.DisableScissor();
-			Gl.glEnable(2929);
+			Gl.glEnable(Gl.GL_DEPTH_TEST);
 			if (viewport.EnableMagnifierView)
 			{
 				viewport.DrawMagnifier(this);
@@ -388,7 +388,7 @@ namespace norvoTia.RenderEngine
 		public void RestoreCurrentView(External.Rendering.IViewPort v, int imageID, int widthSize, int heightSize)
 		{
 			norvoTia.View.sdViewport viewport = v as norvoTia.View.sdViewport;
-			Gl.glDisable(2929);
+			Gl.glDisable(Gl.GL_DEPTH_TEST);
 			int x;
 			int y;
 			int width;
@@ -401,16 +401,16 @@ namespace norvoTia.RenderEngine
 			Gl.glScissor(x, y, width, height);
 			Gl.glViewport(x, y, width, height);
 			this.glClear();
-			Gl.glMatrixMode(5889);
+			Gl.glMatrixMode(Gl.GL_PROJECTION);
 			Gl.glLoadIdentity();
 			this.orthographic(width, height);
-			Gl.glMatrixMode(5888);
+			Gl.glMatrixMode(Gl.GL_MODELVIEW);
 			Gl.glLoadIdentity();
 			// widthSize and heightSize must match the texture's real size, or the texture
 			// coordinates sample the wrong region.
 			this.DrawTextureQuad(imageID, widthSize, heightSize);
 			this.DisableScissor();
-			Gl.glEnable(2929);
+			Gl.glEnable(Gl.GL_DEPTH_TEST);
 			if (viewport.EnableMagnifierView)
 			{
 				viewport.DrawMagnifier(this);
@@ -428,7 +428,7 @@ namespace norvoTia.RenderEngine
 		internal void DrawTextureQuad(int textureId, int textureWidth, int textureHeight)
 		{
 			int[] viewport = new int[4];
-			Gl.glGetIntegerv(2978, viewport);
+			Gl.glGetIntegerv(Gl.GL_VIEWPORT, viewport);
 			Gl.glPushMatrix();
 			Gl.glLoadIdentity();
 			sdGeometry.Point3D[] corners = new sdGeometry.Point3D[4];
@@ -481,10 +481,10 @@ namespace norvoTia.RenderEngine
 			texCoords[2].y = (double)(offsetY + viewport[3]) / textureHeight;
 			texCoords[3].x = (viewport[0] + viewport[2]) / (double)textureWidth;
 			texCoords[3].y = (double)offsetY / textureHeight;
-			Gl.glEnable(3553);
-			Gl.glTexEnvf(8960, 8704, 8449f);
-			Gl.glBindTexture(3553, textureId);
-			Gl.glBegin(9);
+			Gl.glEnable(Gl.GL_TEXTURE_2D);
+			Gl.glTexEnvf(Gl.GL_TEXTURE_ENV, Gl.GL_TEXTURE_ENV_MODE, Gl.GL_DECAL);
+			Gl.glBindTexture(Gl.GL_TEXTURE_2D, textureId);
+			Gl.glBegin(Gl.GL_POLYGON);
 			Gl.glTexCoord2d(texCoords[0].x, texCoords[0].y);
 			Gl.glVertex3d(corners[0].x, corners[0].y, corners[0].z);
 			Gl.glTexCoord2d(texCoords[1].x, texCoords[1].y);
@@ -494,9 +494,9 @@ namespace norvoTia.RenderEngine
 			Gl.glTexCoord2d(texCoords[3].x, texCoords[3].y);
 			Gl.glVertex3d(corners[3].x, corners[3].y, corners[3].z);
 			Gl.glEnd();
-			Gl.glDisable(3553);
+			Gl.glDisable(Gl.GL_TEXTURE_2D);
 			Gl.glPopMatrix();
-			Gl.glTexEnvf(8960, 8704, 8448f);
+			Gl.glTexEnvf(Gl.GL_TEXTURE_ENV, Gl.GL_TEXTURE_ENV_MODE, Gl.GL_MODULATE);
 		}
 
 		internal void DrawCurrentTexture()
@@ -582,14 +582,14 @@ namespace norvoTia.RenderEngine
 		/// </summary>
 		internal void DrawSelectionRectangle(norvoTia.View.sdViewport viewport, sdGeometry.Point2D start, sdGeometry.Point2D end, bool fill, System.Drawing.Color fillColor, System.Drawing.Color lineColor, double lineWidth, int transparency = 100)
 		{
-			Gl.glMatrixMode(5889);
+			Gl.glMatrixMode(Gl.GL_PROJECTION);
 			Gl.glLoadIdentity();
 			this.orthographic(viewport.Width, viewport.Height);
-			Gl.glMatrixMode(5888);
+			Gl.glMatrixMode(Gl.GL_MODELVIEW);
 			Gl.glLoadIdentity();
-			Gl.glGetDoublev(2983, this.projectionMatrix);
-			Gl.glGetDoublev(2982, this.modelViewMatrix);
-			Gl.glGetIntegerv(2978, this.cachedViewport);
+			Gl.glGetDoublev(Gl.GL_PROJECTION_MATRIX, this.projectionMatrix);
+			Gl.glGetDoublev(Gl.GL_MODELVIEW_MATRIX, this.modelViewMatrix);
+			Gl.glGetIntegerv(Gl.GL_VIEWPORT, this.cachedViewport);
 			sdGeometry.Point3D screenPoint = new sdGeometry.Point3D(0.0, 0.0, 0.0);
 			sdGeometry.Point3D worldPoint = new sdGeometry.Point3D(0.0, 0.0, 0.0);
 			double depth = 0.1;
@@ -689,9 +689,9 @@ namespace norvoTia.RenderEngine
 			// erase themselves when drawn twice.
 			if (this.drawArea.GetDrawingState(norvoTia.Constants.DrawingState.DrawSelectObjectOnly) || !norvoTia.Main.sdDrawArea.XORMode)
 			{
-				Gl.glDisable(2929);
+				Gl.glDisable(Gl.GL_DEPTH_TEST);
 				this.RestoreCurrentView(viewport);
-				Gl.glEnable(2929);
+				Gl.glEnable(Gl.GL_DEPTH_TEST);
 				Gl.glScissor(x, y, width, height);
 				Gl.glViewport(x, y, width, height);
 			}
@@ -700,7 +700,7 @@ namespace norvoTia.RenderEngine
 				Gl.glScissor(x, y, width, height);
 				Gl.glViewport(x, y, width, height);
 			}
-			Gl.glMatrixMode(5889);
+			Gl.glMatrixMode(Gl.GL_PROJECTION);
 			Gl.glLoadIdentity();
 			this.ApplyViewPortMatrix(viewport, false);
 		}

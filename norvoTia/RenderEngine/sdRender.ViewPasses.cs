@@ -254,8 +254,8 @@ namespace norvoTia.RenderEngine
             shadowShd.UseProgram();
             // Unit 0 holds the depth texture from pass one, and the ShadowMapID sampler is set to
             // 0 to read it in pass two.
-            Gl.glActiveTexture(33984);
-            Gl.glBindTexture(3553, this.DepthFrameBuffer.GetDepthTexture());
+            Gl.glActiveTexture(Gl.GL_TEXTURE0);
+            Gl.glBindTexture(Gl.GL_TEXTURE_2D, this.DepthFrameBuffer.GetDepthTexture());
             Gl.glUniform1iARB(shadowShd.ShadowMapID, 0);
             for (int j = 0; j < this.drawArea.ViewList.Count; j++)
             {
@@ -278,7 +278,7 @@ namespace norvoTia.RenderEngine
             // Reads mip level 0 of the 2D texture still bound to unit 0 into the locked bitmap as
             // 8-bit BGRA, which matches Format32bppArgb byte order, so no per-pixel swap is
             // needed.
-            Gl.glGetTexImage(3553, 0, 32993, 5121, bmpData.Scan0);
+            Gl.glGetTexImage(Gl.GL_TEXTURE_2D, 0, Gl.GL_BGRA, Gl.GL_UNSIGNED_BYTE, bmpData.Scan0);
             bitmap.UnlockBits(bmpData);
             // OpenGL rows start at the bottom; Rotate180FlipX equals a vertical flip, so the saved
             // image is upright.
@@ -421,15 +421,15 @@ namespace norvoTia.RenderEngine
 				0f
             };
             this.drawArea.DocInter.QuadShaders.UseProgram();
-            Gl.glActiveTexture(33984);
-            Gl.glBindTexture(3553, textureID);
+            Gl.glActiveTexture(Gl.GL_TEXTURE0);
+            Gl.glBindTexture(Gl.GL_TEXTURE_2D, textureID);
             Gl.glUniform1iARB(this.drawArea.DocInter.QuadShaders.texID, 0);
             Gl.glEnableVertexAttribArrayARB(0);
             // Pinned for the same reason as in DrawLine; the handle is released after the draw
             // call.
             GCHandle gCHandle = GCHandle.Alloc(array, GCHandleType.Pinned);
-            Gl.glVertexAttribPointerARB(0, 3, 5126, 0, 0, gCHandle.AddrOfPinnedObject());
-            Gl.glDrawArrays(4, 0, 6);
+            Gl.glVertexAttribPointerARB(0, 3, Gl.GL_FLOAT, 0, 0, gCHandle.AddrOfPinnedObject());
+            Gl.glDrawArrays(Gl.GL_TRIANGLES, 0, 6);
             Gl.glDisableVertexAttribArrayARB(0);
             gCHandle.Free();
             this.drawArea.DocInter.QuadShaders.Disable();

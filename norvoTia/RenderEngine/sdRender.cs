@@ -546,29 +546,26 @@ namespace norvoTia.RenderEngine
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void SetSpecularMaterial(float[] value)
 		{
-			// 1032 is GL_FRONT_AND_BACK and 4610 is GL_SPECULAR.
-			Gl.glMaterialfv(1032, 4610, value);
+			Gl.glMaterialfv(Gl.GL_FRONT_AND_BACK, Gl.GL_SPECULAR, value);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void SetAmbientMaterial(float[] value)
 		{
-			// 4608 is GL_AMBIENT.
-			Gl.glMaterialfv(1032, 4608, value);
+			Gl.glMaterialfv(Gl.GL_FRONT_AND_BACK, Gl.GL_AMBIENT, value);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void SetShininess(float value)
 		{
-			// 5633 is GL_SHININESS. Fixed-function GL accepts values 0..128.
-			Gl.glMaterialfv(1032, 5633, ref value);
+			// Fixed-function GL accepts values 0..128.
+			Gl.glMaterialfv(Gl.GL_FRONT_AND_BACK, Gl.GL_SHININESS, ref value);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void SetDiffuseMaterial(float[] value)
 		{
-			// 4609 is GL_DIFFUSE.
-			Gl.glMaterialfv(1032, 4609, value);
+			Gl.glMaterialfv(Gl.GL_FRONT_AND_BACK, Gl.GL_DIFFUSE, value);
 		}
 
 		public void SetLight(ILight L)

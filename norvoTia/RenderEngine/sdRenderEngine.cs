@@ -768,7 +768,7 @@ namespace norvoTia.RenderEngine
         public void DrawStencilObject(IPolyhatch poly)
         {
             Gl.glDisable(Gl.GL_DEPTH_TEST);
-            Gl.glColorMask(0, 0, 0, 0);
+            Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
             // Stencil fill pass: color writes and depth test are off, and every fragment of the
             // boundary writes 1, so the stencil marks the outline's covered area without changing
             // the image.
@@ -776,7 +776,7 @@ namespace norvoTia.RenderEngine
             Gl.glStencilOp(Gl.GL_REPLACE, Gl.GL_REPLACE, Gl.GL_REPLACE);
             Gl.glStencilFunc(Gl.GL_ALWAYS, 1, uint.MaxValue);
             poly.DrawAllObject(this);
-            Gl.glColorMask(1, 1, 1, 1);
+            Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
             Gl.glEnable(Gl.GL_DEPTH_TEST);
             // Second pass: the stencil is now read-only and the pattern draws only where the first
             // pass left 1, so the hatch is clipped to the boundary.
@@ -791,11 +791,11 @@ namespace norvoTia.RenderEngine
         {
             Gl.glDisable(Gl.GL_LIGHTING);
             Gl.glEnable(Gl.GL_STENCIL_TEST);
-            Gl.glColorMask(0, 0, 0, 0);
+            Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
             // Depth writes stay off through all passes so the invisible boundary passes never hide
             // later geometry.
-            Gl.glDepthMask(0);
-            Gl.glColorMask(0, 0, 0, 0);
+            Gl.glDepthMask(Gl.GL_FALSE);
+            Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
             // Mask 1 limits both the test and the invert to the low stencil bit, so higher bits
             // from other users of the stencil buffer are not tested here.
             Gl.glStencilFunc(Gl.GL_ALWAYS, 1, 1);
@@ -803,22 +803,22 @@ namespace norvoTia.RenderEngine
             // covered twice (a hole or a self-overlap) ends at 0 and stays unhatched.
             Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_INVERT, Gl.GL_INVERT);
             poly.DrawAllObject(this);
-            Gl.glColorMask(1, 1, 1, 1);
+            Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
             // Only pixels with an odd coverage count pass, so the pattern lands inside the region
             // and not inside its holes.
             Gl.glStencilFunc(Gl.GL_EQUAL, 1, 1);
             Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_KEEP, Gl.GL_KEEP);
             poly.DrawHatchPatern(this);
-            Gl.glColorMask(0, 0, 0, 0);
+            Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
             // Cleanup pass: reference 0 with REPLACE rewrites the boundary area to 0 so the next
             // hatch starts from a clear stencil; depth and color writes stay off so nothing
             // visible changes.
             Gl.glStencilFunc(Gl.GL_ALWAYS, 0, 0);
             Gl.glStencilOp(Gl.GL_REPLACE, Gl.GL_REPLACE, Gl.GL_REPLACE);
             poly.DrawAllObject(this);
-            Gl.glColorMask(1, 1, 1, 1);
+            Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
             Gl.glEnable(Gl.GL_DEPTH_TEST);
-            Gl.glDepthMask(1);
+            Gl.glDepthMask(Gl.GL_TRUE);
             Gl.glDisable(Gl.GL_STENCIL_TEST);
         }
 
@@ -827,24 +827,24 @@ namespace norvoTia.RenderEngine
         {
             Gl.glDisable(Gl.GL_LIGHTING);
             Gl.glEnable(Gl.GL_STENCIL_TEST);
-            Gl.glColorMask(0, 0, 0, 0);
-            Gl.glDepthMask(0);
-            Gl.glColorMask(0, 0, 0, 0);
+            Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
+            Gl.glDepthMask(Gl.GL_FALSE);
+            Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
             Gl.glStencilFunc(Gl.GL_ALWAYS, 1, 1);
             Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_INVERT, Gl.GL_INVERT);
             poly.DrawAllObject(this);
-            Gl.glColorMask(1, 1, 1, 1);
+            Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
             Gl.glStencilFunc(Gl.GL_EQUAL, 1, 1);
             Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_KEEP, Gl.GL_KEEP);
             poly.DrawHatchPatern(this);
             // Unlike DrawHatchFinal, no boundary is drawn after this state change, so the stencil
             // bits set above stay in the buffer when the method returns.
-            Gl.glColorMask(0, 0, 0, 0);
+            Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
             Gl.glStencilFunc(Gl.GL_ALWAYS, 0, 0);
             Gl.glStencilOp(Gl.GL_REPLACE, Gl.GL_REPLACE, Gl.GL_REPLACE);
-            Gl.glColorMask(1, 1, 1, 1);
+            Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
             Gl.glEnable(Gl.GL_DEPTH_TEST);
-            Gl.glDepthMask(1);
+            Gl.glDepthMask(Gl.GL_TRUE);
             Gl.glDisable(Gl.GL_STENCIL_TEST);
         }
 
