@@ -136,18 +136,16 @@ namespace norvoTia.RenderEngine
             EnableScissor();
 
             sdViewport viewport = drawArea.ActiveView;
-            int left, right, top, bottom;
+            int x, y, width, height;
 
             int margin = 0;
-            // The four variables hold x, y, width and height in the order glScissor and glViewport
-            // expect, despite their names.
-            left = viewport.X + margin; right = viewport.Y + margin;
-            top = viewport.Width - margin - margin;
-            bottom = viewport.Height - margin - margin;
+            x = viewport.X + margin; y = viewport.Y + margin;
+            width = viewport.Width - margin - margin;
+            height = viewport.Height - margin - margin;
 
-            Gl.glScissor(left, right, top, bottom);
+            Gl.glScissor(x, y, width, height);
 
-            Gl.glViewport(left, right, top, bottom);
+            Gl.glViewport(x, y, width, height);
 
             // A black background is what the readers treat as empty, so no object may be given
             // colour (0,0,0).
@@ -209,16 +207,16 @@ namespace norvoTia.RenderEngine
             EnableScissor();
 
             sdViewport viewport = drawArea.ActiveView;
-            int left, right, top, bottom;
+            int x, y, width, height;
 
             int margin = 0;
-            left = viewport.X + margin; right = viewport.Y + margin;
-            top = viewport.Width - margin - margin;
-            bottom = viewport.Height - margin - margin;
+            x = viewport.X + margin; y = viewport.Y + margin;
+            width = viewport.Width - margin - margin;
+            height = viewport.Height - margin - margin;
 
-            Gl.glScissor(left, right, top, bottom);
+            Gl.glScissor(x, y, width, height);
 
-            Gl.glViewport(left, right, top, bottom);
+            Gl.glViewport(x, y, width, height);
 
             this.SetBackgroundColor(Color.Black);
             Gl.glDrawBuffer(Gl.GL_BACK);
@@ -254,16 +252,16 @@ namespace norvoTia.RenderEngine
             EnableScissor();
 
             sdViewport viewport = drawArea.ActiveView;
-            int left, right, top, bottom;
+            int x, y, width, height;
 
             int margin = 0;
-            left = viewport.X + margin; right = viewport.Y + margin;
-            top = viewport.Width - margin - margin;
-            bottom = viewport.Height - margin - margin;
+            x = viewport.X + margin; y = viewport.Y + margin;
+            width = viewport.Width - margin - margin;
+            height = viewport.Height - margin - margin;
 
-            Gl.glScissor(left, right, top, bottom);
+            Gl.glScissor(x, y, width, height);
 
-            Gl.glViewport(left, right, top, bottom);
+            Gl.glViewport(x, y, width, height);
 
             this.SetBackgroundColor(Color.Black);
             Gl.glDrawBuffer(Gl.GL_BACK);
@@ -563,18 +561,18 @@ namespace norvoTia.RenderEngine
             if (drawArea.Entities.Count == 0) return null;
 
             sdViewport viewport = drawArea.ActiveView;
-            int left, right, top, bottom;
+            int x, y, width, height;
 
             // A margin of 2 moves the viewport in by 2 pixels on each side; a 800-wide view
             // becomes 796 wide starting at x+2.
             int margin = 2;
             {
-                left = viewport.X + margin;
-                right = viewport.Y + margin;
-                top = viewport.Width - margin - margin;
-                bottom = viewport.Height - margin - margin;
+                x = viewport.X + margin;
+                y = viewport.Y + margin;
+                width = viewport.Width - margin - margin;
+                height = viewport.Height - margin - margin;
             }
-            Gl.glViewport(left, right, top, bottom);
+            Gl.glViewport(x, y, width, height);
 
             List<norvoTia.Objects.sdSelectBase> result = new List<sdSelectBase>();
 
@@ -643,16 +641,16 @@ namespace norvoTia.RenderEngine
             if (drawArea.Entities.Count == 0) return null;
 
             sdViewport viewport = drawArea.ActiveView;
-            int left, right, top, bottom;
+            int x, y, width, height;
 
             int margin = 2;
             {
-                left = viewport.X + margin;
-                right = viewport.Y + margin;
-                top = viewport.Width - margin - margin;
-                bottom = viewport.Height - margin - margin;
+                x = viewport.X + margin;
+                y = viewport.Y + margin;
+                width = viewport.Width - margin - margin;
+                height = viewport.Height - margin - margin;
             }
-            Gl.glViewport(left, right, top, bottom);
+            Gl.glViewport(x, y, width, height);
 
             System.Collections.ArrayList result = new System.Collections.ArrayList();
 
