@@ -88,7 +88,7 @@ namespace norvoTia.RenderEngine
 		internal int[] BlurTexture = new int[1];
 		internal int[] ShadowTexture = new int[1];
 		/// <summary>Texture names; [0] receives the captured view that RestoreCurrentView draws back.</summary>
-		internal int[] DisplayListIds = new int[2];
+		internal int[] ViewTextures = new int[2];
 		/// <summary>Side of the square texture the last view capture was copied into (256 to 2048).</summary>
 		internal int canvasHeight = 256;
 

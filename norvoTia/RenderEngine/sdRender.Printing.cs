@@ -700,7 +700,7 @@ namespace norvoTia.RenderEngine
             Gl.glGenTextures(1, DepthTexture);
             Gl.glGenTextures(1, BlurTexture);
             Gl.glGenTextures(1, ShadowTexture);
-            Gl.glGenTextures(2, DisplayListIds);
+            Gl.glGenTextures(2, ViewTextures);
 
 
             // This extension check decides whether PrintingEx takes the bitmap rendering path.

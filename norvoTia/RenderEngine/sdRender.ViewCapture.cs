@@ -46,7 +46,7 @@ namespace norvoTia.RenderEngine
 		}
 
 		/// <summary>
-		/// Copies the front buffer (GL_FRONT) into texture DisplayListIds[0], so what is already on
+		/// Copies the front buffer (GL_FRONT) into texture ViewTextures[0], so what is already on
 		/// screen can be redrawn later without rendering the model again.
 		/// </summary>
 		public void SaveCurrentViewFrontBuffer()
@@ -78,7 +78,7 @@ namespace norvoTia.RenderEngine
 			}
 			// Repeat wrap and nearest filtering keep pixels one-to-one when the copy is drawn back
 			// at the same size.
-			Gl.glBindTexture(Gl.GL_TEXTURE_2D, this.DisplayListIds[0]);
+			Gl.glBindTexture(Gl.GL_TEXTURE_2D, this.ViewTextures[0]);
 			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_WRAP_S, Gl.GL_REPEAT);
 			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_WRAP_T, Gl.GL_REPEAT);
 			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MAG_FILTER, Gl.GL_NEAREST);
@@ -114,7 +114,7 @@ namespace norvoTia.RenderEngine
 			{
 				this.canvasHeight = 2048;
 			}
-			Gl.glBindTexture(Gl.GL_TEXTURE_2D, this.DisplayListIds[0]);
+			Gl.glBindTexture(Gl.GL_TEXTURE_2D, this.ViewTextures[0]);
 			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_WRAP_S, Gl.GL_REPEAT);
 			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_WRAP_T, Gl.GL_REPEAT);
 			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MAG_FILTER, Gl.GL_NEAREST);
@@ -422,7 +422,7 @@ namespace norvoTia.RenderEngine
 		/// </summary>
 		public void RestoreCurrentView(External.Rendering.IViewPort v)
 		{
-			this.RestoreCurrentView(v, this.DisplayListIds[0], this.canvasHeight, this.canvasHeight);
+			this.RestoreCurrentView(v, this.ViewTextures[0], this.canvasHeight, this.canvasHeight);
 		}
 
 		internal void DrawTextureQuad(int textureId, int textureWidth, int textureHeight)
@@ -501,7 +501,7 @@ namespace norvoTia.RenderEngine
 
 		internal void DrawCurrentTexture()
 		{
-			this.DrawTextureQuad(this.DisplayListIds[0], this.canvasHeight, this.canvasHeight);
+			this.DrawTextureQuad(this.ViewTextures[0], this.canvasHeight, this.canvasHeight);
 		}
 
 		/// <summary>

@@ -502,7 +502,7 @@ namespace norvoTia.RenderEngine
 			{
 				// Deletes a contiguous range starting at the first id, which relies on the ids
 				// being consecutive. Failures are swallowed so shutdown continues.
-				Gl.glDeleteLists(DisplayListIds[0], DisplayListIds.Length);
+				Gl.glDeleteLists(ViewTextures[0], ViewTextures.Length);
 			}
 			catch { }
 
