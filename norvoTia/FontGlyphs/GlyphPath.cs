@@ -70,7 +70,7 @@ namespace FontGlyphs
 		/// <summary>
 		/// Right end of the path: its highest x.
 		/// </summary>
-		internal double rdyLlrdbvQ()
+		internal double GetRight()
 		{
 			return GetMax().x;
 		}
@@ -79,7 +79,7 @@ namespace FontGlyphs
 		/// Adds a horizontal rule (underline or overline) at end.y from the left end of the path
 		/// to end.x.
 		/// </summary>
-		internal void KhfLvbP3Bv(Point3D end)
+		internal void AddRuleTo(Point3D end)
 		{
 			double left = GetMin().x;
 			Add(new Point3D(left, end.y, end.z));

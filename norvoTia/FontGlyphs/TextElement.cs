@@ -222,11 +222,11 @@ namespace FontGlyphs {
           // The underline sits at -1.2·Width - Width - LeftOffset. Since LeftOffset is -Width
           // after loading, this works out to -0.2·Width below the baseline, and an overline
           // likewise lands at 0.2·Width.
-          newTextBox.KhfLvbP3Bv(new Point3D(newTextBox.rdyLlrdbvQ(), -Width() * 0.2 - Width() - LeftOffset()));
+          newTextBox.AddRuleTo(new Point3D(newTextBox.GetRight(), -Width() * 0.2 - Width() - LeftOffset()));
         }
 
         if (fontDuckTextRenderProperties.OverLine) {
-          newTextBox.KhfLvbP3Bv(new Point3D(newTextBox.rdyLlrdbvQ(), Width() * 1.2 - Width() - LeftOffset()));
+          newTextBox.AddRuleTo(new Point3D(newTextBox.GetRight(), Width() * 1.2 - Width() - LeftOffset()));
         }
       }
 
