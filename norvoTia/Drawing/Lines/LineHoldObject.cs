@@ -50,7 +50,7 @@ namespace Drawing.Lines
             if (IsEffectivelyFrozen())
                 return;
 
-            sdLine sKis = this.pObj as sdLine;
+            sdLine sl = this.pObj as sdLine;
 
             // A fail status comes from an earlier pass; the body is skipped until a later pass
             // clears it.
@@ -69,7 +69,7 @@ namespace Drawing.Lines
                 // not leak into the next object drawn.
                 D.PushMatrix();
                 D.MultMatrix16(this.displayMat);
-                sKis.DrawStyledLine(D);
+                sl.DrawStyledLine(D);
                 D.PopMatrix();
             }
 
@@ -293,7 +293,7 @@ namespace Drawing.Lines
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal override void AppendIntersectionPoints(Point3DList W6, Point2D xEGsWUANix)
+        internal override void AppendIntersectionPoints(Point3DList pList, Point2D pt)
         {
             sdLine xl = this.pObj as sdLine;
             Point3D[] polyline3d = new Point3D[2];
@@ -303,10 +303,10 @@ namespace Drawing.Lines
 
             // The 2D input is mapped into document space, then projected onto the infinite 2D line
             // through the end points. Z is dropped by To2D.
-            Point3D wDiPQ = this.pObj.Document.GetMapPoint(xEGsWUANix,false);
+            Point3D mapPos = this.pObj.Document.GetMapPoint(pt,false);
             Line2D L = new Line2D(polyline3d[0].To2D, polyline3d[1].To2D);
 
-            W6.Add(L.MapPointToLine(wDiPQ).To3D);
+            pList.Add(L.MapPointToLine(mapPos).To3D);
         }
 
         /// <summary>
