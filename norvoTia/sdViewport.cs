@@ -614,17 +614,17 @@ namespace norvoTia
                 LastBasis = basis;
                 DepthStep = v2;
                 CurrentFrustum = new ViewParameters(frustumValues);
-                ViewParameters n7LM3 = new ViewParameters(frustumValues);
+                ViewParameters frustum = new ViewParameters(frustumValues);
                 //计算得到的pick坐标与实际的值可能有稍许的偏离
-                PixelScale = (n7LM3.Component0 * 2) / DrawArea.Width;
+                PixelScale = (frustum.Component0 * 2) / DrawArea.Width;
                 // m_LastMouse holds the previous mouse position and v1 the new one. Both are
                 // mapped onto the z = 0 plane first and then depth-corrected in ApplyPanTransform.
-                StartWorldPoint.x = m_LastMouse.X * PixelScale - n7LM3.Component0;
-                StartWorldPoint.y = -(m_LastMouse.Y * PixelScale - n7LM3.Component1);
+                StartWorldPoint.x = m_LastMouse.X * PixelScale - frustum.Component0;
+                StartWorldPoint.y = -(m_LastMouse.Y * PixelScale - frustum.Component1);
                 StartWorldPoint.z = 0;
 
-                EndWorldPoint.x = v1.X * PixelScale - n7LM3.Component0;
-                EndWorldPoint.y = -(v1.Y * PixelScale - n7LM3.Component1);
+                EndWorldPoint.x = v1.X * PixelScale - frustum.Component0;
+                EndWorldPoint.y = -(v1.Y * PixelScale - frustum.Component1);
                 EndWorldPoint.z = 0;
 
                 // This assignment is what makes the next call measure its drag from this position.
@@ -641,15 +641,15 @@ namespace norvoTia
             [MethodImpl(MethodImplOptions.NoInlining)]
             private void ApplyPanTransform()
             {
-                ViewParameters n7LM3 = CurrentFrustum;
+                ViewParameters frustum = CurrentFrustum;
                 // Component5 is used for both x and y, where picking uses Component6 for y. Both
                 // are 0 from BuildFrustum.
-                StartWorldPoint.x += -StartWorldPoint.x * DepthStep * n7LM3.Component4 + n7LM3.Component5 * DepthStep;
-                StartWorldPoint.y += -StartWorldPoint.y * DepthStep * n7LM3.Component4 + n7LM3.Component5 * DepthStep;
+                StartWorldPoint.x += -StartWorldPoint.x * DepthStep * frustum.Component4 + frustum.Component5 * DepthStep;
+                StartWorldPoint.y += -StartWorldPoint.y * DepthStep * frustum.Component4 + frustum.Component5 * DepthStep;
                 StartWorldPoint.z = DepthStep;
 
-                EndWorldPoint.x += -EndWorldPoint.x * DepthStep * n7LM3.Component4 + n7LM3.Component5 * DepthStep;
-                EndWorldPoint.y += -EndWorldPoint.y * DepthStep * n7LM3.Component4 + n7LM3.Component5 * DepthStep;
+                EndWorldPoint.x += -EndWorldPoint.x * DepthStep * frustum.Component4 + frustum.Component5 * DepthStep;
+                EndWorldPoint.y += -EndWorldPoint.y * DepthStep * frustum.Component4 + frustum.Component5 * DepthStep;
                 EndWorldPoint.z = DepthStep;
 
                 Point3D Yup = EndWorldPoint - StartWorldPoint;

@@ -17,7 +17,7 @@ namespace Hull
 		internal class NormalEntry
 		{
 			/// <summary>Unit face normal.</summary>
-			internal Point3D BAhwBPXNOUf;
+			internal Point3D Normal;
 			internal double Angle;
 		}
 
@@ -53,7 +53,7 @@ namespace Hull
 			Point3D n = normal;
 			n.Normalize();
 			NormalEntry entry = new NormalEntry();
-			entry.BAhwBPXNOUf = n;
+			entry.Normal = n;
 			entry.Angle = angle;
 			entries.Add(entry);
 		}
@@ -70,7 +70,7 @@ namespace Hull
 				NormalGroup target = null;
 				for (int k = 0; k < NormalGroups.Count; k++)
 				{
-					if (sdMath.AngleBetweenVectors(NormalGroups[k].Normal, e.BAhwBPXNOUf) < e.Angle)
+					if (sdMath.AngleBetweenVectors(NormalGroups[k].Normal, e.Normal) < e.Angle)
 					{
 						target = NormalGroups[k];
 						break;
@@ -82,7 +82,7 @@ namespace Hull
 					target.Sum = new Point3D(0, 0, 0);
 					NormalGroups.Add(target);
 				}
-				target.Sum = target.Sum + e.BAhwBPXNOUf;
+				target.Sum = target.Sum + e.Normal;
 				target.Count++;
 				Point3D avg = target.Sum;
 				// Opposite normals can cancel out; the group then keeps its last member's normal.
@@ -93,7 +93,7 @@ namespace Hull
 				}
 				else
 				{
-					target.Normal = e.BAhwBPXNOUf;
+					target.Normal = e.Normal;
 				}
 			}
 		}

@@ -124,12 +124,12 @@ namespace App.MeshExport
                             // shading within that angle and leaves sharper corners as hard edges.
                             for( entryIndex = 0; entryIndex < vertex.OffsetCalculator.Normals.Count; entryIndex++ )
                             {
-                                double angle = norvoTia.sdGeometry.sdMath.AngleBetweenVectors( normal, vertex.OffsetCalculator.Normals[ entryIndex ].BAhwBPXNOUf );
+                                double angle = norvoTia.sdGeometry.sdMath.AngleBetweenVectors( normal, vertex.OffsetCalculator.Normals[ entryIndex ].Normal );
                                 // The comparison is strict, so a normal at exactly EdgeAngle is
                                 // not written.
                                 if( angle < polyface.EdgeAngle )
                                 {
-                                    WritePoint( writer, vertex.OffsetCalculator.Normals[ entryIndex ].BAhwBPXNOUf );
+                                    WritePoint( writer, vertex.OffsetCalculator.Normals[ entryIndex ].Normal );
                                 }
                             }
                         }
