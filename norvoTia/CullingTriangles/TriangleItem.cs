@@ -12,12 +12,12 @@ namespace CullingTriangles
     {
         public Point3DList Vertices;
 
-        internal TriangleItem(Point3D v76, Point3D v11, Point3D v93)
+        internal TriangleItem(Point3D v1, Point3D v2, Point3D v3)
         {
             this.Vertices = new Point3DList();
-            this.Vertices.Add(v76);
-            this.Vertices.Add(v11);
-            this.Vertices.Add(v93);
+            this.Vertices.Add(v1);
+            this.Vertices.Add(v2);
+            this.Vertices.Add(v3);
         }
     }
 }

@@ -26,19 +26,19 @@ namespace FrustumCulling
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal bool TestTransformedFrustum(sdFrustumClass a, sdMatrix b)
-		{	Point3D mvo;
-			Point3D c25;
+		{	Point3D ptB;
+			Point3D ptE;
 			
 			
 			Int32 t1=0;
             for(t1=0;t1<Points.Count;t1++)
 			{	
-				mvo = Points[t1].Position;
+				ptB = Points[t1].Position;
 				
 				// A copy of the point is transformed, so Points keeps its original coordinates.
-				b.TransFormPts(ref mvo);
+				b.TransFormPts(ref ptB);
 				
-				if (a.PointInFrustum(mvo.x, mvo.y, mvo.z))	
+				if (a.PointInFrustum(ptB.x, ptB.y, ptB.z))	
 				{
 					return true;
 				}
@@ -47,12 +47,12 @@ namespace FrustumCulling
 			
 			for(t1=0;t1<Lines.Count;t1++)
 			{						
-				mvo = Lines[t1].Start;
-				c25 = Lines[t1].End;
-				b.TransFormPts(ref mvo);
-				b.TransFormPts(ref c25);
+				ptB = Lines[t1].Start;
+				ptE = Lines[t1].End;
+				b.TransFormPts(ref ptB);
+				b.TransFormPts(ref ptE);
 				
-				if (a.LineInFrustum(mvo, c25)) 
+				if (a.LineInFrustum(ptB, ptE)) 
 				{
 					return true;
 				}
@@ -62,13 +62,13 @@ namespace FrustumCulling
 			// Each triangle is tested edge by edge; index (t2+1)%3 assumes three vertices.
 			for(t1=0;t1<Triangles.Count;t1++)
 			{	for(t2=0;t2<Triangles[t1].Vertices.Count;t2++)
-				{	mvo = Triangles[t1].Vertices[t2];
-					c25 = Triangles[t1].Vertices[(t2+1)%3];
+				{	ptB = Triangles[t1].Vertices[t2];
+					ptE = Triangles[t1].Vertices[(t2+1)%3];
 					
-					b.TransFormPts(ref mvo);	
-					b.TransFormPts(ref c25);					
+					b.TransFormPts(ref ptB);	
+					b.TransFormPts(ref ptE);					
 				
-					if (a.LineInFrustum(mvo, c25)) 
+					if (a.LineInFrustum(ptB, ptE)) 
 					{
 						// Once set, t3 stays 1, so the first triangle with an edge in view returns
 						// true.

@@ -1015,8 +1015,8 @@ namespace LabelModel
 					double align = GetAlignmentOffset(cad as sdMTextBit, Lines[j]);
 					for (int k = 0; k < Lines[j].labels.Count; k++)
 					{
-						TextNode k46 = Lines[j].labels[k];
-						k46.BitmapText.SetWorldVertex(0, new Point3D(k46.OffsetX + align, k46.OffsetY, 0.0));
+						TextNode label = Lines[j].labels[k];
+						label.BitmapText.SetWorldVertex(0, new Point3D(label.OffsetX + align, label.OffsetY, 0.0));
 					}
 				}
 			}
@@ -1030,17 +1030,17 @@ namespace LabelModel
 			this.RemoveEmpty(1.0);
 			Lines.Clear();
 			double offset = 0.0;
-			LabelGroup t461g = new LabelGroup();
-			this.Lines.Add(t461g);
+			LabelGroup line = new LabelGroup();
+			this.Lines.Add(line);
 			for (int i = 0; i < Entries.Count; i++)
 			{
-				TextNode tm34 = Entries[i] as TextNode;
+				TextNode entry = Entries[i] as TextNode;
 				bool an = true;
-				double ll = tStyle.GetTextWidth(tm34.Text);
+				double ll = tStyle.GetTextWidth(entry.Text);
 				if(i+1 < Entries.Count)
 				{
-					TextNode tm35 = Entries[i+1] as TextNode;
-					if (tm35.StartsNewLine == true)
+					TextNode nextEntry = Entries[i+1] as TextNode;
+					if (nextEntry.StartsNewLine == true)
 					{
 						an = false;
 					}
@@ -1049,28 +1049,28 @@ namespace LabelModel
 
 				// A paragraph start always opens a new line at x = 0 and records its \P count as
 				// the line's LevelCount.
-				if (tm34.StartsNewLine == true)
+				if (entry.StartsNewLine == true)
 				{
 					offset = 0.0;
-					t461g = new LabelGroup();
-					t461g.LevelCount = (tm34.RunIndex);
+					line = new LabelGroup();
+					line.LevelCount = (entry.RunIndex);
 					
-					this.Lines.Add(t461g);
+					this.Lines.Add(line);
 				}
 				else if (offset+ll > rectwidth)
 				{
 					if (an == true && offset > 0 && rectwidth != 0)
 					{
 						offset = 0.0;
-						t461g = new LabelGroup();
+						line = new LabelGroup();
 						
-						this.Lines.Add(t461g);
+						this.Lines.Add(line);
 					}
 				}
-				tm34.OffsetX = offset;
-				offset += Math.Abs(tStyle.GetTextWidth(tm34.Text));
+				entry.OffsetX = offset;
+				offset += Math.Abs(tStyle.GetTextWidth(entry.Text));
 				
-				t461g.labels.Add(tm34);
+				line.labels.Add(entry);
 			}
 			this.ArrangeLinesVertically(a, tStyle);
 		}
@@ -1080,49 +1080,49 @@ namespace LabelModel
 		{
 			this.Lines.Clear();
 			double offset = 0.0;
-			LabelGroup t461g = new LabelGroup();
-			this.Lines.Add(t461g);
+			LabelGroup line = new LabelGroup();
+			this.Lines.Add(line);
 			for (int i = 0; i < this.Entries.Count; i++)
 			{
-				TextNode tm34 = this.Entries[i] as TextNode;
-				if (tm34.BitmapText != null)
+				TextNode entry = this.Entries[i] as TextNode;
+				if (entry.BitmapText != null)
 				{
 					bool an = true;
 					// A piece's width is the x distance from its insertion point to its
 					// lower-right corner. ExtraSpacing is subtracted only in the overflow test,
 					// not from the advance.
-					double ll = Math.Abs(tm34.BitmapText.Corners[1].x - tm34.BitmapText.VertexList[0].x);
+					double ll = Math.Abs(entry.BitmapText.Corners[1].x - entry.BitmapText.VertexList[0].x);
 					if(i+1 < this.Entries.Count)
 					{
-						TextNode tm35 = this.Entries[i+1] as TextNode;
-						if (tm35.StartsNewLine == true)
+						TextNode nextEntry = this.Entries[i+1] as TextNode;
+						if (nextEntry.StartsNewLine == true)
 						{
 							an = false;
 						}
 					}
 					an = true;
 
-					if (tm34.StartsNewLine == true)
+					if (entry.StartsNewLine == true)
 					{
 						offset = 0.0;
-						t461g = new LabelGroup();
-						t461g.LevelCount = (tm34.RunIndex);
+						line = new LabelGroup();
+						line.LevelCount = (entry.RunIndex);
 						
-						this.Lines.Add(t461g);
+						this.Lines.Add(line);
 					}
-					else if (offset+ll-tm34.BitmapText.ExtraSpacing > rectwidth)
+					else if (offset+ll-entry.BitmapText.ExtraSpacing > rectwidth)
 					{
 						if (an == true && offset > 0 && rectwidth != 0)
 						{
 							offset = 0.0;
-							t461g = new LabelGroup();
+							line = new LabelGroup();
 							
-							this.Lines.Add(t461g);
+							this.Lines.Add(line);
 						}
 					}
-					tm34.OffsetX = offset;
-					offset += Math.Abs(tm34.BitmapText.Corners[1].x - tm34.BitmapText.VertexList[0].x);
-					t461g.labels.Add(tm34);
+					entry.OffsetX = offset;
+					offset += Math.Abs(entry.BitmapText.Corners[1].x - entry.BitmapText.VertexList[0].x);
+					line.labels.Add(entry);
 				}
 			}
 			ArrangeLines(a, cad);
@@ -1216,9 +1216,9 @@ namespace LabelModel
 				{
 					for (int k = 0; k < Lines[j].labels.Count; k++)
 					{
-						TextNode k46 = Lines[j].labels[k];
+						TextNode label = Lines[j].labels[k];
 
-						k46.BitmapText.SetWorldVertex(0, new Point3D(k46.OffsetX, k46.OffsetY, 0.0));
+						label.BitmapText.SetWorldVertex(0, new Point3D(label.OffsetX, label.OffsetY, 0.0));
 					}
 				}
 			}
