@@ -77,7 +77,7 @@ namespace TableImport
 		{
 			if (undo)
 			{
-				// Undo re-adds every purged entry. Blocks go into pvi6w2vBrB keyed by their own
+				// Undo re-adds every purged entry. Blocks go into Blocks.Blocks keyed by their own
 				// Name, and their visibility flag is cleared as for other restored objects.
 				for (int i = 0; i < this.blocks.Count; i++)
 				{

@@ -8,7 +8,7 @@ namespace App.Geometry.Grouping
     internal class FaceGroup
     {
         /// <summary>
-        /// Faces whose LUYws75tBn5 result equals Normal under EqualVec. AddFace keeps the list free
+        /// Faces whose GetRationalNormal result equals Normal under EqualVec. AddFace keeps the list free
         /// of duplicates.
         /// </summary>
         public List<norvoTia.Objects.Solid.sd3dFace> Faces;

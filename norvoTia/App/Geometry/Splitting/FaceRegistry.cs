@@ -15,7 +15,7 @@ namespace App.Geometry.Splitting
         private List<Solids.FaceSplitting.FaceSplitter> splitters;
 
         /// <summary>
-        /// Key is ToHashString of a face's LUYws75tBn5 result or of its inverse. Each list holds
+        /// Key is ToHashString of a face's GetRationalNormal result or of its inverse. Each list holds
         /// one splitter per distinct plane with that orientation.
         /// </summary>
         private Dictionary<string, List<Solids.FaceSplitting.FaceSplitter>> splittersByNormal;
