@@ -2106,18 +2106,16 @@ namespace norvoTia.Objects
             // The point's offset from the OCS plane is subtracted, and the difference from the
             // current vertex is applied as an offset. The text anchor and OCS points are then
             // re-centred.
-            Point3D pp109 = sdMath.PlaneScaledNormal(new Point3D[] { new Point3D(P2), new Point3D(P1), new Point3D(P3) }, point);
-            vv2.X = point.X - pp109.X;
-            vv2.Y = point.Y - pp109.Y;
-            vv2.Z = point.Z - pp109.Z;
+            Point3D planeOffset = sdMath.PlaneScaledNormal(new Point3D[] { new Point3D(P2), new Point3D(P1), new Point3D(P3) }, point);
+            vv2.X = point.X - planeOffset.X;
+            vv2.Y = point.Y - planeOffset.Y;
+            vv2.Z = point.Z - planeOffset.Z;
 
-            Point3D ccPt = vv1;
-            Point3D point1 = vv2;
-            Point3D res46cv = new Point3D(0, 0, 0);
-            res46cv.X = point1.X - ccPt.X;
-            res46cv.Y = point1.Y - ccPt.Y;
-            res46cv.Z = point1.Z - ccPt.Z;
-            OffsetVertex(vertexNum, res46cv);
+            Point3D offset = new Point3D(0, 0, 0);
+            offset.X = vv2.X - vv1.X;
+            offset.Y = vv2.Y - vv1.Y;
+            offset.Z = vv2.Z - vv1.Z;
+            OffsetVertex(vertexNum, offset);
 
             if (VertexList.Count >= 5)
             {
