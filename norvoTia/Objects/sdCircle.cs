@@ -1309,7 +1309,7 @@ namespace norvoTia.Objects
                 Point3D p = ScreenToWorld(new Point2D(pt1.X, pt1.Y), ref ret);
                 if (!ret)
                 {
-                    // When the screen ray fails, the centre and frame are shifted by VoiR4OLHOD of
+                    // When the screen ray fails, the centre and frame are shifted by GetOcsOffset of
                     // the grip, and the radius is measured to the old grip.
                     Point3D pointEx = GetOcsOffset(VertexList[vertexNum]);
                     for (int k = 0; k < 4; k++)

@@ -1713,7 +1713,7 @@ namespace norvoTia.Objects
 				if (!bResult)
 				{
 					// When the screen point cannot be mapped onto the ellipse plane, the whole
-					// frame is shifted by the vector VoiR4OLHOD returns instead. Every vertex
+					// frame is shifted by the vector GetOcsOffset returns instead. Every vertex
 					// except the one being dragged moves with it.
 					Point3D tv = GetOcsOffset(AssistPoint);
 
