@@ -1534,7 +1534,7 @@ namespace norvoTia.Objects
             // possibly mirrored axis.
             double retD = norvoTia.sdGeometry.sdMath.FindAngle(temp2);
 
-            norvoTia.sdGeometry.Point3D pPxSd = new sdGeometry.Point3D(0, 0, 0);
+            norvoTia.sdGeometry.Point3D origin = new sdGeometry.Point3D(0, 0, 0);
             this.SetOcsOrigin(new sdGeometry.Point3D(0, 0, 0));
 
             norvoTia.sdGeometry.sdMatrix ret = new norvoTia.sdGeometry.sdMatrix();
@@ -1543,7 +1543,7 @@ namespace norvoTia.Objects
             norvoTia.sdGeometry.sdMatrix.TransFormPts(ocsPoints, ret.mat, 3);
 
             ret.SetIdentity();
-            ret.Rotate(pPxSd, ocsPoints[2], -retD);
+            ret.Rotate(origin, ocsPoints[2], -retD);
             norvoTia.sdGeometry.sdMatrix.TransFormPts(ocsPoints, ret.mat, 3);
 
             ret.SetIdentity();
