@@ -49,22 +49,10 @@ public class sdFrustum {
   [MethodImpl(MethodImplOptions.NoInlining)]
   internal void NormalizePlane(double[,] planes, int row) {
     double num = Math.Sqrt(planes[row, 0] * planes[row, 0] + planes[row, 1] * planes[row, 1] + planes[row, 2] * planes[row, 2]);
-    ref double reference = ref planes[row, 0];
-    double num2 = reference;
-    double num3 = num;
-    reference = num2 / num3;
-    ref double reference2 = ref planes[row, 1];
-    double num4 = reference2;
-    double num5 = num;
-    reference2 = num4 / num5;
-    ref double reference3 = ref planes[row, 2];
-    double num6 = reference3;
-    double num7 = num;
-    reference3 = num6 / num7;
-    ref double reference4 = ref planes[row, 3];
-    double num8 = reference4;
-    double num9 = num;
-    reference4 = num8 / num9;
+    planes[row, 0] /= num;
+    planes[row, 1] /= num;
+    planes[row, 2] /= num;
+    planes[row, 3] /= num;
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]
