@@ -1250,8 +1250,7 @@ namespace norvoTia.Objects
 		{
 			// Any format number other than 1 throws before anything else is read.
 			int num = reader.ReadInt32();
-			int num2 = num;
-			if (num2 != 1)
+			if (num != 1)
 			{
 				throw new Exception(StringTable.GetString2(16));
 			}

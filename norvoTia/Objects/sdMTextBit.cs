@@ -1840,9 +1840,8 @@ namespace norvoTia.Objects
     {
       this.VertexList.Clear();
       int num = reader.ReadInt32();
-      int num2 = num;
       // Only version 1 is accepted. Any other value throws before base data is read.
-      if (num2 != 1)
+      if (num != 1)
       {
         throw new Exception(StringTable.GetString2(16));
       }

@@ -1632,9 +1632,8 @@ namespace norvoTia.Objects
 		public override void Deserialize(BinaryReader reader)
 		{
 			int num = reader.ReadInt32();
-			int num2 = num;
 			// Only version 1 is accepted; any other value throws.
-			if (num2 != 1)
+			if (num != 1)
 			{
 				throw new Exception(Resources.StringTable.GetString2(16));
 			}

@@ -1020,8 +1020,7 @@ namespace norvoTia.Objects
 		public override void Deserialize(BinaryReader reader)
 		{
 			int num = reader.ReadInt32();
-			int num2 = num;
-			switch (num2)
+			switch (num)
 			{
 			case 1:
 				this.ReadVersion1(reader);

@@ -130,8 +130,7 @@ namespace RationalBounds
 		internal virtual void Deserialize(BinaryReader br)
 		{
 			int num = br.ReadInt32();
-			int num2 = num;
-			if (num2 == 1)
+			if (num == 1)
 			{
 				ReadBody(br);
 				return;

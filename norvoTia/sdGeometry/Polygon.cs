@@ -1929,13 +1929,12 @@ namespace norvoTia.sdGeometry
         public void Deserialize(BinaryReader reader)
         {
             int num = reader.ReadInt32();
-            int num2 = num;
-            if (num2 == 1)
+            if (num == 1)
             {
                 this.DeserializeVersion1(reader);
                 return;
             }
-            if (num2 != 2)
+            if (num != 2)
             {
                 throw new Exception(string.Empty);
             }
