@@ -1388,9 +1388,7 @@ namespace norvoTia.Objects
             Point3D p0 = VertexList[vertexNum];
             if (vertexNum == 0)
             {
-                Point3D q1 = p0;
-                Point3D q2 = point;
-                Point3D ov = q2 - q1;
+                Point3D ov = point - p0;
 
                 for (int k = 0; k < 4; k++)
                 {
@@ -1408,9 +1406,7 @@ namespace norvoTia.Objects
             }
 
             {
-                Point3D v0 = p0;
-                Point3D v1 = point;
-                Point3D d = v1 - v0;
+                Point3D d = point - p0;
                 p0 += d;
                 Point3D v2 = point;
                 Point3D v3 = GetOcsOffset(p0);

@@ -391,8 +391,7 @@ namespace norvoTia.Objects
         public override void SetWorldVertex(int vertexNum, Point3D point)
         {
             Point3D pt0 = VertexList[vertexNum];
-            Point3D pt1 = point;
-            Point3D pt3 = pt1 - pt0;
+            Point3D pt3 = point - pt0;
             VertexList[vertexNum] += pt3;
             Point3D mypt = point;
 

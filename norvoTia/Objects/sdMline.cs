@@ -84,10 +84,7 @@ namespace norvoTia.Objects
 			// to point.
 			sdGeo.Point3D newPt = VertexList[vertexNum];
 
-			sdGeo.Point3D a = newPt;
-			sdGeo.Point3D b = a;
-			sdGeo.Point3D c = point;
-			sdGeo.Point3D diff = c - b;
+			sdGeo.Point3D diff = point - newPt;
 			newPt += diff;
 
 			sdGeo.Point3D savePt = point;
