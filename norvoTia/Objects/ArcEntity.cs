@@ -140,11 +140,9 @@ namespace norvoTia.Objects
 			// afterwards.
 			if(this.VertexList.Count>=3 )
 			{
-				Point3D  CopyPt = point;
-
-				VertexList[vertexNum] = CopyPt ;
+				VertexList[vertexNum] = point ;
 				
-				if(CopyPt.IsNaN ())
+				if(point.IsNaN ())
 				{
 					return;
 				}

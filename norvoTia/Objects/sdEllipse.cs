@@ -1871,13 +1871,11 @@ namespace norvoTia.Objects
 			}
 			else
 			{
-				Point3D temp = point;
-
-				VertexList[vertexNum] = temp;
+				VertexList[vertexNum] = point;
 
 				// The vertex has already been overwritten at this point, so a NaN point returns
 				// early with VertexList holding that NaN and no Regen.
-				if (temp.IsNaN())
+				if (point.IsNaN())
 				{
 					return;
 				}
