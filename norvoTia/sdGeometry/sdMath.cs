@@ -1752,8 +1752,7 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static decimal SafeDivideEx(decimal numerator, decimal denominator, decimal tolerance)
         {
-            decimal num = gPointDis;
-            if (Math.Abs(denominator) < num)
+            if (Math.Abs(denominator) < gPointDis)
             {
                 return new decimal(100);
             }
@@ -2832,9 +2831,8 @@ namespace norvoTia.sdGeometry
             }
             double num2 = startAngle;
             Point3DList list = new Point3DList();
-            int num3 = count;
             num = sweep / (count - 1);
-            for (int i = 0; i < num3; i++)
+            for (int i = 0; i < count; i++)
             {
                 Point3D ptd = new Point3D(0.0, 0.0, 0.0);
                 ptd.X = radius * Math.Cos(Toradian(num2));
@@ -2908,9 +2906,8 @@ namespace norvoTia.sdGeometry
             }
             double num2 = startAngle;
             Point3DList list = new Point3DList();
-            int num3 = count;
             num = (endAngle - startAngle) / (count - 1);
-            for (int i = 0; i < num3; i++)
+            for (int i = 0; i < count; i++)
             {
                 Point3D ptd = new Point3D(0.0, 0.0, 0.0);
                 ptd.X = radius * Math.Cos(Toradian(num2));
@@ -2936,9 +2933,8 @@ namespace norvoTia.sdGeometry
             }
             double num2 = startAngle;
             Point3DList list = new Point3DList();
-            int num3 = count;
             num = (endAngle - startAngle) / (count - 1);
-            for (int i = 0; i < num3; i++)
+            for (int i = 0; i < count; i++)
             {
                 Point3D ptd = new Point3D(0.0, 0.0, 0.0);
                 ptd.X = center.x + (radius * Math.Cos(Toradian(num2)));
@@ -2965,9 +2961,8 @@ namespace norvoTia.sdGeometry
             }
             double num2 = start;
             list = new List<Point2D>();
-            int num3 = numOfPoints;
             num = (end - start) / (numOfPoints - 1);
-            for (int i = 0; i < num3; i++)
+            for (int i = 0; i < numOfPoints; i++)
             {
                 Point2D tDd = new Point2D(0.0, 0.0);
                 tDd.X = ctr.x + (radius * Math.Cos(Toradian(num2)));
@@ -2992,9 +2987,8 @@ namespace norvoTia.sdGeometry
             }
             double num2 = start;
             list = new Point3DList();
-            int num3 = numOfPoints;
             num = (end - start) / (numOfPoints - 1);
-            for (int i = 0; i < num3; i++)
+            for (int i = 0; i < numOfPoints; i++)
             {
                 Point3D ptd = new Point3D(0.0, 0.0, 0.0);
                 ptd.X = ctr.x + (radius * Math.Cos(Toradian(num2)));
@@ -3020,9 +3014,8 @@ namespace norvoTia.sdGeometry
             }
             double num2 = start;
             list = new Point3DList();
-            int num3 = numOfPoints;
             num = (end - start) / (numOfPoints - 1);
-            for (int i = 0; i < num3; i++)
+            for (int i = 0; i < numOfPoints; i++)
             {
                 Point3D ptd = new Point3D(0.0, 0.0, 0.0);
                 ptd.X = ctr.x + (radiusX * Math.Cos(Toradian(num2)));
@@ -3071,8 +3064,7 @@ namespace norvoTia.sdGeometry
                 double num3 = 0.0;
                 foreach (double num4 in pattern)
                 {
-                    double num5 = num4;
-                    num3 += Math.Abs(num5);
+                    num3 += Math.Abs(num4);
                 }
                 index = 0;
                 while (index < list.Count)
@@ -3223,8 +3215,7 @@ namespace norvoTia.sdGeometry
                 double num3 = 0.0;
                 foreach (double num4 in d)
                 {
-                    double num5 = num4;
-                    num3 += Math.Abs(num5);
+                    num3 += Math.Abs(num4);
                 }
                 index = 0;
                 while (index < list.Count)
@@ -3860,8 +3851,7 @@ namespace norvoTia.sdGeometry
                 double num3 = 0.0;
                 foreach (double num4 in d)
                 {
-                    double num5 = num4;
-                    num3 += Math.Abs(num5);
+                    num3 += Math.Abs(num4);
                 }
                 index = 0;
                 while (index < list.Count)
