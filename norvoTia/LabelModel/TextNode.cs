@@ -1005,8 +1005,7 @@ namespace LabelModel
 				// cad must be an sdMTextBit, since its Height is read here and its alignment
 				// below.
 				double dd = Lines[i].PlaceLabelsByHeight(dval, a, ref prev, ((cad as sdMTextBit).Height), next);
-				double d = dd;
-				dval += d;
+				dval += dd;
 			}
 			for (int j = 0; j < this.Lines.Count; j++)
 			{
@@ -1160,8 +1159,7 @@ namespace LabelModel
 				
 				double next = Lines[(i+1)%Lines.Count].GetNegativeMaxTextHeight(b);
 				double dd = Lines[i].PlaceLabelsByTextHeight(dval, a, ref prev, prev, next, b);
-				double d = dd;
-				dval += d;
+				dval += dd;
 			}
 		}
 
@@ -1207,8 +1205,7 @@ namespace LabelModel
 			for (int i = 0; i < Lines.Count; i++)
 			{
 				double dd = Lines[i].ArrangeLabels(dval, a);
-				double d = dd;
-				dval += d;
+				dval += dd;
 			}
 			for (int j = 0; j < Lines.Count; j++)
 			{

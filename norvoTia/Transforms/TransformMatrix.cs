@@ -723,8 +723,7 @@ namespace Transforms
 			array[3, 1] = 0m;
 			array[3, 2] = 0m;
 			array[3, 3] = 1m;
-			decimal[,] a = array;
-			this.MultiplyInto(a, this.Elements);
+			this.MultiplyInto(array, this.Elements);
 		}
 
 		internal void ApplyScale(decimal x, decimal y, decimal z)

@@ -504,8 +504,7 @@ namespace norvoTia.Utility
 			if (ShowGrips)
 			{
 				// Grips here are always drawn blue, whatever GripColor is set to.
-				float[] property1 = new float[] { 0f, 0f, 1f, 0f };
-				float[] fcolor = property1;
+				float[] fcolor = new float[] { 0f, 0f, 1f, 0f };
 				DrawArea.Renderer.Set2DColor(fcolor);
 				for (int i = 0; i < count; i++)
 				{

@@ -456,10 +456,8 @@ namespace norvoTia.sdGeometry
             var tstzz = new Transforms.TransformMatrix();
             tstzz.ResetToIdentity();
 
-            Point2DEx p_0 = Start;
-            pp0 = new Point3DEx(p_0.X, Start.Y, 0);
-            Point2DEx p_1 = Start;
-            pp1 = new Point3DEx(p_1.X, Start.Y, 10);
+            pp0 = new Point3DEx(Start.X, Start.Y, 0);
+            pp1 = new Point3DEx(Start.X, Start.Y, 10);
 
             tstzz.RotateAboutAxis(pp0, pp1, z);
             var ptsz = new Point3DEx[2];
@@ -478,10 +476,8 @@ namespace norvoTia.sdGeometry
             var pptz = new Point3DEx[2];
             tstzz.ResetToIdentity();
 
-            Point2DEx p_0 = Start;
-            pp0 = new Point3DEx(p_0.X, Start.Y, 0);
-            Point2DEx p_1 = Start;
-            pp1 = new Point3DEx(p_1.X, Start.Y, 10);
+            pp0 = new Point3DEx(Start.X, Start.Y, 0);
+            pp1 = new Point3DEx(Start.X, Start.Y, 10);
             tstzz.RotateAboutAxis(pp0, pp1, ang);
             pptz[0] = new Point3DEx(pp0);
             // The second point lies len units from Start along this line, so the result has length

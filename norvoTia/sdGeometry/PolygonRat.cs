@@ -331,8 +331,7 @@ namespace norvoTia.sdGeometry
                 {
                     Point2DRat pt = retPoly.profile[i];
                     Line2DRat ln = new Line2DRat(pt, retPoly.profile[(i + 1) % retPoly.profile.Count]);
-                    double dis = distance;
-                    Point2DRat pt0 = ln.PerpendicularPointEx(0, dis, true);
+                    Point2DRat pt0 = ln.PerpendicularPointEx(0, distance, true);
                     ln.Move(pt0 - ln.StartPoint);
                     retLines.Add(ln);
                 }

@@ -115,9 +115,7 @@ namespace norvoTia.Triangulation
         {
           if (index != list[0].StartIdx && index != list[0].EndIdx)
           {
-            Point2DList point2Dlist = vertList;
-            int num3 = index;
-            Point2D point2D = point2Dlist[num3];
+            Point2D point2D = vertList[index];
             // A third vertex is accepted only if it is not coincident with either end of the edge,
             // neither new side crosses a known line, and the triangle does not already exist. The
             // first vertex that passes is used, so the result depends on vertex order.
