@@ -1453,12 +1453,10 @@ namespace norvoTia.Objects
                     newPoint.Z = point.Z - middle.Z;
                 }
             }
-            var fromPoint = oldPoint;
-            var toPoint = newPoint;
             var offset = new Point3D();
-            offset.X = toPoint.X - fromPoint.X;
-            offset.Y = toPoint.Y - fromPoint.Y;
-            offset.Z = toPoint.Z - fromPoint.Z;
+            offset.X = newPoint.X - oldPoint.X;
+            offset.Y = newPoint.Y - oldPoint.Y;
+            offset.Z = newPoint.Z - oldPoint.Z;
             OffsetVertex(vertexNum, offset);
             RegenAll();
         }

@@ -1782,12 +1782,10 @@ namespace norvoTia.Objects
 			point3D2.X = point.X - point3D6.X;
 			point3D2.Y = point.Y - point3D6.Y;
 			point3D2.Z = point.Z - point3D6.Z;
-			Point3D pointAbs = point3D;
-			Point3D pointAbs2 = point3D2;
 			Point3D pointAbs3 = new Point3D(0.0, 0.0, 0.0);
-            pointAbs3.X = pointAbs2.X - pointAbs.X;
-            pointAbs3.Y = pointAbs2.Y - pointAbs.Y;
-            pointAbs3.Z = pointAbs2.Z - pointAbs.Z;
+            pointAbs3.X = point3D2.X - point3D.X;
+            pointAbs3.Y = point3D2.Y - point3D.Y;
+            pointAbs3.Z = point3D2.Z - point3D.Z;
 			this.OffsetVertex(vertexNum, pointAbs3);
 			if (this.VertexList.Count >= 3)
 			{

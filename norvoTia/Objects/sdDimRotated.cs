@@ -2035,11 +2035,10 @@ namespace norvoTia.Objects
             {
                 // Rotated: a dragged end is projected onto both extension-line directions, so the
                 // two ends move together.
-                Point3D vectagg2 = aa;
                 Line3D line1 = new Line3D(VertexList[0], VertexList[3]);
-                Point3D ppp1 = line1.MapPointToLine(vectagg2); VertexList[3] = ppp1;
+                Point3D ppp1 = line1.MapPointToLine(aa); VertexList[3] = ppp1;
                 Line3D line2 = new Line3D(VertexList[1], VertexList[4]);
-                ppp1 = line2.MapPointToLine(vectagg2); VertexList[4] = ppp1;
+                ppp1 = line2.MapPointToLine(aa); VertexList[4] = ppp1;
             }
             else
             {

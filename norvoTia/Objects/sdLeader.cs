@@ -1044,12 +1044,10 @@ namespace norvoTia.Objects
             newPoint.Y = point.Y - lVertex.Y;
             newPoint.Z = point.Z - lVertex.Z;
 
-            Point3D old_ = old;
-            Point3D point_ = newPoint;
             Point3D point__ = new Point3D(0, 0, 0);
-            point__.X = point_.X - old_.X;
-            point__.Y = point_.Y - old_.Y;
-            point__.Z = point_.Z - old_.Z;
+            point__.X = newPoint.X - old.X;
+            point__.Y = newPoint.Y - old.Y;
+            point__.Z = newPoint.Z - old.Z;
             // Only the difference from the old position is applied, through the virtual
             // OffsetVertex, so that overrides see a relative move.
             OffsetVertex(vertexNum, point__);

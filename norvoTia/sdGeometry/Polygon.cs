@@ -873,18 +873,15 @@ namespace norvoTia.sdGeometry
             streamWriter.WriteLine("pline");
             for (int i = 0; i < this.profile.Count; i++)
             {
-                StreamWriter streamWriter2 = streamWriter;
                 string[] array = new string[5];
                 array[0] = "";
-                int num = 1;
                 double num2 = this.profile[i].x;
-                array[num] = num2.ToString();
+                array[1] = num2.ToString();
                 array[2] = ",";
-                int num3 = 3;
                 num2 = this.profile[i].y;
-                array[num3] = num2.ToString();
+                array[3] = num2.ToString();
                 array[4] = "\n";
-                streamWriter2.WriteLine(string.Concat(array));
+                streamWriter.WriteLine(string.Concat(array));
             }
             streamWriter.Close();
         }
@@ -1249,18 +1246,15 @@ namespace norvoTia.sdGeometry
             streamWriter.WriteLine("pline");
             for (int i = 0; i < this.profile.Count; i++)
             {
-                StreamWriter streamWriter2 = streamWriter;
                 string[] array = new string[5];
                 array[0] = "";
-                int num = 1;
                 double num2 = this.profile[i].x;
-                array[num] = num2.ToString();
+                array[1] = num2.ToString();
                 array[2] = ",";
-                int num3 = 3;
                 num2 = this.profile[i].y;
-                array[num3] = num2.ToString();
+                array[3] = num2.ToString();
                 array[4] = "\n";
-                streamWriter2.WriteLine(string.Concat(array));
+                streamWriter.WriteLine(string.Concat(array));
             }
             streamWriter.Close();
         }
