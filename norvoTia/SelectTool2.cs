@@ -19,7 +19,7 @@ using norvoTia.Utility; namespace App.SelectTool
 		/// This slot in area.Tools holds the tool that draws the selection rectangle; all rectangle
 		/// events go to it.
 		/// </summary>
-		private const int SelectRectToolIndex = 21;
+		private const int SelectRectToolIndex = (int)DrawToolType.RubberBand;
 		public int SelectionMoved;
 		public int PendingDrag;
 		private norvoTia.sdGeometry.Point3D rectStart;

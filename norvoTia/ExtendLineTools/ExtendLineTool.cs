@@ -320,12 +320,12 @@ namespace ObjectEditTools
 			}			
 
 			// A window selection starts only when no object was hit and no drag handle is active.
-			// The press is passed on to Tools[21] so it can draw the rubber band.
+			// The press is passed on to the RubberBand tool so it can draw the rubber band.
 			if( DragMode == DrawStateHolder.DragModeType.None && pDragHandleNum == -1 )
             {
                 windowPending = 1; windowState = 0;
 				DragMode = DrawStateHolder.DragModeType.Window;
-                a.Tools[21].OnMouseDown(a, b);
+                a.Tools[(int)DrawToolType.RubberBand].OnMouseDown(a, b);
 				windowStart = pt;
             }
             return true;
@@ -355,7 +355,7 @@ namespace ObjectEditTools
     		else
     		if(DragMode == DrawStateHolder.DragModeType.Window)
 			{
-                a.Tools[21].OnMouseMove(a, b);
+                a.Tools[(int)DrawToolType.RubberBand].OnMouseMove(a, b);
                 
 				lastPoint = pt3d;
 				windowEnd = pt;
@@ -379,7 +379,7 @@ namespace ObjectEditTools
             {
 				if( DragMode == DrawStateHolder.DragModeType.Window )
 				{
-                    a.Tools[21].OnMouseUp(a, b);
+                    a.Tools[(int)DrawToolType.RubberBand].OnMouseUp(a, b);
 					// The rectangle uses screen coordinates from the start and end presses, not
 					// map points.
 					sdRect pRect = new sdRect(windowStart.X, windowStart.Y, windowEnd.X, windowEnd.Y);
@@ -422,26 +422,26 @@ namespace ObjectEditTools
     		{
     			// subToolType is set to Rotate for every action except Trim, which replaces it
     			// below. Input is therefore forwarded to that slot, while the Mode is set on
-    			// Tools[26].
+    			// that tool.
     			subToolType = DrawToolType.Rotate;
     			if(OwnerTool == ExAction.Move)
     			{
-                    TransformSelectionTool c = a.Tools[26] as TransformSelectionTool;
+                    TransformSelectionTool c = a.Tools[(int)DrawToolType.Rotate] as TransformSelectionTool;
     				c.Mode = 4;
     			}
     			else if(OwnerTool == ExAction.Rotate)
     			{
-                    TransformSelectionTool b = a.Tools[26] as TransformSelectionTool;
+                    TransformSelectionTool b = a.Tools[(int)DrawToolType.Rotate] as TransformSelectionTool;
     				b.Mode = 1;
     			}
     			else if(OwnerTool == ExAction.Scale)
     			{
-                    TransformSelectionTool e = a.Tools[26] as TransformSelectionTool;
+                    TransformSelectionTool e = a.Tools[(int)DrawToolType.Rotate] as TransformSelectionTool;
     				e.Mode = 2;
     			}
                 else if(OwnerTool == ExAction.Mirror)
     			{
-                    TransformSelectionTool d = a.Tools[26] as TransformSelectionTool;
+                    TransformSelectionTool d = a.Tools[(int)DrawToolType.Rotate] as TransformSelectionTool;
     				d.Mode = 3;
     			}
     			else if(OwnerTool == ExAction.Delete)
@@ -513,7 +513,7 @@ namespace ObjectEditTools
 				}
                 else if (OwnerTool == ExAction.Trim)
     			{
-                    TrimTool Move = a.Tools[42] as TrimTool;
+                    TrimTool Move = a.Tools[(int)DrawToolType.Trim] as TrimTool;
 					subToolType = DrawToolType.Trim;
 					Move.ClearObjects();
 					Move.TrimObjects.AddRange(a.Selections.m_sObject);
@@ -541,7 +541,7 @@ namespace ObjectEditTools
 
                 // This step also runs after Delete, Cut and Explode have already reset the tool,
                 // so subToolActive ends up true for them too. Copy returns early and skips it.
-                a.Tools[26].SetInitialize(a);
+                a.Tools[(int)DrawToolType.Rotate].SetInitialize(a);
                 subToolActive = true;
             }            
         }

@@ -191,7 +191,7 @@ namespace norvoTia.Utility {
 
         /// <summary>
         /// Requires doc to be set. While in Select mode, text that parses as a point goes straight
-        /// to doc.Tools[3] as coordinates instead of being read as a command.
+        /// to the Select slot of doc.Tools as coordinates instead of being read as a command.
         /// </summary>
         public void ProcessString(string str) {
             var flag = false;
@@ -199,7 +199,7 @@ namespace norvoTia.Utility {
                 Point3D pt = new Point3D(0.0, 0.0, 0.0);
                 if (GetPoint(ref pt, str)) {
                     flag = true;
-                    activeTool = doc.Tools[3];
+                    activeTool = doc.Tools[(int)Constants.DrawToolType.Select];
                 }
             }
 
@@ -212,13 +212,13 @@ namespace norvoTia.Utility {
                 // command was handled but left no tool active.
                 var flag2 = doc.HandleCommandInput(str);
                 // If the command switched modes, the new tool starts with InitialAction. Select
-                // mode falls back to doc.Tools[0] without an initial action.
+                // mode falls back to the none slot of doc.Tools without an initial action.
                 if (doc.ActiveToolType != Constants.DrawToolType.Select) {
                     activeTool = doc.Tools[(int)doc.ActiveToolType];
                     activeTool.InitialAction(this);
                 }
                 else {
-                    activeTool = doc.Tools[0];
+                    activeTool = doc.Tools[(int)Constants.DrawToolType.none];
                 }
 
                 if (!(activeTool is ToolNone) || flag2) {
