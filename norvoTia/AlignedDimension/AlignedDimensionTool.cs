@@ -145,8 +145,7 @@ namespace AlignedDimension
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
         {
-            int KeyValue = b.KeyValue;
-            if (KeyValue == 27)
+            if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape)
             {
                 // With a circle command present, Escape leaves the partial guide line and
                 // dimension in place and hands control back to that command.

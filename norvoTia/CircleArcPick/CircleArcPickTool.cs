@@ -66,9 +66,7 @@ namespace CircleArcPick
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
         {
-            int KeyValue = b.KeyValue;
-            // Key value 27 is Escape.
-            if (KeyValue == 27)
+            if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape)
             {
                 if (this.image != null)
                 {

@@ -55,7 +55,7 @@ namespace CommandInputTools
 		/// </summary>
 		public override void KeyDown(sdDrawArea v, sdKeyEventArgs e)
 		{
-			if (e.KeyValue == 27) // Escape
+			if (e.KeyValue == (int)System.Windows.Forms.Keys.Escape)
 			{
 				InitializeDrawing(v);
 			}

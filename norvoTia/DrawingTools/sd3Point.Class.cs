@@ -30,7 +30,7 @@ namespace DrawingTools
 
         public override void KeyDown(sdDrawArea drawArea, sdKeyEventArgs e)
         {
-            if (e.KeyValue == 27)
+            if (e.KeyValue == (int)System.Windows.Forms.Keys.Escape)
             {
                 drawArea.ObjectSnap = false;
                 pointCount = 0;

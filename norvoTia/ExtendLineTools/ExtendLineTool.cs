@@ -112,7 +112,7 @@ namespace ExtendLineTools
         public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
         {
             // Escape resets the tool's state, ends drawing and leaves the tool.
-            if (b.KeyValue == 27)
+            if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape)
             {
                 Initialize(a);
                 InitializeDrawing(a);
@@ -120,7 +120,7 @@ namespace ExtendLineTools
                 a.Refresh();
             }
 			else
-			if (b.KeyValue == 13)
+			if (b.KeyValue == (int)System.Windows.Forms.Keys.Enter)
             {
 				// Enter does nothing until a boundary has been picked.
 				if(boundaryObject != null)
@@ -235,7 +235,7 @@ namespace FilletTools
     		[MethodImpl(MethodImplOptions.NoInlining)]
 			public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
 			{
-				if(b.KeyValue == 27)
+				if(b.KeyValue == (int)System.Windows.Forms.Keys.Escape)
 				{
 					Initialize(a);
 					InitializeDrawing(a);
@@ -549,7 +549,7 @@ namespace ObjectEditTools
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
         {
-    		if(b.KeyValue == 27)
+    		if(b.KeyValue == (int)System.Windows.Forms.Keys.Escape)
 			{
 				// Escape undoes the locking done for Trim by unlocking all objects.
 				for(var index = 0; index < a.Objects2.Count; index++)
@@ -563,7 +563,7 @@ namespace ObjectEditTools
 				pDragHandleNum = -1;
 				return;
 			}
-			if(b.KeyValue == 13)
+			if(b.KeyValue == (int)System.Windows.Forms.Keys.Enter)
 			{
 				SetEnter(a);
 			}
@@ -672,7 +672,7 @@ namespace OffsetTools2
     	[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
 		{
-			if(b.KeyValue == 27)
+			if(b.KeyValue == (int)System.Windows.Forms.Keys.Escape)
 			{
 				Initialize(a);
 				InitializeDrawing(a);

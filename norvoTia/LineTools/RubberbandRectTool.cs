@@ -147,7 +147,7 @@ namespace LineTools
         public override void KeyDown(sdDrawArea kc, sdKeyEventArgs ke)
         {
             // 27 is the Escape key code. It drops the pending corner without zooming.
-            if (ke.KeyValue == 27)
+            if (ke.KeyValue == (int)System.Windows.Forms.Keys.Escape)
             {
                 InitializeDrawing(kc);
 

@@ -108,8 +108,7 @@ namespace LinearDimension
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
         {
-            int KeyValue = b.KeyValue;
-            if (KeyValue == 27)
+            if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape)
             {
                 // Before the third click, the guide line is deleted and the count is reset. Any
                 // dimension in progress is regenerated and dropped.

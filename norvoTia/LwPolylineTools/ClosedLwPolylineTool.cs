@@ -88,7 +88,7 @@ namespace LwPolylineTools
         public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
         {
             // Escape does nothing unless a rectangle is in progress.
-            if (b.KeyValue == 27 && rectangle != null)
+            if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape && rectangle != null)
             {
                 a.GetRubberXorTool().mouseMove -= OnRubberMouseMove;
                 rectangle.Regen();

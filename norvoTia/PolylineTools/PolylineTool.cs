@@ -102,7 +102,7 @@ namespace PolylineTools
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
         {
-            if (b.KeyValue == 27)
+            if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape)
             {
                 if (polyline != null)
                 {

@@ -168,7 +168,7 @@ namespace PolylineTools2
         //키보드 누르면 호출됨.
         public override void KeyDown(sdDrawArea kc, sdKeyEventArgs ke)
         {
-            if (ke.KeyValue == 27)
+            if (ke.KeyValue == (int)Keys.Escape)
             {
                 Initialize(kc);
                 line = null;

@@ -29,7 +29,7 @@ namespace RevolveSurfaceTools
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
         {
-            if (b.KeyValue == 27)
+            if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape)
             {
                 // Clearing the profile returns the tool to waiting for a profile pick.
                 profileObject = null;

@@ -160,8 +160,7 @@ namespace RotatedDimension
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
         {
-            int KeyValue = b.KeyValue;
-            if (KeyValue == 27)
+            if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape)
             {
                 if (this.circleCommand == null)
                 {

@@ -139,7 +139,7 @@ namespace norvoTia.Tools
 		public override void KeyDown(sdDrawArea sdraw, sdKeyEventArgs e)
 		{
 			// Escape (key value 27) resets the tool's drawing state.
-			if (e.KeyValue == 27)
+			if (e.KeyValue == (int)System.Windows.Forms.Keys.Escape)
 			{
 				InitializeDrawing(sdraw);
 			}

@@ -49,7 +49,7 @@ namespace norvoTia.Tools {
 		public override void KeyDown(sdDrawArea sdraw, sdKeyEventArgs e)
 		{
 			// Escape only resets drawing state and repaints.
-			if (e.KeyValue == 27) {
+			if (e.KeyValue == (int)System.Windows.Forms.Keys.Escape) {
 				InitializeDrawing(sdraw);
 				sdraw.Refresh();
 			}

@@ -202,7 +202,7 @@ namespace TrimTools
 		/// </summary>
 		public override void KeyDown(sdDrawArea v, sdKeyEventArgs e)
 		{
-			if (e.KeyValue == 27) // Escape
+			if (e.KeyValue == (int)System.Windows.Forms.Keys.Escape)
 			{
 				// Trim objects are unlocked before the tool resets, so no object stays locked
 				// after Escape.

@@ -116,7 +116,7 @@ namespace App.Arcs
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void KeyDown(sdDrawArea drawArea, sdKeyEventArgs e)
 		{
-			if (e.KeyValue == 27)
+			if (e.KeyValue == (int)System.Windows.Forms.Keys.Escape)
 			{
 				// Before the arc is finished, the helper line is removed. An arc in progress is
 				// regenerated and dropped without being added.

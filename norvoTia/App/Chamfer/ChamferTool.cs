@@ -199,7 +199,7 @@ public override void OnMouseUp(sdDrawArea a, sdMouseEventArgs b)
 [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
         {
-            if (b.KeyValue == 27)
+            if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape)
             {
                 Initialize(a);
                 InitializeDrawing(a);

@@ -131,7 +131,7 @@ namespace App.Transforms
 		{
 			// Key value 27 is Escape. It drops the guide line and unhooks the rubber-band handler
 			// so later mouse moves no longer reach this tool.
-			if (e.KeyValue == 27)
+			if (e.KeyValue == (int)System.Windows.Forms.Keys.Escape)
 			{
 				isMouseActive = false;
 				Initialize(drawArea);

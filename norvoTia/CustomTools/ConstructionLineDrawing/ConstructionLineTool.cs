@@ -104,7 +104,7 @@ namespace norvoTia.CustomTools.ConstructionLineDrawing
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
     {
-      if (b.KeyValue == 27)
+      if (b.KeyValue == (int)Keys.Escape)
       {
         Initialize(a);
         mConstructionLine = null;

@@ -93,7 +93,7 @@ namespace norvoTia.CustomTools.CurveDrawing
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
     {
-      if (b.KeyValue == 27)
+      if (b.KeyValue == (int)Keys.Escape)
       {
 
         // The trailing vertex that followed the cursor is kept, so the committed curve ends at the

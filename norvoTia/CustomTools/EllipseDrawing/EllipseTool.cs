@@ -148,7 +148,7 @@ namespace norvoTia.CustomTools.EllipseDrawing
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
     {
-      if (b.KeyValue == 27)
+      if (b.KeyValue == (int)Keys.Escape)
       {
         // Below three clicks no ellipse is committed, so the helper line is removed.
         if (mClickCount < 3)

@@ -160,7 +160,7 @@ namespace norvoTia.CustomTools.PolylineDrawing
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
     {
-      if (b.KeyValue == 27)
+      if (b.KeyValue == (int)Keys.Escape)
       {
         if (null != mPolyline)
         {

@@ -166,7 +166,7 @@ namespace norvoTia.CustomTools.SlotDrawing
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
     {
-      if (b.KeyValue == 27)
+      if (b.KeyValue == (int)Keys.Escape)
       {
         for (int loop = 0; loop < mPreviewObjects.Count; loop++)
         {

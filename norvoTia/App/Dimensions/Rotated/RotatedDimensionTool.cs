@@ -153,7 +153,7 @@ public override void OnMouseUp(sdDrawArea a, sdMouseEventArgs b)
 public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
         {
             // 27 is the Escape key code.
-            if (b.KeyValue == 27)
+            if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape)
             {
                 // Before the third click the rubber line is removed; m_TempLine may already be
                 // null here.

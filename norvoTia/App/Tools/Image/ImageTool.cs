@@ -66,7 +66,7 @@ namespace App.Tools.Image {
 		{
 			// Key value 27 is Escape; the pending image is regenerated and dropped before the tool
 			// state is reset.
-			if (b.KeyValue == 27) {
+			if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape) {
 				if (image != null) {
 					image.Regen();
 					image = null;

@@ -143,7 +143,7 @@ namespace App.Tools.Insert {
 
 		public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
 		{
-			if (b.KeyValue == 27) {
+			if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape) {
 				InitializeDrawing(a);
 				a.Selections.Initialize();
 				a.ActiveToolType = DrawToolType.none;

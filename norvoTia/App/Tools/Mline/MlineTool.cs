@@ -118,7 +118,7 @@ namespace App.Tools.Mline {
 
 		public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
 		{
-			if (b.KeyValue == 27 && this.mline != null) {
+			if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape && this.mline != null) {
 				// Escape drops the trailing cursor-following vertex, then adds the multi-line to
 				// the document.
 				this.mline.VertexList.RemoveAt(mline.VertexList.Count - 1);

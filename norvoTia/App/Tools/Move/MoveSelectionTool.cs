@@ -115,7 +115,7 @@ namespace App.Tools.Move {
 
 		public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
 		{
-			if (b.KeyValue == 27) {
+			if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape) {
 				// Escape does nothing before the first mouse move created the selection.
 				if (this.selection != null) {
 					this.selection.EndMotion();

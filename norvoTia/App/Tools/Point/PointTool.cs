@@ -64,7 +64,7 @@ namespace App.Tools.Point {
 		public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
 		{
 			// Escape regenerates any held point before resetting the tool.
-			if (b.KeyValue == 27) {
+			if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape) {
 				if (this.point != null) {
 					this.point.Regen();
 					this.point = null;

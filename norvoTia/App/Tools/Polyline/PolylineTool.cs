@@ -228,7 +228,7 @@ namespace App.Tools.Polyline {
 		public override void KeyDown(sdDrawArea a, sdKeyEventArgs b)
 		{
 
-			if (b.KeyValue == 27 && this.polyline != null) {
+			if (b.KeyValue == (int)System.Windows.Forms.Keys.Escape && this.polyline != null) {
 				// The handler must be detached before the next polyline attaches its own,
 				// otherwise old handlers keep firing.
 				a.GetRubberXorTool().mouseMove -= new RubberXorMouseMove(this.OnRubberMouseMove);
