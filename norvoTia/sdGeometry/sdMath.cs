@@ -2431,13 +2431,13 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double Toradian(double degree)
         {
-            return (((degree / 180.0) * 3.1415926535897931));
+            return (((degree / 180.0) * Math.PI));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double ToDegree(double radian)
         {
-            return (((radian * 180.0) / 3.1415926535897931));
+            return (((radian * 180.0) / Math.PI));
         }
 
         /// <summary>
