@@ -34,9 +34,9 @@ namespace norvoTia.Tools.Circle
             // ThreePoint.
             SubTools = new sdTool[3];
 
-            SubTools[0] = new CircleRadiusTools.CircleRadiusTool(this);
-            SubTools[1] = new CircleCenterTools.CircleCenterTool(this);
-            SubTools[2] = new ArcThreePointTools.ArcThreePointTool(this);
+            SubTools[(int)CircleStage.Radius] = new CircleRadiusTools.CircleRadiusTool(this);
+            SubTools[(int)CircleStage.Center] = new CircleCenterTools.CircleCenterTool(this);
+            SubTools[(int)CircleStage.ThreePoint] = new ArcThreePointTools.ArcThreePointTool(this);
 
         }
 
