@@ -1044,13 +1044,13 @@ namespace norvoTia.Objects
             newPoint.Y = point.Y - lVertex.Y;
             newPoint.Z = point.Z - lVertex.Z;
 
-            Point3D point__ = new Point3D(0, 0, 0);
-            point__.X = newPoint.X - old.X;
-            point__.Y = newPoint.Y - old.Y;
-            point__.Z = newPoint.Z - old.Z;
+            Point3D offset = new Point3D(0, 0, 0);
+            offset.X = newPoint.X - old.X;
+            offset.Y = newPoint.Y - old.Y;
+            offset.Z = newPoint.Z - old.Z;
             // Only the difference from the old position is applied, through the virtual
             // OffsetVertex, so that overrides see a relative move.
-            OffsetVertex(vertexNum, point__);
+            OffsetVertex(vertexNum, offset);
             // When the last vertex is attached to text, the snap runs after every world edit and
             // overwrites that endpoint.
             SnapEndToAnnotation();

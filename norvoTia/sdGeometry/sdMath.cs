@@ -79,8 +79,8 @@ namespace norvoTia.sdGeometry
         {
             Point3D v = new Point3D(0.0, 1.0, 0.0);
             Point3D v2 = new Point3D(0.0, 0.0, 1.0);
-            Point3D A_ = new Point3D(0.0, 1.0, 0.0);
-            Point3D A_2 = new Point3D(1.0, 0.0, 0.0);
+            Point3D yAxis = new Point3D(0.0, 1.0, 0.0);
+            Point3D xAxis = new Point3D(1.0, 0.0, 0.0);
             N.Normalize();
             // 1/64. When both |N.x| and |N.y| are below it, N is within about 0.9 degrees of the Z
             // axis. Crossing world Z with N would then give a vector close to zero, so world Y is
@@ -88,16 +88,16 @@ namespace norvoTia.sdGeometry
             double num = 0.015625;
             if ((Math.Abs(N.x) < num) && (Math.Abs(N.y) < num))
             {
-                A_2.crossProd(v, N);
+                xAxis.crossProd(v, N);
             }
             else
             {
-                A_2.crossProd(v2, N);
+                xAxis.crossProd(v2, N);
             }
-            // Y completes the right-handed frame. A_2 is not normalized here, so the X and Y
+            // Y completes the right-handed frame. xAxis is not normalized here, so the X and Y
             // columns have unit length only when the helper axis and N are perpendicular.
-            A_.crossProd(N, A_2);
-            MatrixForm.SetMatrix(A_2, A_, N);
+            yAxis.crossProd(N, xAxis);
+            MatrixForm.SetMatrix(xAxis, yAxis, N);
         }
 
         /// <summary>
@@ -302,15 +302,15 @@ namespace norvoTia.sdGeometry
             Point3D pointd2 = new Point3D(vek1);
             pointd.Normalize();
             pointd2.Normalize();
-            Point3D A_ = new Point3D(0.0, 0.0, 0.0);
-            Point3D A_3 = new Point3D(0.0, 0.0, 1.0);
+            Point3D origin = new Point3D(0.0, 0.0, 0.0);
+            Point3D axis = new Point3D(0.0, 0.0, 1.0);
             sdMatrix matrixform = new sdMatrix();
             matrixform.SetIdentity();
-            matrixform.Rotate(A_, A_3, num3);
+            matrixform.Rotate(origin, axis, num3);
             sdMatrix.TransformPointRef(ref pointd2, matrixform.mat);
-            A_3.Z = -1.0;
+            axis.Z = -1.0;
             matrixform.SetIdentity();
-            matrixform.Rotate(A_, A_3, num3);
+            matrixform.Rotate(origin, axis, num3);
             sdMatrix.TransformPointRef(ref pointd, matrixform.mat);
             vek2.Normalize();
             double tol = 0.000001;
@@ -2476,20 +2476,20 @@ namespace norvoTia.sdGeometry
         {
             Point3D v = new Point3D(0.0, 1.0, 0.0);
             Point3D v2 = new Point3D(0.0, 0.0, 1.0);
-            Point3D A_ = new Point3D(0.0, 1.0, 0.0);
-            Point3D A_2 = new Point3D(1.0, 0.0, 0.0);
+            Point3D yAxis = new Point3D(0.0, 1.0, 0.0);
+            Point3D xAxis = new Point3D(1.0, 0.0, 0.0);
             N.Normalize();
             double num = 0.015625;
             if ((Math.Abs(N.X) < num) && (Math.Abs(N.Y) < num))
             {
-                A_2.crossProd(v, N);
+                xAxis.crossProd(v, N);
             }
             else
             {
-                A_2.crossProd(v2, N);
+                xAxis.crossProd(v2, N);
             }
-            A_.crossProd(N, A_2);
-            MatrixForm.SetMatrix(A_2, A_, N);
+            yAxis.crossProd(N, xAxis);
+            MatrixForm.SetMatrix(xAxis, yAxis, N);
         }
 
         /// <summary>
