@@ -2378,11 +2378,9 @@ namespace norvoTia.Objects
             }
             else
             {
-                bool val = LineColor.UseTrueType;
-                if (val)
+                if (LineColor.UseTrueType)
                 {
-                    bool yeslt = sw.IsExtendedVersion();
-                    if (yeslt)
+                    if (sw.IsExtendedVersion())
                     {
                         System.Drawing.Color c = LineColor.RGBColor;
                         String hexpara = c.R.ToString("X2") + c.G.ToString("X2") + c.B.ToString("X2");

@@ -700,8 +700,7 @@ namespace norvoTia.Objects
 
         internal double GetFontSize()
         {
-            double pos = TextStyle.filledWidth;
-            return pos;
+            return TextStyle.filledWidth;
         }
 
         /// <summary>

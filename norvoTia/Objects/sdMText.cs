@@ -2002,8 +2002,7 @@ namespace norvoTia.Objects
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal double GetBaseHeight()
         {
-            double retVal = this.CurrentStyle.BaseHeight;
-            return retVal;
+            return this.CurrentStyle.BaseHeight;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

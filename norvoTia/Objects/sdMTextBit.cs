@@ -1788,8 +1788,7 @@ namespace norvoTia.Objects
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal double GetBaseHeight()
     {
-      double filledWidth = this.TextStyle.filledWidth;
-      return filledWidth;
+      return this.TextStyle.filledWidth;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
