@@ -89,13 +89,13 @@ namespace norvoTia.Objects.Solid
         private Point3DList CreateSquarePoints(double dim)
         {
 
-            Point3DList _v13 = new Point3DList();
-            _v13.Add(new Point3D(-dim, -dim, 0));
-            _v13.Add(new Point3D(-dim, dim, 0));
-            _v13.Add(new Point3D(dim, dim, 0));
-            _v13.Add(new Point3D(dim, -dim, 0));
+            Point3DList points = new Point3DList();
+            points.Add(new Point3D(-dim, -dim, 0));
+            points.Add(new Point3D(-dim, dim, 0));
+            points.Add(new Point3D(dim, dim, 0));
+            points.Add(new Point3D(dim, -dim, 0));
 
-            return _v13;
+            return points;
         }
 
 
@@ -239,21 +239,21 @@ namespace norvoTia.Objects.Solid
             // when the solids do not touch and only full containment can apply.
             if (!dsi.DirectFace && B.EFaceList.Count == 0)
             {
-                double qn, p1;
+                double diagonal, otherDiagonal;
                 // The diagonal of each bounding box is compared first, as a cheap size check: a
                 // solid can contain A only if its own diagonal is longer.
-                qn = maxBoundPoint.Distance(minBoundPoint);
-                p1 = A.maxBoundPoint.Distance(A.minBoundPoint);
+                diagonal = maxBoundPoint.Distance(minBoundPoint);
+                otherDiagonal = A.maxBoundPoint.Distance(A.minBoundPoint);
 
-                List<sd3dFace> k36 = GetUnmarkedFaces();
-                bool k20 = false;
+                List<sd3dFace> unmarkedFaces = GetUnmarkedFaces();
+                bool anyFlagged = false;
 
 
-                k20 = AnyFaceFlagged(k36);
+                anyFlagged = AnyFaceFlagged(unmarkedFaces);
 
                 // When this solid contains A, every face of A that no child solid holds moves to
                 // B, and OwnerSolid is switched to match.
-                if (qn > p1 && !k20 && ContainsSolid(A))
+                if (diagonal > otherDiagonal && !anyFlagged && ContainsSolid(A))
                 {
                     ret = true;
                     B.SetFacesFlag(true);
@@ -282,15 +282,15 @@ namespace norvoTia.Objects.Solid
 
                 for (int j = 0; j < A.childSolids.Count; j++)
                 {
-                    k20 = AnyFaceFlagged(A.childSolids[j].Faces);
-                    if (!k20)
+                    anyFlagged = AnyFaceFlagged(A.childSolids[j].Faces);
+                    if (!anyFlagged)
                     {
                         // Bounds are refreshed before the diagonal is measured, so the size check
                         // uses the child's current geometry.
                         A.childSolids[j].UpdateBounds();
-                        p1 = A.childSolids[j].maxBoundPoint.Distance(A.childSolids[j].minBoundPoint);
+                        otherDiagonal = A.childSolids[j].maxBoundPoint.Distance(A.childSolids[j].minBoundPoint);
 
-                        if (qn > p1 && ContainsSolid(A.childSolids[j]))
+                        if (diagonal > otherDiagonal && ContainsSolid(A.childSolids[j]))
                         {
                             ret = true;
                             for (int k = 0; k < A.childSolids[j].Faces.Count; k++)
@@ -366,16 +366,16 @@ namespace norvoTia.Objects.Solid
                             if (f.IsClipped) { continue; }
                             for (int j = 0; j < f.VertexList.Count; j++)
                             {
-                                Point3DRat S6 = f.VertexList[j].rationalPoint;
+                                Point3DRat point = f.VertexList[j].rationalPoint;
                                 sdPlaneRat pln;
                                 if (dsi.UnderFaceContainment)
                                 {
 
-                                    pln = Backup.FindHitPlane(S6);
+                                    pln = Backup.FindHitPlane(point);
                                     // A vertex that hits no plane is skipped rather than counted
                                     // as outside.
                                     if (pln == null) { continue; }
-                                    if (pln.PointDistanceFromNonnormalizePlane(S6) < 0)
+                                    if (pln.PointDistanceFromNonnormalizePlane(point) < 0)
                                     {
                                         f.IsClipped = true;
                                         B.Faces.Add(f);
@@ -384,7 +384,7 @@ namespace norvoTia.Objects.Solid
                                     }
                                     continue;
                                 }
-                                Point3DRat rt = new Point3DRat(Backup.FindSurfacePointRat(S6));
+                                Point3DRat rt = new Point3DRat(Backup.FindSurfacePointRat(point));
                                 // A coordinate of 999 is treated as a no-hit result from
                                 // FindSurfacePointRat; only a real surface point above the vertex
                                 // clips the face.
@@ -408,7 +408,7 @@ namespace norvoTia.Objects.Solid
             else
             {
                 // containment calc
-                bool inced = true;
+                bool prepareBackup = true;
                 for (int i = 0; i < A.Faces.Count; i++)
                 {
                     sd3dFace f = A.Faces[i];
@@ -424,11 +424,11 @@ namespace norvoTia.Objects.Solid
                     }
                     if (f.VertexList.Count != l) { continue; }
 
-                    if (inced)
+                    if (prepareBackup)
                     {
                         Backup.SetInitialize();
                         Backup.PrepareFaces();
-                        inced = false;
+                        prepareBackup = false;
                     }
                     f.BuildCoordinateSystem();
                     Point3DRat[] pw = f.GetTransformedVertices(f.ForwardMatrix, f.InverseMatrix);
@@ -605,12 +605,12 @@ namespace norvoTia.Objects.Solid
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal double ComputeArea()
         {
-            FaceIntegrator v3 = new FaceIntegrator();
-            SolidPlaneBuilder v4 = new SolidPlaneBuilder(this);
-            v3.Integrate(v4);
+            FaceIntegrator integrator = new FaceIntegrator();
+            SolidPlaneBuilder planes = new SolidPlaneBuilder(this);
+            integrator.Integrate(planes);
             // The integral can come out negative depending on face orientation, so its absolute
             // value is returned.
-            return Math.Abs(v3.TotalIntegral);
+            return Math.Abs(integrator.TotalIntegral);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -633,16 +633,16 @@ namespace norvoTia.Objects.Solid
             t3.TransFormPts(al3, al3.Count);
 
             int l = al3.Count;
-            SolidMesh[] se = new SolidMesh[l];
-            EdgeSet[] sv = new EdgeSet[l * 3];
+            SolidMesh[] rings = new SolidMesh[l];
+            EdgeSet[] edgeSets = new EdgeSet[l * 3];
 
-            for (i = 0; i < se.Length; i++)
+            for (i = 0; i < rings.Length; i++)
             {
-                se[i] = new SolidMesh();
+                rings[i] = new SolidMesh();
             }
-            for (i = 0; i < sv.Length; i++)
+            for (i = 0; i < edgeSets.Length; i++)
             {
-                sv[i] = new EdgeSet();
+                edgeSets[i] = new EdgeSet();
             }
             Point3D p3 = new Point3D(0, 0, 1);
             Point3D p4 = new Point3D(0, 0, -1);
@@ -674,15 +674,15 @@ namespace norvoTia.Objects.Solid
                     Point3D p1 = al2[i + l * j];
                     sd3dVertex v = new sd3dVertex(new Point3DRat(p1), this);
                     Vertices.Add(v);
-                    se[i].Points[j] = p1;
-                    se[i].Vertices.Add(v);
+                    rings[i].Points[j] = p1;
+                    rings[i].Vertices.Add(v);
                 }
                 // Each mesh column holds one vertex per copy, bottom to top, and Index records the
                 // copy count.
-                se[i].Index = c;
+                rings[i].Index = c;
             }
 
-            BuildRevolvedTopology(l, se, sv, false);
+            BuildRevolvedTopology(l, rings, edgeSets, false);
 
             // The first cap uses the bottom vertex of each column with normal +z; the second runs
             // in reverse over the top vertices with normal -z, so the caps have opposite winding.
@@ -690,10 +690,10 @@ namespace norvoTia.Objects.Solid
             Faces.Add(face);
             for (i = 0; i < l; i++)
             {
-                face.AddVertex(se[i].Vertices[0]);
+                face.AddVertex(rings[i].Vertices[0]);
                 // Because % binds tighter than +, this index works out to i * 2 + (1 % l).
-                face.AddEdge(sv[i * 2 + 1 % l].Edges[0], true);
-                sv[i * 2 + 1 % l].Edges[0].Flagged = true;
+                face.AddEdge(edgeSets[i * 2 + 1 % l].Edges[0], true);
+                edgeSets[i * 2 + 1 % l].Edges[0].Flagged = true;
             }
             face.CalculatePlaneFromNormal(new Point3DRat(p3));
             face.OwnerSolid = this;
@@ -703,10 +703,10 @@ namespace norvoTia.Objects.Solid
 
             for (i = l - 1; i >= 0; i--)
             {
-                int num = sv[i * 2 + 1 % l].Edges.Count;
-                face.AddVertex(se[i].Vertices[se[i].Vertices.Count - 1]);
-                face.AddEdge(sv[i * 2 + 1 % l].Edges[num - 1], false);
-                sv[i * 2 + 1 % l].Edges[num - 1].Flagged = true;
+                int num = edgeSets[i * 2 + 1 % l].Edges.Count;
+                face.AddVertex(rings[i].Vertices[rings[i].Vertices.Count - 1]);
+                face.AddEdge(edgeSets[i * 2 + 1 % l].Edges[num - 1], false);
+                edgeSets[i * 2 + 1 % l].Edges[num - 1].Flagged = true;
             }
             face.CalculatePlaneFromNormal(new Point3DRat(p4));
             face.OwnerSolid = this;
