@@ -283,12 +283,10 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
 
             // Both normals are compared as unit vectors, and a normal pointing the opposite way
             // within NormalTol also counts as the same plane.
-            norvoTia.sdGeometry.Point3DRat n3rP= GetRationalNormal();
-            normal= n3rP.To3D;
+            normal= GetRationalNormal().To3D;
             normal.Normalize();
 
-            norvoTia.sdGeometry.Point3D rdp= face.normal();
-            if(rdp.Distance(normal) > NormalTol)
+            if(face.normal().Distance(normal) > NormalTol)
             {
                 if(face.normal().Distance(normal.InverseVec()) > NormalTol)
                     return false;
@@ -296,7 +294,6 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
             // The distance test uses only the first enclosing point of the other plane, measured
             // against the plane through this face's first vertex.
             norvoTia.sdGeometry.Point3DEx p= face.GetEnclosePoints()[0].To3DEx;
-            double DisTole= DistTolerate;
             double planeD= 0.0;
             double Dis= 0.0;
 
@@ -304,7 +301,7 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
             // This uses the rational normal before it is normalized, so Dis is a true distance
             // only when that normal has unit length.
             Dis= (double)GetRationalNormal().x * (double)p.x + (double)GetRationalNormal().y * (double)p.y + (double)GetRationalNormal().z * (double)p.z + planeD;//Distance of a point to Plane.
-            if(System.Math.Abs(Dis) < DisTole)
+            if(System.Math.Abs(Dis) < DistTolerate)
             {
                 return true;
             }
@@ -888,8 +885,8 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
         {
             c.TransFormPts(ref a);
             c.TransFormPts(ref b);
-            norvoTia.sdGeometry.Point3D bAca= norvoTia.sdGeometry.sdMath.Vector(b,a);
-            double r= norvoTia.sdGeometry.sdMath.FindAngle(bAca);
+            norvoTia.sdGeometry.Point3D vector= norvoTia.sdGeometry.sdMath.Vector(b,a);
+            double r= norvoTia.sdGeometry.sdMath.FindAngle(vector);
             return r;
         }
         /// <summary>
