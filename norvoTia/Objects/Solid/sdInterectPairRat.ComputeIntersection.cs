@@ -104,15 +104,13 @@ namespace norvoTia.Objects.Solid
 			while (e < facetOuterIntersection.Count)
 			{
 				facetIntersections.Add(facetOuterIntersection[e].Event);
-				int i4 = e + 1;
-				e = i4;
+				e++;
 			}
 			e = 0;
 			while (e < objOuterIntersection.Count)
 			{
 				objIntersections.Add(objOuterIntersection[e].Event);
-				int i4 = e + 1;
-				e = i4;
+				e++;
 			}
 			// The rational cutting line has to exist before ComputeParameters assigns Positions
 			// along it, and the lists are sorted by those Positions. The pairing loop depends on
@@ -342,13 +340,13 @@ namespace norvoTia.Objects.Solid
 						if (intersectA.Parameter < intersectC.Parameter)
 						{
 							HasOverlap = true;
-							sdMatrixRat TareObjOutSimple = new sdMatrixRat();
-							TareObjOutSimple.SetIdentity();
+							sdMatrixRat identity = new sdMatrixRat();
+							identity.SetIdentity();
 							// A positive result from TryResolveOverlap means the overlap is
 							// already handled. Otherwise ResolveIntersectionCase is tried, and a
 							// generic split along the edge happens only when that returns neither
 							// 1 nor -100.
-							if (TryResolveOverlap(intersectA, intersectC, solid, intersectB, intersectD, facetIntersections[EdgeIndexA], objIntersections[EdgeIndexB2], addA, addC, TareObjOutSimple) <= 0)
+							if (TryResolveOverlap(intersectA, intersectC, solid, intersectB, intersectD, facetIntersections[EdgeIndexA], objIntersections[EdgeIndexB2], addA, addC, identity) <= 0)
 							{
 								int splitresult = ResolveIntersectionCase(intersectA, intersectC, solid, intersectB, intersectD, facetIntersections[EdgeIndexA], objIntersections[EdgeIndexB2], addA, addC);
 								if (splitresult != 1 && splitresult != -100)
@@ -377,20 +375,20 @@ namespace norvoTia.Objects.Solid
 		internal void DrawIntersection(sdDrawArea a)
 		{
 			int index;
-			Line3DRat goE = new Line3DRat(default(Point3DRat), default(Point3DRat));
+			Line3DRat planeLine = new Line3DRat(default(Point3DRat), default(Point3DRat));
 			// When the two planes cross, both faces are drawn projected into FaceA's and FaceB's
 			// own planes, each with the cutting line. Otherwise only the outlines are drawn.
-			if (FaceB.Plane2.intersectEx(FaceA.Plane2, goE, FaceB.Plane2.GetEnclosePoints()[0], FaceA.Plane2.GetEnclosePoints()[0]))
+			if (FaceB.Plane2.intersectEx(FaceA.Plane2, planeLine, FaceB.Plane2.GetEnclosePoints()[0], FaceA.Plane2.GetEnclosePoints()[0]))
 			{
 				Point3DRat P = default(Point3DRat);
 				Point3DRat P2 = default(Point3DRat);
 				Point3DRat P3 = default(Point3DRat);
-				P = goE.Start;
+				P = planeLine.Start;
 				// The line end points are negated before they are projected and drawn.
 				P2.x = -P.x;
 				P2.y = -P.y;
 				P2.z = -P.z;
-				P = goE.End;
+				P = planeLine.End;
 				P3.x = -P.x;
 				P3.y = -P.y;
 				P3.z = -P.z;
@@ -409,33 +407,29 @@ namespace norvoTia.Objects.Solid
 				while (index < TVerCnt)
 				{
 					verlistObj1ProjectedFinal.Add(FaceB.VertexList[index]);
-					int nextIndex = index + 1;
-					index = nextIndex;
+					index++;
 				}
 				index = 0;
 				while (index < TVerSimCnt)
 				{
 					verlistObj2ProjectedFinal.Add(FaceA.VertexList[index]);
-					int nextIndex = index + 1;
-					index = nextIndex;
+					index++;
 				}
 				// Each array holds 500 preallocated nodes; nothing in this drawing path reads
 				// them.
-				IntersectionEvents.ContourNode[] dFacIS = new IntersectionEvents.ContourNode[500];
-				IntersectionEvents.ContourNode[] dObIS = new IntersectionEvents.ContourNode[500];
+				IntersectionEvents.ContourNode[] facetNodes = new IntersectionEvents.ContourNode[500];
+				IntersectionEvents.ContourNode[] objNodes = new IntersectionEvents.ContourNode[500];
 				index = 0;
-				while (index < dFacIS.Length)
+				while (index < facetNodes.Length)
 				{
-					dFacIS[index] = new IntersectionEvents.ContourNode();
-					int nextIndex = index + 1;
-					index = nextIndex;
+					facetNodes[index] = new IntersectionEvents.ContourNode();
+					index++;
 				}
 				index = 0;
-				while (index < dObIS.Length)
+				while (index < objNodes.Length)
 				{
-					dObIS[index] = new IntersectionEvents.ContourNode();
-					int nextIndex = index + 1;
-					index = nextIndex;
+					objNodes[index] = new IntersectionEvents.ContourNode();
+					index++;
 				}
 				InverseLineMat = LineGoeMat.Inverse();
 				new IntersectionEvents.ContourNode();
@@ -458,8 +452,7 @@ namespace norvoTia.Objects.Solid
 				while (index < verlistObj2ProjectedFinal.Count)
 				{
 					polyline.AddVertex(verlistObj2ProjectedFinal[index].rationalPoint.To3D);
-					int nextIndex = index + 1;
-					index = nextIndex;
+					index++;
 				}
 				a.AddLine(Projected[0].To3D, Projected[1].To3D);
 				VertexTransforms.VertexTransformer.TransformParallel(verlistObj2ProjectedFinal, LineGoeMat);
@@ -475,8 +468,7 @@ namespace norvoTia.Objects.Solid
 				while (index < verlistObj1ProjectedFinal.Count)
 				{
 					polyline.AddVertex(verlistObj1ProjectedFinal[index].rationalPoint.To3D);
-					int nextIndex = index + 1;
-					index = nextIndex;
+					index++;
 				}
 				a.AddLine(Projected[0].To3D, Projected[1].To3D);
 				VertexTransforms.VertexTransformer.TransformParallel(verlistObj1ProjectedFinal, LineFacetMat);
@@ -503,15 +495,13 @@ namespace norvoTia.Objects.Solid
 						EnclosureVertex.Add(curVertex);
 						verdict.Add(curVertex, true);
 					}
-					int nextIndex = index + 1;
-					index = nextIndex;
+					index++;
 				}
 				index = 0;
 				while (index < FaceB.EdgePointers2.Count)
 				{
 					facetInterIntersections.Add(FaceB.EdgePointers2[index]);
-					int nextIndex = index + 1;
-					index = nextIndex;
+					index++;
 				}
 				index = 0;
 				while (index < objPointCount)
@@ -523,15 +513,13 @@ namespace norvoTia.Objects.Solid
 						EnclosureVertex.Add(icurVertex);
 						verdict.Add(icurVertex, true);
 					}
-					int nextIndex = index + 1;
-					index = nextIndex;
+					index++;
 				}
 				index = 0;
 				while (index < FaceA.EdgePointers2.Count)
 				{
 					objInterIntersections.Add(FaceA.EdgePointers2[index]);
-					int nextIndex = index + 1;
-					index = nextIndex;
+					index++;
 				}
 				sdMatrixRat LineFacetMat2 = new sdMatrixRat();
 				sdMatrixRat LineGoeMat2 = new sdMatrixRat();
@@ -549,8 +537,7 @@ namespace norvoTia.Objects.Solid
 				while (index < objFacetVertexList.Count)
 				{
 					polyline2.AddVertex(objFacetVertexList[index].rationalPoint.To3D);
-					int nextIndex = index + 1;
-					index = nextIndex;
+					index++;
 				}
 				a.ActiveLineColor.FromSystemColor(System.Drawing.Color.Green);
 				polyline2 = a.AddPolyline();
@@ -559,8 +546,7 @@ namespace norvoTia.Objects.Solid
 				while (index < facetVertexList.Count)
 				{
 					polyline2.AddVertex(facetVertexList[index].rationalPoint.To3D);
-					int nextIndex = index + 1;
-					index = nextIndex;
+					index++;
 				}
 			}
 		}
