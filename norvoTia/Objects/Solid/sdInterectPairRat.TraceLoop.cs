@@ -32,8 +32,8 @@ namespace norvoTia.Objects.Solid
             int rl = Region(vek2);
             int rt = Region(vek3);
 
-            List<int> iregei = new List<int>();
-            List<int> outregei = new List<int>();
+            List<int> insideRegions = new List<int>();
+            List<int> outsideRegions = new List<int>();
 
             // With both bounds in one quadrant the sector is either a thin wedge inside it or
             // almost the full turn, and the side test on vek1 decides which.
@@ -45,7 +45,7 @@ namespace norvoTia.Objects.Solid
                 {
                     for (int i = 0; i < 4; i++)
                     {
-                        iregei.Add(i);
+                        insideRegions.Add(i);
                     }
                 }
                 else
@@ -58,7 +58,7 @@ namespace norvoTia.Objects.Solid
                     {
                         cy = ((cy + 1) % 4);
 
-                        iregei.Add(cy);
+                        insideRegions.Add(cy);
 
                         if (cy == rl) break;
                     }
@@ -74,7 +74,7 @@ namespace norvoTia.Objects.Solid
                 {
                     cy = ((cy + 1) % 4);
 
-                    iregei.Add(cy);
+                    insideRegions.Add(cy);
 
                     if (cy == rl) break;
                 }
@@ -84,20 +84,20 @@ namespace norvoTia.Objects.Solid
             // further tests.
             for (int i = 0; i < 4; i++)
             {
-                if (!iregei.Contains(i))
+                if (!insideRegions.Contains(i))
                 {
-                    outregei.Add(i);
+                    outsideRegions.Add(i);
                 }
             }
 
-            if (outregei.Contains(rt))
+            if (outsideRegions.Contains(rt))
             {
                 return 0;
             }
 
             // A quadrant strictly between the two bounding quadrants lies entirely inside the
             // sector.
-            if ((iregei.Contains(rt))
+            if ((insideRegions.Contains(rt))
               && (rt != rs)
               && (rt != rl))
             {
@@ -350,7 +350,7 @@ namespace norvoTia.Objects.Solid
                     cuttingLine.SetLine(v[0], v[1]);
                     norvoTia.sdGeometry.Line2DRat line = new norvoTia.sdGeometry.Line2DRat(v[0], v[1]);
 
-                    TimeGetTimeObj lTT = new TimeGetTimeObj();
+                    TimeGetTimeObj timer = new TimeGetTimeObj();
 
                     List<sd3dVertex> vsd3dVertex = new List<sd3dVertex>();
             
@@ -369,9 +369,9 @@ namespace norvoTia.Objects.Solid
                     {
                         if (vsd3dVertex.Count > 0)
                         {
-                            Rational rire = line.GetIpos(vsd3dVertex[0].rationalPoint.To2DRat);
+                            Rational ipos = line.GetIpos(vsd3dVertex[0].rationalPoint.To2DRat);
 
-                            if (rire > 0 && rire < 1)
+                            if (ipos > 0 && ipos < 1)
                             {
                                 AddEdgeEndNodes(face, m_face, left, ref insideCount, eps[epsIndex], line);
 
@@ -394,9 +394,9 @@ namespace norvoTia.Objects.Solid
 
                     if (leftcrosscount >= 2 && rightcrosscount >= 2)
                     {
-                        lTT.GetBeginTime();
+                        timer.GetBeginTime();
                         AddEdgeEndNodes(face, m_face, left, ref insideCount, eps[epsIndex], line);
-                        lTT.GetEndTime();
+                        timer.GetEndTime();
                     }
 
                     // Crossings are taken in pairs, entering and leaving: left in steps of two
@@ -676,12 +676,12 @@ namespace norvoTia.Objects.Solid
 
                                             norvoTia.sdGeometry.Line2DRat lss = new norvoTia.sdGeometry.Line2DRat(vertex2.EdgePointer.VertexList[0].rationalPoint.To2DRat, vertex2.EdgePointer.VertexList[1].rationalPoint.To2DRat);
 
-                                            Rational RireEx = lss.GetIpos(vertex1.Vertex.rationalPoint.To2DRat);
+                                            Rational ipos = lss.GetIpos(vertex1.Vertex.rationalPoint.To2DRat);
 
                                             // The split is made only when the touching point lies
                                             // strictly inside the other edge and the pair is an
                                             // inside-to-outside crossing.
-                                            if (RireEx > 0 && RireEx < 1 && left[EdgeIndexA].Kind == 1 && right[EdgeIndexB2].Kind == 0)
+                                            if (ipos > 0 && ipos < 1 && left[EdgeIndexA].Kind == 1 && right[EdgeIndexB2].Kind == 0)
                                             {
                                                 SplitEdgeAtIntersection(vertex2);
 
@@ -722,9 +722,9 @@ namespace norvoTia.Objects.Solid
 
                                             norvoTia.sdGeometry.Line2DRat l = new norvoTia.sdGeometry.Line2DRat(vertex2.EdgePointer.VertexList[0].rationalPoint.To2DRat, vertex2.EdgePointer.VertexList[1].rationalPoint.To2DRat);
 
-                                            Rational Rire = l.GetIpos(vertex1.Vertex.rationalPoint.To2DRat);
+                                            Rational ipos = l.GetIpos(vertex1.Vertex.rationalPoint.To2DRat);
 
-                                            if (Rire > 0 && Rire < 1 && left[EdgeIndexA].Kind == 1 && right[EdgeIndexB2].Kind == 0)
+                                            if (ipos > 0 && ipos < 1 && left[EdgeIndexA].Kind == 1 && right[EdgeIndexB2].Kind == 0)
                                             {
                                                 SplitEdgeAtIntersection(vertex2);
 
