@@ -69,11 +69,11 @@ namespace norvoTia.Objects.Solid
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal int IndexOfEdge(sd3dEdge edge)
         {
-            for(int placeholder = 0; placeholder < EdgePointers2.Count; placeholder++)
+            for(int g = 0; g < EdgePointers2.Count; g++)
             {
-                if(EdgePointers2[placeholder].GetEdge() == edge)
+                if(EdgePointers2[g].GetEdge() == edge)
                 {
-                    return placeholder;
+                    return g;
                 }
             }
             return 0;
@@ -257,8 +257,8 @@ namespace norvoTia.Objects.Solid
             for(int g = 0; g < face.EdgePointers2.Count; g++)
             {
                 face.EdgePointers2[g].GetEdge().RegisterEndpoints();
-                sd3dEdgePointer placeholder = AddEdgePointer(face.EdgePointers2[g].GetEdge(), face.EdgePointers2[g].get_dir());
-                placeholder.copyNewEdge(face.EdgePointers2[g]);
+                sd3dEdgePointer pointer = AddEdgePointer(face.EdgePointers2[g].GetEdge(), face.EdgePointers2[g].get_dir());
+                pointer.copyNewEdge(face.EdgePointers2[g]);
             }
 
             for(int g = 0; g < face.VertexList.Count; g++)
@@ -674,22 +674,22 @@ namespace norvoTia.Objects.Solid
                         // A split edge with Index -1 is removed without being paired.
                         if(splitedge.Index != -1)
                         {
-                            bool iszhl = false;
-                            for(int placeholder = 0; placeholder < pairs.Count; placeholder++)
+                            bool paired = false;
+                            for(int k = 0; k < pairs.Count; k++)
                             {
-                                if(pairs[placeholder].MatchesEdgePair(EdgePointers2[h].GetEdge(), splitedge))
+                                if(pairs[k].MatchesEdgePair(EdgePointers2[h].GetEdge(), splitedge))
                                 {
-                                    iszhl = true;
+                                    paired = true;
                                     break;
                                 }
                             }
 
-                            if(!iszhl)
+                            if(!paired)
                             {
-                                EdgePointerPairMatcher dtwo = new EdgePointerPairMatcher();
-                                pairs.Add(dtwo);
-                                dtwo.EdgePointers.Add(EdgePointers2[h]);
-                                dtwo.EdgePointers.Add(EdgePointers[g]);
+                                EdgePointerPairMatcher pair = new EdgePointerPairMatcher();
+                                pairs.Add(pair);
+                                pair.EdgePointers.Add(EdgePointers2[h]);
+                                pair.EdgePointers.Add(EdgePointers[g]);
                             }
                         }
                         // Only the first matching boundary edge is used; the break ends the search
@@ -702,22 +702,22 @@ namespace norvoTia.Objects.Solid
 
             for(int g = 0; g < pairs.Count; g++)
             {
-                ContourNode sdlsv0 = new ContourNode();
-                ContourNode sdlsv1 = new ContourNode();
-                ContourNode sdlsv2 = new ContourNode();
-                ContourNode sdlsv3 = new ContourNode();
+                ContourNode first = new ContourNode();
+                ContourNode second = new ContourNode();
+                ContourNode third = new ContourNode();
+                ContourNode fourth = new ContourNode();
 
-                sdlsv0.Vertex = pairs[g].EdgePointers[0].FirstVertex();
-                sdlsv1.Vertex = pairs[g].EdgePointers[0].SecondVertex();
-                sdlsv0.EdgePointer = pairs[g].EdgePointers[0];
-                sdlsv1.EdgePointer = pairs[g].EdgePointers[0];
+                first.Vertex = pairs[g].EdgePointers[0].FirstVertex();
+                second.Vertex = pairs[g].EdgePointers[0].SecondVertex();
+                first.EdgePointer = pairs[g].EdgePointers[0];
+                second.EdgePointer = pairs[g].EdgePointers[0];
 
-                sdlsv2.Vertex = pairs[g].EdgePointers[1].FirstVertex();
-                sdlsv3.Vertex = pairs[g].EdgePointers[1].SecondVertex();
-                sdlsv2.EdgePointer = pairs[g].EdgePointers[1];
-                sdlsv3.EdgePointer = pairs[g].EdgePointers[1];
+                third.Vertex = pairs[g].EdgePointers[1].FirstVertex();
+                fourth.Vertex = pairs[g].EdgePointers[1].SecondVertex();
+                third.EdgePointer = pairs[g].EdgePointers[1];
+                fourth.EdgePointer = pairs[g].EdgePointers[1];
 
-                MergeEdgePair(sdlsv0, sdlsv1, sdlsv2, sdlsv3, faces, inout);
+                MergeEdgePair(first, second, third, fourth, faces, inout);
             }
 
             // Pointers of one edge end up in one group, so both directions added by
@@ -727,20 +727,20 @@ namespace norvoTia.Objects.Solid
             for(int g = 0; g < EdgePointers.Count; g++)
             {
                 bool exist = false;
-                for(int placeholder = 0; placeholder < groups.Count; placeholder++)
+                for(int k = 0; k < groups.Count; k++)
                 {
-                    if(groups[placeholder].EdgePointers[0].GetEdge() == EdgePointers[g].GetEdge())
+                    if(groups[k].EdgePointers[0].GetEdge() == EdgePointers[g].GetEdge())
                     {
                         exist = true;
-                        groups[placeholder].EdgePointers.Add(EdgePointers[g]);
+                        groups[k].EdgePointers.Add(EdgePointers[g]);
                     }
                 }
 
                 if(!exist)
                 {
-                    EdgePointerPairMatcher dtoc = new EdgePointerPairMatcher();
-                    dtoc.EdgePointers.Add(EdgePointers[g]);
-                    groups.Add(dtoc);
+                    EdgePointerPairMatcher group = new EdgePointerPairMatcher();
+                    group.EdgePointers.Add(EdgePointers[g]);
+                    groups.Add(group);
                 }
             }
 
