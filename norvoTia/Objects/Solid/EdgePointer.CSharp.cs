@@ -25,7 +25,7 @@ namespace norvoTia.Objects.Solid
         internal bool Air_Or_MaterialEnergy;
         internal bool on;
 
-        int colorsetupweq = 0;
+        int intersectValue = 0;
 
         public List<sd3dVertex> Vertex
         {
@@ -61,12 +61,12 @@ namespace norvoTia.Objects.Solid
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return colorsetupweq;
+                return intersectValue;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                colorsetupweq = value;
+                intersectValue = value;
             }
         }
 
@@ -114,7 +114,7 @@ namespace norvoTia.Objects.Solid
             lowest_e = edge;
             this.on = on;
             Air_Or_MaterialEnergy = false;
-            colorsetupweq = 0;
+            intersectValue = 0;
             hf = null;
 
         }//sd3dEdgePointer
@@ -301,11 +301,11 @@ namespace norvoTia.Objects.Solid
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal bool isSameIgnorePositition(sd3dEdgePointer ewq)
+        internal bool isSameIgnorePositition(sd3dEdgePointer other)
         {
             // Oriented comparison: the same edge seen through a reversed pointer gives false,
             // since first and second vertices swap.
-            if (FirstVertex().rationalPoint.Equal(ewq.FirstVertex().rationalPoint) && SecondVertex().rationalPoint.Equal(ewq.SecondVertex().rationalPoint))
+            if (FirstVertex().rationalPoint.Equal(other.FirstVertex().rationalPoint) && SecondVertex().rationalPoint.Equal(other.SecondVertex().rationalPoint))
             {
                 return true;
             }
@@ -656,23 +656,23 @@ namespace norvoTia.Objects.Solid
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal bool isLikeTwin(sd3dEdgePointer ewq)
+        internal bool isLikeTwin(sd3dEdgePointer other)
         {
             // GetFacePointerSize returns the edge's index, so this compares indexes, not face
             // counts. No geometry is compared.
-            if (GetFacePointerSize() != ewq.GetFacePointerSize())
+            if (GetFacePointerSize() != other.GetFacePointerSize())
             {
                 return false;
             }
-            if (colorsetupweq != ewq.intersect)
+            if (intersectValue != other.intersect)
             {
                 return false;
             }
-            if (on != ewq.on)
+            if (on != other.on)
             {
                 return false;
             }
-            if (status != ewq.status)
+            if (status != other.status)
             {
                 return false;
             }

@@ -522,10 +522,10 @@ namespace norvoTia.Objects.Solid
             public sd3dEdge Edge;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public EdgeBinding(sd3dEdge edge, sd3dEdgePointer sd3De)
+            public EdgeBinding(sd3dEdge edge, sd3dEdgePointer pointer)
             {
                 Edge = edge;
-                Pointer = sd3De;
+                Pointer = pointer;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
