@@ -13,10 +13,10 @@ namespace norvoTia.sdGeometry
             TransformMatrix tm1 = new TransformMatrix();
             sdMath.BuildDecimalAxisMatrix(b, tm1);
             TransformMatrix tm = tm1.Inverse();
-            Point3DEx[] trt = new Point3DEx[] { p0, p1 };
-            tm.TransformPointsInPlace(trt);
+            Point3DEx[] ends = new Point3DEx[] { p0, p1 };
+            tm.TransformPointsInPlace(ends);
             tm.TransformPointInPlace(ref a);
-            Line3DEx line = new Line3DEx(trt[0], trt[1]);
+            Line3DEx line = new Line3DEx(ends[0], ends[1]);
             Point3DEx onLn = line.MapPointToLine(a);
             tm1.TransformPointInPlace(ref onLn);
             return onLn;

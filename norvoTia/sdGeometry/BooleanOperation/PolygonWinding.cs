@@ -1201,9 +1201,9 @@ namespace norvoTia.sdGeometry.BooleanOperation
 
                                 if( biPos > biPos1 )
                                 {
-                                    var ncbb = biPos;
+                                    var swap = biPos;
                                     biPos = biPos1;
-                                    biPos1 = ncbb;                                
+                                    biPos1 = swap;                                
                                 }
 
                                 // Wall j lies wholly on wall i within tolerance, so it is moved
