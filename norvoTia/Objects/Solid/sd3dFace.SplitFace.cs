@@ -79,7 +79,7 @@ namespace norvoTia.Objects.Solid
                         }
 
                         // With holes present, the plane is recomputed from the new loop
-                        // (iuJwx2CSaJA). Without holes the parent's plane is copied, because every
+                        // (AlignPlaneWith). Without holes the parent's plane is copied, because every
                         // piece lies on it.
                         if (HoleList.Count > 0)
                         {
@@ -210,9 +210,9 @@ namespace norvoTia.Objects.Solid
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal void RelinkEdges()
             {
-                // Every new piece's uses are pointed away from this face (QLBwQRR6ZqU), and the
+                // Every new piece's uses are pointed away from this face (set_color_status), and the
                 // start vertex drops its link to this face. Only outer faces get their display face
-                // (WZWwsu1T8De: BuildDisplayFace, which also links edges and vertices back).
+                // (BuildDisplayFace, which also links edges and vertices back).
                 for (int faceIndex = 0; faceIndex < OuterFaces.Count; faceIndex++)
                 {
                     var face = OuterFaces[faceIndex];
@@ -378,7 +378,7 @@ namespace norvoTia.Objects.Solid
                         {
                             SourceSolid = OwnerSolid;
                             MarkForRemoval(targetSolid);
-                            // The previous owner is kept in jK7wsdWFIET before ownership passes to
+                            // The previous owner is kept in SourceSolid before ownership passes to
                             // the target solid.
                             OwnerSolid = targetSolid;
                         }

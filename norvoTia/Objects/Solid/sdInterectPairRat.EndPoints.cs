@@ -244,7 +244,7 @@ namespace norvoTia.Objects.Solid
 				//将StartPair存入edge的FirstFacePair中,因为很多时候InterPiared和StartPair可以自动匹配,这样可优化效率;
 				theEdges[i].hf = theEdges[i].getOtherFace(theFace, theInterFace.SourceSolid);
 				// Edge and pointer always receive the same intersect code, 3 or 4, chosen by
-				// pPrwbmU3AeJ.
+				// IsSwapped.
 				if (!IsSwapped)
 				{
 					edge.intersect = 3;
@@ -537,7 +537,7 @@ namespace norvoTia.Objects.Solid
 									break;
 								}
 								// ComputeRationalLine and BuildInverseMatrix must run before
-								// zPgwEz6kBRK.Start/End and Face1.InverseMatrix are read below.
+								// cuttingLine.Start/End and Face1.InverseMatrix are read below.
 								ComputeRationalLine();
 								Face1.BuildCoordinateSystem();
 								p2L = new Point3DRat[5];

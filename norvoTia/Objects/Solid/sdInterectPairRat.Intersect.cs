@@ -173,14 +173,14 @@ namespace norvoTia.Objects.Solid
                                     objE.Links = objs2;
                                     objE.LinkCount = num7;
                                 }
-                                // A QeCwBypoucS value of 1 on the chosen start node is raised to 2
+                                // A State value of 1 on the chosen start node is raised to 2
                                 // so that later steps can tell a shared start apart.
                                 if (pairB.State == 1)
                                 {
                                     pairB.State = 2;
                                 }
-                                // This makes both nodes refer to one AD8wB5Ux43g instead of two
-                                // equal copies. The direction depends on xsjwB8bqKep of the
+                                // This makes both nodes refer to one vertex instead of two
+                                // equal copies. The direction depends on VertexFlag of the
                                 // partner.
                                 if (objE.VertexFlag)
                                 {

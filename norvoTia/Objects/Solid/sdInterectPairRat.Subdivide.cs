@@ -73,7 +73,7 @@ namespace norvoTia.Objects.Solid
             edge.Flagged = true;
             edge.NotifyFace(node.Face);
             // Both directions of the edge are added to the face, each tagged with intersect 2 and
-            // with the node's face in yyIwDQXYu0L.
+            // with the node's face in hf.
             var item = new sd3dEdgePointer(edge, true);
             item.intersect = 2;
             item.hf = node.OtherFace;
@@ -91,7 +91,7 @@ namespace norvoTia.Objects.Solid
         {
             // The new intersection edge is added to the solid and to both faces, once in each
             // direction. Each face gets a forward and a reverse pointer, and every pointer's
-            // yyIwDQXYu0L is set to the opposite face.
+            // hf is set to the opposite face.
             var n_Edge = new sd3dEdge(start.Vertex, end.Vertex);
             solid.Edges.Add(n_Edge);
             start.Vertex.Intersect = true;
@@ -125,9 +125,9 @@ namespace norvoTia.Objects.Solid
             FaceA.EdgePointers.Add(item);
             FaceB.EdgePointers.Add(item1);
 
-            // With QeCwBypoucS equal to 1 the end is split only if N2twBMRT5fN is not 1. With 2
+            // With State equal to 1 the end is split only if Kind is not 1. With 2
             // the end is always split, and its neighbour is split too when the neighbour has
-            // QeCwBypoucS equal to 1.
+            // State equal to 1.
             if (start.State == 1)
             {
                 if (start.Kind != 1)
@@ -226,7 +226,7 @@ namespace norvoTia.Objects.Solid
                     }
 
             // The general cases below apply only when exactly one of the start and end nodes has
-            // N2twBMRT5fN equal to 1.
+            // Kind equal to 1.
             if (startNode.Kind == 1 && endNode.Kind == 0 || startNode.Kind == 0 && endNode.Kind == 1)
             {
                 if (first.Kind == 1 && second.Kind == 1)
@@ -235,7 +235,7 @@ namespace norvoTia.Objects.Solid
                     if (visible)
                     {
                         RegisterEdgeIntersection(first);
-                        // Only other-contour nodes whose position hgdwBHtn1U6 falls inside the
+                        // Only other-contour nodes whose Parameter falls inside the
                         // closed range from first to second are split. For example, with first at
                         // 2 and second at 5, nodes at 2, 3 or 5 are split and a node at 6 is
                         // skipped.
@@ -313,7 +313,7 @@ namespace norvoTia.Objects.Solid
                     return 1;
                 }
 
-                // The last two cases require all four nodes to have N2twBMRT5fN equal to 1 and
+                // The last two cases require all four nodes to have Kind equal to 1 and
                 // neither node on an edge. They differ only in which pointers coincide: first and
                 // second share one pointer, or otherFirst and second share one.
                 if (otherFirst.Kind == 1 && otherSecond.Kind == 1 && first.Kind == 1 && second.Kind == 1 && !firstOnEdge && !secondOnEdge &&
@@ -355,7 +355,7 @@ namespace norvoTia.Objects.Solid
             // amount takes the else branch.
             if (tNVertex4.rationalPoint.Equal(tNVertex3.rationalPoint))
             {
-                // When go9wQqXB28B reports true the method returns with nothing changed on the
+                // When findVertextEdge reports true the method returns with nothing changed on the
                 // target, although the source edge has already been marked.
                 if (target.EdgePointer.findVertextEdge(source.Vertex, tNVertex5)) return;
                 n_Edge = new sd3dEdge(source.Vertex, tNVertex5);
@@ -381,13 +381,13 @@ namespace norvoTia.Objects.Solid
             target.EdgePointer.GetEdge().ReplaceEndpoint(source.Vertex);
             target.EdgePointer.updateGeometryPreserveColor();
             n_Edge.Index = target.EdgePointer.GetEdge().Index;
-            // The pointer left last in EdgePointers2 of DOjwBefMkxS is taken as the replacement
-            // for the pointer that was split, so this read must stay after eXXwQPCv3Zh; reading it
+            // The pointer left last in EdgePointers2 of OtherFace is taken as the replacement
+            // for the pointer that was split, so this read must stay after updateGeometryPreserveColor; reading it
             // earlier would pick up a pointer that existed before the split.
             var item = target.OtherFace.EdgePointers2[target.OtherFace.EdgePointers2.Count - 1];
-            // Only the first bGJwBqxptFD entries of U8twBFrEApr are live. Every node that still
+            // Only the first LinkCount entries of Links are live. Every node that still
             // refers to the old pointer is moved to the new one, and a node sitting on the merged
-            // point is also given the source vertex and its hgdwBHtn1U6, so later ordering tests
+            // point is also given the source vertex and its Parameter, so later ordering tests
             // see the merged vertex.
             for (var index = 0; index < target.LinkCount; index++)
                 if (target.EdgePointer == target.Links[index].EdgePointer)
@@ -442,7 +442,7 @@ namespace norvoTia.Objects.Solid
             pointer1.FrontalColorStatus(n_Edge2);
             pointer1.FrontalColorStatus(n_Edge1);
             // As in SplitEdgeAtVertex, the newest pointer in EdgePointers2 stands in for the split
-            // pointer, so it has to be read after the three FWawQFVsnWy calls. A node holding the
+            // pointer, so it has to be read after the three FrontalColorStatus calls. A node holding the
             // old first vertex is moved to the second node's vertex and position.
             var item = otherFirst.OtherFace.EdgePointers2[otherFirst.OtherFace.EdgePointers2.Count - 1];
             for (var index2 = 0; index2 < otherFirst.LinkCount; ++index2)
@@ -503,7 +503,7 @@ namespace norvoTia.Objects.Solid
             first.EdgePointer.FrontalColorStatus(n_Edge1);
             sdEdge2.Marked = true;
             // The nodes are retargeted between inserting the pieces and rewiring the endpoints, so
-            // they already refer to the final pointer before eXXwQPCv3Zh runs on both edges.
+            // they already refer to the final pointer before updateGeometryPreserveColor runs on both edges.
             var item = first.OtherFace.EdgePointers2[first.OtherFace.EdgePointers2.Count - 1];
             for (index1 = 0; index1 < first.LinkCount; index1++)
                 if (first.EdgePointer == first.Links[index1].EdgePointer)
