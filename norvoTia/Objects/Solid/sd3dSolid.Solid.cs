@@ -166,17 +166,17 @@ namespace norvoTia.Objects.Solid
             return false;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal bool ValidateSolid(ObjectListRat TransformListArg)
+        internal bool ValidateSolid(ObjectListRat objectList)
         {
             // A null argument is replaced by a fresh ObjectListRat, so only the default checks
             // apply and the display face check runs only if that default enables it.
-            if (TransformListArg == null)
+            if (objectList == null)
             {
-                TransformListArg = new ObjectListRat();
+                objectList = new ObjectListRat();
             }
             // With NoVaridation set, validation is skipped and the solid counts as valid;
             // CreateSection sets this before its boolean step.
-            if (TransformListArg.NoVaridation)
+            if (objectList.NoVaridation)
             {
                 return true;
             }
@@ -202,7 +202,7 @@ namespace norvoTia.Objects.Solid
                 {
                     failEmptyLoop.Add(Faces[a]);
                 }
-                if (TransformListArg.CheckDisplayFaceVaridation)
+                if (objectList.CheckDisplayFaceVaridation)
                 {
                     if (!Faces[a].CheckDisplayFaceVaridation())
                     {

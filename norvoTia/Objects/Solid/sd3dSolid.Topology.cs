@@ -53,7 +53,7 @@ namespace norvoTia.Objects.Solid
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void ProcessVertices(ObjectListRat PrepareForUndoredoList)
+        internal void ProcessVertices(ObjectListRat objectList)
         {
             Dictionary<sd3dVertex, bool> vertexlist = new Dictionary<sd3dVertex, bool>();
             int idx;
@@ -67,7 +67,7 @@ namespace norvoTia.Objects.Solid
                 if (!Faces[idx].HasCachedData)
                 {
                     // When the list asks for it, faces whose owner has Kind 11 are skipped.
-                    if (PrepareForUndoredoList.IgnoreSearchingSecondaryAndFace && Faces[idx].SourceSolid.Kind == 11)
+                    if (objectList.IgnoreSearchingSecondaryAndFace && Faces[idx].SourceSolid.Kind == 11)
                         continue;
                     int _idx;
                     for (_idx = 0; _idx < Faces[idx].VertexList.Count; _idx += 1)
@@ -78,7 +78,7 @@ namespace norvoTia.Objects.Solid
                         if (!vertexlist.ContainsKey(v) && !v.Intersect && !v.Merged)
                         {
                             vertexlist.Add(v, true);
-                            v.CollectFaces(this, PrepareForUndoredoList);
+                            v.CollectFaces(this, objectList);
                         }
                     }
                 }
@@ -385,24 +385,24 @@ namespace norvoTia.Objects.Solid
             return true;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void CopyTo(sd3dSolid Locker)
+        internal void CopyTo(sd3dSolid target)
         {
             for (int fIdx = 0; fIdx < Faces.Count; ++fIdx)
             {
-                Faces[fIdx].OwnerSolid = Locker;
-                // Flips the face's winding in place. The faces are moved into Locker, not
+                Faces[fIdx].OwnerSolid = target;
+                // Flips the face's winding in place. The faces are moved into target, not
                 // duplicated, so this solid's faces change as well.
                 Faces[fIdx].ReverseWinding();
-                Locker.AddFace(Faces[fIdx]);
+                target.AddFace(Faces[fIdx]);
                 for (int eIdx = 0; eIdx < Faces[fIdx].EdgePointers2.Count; ++eIdx)
                 {
                     // Edges and vertices are added only when not already present, so sharing
                     // across faces leaves no duplicates.
-                    Locker.AddEdgeIfMissing(Faces[fIdx].EdgePointers2[eIdx].GetEdge());
+                    target.AddEdgeIfMissing(Faces[fIdx].EdgePointers2[eIdx].GetEdge());
                 }
                 for (int vIdx = 0; vIdx < Faces[fIdx].VertexList.Count; ++vIdx)
                 {
-                    Locker.AddVertex(Faces[fIdx].VertexList[vIdx]);
+                    target.AddVertex(Faces[fIdx].VertexList[vIdx]);
                 }
             }
         }
