@@ -190,13 +190,13 @@ namespace norvoTia.Objects.Solid
             return true;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void AddQuadFace(SolidMesh[] NumPoints, EdgeSet[] NumPolygons, int CenterIndex, int Idx2, int Idx1, int Idx3, int TypeIdx1, int TypeIdx2, int TypeIdx3)
+        internal void AddQuadFace(SolidMesh[] rings, EdgeSet[] edgeSets, int CenterIndex, int Idx2, int Idx1, int Idx3, int TypeIdx1, int TypeIdx2, int TypeIdx3)
         {
             List<sd3dVertex> v = new List<sd3dVertex>();
-            v.Add(NumPoints[Idx1].Vertices[CenterIndex]);
-            v.Add(NumPoints[Idx1].Vertices[Idx2]);
-            v.Add(NumPoints[Idx3].Vertices[Idx2]);
-            v.Add(NumPoints[Idx3].Vertices[CenterIndex]);
+            v.Add(rings[Idx1].Vertices[CenterIndex]);
+            v.Add(rings[Idx1].Vertices[Idx2]);
+            v.Add(rings[Idx3].Vertices[Idx2]);
+            v.Add(rings[Idx3].Vertices[CenterIndex]);
             sdPlaneRat plane = new sdPlaneRat();
             plane.Set(v[0].rationalPoint, v[1].rationalPoint, v[2].rationalPoint);
             Rational d = plane.PointDistanceFromNonnormalizePlane(v[3].rationalPoint);
@@ -209,10 +209,10 @@ namespace norvoTia.Objects.Solid
                 face.AddVertex(v[1]);
                 face.AddVertex(v[2]);
                 face.AddVertex(v[3]);
-                face.AddEdge(NumPolygons[TypeIdx1].Edges[CenterIndex], true);
-                face.AddEdge(NumPolygons[TypeIdx2].Edges[Idx2], true);
-                face.AddEdge(NumPolygons[TypeIdx3].Edges[CenterIndex], false);
-                face.AddEdge(NumPolygons[TypeIdx2].Edges[CenterIndex], false);
+                face.AddEdge(edgeSets[TypeIdx1].Edges[CenterIndex], true);
+                face.AddEdge(edgeSets[TypeIdx2].Edges[Idx2], true);
+                face.AddEdge(edgeSets[TypeIdx3].Edges[CenterIndex], false);
+                face.AddEdge(edgeSets[TypeIdx2].Edges[CenterIndex], false);
                 face.Plane2.CopyFrom(plane);
                 Faces.Add(face);
             }
@@ -221,53 +221,53 @@ namespace norvoTia.Objects.Solid
                 // For a non-planar quad, a diagonal edge is created between the corner vertex of
                 // Idx1 and the Idx2 vertex of Idx3, and the quad is split into two triangles along
                 // it.
-                sd3dEdge Edge0 = new sd3dEdge(NumPoints[Idx1].Vertices[CenterIndex], NumPoints[Idx3].Vertices[Idx2]);
+                sd3dEdge Edge0 = new sd3dEdge(rings[Idx1].Vertices[CenterIndex], rings[Idx3].Vertices[Idx2]);
                 Edges.Add(Edge0);
                 sd3dFace face = new sd3dFace();
                 Faces.Add(face);
-                face.AddVertex(NumPoints[Idx1].Vertices[CenterIndex]);
-                face.AddVertex(NumPoints[Idx1].Vertices[Idx2]);
-                face.AddVertex(NumPoints[Idx3].Vertices[Idx2]);
-                face.AddEdge(NumPolygons[TypeIdx1].Edges[CenterIndex], true);
-                face.AddEdge(NumPolygons[TypeIdx2].Edges[Idx2], true);
+                face.AddVertex(rings[Idx1].Vertices[CenterIndex]);
+                face.AddVertex(rings[Idx1].Vertices[Idx2]);
+                face.AddVertex(rings[Idx3].Vertices[Idx2]);
+                face.AddEdge(edgeSets[TypeIdx1].Edges[CenterIndex], true);
+                face.AddEdge(edgeSets[TypeIdx2].Edges[Idx2], true);
                 face.AddEdge(Edge0, false);
                 face.Plane2.CopyFrom(plane);
                 sd3dFace face1 = new sd3dFace();
                 Faces.Add(face1);
-                face1.AddVertex(NumPoints[Idx1].Vertices[CenterIndex]);
-                face1.AddVertex(NumPoints[Idx3].Vertices[Idx2]);
-                face1.AddVertex(NumPoints[Idx3].Vertices[CenterIndex]);
+                face1.AddVertex(rings[Idx1].Vertices[CenterIndex]);
+                face1.AddVertex(rings[Idx3].Vertices[Idx2]);
+                face1.AddVertex(rings[Idx3].Vertices[CenterIndex]);
                 // The shared diagonal is given opposite flags in the two triangles: false in the
                 // first and true in the second.
                 face1.AddEdge(Edge0, true);
-                face1.AddEdge(NumPolygons[TypeIdx3].Edges[CenterIndex], false);
-                face1.AddEdge(NumPolygons[TypeIdx2].Edges[CenterIndex], false);
-                face1.Plane2.Set(NumPoints[Idx1].Vertices[CenterIndex].rationalPoint, NumPoints[Idx3].Vertices[Idx2].rationalPoint, NumPoints[Idx3].Vertices[CenterIndex].rationalPoint);
+                face1.AddEdge(edgeSets[TypeIdx3].Edges[CenterIndex], false);
+                face1.AddEdge(edgeSets[TypeIdx2].Edges[CenterIndex], false);
+                face1.Plane2.Set(rings[Idx1].Vertices[CenterIndex].rationalPoint, rings[Idx3].Vertices[Idx2].rationalPoint, rings[Idx3].Vertices[CenterIndex].rationalPoint);
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void AddTriangleFaces(SolidMesh[] NumPoints, EdgeSet[] NumPolygons, int CenterIndex, int Idx2, int Idx1, int Idx3, int TypeIdx1, int TypeIdx2, int TypeIdx3, int TypeIdx4)
+        internal void AddTriangleFaces(SolidMesh[] rings, EdgeSet[] edgeSets, int CenterIndex, int Idx2, int Idx1, int Idx3, int TypeIdx1, int TypeIdx2, int TypeIdx3, int TypeIdx4)
         {
             sd3dFace face = new sd3dFace();
             Faces.Add(face);
-            face.AddVertex(NumPoints[Idx1].Vertices[CenterIndex]);
-            face.AddVertex(NumPoints[Idx1].Vertices[Idx2]);
-            face.AddVertex(NumPoints[Idx3].Vertices[Idx2]);
-            face.Plane2.Set(NumPoints[Idx1].Vertices[CenterIndex].rationalPoint, NumPoints[Idx1].Vertices[Idx2].rationalPoint, NumPoints[Idx3].Vertices[Idx2].rationalPoint);
-            face.AddEdge(NumPolygons[TypeIdx1].Edges[CenterIndex], true);
-            face.AddEdge(NumPolygons[TypeIdx2].Edges[Idx2], true);
+            face.AddVertex(rings[Idx1].Vertices[CenterIndex]);
+            face.AddVertex(rings[Idx1].Vertices[Idx2]);
+            face.AddVertex(rings[Idx3].Vertices[Idx2]);
+            face.Plane2.Set(rings[Idx1].Vertices[CenterIndex].rationalPoint, rings[Idx1].Vertices[Idx2].rationalPoint, rings[Idx3].Vertices[Idx2].rationalPoint);
+            face.AddEdge(edgeSets[TypeIdx1].Edges[CenterIndex], true);
+            face.AddEdge(edgeSets[TypeIdx2].Edges[Idx2], true);
             // The edge from TypeIdx4 is the shared diagonal, flagged false in the first triangle
             // and true in the second.
-            face.AddEdge(NumPolygons[TypeIdx4].Edges[CenterIndex], false);
+            face.AddEdge(edgeSets[TypeIdx4].Edges[CenterIndex], false);
             face = new sd3dFace();
             Faces.Add(face);
-            face.AddVertex(NumPoints[Idx3].Vertices[Idx2]);
-            face.AddVertex(NumPoints[Idx3].Vertices[CenterIndex]);
-            face.AddVertex(NumPoints[Idx1].Vertices[CenterIndex]);
-            face.Plane2.Set(NumPoints[Idx3].Vertices[Idx2].rationalPoint, NumPoints[Idx3].Vertices[CenterIndex].rationalPoint, NumPoints[Idx1].Vertices[CenterIndex].rationalPoint);
-            face.AddEdge(NumPolygons[TypeIdx3].Edges[CenterIndex], false);
-            face.AddEdge(NumPolygons[TypeIdx2].Edges[CenterIndex], false);
-            face.AddEdge(NumPolygons[TypeIdx4].Edges[CenterIndex], true);
+            face.AddVertex(rings[Idx3].Vertices[Idx2]);
+            face.AddVertex(rings[Idx3].Vertices[CenterIndex]);
+            face.AddVertex(rings[Idx1].Vertices[CenterIndex]);
+            face.Plane2.Set(rings[Idx3].Vertices[Idx2].rationalPoint, rings[Idx3].Vertices[CenterIndex].rationalPoint, rings[Idx1].Vertices[CenterIndex].rationalPoint);
+            face.AddEdge(edgeSets[TypeIdx3].Edges[CenterIndex], false);
+            face.AddEdge(edgeSets[TypeIdx2].Edges[CenterIndex], false);
+            face.AddEdge(edgeSets[TypeIdx4].Edges[CenterIndex], true);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void MarkFaceHoleEdges()
