@@ -138,7 +138,7 @@ namespace EdgeRings
                 }
             }
 
-            FoundFirst.NewNewOppsiteFrontFaceFrontC(CE);
+            FoundFirst.InsertEdgeIntoFaces(CE);
 
 
             //Remove from vertices

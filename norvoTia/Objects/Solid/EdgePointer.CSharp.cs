@@ -233,7 +233,7 @@ namespace norvoTia.Objects.Solid
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal int GetFacePointerSize()
+        internal int GetEdgeIndex()
         {
             return lowest_e.GetIndex();
         }
@@ -245,7 +245,7 @@ namespace norvoTia.Objects.Solid
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void set_AMBIENT_OR_MATERIAL_ENERGY(bool a)
+        internal void SetEdgeProcessed(bool a)
         {
             // Writes the shared edge's Processed flag, so every pointer to the same edge sees the
             // change.
@@ -325,7 +325,7 @@ namespace norvoTia.Objects.Solid
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void set_color_status(sd3dFace s1)
+        internal void RemoveFaceFromEdge(sd3dFace s1)
         {
             lowest_e.RemoveFacePointer(s1);
         }
@@ -372,28 +372,28 @@ namespace norvoTia.Objects.Solid
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal Point3DRat get_second_vertex()
+        internal Point3DRat GetEdgeStartPoint()
         {
             // Ignores orientation: always Vertices[0], whatever on is.
             return lowest_e.Vertices[0].rationalPoint;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal Point3DRat get_last_vertex()
+        internal Point3DRat GetEdgeEndPoint()
         {
             // Ignores orientation: always Vertices[1].
             return lowest_e.Vertices[1].rationalPoint;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal sd3dVertex get_first_vertex_by_using_point()
+        internal sd3dVertex GetEdgeEndVertex()
         {
             // Ignores orientation: always Vertices[1].
             return lowest_e.Vertices[1];
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal sd3dVertex get_last_vertex_by_using_point()
+        internal sd3dVertex GetEdgeStartVertex()
         {
             // Ignores orientation: always Vertices[0].
             return lowest_e.Vertices[0];
@@ -413,7 +413,7 @@ namespace norvoTia.Objects.Solid
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal sd3dVertex replaceVertex(sd3dVertex vertex)
+        internal sd3dVertex GetOtherVertex(sd3dVertex vertex)
         {
             return lowest_e.GetOtherVertex(vertex);
         }
@@ -435,7 +435,7 @@ namespace norvoTia.Objects.Solid
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void FrontalColorStatus(sd3dEdge s1)
+        internal void LinkEdgeToFaces(sd3dEdge s1)
         {
             Point3DRat v1 = sdMath.Vector(s1.Vertices[0].rationalPoint, s1.Vertices[1].rationalPoint);
             Point3DRat v2 = sdMath.Vector(lowest_e.Vertices[0].rationalPoint, lowest_e.Vertices[1].rationalPoint);
@@ -490,11 +490,11 @@ namespace norvoTia.Objects.Solid
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void NewNewOppsiteFrontFaceFrontC(sd3dEdge s1)
+        internal void InsertEdgeIntoFaces(sd3dEdge s1)
         {
             Point3DRat v1 = sdMath.Vector(s1.Vertices[0].rationalPoint, s1.Vertices[1].rationalPoint);
             Point3DRat v2 = sdMath.Vector(lowest_e.Vertices[0].rationalPoint, lowest_e.Vertices[1].rationalPoint);
-            // Same direction test as FrontalColorStatus; only the insertion position differs.
+            // Same direction test as LinkEdgeToFaces; only the insertion position differs.
             bool NormalDirection = sdMath.DotProductDirection(v1, v2);
 
             s1.Visited = true;
@@ -643,7 +643,7 @@ namespace norvoTia.Objects.Solid
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void updateGeometryPreserveColor()
+        internal void DetachEdge()
         {
             // Edge links are removed from every face first. DetachFromVertices runs only after
             // that, while the edge still holds its vertex links.
@@ -658,9 +658,9 @@ namespace norvoTia.Objects.Solid
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal bool isLikeTwin(sd3dEdgePointer other)
         {
-            // GetFacePointerSize returns the edge's index, so this compares indexes, not face
+            // GetEdgeIndex returns the edge's index, so this compares indexes, not face
             // counts. No geometry is compared.
-            if (GetFacePointerSize() != other.GetFacePointerSize())
+            if (GetEdgeIndex() != other.GetEdgeIndex())
             {
                 return false;
             }

@@ -187,12 +187,12 @@ namespace norvoTia.Objects.Solid
 				if (this.EdgePointers2[i].GetEdge().Vertices[0] == vertex && this.EdgePointers2[i].GetEdge() != excludedEdge)
 				{
 					foundPointer = this.EdgePointers2[i];
-					return this.EdgePointers2[i].get_first_vertex_by_using_point();
+					return this.EdgePointers2[i].GetEdgeEndVertex();
 				}
 				if (this.EdgePointers2[i].GetEdge().Vertices[1] == vertex && this.EdgePointers2[i].GetEdge() != excludedEdge)
 				{
 					foundPointer = this.EdgePointers2[i];
-					return this.EdgePointers2[i].get_last_vertex_by_using_point();
+					return this.EdgePointers2[i].GetEdgeStartVertex();
 				}
 			}
 			return null;
@@ -208,12 +208,12 @@ namespace norvoTia.Objects.Solid
 				if (this.EdgePointers2[i].GetEdge().Vertices[0] == vertex && this.EdgePointers2[i].GetEdge() != excludedEdge)
 				{
 					foundPointer = this.EdgePointers2[i];
-					list.Add(this.EdgePointers2[i].get_first_vertex_by_using_point());
+					list.Add(this.EdgePointers2[i].GetEdgeEndVertex());
 				}
 				else if (this.EdgePointers2[i].GetEdge().Vertices[1] == vertex && this.EdgePointers2[i].GetEdge() != excludedEdge)
 				{
 					foundPointer = this.EdgePointers2[i];
-					list.Add(this.EdgePointers2[i].get_last_vertex_by_using_point());
+					list.Add(this.EdgePointers2[i].GetEdgeStartVertex());
 				}
 			}
 			return list;

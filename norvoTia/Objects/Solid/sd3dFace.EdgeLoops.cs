@@ -718,7 +718,7 @@ namespace norvoTia.Objects.Solid
 					sd3dEdgePointer secondPointer = this.EdgePointers2[num];
 					sd3dEdge newEdge = new sd3dEdge(this.EdgePointers2[num - 1].FirstVertex(), this.EdgePointers2[num].SecondVertex());
 					changed = true;
-					firstPointer.NewNewOppsiteFrontFaceFrontC(newEdge);
+					firstPointer.InsertEdgeIntoFaces(newEdge);
 					firstPointer.ReplaceClosestVertex(firstPointer.SecondVertex());
 					firstPointer.buildListOfFacesExcept(changedFaces, this);
 					firstPointer.FirstVertex().RemoveEdge(firstPointer.GetEdge());
@@ -727,8 +727,8 @@ namespace norvoTia.Objects.Solid
 					{
 						this.OwnerSolid.RemoveVertex(firstPointer.SecondVertex());
 					}
-					firstPointer.updateGeometryPreserveColor();
-					secondPointer.updateGeometryPreserveColor();
+					firstPointer.DetachEdge();
+					secondPointer.DetachEdge();
 				}
 				else
 				{
@@ -746,7 +746,7 @@ namespace norvoTia.Objects.Solid
 				sd3dEdgePointer firstPointer = this.EdgePointers2[0];
 				sd3dEdge newEdge = new sd3dEdge(this.EdgePointers2[count - 1].FirstVertex(), this.EdgePointers2[0].SecondVertex());
 				changed = true;
-				lastPointer.NewNewOppsiteFrontFaceFrontC(newEdge);
+				lastPointer.InsertEdgeIntoFaces(newEdge);
 				lastPointer.ReplaceClosestVertex(lastPointer.SecondVertex());
 				lastPointer.buildListOfFacesExcept(changedFaces, this);
 				lastPointer.FirstVertex().RemoveEdge(lastPointer.GetEdge());
@@ -755,8 +755,8 @@ namespace norvoTia.Objects.Solid
 				{
 					this.OwnerSolid.RemoveVertex(lastPointer.SecondVertex());
 				}
-				lastPointer.updateGeometryPreserveColor();
-				firstPointer.updateGeometryPreserveColor();
+				lastPointer.DetachEdge();
+				firstPointer.DetachEdge();
 			}
 			if (changed)
 			{

@@ -292,7 +292,7 @@ namespace norvoTia.Objects.Solid
         {
             for(int g = 0; g < EdgePointers2.Count; g++)
             {
-                EdgePointers2[g].set_AMBIENT_OR_MATERIAL_ENERGY(false);
+                EdgePointers2[g].SetEdgeProcessed(false);
             }
 
             for(int g = 0; g < VertexList.Count; g++)
@@ -491,7 +491,7 @@ namespace norvoTia.Objects.Solid
                 sd3dEdge edge = pointers[g].GetEdge();
                 if(edge.Vertices[0].rationalPoint.Equal(edge.Vertices[1].rationalPoint))
                 {
-                    pointers[g].updateGeometryPreserveColor();
+                    pointers[g].DetachEdge();
                     subItem.Add(pointers[g]);
                 }
             }
@@ -819,7 +819,7 @@ namespace norvoTia.Objects.Solid
             sd3dEdge markedEdge = fourth.EdgePointer.GetEdge();
             markedEdge.Marked = true;
 
-            first.EdgePointer.FrontalColorStatus(markedEdge);
+            first.EdgePointer.LinkEdgeToFaces(markedEdge);
 
             if(first.Vertex == third.Vertex)
             {
@@ -832,7 +832,7 @@ namespace norvoTia.Objects.Solid
                 second.Vertex.MergeInto(third.Vertex);
             }
 
-            first.EdgePointer.updateGeometryPreserveColor();
+            first.EdgePointer.DetachEdge();
         }
 
         /// <summary>

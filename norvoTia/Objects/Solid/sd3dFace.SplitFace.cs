@@ -210,7 +210,7 @@ namespace norvoTia.Objects.Solid
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal void RelinkEdges()
             {
-                // Every new piece's uses are pointed away from this face (set_color_status), and the
+                // Every new piece's uses are pointed away from this face (RemoveFaceFromEdge), and the
                 // start vertex drops its link to this face. Only outer faces get their display face
                 // (BuildDisplayFace, which also links edges and vertices back).
                 for (int faceIndex = 0; faceIndex < OuterFaces.Count; faceIndex++)
@@ -218,7 +218,7 @@ namespace norvoTia.Objects.Solid
                     var face = OuterFaces[faceIndex];
                     for (int edgeIndex = 0; edgeIndex < face.EdgePointers2.Count; edgeIndex++)
                     {
-                        face.EdgePointers2[edgeIndex].set_color_status(this);
+                        face.EdgePointers2[edgeIndex].RemoveFaceFromEdge(this);
                         face.EdgePointers2[edgeIndex].FirstVertex().RemoveFace(this);
                     }
                     face.BuildDisplayFace();
@@ -228,7 +228,7 @@ namespace norvoTia.Objects.Solid
                     var face = InvertedFaces[faceIndex];
                     for (int edgeIndex = 0; edgeIndex < face.EdgePointers2.Count; edgeIndex++)
                     {
-                        face.EdgePointers2[edgeIndex].set_color_status(this);
+                        face.EdgePointers2[edgeIndex].RemoveFaceFromEdge(this);
                         face.EdgePointers2[edgeIndex].FirstVertex().RemoveFace(this);
                     }
                 }
@@ -273,7 +273,7 @@ namespace norvoTia.Objects.Solid
                     var face = OuterFaces[faceIndex];
                     for (int edgeIndex = 0; edgeIndex < face.EdgePointers2.Count; edgeIndex++)
                     {
-                        face.EdgePointers2[edgeIndex].set_color_status(this);
+                        face.EdgePointers2[edgeIndex].RemoveFaceFromEdge(this);
                         face.EdgePointers2[edgeIndex].FirstVertex().RemoveFace(this);
                     }
                     // An intersection count of -1 with no visited or fresh edge forces the piece
@@ -420,7 +420,7 @@ namespace norvoTia.Objects.Solid
                             }
                             // Unlike BuildFaces, this method unlinks the uses and vertices from
                             // this face while it traces.
-                            edgePointer.set_color_status(this);
+                            edgePointer.RemoveFaceFromEdge(this);
                             face.AddEdgePointer(edgePointer.GetEdge(), edgePointer.get_dir(), edgePointer.onFace);
                             face.EdgePointers2[face.EdgePointers2.Count - 1].intersect = edgePointer.intersect;
                             face.EdgePointers2[face.EdgePointers2.Count - 1].copyNewEdge(edgePointer);
@@ -500,7 +500,7 @@ namespace norvoTia.Objects.Solid
                             {
                                 return false;
                             }
-                            edgePointer.set_color_status(this);
+                            edgePointer.RemoveFaceFromEdge(this);
                             face.EdgePointers2.Add(edgePointer);
                             edgePointer.FirstVertex().RemoveFace(this);
                             face.AddVertexUnique(edgePointer.FirstVertex());
@@ -803,7 +803,7 @@ namespace norvoTia.Objects.Solid
                     for (int edgeIndex = 0; edgeIndex < outerFace.EdgePointers2.Count; edgeIndex++)
                     {
                         sd3dEdgePointer edgePointer = outerFace.EdgePointers2[edgeIndex];
-                        edgePointer.set_color_status(this);
+                        edgePointer.RemoveFaceFromEdge(this);
                         edgePointer.FirstVertex().RemoveFace(this);
                     }
                     outerFace.OwnerSolid = OwnerSolid;

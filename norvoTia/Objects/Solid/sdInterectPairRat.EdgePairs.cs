@@ -59,13 +59,13 @@ namespace norvoTia.Objects.Solid
                     //寻找面相交边
                     if (edgePointers[edgeIndex].Direction)
                     {
-                        endPoints[0] = edgePointers[edgeIndex].get_second_vertex();
-                        endPoints[1] = edgePointers[edgeIndex].get_last_vertex();
+                        endPoints[0] = edgePointers[edgeIndex].GetEdgeStartPoint();
+                        endPoints[1] = edgePointers[edgeIndex].GetEdgeEndPoint();
                     }
                     else
                     {
-                        endPoints[0] = edgePointers[edgeIndex].get_last_vertex();
-                        endPoints[1] = edgePointers[edgeIndex].get_second_vertex();
+                        endPoints[0] = edgePointers[edgeIndex].GetEdgeEndPoint();
+                        endPoints[1] = edgePointers[edgeIndex].GetEdgeStartPoint();
                     }
                     // The current edge pointer is kept in a field, so the helpers called below
                     // work on this edge.

@@ -52,8 +52,8 @@ namespace norvoTia.Objects.Solid
                 solid.Edges.Add(secondEdge);
                 solid.Vertices.Add(node.Vertex);
             }
-            node.EdgePointer.FrontalColorStatus(firstEdge);
-            node.EdgePointer.FrontalColorStatus(secondEdge);
+            node.EdgePointer.LinkEdgeToFaces(firstEdge);
+            node.EdgePointer.LinkEdgeToFaces(secondEdge);
             // At most one half is marked on the face; the first half wins when both carry
             // intersect == 1.
             if (firstEdge.intersect == 1)
@@ -67,7 +67,7 @@ namespace norvoTia.Objects.Solid
             // After RefreshEdges, GetEdge returns a different edge than before, so the
             // ReplaceEndpoint below and the degenerate branch read that edge, not the one just
             // split.
-            node.EdgePointer.updateGeometryPreserveColor();
+            node.EdgePointer.DetachEdge();
             node.EdgePointer.GetEdge().ReplaceEndpoint(node.Vertex);
             // Only for degenerate pairs with Kind 1: nodes on the same edge pointer that still
             // point at the replaced end vertex are moved onto the split vertex and given its

@@ -343,7 +343,7 @@ namespace norvoTia.Objects.Solid
             target.EdgePointer.CLEAR_ENERGY_STATUS();
             target.EdgePointer.ENABLE_ENERGY_STATUS();
             sd3dEdge n_Edge = null;
-            var tNVertex3 = source.EdgePointer.replaceVertex(source.Vertex);
+            var tNVertex3 = source.EdgePointer.GetOtherVertex(source.Vertex);
             var n_Vertex = tNVertex3;
             var tNVertex4 = target.EdgePointer.GetEdge().Vertices[1];
             var tNVertex5 = target.EdgePointer.GetEdge().Vertices[0];
@@ -360,8 +360,8 @@ namespace norvoTia.Objects.Solid
                 if (target.EdgePointer.findVertextEdge(source.Vertex, tNVertex5)) return;
                 n_Edge = new sd3dEdge(source.Vertex, tNVertex5);
                 source.Vertex.Merged = true;
-                target.EdgePointer.FrontalColorStatus(n_Edge1);
-                target.EdgePointer.FrontalColorStatus(n_Edge);
+                target.EdgePointer.LinkEdgeToFaces(n_Edge1);
+                target.EdgePointer.LinkEdgeToFaces(n_Edge);
                 tNVertex4.MergeInto(tNVertex3);
             }
             else
@@ -369,8 +369,8 @@ namespace norvoTia.Objects.Solid
                 if (target.EdgePointer.findVertextEdge(source.Vertex, tNVertex4)) return;
                 n_Edge = new sd3dEdge(source.Vertex, tNVertex4);
                 source.Vertex.Merged = true;
-                target.EdgePointer.FrontalColorStatus(n_Edge1);
-                target.EdgePointer.FrontalColorStatus(n_Edge);
+                target.EdgePointer.LinkEdgeToFaces(n_Edge1);
+                target.EdgePointer.LinkEdgeToFaces(n_Edge);
                 tNVertex5.MergeInto(tNVertex3);
             }
 
@@ -379,10 +379,10 @@ namespace norvoTia.Objects.Solid
             // the source node's vertex; these two calls must stay in this order.
             target.EdgePointer.GetEdge().ReplaceEndpoint(tNVertex3);
             target.EdgePointer.GetEdge().ReplaceEndpoint(source.Vertex);
-            target.EdgePointer.updateGeometryPreserveColor();
+            target.EdgePointer.DetachEdge();
             n_Edge.Index = target.EdgePointer.GetEdge().Index;
             // The pointer left last in EdgePointers2 of OtherFace is taken as the replacement
-            // for the pointer that was split, so this read must stay after updateGeometryPreserveColor; reading it
+            // for the pointer that was split, so this read must stay after DetachEdge; reading it
             // earlier would pick up a pointer that existed before the split.
             var item = target.OtherFace.EdgePointers2[target.OtherFace.EdgePointers2.Count - 1];
             // Only the first LinkCount entries of Links are live. Every node that still
@@ -409,12 +409,12 @@ namespace norvoTia.Objects.Solid
             if (first.EdgePointer.GetEdge() == otherFirst.EdgePointer.GetEdge()) return;
             var edge = otherSecond.EdgePointer.GetEdge();
             edge.Marked = true;
-            first.EdgePointer.FrontalColorStatus(edge);
+            first.EdgePointer.LinkEdgeToFaces(edge);
             // The vertices on the first pair are merged into the matching vertices on the other
             // pair, so those points end up as shared vertices.
             first.Vertex.MergeInto(otherFirst.Vertex);
             second.Vertex.MergeInto(otherSecond.Vertex);
-            first.EdgePointer.updateGeometryPreserveColor();
+            first.EdgePointer.DetachEdge();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -438,11 +438,11 @@ namespace norvoTia.Objects.Solid
 
             var pointer1 = otherFirst.EdgePointer;
             n_Edge2.Marked = true;
-            pointer1.FrontalColorStatus(n_Edge);
-            pointer1.FrontalColorStatus(n_Edge2);
-            pointer1.FrontalColorStatus(n_Edge1);
+            pointer1.LinkEdgeToFaces(n_Edge);
+            pointer1.LinkEdgeToFaces(n_Edge2);
+            pointer1.LinkEdgeToFaces(n_Edge1);
             // As in SplitEdgeAtVertex, the newest pointer in EdgePointers2 stands in for the split
-            // pointer, so it has to be read after the three FrontalColorStatus calls. A node holding the
+            // pointer, so it has to be read after the three LinkEdgeToFaces calls. A node holding the
             // old first vertex is moved to the second node's vertex and position.
             var item = otherFirst.OtherFace.EdgePointers2[otherFirst.OtherFace.EdgePointers2.Count - 1];
             for (var index2 = 0; index2 < otherFirst.LinkCount; ++index2)
@@ -461,7 +461,7 @@ namespace norvoTia.Objects.Solid
             // and n_Edge1 cover the outer pieces and share its Index.
             n_Edge3.ReplaceEndpoint(first.Vertex);
             n_Edge3.ReplaceEndpoint(second.Vertex);
-            otherFirst.EdgePointer.updateGeometryPreserveColor();
+            otherFirst.EdgePointer.DetachEdge();
             n_Edge.Index = otherFirst.EdgePointer.GetEdge().Index;
             n_Edge1.Index = otherFirst.EdgePointer.GetEdge().Index;
             // The return value is not used; only side effects of this call on the vertex can
@@ -497,13 +497,13 @@ namespace norvoTia.Objects.Solid
             var arrayList2 = new List<sd3dFace>();
             var n_Edge3 = otherFirst.EdgePointer.GetEdge();
             for (index1 = 0; index1 < n_Edge3.FacePointers.Count; index1++) arrayList2.Add(n_Edge3.FacePointers[index1].GetFace());
-            otherFirst.EdgePointer.FrontalColorStatus(n_Edge);
-            otherFirst.EdgePointer.FrontalColorStatus(sdEdge2);
-            first.EdgePointer.FrontalColorStatus(sdEdge2);
-            first.EdgePointer.FrontalColorStatus(n_Edge1);
+            otherFirst.EdgePointer.LinkEdgeToFaces(n_Edge);
+            otherFirst.EdgePointer.LinkEdgeToFaces(sdEdge2);
+            first.EdgePointer.LinkEdgeToFaces(sdEdge2);
+            first.EdgePointer.LinkEdgeToFaces(n_Edge1);
             sdEdge2.Marked = true;
             // The nodes are retargeted between inserting the pieces and rewiring the endpoints, so
-            // they already refer to the final pointer before updateGeometryPreserveColor runs on both edges.
+            // they already refer to the final pointer before DetachEdge runs on both edges.
             var item = first.OtherFace.EdgePointers2[first.OtherFace.EdgePointers2.Count - 1];
             for (index1 = 0; index1 < first.LinkCount; index1++)
                 if (first.EdgePointer == first.Links[index1].EdgePointer)
@@ -518,8 +518,8 @@ namespace norvoTia.Objects.Solid
 
             otherFirst.EdgePointer.GetEdge().ReplaceEndpoint(first.Vertex);
             first.EdgePointer.GetEdge().ReplaceEndpoint(second.Vertex);
-            first.EdgePointer.updateGeometryPreserveColor();
-            second.EdgePointer.updateGeometryPreserveColor();
+            first.EdgePointer.DetachEdge();
+            second.EdgePointer.DetachEdge();
         }
     }
 }

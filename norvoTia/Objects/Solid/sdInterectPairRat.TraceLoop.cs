@@ -191,8 +191,8 @@ namespace norvoTia.Objects.Solid
 
             // The endpoints are read before the edge is replaced so that their positions along the
             // cutting line can be compared.
-            norvoTia.sdGeometry.Point3DRat v1 = right.EdgePointer.get_second_vertex();
-            norvoTia.sdGeometry.Point3DRat v2 = right.EdgePointer.get_last_vertex();
+            norvoTia.sdGeometry.Point3DRat v1 = right.EdgePointer.GetEdgeStartPoint();
+            norvoTia.sdGeometry.Point3DRat v2 = right.EdgePointer.GetEdgeEndPoint();
 
             vertex2.Vertex.Intersect = true;
             vertex.Vertex.Intersect = true;
@@ -208,9 +208,9 @@ namespace norvoTia.Objects.Solid
                 edge2 = new sd3dEdge(vertex.Vertex, vertex2.Vertex);
                 edge3 = new sd3dEdge(vertex2.Vertex, right.EdgePointer.GetEdge().Vertices[1]);
 
-                right.EdgePointer.NewNewOppsiteFrontFaceFrontC(edge3);
-                right.EdgePointer.NewNewOppsiteFrontFaceFrontC(edge2);
-                right.EdgePointer.NewNewOppsiteFrontFaceFrontC(edge1);
+                right.EdgePointer.InsertEdgeIntoFaces(edge3);
+                right.EdgePointer.InsertEdgeIntoFaces(edge2);
+                right.EdgePointer.InsertEdgeIntoFaces(edge1);
             }
             else
             {
@@ -218,9 +218,9 @@ namespace norvoTia.Objects.Solid
                 edge2 = new sd3dEdge(vertex2.Vertex, vertex.Vertex);
                 edge3 = new sd3dEdge(vertex.Vertex, left.EdgePointer.GetEdge().Vertices[1]);
 
-                right.EdgePointer.NewNewOppsiteFrontFaceFrontC(edge1);
-                right.EdgePointer.NewNewOppsiteFrontFaceFrontC(edge2);
-                right.EdgePointer.NewNewOppsiteFrontFaceFrontC(edge3);
+                right.EdgePointer.InsertEdgeIntoFaces(edge1);
+                right.EdgePointer.InsertEdgeIntoFaces(edge2);
+                right.EdgePointer.InsertEdgeIntoFaces(edge3);
             }
 
             // The three pieces inherit the flags of the edge they replace and share its Index
@@ -249,7 +249,7 @@ namespace norvoTia.Objects.Solid
                 }
             }
 
-            right.EdgePointer.updateGeometryPreserveColor();
+            right.EdgePointer.DetachEdge();
 
             right.EdgePointer.GetEdge().ReplaceEndpoint(vertex2.Vertex);
             right.EdgePointer.GetEdge().ReplaceEndpoint(vertex.Vertex);
@@ -331,13 +331,13 @@ namespace norvoTia.Objects.Solid
                     // the cutting line and every position test depend on this order.
                     if (eps[epsIndex].Direction)
                     {
-                        v[0] = eps[epsIndex].get_second_vertex();
-                        v[1] = eps[epsIndex].get_last_vertex();
+                        v[0] = eps[epsIndex].GetEdgeStartPoint();
+                        v[1] = eps[epsIndex].GetEdgeEndPoint();
                     }
                     else
                     {
-                        v[0] = eps[epsIndex].get_last_vertex();
-                        v[1] = eps[epsIndex].get_second_vertex();
+                        v[0] = eps[epsIndex].GetEdgeEndPoint();
+                        v[1] = eps[epsIndex].GetEdgeStartPoint();
                     }
 
                     EdgePointer = eps[epsIndex];

@@ -151,13 +151,13 @@ namespace norvoTia.Objects.Solid
             // first.
             if (startParam < endParam)
             {
-                a.EdgePointer.FrontalColorStatus(firstEdge);
-                a.EdgePointer.FrontalColorStatus(secondEdge);
+                a.EdgePointer.LinkEdgeToFaces(firstEdge);
+                a.EdgePointer.LinkEdgeToFaces(secondEdge);
             }
             else
             {
-                a.EdgePointer.FrontalColorStatus(secondEdge);
-                a.EdgePointer.FrontalColorStatus(firstEdge);
+                a.EdgePointer.LinkEdgeToFaces(secondEdge);
+                a.EdgePointer.LinkEdgeToFaces(firstEdge);
             }
 			var lastPair = a.OtherFace.EdgePointers2[a.OtherFace.EdgePointers2.Count - 1];
             int i;
@@ -173,7 +173,7 @@ namespace norvoTia.Objects.Solid
 
             // This comes after AddSubEdge and the link updates, and only then is the original
             // edge's endpoint replaced by b's vertex.
-            a.EdgePointer.updateGeometryPreserveColor();
+            a.EdgePointer.DetachEdge();
             a.EdgePointer.GetEdge().ReplaceEndpoint(b.Vertex);
             return;
         }
