@@ -313,13 +313,13 @@ namespace norvoTia.Objects.Solid
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void graphics_update()
+        internal void ComputeEdgeMatrix()
         {
             lowest_e.compute_matrix();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal int get_intersect_vertex_index()
+        internal int GetEdgeIntersect()
         {
             return lowest_e.intersect;
         }
@@ -531,7 +531,7 @@ namespace norvoTia.Objects.Solid
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void Update_Orientation_AfterClipping(sd3dEdge s1, int after_clipping_offset)
+        internal void InsertEdgeIntoFacesAt(sd3dEdge s1, int offset)
         {
 
             // The same offset is used for every adjacent face, so it must be valid in each face
@@ -542,7 +542,7 @@ namespace norvoTia.Objects.Solid
 
 
                 s1.Visited = true;
-                lowest_e.FacePointers[i].InsertEdgeAt(s1, p, lowest_e.FacePointers[i].GetEdgeFlag(lowest_e), after_clipping_offset);
+                lowest_e.FacePointers[i].InsertEdgeAt(s1, p, lowest_e.FacePointers[i].GetEdgeFlag(lowest_e), offset);
                 s1.AddFacePointer(lowest_e.FacePointers[i].GetFace(), p);
             }
 
@@ -551,16 +551,16 @@ namespace norvoTia.Objects.Solid
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void MakeNewSelectedEdge(int NewOffsetSet)
+        internal void MoveEdgeInFaces(int index)
         {
             for (int i = 0; i < lowest_e.FacePointers.Count; i++)
             {
-                lowest_e.FacePointers[i].GetFace().makeNewSelectedEdge(lowest_e, NewOffsetSet);
+                lowest_e.FacePointers[i].GetFace().MoveEdgeUse(lowest_e, index);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void removeCPlaneVertexIfExist(List<sd3dFace> planeC)
+        internal void RemoveFromOpposedFaces(List<sd3dFace> planeC)
         {
             double th = 0.0000001d;
             for (int i = 0; i < lowest_e.FacePointers.Count; i++)

@@ -49,7 +49,7 @@ namespace norvoTia.Objects.Solid
 		/// <summary>
 		/// Moves the use of edge in this face's loop to position index.
 		/// </summary>
-		internal void makeNewSelectedEdge(sd3dEdge edge, int index)
+		internal void MoveEdgeUse(sd3dEdge edge, int index)
 		{
 			int at = IndexOfEdge(edge);
 			if (at < 0 || at == index)
