@@ -367,9 +367,7 @@ namespace norvoTia.Objects.Solid
 			int count = FaceList.Count;
 			for (int i = 0; i < count; i++)
 			{
-				sd3dFace sd3dFace2 = FaceList[i];
-				Point3D item2 = sd3dFace2.ComputeCornerNormal();
-				Hull.Add(item2, a);
+				Hull.Add(FaceList[i].ComputeCornerNormal(), a);
 			}
 			Hull.Build();
 		}
@@ -406,8 +404,7 @@ namespace norvoTia.Objects.Solid
 		{
 			foreach (sd3dEdge sd3dEdge in EdgeList)
 			{
-				Point3DRat point3DRat = sd3dEdge.GetDirectionVector();
-				if (!point3DRat.Equal(a) && !sd3dEdge.GetDirectionVector().Equal(a.InverseVec()))
+				if (!sd3dEdge.GetDirectionVector().Equal(a) && !sd3dEdge.GetDirectionVector().Equal(a.InverseVec()))
 				{
 					continue;
 				}
@@ -421,8 +418,7 @@ namespace norvoTia.Objects.Solid
 			int count = FaceList.Count;
 			for (int i = 0; i < count; i++)
 			{
-				sd3dFace sd3dFace2 = FaceList[i];
-				sd3dFace2.DrawEdgesAndHoles(a, true);
+				FaceList[i].DrawEdgesAndHoles(a, true);
 			}
 		}
 

@@ -516,10 +516,7 @@ namespace norvoTia.Objects.Solid
 					List<RayHitRecord> list2 = new List<RayHitRecord>();
 					list2.Add(list[num3]);
 					list2.Add(list[num3 + 1]);
-					Point3DRat point3DRat = normalCross;
-					Point2DRat to2DRat = list2[0].Closest.To2DRat;
-					Point2DRat to2DRat2 = list2[1].Closest.To2DRat;
-					int num4 = sdInterectPairRat.SplitEnclosingAreaEx(to2DRat, to2DRat2, point3DRat.To2DRat);
+					int num4 = sdInterectPairRat.SplitEnclosingAreaEx(list2[0].Closest.To2DRat, list2[1].Closest.To2DRat, normalCross.To2DRat);
 					// A result of 1 from SplitEnclosingAreaEx means the face's cross vector lies
 					// inside this wedge.
 					if (num4 == 1)
@@ -642,10 +639,7 @@ namespace norvoTia.Objects.Solid
 						d = true;
 						return false;
 					}
-					Point2DRat to2DRat = list2[0].Closest.To2DRat;
-					Point2DRat point2DRat = list2[1].Closest.To2DRat;
-					Point2DRat to2DRat2 = crossNormal.To2DRat;
-					int num8 = sdInterectPairRat.SplitEnclosingAreaEx(to2DRat, point2DRat, to2DRat2);
+					int num8 = sdInterectPairRat.SplitEnclosingAreaEx(list2[0].Closest.To2DRat, list2[1].Closest.To2DRat, crossNormal.To2DRat);
 					if (num8 == 1)
 					{
 						return true;

@@ -276,8 +276,7 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				sd3dEdgePointer sd3dEdgePointer = this.EdgePointers2[i];
-				sd3dEdgePointer.onFace = false;
+				this.EdgePointers2[i].onFace = false;
 			}
 		}
 
@@ -299,8 +298,7 @@ namespace norvoTia.Objects.Solid
 			{
 				polygonRat.profile.Add(point3DRatList[i].To2DRat);
 			}
-			PolygonContainSts polygonContainSts = polygonRat.InsidePolygon(point.To2DRat);
-			return polygonContainSts == PolygonContainSts.IN;
+			return polygonRat.InsidePolygon(point.To2DRat) == PolygonContainSts.IN;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -330,8 +328,7 @@ namespace norvoTia.Objects.Solid
 			int markedCount = 0;
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				sd3dEdgePointer sd3dEdgePointer = this.EdgePointers2[i];
-				if (sd3dEdgePointer.GetEdge().Marked)
+				if (this.EdgePointers2[i].GetEdge().Marked)
 				{
 					markedCount++;
 				}
@@ -414,8 +411,7 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				sd3dEdgePointer sd3dEdgePointer = this.EdgePointers2[i];
-				if (sd3dEdgePointer.intersect == 2)
+				if (this.EdgePointers2[i].intersect == 2)
 				{
 					return true;
 				}
@@ -652,8 +648,7 @@ namespace norvoTia.Objects.Solid
 			{
 				return false;
 			}
-			PolygonContainSts polygonContainSts = this.ClassifyPoint(point);
-			return polygonContainSts != PolygonContainSts.OUT;
+			return this.ClassifyPoint(point) != PolygonContainSts.OUT;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -278,8 +278,7 @@ namespace norvoTia.Objects.Solid
 					lightValues[n++] = ((global::System.Single)normal.z);
 				}
 			}
-			IRenderer renderer = document.ActiveRenderer;
-			global::System.Double.Parse(renderer.GlVersion);
+			global::System.Double.Parse(document.ActiveRenderer.GlVersion);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -324,8 +323,7 @@ namespace norvoTia.Objects.Solid
 					}
 				}
 			}
-			IRenderer curRenderer = document.ActiveRenderer;
-			global::System.Double.Parse(curRenderer.GlVersion);
+			global::System.Double.Parse(document.ActiveRenderer.GlVersion);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

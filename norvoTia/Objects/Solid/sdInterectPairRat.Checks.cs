@@ -126,8 +126,7 @@ namespace norvoTia.Objects.Solid
                 this.ContourB = pointList2[1];
             // Overlaps shorter than half a unit in space, or under 0.01 in line parameter, count
             // as touching rather than crossing and are rejected.
-            double num = 0.5;
-            if (this.ContourA.Position.Distance(this.ContourB.Position) < num)
+            if (this.ContourA.Position.Distance(this.ContourB.Position) < 0.5)
                 return -1;
             if (Math.Abs(this.ContourA.Parameter - this.ContourB.Parameter) < 0.01)
                 return -1;
