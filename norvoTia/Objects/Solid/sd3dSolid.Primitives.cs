@@ -391,9 +391,8 @@ namespace norvoTia.Objects.Solid
             TempPoints.Clear();
             TempPoints.AddRange(point3DList);
             int j = 0;
-            double num = 360.0;
             sdMatrix sdMatrix = new sdMatrix();
-            double num2 = (double)(num / Subdiv);
+            double num2 = (double)(360.0 / Subdiv);
             // Vertices 0 and 1 are the two profile endpoints. Every slice shares them.
             this.Vertices.Add(new sd3dVertex(new Point3DRat(TempPoints[0]), this));
             this.Vertices.Add(new sd3dVertex(new Point3DRat(TempPoints[TempPoints.Count - 1]), this));
