@@ -41,31 +41,31 @@ namespace norvoTia.Objects.Solid
                 return false;
             }
             this.IsDegenerate = false;
-            int num = this.FaceB.VertexList.Count;
-            int num2 = this.FaceA.VertexList.Count;
+            int facetPointCount = this.FaceB.VertexList.Count;
+            int objPointCount = this.FaceA.VertexList.Count;
             List<ContourNode> objs1 = new List<ContourNode>();
             List<ContourNode> objs2 = new List<ContourNode>();
-            List<sd3dVertex> list5 = new List<sd3dVertex>();
-            List<sd3dVertex> list6 = new List<sd3dVertex>();
+            List<sd3dVertex> facetInterIntersections = new List<sd3dVertex>();
+            List<sd3dVertex> objInterIntersections = new List<sd3dVertex>();
             ContourNode pairB = new ContourNode();
             ContourNode objD = new ContourNode();
             ContourNode objE = new ContourNode();
             ContourNode objF = new ContourNode();
             List<PlaneSplitting.EdgeFaceCrossing> allBoundary = new List<PlaneSplitting.EdgeFaceCrossing>();
-            List<PlaneSplitting.EdgeFaceCrossing> list11 = new List<PlaneSplitting.EdgeFaceCrossing>();
+            List<PlaneSplitting.EdgeFaceCrossing> objOuterIntersection = new List<PlaneSplitting.EdgeFaceCrossing>();
             List<Candidate> listPair = new List<Candidate>();
-            List<Candidate> list13 = new List<Candidate>();
+            List<Candidate> objtouching = new List<Candidate>();
             // Collects FaceA's crossings against FaceB. At least two points, counting both direct
             // nodes and boundary segments, are needed to form one stretch.
-            this.CollectEndPointIntersections(this.FaceA, this.FaceB, objs1, ref num2, list5, allBoundary, listPair, d, this.BoundsB, null);
+            this.CollectEndPointIntersections(this.FaceA, this.FaceB, objs1, ref objPointCount, facetInterIntersections, allBoundary, listPair, d, this.BoundsB, null);
             if ((objs1.Count + allBoundary.Count) < 2)
             {
                 return false;
             }
             // The same collection is done for FaceB against FaceA, so each face gets its own list
             // of crossings.
-            this.CollectEndPointIntersections(this.FaceB, this.FaceA, objs2, ref num, list6, list11, list13, d, this.BoundsA, null);
-            if ((objs2.Count + list11.Count) < 2)
+            this.CollectEndPointIntersections(this.FaceB, this.FaceA, objs2, ref facetPointCount, objInterIntersections, objOuterIntersection, objtouching, d, this.BoundsA, null);
+            if ((objs2.Count + objOuterIntersection.Count) < 2)
             {
                 return false;
             }
@@ -73,7 +73,7 @@ namespace norvoTia.Objects.Solid
             // events join the point lists below.
             List<PlaneSplitting.EdgeFaceCrossing> segs = new List<PlaneSplitting.EdgeFaceCrossing>();
             segs.AddRange(allBoundary);
-            segs.AddRange(list11);
+            segs.AddRange(objOuterIntersection);
             for (int i = 0; i < segs.Count; i++)
             {
                 segs[i].AddRecordEvent(this.EdgeList);
@@ -82,9 +82,9 @@ namespace norvoTia.Objects.Solid
             {
                 objs1.Add(allBoundary[i].Event);
             }
-            for (int i = 0; i < list11.Count; i++)
+            for (int i = 0; i < objOuterIntersection.Count; i++)
             {
-                objs2.Add(list11[i].Event);
+                objs2.Add(objOuterIntersection[i].Event);
             }
             // The rational line must exist before values are assigned to the points, and the
             // values must be assigned before sorting, because the sort orders by them.
@@ -93,11 +93,11 @@ namespace norvoTia.Objects.Solid
             this.SortNodesByPositionAndOffset(objs1);
             this.SortNodesByPositionAndOffset(objs2);
             int count = objs1.Count;
-            int num7 = objs2.Count;
+            int otherCount = objs2.Count;
             // Sorted points are taken in pairs (0,1), (2,3) and so on, each pair bounding one
             // stretch on its face. With an odd count the last point has no partner and is never
             // used.
-            if ((count >= 2) && (num7 >= 2))
+            if ((count >= 2) && (otherCount >= 2))
             {
                 this.EdgeIndexA = 0;
                 while (this.EdgeIndexA < count)
@@ -109,9 +109,9 @@ namespace norvoTia.Objects.Solid
                         break;
                     }
                     this.EdgeIndexB2 = 0;
-                    while (this.EdgeIndexB2 < num7)
+                    while (this.EdgeIndexB2 < otherCount)
                     {
-                        if ((this.EdgeIndexB2 + 1) >= num7)
+                        if ((this.EdgeIndexB2 + 1) >= otherCount)
                         {
                             break;
                         }
@@ -131,7 +131,7 @@ namespace norvoTia.Objects.Solid
                                 pairB.LinkCount = count;
                                 objE.CopyFrom(objs2[this.EdgeIndexB2]);
                                 objE.Links = objs2;
-                                objE.LinkCount = num7;
+                                objE.LinkCount = otherCount;
                                 objE.Vertex = pairB.Vertex;
                             }
                             else if ((objs1[this.EdgeIndexA].Kind == 0) && (objs2[this.EdgeIndexB2].Kind == 1))
@@ -141,7 +141,7 @@ namespace norvoTia.Objects.Solid
                                 objE.LinkCount = count;
                                 pairB.CopyFrom(objs2[this.EdgeIndexB2]);
                                 pairB.Links = objs2;
-                                pairB.LinkCount = num7;
+                                pairB.LinkCount = otherCount;
                                 objE.Vertex = pairB.Vertex;
                             }
                             else if ((objs1[this.EdgeIndexA].Kind == 0) && (objs2[this.EdgeIndexB2].Kind == 0))
@@ -153,7 +153,7 @@ namespace norvoTia.Objects.Solid
                                     pairB.LinkCount = count;
                                     objE.CopyFrom(objs2[this.EdgeIndexB2]);
                                     objE.Links = objs2;
-                                    objE.LinkCount = num7;
+                                    objE.LinkCount = otherCount;
                                 }
                                 else if (objs2[this.EdgeIndexB2].State == 1)
                                 {
@@ -162,7 +162,7 @@ namespace norvoTia.Objects.Solid
                                     objE.LinkCount = count;
                                     pairB.CopyFrom(objs2[this.EdgeIndexB2]);
                                     pairB.Links = objs2;
-                                    pairB.LinkCount = num7;
+                                    pairB.LinkCount = otherCount;
                                 }
                                 else
                                 {
@@ -171,7 +171,7 @@ namespace norvoTia.Objects.Solid
                                     pairB.LinkCount = count;
                                     objE.CopyFrom(objs2[this.EdgeIndexB2]);
                                     objE.Links = objs2;
-                                    objE.LinkCount = num7;
+                                    objE.LinkCount = otherCount;
                                 }
                                 // A State value of 1 on the chosen start node is raised to 2
                                 // so that later steps can tell a shared start apart.
@@ -198,7 +198,7 @@ namespace norvoTia.Objects.Solid
                                 pairB.LinkCount = count;
                                 objE.CopyFrom(objs2[this.EdgeIndexB2]);
                                 objE.Links = objs2;
-                                objE.LinkCount = num7;
+                                objE.LinkCount = otherCount;
                             }
                         }
                         else if (objs1[this.EdgeIndexA].Parameter > objs2[this.EdgeIndexB2].Parameter)
@@ -208,13 +208,13 @@ namespace norvoTia.Objects.Solid
                             pairB.LinkCount = count;
                             objE.CopyFrom(objs2[this.EdgeIndexB2]);
                             objE.Links = objs2;
-                            objE.LinkCount = num7;
+                            objE.LinkCount = otherCount;
                         }
                         else if (objs1[this.EdgeIndexA].Parameter < objs2[this.EdgeIndexB2].Parameter)
                         {
                             pairB.CopyFrom(objs2[this.EdgeIndexB2]);
                             pairB.Links = objs2;
-                            pairB.LinkCount = num7;
+                            pairB.LinkCount = otherCount;
                             objE.CopyFrom(objs1[this.EdgeIndexA]);
                             objE.Links = objs1;
                             objE.LinkCount = count;
@@ -230,7 +230,7 @@ namespace norvoTia.Objects.Solid
                                 objD.LinkCount = count;
                                 objF.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
                                 objF.Links = objs2;
-                                objF.LinkCount = num7;
+                                objF.LinkCount = otherCount;
                                 objF.Vertex = objD.Vertex;
                             }
                             else if ((objs1[this.EdgeIndexA + 1].Kind == 0) && (objs2[this.EdgeIndexB2 + 1].Kind == 1))
@@ -240,7 +240,7 @@ namespace norvoTia.Objects.Solid
                                 objF.LinkCount = count;
                                 objD.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
                                 objD.Links = objs2;
-                                objD.LinkCount = num7;
+                                objD.LinkCount = otherCount;
                                 objF.Vertex = objD.Vertex;
                             }
                             else if ((objs1[this.EdgeIndexA + 1].Kind == 0) && (objs2[this.EdgeIndexB2 + 1].Kind == 0))
@@ -252,7 +252,7 @@ namespace norvoTia.Objects.Solid
                                     objD.LinkCount = count;
                                     objF.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
                                     objF.Links = objs2;
-                                    objF.LinkCount = num7;
+                                    objF.LinkCount = otherCount;
                                 }
                                 else if (objs2[this.EdgeIndexB2 + 1].State == 1)
                                 {
@@ -261,7 +261,7 @@ namespace norvoTia.Objects.Solid
                                     objF.LinkCount = count;
                                     objD.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
                                     objD.Links = objs2;
-                                    objD.LinkCount = num7;
+                                    objD.LinkCount = otherCount;
                                 }
                                 else
                                 {
@@ -270,7 +270,7 @@ namespace norvoTia.Objects.Solid
                                     objD.LinkCount = count;
                                     objF.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
                                     objF.Links = objs2;
-                                    objF.LinkCount = num7;
+                                    objF.LinkCount = otherCount;
                                 }
                                 if (objD.State == 1)
                                 {
@@ -292,7 +292,7 @@ namespace norvoTia.Objects.Solid
                                 objD.LinkCount = count;
                                 objF.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
                                 objF.Links = objs2;
-                                objF.LinkCount = num7;
+                                objF.LinkCount = otherCount;
                             }
                         }
                         else if (objs1[this.EdgeIndexA + 1].Parameter < objs2[this.EdgeIndexB2 + 1].Parameter)
@@ -302,13 +302,13 @@ namespace norvoTia.Objects.Solid
                             objD.LinkCount = count;
                             objF.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
                             objF.Links = objs2;
-                            objF.LinkCount = num7;
+                            objF.LinkCount = otherCount;
                         }
                         else if (objs1[this.EdgeIndexA + 1].Parameter > objs2[this.EdgeIndexB2 + 1].Parameter)
                         {
                             objD.CopyFrom(objs2[this.EdgeIndexB2 + 1]);
                             objD.Links = objs2;
-                            objD.LinkCount = num7;
+                            objD.LinkCount = otherCount;
                             objF.CopyFrom(objs1[this.EdgeIndexA + 1]);
                             objF.Links = objs1;
                             objF.LinkCount = count;
