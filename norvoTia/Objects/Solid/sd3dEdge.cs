@@ -276,31 +276,31 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void PropagateOrientation(sd3dEdge a)
 		{
-			Point3DRat point3DRat = sdMath.Vector(a.Vertices[0].rationalPoint, a.Vertices[1].rationalPoint);
-			Point3DRat pt = sdMath.Vector(Vertices[0].rationalPoint, Vertices[1].rationalPoint);
+			Point3DRat otherDirection = sdMath.Vector(a.Vertices[0].rationalPoint, a.Vertices[1].rationalPoint);
+			Point3DRat direction = sdMath.Vector(Vertices[0].rationalPoint, Vertices[1].rationalPoint);
 			// The dot product sign says whether a runs the same way as this edge. If not, each
 			// face's orientation is inverted when a is inserted.
-			bool flag = sdMath.DotProductDirection(point3DRat, pt);
+			bool sameDirection = sdMath.DotProductDirection(otherDirection, direction);
 			a.Visited = true;
-			if (flag)
+			if (sameDirection)
 			{
 				for (int i = 0; i < FacePointers.Count; i++)
 				{
-					int num = FacePointers[i].IndexOfEdge(this);
-					bool flag2 = FacePointers[i].IsOn();
+					int index = FacePointers[i].IndexOfEdge(this);
+					bool on = FacePointers[i].IsOn();
 					// a goes in at this edge's position in each face so the face's edge loop stays
 					// in order.
-					FacePointers[i].InsertEdge(a, flag2, FacePointers[i].GetEdgeFlag(this), num);
-					a.AddFacePointer(FacePointers[i].GetFace(), flag2);
+					FacePointers[i].InsertEdge(a, on, FacePointers[i].GetEdgeFlag(this), index);
+					a.AddFacePointer(FacePointers[i].GetFace(), on);
 				}
 				return;
 			}
 			for (int j = 0; j < FacePointers.Count; j++)
 			{
-				int num2 = FacePointers[j].IndexOfEdge(this);
-				bool flag3 = FacePointers[j].IsOn();
-				FacePointers[j].InsertEdge(a, !flag3, FacePointers[j].GetEdgeFlag(this), num2);
-				a.AddFacePointer(FacePointers[j].GetFace(), !flag3);
+				int index = FacePointers[j].IndexOfEdge(this);
+				bool on = FacePointers[j].IsOn();
+				FacePointers[j].InsertEdge(a, !on, FacePointers[j].GetEdgeFlag(this), index);
+				a.AddFacePointer(FacePointers[j].GetFace(), !on);
 			}
 		}
 
@@ -312,30 +312,30 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void PropagateOrientationIfMissing(sd3dEdge a)
 		{
-			Point3DRat point3DRat = sdMath.Vector(a.Vertices[0].rationalPoint, a.Vertices[1].rationalPoint);
-			Point3DRat pt = sdMath.Vector(Vertices[0].rationalPoint, Vertices[1].rationalPoint);
-			bool flag = sdMath.DotProductDirection(point3DRat, pt);
+			Point3DRat otherDirection = sdMath.Vector(a.Vertices[0].rationalPoint, a.Vertices[1].rationalPoint);
+			Point3DRat direction = sdMath.Vector(Vertices[0].rationalPoint, Vertices[1].rationalPoint);
+			bool sameDirection = sdMath.DotProductDirection(otherDirection, direction);
 			a.Visited = true;
-			if (flag)
+			if (sameDirection)
 			{
 				for (int i = 0; i < FacePointers.Count; i++)
 				{
-					bool flag2 = FacePointers[i].IsOn();
+					bool on = FacePointers[i].IsOn();
 					if (!FacePointers[i].GetFace().ContainsEdge(a))
 					{
-						FacePointers[i].AddEdge(a, flag2, FacePointers[i].GetEdgeFlag(this));
-						a.AddFacePointer(FacePointers[i].GetFace(), flag2);
+						FacePointers[i].AddEdge(a, on, FacePointers[i].GetEdgeFlag(this));
+						a.AddFacePointer(FacePointers[i].GetFace(), on);
 					}
 				}
 				return;
 			}
 			for (int j = 0; j < FacePointers.Count; j++)
 			{
-				bool flag3 = FacePointers[j].IsOn();
+				bool on = FacePointers[j].IsOn();
 				if (!FacePointers[j].GetFace().ContainsEdge(a))
 				{
-					FacePointers[j].AddEdge(a, !flag3, FacePointers[j].GetEdgeFlag(this));
-					a.AddFacePointer(FacePointers[j].GetFace(), !flag3);
+					FacePointers[j].AddEdge(a, !on, FacePointers[j].GetEdgeFlag(this));
+					a.AddFacePointer(FacePointers[j].GetFace(), !on);
 				}
 			}
 		}
@@ -516,10 +516,10 @@ namespace norvoTia.Objects.Solid
 					List<RayHitRecord> list2 = new List<RayHitRecord>();
 					list2.Add(list[num3]);
 					list2.Add(list[num3 + 1]);
-					int num4 = sdInterectPairRat.SplitEnclosingAreaEx(list2[0].Closest.To2DRat, list2[1].Closest.To2DRat, normalCross.To2DRat);
+					int side = sdInterectPairRat.SplitEnclosingAreaEx(list2[0].Closest.To2DRat, list2[1].Closest.To2DRat, normalCross.To2DRat);
 					// A result of 1 from SplitEnclosingAreaEx means the face's cross vector lies
 					// inside this wedge.
-					if (num4 == 1)
+					if (side == 1)
 					{
 						return true;
 					}
@@ -540,7 +540,7 @@ namespace norvoTia.Objects.Solid
 			visibilityTestCount++;
 			// Any two angles closer than 0.1 make the floating point order unreliable, so the
 			// method reports d = true and returns early.
-			double num = 0.1;
+			double angleTolerance = 0.1;
 			Point3D pt = new Point3D(0.0, 0.0, 0.0);
 			sdMatrix matrix = new sdMatrix();
 			List<PointHitRecord> list = new List<PointHitRecord>();
@@ -556,14 +556,12 @@ namespace norvoTia.Objects.Solid
 			{
 				if (b[j].IsOn())
 				{
-					Point3DRat point3DRat = b[j].GetPointOnEdge(this);
-					pt = point3DRat.To3D;
+					pt = b[j].GetPointOnEdge(this).To3D;
 					array[j] = sdMath.CrossProduct(pt2, pt);
 				}
 				else
 				{
-					Point3DRat point3DRat2 = b[j].GetPointOnEdge(this);
-					pt = point3DRat2.To3D;
+					pt = b[j].GetPointOnEdge(this).To3D;
 					array[j] = sdMath.CrossProduct(pt3, pt);
 				}
 			}
@@ -590,7 +588,7 @@ namespace norvoTia.Objects.Solid
 				{
 					// The closeness test runs before the swap, so every adjacent pair is checked
 					// during the sort, not just the final order.
-					if (Math.Abs(list[m].sqr - list[m + 1].sqr) < num)
+					if (Math.Abs(list[m].sqr - list[m + 1].sqr) < angleTolerance)
 					{
 						d = true;
 						return true;
@@ -622,7 +620,7 @@ namespace norvoTia.Objects.Solid
 			d = false;
 			// For each wedge, the face vector must be at least 0.01 away in angle from both
 			// bounds, and the bounds from each other. Otherwise d = true and the result is false.
-			double num2 = 0.01;
+			double wedgeTolerance = 0.01;
 			int num3 = 0;
 			for (int num4 = 0; num4 < list.Count; num4 += 2)
 			{
@@ -631,16 +629,16 @@ namespace norvoTia.Objects.Solid
 					List<PointHitRecord> list2 = new List<PointHitRecord>();
 					list2.Add(list[num4]);
 					list2.Add(list[num4 + 1]);
-					double num5 = sdMath.FindAngle(list2[0].Closest);
-					double num6 = sdMath.FindAngle(list2[1].Closest);
-					double num7 = sdMath.FindAngle(crossNormal);
-					if (Math.Abs(num5 - num6) < num2 || Math.Abs(num5 - num7) < num2 || Math.Abs(num6 - num7) < num2)
+					double firstAngle = sdMath.FindAngle(list2[0].Closest);
+					double secondAngle = sdMath.FindAngle(list2[1].Closest);
+					double faceAngle = sdMath.FindAngle(crossNormal);
+					if (Math.Abs(firstAngle - secondAngle) < wedgeTolerance || Math.Abs(firstAngle - faceAngle) < wedgeTolerance || Math.Abs(secondAngle - faceAngle) < wedgeTolerance)
 					{
 						d = true;
 						return false;
 					}
-					int num8 = sdInterectPairRat.SplitEnclosingAreaEx(list2[0].Closest.To2DRat, list2[1].Closest.To2DRat, crossNormal.To2DRat);
-					if (num8 == 1)
+					int side = sdInterectPairRat.SplitEnclosingAreaEx(list2[0].Closest.To2DRat, list2[1].Closest.To2DRat, crossNormal.To2DRat);
+					if (side == 1)
 					{
 						return true;
 					}
