@@ -226,36 +226,36 @@ namespace norvoTia.Objects.Solid
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal bool TouchesFromOutside(sd3dFace fc1, sd3dFace fc2)
         {
-            Point3DRat Point3DRat1 = fc1.GetNormalVector();
+            Point3DRat normal = fc1.GetNormalVector();
             // Both the normal and its reverse are kept so that a neighbouring face facing either
             // way counts as parallel.
-            Point3DRat Point3DRat2 = fc1.GetNormalVector().InverseVec();
+            Point3DRat reversedNormal = fc1.GetNormalVector().InverseVec();
             sdPlane plane = new sdPlane();
             plane.NormalX = fc1.Plane2.CoeffA.ToDouble();
             plane.NormalY = fc1.Plane2.CoeffB.ToDouble();
             plane.NormalZ = fc1.Plane2.CoeffC.ToDouble();
             plane.Distance = fc1.Plane2.ConstantTerm.ToDouble();
-            bool flag1 = false;
-            bool flag2 = false;
-            int num1 = 0;
+            bool allMarked1 = false;
+            bool allMarked2 = false;
+            int markedCount1 = 0;
             for (int index = 0; index < fc1.EdgePointers2.Count; ++index)
             {
                 if (fc1.EdgePointers2[index].GetEdge().Marked)
-                    ++num1;
+                    ++markedCount1;
             }
             // When every edge of both faces is marked, the faces are taken as touching without any
             // geometric test.
-            if (fc1.EdgePointers2.Count == num1)
-                flag1 = true;
-            int num2 = 0;
+            if (fc1.EdgePointers2.Count == markedCount1)
+                allMarked1 = true;
+            int markedCount2 = 0;
             for (int index = 0; index < fc2.EdgePointers2.Count; ++index)
             {
                 if (fc2.EdgePointers2[index].GetEdge().Marked)
-                    ++num2;
+                    ++markedCount2;
             }
-            if (fc2.EdgePointers2.Count == num2)
-                flag2 = true;
-            if (flag1 && flag2)
+            if (fc2.EdgePointers2.Count == markedCount2)
+                allMarked2 = true;
+            if (allMarked1 && allMarked2)
                 return true;
             // Otherwise a shared vertex must belong to another face parallel to fc1, and FaceB
             // must lie on one side of fc1's plane.
@@ -269,7 +269,7 @@ namespace norvoTia.Objects.Solid
                     {
                         for (int index3 = 0; index3 < v2.FaceList.Count; ++index3)
                         {
-                            if (v2.FaceList[index3] != fc1 && (Point3DRat1.Equal(v2.FaceList[index3].GetNormalVector()) || Point3DRat2.Equal(v2.FaceList[index3].GetNormalVector())) && this.IsOnOneSide(plane))
+                            if (v2.FaceList[index3] != fc1 && (normal.Equal(v2.FaceList[index3].GetNormalVector()) || reversedNormal.Equal(v2.FaceList[index3].GetNormalVector())) && this.IsOnOneSide(plane))
                                 return true;
                         }
                     }
@@ -289,14 +289,14 @@ namespace norvoTia.Objects.Solid
                 bool isConvert;
                 // A signed distance in double precision is used first; if isConvert is set it is
                 // computed again exactly from FaceA's rational plane.
-                int num = Plane1.PointDistanceFromNonnormalizePlaneInt(v.rationalPoint.To3D, out isConvert);
+                int side = Plane1.PointDistanceFromNonnormalizePlaneInt(v.rationalPoint.To3D, out isConvert);
                 if (isConvert)
-                    num = this.FaceA.Plane2.PointDistanceFromNonnormalizePlaneInt(v.rationalPoint);
+                    side = this.FaceA.Plane2.PointDistanceFromNonnormalizePlaneInt(v.rationalPoint);
                 // Vertices on the plane, at distance zero, do not count against either side.
-                if (num > 0)
-                    intList1.Add(num);
-                else if (num < 0)
-                    intList2.Add(num);
+                if (side > 0)
+                    intList1.Add(side);
+                else if (side < 0)
+                    intList2.Add(side);
             }
             // True when FaceB has no vertices strictly on one of the two sides, including when all
             // lie on the plane.
