@@ -173,8 +173,8 @@ namespace norvoTia.Objects.Solid
                     for (int j = 0; j < Faces[i].Triangles.Count; j++)
                     {
                         Point3DRat item = default(Point3DRat);
-                        int num = sdMath.RayTriangleRational(array[0], array[1], Faces[i].Triangles[j].GetRationalPoints(this), ref item);
-                        if (num == 1)
+                        int hit = sdMath.RayTriangleRational(array[0], array[1], Faces[i].Triangles[j].GetRationalPoints(this), ref item);
+                        if (hit == 1)
                         {
                             point3DRatList.Add(item);
                             break;
@@ -207,8 +207,8 @@ namespace norvoTia.Objects.Solid
             for (int i = 0; i < Triangles.Count; i++)
             {
                 Point3D item = default(Point3D);
-                int num = sdMath.intersect_RayTriangle(array[0], array[1], Triangles[i].GetSolidPoints(this), ref item);
-                if (num == 1)
+                int hit = sdMath.intersect_RayTriangle(array[0], array[1], Triangles[i].GetSolidPoints(this), ref item);
+                if (hit == 1)
                 {
                     point3DList.Add(item);
                     break;
@@ -237,8 +237,8 @@ namespace norvoTia.Objects.Solid
             for (int i = 0; i < Triangles.Count; i++)
             {
                 Point3DRat item = default(Point3DRat);
-                int num = sdMath.RayTriangleRational(array[0], array[1], Triangles[i].GetRationalPoints(this), ref item);
-                if (num == 1)
+                int hit = sdMath.RayTriangleRational(array[0], array[1], Triangles[i].GetRationalPoints(this), ref item);
+                if (hit == 1)
                 {
                     for (int j = 0; j < Faces.Count; j++)
                     {
@@ -297,8 +297,8 @@ namespace norvoTia.Objects.Solid
                 {
                     for (int j = 0; j < Faces[i].Triangles.Count; j++)
                     {
-                        int num = sdMath.RayTriangleRational(array[0], array[1], Faces[i].Triangles[j].GetRationalPoints(this), ref item);
-                        if (num == 1)
+                        int hit = sdMath.RayTriangleRational(array[0], array[1], Faces[i].Triangles[j].GetRationalPoints(this), ref item);
+                        if (hit == 1)
                         {
                             point3DRatList.Add(item);
                             break;
@@ -360,14 +360,14 @@ namespace norvoTia.Objects.Solid
             // Every quarter-step edge of the third group of extrusion edges, indices n*2 to n*3-1,
             // is flagged. For example, with 16 points the step is 4 and edges 32, 36, 40 and 44
             // are flagged. With fewer than 4 points the step is 1 and all of them are flagged.
-            int num = circlePoint.Count / 4;
-            if (num == 0)
+            int markInterval = circlePoint.Count / 4;
+            if (markInterval == 0)
             {
-                num = 1;
+                markInterval = 1;
             }
             for (int i = circlePoint.Count * 2; i < circlePoint.Count * 3; i++)
             {
-                if (i % num == 0)
+                if (i % markInterval == 0)
                 {
                     this.Edges[i].Flagged = true;
                 }
@@ -392,7 +392,7 @@ namespace norvoTia.Objects.Solid
             TempPoints.AddRange(point3DList);
             int j = 0;
             sdMatrix sdMatrix = new sdMatrix();
-            double num2 = (double)(360.0 / Subdiv);
+            double stepAngle = (double)(360.0 / Subdiv);
             // Vertices 0 and 1 are the two profile endpoints. Every slice shares them.
             this.Vertices.Add(new sd3dVertex(new Point3DRat(TempPoints[0]), this));
             this.Vertices.Add(new sd3dVertex(new Point3DRat(TempPoints[TempPoints.Count - 1]), this));
@@ -406,7 +406,7 @@ namespace norvoTia.Objects.Solid
                 if (k != 0)
                 {
                     sdMatrix.SetIdentity();
-                    sdMatrix.Rotate(point, point + vec, num2);
+                    sdMatrix.Rotate(point, point + vec, stepAngle);
                     sdMatrix.TransFormPts(TempPoints, TempPoints.Count);
                 }
                 for (int l = 1; l < TempPoints.Count - 1; l++)
@@ -414,12 +414,12 @@ namespace norvoTia.Objects.Solid
                     this.Vertices.Add(new sd3dVertex(new Point3DRat(TempPoints[l]), this));
                 }
             }
-            int num3 = Subdiv / 4;
-            if (num3 == 0)
+            int markInterval = Subdiv / 4;
+            if (markInterval == 0)
             {
-                num3 = 1;
+                markInterval = 1;
             }
-            int num4 = 0;
+            int markedSlices = 0;
             // Each slice gets P-1 edges along its profile, starting at m*(P-1). The face code
             // below depends on this numbering.
             for (int m = 0; m < Subdiv; m++)
@@ -427,7 +427,7 @@ namespace norvoTia.Objects.Solid
                 sd3dEdge sd3dEdge = new sd3dEdge(this.Vertices[0], this.Vertices[m * (TempPoints.Count - 2) + 2]);
                 this.Edges.Add(sd3dEdge);
                 // At most four profile lines are flagged, spaced Subdiv/4 apart.
-                if (m % num3 == 0 && num4 < 4)
+                if (m % markInterval == 0 && markedSlices < 4)
                 {
                     sd3dEdge.Flagged = true;
                 }
@@ -439,7 +439,7 @@ namespace norvoTia.Objects.Solid
                 {
                     sd3dEdge = new sd3dEdge(this.Vertices[m * (TempPoints.Count - 2) + l + 1], this.Vertices[m * (TempPoints.Count - 2) + l + 2]);
                     this.Edges.Add(sd3dEdge);
-                    if (m % num3 == 0 && num4 < 4)
+                    if (m % markInterval == 0 && markedSlices < 4)
                     {
                         sd3dEdge.Flagged = true;
                     }
@@ -450,7 +450,7 @@ namespace norvoTia.Objects.Solid
                 }
                 sd3dEdge = new sd3dEdge(this.Vertices[m * (TempPoints.Count - 2) + 2 + TempPoints.Count - 3], this.Vertices[1]);
                 this.Edges.Add(sd3dEdge);
-                if (m % num3 == 0 && num4 < 4)
+                if (m % markInterval == 0 && markedSlices < 4)
                 {
                     sd3dEdge.Flagged = true;
                 }
@@ -460,15 +460,15 @@ namespace norvoTia.Objects.Solid
                 }
                 // The count is increased only after all of this slice's edges have used it, so the
                 // whole slice shares one flag state.
-                if (m % num3 == 0 && num4 < 4)
+                if (m % markInterval == 0 && markedSlices < 4)
                 {
-                    num4++;
+                    markedSlices++;
                 }
             }
-            num3 = TempPoints.Count / 5;
-            if (num3 == 0)
+            markInterval = TempPoints.Count / 5;
+            if (markInterval == 0)
             {
-                num3 = 1;
+                markInterval = 1;
             }
             // Ring l's edges start at Subdiv*(P-1) + Subdiv*l. The modulo joins the last slice
             // back to the first.
@@ -480,7 +480,7 @@ namespace norvoTia.Objects.Solid
                     this.Edges.Add(sd3dEdge2);
                     // Rings are flagged every P/5 steps, counting from ring 1. Ring 0 is never
                     // flagged.
-                    if ((l - 1) % num3 == 0 && l > 0 && l < TempPoints.Count - 2)
+                    if ((l - 1) % markInterval == 0 && l > 0 && l < TempPoints.Count - 2)
                     {
                         sd3dEdge2.Flagged = true;
                     }
