@@ -375,19 +375,19 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void FilterOutliers(List<Point3D> a, double b)
 		{
-			List<Point3D> list = new List<Point3D>(a);
-			Point3D Point3D = new Point3D(0.0, 0.0, 0.0);
+			List<Point3D> original = new List<Point3D>(a);
+			Point3D mean = new Point3D(0.0, 0.0, 0.0);
 			for (int i = 0; i < a.Count; i++)
 			{
-				Point3D.X += a[i].X;
-				Point3D.Y += a[i].Y;
-				Point3D.Z += a[i].Z;
+				mean.X += a[i].X;
+				mean.Y += a[i].Y;
+				mean.Z += a[i].Z;
 			}
-			Point3D /= a.Count;
+			mean /= a.Count;
 			for (int num = a.Count - 1; num >= 0; num--)
 			{
-				double num2 = sdMath.AngleBetweenVectors(Point3D, a[num]);
-				if (num2 < b)
+				double angle = sdMath.AngleBetweenVectors(mean, a[num]);
+				if (angle < b)
 				{
 					continue;
 				}
@@ -395,7 +395,7 @@ namespace norvoTia.Objects.Solid
 			}
 			if (a.Count == 0)
 			{
-				a.AddRange(list);
+				a.AddRange(original);
 			}
 		}
 
@@ -463,7 +463,7 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void BuildEdgePairs(List<sd3dFace> a, ObjectListRat b)
 		{
-			List<EdgePairMatching.EdgePairMatcher> list = new List<EdgePairMatching.EdgePairMatcher>();
+			List<EdgePairMatching.EdgePairMatcher> pairs = new List<EdgePairMatching.EdgePairMatcher>();
 			for (int i = 0; i < EdgeList.Count; i++)
 			{
 				for (int j = i + 1; j < EdgeList.Count; j++)
@@ -476,29 +476,29 @@ namespace norvoTia.Objects.Solid
 					{
 						break;
 					}
-					bool flag = false;
-					for (int k = 0; k < list.Count; k++)
+					bool paired = false;
+					for (int k = 0; k < pairs.Count; k++)
 					{
-						if (list[k].MatchesEdgePair(EdgeList[i], EdgeList[j]))
+						if (pairs[k].MatchesEdgePair(EdgeList[i], EdgeList[j]))
 						{
-							flag = true;
+							paired = true;
 							break;
 						}
 					}
-					if (flag)
+					if (paired)
 					{
 						break;
 					}
-					EdgePairMatching.EdgePairMatcher edgePairMatcher = new EdgePairMatching.EdgePairMatcher();
-					list.Add(edgePairMatcher);
-					edgePairMatcher.Edges.Add(EdgeList[i]);
-					edgePairMatcher.Edges.Add(EdgeList[j]);
+					EdgePairMatching.EdgePairMatcher pair = new EdgePairMatching.EdgePairMatcher();
+					pairs.Add(pair);
+					pair.Edges.Add(EdgeList[i]);
+					pair.Edges.Add(EdgeList[j]);
 					break;
 				}
 			}
-			for (int l = 0; l < list.Count; l++)
+			for (int l = 0; l < pairs.Count; l++)
 			{
-				MergeEdges(list[l].Edges[0], list[l].Edges[1], a, b);
+				MergeEdges(pairs[l].Edges[0], pairs[l].Edges[1], a, b);
 			}
 		}
 
@@ -569,8 +569,8 @@ namespace norvoTia.Objects.Solid
 		public void Deserialize(BinaryReader reader)
 		{
 			Reset();
-			int num = reader.ReadInt32();
-			if (num == 1)
+			int version = reader.ReadInt32();
+			if (version == 1)
 			{
 				ReadVersion1(reader);
 				return;
@@ -583,9 +583,9 @@ namespace norvoTia.Objects.Solid
 		{
 			Id = a.ReadInt32();
 			rationalPoint.Deserialize(a);
-			int num = a.ReadInt32();
-			int num2 = a.ReadInt32();
-			for (int i = 0; i < num; i++)
+			int edgeCount = a.ReadInt32();
+			int faceCount = a.ReadInt32();
+			for (int i = 0; i < edgeCount; i++)
 			{
 				int index = a.ReadInt32();
 				if (index < (this.Owner as sd3dSolid).Edges.Count)
@@ -593,7 +593,7 @@ namespace norvoTia.Objects.Solid
 					AddEdge((this.Owner as sd3dSolid).Edges[index]);
 				}
 			}
-			for (int j = 0; j < num2; j++)
+			for (int j = 0; j < faceCount; j++)
 			{
 				int index2 = a.ReadInt32();
 				if (index2 < (this.Owner as sd3dSolid).Faces.Count)
