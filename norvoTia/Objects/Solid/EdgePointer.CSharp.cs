@@ -507,8 +507,8 @@ namespace norvoTia.Objects.Solid
                     s1.Visited = true;
                     // The index is read from the face pointer before insertion, so s1 lands at the
                     // slot the current edge holds in that face's edge order, not at the end.
-                    int OOffsetSet = lowest_e.FacePointers[i].FindEdgeIndex(lowest_e);
-                    lowest_e.FacePointers[i].InsertEdgeAt(s1, p, lowest_e.FacePointers[i].GetEdgeFlag(lowest_e), OOffsetSet);
+                    int index = lowest_e.FacePointers[i].FindEdgeIndex(lowest_e);
+                    lowest_e.FacePointers[i].InsertEdgeAt(s1, p, lowest_e.FacePointers[i].GetEdgeFlag(lowest_e), index);
                     s1.AddFacePointer(lowest_e.FacePointers[i].GetFace(), p);
                 }
 
@@ -519,8 +519,8 @@ namespace norvoTia.Objects.Solid
                 {
                     bool p = lowest_e.FacePointers[i].IsOn();
                     s1.Visited = true;
-                    int OOffsetSet = lowest_e.FacePointers[i].FindEdgeIndex(lowest_e);
-                    lowest_e.FacePointers[i].InsertEdgeAt(s1, !p, lowest_e.FacePointers[i].GetEdgeFlag(lowest_e), OOffsetSet);
+                    int index = lowest_e.FacePointers[i].FindEdgeIndex(lowest_e);
+                    lowest_e.FacePointers[i].InsertEdgeAt(s1, !p, lowest_e.FacePointers[i].GetEdgeFlag(lowest_e), index);
                     s1.AddFacePointer(lowest_e.FacePointers[i].GetFace(), !p);
                 }
 
