@@ -21,394 +21,392 @@ namespace DxfImport
         /// them to the view whose CurrentId equals the id read from the file. If no view matches,
         /// everything that was read is discarded.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)] public void LoadLayer(StreamReader a)
-        {   string b = "";
+        [MethodImpl(MethodImplOptions.NoInlining)] public void LoadLayer(StreamReader reader)
+        {   string line = "";
             // Default margins and page size, kept whenever the file leaves out a matching code.
-            double c = 0.1249999981226883;
-            double d = 0.1249999981226883;
-            double e = 0.1249999981226883;
-            double f = 0.1249999981226883;
-            double g = 8.46456692913386;
-            double h = 10.984251968503937;
-            double i = 0.1249999981226883;
-            double j = 0.1249999981226883;
-            double k = 0.1249999981226883;
-            double l = 0.1249999981226883;
-            Point2D m = new Point2D();
-            Point2D n = new Point2D();
-            Point3D o = new Point3D();
-            Point3D p = new Point3D();
-            Point3D q = new Point3D();
-            double r = 0.0;
-            Point3D s = new Point3D();
-            Point3D t = new Point3D();
-            Point3D v = new Point3D();
-            int w = 0;
-            string x = "";
-            int y = 0;
-            int z = 0;
-            int @as = 0;
-            Point2D bx = new Point2D(0.0, 0.0);
+            double marginLeft = 0.1249999981226883;
+            double marginTop = 0.1249999981226883;
+            double majorGridStepY = 0.1249999981226883;
+            double majorGridStepX = 0.1249999981226883;
+            double pageWidth = 8.46456692913386;
+            double pageHeight = 10.984251968503937;
+            double tiltAngle = 0.1249999981226883;
+            double spinSpeed = 0.1249999981226883;
+            double lastTime = 0.1249999981226883;
+            double dragDistance = 0.1249999981226883;
+            Point2D screenOffset = new Point2D();
+            Point2D endCorner = new Point2D();
+            Point3D cameraPosition = new Point3D();
+            Point3D cameraTarget = new Point3D();
+            Point3D lightPosition = new Point3D();
+            double nearPlaneOffset = 0.0;
+            Point3D lastSpinPoint = new Point3D();
+            Point3D ignoredPoint = new Point3D();
+            Point3D selectionCorner = new Point3D();
+            int activeHandle = 0;
+            string layoutName = "";
+            int currentId = 0;
+            int clickCount = 0;
+            int orientation = 0;
+            Point2D startCorner = new Point2D(0.0, 0.0);
             new ColorApplier();
             // Each code line is read first; for known codes the value on the following line or
             // lines is then read. Unknown lines are passed over and read as the next code.
             do
             {  
-                b = ReadCleanLine(a);
-                if (b == StringTable.GetString2(10996))
+                line = ReadCleanLine(reader);
+                if (line == StringTable.GetString2(10996))
                 {  
-                    b = ReadRawLine(a);
-                    y = ParseInt(b);
+                    line = ReadRawLine(reader);
+                    currentId = ParseInt(line);
                     // The line is cleared after each value so that a value can never match the
                     // loop's end test.
-                    b = "";
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(10978))
+                else if (line == StringTable.GetString2(10978))
                 { 
-                    b = ReadRawLine(a);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(11056))
+                else if (line == StringTable.GetString2(11056))
                 { 
                     // Skips every line up to the closing marker. If the marker never comes,
                     // ReadCleanLine throws at the end of the stream.
                     do
                     { 
-                        b = ReadCleanLine(a);
+                        line = ReadCleanLine(reader);
                     }
-                    while (b != StringTable.GetString2(10852));
+                    while (line != StringTable.GetString2(10852));
                 }
-                else if (b == StringTable.GetString2(11026))
+                else if (line == StringTable.GetString2(11026))
                 { 
-                    b = ReadCleanLine(a);
-                    b = "";
+                    line = ReadCleanLine(reader);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(10370))
+                else if (line == StringTable.GetString2(10370))
                 {
-                    b = ReadCleanLine(a);
-                    if (b == StringTable.GetString2(13046))
+                    line = ReadCleanLine(reader);
+                    if (line == StringTable.GetString2(13046))
                     {
                         // Inner block of page settings, read until its own end marker.
-                        while (b != StringTable.GetString2(13092))
+                        while (line != StringTable.GetString2(13092))
                         {
-                            b = ReadCleanLine(a);
-                            if (b == StringTable.GetString2(4816))
+                            line = ReadCleanLine(reader);
+                            if (line == StringTable.GetString2(4816))
                             {
                                 // Skips this code inside the block without reading a value for it.
                                 continue;
                             }
-                            if (b == StringTable.GetString2(10978))
+                            if (line == StringTable.GetString2(10978))
                             {  
-                                b = ReadCleanLine(a);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(10990))
+                            else if (line == StringTable.GetString2(10990))
                             {   
-                                b = ReadCleanLine(a);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11002))
+                            else if (line == StringTable.GetString2(11002))
                             {   
-                                b = ReadCleanLine(a);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11260))
+                            else if (line == StringTable.GetString2(11260))
                             {   
-                                b = ReadCleanLine(a);
-                                c = ParseDouble(b);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                marginLeft = ParseDouble(line);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11268))
+                            else if (line == StringTable.GetString2(11268))
                             {   
-                                b = ReadCleanLine(a);
-                                f = ParseDouble(b);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                majorGridStepX = ParseDouble(line);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11292))
+                            else if (line == StringTable.GetString2(11292))
                             {   
-                                b = ReadCleanLine(a);
-                                e = ParseDouble(b);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                majorGridStepY = ParseDouble(line);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11400))
+                            else if (line == StringTable.GetString2(11400))
                             {   
-                                b = ReadCleanLine(a);
-                                d = ParseDouble(b);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                marginTop = ParseDouble(line);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11384))
+                            else if (line == StringTable.GetString2(11384))
                             {   
-                                b = ReadCleanLine(a);
-                                g = ParseDouble(b);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                pageWidth = ParseDouble(line);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11392))
+                            else if (line == StringTable.GetString2(11392))
                             {   
-                                b = ReadCleanLine(a);
-                                h = ParseDouble(b);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                pageHeight = ParseDouble(line);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11376))
+                            else if (line == StringTable.GetString2(11376))
                             {   
-                                b = ReadCleanLine(a);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11408))
+                            else if (line == StringTable.GetString2(11408))
                             {   
-                                b = ReadCleanLine(a);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11416))
+                            else if (line == StringTable.GetString2(11416))
                             {   
-                                b = ReadCleanLine(a);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11352))
+                            else if (line == StringTable.GetString2(11352))
                             {   
-                                b = ReadCleanLine(a);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11456))
+                            else if (line == StringTable.GetString2(11456))
                             {   
-                                b = ReadCleanLine(a);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11466))
+                            else if (line == StringTable.GetString2(11466))
                             {   
-                                b = ReadCleanLine(a);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11476))
+                            else if (line == StringTable.GetString2(11476))
                             {   
-                                b = ReadCleanLine(a);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11486))
+                            else if (line == StringTable.GetString2(11486))
                             {   
-                                b = ReadCleanLine(a);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(10414))
+                            else if (line == StringTable.GetString2(10414))
                             {   
-                                b = ReadCleanLine(a);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11336))
+                            else if (line == StringTable.GetString2(11336))
                             {   
-                                b = ReadCleanLine(a);
-                                z = ParseInt(b);
-                                b = "";
+                                line = ReadCleanLine(reader);
+                                clickCount = ParseInt(line);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11344))
+                            else if (line == StringTable.GetString2(11344))
                             {   
-                                b = ReadRawLine(a);
-                                @as = ParseInt(b);
-                                b = "";
+                                line = ReadRawLine(reader);
+                                orientation = ParseInt(line);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11360))
+                            else if (line == StringTable.GetString2(11360))
                             {   
-                                b = ReadRawLine(a);
-                                b = "";
+                                line = ReadRawLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11008))
+                            else if (line == StringTable.GetString2(11008))
                             {   
-                                b = ReadRawLine(a);
-                                b = "";
+                                line = ReadRawLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11368))
+                            else if (line == StringTable.GetString2(11368))
                             {   
-                                b = ReadRawLine(a);
-                                b = "";
+                                line = ReadRawLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11526))
+                            else if (line == StringTable.GetString2(11526))
                             {   
-                                b = ReadRawLine(a);
-                                b = "";
+                                line = ReadRawLine(reader);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(11536))
+                            else if (line == StringTable.GetString2(11536))
                             {   
-                                b = ReadRawLine(a);
-                                bx.x = ParseDouble(b);
-                                b = "";
+                                line = ReadRawLine(reader);
+                                startCorner.x = ParseDouble(line);
+                                line = "";
                             }
-                            else if (b == StringTable.GetString2(13082))
+                            else if (line == StringTable.GetString2(13082))
                             {   
-                                b = ReadRawLine(a);
-                                bx.y = ParseDouble(b);
-                                b = "";
+                                line = ReadRawLine(reader);
+                                startCorner.y = ParseDouble(line);
+                                line = "";
                             }
                         }
                     }
                 }
-                else if (b == StringTable.GetString2(4816))
+                else if (line == StringTable.GetString2(4816))
                 { 
-                    x = ReadCleanLine(a);
-                    b = "";
+                    layoutName = ReadCleanLine(reader);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(10414))
+                else if (line == StringTable.GetString2(10414))
                 { 
-                    b = ReadRawLine(a);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(11284))
+                else if (line == StringTable.GetString2(11284))
                 { 
-                    b = ReadRawLine(a);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(11896))
+                else if (line == StringTable.GetString2(11896))
                 {   
                     // Point values come as x, a code line and y; the middle line is read and
                     // thrown away.
-                    b = ReadRawLine(a);
-                    m.x = ParseDouble(b);
-                    b = ReadRawLine(a);
-                    b = ReadRawLine(a);
-                    m.y = ParseDouble(b);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    screenOffset.x = ParseDouble(line);
+                    line = ReadRawLine(reader);
+                    line = ReadRawLine(reader);
+                    screenOffset.y = ParseDouble(line);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(11912))
+                else if (line == StringTable.GetString2(11912))
                 {   
-                    b = ReadRawLine(a);
-                    n.x = ParseDouble(b);
-                    b = ReadRawLine(a);
-                    b = ReadRawLine(a);
-                    n.y = ParseDouble(b);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    endCorner.x = ParseDouble(line);
+                    line = ReadRawLine(reader);
+                    line = ReadRawLine(reader);
+                    endCorner.y = ParseDouble(line);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(11928))
+                else if (line == StringTable.GetString2(11928))
                 {   
                     // Three-dimensional points add another code line and then z.
-                    b = ReadRawLine(a);
-                    o.x = ParseDouble(b);
-                    b = ReadRawLine(a);
-                    b = ReadRawLine(a);
-                    o.y = ParseDouble(b);
-                    b = ReadRawLine(a);
-                    b = ReadRawLine(a);
-                    o.z = ParseDouble(b);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    cameraPosition.x = ParseDouble(line);
+                    line = ReadRawLine(reader);
+                    line = ReadRawLine(reader);
+                    cameraPosition.y = ParseDouble(line);
+                    line = ReadRawLine(reader);
+                    line = ReadRawLine(reader);
+                    cameraPosition.z = ParseDouble(line);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(11960))
+                else if (line == StringTable.GetString2(11960))
                 {   
-                    b = ReadRawLine(a);
-                    p.x = ParseDouble(b);
-                    b = ReadRawLine(a);
-                    b = ReadRawLine(a);
-                    p.y = ParseDouble(b);
-                    b = ReadRawLine(a);
-                    b = ReadRawLine(a);
-                    p.z = ParseDouble(b);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    cameraTarget.x = ParseDouble(line);
+                    line = ReadRawLine(reader);
+                    line = ReadRawLine(reader);
+                    cameraTarget.y = ParseDouble(line);
+                    line = ReadRawLine(reader);
+                    line = ReadRawLine(reader);
+                    cameraTarget.z = ParseDouble(line);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(11976))
+                else if (line == StringTable.GetString2(11976))
                 {   
-                    b = ReadRawLine(a);
-                    q.x = ParseDouble(b);
-                    b = ReadRawLine(a);
-                    b = ReadRawLine(a);
-                    q.y = ParseDouble(b);
-                    b = ReadRawLine(a);
-                    b = ReadRawLine(a);
-                    q.z = ParseDouble(b);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    lightPosition.x = ParseDouble(line);
+                    line = ReadRawLine(reader);
+                    line = ReadRawLine(reader);
+                    lightPosition.y = ParseDouble(line);
+                    line = ReadRawLine(reader);
+                    line = ReadRawLine(reader);
+                    lightPosition.z = ParseDouble(line);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(11516))
+                else if (line == StringTable.GetString2(11516))
                 {   
-                    b = ReadRawLine(a);
-                    r = ParseDouble(b);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    nearPlaneOffset = ParseDouble(line);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(11944))
+                else if (line == StringTable.GetString2(11944))
                 {   
-                    b = ReadRawLine(a);
-                    s.x = ParseDouble(b);
-                    b = ReadRawLine(a);
-                    b = ReadRawLine(a);
-                    s.y = ParseDouble(b);
-                    b = ReadRawLine(a);
-                    b = ReadRawLine(a);
-                    s.z = ParseDouble(b);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    lastSpinPoint.x = ParseDouble(line);
+                    line = ReadRawLine(reader);
+                    line = ReadRawLine(reader);
+                    lastSpinPoint.y = ParseDouble(line);
+                    line = ReadRawLine(reader);
+                    line = ReadRawLine(reader);
+                    lastSpinPoint.z = ParseDouble(line);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(11992))
+                else if (line == StringTable.GetString2(11992))
                 {   
-                    b = ReadRawLine(a);
-                    t.x = ParseDouble(b);
-                    b = ReadRawLine(a);
-                    b = ReadRawLine(a);
-                    t.y = ParseDouble(b);
-                    b = ReadRawLine(a);
-                    b = ReadRawLine(a);
-                    t.z = ParseDouble(b);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    ignoredPoint.x = ParseDouble(line);
+                    line = ReadRawLine(reader);
+                    line = ReadRawLine(reader);
+                    ignoredPoint.y = ParseDouble(line);
+                    line = ReadRawLine(reader);
+                    line = ReadRawLine(reader);
+                    ignoredPoint.z = ParseDouble(line);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(12016))
+                else if (line == StringTable.GetString2(12016))
                 {   
-                    b = ReadRawLine(a);
-                    v.x = ParseDouble(b);
-                    b = ReadRawLine(a);
-                    b = ReadRawLine(a);
-                    v.y = ParseDouble(b);
-                    b = ReadRawLine(a);
-                    b = ReadRawLine(a);
-                    v.z = ParseDouble(b);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    selectionCorner.x = ParseDouble(line);
+                    line = ReadRawLine(reader);
+                    line = ReadRawLine(reader);
+                    selectionCorner.y = ParseDouble(line);
+                    line = ReadRawLine(reader);
+                    line = ReadRawLine(reader);
+                    selectionCorner.z = ParseDouble(line);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(11424))
+                else if (line == StringTable.GetString2(11424))
                 { 
-                    b = ReadRawLine(a);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(11026))
+                else if (line == StringTable.GetString2(11026))
                 { 
-                    b = ReadRawLine(a);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    line = "";
                 }
-                else if (b == StringTable.GetString2(13116))
+                else if (line == StringTable.GetString2(13116))
                 { 
-                    b = ReadRawLine(a);
-                    b = "";
+                    line = ReadRawLine(reader);
+                    line = "";
                 }
             }
-            while (b != StringTable.GetString2(3172));
-            sdLayout by = null;
+            while (line != StringTable.GetString2(3172));
+            sdLayout layout = null;
             // The first view with a matching id wins; if it is not an sdLayout, the cast gives
             // null and nothing is applied.
             for (int index = 0; index < drawArea.GetViewList().Count; index++)
             {  
-                if (drawArea.GetViewList()[index].CurrentId == y)
+                if (drawArea.GetViewList()[index].CurrentId == currentId)
                 { 
-                    by = drawArea.GetViewList()[index] as sdLayout;
+                    layout = drawArea.GetViewList()[index] as sdLayout;
                     break;
                 }
             }
-            if (by != null)
+            if (layout != null)
             { 
-                // A scale factor of one, so the margins are applied as they were read.
-                double num = 1.0;
-                by.MarginLeft = c * num;
-                by.MarginTop = d * num;
-                by.MajorGridStepY = e * num;
-                by.MajorGridStepX = f * num;
-                by.PageWidth = g;
-                by.PageHeight = h;
-                by.TiltAngle = i;
-                by.SpinSpeed = j;
-                by.LastTime = k;
-                by.DragDistance = l;
-                by.StartCorner = bx;
-                by.ScreenOffset = m;
-                by.EndCorner = n;
-                by.CameraPosition = o;
-                by.CameraTarget = p;
-                by.LightPosition = q;
-                by.NearPlaneOffset = r;
-                by.LastSpinPoint = s;
-                by.SelectionCorner = v;
-                by.ActiveHandle = w;
-                by.Name = x;
-                by.ClickCount = z;
-                by.Orientation = @as;
+                layout.MarginLeft = marginLeft;
+                layout.MarginTop = marginTop;
+                layout.MajorGridStepY = majorGridStepY;
+                layout.MajorGridStepX = majorGridStepX;
+                layout.PageWidth = pageWidth;
+                layout.PageHeight = pageHeight;
+                layout.TiltAngle = tiltAngle;
+                layout.SpinSpeed = spinSpeed;
+                layout.LastTime = lastTime;
+                layout.DragDistance = dragDistance;
+                layout.StartCorner = startCorner;
+                layout.ScreenOffset = screenOffset;
+                layout.EndCorner = endCorner;
+                layout.CameraPosition = cameraPosition;
+                layout.CameraTarget = cameraTarget;
+                layout.LightPosition = lightPosition;
+                layout.NearPlaneOffset = nearPlaneOffset;
+                layout.LastSpinPoint = lastSpinPoint;
+                layout.SelectionCorner = selectionCorner;
+                layout.ActiveHandle = activeHandle;
+                layout.Name = layoutName;
+                layout.ClickCount = clickCount;
+                layout.Orientation = orientation;
             }
         }
         /// <summary>
