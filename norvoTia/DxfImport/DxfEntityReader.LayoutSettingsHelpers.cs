@@ -413,42 +413,42 @@ namespace DxfImport
         /// Turns "\U+" followed by four hex digits into that single character; all other text is
         /// copied as it stands.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]  internal static string UnescapeUnicode(string a)
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]  internal static string UnescapeUnicode(string text)
         {   
-            string str = "";
-            for (int index = 0; index < a.Length; index++)
+            string result = "";
+            for (int index = 0; index < text.Length; index++)
             {   
-                if (a[index] == '\\')
+                if (text[index] == '\\')
                 {   
                     // The check on index + 2 keeps the look-ahead for 'U' and '+' inside the
                     // string.
-                    if (index + 2 < a.Length && a[index + 1] == 'U' && a[index + 2] == '+')
+                    if (index + 2 < text.Length && text[index + 1] == 'U' && text[index + 2] == '+')
                     {   
                         index += 3;
-                        string str2 = "";
+                        string hexDigits = "";
                         // Collects at most four characters and stops early at the next backslash,
                         // so a short code does not swallow a following escape.
-                        while (index < a.Length && a[index] != '\\')
+                        while (index < text.Length && text[index] != '\\')
                         {
-                            str2 += a[index];
+                            hexDigits += text[index];
                             // On the fourth digit the loop breaks before the increment, leaving
                             // the index on that digit so the outer loop steps past it.
-                            if (str2.Length == 4)
+                            if (hexDigits.Length == 4)
                             {
                                 break;
                             }
                             index++;
                         }
-                        if (str2.Length == 4)
+                        if (hexDigits.Length == 4)
                         {   
                             // int.Parse throws a FormatException if any of the four characters is
                             // not a hex digit.
-                            str += (char)int.Parse(str2, NumberStyles.HexNumber);
+                            result += (char)int.Parse(hexDigits, NumberStyles.HexNumber);
                         }
                         else
                         {
-                            str = str + StringTable.GetString2(13126) + str2;
-                            if (index < a.Length && a[index] == '\\')
+                            result = result + StringTable.GetString2(13126) + hexDigits;
+                            if (index < text.Length && text[index] == '\\')
                             {
                                 // Steps back one place so that the outer loop's increment lands on
                                 // the backslash and it is handled as the start of the next escape.
@@ -460,167 +460,167 @@ namespace DxfImport
                     {
                         // A backslash not followed by "U+" is replaced by a fixed string and not
                         // copied itself.
-                        str += StringTable.GetString2(9916);
+                        result += StringTable.GetString2(9916);
                     }
                 }
                 else
                 {
-                    str += a[index];
+                    result += text[index];
                 }
             }
-            return str;
+            return result;
         }       
         /// <summary>
-        /// Builds an arc from chord end points a and b and a bulge d; returns null when the points
+        /// Builds an arc from chord end points start and end and a bulge; returns null when the points
         /// coincide, since the chord length is then zero and the radius formula would divide by it.
-        /// Only the x and y of a and b shape the arc; the centre takes a.z.
+        /// Only the x and y of start and end shape the arc; the centre takes start.z.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]  public ArcEntity CreateBulgeArc(Point3D a, Point3D b, sdMatrix c, double d)
-        {   Line2D line = new Line2D(new Point2D(a.x, a.y), new Point2D(b.x, b.y));
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]  public ArcEntity CreateBulgeArc(Point3D start, Point3D end, sdMatrix matrix, double bulge)
+        {   Line2D chord = new Line2D(new Point2D(start.x, start.y), new Point2D(end.x, end.y));
             Point3D center = new Point3D();
+            double radius = 0.0;
             double startAngle = 0.0;
             double endAngle = 0.0;
-            double num3 = 0.0;
-            double num4 = a.Distance(b);
-            if (num4 == 0.0)
+            double chordLength = start.Distance(end);
+            if (chordLength == 0.0)
             { 
                 return null;
             }
             
-            Point3D point4 = a.midPoint(b);
+            Point3D chordMiddle = start.midPoint(end);
             // Sagitta, the height of the arc above the chord midpoint: bulge times half the chord.
             // Example: chord 2 and bulge 1 give sagitta 1, a half circle.
-            double num5 = (d * num4) / 2.0;
+            double sagitta = (bulge * chordLength) / 2.0;
             // Radius from half chord and sagitta, (half² + sagitta²) / (2 · sagitta). With chord 2
             // and bulge 1 this is (1 + 1) / 2 = 1. The result is negative when the bulge is
             // negative, so the value is passed through Abs when the arc is created. A bulge of
             // zero makes the sagitta zero and this divides by zero.
-            startAngle = ((((num4 / 2.0) * (num4 / 2.0)) + (num5 * num5)) / (2.0 * num5));
+            radius = ((((chordLength / 2.0) * (chordLength / 2.0)) + (sagitta * sagitta)) / (2.0 * sagitta));
             // Distance from the chord midpoint to the centre is radius minus sagitta; the chord is
             // rotated by 90 degrees and scaled to that length so its end lands on the centre.
-            Line2D line2 = line.Rotate(90.0, startAngle - num5);
-            // Moves the rotated line so that it starts from the chord midpoint and not from a.
-            line2.Move(new Point2D(point4.x - a.x, point4.Y - a.Y));
-            center = new Point3D(line2.End.x, line2.End.Y, a.z);
-            Point3D point5 = a - center;
-            Point3D point6 = b - center;
-            endAngle = sdMath.FindAngle(point5);
-            num3 = sdMath.FindAngle(point6);
-            double num6 = 0.0;
+            Line2D centerLine = chord.Rotate(90.0, radius - sagitta);
+            // Moves the rotated line so that it starts from the chord midpoint and not from start.
+            centerLine.Move(new Point2D(chordMiddle.x - start.x, chordMiddle.Y - start.Y));
+            center = new Point3D(centerLine.End.x, centerLine.End.Y, start.z);
+            Point3D toStart = start - center;
+            Point3D toEnd = end - center;
+            startAngle = sdMath.FindAngle(toStart);
+            endAngle = sdMath.FindAngle(toEnd);
+            double swap = 0.0;
             // A negative bulge runs the other way round, so the start and end angles are swapped
             // to keep the arc drawn in one direction.
-            if (d < 0.0)
+            if (bulge < 0.0)
             {
-                num6 = endAngle;
-                endAngle = num3;
-                num3 = num6;
+                swap = startAngle;
+                startAngle = endAngle;
+                endAngle = swap;
             }
-            ArcEntity arc = drawArea.CreateArc(center, endAngle, num3, System.Math.Abs(startAngle), c);
+            ArcEntity arc = drawArea.CreateArc(center, startAngle, endAngle, System.Math.Abs(radius), matrix);
             // The exact end points are written back over the computed ones so rounding in the
-            // angles cannot leave a gap at a or b. Slots 0 and 2 are the only vertices replaced.
-            arc.VertexList[0] = a;
-            arc.VertexList[2] = b;
+            // angles cannot leave a gap at start or end. Slots 0 and 2 are the only vertices replaced.
+            arc.VertexList[0] = start;
+            arc.VertexList[2] = end;
             return arc;
         }   
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]  internal static Color GetColorByIndex(int a, sdDrawArea b)
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]  internal static Color GetColorByIndex(int colorIndex, sdDrawArea area)
         {
-            return IndexedColorPalette.GetColor(a, b);
+            return IndexedColorPalette.GetColor(colorIndex, area);
         }      
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]  internal static int GetColorIndex(Color a, sdDrawArea b)
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]  internal static int GetColorIndex(Color color, sdDrawArea area)
         {
-            return IndexedColorPalette.FindNearestIndex(a, b);
+            return IndexedColorPalette.FindNearestIndex(color, area);
         }       
         /// <summary>
         /// Converts an RGB triple with components from 0 to 255 to hue in degrees in [0, 360), with
         /// saturation and value in [0, 1]. Black or any grey gives hue 0 and saturation 0.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal static void RgbToHsv(Offset3D a, ref double b, ref double c, ref double d)
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal static void RgbToHsv(Offset3D rgb, ref double hue, ref double value, ref double saturation)
         { 
-            double num = a.CoordinateX / 255.0;
-            double num2 = a.CoordinateY / 255.0;
-            double num3 = a.CoordinateZ / 255.0;
-            double num4 = System.Math.Min(System.Math.Min(num, num2), num3);
-            double num5 = System.Math.Max(System.Math.Max(num, num2), num3);
-            c = num5;
-            double num6 = num5 - num4;
-            if (num5 == 0.0 || num6 == 0.0)
+            double red = rgb.CoordinateX / 255.0;
+            double green = rgb.CoordinateY / 255.0;
+            double blue = rgb.CoordinateZ / 255.0;
+            double min = System.Math.Min(System.Math.Min(red, green), blue);
+            double max = System.Math.Max(System.Math.Max(red, green), blue);
+            value = max;
+            double range = max - min;
+            if (max == 0.0 || range == 0.0)
             {
-                d = 0.0;
-                b = 0.0;
+                saturation = 0.0;
+                hue = 0.0;
             }
             else
             {
-                d = num6 / num5;
-                if (num == num5)
+                saturation = range / max;
+                if (red == max)
                 {
                     // Hue sector by whichever channel is largest, each 60 degrees wide. Example:
                     // pure green (0, 255, 0) gives 2 · 60 = 120.
-                    b = (num2 - num3) / num6;
+                    hue = (green - blue) / range;
                 }
-                else if (num2 == num5)
+                else if (green == max)
                 {
-                    b = 2.0 + (num3 - num) / num6;
+                    hue = 2.0 + (blue - red) / range;
                 }
                 else
                 {
-                    b = 4.0 + (num - num2) / num6;
+                    hue = 4.0 + (red - green) / range;
                 }
             }
-            b *= 60.0;
+            hue *= 60.0;
             // Red with more blue than green gives a negative sector; 360 is added to wrap it into
             // range.
-            if (b < 0.0)
+            if (hue < 0.0)
             {
-                b += 360.0;
+                hue += 360.0;
             }
        }       
         /// <summary>
         /// HSL conversion. Unlike RgbToHsv, the channels are not divided by 255, so it assumes
         /// input already in [0, 1].
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]  internal static void RgbToHsl(Offset3D a, ref double b, ref double c, ref double d)
-        {   Offset3D gb = new Offset3D();
-            double fb = System.Math.Max(a.CoordinateX, System.Math.Max(a.CoordinateY, a.CoordinateZ));
-            double hb = System.Math.Min(a.CoordinateX, System.Math.Min(a.CoordinateY, a.CoordinateZ));
-            c = (fb + hb) / 2.0;
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]  internal static void RgbToHsl(Offset3D rgb, ref double hue, ref double lightness, ref double saturation)
+        {   Offset3D distance = new Offset3D();
+            double max = System.Math.Max(rgb.CoordinateX, System.Math.Max(rgb.CoordinateY, rgb.CoordinateZ));
+            double min = System.Math.Min(rgb.CoordinateX, System.Math.Min(rgb.CoordinateY, rgb.CoordinateZ));
+            lightness = (max + min) / 2.0;
             // Grey: lightness is set and saturation is zero, but hue is left exactly as the caller
             // passed it in.
-            if (fb == hb)
+            if (max == min)
             {
-                d = 0.0;
+                saturation = 0.0;
                 return;
             }
             // Saturation uses the lower formula for lightness up to 0.5 and the upper one above
             // it. Example: (1, 0, 0) gives lightness 0.5 and saturation 1 / 1 = 1.
-            if (c <= 0.5)
+            if (lightness <= 0.5)
             {
-                d = (fb - hb) / (fb + hb);
+                saturation = (max - min) / (max + min);
             }
             else
             {
-                d = (fb - hb) / (2.0 - fb - hb);
+                saturation = (max - min) / (2.0 - max - min);
             }
             // Distance of each channel from the maximum, as a share of the range, used to place
             // the hue within its sector.
-            gb.CoordinateX = (fb - a.CoordinateX) / (fb - hb);
-            gb.CoordinateY = (fb - a.CoordinateY) / (fb - hb);
-            gb.CoordinateZ = (fb - a.CoordinateZ) / (fb - hb);
-            if (a.CoordinateX == fb)
+            distance.CoordinateX = (max - rgb.CoordinateX) / (max - min);
+            distance.CoordinateY = (max - rgb.CoordinateY) / (max - min);
+            distance.CoordinateZ = (max - rgb.CoordinateZ) / (max - min);
+            if (rgb.CoordinateX == max)
             {
-                b = gb.CoordinateZ - gb.CoordinateY;
+                hue = distance.CoordinateZ - distance.CoordinateY;
             }
-            else if (a.CoordinateY == fb)
+            else if (rgb.CoordinateY == max)
             { 
-                b = 2.0 + gb.CoordinateX - gb.CoordinateZ;
+                hue = 2.0 + distance.CoordinateX - distance.CoordinateZ;
             }
-            else if (a.CoordinateZ == fb)
+            else if (rgb.CoordinateZ == max)
             {
-                b = 4.0 + gb.CoordinateY - gb.CoordinateX;
+                hue = 4.0 + distance.CoordinateY - distance.CoordinateX;
             }
-            b *= 60.0;
-            if (b < 0.0)
+            hue *= 60.0;
+            if (hue < 0.0)
             {
-                b += 360.0;
+                hue += 360.0;
             }
         }
         /// <summary>
@@ -629,13 +629,13 @@ namespace DxfImport
         /// marker is missing.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string ReadCleanLine(StreamReader a)
+        public string ReadCleanLine(StreamReader reader)
         {
-            if (a.EndOfStream)
+            if (reader.EndOfStream)
             {
                 throw new ArgumentException(StringTable.GetString2(13136));
             }
-            string text = a.ReadLine();
+            string text = reader.ReadLine();
             if (text == null)
             {
                 return "";
@@ -646,10 +646,9 @@ namespace DxfImport
             {
                 return StringTable.GetString2(13178);
             }
-            int num = length - 1;
             // Goes from the end backwards so that removing a character does not move the ones not
             // yet checked.
-            for (int i = num; i >= 0; i--)
+            for (int i = length - 1; i >= 0; i--)
             {
                 if (text[i] == ' ')
                 {
@@ -659,16 +658,16 @@ namespace DxfImport
             return text;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public string ReadRawLine(StreamReader a)
+        public string ReadRawLine(StreamReader reader)
         {
-            string text = a.ReadLine();
+            string text = reader.ReadLine();
             if (text == null)
             {
                 return "";
             }
             return text;
         }       
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]  public int ParseRecord(string a, StreamReader b, ColorApplier c)
-        { return ReadIntVariable(a, b, c); }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]  public int ParseRecord(string line, StreamReader reader, ColorApplier colorApplier)
+        { return ReadIntVariable(line, reader, colorApplier); }
     }
 }
