@@ -118,16 +118,16 @@ namespace DxfImport
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public int ParseInt(string a)
+		public int ParseInt(string text)
 		{
 			// Tries decimal first and falls back to hexadecimal; a string that is neither returns
 			// 0, so 0 cannot be told apart from a bad value.
 			int result;
-			if (int.TryParse(a, NumberStyles.Any, InvariantFormat, out result))
+			if (int.TryParse(text, NumberStyles.Any, InvariantFormat, out result))
 			{
 				return result;
 			}
-			if (int.TryParse(a, NumberStyles.HexNumber, InvariantFormat, out result))
+			if (int.TryParse(text, NumberStyles.HexNumber, InvariantFormat, out result))
 			{
 				return result;
 			}
@@ -135,11 +135,11 @@ namespace DxfImport
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public double ParseDouble(string a)
+		public double ParseDouble(string text)
 		{
 			double result;
 			// A value that cannot be parsed returns 0.0 instead of throwing.
-			if (double.TryParse(a, NumberStyles.Any, InvariantFormat, out result))
+			if (double.TryParse(text, NumberStyles.Any, InvariantFormat, out result))
 			{
 				return result;
 			}
@@ -167,39 +167,39 @@ namespace DxfImport
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal void ReadLayoutSettings(StreamReader a)
+		internal void ReadLayoutSettings(StreamReader reader)
 		{
 			string text = "";
 			BlockDefinition blockDefinition = new BlockDefinition();
-			int num = 0;
-			int num2 = 0;
+			int currentId = 0;
+			int drawOrder = 0;
 			do
 			{
-				text = ReadCleanLine(a);
+				text = ReadCleanLine(reader);
 				if (text == StringTable.GetString2(10996))
 				{
-					text = ReadCleanLine(a);
-					num2 = ParseInt(text);
+					text = ReadCleanLine(reader);
+					drawOrder = ParseInt(text);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11026))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11036))
 				{
-					text = ReadCleanLine(a);
-					num = ParseInt(text);
+					text = ReadCleanLine(reader);
+					currentId = ParseInt(text);
 				}
 				else if (text == StringTable.GetString2(10370))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(10978))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					blockDefinition.Name = text;
 					// The first definition under a name is kept; a duplicate name does not replace
 					// it, though the new object is still built.
@@ -211,7 +211,7 @@ namespace DxfImport
 				}
 				else if (text == StringTable.GetString2(11046))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else
@@ -224,7 +224,7 @@ namespace DxfImport
 					// marker, alone or inside a longer value.
 					do
 					{
-						text = ReadCleanLine(a);
+						text = ReadCleanLine(reader);
 						if (text.Contains(StringTable.GetString2(11066)))
 						{
 							if (text.Contains(StringTable.GetString2(11072)))
@@ -246,58 +246,58 @@ namespace DxfImport
 			if (blockDefinition.Name.Contains(StringTable.GetString2(11090)))
 			{
 				norvoTia.View.sdLayout sdLayout = drawArea.GetLayout(StringTable.GetString2(11118));
-				sdLayout.CurrentId = num;
-				sdLayout.DrawOrder = num2;
+				sdLayout.CurrentId = currentId;
+				sdLayout.DrawOrder = drawOrder;
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void ReadHeaderVariable(string a, StreamReader b)
+		public void ReadHeaderVariable(string line, StreamReader reader)
 		{
 			// Each header variable is followed by a group code line, then the value, so two lines
 			// are read and only the second is used.
-			if (a == StringTable.GetString2(11132))
+			if (line == StringTable.GetString2(11132))
 			{
-				a = ReadCleanLine(b);
-				a = ReadCleanLine(b);
-				drawArea.gLineTypeScale = ParseDouble(a);
+				line = ReadCleanLine(reader);
+				line = ReadCleanLine(reader);
+				drawArea.gLineTypeScale = ParseDouble(line);
 			}
-			else if (a == StringTable.GetString2(11152))
+			else if (line == StringTable.GetString2(11152))
 			{
-				a = ReadCleanLine(b);
-				a = ReadCleanLine(b);
+				line = ReadCleanLine(reader);
+				line = ReadCleanLine(reader);
 				// short.Parse is used here, not ParseDouble, so a non-integer or out-of-range
 				// point style throws instead of becoming zero.
-				drawArea.ActivePointStyle = short.Parse(a);
+				drawArea.ActivePointStyle = short.Parse(line);
 			}
-			else if (a == StringTable.GetString2(11170))
+			else if (line == StringTable.GetString2(11170))
 			{
-				a = ReadCleanLine(b);
-				a = ReadCleanLine(b);
-				drawArea.ActivePointSize = ParseDouble(a);
+				line = ReadCleanLine(reader);
+				line = ReadCleanLine(reader);
+				drawArea.ActivePointSize = ParseDouble(line);
 			}
-			else if (a == StringTable.GetString2(11188))
+			else if (line == StringTable.GetString2(11188))
 			{
-				a = ReadCleanLine(b);
-				a = ReadCleanLine(b);
-				CurrentLayerName = a;
+				line = ReadCleanLine(reader);
+				line = ReadCleanLine(reader);
+				CurrentLayerName = line;
 			}
-			else if (a == StringTable.GetString2(11206))
+			else if (line == StringTable.GetString2(11206))
 			{
-				a = ReadCleanLine(b);
-				a = ReadCleanLine(b);
-				CurrentTextStyleName = a;
+				line = ReadCleanLine(reader);
+				line = ReadCleanLine(reader);
+				CurrentTextStyleName = line;
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private norvoTia.View.sdLayout FindLayoutByNumber(int a)
+		private norvoTia.View.sdLayout FindLayoutByNumber(int layoutNumber)
 		{
 			// Returns the first view whose DrawOrder equals the number, cast to a layout; null
 			// when none matches or the view is not a layout.
 			for (int i = 0; i < drawArea.GetViewList().Count; i++)
 			{
-				if (drawArea.GetViewList()[i].DrawOrder == a)
+				if (drawArea.GetViewList()[i].DrawOrder == layoutNumber)
 				{
 					return drawArea.GetViewList()[i] as norvoTia.View.sdLayout;
 				}
@@ -306,208 +306,208 @@ namespace DxfImport
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void ReadLayer(StreamReader a)
+		public void ReadLayer(StreamReader reader)
 		{
 			string text = "";
-			string text2 = "";
+			string layerName = "";
 			bool frozen = false;
-			int num = 0;
-			int num2 = 0;
-			string text3 = "";
-			int num3 = 0;
+			int colorIndex = 0;
+			int flags = 0;
+			string lineTypeName = "";
+			int lineWeight = 0;
 			ColorApplier colorApplier = new ColorApplier();
 			do
 			{
-				text = ReadCleanLine(a);
+				text = ReadCleanLine(reader);
 				if (text == StringTable.GetString2(10978))
 				{
-					text = ReadRawLine(a);
-					text2 = text;
+					text = ReadRawLine(reader);
+					layerName = text;
 					// Replacing the line keeps it from matching the end marker test below, so a
 					// value equal to that marker does not end the loop early.
 					text = StringTable.GetString2(11230);
 				}
 				else if (text == StringTable.GetString2(10414))
 				{
-					text = ReadCleanLine(a);
-					num2 = ParseInt(text);
+					text = ReadCleanLine(reader);
+					flags = ParseInt(text);
 					text = StringTable.GetString2(11230);
 				}
 				else if (text == StringTable.GetString2(11242))
 				{
-					text = ReadCleanLine(a);
-					num = ParseInt(text);
+					text = ReadCleanLine(reader);
+					colorIndex = ParseInt(text);
 					text = StringTable.GetString2(11230);
 				}
 				else if (text == StringTable.GetString2(11002))
 				{
-					text = ReadRawLine(a);
-					text3 = text;
+					text = ReadRawLine(reader);
+					lineTypeName = text;
 				}
 				else if (text == StringTable.GetString2(11250))
 				{
-					text = ReadRawLine(a);
-					num3 = ParseInt(text);
+					text = ReadRawLine(reader);
+					lineWeight = ParseInt(text);
 					text = "";
 				}
-				else if (ReadIntVariable(text, a, colorApplier) == 1)
+				else if (ReadIntVariable(text, reader, colorApplier) == 1)
 				{
 					text = "";
 				}
 			}
 			while (text != StringTable.GetString2(3172));
 			bool locked = false;
-			int num4 = num2;
+			int remainingFlags = flags;
 			// Only bit 4 of the flags sets Locked and bit 1 sets Frozen; bits 64, 32, 16, 8 and 2
 			// are stripped so they do not fall through to a lower test. Example: 69 = 64 + 4 + 1
 			// gives locked and frozen.
-			int num5 = num4 / 64;
-			if (num5 >= 1)
+			int bits = remainingFlags / 64;
+			if (bits >= 1)
 			{
-				num4 -= 64;
+				remainingFlags -= 64;
 			}
-			num5 = num4 / 32;
-			if (num5 >= 1)
+			bits = remainingFlags / 32;
+			if (bits >= 1)
 			{
-				num4 -= 32;
+				remainingFlags -= 32;
 			}
-			num5 = num4 / 16;
-			if (num5 >= 1)
+			bits = remainingFlags / 16;
+			if (bits >= 1)
 			{
-				num4 -= 16;
+				remainingFlags -= 16;
 			}
-			num5 = num4 / 8;
-			if (num5 >= 1)
+			bits = remainingFlags / 8;
+			if (bits >= 1)
 			{
-				num4 -= 8;
+				remainingFlags -= 8;
 			}
-			num5 = num4 / 4;
-			if (num5 >= 1)
+			bits = remainingFlags / 4;
+			if (bits >= 1)
 			{
-				num4 -= 4;
+				remainingFlags -= 4;
 				locked = true;
 			}
-			num5 = num4 / 2;
-			if (num5 >= 1)
+			bits = remainingFlags / 2;
+			if (bits >= 1)
 			{
-				num4 -= 2;
+				remainingFlags -= 2;
 			}
-			num5 = num4;
+			bits = remainingFlags;
 			// A negative colour index also freezes the layer, even when the flags have no frozen
 			// bit; the negative index is still stored as the colour.
-			if (num5 >= 1 || num < 0)
+			if (bits >= 1 || colorIndex < 0)
 			{
 				frozen = true;
 			}
 			// A layer without a name line is skipped entirely, and so is one that Layers.Add
 			// rejects by returning null.
-			if (text2 != "")
+			if (layerName != "")
 			{
-				norvoTia.SymbolTable.sdLayer sdLayer = drawArea.Layers.Add(text2);
+				norvoTia.SymbolTable.sdLayer sdLayer = drawArea.Layers.Add(layerName);
 				if (sdLayer != null)
 				{
 					// Line weight is taken as its absolute value before the enum cast, so a
 					// negative weight read from the file maps to the same enum as the positive
 					// one.
-					num3 = Math.Abs(num3);
+					lineWeight = Math.Abs(lineWeight);
 					sdLayer.Frozen = frozen;
-					sdLayer.LineColor.ColorIndex = num;
+					sdLayer.LineColor.ColorIndex = colorIndex;
 					sdLayer.Locked = locked;
-					sdLayer.LineWeight = (norvoTia.Constants.LineWeightEnum)num3;
+					sdLayer.LineWeight = (norvoTia.Constants.LineWeightEnum)lineWeight;
 					// The line type is looked up by name after all line type entries may have been
 					// read; a layer whose line type is defined later in the stream gets whatever
 					// Find returns for an unknown name.
-					norvoTia.SymbolTable.sdLineType lineType = drawArea.LineTypes.Find(text3);
+					norvoTia.SymbolTable.sdLineType lineType = drawArea.LineTypes.Find(lineTypeName);
 					sdLayer.LineType.CopyFrom(lineType);
 				}
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void ReadTextStyle(StreamReader a)
+		public void ReadTextStyle(StreamReader reader)
 		{
 			string text = "";
-			string text2 = "";
+			string styleName = "";
 			double heightFactor = 0.0;
 			double widthFactor = 0.0;
-			string text3 = "";
+			string fontFileName = "";
 			string fontData = "";
 			ColorApplier colorApplier = new ColorApplier();
 			do
 			{
-				text = ReadCleanLine(a);
+				text = ReadCleanLine(reader);
 				if (text == StringTable.GetString2(10978))
 				{
-					text = ReadRawLine(a);
-					text2 = text;
+					text = ReadRawLine(reader);
+					styleName = text;
 					text = "";
 				}
 				else if (text == StringTable.GetString2(10996))
 				{
-					text = ReadRawLine(a);
+					text = ReadRawLine(reader);
 					fontData = text;
 					text = "";
 				}
 				else if (text == StringTable.GetString2(10414))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11260))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					heightFactor = ParseDouble(text);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11268))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					widthFactor = ParseDouble(text);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11276))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11284))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11292))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(10990))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(10984))
 				{
-					text = ReadRawLine(a);
-					text3 = text;
+					text = ReadRawLine(reader);
+					fontFileName = text;
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11300))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11312))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11324))
 				{
-					text = ReadRawLine(a);
-					text3 = text;
+					text = ReadRawLine(reader);
+					fontFileName = text;
 					text = "";
 				}
-				else if (ReadIntVariable(text, a, colorApplier) == 1)
+				else if (ReadIntVariable(text, reader, colorApplier) == 1)
 				{
 					text = "";
 				}
@@ -515,19 +515,19 @@ namespace DxfImport
 			while (text != StringTable.GetString2(3172));
 			// A style name matching the standard name in any case is rewritten to the exact stored
 			// spelling, so later lookups by that name match.
-			if (text2.ToLower() == StringTable.GetString2(10302))
+			if (styleName.ToLower() == StringTable.GetString2(10302))
 			{
-				text2 = StringTable.GetString2(10302);
+				styleName = StringTable.GetString2(10302);
 			}
 			try
 			{
 				// No style is created without a font file name; the later of the two font entries
 				// read wins because both write to the same variable.
-				if (text3 == "")
+				if (fontFileName == "")
 				{
 					return;
 				}
-				norvoTia.SymbolTable.sdTextStyle sdTextStyle = drawArea.TextStyles.Add(text3, text2, norvoTia.Constants.CodePageEnum.SYSTEM, widthFactor, heightFactor);
+				norvoTia.SymbolTable.sdTextStyle sdTextStyle = drawArea.TextStyles.Add(fontFileName, styleName, norvoTia.Constants.CodePageEnum.SYSTEM, widthFactor, heightFactor);
 				if (sdTextStyle != null)
 				{
 					sdTextStyle.TextValue = fontData;
@@ -542,59 +542,59 @@ namespace DxfImport
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void ReadLineType(StreamReader a)
+		public void ReadLineType(StreamReader reader)
 		{
 			string text = "";
-			string text2 = "";
+			string lineTypeName = "";
 			string comments = "";
-			int num = 0;
+			int dashCount = 0;
 			double[] array = null;
 			List<double> dashes = null;
 			ColorApplier colorApplier = new ColorApplier();
 			do
 			{
-				text = ReadCleanLine(a);
+				text = ReadCleanLine(reader);
 				if (text == StringTable.GetString2(10978))
 				{
-					text = ReadRawLine(a);
-					text2 = text;
+					text = ReadRawLine(reader);
+					lineTypeName = text;
 					text = "";
 				}
 				else if (text == StringTable.GetString2(10414))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(10984))
 				{
-					comments = ReadCleanLine(a);
+					comments = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11336))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11344))
 				{
-					text = ReadRawLine(a);
+					text = ReadRawLine(reader);
 					// The count is parsed as a double and truncated, so a value such as 4.0 still
 					// gives 4 dashes.
-					num = (int)ParseDouble(text);
+					dashCount = (int)ParseDouble(text);
 					dashes = new List<double>();
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11260))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11352))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					// Dash values beyond the count announced earlier are dropped, and any dash
 					// read before the count line is ignored because the list does not exist yet.
-					if (dashes != null && dashes.Count < num)
+					if (dashes != null && dashes.Count < dashCount)
 					{
 						dashes.Add(ParseDouble(text));
 					}
@@ -602,45 +602,45 @@ namespace DxfImport
 				}
 				else if (text == StringTable.GetString2(11360))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11368))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11036))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11376))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11276))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11384))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11392))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
 				else if (text == StringTable.GetString2(11020))
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					text = "";
 				}
-				else if (ReadIntVariable(text, a, colorApplier) == 1)
+				else if (ReadIntVariable(text, reader, colorApplier) == 1)
 				{
 					text = "";
 				}
@@ -654,7 +654,7 @@ namespace DxfImport
 			// LineTypes.Add here.
 			if (array != null && array.Length > 0)
 			{
-				norvoTia.SymbolTable.sdLineType sdLineType = drawArea.LineTypes.Add(text2, array);
+				norvoTia.SymbolTable.sdLineType sdLineType = drawArea.LineTypes.Add(lineTypeName, array);
 				sdLineType.Comments = comments;
 			}
 		}
