@@ -15,7 +15,7 @@ namespace DxfImport
 	internal partial class DxfEntityReader
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public sdAttribute ReadAttribute(StreamReader a)
+		public sdAttribute ReadAttribute(StreamReader reader)
 		{
 			new Point3D(1.0, 1.0, 1.0);
 			Point3D pos = new Point3D(0.0, 0.0, 0.0);
@@ -27,218 +27,218 @@ namespace DxfImport
 			double widthFactor = 1.0;
 			double rotation = 0.0;
 			double height = 1.0;
-			string text = "";
-			string value2 = "";
-			int flags = 256;
+			string layerName = "";
+			string line = "";
+			int colorIndex = 256;
 			ColorApplier colorApplier = new ColorApplier();
-			int visability = 0;
-			int backwardsFlag = 0;
-			bool flag = true;
+			int pendingIndex = 0;
+			int layoutNumber = 0;
+			bool visible = true;
 			do
 			{
-				value2 = ReadCleanLine(a);
-				// Each code line is followed by its value line. Clearing value2 after a value is
+				line = ReadCleanLine(reader);
+				// Each code line is followed by its value line. Clearing line after a value is
 				// consumed keeps a value that happens to equal the terminator code from ending the
 				// loop early.
-				if (value2 == StringTable.GetString2(11014))
+				if (line == StringTable.GetString2(11014))
 				{
-					text = ReadRawLine(a);
-					value2 = "";
+					layerName = ReadRawLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(12174))
+				if (line == StringTable.GetString2(12174))
 				{
-					value2 = ReadRawLine(a);
-					if (ParseInt(value2) == 1)
+					line = ReadRawLine(reader);
+					if (ParseInt(line) == 1)
 					{
-						flag = false;
+						visible = false;
 					}
 					continue;
 				}
-				if (value2 == StringTable.GetString2(11026))
+				if (line == StringTable.GetString2(11026))
 				{
-					value2 = ReadRawLine(a);
-					backwardsFlag = ParseInt(value2);
+					line = ReadRawLine(reader);
+					layoutNumber = ParseInt(line);
 					continue;
 				}
-				if (value2 == StringTable.GetString2(11242))
+				if (line == StringTable.GetString2(11242))
 				{
-					value2 = ReadCleanLine(a);
-					flags = ParseInt(value2);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					colorIndex = ParseInt(line);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(11896))
+				if (line == StringTable.GetString2(11896))
 				{
-					value2 = ReadCleanLine(a);
-					pos.x = ParseDouble(value2);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					pos.x = ParseDouble(line);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(11904))
+				if (line == StringTable.GetString2(11904))
 				{
-					value2 = ReadCleanLine(a);
-					pos.y = ParseDouble(value2);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					pos.y = ParseDouble(line);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(12252))
+				if (line == StringTable.GetString2(12252))
 				{
-					value2 = ReadCleanLine(a);
-					pos.z = ParseDouble(value2);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					pos.z = ParseDouble(line);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(11912))
+				if (line == StringTable.GetString2(11912))
 				{
-					value2 = ReadCleanLine(a);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(11920))
+				if (line == StringTable.GetString2(11920))
 				{
-					value2 = ReadCleanLine(a);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(12260))
+				if (line == StringTable.GetString2(12260))
 				{
-					value2 = ReadCleanLine(a);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(11260))
+				if (line == StringTable.GetString2(11260))
 				{
-					value2 = ReadCleanLine(a);
-					height = ParseDouble(value2);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					height = ParseDouble(line);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(11268))
+				if (line == StringTable.GetString2(11268))
 				{
-					value2 = ReadCleanLine(a);
-					widthFactor = ParseDouble(value2);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					widthFactor = ParseDouble(line);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(11276))
+				if (line == StringTable.GetString2(11276))
 				{
-					value2 = ReadCleanLine(a);
-					rotation = ParseDouble(value2);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					rotation = ParseDouble(line);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(12040))
+				if (line == StringTable.GetString2(12040))
 				{
-					value2 = ReadCleanLine(a);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(11008))
+				if (line == StringTable.GetString2(11008))
 				{
-					style = ReadRawLine(a);
-					value2 = "";
+					style = ReadRawLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(10414))
+				if (line == StringTable.GetString2(10414))
 				{
-					value2 = ReadCleanLine(a);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(11284))
+				if (line == StringTable.GetString2(11284))
 				{
-					value2 = ReadCleanLine(a);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(11336))
+				if (line == StringTable.GetString2(11336))
 				{
-					value2 = ReadCleanLine(a);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(11344))
+				if (line == StringTable.GetString2(11344))
 				{
-					value2 = ReadCleanLine(a);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(11360))
+				if (line == StringTable.GetString2(11360))
 				{
-					value2 = ReadCleanLine(a);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(12182))
+				if (line == StringTable.GetString2(12182))
 				{
-					value2 = ReadCleanLine(a);
-					dir.x = ParseDouble(value2);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					dir.x = ParseDouble(line);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(12192))
+				if (line == StringTable.GetString2(12192))
 				{
-					value2 = ReadCleanLine(a);
-					dir.y = ParseDouble(value2);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					dir.y = ParseDouble(line);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(12202))
+				if (line == StringTable.GetString2(12202))
 				{
-					value2 = ReadCleanLine(a);
-					dir.z = ParseDouble(value2);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					dir.z = ParseDouble(line);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(10370))
+				if (line == StringTable.GetString2(10370))
 				{
-					value2 = ReadCleanLine(a);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(4816))
+				if (line == StringTable.GetString2(4816))
 				{
-					value = ReadRawLine(a);
-					value2 = "";
+					value = ReadRawLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(10978))
+				if (line == StringTable.GetString2(10978))
 				{
-					tag = ReadRawLine(a);
-					value2 = "";
+					tag = ReadRawLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(10984))
+				if (line == StringTable.GetString2(10984))
 				{
-					prompt = ReadRawLine(a);
-					value2 = "";
+					prompt = ReadRawLine(reader);
+					line = "";
 					continue;
 				}
-				if (value2 == StringTable.GetString2(12236))
+				if (line == StringTable.GetString2(12236))
 				{
-					value2 = ReadCleanLine(a);
-					visability = ParseInt(value2);
-					value2 = "";
+					line = ReadCleanLine(reader);
+					pendingIndex = ParseInt(line);
+					line = "";
 					continue;
 				}
 				// Any code not matched above goes to the shared color and variable reader. A
 				// return of 1 means it consumed the value line.
-				if (ReadIntVariable(value2, a, colorApplier) == 1)
+				if (ReadIntVariable(line, reader, colorApplier) == 1)
 				{
-					value2 = "";
+					line = "";
 				}
 			}
-			while (!(value2 == StringTable.GetString2(3172)));
+			while (!(line == StringTable.GetString2(3172)));
 			// When the entry is flagged to be skipped, null is returned only after the whole entry
 			// has been read, so the stream stays aligned on the next entry.
-			if (!flag)
+			if (!visible)
 			{
 				return null;
 			}
 			sdAttribute sdAttribute = new sdAttribute();
-			sdAttribute.pendingIndex = visability;
-			sdAttribute.viewport = FindLayoutByNumber(backwardsFlag);
+			sdAttribute.pendingIndex = pendingIndex;
+			sdAttribute.viewport = FindLayoutByNumber(layoutNumber);
 			sdAttribute.document = drawArea;
 			// A style that is found also becomes the drawing's active style, so it carries over to
 			// later entities. An unknown or empty style name leaves the previous active style in
@@ -279,16 +279,16 @@ namespace DxfImport
 			sdAttribute.WidthFactor = widthFactor;
 			sdAttribute.Style = style;
 			sdAttribute.Height = height;
-			sdAttribute.LayerName = text;
-			// The flags-based color is applied first, so colors gathered by colorApplier during
+			sdAttribute.LayerName = layerName;
+			// The color index is applied first, so colors gathered by colorApplier during
 			// the read can override it.
-			SetEntityColor(sdAttribute, flags);
+			SetEntityColor(sdAttribute, colorIndex);
 			colorApplier.ApplyLineColor(sdAttribute);
 			return sdAttribute;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public sdBlock ReadBlock(StreamReader a)
+		public sdBlock ReadBlock(StreamReader reader)
 		{
 			string text;
 			Point3D pos = new Point3D(0.0, 0.0, 0.0);
@@ -303,13 +303,13 @@ namespace DxfImport
 			{
 				do
 				{
-					text = ReadCleanLine(a);
+					text = ReadCleanLine(reader);
 					list.Add(text);
 					// Only the first name seen becomes the block name. ActiveSymbol follows every
 					// name line.
 					if (text == StringTable.GetString2(10978))
 					{
-						text = ReadRawLine(a);
+						text = ReadRawLine(reader);
 						ActiveSymbol = text;
 						if (BlockFather.BlockName == "")
 						{
@@ -318,43 +318,43 @@ namespace DxfImport
 					}
 					else if (text == StringTable.GetString2(10996))
 					{
-						text = ReadRawLine(a);
+						text = ReadRawLine(reader);
 						text = "";
 					}
 					else if (text == StringTable.GetString2(11026))
 					{
-						text = ReadRawLine(a);
+						text = ReadRawLine(reader);
 						BlockFather.OwnerHandle = text;
 						text = "";
 					}
 					else if (text == StringTable.GetString2(11896))
 					{
-						text = ReadRawLine(a);
+						text = ReadRawLine(reader);
 						pos.x = ParseDouble(text);
 						text = "";
 					}
 					else if (text == StringTable.GetString2(11904))
 					{
-						text = ReadCleanLine(a);
+						text = ReadCleanLine(reader);
 						pos.y = ParseDouble(text);
 					}
 					else if (text == StringTable.GetString2(12252))
 					{
-						text = ReadCleanLine(a);
+						text = ReadCleanLine(reader);
 						pos.z = ParseDouble(text);
 					}
 					else if (text == StringTable.GetString2(10414))
 					{
-						text = ReadRawLine(a);
+						text = ReadRawLine(reader);
 						ParseInt(text);
 					}
 					else if (text == StringTable.GetString2(11284))
 					{
-						text = ReadRawLine(a);
+						text = ReadRawLine(reader);
 					}
 					else if (text == StringTable.GetString2(11014))
 					{
-						string text2 = ReadRawLine(a);
+						string text2 = ReadRawLine(reader);
 						if (BlockFather != null)
 						{
 							BlockFather.LayerName = text2;
@@ -362,7 +362,7 @@ namespace DxfImport
 					}
 					else if (text == StringTable.GetString2(11002))
 					{
-						string text3 = ReadRawLine(a);
+						string text3 = ReadRawLine(reader);
 						if (BlockFather != null)
 						{
 							BlockFather.LineType = text3;
@@ -372,12 +372,12 @@ namespace DxfImport
 					{
 						// ActiveText records the kind of entity being read while its reader runs.
 						ActiveText = StringTable.GetString2(12346);
-						ReadLineObject(a);
+						ReadLineObject(reader);
 					}
 					else if (text == StringTable.GetString2(12364))
 					{
 						ActiveText = StringTable.GetString2(12364);
-						sdBase sdBase = ReadPolyline(a);
+						sdBase sdBase = ReadPolyline(reader);
 						if (sdBase != null)
 						{
 							BlockFather.AddObject(sdBase);
@@ -386,7 +386,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12384))
 					{
 						ActiveText = StringTable.GetString2(12384);
-						sdBase sdBase2 = ReadCurve(a);
+						sdBase sdBase2 = ReadCurve(reader);
 						if (sdBase2 != null)
 						{
 							BlockFather.AddObject(sdBase2);
@@ -395,7 +395,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12400))
 					{
 						ActiveText = StringTable.GetString2(12400);
-						sd3DFace sd3DFace = Read3DFace(a);
+						sd3DFace sd3DFace = Read3DFace(reader);
 						if (sd3DFace != null)
 						{
 							BlockFather.AddObject(sd3DFace);
@@ -404,7 +404,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12416))
 					{
 						ActiveText = StringTable.GetString2(12416);
-						sdSolid sdSolid = ReadSolid(a);
+						sdSolid sdSolid = ReadSolid(reader);
 						if (sdSolid != null)
 						{
 							BlockFather.AddObject(sdSolid);
@@ -413,7 +413,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12430))
 					{
 						ActiveText = StringTable.GetString2(12430);
-						ArcEntity sdArc = ReadArc(a);
+						ArcEntity sdArc = ReadArc(reader);
 						// The arc is regenerated after it is added to the block, while the
 						// polyline below is regenerated before it is added. Keep each order as it
 						// is.
@@ -426,7 +426,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12440))
 					{
 						ActiveText = StringTable.GetString2(12440);
-						sdCircle sdCircle = ReadCircle(a);
+						sdCircle sdCircle = ReadCircle(reader);
 						if (sdCircle != null)
 						{
 							BlockFather.AddObject(sdCircle);
@@ -435,7 +435,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12456))
 					{
 						ActiveText = StringTable.GetString2(12456);
-						sdInsert sdInsert = ReadInsert(a, drawArea);
+						sdInsert sdInsert = ReadInsert(reader, drawArea);
 						if (sdInsert != null)
 						{
 							// Inserts without an owner block are also collected in PendingInserts,
@@ -450,7 +450,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12472))
 					{
 						ActiveText = StringTable.GetString2(12472);
-						sdBase sdBase3 = ReadLwPolyline(a);
+						sdBase sdBase3 = ReadLwPolyline(reader);
 						if (sdBase3 != null)
 						{
 							sdBase3.Regen();
@@ -460,7 +460,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12496))
 					{
 						ActiveText = StringTable.GetString2(12496);
-						sdLine sdLine = ReadLine(a);
+						sdLine sdLine = ReadLine(reader);
 						if (sdLine != null)
 						{
 							BlockFather.AddObject(sdLine);
@@ -469,7 +469,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12508))
 					{
 						ActiveText = StringTable.GetString2(12508);
-						sdBase sdBase4 = ReadRay(a);
+						sdBase sdBase4 = ReadRay(reader);
 						if (sdBase4 != null)
 						{
 							BlockFather.AddObject(sdBase4);
@@ -478,7 +478,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12518))
 					{
 						ActiveText = StringTable.GetString2(12518);
-						sdBase sdBase5 = ReadConstructionLine(a);
+						sdBase sdBase5 = ReadConstructionLine(reader);
 						if (sdBase5 != null)
 						{
 							BlockFather.AddObject(sdBase5);
@@ -487,7 +487,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12532))
 					{
 						ActiveText = StringTable.GetString2(12532);
-						sdText sdText = ReadText(a);
+						sdText sdText = ReadText(reader);
 						if (sdText != null)
 						{
 							sdText.UpdateBounds();
@@ -497,7 +497,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12544))
 					{
 						ActiveText = StringTable.GetString2(12544);
-						sdMText sdMText = ReadMText(a);
+						sdMText sdMText = ReadMText(reader);
 						if (sdMText != null)
 						{
 							sdMText.UpdateBounds();
@@ -507,7 +507,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12558))
 					{
 						ActiveText = StringTable.GetString2(12558);
-						sdLeader sdLeader = ReadLeader(a);
+						sdLeader sdLeader = ReadLeader(reader);
 						if (sdLeader != null)
 						{
 							sdLeader.UpdateBounds();
@@ -517,7 +517,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12574))
 					{
 						ActiveText = StringTable.GetString2(12574);
-						sdBase sdBase6 = ReadPoint(a);
+						sdBase sdBase6 = ReadPoint(reader);
 						if (sdBase6 != null)
 						{
 							sdBase6.UpdateBounds();
@@ -527,7 +527,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12588))
 					{
 						ActiveText = StringTable.GetString2(12588);
-						sdPolyhatch sdPolyhatch = ReadPolyhatch(a);
+						sdPolyhatch sdPolyhatch = ReadPolyhatch(reader);
 						if (sdPolyhatch != null)
 						{
 							BlockFather.AddObject(sdPolyhatch);
@@ -536,7 +536,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12602))
 					{
 						ActiveText = StringTable.GetString2(12602);
-						sdBase sdBase7 = ReadDimension(a);
+						sdBase sdBase7 = ReadDimension(reader);
 						if (sdBase7 != null)
 						{
 							((IRegenAll)sdBase7).RegenAll();
@@ -546,7 +546,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12624))
 					{
 						ActiveText = StringTable.GetString2(12624);
-						sdBase attribute = ReadAttribute(a);
+						sdBase attribute = ReadAttribute(reader);
 						if (attribute != null)
 						{
 							// Attribute definitions go into the block's Attributes list, not into
@@ -557,7 +557,7 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12640))
 					{
 						ActiveText = StringTable.GetString2(12640);
-						sdBase sdBase8 = ReadEllipse(a);
+						sdBase sdBase8 = ReadEllipse(reader);
 						if (sdBase8 != null)
 						{
 							BlockFather.AddObject(sdBase8);
@@ -567,9 +567,9 @@ namespace DxfImport
 					{
 						// A layout entry inside a block is read but nothing is attached to the
 						// block.
-						ReadLayout(a);
+						ReadLayout(reader);
 					}
-					else if (ReadIntVariable(text, a, colorApplier) == 1)
+					else if (ReadIntVariable(text, reader, colorApplier) == 1)
 					{
 						text = "";
 					}
@@ -587,9 +587,9 @@ namespace DxfImport
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private sdBlock FindBlock(string a)
+		private sdBlock FindBlock(string name)
 		{
-			return drawArea.Blocks.Find(a);
+			return drawArea.Blocks.Find(name);
 		}
 	}
 }
