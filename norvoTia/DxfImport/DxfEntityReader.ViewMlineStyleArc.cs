@@ -339,7 +339,7 @@ namespace DxfImport
            string sLine = "";
            string ReadStr = "";
            List<MElemProperty> MElemProps = new List<MElemProperty>();
-           ColorApplier m_bulgeco = new ColorApplier();
+           ColorApplier colorApplier = new ColorApplier();
            MElemProperty tempProp;
            int ttint;
            do
@@ -482,12 +482,12 @@ namespace DxfImport
            string tempLtype = StringTable.GetString2(10662);
            double LtScale = 1;
            norvoTia.Constants.LineWeightEnum Weight = norvoTia.Constants.LineWeightEnum.ByLayer;
-           ColorApplier m_bulgeco = new ColorApplier();
-           int Sec = 0;
-           int myM = 0;
+           ColorApplier colorApplier = new ColorApplier();
+           int pendingIndex = 0;
+           int layoutNumber = 0;
            // The arc is created only while this stays true. A 12174 value of exactly 1 clears it,
            // and any other value leaves it set.
-           bool isCrr = true;
+           bool visible = true;
            do
            {
                sLine = ReadCleanLine(sr);
@@ -511,7 +511,7 @@ namespace DxfImport
                else if (StringTable.GetString2(11026) == sLine)
                {
                    sLine = ReadRawLine(sr);
-                   myM = ParseInt(sLine);
+                   layoutNumber = ParseInt(sLine);
                    sLine = "";
                }
                else if (StringTable.GetString2(12174) == sLine)
@@ -519,7 +519,7 @@ namespace DxfImport
                    sLine = ReadRawLine(sr);
                    int t = ParseInt(sLine);
                    if (t == 1)
-                       isCrr = false;
+                       visible = false;
                    sLine = "";
                }
                else if (StringTable.GetString2(11002) == sLine) //line type
@@ -621,17 +621,17 @@ namespace DxfImport
                else if (StringTable.GetString2(12236) == sLine)
                {
                    sLine = ReadCleanLine(sr);
-                   Sec = ParseInt(sLine);
+                   pendingIndex = ParseInt(sLine);
                    sLine = "";
                }
-               else if (ParseRecord(sLine, sr, m_bulgeco) == 1)
+               else if (ParseRecord(sLine, sr, colorApplier) == 1)
                {
                    sLine = "";
                }
            } while (StringTable.GetString2(3172) != sLine);
 
            // A flagged record returns before any active drawArea setting is changed.
-           if (!isCrr)
+           if (!visible)
            {
                return null;
            }
@@ -646,24 +646,24 @@ namespace DxfImport
            drawArea.ActiveLineTypeScale = LtScale;
            // Angles and radius are passed as read. m2 is the matrix built from the extrusion
            // normal, which defaults to (0, 0, 1).
-           ArcEntity atemDword = drawArea.CreateArc(sp, ArcStAngle, ArcEnAngle, ArcRadii, m2);
+           ArcEntity arc = drawArea.CreateArc(sp, ArcStAngle, ArcEnAngle, ArcRadii, m2);
            if (ArcRadii == 0 || ArcStAngle == ArcEnAngle)
                return null;
-           // Sec holds the value of code 12236, and the default is 0.
-           atemDword.pendingIndex = Sec;
+           // pendingIndex holds the value of code 12236, and the default is 0.
+           arc.pendingIndex = pendingIndex;
 
-           // myM holds the value of code 11026, and a missing code looks up layout 0.
-           atemDword.viewport = FindLayoutByNumber(myM);
+           // layoutNumber holds the value of code 11026, and a missing code looks up layout 0.
+           arc.viewport = FindLayoutByNumber(layoutNumber);
 
-           atemDword.Label = Ltype;
-           if (atemDword != null)
+           arc.Label = Ltype;
+           if (arc != null)
            {
-               SetEntityColor(atemDword, Color);
+               SetEntityColor(arc, Color);
 
                // The colour from the record is applied first. The values collected by ParseRecord
                // are applied after it.
-               m_bulgeco.ApplyLineColor(atemDword);
-               return atemDword;
+               colorApplier.ApplyLineColor(arc);
+               return arc;
            }
            return null;
        }
