@@ -38,10 +38,10 @@ namespace DxfImport
 			int colorindex = -1;
 			LineWeightEnum lineweight = LineWeightEnum.ByLayer;
 			double linescale = 1;
-			ColorApplier m_Flag = new ColorApplier();
-			int EntityHandle = 0;
-			int BlockHandle = 0;
-			bool BearCounterClockwise = true;
+			ColorApplier colorApplier = new ColorApplier();
+			int pendingIndex = 0;
+			int layoutNumber = 0;
+			bool visible = true;
 			// Each recognised code reads its own value line. Clearing text afterwards stops a
 			// value that happens to equal the terminator from ending the loop early.
 			do
@@ -56,14 +56,14 @@ namespace DxfImport
 				else if (text == Resources.StringTable.GetString2(12174))
 				{
 					text = ReadRawLine(reader);
-					int spaceFlag = ParseInt(text);
-					if (spaceFlag == 1)
-						BearCounterClockwise = false;
+					int hiddenFlag = ParseInt(text);
+					if (hiddenFlag == 1)
+						visible = false;
 				}
 				else if (text == Resources.StringTable.GetString2(11026))
 				{
 					text = ReadRawLine(reader);
-					BlockHandle = ParseInt(text);
+					layoutNumber = ParseInt(text);
 				}
 				else if (text == Resources.StringTable.GetString2(11904))
 				{
@@ -164,10 +164,10 @@ namespace DxfImport
 				else if (text == Resources.StringTable.GetString2(12236))
 				{
 					text = ReadCleanLine(reader);
-					EntityHandle = ParseInt(text);
+					pendingIndex = ParseInt(text);
 					text = "";
 				}
-				else if (ParseRecord(text, reader, m_Flag) == 1)
+				else if (ParseRecord(text, reader, colorApplier) == 1)
 				{
 					text = "";
 				}
@@ -176,14 +176,14 @@ namespace DxfImport
 
 			// The whole record has already been read up to its terminator before this check, so
 			// returning null here still leaves the reader at the start of the next entity.
-			if (BearCounterClockwise == false)
+			if (visible == false)
 				return null;
 
 
 			sdEllipse newellipse = new sdEllipse();
 			newellipse.ResetAxes();
-			newellipse.pendingIndex = EntityHandle;
-			newellipse.viewport = FindLayoutByNumber(BlockHandle);
+			newellipse.pendingIndex = pendingIndex;
+			newellipse.viewport = FindLayoutByNumber(layoutNumber);
 
 			sdGeometry.sdMatrix matrix = new sdGeometry.sdMatrix();
 			sdGeometry.Point3D centerpos = majorAxis + centerPoint;
@@ -224,7 +224,7 @@ namespace DxfImport
 			newellipse.LineType = linetype;
 			newellipse.LineWeight = lineweight;
 			newellipse.LineTypeScale = linescale;
-			m_Flag.ApplyLineColor(newellipse);
+			colorApplier.ApplyLineColor(newellipse);
 			return newellipse;
 		}
 		#endregion
@@ -238,13 +238,13 @@ namespace DxfImport
 			double y = 0.0f;
 			sdGeometry.Point3DList polyptlist = new sdGeometry.Point3DList();
 			string text;
-			ColorApplier m_Flag = new ColorApplier();
+			ColorApplier colorApplier = new ColorApplier();
 			do
 			{
 				text = ReadCleanLine(reader);
 				// ReadIntVariable is checked first, so any code it claims never reaches the
 				// coordinate branches below.
-				if (ReadIntVariable(text, reader, m_Flag) == 1) { text = ""; }
+				if (ReadIntVariable(text, reader, colorApplier) == 1) { text = ""; }
 				else if (text == Resources.StringTable.GetString2(11896))//십진수로 표시된 DXF 그룹코드 10 20 30 = x,y,z 의미함
 				{
 					text = ReadCleanLine(reader);
@@ -288,11 +288,11 @@ namespace DxfImport
 			ArrayList newlinelist = new ArrayList();
 			ArrayList samplept = new ArrayList();
 			sdGeometry.Point3DList polyptlist = new sdGeometry.Point3DList();
-			ColorApplier m_Flag = new ColorApplier();
+			ColorApplier colorApplier = new ColorApplier();
 			do
 			{
 				text = ReadCleanLine(reader);
-				if (ReadIntVariable(text, reader, m_Flag) == 1) { text = ""; }
+				if (ReadIntVariable(text, reader, colorApplier) == 1) { text = ""; }
 				else if (text == Resources.StringTable.GetString2(11896))//site 십진수로 표시된 DXF 그룹코드 10 20 = x,y,z 의미함
 				{
 					text = ReadCleanLine(reader);
@@ -379,11 +379,11 @@ namespace DxfImport
 			double Sa = 0;
 			double Ea = 0;
 			bool CounterClockwise = true;
-			ColorApplier m_Flag = new ColorApplier();
+			ColorApplier colorApplier = new ColorApplier();
 			while (true)
 			{
 				text = ReadCleanLine(reader);
-				if (ReadIntVariable(text, reader, m_Flag) == 1) { text = ""; }
+				if (ReadIntVariable(text, reader, colorApplier) == 1) { text = ""; }
 				else if (text == Resources.StringTable.GetString2(11896))//10
 				{
 					text = ReadCleanLine(reader);
@@ -424,17 +424,17 @@ namespace DxfImport
 				CounterClockwise = false;
 			}
 			text = "";
-			HatchArc newellipse = new HatchArc();
+			HatchArc hatchArc = new HatchArc();
 			// Start and end angles are stored exactly as read, with no unit conversion.
-			newellipse.StartAngle = Sa;
-			newellipse.EndAngle = Ea;
-			newellipse.Radius = radius;
-			newellipse.center = new sdGeometry.Point3D(X, Y, 0);
+			hatchArc.StartAngle = Sa;
+			hatchArc.EndAngle = Ea;
+			hatchArc.Radius = radius;
+			hatchArc.center = new sdGeometry.Point3D(X, Y, 0);
 
-			newellipse.counterClockWiseFlag = CounterClockwise;
-			newellipse.RebuildPoints();
+			hatchArc.counterClockWiseFlag = CounterClockwise;
+			hatchArc.RebuildPoints();
 
-			return newellipse;
+			return hatchArc;
 		}
 		/// <summary>
 		/// Returns an angle in degrees from 0 up to but not including 360. Points on an axis get
@@ -515,11 +515,11 @@ namespace DxfImport
 			double Sa = 0;
 			double Ea = 0;
 			bool CounterClockwise = true;
-			ColorApplier m_Flag = new ColorApplier();
+			ColorApplier colorApplier = new ColorApplier();
 			while (true)
 			{
 				text = ReadCleanLine(reader);
-				if (ReadIntVariable(text, reader, m_Flag) == 1) { text = ""; }
+				if (ReadIntVariable(text, reader, colorApplier) == 1) { text = ""; }
 				else if (text == Resources.StringTable.GetString2(11896))//10
 				{
 					text = ReadCleanLine(reader);
@@ -633,11 +633,11 @@ namespace DxfImport
 			double Sa = 0;
 			double Ea = 0;
 			bool CounterClockwise = true;
-			ColorApplier m_Flag = new ColorApplier();
+			ColorApplier colorApplier = new ColorApplier();
 			while (true)
 			{
 				text = ReadCleanLine(reader);
-				if (ReadIntVariable(text, reader, m_Flag) == 1) { text = ""; }
+				if (ReadIntVariable(text, reader, colorApplier) == 1) { text = ""; }
 				else if (text == Resources.StringTable.GetString2(11896))//10
 				{
 					text = ReadCleanLine(reader);
