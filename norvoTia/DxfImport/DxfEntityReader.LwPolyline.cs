@@ -23,8 +23,8 @@ namespace DxfImport
                 new Point3D(0.0, 0.0, 1.0);
             Point3D scanVertex = new Point3D(0.0, 0.0, 0.0);
             int closeFlag = 0;
-            int lwFlags = 256;
-            double ThickNess = 0;
+            int colorIndex = 256;
+            double elevation = 0;
             string Label = "";
             string LineTypeStr = "<ByLayer>";
             Point3DList scanList = new Point3DList();
@@ -36,10 +36,10 @@ namespace DxfImport
             List<LineSection> lineSectionList = new List<LineSection>();
             LineSection curLineSection = null;
             double Scale = 1;
-            ColorApplier vInfo = new ColorApplier();
-            int nLineType = 0;
-            int lnWeight = 0;
-            bool activeObj = true;
+            ColorApplier colorApplier = new ColorApplier();
+            int pendingIndex = 0;
+            int layoutNumber = 0;
+            bool visible = true;
             // Each branch that consumes its value resets str to "", so a value that happens to
             // read "0" cannot end the loop early.
             do
@@ -60,12 +60,12 @@ namespace DxfImport
                     int visibleVal = ParseInt(str);
                     // A VISIBLE value of 1 hides the entity; any other value leaves it shown.
                     if (visibleVal == 1)
-                        activeObj = false;
+                        visible = false;
                 }
                 else if (str == "LTYPE")
                 {
                     str = ReadRawLine(strmReader);
-                    lnWeight = ParseInt(str);
+                    layoutNumber = ParseInt(str);
                     str = "";
                 }
                 else if (str == "LBL")
@@ -107,7 +107,7 @@ namespace DxfImport
                 else if (str == "45")//elevation HT
                 {
                     str = ReadCleanLine(strmReader);
-                    ThickNess = ParseDouble(str);
+                    elevation = ParseDouble(str);
                     str = "";
                 }
                 else if (str == "48")
@@ -190,23 +190,23 @@ namespace DxfImport
                 else if (str == "70")
                 {
                     str = ReadCleanLine(strmReader);
-                    lwFlags = ParseInt(str);
+                    colorIndex = ParseInt(str);
                     str = "";
                 }
                 else if (str == "39")
                 {
                     str = ReadCleanLine(strmReader);
-                    nLineType = ParseInt(str);
+                    pendingIndex = ParseInt(str);
                     str = "";
                 }
-                else if (ReadIntVariable(str, strmReader, vInfo) == 1)
+                else if (ReadIntVariable(str, strmReader, colorApplier) == 1)
                 {
                     str = "";
                 }
             }
             while (str != "0");
 
-            if (activeObj == false)
+            if (visible == false)
                 return null;
 
             // Bit 128 is dropped before the test, so a flag of 129 still counts as closed, while
@@ -232,8 +232,8 @@ namespace DxfImport
             drawArea.ActiveLayerStr = layerStr;
             drawArea.ActiveLineTypeStr = LineTypeStr;
             sdLwPolyline lwPolyline = drawArea.CreateLwPolyline();
-            lwPolyline.pendingIndex = nLineType;
-            lwPolyline.viewport = FindLayoutByNumber(lnWeight);
+            lwPolyline.pendingIndex = pendingIndex;
+            lwPolyline.viewport = FindLayoutByNumber(layoutNumber);
             lwPolyline.Label = Label;
             lwPolyline.lineTypeScaleValue = Scale;
 
@@ -246,9 +246,9 @@ namespace DxfImport
                 lwPolyline.Closed = false;
             }
 
-            SetEntityColor(lwPolyline, lwFlags);
+            SetEntityColor(lwPolyline, colorIndex);
 
-            vInfo.ApplyLineColor(lwPolyline);
+            colorApplier.ApplyLineColor(lwPolyline);
 
             sdMatrix transMatrix = new sdMatrix();
 
@@ -260,7 +260,7 @@ namespace DxfImport
             {
                 // Every vertex is given the value read from code 45 as its Z, before the transform
                 // is applied.
-                lwPolyline.VertexList.Add(new Point3D(scanList[i].x, scanList[i].y, ThickNess));
+                lwPolyline.VertexList.Add(new Point3D(scanList[i].x, scanList[i].y, elevation));
             }
 
             for (int i = 0; i < lineSectionList.Count; i++)
