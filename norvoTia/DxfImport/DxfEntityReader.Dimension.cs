@@ -23,21 +23,21 @@ namespace DxfImport
         {
             try
             {
-                string strLog = "";
-                string buffer = "";
+                string text = "";
+                string blockName = "";
                 Point3D oDirection = new Point3D(0, 0, 1);
                 string strLayerName = StringTable.GetString2(3172);
-                int nLinetypeIndex = -1;
-                int nDimFlagInt = 0;
+                int colorIndex = -1;
+                int dimFlags = 0;
                 double dRotation = 0;
                 string strDimStyleName = "";
                 string textOverride = "";
                 string textStyleName = "";
                 LineWeightEnum lwDwg = LineWeightEnum.ByLayer;
-                double handSeg = -1;
-                string dimBlockName = "";
-                string dimBlockName1 = "";
-                int styleOverrideFlag = 0;
+                double linearScale = -1;
+                string arrow1BlockName = "";
+                string arrow2BlockName = "";
+                int pendingIndex = 0;
                 int nLayoutNumber = 0;
                 string strLabel = "";
 
@@ -51,374 +51,373 @@ namespace DxfImport
                     dimPts[counter] = new Point3D(0, 0, 0);
                 }
 
-                bool saveDwg = true;
+                bool visible = true;
 
-                ColorApplier buffScr = new ColorApplier();
+                ColorApplier colorApplier = new ColorApplier();
 
                 sdDimStyle tmpDimStyle = new sdDimStyle(null);
 
                 sdDimStyle dwgDimStyle = null;
 
-                // Every handled branch sets strLog to "" before the loop test. Without that, a
+                // Every handled branch sets text to "" before the loop test. Without that, a
                 // value line that happened to equal the terminator string would end the entity
                 // early.
                 do
                 {
-                    strLog = ReadCleanLine(f);
+                    text = ReadCleanLine(f);
 
-                    if (strLog == StringTable.GetString2(10996))
+                    if (text == StringTable.GetString2(10996))
                     {
-                        strLog = ReadCleanLine(f);
-                        strLabel = strLog;
-                        strLog = "";
+                        text = ReadCleanLine(f);
+                        strLabel = text;
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(12174))
+                    else if (text == StringTable.GetString2(12174))
                     {
-                        strLog = ReadRawLine(f);
+                        text = ReadRawLine(f);
 
-                        int bsize = ParseInt(strLog);
-                        if (bsize == 1)
+                        int hiddenFlag = ParseInt(text);
+                        if (hiddenFlag == 1)
                         {
-                            saveDwg = false;
+                            visible = false;
                         }
                     }
-                    else if (strLog == StringTable.GetString2(11026))
+                    else if (text == StringTable.GetString2(11026))
                     {
-                        strLog = ReadRawLine(f);
+                        text = ReadRawLine(f);
 
-                        nLayoutNumber = ParseInt(strLog);
+                        nLayoutNumber = ParseInt(text);
                     }
-                    else if (strLog == StringTable.GetString2(11896))
+                    else if (text == StringTable.GetString2(11896))
                     {
                         // Each coordinate value follows its own group-code line. The reads between
                         // x, y and z consume those code lines, so removing one shifts every later
                         // read by a line.
-                        strLog = ReadRawLine(f);
-                        dimPts[0].x = ParseDouble(strLog);
-                        strLog = ReadRawLine(f);
-                        strLog = ReadRawLine(f);
-                        dimPts[0].y = ParseDouble(strLog);
-                        strLog = ReadRawLine(f);
-                        strLog = ReadRawLine(f);
-                        dimPts[0].z = ParseDouble(strLog);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        dimPts[0].x = ParseDouble(text);
+                        text = ReadRawLine(f);
+                        text = ReadRawLine(f);
+                        dimPts[0].y = ParseDouble(text);
+                        text = ReadRawLine(f);
+                        text = ReadRawLine(f);
+                        dimPts[0].z = ParseDouble(text);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11912))
+                    else if (text == StringTable.GetString2(11912))
                     {
-                        strLog = ReadRawLine(f);
-                        dimPts[1].x = ParseDouble(strLog);
-                        strLog = ReadRawLine(f);
-                        strLog = ReadRawLine(f);
-                        dimPts[1].y = ParseDouble(strLog);
-                        strLog = ReadRawLine(f);
-                        strLog = ReadRawLine(f);
-                        dimPts[1].z = ParseDouble(strLog);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        dimPts[1].x = ParseDouble(text);
+                        text = ReadRawLine(f);
+                        text = ReadRawLine(f);
+                        dimPts[1].y = ParseDouble(text);
+                        text = ReadRawLine(f);
+                        text = ReadRawLine(f);
+                        dimPts[1].z = ParseDouble(text);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11944))
+                    else if (text == StringTable.GetString2(11944))
                     {
-                        strLog = ReadRawLine(f);
-                        dimPts[2].x = ParseDouble(strLog);
-                        strLog = ReadRawLine(f);
-                        strLog = ReadRawLine(f);
-                        dimPts[2].y = ParseDouble(strLog);
-                        strLog = ReadRawLine(f);
-                        strLog = ReadRawLine(f);
-                        dimPts[2].z = ParseDouble(strLog);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        dimPts[2].x = ParseDouble(text);
+                        text = ReadRawLine(f);
+                        text = ReadRawLine(f);
+                        dimPts[2].y = ParseDouble(text);
+                        text = ReadRawLine(f);
+                        text = ReadRawLine(f);
+                        dimPts[2].z = ParseDouble(text);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11960))
+                    else if (text == StringTable.GetString2(11960))
                     {
-                        strLog = ReadRawLine(f);
-                        dimPts[3].x = ParseDouble(strLog);
-                        strLog = ReadRawLine(f);
-                        strLog = ReadRawLine(f);
-                        dimPts[3].y = ParseDouble(strLog);
-                        strLog = ReadRawLine(f);
-                        strLog = ReadRawLine(f);
-                        dimPts[3].z = ParseDouble(strLog);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        dimPts[3].x = ParseDouble(text);
+                        text = ReadRawLine(f);
+                        text = ReadRawLine(f);
+                        dimPts[3].y = ParseDouble(text);
+                        text = ReadRawLine(f);
+                        text = ReadRawLine(f);
+                        dimPts[3].z = ParseDouble(text);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11976))
+                    else if (text == StringTable.GetString2(11976))
                     {
-                        strLog = ReadRawLine(f);
-                        dimPts[4].x = ParseDouble(strLog);
-                        strLog = ReadRawLine(f);
-                        strLog = ReadRawLine(f);
-                        dimPts[4].y = ParseDouble(strLog);
-                        strLog = ReadRawLine(f);
-                        strLog = ReadRawLine(f);
-                        dimPts[4].z = ParseDouble(strLog);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        dimPts[4].x = ParseDouble(text);
+                        text = ReadRawLine(f);
+                        text = ReadRawLine(f);
+                        dimPts[4].y = ParseDouble(text);
+                        text = ReadRawLine(f);
+                        text = ReadRawLine(f);
+                        dimPts[4].z = ParseDouble(text);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11992))
+                    else if (text == StringTable.GetString2(11992))
                     {
-                        strLog = ReadRawLine(f);
-                        dimPts[5].x = ParseDouble(strLog);
-                        strLog = ReadRawLine(f);
-                        strLog = ReadRawLine(f);
-                        dimPts[5].y = ParseDouble(strLog);
-                        strLog = ReadRawLine(f);
-                        strLog = ReadRawLine(f);
-                        dimPts[5].z = ParseDouble(strLog);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        dimPts[5].x = ParseDouble(text);
+                        text = ReadRawLine(f);
+                        text = ReadRawLine(f);
+                        dimPts[5].y = ParseDouble(text);
+                        text = ReadRawLine(f);
+                        text = ReadRawLine(f);
+                        dimPts[5].z = ParseDouble(text);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11260))
+                    else if (text == StringTable.GetString2(11260))
                     {
-                        strLog = ReadRawLine(f);
-                        ParseDouble(strLog);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        ParseDouble(text);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(12182))
+                    else if (text == StringTable.GetString2(12182))
                     {
-                        strLog = ReadRawLine(f);
-                        oDirection.x = ParseDouble(strLog);
-                        strLog = ReadRawLine(f);
-                        strLog = ReadRawLine(f);
-                        oDirection.y = ParseDouble(strLog);
-                        strLog = ReadRawLine(f);
-                        strLog = ReadRawLine(f);
-                        oDirection.z = ParseDouble(strLog);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        oDirection.x = ParseDouble(text);
+                        text = ReadRawLine(f);
+                        text = ReadRawLine(f);
+                        oDirection.y = ParseDouble(text);
+                        text = ReadRawLine(f);
+                        text = ReadRawLine(f);
+                        oDirection.z = ParseDouble(text);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11014))
+                    else if (text == StringTable.GetString2(11014))
                     {
-                        strLog = ReadRawLine(f);
-                        strLayerName = strLog;
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        strLayerName = text;
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11002))
+                    else if (text == StringTable.GetString2(11002))
                     {
-                        strLog = ReadRawLine(f);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11242))
+                    else if (text == StringTable.GetString2(11242))
                     {
-                        strLog = ReadRawLine(f);
-                        nLinetypeIndex = ParseInt(strLog);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        colorIndex = ParseInt(text);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(10414))
+                    else if (text == StringTable.GetString2(10414))
                     {
-                        strLog = ReadRawLine(f);
-                        int iB = ParseInt(strLog);
-                        nDimFlagInt = iB;
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        dimFlags = ParseInt(text);
+                        text = "";
 
                     }
-                    else if (strLog == StringTable.GetString2(11284))
+                    else if (text == StringTable.GetString2(11284))
                     {
-                        strLog = ReadRawLine(f);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11336))
+                    else if (text == StringTable.GetString2(11336))
                     {
-                        strLog = ReadRawLine(f);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11268))
+                    else if (text == StringTable.GetString2(11268))
                     {
-                        strLog = ReadRawLine(f);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11292))
+                    else if (text == StringTable.GetString2(11292))
                     {
-                        strLog = ReadRawLine(f);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(4816))
+                    else if (text == StringTable.GetString2(4816))
                     {
                         textOverride = ReadRawLine(f);
-                        strLog = "";
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(12750))
+                    else if (text == StringTable.GetString2(12750))
                     {
-                        strLog = ReadRawLine(f);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(12040))
+                    else if (text == StringTable.GetString2(12040))
                     {
-                        strLog = ReadRawLine(f);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(10984))
+                    else if (text == StringTable.GetString2(10984))
                     {
-                        strLog = ReadRawLine(f);
+                        text = ReadRawLine(f);
 
-                        strDimStyleName = strLog;
+                        strDimStyleName = text;
                         dwgDimStyle = drawArea.DimStyles.Find(strDimStyleName);
                         tmpDimStyle.Copy(dwgDimStyle);
-                        strLog = "";
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(10978))
+                    else if (text == StringTable.GetString2(10978))
                     {
-                        strLog = ReadRawLine(f);
-                        buffer = strLog;
-                        drawArea.StringItems.Add(strLog);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        blockName = text;
+                        drawArea.StringItems.Add(text);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11276))
+                    else if (text == StringTable.GetString2(11276))
                     {
-                        strLog = ReadRawLine(f);
-                        dRotation = ParseDouble(strLog);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        dRotation = ParseDouble(text);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11250))
+                    else if (text == StringTable.GetString2(11250))
                     {
-                        strLog = ReadRawLine(f);
-                        int t = ParseInt(strLog);
+                        text = ReadRawLine(f);
+                        int t = ParseInt(text);
                         lwDwg = (LineWeightEnum)t;
-                        strLog = "";
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(12236))
+                    else if (text == StringTable.GetString2(12236))
                     {
-                        strLog = ReadCleanLine(f);
-                        styleOverrideFlag = ParseInt(strLog);
-                        strLog = "";
+                        text = ReadCleanLine(f);
+                        pendingIndex = ParseInt(text);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11344))
+                    else if (text == StringTable.GetString2(11344))
                     {
-                        strLog = ReadRawLine(f);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11360))
+                    else if (text == StringTable.GetString2(11360))
                     {
-                        strLog = ReadRawLine(f);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11368))
+                    else if (text == StringTable.GetString2(11368))
                     {
-                        strLog = ReadRawLine(f);
-                        strLog = "";
+                        text = ReadRawLine(f);
+                        text = "";
                     }
-                    else if (strLog == StringTable.GetString2(11324))
+                    else if (text == StringTable.GetString2(11324))
                     {
-                        strLog = ReadCleanLine(f);
+                        text = ReadCleanLine(f);
 
                         // The override block is a flat list of marker/name and marker/value pairs.
                         // The first marker stores the override name in tmpStr, the next marker
                         // reads its value and applies it, and tmpStr is then cleared for the next
                         // pair. The inner loop runs until the block-end string.
-                        if (strLog == StringTable.GetString2(12758))
+                        if (text == StringTable.GetString2(12758))
                         {
                             string tmpStr = "";
                             do
                             {
-                                strLog = ReadCleanLine(f);
+                                text = ReadCleanLine(f);
 
-                                if (strLog == StringTable.GetString2(12212) || strLog == StringTable.GetString2(12774) || strLog == StringTable.GetString2(12224))
+                                if (text == StringTable.GetString2(12212) || text == StringTable.GetString2(12774) || text == StringTable.GetString2(12224))
                                 {
                                     if (tmpStr != "")
                                     {
-                                        strLog = ReadCleanLine(f);
+                                        text = ReadCleanLine(f);
 
                                         if (tmpStr == StringTable.GetString2(11344))
                                         {
                                             // Any value other than the compared string counts as
                                             // true, including an empty or unparsable value.
-                                            tmpDimStyle.TextInsideAlign = (strLog == StringTable.GetString2(4816)) ? false : true;
+                                            tmpDimStyle.TextInsideAlign = (text == StringTable.GetString2(4816)) ? false : true;
                                         }
                                         else if (tmpStr == StringTable.GetString2(11360))
                                         {
-                                            tmpDimStyle.TextOutsideAlign = (strLog == StringTable.GetString2(4816)) ? false : true;
+                                            tmpDimStyle.TextOutsideAlign = (text == StringTable.GetString2(4816)) ? false : true;
                                         }
                                         else if (tmpStr == StringTable.GetString2(11368))
                                         {
-                                            tmpDimStyle.ExtLine1 = (strLog == StringTable.GetString2(4816)) ? false : true;
+                                            tmpDimStyle.ExtLine1 = (text == StringTable.GetString2(4816)) ? false : true;
                                         }
                                         else if (tmpStr == StringTable.GetString2(11424))
                                         {
-                                            tmpDimStyle.ExtLine2 = (strLog == StringTable.GetString2(4816)) ? false : true;
+                                            tmpDimStyle.ExtLine2 = (text == StringTable.GetString2(4816)) ? false : true;
                                         }
                                         else if (tmpStr == StringTable.GetString2(11260))
                                         {
-                                            tmpDimStyle.OverallScale = ParseDouble(strLog);
+                                            tmpDimStyle.OverallScale = ParseDouble(text);
                                         }
                                         else if (tmpStr == StringTable.GetString2(11268))
                                         {
-                                            tmpDimStyle.ArrowSize = ParseDouble(strLog);
+                                            tmpDimStyle.ArrowSize = ParseDouble(text);
                                         }
                                         else if (tmpStr == StringTable.GetString2(11384))
                                         {
-                                            tmpDimStyle.ExtLineExt = ParseDouble(strLog);
+                                            tmpDimStyle.ExtLineExt = ParseDouble(text);
                                         }
                                         else if (tmpStr == StringTable.GetString2(11746))
                                         {
-                                            tmpDimStyle.DimLine1 = (strLog == StringTable.GetString2(4816)) ? false : true;
+                                            tmpDimStyle.DimLine1 = (text == StringTable.GetString2(4816)) ? false : true;
                                         }
                                         else if (tmpStr == StringTable.GetString2(11756))
                                         {
-                                            tmpDimStyle.DimLine2 = (strLog == StringTable.GetString2(4816)) ? false : true;
+                                            tmpDimStyle.DimLine2 = (text == StringTable.GetString2(4816)) ? false : true;
                                         }
                                         else if (tmpStr == StringTable.GetString2(11432))
                                         {
-                                            int t = ParseInt(strLog);
+                                            int t = ParseInt(text);
                                             tmpDimStyle.TextVerJust = (DimTextVerJust)t;
                                         }
                                         else if (tmpStr == StringTable.GetString2(11456))
                                         {
-                                            tmpDimStyle.TextHeight = ParseDouble(strLog);
+                                            tmpDimStyle.TextHeight = ParseDouble(text);
                                         }
                                         else if (tmpStr == StringTable.GetString2(11496))
                                         {
                                             // Kept apart from tmpDimStyle and applied only after
                                             // SetDimStyle, with -1 standing for "not given".
-                                            handSeg = ParseDouble(strLog);
+                                            linearScale = ParseDouble(text);
                                         }
                                         else if (tmpStr == StringTable.GetString2(11526))
                                         {
-                                            tmpDimStyle.DimGap = ParseDouble(strLog);
+                                            tmpDimStyle.DimGap = ParseDouble(text);
                                         }
                                         else if (tmpStr == StringTable.GetString2(11566))
                                         {
-                                            tmpDimStyle.DimLineForce = (ParseInt(strLog) == 1) ? true : false;
+                                            tmpDimStyle.DimLineForce = (ParseInt(text) == 1) ? true : false;
                                         }
                                         else if (tmpStr == StringTable.GetString2(11576))
                                         {
-                                            tmpDimStyle.TextInside = (ParseInt(strLog) == 1) ? true : false;
+                                            tmpDimStyle.TextInside = (ParseInt(text) == 1) ? true : false;
                                         }
                                         else if (tmpStr == StringTable.GetString2(11586))
                                         {
-                                            tmpDimStyle.DimLineInside = (ParseInt(strLog) == 1) ? true : false;
+                                            tmpDimStyle.DimLineInside = (ParseInt(text) == 1) ? true : false;
                                         }
                                         else if (tmpStr == StringTable.GetString2(11596))
                                         {
-                                            int ci = ParseInt(strLog);
+                                            int ci = ParseInt(text);
                                             SetColorIndex(tmpDimStyle.DimLineColor, ci);
                                         }
                                         else if (tmpStr == StringTable.GetString2(11606))
                                         {
-                                            int ci = ParseInt(strLog);
+                                            int ci = ParseInt(text);
                                             SetColorIndex(tmpDimStyle.ExtLineColor, ci);
                                         }
                                         else if (tmpStr == StringTable.GetString2(11616))
                                         {
-                                            int ci = ParseInt(strLog);
+                                            int ci = ParseInt(text);
                                             SetColorIndex(tmpDimStyle.TextColor, ci);
                                         }
                                         else if (tmpStr == StringTable.GetString2(11706))
                                         {
-                                            tmpDimStyle.DimUnit = (DimentionUnit)ParseInt(strLog);
+                                            tmpDimStyle.DimUnit = (DimentionUnit)ParseInt(text);
                                         }
                                         else if (tmpStr == StringTable.GetString2(11726))
                                         {
-                                            tmpDimStyle.TextMovement = (TextMoveEnum)ParseInt(strLog);
+                                            tmpDimStyle.TextMovement = (TextMoveEnum)ParseInt(text);
                                         }
                                         else if (tmpStr == StringTable.GetString2(11806))
                                         {
-                                            tmpDimStyle.DimFit = (DimFitEnum)ParseInt(strLog);
+                                            tmpDimStyle.DimFit = (DimFitEnum)ParseInt(text);
                                         }
                                         else if (tmpStr == StringTable.GetString2(11036))
                                         {
-                                            textStyleName = strLog;
+                                            textStyleName = text;
                                         }
                                         else if (tmpStr == StringTable.GetString2(11856))
                                         {
-                                            dimBlockName = strLog;
+                                            arrow1BlockName = text;
                                         }
                                         else if (tmpStr == StringTable.GetString2(11866))
                                         {
-                                            dimBlockName1 = strLog;
+                                            arrow2BlockName = text;
                                         }
                                         tmpStr = "";
                                     }
@@ -427,18 +426,18 @@ namespace DxfImport
                                         tmpStr = ReadCleanLine(f);
                                     }
                                 }
-                            } while (strLog != StringTable.GetString2(10852));
+                            } while (text != StringTable.GetString2(10852));
                         }
                     }
-                    else if (ReadIntVariable(strLog, f, buffScr) == 1)
+                    else if (ReadIntVariable(text, f, colorApplier) == 1)
                     {
-                        strLog = "";
+                        text = "";
                     }
-                } while (strLog != StringTable.GetString2(3172));
+                } while (text != StringTable.GetString2(3172));
 
                 // The skip flag is checked only after the whole entity has been read, so the
                 // stream is left at the next entity even when nothing is created.
-                if (!saveDwg)
+                if (!visible)
                 {
                     return null;
                 }
@@ -463,26 +462,26 @@ namespace DxfImport
                 sdMatrix matrix2 = ocs_to_wcs_transform.Inverse();
                 matrix2.TransFormPts(dimVertices);
 
-                int dimTypeI = nDimFlagInt;
+                int dimTypeI = dimFlags;
                 // The type flag packs extra bits 128, 64 and 32 above the type number; they are
                 // removed one by one, highest first. For example, 160 drops 128 to give 32, then
                 // drops 32 to give 0, which is rotated, and 33 ends as 1, which is aligned. Each
                 // bit is removed at most once, so this is only exact for flag values below 256.
-                int int2 = dimTypeI / 128;
+                int bits = dimTypeI / 128;
 
-                if (int2 >= 1)
+                if (bits >= 1)
                 {
                     dimTypeI -= 128;
                 }
 
-                int2 = dimTypeI / 64;
-                if (int2 >= 1)
+                bits = dimTypeI / 64;
+                if (bits >= 1)
                 {
                     dimTypeI -= 64;
                 }
 
-                int2 = dimTypeI / 32;
-                if (int2 >= 1)
+                bits = dimTypeI / 32;
+                if (bits >= 1)
                 {
                     dimTypeI -= 32;
                 }
@@ -536,29 +535,29 @@ namespace DxfImport
 
                 // The arrow names given on the entity are checked after the style's, so they win
                 // over them. This holds for both the resolved name and the pending one.
-                if (dimBlockName != "")
+                if (arrow1BlockName != "")
                 {
-                    sdBlock pDimBlock2 = drawArea.Blocks.Find(dimBlockName);
+                    sdBlock pDimBlock2 = drawArea.Blocks.Find(arrow1BlockName);
                     if (pDimBlock2 != null)
                     {
                         dim1BlkName = pDimBlock2.Name;
                     }
                     else
                     {
-                        sDimBlockName1 = dimBlockName;
+                        sDimBlockName1 = arrow1BlockName;
                     }
                 }
 
-                if (dimBlockName1 != "")
+                if (arrow2BlockName != "")
                 {
-                    sdBlock pDimBlock2 = drawArea.Blocks.Find(dimBlockName1);
+                    sdBlock pDimBlock2 = drawArea.Blocks.Find(arrow2BlockName);
                     if (pDimBlock2 != null)
                     {
                         dim2BlkName = pDimBlock2.Name;
                     }
                     else
                     {
-                        sDimBlockName2 = dimBlockName1;
+                        sDimBlockName2 = arrow2BlockName;
                     }
                 }
 
@@ -633,7 +632,7 @@ namespace DxfImport
                 }
 
                 pDimension.Label = strLabel;
-                pDimension.pendingIndex = styleOverrideFlag;
+                pDimension.pendingIndex = pendingIndex;
                 // The layout number is 0 when no layout line was present.
                 pDimension.viewport = FindLayoutByNumber(nLayoutNumber);
 
@@ -662,38 +661,38 @@ namespace DxfImport
                     }
                 }
 
-                SetEntityColor(pDimension, nLinetypeIndex);
+                SetEntityColor(pDimension, colorIndex);
 
-                if (handSeg != -1)
+                if (linearScale != -1)
                 {
-                    pDimension.dimStyleData.LinearScaleValue = handSeg;
+                    pDimension.dimStyleData.LinearScaleValue = linearScale;
                 }
 
                 if (dimTypeI == 0)
                 {
-                    pDimension.blockName = buffer;
+                    pDimension.blockName = blockName;
                 }
                 else if (dimTypeI == 1)
                 {
                     pDimension.ApplyMatrix(ocs_to_wcs_transform);
-                    pDimension.blockName = buffer;
+                    pDimension.blockName = blockName;
                 }
                 else if (dimTypeI == 3 || dimTypeI == 4)
                 {
                     pDimension.ApplyMatrix(ocs_to_wcs_transform);
-                    pDimension.blockName = buffer;
+                    pDimension.blockName = blockName;
                 }
                 else if (dimTypeI == 2 || dimTypeI == 5)
                 {
                     pDimension.ApplyMatrix(ocs_to_wcs_transform);
-                    pDimension.blockName = buffer;
+                    pDimension.blockName = blockName;
                 }
 
-                // The block named by buffer is shifted to point 2's z and marked exploded. This
-                // uses buffer's own lookup, not a later change to blockName.
+                // The block named by blockName is shifted to point 2's z and marked exploded. This
+                // uses the local blockName's own lookup, not a later change to pDimension.blockName.
                 if (pDimension.blockName != "")
                 {
-                    sdBlock pBlk = drawArea.Blocks.Blocks[buffer] as sdBlock;
+                    sdBlock pBlk = drawArea.Blocks.Blocks[blockName] as sdBlock;
                     if (pBlk != null)
                     {
                         pBlk.Move(new Point3D(0, 0, dimVertices[2].z));
@@ -702,7 +701,7 @@ namespace DxfImport
                 }
 
                 // Applies the colour values collected by ReadIntVariable during the loop.
-                buffScr.ApplyLineColor(pDimension);
+                colorApplier.ApplyLineColor(pDimension);
 
                 return pDimension;
             }
