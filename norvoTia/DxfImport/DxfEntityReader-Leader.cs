@@ -37,7 +37,7 @@ namespace DxfImport
             sdDimStyle curStyle = null;
             string Dim_blockoverride = "";
             string annotationHandle = "";
-            ColorApplier plane = new ColorApplier();
+            ColorApplier colorApplier = new ColorApplier();
             Point3DList points = new Point3DList();
 
             int pendingIndex = 0; int layoutNumber = 0;
@@ -388,9 +388,9 @@ namespace DxfImport
                         continue;
                     }
 
-                    // Remaining codes go to ReadIntVariable, which fills plane; a return of 1
+                    // Remaining codes go to ReadIntVariable, which fills colorApplier; a return of 1
                     // means it consumed the line.
-                    if (ReadIntVariable(str, f, plane) == 1)
+                    if (ReadIntVariable(str, f, colorApplier) == 1)
                     {                        
                         str = "";
                         continue;
@@ -459,7 +459,7 @@ namespace DxfImport
         public norvoTia.Objects.sdLine ReadLineObject(System.IO.StreamReader f)
         {
             string str; //Строка
-            ColorApplier plane = new ColorApplier();
+            ColorApplier colorApplier = new ColorApplier();
             bool visible = true;
             do
             {
@@ -538,7 +538,7 @@ namespace DxfImport
                 }
                 // Any code not listed goes to ParseRecord; a return of 1 means it consumed the
                 // line.
-                if (ParseRecord(str, f, plane) == 1)
+                if (ParseRecord(str, f, colorApplier) == 1)
                 {
                     str = "";
                     continue;
