@@ -223,53 +223,53 @@ namespace DxfImport
                 }
                 sdBlock sdblk = FindBlock(blockName);
 
-                sdInsert sdBlank = new sdInsert();
-                sdBlank.Label = label;
-                sdBlank.SetBlock(sdblk);
-                sdBlank.document = drawArea;
-                sdBlank.LayerName = layerName;
-                sdBlank.Label = blockName;
-                sdBlank.pendingIndex = pendingIndex;
-                sdBlank.viewport = FindLayoutByNumber(layoutNumber);
+                sdInsert insert = new sdInsert();
+                insert.Label = label;
+                insert.SetBlock(sdblk);
+                insert.document = drawArea;
+                insert.LayerName = layerName;
+                insert.Label = blockName;
+                insert.pendingIndex = pendingIndex;
+                insert.viewport = FindLayoutByNumber(layoutNumber);
                 // If setting the colour throws, the insert is still returned, with whatever colour
                 // it had before.
                 try
                 {
-                    SetEntityColor(sdBlank, color);
+                    SetEntityColor(insert, color);
                 }
                 catch (Exception)
                 {
                 }
 
 
-                sdBlank.SetOcsOrigin(insertPoint);
+                insert.SetOcsOrigin(insertPoint);
                 Point3D origin = new Point3D(0, 0, 0);
                 // Only the sign of each scale is stored in ScaleFactors. The magnitude is applied
                 // to ocsPoints through the matrix below. For example, a scale of (-2, 3, 1) gives
                 // factors (-1, 1, 1) and stretches the points by (2, 3, 1).
                 if (scale.x < 0)
                 {
-                    sdBlank.ScaleFactors.x = -1;
+                    insert.ScaleFactors.x = -1;
                 }
                 else
                 {
-                    sdBlank.ScaleFactors.x = 1;
+                    insert.ScaleFactors.x = 1;
                 }
                 if (scale.y < 0)
                 {
-                    sdBlank.ScaleFactors.y = -1;
+                    insert.ScaleFactors.y = -1;
                 }
                 else
                 {
-                    sdBlank.ScaleFactors.y = 1;
+                    insert.ScaleFactors.y = 1;
                 }
                 if (scale.z < 0)
                 {
-                    sdBlank.ScaleFactors.z = -1;
+                    insert.ScaleFactors.z = -1;
                 }
                 else
                 {
-                    sdBlank.ScaleFactors.z = 1;
+                    insert.ScaleFactors.z = 1;
                 }
                 // The order matters. The points are scaled about the origin, then rotated about
                 // ocsPoints[2], then carried through the extrusion matrix. Changing the order
@@ -277,34 +277,34 @@ namespace DxfImport
                 sdMatrix matrix = new sdMatrix();
                 matrix.SetIdentity();
                 matrix.Scale(Math.Abs(scale.x), Math.Abs(scale.y), Math.Abs(scale.z), origin);
-                sdMatrix.TransFormPts(sdBlank.ocsPoints, matrix.mat, 3);
+                sdMatrix.TransFormPts(insert.ocsPoints, matrix.mat, 3);
 
                 matrix.SetIdentity();
                 // The rotation angle is passed negated.
-                matrix.Rotate(origin, sdBlank.ocsPoints[2], -rotation);
-                sdMatrix.TransFormPts(sdBlank.ocsPoints, matrix.mat, 3);
+                matrix.Rotate(origin, insert.ocsPoints[2], -rotation);
+                sdMatrix.TransFormPts(insert.ocsPoints, matrix.mat, 3);
 
                 matrix.SetIdentity();
                 sdMath.GetMatrixDxf(extrusion, matrix);
                 // All four points are transformed here, including ocsPoints[3], which holds the
                 // insertion point after SetOcsOrigin.
-                matrix.TransFormPts(sdBlank.ocsPoints, 4);
+                matrix.TransFormPts(insert.ocsPoints, 4);
                 // Points 0 to 2 are still relative to the origin, so each one is shifted by the
                 // transformed insertion point in ocsPoints[3]. For example, an axis point (1, 0,
                 // 0) with an insertion point at (5, 2, 0) becomes (6, 2, 0).
                 for (int j = 0; j < 3; j++)
                 {
-                    sdBlank.ocsPoints[j].x += sdBlank.ocsPoints[3].x;
-                    sdBlank.ocsPoints[j].y += sdBlank.ocsPoints[3].y;
-                    sdBlank.ocsPoints[j].z += sdBlank.ocsPoints[3].z;
+                    insert.ocsPoints[j].x += insert.ocsPoints[3].x;
+                    insert.ocsPoints[j].y += insert.ocsPoints[3].y;
+                    insert.ocsPoints[j].z += insert.ocsPoints[3].z;
                 }
-                sdBlank.VertexList.Add(sdBlank.ocsPoints[3]);
-                sdBlank.LineType = lineType;
-                sdBlank.UpdateTransform();
+                insert.VertexList.Add(insert.ocsPoints[3]);
+                insert.LineType = lineType;
+                insert.UpdateTransform();
 
                 // Colour values that ReadIntVariable collected during the loop are applied last,
                 // after the transform has been updated.
-                colorApplier.ApplyLineColor(sdBlank);
+                colorApplier.ApplyLineColor(insert);
 
 
                 // A collected item that is not an sdAttribute becomes null here. Reading its Text
@@ -317,7 +317,7 @@ namespace DxfImport
                     {
                         if (attribute.Text != null)
                         {
-                            sdBlank.attributeList.Add(attribute);
+                            insert.attributeList.Add(attribute);
                         }
                     }
                     catch (Exception)
@@ -327,11 +327,11 @@ namespace DxfImport
                 }
                 // The inverse transform is applied to the attributes only when the insert has an
                 // owner block.
-                if (sdBlank.ownerBlock != null)
+                if (insert.ownerBlock != null)
                 {
-                    sdBlank.ApplyInverseToAttributes();
+                    insert.ApplyInverseToAttributes();
                 }
-                return sdBlank;
+                return insert;
             }
             catch
             {
