@@ -112,7 +112,7 @@ namespace DxfImport
             {
                 this.CurrentSection = LegacyVersionString;
             }
-            this.LayoutsByName.Clear();
+            this.ExportHelperOwners.Clear();
             this.drawArea = area;
             this.drawArea.Blocks.ApplyToAll(this);
             // The count is read once, before the loop. Hatches and children appended by AddObject
@@ -126,7 +126,7 @@ namespace DxfImport
                 {
                     // Each helper is recorded together with its owner so that the cleanup after
                     // writing can remove it from the right container.
-                    this.LayoutsByName.Add(polyhatch, this.drawArea);
+                    this.ExportHelperOwners.Add(polyhatch, this.drawArea);
                     this.drawArea.AddObject(polyhatch);
                 }
                 List<sdBase> children = this.drawArea.Objects2[i].GetChildren();
@@ -134,7 +134,7 @@ namespace DxfImport
                 {
                     for (int j = 0; j < children.Count; j++)
                     {
-                        this.LayoutsByName.Add(children[j], this.drawArea);
+                        this.ExportHelperOwners.Add(children[j], this.drawArea);
                         this.drawArea.AddObject(children[j]);
                     }
                 }
@@ -260,11 +260,11 @@ namespace DxfImport
                 this.WriteProject(writer, dxf, images);
                 dxf.WriteStringValue(0, Resources.StringTable.GetString2(13912));
                 writer.Close();
-                // Removes every helper object recorded in LayoutsByName, so the drawing ends up as
+                // Removes every helper object recorded in ExportHelperOwners, so the drawing ends up as
                 // it was before the export. A value of sdDrawArea means the key was added to the
                 // top-level object list. A value of sdBlock means the key was added to that
                 // block's children.
-                System.Collections.IDictionaryEnumerator enumerator = this.LayoutsByName.GetEnumerator();
+                System.Collections.IDictionaryEnumerator enumerator = this.ExportHelperOwners.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
                     if (enumerator.Value is sdDrawArea)

@@ -48,7 +48,7 @@ namespace DxfImport
 
 		internal string CurrentTextStyleName;
 
-		internal Hashtable LayoutsByName;
+		internal Hashtable ExportHelperOwners;
 
 		private Hashtable BlockDefinitions;
 
@@ -68,7 +68,7 @@ namespace DxfImport
 			InvariantFormat = new NumberFormatInfo();
 			CurrentLayerName = StringTable.GetString2(3172);
 			CurrentTextStyleName = StringTable.GetString2(10302);
-			LayoutsByName = new Hashtable();
+			ExportHelperOwners = new Hashtable();
 			BlockDefinitions = new Hashtable();
 			ActiveSymbol = "";
 			ActiveText = "";

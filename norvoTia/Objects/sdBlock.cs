@@ -1133,7 +1133,7 @@ namespace norvoTia.Objects
 				sdPolyhatch sdPolyhatch = sdBase.ReadHatch(reader);
 				if (sdPolyhatch != null)
 				{
-					reader.LayoutsByName.Add(sdPolyhatch, this);
+					reader.ExportHelperOwners.Add(sdPolyhatch, this);
 					Children.Add(sdPolyhatch);
 				}
 			}
