@@ -18,14 +18,14 @@
 				// three loops.
 				writer.WriteStringValue(0, Resources.StringTable.GetString2(10342));
 				writer.WriteStringValue(2, Resources.StringTable.GetString2(13846));
-				bool flag = this.IsTablesOrBlocksSection();
+				bool flag = this.IsSupportedVersion();
 				if (flag)
 				{
 					// The returned id is discarded here; the call only advances the writer's
 					// handle counter so later handles stay in sequence.
 					writer.NextEntityId();
 				}
-				bool flag2 = this.IsTablesOrBlocksSection();
+				bool flag2 = this.IsSupportedVersion();
 				if (flag2)
 				{
 					writer.WriteStringValue(100, Resources.StringTable.GetString2(10380));
@@ -62,7 +62,7 @@
 					if (flag5)
 					{
 						writer.WriteStringValue(0, Resources.StringTable.GetString2(13846));
-						bool flag6 = this.IsTablesOrBlocksSection();
+						bool flag6 = this.IsSupportedVersion();
 						if (flag6)
 						{
 							int num = writer.NextEntityId();
@@ -71,7 +71,7 @@
 							// outside the tables or blocks section.
 							sdBlock.OwnerHandle = (num - 1).ToString(Resources.StringTable.GetString2(14870));
 						}
-						bool flag7 = this.IsTablesOrBlocksSection();
+						bool flag7 = this.IsSupportedVersion();
 						if (flag7)
 						{
 							writer.WriteStringValue(100, Resources.StringTable.GetString2(10530));
@@ -89,12 +89,12 @@
 				for (int j = 0; j < area.LabelManager.Labels.Count; j++)
 				{
 					writer.WriteStringValue(0, Resources.StringTable.GetString2(13846));
-					bool flag8 = this.IsTablesOrBlocksSection();
+					bool flag8 = this.IsSupportedVersion();
 					if (flag8)
 					{
 						writer.NextEntityId();
 					}
-					bool flag9 = this.IsTablesOrBlocksSection();
+					bool flag9 = this.IsSupportedVersion();
 					if (flag9)
 					{
 						writer.WriteStringValue(100, Resources.StringTable.GetString2(10530));

@@ -331,8 +331,8 @@ namespace DxfImport
             // fails.
             DxfEntityReader.InstanceCounter = 0;
             DxfEntityReader.HeaderMarker = Resources.StringTable.GetString2(16358);
-            DxfEntityReader.LegacyVersionString = Resources.StringTable.GetString2(16374);
-            DxfEntityReader.BlocksSectionName = Resources.StringTable.GetString2(16390);
+            DxfEntityReader.DxfVersion2000 = Resources.StringTable.GetString2(16374);
+            DxfEntityReader.DxfVersion2004 = Resources.StringTable.GetString2(16390);
         }
     }
 }

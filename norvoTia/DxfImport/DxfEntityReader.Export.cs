@@ -71,9 +71,9 @@ namespace DxfImport
                         dxf.WriteStringValue(90, Resources.StringTable.GetString2(3172));
                         break;
                 }
-                // When CurrentSection is BlocksSectionName, a second group 90 follows the one
+                // When DxfVersion is DxfVersion2004, a second group 90 follows the one
                 // written in the switch.
-                if (this.CurrentSection == BlocksSectionName)
+                if (this.DxfVersion == DxfVersion2004)
                 {
                     dxf.WriteStringValue(90, Resources.StringTable.GetString2(4816));
                 }
@@ -97,20 +97,20 @@ namespace DxfImport
         {
             // The value 0x60 is 96.
             this.Resolution = 0x60;
-            // Only ver2004 selects BlocksSectionName. Every other version, including ver2000, uses
-            // LegacyVersionString. Later checks against CurrentSection decide which optional
+            // Only ver2004 selects DxfVersion2004. Every other version, including ver2000, uses
+            // DxfVersion2000. Later checks against DxfVersion decide which optional
             // groups get written.
             if (DXFVersion.ver2000 == version)
             {
-                this.CurrentSection = LegacyVersionString;
+                this.DxfVersion = DxfVersion2000;
             }
             else if (DXFVersion.ver2004 == version)
             {
-                this.CurrentSection = BlocksSectionName;
+                this.DxfVersion = DxfVersion2004;
             }
             else
             {
-                this.CurrentSection = LegacyVersionString;
+                this.DxfVersion = DxfVersion2000;
             }
             this.ExportHelperOwners.Clear();
             this.drawArea = area;
@@ -145,7 +145,7 @@ namespace DxfImport
             StreamWriter writer = new StreamWriter(fileName);
             try
             {
-                DxfWriter dxf = new DxfWriter(writer, LegacyVersionString);
+                DxfWriter dxf = new DxfWriter(writer, DxfVersion2000);
                 this.WriteHeader(writer, dxf);
                 this.WriteStyleTable(writer, dxf);
                 dxf.WriteStringValue(0, Resources.StringTable.GetString2(13996));
@@ -361,7 +361,7 @@ namespace DxfImport
         internal void WriteBlockRecord(DxfWriter dxf, StreamWriter writer, DimensionLabel label)
         {
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(13780));
-            if (this.IsTablesOrBlocksSection())
+            if (this.IsSupportedVersion())
             {
                 dxf.WriteHandle(label.Number);
                 dxf.WriteStringValue(100, Resources.StringTable.GetString2(12990));
@@ -379,7 +379,7 @@ namespace DxfImport
             // record.
             label.Dimension.ExportDxf(writer, dxf);
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(12678));
-            if (this.IsTablesOrBlocksSection())
+            if (this.IsSupportedVersion())
             {
                 dxf.NextEntityId();
                 dxf.WriteStringValue(100, Resources.StringTable.GetString2(12990));
@@ -406,14 +406,14 @@ namespace DxfImport
         }
 
         /// <summary>
-        /// Subclass and owner groups are emitted only while IsTablesOrBlocksSection holds.
+        /// Subclass and owner groups are emitted only while IsSupportedVersion holds.
         /// Otherwise just the entity name is written.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void WriteEntityStart(DxfWriter dxf, int handle)
         {
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(13780));
-            if (this.IsTablesOrBlocksSection())
+            if (this.IsSupportedVersion())
             {
                 dxf.WriteIntegerCode(5, handle);
                 dxf.WriteStringValue(100, Resources.StringTable.GetString2(12990));
@@ -427,7 +427,7 @@ namespace DxfImport
         internal void WriteEntityEnd(DxfWriter dxf, int handle)
         {
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(12678));
-            if (this.IsTablesOrBlocksSection())
+            if (this.IsSupportedVersion())
             {
                 dxf.WriteIntegerCode(5, handle);
                 dxf.WriteStringValue(100, Resources.StringTable.GetString2(12990));
@@ -451,7 +451,7 @@ namespace DxfImport
             dxf.WriteStringValue(100, Resources.StringTable.GetString2(10380));
             dxf.WriteIntValue(70, 1);
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(14708));
-            if (this.IsTablesOrBlocksSection())
+            if (this.IsSupportedVersion())
             {
                 dxf.NextEntityId();
                 dxf.WriteStringValue(100, Resources.StringTable.GetString2(10530));
@@ -470,11 +470,11 @@ namespace DxfImport
         {
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(10342));
             dxf.WriteStringValue(2, Resources.StringTable.GetString2(14780));
-            if (this.IsTablesOrBlocksSection())
+            if (this.IsSupportedVersion())
             {
                 dxf.NextEntityId();
             }
-            if (this.IsTablesOrBlocksSection())
+            if (this.IsSupportedVersion())
             {
                 dxf.WriteStringValue(100, Resources.StringTable.GetString2(10380));
             }
@@ -492,21 +492,21 @@ namespace DxfImport
         {
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(10342));
             dxf.WriteStringValue(2, Resources.StringTable.GetString2(13766));
-            if (this.IsTablesOrBlocksSection())
+            if (this.IsSupportedVersion())
             {
                 dxf.NextEntityId();
             }
-            if (this.IsTablesOrBlocksSection())
+            if (this.IsSupportedVersion())
             {
                 dxf.WriteStringValue(100, Resources.StringTable.GetString2(10380));
             }
             dxf.WriteIntValue(70, 1);
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(13766));
-            if (this.IsTablesOrBlocksSection())
+            if (this.IsSupportedVersion())
             {
                 dxf.NextEntityId();
             }
-            if (this.IsTablesOrBlocksSection())
+            if (this.IsSupportedVersion())
             {
                 dxf.WriteStringValue(100, Resources.StringTable.GetString2(10530));
                 dxf.WriteStringValue(100, Resources.StringTable.GetString2(14792));
@@ -566,8 +566,8 @@ namespace DxfImport
             dxf.WriteIntValue(0x4d, 0);
             dxf.WriteIntValue(0x4e, 0);
             // The extra groups written here (281, 65, the origin and the X/Y axes) are emitted
-            // only while IsTablesOrBlocksSection holds.
-            if (this.IsTablesOrBlocksSection())
+            // only while IsSupportedVersion holds.
+            if (this.IsSupportedVersion())
             {
                 dxf.WriteIntValue(0x119, 0);
                 dxf.WriteIntValue(0x41, 1);
@@ -594,11 +594,11 @@ namespace DxfImport
         {
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(10342));
             dxf.WriteStringValue(2, Resources.StringTable.GetString2(14860));
-            if (this.IsTablesOrBlocksSection())
+            if (this.IsSupportedVersion())
             {
                 dxf.NextEntityId();
             }
-            if (this.IsTablesOrBlocksSection())
+            if (this.IsSupportedVersion())
             {
                 dxf.WriteStringValue(100, Resources.StringTable.GetString2(10380));
             }

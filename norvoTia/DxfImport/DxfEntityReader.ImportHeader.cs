@@ -575,7 +575,7 @@ namespace DxfImport
             writer.WriteStringValue(0, StringTable.GetString2(13996));
             writer.WriteStringValue(2, StringTable.GetString2(14014));
             writer.WriteStringValue(9, StringTable.GetString2(13730));
-            writer.WriteStringValue(1, CurrentSection);
+            writer.WriteStringValue(1, DxfVersion);
             writer.WriteStringValue(9, StringTable.GetString2(14030));
             // Writes a fixed value of 100000 under group code 5.
             writer.WriteIntValue(5, 100000);

@@ -515,9 +515,9 @@ namespace DxfImport
 			{
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
-				// Storing the value line in CurrentSection changes which section later lines are
-				// read under.
-				CurrentSection = MetinSatiri;
+				// Storing the value line in DxfVersion changes what IsSupportedVersion and
+				// IsExtendedVersion report from then on.
+				DxfVersion = MetinSatiri;
 				return true;
 			}
 

@@ -24,13 +24,13 @@ namespace DxfImport
 
 		internal int Resolution;
 
-		internal string CurrentSection;
+		internal string DxfVersion;
 
 		internal static string HeaderMarker;
 
-		internal static string LegacyVersionString;
+		internal static string DxfVersion2000;
 
-		internal static string BlocksSectionName;
+		internal static string DxfVersion2004;
 
 		private Hashtable MlinesByStyleName;
 
@@ -147,9 +147,9 @@ namespace DxfImport
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal bool IsTablesOrBlocksSection()
+		internal bool IsSupportedVersion()
 		{
-			if (CurrentSection == LegacyVersionString || CurrentSection == BlocksSectionName)
+			if (DxfVersion == DxfVersion2000 || DxfVersion == DxfVersion2004)
 			{
 				return true;
 			}
@@ -157,9 +157,9 @@ namespace DxfImport
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal bool IsBlocksSection()
+		internal bool IsExtendedVersion()
 		{
-			if (CurrentSection == BlocksSectionName)
+			if (DxfVersion == DxfVersion2004)
 			{
 				return true;
 			}

@@ -82,7 +82,7 @@ namespace Export
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal bool IsSupportedVersion()
         {
-            if (DxfVersion == DxfImport.DxfEntityReader.LegacyVersionString || DxfVersion == DxfImport.DxfEntityReader.BlocksSectionName)
+            if (DxfVersion == DxfImport.DxfEntityReader.DxfVersion2000 || DxfVersion == DxfImport.DxfEntityReader.DxfVersion2004)
             {
                 return true;
             }
@@ -92,7 +92,7 @@ namespace Export
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal bool IsExtendedVersion()
         {
-            return DxfVersion == DxfImport.DxfEntityReader.BlocksSectionName;
+            return DxfVersion == DxfImport.DxfEntityReader.DxfVersion2004;
         }
 
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -161,7 +161,7 @@ namespace norvoTia.View
         internal void WriteBlockBegin(DxfImport.DxfEntityReader reader, Export.DxfWriter writer, string name)
         {
             writer.WriteStringValue(0, Resources.StringTable.GetString2(13846));
-            if (reader.IsTablesOrBlocksSection())
+            if (reader.IsSupportedVersion())
             {
                 // The counter is read before NextEntityId advances it, so DrawOrder is the id
                 // given to this record, and later records use it as their owner.
@@ -179,7 +179,7 @@ namespace norvoTia.View
             // This writes the block header and its end marker together; the caller fills the block
             // between them only if it writes after this returns.
             writer.WriteStringValue(0, Resources.StringTable.GetString2(13780));
-            if (reader.IsTablesOrBlocksSection())
+            if (reader.IsSupportedVersion())
             {
                 writer.NextEntityId();
                 writer.WriteIntegerCode(330, this.DrawOrder);
@@ -195,7 +195,7 @@ namespace norvoTia.View
             writer.WriteStringValue(3, name);
             writer.WriteStringValue(1, "");
             writer.WriteStringValue(0, Resources.StringTable.GetString2(12678));
-            if (reader.IsTablesOrBlocksSection())
+            if (reader.IsSupportedVersion())
             {
                 writer.NextEntityId();
                 writer.WriteIntegerCode(330, this.DrawOrder);
