@@ -934,7 +934,7 @@ namespace DxfImport
                 sdMText.Rotation = rotation;
             }
             // The text is cached under its handle, which was read into label.
-            LineTypeCache.Add(label, sdMText);
+            AnnotationsByHandle.Add(label, sdMText);
             return sdMText;
         }
     }

@@ -37,7 +37,7 @@ namespace DxfImport
             // These collections live on the reader instance, so they are cleared at the start of
             // every import. Otherwise handles, leaders and multilines from a previous file would
             // be linked into this drawing.
-            LineTypeCache.Clear();
+            AnnotationsByHandle.Clear();
             Leaders.Clear();
             MlinesByStyleName.Clear();
             DeferredEntities.Clear();
@@ -473,10 +473,10 @@ namespace DxfImport
             for (int leaderIndex = 0; leaderIndex < Leaders.Count; leaderIndex++)
             {
                 // Leaders store only the handle of their annotation, and that handle is looked up
-                // in LineTypeCache. Linking waits until here because the annotation entity may
+                // in AnnotationsByHandle. Linking waits until here because the annotation entity may
                 // come after the leader in the file. A handle with no cached object leaves the
                 // leader without an annotation.
-                sdBase annotation = LineTypeCache[Leaders[leaderIndex].annotationHandle] as sdBase;
+                sdBase annotation = AnnotationsByHandle[Leaders[leaderIndex].annotationHandle] as sdBase;
 
                 if (annotation != null)
                 {

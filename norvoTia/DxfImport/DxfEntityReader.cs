@@ -36,7 +36,7 @@ namespace DxfImport
 
 		private List<norvoTia.Objects.sdLeader> Leaders;
 
-		private Hashtable LineTypeCache;
+		private Hashtable AnnotationsByHandle;
 
 		internal ArrayList PendingInserts;
 
@@ -62,7 +62,7 @@ namespace DxfImport
 			DeferredEntities = new List<DimensionArrowBlocks>();
 			MlinesByStyleName = new Hashtable();
 			Leaders = new List<norvoTia.Objects.sdLeader>();
-			LineTypeCache = new Hashtable();
+			AnnotationsByHandle = new Hashtable();
 			PendingInserts = new ArrayList();
 			// A fixed number format is used so parsing does not depend on the machine culture.
 			InvariantFormat = new NumberFormatInfo();
