@@ -11,7 +11,7 @@
 		internal partial class DxfEntityReader
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal void WriteDrawing(DxfWriter writer, sdDrawArea area)
+			internal void WriteBlockRecordTable(DxfWriter writer, sdDrawArea area)
 			{
 				// Emits the table header, one entry per viewport, then per non-reserved block,
 				// then per extra block record, then closes the table; entry order follows these
@@ -107,7 +107,7 @@
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal void WriteLineStyles(DxfWriter writer)
+			internal void WriteMlineStyleDictionary(DxfWriter writer)
 			{
 				writer.WriteStringValue(0, Resources.StringTable.GetString2(10790));
 				writer.WriteStringValue(5, Resources.StringTable.GetString2(12016));

@@ -150,7 +150,7 @@ namespace DxfImport
                 this.WriteStyleTable(writer, dxf);
                 dxf.WriteStringValue(0, Resources.StringTable.GetString2(13996));
                 dxf.WriteStringValue(2, Resources.StringTable.GetString2(14588));
-                this.WriteHeaderVariables(dxf);
+                this.WriteViewportTable(dxf);
                 area.LineTypes.ExportDxf(writer, dxf);
                 area.Layers.ExportDxf(writer, dxf);
                 area.TextStyles.WriteTableSection(writer, dxf);
@@ -169,7 +169,7 @@ namespace DxfImport
                 {
                     viewports[k].AssignNextId(ref dxf.EntityIdCounter);
                 }
-                this.WriteDrawing(dxf, area);
+                this.WriteBlockRecordTable(dxf, area);
                 dxf.WriteStringValue(0, Resources.StringTable.GetString2(14120));
                 dxf.WriteStringValue(0, Resources.StringTable.GetString2(13996));
                 dxf.WriteStringValue(2, Resources.StringTable.GetString2(14604));
@@ -217,7 +217,7 @@ namespace DxfImport
                 this.drawArea.Blocks.ExportBlocks(writer, dxf, this);
                 for (int labelIndex = 0; labelIndex < this.drawArea.LabelManager.Labels.Count; labelIndex++)
                 {
-                    this.WriteBlockRecord(dxf, writer, this.drawArea.LabelManager.Labels[labelIndex]);
+                    this.WriteLabelBlock(dxf, writer, this.drawArea.LabelManager.Labels[labelIndex]);
                 }
                 dxf.WriteStringValue(0, Resources.StringTable.GetString2(14120));
                 // The entity section is written only when the drawing has top-level objects. In
@@ -257,7 +257,7 @@ namespace DxfImport
                     }
                     dxf.WriteStringValue(0, Resources.StringTable.GetString2(14120));
                 }
-                this.WriteProject(writer, dxf, images);
+                this.WriteObjectsSection(writer, dxf, images);
                 dxf.WriteStringValue(0, Resources.StringTable.GetString2(13912));
                 writer.Close();
                 // Removes every helper object recorded in ExportHelperOwners, so the drawing ends up as
@@ -288,7 +288,7 @@ namespace DxfImport
         /// label list is empty.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal bool HasBlockNamed(string name)
+        internal bool HasLabelNamed(string name)
         {
             for (int i = 0; i < this.drawArea.LabelManager.Labels.Count; i++)
             {
@@ -333,7 +333,7 @@ namespace DxfImport
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal bool IsNameReserved(string name, sdDrawArea area)
         {
-            if (area.StringItems.Contains(name) || this.HasBlockNamed(name))
+            if (area.StringItems.Contains(name) || this.HasLabelNamed(name))
             {
                 return true;
             }
@@ -358,7 +358,7 @@ namespace DxfImport
         /// handed out by the counter.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void WriteBlockRecord(DxfWriter dxf, StreamWriter writer, DimensionLabel label)
+        internal void WriteLabelBlock(DxfWriter dxf, StreamWriter writer, DimensionLabel label)
         {
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(13780));
             if (this.IsSupportedVersion())
@@ -396,13 +396,13 @@ namespace DxfImport
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void WriteEmptyBlock(DxfWriter dxf, string name, int handle)
         {
-            this.WriteEntityStart(dxf, handle);
+            this.WriteBlockStart(dxf, handle);
             dxf.WriteStringValue(2, name);
             dxf.WriteIntValue(0x46, 0);
             dxf.WriteCoordinateTriple(10, 0.0, 0.0, 0.0);
             dxf.WriteStringValue(3, name);
             dxf.WriteStringValue(1, "");
-            this.WriteEntityEnd(dxf, handle + 1);
+            this.WriteBlockEnd(dxf, handle + 1);
         }
 
         /// <summary>
@@ -410,7 +410,7 @@ namespace DxfImport
         /// Otherwise just the entity name is written.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void WriteEntityStart(DxfWriter dxf, int handle)
+        internal void WriteBlockStart(DxfWriter dxf, int handle)
         {
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(13780));
             if (this.IsSupportedVersion())
@@ -424,7 +424,7 @@ namespace DxfImport
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void WriteEntityEnd(DxfWriter dxf, int handle)
+        internal void WriteBlockEnd(DxfWriter dxf, int handle)
         {
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(12678));
             if (this.IsSupportedVersion())
@@ -488,7 +488,7 @@ namespace DxfImport
         /// 12/0x16 (22) and 13/0x17 (23).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void WriteHeaderVariables(DxfWriter dxf)
+        internal void WriteViewportTable(DxfWriter dxf)
         {
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(10342));
             dxf.WriteStringValue(2, Resources.StringTable.GetString2(13766));

@@ -438,7 +438,7 @@ namespace DxfImport
                         }
                         else if (code == StringTable.GetString2(13980))
                         {
-                            LoadLayer(reader);
+                            ReadLayoutPage(reader);
                         }
                     }
                     catch (Exception)

@@ -21,7 +21,7 @@ namespace DxfImport
         /// them to the view whose CurrentId equals the id read from the file. If no view matches,
         /// everything that was read is discarded.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)] public void LoadLayer(StreamReader reader)
+        [MethodImpl(MethodImplOptions.NoInlining)] public void ReadLayoutPage(StreamReader reader)
         {   string line = "";
             // Default margins and page size, kept whenever the file leaves out a matching code.
             double marginLeft = 0.1249999981226883;

@@ -16,7 +16,7 @@ namespace DxfImport
 		/// one call inside a block, changes the file that readers of it parse.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal void WriteProject(StreamWriter writer, DxfWriter dxf, List<sdImage> images)
+		internal void WriteObjectsSection(StreamWriter writer, DxfWriter dxf, List<sdImage> images)
 		{
 			// One handle value is shared by three writes below: the dictionary reference written
 			// when textures exist, TextureMng.WriteDictionaryEntries and TextureMng.WriteObjects.
@@ -196,7 +196,7 @@ namespace DxfImport
 			writer.WriteLine(GetString2(4816));
 			// The line styles are written through the dxf writer, not through writer directly.
 			// Both are assumed to target the same stream, or these lines would land out of place.
-			this.WriteLineStyles(dxf);
+			this.WriteMlineStyleDictionary(dxf);
 			writer.WriteLine(GetString2(3172));
 			writer.WriteLine(GetString2(10790));
 			writer.WriteLine(GetString2(10996));
@@ -357,7 +357,7 @@ namespace DxfImport
 			}
 			// The multiline styles write their style objects here, after the viewport settings and
 			// before the closing fixed blocks; they are the entries of the dictionary that
-			// WriteLineStyles wrote above. drawArea gives them the drawing's colours.
+			// WriteMlineStyleDictionary wrote above. drawArea gives them the drawing's colours.
 			drawArea.MlineStyles.DrawAll(writer, dxf, drawArea);
 			writer.WriteLine(GetString2(3172));
 			writer.WriteLine(GetString2(14520));
