@@ -18,66 +18,59 @@
 				// three loops.
 				writer.WriteStringValue(0, Resources.StringTable.GetString2(10342));
 				writer.WriteStringValue(2, Resources.StringTable.GetString2(13846));
-				bool flag = this.IsSupportedVersion();
-				if (flag)
+				if (this.IsSupportedVersion())
 				{
 					// The returned id is discarded here; the call only advances the writer's
 					// handle counter so later handles stay in sequence.
 					writer.NextEntityId();
 				}
-				bool flag2 = this.IsSupportedVersion();
-				if (flag2)
+				if (this.IsSupportedVersion())
 				{
 					writer.WriteStringValue(100, Resources.StringTable.GetString2(10380));
 				}
 				writer.WriteIntValue(70, 1);
-				List<sdViewport> list = area.GetAllViewports();
-				for (int i = 0; i < list.Count; i++)
+				List<sdViewport> viewports = area.GetAllViewports();
+				for (int i = 0; i < viewports.Count; i++)
 				{
-					string text = Resources.StringTable.GetString2(11090);
-					bool flag3 = i == 0;
-					if (flag3)
+					string blockName = Resources.StringTable.GetString2(11090);
+					if (i == 0)
 					{
-						text = Resources.StringTable.GetString2(14620);
+						blockName = Resources.StringTable.GetString2(14620);
 					}
 					else
 					{
 						// Index 1 keeps the base name with no suffix; from index 2 on the suffix
 						// is i - 2, so index 2 gets "0", index 3 gets "1".
-						bool flag4 = i > 1 && i > 0;
-						if (flag4)
+						if (i > 1 && i > 0)
 						{
-							text += (i - 2).ToString();
+							blockName += (i - 2).ToString();
 						}
 					}
-					list[i].WriteBlockBegin(this, writer, text);
+					viewports[i].WriteBlockBegin(this, writer, blockName);
 				}
 				IDictionaryEnumerator enumerator = area.Blocks.m_blocks.GetEnumerator();
 				while (enumerator.MoveNext())
 				{
-					sdBlock sdBlock = enumerator.Value as sdBlock;
+					sdBlock block = enumerator.Value as sdBlock;
 					// Reserved names are skipped so they are not written twice alongside the
 					// viewport entries.
-					bool flag5 = !this.IsNameReserved(sdBlock.Name, area);
-					if (flag5)
+					if (!this.IsNameReserved(block.Name, area))
 					{
 						writer.WriteStringValue(0, Resources.StringTable.GetString2(13846));
-						bool flag6 = this.IsSupportedVersion();
-						if (flag6)
+						if (this.IsSupportedVersion())
 						{
-							int num = writer.NextEntityId();
+							int entityId = writer.NextEntityId();
 							// Stores the handle one below the id returned by NextEntityId,
 							// formatted with the string-table format; blocks are left unchanged
 							// outside the tables or blocks section.
-							sdBlock.OwnerHandle = (num - 1).ToString(Resources.StringTable.GetString2(14870));
+							block.OwnerHandle = (entityId - 1).ToString(Resources.StringTable.GetString2(14870));
 						}
-						bool flag7 = this.IsSupportedVersion();
-						if (flag7)
+						if (this.IsSupportedVersion())
 						{
 							writer.WriteStringValue(100, Resources.StringTable.GetString2(10530));
 							writer.WriteStringValue(100, Resources.StringTable.GetString2(14876));
 						}
-						writer.WriteStringValue(2, sdBlock.BlockName);
+						writer.WriteStringValue(2, block.BlockName);
 						writer.WriteIntegerCode(340, 0);
 						writer.WriteStringValue(102, Resources.StringTable.GetString2(14920));
 						writer.WriteStringValue(331, Resources.StringTable.GetString2(14940));
@@ -89,13 +82,11 @@
 				for (int j = 0; j < area.LabelManager.Labels.Count; j++)
 				{
 					writer.WriteStringValue(0, Resources.StringTable.GetString2(13846));
-					bool flag8 = this.IsSupportedVersion();
-					if (flag8)
+					if (this.IsSupportedVersion())
 					{
 						writer.NextEntityId();
 					}
-					bool flag9 = this.IsSupportedVersion();
-					if (flag9)
+					if (this.IsSupportedVersion())
 					{
 						writer.WriteStringValue(100, Resources.StringTable.GetString2(10530));
 						writer.WriteStringValue(100, Resources.StringTable.GetString2(14876));
