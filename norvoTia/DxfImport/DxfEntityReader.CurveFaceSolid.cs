@@ -35,7 +35,7 @@ namespace DxfImport
 			string name = "";
 			// double.MaxValue in x marks "no point started yet", so the first x code does not
 			// flush an empty point into a list.
-			Point3D point = new Point3D(1.7976931348623157E+308, 0.0, 0.0);
+			Point3D point = new Point3D(double.MaxValue, 0.0, 0.0);
 			bool inControlPoints = false;
 			do
 			{
