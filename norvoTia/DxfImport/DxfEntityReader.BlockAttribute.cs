@@ -354,18 +354,18 @@ namespace DxfImport
 					}
 					else if (text == StringTable.GetString2(11014))
 					{
-						string text2 = ReadRawLine(reader);
+						string layerName = ReadRawLine(reader);
 						if (BlockFather != null)
 						{
-							BlockFather.LayerName = text2;
+							BlockFather.LayerName = layerName;
 						}
 					}
 					else if (text == StringTable.GetString2(11002))
 					{
-						string text3 = ReadRawLine(reader);
+						string lineType = ReadRawLine(reader);
 						if (BlockFather != null)
 						{
-							BlockFather.LineType = text3;
+							BlockFather.LineType = lineType;
 						}
 					}
 					else if (text == StringTable.GetString2(12346))
@@ -386,10 +386,10 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12384))
 					{
 						ActiveText = StringTable.GetString2(12384);
-						sdBase sdBase2 = ReadCurve(reader);
-						if (sdBase2 != null)
+						sdBase curve = ReadCurve(reader);
+						if (curve != null)
 						{
-							BlockFather.AddObject(sdBase2);
+							BlockFather.AddObject(curve);
 						}
 					}
 					else if (text == StringTable.GetString2(12400))
@@ -450,11 +450,11 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12472))
 					{
 						ActiveText = StringTable.GetString2(12472);
-						sdBase sdBase3 = ReadLwPolyline(reader);
-						if (sdBase3 != null)
+						sdBase lwPolyline = ReadLwPolyline(reader);
+						if (lwPolyline != null)
 						{
-							sdBase3.Regen();
-							BlockFather.AddObject(sdBase3);
+							lwPolyline.Regen();
+							BlockFather.AddObject(lwPolyline);
 						}
 					}
 					else if (text == StringTable.GetString2(12496))
@@ -469,19 +469,19 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12508))
 					{
 						ActiveText = StringTable.GetString2(12508);
-						sdBase sdBase4 = ReadRay(reader);
-						if (sdBase4 != null)
+						sdBase ray = ReadRay(reader);
+						if (ray != null)
 						{
-							BlockFather.AddObject(sdBase4);
+							BlockFather.AddObject(ray);
 						}
 					}
 					else if (text == StringTable.GetString2(12518))
 					{
 						ActiveText = StringTable.GetString2(12518);
-						sdBase sdBase5 = ReadConstructionLine(reader);
-						if (sdBase5 != null)
+						sdBase constructionLine = ReadConstructionLine(reader);
+						if (constructionLine != null)
 						{
-							BlockFather.AddObject(sdBase5);
+							BlockFather.AddObject(constructionLine);
 						}
 					}
 					else if (text == StringTable.GetString2(12532))
@@ -517,11 +517,11 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12574))
 					{
 						ActiveText = StringTable.GetString2(12574);
-						sdBase sdBase6 = ReadPoint(reader);
-						if (sdBase6 != null)
+						sdBase point = ReadPoint(reader);
+						if (point != null)
 						{
-							sdBase6.UpdateBounds();
-							BlockFather.AddObject(sdBase6);
+							point.UpdateBounds();
+							BlockFather.AddObject(point);
 						}
 					}
 					else if (text == StringTable.GetString2(12588))
@@ -536,11 +536,11 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12602))
 					{
 						ActiveText = StringTable.GetString2(12602);
-						sdBase sdBase7 = ReadDimension(reader);
-						if (sdBase7 != null)
+						sdBase dimension = ReadDimension(reader);
+						if (dimension != null)
 						{
-							((IRegenAll)sdBase7).RegenAll();
-							BlockFather.AddObject(sdBase7);
+							((IRegenAll)dimension).RegenAll();
+							BlockFather.AddObject(dimension);
 						}
 					}
 					else if (text == StringTable.GetString2(12624))
@@ -557,10 +557,10 @@ namespace DxfImport
 					else if (text == StringTable.GetString2(12640))
 					{
 						ActiveText = StringTable.GetString2(12640);
-						sdBase sdBase8 = ReadEllipse(reader);
-						if (sdBase8 != null)
+						sdBase ellipse = ReadEllipse(reader);
+						if (ellipse != null)
 						{
-							BlockFather.AddObject(sdBase8);
+							BlockFather.AddObject(ellipse);
 						}
 					}
 					else if (text == StringTable.GetString2(12658))
