@@ -2,7 +2,7 @@ namespace DxfImport
 {
 	/// <summary>
 	/// Block record read from a DXF table: its name and whether its data carries the marker that
-	/// ReadLayoutSettings looks for.
+	/// ReadBlockRecord looks for.
 	/// </summary>
 	internal class BlockDefinition
 	{

@@ -113,7 +113,7 @@ namespace DxfImport
                     }
                     else if (code == StringTable.GetString2(13846))
                     {
-                        ReadLayoutSettings(reader);
+                        ReadBlockRecord(reader);
                     }
                     else if (code == StringTable.GetString2(10502))
                     {

@@ -167,7 +167,7 @@ namespace DxfImport
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal void ReadLayoutSettings(StreamReader reader)
+		internal void ReadBlockRecord(StreamReader reader)
 		{
 			string text = "";
 			BlockDefinition blockDefinition = new BlockDefinition();
