@@ -265,8 +265,7 @@ namespace DxfImport
                     else if (text == StringTable.GetString2(11250))
                     {
                         text = ReadRawLine(f);
-                        int t = ParseInt(text);
-                        lwDwg = (LineWeightEnum)t;
+                        lwDwg = (LineWeightEnum)ParseInt(text);
                         text = "";
                     }
                     else if (text == StringTable.GetString2(12236))
@@ -351,8 +350,7 @@ namespace DxfImport
                                         }
                                         else if (tmpStr == StringTable.GetString2(11432))
                                         {
-                                            int t = ParseInt(text);
-                                            tmpDimStyle.TextVerJust = (DimTextVerJust)t;
+                                            tmpDimStyle.TextVerJust = (DimTextVerJust)ParseInt(text);
                                         }
                                         else if (tmpStr == StringTable.GetString2(11456))
                                         {
