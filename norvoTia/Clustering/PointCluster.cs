@@ -15,7 +15,6 @@ namespace Clustering
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal PointCluster(Point3D a)
 		{
-			Runtime.NoOpHelper.Noop();
 			Center = new Point3D(0.0, 0.0, 0.0);
 			Samples = new List<Point3D>();
 			Center = a;

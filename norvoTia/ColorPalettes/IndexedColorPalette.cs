@@ -19,7 +19,6 @@ namespace ColorPalettes
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public IndexedColorPalette()
 		{
-			Runtime.NoOpHelper.Noop();
 
 		}
 
@@ -30,7 +29,6 @@ namespace ColorPalettes
 			// TypeInitializationException, and the type stays unusable for the rest of the
 			// process.
 			LicenseManager.Validate(typeof(IndexedColorPalette));
-			Runtime.NoOpHelper.Noop();
 		}
 		
 		/// <summary>

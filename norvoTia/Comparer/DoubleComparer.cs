@@ -14,7 +14,6 @@ namespace norvoTia.Comparer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DoubleComparer()
         {
-            Runtime.NoOpHelper.Noop();
             
         }
        

@@ -19,7 +19,6 @@ namespace Comparers2
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public DistanceComparer()
     {
-      Runtime.NoOpHelper.Noop();
       this.IsEnabled = true;
     }
 

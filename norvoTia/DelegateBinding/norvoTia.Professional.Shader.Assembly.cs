@@ -14,7 +14,6 @@ namespace DelegateBinding
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DelegateBinder()
 		{
-			Runtime.NoOpHelper.Noop();
 		}
 		internal delegate void BindingCallback(Object o);
 		internal static Module ManifestModule;
@@ -22,7 +21,6 @@ namespace DelegateBinding
 		[MethodImpl(MethodImplOptions.NoInlining)]
         static DelegateBinder()
         {
-			Runtime.NoOpHelper.Noop();
             ManifestModule = typeof(DelegateBinder).Assembly.ManifestModule;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -17,7 +17,6 @@ namespace Distances
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     internal WeightedPoint(norvoTia.sdGeometry.Point3D Pnt3D, double lastSegment)
     {
-      Runtime.NoOpHelper.Noop();
       this.Position = Pnt3D;
       // The distance is stored as given; nothing here computes it from Position.
       this.Distance = lastSegment;

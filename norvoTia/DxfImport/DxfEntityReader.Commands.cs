@@ -326,7 +326,6 @@ namespace DxfImport
             // Runs once per type, before any static field is set. If validation throws, the type
             // fails to initialise and every later use of it fails as well.
             LicenseManager.Validate(typeof(DxfEntityReader));
-            Runtime.NoOpHelper.Noop();
             // Static fields are assigned after validation, so they are never set when validation
             // fails.
             DxfEntityReader.InstanceCounter = 0;

@@ -45,7 +45,6 @@ namespace DxfText
         [MethodImpl(MethodImplOptions.NoInlining)]
         public MarkerText()
         {
-            Runtime.NoOpHelper.Noop();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

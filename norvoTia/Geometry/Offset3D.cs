@@ -20,7 +20,6 @@ namespace Geometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Offset3D()
         {
-            Runtime.NoOpHelper.Noop();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

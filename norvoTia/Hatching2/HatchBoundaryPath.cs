@@ -34,7 +34,6 @@ namespace Hatching2
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HatchBoundaryPath() : base()
         {
-            Runtime.NoOpHelper.Noop();
             this.hatches = new List<Hatch>();
         }
 

@@ -15,7 +15,6 @@ namespace norvoTia.Main
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public sdKeyEventArgs(int keyValue)
     {
-       Runtime.NoOpHelper.Noop();
        KeyValue = keyValue;
     }
 

@@ -86,7 +86,6 @@ namespace norvoTia.MeshIndex
         //Constructor
         public Face3dDecoy(int a, int b, int c, int d)
         {
-            Runtime.NoOpHelper.Noop();
             
             // Both arrays always have 4 entries, and Reverse and ToString rely on that length.
             this.index = new int[4];
@@ -154,7 +153,6 @@ namespace norvoTia.MeshIndex
         static Face3dDecoy()
         {
             LicenseManager.Validate(typeof(Face3dDecoy));
-            Runtime.NoOpHelper.Noop();
         }
     }
 }

@@ -55,13 +55,11 @@ namespace norvoTia.Objects
         static sdPolyline()
         {
             LicenseManager.Validate(typeof(sdPolyline));
-            Runtime.NoOpHelper.Noop();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public sdPolyline()
         {
-            Runtime.NoOpHelper.Noop();
             VertexList = new Point3DList(8);
             Counter++;
         }

@@ -32,7 +32,6 @@ namespace norvoTia.Objects
         [System.ComponentModel.Browsable(false)]
         public sdSelectBase()
         {
-            Runtime.NoOpHelper.Noop();
             
             InteractionAttributes = new External.External.InterAttrib();
         }
@@ -99,7 +98,6 @@ namespace norvoTia.Objects
         {
             // Validated once, on the first use of sdSelectBase.
             LicenseManager.Validate(typeof(sdSelectBase));
-            Runtime.NoOpHelper.Noop();
         }
     }
 }

@@ -16,7 +16,6 @@ namespace Ordering
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public RationalReverseComparer()
         {
-            Runtime.NoOpHelper.Noop();
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         int IComparer<Rational>.Compare(Rational x, Rational y)

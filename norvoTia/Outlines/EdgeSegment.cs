@@ -16,7 +16,6 @@ namespace Outlines
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public EdgeSegment(norvoTia.sdGeometry.Line3D a)
     {
-      Runtime.NoOpHelper.Noop();
       this.Line = a;
     }
 

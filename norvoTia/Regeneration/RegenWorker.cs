@@ -27,7 +27,6 @@ namespace Regeneration
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public RegenWorker(List<sdBase> a)
     {
-      Runtime.NoOpHelper.Noop();
       this.MinCorner = new norvoTia.sdGeometry.Point3D();
       this.MaxCorner = new norvoTia.sdGeometry.Point3D();
       this.objects = new List<sdBase>();
@@ -144,7 +143,6 @@ namespace Regeneration
     static RegenWorker()
     {
       LicenseManager.Validate(typeof (RegenWorker));
-      Runtime.NoOpHelper.Noop();
       RegenWorker.completedCount = 0;
       RegenWorker.AllDone = new ManualResetEvent(false);
       RegenWorker.expectedCount = 0;

@@ -17,12 +17,10 @@ namespace Registration
 
         [MethodImpl(MethodImplOptions.NoInlining)] internal RegistrationStore() : base()
         {
-            Runtime.NoOpHelper.Noop();
         }
         [MethodImpl(MethodImplOptions.NoInlining)] static RegistrationStore()
         {
             LicenseManager.Validate(typeof(RegistrationStore));
-            Runtime.NoOpHelper.Noop();
             publicKeyXml = Resources.StringTable.GetString2(16956);
             privateKeyXml = Resources.StringTable.GetString2(17446);
         }

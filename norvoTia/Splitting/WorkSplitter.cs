@@ -14,7 +14,6 @@ namespace Splitting
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public WorkSplitter()
     {
-      Runtime.NoOpHelper.Noop();
     }
 
     /// <summary>

@@ -24,7 +24,6 @@ namespace norvoTia.Utility
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HatchPatternSelection()
         {
-            Runtime.NoOpHelper.Noop();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -33,7 +32,6 @@ namespace norvoTia.Utility
             // The licence is checked before the pattern arrays are assigned, so a failed check
             // leaves both fields unset.
             LicenseManager.Validate(typeof(HatchPatternSelection));
-            Runtime.NoOpHelper.Noop();
             
 	        // 128 bytes laid out as 8 rows of 16. The byte values are the pattern bits and must
 	        // not be reordered.

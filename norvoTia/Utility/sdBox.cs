@@ -27,13 +27,11 @@ namespace norvoTia.Utility
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public sdBox()
         {
-            Runtime.NoOpHelper.Noop();
             max = new Point3D(0, 0, 0); min = new Point3D(0, 0, 0);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public sdBox(Point3D max1, Point3D mi)
         {
-            Runtime.NoOpHelper.Noop();
             max = new Point3D(0, 0, 0); min = new Point3D(0, 0, 0);
             // The placeholders are replaced by the given references, and the arguments are stored
             // as given, with no reordering.

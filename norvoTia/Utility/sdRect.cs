@@ -52,7 +52,6 @@ namespace norvoTia.Utility
         [MethodImpl(MethodImplOptions.NoInlining)]
         public sdRect(double left1, double bottom1, double right1, double top1)//left,bottm,right,top
         {
-            Runtime.NoOpHelper.Noop();
             
             // Corners may be passed in either order. Equal values take the else branch and give
             // the same result.

@@ -30,7 +30,6 @@ namespace norvoTia.sdGeometry
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public TempPoints()
         {
-            Runtime.NoOpHelper.Noop();
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         static TempPoints()
@@ -38,7 +37,6 @@ namespace norvoTia.sdGeometry
             // Throws LicenseException when no valid license is found, so the type can never be
             // used without one.
             LicenseManager.Validate(typeof(TempPoints));
-            Runtime.NoOpHelper.Noop();
             points = new Point3D[5];
             axis = new Point3D[4];
         }

@@ -78,7 +78,6 @@ namespace norvoTia.sdGeometry
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public sdPlane()
         {
-            Runtime.NoOpHelper.Noop();
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public void Set(Point3D v0, Point3D v1, Point3D v2)

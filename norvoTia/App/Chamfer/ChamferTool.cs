@@ -41,7 +41,6 @@ namespace App.Chamfer
          [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 public ChamferTool()
         {
-            Runtime.NoOpHelper.Noop();
             chamferEntitySet = new List<norvoTia.Interface.IChamfer>();
             chamferPts = new Point3DList();
             chamferLocalDists = new List<double>();

@@ -8,7 +8,6 @@ namespace App.EdgeLoops
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public EdgeLinkNode( norvoTia.sdGeometry.Line3DRat edge )
         {
-            Runtime.NoOpHelper.Noop();
             Edge = edge;
         }
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

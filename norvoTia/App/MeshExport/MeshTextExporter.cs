@@ -10,7 +10,6 @@ namespace App.MeshExport
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal MeshTextExporter()
         {
-            Runtime.NoOpHelper.Noop();
         }
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal void Export( string path, global::System.Collections.Generic.List<norvoTia.Objects.sdBase> objects )

@@ -30,7 +30,6 @@ namespace Drawing.Lines
         public LineHoldObject(sdBase inObj, sdBase inHoldLine)
             : base(inObj, inHoldLine)
         {
-            Runtime.NoOpHelper.Noop();
             LineHoldCount++;
             // Both links are set after the base constructor has run; the constructor arguments win
             // over anything the base stored.
@@ -360,7 +359,6 @@ static LineHoldObject()
             // The license is checked once, at type initialisation, so a failure surfaces as a
             // TypeInitializationException on first use.
             System.ComponentModel.LicenseManager.Validate(typeof(LineHoldObject));
-            Runtime.NoOpHelper.Noop();
         }
 
     }

@@ -27,7 +27,6 @@ namespace Drawing.Multilines
         public MultilineHoldObject(sdBase inObj, sdBase inHoldLine)
             : base(inObj, inHoldLine)
         {
-            Runtime.NoOpHelper.Noop();
             MultilineHoldCount++;
             parentObj = inObj;
             topParent = inHoldLine;
@@ -168,7 +167,6 @@ namespace Drawing.Multilines
 static MultilineHoldObject()
         {
             System.ComponentModel.LicenseManager.Validate(typeof(MultilineHoldObject));
-            Runtime.NoOpHelper.Noop();
         }
 
     }

@@ -27,7 +27,6 @@ namespace Drawing.Polylines
         public PolylineHoldObject(sdBase inObj, sdBase inHoldLine)
             : base(inObj, inHoldLine)
         {
-            Runtime.NoOpHelper.Noop();
             PolylineHoldCount++;
 
             parentObj = inObj;
@@ -146,7 +145,6 @@ namespace Drawing.Polylines
 static PolylineHoldObject()
         {
             System.ComponentModel.LicenseManager.Validate(typeof(PolylineHoldObject));
-            Runtime.NoOpHelper.Noop();
         }
 
     }

@@ -31,7 +31,6 @@ namespace Drawing.Texts
         public TextHoldObject(sdBase inObj, sdBase inHoldLine)
             : base(inObj,inHoldLine)
         {
-            Runtime.NoOpHelper.Noop();
             TextHoldCount++;
             parentObj = inObj;
             topParent = inHoldLine;
@@ -169,7 +168,6 @@ static TextHoldObject()
         {
             // The license is checked once, at type initialisation.
             System.ComponentModel.LicenseManager.Validate(typeof(TextHoldObject));
-            Runtime.NoOpHelper.Noop();
         }
     }
 }

@@ -16,7 +16,6 @@ namespace norvoTia.External.External
         public InterAttrib()
         {
             // DispStatus keeps its default until it is set.
-            Runtime.NoOpHelper.Noop();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

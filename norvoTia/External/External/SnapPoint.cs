@@ -33,7 +33,6 @@ namespace norvoTia.External.External
         [MethodImpl(MethodImplOptions.NoInlining)]
         public SnapPoint(Point3D pt, OSnapType Type)
         {
-            Runtime.NoOpHelper.Noop();
             
             // The placeholder point is replaced by pt, so the caller's Point3D is stored as given.
             point = new Point3D(0, 0, 0);
@@ -47,7 +46,6 @@ namespace norvoTia.External.External
         [MethodImpl(MethodImplOptions.NoInlining)]
         public SnapPoint()
         {
-            Runtime.NoOpHelper.Noop();
             // The parameterless form starts at the origin, with type left at its default.
             point = new Point3D(0, 0, 0);
         }

@@ -136,7 +136,6 @@ namespace norvoTia.External.Rendering
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public TextJusticationConverter()
         {
-            Runtime.NoOpHelper.Noop();
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         static TextJusticationConverter()
@@ -152,7 +151,6 @@ namespace norvoTia.External.Rendering
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public TextureProperty()
         {
-            Runtime.NoOpHelper.Noop();
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         static TextureProperty()
@@ -174,12 +172,10 @@ namespace norvoTia.External.Rendering
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public sdMouseEventArgs()
         {
-            Runtime.NoOpHelper.Noop();
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public sdMouseEventArgs(ButtonEnum b, int c, int x, int y, int d)
         {
-            Runtime.NoOpHelper.Noop();
             Button = b;
             X = x;
             Y = y;
@@ -200,7 +196,6 @@ namespace norvoTia.External.Rendering
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public sdSize(double width, double height)
         {
-            Runtime.NoOpHelper.Noop();
             Width = width;
             Height = height;
         }
@@ -223,7 +218,6 @@ namespace norvoTia.External.Rendering
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public sdFont(string name, double height)
         {
-            Runtime.NoOpHelper.Noop();
             // The defaults are overwritten by the arguments just below, so Size always ends up
             // equal to height.
             Size = 10;
@@ -244,13 +238,11 @@ namespace norvoTia.External.Rendering
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public sdOwnCursor(CursorType c)
         {
-            Runtime.NoOpHelper.Noop();
             cursor = c;
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public sdOwnCursor()
         {
-            Runtime.NoOpHelper.Noop();
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         static sdOwnCursor()

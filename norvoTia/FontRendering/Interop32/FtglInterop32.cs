@@ -17,7 +17,6 @@ namespace FontRendering.Interop32
 
         [MethodImpl(MethodImplOptions.NoInlining)] public FtglInterop32() : base()
         {
-            Runtime.NoOpHelper.Noop();
         }
         [MethodImpl(MethodImplOptions.NoInlining)] static FtglInterop32()
         {

@@ -15,7 +15,6 @@ namespace FontRendering.Interop64
 
         [MethodImpl(MethodImplOptions.NoInlining)] public FtglInterop64() : base()
         {
-            Runtime.NoOpHelper.Noop();
         }
         [MethodImpl(MethodImplOptions.NoInlining)] static FtglInterop64()
         {

@@ -112,7 +112,6 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal sd3dVertex(Point3DRat point, sdBase pa)
 		{
-			global::Runtime.NoOpHelper.Noop();
 			EdgeList = new List<sd3dEdge>();
 			FaceList = new List<sd3dFace>();
 			rationalPoint = new Point3DRat((Rational)0, (Rational)0, (Rational)0);
@@ -128,7 +127,6 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal sd3dVertex(Rational x, Rational y, Rational z, sdBase pa)
 		{
-			global::Runtime.NoOpHelper.Noop();
 			EdgeList = new List<sd3dEdge>();
 			FaceList = new List<sd3dFace>();
 			rationalPoint = new Point3DRat((Rational)0, (Rational)0, (Rational)0);
@@ -167,7 +165,6 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal sd3dVertex(int id, sdBase pa)
 		{
-			global::Runtime.NoOpHelper.Noop();
 			EdgeList = new List<sd3dEdge>();
 			FaceList = new List<sd3dFace>();
 			rationalPoint = new Point3DRat((Rational)0, (Rational)0, (Rational)0);

@@ -57,7 +57,6 @@ namespace norvoTia.Professional.Shader
 		/// </summary>
 		public ShaderShadow()
 		{
-			Runtime.NoOpHelper.Noop();
 		}
 
 		/// <summary>

@@ -47,7 +47,6 @@ internal class AngularDimensionTool : norvoTia.Tools.sdTool
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 public AngularDimensionTool()
         {
-            Runtime.NoOpHelper.Noop();
             angularPts = new Point3DList();
             EntitySet = new List<sdBase>();
             DrawStep = 0;

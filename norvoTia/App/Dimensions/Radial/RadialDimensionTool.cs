@@ -27,7 +27,6 @@ namespace App.Dimensions.Radial
          [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 public RadialDimensionTool()
         {
-            Runtime.NoOpHelper.Noop();
         }
         #endregion
 

@@ -44,7 +44,6 @@ internal class RotatedDimensionTool : norvoTia.Tools.sdTool
          [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 public RotatedDimensionTool()
         {
-            Runtime.NoOpHelper.Noop();
         }
         #endregion 
         
