@@ -76,7 +76,7 @@ namespace PrintLayout
 			pageSetupDialog = new PageSetupDialog();
 			printDialog = new PrintDialog();
 			printDocument = new System.Drawing.Printing.PrintDocument();
-            printDocument.DocumentName = ResourceStrings.bhHy6ay5Vn(2130);
+            printDocument.DocumentName = ResourceStrings.GetString(2130);
 
 			printPreviewDialog.Document = printDocument;			
 			pageSetupDialog.Document = printDocument;
@@ -91,7 +91,7 @@ namespace PrintLayout
 
             printDocument.PrintPage += new System.Drawing.Printing.PrintPageEventHandler(OnPrintPage);
 
-            printDocument.DefaultPageSettings.PaperSize.PaperName = ResourceStrings.bhHy6ay5Vn(2162);
+            printDocument.DefaultPageSettings.PaperSize.PaperName = ResourceStrings.GetString(2162);
 
 			// The document takes the setup dialog's printer settings, so both start with the same
 			// printer.
@@ -206,125 +206,125 @@ namespace PrintLayout
 			// previewButton
 			// 
 			this.previewButton.Location = new System.Drawing.Point(267, 351);
-			this.previewButton.Name = ResourceStrings.bhHy6ay5Vn(2170);
+			this.previewButton.Name = ResourceStrings.GetString(2170);
 			this.previewButton.Size = new System.Drawing.Size(75, 23);
 			this.previewButton.TabIndex = 3;
-            this.previewButton.Text = ResourceStrings.bhHy6ay5Vn(2196);
+            this.previewButton.Text = ResourceStrings.GetString(2196);
             previewButton.Click += new System.EventHandler(OnPreviewButtonClick);
 			// 
 			// printButton
 			// 
 			this.printButton.Location = new System.Drawing.Point(434, 351);
-			this.printButton.Name = ResourceStrings.bhHy6ay5Vn(2214);
+			this.printButton.Name = ResourceStrings.GetString(2214);
 			this.printButton.Size = new System.Drawing.Size(80, 23);
 			this.printButton.TabIndex = 4;
-            this.printButton.Text = ResourceStrings.bhHy6ay5Vn(2236);
+            this.printButton.Text = ResourceStrings.GetString(2236);
             printButton.Click += new System.EventHandler(OnPrintButtonClick);
 			// 
 			// closeButton
 			// 
 			this.closeButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.closeButton.Location = new System.Drawing.Point(520, 351);
-			this.closeButton.Name = ResourceStrings.bhHy6ay5Vn(2250);
+			this.closeButton.Name = ResourceStrings.GetString(2250);
 			this.closeButton.Size = new System.Drawing.Size(75, 23);
 			this.closeButton.TabIndex = 5;
-            this.closeButton.Text = ResourceStrings.bhHy6ay5Vn(2250);
+            this.closeButton.Text = ResourceStrings.GetString(2250);
             closeButton.Click += new System.EventHandler(OnCloseButtonClick);
 			// 
 			// pageSetupButton
 			// 
 			this.pageSetupButton.Location = new System.Drawing.Point(348, 351);
-			this.pageSetupButton.Name = ResourceStrings.bhHy6ay5Vn(2262);
+			this.pageSetupButton.Name = ResourceStrings.GetString(2262);
 			this.pageSetupButton.Size = new System.Drawing.Size(80, 23);
 			this.pageSetupButton.TabIndex = 6;
-            this.pageSetupButton.Text = ResourceStrings.bhHy6ay5Vn(2290);
+            this.pageSetupButton.Text = ResourceStrings.GetString(2290);
             pageSetupButton.Click += new System.EventHandler(OnPageSetupButtonClick);
 			// 
 			// landscapeRadioButton
 			// 
 			this.landscapeRadioButton.Location = new System.Drawing.Point(40, 24);
-			this.landscapeRadioButton.Name = ResourceStrings.bhHy6ay5Vn(2322);
+			this.landscapeRadioButton.Name = ResourceStrings.GetString(2322);
 			this.landscapeRadioButton.Size = new System.Drawing.Size(64, 16);
 			this.landscapeRadioButton.TabIndex = 0;
-            this.landscapeRadioButton.Text = ResourceStrings.bhHy6ay5Vn(2346);
+            this.landscapeRadioButton.Text = ResourceStrings.GetString(2346);
             landscapeRadioButton.CheckedChanged += new System.EventHandler(OnLandscapeCheckedChanged);
 			// 
 			// portraitRadioButton
 			// 
 			this.portraitRadioButton.Location = new System.Drawing.Point(144, 24);
-			this.portraitRadioButton.Name = ResourceStrings.bhHy6ay5Vn(2366);
+			this.portraitRadioButton.Name = ResourceStrings.GetString(2366);
 			this.portraitRadioButton.Size = new System.Drawing.Size(80, 16);
 			this.portraitRadioButton.TabIndex = 1;
-            this.portraitRadioButton.Text = ResourceStrings.bhHy6ay5Vn(2392);
+            this.portraitRadioButton.Text = ResourceStrings.GetString(2392);
             // 
             // orientationGroupBox
             // 
             this.orientationGroupBox.Controls.Add(this.landscapeRadioButton);
 			this.orientationGroupBox.Controls.Add(this.portraitRadioButton);
 			this.orientationGroupBox.Location = new System.Drawing.Point(352, 106);
-			this.orientationGroupBox.Name = ResourceStrings.bhHy6ay5Vn(492);
+			this.orientationGroupBox.Name = ResourceStrings.GetString(492);
 			this.orientationGroupBox.Size = new System.Drawing.Size(240, 48);
 			this.orientationGroupBox.TabIndex = 2;
 			this.orientationGroupBox.TabStop = false;
-            this.orientationGroupBox.Text = ResourceStrings.bhHy6ay5Vn(2414);
+            this.orientationGroupBox.Text = ResourceStrings.GetString(2414);
             // 
             // bottomMarginTextBox
             // 
             this.bottomMarginTextBox.Location = new System.Drawing.Point(168, 40);
-			this.bottomMarginTextBox.Name = ResourceStrings.bhHy6ay5Vn(2440);
+			this.bottomMarginTextBox.Name = ResourceStrings.GetString(2440);
 			this.bottomMarginTextBox.Size = new System.Drawing.Size(56, 20);
 			this.bottomMarginTextBox.TabIndex = 7;
 			// 
 			// rightMarginTextBox
 			// 
 			this.rightMarginTextBox.Location = new System.Drawing.Point(168, 16);
-			this.rightMarginTextBox.Name = ResourceStrings.bhHy6ay5Vn(2462);
+			this.rightMarginTextBox.Name = ResourceStrings.GetString(2462);
 			this.rightMarginTextBox.Size = new System.Drawing.Size(56, 20);
 			this.rightMarginTextBox.TabIndex = 6;
 			// 
 			// topMarginTextBox
 			// 
 			this.topMarginTextBox.Location = new System.Drawing.Point(48, 40);
-			this.topMarginTextBox.Name = ResourceStrings.bhHy6ay5Vn(2482);
+			this.topMarginTextBox.Name = ResourceStrings.GetString(2482);
 			this.topMarginTextBox.Size = new System.Drawing.Size(56, 20);
 			this.topMarginTextBox.TabIndex = 5;
 			// 
 			// bottomMarginLabel
 			// 
 			this.bottomMarginLabel.Location = new System.Drawing.Point(120, 40);
-			this.bottomMarginLabel.Name = ResourceStrings.bhHy6ay5Vn(626);
+			this.bottomMarginLabel.Name = ResourceStrings.GetString(626);
 			this.bottomMarginLabel.Size = new System.Drawing.Size(48, 16);
 			this.bottomMarginLabel.TabIndex = 3;
-            this.bottomMarginLabel.Text = ResourceStrings.bhHy6ay5Vn(2498);
+            this.bottomMarginLabel.Text = ResourceStrings.GetString(2498);
             // 
             // rightMarginLabel
             // 
             this.rightMarginLabel.Location = new System.Drawing.Point(120, 16);
-			this.rightMarginLabel.Name = ResourceStrings.bhHy6ay5Vn(884);
+			this.rightMarginLabel.Name = ResourceStrings.GetString(884);
 			this.rightMarginLabel.Size = new System.Drawing.Size(40, 16);
 			this.rightMarginLabel.TabIndex = 2;
-            this.rightMarginLabel.Text = ResourceStrings.bhHy6ay5Vn(2518);
+            this.rightMarginLabel.Text = ResourceStrings.GetString(2518);
             // 
             // topMarginLabel
             // 
             this.topMarginLabel.Location = new System.Drawing.Point(16, 40);
-			this.topMarginLabel.Name = ResourceStrings.bhHy6ay5Vn(652);
+			this.topMarginLabel.Name = ResourceStrings.GetString(652);
 			this.topMarginLabel.Size = new System.Drawing.Size(48, 16);
 			this.topMarginLabel.TabIndex = 1;
-            this.topMarginLabel.Text = ResourceStrings.bhHy6ay5Vn(2536);
+            this.topMarginLabel.Text = ResourceStrings.GetString(2536);
             // 
             // leftMarginLabel
             // 
             this.leftMarginLabel.Location = new System.Drawing.Point(16, 16);
-			this.leftMarginLabel.Name = ResourceStrings.bhHy6ay5Vn(44);
+			this.leftMarginLabel.Name = ResourceStrings.GetString(44);
 			this.leftMarginLabel.Size = new System.Drawing.Size(32, 16);
 			this.leftMarginLabel.TabIndex = 0;
-            this.leftMarginLabel.Text = ResourceStrings.bhHy6ay5Vn(2550);
+            this.leftMarginLabel.Text = ResourceStrings.GetString(2550);
             // 
             // leftMarginTextBox
             // 
             this.leftMarginTextBox.Location = new System.Drawing.Point(48, 16);
-			this.leftMarginTextBox.Name = ResourceStrings.bhHy6ay5Vn(2566);
+			this.leftMarginTextBox.Name = ResourceStrings.GetString(2566);
 			this.leftMarginTextBox.Size = new System.Drawing.Size(56, 20);
 			this.leftMarginTextBox.TabIndex = 4;
 			// 
@@ -340,28 +340,28 @@ namespace PrintLayout
 			this.marginsGroupBox.Controls.Add(this.leftMarginTextBox);
 			this.marginsGroupBox.Controls.Add(this.centerMarginsButton);
 			this.marginsGroupBox.Location = new System.Drawing.Point(352, 8);
-			this.marginsGroupBox.Name = ResourceStrings.bhHy6ay5Vn(714);
+			this.marginsGroupBox.Name = ResourceStrings.GetString(714);
 			this.marginsGroupBox.Size = new System.Drawing.Size(240, 98);
 			this.marginsGroupBox.TabIndex = 7;
 			this.marginsGroupBox.TabStop = false;
-            this.marginsGroupBox.Text = ResourceStrings.bhHy6ay5Vn(2584);
+            this.marginsGroupBox.Text = ResourceStrings.GetString(2584);
             // 
             // centerMarginsButton
             // 
             this.centerMarginsButton.Location = new System.Drawing.Point(82, 66);
-			this.centerMarginsButton.Name = ResourceStrings.bhHy6ay5Vn(2610);
+			this.centerMarginsButton.Name = ResourceStrings.GetString(2610);
 			this.centerMarginsButton.Size = new System.Drawing.Size(104, 23);
 			this.centerMarginsButton.TabIndex = 9;
-            this.centerMarginsButton.Text = ResourceStrings.bhHy6ay5Vn(2636);
+            this.centerMarginsButton.Text = ResourceStrings.GetString(2636);
             centerMarginsButton.Click += new System.EventHandler(OnCenterMarginsButtonClick);
             // 
             // testButton
             // 
             this.testButton.Location = new System.Drawing.Point(22, 351);
-			this.testButton.Name = ResourceStrings.bhHy6ay5Vn(2672);
+			this.testButton.Name = ResourceStrings.GetString(2672);
 			this.testButton.Size = new System.Drawing.Size(75, 23);
 			this.testButton.TabIndex = 8;
-            this.testButton.Text = ResourceStrings.bhHy6ay5Vn(2702);
+            this.testButton.Text = ResourceStrings.GetString(2702);
             testButton.Visible = false;
             testButton.Click += new System.EventHandler(OnTestButtonClick);
             // 
@@ -371,22 +371,22 @@ namespace PrintLayout
 			this.displayTypeGroupBox.Controls.Add(this.displayTypeLabel);
 			this.displayTypeGroupBox.Controls.Add(this.calculateButton);
 			this.displayTypeGroupBox.Location = new System.Drawing.Point(352, 154);
-			this.displayTypeGroupBox.Name = ResourceStrings.bhHy6ay5Vn(1480);
+			this.displayTypeGroupBox.Name = ResourceStrings.GetString(1480);
 			this.displayTypeGroupBox.Size = new System.Drawing.Size(240, 80);
 			this.displayTypeGroupBox.TabIndex = 9;
 			this.displayTypeGroupBox.TabStop = false;
-            this.displayTypeGroupBox.Text = ResourceStrings.bhHy6ay5Vn(2728);
+            this.displayTypeGroupBox.Text = ResourceStrings.GetString(2728);
             // 
             // displayTypeComboBox
             // 
             this.displayTypeComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.displayTypeComboBox.ItemHeight = 13;
 			this.displayTypeComboBox.Items.AddRange(new object[] {
-															ResourceStrings.bhHy6ay5Vn(2752),
-															ResourceStrings.bhHy6ay5Vn(2770)});
+															ResourceStrings.GetString(2752),
+															ResourceStrings.GetString(2770)});
 			
 			this.displayTypeComboBox.Location = new System.Drawing.Point(16, 48);
-			this.displayTypeComboBox.Name = ResourceStrings.bhHy6ay5Vn(2786);
+			this.displayTypeComboBox.Name = ResourceStrings.GetString(2786);
 			this.displayTypeComboBox.Size = new System.Drawing.Size(121, 21);
 			this.displayTypeComboBox.TabIndex = 1;
             displayTypeComboBox.SelectionChangeCommitted += new System.EventHandler(OnDisplayTypeCommitted);
@@ -394,18 +394,18 @@ namespace PrintLayout
             // displayTypeLabel
             // 
             this.displayTypeLabel.Location = new System.Drawing.Point(8, 24);
-			this.displayTypeLabel.Name = ResourceStrings.bhHy6ay5Vn(600);
+			this.displayTypeLabel.Name = ResourceStrings.GetString(600);
 			this.displayTypeLabel.Size = new System.Drawing.Size(100, 16);
 			this.displayTypeLabel.TabIndex = 0;
-            this.displayTypeLabel.Text = ResourceStrings.bhHy6ay5Vn(2808);
+            this.displayTypeLabel.Text = ResourceStrings.GetString(2808);
             // 
             // calculateButton
             // 
             this.calculateButton.Location = new System.Drawing.Point(144, 48);
-			this.calculateButton.Name = ResourceStrings.bhHy6ay5Vn(2838);
+			this.calculateButton.Name = ResourceStrings.GetString(2838);
 			this.calculateButton.Size = new System.Drawing.Size(75, 23);
 			this.calculateButton.TabIndex = 10;
-			this.calculateButton.Text = ResourceStrings.bhHy6ay5Vn(2770);
+			this.calculateButton.Text = ResourceStrings.GetString(2770);
 			this.calculateButton.Click += new System.EventHandler(OnCalculateButtonClick);
 			// 
 			// scaleGroupBox
@@ -416,24 +416,24 @@ namespace PrintLayout
 			this.scaleGroupBox.Controls.Add(this.drawingUnitsLabel);
 			this.scaleGroupBox.Controls.Add(this.standardScaleCheckBox);
 			this.scaleGroupBox.Location = new System.Drawing.Point(352, 236);
-			this.scaleGroupBox.Name = ResourceStrings.bhHy6ay5Vn(2860);
+			this.scaleGroupBox.Name = ResourceStrings.GetString(2860);
 			this.scaleGroupBox.Size = new System.Drawing.Size(240, 106);
 			this.scaleGroupBox.TabIndex = 10;
 			this.scaleGroupBox.TabStop = false;
-            this.scaleGroupBox.Text = ResourceStrings.bhHy6ay5Vn(1408);
+            this.scaleGroupBox.Text = ResourceStrings.GetString(1408);
             // 
             // paperUnitsLabel
             // 
             this.paperUnitsLabel.Location = new System.Drawing.Point(116, 43);
-			this.paperUnitsLabel.Name = ResourceStrings.bhHy6ay5Vn(1464);
+			this.paperUnitsLabel.Name = ResourceStrings.GetString(1464);
 			this.paperUnitsLabel.Size = new System.Drawing.Size(32, 16);
 			this.paperUnitsLabel.TabIndex = 4;
-            this.paperUnitsLabel.Text = ResourceStrings.bhHy6ay5Vn(2882);
+            this.paperUnitsLabel.Text = ResourceStrings.GetString(2882);
             // 
             // paperUnitsTextBox
             // 
             this.paperUnitsTextBox.Location = new System.Drawing.Point(28, 43);
-			this.paperUnitsTextBox.Name = ResourceStrings.bhHy6ay5Vn(2896);
+			this.paperUnitsTextBox.Name = ResourceStrings.GetString(2896);
 			this.paperUnitsTextBox.Size = new System.Drawing.Size(80, 20);
 			this.paperUnitsTextBox.TabIndex = 3;
             paperUnitsTextBox.TextChanged += new System.EventHandler(OnPaperUnitsTextChanged);
@@ -441,7 +441,7 @@ namespace PrintLayout
             // drawingUnitsTextBox
             // 
             this.drawingUnitsTextBox.Location = new System.Drawing.Point(28, 19);
-			this.drawingUnitsTextBox.Name = ResourceStrings.bhHy6ay5Vn(2926);
+			this.drawingUnitsTextBox.Name = ResourceStrings.GetString(2926);
 			this.drawingUnitsTextBox.Size = new System.Drawing.Size(80, 20);
 			this.drawingUnitsTextBox.TabIndex = 2;
 			this.drawingUnitsTextBox.TextChanged += new System.EventHandler(this.OnDrawingUnitsTextChanged);
@@ -450,18 +450,18 @@ namespace PrintLayout
 			// drawingUnitsLabel
 			// 
 			this.drawingUnitsLabel.Location = new System.Drawing.Point(116, 19);
-			this.drawingUnitsLabel.Name = ResourceStrings.bhHy6ay5Vn(574);
+			this.drawingUnitsLabel.Name = ResourceStrings.GetString(574);
 			this.drawingUnitsLabel.Size = new System.Drawing.Size(40, 16);
 			this.drawingUnitsLabel.TabIndex = 1;
-            this.drawingUnitsLabel.Text = ResourceStrings.bhHy6ay5Vn(2960);
+            this.drawingUnitsLabel.Text = ResourceStrings.GetString(2960);
             // 
             // standardScaleCheckBox
             // 
             this.standardScaleCheckBox.Location = new System.Drawing.Point(28, 75);
-			this.standardScaleCheckBox.Name = ResourceStrings.bhHy6ay5Vn(2972);
+			this.standardScaleCheckBox.Name = ResourceStrings.GetString(2972);
 			this.standardScaleCheckBox.Size = new System.Drawing.Size(88, 24);
 			this.standardScaleCheckBox.TabIndex = 0;
-            this.standardScaleCheckBox.Text = ResourceStrings.bhHy6ay5Vn(2994);
+            this.standardScaleCheckBox.Text = ResourceStrings.GetString(2994);
             standardScaleCheckBox.CheckedChanged += new System.EventHandler(OnStandardScaleCheckedChanged);
             // 
             // PrintLayoutForm
@@ -481,8 +481,8 @@ namespace PrintLayout
 			this.MaximizeBox = false;
 			this.Menu = this.mainMenu;
 			this.MinimizeBox = false;
-			this.Name = ResourceStrings.bhHy6ay5Vn(3022);
-			this.Text = ResourceStrings.bhHy6ay5Vn(3052);
+			this.Name = ResourceStrings.GetString(3022);
+			this.Text = ResourceStrings.GetString(3052);
             Load += new System.EventHandler(OnFormLoad);
             this.Paint += new System.Windows.Forms.PaintEventHandler(OnFormPaint);
 			this.orientationGroupBox.ResumeLayout(false);
@@ -953,35 +953,35 @@ namespace PrintLayout
         private void ShowMargins()
         {
             leftMarginTextBox.Text = 
-                ((double)(printDocument.DefaultPageSettings.Margins.Left / 100.0)).ToString(ResourceStrings.bhHy6ay5Vn(3078));
+                ((double)(printDocument.DefaultPageSettings.Margins.Left / 100.0)).ToString(ResourceStrings.GetString(3078));
             
 			rightMarginTextBox.Text = 
-                ((double)(printDocument.DefaultPageSettings.Margins.Right / 100.0)).ToString(ResourceStrings.bhHy6ay5Vn(3078));
+                ((double)(printDocument.DefaultPageSettings.Margins.Right / 100.0)).ToString(ResourceStrings.GetString(3078));
             
 			topMarginTextBox.Text = 
-                ((double)(printDocument.DefaultPageSettings.Margins.Top / 100.0)).ToString(ResourceStrings.bhHy6ay5Vn(3078));
+                ((double)(printDocument.DefaultPageSettings.Margins.Top / 100.0)).ToString(ResourceStrings.GetString(3078));
 
 			bottomMarginTextBox.Text = 
-                ((double)(printDocument.DefaultPageSettings.Margins.Bottom / 100.0)).ToString(ResourceStrings.bhHy6ay5Vn(3078));
+                ((double)(printDocument.DefaultPageSettings.Margins.Bottom / 100.0)).ToString(ResourceStrings.GetString(3078));
 
 			if (leftMarginTextBox.Text == "")
 			{
-                leftMarginTextBox.Text = ResourceStrings.bhHy6ay5Vn(3090);
+                leftMarginTextBox.Text = ResourceStrings.GetString(3090);
             }
 
             if (rightMarginTextBox.Text == "")
             {
-                rightMarginTextBox.Text = ResourceStrings.bhHy6ay5Vn(3090);
+                rightMarginTextBox.Text = ResourceStrings.GetString(3090);
             }
 
             if (topMarginTextBox.Text == "")
             {
-                topMarginTextBox.Text = ResourceStrings.bhHy6ay5Vn(3090);
+                topMarginTextBox.Text = ResourceStrings.GetString(3090);
             }
             
 			if (bottomMarginTextBox.Text == "")
             {
-                bottomMarginTextBox.Text = ResourceStrings.bhHy6ay5Vn(3090);
+                bottomMarginTextBox.Text = ResourceStrings.GetString(3090);
             }
         }
 
@@ -1097,7 +1097,7 @@ namespace PrintLayout
 		/// </summary>
 		private void OnDisplayTypeCommitted(object sender, System.EventArgs e)
 		{
-			if (displayTypeComboBox.SelectedItem.ToString() == ResourceStrings.bhHy6ay5Vn(2752))
+			if (displayTypeComboBox.SelectedItem.ToString() == ResourceStrings.GetString(2752))
 			{
                 drawArea.DocInter.printDisplay = norvoTia.Constants.PrintDisplay.PD_PIXEL;
                 calculateButton.Visible = false;
@@ -1114,7 +1114,7 @@ namespace PrintLayout
 
 				this.SetPreviewBitmap(image as System.Drawing.Bitmap);
 			}
-            else if (displayTypeComboBox.SelectedItem.ToString() == ResourceStrings.bhHy6ay5Vn(2770))
+            else if (displayTypeComboBox.SelectedItem.ToString() == ResourceStrings.GetString(2770))
 			{
 				drawArea.DocInter.printDisplay = norvoTia.Constants.PrintDisplay.PD_CAD;
                 calculateButton.Visible = true;
@@ -1155,8 +1155,8 @@ namespace PrintLayout
             // resolutionScale depend only on that pair.
             double pageResolution = drawControl.PrinterAtt.scale * 72.0 / (maxSide * 25.4);
 
-			drawingUnitsTextBox.Text = ResourceStrings.bhHy6ay5Vn(3096);
-			paperUnitsTextBox.Text = pageResolution.ToString(ResourceStrings.bhHy6ay5Vn(3102));
+			drawingUnitsTextBox.Text = ResourceStrings.GetString(3096);
+			paperUnitsTextBox.Text = pageResolution.ToString(ResourceStrings.GetString(3102));
 
 			ApplyMargins();
 		}
@@ -1179,22 +1179,22 @@ namespace PrintLayout
         {
 			if (leftMarginTextBox.Text == "")
 			{
-                leftMarginTextBox.Text = ResourceStrings.bhHy6ay5Vn(3090);
+                leftMarginTextBox.Text = ResourceStrings.GetString(3090);
             }
             
             if (rightMarginTextBox.Text == "")
 			{
-                rightMarginTextBox.Text = ResourceStrings.bhHy6ay5Vn(3090);
+                rightMarginTextBox.Text = ResourceStrings.GetString(3090);
             }
             
             if (topMarginTextBox.Text == "")
 			{
-                topMarginTextBox.Text = ResourceStrings.bhHy6ay5Vn(3090);
+                topMarginTextBox.Text = ResourceStrings.GetString(3090);
             }
 
             if (bottomMarginTextBox.Text == "")
 			{
-                bottomMarginTextBox.Text = ResourceStrings.bhHy6ay5Vn(3090);
+                bottomMarginTextBox.Text = ResourceStrings.GetString(3090);
             }
 
 			// Inches from the text boxes are converted back to hundredths of an inch and truncated

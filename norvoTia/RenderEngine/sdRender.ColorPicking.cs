@@ -458,7 +458,7 @@ namespace norvoTia.RenderEngine
                 int readX = (int)(point.x - half);
                 int readY = (int)(this.TopOffset - (point.y + half));
                 Gl.glReadBuffer(Gl.GL_BACK);
-                LogGlError(global::Resources.ResourceStrings.bhHy6ay5Vn(6344));
+                LogGlError(global::Resources.ResourceStrings.GetString(6344));
                 Gl.glPixelStorei(Gl.GL_UNPACK_ALIGNMENT, 1);
                 Gl.glPixelStorei(Gl.GL_PACK_ALIGNMENT, 1);
 

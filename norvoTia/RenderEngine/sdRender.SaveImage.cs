@@ -59,7 +59,7 @@ namespace norvoTia.RenderEngine
             {
                 // This only logs the limits and the requested size. The decision itself is carried
                 // by useAlternateDrawing.
-                new BugLogger(Resources.ResourceStrings.bhHy6ay5Vn(4590) + MaxDimensionWidth.ToString() + Resources.ResourceStrings.bhHy6ay5Vn(4766) + MaxDimensionHeight.ToString() + Resources.ResourceStrings.bhHy6ay5Vn(4816) + PageWidth.ToString() + Resources.ResourceStrings.bhHy6ay5Vn(4832) + PageHeight.ToString());
+                new BugLogger(Resources.ResourceStrings.GetString(4590) + MaxDimensionWidth.ToString() + Resources.ResourceStrings.GetString(4766) + MaxDimensionHeight.ToString() + Resources.ResourceStrings.GetString(4816) + PageWidth.ToString() + Resources.ResourceStrings.GetString(4832) + PageHeight.ToString());
                 useAlternateDrawing = true;
             }
 

@@ -59,19 +59,19 @@ namespace norvoTia.RenderEngine
 					string faceTempFolder = CreateTempFolder();
 					global::ImageMapper.PRojectionTransformation.SphereToCube(faceTempFolder, filename, r);
 
-					string[] names = new string[] { ResourceStrings.bhHy6ay5Vn(4488), 
-						ResourceStrings.bhHy6ay5Vn(4502), 
-						ResourceStrings.bhHy6ay5Vn(4514), 
-						ResourceStrings.bhHy6ay5Vn(4524), 
-						ResourceStrings.bhHy6ay5Vn(4540), 
-						ResourceStrings.bhHy6ay5Vn(4554), 
+					string[] names = new string[] { ResourceStrings.GetString(4488), 
+						ResourceStrings.GetString(4502), 
+						ResourceStrings.GetString(4514), 
+						ResourceStrings.GetString(4524), 
+						ResourceStrings.GetString(4540), 
+						ResourceStrings.GetString(4554), 
 					};
 					List<string> BMPFile = new List<string>();
 					// Six paths, one per cube face, built from the face names plus a shared
 					// extension. The order of names is the order LoadCubeFaces receives them in.
 					for (int i = 0; i < 6; i++)
 					{
-						string tempBmpFile = Path.Combine(faceTempFolder, names[i] + ResourceStrings.bhHy6ay5Vn(4566));
+						string tempBmpFile = Path.Combine(faceTempFolder, names[i] + ResourceStrings.GetString(4566));
 						BMPFile.Add(tempBmpFile);
 					}
 
@@ -124,7 +124,7 @@ namespace norvoTia.RenderEngine
 
 				}				
 			}
-			else if (Path.GetExtension(filename) == ResourceStrings.bhHy6ay5Vn(4578))
+			else if (Path.GetExtension(filename) == ResourceStrings.GetString(4578))
 			{
 				LoadTGA(filename, texCount, textpty);
 				bReturn = true;
@@ -771,7 +771,7 @@ namespace norvoTia.RenderEngine
 				0,
 				1,
 				0,
-				ResourceStrings.bhHy6ay5Vn(3456));					//strFontName 
+				ResourceStrings.GetString(3456));					//strFontName 
 			IntPtr oldhFont = Gdi.SelectObject(DeviceContext2, hFont);
 
 			Wgl.wglUseFontBitmapsA(DeviceContext2, 0, 255, Font2D);		//Font2D 已经被绑定

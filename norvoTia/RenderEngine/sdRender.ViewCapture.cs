@@ -141,22 +141,22 @@ namespace norvoTia.RenderEngine
 					case Gl.GL_INVALID_ENUM:
 						return;
 					case Gl.GL_INVALID_VALUE:
-						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.bhHy6ay5Vn(5096), Resources.ResourceStrings.bhHy6ay5Vn(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
+						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.GetString(5096), Resources.ResourceStrings.GetString(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
 						return;
 					case Gl.GL_INVALID_OPERATION:
-						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.bhHy6ay5Vn(5320), Resources.ResourceStrings.bhHy6ay5Vn(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
+						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.GetString(5320), Resources.ResourceStrings.GetString(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
 						return;
 					case Gl.GL_STACK_OVERFLOW:
-						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.bhHy6ay5Vn(5574), Resources.ResourceStrings.bhHy6ay5Vn(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
+						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.GetString(5574), Resources.ResourceStrings.GetString(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
 						return;
 					case Gl.GL_STACK_UNDERFLOW:
-						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.bhHy6ay5Vn(5788), Resources.ResourceStrings.bhHy6ay5Vn(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
+						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.GetString(5788), Resources.ResourceStrings.GetString(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
 						return;
 					case 1285:
-						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.bhHy6ay5Vn(6006), Resources.ResourceStrings.bhHy6ay5Vn(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
+						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.GetString(6006), Resources.ResourceStrings.GetString(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
 						return;
 					default:
-						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.bhHy6ay5Vn(6252), Resources.ResourceStrings.bhHy6ay5Vn(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
+						System.Windows.Forms.MessageBox.Show(Resources.ResourceStrings.GetString(6252), Resources.ResourceStrings.GetString(5292), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
 						return;
 					}
 				}

@@ -283,7 +283,7 @@ namespace norvoTia.RenderEngine
             // OpenGL rows start at the bottom; Rotate180FlipX equals a vertical flip, so the saved
             // image is upright.
             bitmap.RotateFlip(RotateFlipType.Rotate180FlipX);
-            bitmap.Save(Resources.ResourceStrings.bhHy6ay5Vn(6474));
+            bitmap.Save(Resources.ResourceStrings.GetString(6474));
             this.drawArea.DocInter.DrawOnlyIGouround = false;
         }
 

@@ -1,6 +1,6 @@
-// Stand-in for the product's hidden resource string table (Resources.ResourceStrings, reached as
-// GetString and under its obfuscated name bhHy6ay5Vn). The table is not part of the code, so
-// nothing is decoded here: each id gives a placeholder made from the id alone.
+// Stand-in for the product's hidden resource string table (Resources.ResourceStrings.GetString).
+// The table is not part of the code, so nothing is decoded here: each id gives a placeholder made
+// from the id alone.
 using System.Globalization;
 
 namespace Resources
@@ -8,11 +8,6 @@ namespace Resources
 	public static class ResourceStrings
 	{
 		public static string GetString(int id)
-		{
-			return id.ToString(CultureInfo.InvariantCulture);
-		}
-
-		public static string bhHy6ay5Vn(int id)
 		{
 			return id.ToString(CultureInfo.InvariantCulture);
 		}
