@@ -4,7 +4,7 @@ using norvoTia.Objects.Solid;
 
 namespace norvoTia.Main
 {
-	// State shared by the Parallel.For bodies of the boolean operation in sdDrawArea.2.cs. Each
+	// State shared by the Parallel.For bodies of the boolean operation in sdDrawArea.Boolean.cs. Each
 	// body works on its own index only, so the tasks need no locking.
 
 	/// <summary>
