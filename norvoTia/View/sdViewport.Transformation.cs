@@ -147,7 +147,6 @@ namespace norvoTia.View
 			Magnifier.MagnifierY = DrawArea.ClientHeight - (int)point.y;
 		}
 
-		//step 1.1
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void ShowMagnifier(sdGeometry.Point2D center, float aperture, int sz)
 		{
@@ -171,7 +170,6 @@ namespace norvoTia.View
 				this.ZoomWindowInto(topleft, btmright, Magnifier);
 		}
         
-		//step 1.21
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void RefreshMagnifier()
 		{
@@ -180,7 +178,6 @@ namespace norvoTia.View
 			this.ShowMagnifier(new Point2D(DragStartPoint.x, DragStartPoint.y), Magnifier.LensRadius, Magnifier.DrawPass);
 		}
 
-		//step 1.22
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void ShowPickAt(Point2D point)
 		{
@@ -201,7 +198,7 @@ namespace norvoTia.View
 			return mat;
 		}
        
-		//step 4.3: multi-tile - open new view in viewport
+		// multi-tile - open new view in viewport
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void SplitViewport(bool split_h)
 		{
@@ -247,7 +244,7 @@ namespace norvoTia.View
 			DrawArea.IsLayoutActive = true;
 		}
 
-		//step 4.4: Get current viewports plane to restricted any influence based selection
+		// Get current viewports plane to restricted any influence based selection
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public sdGeometry.Point3D[] GetPlane()
 		{
@@ -269,7 +266,6 @@ namespace norvoTia.View
 			return p;
 		}
         
-		//step 4.5
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal sdGeometry.Point3D[] GetV_ii()
 		{
@@ -284,7 +280,6 @@ namespace norvoTia.View
 			return v_ii;
 		}
         
-		//step 4.6
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal sdGeometry.Point3D[] GetViewAxes()
 		{
@@ -356,7 +351,6 @@ namespace norvoTia.View
 			}
 		}
 
-		//step 4.14
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void ProjViewing(ViewMode view, bool zoomExtend)
 		{
