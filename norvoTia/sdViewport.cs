@@ -411,7 +411,7 @@ namespace norvoTia
                     val = 10;
                 }
 
-                NOeValue = val;
+                SceneExtent = val;
                 offsetOfPerpective = box.MidPoint();
                 // The depth of the lowest point is added so that geometry below z = 0 widens the
                 // distance instead of being clipped.
@@ -730,7 +730,7 @@ namespace norvoTia
                     val = 10;
                 }
 
-                NOeValue = val;
+                SceneExtent = val;
                 offsetOfPerpective = box.MidPoint();
                 val += Math.Abs(box.min.z);
                 double zDis = val / 2.0 / Math.Tan(sdMath.Toradian(Fov / 2.0));

@@ -874,7 +874,7 @@ namespace norvoTia.Main
 			}
 			sdViewport vp = GetActiveViewport();
 			obj.ResetAxes();
-			Point3D[] axis = vp.GetV_ii();
+			Point3D[] axis = vp.GetPlaneAxes();
 			obj.ocsPoints[0] = axis[0];
 			obj.ocsPoints[1] = axis[1];
 			obj.ocsPoints[2] = axis[2];

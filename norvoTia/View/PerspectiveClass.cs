@@ -134,7 +134,7 @@ namespace norvoTia.View
             // and the depth inversion from dividing by zero.
             frustum.Component2 = (1.0f / frustum.Component4) * 0.999f;
 
-            frustum.Component3 = -(1.0f * (1.0f / frustum.Component4) + (float)vp.NOeValue);
+            frustum.Component3 = -(1.0f * (1.0f / frustum.Component4) + (float)vp.SceneExtent);
 
             frustum.Component5 = frustum.Component6 = 0.0f;
 

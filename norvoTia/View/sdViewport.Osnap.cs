@@ -667,14 +667,14 @@ namespace norvoTia.View
         public void GetCenter()
         {
             IRenderer window = this.DrawArea.Renderer;
-            // p4Point is the viewport's centre pixel, using the same top-edge offset from
+            // CenterPixel is the viewport's centre pixel, using the same top-edge offset from
             // ClientHeight as ZoomWindow.
-            this.p4Point = new Point3D(this.MagnifierX + this.ViewWidth2 / 2, this.MagnifierY + (this.DrawArea.ClientHeight - this.ViewHeight2 / 2), 0.0);
-            this.or3Point = window.GetWorldPoint(new Point3D(this.p4Point.x, this.p4Point.y, 0.0));
+            this.CenterPixel = new Point3D(this.MagnifierX + this.ViewWidth2 / 2, this.MagnifierY + (this.DrawArea.ClientHeight - this.ViewHeight2 / 2), 0.0);
+            this.CenterWorld = window.GetWorldPoint(new Point3D(this.CenterPixel.x, this.CenterPixel.y, 0.0));
             Point3D a = window.GetWorldPointEx(new Point3D(MagnifierX, MagnifierY, 0.0));
-            // r2Value is the world distance from the view centre to the MagnifierX/MagnifierY
+            // ViewRadius is the world distance from the view centre to the MagnifierX/MagnifierY
             // pixel. IsInViewRange uses it as the radius of the visible circle.
-            this.r2Value = this.or3Point.Distance(a);
+            this.ViewRadius = this.CenterWorld.Distance(a);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -688,8 +688,8 @@ namespace norvoTia.View
             Point3D windowPointEx2 = window.GetWorldPointEx(windowPointEx);
             // The visibility test is a circle, not a rectangle. mul widens the radius in world
             // units, and a point exactly on the edge counts as inside.
-            double num = this.r2Value + mul;
-            double num2 = this.or3Point.Distance(windowPointEx2);
+            double num = this.ViewRadius + mul;
+            double num2 = this.CenterWorld.Distance(windowPointEx2);
             return num2 <= num;
         }
 

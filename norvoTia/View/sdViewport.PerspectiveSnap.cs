@@ -348,15 +348,15 @@ namespace norvoTia.View
             
             int sz=h*w;
 
-            RXVPoints = new norvoTia.sdGeometry.Point3D[sz];
-            AMCValues=new double[sz];  
+            PixelVertices = new norvoTia.sdGeometry.Point3D[sz];
+            PixelDepths=new double[sz];  
 
 
             for (var z = 0 ;z< sz;  z++)
             {
                 // -9999 marks an empty pixel. Any pixel still holding it is treated as having no
                 // vertex.
-                AMCValues[z] = -9999;
+                PixelDepths[z] = -9999;
             }
 
             var maxY  = h - 1; var minY = 0; 
@@ -379,19 +379,19 @@ namespace norvoTia.View
                     // stays in range for the arrays.
                     if(v.X<=minX || v.X>=maxX||v.Y>=maxY || v.Y<=minY ){  continue; }
 
-                    if (AMCValues[mn] == -9999)
+                    if (PixelDepths[mn] == -9999)
                     {
-                        AMCValues[mn] = v.Z;
+                        PixelDepths[mn] = v.Z;
 
                         // A copy is stored so later edits to the object do not move the snap
                         // point.
-                        RXVPoints[mn] = new norvoTia.sdGeometry.Point3D(o.VertexList[i]);
+                        PixelVertices[mn] = new norvoTia.sdGeometry.Point3D(o.VertexList[i]);
                     }
-                    else if (v.Z < AMCValues[mn])
+                    else if (v.Z < PixelDepths[mn])
                     {
-                        AMCValues[mn] = v.Z;
+                        PixelDepths[mn] = v.Z;
 
-                        RXVPoints[mn] = new norvoTia.sdGeometry.Point3D(o.VertexList[i]);
+                        PixelVertices[mn] = new norvoTia.sdGeometry.Point3D(o.VertexList[i]);
                     }
 
                 }
@@ -417,12 +417,12 @@ namespace norvoTia.View
 
             int sz = h * w;
 
-            RXVPoints = new norvoTia.sdGeometry.Point3D[sz];
-            AMCValues = new double[sz];
+            PixelVertices = new norvoTia.sdGeometry.Point3D[sz];
+            PixelDepths = new double[sz];
 
             for (var z = 0; z < sz; z++)
             {
-                AMCValues[z] = -9999;
+                PixelDepths[z] = -9999;
             }
 
             var maxY = h - 1; var minY = 0;
@@ -442,17 +442,17 @@ namespace norvoTia.View
 
                     if (v.X <= minX || v.X >= maxX || v.Y >= maxY || v.Y <= minY) { continue; }
 
-                    if (AMCValues[mn] == -9999)
+                    if (PixelDepths[mn] == -9999)
                     {
-                        AMCValues[mn] = v.Z;
+                        PixelDepths[mn] = v.Z;
 
-                        RXVPoints[mn] = new norvoTia.sdGeometry.Point3D(o.VertexList[i]);
+                        PixelVertices[mn] = new norvoTia.sdGeometry.Point3D(o.VertexList[i]);
                     }
-                    else if (v.Z < AMCValues[mn])
+                    else if (v.Z < PixelDepths[mn])
                     {
-                        AMCValues[mn] = v.Z;
+                        PixelDepths[mn] = v.Z;
 
-                        RXVPoints[mn] = new norvoTia.sdGeometry.Point3D(o.VertexList[i]);
+                        PixelVertices[mn] = new norvoTia.sdGeometry.Point3D(o.VertexList[i]);
                     }
 
                 }
@@ -462,7 +462,7 @@ namespace norvoTia.View
         internal void UpdateSnapBuffer(norvoTia.sdGeometry.Point3D pc)
         {
             // Without a built buffer there is nowhere to add the point.
-            if (RXVPoints == null || AMCValues == null) { return; }
+            if (PixelVertices == null || PixelDepths == null) { return; }
 
             int w = ViewWidth2, h = ViewHeight2;
             int viewX = MagnifierX, viewY = MagnifierY;
@@ -489,17 +489,17 @@ namespace norvoTia.View
 
                 // This uses the same depth rule as the rebuild: a new point replaces the stored
                 // one only if it is strictly nearer.
-                if (AMCValues[mn] == -9999)
+                if (PixelDepths[mn] == -9999)
                 {
-                    AMCValues[mn] = v.Z;
+                    PixelDepths[mn] = v.Z;
 
-                    RXVPoints[mn] = new norvoTia.sdGeometry.Point3D(pc);
+                    PixelVertices[mn] = new norvoTia.sdGeometry.Point3D(pc);
                 }
-                else if (v.Z < AMCValues[mn])
+                else if (v.Z < PixelDepths[mn])
                 {
-                    AMCValues[mn] = v.Z;
+                    PixelDepths[mn] = v.Z;
 
-                    RXVPoints[mn] = new norvoTia.sdGeometry.Point3D(pc);
+                    PixelVertices[mn] = new norvoTia.sdGeometry.Point3D(pc);
                 }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -518,7 +518,7 @@ namespace norvoTia.View
                     return new  norvoTia.sdGeometry.Point3D(0, 0, 0);
                 }
 
-                if (RXVPoints == null)
+                if (PixelVertices == null)
                 {
                     DrawArea.Osnap.Type = norvoTia.External.Rendering.OSnapType.none;
                     return new norvoTia.sdGeometry.Point3D(0, 0, 0); 
@@ -558,9 +558,9 @@ namespace norvoTia.View
                             // Once xs reaches the right border, no later column in this row can be
                             // valid.
                             if (xs >= maxX) { break; }
-                            else if (tmp < sz && tmp>=0 && xs > minX && tmp<RXVPoints.Length && AMCValues[tmp] != -9999)
+                            else if (tmp < sz && tmp>=0 && xs > minX && tmp<PixelVertices.Length && PixelDepths[tmp] != -9999)
                             {                                                
-                                var k = new norvoTia.sdGeometry.Point3D(RXVPoints[tmp]);                          
+                                var k = new norvoTia.sdGeometry.Point3D(PixelVertices[tmp]);                          
                                 DrawArea.Osnap.WorldPoint = k;
                                 DrawArea.Osnap.Type = norvoTia.External.Rendering.OSnapType.end;
                                 return k;
@@ -579,10 +579,10 @@ namespace norvoTia.View
                             var tmp = xs + w * y2;
 
                             if (xs >= maxX) { break; }
-                            else if (tmp < sz && tmp >= 0 && xs > minX && tmp < RXVPoints.Length && AMCValues[tmp] != -9999)
+                            else if (tmp < sz && tmp >= 0 && xs > minX && tmp < PixelVertices.Length && PixelDepths[tmp] != -9999)
                             {
                                 
-                                var k = new norvoTia.sdGeometry.Point3D(RXVPoints[tmp]);
+                                var k = new norvoTia.sdGeometry.Point3D(PixelVertices[tmp]);
                                 DrawArea.Osnap.WorldPoint = k;
                                 DrawArea.Osnap.Type = norvoTia.External.Rendering.OSnapType.end;
                                 return k;
@@ -601,10 +601,10 @@ namespace norvoTia.View
                             var tmp = x1 + w * ys;
                          
                             if (ys >= maxY) { break; }
-                            else if (tmp < sz && tmp >= 0 && ys > minY && tmp < RXVPoints.Length && AMCValues[tmp] != -9999)
+                            else if (tmp < sz && tmp >= 0 && ys > minY && tmp < PixelVertices.Length && PixelDepths[tmp] != -9999)
                             {
                                 
-                                var k = new norvoTia.sdGeometry.Point3D(RXVPoints[tmp]);
+                                var k = new norvoTia.sdGeometry.Point3D(PixelVertices[tmp]);
                                 DrawArea.Osnap.WorldPoint = k;
                                 DrawArea.Osnap.Type = norvoTia.External.Rendering.OSnapType.end;
                                 return k;
@@ -622,10 +622,10 @@ namespace norvoTia.View
                             var tmp = x2 + w * ys;
 
                             if (ys >= maxY) { break; }
-                            else if (tmp < sz && tmp >= 0 && ys > minY && tmp < RXVPoints.Length && AMCValues[tmp] != -9999)
+                            else if (tmp < sz && tmp >= 0 && ys > minY && tmp < PixelVertices.Length && PixelDepths[tmp] != -9999)
                             {
                                 
-                                var k = new norvoTia.sdGeometry.Point3D(RXVPoints[tmp]);
+                                var k = new norvoTia.sdGeometry.Point3D(PixelVertices[tmp]);
                                 DrawArea.Osnap.WorldPoint = k;
                                 DrawArea.Osnap.Type = norvoTia.External.Rendering.OSnapType.end;
                                 return k;
@@ -654,16 +654,16 @@ namespace norvoTia.View
 
             if (DrawArea.Osnap.EndPoint == true)
             {
-                norvoTia.sdGeometry.Point3DList p2Point2 = new norvoTia.sdGeometry.Point3DList();
+                norvoTia.sdGeometry.Point3DList snapPoints = new norvoTia.sdGeometry.Point3DList();
 
                 for (int j = 0; j < pList.Count; j++)
                 {
-                    (pList[j] as norvoTia.Objects.sdBase).AppendVertices(p2Point2);
+                    (pList[j] as norvoTia.Objects.sdBase).AppendVertices(snapPoints);
                 }
 
-                for (int j = 0; j < p2Point2.Count; j++)
+                for (int j = 0; j < snapPoints.Count; j++)
                 {
-                    var p1 = DrawArea.Renderer.GetWindowPointEx(p2Point2[j]);
+                    var p1 = DrawArea.Renderer.GetWindowPointEx(snapPoints[j]);
                     var p2 = new norvoTia.sdGeometry.Point2D(p1.X, p1.Y);
                     // Distance is measured in 2D window pixels, and the Z from GetWindowPointEx is
                     // ignored.
@@ -672,45 +672,45 @@ namespace norvoTia.View
                     {
                         minLength = tl;
                         DrawArea.Osnap.Type = norvoTia.External.Rendering.OSnapType.end;
-                        DrawArea.Osnap.WorldPoint = p2Point2[j];
+                        DrawArea.Osnap.WorldPoint = snapPoints[j];
                         bindex = false;
                     }
                     else if (tl < minLength)
                     {
                         minLength = tl;
                         DrawArea.Osnap.Type = norvoTia.External.Rendering.OSnapType.end;
-                        DrawArea.Osnap.WorldPoint = p2Point2[j];
+                        DrawArea.Osnap.WorldPoint = snapPoints[j];
                     }
                 }
             }
 
             if (DrawArea.Osnap.Center == true)
             {
-                norvoTia.sdGeometry.Point3DList p2Point2 = new norvoTia.sdGeometry.Point3DList();
+                norvoTia.sdGeometry.Point3DList snapPoints = new norvoTia.sdGeometry.Point3DList();
 
                 for (int j = 0; j < pList.Count; j++)
                 {
-                    (pList[j] as norvoTia.Objects.sdBase).AppendTangentPoints(p2Point2);
+                    (pList[j] as norvoTia.Objects.sdBase).AppendTangentPoints(snapPoints);
 
                 }
 
-                for (int j = 0; j < p2Point2.Count; j++)
+                for (int j = 0; j < snapPoints.Count; j++)
                 {
-                    var p1 = DrawArea.Renderer.GetWindowPointEx(p2Point2[j]);
+                    var p1 = DrawArea.Renderer.GetWindowPointEx(snapPoints[j]);
                     var p2 = new norvoTia.sdGeometry.Point2D(p1.X, p1.Y);
                     var tl = p2.Distance(point);
                     if (bindex)
                     {
                         minLength = tl;
                         DrawArea.Osnap.Type = norvoTia.External.Rendering.OSnapType.center;
-                        DrawArea.Osnap.WorldPoint = p2Point2[j];
+                        DrawArea.Osnap.WorldPoint = snapPoints[j];
                         bindex = false;
                     }
                     else if (tl < minLength)
                     {
                         minLength = tl;
                         DrawArea.Osnap.Type = norvoTia.External.Rendering.OSnapType.center;
-                        DrawArea.Osnap.WorldPoint = p2Point2[j];
+                        DrawArea.Osnap.WorldPoint = snapPoints[j];
                     }
                 }
             }
@@ -719,31 +719,31 @@ namespace norvoTia.View
             // nearest points compete. Nearest points report Type mid.
             if (DrawArea.Osnap.Center == true)
             {
-                norvoTia.sdGeometry.Point3DList p2Point2 = new norvoTia.sdGeometry.Point3DList();
+                norvoTia.sdGeometry.Point3DList snapPoints = new norvoTia.sdGeometry.Point3DList();
 
                 for (int j = 0; j < pList.Count; j++)
                 {
-                    (pList[j] as norvoTia.Objects.sdBase).AppendNearestPoints(p2Point2);
+                    (pList[j] as norvoTia.Objects.sdBase).AppendNearestPoints(snapPoints);
 
                 }
 
-                for (int j = 0; j < p2Point2.Count; j++)
+                for (int j = 0; j < snapPoints.Count; j++)
                 {
-                    var p1 = DrawArea.Renderer.GetWindowPointEx(p2Point2[j]);
+                    var p1 = DrawArea.Renderer.GetWindowPointEx(snapPoints[j]);
                     var p2 = new norvoTia.sdGeometry.Point2D(p1.X, p1.Y);
                     var tl = p2.Distance(point);
                     if (bindex)
                     {
                         minLength = tl;
                         DrawArea.Osnap.Type = norvoTia.External.Rendering.OSnapType.mid;
-                        DrawArea.Osnap.WorldPoint = p2Point2[j];
+                        DrawArea.Osnap.WorldPoint = snapPoints[j];
                         bindex = false;
                     }
                     else if (tl < minLength)
                     {
                         minLength = tl;
                         DrawArea.Osnap.Type = norvoTia.External.Rendering.OSnapType.mid;
-                        DrawArea.Osnap.WorldPoint = p2Point2[j];
+                        DrawArea.Osnap.WorldPoint = snapPoints[j];
                     }
                 }
             }

@@ -267,60 +267,60 @@ namespace norvoTia.View
 		}
         
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal sdGeometry.Point3D[] GetV_ii()
+		internal sdGeometry.Point3D[] GetPlaneAxes()
 		{
-			sdGeometry.Point3D[] v_ii = new sdGeometry.Point3D[3];
-			v_ii[0] = new sdGeometry.Point3D(1, 0, 0);
-			v_ii[1] = new sdGeometry.Point3D(0, 1, 0);
-			v_ii[2] = new sdGeometry.Point3D(0, 0, 1);
+			sdGeometry.Point3D[] axes = new sdGeometry.Point3D[3];
+			axes[0] = new sdGeometry.Point3D(1, 0, 0);
+			axes[1] = new sdGeometry.Point3D(0, 1, 0);
+			axes[2] = new sdGeometry.Point3D(0, 0, 1);
 			// The unit axes are mapped through the anchor-plane basis; the array is transformed in
 			// place.
 			sdGeometry.sdMatrix rev = GetMatrix();
-			rev.TransFormPts(v_ii);
-			return v_ii;
+			rev.TransFormPts(axes);
+			return axes;
 		}
         
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal sdGeometry.Point3D[] GetViewAxes()
 		{
-			sdGeometry.Point3D[] v_iii = new sdGeometry.Point3D[3];
+			sdGeometry.Point3D[] axes = new sdGeometry.Point3D[3];
 			// These are the world axes for each principal view: screen-right, screen-up, then the
 			// third axis. Modes not listed fall back to the world axes.
 			switch (CurrentView)
 			{
 				case ViewMode.TOP:
 				case ViewMode.BOTTOM:
-					v_iii[0] = new sdGeometry.Point3D(1, 0, 0);
-					v_iii[1] = new sdGeometry.Point3D(0, 1, 0);
-					v_iii[2] = new sdGeometry.Point3D(0, 0, 1);
+					axes[0] = new sdGeometry.Point3D(1, 0, 0);
+					axes[1] = new sdGeometry.Point3D(0, 1, 0);
+					axes[2] = new sdGeometry.Point3D(0, 0, 1);
 					break;
 				case ViewMode.LEFT:
-					v_iii[0] = new sdGeometry.Point3D(0, -1, 0);
-					v_iii[1] = new sdGeometry.Point3D(0, 0, 1);
-					v_iii[2] = new sdGeometry.Point3D(-1, 0, 0);
+					axes[0] = new sdGeometry.Point3D(0, -1, 0);
+					axes[1] = new sdGeometry.Point3D(0, 0, 1);
+					axes[2] = new sdGeometry.Point3D(-1, 0, 0);
 					break;
 				case ViewMode.RIGHT:
-					v_iii[0] = new sdGeometry.Point3D(0, 1, 0);
-					v_iii[1] = new sdGeometry.Point3D(0, 0, 1);
-					v_iii[2] = new sdGeometry.Point3D(-1, 0, 0);
+					axes[0] = new sdGeometry.Point3D(0, 1, 0);
+					axes[1] = new sdGeometry.Point3D(0, 0, 1);
+					axes[2] = new sdGeometry.Point3D(-1, 0, 0);
 					break;
 				case ViewMode.FRONT:
-					v_iii[0] = new sdGeometry.Point3D(1, 0, 0);
-					v_iii[1] = new sdGeometry.Point3D(0, 0, 1);
-					v_iii[2] = new sdGeometry.Point3D(0, -1, 0);
+					axes[0] = new sdGeometry.Point3D(1, 0, 0);
+					axes[1] = new sdGeometry.Point3D(0, 0, 1);
+					axes[2] = new sdGeometry.Point3D(0, -1, 0);
 					break;
 				case ViewMode.BACK:
-					v_iii[0] = new sdGeometry.Point3D(-1, 0, 0);
-					v_iii[1] = new sdGeometry.Point3D(0, 0, 1);
-					v_iii[2] = new sdGeometry.Point3D(0, 1, 0);
+					axes[0] = new sdGeometry.Point3D(-1, 0, 0);
+					axes[1] = new sdGeometry.Point3D(0, 0, 1);
+					axes[2] = new sdGeometry.Point3D(0, 1, 0);
 					break;
 				default:
-					v_iii[0] = new sdGeometry.Point3D(1, 0, 0);
-					v_iii[1] = new sdGeometry.Point3D(0, 1, 0);
-					v_iii[2] = new sdGeometry.Point3D(0, 0, 1);
+					axes[0] = new sdGeometry.Point3D(1, 0, 0);
+					axes[1] = new sdGeometry.Point3D(0, 1, 0);
+					axes[2] = new sdGeometry.Point3D(0, 0, 1);
 					break;
 			}
-			return v_iii;
+			return axes;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -194,15 +194,15 @@ namespace norvoTia.View
 
 		internal bool magnifierEnabled;
 
-		private Point3D[] RXVPoints;
+		private Point3D[] PixelVertices;
 
-		private double[] AMCValues;
+		private double[] PixelDepths;
 
-		private Point3D p4Point;
+		private Point3D CenterPixel;
 
-		private double r2Value;
+		private double ViewRadius;
 
-		private Point3D or3Point;
+		private Point3D CenterWorld;
 
 		public Color GridColor;
 
@@ -218,7 +218,7 @@ namespace norvoTia.View
 
 		private bool isNamed;
 
-		internal double NOeValue;
+		internal double SceneExtent;
 
 		public Point3D offsetOfPerpective;
 
