@@ -38,7 +38,7 @@ namespace norvoTia.Main
         /// handlers can tell the two passes apart by that flag.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void DrawScene(bool a)
+        internal void DrawScene(bool skipObjects)
         {
             if (IsRegenLocked || !AllowRedraw)
             {
@@ -55,12 +55,12 @@ namespace norvoTia.Main
             // Without a before-draw handler the frame is always drawn; a handler returning false
             // skips the scene and selection but not the after-draw hook, the clip marker or the
             // tool's DrawAfter.
-            bool b = true;
+            bool drawFrame = true;
             if (drawBeforeHandler != null)
             {
-                b = drawBeforeHandler(this, renderer);
+                drawFrame = drawBeforeHandler(this, renderer);
             }
-            if (b)
+            if (drawFrame)
             {
                 // While a selection is in motion with DrawSelectObjectOnly set, the whole scene
                 // pass is skipped.
@@ -78,7 +78,7 @@ namespace norvoTia.Main
                         // The polyhatch counter is reset before each full frame so counting starts
                         // from zero for that frame.
                         sdPolyhatch.Counter = 0;
-                        RenderFrame(a);
+                        RenderFrame(skipObjects);
                         Selections.DrawSelectedObjectExt();
                     }
                     else
@@ -93,7 +93,7 @@ namespace norvoTia.Main
                         else
                         {
                             sdPolyhatch.Counter = 0;
-                            RenderFrame(a);
+                            RenderFrame(skipObjects);
                             Selections.DrawSelectedObjectExt();
                         }
                     }
@@ -107,10 +107,10 @@ namespace norvoTia.Main
             {
                 // The orbit centre marker is sized in pixels, so it keeps the same screen size at
                 // any zoom; depth testing is off so geometry cannot hide it.
-                double c = Renderer.GetPixelSize();
+                double pixelSize = Renderer.GetPixelSize();
                 Renderer.DisableDepthTest();
                 Renderer.SetColor(Color.Green);
-                Renderer.DrawSphere(10.0 * c, OrbitCtr, true);
+                Renderer.DrawSphere(10.0 * pixelSize, OrbitCtr, true);
                 Renderer.EnableDepthTest();
             }
             // The active tool draws last, on top of everything else.
@@ -127,11 +127,11 @@ namespace norvoTia.Main
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void DrawOverlay(sdBox a)
+        internal void DrawOverlay(sdBox box)
         {
             if (drawOverlayHandler != null)
             {
-                drawOverlayHandler(this, renderer, a);
+                drawOverlayHandler(this, renderer, box);
             }
             if (OverlayItem != null && OverlayEnabled)
             {
@@ -154,18 +154,18 @@ namespace norvoTia.Main
                 }
                 // Undoing any existing rotation first keeps the bounding box measured along the
                 // text, so the scale ratio stays right.
-                norvoTia.sdGeometry.sdMatrix b = LabelText.GetOcsMatrixIfRotated();
-                if (b != null)
+                norvoTia.sdGeometry.sdMatrix rotation = LabelText.GetOcsMatrixIfRotated();
+                if (rotation != null)
                 {
-                    b = b.Inverse();
-                    LabelText.ApplyMatrix(b);
+                    rotation = rotation.Inverse();
+                    LabelText.ApplyMatrix(rotation);
                 }
                 LabelText.RegenAll();
-                sdBox c = LabelText.GetBoundingBox();
-                double d = a.Length / c.Length * 0.9;
-                LabelText.Scaling(d, d, d, new norvoTia.sdGeometry.Point3D(0.0, 0.0, 0.0));
-                double e = sdMath.FindAngle(a.GetUpperRight() - a.GetLowerLeft());
-                LabelText.Rotation = e;
+                sdBox textBox = LabelText.GetBoundingBox();
+                double scale = box.Length / textBox.Length * 0.9;
+                LabelText.Scaling(scale, scale, scale, new norvoTia.sdGeometry.Point3D(0.0, 0.0, 0.0));
+                double angle = sdMath.FindAngle(box.GetUpperRight() - box.GetLowerLeft());
+                LabelText.Rotation = angle;
                 Renderer.SetColor(Color.Magenta);
                 LabelText.DrawTextBody(Renderer);
                 Renderer.EnableDepthTest();
@@ -176,12 +176,12 @@ namespace norvoTia.Main
         internal void DrawObjectSnap()
         {
             // A before-snap handler returning false suppresses the snap marker.
-            bool a = true;
+            bool drawMarker = true;
             if (OSnapBeforeEventHandler != null)
             {
-                a = OSnapBeforeEventHandler(this, renderer, ObjectSnap2.GetSnapSize());
+                drawMarker = OSnapBeforeEventHandler(this, renderer, ObjectSnap2.GetSnapSize());
             }
-            if (a)
+            if (drawMarker)
             {
                 ObjectSnap2.CopyFrom(Osnap);
                 ObjectSnap2.DrawSnapMarker(Renderer, Width);
@@ -193,16 +193,16 @@ namespace norvoTia.Main
         /// after-draw handler always runs, and the blending floor is drawn last.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void DrawGround(int a, int b)
+        internal void DrawGround(int width, int height)
         {
-            bool c = true;
+            bool drawPolyfaces = true;
             if (drawBeforeHandler != null)
             {
-                c = drawBeforeHandler(this, renderer);
+                drawPolyfaces = drawBeforeHandler(this, renderer);
             }
-            if (c)
+            if (drawPolyfaces)
             {
-                DrawPolyfaces(a, b);
+                DrawPolyfaces(width, height);
             }
             if (drawAfterHandler != null)
             {
@@ -212,40 +212,40 @@ namespace norvoTia.Main
         }
 
         /// <summary>
-        /// Inserts sort their shadow casters into two lists; those in c are drawn with lighting and
-        /// those in d without, in that order.
+        /// Inserts sort their shadow casters into two lists; those in opaqueMeshes are drawn with
+        /// lighting and those in transparentMeshes without, in that order.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void DrawPolyfaces(int a, int b)
+        internal void DrawPolyfaces(int width, int height)
         {
-            List<GouraudObject> c = new List<GouraudObject>();
-            List<GouraudObject> d = new List<GouraudObject>();
-            int e = 0;
-            for (; e < Objects2.Count; e++)
+            List<GouraudObject> opaqueMeshes = new List<GouraudObject>();
+            List<GouraudObject> transparentMeshes = new List<GouraudObject>();
+            int i = 0;
+            for (; i < Objects2.Count; i++)
             {
-                sdBase f = Objects2[e];
-                f.RenderGeometry(Renderer);
-                if (f is sdInsert)
+                sdBase obj = Objects2[i];
+                obj.RenderGeometry(Renderer);
+                if (obj is sdInsert)
                 {
-                    (f as sdInsert).CollectShadowCasters(d, c);
+                    (obj as sdInsert).CollectShadowCasters(transparentMeshes, opaqueMeshes);
                 }
             }
             Renderer.EnableLight();
-            e = 0;
-            for (; e < c.Count; e++)
+            i = 0;
+            for (; i < opaqueMeshes.Count; i++)
             {
-                c[e].DrawPolyfaceFast(Renderer);
+                opaqueMeshes[i].DrawPolyfaceFast(Renderer);
             }
             Renderer.DisableLight();
-            e = 0;
-            for (; e < d.Count; e++)
+            i = 0;
+            for (; i < transparentMeshes.Count; i++)
             {
-                d[e].DrawPolyfaceFast(Renderer);
+                transparentMeshes[i].DrawPolyfaceFast(Renderer);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void CollectObjects(List<sdBase> a, ref norvoTia.sdGeometry.Point3D b, ref norvoTia.sdGeometry.Point3D c, bool d)
+        internal void CollectObjects(List<sdBase> objects, ref norvoTia.sdGeometry.Point3D max, ref norvoTia.sdGeometry.Point3D min, bool skipFrozen)
         {
             // ActiveSpaceView is one-based for layouts; zero or less means model space. An
             // out-of-range index adds nothing but extents are still collected.
@@ -253,52 +253,52 @@ namespace norvoTia.Main
             {
                 if (ActiveSpaceView - 1 < GetViewList().Count)
                 {
-                    sdLayout e = (GetViewList()[ActiveSpaceView - 1]) as sdLayout;
-                    a.Add(e.GetBoxOutline());
-                    a.AddRange(e.Objects);
+                    sdLayout layout = (GetViewList()[ActiveSpaceView - 1]) as sdLayout;
+                    objects.Add(layout.GetBoxOutline());
+                    objects.AddRange(layout.Objects);
                 }
             }
             else
             {
-                a.AddRange(Objects2);
+                objects.AddRange(Objects2);
             }
-            ActiveView.GetObjectsBounds(a, ref b, ref c, d);
+            ActiveView.GetObjectsBounds(objects, ref max, ref min, skipFrozen);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void NotifyMaxMinWindow(norvoTia.sdGeometry.Point3DList a)
+        internal void NotifyMaxMinWindow(norvoTia.sdGeometry.Point3DList points)
         {
             if (MaxMinWinHandler != null)
             {
                 Renderer.UpdateCurrentMatrix();
-                MaxMinWinHandler(this, a);
+                MaxMinWinHandler(this, points);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void CollectPrintObjects(List<sdBase> a, ref norvoTia.sdGeometry.Point3D b, ref norvoTia.sdGeometry.Point3D c, bool d)
+        internal void CollectPrintObjects(List<sdBase> objects, ref norvoTia.sdGeometry.Point3D max, ref norvoTia.sdGeometry.Point3D min, bool skipFrozen)
         {
             // The print handler may adjust the extents and add objects before the model objects
             // are appended.
             if (PrintMaxMinWinHandler != null)
             {
-                PrintMaxMinWinHandler(this, a, ref b, ref c);
+                PrintMaxMinWinHandler(this, objects, ref max, ref min);
             }
-            a.AddRange(Objects2);
-            ActiveView.GetObjectsBounds(a, ref b, ref c, d);
+            objects.AddRange(Objects2);
+            ActiveView.GetObjectsBounds(objects, ref max, ref min, skipFrozen);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void SaveObjects(string a)
+        internal void SaveObjects(string fileName)
         {
-            App.MeshExport.MeshTextExporter b = new App.MeshExport.MeshTextExporter();
-            b.Export(a, Objects2);
+            App.MeshExport.MeshTextExporter exporter = new App.MeshExport.MeshTextExporter();
+            exporter.Export(fileName, Objects2);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void DrawInsertSelection(sdInsert a, List<sdSelectBase> b)
+        internal void DrawInsertSelection(sdInsert insert, List<sdSelectBase> selection)
         {
-            a.RenderHoldObjects(RenderGraphic, b);
+            insert.RenderHoldObjects(RenderGraphic, selection);
         }
 
         internal class FacePairCheck
@@ -308,10 +308,10 @@ namespace norvoTia.Main
             internal sd3dFace FaceB;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal FacePairCheck(sd3dFace a, sd3dFace b)
+            internal FacePairCheck(sd3dFace faceA, sd3dFace faceB)
             {
-                FaceA = a;
-                FaceB = b;
+                FaceA = faceA;
+                FaceB = faceB;
             }
 
             /// <summary>

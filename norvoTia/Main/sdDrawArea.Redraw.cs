@@ -614,7 +614,7 @@ namespace norvoTia.Main
                 RenderCache.NeedsRebuild = false;
             }
         }
-        private void RenderFrame(bool full)
+        private void RenderFrame(bool skipObjects)
         {
             // Culling bypasses the render cache and draws only objects inside the frustum.
             if (cullingEnabled)
@@ -623,7 +623,7 @@ namespace norvoTia.Main
                 return;
             }
             FlushInserts();
-            RenderCache.Draw(this, full);
+            RenderCache.Draw(this, skipObjects);
         }
         private void DrawCulledObjects()
         {
@@ -653,13 +653,13 @@ namespace norvoTia.Main
             }
             visibleObjectCount = test.Count;
         }
-        internal void DrawSpaceView(bool full)
+        internal void DrawSpaceView(bool skipObjects)
         {
             // Space view 0 is model space; layouts are numbered from 1, so the list index is
             // ActiveSpaceView minus one.
             if (ActiveSpaceView == 0)
             {
-                DrawScene(full);
+                DrawScene(skipObjects);
             }
             else if (GetViewList().Count > 0)
             {
@@ -695,7 +695,7 @@ namespace norvoTia.Main
                 Renderer.SetColor(Color.Black);
                 Renderer.Draw2DPolygon(points);
                 // Layout content is drawn after the paper, ruler and shadow so it sits above them.
-                GetViewList()[viewIndex].RenderScene(Renderer, this, full);
+                GetViewList()[viewIndex].RenderScene(Renderer, this, skipObjects);
                 GetViewList()[viewIndex].GetBoxOutline().Draw(true);
             }
         }
