@@ -43,7 +43,7 @@ namespace norvoTia.Main
         /// <summary>
         /// 导航模块，初始化大小及导航条视口
         /// </summary>
-        public NaviBox(sdDrawArea f)
+        public NaviBox(sdDrawArea area)
         {
             halfSize = 3.5;
             textOffset = 0.1;
@@ -54,7 +54,7 @@ namespace norvoTia.Main
             ringDiameter = 45;
             blockSize = 20;
             modelMatrix = new double[16];
-            drawArea = f;
+            drawArea = area;
             pView = new View.sdViewport(drawArea, false);     // 创建导航条默认视口
             pView.Fov = 30;
             pView.xr = 0;
@@ -88,18 +88,18 @@ namespace norvoTia.Main
         /// <summary>
         /// 生成长方体，方向指向面的法线方向（三维）
         /// </summary>
-        sdPolyface CreateBar(double a, double b, double c, Point3D d)
+        sdPolyface CreateBar(double halfX, double halfY, double halfZ, Point3D center)
         {
             Polygon profile = new Polygon();
-            profile.Add(new Point2D(-a, -b));
-            profile.Add(new Point2D(a, -b));
-            profile.Add(new Point2D(a, b));
-            profile.Add(new Point2D(-a, b));
-            // The profile is extruded by twice c and then shifted by -c so the bar is centred on
-            // the origin in z before it is moved to d.
-            sdPolyface bar = drawArea.CreateExtrudeSurface(profile, c * 2);
-            bar.Move(new Point3D(0, 0, -c));
-            bar.Move(d);
+            profile.Add(new Point2D(-halfX, -halfY));
+            profile.Add(new Point2D(halfX, -halfY));
+            profile.Add(new Point2D(halfX, halfY));
+            profile.Add(new Point2D(-halfX, halfY));
+            // The profile is extruded by twice halfZ and then shifted by -halfZ so the bar is centred on
+            // the origin in z before it is moved to center.
+            sdPolyface bar = drawArea.CreateExtrudeSurface(profile, halfZ * 2);
+            bar.Move(new Point3D(0, 0, -halfZ));
+            bar.Move(center);
             bar.ShadedOn = true;
             bar.WireFrameOn = true;
             bar.PenWidth = 1.5f;
@@ -110,18 +110,18 @@ namespace norvoTia.Main
         /// <summary>
         /// 生成立方体
         /// </summary>
-        sdPolyface CreateCube(double a, Point3D b)
+        sdPolyface CreateCube(double half, Point3D center)
         {
             Polygon profile = new Polygon();
-            profile.Add(new Point2D(-a, -a));
-            profile.Add(new Point2D(a, -a));
-            profile.Add(new Point2D(a, a));
-            profile.Add(new Point2D(-a, a));
-            // Extruding by 2a and moving down by a makes the cube span -a to a on every axis,
-            // centred before it is moved to b.
-            sdPolyface cube = drawArea.CreateExtrudeSurface(profile, a * 2);
-            cube.Move(new Point3D(0, 0, -a));
-            cube.Move(b);
+            profile.Add(new Point2D(-half, -half));
+            profile.Add(new Point2D(half, -half));
+            profile.Add(new Point2D(half, half));
+            profile.Add(new Point2D(-half, half));
+            // Extruding by twice half and moving down by half makes the cube span -half to half on every axis,
+            // centred before it is moved to center.
+            sdPolyface cube = drawArea.CreateExtrudeSurface(profile, half * 2);
+            cube.Move(new Point3D(0, 0, -half));
+            cube.Move(center);
             cube.ShadedOn = true;
             cube.WireFrameOn = true;
             cube.PenWidth = 1.5f;
@@ -427,9 +427,9 @@ namespace norvoTia.Main
         /// <summary>
         /// 由四个点生成单个面
         /// </summary>
-        sdPolyface CreateFacePatch(Point3DList a)
+        sdPolyface CreateFacePatch(Point3DList corners)
         {
-            sdPolyface patch = drawArea.CreatePolyface(a);
+            sdPolyface patch = drawArea.CreatePolyface(corners);
             // The face indices start at 1 here and assume exactly four points in the list.
             patch.AddFace(new MeshIndex.Face3d(1, 2, 3, 4));
 
@@ -458,17 +458,17 @@ namespace norvoTia.Main
         /// 判断点是否在面上通过判断该点到平面的距离，小于容差则判断为面上，不用判断点是否在面范围内，
         /// 这是因为图素四面体内部去除重合面后余下的面必为视图上的可旋转面。
         /// </summary>
-        void RemoveInnerFaces(sdPolyface a)
+        void RemoveInnerFaces(sdPolyface baseCube)
         {
             //  1,生成四面体平面列表
             List<sdPlane> planes = new List<sdPlane>();
-            for (int faceIndex = 0; faceIndex < a.FaceList.Count; faceIndex++)
+            for (int faceIndex = 0; faceIndex < baseCube.FaceList.Count; faceIndex++)
             {
                 sdPlane plane = new sdPlane();
                 // Each face of the base cube gives one plane from its first three vertices, so a
                 // face with fewer than three vertices would fail here; the six planes of a cube
                 // centred at the origin are the reference for which block faces survive.
-                plane.Set(a.VertexList[a.FaceList[faceIndex].RealIndex[0]], a.VertexList[a.FaceList[faceIndex].RealIndex[1]], a.VertexList[a.FaceList[faceIndex].RealIndex[2]]);
+                plane.Set(baseCube.VertexList[baseCube.FaceList[faceIndex].RealIndex[0]], baseCube.VertexList[baseCube.FaceList[faceIndex].RealIndex[1]], baseCube.VertexList[baseCube.FaceList[faceIndex].RealIndex[2]]);
                 planes.Add(plane);
             }
 
@@ -500,13 +500,13 @@ namespace norvoTia.Main
         /// <summary>
         /// 通过该点到所有平面距离判断该点是否在平面上
         /// </summary>
-        bool IsOnAnyPlane(List<sdPlane> a, Point3D b)
+        bool IsOnAnyPlane(List<sdPlane> planes, Point3D point)
         {
-            for (int i = 0; i < a.Count; i++)
+            for (int i = 0; i < planes.Count; i++)
             {
                 // The distance is compared against 1e-6 without a range check on the plane, so a
                 // point anywhere on the infinite plane counts, not only inside the cube face.
-                if (a[i].DisFromPlane(b) < 0.000001)
+                if (planes[i].DisFromPlane(point) < 0.000001)
                 {
                     return true;                // 在平面上
                 }
@@ -530,11 +530,11 @@ namespace norvoTia.Main
         /// <summary>
         /// 平移所有图素
         /// </summary>
-        void MoveAll(Point3D a)
+        void MoveAll(Point3D offset)
         {
             for (int i = 0; i < drawObjects.Count; i++)
             {
-                drawObjects[i].Move(a);
+                drawObjects[i].Move(offset);
                 // Only polyfaces are regenerated after moving.
                 if (drawObjects[i] as sdPolyface != null)
                 {
@@ -613,7 +613,7 @@ namespace norvoTia.Main
         /// <summary>
         /// 查找小键盘或小键盘相应方向效果图素
         /// </summary>
-        internal norvoTia.External.Rendering.ISelect SelectAt(Point2D a)
+        internal norvoTia.External.Rendering.ISelect SelectAt(Point2D point)
         {
             // A new selection wrapper is built for every pick object on each call, all using the
             // model matrix set by the last draw.
@@ -625,7 +625,7 @@ namespace norvoTia.Main
             }
             // Picking uses a 5 pixel tolerance and returns the top object under the point, or the
             // result of the renderer when nothing is hit.
-            norvoTia.External.Rendering.ISelect selected = drawArea.RenderGraphic.SelectTopObjectPerspectiveOverlay(a, 5, candidates);
+            norvoTia.External.Rendering.ISelect selected = drawArea.RenderGraphic.SelectTopObjectPerspectiveOverlay(point, 5, candidates);
             return selected;
         }
 
@@ -702,14 +702,14 @@ namespace norvoTia.Main
         /// 导航条平移，使用视口坐标系的2D坐标，在物体坐标系下绘制，注意变换矩阵的先后顺序
         /// 计算物理坐标和视口中心坐标的平移变换矩阵，使导航条显示在包围盒右上角
         /// </summary>
-        internal void DrawInBox(norvoTia.External.Rendering.sdRenderMisc a, sdBox b)
+        internal void DrawInBox(norvoTia.External.Rendering.sdRenderMisc render, sdBox box)
         {
             if (drawObjects.Count > 0)
             {
-                double boxWidth = b.GetWidth();
+                double boxWidth = box.GetWidth();
                 double ratio = 0.1; // 相比视口比例
                 double navSize = 3 * (ratio * halfSize); // 3*(0.1 * axis)
-                Point3D upperRight = b.GetUpperRight();
+                Point3D upperRight = box.GetUpperRight();
                 // The size is relative to the box width, so a zero width box gives an infinite
                 // size.
                 double relwidth = navSize / boxWidth * drawArea.Width;
@@ -723,7 +723,7 @@ namespace norvoTia.Main
                 drawArea.TrackBall.Setviewport(viewport, viewSize);
 
                 // 物体坐标系矩阵载入，把绘制的图形转换到视口中心所在的位置，转换到中心屏幕坐标下绘制小键盘
-                a.PushMatrix();
+                render.PushMatrix();
                 sdMatrix viewMatrix = drawArea.ActiveView.GetUniUCSMatrix();
                 viewMatrix = viewMatrix.Inverse();
                 // Scale is applied before the translation so the offset to the upper right corner
@@ -733,13 +733,13 @@ namespace norvoTia.Main
                 // on each axis for the default size.
                 viewMatrix.Translate(upperRight.x - navSize, upperRight.y - navSize, 0);
                 sdMatrix.Past4x4to16MatrixOpenGL(viewMatrix.mat, modelMatrix);
-                a.MultMatrix16(modelMatrix);
+                render.MultMatrix16(modelMatrix);
                 for (int i = 0; i < drawObjects.Count; i++)
                 {
                     // Here every object is drawn, labels included, without the facing test.
                     drawObjects[i].Draw(true);
                 }
-                a.PopMatrix();
+                render.PopMatrix();
             }
         }
 
