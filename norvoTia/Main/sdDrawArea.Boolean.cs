@@ -127,21 +127,21 @@ namespace norvoTia.Main
                         }
                     }
                 }
-                // All remaining parts are folded left to right into one solid, so dDFooSolid[0] is
+                // All remaining parts are folded left to right into one solid, so unionParts[0] is
                 // the seed. The order of targets followed by figures decides which part comes
                 // first.
-                List<norvoTia.Objects.Solid.sd3dSolid> dDFooSolid = new List<norvoTia.Objects.Solid.sd3dSolid>();
-                dDFooSolid.AddRange(ListSeparateTargetSolid);
-                dDFooSolid.AddRange(ListSeparateFigureSolid);
+                List<norvoTia.Objects.Solid.sd3dSolid> unionParts = new List<norvoTia.Objects.Solid.sd3dSolid>();
+                unionParts.AddRange(ListSeparateTargetSolid);
+                unionParts.AddRange(ListSeparateFigureSolid);
 
                 // The target list is emptied so that, after the fold, it holds only the single
                 // merged result added below.
                 ListSeparateTargetSolid.Clear();
 
-                sd = dDFooSolid[0];
-                for (p = 1; p < dDFooSolid.Count; p++)
+                sd = unionParts[0];
+                for (p = 1; p < unionParts.Count; p++)
                 {
-                    sd = SubtractKeepingResult(sd, dDFooSolid[p], null);
+                    sd = SubtractKeepingResult(sd, unionParts[p], null);
                     // A null from any fold step aborts the whole union. The parts are cleared and
                     // both inputs are restored from their backups, so the caller sees the original
                     // solids again.

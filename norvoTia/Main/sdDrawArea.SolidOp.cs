@@ -38,12 +38,12 @@ namespace norvoTia.Main
             b.ResetState();
 
             var intr = new List<sdInterectPairRat>();
-            var aL2 = new ObjectListRat(intBuffer);
+            var interSegments = new ObjectListRat(intBuffer);
 
-            // Pairs are collected into intr and aL2 first, and ProcessInterferencePairs then
+            // Pairs are collected into intr and interSegments first, and ProcessInterferencePairs then
             // consumes both to fill c.
-            ComputeInterferencePairs(intr, a, b, aL2);
-            if (!ProcessInterferencePairs(intr, a, b, c, aL2, BooleanOperations.BooleanOperation2.Intersetc))
+            ComputeInterferencePairs(intr, a, b, interSegments);
+            if (!ProcessInterferencePairs(intr, a, b, c, interSegments, BooleanOperations.BooleanOperation2.Intersetc))
             {
                 a.RestoreBackup();
                 a.DisposeBackup();
@@ -51,9 +51,9 @@ namespace norvoTia.Main
             }
 
 
-            // An empty result (no faces in aL2 or c) returns false without restoring either
+            // An empty result (no faces in interSegments or c) returns false without restoring either
             // backup, so the callers see both inputs in their prepared state.
-            if ((aL2.Faces.Count == 0) && (c.Faces.Count == 0))
+            if ((interSegments.Faces.Count == 0) && (c.Faces.Count == 0))
             {
                 return false;
             }
@@ -73,10 +73,10 @@ namespace norvoTia.Main
             // Topology is rebuilt once before the face data is cleared and once after, so
             // ValidateSolid checks topology built after the clear.
             a.RebuildTopology();
-            aL2.ClearFaceData();
+            interSegments.ClearFaceData();
 
             a.RebuildTopology();
-            if (!a.ValidateSolid(aL2))
+            if (!a.ValidateSolid(interSegments))
             {
                 a.RestoreBackup();
                 b.RestoreBackup();
@@ -200,19 +200,19 @@ namespace norvoTia.Main
 
             var intr = new List<sdInterectPairRat>();
 
-            var aL = new ObjectListRat();
+            var interSegments = new ObjectListRat();
 
-            ComputeInterferencePairs(intr, a, b, aL);
+            ComputeInterferencePairs(intr, a, b, interSegments);
 
-            if (!ProcessInterferencePairs(intr, a, b, c, aL, BooleanOperations.BooleanOperation2.Intersection))
+            if (!ProcessInterferencePairs(intr, a, b, c, interSegments, BooleanOperations.BooleanOperation2.Intersection))
             {
                 return null;
             }
             c.RebuildTopology();
-            aL.ClearFaceData();
+            interSegments.ClearFaceData();
 
             c.RebuildTopology();
-            if (!c.ValidateSolid(aL))
+            if (!c.ValidateSolid(interSegments))
             {
                 c.Dispose();
                 a.ClearGeometry();
@@ -273,18 +273,18 @@ namespace norvoTia.Main
 
             var intr = new List<sdInterectPairRat>();
 
-            var aL = new ObjectListRat(intBuffer);
+            var interSegments = new ObjectListRat(intBuffer);
 
-            ComputeInterferencePairs(intr, a, b, aL);
-            if (!ProcessInterferencePairs(intr, a, b, c, aL, BooleanOperations.BooleanOperation2.Intersection))
+            ComputeInterferencePairs(intr, a, b, interSegments);
+            if (!ProcessInterferencePairs(intr, a, b, c, interSegments, BooleanOperations.BooleanOperation2.Intersection))
             {
                 return null;
             }
 
             c.RebuildTopology();
-            aL.ClearFaceData();
+            interSegments.ClearFaceData();
             c.RebuildTopology();
-            if (!c.ValidateSolid(aL))
+            if (!c.ValidateSolid(interSegments))
             {
                 c.Dispose();
                 a.ClearGeometry();
@@ -335,11 +335,11 @@ namespace norvoTia.Main
 
             var intr = new List<sdInterectPairRat>();
 
-            var aL = new ObjectListRat();
+            var interSegments = new ObjectListRat();
 
-            ComputeInterferencePairs(intr, a, b, aL);
-            var ll = new List<sd3dSolid>();
-            if (!ProcessInterferencePairs(intr, a, b, c, aL, BooleanOperations.BooleanOperation2.Intersection))
+            ComputeInterferencePairs(intr, a, b, interSegments);
+            var parts = new List<sd3dSolid>();
+            if (!ProcessInterferencePairs(intr, a, b, c, interSegments, BooleanOperations.BooleanOperation2.Intersection))
             {
                 return null;
             }
@@ -347,13 +347,13 @@ namespace norvoTia.Main
             // or a failed validation.
             if (c.Faces.Count == 0)
             {
-                return ll;
+                return parts;
             }
             c.RebuildTopology();
-            aL.ClearFaceData();
+            interSegments.ClearFaceData();
 
             c.RebuildTopology();
-            if (!c.ValidateSolid(aL))
+            if (!c.ValidateSolid(interSegments))
             {
                 return null;
             }
@@ -362,7 +362,7 @@ namespace norvoTia.Main
 
             var c1 = c.Clone() as sd3dSolid;
 
-            ll.Add(c1);
+            parts.Add(c1);
 
             // The working solid is disposed once cloned, and both inputs are restored, so a split
             // leaves the inputs unchanged.
@@ -371,7 +371,7 @@ namespace norvoTia.Main
             b.RestoreBackup();
             a.RestoreBackup();
 
-            return ll;
+            return parts;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -514,12 +514,12 @@ namespace norvoTia.Main
 
             // A clone is returned because a, b and c are all disposed before returning. Neither
             // input is added to or removed from the object list here.
-            var outRet = a.Clone() as sd3dSolid;
+            var result = a.Clone() as sd3dSolid;
             a.Dispose();
             b.Dispose();
 
             c.Dispose();
-            return outRet;
+            return result;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
