@@ -66,12 +66,12 @@ namespace norvoTia.Main
         }
         /// <summary>
         /// Binds a renderer and sets up clip planes. The full default drawing state is built only
-        /// when bParam1 is true.
+        /// when initializeDrawing is true.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void AttachRenderer(bool bParam1, IRenderer oRMain)
+        internal void AttachRenderer(bool initializeDrawing, IRenderer mainRenderer)
         {
-            Renderer = oRMain;
+            Renderer = mainRenderer;
             DefaultTextStyle.CurrentFont = new sdFont("Tahoma", 10);
             this.Renderer.InitializeRender(this, DefaultTextStyle);
 
@@ -89,7 +89,7 @@ namespace norvoTia.Main
             sdClipPlane clip = clipPlanes.GetClipPlane(0);
             clip.GetPlane().Set(new Point3D(0, 0, 0), new Point3D(0, 0, 10), new Point3D(0, 10, 10));
 
-            if (bParam1 == true)//Default layers initialization
+            if (initializeDrawing == true)//Default layers initialization
             {
                 InitializeDrawingState();
             }
@@ -99,9 +99,9 @@ namespace norvoTia.Main
         /// the default drawing state.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void AttachRendererToDC(IRenderer oRMain)
+        internal void AttachRendererToDC(IRenderer mainRenderer)
         {
-            Renderer = oRMain;
+            Renderer = mainRenderer;
             Renderer.AssignDC(this);
 
             clipPlanes = new sdClipPlanes(Renderer);
@@ -112,96 +112,96 @@ namespace norvoTia.Main
             InitializeDrawingState();
         }
         /// <summary>
-        /// Copies every symbol table from a into this drawing, then strips from a the entries this
-        /// drawing now holds, so a keeps only what was not merged.
+        /// Copies every symbol table from source into this drawing, then strips from source the
+        /// entries this drawing now holds, so source keeps only what was not merged.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void MergeSymbolTables(sdDrawArea a)
+        internal void MergeSymbolTables(sdDrawArea source)
         {
             //Line Types
-            LineTypes.CopyFrom(a.LineTypes);
+            LineTypes.CopyFrom(source.LineTypes);
 
             //Layer
-            this.Layers.CopyFrom(a.Layers);
+            this.Layers.CopyFrom(source.Layers);
 
             //Text Styles
-            TextStyles.CopyFrom(a.TextStyles);
+            TextStyles.CopyFrom(source.TextStyles);
 
             //Font of bitmaps
-            FontBitmapList.CopyFrom(a.FontBitmapList);
+            FontBitmapList.CopyFrom(source.FontBitmapList);
 
             //Dimension Styles
-            DimStyles.CopyFrom(a.DimStyles);
+            DimStyles.CopyFrom(source.DimStyles);
 
             //HatchPatterns
-            HatchPatterns.CopyFrom(a.HatchPatterns);
+            HatchPatterns.CopyFrom(source.HatchPatterns);
 
             //Blocks
-            Blocks.MergeFrom(a.Blocks);
+            Blocks.MergeFrom(source.Blocks);
 
             // The copies run before the removals below, because the removals test membership in
             // the tables that were just filled.
-            MLineTypes.CopyFrom(a.MLineTypes);
+            MLineTypes.CopyFrom(source.MLineTypes);
 
             /////// REMOVING SYMBOLS FROM PERSISTENT LISTS ////////
             //LineType in Line Types
-            for (int i = a.LineTypes.LineTypeList.Count - 1; i >= 0; i--)
+            for (int i = source.LineTypes.LineTypeList.Count - 1; i >= 0; i--)
             {
                 // The loop runs backwards so that RemoveAt does not shift the entries still to be
                 // visited.
-                if (LineTypes.Find(a.LineTypes.LineTypeList[i].DisplayName) != null)
-                    a.LineTypes.LineTypeList.RemoveAt(i);
+                if (LineTypes.Find(source.LineTypes.LineTypeList[i].DisplayName) != null)
+                    source.LineTypes.LineTypeList.RemoveAt(i);
             }
             //Layers
             IDictionaryEnumerator enm1 = Layers.Layers.GetEnumerator();
             while (enm1.MoveNext())
             {
                 sdLayer LayerAdd = enm1.Value as sdLayer;
-                // Layer "0" is never removed from a. Every other layer of this drawing is.
+                // Layer "0" is never removed from source. Every other layer of this drawing is.
                 if (LayerAdd.layerName.ToLower() != Resources.StringTable.GetString2(3172))
-                    a.Layers.Remove(LayerAdd);
+                    source.Layers.Remove(LayerAdd);
             }
 
             //Text Styles
             for (int i = 0; i < TextStyles.FontStyles.Count; i++)
             {
                 sdTextStyle TextStyleAdd = this.TextStyles.styles[i];
-                a.TextStyles.styles.Remove(TextStyleAdd);
+                source.TextStyles.styles.Remove(TextStyleAdd);
             }
 
             //Font of bitmaps
             for (int i = 0; i < this.FontBitmapList.FontStyles.Count; i++)
             {
                 sdBitTextStyle BitmapAdd = this.FontBitmapList.Styles[i];
-                a.FontBitmapList.Styles.Remove(BitmapAdd);
+                source.FontBitmapList.Styles.Remove(BitmapAdd);
             }
             //Dimension styles
             for (int i = 0; i < this.DimStyles.DimStyleList1.Count; i++)
             {
                 sdDimStyle DimAdd = this.DimStyles.DimStyleList1[i];
-                a.DimStyles.Remove(DimAdd);
+                source.DimStyles.Remove(DimAdd);
             }
             //Hatch Patterns
             for (int i = 0; i < this.HatchPatterns.hatchPatternList.Count; i++)
             {
                 sdHatchPattern hatchAdd = this.HatchPatterns.hatchPatternList[i];
-                a.HatchPatterns.hatchPatternList.Remove(hatchAdd);
+                source.HatchPatterns.hatchPatternList.Remove(hatchAdd);
             }
             //Blocks
             enm1 = this.Blocks.Blocks.GetEnumerator();
             while (enm1.MoveNext())
             {
                 sdBlock BlockAdd = enm1.Value as sdBlock;
-                // Blocks are removed from a by name, not by reference.
-                a.Blocks.Blocks.Remove(BlockAdd.Name);
+                // Blocks are removed from source by name, not by reference.
+                source.Blocks.Blocks.Remove(BlockAdd.Name);
             }
             //Multiline
-            for (int i = a.MLineTypes.MLineStyles.Count - 1; i >= 0; i--)
+            for (int i = source.MLineTypes.MLineStyles.Count - 1; i >= 0; i--)
             {
                 // The loop runs backwards for the same reason as the line type loop. A style is
                 // removed when this drawing finds one with the same style name.
-                if (this.MLineTypes.Find(a.MLineTypes.MLineStyles[i].Style) != null)
-                    a.MLineTypes.MLineStyles.RemoveAt(i);
+                if (this.MLineTypes.Find(source.MLineTypes.MLineStyles[i].Style) != null)
+                    source.MLineTypes.MLineStyles.RemoveAt(i);
             }
         }
         /// <summary>
