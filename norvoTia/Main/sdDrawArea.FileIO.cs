@@ -25,33 +25,33 @@ namespace norvoTia.Main
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void WriteDocument(BinaryWriter a)
+        private void WriteDocument(BinaryWriter writer)
         {
             // The tables, in the order ReadTablesAndEntities reads them.
-            LineTypes.Serialize(a);
-            Layers.WriteLayers(a);
-            TextStyles.SaveBinary(a);
-            FontBitmapList.WriteStyles(a);
-            DimStyles.Save(a);
-            TextureMng.Serialize(a);
-            HatchPatterns.Serialize(a);
-            Blocks.WriteBlocks(a);
-            MlineStyles.Serialize(a);
+            LineTypes.Serialize(writer);
+            Layers.WriteLayers(writer);
+            TextStyles.SaveBinary(writer);
+            FontBitmapList.WriteStyles(writer);
+            DimStyles.Save(writer);
+            TextureMng.Serialize(writer);
+            HatchPatterns.Serialize(writer);
+            Blocks.WriteBlocks(writer);
+            MlineStyles.Serialize(writer);
 
             // The entity count, then each entity with its own type tag ahead of its data.
-            a.Write(Objects2.Count);
+            writer.Write(Objects2.Count);
             for (int i = 0; i < Objects2.Count; i++)
             {
-                Objects2[i].Serialize(a);
+                Objects2[i].Serialize(writer);
             }
 
             // ReadDocumentSettings, ReadViewSettings and ReadDocument read these in turn; the
             // multiline styles are read a second time at the end.
-            a.Write(ActivePointSize);
-            a.Write(ActivePointStyle);
-            ActiveView.Serialize(a);
-            BackgroundColor.SerializeColors(a);
-            MlineStyles.Serialize(a);
+            writer.Write(ActivePointSize);
+            writer.Write(ActivePointStyle);
+            ActiveView.Serialize(writer);
+            BackgroundColor.SerializeColors(writer);
+            MlineStyles.Serialize(writer);
         }
 
         /// <summary>

@@ -22,258 +22,258 @@ namespace norvoTia.Main
     public partial class sdDrawArea
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void DeserializeEntities(int a,System.IO.BinaryReader b,sdBlock c)
+        internal void DeserializeEntities(int count,System.IO.BinaryReader reader,sdBlock block)
         {
             // Each entity is a type-name string followed by its own data. An unrecognised name
             // reads nothing more, so the next ReadString starts in the middle of that entity's
             // data and the rest of the stream goes out of step.
-            for(int i=0;i<a;i++)
+            for(int i=0;i<count;i++)
             {
-                string strtype=b.ReadString();
+                string strtype=reader.ReadString();
                 if (strtype == "circle")
                 {
                     sdCircle temp = new sdCircle(5);
-                    // With a block c the entity is added to the block and only given this
+                    // With a block the entity is added to the block and only given this
                     // document. Otherwise it goes into the drawing and into loadedObjects. The
                     // object is attached before Deserialize reads its data.
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == Resources.StringTable.GetString2(21714))
                 {
                     sdPolyhatch temp = new sdPolyhatch();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == Resources.StringTable.GetString2(22014))
                 {
                     sdSurface temp = new sdSurface();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == "sd3DFace")
                 {
                     sd3DFace temp = new sd3DFace();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == Resources.StringTable.GetString2(20022))
                 {
                     sdLine temp = new sdLine();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);temp.Regen();
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
 				else if (strtype == Resources.StringTable.GetString2(21942))
 				{
 					RayObject temp = new RayObject();
-					if (c != null)
+					if (block != null)
 					{ 
 						temp.document = this;
-						c.AddObject(temp);
+						block.AddObject(temp);
 					}
 					else
 					{ 
 						AddObject(temp);
 						loadedObjects.Add(temp);
 					}
-					temp.Deserialize(b);
+					temp.Deserialize(reader);
 				}
 
 				else if (strtype == Resources.StringTable.GetString2(21112))
 				{
 					sdConstructionLine temp = new sdConstructionLine();
-					if (c != null)
+					if (block != null)
 					{ 
 						temp.document = this;
-						c.AddObject(temp);
+						block.AddObject(temp);
 					}
 					else
 					{ 
 						AddObject(temp);
 						loadedObjects.Add(temp);
 					}
-					temp.Deserialize(b);
+					temp.Deserialize(reader);
 				}
 
 				else if (strtype == Resources.StringTable.GetString2(19472))
                 {
                     ArcEntity temp = new ArcEntity();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == Resources.StringTable.GetString2(20892))
                 {
                     sdText temp = new sdText();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == Resources.StringTable.GetString2(21446))
                 {
                     sdMText temp = new sdMText(this);
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == Resources.StringTable.GetString2(21030))
                 {
                     sdBitmapText temp = new sdBitmapText();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == Resources.StringTable.GetString2(19486))
                 {
                     sdEllipse temp = new sdEllipse(5);
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == "sdPolyface")
                 {
                     sdPolyface temp = new sdPolyface();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == Resources.StringTable.GetString2(19352))
                 {
                     sdDimRotated temp = new sdDimRotated(this);
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
 				else if (strtype == Resources.StringTable.GetString2(20194))
 				{
 					sdDimAngular temp = new sdDimAngular(this);
-					if (c != null)
+					if (block != null)
 					{ 
 						temp.document = this;
-						c.AddObject(temp);
+						block.AddObject(temp);
 					}
 					else
 					{ 
 						AddObject(temp);
 						loadedObjects.Add(temp);
 					}
-					temp.Deserialize(b);
+					temp.Deserialize(reader);
 				}
 				else if (strtype == Resources.StringTable.GetString2(21306))
                 {
                     sdInsert temp = new sdInsert();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                     // An insert is expanded into its sub-entities only after its own data has been
                     // read.
                     temp.BuildSubEntities(this);
@@ -281,62 +281,62 @@ namespace norvoTia.Main
                 else if (strtype == Resources.StringTable.GetString2(21510))
                 {
                     sdPoint temp = new sdPoint();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == Resources.StringTable.GetString2(21782))
                 {
                     sdPolyline temp = new sdPolyline();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == Resources.StringTable.GetString2(21174))
                 {
                     sdCurve temp = new sdCurve();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == Resources.StringTable.GetString2(19508))
                 {
                     sdLwPolyline temp = new sdLwPolyline();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b); 
+                    temp.Deserialize(reader); 
                     // A lightweight polyline with no vertices is dropped right after loading. It
                     // was already added to loadedObjects, though, and it stays in that list.
                     if (temp.VertexList.Count == 0) { RemoveObj(temp); }
@@ -344,40 +344,40 @@ namespace norvoTia.Main
                 else if (strtype == Resources.StringTable.GetString2(21974))
                 {
                     sdSolid temp = new sdSolid();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == Resources.StringTable.GetString2(20422))
                 {
                     sdLeader temp = new sdLeader(this);
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == "RasterImage")
                 {
                     sdImage temp = new sdImage();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
@@ -386,51 +386,51 @@ namespace norvoTia.Main
                     }
                     // A raster image is read in full so the stream stays aligned, then removed
                     // from the drawing at once.
-                    temp.Deserialize(b);RemoveObj(temp);
+                    temp.Deserialize(reader);RemoveObj(temp);
                 }
                 else if (strtype == Resources.StringTable.GetString2(20954))
                 {
                     sdAttribute temp = new sdAttribute();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == Resources.StringTable.GetString2(21398))
                 {
                     sdMline temp = new sdMline();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     { 
                         AddObject(temp);
                         loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                 }
                 else if (strtype == Resources.StringTable.GetString2(22248))
                 {
                     sd3dSolid temp = new sd3dSolid();
-                    if (c != null)
+                    if (block != null)
                     { 
                         temp.document = this;
-                        c.AddObject(temp);
+                        block.AddObject(temp);
                     }
                     else
                     {
                         AddObject(temp); loadedObjects.Add(temp);
                     }
-                    temp.Deserialize(b);
+                    temp.Deserialize(reader);
                     // A solid's bounds are updated here. Its triangles are rebuilt in the loop
                     // after all entities are read.
                     temp.UpdateBounds();
@@ -466,25 +466,25 @@ namespace norvoTia.Main
             return items;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal List<sdBase> ReadEntitiesFrom(string a,string b)
+        internal List<sdBase> ReadEntitiesFrom(string fileName,string folder)
         {
-            List<sdBase> items = MeshExporter.ReadFileWithDirectory(a, this,b);
+            List<sdBase> items = MeshExporter.ReadFileWithDirectory(fileName, this,folder);
             return items;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void SplitPolyface(sdPolyface a,List<sdBase> b)
+        internal void SplitPolyface(sdPolyface polyface,List<sdBase> pieces)
         {
-            if (a.FaceList.Count == 0)
-            {b.Add(a); return;}
+            if (polyface.FaceList.Count == 0)
+            {pieces.Add(polyface); return;}
             // Index[2] equal to Index[3] marks the first face as a triangle stored in a four-slot
             // face. The whole mesh is then chunked by that first face alone, so a mesh mixing
             // triangles and quads takes the triangle limits.
-            if (a.FaceList[0].Index[2] == a.FaceList[0].Index[3])
+            if (polyface.FaceList[0].Index[2] == polyface.FaceList[0].Index[3])
             {
                 // A mesh of up to 65536 faces is passed through whole, the same object and not a
                 // copy.
-                if (a.FaceList.Count <= 65536)
-                {b.Add(a);}
+                if (polyface.FaceList.Count <= 65536)
+                {pieces.Add(polyface);}
                 else
                 {
                     List<List<Face3d>> array = new List<List<Face3d>>();
@@ -499,12 +499,12 @@ namespace norvoTia.Main
                         // left and GetRange never reads past the end. If the count is an exact
                         // multiple of 65535, the last pass gets a count of 0, and an empty face
                         // list is added and turned into an empty polyface.
-                        if (num + num2 > a.FaceList.Count)
+                        if (num + num2 > polyface.FaceList.Count)
                         {
-                            num2 = a.FaceList.Count - num;
+                            num2 = polyface.FaceList.Count - num;
                             flag = false;
                         }
-                        List<Face3d> item = a.FaceList.GetRange(num, num2);
+                        List<Face3d> item = polyface.FaceList.GetRange(num, num2);
                         array.Add(item);
                         num += 65535;
                     }
@@ -513,9 +513,9 @@ namespace norvoTia.Main
                         // Every chunk is built from the full source vertex list, so the face
                         // indices stay valid without remapping. Each piece keeps the source line
                         // color.
-                        sdPolyface item2 = MeshExporter.MeshLayer.CreatePolyfaceFromFaces(array[i], a.VertexList, this);
-                        item2.LineColor.FromSystemColor(a.LineColor.RGBColor);
-                        b.Add(item2);
+                        sdPolyface item2 = MeshExporter.MeshLayer.CreatePolyfaceFromFaces(array[i], polyface.VertexList, this);
+                        item2.LineColor.FromSystemColor(polyface.LineColor.RGBColor);
+                        pieces.Add(item2);
                     }
                 }
             }
@@ -524,8 +524,8 @@ namespace norvoTia.Main
                 // Quad meshes use half the triangle limits: up to 32768 faces pass through whole,
                 // and longer ones are cut into 32767-face chunks. Each quad is written as two
                 // triangles, so the triangle count per chunk stays near the triangle case.
-                if (a.FaceList.Count <= 32768)
-                {b.Add(a);}
+                if (polyface.FaceList.Count <= 32768)
+                {pieces.Add(polyface);}
                 else
                 {
                     List<List<Face3d>> array2 = new List<List<Face3d>>();
@@ -534,32 +534,32 @@ namespace norvoTia.Main
                     bool flag2 = true;
                     while (flag2)
                     {
-                        if (num3 + num4 > a.FaceList.Count)
+                        if (num3 + num4 > polyface.FaceList.Count)
                         {
-                            num4 = a.FaceList.Count - num3;
+                            num4 = polyface.FaceList.Count - num3;
                             flag2 = false;
                         }
-                        List<Face3d> item3 = a.FaceList.GetRange(num3, num4);
+                        List<Face3d> item3 = polyface.FaceList.GetRange(num3, num4);
                         array2.Add(item3);
                         num3 += 32767;
                     }
                     for (int j = 0; j < array2.Count; j++)
                     {
-                        sdPolyface item4 = MeshExporter.MeshLayer.CreatePolyfaceFromFaces(array2[j], a.VertexList, this);
-                        item4.LineColor.FromSystemColor(a.LineColor.RGBColor);
-                        b.Add(item4);
+                        sdPolyface item4 = MeshExporter.MeshLayer.CreatePolyfaceFromFaces(array2[j], polyface.VertexList, this);
+                        item4.LineColor.FromSystemColor(polyface.LineColor.RGBColor);
+                        pieces.Add(item4);
                     }
                 }
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void WriteMeshText(string a)
+        internal void WriteMeshText(string fileName)
         {
             // The file is deleted first because FileMode.CreateNew throws if the path already
             // exists.
-            if (File.Exists(a))
-            File.Delete(a);
-            FileStream fileStream = new System.IO.FileStream(a, System.IO.FileMode.CreateNew, System.IO.FileAccess.Write, FileShare.None);
+            if (File.Exists(fileName))
+            File.Delete(fileName);
+            FileStream fileStream = new System.IO.FileStream(fileName, System.IO.FileMode.CreateNew, System.IO.FileAccess.Write, FileShare.None);
             StreamWriter streamWriter = new System.IO.StreamWriter(fileStream);
             List<sdBase> list = new List<sdBase>();
             // Only polyfaces and 3D solids are written. A solid is turned into a polyface first,
@@ -692,12 +692,12 @@ namespace norvoTia.Main
             File.Delete(filename2);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private sdBlock FindBlock(string a)
+        private sdBlock FindBlock(string name)
         {
-            return Blocks.Find(a);
+            return Blocks.Find(name);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ReadTablesAndEntities(BinaryReader a)
+        private void ReadTablesAndEntities(BinaryReader reader)
         {
             // Clearing and resetting must come before the Deserialize calls, or the loaded tables
             // and entities would be merged into whatever the previous drawing left behind.
@@ -717,16 +717,16 @@ namespace norvoTia.Main
             // The tables are read in a fixed order that must match the order they were written in
             // the stream: line types, layers, text styles, font bitmaps, dim styles, textures,
             // hatch patterns, blocks, then multiline styles.
-            LineTypes.Deserialize(a);
-            Layers.Deserialize(a);
-            TextStyles.Deserialize(a);
-            FontBitmapList.Deserialize(a);
-            DimStyles.Deserialize(a);
-            TextureMng.Deserialize(a);
-            HatchPatterns.Deserialize(a);
-            Blocks.Deserialize(a);
+            LineTypes.Deserialize(reader);
+            Layers.Deserialize(reader);
+            TextStyles.Deserialize(reader);
+            FontBitmapList.Deserialize(reader);
+            DimStyles.Deserialize(reader);
+            TextureMng.Deserialize(reader);
+            HatchPatterns.Deserialize(reader);
+            Blocks.Deserialize(reader);
 
-            MlineStyles.Deserialize(a);
+            MlineStyles.Deserialize(reader);
 
             // LegacyItems is cleared above and is used only after the blocks are read. Each insert
             // is then bound to the block whose name matches its Label, and its transform is
@@ -740,20 +740,20 @@ namespace norvoTia.Main
 
             {
                 // Each PendingLinks entry pairs a DimensionArrow with a block name and is applied
-                // only after the block table is loaded. A key that is not a DimensionArrow makes c
+                // only after the block table is loaded. A key that is not a DimensionArrow makes arrow
                 // null and throws.
                 IDictionaryEnumerator enumerator = PendingLinks.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
-                    DimensionArrow c = enumerator.Key as DimensionArrow;
-                    c.BlockName = enumerator.Value as string;
+                    DimensionArrow arrow = enumerator.Key as DimensionArrow;
+                    arrow.BlockName = enumerator.Value as string;
                 }
             }
 
             // The entity count is read right after the tables. DeserializeEntities gets a null
             // block, so every entity goes into the drawing itself.
-            int i = a.ReadInt32();
-            DeserializeEntities(i, a, null);
+            int entityCount = reader.ReadInt32();
+            DeserializeEntities(entityCount, reader, null);
             // Everything is regenerated and zoomed only once the whole entity list is loaded,
             // since inserts and dimensions can point to other loaded items.
             for (int j = 0; j < Objects2.Count; j++) { Objects2[j].Regen(); }
@@ -761,26 +761,26 @@ namespace norvoTia.Main
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ReadDocumentSettings(BinaryReader a)
+        private void ReadDocumentSettings(BinaryReader reader)
         {
-            ReadTablesAndEntities(a);
-            ActivePointSize = a.ReadDouble();
-            ActivePointStyle = a.ReadInt32();
+            ReadTablesAndEntities(reader);
+            ActivePointSize = reader.ReadDouble();
+            ActivePointStyle = reader.ReadInt32();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ReadViewSettings(BinaryReader a)
+        private void ReadViewSettings(BinaryReader reader)
         {
-            ReadDocumentSettings(a);
-            ActiveView.Deserialize(a);
-            BackgroundColor.DeserializeColors(a);
+            ReadDocumentSettings(reader);
+            ActiveView.Deserialize(reader);
+            BackgroundColor.DeserializeColors(reader);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ReadDocument(BinaryReader a)
+        private void ReadDocument(BinaryReader reader)
         {
-            ReadViewSettings(a);
+            ReadViewSettings(reader);
             // MlineStyles is read a second time here, after the view settings and colors, because
             // the stream holds a second multiline styles section at this point.
-            MlineStyles.Deserialize(a);
+            MlineStyles.Deserialize(reader);
         }
 
     }
