@@ -712,9 +712,9 @@ namespace norvoTia.Main
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DisposeSolids(List<norvoTia.Objects.Solid.sd3dSolid> v)
+        private void DisposeSolids(List<norvoTia.Objects.Solid.sd3dSolid> solids)
         {
-            for (int i = 0; i < v.Count; i++) v[i].ClearGeometry();
+            for (int i = 0; i < solids.Count; i++) solids[i].ClearGeometry();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -468,21 +468,21 @@ namespace norvoTia.Main
         /// none. A null argument throws at ToLower.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal bool HandleCommandInput(string a)
+        internal bool HandleCommandInput(string command)
         {
             // Lowercasing lets "Circle" and "CIRCLE" match, since ExecuteCommand compares exact
             // lowercase strings.
-            a = a.ToLower();
+            command = command.ToLower();
 
             // A true result means the command already did its work, so the activation steps below
             // must not run for it.
-            if (ExecuteCommand(a)) return true;
+            if (ExecuteCommand(command)) return true;
             if (ActiveTool != DrawToolType.none)
             {
                 // ExecuteCommand has already attached the Extrude action to slot 25. Returning
                 // here skips selection reset, activation and the LastCommand update for extrude
                 // only. The other MainEx commands still go through the steps below.
-                if (a == "extrude") return true;
+                if (command == "extrude") return true;
 
                 // Paste and the modeling tool work on objects the user already selected, so the
                 // selection is only reset for other tools.
@@ -493,7 +493,7 @@ namespace norvoTia.Main
 
                 // LastCommand is recorded only after activation and only on this path. Direct
                 // actions and extrude never replace it.
-                this.LastCommand = a;
+                this.LastCommand = command;
 
                 // Turns on drawing of object-snap markers while the activated tool is in use.
                 DrawOSnapObject = true;

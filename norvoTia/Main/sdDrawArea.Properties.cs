@@ -87,13 +87,13 @@ namespace norvoTia.Main
             this.LastPickPoint = value;
         }
 
-        internal sdGround GetGroundAt(int a)
+        internal sdGround GetGroundAt(int index)
         {
             // An index at or past the end of Grounds falls back to the single Ground. A negative
             // index is not caught and will throw.
-            if (a < Grounds.Count)
+            if (index < Grounds.Count)
             {
-                return Grounds[a];
+                return Grounds[index];
             }
             return Ground;
         }

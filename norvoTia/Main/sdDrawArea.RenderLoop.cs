@@ -71,14 +71,14 @@ namespace norvoTia.Main
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal Point3D GetCurrentMapPoint(norvoTia.sdGeometry.Point2D a)
+        internal Point3D GetCurrentMapPoint(norvoTia.sdGeometry.Point2D point)
         {
             var viewPort = Viewports[ActiveViewIndex];
 
             Point3D[] rayPoints = new Point3D[2];
-            rayPoints[0] = new Point3D(a.X, a.Y, 0.01);
+            rayPoints[0] = new Point3D(point.X, point.Y, 0.01);
             rayPoints[0] = Renderer.GetWorldPointCurrent(rayPoints[0]);
-            rayPoints[1] = new Point3D(a.X, a.Y, 0.99);
+            rayPoints[1] = new Point3D(point.X, point.Y, 0.99);
             rayPoints[1] = Renderer.GetWorldPointCurrent(rayPoints[1]);
 
             Point3D intersection = new Point3D(0, 0, 0);
