@@ -54,7 +54,7 @@ namespace norvoTia
                 DefaultFovDegrees = 30;
                 // The factor of one zoom step (Zoomming, ZoomStep); nothing else sets it. 1.2 is the
                 // step the perspective branch of Zoomming takes (ZoomFrustum 1.2 and 1/1.2).
-                ZoomLimit = 1.2;
+                ZoomFactor = 1.2;
                 ResetProjection();
                 // If we need to create a magnifier
                 if (createMagnifier)
@@ -184,7 +184,7 @@ namespace norvoTia
             [MethodImpl(MethodImplOptions.NoInlining)]
             public bool IsFlyOn()
             {
-                if (!AutoSpinEnabled)
+                if (!FlyEnabled)
                 {
                     return false;
                 }

@@ -90,19 +90,19 @@ namespace norvoTia.View
 
 		private bool needsRedraw;
 
-		private double SpinSensitivityX;
+		private double gridXSpace;
 
-		private double SpinSensitivityY;
+		private double gridYSpace;
 
-		private double SpinSensitivityZ;
+		private double snapXSpace;
 
-		private double SpinSensitivityAngle;
+		private double snapYSpace;
 
 		internal Point3D Origin;
 
 		private bool snapEnabled;
 
-		internal bool AutoSpinEnabled;
+		internal bool FlyEnabled;
 
 		private bool SpinActive;
 
@@ -130,7 +130,7 @@ namespace norvoTia.View
 
 		public CRectD m_rcFull = new CRectD(0.0, 0.0, 0.0, 0.0);
 
-		internal double ZoomLimit;
+		internal double ZoomFactor;
 
 		public double SizeAllObject;
 
@@ -206,7 +206,7 @@ namespace norvoTia.View
 
 		public Color GridColor;
 
-		private float LineThickness = 1f;
+		private float gridPointSize = 1f;
 
 		private int GridCountX;
 
@@ -526,12 +526,12 @@ namespace norvoTia.View
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return LineThickness;
+				return gridPointSize;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				LineThickness = value;
+				gridPointSize = value;
 			}
 		}
 
@@ -586,11 +586,6 @@ namespace norvoTia.View
 			}
 		}
 
-		/// <summary>
-		/// SnapXSpace and SnapYSpace are stored in SpinSensitivityZ and SpinSensitivityAngle.
-		/// GridXSpace and GridYSpace are stored in SpinSensitivityX and SpinSensitivityY. Those
-		/// field names do not match what they hold.
-		/// </summary>
 		[DefaultValue(0.5)]
 		[Category("Grid")]
 		public double SnapXSpace
@@ -598,12 +593,12 @@ namespace norvoTia.View
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return SpinSensitivityZ;
+				return snapXSpace;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				SpinSensitivityZ = value;
+				snapXSpace = value;
 			}
 		}
 
@@ -614,12 +609,12 @@ namespace norvoTia.View
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return SpinSensitivityAngle;
+				return snapYSpace;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				SpinSensitivityAngle = value;
+				snapYSpace = value;
 			}
 		}
 
@@ -682,12 +677,12 @@ namespace norvoTia.View
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return SpinSensitivityX;
+				return gridXSpace;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				SpinSensitivityX = value;
+				gridXSpace = value;
 			}
 		}
 
@@ -698,12 +693,12 @@ namespace norvoTia.View
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return SpinSensitivityY;
+				return gridYSpace;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				SpinSensitivityY = value;
+				gridYSpace = value;
 			}
 		}
 
@@ -712,12 +707,12 @@ namespace norvoTia.View
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return ZoomLimit;
+				return ZoomFactor;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				ZoomLimit = value;
+				ZoomFactor = value;
 			}
 		}
 
@@ -726,12 +721,12 @@ namespace norvoTia.View
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return AutoSpinEnabled;
+				return FlyEnabled;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				AutoSpinEnabled = value;
+				FlyEnabled = value;
 			}
 		}
 
@@ -742,12 +737,12 @@ namespace norvoTia.View
 			{
 				return SpinActive;
 			}
-			// Ignored entirely while Fly (AutoSpinEnabled) is off, so Spin cannot be switched
-			// either way until auto spin is enabled.
+			// Ignored entirely while Fly is off, so Spin cannot be switched
+			// either way until Fly is on.
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				if (!AutoSpinEnabled)
+				if (!FlyEnabled)
 				{
 					return;
 				}
