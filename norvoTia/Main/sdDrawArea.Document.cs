@@ -313,16 +313,16 @@ namespace norvoTia.Main
 
 		/// <summary>
 		/// Sets the four display modes of the drawing and of every entity. The drawing keeps them
-		/// in its fields the way AttachEntity reads them for new entities: gouraud in IsWireframe,
-		/// shaded in isSmoothShading, wireframe in IsSmoothing and vertex in IsAnimationPaused.
+		/// in its fields the way AttachEntity reads them for new entities: gouraud in IsGouraudOn,
+		/// shaded in IsShadedOn, wireframe in IsSmoothing and vertex in IsVertexOn.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetShade(bool vertex, bool wireframe, bool shaded, bool gouraud)
 		{
-			IsAnimationPaused = vertex;
+			IsVertexOn = vertex;
 			IsSmoothing = wireframe;
-			isSmoothShading = shaded;
-			IsWireframe = gouraud;
+			IsShadedOn = shaded;
+			IsGouraudOn = gouraud;
 			if (Objects2 == null)
 			{
 				return;

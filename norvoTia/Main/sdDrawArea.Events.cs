@@ -125,8 +125,8 @@ namespace norvoTia.Main
         /// Stores the reference as given; null is accepted without a check.
         /// </summary>
         public sdFilterObject ActiveFilter { get { return FilterObject; } set { FilterObject = value; } }
-        public bool ApplyActiveFilter { get { return isGridSnap; } set { isGridSnap = value; } }
-        public bool AntiAliaseLine { get { return isMouseCaptured; } set { isMouseCaptured = value; } }
+        public bool ApplyActiveFilter { get { return applyActiveFilter; } set { applyActiveFilter = value; } }
+        public bool AntiAliaseLine { get { return antiAliasLine; } set { antiAliasLine = value; } }
         public bool AutoCalCenterOfOrbit { get { return IsActive; } set { IsActive = value; } }
         /// <summary>
         /// Only code in this assembly can replace the tooltip font.
@@ -145,7 +145,7 @@ namespace norvoTia.Main
         /// Every assignment calls Refresh, even when the value is unchanged, so setting this in a
         /// loop repaints each time.
         /// </summary>
-        public int ActiveSpaceView { get { return pageCount; } set { pageCount = value; Refresh(); } }
+        public int ActiveSpaceView { get { return activeSpaceView; } set { activeSpaceView = value; Refresh(); } }
 
         /// <summary>
         /// Looked up in the string table on every read; nothing is cached here.
@@ -154,7 +154,7 @@ namespace norvoTia.Main
 
         public DocumentInternal DocInter { get { return document; } internal set { document = value; } }
 
-        public bool UseAxis3D { get { return isTimerRunning; } set { isTimerRunning = value; } }
+        public bool UseAxis3D { get { return useAxis3D; } set { useAxis3D = value; } }
 
         /// <summary>
         /// The setter stores the caller's list itself, not a copy, so later changes the caller
@@ -180,8 +180,8 @@ namespace norvoTia.Main
         /// </summary>
         public bool DrawOSnapObject
         {
-            get { return IsHighlighted; }
-            set { IsHighlighted = value; }
+            get { return drawOSnapObject; }
+            set { drawOSnapObject = value; }
         }
     }
 }

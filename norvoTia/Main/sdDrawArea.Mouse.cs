@@ -47,20 +47,20 @@ public partial class sdDrawArea : IDrawArea
 		obj.LineColor.ByColor = ActiveLineColor.ByColor;
 		obj.PenWidth = ActiveLineWidth;
 		obj.LineWeight = ActiveLineWeight;
-		// The shading flags are assigned crosswise: GouraudOn takes IsWireframe, ShadedOn takes
-		// isSmoothShading and WireFrameOn takes IsSmoothing. AttachEntity and SetObjectProperties
+		// The shading flags are assigned from their fields: GouraudOn takes IsGouraudOn, ShadedOn takes
+		// IsShadedOn and WireFrameOn takes IsSmoothing. AttachEntity and SetObjectProperties
 		// use the same mapping, so change all three together.
 		if (obj is IShadingstatus)
 		{
 			IShadingstatus shadingstatus = obj as IShadingstatus;
-			bool value2 = IsWireframe;
+			bool value2 = IsGouraudOn;
 			shadingstatus.GouraudOn = value2;
-			bool value3 = isSmoothShading;
+			bool value3 = IsShadedOn;
 			shadingstatus.ShadedOn = value3;
 			bool value4 = IsSmoothing;
 			shadingstatus.WireFrameOn = value4;
 		}
-		obj.VertexOn = IsAnimationPaused;
+		obj.VertexOn = IsVertexOn;
 		UpdateEntities();
 	}
 
@@ -99,14 +99,14 @@ public partial class sdDrawArea : IDrawArea
 		if (pObj is IShadingstatus)
 		{
 			IShadingstatus shadingstatus = pObj as IShadingstatus;
-			bool value = IsWireframe;
+			bool value = IsGouraudOn;
 			shadingstatus.GouraudOn = value;
-			bool value2 = isSmoothShading;
+			bool value2 = IsShadedOn;
 			shadingstatus.ShadedOn = value2;
 			bool value3 = IsSmoothing;
 			shadingstatus.WireFrameOn = value3;
 		}
-		pObj.VertexOn = IsAnimationPaused;
+		pObj.VertexOn = IsVertexOn;
 	}
 
 	/// <summary>
@@ -141,14 +141,14 @@ public partial class sdDrawArea : IDrawArea
 		if (obj is IShadingstatus)
 		{
 			IShadingstatus shadingstatus = obj as IShadingstatus;
-			bool gouraudOn = IsWireframe;
+			bool gouraudOn = IsGouraudOn;
 			shadingstatus.GouraudOn = gouraudOn;
-			bool shadedOn = isSmoothShading;
+			bool shadedOn = IsShadedOn;
 			shadingstatus.ShadedOn = shadedOn;
 			bool wireFrameOn = IsSmoothing;
 			shadingstatus.WireFrameOn = wireFrameOn;
 		}
-		obj.VertexOn = IsAnimationPaused;
+		obj.VertexOn = IsVertexOn;
 	}
 
 	/// <summary>

@@ -201,15 +201,15 @@ namespace norvoTia.Main
         {
             get
             {
-                return isViewChanged;
+                return isPolarEnabled;
             }
             set
             {
-                isViewChanged = value;
+                isPolarEnabled = value;
                 // Turning this off also turns off polar tracking, but turning it on leaves
                 // Polar.PolarStatus as it was. Polar must be set before the setter runs with
                 // false.
-                if (!isViewChanged)
+                if (!isPolarEnabled)
                 {
                     Polar.PolarStatus = false;
                 }
@@ -317,11 +317,11 @@ namespace norvoTia.Main
         {
             get
             {
-                return isCameraMoving;
+                return isOrtho;
             }
             set
             {
-                isCameraMoving = value;
+                isOrtho = value;
             }
         }
 
@@ -388,11 +388,11 @@ namespace norvoTia.Main
         {
             get
             {
-                return isLightingEnabled;
+                return regenHColor;
             }
             set
             {
-                isLightingEnabled = value;
+                regenHColor = value;
             }
         }
 
@@ -670,15 +670,15 @@ namespace norvoTia.Main
         {
             get
             {
-                return IsAnimationPaused;
+                return IsVertexOn;
             }
             set
             {
-                IsAnimationPaused = value;
+                IsVertexOn = value;
                 // All four shading flags go to SetShade together on every change, so the order of
                 // the arguments must match what SetShade expects. The same call appears in each of
                 // the four shading setters.
-                SetShade(IsAnimationPaused, IsSmoothing, isSmoothShading, IsWireframe);
+                SetShade(IsVertexOn, IsSmoothing, IsShadedOn, IsGouraudOn);
             }
         }
         public bool WireFrameOn
@@ -690,31 +690,31 @@ namespace norvoTia.Main
             set
             {
                 IsSmoothing = value;
-                SetShade(IsAnimationPaused, IsSmoothing, isSmoothShading, IsWireframe);
+                SetShade(IsVertexOn, IsSmoothing, IsShadedOn, IsGouraudOn);
             }
         }
         public bool ShadedOn
         {
             get
             {
-                return isSmoothShading;
+                return IsShadedOn;
             }
             set
             {
-                isSmoothShading = value;
-                SetShade(IsAnimationPaused, IsSmoothing, isSmoothShading, IsWireframe);
+                IsShadedOn = value;
+                SetShade(IsVertexOn, IsSmoothing, IsShadedOn, IsGouraudOn);
             }
         }
         public bool GouroundOn
         {
             get
             {
-                return IsWireframe;
+                return IsGouraudOn;
             }
             set
             {
-                IsWireframe = value;
-                SetShade(IsAnimationPaused, IsSmoothing, isSmoothShading, IsWireframe);
+                IsGouraudOn = value;
+                SetShade(IsVertexOn, IsSmoothing, IsShadedOn, IsGouraudOn);
             }
         }
         public Point3D OrbitCtr
@@ -791,12 +791,12 @@ namespace norvoTia.Main
         {
             get
             {
-                return isHatchVisible;
+                return isObjectSnapOn;
             }
             set
             {
                 // With no active viewport the setter returns before anything is stored, so the
-                // value is dropped and isHatchVisible keeps its old state.
+                // value is dropped and isObjectSnapOn keeps its old state.
                 sdViewport sdViewport = GetActiveViewport();
                 if (sdViewport == null)
                 {
@@ -808,7 +808,7 @@ namespace norvoTia.Main
                 {
                     Osnap.snapType = OSnapType.none;
                 }
-                isHatchVisible = value;
+                isObjectSnapOn = value;
                 // The snap buffer is rebuilt after the flag is stored, so the rebuild sees the new
                 // state.
                 sdViewport.RebuildSnapBuffer();

@@ -263,7 +263,7 @@ namespace norvoTia.Main
             entity.LineType = ActiveLineTypeStr;
             entity.LineColor.RGBColor = ActiveLineColor.RGBColor;
             entity.PenWidth = ActiveLineWidth;
-            entity.VertexOn = IsAnimationPaused;
+            entity.VertexOn = IsVertexOn;
             entity.ApplyTextStyle(ActiveTextStyle);
             // The active settings are applied after the text style, so they override what the
             // style sets.
