@@ -43,16 +43,14 @@ namespace norvoTia.View
 		    // accepted without a comparison, because num starts at 0 and no real distance could
 		    // beat that.
 		    bool flag = true;
-		    bool flag2 = this.DrawArea.Osnap.EndPoint;
-		    if (flag2)
+		    if (this.DrawArea.Osnap.EndPoint)
 		    {
 			    Point3DList point3DList = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
 				    Objects.sdBase @base = selObjs[i] as Objects.sdBase;
-				    bool flag3 = @base != null;
-				    if (flag3)
+				    if (@base != null)
 				    {
 					    // Every item in selObjs must be either an sdBase or an sdSelectLine. In
 					    // the end and mid passes, anything else falls into the cast in the else
@@ -72,8 +70,7 @@ namespace norvoTia.View
 				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
 				    double num2 = point2D.Distance(p);
-				    bool flag4 = flag;
-				    if (flag4)
+				    if (flag)
 				    {
 					    num = num2;
 					    this.DrawArea.Osnap.Type = OSnapType.end;
@@ -82,8 +79,7 @@ namespace norvoTia.View
 				    }
 				    else
 				    {
-					    bool flag5 = num2 < num;
-					    if (flag5)
+					    if (num2 < num)
 					    {
 						    num = num2;
 						    this.DrawArea.Osnap.Type = OSnapType.end;
@@ -92,16 +88,14 @@ namespace norvoTia.View
 				    }
 			    }
 		    }
-		    bool flag6 = this.DrawArea.Osnap.Center;
-		    if (flag6)
+		    if (this.DrawArea.Osnap.Center)
 		    {
 			    Point3DList point3DList2 = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
 				    Objects.sdBase @base = selObjs[i] as Objects.sdBase;
-				    bool flag7 = @base != null;
-				    if (flag7)
+				    if (@base != null)
 				    {
 					    @base.AppendTangentPoints(point3DList2);
 				    }
@@ -112,8 +106,7 @@ namespace norvoTia.View
 				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList2[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
 				    double num2 = point2D.Distance(p);
-				    bool flag8 = flag;
-				    if (flag8)
+				    if (flag)
 				    {
 					    num = num2;
 					    this.DrawArea.Osnap.Type = OSnapType.center;
@@ -122,8 +115,7 @@ namespace norvoTia.View
 				    }
 				    else
 				    {
-					    bool flag9 = num2 < num;
-					    if (flag9)
+					    if (num2 < num)
 					    {
 						    num = num2;
 						    this.DrawArea.Osnap.Type = OSnapType.center;
@@ -132,16 +124,14 @@ namespace norvoTia.View
 				    }
 			    }
 		    }
-		    bool flag10 = this.DrawArea.Osnap.MidPoint;
-		    if (flag10)
+		    if (this.DrawArea.Osnap.MidPoint)
 		    {
 			    Point3DList point3DList3 = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
 				    Objects.sdBase base2 = selObjs[i] as Objects.sdBase;
-				    bool flag11 = base2 != null;
-				    if (flag11)
+				    if (base2 != null)
 				    {
 					    base2.AppendNearestPoints(point3DList3);
 				    }
@@ -156,8 +146,7 @@ namespace norvoTia.View
 				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList3[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
 				    double num2 = point2D.Distance(p);
-				    bool flag12 = flag;
-				    if (flag12)
+				    if (flag)
 				    {
 					    num = num2;
 					    this.DrawArea.Osnap.Type = OSnapType.mid;
@@ -166,8 +155,7 @@ namespace norvoTia.View
 				    }
 				    else
 				    {
-					    bool flag13 = num2 < num;
-					    if (flag13)
+					    if (num2 < num)
 					    {
 						    num = num2;
 						    this.DrawArea.Osnap.Type = OSnapType.mid;
@@ -177,16 +165,14 @@ namespace norvoTia.View
 			    }
 		    }
 		    // Tangent and perpendicular candidates are only considered while IsPanActive is true.
-		    bool flag14 = this.DrawArea.Osnap.Tangent && this.DrawArea.IsPanActive;
-		    if (flag14)
+		    if (this.DrawArea.Osnap.Tangent && this.DrawArea.IsPanActive)
 		    {
 			    Point3DList point3DList4 = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
 				    Objects.sdBase base3 = selObjs[i] as Objects.sdBase;
-				    bool flag15 = base3 != null;
-				    if (flag15)
+				    if (base3 != null)
 				    {
 					    base3.AppendQuadrantPoints(point3DList4);
 				    }
@@ -197,8 +183,7 @@ namespace norvoTia.View
 				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList4[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
 				    double num2 = point2D.Distance(p);
-				    bool flag16 = flag;
-				    if (flag16)
+				    if (flag)
 				    {
 					    num = num2;
 					    this.DrawArea.Osnap.Type = OSnapType.tangent;
@@ -207,8 +192,7 @@ namespace norvoTia.View
 				    }
 				    else
 				    {
-					    bool flag17 = num2 < num;
-					    if (flag17)
+					    if (num2 < num)
 					    {
 						    num = num2;
 						    this.DrawArea.Osnap.Type = OSnapType.tangent;
@@ -217,16 +201,14 @@ namespace norvoTia.View
 				    }
 			    }
 		    }
-		    bool flag18 = this.DrawArea.Osnap.Perpendicular && this.DrawArea.IsPanActive;
-		    if (flag18)
+		    if (this.DrawArea.Osnap.Perpendicular && this.DrawArea.IsPanActive)
 		    {
 			    Point3DList point3DList5 = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
 				    Objects.sdBase base4 = selObjs[i] as Objects.sdBase;
-				    bool flag19 = base4 != null;
-				    if (flag19)
+				    if (base4 != null)
 				    {
 					    base4.AppendCenterPoints(point3DList5);
 				    }
@@ -237,8 +219,7 @@ namespace norvoTia.View
 				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList5[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
 				    double num2 = point2D.Distance(p);
-				    bool flag20 = flag;
-				    if (flag20)
+				    if (flag)
 				    {
 					    num = num2;
 					    this.DrawArea.Osnap.Type = OSnapType.perpendicular;
@@ -247,8 +228,7 @@ namespace norvoTia.View
 				    }
 				    else
 				    {
-					    bool flag21 = num2 < num;
-					    if (flag21)
+					    if (num2 < num)
 					    {
 						    num = num2;
 						    this.DrawArea.Osnap.Type = OSnapType.perpendicular;
@@ -257,16 +237,14 @@ namespace norvoTia.View
 				    }
 			    }
 		    }
-		    bool flag22 = this.DrawArea.Osnap.Nearest;
-		    if (flag22)
+		    if (this.DrawArea.Osnap.Nearest)
 		    {
 			    Point3DList point3DList6 = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
 				    Objects.sdBase base5 = selObjs[i] as Objects.sdBase;
-				    bool flag23 = base5 != null;
-				    if (flag23)
+				    if (base5 != null)
 				    {
 					    // Unlike the other passes, this call is given the cursor position, so the
 					    // candidates it returns depend on where p is.
@@ -282,11 +260,9 @@ namespace norvoTia.View
 				    // The nearest pass is the only one that rejects points farther than inRange
 				    // pixels from the cursor. Every other kind can snap to a point at any
 				    // distance, as long as its object is in selObjs.
-				    bool flag24 = num2 > inRange;
-				    if (!flag24)
+				    if (!(num2 > inRange))
 				    {
-					    bool flag25 = flag;
-					    if (flag25)
+					    if (flag)
 					    {
 						    num = num2;
 						    this.DrawArea.Osnap.Type = OSnapType.nearest;
@@ -295,8 +271,7 @@ namespace norvoTia.View
 					    }
 					    else
 					    {
-						    bool flag26 = num2 < num;
-						    if (flag26)
+						    if (num2 < num)
 						    {
 							    num = num2;
 							    this.DrawArea.Osnap.Type = OSnapType.nearest;
@@ -306,8 +281,7 @@ namespace norvoTia.View
 				    }
 			    }
 		    }
-		    bool flag27 = this.DrawArea.Osnap.Insertion;
-		    if (flag27)
+		    if (this.DrawArea.Osnap.Insertion)
 		    {
 			    Point3DList point3DList7 = new Point3DList();
 			    i = 0;
@@ -315,12 +289,10 @@ namespace norvoTia.View
 			    {
 				    // Insertion points come only from held objects whose topParent is an sdInsert.
 				    // Plain sdBase items add nothing to this pass.
-				    bool flag28 = selObjs[i] is sdHoldObj;
-				    if (flag28)
+				    if (selObjs[i] is sdHoldObj)
 				    {
 					    global::norvoTia.Objects.sdInsert sdInsert = (selObjs[i] as sdHoldObj).topParent as global::norvoTia.Objects.sdInsert;
-					    bool flag29 = sdInsert != null;
-					    if (flag29)
+					    if (sdInsert != null)
 					    {
 						    sdInsert.AppendMidPoints(point3DList7);
 					    }
@@ -332,8 +304,7 @@ namespace norvoTia.View
 				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList7[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
 				    double num2 = point2D.Distance(p);
-				    bool flag30 = flag;
-				    if (flag30)
+				    if (flag)
 				    {
 					    num = num2;
 					    this.DrawArea.Osnap.Type = OSnapType.insertion;
@@ -342,8 +313,7 @@ namespace norvoTia.View
 				    }
 				    else
 				    {
-					    bool flag31 = num2 < num;
-					    if (flag31)
+					    if (num2 < num)
 					    {
 						    num = num2;
 						    this.DrawArea.Osnap.Type = OSnapType.insertion;
@@ -352,16 +322,14 @@ namespace norvoTia.View
 				    }
 			    }
 		    }
-		    bool flag32 = this.DrawArea.Osnap.Node;
-		    if (flag32)
+		    if (this.DrawArea.Osnap.Node)
 		    {
 			    Point3DList point3DList8 = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
 				    Objects.sdBase base6 = selObjs[i] as Objects.sdBase;
-				    bool flag33 = base6 != null;
-				    if (flag33)
+				    if (base6 != null)
 				    {
 					    base6.AppendEndPoints(point3DList8);
 				    }
@@ -372,8 +340,7 @@ namespace norvoTia.View
 				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList8[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
 				    double num2 = point2D.Distance(p);
-				    bool flag34 = flag;
-				    if (flag34)
+				    if (flag)
 				    {
 					    num = num2;
 					    this.DrawArea.Osnap.Type = OSnapType.node;
@@ -382,8 +349,7 @@ namespace norvoTia.View
 				    }
 				    else
 				    {
-					    bool flag35 = num2 < num;
-					    if (flag35)
+					    if (num2 < num)
 					    {
 						    num = num2;
 						    this.DrawArea.Osnap.Type = OSnapType.node;
@@ -392,16 +358,14 @@ namespace norvoTia.View
 				    }
 			    }
 		    }
-		    bool flag36 = this.DrawArea.Osnap.Quadrant;
-		    if (flag36)
+		    if (this.DrawArea.Osnap.Quadrant)
 		    {
 			    Point3DList point3DList9 = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
 				    Objects.sdBase base7 = selObjs[i] as Objects.sdBase;
-				    bool flag37 = base7 != null;
-				    if (flag37)
+				    if (base7 != null)
 				    {
 					    base7.AppendSnapPoints(point3DList9);
 				    }
@@ -412,8 +376,7 @@ namespace norvoTia.View
 				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList9[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
 				    double num2 = point2D.Distance(p);
-				    bool flag38 = flag;
-				    if (flag38)
+				    if (flag)
 				    {
 					    num = num2;
 					    this.DrawArea.Osnap.Type = OSnapType.quadrant;
@@ -422,8 +385,7 @@ namespace norvoTia.View
 				    }
 				    else
 				    {
-					    bool flag39 = num2 < num;
-					    if (flag39)
+					    if (num2 < num)
 					    {
 						    num = num2;
 						    this.DrawArea.Osnap.Type = OSnapType.quadrant;
@@ -534,8 +496,7 @@ namespace norvoTia.View
             // The smaller factor is used so the whole picked window fits in both directions. For
             // example, an 800-pixel-high view with a 200-pixel pick gives 4, and a width ratio of
             // 3 gives 3, so the scale is 3.
-            bool flag = num < num2;
-            if (flag)
+            if (num < num2)
             {
                 num3 = num;
             }
@@ -559,11 +520,10 @@ namespace norvoTia.View
             // picked rectangle.
             double num7 = num5 - point3D3.X;
             double num8 = num6 - point3D3.Y;
-            bool flag2 = this.ViewWidth2 <= this.ViewHeight2;
             // The offsets are converted from pixels to world units. The view spans 2 * OrthoSize
             // across its shorter side, so with OrthoSize 10 on a 500-pixel side, one pixel equals
             // 0.04 units.
-            if (flag2)
+            if (this.ViewWidth2 <= this.ViewHeight2)
             {
                 num7 = num7 * this.DrawArea.OrthoSize * 2.0 / ViewWidth2;
                 num8 = num8 * this.DrawArea.OrthoSize * 2.0 / ViewWidth2;
@@ -771,16 +731,14 @@ namespace norvoTia.View
         {
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(10342));
             dxf.WriteStringValue(2, Resources.StringTable.GetString2(13766));
-            bool flag = dxf.IsSupportedVersion();
-            if (flag)
+            if (dxf.IsSupportedVersion())
             {
                 // Output that depends on the format version is written only when
                 // IsSupportedVersion is true, so older files leave out the handle, subclass and
                 // UCS codes.
                 dxf.WriteIntegerCode(5, 8);
             }
-            bool flag2 = dxf.IsSupportedVersion();
-            if (flag2)
+            if (dxf.IsSupportedVersion())
             {
                 dxf.WriteStringValue(100, Resources.StringTable.GetString2(10380));
             }
@@ -788,13 +746,11 @@ namespace norvoTia.View
             // readers that parse the table sequentially.
             dxf.WriteIntValue(70, 1);
             dxf.WriteStringValue(0, Resources.StringTable.GetString2(13766));
-            bool flag3 = dxf.IsSupportedVersion();
-            if (flag3)
+            if (dxf.IsSupportedVersion())
             {
                 dxf.NextEntityId();
             }
-            bool flag4 = dxf.IsSupportedVersion();
-            if (flag4)
+            if (dxf.IsSupportedVersion())
             {
                 dxf.WriteStringValue(100, Resources.StringTable.GetString2(10530));
                 dxf.WriteStringValue(100, Resources.StringTable.GetString2(14792));
@@ -832,8 +788,7 @@ namespace norvoTia.View
             dxf.WriteIntValue(74, 3);
             // Code 75 is written as 1 only when snapEnabled is set. Code 76 is 1 for any nonzero
             // GridDisp value.
-            bool snapUCS = this.snapEnabled;
-            if (snapUCS)
+            if (this.snapEnabled)
             {
                 dxf.WriteIntValue(75, 1);
             }
@@ -852,8 +807,7 @@ namespace norvoTia.View
             }
             dxf.WriteIntValue(77, 0);
             dxf.WriteIntValue(78, 0);
-            bool flag5 = dxf.IsSupportedVersion();
-            if (flag5)
+            if (dxf.IsSupportedVersion())
             {
                 dxf.WriteIntValue(281, 0);
                 dxf.WriteIntValue(65, 1);
