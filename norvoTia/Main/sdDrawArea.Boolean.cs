@@ -647,10 +647,8 @@ namespace norvoTia.Main
             catch (Exception)
             {
                 ResetInterferencePairs(InterPair, InterSegObj);
-                sd3dSolid tempsolid1 = pA;
-                sd3dSolid tempsolid2 = pB;
-                tempsolid1.ClearGeometry();
-                tempsolid2.ClearGeometry();
+                pA.ClearGeometry();
+                pB.ClearGeometry();
                 pA.RestoreBackup();
                 pB.RestoreBackup();
                 return false;
@@ -700,10 +698,8 @@ namespace norvoTia.Main
                 ResetInterferencePairs(InterPair, InterSegObj);
                 andSolid.ClearGeometry();
                 andSolid.ClearAndDeleteFile(true);
-                sd3dSolid tempsolid1 = pA;
-                sd3dSolid tempsolid2 = pB;
-                tempsolid1.ClearGeometry();
-                tempsolid2.ClearGeometry();
+                pA.ClearGeometry();
+                pB.ClearGeometry();
                 pA.RestoreBackup();
                 pB.RestoreBackup();
                 return false;

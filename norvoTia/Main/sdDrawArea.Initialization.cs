@@ -364,7 +364,7 @@ namespace norvoTia.Main
                 currentBitTextStyle = FontBitmapList.Add(new sdFont("모그2_15N", 16), "MOG216");
                 FontBitmapList.FontStyles.Remove(currentBitTextStyle);
                 {
-                    sdBitTextStyle bitmapStyleAdd = FontBitmapList.FontStyles[0]; ActiveBitmapFont = bitmapStyleAdd;
+                    ActiveBitmapFont = FontBitmapList.FontStyles[0];
                     DimStyleTable = new sdDimStyles(this);
                     // The arrow block is created before the dimension style that names it in
                     // Dimblk1Name and Dimblk2Name.
@@ -373,7 +373,7 @@ namespace norvoTia.Main
                         sdDimStyle DimStyleAdd = DimStyles.Add("Standard", TextStyleAdd.Style);
                         DimStyleAdd.FixedTextHeight = true;
                         {
-                            sdDimStyle currentDimStyleAdd = DimStyles.DimStyleList[0]; CurrentDimStyle = currentDimStyleAdd;
+                            CurrentDimStyle = DimStyles.DimStyleList[0];
                             CurrentDimStyle.Dimblk1Name = ConstantDefaultDimArrow;
                             CurrentDimStyle.Dimblk2Name = ConstantDefaultDimArrow;
                             OrbitCtr = new Point3D(0, 0, 0);

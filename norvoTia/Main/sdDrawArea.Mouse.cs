@@ -53,12 +53,9 @@ public partial class sdDrawArea : IDrawArea
 		if (obj is IShadingstatus)
 		{
 			IShadingstatus shadingstatus = obj as IShadingstatus;
-			bool value2 = IsGouraudOn;
-			shadingstatus.GouraudOn = value2;
-			bool value3 = IsShadedOn;
-			shadingstatus.ShadedOn = value3;
-			bool value4 = IsSmoothing;
-			shadingstatus.WireFrameOn = value4;
+			shadingstatus.GouraudOn = IsGouraudOn;
+			shadingstatus.ShadedOn = IsShadedOn;
+			shadingstatus.WireFrameOn = IsSmoothing;
 		}
 		obj.VertexOn = IsVertexOn;
 		UpdateEntities();
@@ -99,12 +96,9 @@ public partial class sdDrawArea : IDrawArea
 		if (pObj is IShadingstatus)
 		{
 			IShadingstatus shadingstatus = pObj as IShadingstatus;
-			bool value = IsGouraudOn;
-			shadingstatus.GouraudOn = value;
-			bool value2 = IsShadedOn;
-			shadingstatus.ShadedOn = value2;
-			bool value3 = IsSmoothing;
-			shadingstatus.WireFrameOn = value3;
+			shadingstatus.GouraudOn = IsGouraudOn;
+			shadingstatus.ShadedOn = IsShadedOn;
+			shadingstatus.WireFrameOn = IsSmoothing;
 		}
 		pObj.VertexOn = IsVertexOn;
 	}
@@ -141,12 +135,9 @@ public partial class sdDrawArea : IDrawArea
 		if (obj is IShadingstatus)
 		{
 			IShadingstatus shadingstatus = obj as IShadingstatus;
-			bool gouraudOn = IsGouraudOn;
-			shadingstatus.GouraudOn = gouraudOn;
-			bool shadedOn = IsShadedOn;
-			shadingstatus.ShadedOn = shadedOn;
-			bool wireFrameOn = IsSmoothing;
-			shadingstatus.WireFrameOn = wireFrameOn;
+			shadingstatus.GouraudOn = IsGouraudOn;
+			shadingstatus.ShadedOn = IsShadedOn;
+			shadingstatus.WireFrameOn = IsSmoothing;
 		}
 		obj.VertexOn = IsVertexOn;
 	}

@@ -294,8 +294,7 @@ namespace norvoTia.Main
 
             // The renderer is left with the active viewport's matrices so later screen-to-world
             // mapping uses that view.
-            var viewPort0 = Viewports[ActiveViewIndex];
-            Renderer.CopyMatrixFrom(viewPort0);
+            Renderer.CopyMatrixFrom(Viewports[ActiveViewIndex]);
 
             IsMatrixDirty = false;
             // Zoom is a one-frame transform and is cleared after one redraw; pan and other modes
@@ -525,8 +524,7 @@ namespace norvoTia.Main
                 }
             }
 
-            var viewPort0 = Viewports[ActiveViewIndex];
-            Renderer.CopyMatrixFrom(viewPort0);
+            Renderer.CopyMatrixFrom(Viewports[ActiveViewIndex]);
 
             IsMatrixDirty = false;
             if (ViewTransform == ViewNavigation.ZOOM)

@@ -359,7 +359,7 @@ namespace norvoTia.View
 			var renderer = drawArea.Renderer;
 			var sdMatrix = new sdGeometry.sdMatrix();
 			sdMatrix.SetIdentity();
-			// This stays true only for the compound and isometric views. SetV_ii at the end runs
+			// This stays true only for the compound and isometric views. ApplyViewTransform at the end runs
 			// only for the six principal views.
 			var callSdMatrix = true;
 

@@ -561,9 +561,8 @@ namespace norvoTia.View
             }
             else
             {
-                norvoTia.External.Rendering.IRenderer renderer = DrawArea.Renderer;
                 int[] viewport = new int[4];
-                renderer.GetViewport(viewport);
+                DrawArea.Renderer.GetViewport(viewport);
                 norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(point0.X, point0.Y, point1.X, point1.Y);
                 // Moves the dragged rectangle from client coordinates into viewport-local
                 // coordinates, using the magnifier position as the origin.
