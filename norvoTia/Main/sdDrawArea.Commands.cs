@@ -305,12 +305,12 @@ namespace norvoTia.Main
                 this.ActiveTool = DrawToolType.Donut;
 
                 // The donut takes its input automatically, and the interpreter's active tool is
-                // pointed straight at slot 29.
+                // pointed straight at the Donut slot.
                 AutoInput = true;
-                // The "as" cast yields null if slot 29 is not a SlotTool, and the ResetPreview
+                // The "as" cast yields null if the Donut slot is not a SlotTool, and the ResetPreview
                 // call on the next line would then throw a NullReferenceException.
-                this.Inter.activeTool = this.Tools[29] as SlotTool;
-                (this.Tools[29] as SlotTool).ResetPreview(this);
+                this.Inter.activeTool = this.Tools[(int)DrawToolType.Donut] as SlotTool;
+                (this.Tools[(int)DrawToolType.Donut] as SlotTool).ResetPreview(this);
                 this.ActiveTool = DrawToolType.Donut;
             }
             else if (draw == "rectangle")
@@ -370,27 +370,27 @@ namespace norvoTia.Main
             }
             else if (draw == "extrude")
             {
-                // All solid-modeling commands share the MainEx tool in slot 25. The ExAction
+                // All solid-modeling commands share the tool in the MainEx slot. The ExAction
                 // passed to Attach picks the operation, so ActiveTool alone cannot tell them
                 // apart.
                 ActiveTool = DrawToolType.MainEx;
-                this.Tools[25].Attach(ExAction.Extrude, this);
+                this.Tools[(int)DrawToolType.MainEx].Attach(ExAction.Extrude, this);
             }
             else if (draw == "surface")
             {
-                this.ActiveTool = DrawToolType.MainEx; this.Tools[25].Attach(ExAction.Surface, this);
+                this.ActiveTool = DrawToolType.MainEx; this.Tools[(int)DrawToolType.MainEx].Attach(ExAction.Surface, this);
             }
             else if (draw == "chamorad")
             {
-                this.ActiveTool = DrawToolType.MainEx; this.Tools[25].Attach(ExAction.ChamferRadius, this);
+                this.ActiveTool = DrawToolType.MainEx; this.Tools[(int)DrawToolType.MainEx].Attach(ExAction.ChamferRadius, this);
             }
             else if (draw == "chamorad2")
             {
-                this.ActiveTool = DrawToolType.MainEx; this.Tools[25].Attach(ExAction.ChamferRadius2, this);
+                this.ActiveTool = DrawToolType.MainEx; this.Tools[(int)DrawToolType.MainEx].Attach(ExAction.ChamferRadius2, this);
             }
             else if (draw == "round")
             {
-                this.ActiveTool = DrawToolType.MainEx; this.Tools[25].Attach(ExAction.Round, this);
+                this.ActiveTool = DrawToolType.MainEx; this.Tools[(int)DrawToolType.MainEx].Attach(ExAction.Round, this);
             }
             else if (draw == "paste")
             {
@@ -398,26 +398,26 @@ namespace norvoTia.Main
             }
             else if (draw == "plate")
             {
-                this.ActiveTool = DrawToolType.MainEx; this.Tools[25].Attach(ExAction.Plate, this);
+                this.ActiveTool = DrawToolType.MainEx; this.Tools[(int)DrawToolType.MainEx].Attach(ExAction.Plate, this);
             }
             else if (draw == "plate2")
             {
                 // "plate2" does not attach a new action. It calls SetEnter on the edit tool in
-                // slot 25, which needs that slot to hold an ObjectEditTool.
-                this.ActiveTool = DrawToolType.MainEx; (this.Tools[25] as ObjectEditTools.ObjectEditTool).SetEnter(this);
+                // the MainEx slot, which needs that slot to hold an ObjectEditTool.
+                this.ActiveTool = DrawToolType.MainEx; (this.Tools[(int)DrawToolType.MainEx] as ObjectEditTools.ObjectEditTool).SetEnter(this);
             }
             else if (draw == "stairs")
             {
                 this.ActiveTool = DrawToolType.MainEx;
-                this.Tools[25].Attach(ExAction.Stairs, this);
+                this.Tools[(int)DrawToolType.MainEx].Attach(ExAction.Stairs, this);
             }
             else if (draw == "stairsarc")
             {
-                this.ActiveTool = DrawToolType.MainEx; this.Tools[25].Attach(ExAction.StairsArc, this);
+                this.ActiveTool = DrawToolType.MainEx; this.Tools[(int)DrawToolType.MainEx].Attach(ExAction.StairsArc, this);
             }
             else if (draw == "holerect")
             {
-                this.ActiveTool = DrawToolType.MainEx; this.Tools[25].Attach(ExAction.HoleRect, this);
+                this.ActiveTool = DrawToolType.MainEx; this.Tools[(int)DrawToolType.MainEx].Attach(ExAction.HoleRect, this);
             }
             else if (draw == "block")
             {
@@ -479,7 +479,7 @@ namespace norvoTia.Main
             if (ExecuteCommand(command)) return true;
             if (ActiveTool != DrawToolType.none)
             {
-                // ExecuteCommand has already attached the Extrude action to slot 25. Returning
+                // ExecuteCommand has already attached the Extrude action to the MainEx slot. Returning
                 // here skips selection reset, activation and the LastCommand update for extrude
                 // only. The other MainEx commands still go through the steps below.
                 if (command == "extrude") return true;

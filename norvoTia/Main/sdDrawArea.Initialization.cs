@@ -291,7 +291,7 @@ namespace norvoTia.Main
 
             #region Commands
 
-            Tools[38].Initialize(this);
+            Tools[(int)DrawToolType.Paste].Initialize(this);
 
             #endregion
 

@@ -356,11 +356,11 @@ public partial class sdDrawArea : IDrawArea
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	internal void OnToolMouseLeave(object sender, EventArgs e)
 	{
-		// None and Select have no tool of their own. The tool at index 3 handles the pointer in
+		// None and Select have no tool of their own. The Select slot's tool handles the pointer in
 		// both cases, and the mouse-down, mouse-up and mouse-move handlers follow the same rule.
 		if (ActiveToolType == DrawToolType.none || ActiveToolType == DrawToolType.Select)
 		{
-			Tools[3].OnMouseLeave(this, e);
+			Tools[(int)DrawToolType.Select].OnMouseLeave(this, e);
 		}
 		else
 		{
@@ -504,7 +504,7 @@ public partial class sdDrawArea : IDrawArea
 				}
 				else if (e.Button == ButtonEnum.Left)
 				{
-					Tools[3].OnMouseDown(this, e);
+					Tools[(int)DrawToolType.Select].OnMouseDown(this, e);
 				}
 			}
 		}
@@ -588,7 +588,7 @@ public partial class sdDrawArea : IDrawArea
 			}
 			else if (e.Button == ButtonEnum.Left)
 			{
-				Tools[3].OnMouseUp(this, e);
+				Tools[(int)DrawToolType.Select].OnMouseUp(this, e);
 			}
 		}
 		if (mouseUpHandler != null)
@@ -721,7 +721,7 @@ public partial class sdDrawArea : IDrawArea
 			ObjectSnap2.Type = Osnap.Type;
 		}
 		Point3D point3D = GetMapPoint(point2D);
-		Tools[0].lastPoint = point3D;
+		Tools[(int)DrawToolType.none].lastPoint = point3D;
 		if (NavigationMode == ViewNavigation.NONE)
 		{
 			if (!XORMode)
@@ -774,7 +774,7 @@ public partial class sdDrawArea : IDrawArea
 				}
 				else
 				{
-					Tools[3].OnMouseMove(this, e);
+					Tools[(int)DrawToolType.Select].OnMouseMove(this, e);
 				}
 			}
 		}

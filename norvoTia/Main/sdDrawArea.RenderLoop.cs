@@ -774,9 +774,9 @@ namespace norvoTia.Main
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void RunPostRenderTool()
         {
-            // Slot 21 of the tool list is expected to hold the rubber band tool; any other tool
+            // The RubberBand slot of the tool list is expected to hold the rubber band tool; any other tool
             // there is ignored.
-            var rubberBandTool = Tools[21] as RubberBandTool;
+            var rubberBandTool = Tools[(int)DrawToolType.RubberBand] as RubberBandTool;
             if (rubberBandTool != null)
             {
                 rubberBandTool.ClearRubberRecord();

@@ -525,9 +525,9 @@ namespace norvoTia.Main
         internal void StartPrinting()
         {
             ActiveTool = DrawToolType.Print;
-            // Slot 41 holds ToolAddBlock, set up in InitializeTools, while the active tool is set
+            // The AddBlock slot holds ToolAddBlock, set up in InitializeTools, while the active tool is set
             // to Print. Both must keep agreeing if the table changes.
-            Tools[41].Initialize(this);
+            Tools[(int)DrawToolType.AddBlock].Initialize(this);
             Refresh();
         }
 
@@ -624,56 +624,56 @@ namespace norvoTia.Main
         {
             ActiveToolType = DrawToolType.Select;
             // The slots are indexed by the int value of DrawToolType, so the array must hold the
-            // largest value plus one. keyDown and StartPrinting index it directly. Slots 8 and 15
-            // are covered: 8 is never filled and stays null.
-            Tools = new sdTool[47];
-            Tools[0] = new ToolNone();
-            Tools[4] = new LwPolylineTools.ClosedLwPolylineTool();
-            Tools[7] = new PolylineTools.PolylineTool();
-            Tools[2] = new norvoTia.Tools.Circle.CircleTool();
-            Tools[1] = new App.Arcs.DrawArcTool();
-            Tools[5] = new norvoTia.CustomTools.EllipseDrawing.EllipseTool();
-            Tools[10] = new App.Tools.Image.ImageTool();
-            Tools[15] = new App.Dimensions.Angular.AngularDimensionTool();
-            Tools[3] = new App.SelectTool.SelectTool2();
-            Tools[19] = new LineTools.RubberbandRectTool();
-            Tools[20] = new CommandInputTools.CommandInputTool();
-            Tools[21] = new App.RubberBand.RubberBandTool();
-            Tools[22] = new App.TextTool.TextInsertTool();
-            Tools[13] = new LinearDimension.LinearDimensionTool();
-            Tools[14] = new App.Dimensions.Rotated.RotatedDimensionTool();
-            Tools[12] = new AlignedDimension.AlignedDimensionTool(null);
-            Tools[17] = new CircleArcPick.CircleArcPickTool();
-            Tools[16] = new App.Dimensions.Radial.RadialDimensionTool();
-            Tools[24] = new norvoTia.CustomTools.CurveDrawing.CurveTool();
-            Tools[25] = new ObjectEditTools.ObjectEditTool();
-            Tools[26] = new App.Transforms.TransformSelectionTool();
-            Tools[9] = new App.Tools.Point.PointTool();
-            Tools[27] = new RevolveSurfaceTools.RevolveSurfaceTool();
-            Tools[37] = new DrawingTools.UcsThreePointTool();
-            Tools[38] = new App.Tools.Move.MoveSelectionTool();
-            Tools[39] = new App.Tools.Insert.InsertBlockTool();
-            Tools[42] = new TrimTools.TrimTool();
-            Tools[43] = new PanTools.PanTool();
-            Tools[45] = new OrbitTools.OrbitTool();
-            Tools[46] = new WalkTools.WalkTool();
-            Tools[28] = new norvoTia.CustomTools.PolylineDrawing.PolylineTool();
-            Tools[29] = new norvoTia.CustomTools.SlotDrawing.SlotTool();
-            Tools[30] = new RayTools.RayTool();
-            Tools[31] = new norvoTia.CustomTools.ConstructionLineDrawing.ConstructionLineTool();
-            Tools[32] = new ExtendLineTools.ExtendLineTool();
-            Tools[36] = new App.Tools.Mline.MlineTool();
-            Tools[33] = new FilletTools.FilletTool();
-            Tools[34] = new App.Chamfer.ChamferTool();
-            Tools[35] = new OffsetTools2.OffsetTool();
-            Tools[44] = new ZoomTools.ZoomTool();
-            Tools[23] = new App.Tools.Polyline.PolylineTool();
-            Tools[11] = new CircleCommandTools.CircleCommandTool();
-            Tools[18] = new RotatedDimension.RotatedDimensionTool(null);
-            Tools[41] = new ToolAddBlock();
-            Tools[40] = new RubberBandTools.RubberBandTool();
+            // largest value plus one. keyDown and StartPrinting index it directly. The Polygon
+            // slot is never filled and stays null.
+            Tools = new sdTool[(int)DrawToolType.NumberOfDrawTools];
+            Tools[(int)DrawToolType.none] = new ToolNone();
+            Tools[(int)DrawToolType.Rectangle] = new LwPolylineTools.ClosedLwPolylineTool();
+            Tools[(int)DrawToolType.Polyline] = new PolylineTools.PolylineTool();
+            Tools[(int)DrawToolType.Circle] = new norvoTia.Tools.Circle.CircleTool();
+            Tools[(int)DrawToolType.Arc] = new App.Arcs.DrawArcTool();
+            Tools[(int)DrawToolType.Ellipse] = new norvoTia.CustomTools.EllipseDrawing.EllipseTool();
+            Tools[(int)DrawToolType.Image] = new App.Tools.Image.ImageTool();
+            Tools[(int)DrawToolType.DimensionAngular] = new App.Dimensions.Angular.AngularDimensionTool();
+            Tools[(int)DrawToolType.Select] = new App.SelectTool.SelectTool2();
+            Tools[(int)DrawToolType.ZoomWindow] = new LineTools.RubberbandRectTool();
+            Tools[(int)DrawToolType.Zoom] = new CommandInputTools.CommandInputTool();
+            Tools[(int)DrawToolType.RubberBand] = new App.RubberBand.RubberBandTool();
+            Tools[(int)DrawToolType.Text] = new App.TextTool.TextInsertTool();
+            Tools[(int)DrawToolType.DimX] = new LinearDimension.LinearDimensionTool();
+            Tools[(int)DrawToolType.DimY] = new App.Dimensions.Rotated.RotatedDimensionTool();
+            Tools[(int)DrawToolType.DimAlign] = new AlignedDimension.AlignedDimensionTool(null);
+            Tools[(int)DrawToolType.DimDiameter] = new CircleArcPick.CircleArcPickTool();
+            Tools[(int)DrawToolType.DimRadius] = new App.Dimensions.Radial.RadialDimensionTool();
+            Tools[(int)DrawToolType.Curve] = new norvoTia.CustomTools.CurveDrawing.CurveTool();
+            Tools[(int)DrawToolType.MainEx] = new ObjectEditTools.ObjectEditTool();
+            Tools[(int)DrawToolType.Rotate] = new App.Transforms.TransformSelectionTool();
+            Tools[(int)DrawToolType.Point2D] = new App.Tools.Point.PointTool();
+            Tools[(int)DrawToolType.Revolve] = new RevolveSurfaceTools.RevolveSurfaceTool();
+            Tools[(int)DrawToolType.UCS] = new DrawingTools.UcsThreePointTool();
+            Tools[(int)DrawToolType.Paste] = new App.Tools.Move.MoveSelectionTool();
+            Tools[(int)DrawToolType.InsertBlock] = new App.Tools.Insert.InsertBlockTool();
+            Tools[(int)DrawToolType.Trim] = new TrimTools.TrimTool();
+            Tools[(int)DrawToolType.Pan] = new PanTools.PanTool();
+            Tools[(int)DrawToolType.Orbit3D] = new OrbitTools.OrbitTool();
+            Tools[(int)DrawToolType.Walk3D] = new WalkTools.WalkTool();
+            Tools[(int)DrawToolType.Cloud] = new norvoTia.CustomTools.PolylineDrawing.PolylineTool();
+            Tools[(int)DrawToolType.Donut] = new norvoTia.CustomTools.SlotDrawing.SlotTool();
+            Tools[(int)DrawToolType.Ray] = new RayTools.RayTool();
+            Tools[(int)DrawToolType.ConstructionLine] = new norvoTia.CustomTools.ConstructionLineDrawing.ConstructionLineTool();
+            Tools[(int)DrawToolType.Extend] = new ExtendLineTools.ExtendLineTool();
+            Tools[(int)DrawToolType.Multiline] = new App.Tools.Mline.MlineTool();
+            Tools[(int)DrawToolType.Fillet] = new FilletTools.FilletTool();
+            Tools[(int)DrawToolType.Chamfer] = new App.Chamfer.ChamferTool();
+            Tools[(int)DrawToolType.Offset] = new OffsetTools2.OffsetTool();
+            Tools[(int)DrawToolType.zoomRealtime] = new ZoomTools.ZoomTool();
+            Tools[(int)DrawToolType.lwPolyline] = new App.Tools.Polyline.PolylineTool();
+            Tools[(int)DrawToolType.Dim] = new CircleCommandTools.CircleCommandTool();
+            Tools[(int)DrawToolType.DimLinear] = new RotatedDimension.RotatedDimensionTool(null);
+            Tools[(int)DrawToolType.AddBlock] = new ToolAddBlock();
+            Tools[(int)DrawToolType.Print] = new RubberBandTools.RubberBandTool();
             // This tool is the only one that takes the draw area in its constructor.
-            Tools[6] = new PolylineTools2.PolylineDrawTool(this);
+            Tools[(int)DrawToolType.Line] = new PolylineTools2.PolylineDrawTool(this);
         }
     }
 }
