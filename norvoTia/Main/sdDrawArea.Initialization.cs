@@ -284,8 +284,8 @@ namespace norvoTia.Main
             NavigationMode = ViewNavigation.NONE;
             InitializeTools();
             // Only the first flag is set explicitly. The second keeps the default value of false.
-            drawingStates = new bool[2];
-            drawingStates[0] = false;
+            drawingStates = new bool[(int)DrawingState.NumberOfState];
+            drawingStates[(int)DrawingState.DrawSelectObjectOnly] = false;
             Selections = new sdSelection(this);
             activeToolHandler = RenderMode.ToolHandler.Select;
 
