@@ -352,13 +352,13 @@ namespace norvoTia.Main
         /// 
         internal bool GetUsesWorldPointSize()
         {
-            // The world point size mode is kept in the IsPrintable flag; true means the stored
+            // The world point size mode is kept in the isPixelPointSize flag; true means the stored
             // size is taken as a screen distance and converted to world units.
-            return IsPrintable;
+            return isPixelPointSize;
         }
         internal void SetUsesWorldPointSize(bool value)
         {
-            IsPrintable=value;
+            isPixelPointSize=value;
         }
 
         /// <summary>
@@ -370,7 +370,7 @@ namespace norvoTia.Main
             get
             {
                 // When the mode flag is off, the stored size is used directly as a world distance.
-                if(IsPrintable==false)
+                if(isPixelPointSize==false)
                     return PointSizeValue;
                 else
                 {

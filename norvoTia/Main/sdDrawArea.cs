@@ -237,7 +237,7 @@ namespace norvoTia.Main
         private DateTime lastUpdateTime;
         private DateTime lastSaveTime;
         private int ResolutionLevel;
-        private bool IsPrintable;
+        private bool isPixelPointSize;
         internal double PointSizeValue;
         internal Color backColor;
         private int PointStyleValue;
