@@ -62,8 +62,8 @@ namespace norvoTia
                     EnableMagnifierView = false;
                     CreateMagnifier(draw);
                     Magnifier.DrawArea = draw;
-                    Magnifier.MagnifierX = 0;
-                    Magnifier.MagnifierY = 0;
+                    Magnifier.ViewOriginX = 0;
+                    Magnifier.ViewOriginY = 0;
                 }
                 GridDisp = norvoTia.External.Rendering.GridDisplay.None;
 
@@ -167,8 +167,8 @@ namespace norvoTia
                 Magnifier = new norvoTia.View.sdViewport(a, false);
                 // The new viewport is built with createMagnifier false, so a magnifier never
                 // creates its own magnifier.
-                Magnifier.MagnifierX = MagnifierX;
-                Magnifier.MagnifierY = MagnifierY;
+                Magnifier.ViewOriginX = ViewOriginX;
+                Magnifier.ViewOriginY = ViewOriginY;
                 // The magnifier inset is fixed at 200×200 pixels.
                 Magnifier.ViewWidth2 = 200;
                 Magnifier.ViewHeight2 = 200;
@@ -333,7 +333,7 @@ namespace norvoTia
             {
                 // The test is strictly inside the magnifier rectangle shrunk by MagnifierMargin on
                 // every side. Points on the border count as outside.
-                if (x > MagnifierX + MagnifierMargin && x < ViewWidth2 + MagnifierX - MagnifierMargin && y > MagnifierY + MagnifierMargin && y < ViewHeight2 + MagnifierY - MagnifierMargin)
+                if (x > ViewOriginX + MagnifierMargin && x < ViewWidth2 + ViewOriginX - MagnifierMargin && y > ViewOriginY + MagnifierMargin && y < ViewHeight2 + ViewOriginY - MagnifierMargin)
                 {
                     return true;
                 }
@@ -356,8 +356,8 @@ namespace norvoTia
                 // corner.
                 return new Point2D
                 {
-                    X = x1 - MagnifierX,
-                    Y = y1 - MagnifierY
+                    X = x1 - ViewOriginX,
+                    Y = y1 - ViewOriginY
                 };
 
             }

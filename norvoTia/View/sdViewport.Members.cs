@@ -18,12 +18,12 @@ namespace norvoTia.View
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return MagnifierX;
+				return ViewOriginX;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				MagnifierX = value;
+				ViewOriginX = value;
 			}
 		}
 
@@ -35,12 +35,12 @@ namespace norvoTia.View
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return MagnifierY;
+				return ViewOriginY;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				MagnifierY = value;
+				ViewOriginY = value;
 			}
 		}
 	}

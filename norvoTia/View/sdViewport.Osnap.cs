@@ -505,11 +505,11 @@ namespace norvoTia.View
                 num3 = num2;
             }
             // num4 is the gap between the viewport's top edge and the top of the client area.
-            // Subtracting it, and MagnifierX, moves the picked points into viewport-local pixels
+            // Subtracting it, and ViewOriginX, moves the picked points into viewport-local pixels
             // before the centre offset is measured.
-            double num4 = this.DrawArea.ClientHeight - (this.MagnifierY + this.ViewHeight2);
-            point3D.X -= MagnifierX;
-            point3D2.X -= MagnifierX;
+            double num4 = this.DrawArea.ClientHeight - (this.ViewOriginY + this.ViewHeight2);
+            point3D.X -= ViewOriginX;
+            point3D2.X -= ViewOriginX;
             point3D.Y -= num4;
             point3D2.Y -= num4;
             Point3D point3D3 = new Point3D(0.0, 0.0, 0.0);
@@ -629,10 +629,10 @@ namespace norvoTia.View
             IRenderer window = this.DrawArea.Renderer;
             // CenterPixel is the viewport's centre pixel, using the same top-edge offset from
             // ClientHeight as ZoomWindow.
-            this.CenterPixel = new Point3D(this.MagnifierX + this.ViewWidth2 / 2, this.MagnifierY + (this.DrawArea.ClientHeight - this.ViewHeight2 / 2), 0.0);
+            this.CenterPixel = new Point3D(this.ViewOriginX + this.ViewWidth2 / 2, this.ViewOriginY + (this.DrawArea.ClientHeight - this.ViewHeight2 / 2), 0.0);
             this.CenterWorld = window.GetWorldPoint(new Point3D(this.CenterPixel.x, this.CenterPixel.y, 0.0));
-            Point3D a = window.GetWorldPointEx(new Point3D(MagnifierX, MagnifierY, 0.0));
-            // ViewRadius is the world distance from the view centre to the MagnifierX/MagnifierY
+            Point3D a = window.GetWorldPointEx(new Point3D(ViewOriginX, ViewOriginY, 0.0));
+            // ViewRadius is the world distance from the view centre to the ViewOriginX/ViewOriginY
             // pixel. IsInViewRange uses it as the radius of the visible circle.
             this.ViewRadius = this.CenterWorld.Distance(a);
         }

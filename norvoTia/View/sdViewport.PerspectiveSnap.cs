@@ -49,13 +49,13 @@ namespace norvoTia.View
 
             norvoTia.sdGeometry.Point3D q = DrawArea.GetWorldPoint(wp);
 
-            // Y2 converts the viewport's bottom-based MagnifierY into a top-based window row, so
+            // Y2 converts the viewport's bottom-based ViewOriginY into a top-based window row, so
             // the rectangle lines up with the window coordinates used by wp.
-            var Y2=DrawArea.ClientHeight - (MagnifierY + ViewHeight2);
-            var recta = new  norvoTia.Utility.sdRect(MagnifierX + s, Y2+ s, MagnifierX + ViewWidth2 - s, Y2 + ViewHeight2 -s);
+            var Y2=DrawArea.ClientHeight - (ViewOriginY + ViewHeight2);
+            var recta = new  norvoTia.Utility.sdRect(ViewOriginX + s, Y2+ s, ViewOriginX + ViewWidth2 - s, Y2 + ViewHeight2 -s);
             var rcCentered = new CRectD();
-            rcCentered.left = recta.left - MagnifierX;
-            rcCentered.right = recta.right - MagnifierX;
+            rcCentered.left = recta.left - ViewOriginX;
+            rcCentered.right = recta.right - ViewOriginX;
             rcCentered.bottom = recta.bottom - Y2;
             rcCentered.top = recta.top - Y2;
 
@@ -89,13 +89,13 @@ namespace norvoTia.View
         public void Pan(double X, double Y)
         {
             // This uses the same bottom-to-top conversion as ZoomAtPoint.
-            var Y2=DrawArea.ClientHeight - (MagnifierY + ViewHeight2);
+            var Y2=DrawArea.ClientHeight - (ViewOriginY + ViewHeight2);
             // The rectangle keeps its size and is only shifted by (X, Y) window pixels, so mapping
             // it moves m_rcCurrent without changing the zoom.
-            var RectAngle = new norvoTia.Utility.sdRect(MagnifierX + X, Y2 + Y, MagnifierX + ViewWidth2 + X, Y2 + ViewHeight2 + Y);
+            var RectAngle = new norvoTia.Utility.sdRect(ViewOriginX + X, Y2 + Y, ViewOriginX + ViewWidth2 + X, Y2 + ViewHeight2 + Y);
             var rcCentered = new CRectD();         
-            rcCentered.left = RectAngle.left - MagnifierX;
-            rcCentered.right = RectAngle.right - MagnifierX;
+            rcCentered.left = RectAngle.left - ViewOriginX;
+            rcCentered.right = RectAngle.right - ViewOriginX;
             rcCentered.bottom = RectAngle.bottom - Y2;
             rcCentered.top = RectAngle.top - Y2;
 
@@ -335,7 +335,7 @@ namespace norvoTia.View
             isLinked=false;
 
             int w= ViewWidth2, h= ViewHeight2;
-            int viewX = MagnifierX, viewY = MagnifierY;
+            int viewX = ViewOriginX, viewY = ViewOriginY;
    
             int off_y = 0;
 
@@ -406,7 +406,7 @@ namespace norvoTia.View
             isLinked = false;
 
             int w = ViewWidth2, h = ViewHeight2;
-            int viewX = MagnifierX, viewY = MagnifierY;
+            int viewX = ViewOriginX, viewY = ViewOriginY;
 
             int off_y = 0;
 
@@ -465,7 +465,7 @@ namespace norvoTia.View
             if (PixelVertices == null || PixelDepths == null) { return; }
 
             int w = ViewWidth2, h = ViewHeight2;
-            int viewX = MagnifierX, viewY = MagnifierY;
+            int viewX = ViewOriginX, viewY = ViewOriginY;
 
             int off_y = 0;
 
@@ -526,7 +526,7 @@ namespace norvoTia.View
 
                 var w = ViewWidth2;
                 var h = ViewHeight2;
-                int viewX = MagnifierX, viewY = MagnifierY;
+                int viewX = ViewOriginX, viewY = ViewOriginY;
                 int sz = h * w;
 
                 int x = (int)arg.X;int y = (int)arg.Y;int offy = 0;

@@ -141,10 +141,10 @@ namespace norvoTia.View
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void SetMagnifierPosition(Point2D point)
 		{
-			Magnifier.MagnifierX = (int)point.x;
+			Magnifier.ViewOriginX = (int)point.x;
 			// Window coordinates grow downward and GL coordinates grow upward, so Y is flipped.
 			// For example, with ClientHeight 600, a point at y=100 becomes 500.
-			Magnifier.MagnifierY = DrawArea.ClientHeight - (int)point.y;
+			Magnifier.ViewOriginY = DrawArea.ClientHeight - (int)point.y;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -507,9 +507,9 @@ namespace norvoTia.View
             renderer.GetViewport(viewport);
             // Distance from the client bottom to the magnifier's bottom edge. It is used to move
             // window coordinates into magnifier-local coordinates.
-            double bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + ViewHeight2);
-            start.X -= MagnifierX;
-            end.X -= MagnifierX;
+            double bottomOffset = DrawArea.ClientHeight - (double)(ViewOriginY + ViewHeight2);
+            start.X -= ViewOriginX;
+            end.X -= ViewOriginX;
             start.Y -= bottomOffset;
             end.Y -= bottomOffset;
             start.x = start.x - viewport[0];
@@ -566,10 +566,10 @@ namespace norvoTia.View
                 norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(point0.X, point0.Y, point1.X, point1.Y);
                 // Moves the dragged rectangle from client coordinates into viewport-local
                 // coordinates, using the magnifier position as the origin.
-                double bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + viewport[3]);
+                double bottomOffset = DrawArea.ClientHeight - (double)(ViewOriginY + viewport[3]);
                 CRectD zoomRect = new CRectD();
-                zoomRect.left = windowRect.left - MagnifierX;
-                zoomRect.right = windowRect.right - MagnifierX;
+                zoomRect.left = windowRect.left - ViewOriginX;
+                zoomRect.right = windowRect.right - ViewOriginX;
                 zoomRect.bottom = windowRect.bottom - bottomOffset;
                 zoomRect.top = windowRect.top - bottomOffset;
                 CRectD viewRect = new CRectD();
@@ -585,10 +585,10 @@ namespace norvoTia.View
         internal void ZoomWindowToRect(norvoTia.sdGeometry.Point2D corner0, norvoTia.sdGeometry.Point2D corner1, CRectD fullRect)
         {
             norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(corner0.X, corner0.Y, corner1.X, corner1.Y);
-            double bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + ViewHeight2);
+            double bottomOffset = DrawArea.ClientHeight - (double)(ViewOriginY + ViewHeight2);
             CRectD zoomRect = new CRectD();
-            zoomRect.left = windowRect.left - MagnifierX;
-            zoomRect.right = windowRect.right - MagnifierX;
+            zoomRect.left = windowRect.left - ViewOriginX;
+            zoomRect.right = windowRect.right - ViewOriginX;
             zoomRect.bottom = windowRect.bottom - bottomOffset;
             zoomRect.top = windowRect.top - bottomOffset;
             MapCurrentRect(fullRect, zoomRect);
@@ -603,10 +603,10 @@ namespace norvoTia.View
         internal void ZoomWindowInto(norvoTia.sdGeometry.Point2D corner0, norvoTia.sdGeometry.Point2D corner1, sdViewport target)
         {
             norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(corner0.X, corner0.Y, corner1.X, corner1.Y);
-            double bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + ViewHeight2);
+            double bottomOffset = DrawArea.ClientHeight - (double)(ViewOriginY + ViewHeight2);
             CRectD zoomRect = new CRectD();
-            zoomRect.left = windowRect.left - MagnifierX;
-            zoomRect.right = windowRect.right - MagnifierX;
+            zoomRect.left = windowRect.left - ViewOriginX;
+            zoomRect.right = windowRect.right - ViewOriginX;
             zoomRect.bottom = windowRect.bottom - bottomOffset;
             zoomRect.top = windowRect.top - bottomOffset;
             CRectD viewRect = new CRectD();
@@ -632,11 +632,11 @@ namespace norvoTia.View
             // The world point under the cursor is captured before the zoom so the pan below can
             // put it back under the cursor.
             Point3D worldPoint = DrawArea.GetWorldPoint(win);
-            double bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + ViewHeight2);
-            norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(MagnifierX + margin, bottomOffset + margin, MagnifierX + (double)ViewWidth2 - margin, bottomOffset + ViewHeight2 - margin);
+            double bottomOffset = DrawArea.ClientHeight - (double)(ViewOriginY + ViewHeight2);
+            norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(ViewOriginX + margin, bottomOffset + margin, ViewOriginX + (double)ViewWidth2 - margin, bottomOffset + ViewHeight2 - margin);
             CRectD zoomRect = new CRectD();
-            zoomRect.left = windowRect.left - MagnifierX;
-            zoomRect.right = windowRect.right - MagnifierX;
+            zoomRect.left = windowRect.left - ViewOriginX;
+            zoomRect.right = windowRect.right - ViewOriginX;
             zoomRect.bottom = windowRect.bottom - bottomOffset;
             zoomRect.top = windowRect.top - bottomOffset;
             // The zoom rectangle is centred on the cursor instead of the view centre.
@@ -672,11 +672,11 @@ namespace norvoTia.View
                 // have no effect.
                 margin = (int)(ViewWidth2 - ViewWidth2 * ScalingFactor);
             }
-            double bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + ViewHeight2);
-            norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(MagnifierX + (double)margin, bottomOffset + margin, MagnifierX + (double)ViewWidth2 - margin, bottomOffset + ViewHeight2 - margin);
+            double bottomOffset = DrawArea.ClientHeight - (double)(ViewOriginY + ViewHeight2);
+            norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(ViewOriginX + (double)margin, bottomOffset + margin, ViewOriginX + (double)ViewWidth2 - margin, bottomOffset + ViewHeight2 - margin);
             CRectD zoomRect = new CRectD();
-            zoomRect.left = windowRect.left - MagnifierX;
-            zoomRect.right = windowRect.right - MagnifierX;
+            zoomRect.left = windowRect.left - ViewOriginX;
+            zoomRect.right = windowRect.right - ViewOriginX;
             zoomRect.bottom = windowRect.bottom - bottomOffset;
             zoomRect.top = windowRect.top - bottomOffset;
             CRectD viewRect = new CRectD();
@@ -699,11 +699,11 @@ namespace norvoTia.View
             {
                 margin = (int)(ViewWidth2 - ViewWidth2 * ScalingFactor);
             }
-            double bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + ViewHeight2);
-            norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(MagnifierX + (double)margin, bottomOffset + margin, MagnifierX + (double)ViewWidth2 - margin, bottomOffset + ViewHeight2 - margin);
+            double bottomOffset = DrawArea.ClientHeight - (double)(ViewOriginY + ViewHeight2);
+            norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(ViewOriginX + (double)margin, bottomOffset + margin, ViewOriginX + (double)ViewWidth2 - margin, bottomOffset + ViewHeight2 - margin);
             CRectD zoomRect = new CRectD();
-            zoomRect.left = windowRect.left - MagnifierX;
-            zoomRect.right = windowRect.right - MagnifierX;
+            zoomRect.left = windowRect.left - ViewOriginX;
+            zoomRect.right = windowRect.right - ViewOriginX;
             zoomRect.bottom = windowRect.bottom - bottomOffset;
             zoomRect.top = windowRect.top - bottomOffset;
             CRectD viewRect = new CRectD();
@@ -781,11 +781,11 @@ namespace norvoTia.View
                 }
                 DrawArea.Renderer.UpdateCurrentViewMatrix(this);
                 worldPoint = DrawArea.GetWorldPoint(win);
-                bottomOffset = DrawArea.ClientHeight - (double)(MagnifierY + ViewHeight2);
-                windowRect = new norvoTia.Utility.sdRect(MagnifierX + (double)margin, bottomOffset + margin, MagnifierX + (double)ViewWidth2 - margin, bottomOffset + ViewHeight2 - margin);
+                bottomOffset = DrawArea.ClientHeight - (double)(ViewOriginY + ViewHeight2);
+                windowRect = new norvoTia.Utility.sdRect(ViewOriginX + (double)margin, bottomOffset + margin, ViewOriginX + (double)ViewWidth2 - margin, bottomOffset + ViewHeight2 - margin);
                 zoomRect = new CRectD();
-                zoomRect.left = windowRect.left - MagnifierX;
-                zoomRect.right = windowRect.right - MagnifierX;
+                zoomRect.left = windowRect.left - ViewOriginX;
+                zoomRect.right = windowRect.right - ViewOriginX;
                 zoomRect.bottom = windowRect.bottom - bottomOffset;
                 zoomRect.top = windowRect.top - bottomOffset;
                 shift = new Point2D(win.x - zoomRect.Center.x, win.y - zoomRect.Center.y);

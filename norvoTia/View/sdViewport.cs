@@ -178,9 +178,9 @@ namespace norvoTia.View
 
 		public double hr;
 
-		internal int MagnifierX;
+		internal int ViewOriginX;
 
-		internal int MagnifierY;
+		internal int ViewOriginY;
 
 		internal int ViewWidth2;
 
@@ -442,12 +442,12 @@ namespace norvoTia.View
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return MagnifierY;
+				return ViewOriginY;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				MagnifierY = value;
+				ViewOriginY = value;
 			}
 		}
 
@@ -456,12 +456,12 @@ namespace norvoTia.View
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return MagnifierX;
+				return ViewOriginX;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				MagnifierX = value;
+				ViewOriginX = value;
 			}
 		}
 
@@ -853,8 +853,8 @@ namespace norvoTia.View
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				Point3D topLeft = DrawArea.Renderer.GetWorldPointEx(new Point3D(MagnifierX, MagnifierY, 0.5), this);
-				Point3D bottomRight = DrawArea.Renderer.GetWorldPointEx(new Point3D(MagnifierX + ViewWidth2, MagnifierY + ViewHeight2, 0.5), this);
+				Point3D topLeft = DrawArea.Renderer.GetWorldPointEx(new Point3D(ViewOriginX, ViewOriginY, 0.5), this);
+				Point3D bottomRight = DrawArea.Renderer.GetWorldPointEx(new Point3D(ViewOriginX + ViewWidth2, ViewOriginY + ViewHeight2, 0.5), this);
 				return System.Math.Abs(topLeft.x - bottomRight.x);
 			}
 		}
@@ -864,8 +864,8 @@ namespace norvoTia.View
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				Point3D topLeft = DrawArea.Renderer.GetWorldPointEx(new Point3D(MagnifierX, MagnifierY, 0.5), this);
-				Point3D bottomRight = DrawArea.Renderer.GetWorldPointEx(new Point3D(MagnifierX + ViewWidth2, MagnifierY + ViewHeight2, 0.5), this);
+				Point3D topLeft = DrawArea.Renderer.GetWorldPointEx(new Point3D(ViewOriginX, ViewOriginY, 0.5), this);
+				Point3D bottomRight = DrawArea.Renderer.GetWorldPointEx(new Point3D(ViewOriginX + ViewWidth2, ViewOriginY + ViewHeight2, 0.5), this);
 				return topLeft.Distance(bottomRight);
 			}
 		}
@@ -879,8 +879,8 @@ namespace norvoTia.View
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				Point3D topLeft = DrawArea.Renderer.GetWorldPointEx(new Point3D(MagnifierX, MagnifierY, 0.5));
-				Point3D bottomRight = DrawArea.Renderer.GetWorldPointEx(new Point3D(MagnifierX + ViewWidth2, MagnifierY + ViewHeight2, 0.5));
+				Point3D topLeft = DrawArea.Renderer.GetWorldPointEx(new Point3D(ViewOriginX, ViewOriginY, 0.5));
+				Point3D bottomRight = DrawArea.Renderer.GetWorldPointEx(new Point3D(ViewOriginX + ViewWidth2, ViewOriginY + ViewHeight2, 0.5));
 				return topLeft.midPoint(bottomRight);
 			}
 		}
