@@ -746,11 +746,11 @@ namespace norvoTia.Main
         {
             get
             {
-                return secondarySelection;
+                return selections;
             }
             set
             {
-                secondarySelection = value;
+                selections = value;
             }
         }
         public double OrthoSize

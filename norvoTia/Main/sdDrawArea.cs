@@ -192,7 +192,7 @@ namespace norvoTia.Main
         internal List<sdViewport> Viewports;
         internal ArrayList pendingCommands;
         internal bool IsBackViewDrawn;
-        internal sdSelection secondarySelection;
+        internal sdSelection selections;
         internal int ScaleX;
         internal int ClientHeight;
         internal Point3D LastViewPoint;
