@@ -514,41 +514,41 @@ namespace norvoTia.Main
             Point2D curpos = new Point2D(e.X, e.Y);
 
             sdViewport viewport = this.Viewports[this.ActiveViewIndex];
-            Point3D[] dart = new Point3D[2];
+            Point3D[] rayPoints = new Point3D[2];
             // Unprojecting the same pixel at depths 0.01 and 0.99 gives two world points along the
             // line of sight through the cursor. For a cursor at (100, 50), these are the screen
             // points (100, 50, 0.01) and (100, 50, 0.99). The plane is then cut by the segment
             // between them.
-            dart[0] = new Point3D(curpos.X, curpos.Y, 0.01);
-            dart[0] = this.Renderer.GetWorldPointEx(dart[0], viewport);
-            dart[1] = new Point3D(curpos.X, curpos.Y, 0.99);
-            dart[1] = this.Renderer.GetWorldPointEx(dart[1], viewport);
+            rayPoints[0] = new Point3D(curpos.X, curpos.Y, 0.01);
+            rayPoints[0] = this.Renderer.GetWorldPointEx(rayPoints[0], viewport);
+            rayPoints[1] = new Point3D(curpos.X, curpos.Y, 0.99);
+            rayPoints[1] = this.Renderer.GetWorldPointEx(rayPoints[1], viewport);
 
-            Point3D a = new Point3D(0, 0, 0);
+            Point3D intersection = new Point3D(0, 0, 0);
             double t = 0.0;
 
-            Point3D[] map = new Point3D[3];
+            Point3D[] plane = new Point3D[3];
             // GetPlane replaces the three-element array allocated on the line above, so only its
             // returned points are used.
-            map = viewport.GetPlane();
+            plane = viewport.GetPlane();
 
-            // Fills a and t by reference for the intersection on the next line. If the call leaves
-            // them unchanged, a stays at the origin and t stays at zero.
-            sdMath.AreEndpointsOnOppositeSidesWithNormal(map, dart, ref a, ref t);
+            // Fills intersection and t by reference for the point on the next line. If the call
+            // leaves them unchanged, intersection stays at the origin and t stays at zero.
+            sdMath.AreEndpointsOnOppositeSidesWithNormal(plane, rayPoints, ref intersection, ref t);
 
-            Point3D ax = sdMath.LinePlaneIntersectionPoint(a, dart, t);
+            Point3D result = sdMath.LinePlaneIntersectionPoint(intersection, rayPoints, t);
             // The grid is applied to the plane hit before the object snap test, so a snapped
             // object point replaces the grid-rounded point rather than being rounded itself.
-            SnapToGrid(ref ax);
+            SnapToGrid(ref result);
 
             // The test uses the raw cursor pixel and the snap box size from the visual properties,
             // not the projected point.
-            if (SnapToObjects(curpos, this.visualProperty.OsnapSize, new System.Collections.Generic.List<norvoTia.Objects.sdSelectBase>(Objects2))) ax = this.Osnap.WorldPoint;
+            if (SnapToObjects(curpos, this.visualProperty.OsnapSize, new System.Collections.Generic.List<norvoTia.Objects.sdSelectBase>(Objects2))) result = this.Osnap.WorldPoint;
             // When no snap type is set, the plain mapped point is written back into Osnap, so
             // later readers of Osnap.WorldPoint see the current cursor point and not a stale snap.
-            if (Osnap.Type == OSnapType.none) Osnap.WorldPoint = ax;
+            if (Osnap.Type == OSnapType.none) Osnap.WorldPoint = result;
 
-            return ax;
+            return result;
         }
     }
 }

@@ -164,9 +164,9 @@ namespace norvoTia.Main
             {
                 if (GetDrawingState(DrawingState.DrawSelectObjectOnly) || !XORMode)
                 {
-                    for (var lvk = 0; lvk < Viewports.Count; lvk++)
+                    for (var i = 0; i < Viewports.Count; i++)
                     {
-                        var viewPort = Viewports[lvk];
+                        var viewPort = Viewports[i];
                         // Viewport bounds are stored as fractions of the client area; with xr 0.5
                         // and a width of 800 the origin is 400 pixels.
                         viewPort.OriginX = (int)(viewPort.xr * ScaleX);
@@ -180,9 +180,9 @@ namespace norvoTia.Main
                     // it without redrawing all objects.
                     Renderer.SaveCurrentView();
                     IsBackViewDrawn = false;
-                    for (var lvk = 0; lvk < Viewports.Count; lvk++)
+                    for (var i = 0; i < Viewports.Count; i++)
                     {
-                        var viewPort = Viewports[lvk];
+                        var viewPort = Viewports[i];
                         viewPort.OriginX = (int)(viewPort.xr * ScaleX);
                         viewPort.OriginY = (int)(viewPort.yr * ClientHeight);
                         viewPort.Width = (int)(viewPort.wr * ScaleX);
@@ -217,21 +217,21 @@ namespace norvoTia.Main
             Highlighter.ClearLists();
             // Every highlighted object is reset to pass status before the redraw, inserts
             // included, and collected again.
-            for (var lvk = 0; lvk < Objects2.Count; lvk++)
+            for (var i = 0; i < Objects2.Count; i++)
             {
-                Objects2[lvk].InteractionAttributes.DispStatus = DisplayStatus.pass;
-                Highlighter.Collect(Objects2[lvk]);
-                if (Objects2[lvk] is sdInsert)
+                Objects2[i].InteractionAttributes.DispStatus = DisplayStatus.pass;
+                Highlighter.Collect(Objects2[i]);
+                if (Objects2[i] is sdInsert)
                 {
-                    (Objects2[lvk] as sdInsert).SetDisplayStatus(DisplayStatus.pass);
+                    (Objects2[i] as sdInsert).SetDisplayStatus(DisplayStatus.pass);
 
                 }
             }
 
             RubberBand.isDrawn = false;
-            for (var lvk = 0; lvk < Objects.Count; lvk++)
+            for (var i = 0; i < Objects.Count; i++)
             {
-                Objects[lvk].ResetDragAnchor();
+                Objects[i].ResetDragAnchor();
             }
             if (selection != null)
             {
@@ -250,9 +250,9 @@ namespace norvoTia.Main
                     selection.DrawedSelectBaseObjs.Clear();
                 }
                 Renderer.DrawBackBuffer();
-                for (var lvk = 0; lvk < Viewports.Count; lvk++)
+                for (var i = 0; i < Viewports.Count; i++)
                 {
-                    var viewPort = Viewports[lvk];
+                    var viewPort = Viewports[i];
                     viewPort.OriginX = (int)(viewPort.xr * ScaleX);
                     viewPort.OriginY = (int)(viewPort.yr * ClientHeight);
                     viewPort.Width = (int)(viewPort.wr * ScaleX);
@@ -272,9 +272,9 @@ namespace norvoTia.Main
             {
                 Renderer.DrawBackBuffer();
                 Renderer.DisableAllClippingPlane();
-                for (var lvk = 0; lvk < Viewports.Count; lvk++)
+                for (var i = 0; i < Viewports.Count; i++)
                 {
-                    var viewPort = Viewports[lvk];
+                    var viewPort = Viewports[i];
                     viewPort.OriginX = (int)(viewPort.xr * ScaleX);
                     viewPort.OriginY = (int)(viewPort.yr * ClientHeight);
                     viewPort.Width = (int)(viewPort.wr * ScaleX);
@@ -326,9 +326,9 @@ namespace norvoTia.Main
             Osnap.ClearHistory();
 
             RubberBand.isDrawn = false;
-            for (var lvk = 0; lvk < DirtyItems.Count; lvk++)
+            for (var i = 0; i < DirtyItems.Count; i++)
             {
-                DirtyItems[lvk].IsXorShown = false;
+                DirtyItems[i].IsXorShown = false;
             }
             FrameNotifierField.DeactivateGuides();
             Polar.drawPerpendication();
@@ -354,9 +354,9 @@ namespace norvoTia.Main
             {
                 if (GetDrawingState(DrawingState.DrawSelectObjectOnly) || !XORMode)
                 {
-                    for (var lvk = 0; lvk < Viewports.Count; lvk++)
+                    for (var i = 0; i < Viewports.Count; i++)
                     {
-                        var viewPort = Viewports[lvk];
+                        var viewPort = Viewports[i];
                         viewPort.OriginX = (int)(viewPort.xr * ScaleX);
                         viewPort.OriginY = (int)(viewPort.yr * ClientHeight);
                         viewPort.Width = (int)(viewPort.wr * ScaleX);
@@ -366,9 +366,9 @@ namespace norvoTia.Main
 
                     Renderer.SaveCurrentView();
                     IsBackViewDrawn = false;
-                    for (var lvk = 0; lvk < Viewports.Count; lvk++)
+                    for (var i = 0; i < Viewports.Count; i++)
                     {
-                        var viewPort = Viewports[lvk];
+                        var viewPort = Viewports[i];
                         viewPort.OriginX = (int)(viewPort.xr * ScaleX);
                         viewPort.OriginY = (int)(viewPort.yr * ClientHeight);
                         viewPort.Width = (int)(viewPort.wr * ScaleX);
@@ -402,9 +402,9 @@ namespace norvoTia.Main
 
             RubberBand.isDrawn = false;
 
-            for (var lvk = 0; lvk < Objects.Count; lvk++)
+            for (var i = 0; i < Objects.Count; i++)
             {
-                Objects[lvk].ResetDragAnchor();
+                Objects[i].ResetDragAnchor();
             }
             if (selection != null)
             {
@@ -423,15 +423,15 @@ namespace norvoTia.Main
                         selection.DrawedSelectBaseObjs.Clear();
                     }
                     Renderer.DrawBackBuffer();
-                    for (var lvk = 0; lvk < Viewports.Count; lvk++)
+                    for (var i = 0; i < Viewports.Count; i++)
                     {
                         // While panning, the last viewport is not drawn in this loop;
                         // ActiveView.RenderPan below draws the view being panned, so the last
                         // entry must not be redrawn here.
-                        if (lvk == Viewports.Count - 1)
+                        if (i == Viewports.Count - 1)
                             break;
 
-                        var viewPort = Viewports[lvk];
+                        var viewPort = Viewports[i];
                         viewPort.OriginX = (int)(viewPort.xr * ScaleX);
                         viewPort.OriginY = (int)(viewPort.yr * ClientHeight);
                         viewPort.Width = (int)(viewPort.wr * ScaleX);
@@ -466,13 +466,13 @@ namespace norvoTia.Main
                     {
                         // Without soft shadows each view's matrix is updated before drawing so the
                         // viewports use the new navigation transform.
-                        for (var lvk = 0; lvk < GetViewList().Count; lvk++)
-                            Renderer.UpdateCurrentViewMatrix(GetViewList()[lvk]);
+                        for (var i = 0; i < GetViewList().Count; i++)
+                            Renderer.UpdateCurrentViewMatrix(GetViewList()[i]);
 
                         Renderer.DrawBackBuffer();
-                        for (var lvk = 0; lvk < Viewports.Count; lvk++)
+                        for (var i = 0; i < Viewports.Count; i++)
                         {
-                            var viewPort = Viewports[lvk];
+                            var viewPort = Viewports[i];
                             viewPort.OriginX = (int)(viewPort.xr * ScaleX);
                             viewPort.OriginY = (int)(viewPort.yr * ClientHeight);
                             viewPort.Width = (int)(viewPort.wr * ScaleX);
@@ -498,9 +498,9 @@ namespace norvoTia.Main
                 {
                     Renderer.DrawBackBuffer();
                     Renderer.DisableAllClippingPlane();
-                    for (var lvk = 0; lvk < Viewports.Count; lvk++)
+                    for (var i = 0; i < Viewports.Count; i++)
                     {
-                        var viewPort = Viewports[lvk];
+                        var viewPort = Viewports[i];
                         viewPort.OriginX = (int)(viewPort.xr * ScaleX);
                         viewPort.OriginY = (int)(viewPort.yr * ClientHeight);
                         viewPort.Width = (int)(viewPort.wr * ScaleX);
@@ -551,9 +551,9 @@ namespace norvoTia.Main
             Osnap.ClearHistory();
 
             RubberBand.isDrawn = false;
-            for (var lvk = 0; lvk < DirtyItems.Count; lvk++)
+            for (var i = 0; i < DirtyItems.Count; i++)
             {
-                DirtyItems[lvk].IsXorShown = false;
+                DirtyItems[i].IsXorShown = false;
             }
             FrameNotifierField.DeactivateGuides();
             Polar.drawPerpendication();
@@ -631,9 +631,9 @@ namespace norvoTia.Main
         {
             Renderer.DrawBackBuffer();
             Renderer.DisableAllClippingPlane();
-            for (var lvk = 0; lvk < Viewports.Count; lvk++)
+            for (var i = 0; i < Viewports.Count; i++)
             {
-                var viewPort = Viewports[lvk];
+                var viewPort = Viewports[i];
                 viewPort.OriginX = (int)(viewPort.xr * ScaleX);
                 viewPort.OriginY = (int)(viewPort.yr * ClientHeight);
                 viewPort.Width = (int)(viewPort.wr * ScaleX);
@@ -685,9 +685,9 @@ namespace norvoTia.Main
                     RefreshQuick();
 
                     Renderer.PushMatrix();
-                    for (var lvk = 0; lvk < Viewports.Count; lvk++)
+                    for (var i = 0; i < Viewports.Count; i++)
                     {
-                        var viewPort = Viewports[lvk];
+                        var viewPort = Viewports[i];
                         viewPort.OriginX = (int)(viewPort.xr * ScaleX);
                         viewPort.OriginY = (int)(viewPort.yr * ClientHeight);
                         viewPort.Width = (int)(viewPort.wr * ScaleX);
@@ -707,14 +707,14 @@ namespace norvoTia.Main
 
                     Renderer.DrawFrontBuffer();
                     bool lastViewPort = false;
-                    for (var lvk = 0; lvk < Viewports.Count; lvk++)
+                    for (var i = 0; i < Viewports.Count; i++)
                     {
-                        var viewPort = Viewports[lvk];
+                        var viewPort = Viewports[i];
                         viewPort.OriginX = (int)(viewPort.xr * ScaleX);
                         viewPort.OriginY = (int)(viewPort.yr * ClientHeight);
                         viewPort.Width = (int)(viewPort.wr * ScaleX);
                         viewPort.Height = (int)(viewPort.hr * ClientHeight);
-                        if (lvk == Viewports.Count - 1)
+                        if (i == Viewports.Count - 1)
                             lastViewPort = true;
                         // The XOR pass draws at most 100 objects per call and moves XorIndex
                         // forward; the last viewport is flagged so the index can advance only once
