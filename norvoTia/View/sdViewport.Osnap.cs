@@ -34,132 +34,132 @@ namespace norvoTia.View
 		    int i;
 		    Point3D point3D;
 		    sdGeometry.Point2D point2D;
-		    // num holds the best screen distance found so far, in window pixels, and is shared by
+		    // bestDistance holds the best screen distance found so far, in window pixels, and is shared by
 		    // every snap kind below. A later kind replaces the current pick only when it is
 		    // strictly closer. On a tie, the kind tested earlier wins, so changing the order of
 		    // these blocks changes the snap priority.
-		    double num = 0.0;
-		    // flag stays true until the first candidate point is seen. The first point is always
-		    // accepted without a comparison, because num starts at 0 and no real distance could
+		    double bestDistance = 0.0;
+		    // isFirst stays true until the first candidate point is seen. The first point is always
+		    // accepted without a comparison, because bestDistance starts at 0 and no real distance could
 		    // beat that.
-		    bool flag = true;
+		    bool isFirst = true;
 		    if (this.DrawArea.Osnap.EndPoint)
 		    {
-			    Point3DList point3DList = new Point3DList();
+			    Point3DList endPoints = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
-				    Objects.sdBase @base = selObjs[i] as Objects.sdBase;
-				    if (@base != null)
+				    Objects.sdBase entity = selObjs[i] as Objects.sdBase;
+				    if (entity != null)
 				    {
 					    // Every item in selObjs must be either an sdBase or an sdSelectLine. In
 					    // the end and mid passes, anything else falls into the cast in the else
 					    // branch, and the call on its null result throws.
-					    @base.AppendVertices(point3DList);
+					    entity.AppendVertices(endPoints);
 				    }
 				    else
 				    {
-					    (selObjs[i] as sdSelectLine).CollectSnapEnd(point3DList);
+					    (selObjs[i] as sdSelectLine).CollectSnapEnd(endPoints);
 				    }
 				    i++;
 			    }
-			    for (int j = 0; j < point3DList.Count; j++)
+			    for (int j = 0; j < endPoints.Count; j++)
 			    {
 				    // Candidates are compared on screen, after projecting each one to window
 				    // coordinates. WorldPoint still records the unprojected world point.
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList[j]);
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(endPoints[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double num2 = point2D.Distance(p);
-				    if (flag)
+				    double distance = point2D.Distance(p);
+				    if (isFirst)
 				    {
-					    num = num2;
+					    bestDistance = distance;
 					    this.DrawArea.Osnap.Type = OSnapType.end;
-					    this.DrawArea.Osnap.WorldPoint = point3DList[j];
-					    flag = false;
+					    this.DrawArea.Osnap.WorldPoint = endPoints[j];
+					    isFirst = false;
 				    }
 				    else
 				    {
-					    if (num2 < num)
+					    if (distance < bestDistance)
 					    {
-						    num = num2;
+						    bestDistance = distance;
 						    this.DrawArea.Osnap.Type = OSnapType.end;
-						    this.DrawArea.Osnap.WorldPoint = point3DList[j];
+						    this.DrawArea.Osnap.WorldPoint = endPoints[j];
 					    }
 				    }
 			    }
 		    }
 		    if (this.DrawArea.Osnap.Center)
 		    {
-			    Point3DList point3DList2 = new Point3DList();
+			    Point3DList centerPoints = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
-				    Objects.sdBase @base = selObjs[i] as Objects.sdBase;
-				    if (@base != null)
+				    Objects.sdBase entity = selObjs[i] as Objects.sdBase;
+				    if (entity != null)
 				    {
-					    @base.AppendTangentPoints(point3DList2);
+					    entity.AppendTangentPoints(centerPoints);
 				    }
 				    i++;
 			    }
-			    for (int j = 0; j < point3DList2.Count; j++)
+			    for (int j = 0; j < centerPoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList2[j]);
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(centerPoints[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double num2 = point2D.Distance(p);
-				    if (flag)
+				    double distance = point2D.Distance(p);
+				    if (isFirst)
 				    {
-					    num = num2;
+					    bestDistance = distance;
 					    this.DrawArea.Osnap.Type = OSnapType.center;
-					    this.DrawArea.Osnap.WorldPoint = point3DList2[j];
-					    flag = false;
+					    this.DrawArea.Osnap.WorldPoint = centerPoints[j];
+					    isFirst = false;
 				    }
 				    else
 				    {
-					    if (num2 < num)
+					    if (distance < bestDistance)
 					    {
-						    num = num2;
+						    bestDistance = distance;
 						    this.DrawArea.Osnap.Type = OSnapType.center;
-						    this.DrawArea.Osnap.WorldPoint = point3DList2[j];
+						    this.DrawArea.Osnap.WorldPoint = centerPoints[j];
 					    }
 				    }
 			    }
 		    }
 		    if (this.DrawArea.Osnap.MidPoint)
 		    {
-			    Point3DList point3DList3 = new Point3DList();
+			    Point3DList midPoints = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
-				    Objects.sdBase base2 = selObjs[i] as Objects.sdBase;
-				    if (base2 != null)
+				    Objects.sdBase entity = selObjs[i] as Objects.sdBase;
+				    if (entity != null)
 				    {
-					    base2.AppendNearestPoints(point3DList3);
+					    entity.AppendNearestPoints(midPoints);
 				    }
 				    else
 				    {
-					    (selObjs[i] as sdSelectLine).CollectSnapMid(point3DList3);
+					    (selObjs[i] as sdSelectLine).CollectSnapMid(midPoints);
 				    }
 				    i++;
 			    }
-			    for (int j = 0; j < point3DList3.Count; j++)
+			    for (int j = 0; j < midPoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList3[j]);
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(midPoints[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double num2 = point2D.Distance(p);
-				    if (flag)
+				    double distance = point2D.Distance(p);
+				    if (isFirst)
 				    {
-					    num = num2;
+					    bestDistance = distance;
 					    this.DrawArea.Osnap.Type = OSnapType.mid;
-					    this.DrawArea.Osnap.WorldPoint = point3DList3[j];
-					    flag = false;
+					    this.DrawArea.Osnap.WorldPoint = midPoints[j];
+					    isFirst = false;
 				    }
 				    else
 				    {
-					    if (num2 < num)
+					    if (distance < bestDistance)
 					    {
-						    num = num2;
+						    bestDistance = distance;
 						    this.DrawArea.Osnap.Type = OSnapType.mid;
-						    this.DrawArea.Osnap.WorldPoint = point3DList3[j];
+						    this.DrawArea.Osnap.WorldPoint = midPoints[j];
 					    }
 				    }
 			    }
@@ -167,115 +167,115 @@ namespace norvoTia.View
 		    // Tangent and perpendicular candidates are only considered while IsPanActive is true.
 		    if (this.DrawArea.Osnap.Tangent && this.DrawArea.IsPanActive)
 		    {
-			    Point3DList point3DList4 = new Point3DList();
+			    Point3DList tangentPoints = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
-				    Objects.sdBase base3 = selObjs[i] as Objects.sdBase;
-				    if (base3 != null)
+				    Objects.sdBase entity = selObjs[i] as Objects.sdBase;
+				    if (entity != null)
 				    {
-					    base3.AppendQuadrantPoints(point3DList4);
+					    entity.AppendQuadrantPoints(tangentPoints);
 				    }
 				    i++;
 			    }
-			    for (int j = 0; j < point3DList4.Count; j++)
+			    for (int j = 0; j < tangentPoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList4[j]);
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(tangentPoints[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double num2 = point2D.Distance(p);
-				    if (flag)
+				    double distance = point2D.Distance(p);
+				    if (isFirst)
 				    {
-					    num = num2;
+					    bestDistance = distance;
 					    this.DrawArea.Osnap.Type = OSnapType.tangent;
-					    this.DrawArea.Osnap.WorldPoint = point3DList4[j];
-					    flag = false;
+					    this.DrawArea.Osnap.WorldPoint = tangentPoints[j];
+					    isFirst = false;
 				    }
 				    else
 				    {
-					    if (num2 < num)
+					    if (distance < bestDistance)
 					    {
-						    num = num2;
+						    bestDistance = distance;
 						    this.DrawArea.Osnap.Type = OSnapType.tangent;
-						    this.DrawArea.Osnap.WorldPoint = point3DList4[j];
+						    this.DrawArea.Osnap.WorldPoint = tangentPoints[j];
 					    }
 				    }
 			    }
 		    }
 		    if (this.DrawArea.Osnap.Perpendicular && this.DrawArea.IsPanActive)
 		    {
-			    Point3DList point3DList5 = new Point3DList();
+			    Point3DList perpendicularPoints = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
-				    Objects.sdBase base4 = selObjs[i] as Objects.sdBase;
-				    if (base4 != null)
+				    Objects.sdBase entity = selObjs[i] as Objects.sdBase;
+				    if (entity != null)
 				    {
-					    base4.AppendCenterPoints(point3DList5);
+					    entity.AppendCenterPoints(perpendicularPoints);
 				    }
 				    i++;
 			    }
-			    for (int j = 0; j < point3DList5.Count; j++)
+			    for (int j = 0; j < perpendicularPoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList5[j]);
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(perpendicularPoints[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double num2 = point2D.Distance(p);
-				    if (flag)
+				    double distance = point2D.Distance(p);
+				    if (isFirst)
 				    {
-					    num = num2;
+					    bestDistance = distance;
 					    this.DrawArea.Osnap.Type = OSnapType.perpendicular;
-					    this.DrawArea.Osnap.WorldPoint = point3DList5[j];
-					    flag = false;
+					    this.DrawArea.Osnap.WorldPoint = perpendicularPoints[j];
+					    isFirst = false;
 				    }
 				    else
 				    {
-					    if (num2 < num)
+					    if (distance < bestDistance)
 					    {
-						    num = num2;
+						    bestDistance = distance;
 						    this.DrawArea.Osnap.Type = OSnapType.perpendicular;
-						    this.DrawArea.Osnap.WorldPoint = point3DList5[j];
+						    this.DrawArea.Osnap.WorldPoint = perpendicularPoints[j];
 					    }
 				    }
 			    }
 		    }
 		    if (this.DrawArea.Osnap.Nearest)
 		    {
-			    Point3DList point3DList6 = new Point3DList();
+			    Point3DList nearestPoints = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
-				    Objects.sdBase base5 = selObjs[i] as Objects.sdBase;
-				    if (base5 != null)
+				    Objects.sdBase entity = selObjs[i] as Objects.sdBase;
+				    if (entity != null)
 				    {
 					    // Unlike the other passes, this call is given the cursor position, so the
 					    // candidates it returns depend on where p is.
-					    base5.AppendIntersectionPoints(point3DList6, p);
+					    entity.AppendIntersectionPoints(nearestPoints, p);
 				    }
 				    i++;
 			    }
-			    for (int j = 0; j < point3DList6.Count; j++)
+			    for (int j = 0; j < nearestPoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList6[j]);
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(nearestPoints[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double num2 = point2D.Distance(p);
+				    double distance = point2D.Distance(p);
 				    // The nearest pass is the only one that rejects points farther than inRange
 				    // pixels from the cursor. Every other kind can snap to a point at any
 				    // distance, as long as its object is in selObjs.
-				    if (!(num2 > inRange))
+				    if (!(distance > inRange))
 				    {
-					    if (flag)
+					    if (isFirst)
 					    {
-						    num = num2;
+						    bestDistance = distance;
 						    this.DrawArea.Osnap.Type = OSnapType.nearest;
-						    this.DrawArea.Osnap.WorldPoint = point3DList6[j];
-						    flag = false;
+						    this.DrawArea.Osnap.WorldPoint = nearestPoints[j];
+						    isFirst = false;
 					    }
 					    else
 					    {
-						    if (num2 < num)
+						    if (distance < bestDistance)
 						    {
-							    num = num2;
+							    bestDistance = distance;
 							    this.DrawArea.Osnap.Type = OSnapType.nearest;
-							    this.DrawArea.Osnap.WorldPoint = point3DList6[j];
+							    this.DrawArea.Osnap.WorldPoint = nearestPoints[j];
 						    }
 					    }
 				    }
@@ -283,7 +283,7 @@ namespace norvoTia.View
 		    }
 		    if (this.DrawArea.Osnap.Insertion)
 		    {
-			    Point3DList point3DList7 = new Point3DList();
+			    Point3DList insertionPoints = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
@@ -294,102 +294,102 @@ namespace norvoTia.View
 					    global::norvoTia.Objects.sdInsert sdInsert = (selObjs[i] as sdHoldObj).topParent as global::norvoTia.Objects.sdInsert;
 					    if (sdInsert != null)
 					    {
-						    sdInsert.AppendMidPoints(point3DList7);
+						    sdInsert.AppendMidPoints(insertionPoints);
 					    }
 				    }
 				    i++;
 			    }
-			    for (int j = 0; j < point3DList7.Count; j++)
+			    for (int j = 0; j < insertionPoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList7[j]);
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(insertionPoints[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double num2 = point2D.Distance(p);
-				    if (flag)
+				    double distance = point2D.Distance(p);
+				    if (isFirst)
 				    {
-					    num = num2;
+					    bestDistance = distance;
 					    this.DrawArea.Osnap.Type = OSnapType.insertion;
-					    this.DrawArea.Osnap.WorldPoint = point3DList7[j];
-					    flag = false;
+					    this.DrawArea.Osnap.WorldPoint = insertionPoints[j];
+					    isFirst = false;
 				    }
 				    else
 				    {
-					    if (num2 < num)
+					    if (distance < bestDistance)
 					    {
-						    num = num2;
+						    bestDistance = distance;
 						    this.DrawArea.Osnap.Type = OSnapType.insertion;
-						    this.DrawArea.Osnap.WorldPoint = point3DList7[j];
+						    this.DrawArea.Osnap.WorldPoint = insertionPoints[j];
 					    }
 				    }
 			    }
 		    }
 		    if (this.DrawArea.Osnap.Node)
 		    {
-			    Point3DList point3DList8 = new Point3DList();
+			    Point3DList nodePoints = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
-				    Objects.sdBase base6 = selObjs[i] as Objects.sdBase;
-				    if (base6 != null)
+				    Objects.sdBase entity = selObjs[i] as Objects.sdBase;
+				    if (entity != null)
 				    {
-					    base6.AppendEndPoints(point3DList8);
+					    entity.AppendEndPoints(nodePoints);
 				    }
 				    i++;
 			    }
-			    for (int j = 0; j < point3DList8.Count; j++)
+			    for (int j = 0; j < nodePoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList8[j]);
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(nodePoints[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double num2 = point2D.Distance(p);
-				    if (flag)
+				    double distance = point2D.Distance(p);
+				    if (isFirst)
 				    {
-					    num = num2;
+					    bestDistance = distance;
 					    this.DrawArea.Osnap.Type = OSnapType.node;
-					    this.DrawArea.Osnap.WorldPoint = point3DList8[j];
-					    flag = false;
+					    this.DrawArea.Osnap.WorldPoint = nodePoints[j];
+					    isFirst = false;
 				    }
 				    else
 				    {
-					    if (num2 < num)
+					    if (distance < bestDistance)
 					    {
-						    num = num2;
+						    bestDistance = distance;
 						    this.DrawArea.Osnap.Type = OSnapType.node;
-						    this.DrawArea.Osnap.WorldPoint = point3DList8[j];
+						    this.DrawArea.Osnap.WorldPoint = nodePoints[j];
 					    }
 				    }
 			    }
 		    }
 		    if (this.DrawArea.Osnap.Quadrant)
 		    {
-			    Point3DList point3DList9 = new Point3DList();
+			    Point3DList quadrantPoints = new Point3DList();
 			    i = 0;
 			    while (i < selObjs.Count)
 			    {
-				    Objects.sdBase base7 = selObjs[i] as Objects.sdBase;
-				    if (base7 != null)
+				    Objects.sdBase entity = selObjs[i] as Objects.sdBase;
+				    if (entity != null)
 				    {
-					    base7.AppendSnapPoints(point3DList9);
+					    entity.AppendSnapPoints(quadrantPoints);
 				    }
 				    i++;
 			    }
-			    for (int j = 0; j < point3DList9.Count; j++)
+			    for (int j = 0; j < quadrantPoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(point3DList9[j]);
+				    point3D = this.DrawArea.Renderer.GetWindowPointEx(quadrantPoints[j]);
 				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double num2 = point2D.Distance(p);
-				    if (flag)
+				    double distance = point2D.Distance(p);
+				    if (isFirst)
 				    {
-					    num = num2;
+					    bestDistance = distance;
 					    this.DrawArea.Osnap.Type = OSnapType.quadrant;
-					    this.DrawArea.Osnap.WorldPoint = point3DList9[j];
-					    flag = false;
+					    this.DrawArea.Osnap.WorldPoint = quadrantPoints[j];
+					    isFirst = false;
 				    }
 				    else
 				    {
-					    if (num2 < num)
+					    if (distance < bestDistance)
 					    {
-						    num = num2;
+						    bestDistance = distance;
 						    this.DrawArea.Osnap.Type = OSnapType.quadrant;
-						    this.DrawArea.Osnap.WorldPoint = point3DList9[j];
+						    this.DrawArea.Osnap.WorldPoint = quadrantPoints[j];
 					    }
 				    }
 			    }
