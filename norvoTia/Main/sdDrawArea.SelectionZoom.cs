@@ -113,11 +113,11 @@ namespace norvoTia.Main
         /// </summary>
         private sdBase GetFirstUnfrozenObject()
         {
-            for (var num = 0; num < Objects2.Count; num++)
+            for (var i = 0; i < Objects2.Count; i++)
             {
-                if (!Objects2[num].Frozen)
+                if (!Objects2[i].Frozen)
                 {
-                    return Objects2[num];
+                    return Objects2[i];
                 }
             }
             return null;
@@ -147,23 +147,18 @@ namespace norvoTia.Main
             // The seed comes from the first point gathered, which is either a window point or the
             // first object's first point. Object bounds then grow from it, so the box always
             // contains that seed even if it lies far outside every object.
-            norvoTia.sdGeometry.Point3D point3D = point3DList[0];
-            var x = point3D.X;
-            point3D = point3DList[0];
-            var y = point3D.Y;
-            var z = point3DList[0].Z;
-            max.X = x;
-            max.Y = y;
-            max.Z = z;
+            max.X = point3DList[0].X;
+            max.Y = point3DList[0].Y;
+            max.Z = point3DList[0].Z;
             min.X = max.X;
             min.Y = max.Y;
             min.Z = max.Z;
             // Frozen objects are skipped here, so they never widen the stored bounding box.
-            foreach (sdBase sdBase2 in Objects2)
+            foreach (sdBase obj in Objects2)
             {
-                if (!sdBase2.Frozen)
+                if (!obj.Frozen)
                 {
-                    sdBase2.ExpandBounds(ref max, ref min);
+                    obj.ExpandBounds(ref max, ref min);
                 }
             }
             // Each point can only raise max or, failing that, lower min on an axis, because of the
@@ -247,22 +242,22 @@ namespace norvoTia.Main
             {
                 return new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
             }
-            var point3D = new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
-            var point3D2 = new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
+            var max = new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
+            var min = new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
             var sdBase = objects[0];
             var middle = sdBase.middlePoint;
-            point3D.X = middle.X;
-            point3D.Y = middle.Y;
-            point3D.Z = middle.Z;
-            point3D2.X = point3D.X;
-            point3D2.Y = point3D.Y;
-            point3D2.Z = point3D.Z;
+            max.X = middle.X;
+            max.Y = middle.Y;
+            max.Z = middle.Z;
+            min.X = max.X;
+            min.Y = max.Y;
+            min.Z = max.Z;
             for (var i = 0; i < objects.Count; i++)
             {
                 var obj = objects[i];
-                obj.ExpandBounds(ref point3D, ref point3D2);
+                obj.ExpandBounds(ref max, ref min);
             }
-            return point3D.midPoint(point3D2);
+            return max.midPoint(min);
         }
 
         /// <summary>
@@ -274,31 +269,31 @@ namespace norvoTia.Main
             {
                 return new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
             }
-            var point3D = new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
-            var point3D2 = new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
+            var max = new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
+            var min = new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
             var sdBase = objects[0] as
             norvoTia.Objects.sdBase;
             // The box here is built in window coordinates, so the centre returned is a screen
             // point, not a world point.
             var windowPoint = Renderer.GetWindowPoint(sdBase.middlePoint, true);
-            point3D.X = windowPoint.X;
-            point3D.Y = windowPoint.Y;
-            point3D.Z = windowPoint.Z;
-            point3D2.X = point3D.X;
-            point3D2.Y = point3D.Y;
-            point3D2.Z = point3D.Z;
+            max.X = windowPoint.X;
+            max.Y = windowPoint.Y;
+            max.Z = windowPoint.Z;
+            min.X = max.X;
+            min.Y = max.Y;
+            min.Z = max.Z;
             for (var i = 0; i < objects.Count; i++)
             {
                 var obj = objects[i] as norvoTia.Objects.sdBase;
-                obj.ExpandBoundsWindow(Renderer, ref point3D, ref point3D2);
+                obj.ExpandBoundsWindow(Renderer, ref max, ref min);
             }
-            return point3D.midPoint(point3D2);
+            return max.midPoint(min);
         }
 
         public norvoTia.sdGeometry.Point3D GetCtrOfObjects()
         {
-            var point3D = new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
-            var point3D2 = new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
+            var max = new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
+            var min = new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
             var point3DList = new Point3DList();
             NotifyMaxMinWindow(point3DList);
             if (Objects2.Count > 0)
@@ -313,54 +308,54 @@ namespace norvoTia.Main
             {
                 return new norvoTia.sdGeometry.Point3D(0d, 0d, 0d);
             }
-            point3D.X = point3DList[0].X;
-            point3D.Y = point3DList[0].Y;
-            point3D.Z = point3DList[0].Z;
-            point3D2.X = point3D.X;
-            point3D2.Y = point3D.Y;
-            point3D2.Z = point3D.Z;
+            max.X = point3DList[0].X;
+            max.Y = point3DList[0].Y;
+            max.Z = point3DList[0].Z;
+            min.X = max.X;
+            min.Y = max.Y;
+            min.Z = max.Z;
             // Unlike ComputeBoundingBox, this loop also expands over frozen objects, so the centre
             // can differ from the middle of BoundingBox.
-            foreach (sdBase sdBase2 in Objects2)
+            foreach (sdBase obj in Objects2)
             {
-                sdBase2.ExpandBounds(ref point3D, ref point3D2);
+                obj.ExpandBounds(ref max, ref min);
             }
             // The loop starts at 1 because point 0 already seeded the box. Extra points count only
             // if a unit sphere around them passes the renderer's current frustum, so points
             // outside the view do not pull the centre.
-            for (var num = 1; num < point3DList.Count; num++)
+            for (var i = 1; i < point3DList.Count; i++)
             {
-                if (Renderer.Frustum.SphereInFrustum((float)point3DList[num].x, (float)point3DList[num].y, (float)point3DList[num].z, 1f))
+                if (Renderer.Frustum.SphereInFrustum((float)point3DList[i].x, (float)point3DList[i].y, (float)point3DList[i].z, 1f))
                 {
-                    norvoTia.sdGeometry.Point3D point3D3 = point3DList[num];
-                    if (point3D.x < point3D3.x)
+                    norvoTia.sdGeometry.Point3D point = point3DList[i];
+                    if (max.x < point.x)
                     {
-                        point3D.x = point3D3.x;
+                        max.x = point.x;
                     }
-                    else if (point3D2.x > point3D3.x)
+                    else if (min.x > point.x)
                     {
-                        point3D2.x = point3D3.x;
+                        min.x = point.x;
                     }
-                    if (point3D.y < point3D3.y)
+                    if (max.y < point.y)
                     {
-                        point3D.y = point3D3.y;
+                        max.y = point.y;
                     }
-                    else if (point3D2.y > point3D3.y)
+                    else if (min.y > point.y)
                     {
-                        point3D2.y = point3D3.y;
+                        min.y = point.y;
                     }
-                    if (point3D.z < point3D3.z)
+                    if (max.z < point.z)
                     {
-                        point3D.z = point3D3.z;
+                        max.z = point.z;
                     }
-                    else if (point3D2.z > point3D3.z)
+                    else if (min.z > point.z)
                     {
-                        point3D2.z = point3D3.z;
+                        min.z = point.z;
                     }
                 }
             }
             // Example: if max is (10,4,0) and min is (2,0,0), the centre is (6,2,0).
-            return point3D.midPoint(point3D2);
+            return max.midPoint(min);
         }
 
         internal bool IsAnimating()
