@@ -285,14 +285,14 @@ public partial class sdDrawArea : IDrawArea
 	internal Point3D ProjectToTrackball(Point2D point)
 	{
 		Point3D result = new Point3D(0.0, 0.0, 0.0);
-		int[] array = new int[4];
-		Renderer.GetViewport(array);
-		result.X = (2.0 * point.X - array[2]) / array[2];
-		result.Y = (2.0 * point.Y - array[3]) / array[3];
+		int[] viewport = new int[4];
+		Renderer.GetViewport(viewport);
+		result.X = (2.0 * point.X - viewport[2]) / viewport[2];
+		result.Y = (2.0 * point.Y - viewport[3]) / viewport[3];
 		result.Z = 0.0;
-		double num = result.Length();
-		num = ((!(num < 1.0)) ? 1.0 : num);
-		result.Z = Math.Sqrt(1.001 - num * num);
+		double length = result.Length();
+		length = ((!(length < 1.0)) ? 1.0 : length);
+		result.Z = Math.Sqrt(1.001 - length * length);
 		result.Normalize();
 		return result;
 	}
@@ -328,10 +328,10 @@ public partial class sdDrawArea : IDrawArea
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	internal void PrintPoint(string pstrT, Point3D Vec)
+	internal void PrintPoint(string label, Point3D Vec)
 	{
 		string format = "0.000";
-		Console.WriteLine(pstrT + Resources.StringTable.GetString2(16470) + Vec.X.ToString(format) + Resources.StringTable.GetString2(16470) + Vec.Y.ToString(format) + Resources.StringTable.GetString2(16470) + Vec.Z.ToString("0.0000"));
+		Console.WriteLine(label + Resources.StringTable.GetString2(16470) + Vec.X.ToString(format) + Resources.StringTable.GetString2(16470) + Vec.Y.ToString(format) + Resources.StringTable.GetString2(16470) + Vec.Z.ToString("0.0000"));
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -441,7 +441,7 @@ public partial class sdDrawArea : IDrawArea
 		}
 		if (AutoPan || AutoOrbit)
 		{
-			bool flag = false;
+			bool navigationBegun = false;
 			if (AutoPan)
 			{
 				if (e.Button == ButtonEnum.Middle)
@@ -449,11 +449,11 @@ public partial class sdDrawArea : IDrawArea
 					ViewTransform = ViewNavigation.PAN;
 					Document.SaveView(GetCurrentMatrix());
 				}
-				if (!flag)
+				if (!navigationBegun)
 				{
 					BeginViewNavigation(e, NavigationMode);
 				}
-				flag = true;
+				navigationBegun = true;
 			}
 			if (AutoOrbit)
 			{
@@ -468,7 +468,7 @@ public partial class sdDrawArea : IDrawArea
 					}
 					ViewTransform = ViewNavigation.ROTATE;
 				}
-				if (!flag)
+				if (!navigationBegun)
 				{
 					BeginViewNavigation(e, NavigationMode);
 				}
@@ -618,7 +618,7 @@ public partial class sdDrawArea : IDrawArea
 		lastMouseArgs = e;
 		CursorPosition = new Point2D(e.X, e.Y);
 		IsCursorMoved = true;
-		bool flag = false;
+		bool needsRepaint = false;
 		if (naviBox != null)
 		{
 			naviBox.highlightedObj = null;
@@ -629,12 +629,12 @@ public partial class sdDrawArea : IDrawArea
 			if (selected is SelectionRenderer selectionRenderer)
 			{
 				naviBox.highlightedObj = selectionRenderer.Target;
-				flag = true;
+				needsRepaint = true;
 			}
 		}
 		if (OverlayEnabled)
 		{
-			flag = true;
+			needsRepaint = true;
 		}
 		// Tooltip hit-testing is skipped while animating or flying. OverlayEnabled is reset here,
 		// so a tooltip disappears once the pointer leaves its object.
@@ -650,7 +650,7 @@ public partial class sdDrawArea : IDrawArea
 				{
 					OverlayEnabled = true;
 					OverlayItem.Text = sdBase.ToolTips;
-					flag = true;
+					needsRepaint = true;
 				}
 			}
 		}
@@ -669,12 +669,12 @@ public partial class sdDrawArea : IDrawArea
 				{
 					isCommandActive = true;
 					ContinueViewNavigation(e, ViewTransform);
-					flag = true;
+					needsRepaint = true;
 				}
 				if (AutoOrbit && e.Button == ButtonEnum.Right)
 				{
 					ContinueViewNavigation(e, ViewTransform);
-					flag = true;
+					needsRepaint = true;
 				}
 			}
 			else if (GetViewNavigation() != ViewNavigation.NONE)
@@ -755,7 +755,7 @@ public partial class sdDrawArea : IDrawArea
 		}
 		if (AutoInput || IsToolNavigating())
 		{
-			if (!flag)
+			if (!needsRepaint)
 			{
 				// With polar tracking on, tools receive the tracked point in place of the raw
 				// cursor position.
@@ -784,12 +784,12 @@ public partial class sdDrawArea : IDrawArea
 		}
 		if (ActiveView.EnableMagnifierView)
 		{
-			flag = true;
+			needsRepaint = true;
 			ActiveView.ShowPickAt(new Point2D(e.X, e.Y));
 		}
-		// flag collects every reason to repaint on this move. The repaint is suppressed during fly
+		// needsRepaint collects every reason to repaint on this move. The repaint is suppressed during fly
 		// mode or animation, which redraw on their own.
-		if (flag && !ActiveView.IsFlyOn() && animationTimer == null)
+		if (needsRepaint && !ActiveView.IsFlyOn() && animationTimer == null)
 		{
 			Refresh();
 		}
@@ -803,34 +803,34 @@ public partial class sdDrawArea : IDrawArea
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void PickOrbitCenter(sdMouseEventArgs e)
 	{
-		Point3D[] array = new Point3D[2]
+		Point3D[] rayPoints = new Point3D[2]
 		{
 			new Point3D(0.0, 0.0, 0.0),
 			new Point3D(0.0, 0.0, 0.0)
 		};
 		Point2D point2D = new Point2D(e.X, e.Y);
 		sdViewport viewPortInfo = Viewports[ActiveViewIndex];
-		array[0] = new Point3D(point2D.X, point2D.Y, 0.01);
-		array[0] = Renderer.GetWorldPointEx(array[0], viewPortInfo);
-		array[1] = new Point3D(point2D.X, point2D.Y, 0.99);
-		array[1] = Renderer.GetWorldPointEx(array[1], viewPortInfo);
-		List<Point3D> list = new List<Point3D>();
+		rayPoints[0] = new Point3D(point2D.X, point2D.Y, 0.01);
+		rayPoints[0] = Renderer.GetWorldPointEx(rayPoints[0], viewPortInfo);
+		rayPoints[1] = new Point3D(point2D.X, point2D.Y, 0.99);
+		rayPoints[1] = Renderer.GetWorldPointEx(rayPoints[1], viewPortInfo);
+		List<Point3D> vertices = new List<Point3D>();
 		for (int i = 0; i < Objects2.Count; i++)
 		{
-			Objects2[i].CollectVertexPoints(array, list);
+			Objects2[i].CollectVertexPoints(rayPoints, vertices);
 		}
-		if (list.Count > 0)
+		if (vertices.Count > 0)
 		{
-			Line3D ray = new Line3D(array[0], array[1]);
+			Line3D ray = new Line3D(rayPoints[0], rayPoints[1]);
 			DistanceComparer distanceComparer = new DistanceComparer();
 			distanceComparer.Ascending = true;
-			List<WeightedPoint> list2 = new List<WeightedPoint>();
-			for (int j = 0; j < list.Count; j++)
+			List<WeightedPoint> weightedPoints = new List<WeightedPoint>();
+			for (int j = 0; j < vertices.Count; j++)
 			{
-				list2.Add(new WeightedPoint(list[j], ray.GetIpos(list[j])));
+				weightedPoints.Add(new WeightedPoint(vertices[j], ray.GetIpos(vertices[j])));
 			}
-			list2.Sort(distanceComparer);
-			OrbitCtr = list2[0].Position;
+			weightedPoints.Sort(distanceComparer);
+			OrbitCtr = weightedPoints[0].Position;
 		}
 		else
 		{
