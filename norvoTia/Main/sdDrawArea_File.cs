@@ -487,35 +487,35 @@ namespace norvoTia.Main
                 {pieces.Add(polyface);}
                 else
                 {
-                    List<List<Face3d>> array = new List<List<Face3d>>();
-                    int num = 0;
+                    List<List<Face3d>> chunks = new List<List<Face3d>>();
+                    int start = 0;
                     // Chunks are 65535 faces long. For 150000 faces the ranges are 0..65534,
                     // 65535..131069 and a last chunk of 18930 faces.
-                    int num2 = 65535;
-                    bool flag = true;
-                    while (flag)
+                    int count = 65535;
+                    bool more = true;
+                    while (more)
                     {
                         // This check runs before GetRange, so the last chunk is cut to what is
                         // left and GetRange never reads past the end. If the count is an exact
                         // multiple of 65535, the last pass gets a count of 0, and an empty face
                         // list is added and turned into an empty polyface.
-                        if (num + num2 > polyface.FaceList.Count)
+                        if (start + count > polyface.FaceList.Count)
                         {
-                            num2 = polyface.FaceList.Count - num;
-                            flag = false;
+                            count = polyface.FaceList.Count - start;
+                            more = false;
                         }
-                        List<Face3d> item = polyface.FaceList.GetRange(num, num2);
-                        array.Add(item);
-                        num += 65535;
+                        List<Face3d> chunk = polyface.FaceList.GetRange(start, count);
+                        chunks.Add(chunk);
+                        start += 65535;
                     }
-                    for (int i = 0; i < array.Count; i++)
+                    for (int i = 0; i < chunks.Count; i++)
                     {
                         // Every chunk is built from the full source vertex list, so the face
                         // indices stay valid without remapping. Each piece keeps the source line
                         // color.
-                        sdPolyface item2 = MeshExporter.MeshLayer.CreatePolyfaceFromFaces(array[i], polyface.VertexList, this);
-                        item2.LineColor.FromSystemColor(polyface.LineColor.RGBColor);
-                        pieces.Add(item2);
+                        sdPolyface piece = MeshExporter.MeshLayer.CreatePolyfaceFromFaces(chunks[i], polyface.VertexList, this);
+                        piece.LineColor.FromSystemColor(polyface.LineColor.RGBColor);
+                        pieces.Add(piece);
                     }
                 }
             }
@@ -528,26 +528,26 @@ namespace norvoTia.Main
                 {pieces.Add(polyface);}
                 else
                 {
-                    List<List<Face3d>> array2 = new List<List<Face3d>>();
-                    int num3 = 0;
-                    int num4 = 32767;
-                    bool flag2 = true;
-                    while (flag2)
+                    List<List<Face3d>> chunks = new List<List<Face3d>>();
+                    int start = 0;
+                    int count = 32767;
+                    bool more = true;
+                    while (more)
                     {
-                        if (num3 + num4 > polyface.FaceList.Count)
+                        if (start + count > polyface.FaceList.Count)
                         {
-                            num4 = polyface.FaceList.Count - num3;
-                            flag2 = false;
+                            count = polyface.FaceList.Count - start;
+                            more = false;
                         }
-                        List<Face3d> item3 = polyface.FaceList.GetRange(num3, num4);
-                        array2.Add(item3);
-                        num3 += 32767;
+                        List<Face3d> chunk = polyface.FaceList.GetRange(start, count);
+                        chunks.Add(chunk);
+                        start += 32767;
                     }
-                    for (int j = 0; j < array2.Count; j++)
+                    for (int j = 0; j < chunks.Count; j++)
                     {
-                        sdPolyface item4 = MeshExporter.MeshLayer.CreatePolyfaceFromFaces(array2[j], polyface.VertexList, this);
-                        item4.LineColor.FromSystemColor(polyface.LineColor.RGBColor);
-                        pieces.Add(item4);
+                        sdPolyface piece = MeshExporter.MeshLayer.CreatePolyfaceFromFaces(chunks[j], polyface.VertexList, this);
+                        piece.LineColor.FromSystemColor(polyface.LineColor.RGBColor);
+                        pieces.Add(piece);
                     }
                 }
             }

@@ -483,63 +483,63 @@ namespace norvoTia.View
             IRenderer window = this.DrawArea.Renderer;
             // Both picked corners are placed at depth 0.5. Only their X and Y values are used
             // below.
-            Point3D point3D = new Point3D((double)pt1.X, (double)pt1.Y, 0.5);
-            Point3D point3D2 = new Point3D((double)pt2.X, (double)pt2.Y, 0.5);
-            double num = Math.Abs((double)(pt1.Y - pt2.Y));
-            double num2 = Math.Abs((double)(pt1.X - pt2.X));
+            Point3D corner1 = new Point3D((double)pt1.X, (double)pt1.Y, 0.5);
+            Point3D corner2 = new Point3D((double)pt2.X, (double)pt2.Y, 0.5);
+            double scaleY = Math.Abs((double)(pt1.Y - pt2.Y));
+            double scaleX = Math.Abs((double)(pt1.X - pt2.X));
             // Each factor is the viewport size divided by the picked size. A zero-width or
             // zero-height pick divides by zero and gives infinity for that axis, and the other
             // axis then wins the comparison below.
-            num = ViewHeight2 / num;
-            num2 = ViewWidth2 / num2;
-            double num3;
+            scaleY = ViewHeight2 / scaleY;
+            scaleX = ViewWidth2 / scaleX;
+            double scale;
             // The smaller factor is used so the whole picked window fits in both directions. For
             // example, an 800-pixel-high view with a 200-pixel pick gives 4, and a width ratio of
             // 3 gives 3, so the scale is 3.
-            if (num < num2)
+            if (scaleY < scaleX)
             {
-                num3 = num;
+                scale = scaleY;
             }
             else
             {
-                num3 = num2;
+                scale = scaleX;
             }
-            // num4 is the gap between the viewport's top edge and the top of the client area.
+            // topGap is the gap between the viewport's top edge and the top of the client area.
             // Subtracting it, and ViewOriginX, moves the picked points into viewport-local pixels
             // before the centre offset is measured.
-            double num4 = this.DrawArea.ClientHeight - (this.ViewOriginY + this.ViewHeight2);
-            point3D.X -= ViewOriginX;
-            point3D2.X -= ViewOriginX;
-            point3D.Y -= num4;
-            point3D2.Y -= num4;
-            Point3D point3D3 = new Point3D(0.0, 0.0, 0.0);
-            point3D3 = point3D.midPoint(point3D2);
-            double num5 = this.ViewWidth2 / 2;
-            double num6 = this.ViewHeight2 / 2;
+            double topGap = this.DrawArea.ClientHeight - (this.ViewOriginY + this.ViewHeight2);
+            corner1.X -= ViewOriginX;
+            corner2.X -= ViewOriginX;
+            corner1.Y -= topGap;
+            corner2.Y -= topGap;
+            Point3D center = new Point3D(0.0, 0.0, 0.0);
+            center = corner1.midPoint(corner2);
+            double halfWidth = this.ViewWidth2 / 2;
+            double halfHeight = this.ViewHeight2 / 2;
             // These values are the pixel offsets from the viewport centre to the centre of the
             // picked rectangle.
-            double num7 = num5 - point3D3.X;
-            double num8 = num6 - point3D3.Y;
+            double offsetX = halfWidth - center.X;
+            double offsetY = halfHeight - center.Y;
             // The offsets are converted from pixels to world units. The view spans 2 * OrthoSize
             // across its shorter side, so with OrthoSize 10 on a 500-pixel side, one pixel equals
             // 0.04 units.
             if (this.ViewWidth2 <= this.ViewHeight2)
             {
-                num7 = num7 * this.DrawArea.OrthoSize * 2.0 / ViewWidth2;
-                num8 = num8 * this.DrawArea.OrthoSize * 2.0 / ViewWidth2;
+                offsetX = offsetX * this.DrawArea.OrthoSize * 2.0 / ViewWidth2;
+                offsetY = offsetY * this.DrawArea.OrthoSize * 2.0 / ViewWidth2;
             }
             else
             {
-                num7 = num7 * this.DrawArea.OrthoSize * 2.0 / ViewHeight2;
-                num8 = num8 * this.DrawArea.OrthoSize * 2.0 / ViewHeight2;
+                offsetX = offsetX * this.DrawArea.OrthoSize * 2.0 / ViewHeight2;
+                offsetY = offsetY * this.DrawArea.OrthoSize * 2.0 / ViewHeight2;
             }
             // Push and Pop leave the renderer's own matrix unchanged. The zoomed result is written
             // only to tView.GlMatrix.
             window.PushMatrix();
             window.LoadIdentity();
-            window.Scale(num3, num3, num3);
+            window.Scale(scale, scale, scale);
             // Y is negated because window Y grows downward, while the view's Y grows upward.
-            window.Translate(num7, -num8, 0.0);
+            window.Translate(offsetX, -offsetY, 0.0);
             // The scale and translation are multiplied in before the existing GlMatrix, so the
             // zoom is applied on top of the current view rather than replacing it.
             window.MultMatrix16(this.GlMatrix);
