@@ -26,8 +26,8 @@ namespace DxfImport
             // Default margins and page size, kept whenever the file leaves out a matching code.
             double marginLeft = 0.1249999981226883;
             double marginTop = 0.1249999981226883;
-            double majorGridStepY = 0.1249999981226883;
-            double majorGridStepX = 0.1249999981226883;
+            double marginRight = 0.1249999981226883;
+            double marginBottom = 0.1249999981226883;
             double pageWidth = 8.46456692913386;
             double pageHeight = 10.984251968503937;
             double tiltAngle = 0.1249999981226883;
@@ -121,13 +121,13 @@ namespace DxfImport
                             else if (line == StringTable.GetString2(11268))
                             {   
                                 line = ReadCleanLine(reader);
-                                majorGridStepX = ParseDouble(line);
+                                marginBottom = ParseDouble(line);
                                 line = "";
                             }
                             else if (line == StringTable.GetString2(11292))
                             {   
                                 line = ReadCleanLine(reader);
-                                majorGridStepY = ParseDouble(line);
+                                marginRight = ParseDouble(line);
                                 line = "";
                             }
                             else if (line == StringTable.GetString2(11400))
@@ -386,8 +386,8 @@ namespace DxfImport
             { 
                 layout.MarginLeft = marginLeft;
                 layout.MarginTop = marginTop;
-                layout.MajorGridStepY = majorGridStepY;
-                layout.MajorGridStepX = majorGridStepX;
+                layout.MarginRight = marginRight;
+                layout.MarginBottom = marginBottom;
                 layout.PageWidth = pageWidth;
                 layout.PageHeight = pageHeight;
                 layout.TiltAngle = tiltAngle;

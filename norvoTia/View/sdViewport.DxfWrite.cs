@@ -66,7 +66,7 @@ namespace norvoTia.View
             }
             // With a divisor of 1 the centre and size values pass through unchanged; it is kept as
             // one place to rescale all five values.
-            double num = 1;
+            double divisor = 1;
             sdBox sdBox = new sdBox();
             // Only the first four outline vertices feed the box, matching the four corners of a
             // rectangular outline.
@@ -74,15 +74,15 @@ namespace norvoTia.View
             // BoxCenter, BoxHeight and BoxWidth are stored on the viewport as a side effect of
             // writing, so later readers of them see the exported values.
             BoxCenter = sdBox.MidPoint();
-            writer.WriteDoubleValue(10, BoxCenter.x / num);
-            writer.WriteDoubleValue(20, ((double)(BoxCenter.Y)) / num);
-            writer.WriteDoubleValue(30, ((double)(BoxCenter.Z)) / num);
+            writer.WriteDoubleValue(10, BoxCenter.x / divisor);
+            writer.WriteDoubleValue(20, ((double)(BoxCenter.Y)) / divisor);
+            writer.WriteDoubleValue(30, ((double)(BoxCenter.Z)) / divisor);
             BoxHeight = sdBox.GetHeight();
             BoxWidth = sdBox.GetWidth();
             // Width goes under group 40 and height under 41, the reverse of the order they were
             // computed in.
-            writer.WriteDoubleValue(40, BoxWidth / num);
-            writer.WriteDoubleValue(41, BoxHeight / num);
+            writer.WriteDoubleValue(40, BoxWidth / divisor);
+            writer.WriteDoubleValue(41, BoxHeight / divisor);
 
 
             writer.WriteIntValue(68, 2);
@@ -240,8 +240,8 @@ namespace norvoTia.View
             // These four margins are the same values the point builders subtract from the page
             // size.
             writer.WriteDoubleValue(40, MarginLeft);
-            writer.WriteDoubleValue(41, MajorGridStepX);
-            writer.WriteDoubleValue(42, MajorGridStepY);
+            writer.WriteDoubleValue(41, MarginBottom);
+            writer.WriteDoubleValue(42, MarginRight);
             writer.WriteDoubleValue(43, MarginTop);
             writer.WriteDoubleValue(44, PageWidth);
             writer.WriteDoubleValue(45, PageHeight);
@@ -331,10 +331,10 @@ namespace norvoTia.View
 
             collPolyLine.Add(new Point3D(0, 0, 0));
 
-            collPolyLine.Add(new Point3D(PageWidth - MarginLeft - MajorGridStepY, 0, 0));
-            collPolyLine.Add(new Point3D(PageWidth - MarginLeft - MajorGridStepY, PageHeight - MajorGridStepX - MarginTop, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft - MarginRight, 0, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft - MarginRight, PageHeight - MarginBottom - MarginTop, 0));
 
-            collPolyLine.Add(new Point3D(0, PageHeight - MajorGridStepX - MarginTop, 0));
+            collPolyLine.Add(new Point3D(0, PageHeight - MarginBottom - MarginTop, 0));
             // Points are built in unrotated page space and only then moved to the page
             // orientation, so all the point builders share one transform.
             TransformPoints(collPolyLine);
@@ -351,12 +351,12 @@ namespace norvoTia.View
 
 
 
-            collPolyLine.Add(new Point3D(-MarginLeft, -MajorGridStepX, 0));
+            collPolyLine.Add(new Point3D(-MarginLeft, -MarginBottom, 0));
 
-            collPolyLine.Add(new Point3D(PageWidth - MarginLeft, -MajorGridStepX, 0));
-            collPolyLine.Add(new Point3D(PageWidth - MarginLeft, PageHeight - MajorGridStepX, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft, -MarginBottom, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft, PageHeight - MarginBottom, 0));
 
-            collPolyLine.Add(new Point3D(-MarginLeft, PageHeight - MajorGridStepX, 0));
+            collPolyLine.Add(new Point3D(-MarginLeft, PageHeight - MarginBottom, 0));
 
             TransformPoints(collPolyLine);
 
@@ -370,20 +370,20 @@ namespace norvoTia.View
 
 
             // The ruler depth is 2 percent of the page, so a page 210 wide gives 4.2.
-            double num = 0.02 * PageWidth;
-            double num2 = 0.02 * PageHeight;
+            double rulerOffset = 0.02 * PageWidth;
+            double rulerDepth = 0.02 * PageHeight;
 
 
             Point3DList collPolyLine = new Point3DList();
 
 
 
-            // The ruler strip lies below the frame, from its bottom edge down by num2.
-            collPolyLine.Add(new Point3D(-MarginLeft + num, -MajorGridStepX, 0));
-            collPolyLine.Add(new Point3D(-MarginLeft + num, -MajorGridStepX - num2, 0));
+            // The ruler strip lies below the frame, from its bottom edge down by rulerDepth.
+            collPolyLine.Add(new Point3D(-MarginLeft + rulerOffset, -MarginBottom, 0));
+            collPolyLine.Add(new Point3D(-MarginLeft + rulerOffset, -MarginBottom - rulerDepth, 0));
 
-            collPolyLine.Add(new Point3D(PageWidth - MajorGridStepY + num, -MajorGridStepX - num2, 0));
-            collPolyLine.Add(new Point3D(PageWidth - MajorGridStepY + num, -MajorGridStepX, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginRight + rulerOffset, -MarginBottom - rulerDepth, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginRight + rulerOffset, -MarginBottom, 0));
 
             TransformPoints(collPolyLine);
 
@@ -398,17 +398,17 @@ namespace norvoTia.View
 
             // The shadow uses one 2 percent step of the page height for both its width and its
             // drop below the frame.
-            double num = 0.02 * PageHeight;
+            double shadowSize = 0.02 * PageHeight;
 
 
             Point3DList collPolyLine = new Point3DList();
 
             collPolyLine.Add(new Point3D(PageWidth - MarginLeft, PageHeight, 0));
 
-            collPolyLine.Add(new Point3D(PageWidth - MarginLeft + num, PageHeight, 0));
-            collPolyLine.Add(new Point3D(PageWidth - MarginLeft + num, -MajorGridStepX - num, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft + shadowSize, PageHeight, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft + shadowSize, -MarginBottom - shadowSize, 0));
 
-            collPolyLine.Add(new Point3D(PageWidth - MarginLeft, -MajorGridStepX - num, 0));
+            collPolyLine.Add(new Point3D(PageWidth - MarginLeft, -MarginBottom - shadowSize, 0));
 
             TransformPoints(collPolyLine);
 

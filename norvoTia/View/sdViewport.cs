@@ -30,9 +30,9 @@ namespace norvoTia.View
 
 		internal double MarginTop;
 
-		internal double MajorGridStepY;
+		internal double MarginRight;
 
-		internal double MajorGridStepX;
+		internal double MarginBottom;
 
 		internal double PageWidth;
 
