@@ -761,21 +761,21 @@ namespace norvoTia.Main
 			pointCamera[1] = new Point3D(screenPoint.X, screenPoint.Y, 0.7);
 			pointCamera[1] = Renderer.GetWorldPoint(pointCamera[1]);
 
-			Point3D V2_1 = new Point3D(0.0, 0.0, 0.0);
+			Point3D intersection = new Point3D(0.0, 0.0, 0.0);
 			double distance = 0.0;
 			
 			Point3D[] plane = new Point3D[3];
 			sdViewport vp;
-			// With ignorePlane set, V2_1 and distance stay at zero, and the intersection is
+			// With ignorePlane set, intersection and distance stay at zero, and the result is
 			// computed from those zero values.
 			if (!ignorePlane)
 			{
 				vp = GetActiveViewport(); 
 				plane = vp.GetPlane();
-				sdMath.AreEndpointsOnOppositeSidesWithNormal(plane, pointCamera, ref V2_1, ref distance);
+				sdMath.AreEndpointsOnOppositeSidesWithNormal(plane, pointCamera, ref intersection, ref distance);
 			}
 
-			Point3D result = sdMath.LinePlaneIntersectionPoint( V2_1, pointCamera, distance );
+			Point3D result = sdMath.LinePlaneIntersectionPoint( intersection, pointCamera, distance );
 			return result;
 		}
 
