@@ -3,7 +3,7 @@ using System.Collections;
 namespace Licensing
 {
 	/// <summary>
-	/// The licence store read by sdDrawArea's licence check (sdDrawArea1.cs). The licence format and
+	/// The licence store read by sdDrawArea's licence check (sdDrawArea.Construction.cs). The licence format and
 	/// its signing key are not in the code, so the store verifies nothing it is given: it keeps no
 	/// licence, is never valid, has no entries and no hardware id, and the check stays unlicensed.
 	/// </summary>
