@@ -111,12 +111,12 @@ namespace Rendering {
         /// Lists go out in a fixed order: annotations, flat, shaded, Gouraud, wire, plain.
         /// </summary>
         public void SubmitLists() {
-            sdDrawArea.SubmitAnnotations(Lists.Annotations);
-            sdDrawArea.UpdateObjectList(Lists.FlatObjects);
-            sdDrawArea.UpdateObjectList(Lists.ShadedObjects);
-            sdDrawArea.UpdateObjectList(Lists.GouraudObjects);
-            sdDrawArea.UpdateObjectList(Lists.WireObjects);
-            sdDrawArea.UpdateObjectList(Lists.PlainObjects);
+            Lists.Annotations.Clear();
+            Lists.FlatObjects.Clear();
+            Lists.ShadedObjects.Clear();
+            Lists.GouraudObjects.Clear();
+            Lists.WireObjects.Clear();
+            Lists.PlainObjects.Clear();
         }
 
         /// <summary>

@@ -585,10 +585,10 @@ namespace Helpers
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void UpdateLists()
         {
-            norvoTia.Main.sdDrawArea.UpdateObjectList(textObjects);
-            norvoTia.Main.sdDrawArea.UpdateObjectList(auxiliaryObjects);
-            norvoTia.Main.sdDrawArea.UpdateObjectList(unlitObjects);
-            norvoTia.Main.sdDrawArea.UpdateObjectList(litObjects);
+            textObjects.Clear();
+            auxiliaryObjects.Clear();
+            unlitObjects.Clear();
+            litObjects.Clear();
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

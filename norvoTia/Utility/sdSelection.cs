@@ -392,7 +392,7 @@ namespace norvoTia.Utility
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void RefreshSelection()
 		{
-			sdDrawArea.UpdateObjectList(m_sObject);
+			m_sObject.Clear();
 			SelectionBox.UpdateLists();
 			selection_selectBase_Manager.SubmitLists();
 		}
