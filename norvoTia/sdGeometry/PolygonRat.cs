@@ -1014,9 +1014,9 @@ namespace norvoTia.sdGeometry
         /// </summary>
         public PolygonContainSts IsAllPointIn(PolygonRat poly)
         {
-            int num2 = 0;
-            int num = poly.profile.Count;
-            for (int i = 0; i < num; i++)
+            int touchCount = 0;
+            int pointCount = poly.profile.Count;
+            for (int i = 0; i < pointCount; i++)
             {
                 PolygonContainSts sts = InsidePolygon(poly.profile[i]);
                 if (sts == PolygonContainSts.OUT)
@@ -1025,10 +1025,10 @@ namespace norvoTia.sdGeometry
                 }
                 if (sts == PolygonContainSts.TOUCH)
                 {
-                    num2++;
+                    touchCount++;
                 }
             }
-            if (num2 == poly.profile.Count)
+            if (touchCount == poly.profile.Count)
             {
                 return IsContainInternalPt(poly);
             }

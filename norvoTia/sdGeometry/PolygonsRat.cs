@@ -1209,12 +1209,12 @@ namespace norvoTia.sdGeometry
             /// </summary>
             public override object Clone()
             {
-                object obj2;
+                object clone;
                 bool lockTaken = false;
                 try
                 {
                     Monitor.Enter(this.root, ref lockTaken);
-                    obj2 = new PolygonsRat.SynchronizedPolygonView((PolygonsRat) this.collection.Clone());
+                    clone = new PolygonsRat.SynchronizedPolygonView((PolygonsRat) this.collection.Clone());
                 }
                 finally
                 {
@@ -1223,7 +1223,7 @@ namespace norvoTia.sdGeometry
                         Monitor.Exit(this.root);
                     }
                 }
-                return obj2;
+                return clone;
             }
 
             public override void CopyTo(PolygonRat[] array)

@@ -47,27 +47,27 @@ namespace norvoTia.Triangulation
     public void Execute(Polygon poly, List<Polygon> opening)
     {
       List<LineIdx> list = new List<LineIdx>();
-      int num1 = 0;
+      int nextIndex = 0;
       for (int index = 0; index < poly.profile.Count; ++index)
       {
         // The modulo closes the ring, so the last edge of a 4-point outline is (3,0).
         list.Add(new LineIdx(index, (index + 1) % poly.profile.Count));
         allLines.Add(new LineIdx(index, (index + 1) % poly.profile.Count));
         vertList.Add(poly.profile[index]);
-        ++num1;
+        ++nextIndex;
       }
       for (int index1 = 0; index1 < opening.Count; ++index1)
       {
         Polygon polygon = opening[index1];
-        // num2 is the first index of this hole, so the closing edge wraps back to that index
+        // holeStart is the first index of this hole, so the closing edge wraps back to that index
         // rather than to 0.
-        int num2 = num1;
+        int holeStart = nextIndex;
         for (int index2 = 0; index2 < polygon.profile.Count; ++index2)
         {
-          list.Add(new LineIdx(num1, (index2 + 1) % polygon.profile.Count + num2));
-          allLines.Add(new LineIdx(num1, (index2 + 1) % polygon.profile.Count + num2));
+          list.Add(new LineIdx(nextIndex, (index2 + 1) % polygon.profile.Count + holeStart));
+          allLines.Add(new LineIdx(nextIndex, (index2 + 1) % polygon.profile.Count + holeStart));
           vertList.Add(polygon.profile[index2]);
-          ++num1;
+          ++nextIndex;
         }
       }
       for (int index = 0; index < list.Count; ++index)
@@ -109,8 +109,8 @@ namespace norvoTia.Triangulation
       // produced.
       while (list.Count > 0)
       {
-        int num2 = -1;
-        bool flag = false;
+        int thirdIndex = -1;
+        bool found = false;
         for (int index = 0; index < vertList.Count; ++index)
         {
           if (index != list[0].StartIdx && index != list[0].EndIdx)
@@ -121,15 +121,15 @@ namespace norvoTia.Triangulation
             // first vertex that passes is used, so the result depends on vertex order.
             if (!point2D.Equal(vertList[list[0].StartIdx]) && !vertList[index].Equal(vertList[list[0].EndIdx]) && (!IsIntersecting(list[0].StartIdx, index) && !IsIntersecting(list[0].EndIdx, index)) && !IsTriangleExisting(list[0].StartIdx, list[0].EndIdx, index))
             {
-              num2 = index;
-              flag = true;
+              thirdIndex = index;
+              found = true;
               break;
             }
           }
         }
-        if (flag)
+        if (found)
         {
-          TriangleClass triangleClass = new TriangleClass(list[0].StartIdx, list[0].EndIdx, num2);
+          TriangleClass triangleClass = new TriangleClass(list[0].StartIdx, list[0].EndIdx, thirdIndex);
           // Triangles lying in a hole are discarded without adding edges, so the region inside a
           // hole is never grown from.
           if (!this.IsInHoles(opening, triangleClass))
@@ -141,39 +141,39 @@ namespace norvoTia.Triangulation
             triangles.Add(triangleClass);
             // New sides join the queue only if they are not already present in either direction,
             // which keeps shared edges from being expanded twice.
-            if (!ContainsLine(list[0].EndIdx, num2, list))
+            if (!ContainsLine(list[0].EndIdx, thirdIndex, list))
             {
-              LineIdx lineIdx = new LineIdx(num2, list[0].EndIdx);
+              LineIdx lineIdx = new LineIdx(thirdIndex, list[0].EndIdx);
               list.Add(lineIdx);
-              string str = num2.ToString() + Resources.StringTable.GetString2(78) + list[0].EndIdx.ToString();
+              string str = thirdIndex.ToString() + Resources.StringTable.GetString2(78) + list[0].EndIdx.ToString();
               // Hashtable.Add throws on an existing key, so keys created by earlier triangles are
               // guarded here.
               if (!lineKeys.Contains(str))
                 lineKeys.Add(str, lineIdx);
               string endIdx = list[0].EndIdx.ToString();
               string source = Resources.StringTable.GetString2(78);
-              string startIdx = num2.ToString();
+              string startIdx = thirdIndex.ToString();
               string text = endIdx + source + startIdx;
               if (!lineKeys.Contains(text))
                 lineKeys.Add(text, lineIdx);
             }
-            if (!ContainsLine(list[0].StartIdx, num2, list))
+            if (!ContainsLine(list[0].StartIdx, thirdIndex, list))
             {
-              LineIdx lineIdx = new LineIdx(list[0].StartIdx, num2);
+              LineIdx lineIdx = new LineIdx(list[0].StartIdx, thirdIndex);
               list.Add(lineIdx);
-              string str = num2.ToString() + Resources.StringTable.GetString2(78) + list[0].StartIdx.ToString();
+              string str = thirdIndex.ToString() + Resources.StringTable.GetString2(78) + list[0].StartIdx.ToString();
               if (!lineKeys.Contains(str))
                 lineKeys.Add(str, lineIdx);
               string startIdx = list[0].StartIdx.ToString();
               string source = Resources.StringTable.GetString2(78);
-              string endIdx = num2.ToString();
+              string endIdx = thirdIndex.ToString();
               string text = startIdx + source + endIdx;
               if (!lineKeys.Contains(text))
                 lineKeys.Add(text, lineIdx);
             }
             // Sides of the accepted triangle become obstacles for later IsIntersecting checks.
-            AddIntersectedLines(list[0].EndIdx, num2);
-            AddIntersectedLines(list[0].StartIdx, num2);
+            AddIntersectedLines(list[0].EndIdx, thirdIndex);
+            AddIntersectedLines(list[0].StartIdx, thirdIndex);
           }
         }
         list.RemoveAt(0);
@@ -186,15 +186,15 @@ namespace norvoTia.Triangulation
     /// </summary>
     public bool IsInHoles(List<Polygon> holes, TriangleClass tri)
     {
-      Point2DList point2Dlist1 = new Point2DList();
-      point2Dlist1.Add(vertList[tri.idx[0]].midPoint(vertList[tri.idx[1]]));
-      point2Dlist1.Add(vertList[tri.idx[1]].midPoint(vertList[tri.idx[2]]));
-      point2Dlist1.Add(vertList[tri.idx[2]].midPoint(vertList[tri.idx[0]]));
-      for (int index1 = 0; index1 < point2Dlist1.Count; ++index1)
+      Point2DList midpoints = new Point2DList();
+      midpoints.Add(vertList[tri.idx[0]].midPoint(vertList[tri.idx[1]]));
+      midpoints.Add(vertList[tri.idx[1]].midPoint(vertList[tri.idx[2]]));
+      midpoints.Add(vertList[tri.idx[2]].midPoint(vertList[tri.idx[0]]));
+      for (int index1 = 0; index1 < midpoints.Count; ++index1)
       {
         for (int index2 = 0; index2 < holes.Count; ++index2)
         {
-          PolygonContainSts polygonContainSts = holes[index2].ContainTest(point2Dlist1[index1]);
+          PolygonContainSts polygonContainSts = holes[index2].ContainTest(midpoints[index1]);
           if (polygonContainSts == PolygonContainSts.IN)
             return true;
         }
