@@ -39,7 +39,7 @@ namespace norvoTia.sdGeometry.BooleanOperation
         public List<PolygonExtRat> ExecuteExt(PolygonsRat polys, bool ContainSelfIntersect, PolygonRat ori, List<Line2DRat> lns)
         {
             List<PolygonExtRat> result = new List<PolygonExtRat>();
-            int num = 0;
+            int nextGroup = 0;
             // Each edge gets its own group, so ProcessLine splits an outline even where it crosses
             // itself. Only the outer region is built; the returned list stays empty.
             if (ContainSelfIntersect)
@@ -52,8 +52,8 @@ namespace norvoTia.sdGeometry.BooleanOperation
                     {
                         WallRat item = new WallRat(new Line2DRat(polys[i].profile[j], polys[i].profile[(j + 1) % polys[i].profile.Count]));
                         this.lines.Add(item);
-                        item.group = num;
-                        num++;
+                        item.group = nextGroup;
+                        nextGroup++;
                     }
                 }
                 this.BuildOuterRegion();
@@ -63,23 +63,23 @@ namespace norvoTia.sdGeometry.BooleanOperation
             {
                 for (int j = 0; j < polys[i].profile.Count; j++)
                 {
-                    WallRat item2 = new WallRat(new Line2DRat(polys[i].profile[j], polys[i].profile[(j + 1) % polys[i].profile.Count]));
-                    this.lines.Add(item2);
+                    WallRat wall = new WallRat(new Line2DRat(polys[i].profile[j], polys[i].profile[(j + 1) % polys[i].profile.Count]));
+                    this.lines.Add(wall);
                     // Here all edges of one polygon share a group, so a polygon is never split
                     // against itself. Extra cutting lines get one further group of their own.
-                    item2.group = num;
+                    wall.group = nextGroup;
                 }
-                num++;
+                nextGroup++;
             }
             if (lns != null)
             {
                 for (int j = 0; j < lns.Count; j++)
                 {
-                    WallRat item3 = new WallRat(lns[j]);
-                    this.lines.Add(item3);
-                    item3.group = num;
+                    WallRat cutWall = new WallRat(lns[j]);
+                    this.lines.Add(cutWall);
+                    cutWall.group = nextGroup;
                 }
-                num++;
+                nextGroup++;
             }
             List<SweepEvent> list = this.SubdivideRegions(false);
             // Reversing and then walking backward keeps the original sorted order of the events
@@ -143,15 +143,15 @@ namespace norvoTia.sdGeometry.BooleanOperation
             PolygonsRat polygonsRat = new PolygonsRat();
             if (ContainSelfIntersect)
             {
-                int num = 0;
+                int edgeGroup = 0;
                 for (int i = 0; i < polys.Count; i++)
                 {
                     for (int j = 0; j < polys[i].profile.Count; j++)
                     {
                         WallRat item = new WallRat(new Line2DRat(polys[i].profile[j], polys[i].profile[(j + 1) % polys[i].profile.Count]));
                         this.lines.Add(item);
-                        item.group = num;
-                        num++;
+                        item.group = edgeGroup;
+                        edgeGroup++;
                     }
                 }
                 List<SweepEvent> list = this.BuildOuterRegion();
@@ -161,16 +161,16 @@ namespace norvoTia.sdGeometry.BooleanOperation
                 }
                 return polygonsRat;
             }
-            int num2 = 0;
+            int polygonGroup = 0;
             for (int i = 0; i < polys.Count; i++)
             {
                 for (int j = 0; j < polys[i].profile.Count; j++)
                 {
-                    WallRat item2 = new WallRat(new Line2DRat(polys[i].profile[j], polys[i].profile[(j + 1) % polys[i].profile.Count]));
-                    this.lines.Add(item2);
-                    item2.group = num2;
+                    WallRat wall = new WallRat(new Line2DRat(polys[i].profile[j], polys[i].profile[(j + 1) % polys[i].profile.Count]));
+                    this.lines.Add(wall);
+                    wall.group = polygonGroup;
                 }
-                num2++;
+                polygonGroup++;
             }
             if (type == BooleanOperateType.subdivied)
             {
@@ -182,45 +182,45 @@ namespace norvoTia.sdGeometry.BooleanOperation
             }
             else
             {
-                bool flag;
-                List<SweepEvent> list2 = this.BuildBooleanRegions(polys, out flag);
+                bool intersected;
+                List<SweepEvent> regions = this.BuildBooleanRegions(polys, out intersected);
                 if (type == BooleanOperateType.Intersect)
                 {
                     // If no edges crossed, regions come straight from the input outlines, so
                     // intersection reduces to a containment test. That test uses only polys[0] and
                     // polys[1], and the result is empty when neither contains the other.
-                    if (flag)
+                    if (intersected)
                     {
-                        for (int k = 0; k < list2.Count; k++)
+                        for (int k = 0; k < regions.Count; k++)
                         {
-                            int num3 = 0;
+                            int containCount = 0;
                             for (int l = 0; l < polys.Count; l++)
                             {
-                                if (polys[l].IsContainInternalPt(list2[k].Polygon) == PolygonContainSts.IN)
+                                if (polys[l].IsContainInternalPt(regions[k].Polygon) == PolygonContainSts.IN)
                                 {
-                                    num3++;
+                                    containCount++;
                                 }
                             }
                             // A region belongs to the intersection only when exactly two source
                             // polygons contain it.
-                            if (num3 == 2)
+                            if (containCount == 2)
                             {
-                                polygonsRat.Add(list2[k].Polygon);
+                                polygonsRat.Add(regions[k].Polygon);
                             }
                         }
                     }
                     else
                     {
-                        PolygonsRat polygonsRat2 = new PolygonsRat();
+                        PolygonsRat intersection = new PolygonsRat();
                         if (polys[0].IsContain(polys[1]) == PolygonContainSts.IN)
                         {
-                            polygonsRat2.Add(polys[1]);
+                            intersection.Add(polys[1]);
                         }
                         else if (polys[1].IsContain(polys[0]) == PolygonContainSts.IN)
                         {
-                            polygonsRat2.Add(polys[0]);
+                            intersection.Add(polys[0]);
                         }
-                        return polygonsRat2;
+                        return intersection;
                     }
                 }
                 else if (type == BooleanOperateType.Subtract)
@@ -228,29 +228,29 @@ namespace norvoTia.sdGeometry.BooleanOperation
                     // Walk backward so that RemoveAt(k) does not shift entries still to be
                     // visited. A region is dropped if both polygons contain it, or if polygon 1
                     // (the cutter) does.
-                    for (int k = list2.Count - 1; k >= 0; k--)
+                    for (int k = regions.Count - 1; k >= 0; k--)
                     {
-                        int num3 = 0;
-                        bool flag2 = false;
+                        int containCount = 0;
+                        bool inCutter = false;
                         for (int l = 0; l < polys.Count; l++)
                         {
-                            if (polys[l].IsContainInternalPt(list2[k].Point) == PolygonContainSts.IN)
+                            if (polys[l].IsContainInternalPt(regions[k].Point) == PolygonContainSts.IN)
                             {
-                                num3++;
+                                containCount++;
                                 if (l == 1)
                                 {
-                                    flag2 = true;
+                                    inCutter = true;
                                 }
                             }
                         }
-                        if (num3 == 2 || flag2)
+                        if (containCount == 2 || inCutter)
                         {
-                            list2.RemoveAt(k);
+                            regions.RemoveAt(k);
                         }
                     }
-                    for (int k = 0; k < list2.Count; k++)
+                    for (int k = 0; k < regions.Count; k++)
                     {
-                        polygonsRat.Add(list2[k].Polygon);
+                        polygonsRat.Add(regions[k].Polygon);
                     }
                 }
                 else
@@ -259,14 +259,14 @@ namespace norvoTia.sdGeometry.BooleanOperation
                     // two regions is removed in both copies. What remains is the outline of the
                     // union.
                     this.lines.Clear();
-                    for (int k = 0; k < list2.Count; k++)
+                    for (int k = 0; k < regions.Count; k++)
                     {
-                        for (int l = 0; l < list2[k].Polygon.profile.Count; l++)
+                        for (int l = 0; l < regions[k].Polygon.profile.Count; l++)
                         {
-                            this.lines.Add(new WallRat(new Line2DRat(list2[k].Polygon.profile[l], list2[k].Polygon.profile[(l + 1) % list2[k].Polygon.profile.Count])));
+                            this.lines.Add(new WallRat(new Line2DRat(regions[k].Polygon.profile[l], regions[k].Polygon.profile[(l + 1) % regions[k].Polygon.profile.Count])));
                         }
                     }
-                    List<WallRat> list3 = new List<WallRat>();
+                    List<WallRat> sharedWalls = new List<WallRat>();
                     for (int m = 0; m < this.lines.Count; m++)
                     {
                         if (!this.lines[m].explorer)
@@ -277,8 +277,8 @@ namespace norvoTia.sdGeometry.BooleanOperation
                                 // three equal copies leave one copy behind.
                                 if (!this.lines[n].explorer && this.lines[m].line.IsEqual(this.lines[n].line))
                                 {
-                                    list3.Add(this.lines[m]);
-                                    list3.Add(this.lines[n]);
+                                    sharedWalls.Add(this.lines[m]);
+                                    sharedWalls.Add(this.lines[n]);
                                     this.lines[m].explorer = true;
                                     this.lines[n].explorer = true;
                                     break;
@@ -286,22 +286,22 @@ namespace norvoTia.sdGeometry.BooleanOperation
                             }
                         }
                     }
-                    for (int m = 0; m < list3.Count; m++)
+                    for (int m = 0; m < sharedWalls.Count; m++)
                     {
-                        this.lines.Remove(list3[m]);
+                        this.lines.Remove(sharedWalls[m]);
                     }
                     // Flags are reset because TraceLoops skips edges already marked explored.
                     for (int m = 0; m < this.lines.Count; m++)
                     {
                         this.lines[m].explorer = false;
                     }
-                    List<List<Point2DRat>> list4 = this.TraceLoops(this.lines);
-                    for (int o = 0; o < list4.Count; o++)
+                    List<List<Point2DRat>> loops = this.TraceLoops(this.lines);
+                    for (int o = 0; o < loops.Count; o++)
                     {
                         PolygonRat polygonRat = new PolygonRat();
-                        for (int p = 0; p < list4[o].Count; p++)
+                        for (int p = 0; p < loops[o].Count; p++)
                         {
-                            polygonRat.profile.Add(list4[o][p]);
+                            polygonRat.profile.Add(loops[o][p]);
                         }
                         polygonsRat.Add(polygonRat);
                     }
@@ -314,8 +314,8 @@ namespace norvoTia.sdGeometry.BooleanOperation
         {
             this.ProcessLine(this.lines);
             List<WallRat> list = this.RemoveDanglingWalls();
-            List<List<Point2DRat>> list2 = this.TraceLoops(list);
-            List<SweepEvent> result = this.CreateSortedEvents(list2, false, option);
+            List<List<Point2DRat>> loops = this.TraceLoops(list);
+            List<SweepEvent> result = this.CreateSortedEvents(loops, false, option);
             return result;
         }
 
@@ -332,7 +332,7 @@ namespace norvoTia.sdGeometry.BooleanOperation
                 List<SweepEvent> result = this.CreateEventsFromLoops(list, false, true);
                 return result;
             }
-            List<WallRat> list2 = new List<WallRat>();
+            List<WallRat> twins = new List<WallRat>();
             for (int j = 0; j < this.lines.Count; j++)
             {
                 for (int k = 0; k < polys.Count; k++)
@@ -346,46 +346,46 @@ namespace norvoTia.sdGeometry.BooleanOperation
                         PolygonContainSts polygonContainSts = polys[k].ContainTest(this.lines[j].line.GetPoint(0.5m));
                         if (polygonContainSts == PolygonContainSts.IN)
                         {
-                            WallRat item = new WallRat(new Line2DRat(this.lines[j].End, this.lines[j].Start));
-                            list2.Add(item);
-                            item.group = this.lines[j].group;
+                            WallRat twin = new WallRat(new Line2DRat(this.lines[j].End, this.lines[j].Start));
+                            twins.Add(twin);
+                            twin.group = this.lines[j].group;
                             // One twin per edge at most, even if several polygons contain it.
                             break;
                         }
                         if (polygonContainSts == PolygonContainSts.TOUCH)
                         {
-                            bool flag = false;
+                            bool sameDirection = false;
                             for (int l = 0; l < polys[k].profile.Count; l++)
                             {
                                 Line2DRat line2DRat = new Line2DRat(polys[k].profile[l], polys[k].profile[(l + 1) % polys[k].profile.Count]);
                                 if (line2DRat.IsLineOverlap(this.lines[j].line) && line2DRat.cachedVector.EqualVec(this.lines[j].line.cachedVector))
                                 {
-                                    flag = true;
+                                    sameDirection = true;
                                     break;
                                 }
                             }
-                            if (!flag)
+                            if (!sameDirection)
                             {
-                                WallRat item2 = new WallRat(new Line2DRat(this.lines[j].End, this.lines[j].Start));
-                                list2.Add(item2);
-                                item2.group = this.lines[j].group;
+                                WallRat twin = new WallRat(new Line2DRat(this.lines[j].End, this.lines[j].Start));
+                                twins.Add(twin);
+                                twin.group = this.lines[j].group;
                                 break;
                             }
                         }
                     }
                 }
             }
-            this.lines.AddRange(list2);
-            List<List<Point2DRat>> list3 = this.TraceLoops(this.lines);
-            for (int j = list3.Count - 1; j >= 0; j--)
+            this.lines.AddRange(twins);
+            List<List<Point2DRat>> loops = this.TraceLoops(this.lines);
+            for (int j = loops.Count - 1; j >= 0; j--)
             {
                 // Loops with fewer than three points have no area and are discarded.
-                if (list3[j].Count < 3)
+                if (loops[j].Count < 3)
                 {
-                    list3.RemoveAt(j);
+                    loops.RemoveAt(j);
                 }
             }
-            List<SweepEvent> result2 = this.CreateEventsFromLoops(list3, false, true);
+            List<SweepEvent> result2 = this.CreateEventsFromLoops(loops, false, true);
             return result2;
         }
 
@@ -414,15 +414,15 @@ namespace norvoTia.sdGeometry.BooleanOperation
                 }
                 list.Add(polygonRat);
             }
-            List<SweepEvent> list2 = new List<SweepEvent>();
+            List<SweepEvent> events = new List<SweepEvent>();
             for (int k = 0; k < list.Count; k++)
             {
                 if (list[k].profile.Count >= 3)
                 {
-                    list2.Add(new SweepEvent(0.0, list[k].GetInternalPoint(), list[k]));
+                    events.Add(new SweepEvent(0.0, list[k].GetInternalPoint(), list[k]));
                 }
             }
-            return list2;
+            return events;
         }
 
         private List<SweepEvent> CreateSortedEvents(List<List<Point2DRat>> loops, bool outermostOnly, bool option)
@@ -437,89 +437,89 @@ namespace norvoTia.sdGeometry.BooleanOperation
                 }
                 list.Add(polygonRat);
             }
-            List<SweepEvent> list2 = new List<SweepEvent>();
+            List<SweepEvent> events = new List<SweepEvent>();
             for (int i = 0; i < list.Count; i++)
             {
-                list2.Add(new SweepEvent(list[i].Area, new Point2DRat(0m, 0m), list[i]));
+                events.Add(new SweepEvent(list[i].Area, new Point2DRat(0m, 0m), list[i]));
             }
             // Duplicate regions are removed, checking from the back. Of each set that IsSameAs
             // matches, the one at the lowest index survives.
-            for (int i = list2.Count - 1; i >= 0; i--)
+            for (int i = events.Count - 1; i >= 0; i--)
             {
-                bool flag = false;
-                for (int j = list2.Count - 1; j >= 0; j--)
+                bool duplicate = false;
+                for (int j = events.Count - 1; j >= 0; j--)
                 {
-                    if (i != j && list2[i].IsSameAs(list2[j]))
+                    if (i != j && events[i].IsSameAs(events[j]))
                     {
-                        flag = true;
+                        duplicate = true;
                         break;
                     }
                 }
-                if (flag)
+                if (duplicate)
                 {
-                    list2.RemoveAt(i);
+                    events.RemoveAt(i);
                 }
             }
             SweepEventComparer comparer = new SweepEventComparer();
             comparer.Descending = true;
-            for (int k = 0; k < list2.Count; k++)
+            for (int k = 0; k < events.Count; k++)
             {
                 // The interior point is set before sorting, presumably because SweepEventComparer
                 // orders by it together with area.
-                list2[k].Point = list2[k].Polygon.GetInternalPoint();
+                events[k].Point = events[k].Polygon.GetInternalPoint();
             }
-            list2.Sort(comparer);
+            events.Sort(comparer);
             // After the descending sort, only the last event is kept.
             if (outermostOnly)
             {
-                if (list2.Count > 1)
+                if (events.Count > 1)
                 {
-                    list2.RemoveRange(0, list2.Count - 1);
+                    events.RemoveRange(0, events.Count - 1);
                 }
-                return list2;
+                return events;
             }
             // A region is removed when it contains another region's interior point and touches a
             // vertex of that region on one of its edges, so enclosing compound loops are dropped
             // in favor of the regions inside them.
-            for (int k = list2.Count - 1; k >= 0; k--)
+            for (int k = events.Count - 1; k >= 0; k--)
             {
-                bool flag = false;
-                for (int m = list2.Count - 1; m >= 0; m--)
+                bool enclosing = false;
+                for (int m = events.Count - 1; m >= 0; m--)
                 {
                     if (k != m)
                     {
-                        PolygonContainSts polygonContainSts = list2[k].Polygon.ContainTest(list2[m].Point);
+                        PolygonContainSts polygonContainSts = events[k].Polygon.ContainTest(events[m].Point);
                         if (polygonContainSts == PolygonContainSts.IN)
                         {
-                            for (int num = 0; num < list2[k].Polygon.profile.Count; num++)
+                            for (int edgeIndex = 0; edgeIndex < events[k].Polygon.profile.Count; edgeIndex++)
                             {
-                                Line2DRat line2DRat = new Line2DRat(list2[k].Polygon.profile[num], list2[k].Polygon.profile[(num + 1) % list2[k].Polygon.profile.Count]);
-                                for (int n = 0; n < list2[m].Polygon.profile.Count; n++)
+                                Line2DRat line2DRat = new Line2DRat(events[k].Polygon.profile[edgeIndex], events[k].Polygon.profile[(edgeIndex + 1) % events[k].Polygon.profile.Count]);
+                                for (int n = 0; n < events[m].Polygon.profile.Count; n++)
                                 {
-                                    if (line2DRat.IsOnLine(list2[m].Polygon.profile[n]))
+                                    if (line2DRat.IsOnLine(events[m].Polygon.profile[n]))
                                     {
-                                        flag = true;
+                                        enclosing = true;
                                         break;
                                     }
                                 }
-                                if (flag)
+                                if (enclosing)
                                 {
                                     break;
                                 }
                             }
-                            if (flag)
+                            if (enclosing)
                             {
                                 break;
                             }
                         }
                     }
                 }
-                if (flag)
+                if (enclosing)
                 {
-                    list2.RemoveAt(k);
+                    events.RemoveAt(k);
                 }
             }
-            return list2;
+            return events;
         }
 
         private List<SweepEvent> CreateUniqueEvents(List<List<Point2DRat>> loops)
@@ -536,26 +536,26 @@ namespace norvoTia.sdGeometry.BooleanOperation
             }
             for (int i = list.Count - 1; i >= 0; i--)
             {
-                bool flag = false;
+                bool duplicate = false;
                 for (int j = list.Count - 1; j >= 0; j--)
                 {
                     if (i != j && list[i].IsEqual(list[j]))
                     {
-                        flag = true;
+                        duplicate = true;
                         break;
                     }
                 }
-                if (flag)
+                if (duplicate)
                 {
                     list.RemoveAt(i);
                 }
             }
-            List<SweepEvent> list2 = new List<SweepEvent>();
+            List<SweepEvent> events = new List<SweepEvent>();
             for (int k = 0; k < list.Count; k++)
             {
-                list2.Add(new SweepEvent(0.0, new Point2DRat(0m, 0m), list[k]));
+                events.Add(new SweepEvent(0.0, new Point2DRat(0m, 0m), list[k]));
             }
-            return list2;
+            return events;
         }
 
         private List<List<Point2DRat>> TraceLoops(List<WallRat> walls)
@@ -565,31 +565,31 @@ namespace norvoTia.sdGeometry.BooleanOperation
             List<Point2DVectorRat> list = new List<Point2DVectorRat>();
             for (int i = 0; i < walls.Count; i++)
             {
-                bool flag = false;
+                bool found = false;
                 for (int j = 0; j < list.Count; j++)
                 {
                     if (list[j].Point.EqualEx(walls[i].line.StartPoint))
                     {
                         list[j].AddWall(walls[i]);
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
-                if (!flag)
+                if (!found)
                 {
                     Point2DVectorRat point2DVectorRat = new Point2DVectorRat(walls[i].line.StartPoint);
                     point2DVectorRat.AddWall(walls[i]);
                     list.Add(point2DVectorRat);
                 }
             }
-            List<List<Point2DRat>> list2 = new List<List<Point2DRat>>();
+            List<List<Point2DRat>> loops = new List<List<Point2DRat>>();
             for (int k = 0; k < walls.Count; k++)
             {
                 if (!walls[k].explorer)
                 {
-                    List<Point2DRat> list3 = new List<Point2DRat>();
+                    List<Point2DRat> loop = new List<Point2DRat>();
                     Point2DRat start = walls[k].line.Start;
-                    list3.Add(start);
+                    loop.Add(start);
                     Point2DRat current = walls[k].line.End;
                     Point2DRat previous;
                     WallRat wallRat = walls[k];
@@ -601,23 +601,23 @@ namespace norvoTia.sdGeometry.BooleanOperation
                         // count as a loop.
                         if (start.Equal(current) && wallRat != walls[k])
                         {
-                            list2.Add(list3);
+                            loops.Add(loop);
                             break;
                         }
                         // The walk stops after twice the number of walls in points, so an open or
                         // endlessly repeating path cannot loop forever. Such a path is thrown
                         // away.
-                        if (list3.Count == walls.Count * 2)
+                        if (loop.Count == walls.Count * 2)
                         {
                             break;
                         }
-                        list3.Add(current);
+                        loop.Add(current);
                         previous = current;
                     }
                     while (this.FindNextWallAtVertex(previous, wallRat, walls, ref current, ref wallRat, list));
                 }
             }
-            return list2;
+            return loops;
         }
 
         private List<List<Point2DRat>> TraceLoopsFromEachWall(List<WallRat> walls)
@@ -635,9 +635,9 @@ namespace norvoTia.sdGeometry.BooleanOperation
                 {
                     walls[i].line.SwapPoint();
                 }
-                List<Point2DRat> list2 = new List<Point2DRat>();
+                List<Point2DRat> loop = new List<Point2DRat>();
                 Point2DRat start = walls[i].line.Start;
-                list2.Add(start);
+                loop.Add(start);
                 Point2DRat current = walls[i].line.End;
                 Point2DRat previous;
                 WallRat wallRat = walls[i];
@@ -646,15 +646,15 @@ namespace norvoTia.sdGeometry.BooleanOperation
                 {
                     if (start.Equal(current) && wallRat != walls[i])
                     {
-                        list.Add(list2);
+                        list.Add(loop);
                         break;
                     }
                     // Paths are capped at 100 points.
-                    if (list2.Count == 100)
+                    if (loop.Count == 100)
                     {
                         break;
                     }
-                    list2.Add(current);
+                    loop.Add(current);
                     previous = current;
                 }
                 while (this.FindNextWall(previous, wallRat, walls, ref current, ref wallRat));
@@ -706,14 +706,14 @@ namespace norvoTia.sdGeometry.BooleanOperation
                 direction = offset.To2D;
                 double angle = sdMath.FindAngle(direction);
                 nextWall = list[0];
-                double num = this.AngleDifference(angle, baseAngle);
+                double bestTurn = this.AngleDifference(angle, baseAngle);
                 // Turns smaller than 0.0001 degrees count as going straight back along the
                 // incoming wall. They are set to 400, above any real angle, so that wall is chosen
                 // only if nothing else exists.
-                double num2 = 0.0001;
-                if (Math.Abs(num) < num2)
+                double tolerance = 0.0001;
+                if (Math.Abs(bestTurn) < tolerance)
                 {
-                    num = 400.0;
+                    bestTurn = 400.0;
                 }
                 for (int i = 1; i < list.Count; i++)
                 {
@@ -722,9 +722,9 @@ namespace norvoTia.sdGeometry.BooleanOperation
                         alternatePt = list[i].GetAlternatePt(point);
                         direction = (alternatePt - point).To2D;
                         angle = this.AngleDifference(sdMath.FindAngle(direction), baseAngle);
-                        if (angle < num && angle > num2)
+                        if (angle < bestTurn && angle > tolerance)
                         {
-                            num = angle;
+                            bestTurn = angle;
                             nextWall = list[i];
                             nextPoint = list[i].GetAlternatePt(point);
                         }
@@ -773,15 +773,15 @@ namespace norvoTia.sdGeometry.BooleanOperation
             direction = offset.To2D;
             double angle = sdMath.FindAngle(direction);
             nextWall = list[0];
-            double num = this.AngleDifference(angle, baseAngle);
+            double bestTurn = this.AngleDifference(angle, baseAngle);
             for (int i = 1; i < list.Count; i++)
             {
                 alternatePt = list[i].GetAlternatePt(point);
                 direction = (alternatePt - point).To2D;
                 angle = this.AngleDifference(sdMath.FindAngle(direction), baseAngle);
-                if (angle < num)
+                if (angle < bestTurn)
                 {
-                    num = angle;
+                    bestTurn = angle;
                     nextWall = list[i];
                     nextPoint = list[i].GetAlternatePt(point);
                 }
@@ -792,13 +792,13 @@ namespace norvoTia.sdGeometry.BooleanOperation
 
         private double AngleDifference(double angle, double baseAngle)
         {
-            double num = angle - baseAngle;
+            double difference = angle - baseAngle;
             // Wraps negative differences into [0,360). For example, 10 minus 350 gives 20.
-            if (num < 0.0)
+            if (difference < 0.0)
             {
-                num += 360.0;
+                difference += 360.0;
             }
-            return num;
+            return difference;
         }
 
         private bool HasBranch(Point2DRat point, WallRat current, List<WallRat> walls)
@@ -823,29 +823,29 @@ namespace norvoTia.sdGeometry.BooleanOperation
         {
             point = new Point2DRat(0m, 0m);
             WallRat owner = wall;
-            WallRat wallRat = null;
-            WallRat wallRat2 = null;
-            Point2DRat point2DRat = default(Point2DRat);
-            Point2DRat point2DRat2 = default(Point2DRat);
-            bool flag = this.FindNextWall(wall.line.Start, owner, walls, ref point2DRat, ref wallRat);
-            bool flag2 = this.FindNextWall(wall.line.End, owner, walls, ref point2DRat2, ref wallRat2);
-            if (flag)
+            WallRat startNeighbor = null;
+            WallRat endNeighbor = null;
+            Point2DRat startNextPoint = default(Point2DRat);
+            Point2DRat endNextPoint = default(Point2DRat);
+            bool startConnected = this.FindNextWall(wall.line.Start, owner, walls, ref startNextPoint, ref startNeighbor);
+            bool endConnected = this.FindNextWall(wall.line.End, owner, walls, ref endNextPoint, ref endNeighbor);
+            if (startConnected)
             {
-                wallRat.explorer = false;
+                startNeighbor.explorer = false;
             }
-            if (flag2)
+            if (endConnected)
             {
-                wallRat2.explorer = false;
+                endNeighbor.explorer = false;
             }
-            if (flag)
+            if (startConnected)
             {
-                point = owner.GetAlternatePt(point2DRat);
+                point = owner.GetAlternatePt(startNextPoint);
             }
-            else if (flag2)
+            else if (endConnected)
             {
-                point = owner.GetAlternatePt(point2DRat2);
+                point = owner.GetAlternatePt(endNextPoint);
             }
-            return !flag || !flag2;
+            return !startConnected || !endConnected;
         }
 
         private List<WallRat> RemoveDanglingWalls()
@@ -856,23 +856,23 @@ namespace norvoTia.sdGeometry.BooleanOperation
             {
                 list[i].explorer = false;
             }
-            List<WallRat> list2 = new List<WallRat>();
+            List<WallRat> dangling = new List<WallRat>();
             for (int i = 0; i < list.Count; i++)
             {
                 Point2DRat point;
-                if (!list[i].explorer && !list2.Contains(list[i]) && this.IsDanglingWall(list, list[i], out point))
+                if (!list[i].explorer && !dangling.Contains(list[i]) && this.IsDanglingWall(list, list[i], out point))
                 {
                     list[i].explorer = true;
-                    list2.Add(list[i]);
+                    dangling.Add(list[i]);
                     // Removing a dangling wall can leave its neighbor dangling, so the scan
                     // restarts until no more walls dangle. The removed walls stay marked through
                     // their explorer flag.
                     i = -1;
                 }
             }
-            for (int i = 0; i < list2.Count; i++)
+            for (int i = 0; i < dangling.Count; i++)
             {
-                list.Remove(list2[i]);
+                list.Remove(dangling[i]);
             }
             return list;
         }
@@ -883,7 +883,7 @@ namespace norvoTia.sdGeometry.BooleanOperation
             bool result = false;
             for (int i = 0; i < lines.Count; i++)
             {
-                bool flag = false;
+                bool changed = false;
                 for (int j = 0; j < lines.Count; j++)
                 {
                     // Edges of the same group are never compared, so crossings inside one group
@@ -915,29 +915,29 @@ namespace norvoTia.sdGeometry.BooleanOperation
                                     // Removing while iterating is why the scan restarts below.
                                     this.OverlapLines.Add(lines[j]);
                                     lines.RemoveAt(j);
-                                    flag = true;
+                                    changed = true;
                                 }
                                 else if (ipos < 0m && ipos2 > 0m && ipos2 < 1m)
                                 {
-                                    Line2DRat line2DRat = new Line2DRat(lines[i].Start, lines[i].End);
-                                    WallRat wallRat = lines[i];
-                                    WallRat wallRat2 = lines[j];
-                                    wallRat.line = new Line2DRat(line2DRat.GetPoint(ipos), line2DRat.GetPoint(0m));
-                                    WallRat item = new WallRat(new Line2DRat(line2DRat.GetPoint(0m), line2DRat.GetPoint(ipos2)));
-                                    wallRat2.line = new Line2DRat(line2DRat.GetPoint(ipos2), line2DRat.GetPoint(1m));
-                                    lines.Add(item);
-                                    flag = true;
+                                    Line2DRat wallLine = new Line2DRat(lines[i].Start, lines[i].End);
+                                    WallRat wall = lines[i];
+                                    WallRat otherWall = lines[j];
+                                    wall.line = new Line2DRat(wallLine.GetPoint(ipos), wallLine.GetPoint(0m));
+                                    WallRat overlapPiece = new WallRat(new Line2DRat(wallLine.GetPoint(0m), wallLine.GetPoint(ipos2)));
+                                    otherWall.line = new Line2DRat(wallLine.GetPoint(ipos2), wallLine.GetPoint(1m));
+                                    lines.Add(overlapPiece);
+                                    changed = true;
                                 }
                                 else if (ipos > 0m && ipos < 1m && ipos2 > 1m)
                                 {
-                                    Line2DRat line2DRat2 = new Line2DRat(lines[i].Start, lines[i].End);
-                                    WallRat wallRat3 = lines[i];
-                                    WallRat wallRat4 = lines[j];
-                                    wallRat3.line = new Line2DRat(line2DRat2.GetPoint(0m), line2DRat2.GetPoint(ipos));
-                                    WallRat item2 = new WallRat(new Line2DRat(line2DRat2.GetPoint(ipos), line2DRat2.GetPoint(1m)));
-                                    wallRat4.line = new Line2DRat(line2DRat2.GetPoint(1m), line2DRat2.GetPoint(ipos2));
-                                    lines.Add(item2);
-                                    flag = true;
+                                    Line2DRat wallLine = new Line2DRat(lines[i].Start, lines[i].End);
+                                    WallRat wall = lines[i];
+                                    WallRat otherWall = lines[j];
+                                    wall.line = new Line2DRat(wallLine.GetPoint(0m), wallLine.GetPoint(ipos));
+                                    WallRat overlapPiece = new WallRat(new Line2DRat(wallLine.GetPoint(ipos), wallLine.GetPoint(1m)));
+                                    otherWall.line = new Line2DRat(wallLine.GetPoint(1m), wallLine.GetPoint(ipos2));
+                                    lines.Add(overlapPiece);
+                                    changed = true;
                                 }
                             }
                         }
@@ -946,28 +946,28 @@ namespace norvoTia.sdGeometry.BooleanOperation
                             lines[i].line.LineIntersection(lines[j].line, ref intersection, out src, out src2, false);
                             if (this.IsInBetweenOrTouch(src) && this.IsInBetweenOrTouch(src2))
                             {
-                                WallRat wallRat5 = lines[i];
-                                WallRat wallRat6 = lines[j];
+                                WallRat wall = lines[i];
+                                WallRat otherWall = lines[j];
                                 // Split only where the crossing is strictly inside an edge; a
                                 // crossing at an endpoint (0 or 1) already ends there, and
                                 // splitting it would make a zero-length piece.
                                 if (src > 0m && src < 1m)
                                 {
                                     result = true;
-                                    lines.AddRange(wallRat5.SplitWall(intersection));
-                                    lines.Remove(wallRat5);
-                                    flag = true;
+                                    lines.AddRange(wall.SplitWall(intersection));
+                                    lines.Remove(wall);
+                                    changed = true;
                                 }
                                 if (src2 > 0m && src2 < 1m)
                                 {
                                     result = true;
-                                    lines.AddRange(wallRat6.SplitWall(intersection));
-                                    lines.Remove(wallRat6);
-                                    flag = true;
+                                    lines.AddRange(otherWall.SplitWall(intersection));
+                                    lines.Remove(otherWall);
+                                    changed = true;
                                 }
                             }
                         }
-                        if (flag)
+                        if (changed)
                         {
                             // Any split or removal changes the list under both loops, so scanning
                             // restarts from the first edge. This is quadratic per restart, but it
