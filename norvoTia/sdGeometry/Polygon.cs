@@ -160,135 +160,135 @@ namespace norvoTia.sdGeometry
                 holes = new List<List<Point2D>>();
             }
             List<Face3dDecoy> list = new List<Face3dDecoy>();
-            bool flag = true;
+            bool degenerate = true;
             // If every consecutive point is within 1e-4 of the next, the ring is degenerate, so
             // nothing is triangulated and the result is an empty list with success false.
-            for (int num = 0; num < outVert.Count; num++)
+            for (int i = 0; i < outVert.Count; i++)
             {
-                if (outVert[num].Distance(outVert[(num + 1) % outVert.Count]) > 0.0001)
+                if (outVert[i].Distance(outVert[(i + 1) % outVert.Count]) > 0.0001)
                 {
-                    flag = false;
+                    degenerate = false;
                     break;
                 }
             }
-            if (flag)
+            if (degenerate)
             {
                 triangulationSuccess = false;
                 return list;
             }
-            double[] array = null;
-            int num2 = 0;
-            int[] array2 = null;
-            int num3 = 0;
-            double[] array3 = null;
-            int num4 = 0;
-            int num5 = 0;
-            num2 = outVert.Count;
+            double[] vertexCoords = null;
+            int vertexCount = 0;
+            int[] segmentIndices = null;
+            int segmentCount = 0;
+            double[] holeSeeds = null;
+            int holeCount = 0;
+            int vertexIndex = 0;
+            vertexCount = outVert.Count;
             if (holes != null)
             {
-                for (int num6 = 0; num6 < holes.Count; num6++)
+                for (int i = 0; i < holes.Count; i++)
                 {
-                    num2 += holes[num6].Count;
+                    vertexCount += holes[i].Count;
                 }
             }
-            array = new double[num2 * 2];
-            int num7 = 0;
-            for (int num6 = 0; num6 < outVert.Count; num6++)
+            vertexCoords = new double[vertexCount * 2];
+            int writeIndex = 0;
+            for (int i = 0; i < outVert.Count; i++)
             {
-                array[num7++] = outVert[num6].x;
-                array[num7++] = outVert[num6].y;
-                num5++;
+                vertexCoords[writeIndex++] = outVert[i].x;
+                vertexCoords[writeIndex++] = outVert[i].y;
+                vertexIndex++;
             }
             Point2D point2D;
             if (holes != null)
             {
-                for (int num6 = 0; num6 < holes.Count; num6++)
+                for (int i = 0; i < holes.Count; i++)
                 {
-                    for (int k = 0; k < holes[num6].Count; k++)
+                    for (int k = 0; k < holes[i].Count; k++)
                     {
-                        point2D = holes[num6][k];
-                        array[num7++] = point2D.x;
-                        array[num7++] = point2D.y;
-                        num5++;
+                        point2D = holes[i][k];
+                        vertexCoords[writeIndex++] = point2D.x;
+                        vertexCoords[writeIndex++] = point2D.y;
+                        vertexIndex++;
                     }
                 }
             }
-            num3 = num2;
-            array2 = new int[num3 * 2];
-            num7 = 0;
-            num5 = 0;
+            segmentCount = vertexCount;
+            segmentIndices = new int[segmentCount * 2];
+            writeIndex = 0;
+            vertexIndex = 0;
             // Segments close each ring back to its first vertex. For example, a 4-point outer ring
             // gives (0,1)(1,2)(2,3)(3,0), and a following 3-point hole gives (4,5)(5,6)(6,4).
-            for (int num6 = 0; num6 < outVert.Count - 1; num6++)
+            for (int i = 0; i < outVert.Count - 1; i++)
             {
-                array2[num7++] = num6;
-                array2[num7++] = num6 + 1;
-                num5++;
+                segmentIndices[writeIndex++] = i;
+                segmentIndices[writeIndex++] = i + 1;
+                vertexIndex++;
             }
-            array2[num7++] = outVert.Count - 1;
-            array2[num7++] = 0;
-            num5++;
-            int num8;
+            segmentIndices[writeIndex++] = outVert.Count - 1;
+            segmentIndices[writeIndex++] = 0;
+            vertexIndex++;
+            int holeStart;
             if (holes != null)
             {
-                for (int num6 = 0; num6 < holes.Count; num6++)
+                for (int i = 0; i < holes.Count; i++)
                 {
-                    // num8 remembers the first vertex of this hole so the closing segment returns
+                    // holeStart remembers the first vertex of this hole so the closing segment returns
                     // to it rather than to vertex 0.
-                    num8 = num5;
-                    for (int k = 0; k < holes[num6].Count - 1; k++)
+                    holeStart = vertexIndex;
+                    for (int k = 0; k < holes[i].Count - 1; k++)
                     {
-                        array2[num7++] = num5;
-                        array2[num7++] = num5 + 1;
-                        num5++;
+                        segmentIndices[writeIndex++] = vertexIndex;
+                        segmentIndices[writeIndex++] = vertexIndex + 1;
+                        vertexIndex++;
                     }
-                    array2[num7++] = num5;
-                    array2[num7++] = num8;
-                    num5++;
+                    segmentIndices[writeIndex++] = vertexIndex;
+                    segmentIndices[writeIndex++] = holeStart;
+                    vertexIndex++;
                 }
             }
             if (holes != null)
             {
-                num7 = 0;
-                num4 = holes.Count;
-                array3 = new double[holes.Count * 2];
+                writeIndex = 0;
+                holeCount = holes.Count;
+                holeSeeds = new double[holes.Count * 2];
                 // Triangle.NET removes a hole by flood-filling from a seed point inside it. If no
                 // interior point can be found for any hole, the whole triangulation is abandoned.
-                for (int num6 = 0; num6 < holes.Count; num6++)
+                for (int i = 0; i < holes.Count; i++)
                 {
                     Polygon polygon = new Polygon();
-                    polygon.profile.AddRange(holes[num6]);
-                    bool flag2;
-                    point2D = polygon.GetInternalPoint(out flag2);
-                    if (!flag2)
+                    polygon.profile.AddRange(holes[i]);
+                    bool seedFound;
+                    point2D = polygon.GetInternalPoint(out seedFound);
+                    if (!seedFound)
                     {
                         triangulationSuccess = false;
                         return list;
                     }
-                    array3[num7++] = point2D.x;
-                    array3[num7++] = point2D.y;
+                    holeSeeds[writeIndex++] = point2D.x;
+                    holeSeeds[writeIndex++] = point2D.y;
                 }
             }
             else
             {
-                num4 = 0;
+                holeCount = 0;
             }
             TriangleNet.Mesh mesh = new TriangleNet.Mesh();
-            IPolygon polygon2 = new TriangleNet.Geometry.Polygon();
-            for (int num6 = 0; num6 < num2 * 2; num6 += 2)
+            IPolygon inputPolygon = new TriangleNet.Geometry.Polygon();
+            for (int i = 0; i < vertexCount * 2; i += 2)
             {
-                TriangleNet.Geometry.Vertex item = new TriangleNet.Geometry.Vertex(array[num6], array[num6 + 1]);
-                polygon2.Points.Add(item);
+                TriangleNet.Geometry.Vertex vertex = new TriangleNet.Geometry.Vertex(vertexCoords[i], vertexCoords[i + 1]);
+                inputPolygon.Points.Add(vertex);
             }
-            for (int num6 = 0; num6 < num4 * 2; num6 += 2)
+            for (int i = 0; i < holeCount * 2; i += 2)
             {
-                TriangleNet.Geometry.Point item2 = new TriangleNet.Geometry.Point(array3[num6], array3[num6 + 1]);
-                polygon2.Holes.Add(item2);
+                TriangleNet.Geometry.Point seed = new TriangleNet.Geometry.Point(holeSeeds[i], holeSeeds[i + 1]);
+                inputPolygon.Holes.Add(seed);
             }
-            for (int num6 = 0; num6 < num3 * 2; num6 += 2)
+            for (int i = 0; i < segmentCount * 2; i += 2)
             {
-                TriangleNet.Geometry.Edge item3 = new TriangleNet.Geometry.Edge(array2[num6], array2[num6 + 1]);
-                polygon2.Segments.Add(item3);
+                TriangleNet.Geometry.Edge segment = new TriangleNet.Geometry.Edge(segmentIndices[i], segmentIndices[i + 1]);
+                inputPolygon.Segments.Add(segment);
             }
             try
             {
@@ -296,7 +296,7 @@ namespace norvoTia.sdGeometry
                 QualityOptions qualityOptions = new QualityOptions(false, 0);
                 // Default constraint and quality options add no area or angle limits. Any
                 // exception from the mesher is reported as failure instead of being propagated.
-                mesh = polygon2.Triangulate(constraintOptions, qualityOptions, new TriangleNet.Meshing.Algorithm.Incremental());
+                mesh = inputPolygon.Triangulate(constraintOptions, qualityOptions, new TriangleNet.Meshing.Algorithm.Incremental());
             }
             catch (Exception ex)
             {
@@ -321,38 +321,38 @@ namespace norvoTia.sdGeometry
                     // direction.
                     if (byPassSelfIntersect)
                     {
-                        List<int> list2 = new List<int>();
-                        list2.Add(triangle.P0);
-                        list2.Add(triangle.P1);
-                        list2.Add(triangle.P2);
-                        bool flag4 = true;
-                        for (int num11 = 0; num11 < polygon2.Segments.Count; num11++)
+                        List<int> corners = new List<int>();
+                        corners.Add(triangle.P0);
+                        corners.Add(triangle.P1);
+                        corners.Add(triangle.P2);
+                        bool keep = true;
+                        for (int segmentIndex = 0; segmentIndex < inputPolygon.Segments.Count; segmentIndex++)
                         {
-                            for (int num12 = 0; num12 < list2.Count; num12++)
+                            for (int cornerIndex = 0; cornerIndex < corners.Count; cornerIndex++)
                             {
-                                if (polygon2.Segments[num11].P1 == list2[(num12 + 1) % 3] && polygon2.Segments[num11].P0 == list2[num12])
+                                if (inputPolygon.Segments[segmentIndex].P1 == corners[(cornerIndex + 1) % 3] && inputPolygon.Segments[segmentIndex].P0 == corners[cornerIndex])
                                 {
-                                    flag4 = false;
+                                    keep = false;
                                     break;
                                 }
                             }
-                            if (!flag4)
+                            if (!keep)
                             {
                                 break;
                             }
                         }
-                        if (!flag4)
+                        if (!keep)
                         {
                             continue;
                         }
                     }
-                    int num13 = OutLineIndex[triangle.P0];
-                    int num14 = OutLineIndex[triangle.P1];
-                    int num15 = OutLineIndex[triangle.P2];
+                    int p0Index = OutLineIndex[triangle.P0];
+                    int p1Index = OutLineIndex[triangle.P1];
+                    int p2Index = OutLineIndex[triangle.P2];
                     // The face stores 1-based indices, with the first vertex repeated as a fourth.
                     // ComputeArea subtracts 1 again when it reads them. isValid is cleared on
                     // every face produced here.
-                    Face3dDecoy face3dDecoy = new Face3dDecoy(num13 + 1, num14 + 1, num15 + 1, num13 + 1);
+                    Face3dDecoy face3dDecoy = new Face3dDecoy(p0Index + 1, p1Index + 1, p2Index + 1, p0Index + 1);
                     face3dDecoy.isValid = false;
                     list.Add(face3dDecoy);
                     // Without DontReverse the face winding is flipped.
@@ -375,10 +375,10 @@ namespace norvoTia.sdGeometry
                 array[i] = i;
             }
             List<List<Point2D>> holes = new List<List<Point2D>>();
-            List<Face3dDecoy> list2 = Polygon.TriangulateWithFlags(true, holes, this.profile, array, false);
-            for (int j = 0; j < list2.Count; j++)
+            List<Face3dDecoy> faces = Polygon.TriangulateWithFlags(true, holes, this.profile, array, false);
+            for (int j = 0; j < faces.Count; j++)
             {
-                Face3dDecoy face3dDecoy = list2[j];
+                Face3dDecoy face3dDecoy = faces[j];
                 Point2D item = new Point2D(0.0, 0.0);
                 for (int k = 0; k < 3; k++)
                 {
@@ -445,18 +445,18 @@ namespace norvoTia.sdGeometry
         {
             // Starting values are the extreme doubles, so an empty profile yields a rectangle with
             // MaxValue position and a negative size.
-            double num = double.MaxValue;
-            double num2 = double.MinValue;
-            double num3 = double.MinValue;
-            double num4 = double.MaxValue;
+            double minX = double.MaxValue;
+            double maxX = double.MinValue;
+            double maxY = double.MinValue;
+            double minY = double.MaxValue;
             foreach (Point2D point2D in this.profile)
             {
-                num = Math.Min(num, point2D.X);
-                num2 = Math.Max(num2, point2D.X);
-                num3 = Math.Max(num3, point2D.Y);
-                num4 = Math.Min(num4, point2D.Y);
+                minX = Math.Min(minX, point2D.X);
+                maxX = Math.Max(maxX, point2D.X);
+                maxY = Math.Max(maxY, point2D.Y);
+                minY = Math.Min(minY, point2D.Y);
             }
-            return new RectangleD(num, num4, num2 - num, num3 - num4);
+            return new RectangleD(minX, minY, maxX - minX, maxY - minY);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -555,62 +555,62 @@ namespace norvoTia.sdGeometry
                 {
                     polygon = this.GetClockWise();
                 }
-                List<Line2D> list = new List<Line2D>();
+                List<Line2D> offsetLines = new List<Line2D>();
                 for (int i = 0; i < polygon.profile.Count; i++)
                 {
-                    Line2D line2D = new Line2D(polygon.profile[i], polygon.profile[(i + 1) % polygon.profile.Count]);
+                    Line2D edge = new Line2D(polygon.profile[i], polygon.profile[(i + 1) % polygon.profile.Count]);
                     double dist = distance;
-                    ShrinkCls shrink = this.GetShrink(line2D, shs);
+                    ShrinkCls shrink = this.GetShrink(edge, shs);
                     if (shrink != null)
                     {
                         dist = shrink.dist;
                     }
-                    Point2D point2D = line2D.PerpendicularPointEx(0.0, dist, true);
-                    line2D.Move(point2D - line2D.StartPoint);
-                    list.Add(line2D);
+                    Point2D perpPoint = edge.PerpendicularPointEx(0.0, dist, true);
+                    edge.Move(perpPoint - edge.StartPoint);
+                    offsetLines.Add(edge);
                 }
                 polygon.profile.Clear();
-                for (int j = 0; j < list.Count; j++)
+                for (int j = 0; j < offsetLines.Count; j++)
                 {
-                    Point2D item = default(Point2D);
-                    double num;
-                    double num2;
+                    Point2D corner = default(Point2D);
+                    double ipos;
+                    double nextIpos;
                     // The intersection result is not checked. For parallel neighbours the point is
-                    // whatever LineIntersectionAtAny leaves in item.
-                    list[j].LineIntersectionAtAny(list[(j + 1) % list.Count], out item, out num, out num2);
-                    polygon.profile.Add(item);
+                    // whatever LineIntersectionAtAny leaves in corner.
+                    offsetLines[j].LineIntersectionAtAny(offsetLines[(j + 1) % offsetLines.Count], out corner, out ipos, out nextIpos);
+                    polygon.profile.Add(corner);
                 }
             }
             else
             {
                 polygon = new Polygon();
                 polygon.profile.AddRange(this.profile);
-                List<Line2D> list2 = new List<Line2D>();
+                List<Line2D> offsetLines = new List<Line2D>();
                 for (int k = 0; k < polygon.profile.Count - 1; k++)
                 {
-                    Line2D line2D2 = new Line2D(polygon.profile[k], polygon.profile[k + 1]);
-                    Point2D point2D2 = line2D2.PerpendicularPointEx(0.0, distance, true);
-                    line2D2.Move(point2D2 - line2D2.StartPoint);
-                    list2.Add(line2D2);
+                    Line2D edge = new Line2D(polygon.profile[k], polygon.profile[k + 1]);
+                    Point2D perpPoint = edge.PerpendicularPointEx(0.0, distance, true);
+                    edge.Move(perpPoint - edge.StartPoint);
+                    offsetLines.Add(edge);
                 }
                 polygon.profile.Clear();
-                polygon.profile.Add(list2[0].StartPoint);
-                for (int l = 0; l < list2.Count - 1; l++)
+                polygon.profile.Add(offsetLines[0].StartPoint);
+                for (int l = 0; l < offsetLines.Count - 1; l++)
                 {
-                    Point2D item2 = default(Point2D);
-                    double num3;
-                    double num4;
-                    bool flag = list2[l].LineIntersectionAtAny(list2[l + 1], out item2, out num3, out num4, 0.001);
-                    if (flag)
+                    Point2D corner = default(Point2D);
+                    double ipos;
+                    double nextIpos;
+                    bool intersects = offsetLines[l].LineIntersectionAtAny(offsetLines[l + 1], out corner, out ipos, out nextIpos, 0.001);
+                    if (intersects)
                     {
-                        polygon.profile.Add(item2);
+                        polygon.profile.Add(corner);
                     }
                     else
                     {
-                        polygon.profile.Add(list2[l].EndPoint);
+                        polygon.profile.Add(offsetLines[l].EndPoint);
                     }
                 }
-                polygon.profile.Add(list2[list2.Count - 1].EndPoint);
+                polygon.profile.Add(offsetLines[offsetLines.Count - 1].EndPoint);
             }
             return polygon;
         }
@@ -630,27 +630,27 @@ namespace norvoTia.sdGeometry
                 {
                     polygon = this.GetClockWise();
                 }
-                List<Line2D> list = new List<Line2D>();
+                List<Line2D> offsetLines = new List<Line2D>();
                 for (int i = 0; i < polygon.profile.Count; i++)
                 {
-                    Line2D line2D = new Line2D(polygon.profile[i], polygon.profile[(i + 1) % polygon.profile.Count]);
-                    Point2D point2D = line2D.PerpendicularPointEx(0.0, distance, true);
-                    line2D.Move(point2D - line2D.StartPoint);
-                    list.Add(line2D);
+                    Line2D edge = new Line2D(polygon.profile[i], polygon.profile[(i + 1) % polygon.profile.Count]);
+                    Point2D perpPoint = edge.PerpendicularPointEx(0.0, distance, true);
+                    edge.Move(perpPoint - edge.StartPoint);
+                    offsetLines.Add(edge);
                 }
                 polygon.profile.Clear();
-                for (int j = 0; j < list.Count; j++)
+                for (int j = 0; j < offsetLines.Count; j++)
                 {
-                    Point2D item = default(Point2D);
-                    double num;
-                    double num2;
-                    if (list[j].LineIntersectionAtAny(list[(j + 1) % list.Count], out item, out num, out num2, ptIN))
+                    Point2D corner = default(Point2D);
+                    double ipos;
+                    double nextIpos;
+                    if (offsetLines[j].LineIntersectionAtAny(offsetLines[(j + 1) % offsetLines.Count], out corner, out ipos, out nextIpos, ptIN))
                     {
-                        polygon.profile.Add(item);
+                        polygon.profile.Add(corner);
                     }
                     else
                     {
-                        polygon.profile.Add(list[j].EndPoint);
+                        polygon.profile.Add(offsetLines[j].EndPoint);
                     }
                 }
             }
@@ -658,34 +658,34 @@ namespace norvoTia.sdGeometry
             {
                 polygon = new Polygon();
                 polygon.profile.AddRange(this.profile);
-                List<Line2D> list2 = new List<Line2D>();
+                List<Line2D> offsetLines = new List<Line2D>();
                 for (int k = 0; k < polygon.profile.Count - 1; k++)
                 {
-                    Line2D line2D2 = new Line2D(polygon.profile[k], polygon.profile[k + 1]);
+                    Line2D edge = new Line2D(polygon.profile[k], polygon.profile[k + 1]);
                     // In open mode the last argument follows the sign of distance, whereas the
                     // other overload always passes true.
-                    Point2D point2D2 = line2D2.PerpendicularPointEx(0.0, distance, distance > 0.0);
-                    line2D2.Move(point2D2 - line2D2.StartPoint);
-                    list2.Add(line2D2);
+                    Point2D perpPoint = edge.PerpendicularPointEx(0.0, distance, distance > 0.0);
+                    edge.Move(perpPoint - edge.StartPoint);
+                    offsetLines.Add(edge);
                 }
                 polygon.profile.Clear();
-                polygon.profile.Add(list2[0].StartPoint);
-                for (int l = 0; l < list2.Count - 1; l++)
+                polygon.profile.Add(offsetLines[0].StartPoint);
+                for (int l = 0; l < offsetLines.Count - 1; l++)
                 {
-                    Point2D item2 = default(Point2D);
-                    double num3;
-                    double num4;
-                    bool flag = list2[l].LineIntersectionAtAny(list2[l + 1], out item2, out num3, out num4, ptIN);
-                    if (flag)
+                    Point2D corner = default(Point2D);
+                    double ipos;
+                    double nextIpos;
+                    bool intersects = offsetLines[l].LineIntersectionAtAny(offsetLines[l + 1], out corner, out ipos, out nextIpos, ptIN);
+                    if (intersects)
                     {
-                        polygon.profile.Add(item2);
+                        polygon.profile.Add(corner);
                     }
                     else
                     {
-                        polygon.profile.Add(list2[l].EndPoint);
+                        polygon.profile.Add(offsetLines[l].EndPoint);
                     }
                 }
-                polygon.profile.Add(list2[list2.Count - 1].EndPoint);
+                polygon.profile.Add(offsetLines[offsetLines.Count - 1].EndPoint);
             }
             return polygon;
         }
@@ -714,59 +714,59 @@ namespace norvoTia.sdGeometry
             this.GetBoundBox(ref min, ref max);
             Point2D pt2 = min.midPoint(max);
             Line2D line2D = new Line2D(new Point2D(min.x - 100.0, pt2.y), new Point2D(max.x + 100.0, pt2.y));
-            List<double> list2 = new List<double>();
-            double num = 0.0;
-            double num2 = 0.0;
+            List<double> crossings = new List<double>();
+            double edgeIpos = 0.0;
+            double scanIpos = 0.0;
             for (int i = 0; i < this.profile.Count; i++)
             {
-                Line2D line2D2 = new Line2D(this.profile[i], this.profile[(i + 1) % this.profile.Count]);
+                Line2D edge = new Line2D(this.profile[i], this.profile[(i + 1) % this.profile.Count]);
                 Point2D item = new Point2D(0.0, 0.0);
                 // Horizontal edges are skipped because they are parallel to the scan line.
-                if (Math.Abs(line2D2.StartPoint.y - line2D2.EndPoint.y) > pt)
+                if (Math.Abs(edge.StartPoint.y - edge.EndPoint.y) > pt)
                 {
-                    line2D2.LineIntersection(line2D, out item, out num, out num2, false);
-                    if (num >= 0.0 - pt && num <= 1.0 + pt && num2 >= 0.0 - pt && num2 <= 1.0 + pt)
+                    edge.LineIntersection(line2D, out item, out edgeIpos, out scanIpos, false);
+                    if (edgeIpos >= 0.0 - pt && edgeIpos <= 1.0 + pt && scanIpos >= 0.0 - pt && scanIpos <= 1.0 + pt)
                     {
-                        double num3 = line2D.GetIpos(item);
-                        bool flag = false;
-                        for (int j = 0; j < list2.Count; j++)
+                        double crossingIpos = line2D.GetIpos(item);
+                        bool duplicate = false;
+                        for (int j = 0; j < crossings.Count; j++)
                         {
                             // Crossings within 1e-7 are merged, so a vertex shared by two edges
                             // counts once.
-                            if (Math.Abs(list2[j] - num3) < 1E-07)
+                            if (Math.Abs(crossings[j] - crossingIpos) < 1E-07)
                             {
-                                flag = true;
+                                duplicate = true;
                                 break;
                             }
                         }
-                        if (!flag)
+                        if (!duplicate)
                         {
-                            list2.Add(num3);
+                            crossings.Add(crossingIpos);
                         }
                     }
                 }
             }
-            if (list2.Count < 2)
+            if (crossings.Count < 2)
             {
                 success = false;
                 return new Point2D(0.0, 0.0);
             }
-            DoubleComparer item2 = new DoubleComparer
+            DoubleComparer comparer = new DoubleComparer
             {
                 Ascend = true
             };
-            list2.Sort(item2);
+            crossings.Sort(comparer);
             success = true;
-            for (int l = 0; l < list2.Count - 1; l++)
+            for (int l = 0; l < crossings.Count - 1; l++)
             {
-                double u = (list2[l] + list2[l + 1]) / 2.0;
+                double u = (crossings[l] + crossings[l + 1]) / 2.0;
                 Point2D point2D = line2D.GetPoint(u);
                 if (this.ContainTest(point2D) == PolygonContainSts.IN)
                 {
                     return point2D;
                 }
             }
-            double u2 = (list2[0] + list2[list2.Count - 1]) / 2.0;
+            double u2 = (crossings[0] + crossings[crossings.Count - 1]) / 2.0;
             return line2D.GetPoint(u2);
         }
 
@@ -834,18 +834,18 @@ namespace norvoTia.sdGeometry
             sdBox.SetBoundingBox(point3DList, 2);
             Point3D point3D = sdBox.MidPoint();
             sdMatrix.Translate(-point3D.x, -point3D.y, -point3D.z);
-            double num = 100.0;
-            double s = num / sdBox.Length;
+            double targetSize = 100.0;
+            double s = targetSize / sdBox.Length;
             sdMatrix.Scale(s, s, s, new Point3D(0.0, 0.0, 0.0));
             polygons[0].ApplyMatrix(sdMatrix);
             PolygonWinding polygonWinding = new PolygonWinding();
-            Polygons polygons2 = polygonWinding.Execute(polygons, BooleanOperateType.Union, true);
-            sdMatrix sdMatrix2 = sdMatrix.Inverse();
-            for (int i = 0; i < polygons2.Count; i++)
+            Polygons subdivided = polygonWinding.Execute(polygons, BooleanOperateType.Union, true);
+            sdMatrix inverse = sdMatrix.Inverse();
+            for (int i = 0; i < subdivided.Count; i++)
             {
-                polygons2[i].ApplyMatrix(sdMatrix2);
+                subdivided[i].ApplyMatrix(inverse);
             }
-            return polygons2;
+            return subdivided;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -875,11 +875,11 @@ namespace norvoTia.sdGeometry
             {
                 string[] array = new string[5];
                 array[0] = "";
-                double num2 = this.profile[i].x;
-                array[1] = num2.ToString();
+                double coordinate = this.profile[i].x;
+                array[1] = coordinate.ToString();
                 array[2] = ",";
-                num2 = this.profile[i].y;
-                array[3] = num2.ToString();
+                coordinate = this.profile[i].y;
+                array[3] = coordinate.ToString();
                 array[4] = "\n";
                 streamWriter.WriteLine(string.Concat(array));
             }
@@ -1248,11 +1248,11 @@ namespace norvoTia.sdGeometry
             {
                 string[] array = new string[5];
                 array[0] = "";
-                double num2 = this.profile[i].x;
-                array[1] = num2.ToString();
+                double coordinate = this.profile[i].x;
+                array[1] = coordinate.ToString();
                 array[2] = ",";
-                num2 = this.profile[i].y;
-                array[3] = num2.ToString();
+                coordinate = this.profile[i].y;
+                array[3] = coordinate.ToString();
                 array[4] = "\n";
                 streamWriter.WriteLine(string.Concat(array));
             }
@@ -1328,12 +1328,12 @@ namespace norvoTia.sdGeometry
             {
                 return PolygonContainSts.IN;
             }
-            int num = this.profile.Count;
+            int pointCount = this.profile.Count;
 
             // The crossing buffer is sized at 4 per vertex with a minimum of 100. A vertical-edge
             // step can add up to 4 entries, so a smaller buffer could overflow on polygons made
             // mostly of vertical edges.
-            Point2D[] array = new Point2D[Math.Max(100, num * 4)];
+            Point2D[] array = new Point2D[Math.Max(100, pointCount * 4)];
             int count = 0;
             // The ray direction (0,10) points straight up. Its inverse is straight down, so
             // tangency is tested along the scan line itself.
@@ -1342,7 +1342,7 @@ namespace norvoTia.sdGeometry
             // The main loop covers edges whose four-point window does not wrap. The three explicit
             // calls below close the ring, and together they visit every edge exactly once. This
             // needs at least 3 points.
-            while (i < num - 2)
+            while (i < pointCount - 2)
             {
                 Polygon.ClassifyEdgeCrossings(array, ref count, testPoint, this.profile[i - 1], this.profile[i], this.profile[i + 1], this.profile[i + 2], point2D);
                 if (count == -100)
@@ -1369,11 +1369,11 @@ namespace norvoTia.sdGeometry
             {
                 return PolygonContainSts.TOUCH;
             }
-            int num2 = 1;
+            int pass = 1;
             Point2D item = new Point2D(0.0, 0.0);
             // A bubble sort by y, repeated count-1 times, so the crossings pair up as (enter,
             // exit) along the scan line.
-            while (num2 < count)
+            while (pass < count)
             {
                 for (int j = 0; j < count - 1; j++)
                 {
@@ -1384,7 +1384,7 @@ namespace norvoTia.sdGeometry
                         array[j + 1] = item;
                     }
                 }
-                num2++;
+                pass++;
             }
             if (count == -100)
             {
@@ -1415,29 +1415,29 @@ namespace norvoTia.sdGeometry
         public List<Line2D> Subtract(Line2D ln)
         {
             List<Line2D> list = new List<Line2D>();
-            List<Line2D> list2 = new List<Line2D>();
+            List<Line2D> edges = new List<Line2D>();
             for (int i = 0; i < this.profile.Count; i++)
             {
-                list2.Add(new Line2D(this.profile[i], this.profile[(i + 1) % this.profile.Count]));
+                edges.Add(new Line2D(this.profile[i], this.profile[(i + 1) % this.profile.Count]));
             }
             Point2D item = new Point2D(0.0, 0.0);
-            List<double> list3 = new List<double>();
-            for (int j = 0; j < list2.Count; j++)
+            List<double> crossings = new List<double>();
+            for (int j = 0; j < edges.Count; j++)
             {
-                double num = 0.0;
-                double num2 = 0.0;
-                if (list2[j].LineIntersection(ln, out item, out num, out num2, true) && !this.ContainsNearlyEqual(list3, num2))
+                double edgeIpos = 0.0;
+                double lineIpos = 0.0;
+                if (edges[j].LineIntersection(ln, out item, out edgeIpos, out lineIpos, true) && !this.ContainsNearlyEqual(crossings, lineIpos))
                 {
-                    list3.Add(num2);
+                    crossings.Add(lineIpos);
                 }
             }
-            if (list3.Count == 0)
+            if (crossings.Count == 0)
             {
                 PolygonContainSts polygonContainSts = this.InsidePolygon(ln.StartPoint);
                 if (polygonContainSts == PolygonContainSts.IN)
                 {
-                    list3.Add(0.0);
-                    list3.Add(1.0);
+                    crossings.Add(0.0);
+                    crossings.Add(1.0);
                 }
                 else if (polygonContainSts == PolygonContainSts.TOUCH)
                 {
@@ -1448,16 +1448,16 @@ namespace norvoTia.sdGeometry
                     }
                 }
             }
-            else if (list3.Count == 1)
+            else if (crossings.Count == 1)
             {
                 PolygonContainSts polygonContainSts = this.InsidePolygon(ln.StartPoint);
                 if (polygonContainSts == PolygonContainSts.IN)
                 {
-                    list3.Add(0.0);
+                    crossings.Add(0.0);
                 }
                 else if (polygonContainSts == PolygonContainSts.OUT)
                 {
-                    list3.Add(1.0);
+                    crossings.Add(1.0);
                 }
                 else
                 {
@@ -1470,21 +1470,21 @@ namespace norvoTia.sdGeometry
                     return list;
                 }
             }
-            if (list3.Count == 0)
+            if (crossings.Count == 0)
             {
                 list.Add(ln);
                 return list;
             }
-            DoubleComparer item2 = new DoubleComparer
+            DoubleComparer comparer = new DoubleComparer
             {
                 Ascend = true
             };
-            list3.Insert(0, 0.0);
-            list3.Add(1.0);
-            list3.Sort(item2);
-            for (int k = 0; k < list3.Count; k += 2)
+            crossings.Insert(0, 0.0);
+            crossings.Add(1.0);
+            crossings.Sort(comparer);
+            for (int k = 0; k < crossings.Count; k += 2)
             {
-                list.Add(new Line2D(ln.GetPoint(list3[k]), ln.GetPoint(list3[k + 1])));
+                list.Add(new Line2D(ln.GetPoint(crossings[k]), ln.GetPoint(crossings[k + 1])));
             }
             return list;
         }
@@ -1493,29 +1493,29 @@ namespace norvoTia.sdGeometry
         public List<Line2D> Intersect(Line2D ln)
         {
             List<Line2D> list = new List<Line2D>();
-            List<Line2D> list2 = new List<Line2D>();
+            List<Line2D> edges = new List<Line2D>();
             for (int i = 0; i < this.profile.Count; i++)
             {
-                list2.Add(new Line2D(this.profile[i], this.profile[(i + 1) % this.profile.Count]));
+                edges.Add(new Line2D(this.profile[i], this.profile[(i + 1) % this.profile.Count]));
             }
             Point2D item = new Point2D(0.0, 0.0);
-            List<double> list3 = new List<double>();
-            for (int j = 0; j < list2.Count; j++)
+            List<double> crossings = new List<double>();
+            for (int j = 0; j < edges.Count; j++)
             {
-                double num = 0.0;
-                double num2 = 0.0;
-                if (list2[j].LineIntersection(ln, out item, out num, out num2, true) && !this.ContainsNearlyEqual(list3, num2))
+                double edgeIpos = 0.0;
+                double lineIpos = 0.0;
+                if (edges[j].LineIntersection(ln, out item, out edgeIpos, out lineIpos, true) && !this.ContainsNearlyEqual(crossings, lineIpos))
                 {
-                    list3.Add(num2);
+                    crossings.Add(lineIpos);
                 }
             }
-            if (list3.Count == 0)
+            if (crossings.Count == 0)
             {
                 PolygonContainSts polygonContainSts = this.InsidePolygon(ln.StartPoint);
                 if (polygonContainSts == PolygonContainSts.IN)
                 {
-                    list3.Add(0.0);
-                    list3.Add(1.0);
+                    crossings.Add(0.0);
+                    crossings.Add(1.0);
                 }
                 else if (polygonContainSts == PolygonContainSts.TOUCH)
                 {
@@ -1530,12 +1530,12 @@ namespace norvoTia.sdGeometry
                     return list;
                 }
             }
-            else if (list3.Count == 1)
+            else if (crossings.Count == 1)
             {
                 PolygonContainSts polygonContainSts = this.InsidePolygon(ln.StartPoint);
                 if (polygonContainSts == PolygonContainSts.IN)
                 {
-                    list3.Add(0.0);
+                    crossings.Add(0.0);
                 }
                 else
                 {
@@ -1551,23 +1551,23 @@ namespace norvoTia.sdGeometry
                     return list;
                 }
             }
-            if (list3.Count == 0)
+            if (crossings.Count == 0)
             {
                 list.Add(ln);
                 return list;
             }
-            if (list3.Count % 2 != 0)
+            if (crossings.Count % 2 != 0)
             {
                 return list;
             }
-            DoubleComparer item2 = new DoubleComparer
+            DoubleComparer comparer = new DoubleComparer
             {
                 Ascend = true
             };
-            list3.Sort(item2);
-            for (int k = 0; k < list3.Count; k += 2)
+            crossings.Sort(comparer);
+            for (int k = 0; k < crossings.Count; k += 2)
             {
-                list.Add(new Line2D(ln.GetPoint(list3[k]), ln.GetPoint(list3[k + 1])));
+                list.Add(new Line2D(ln.GetPoint(crossings[k]), ln.GetPoint(crossings[k + 1])));
             }
             return list;
         }
@@ -1635,9 +1635,9 @@ namespace norvoTia.sdGeometry
             for (int i = 0; i < this.profile.Count; i++)
             {
                 Line2D line2D = new Line2D(this.profile[i], this.profile[(i + 1) % this.profile.Count]);
-                double num;
-                double num2;
-                if (line.LineIntersectionAtAny(line2D, out item, out num, out num2, 0.01))
+                double lineIpos;
+                double edgeIpos;
+                if (line.LineIntersectionAtAny(line2D, out item, out lineIpos, out edgeIpos, 0.01))
                 {
                     list.Add(item);
                 }
@@ -1711,39 +1711,39 @@ namespace norvoTia.sdGeometry
             {
                 point3DList.Add(new Point3D(this.profile[i]));
             }
-            sdMatrix sdMatrix2 = sdMatrix.Inverse();
-            sdMatrix2.TransFormPts(point3DList, point3DList.Count);
-            double num = point3DList[0].y;
-            int num2 = 0;
+            sdMatrix inverse = sdMatrix.Inverse();
+            inverse.TransFormPts(point3DList, point3DList.Count);
+            double topY = point3DList[0].y;
+            int topIndex = 0;
             double tol = 1E-08;
             for (int j = 0; j < point3DList.Count; j++)
             {
                 if (j == 0)
                 {
-                    if (point3DList[j].y > num && this.IsLessOrNearlyEqual(point3DList[point3DList.Count - 1].y, point3DList[j].y, tol) && point3DList[j].y > point3DList[(j + 1) % point3DList.Count].y)
+                    if (point3DList[j].y > topY && this.IsLessOrNearlyEqual(point3DList[point3DList.Count - 1].y, point3DList[j].y, tol) && point3DList[j].y > point3DList[(j + 1) % point3DList.Count].y)
                     {
-                        num2 = j;
-                        num = point3DList[j].y;
+                        topIndex = j;
+                        topY = point3DList[j].y;
                     }
                 }
-                else if (point3DList[j].y > num && this.IsLessOrNearlyEqual(point3DList[j - 1].y, point3DList[j].y, tol) && point3DList[j].y > point3DList[(j + 1) % point3DList.Count].y)
+                else if (point3DList[j].y > topY && this.IsLessOrNearlyEqual(point3DList[j - 1].y, point3DList[j].y, tol) && point3DList[j].y > point3DList[(j + 1) % point3DList.Count].y)
                 {
-                    num2 = j;
-                    num = point3DList[j].y;
+                    topIndex = j;
+                    topY = point3DList[j].y;
                 }
             }
             Point3D[] array = new Point3D[3];
-            if (num2 == 0)
+            if (topIndex == 0)
             {
                 array[0] = point3DList[point3DList.Count - 1];
-                array[1] = point3DList[num2];
-                array[2] = point3DList[(num2 + 1) % point3DList.Count];
+                array[1] = point3DList[topIndex];
+                array[2] = point3DList[(topIndex + 1) % point3DList.Count];
             }
             else
             {
-                array[0] = point3DList[num2 - 1];
-                array[1] = point3DList[num2];
-                array[2] = point3DList[(num2 + 1) % point3DList.Count];
+                array[0] = point3DList[topIndex - 1];
+                array[1] = point3DList[topIndex];
+                array[2] = point3DList[(topIndex + 1) % point3DList.Count];
             }
             sdMatrix.TransFormPts(array);
             Point3D point3D = sdMath.TriangleUnitNormal(array);
@@ -1776,43 +1776,43 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void ClassifyEdgeCrossings(Point2D[] crossings, ref int count, Point2D testPoint, Point2D prev, Point2D current, Point2D next, Point2D afterNext, Point2D direction)
         {
-            double num = 1E-12;
-            double num2 = Polygon.ComputeEdgeRatio(testPoint.x, current.x, next.x);
-            double num3 = Math.Abs(current.x - testPoint.x);
+            double tolerance = 1E-12;
+            double ratio = Polygon.ComputeEdgeRatio(testPoint.x, current.x, next.x);
+            double xOffset = Math.Abs(current.x - testPoint.x);
             // The test line passes exactly through vertex current (ratio near 0 and same x). The
             // vertex counts once for each side that the ray or its inverse falls strictly between
             // the two adjacent edges, so a tangent vertex adds 0 or 2 entries and parity is kept.
-            if (num2 > -num && num2 < num && num3 < num)
+            if (ratio > -tolerance && ratio < tolerance && xOffset < tolerance)
             {
                 Point2D vecPrev = sdMath.Vector2D(prev, current);
                 Point2D vecNext = sdMath.Vector2D(next, current);
-                int num4 = Polygon.IsAngleBetween(vecPrev, vecNext, direction);
+                int rayBetween = Polygon.IsAngleBetween(vecPrev, vecNext, direction);
                 Point2D inverseDirection = direction.Inverse();
-                int num5 = Polygon.IsAngleBetween(vecPrev, vecNext, inverseDirection);
+                int inverseBetween = Polygon.IsAngleBetween(vecPrev, vecNext, inverseDirection);
                 // A ray direction that lies along an adjacent edge is ambiguous (IsAngleBetween
                 // returns 2). Such a vertex is skipped here and the vertical-edge branch handles
                 // it when that edge is processed.
-                if (num4 == 2 || num5 == 2)
+                if (rayBetween == 2 || inverseBetween == 2)
                 {
                     return;
                 }
-                if (num4 == 1)
+                if (rayBetween == 1)
                 {
                     crossings[count++] = current;
                 }
-                if (num5 == 1)
+                if (inverseBetween == 1)
                 {
                     crossings[count++] = current;
                 }
                 // Neither side straddles the ray, but the point itself coincides with the vertex,
                 // so it is reported as on the boundary.
-                if (num4 != 1 && num5 != 1 && current.Distance(testPoint) < num)
+                if (rayBetween != 1 && inverseBetween != 1 && current.Distance(testPoint) < tolerance)
                 {
                     count = -100;
                     return;
                 }
             }
-            else if (num2 == 100.0 && num3 < num)
+            else if (ratio == 100.0 && xOffset < tolerance)
             {
                 double maxY;
                 double minY;
@@ -1828,17 +1828,17 @@ namespace norvoTia.sdGeometry
                 }
                 // The test point lies strictly inside the vertical edge's y-range, so it is on the
                 // boundary.
-                if (testPoint.y > minY + num && testPoint.y < maxY - num)
+                if (testPoint.y > minY + tolerance && testPoint.y < maxY - tolerance)
                 {
                     count = -100;
                     return;
                 }
                 Point2D vecA = sdMath.Vector2D(prev, current);
                 Point2D vecB = sdMath.Vector2D(next, current);
-                int num6 = Polygon.IsAngleBetween(vecA, vecB, direction);
-                Point2D inverseDirection2 = direction.Inverse();
-                int num7 = Polygon.IsAngleBetween(vecA, vecB, inverseDirection2);
-                if (num6 == 1 || num7 == 1)
+                int rayBetween = Polygon.IsAngleBetween(vecA, vecB, direction);
+                Point2D inverseDirection = direction.Inverse();
+                int inverseBetween = Polygon.IsAngleBetween(vecA, vecB, inverseDirection);
+                if (rayBetween == 1 || inverseBetween == 1)
                 {
                     crossings[count++] = current;
                 }
@@ -1849,18 +1849,18 @@ namespace norvoTia.sdGeometry
                 crossings[count++] = next;
                 vecA = sdMath.Vector2D(current, next);
                 vecB = sdMath.Vector2D(afterNext, next);
-                num6 = Polygon.IsAngleBetween(vecA, vecB, direction);
-                inverseDirection2 = direction.Inverse();
-                num7 = Polygon.IsAngleBetween(vecA, vecB, inverseDirection2);
-                if (num6 == 1 || num7 == 1)
+                rayBetween = Polygon.IsAngleBetween(vecA, vecB, direction);
+                inverseDirection = direction.Inverse();
+                inverseBetween = Polygon.IsAngleBetween(vecA, vecB, inverseDirection);
+                if (rayBetween == 1 || inverseBetween == 1)
                 {
                     crossings[count++] = next;
                     return;
                 }
             }
-            else if (num2 > 0.0 && num2 < 1.0)
+            else if (ratio > 0.0 && ratio < 1.0)
             {
-                crossings[count++] = Polygon.InterpolateAtX(num2, current, next, testPoint.x);
+                crossings[count++] = Polygon.InterpolateAtX(ratio, current, next, testPoint.x);
             }
         }
 
@@ -1877,30 +1877,30 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int IsAngleBetween(Point2D from, Point2D to, Point2D test)
         {
-            double num = 1E-08;
-            double num2 = sdMath.FindAngle(from);
-            double num3 = sdMath.FindAngle(test);
-            double num4 = sdMath.FindAngle(to);
-            double num5 = 0.0;
-            double num6 = 0.0;
-            num5 = num2;
-            num6 = num4;
+            double tolerance = 1E-08;
+            double fromAngle = sdMath.FindAngle(from);
+            double testAngle = sdMath.FindAngle(test);
+            double toAngle = sdMath.FindAngle(to);
+            double lower = 0.0;
+            double upper = 0.0;
+            lower = fromAngle;
+            upper = toAngle;
             // When the sweep wraps past 360, the upper bound is unwrapped. For example, from 300
             // to 30 becomes 300..390, and a test at 10 is lifted to 370 so that it counts as
             // inside.
-            if (num4 < num2)
+            if (toAngle < fromAngle)
             {
-                num6 += 360.0;
+                upper += 360.0;
             }
-            if (num4 < num2 && num3 < num4)
+            if (toAngle < fromAngle && testAngle < toAngle)
             {
-                num3 += 360.0;
+                testAngle += 360.0;
             }
-            if (Math.Abs(num3 - num5) < num || Math.Abs(num3 - num6) < num)
+            if (Math.Abs(testAngle - lower) < tolerance || Math.Abs(testAngle - upper) < tolerance)
             {
                 return 2;
             }
-            if (num3 > num5 && num3 < num6)
+            if (testAngle > lower && testAngle < upper)
             {
                 return 1;
             }
