@@ -105,16 +105,16 @@ namespace norvoTia.sdGeometry
         public static List<Face3dDecoy> Triangulation(bool DontReverse, List<Point2D> vList, List<List<Point2D>> holes)
         {
             List<int> list = new List<int>();
-            int num = 0;
+            int nextIndex = 0;
             for (int i = 0; i < vList.Count; i++)
             {
-                list.Add(num++);
+                list.Add(nextIndex++);
             }
             for (int j = 0; j < holes.Count; j++)
             {
                 for (int k = 0; k < holes[j].Count; k++)
                 {
-                    list.Add(num++);
+                    list.Add(nextIndex++);
                 }
             }
             Point2DList point2DList = new Point2DList(vList.ToArray());
@@ -462,45 +462,45 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public double GetLeft()
         {
-            double num = double.MaxValue;
+            double left = double.MaxValue;
             foreach (Point2D point2D in this.profile)
             {
-                num = Math.Min(num, point2D.X);
+                left = Math.Min(left, point2D.X);
             }
-            return num;
+            return left;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public double GetRight()
         {
-            double num = double.MinValue;
+            double right = double.MinValue;
             foreach (Point2D point2D in this.profile)
             {
-                num = Math.Max(num, point2D.X);
+                right = Math.Max(right, point2D.X);
             }
-            return num;
+            return right;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public double GetTop()
         {
-            double num = double.MinValue;
+            double top = double.MinValue;
             foreach (Point2D point2D in this.profile)
             {
-                num = Math.Max(num, point2D.Y);
+                top = Math.Max(top, point2D.Y);
             }
-            return num;
+            return top;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public double GetBottom()
         {
-            double num = double.MaxValue;
+            double bottom = double.MaxValue;
             foreach (Point2D point2D in this.profile)
             {
-                num = Math.Min(num, point2D.Y);
+                bottom = Math.Min(bottom, point2D.Y);
             }
-            return num;
+            return bottom;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1012,27 +1012,27 @@ namespace norvoTia.sdGeometry
         {
             double t = 0.0;
             double t2 = 0.0;
-            bool flag = false;
+            bool intersected = false;
             Point2D item = new Point2D(0.0, 0.0);
             for (int i = 0; i < this.profile.Count; i++)
             {
                 Line2D line2D = new Line2D(this.profile[i], this.profile[(i + 1) % this.profile.Count]);
                 for (int j = 0; j < poly.profile.Count; j++)
                 {
-                    Line2D line2D2 = new Line2D(poly.profile[j], poly.profile[(j + 1) % poly.profile.Count]);
-                    line2D.LineIntersection(line2D2, out item, out t, out t2, true);
+                    Line2D otherEdge = new Line2D(poly.profile[j], poly.profile[(j + 1) % poly.profile.Count]);
+                    line2D.LineIntersection(otherEdge, out item, out t, out t2, true);
                     if (t >= tol && t <= 1.0 - tol && t2 >= tol && t2 <= 1.0 - tol)
                     {
-                        flag = true;
+                        intersected = true;
                         break;
                     }
                 }
-                if (flag)
+                if (intersected)
                 {
                     break;
                 }
             }
-            if (flag)
+            if (intersected)
             {
                 return true;
             }
@@ -1050,7 +1050,7 @@ namespace norvoTia.sdGeometry
         {
             double t = 0.0;
             double t2 = 0.0;
-            bool flag = false;
+            bool intersected = false;
             Point2D item = new Point2D(0.0, 0.0);
             for (int i = 0; i < this.profile.Count; i++)
             {
@@ -1058,15 +1058,15 @@ namespace norvoTia.sdGeometry
                 line2D.LineIntersection(temp, out item, out t, out t2, true);
                 if (t > tol && t < 1.0 - tol && t2 > tol && t2 < 1.0 - tol)
                 {
-                    flag = true;
+                    intersected = true;
                     break;
                 }
-                if (flag)
+                if (intersected)
                 {
                     break;
                 }
             }
-            if (flag)
+            if (intersected)
             {
                 return true;
             }
@@ -1091,7 +1091,7 @@ namespace norvoTia.sdGeometry
         {
             double t;
             double t2;
-            bool flag = false;
+            bool intersected = false;
             Point3D vst = new Point3D(0.0, 0.0, 0.0);
             double ptIN = 1E-10;
             for (int i = 0; i < this.profile.Count; i++)
@@ -1101,26 +1101,26 @@ namespace norvoTia.sdGeometry
                 {
                     if (i != j)
                     {
-                        Line3D line3D2 = new Line3D(this.profile[j], this.profile[(j + 1) % this.profile.Count]);
-                        line3D.Intersection(line3D2, ref vst, out t, out t2);
+                        Line3D otherEdge = new Line3D(this.profile[j], this.profile[(j + 1) % this.profile.Count]);
+                        line3D.Intersection(otherEdge, ref vst, out t, out t2);
                         if (t > 1E-06 && t < 0.99999 && t2 > 1E-06 && t2 < 0.99999)
                         {
-                            flag = true;
+                            intersected = true;
                             break;
                         }
                         if ((t >= -ptIN && t <= 1.0 - ptIN && t2 > 1E-06 && t2 < 0.99999) || (t2 >= -ptIN && t2 <= 1.0 - ptIN && t > 1E-06 && t < 0.99999))
                         {
-                            flag = true;
+                            intersected = true;
                             break;
                         }
                     }
                 }
-                if (flag)
+                if (intersected)
                 {
                     break;
                 }
             }
-            if (flag)
+            if (intersected)
             {
                 return true;
             }
@@ -1219,7 +1219,7 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public PolygonContainSts IsAllPointIn(Polygon poly)
         {
-            int num = 0;
+            int touchCount = 0;
             for (int i = 0; i < poly.profile.Count; i++)
             {
                 PolygonContainSts polygonContainSts = this.InsidePolygon(poly.profile[i]);
@@ -1229,10 +1229,10 @@ namespace norvoTia.sdGeometry
                 }
                 if (polygonContainSts == PolygonContainSts.TOUCH)
                 {
-                    num++;
+                    touchCount++;
                 }
             }
-            if (num == poly.profile.Count)
+            if (touchCount == poly.profile.Count)
             {
                 return this.IsContainInternalPt(poly);
             }
@@ -1262,10 +1262,10 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RemoveStraightRedundantPts(double tol, Point2DList ignorePts)
         {
-            bool flag = true;
-            while (flag)
+            bool removed = true;
+            while (removed)
             {
-                flag = false;
+                removed = false;
                 for (int i = 0; i < this.profile.Count; i++)
                 {
                     Point2D vec = this.profile[(i + 1) % this.profile.Count] - this.profile[i];
@@ -1276,11 +1276,11 @@ namespace norvoTia.sdGeometry
                         if (ignorePts != null && !ignorePts.ContainsValue(this.profile[(i + 1) % this.profile.Count], 0.001))
                         {
                             this.profile.RemoveAt((i + 1) % this.profile.Count);
-                            flag = true;
+                            removed = true;
                             break;
                         }
                         this.profile.RemoveAt((i + 1) % this.profile.Count);
-                        flag = true;
+                        removed = true;
                         break;
                     }
                 }
@@ -1922,13 +1922,13 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Deserialize(BinaryReader reader)
         {
-            int num = reader.ReadInt32();
-            if (num == 1)
+            int version = reader.ReadInt32();
+            if (version == 1)
             {
                 this.DeserializeVersion1(reader);
                 return;
             }
-            if (num != 2)
+            if (version != 2)
             {
                 throw new Exception(string.Empty);
             }
@@ -1939,8 +1939,8 @@ namespace norvoTia.sdGeometry
         internal void DeserializeVersion1(BinaryReader reader)
         {
             this.profile.Clear();
-            int num = reader.ReadInt32();
-            for (int i = 0; i < num; i++)
+            int pointCount = reader.ReadInt32();
+            for (int i = 0; i < pointCount; i++)
             {
                 Point2D item = default(Point2D);
                 item.Deserialize(reader);
