@@ -108,11 +108,11 @@ namespace norvoTia.sdGeometry {
             // Growth doubles the current array, or starts at 16 when it is empty. For example,
             // length 16 needing 17 gives 32, while length 16 needing 40 gives 40 because the
             // doubled size is too small.
-            int num = (_items.Length == 0) ? 16 : (_items.Length * 2);
-            if (num < min) {
-                num = min;
+            int newCapacity = (_items.Length == 0) ? 16 : (_items.Length * 2);
+            if (newCapacity < min) {
+                newCapacity = min;
             }
-            Capacity = num;
+            Capacity = newCapacity;
         }
 
         #endregion

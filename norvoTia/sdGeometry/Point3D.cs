@@ -438,17 +438,17 @@ public static double FixAngle(double inangle)
 /// </summary>
 public string GetString(int digit)
     {
-        string str6 = "0" ;
+        string format = "0" ;
         if (digit > 0)
         {
-            str6 += ".";
+            format += ".";
             for (int i = 0; i < digit; i++)
             {
-                str6 += "0";
+                format += "0";
             }
         }
 
-        return X.ToString(str6) + "," + Y.ToString(str6) + "," + Z.ToString(str6);
+        return X.ToString(format) + "," + Y.ToString(format) + "," + Z.ToString(format);
     }
 }
 

@@ -974,8 +974,8 @@ namespace norvoTia.sdGeometry
         /// </summary>
         public PolygonContainSts IsContain(PolygonRat poly)
         {
-            int num = poly.profile.Count;
-            for (int i = 0; i < num; i++)
+            int pointCount = poly.profile.Count;
+            for (int i = 0; i < pointCount; i++)
             {
                 if (!IsTouch(poly.profile[i]))
                 {

@@ -1117,11 +1117,11 @@ namespace norvoTia.sdGeometry
             public override int Add(PolygonRat value)
             {
                 bool lockTaken = false;
-                int num;
+                int index;
                 try
                 {
                     Monitor.Enter(this.root, ref lockTaken);
-                    num = this.collection.Add(value);
+                    index = this.collection.Add(value);
                 }
                 finally
                 {
@@ -1130,7 +1130,7 @@ namespace norvoTia.sdGeometry
                         Monitor.Exit(this.root);
                     }
                 }
-                return num;
+                return index;
             }
 
             public override void AddRange(PolygonsRat collection)
@@ -1170,11 +1170,11 @@ namespace norvoTia.sdGeometry
             public override int BinarySearch(PolygonRat value)
             {
                 bool lockTaken = false;
-                int num;
+                int index;
                 try
                 {
                     Monitor.Enter(this.root, ref lockTaken);
-                    num = this.collection.BinarySearch(value);
+                    index = this.collection.BinarySearch(value);
                 }
                 finally
                 {
@@ -1183,7 +1183,7 @@ namespace norvoTia.sdGeometry
                         Monitor.Exit(this.root);
                     }
                 }
-                return num;
+                return index;
             }
 
             public override void Clear()
@@ -1286,11 +1286,11 @@ namespace norvoTia.sdGeometry
             public override int IndexOf(PolygonRat value)
             {
                 bool lockTaken = false;
-                int num;
+                int index;
                 try
                 {
                     Monitor.Enter(this.root, ref lockTaken);
-                    num = this.collection.IndexOf(value);
+                    index = this.collection.IndexOf(value);
                 }
                 finally
                 {
@@ -1299,7 +1299,7 @@ namespace norvoTia.sdGeometry
                         Monitor.Exit(this.root);
                     }
                 }
-                return num;
+                return index;
             }
 
             public override void Insert(int index, PolygonRat value)
@@ -1728,8 +1728,8 @@ namespace norvoTia.sdGeometry
             /// </summary>
             private void ThrowIfContains(int index, PolygonRat value)
             {
-                int num = this.IndexOf(value);
-                if ((num >= 0) && (num != index))
+                int existing = this.IndexOf(value);
+                if ((existing >= 0) && (existing != index))
                 {
                     throw new NotSupportedException("Expect unique values.");
                 }

@@ -318,13 +318,13 @@ namespace norvoTia.Triangulation
     {
       for (int index1 = 0; index1 < source.Count; ++index1)
       {
-        bool flag = false;
+        bool found = false;
         for (int index2 = 0; index2 < idxDuplicate.Count; ++index2)
         {
           if (source[index1] == idxDuplicate[index2])
-            flag = true;
+            found = true;
         }
-        if (!flag)
+        if (!found)
           return false;
       }
       return true;
@@ -335,19 +335,19 @@ namespace norvoTia.Triangulation
     /// </summary>
     public bool IsEqual(Point2DList tri, Point2DList pList)
     {
-      Point2DList point2Dlist = new Point2DList();
-      point2Dlist.Add(pList[idx[0]]);
-      point2Dlist.Add(pList[idx[1]]);
-      point2Dlist.Add(pList[idx[2]]);
+      Point2DList corners = new Point2DList();
+      corners.Add(pList[idx[0]]);
+      corners.Add(pList[idx[1]]);
+      corners.Add(pList[idx[2]]);
       for (int index1 = 0; index1 < tri.Count; ++index1)
       {
-        bool flag = false;
-        for (int index2 = 0; index2 < point2Dlist.Count; ++index2)
+        bool found = false;
+        for (int index2 = 0; index2 < corners.Count; ++index2)
         {
-          if (point2Dlist[index2].Equal(tri[index1]))
-            flag = true;
+          if (corners[index2].Equal(tri[index1]))
+            found = true;
         }
-        if (!flag)
+        if (!found)
           return false;
       }
       return true;

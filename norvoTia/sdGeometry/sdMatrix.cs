@@ -359,8 +359,8 @@ namespace norvoTia.sdGeometry
             Point3D ax = new Point3D(1.0, 0.0, 0.0);
             Point3D ay = new Point3D(0.0, 1.0, 0.0);
             normal.Normalize();
-            double num = 0.015625;
-            if ((Math.Abs(normal.x) < num) && (Math.Abs(normal.y) < num))
+            double threshold = 0.015625;
+            if ((Math.Abs(normal.x) < threshold) && (Math.Abs(normal.y) < threshold))
             {
                 ax.crossProd(new Point3D(0.0, 1.0, 0.0), normal);
             }

@@ -122,14 +122,14 @@ namespace norvoTia.sdGeometry.BooleanOperation
                     {
                         if (i != j && !list[j].IsStart)
                         {
-                            PolygonContainSts polygonContainSts2 = polygonExtRat.face.ContainTest(list[j].Point);
-                            if (polygonContainSts2 == PolygonContainSts.IN)
+                            PolygonContainSts regionSts = polygonExtRat.face.ContainTest(list[j].Point);
+                            if (regionSts == PolygonContainSts.IN)
                             {
                                 list[j].IsStart = true;
                                 polygonExtRat.shellist.Add(list[j].Polygon);
-                                PolygonExtRat polygonExtRat2 = new PolygonExtRat();
-                                polygonExtRat2.face = list[j].Polygon;
-                                result.Add(polygonExtRat2);
+                                PolygonExtRat holeRegion = new PolygonExtRat();
+                                holeRegion.face = list[j].Polygon;
+                                result.Add(holeRegion);
                             }
                         }
                     }
