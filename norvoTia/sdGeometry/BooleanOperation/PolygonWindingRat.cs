@@ -313,8 +313,8 @@ namespace norvoTia.sdGeometry.BooleanOperation
         private List<SweepEvent> SubdivideRegions(bool option)
         {
             this.ProcessLine(this.lines);
-            List<WallRat> list = this.RemoveDanglingWalls();
-            List<List<Point2DRat>> loops = this.TraceLoops(list);
+            List<WallRat> walls = this.RemoveDanglingWalls();
+            List<List<Point2DRat>> loops = this.TraceLoops(walls);
             List<SweepEvent> result = this.CreateSortedEvents(loops, false, option);
             return result;
         }
@@ -392,8 +392,8 @@ namespace norvoTia.sdGeometry.BooleanOperation
         private List<SweepEvent> BuildOuterRegion()
         {
             this.ProcessLine(this.lines);
-            List<List<Point2DRat>> list = this.TraceLoops(this.lines);
-            List<SweepEvent> result = this.CreateSortedEvents(list, true, true);
+            List<List<Point2DRat>> loops = this.TraceLoops(this.lines);
+            List<SweepEvent> result = this.CreateSortedEvents(loops, true, true);
             return result;
         }
 
@@ -562,15 +562,15 @@ namespace norvoTia.sdGeometry.BooleanOperation
         {
             // Walls are indexed by start point, so a walk looks up only the walls that leave the
             // current vertex. The walk therefore follows edge directions.
-            List<Point2DVectorRat> list = new List<Point2DVectorRat>();
+            List<Point2DVectorRat> vertices = new List<Point2DVectorRat>();
             for (int i = 0; i < walls.Count; i++)
             {
                 bool found = false;
-                for (int j = 0; j < list.Count; j++)
+                for (int j = 0; j < vertices.Count; j++)
                 {
-                    if (list[j].Point.EqualEx(walls[i].line.StartPoint))
+                    if (vertices[j].Point.EqualEx(walls[i].line.StartPoint))
                     {
-                        list[j].AddWall(walls[i]);
+                        vertices[j].AddWall(walls[i]);
                         found = true;
                         break;
                     }
@@ -579,7 +579,7 @@ namespace norvoTia.sdGeometry.BooleanOperation
                 {
                     Point2DVectorRat point2DVectorRat = new Point2DVectorRat(walls[i].line.StartPoint);
                     point2DVectorRat.AddWall(walls[i]);
-                    list.Add(point2DVectorRat);
+                    vertices.Add(point2DVectorRat);
                 }
             }
             List<List<Point2DRat>> loops = new List<List<Point2DRat>>();
@@ -614,7 +614,7 @@ namespace norvoTia.sdGeometry.BooleanOperation
                         loop.Add(current);
                         previous = current;
                     }
-                    while (this.FindNextWallAtVertex(previous, wallRat, walls, ref current, ref wallRat, list));
+                    while (this.FindNextWallAtVertex(previous, wallRat, walls, ref current, ref wallRat, vertices));
                 }
             }
             return loops;
@@ -622,7 +622,7 @@ namespace norvoTia.sdGeometry.BooleanOperation
 
         private List<List<Point2DRat>> TraceLoopsFromEachWall(List<WallRat> walls)
         {
-            List<List<Point2DRat>> list = new List<List<Point2DRat>>();
+            List<List<Point2DRat>> loops = new List<List<Point2DRat>>();
             for (int i = 0; i < walls.Count; i++)
             {
                 for (int j = 0; j < walls.Count; j++)
@@ -646,7 +646,7 @@ namespace norvoTia.sdGeometry.BooleanOperation
                 {
                     if (start.Equal(current) && wallRat != walls[i])
                     {
-                        list.Add(loop);
+                        loops.Add(loop);
                         break;
                     }
                     // Paths are capped at 100 points.
@@ -659,7 +659,7 @@ namespace norvoTia.sdGeometry.BooleanOperation
                 }
                 while (this.FindNextWall(previous, wallRat, walls, ref current, ref wallRat));
             }
-            return list;
+            return loops;
         }
 
         private bool FindNextWallAtVertex(Point2DRat point, WallRat current, List<WallRat> walls, ref Point2DRat nextPoint, ref WallRat nextWall, List<Point2DVectorRat> vertices)
