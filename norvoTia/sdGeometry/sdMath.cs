@@ -50,12 +50,12 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void MatrixColumnMagnitudes(double[,] matrix, ref Point3D scale)
         {
-            Point3D point3d = new Point3D(matrix[0, 0], matrix[1, 0], matrix[2, 0]);
-            Point3D point3d2 = new Point3D(matrix[0, 1], matrix[1, 1], matrix[2, 1]);
-            Point3D point3d3 = new Point3D(matrix[0, 2], matrix[1, 2], matrix[2, 2]);
-            scale.x = Magnitude(point3d);
-            scale.y = Magnitude(point3d2);
-            scale.z = Magnitude(point3d3);
+            Point3D xColumn = new Point3D(matrix[0, 0], matrix[1, 0], matrix[2, 0]);
+            Point3D yColumn = new Point3D(matrix[0, 1], matrix[1, 1], matrix[2, 1]);
+            Point3D zColumn = new Point3D(matrix[0, 2], matrix[1, 2], matrix[2, 2]);
+            scale.x = Magnitude(xColumn);
+            scale.y = Magnitude(yColumn);
+            scale.z = Magnitude(zColumn);
         }
 
         /// <summary>
@@ -85,8 +85,8 @@ namespace norvoTia.sdGeometry
             // 1/64. When both |N.x| and |N.y| are below it, N is within about 0.9 degrees of the Z
             // axis. Crossing world Z with N would then give a vector close to zero, so world Y is
             // used as the helper axis instead.
-            double num = 0.015625;
-            if ((Math.Abs(N.x) < num) && (Math.Abs(N.y) < num))
+            double axisThreshold = 0.015625;
+            if ((Math.Abs(N.x) < axisThreshold) && (Math.Abs(N.y) < axisThreshold))
             {
                 xAxis.crossProd(v, N);
             }
@@ -140,9 +140,9 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void BuildRationalMatrixFromVectors(Point3DRat normal, Point3DRat yAxis, sdMatrixRat matrix)
         {
-            Point3DRat pointdrat = new Point3DRat((Rational)0, (Rational)0, (Rational)0);
-            pointdrat.crossProd(yAxis, normal);
-            matrix.SetMatrix(pointdrat, yAxis, normal);
+            Point3DRat xAxis = new Point3DRat((Rational)0, (Rational)0, (Rational)0);
+            xAxis.crossProd(yAxis, normal);
+            matrix.SetMatrix(xAxis, yAxis, normal);
         }
 
         /// <summary>
@@ -168,16 +168,16 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool AreEndpointsOnOppositeSides(Point3D[] plane, Point3D[] line, ref double offset)
         {
-            double num = 0.0, num2 = 0.0;
+            double startDistance = 0.0, endDistance = 0.0;
             Point3D N = Normal(plane);
             offset = PlaneOffset(N, plane[0]);
             // Signed distance of each end from the plane. Normal returns a unit vector, so the
             // value is in drawing units.
-            num = (((N.X * line[0].X) + (N.Y * line[0].Y)) + (N.Z * line[0].Z)) + offset;
-            num2 = (((N.X * line[1].X) + (N.Y * line[1].Y)) + (N.Z * line[1].Z)) + offset;
+            startDistance = (((N.X * line[0].X) + (N.Y * line[0].Y)) + (N.Z * line[0].Z)) + offset;
+            endDistance = (((N.X * line[1].X) + (N.Y * line[1].Y)) + (N.Z * line[1].Z)) + offset;
             // A negative product means the signs differ. NaN, which comes from a degenerate plane,
             // also gives false.
-            return !((num * num2) >= 0.0);
+            return !((startDistance * endDistance) >= 0.0);
         }
 
         /// <summary>
@@ -187,12 +187,12 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool AreEndpointsOnOppositeSidesWithNormal(Point3D[] plane, Point3D[] line, ref Point3D normal, ref double offset)
         {
-            double num = 0.0, num2 = 0.0;
+            double startDistance = 0.0, endDistance = 0.0;
             normal = Normal(plane);
             offset = PlaneOffset(normal, plane[0]);
-            num = (((normal.X * line[0].X) + (normal.Y * line[0].Y)) + (normal.Z * line[0].Z)) + offset;
-            num2 = (((normal.X * line[1].X) + (normal.Y * line[1].Y)) + (normal.Z * line[1].Z)) + offset;
-            return !((num * num2) >= 0.0);
+            startDistance = (((normal.X * line[0].X) + (normal.Y * line[0].Y)) + (normal.Z * line[0].Z)) + offset;
+            endDistance = (((normal.X * line[1].X) + (normal.Y * line[1].Y)) + (normal.Z * line[1].Z)) + offset;
+            return !((startDistance * endDistance) >= 0.0);
         }
 
         /// <summary>
@@ -202,16 +202,16 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Point2D GetMidVec(Point2D v0, Point2D v1)
         {
-            double num = GetAngle(v0.To3D, v1.To3D);
-            double num2 = num / 2.0;
-            double num3 = FindAngle(v0);
-            num3 += num2;
-            Point3D pointd = v0.To3D;
+            double angle = GetAngle(v0.To3D, v1.To3D);
+            double halfAngle = angle / 2.0;
+            double midAngle = FindAngle(v0);
+            midAngle += halfAngle;
+            Point3D rotated = v0.To3D;
             sdMatrix matrixform = new sdMatrix();
             matrixform.SetIdentity();
-            matrixform.Rotate(Point3D.Zero, Point3D.UnitZ, num2);
-            matrixform.TransFormPts(ref pointd);
-            return pointd.To2D;
+            matrixform.Rotate(Point3D.Zero, Point3D.UnitZ, halfAngle);
+            matrixform.TransFormPts(ref rotated);
+            return rotated.To2D;
         }
 
         /// <summary>
@@ -223,47 +223,47 @@ namespace norvoTia.sdGeometry
         public static void GenerateSameDistancePoint3D(double[] d, Point3DList point, bool closed, Point3DList pList, Point3DList preTemp, Point3DList postTemp)
         {
             int index = 0;
-            List<Line3D> list = new List<Line3D>();
+            List<Line3D> segments = new List<Line3D>();
             for (index = 0; index < (point.Count - 1); index++)
             {
-                Line3D item = new Line3D(point[index], point[index + 1]);
-                list.Add(item);
+                Line3D segment = new Line3D(point[index], point[index + 1]);
+                segments.Add(segment);
             }
             // After the first loop, index equals Count - 1, so this adds the closing segment from
             // the last point back to the first.
             if (closed)
             {
-                Line3D line2 = new Line3D(point[index], point[0]);
-                list.Add(line2);
+                Line3D closingSegment = new Line3D(point[index], point[0]);
+                segments.Add(closingSegment);
             }
-            double num2 = 0.0;
-            for (index = 0; index < list.Count; index++)
+            double totalLength = 0.0;
+            for (index = 0; index < segments.Count; index++)
             {
-                Line3D line3 = list[index];
-                num2 += line3.Length;
+                Line3D line3 = segments[index];
+                totalLength += line3.Length;
             }
             // Number of whole steps along the total length. For a total of 10 and d[0] = 3 this is
             // 3, and the loop below samples distances 0, 3, 6 and 9.
-            int num3 = (int) (num2 / d[0]);
-            for (int i = 0; i <= num3; i++)
+            int stepCount = (int) (totalLength / d[0]);
+            for (int i = 0; i <= stepCount; i++)
             {
-                double num4 = 0.0;
-                double num5 = i * d[0];
-                for (index = 0; index < list.Count; index++)
+                double segmentStart = 0.0;
+                double sampleDistance = i * d[0];
+                for (index = 0; index < segments.Count; index++)
                 {
                     // The half-open range means a distance that falls exactly on a segment joint
                     // is taken once, by the later segment. A distance equal to the full length
                     // matches no segment and adds nothing.
-                    if ((num5 >= num4) && (num5 < (num4 + list[index].Length)))
+                    if ((sampleDistance >= segmentStart) && (sampleDistance < (segmentStart + segments[index].Length)))
                     {
-                        pList.Add(list[index].GetPointAbs(num5 - num4));
+                        pList.Add(segments[index].GetPointAbs(sampleDistance - segmentStart));
                         // The 0.1 offsets are absolute lengths and are not limited to the segment,
                         // so near a joint these points fall outside the segment they are measured
                         // on.
-                        preTemp.Add(list[index].GetPointAbs((num5 - num4) - 0.1));
-                        postTemp.Add(list[index].GetPointAbs((num5 - num4) + 0.1));
+                        preTemp.Add(segments[index].GetPointAbs((sampleDistance - segmentStart) - 0.1));
+                        postTemp.Add(segments[index].GetPointAbs((sampleDistance - segmentStart) + 0.1));
                     }
-                    num4 += list[index].Length;
+                    segmentStart += segments[index].Length;
                 }
             }
         }
@@ -277,48 +277,48 @@ namespace norvoTia.sdGeometry
         {
             vek1.Normalize();
             vek2.Normalize();
-            double d = vek1.Length();
-            double num2 = vek2.Length();
+            double length1 = vek1.Length();
+            double length2 = vek2.Length();
             // After normalizing, the lengths are 1 unless a vector was zero, so this returns 0 for
             // a zero-length input.
-            if ((d * num2) <= 0.0001)
+            if ((length1 * length2) <= 0.0001)
             {
                 return 0.0;
             }
             // No clamping is done, so rounding that pushes the cosine past +1 or -1 gives NaN from
             // Acos. Any such NaN is reported as 180.
-            double num3 = Math.Acos(Dot(vek1, vek2) / (d * num2));
-            if (double.IsNaN(num3))
+            double angle = Math.Acos(Dot(vek1, vek2) / (length1 * length2));
+            if (double.IsNaN(angle))
             {
                 return 180.0;
             }
             // Radians to degrees, 180/pi.
-            num3 = num3 * 57.29577951308232;
+            angle = angle * 57.29577951308232;
             // The sign test rotates a copy of vek1 by the angle about -Z, which is a clockwise
             // turn seen from +Z. If that lands on vek2 within 1E-06, the turn from vek1 to vek2 is
-            // clockwise and the angle is returned negative. pointd2 is rotated about +Z but never
-            // compared.
-            Point3D pointd = new Point3D(vek1);
-            Point3D pointd2 = new Point3D(vek1);
-            pointd.Normalize();
-            pointd2.Normalize();
+            // clockwise and the angle is returned negative. counterClockwiseCopy is rotated about
+            // +Z but never compared.
+            Point3D clockwiseCopy = new Point3D(vek1);
+            Point3D counterClockwiseCopy = new Point3D(vek1);
+            clockwiseCopy.Normalize();
+            counterClockwiseCopy.Normalize();
             Point3D origin = new Point3D(0.0, 0.0, 0.0);
             Point3D axis = new Point3D(0.0, 0.0, 1.0);
             sdMatrix matrixform = new sdMatrix();
             matrixform.SetIdentity();
-            matrixform.Rotate(origin, axis, num3);
-            sdMatrix.TransformPointRef(ref pointd2, matrixform.mat);
+            matrixform.Rotate(origin, axis, angle);
+            sdMatrix.TransformPointRef(ref counterClockwiseCopy, matrixform.mat);
             axis.Z = -1.0;
             matrixform.SetIdentity();
-            matrixform.Rotate(origin, axis, num3);
-            sdMatrix.TransformPointRef(ref pointd, matrixform.mat);
+            matrixform.Rotate(origin, axis, angle);
+            sdMatrix.TransformPointRef(ref clockwiseCopy, matrixform.mat);
             vek2.Normalize();
             double tol = 0.000001;
-            if (pointd.Equal(vek2, tol))
+            if (clockwiseCopy.Equal(vek2, tol))
             {
-                return -num3;
+                return -angle;
             }
-            return num3;
+            return angle;
         }
 
         /// <summary>
@@ -355,8 +355,8 @@ namespace norvoTia.sdGeometry
                 ua = 1.0 * ((intersection.X - a0.X) / (a1.X - a0.X));
             }
             // The margin is 0, so hits exactly at segment ends count as intersections.
-            double num = 0.0;
-            return (((ub >= num) && (ub <= (1.0 - num))) && ((ua >= num) && (ua <= (1.0 - num))));
+            double margin = 0.0;
+            return (((ub >= margin) && (ub <= (1.0 - margin))) && ((ua >= margin) && (ua <= (1.0 - margin))));
         }
 
         /// <summary>
@@ -379,8 +379,8 @@ namespace norvoTia.sdGeometry
             {
                 ua = 1.0 * ((intersection.x - a0.x) / (a1.x - a0.x));
             }
-            double num = 0.0;
-            return (((ub >= num) && (ub <= (1.0 - num))) && ((ua >= num) && (ua <= (1.0 - num))));
+            double margin = 0.0;
+            return (((ub >= margin) && (ub <= (1.0 - margin))) && ((ua >= margin) && (ua <= (1.0 - margin))));
         }
 
         /// <summary>
@@ -390,11 +390,11 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool BoundedSegmentIntersection2D(Point2D a0, Point2D a1, Point2D b0, Point2D b1, out Point2D intersection, out double ua, out double ub)
         {
-            double num = 1E-07;
+            double tolerance = 1E-07;
             ub = 1.0 * (((((b0.y - a0.y) * (a1.x - a0.x)) - ((b0.x - a0.x) * (a1.y - a0.y))) / (((b1.x - b0.x) * (a1.y - a0.y)) - ((b1.y - b0.y) * (a1.x - a0.x)))));
             // On rejection all outputs are zeroed, so callers must not read the intersection when
             // false is returned.
-            if ((ub < -num) || (ub > (1.0 + num)))
+            if ((ub < -tolerance) || (ub > (1.0 + tolerance)))
             {
                 ua = 0.0;
                 ub = 0.0;
@@ -452,41 +452,41 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool LineSegmentIntersectionPlanar(Point3D a0, Point3D a1, Point3D b0, Point3D b1, ref Point3D intersection)
         {
-            Line3D line = new Line3D(a0, a1);
-            Line3D line2 = new Line3D(b0, b1);
+            Line3D lineA = new Line3D(a0, a1);
+            Line3D lineB = new Line3D(b0, b1);
             // Segments whose directions differ by less than 0.01 degree are treated as parallel
             // and have no single intersection.
-            if (GetAngleBetween2Vec(line.Vec, line2.Vec) < 0.01)
+            if (GetAngleBetween2Vec(lineA.Vec, lineB.Vec) < 0.01)
             {
                 return false;
             }
-            Point3D ptd = new Point3D(0);
+            Point3D perpendicular = new Point3D(0);
             // Direction perpendicular to both segments. Adding it to a0 gives the third point that
             // fixes the plane through segment a.
-            ptd.crossProd(line.Vec, line2.Vec);
-            sdPlane plane = new sdPlane();
-            plane.Set(a0, a1, a0 + ptd);
-            Point3D ptd2 = plane.intersectPoint(b0, b1);
-            sdPlane plane2 = new sdPlane();
-            plane2.Set(b0, b1, b0 + ptd);
-            Point3D ptd3 = plane2.intersectPoint(a0, a1);
+            perpendicular.crossProd(lineA.Vec, lineB.Vec);
+            sdPlane planeA = new sdPlane();
+            planeA.Set(a0, a1, a0 + perpendicular);
+            Point3D pointOnB = planeA.intersectPoint(b0, b1);
+            sdPlane planeB = new sdPlane();
+            planeB.Set(b0, b1, b0 + perpendicular);
+            Point3D pointOnA = planeB.intersectPoint(a0, a1);
             // The two closest points must agree within 1E-04. Otherwise the lines are skew and
             // pass each other without meeting.
-            if (ptd2.Distance(ptd3) < 0.0001)
+            if (pointOnB.Distance(pointOnA) < 0.0001)
             {
                 // Both parameters must lie in [0, 1], ends included, for the hit to be on both
                 // segments.
-                double num = line.GetIpos(ptd2);
-                double num2 = line2.GetIpos(ptd2);
-                if ((num < 0.0) || (num > 1.0))
+                double ua = lineA.GetIpos(pointOnB);
+                double ub = lineB.GetIpos(pointOnB);
+                if ((ua < 0.0) || (ua > 1.0))
                 {
                     return false;
                 }
-                if ((num2 < 0.0) || (num2 > 1.0))
+                if ((ub < 0.0) || (ub > 1.0))
                 {
                     return false;
                 }
-                intersection = ptd2;
+                intersection = pointOnB;
             }
             else
             {
@@ -503,22 +503,22 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool LineSegmentIntersectionWithFlag(Point3D a0, Point3D a1, Point3D b0, Point3D b1, ref Point3D intersection, out bool skew)
         {
-            Line3D line = new Line3D(a0, a1);
-            Line3D line2 = new Line3D(b0, b1);
-            if (GetAngleBetween2Vec(line.Vec, line2.Vec) < 0.01)
+            Line3D lineA = new Line3D(a0, a1);
+            Line3D lineB = new Line3D(b0, b1);
+            if (GetAngleBetween2Vec(lineA.Vec, lineB.Vec) < 0.01)
             {
                 skew = false;
                 return false;
             }
-            Point3D ptd = new Point3D(0);
-            ptd.crossProd(line.Vec, line2.Vec);
-            sdPlane plane = new sdPlane();
-            plane.Set(a0, a1, a0 + ptd);
-            Point3D ptd2 = plane.intersectPoint(b0, b1);
-            sdPlane plane2 = new sdPlane();
-            plane2.Set(b0, b1, b0 + ptd);
-            Point3D ptd3 = plane2.intersectPoint(a0, a1);
-            if (ptd2.Distance(ptd3) < 0.0001)
+            Point3D perpendicular = new Point3D(0);
+            perpendicular.crossProd(lineA.Vec, lineB.Vec);
+            sdPlane planeA = new sdPlane();
+            planeA.Set(a0, a1, a0 + perpendicular);
+            Point3D pointOnB = planeA.intersectPoint(b0, b1);
+            sdPlane planeB = new sdPlane();
+            planeB.Set(b0, b1, b0 + perpendicular);
+            Point3D pointOnA = planeB.intersectPoint(a0, a1);
+            if (pointOnB.Distance(pointOnA) < 0.0001)
             {
                 skew = false;
             }
@@ -526,17 +526,17 @@ namespace norvoTia.sdGeometry
             {
                 skew = true;
             }
-            double num = line.GetIpos(ptd2);
-            double num2 = line2.GetIpos(ptd2);
-            if ((num < 0.0) || (num > 1.0))
+            double ua = lineA.GetIpos(pointOnB);
+            double ub = lineB.GetIpos(pointOnB);
+            if ((ua < 0.0) || (ua > 1.0))
             {
                 return false;
             }
-            if ((num2 < 0.0) || (num2 > 1.0))
+            if ((ub < 0.0) || (ub > 1.0))
             {
                 return false;
             }
-            intersection = ptd2;
+            intersection = pointOnB;
             return true;
         }
 
@@ -548,30 +548,30 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool LineSegmentIntersectionOrdered(Point3D a0, Point3D a1, Point3D b0, Point3D b1, ref Point3D intersection)
         {
-            Line3D line = new Line3D(a0, a1);
-            Line3D line2 = new Line3D(b0, b1);
-            if (GetAngleBetween2Vec(line.Vec, line2.Vec) < 0.01)
+            Line3D lineA = new Line3D(a0, a1);
+            Line3D lineB = new Line3D(b0, b1);
+            if (GetAngleBetween2Vec(lineA.Vec, lineB.Vec) < 0.01)
             {
                 return false;
             }
-            Point3D ptd = new Point3D(0);
-            ptd.crossProd(line.Vec, line2.Vec);
-            sdPlane plane = new sdPlane();
-            plane.Set(a0, a1, a0 + ptd);
-            Point3D ptd2 = plane.intersectPoint(b0, b1);
-            sdPlane plane2 = new sdPlane();
-            plane2.Set(b0, b1, b0 + ptd);
-            Point3D ptd3 = plane2.intersectPoint(a0, a1);
-            if (ptd2.Distance(ptd3) < 0.0001)
+            Point3D perpendicular = new Point3D(0);
+            perpendicular.crossProd(lineA.Vec, lineB.Vec);
+            sdPlane planeA = new sdPlane();
+            planeA.Set(a0, a1, a0 + perpendicular);
+            Point3D pointOnB = planeA.intersectPoint(b0, b1);
+            sdPlane planeB = new sdPlane();
+            planeB.Set(b0, b1, b0 + perpendicular);
+            Point3D pointOnA = planeB.intersectPoint(a0, a1);
+            if (pointOnB.Distance(pointOnA) < 0.0001)
             {
-                double num = line.GetIpos(ptd2);
-                double num2 = line2.GetIpos(ptd2);
-                intersection = ptd2;
-                if ((num < 0.0) || (num > 1.0))
+                double ua = lineA.GetIpos(pointOnB);
+                double ub = lineB.GetIpos(pointOnB);
+                intersection = pointOnB;
+                if ((ua < 0.0) || (ua > 1.0))
                 {
                     return false;
                 }
-                if ((num2 < 0.0) || (num2 > 1.0))
+                if ((ub < 0.0) || (ub > 1.0))
                 {
                     return false;
                 }
