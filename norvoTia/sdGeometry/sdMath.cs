@@ -603,11 +603,11 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Point3D CrossProduct(Point3D Vector1, Point3D Vector2)
         {
-            Point3D pointd = new Point3D(0.0, 0.0, 0.0);
-            pointd.x = (Vector1.y * Vector2.z) - (Vector1.z * Vector2.y);
-            pointd.y = (Vector1.z * Vector2.x) - (Vector1.x * Vector2.z);
-            pointd.z = (Vector1.x * Vector2.y) - (Vector1.y * Vector2.x);
-            return pointd;
+            Point3D cross = new Point3D(0.0, 0.0, 0.0);
+            cross.x = (Vector1.y * Vector2.z) - (Vector1.z * Vector2.y);
+            cross.y = (Vector1.z * Vector2.x) - (Vector1.x * Vector2.z);
+            cross.z = (Vector1.x * Vector2.y) - (Vector1.y * Vector2.x);
+            return cross;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -635,15 +635,15 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Point3D PointListCentroid(Point3DList points)
         {
-            Point3D ptd = new Point3D(0.0, 0.0, 0.0);
+            Point3D centroid = new Point3D(0.0, 0.0, 0.0);
             for (int i = 0; i < points.Count; i++)
             {
-                ptd += points[i];
+                centroid += points[i];
             }
-            ptd.x = ptd.x / points.Count;
-            ptd.y = ptd.y / points.Count;
-            ptd.z = ptd.z / points.Count;
-            return ptd;
+            centroid.x = centroid.x / points.Count;
+            centroid.y = centroid.y / points.Count;
+            centroid.z = centroid.z / points.Count;
+            return centroid;
         }
 
         /// <summary>
@@ -654,12 +654,12 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Point3D Normal(Point3D[] Triangle)
         {
-            Point3D vector = Vector(Triangle[2], Triangle[1]);
-            Point3D point2 = Vector(Triangle[0], Triangle[1]);
-            Point3D ptd3 = new Point3D(0.0, 0.0, 0.0);
-            ptd3 = CrossProduct(vector, point2);
-            ptd3.Normalize();
-            return ptd3;
+            Point3D toT2 = Vector(Triangle[2], Triangle[1]);
+            Point3D toT0 = Vector(Triangle[0], Triangle[1]);
+            Point3D normal = new Point3D(0.0, 0.0, 0.0);
+            normal = CrossProduct(toT2, toT0);
+            normal.Normalize();
+            return normal;
         }
 
         /// <summary>
@@ -669,40 +669,40 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Point3D TriangleUnitNormal(Point3D[] triangle)
         {
-            Point3D vector = Vector(triangle[2], triangle[0]);
-            Point3D point2 = Vector(triangle[1], triangle[0]);
-            Point3D ptd3 = new Point3D(0.0, 0.0, 0.0);
-            ptd3 = CrossProduct(vector, point2);
-            ptd3.Normalize();
-            return ptd3;
+            Point3D toT2 = Vector(triangle[2], triangle[0]);
+            Point3D toT1 = Vector(triangle[1], triangle[0]);
+            Point3D normal = new Point3D(0.0, 0.0, 0.0);
+            normal = CrossProduct(toT2, toT1);
+            normal.Normalize();
+            return normal;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int intersect_RayTriangleNoRayLimit(Point3D P0, Point3D P1, Point3D[] T, ref Point3D I)
         {
-            Point3D ptd = new Point3D();
-            Point3D ptd2 = new Point3D();
-            Point3D ptd3 = new Point3D();
-            Point3D ptd4 = new Point3D();
-            Point3D ptd5 = new Point3D();
-            Point3D ptd6 = new Point3D();
-            ptd = T[1] - T[0];
-            ptd2 = T[2] - T[0];
-            // ptd3 serves as the plane normal. When it is the origin, the edges are parallel and
-            // the triangle is degenerate.
-            if ((ptd3 = ptd * ptd2).IsOrigin())
+            Point3D edgeU = new Point3D();
+            Point3D edgeV = new Point3D();
+            Point3D planeNormal = new Point3D();
+            Point3D direction = new Point3D();
+            Point3D startOffset = new Point3D();
+            Point3D hitOffset = new Point3D();
+            edgeU = T[1] - T[0];
+            edgeV = T[2] - T[0];
+            // planeNormal serves as the plane normal. When it is the origin, the edges are
+            // parallel and the triangle is degenerate.
+            if ((planeNormal = edgeU * edgeV).IsOrigin())
             {
                 return -1;
             }
-            ptd4 = P1 - P0;
-            ptd5 = P0 - T[0];
-            double num = -Dot(ptd3, ptd5);
-            double num2 = Dot(ptd3, ptd4);
-            // A line parallel to the plane either lies in it (num is also 0, so 2) or misses it
-            // (0). These comparisons are exact, not toleranced.
-            if (num2 == 0.0)
+            direction = P1 - P0;
+            startOffset = P0 - T[0];
+            double numerator = -Dot(planeNormal, startOffset);
+            double denominator = Dot(planeNormal, direction);
+            // A line parallel to the plane either lies in it (numerator is also 0, so 2) or
+            // misses it (0). These comparisons are exact, not toleranced.
+            if (denominator == 0.0)
             {
-                if (num == 0.0)
+                if (numerator == 0.0)
                 {
                     return 2;
                 }
@@ -710,35 +710,35 @@ namespace norvoTia.sdGeometry
             }
             // Parameter along P0 to P1 where the plane is met. It is not limited to [0, 1], so the
             // whole infinite line is tested.
-            double num3 = num / num2;
-            I = P0 + (num3 * ptd4);
+            double lineParam = numerator / denominator;
+            I = P0 + (lineParam * direction);
             // The barycentric test runs in Rational so that the boundary comparisons below are
             // exact for the values converted from double.
-            Rational rational = (Rational) Dot(ptd, ptd);
-            Rational rational2 = (Rational) Dot(ptd, ptd2);
-            Rational rational3 = (Rational) Dot(ptd2, ptd2);
-            ptd6 = I - T[0];
-            Rational rational4 = (Rational) Dot(ptd6, ptd);
-            Rational rational5 = (Rational) Dot(ptd6, ptd2);
+            Rational uu = (Rational) Dot(edgeU, edgeU);
+            Rational uv = (Rational) Dot(edgeU, edgeV);
+            Rational vv = (Rational) Dot(edgeV, edgeV);
+            hitOffset = I - T[0];
+            Rational wu = (Rational) Dot(hitOffset, edgeU);
+            Rational wv = (Rational) Dot(hitOffset, edgeV);
             // Denominator uv*uv - uu*vv of the barycentric solve. It is non-zero because the
             // triangle has area.
-            Rational rational6 = (rational2 * rational2) - (rational * rational3);
+            Rational baryDenominator = (uv * uv) - (uu * vv);
             // First barycentric coordinate, the weight of edge T2 - T0. A hit needs it in [0, 1].
-            Rational rational7 = ((rational2 * rational5) - (rational3 * rational4)) / rational6;
-            if ((rational7 < (Rational) 0.0) || (rational7 > (Rational) 1.0))
+            Rational weightU = ((uv * wv) - (vv * wu)) / baryDenominator;
+            if ((weightU < (Rational) 0.0) || (weightU > (Rational) 1.0))
             {
                 return 0;
             }
             // Second coordinate, the weight of edge T1 - T0. The point is inside when both
             // coordinates are non-negative and their sum is at most 1.
-            Rational rational8 = ((rational2 * rational4) - (rational * rational5)) / rational6;
-            if ((rational8 < (Rational) 0.0) || ((rational7 + rational8) > (Rational) 1.0))
+            Rational weightV = ((uv * wu) - (uu * wv)) / baryDenominator;
+            if ((weightV < (Rational) 0.0) || ((weightU + weightV) > (Rational) 1.0))
             {
                 return 0;
             }
             // Any coordinate exactly at 0 or 1, or a sum exactly 1, puts the point on the
             // triangle's border.
-            if (((rational7 == (Rational) 0) || (rational7 == (Rational) 1)) || ((rational8 == (Rational) 0) || ((rational7 + rational8) == (Rational) 1)))
+            if (((weightU == (Rational) 0) || (weightU == (Rational) 1)) || ((weightV == (Rational) 0) || ((weightU + weightV) == (Rational) 1)))
             {
                 return 2;
             }
@@ -752,50 +752,50 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int RayTriangleRational(Point3DRat p0, Point3DRat p1, Point3DRat[] triangle, ref Point3DRat intersection)
         {
-            Point3DRat pointdrat = new Point3DRat();
-            Point3DRat pointdrat2 = new Point3DRat();
-            Point3DRat pointdrat3 = new Point3DRat();
-            Point3DRat pointdrat4 = new Point3DRat();
-            Point3DRat pointdrat5 = new Point3DRat();
-            Point3DRat pointdrat6 = new Point3DRat();
-            pointdrat = triangle[1] - triangle[0];
-            pointdrat2 = triangle[2] - triangle[0];
-            if ((pointdrat3 = pointdrat * pointdrat2).IsOrigin())
+            Point3DRat edgeU = new Point3DRat();
+            Point3DRat edgeV = new Point3DRat();
+            Point3DRat planeNormal = new Point3DRat();
+            Point3DRat direction = new Point3DRat();
+            Point3DRat startOffset = new Point3DRat();
+            Point3DRat hitOffset = new Point3DRat();
+            edgeU = triangle[1] - triangle[0];
+            edgeV = triangle[2] - triangle[0];
+            if ((planeNormal = edgeU * edgeV).IsOrigin())
             {
                 return -1;
             }
-            pointdrat4 = p1 - p0;
-            pointdrat5 = p0 - triangle[0];
-            Rational rational = -Dot(pointdrat3, pointdrat5);
-            Rational rational2 = Dot(pointdrat3, pointdrat4);
-            if (rational2 == (Rational) 0)
+            direction = p1 - p0;
+            startOffset = p0 - triangle[0];
+            Rational numerator = -Dot(planeNormal, startOffset);
+            Rational denominator = Dot(planeNormal, direction);
+            if (denominator == (Rational) 0)
             {
-                if (rational == (Rational) 0)
+                if (numerator == (Rational) 0)
                 {
                     return 2;
                 }
                 return 0;
             }
-            Rational rational3 = rational / rational2;
-            intersection = p0 + (rational3 * pointdrat4);
-            Rational rational4 = Dot(pointdrat, pointdrat);
-            Rational rational5 = Dot(pointdrat, pointdrat2);
-            Rational rational6 = Dot(pointdrat2, pointdrat2);
-            pointdrat6 = intersection - triangle[0];
-            Rational rational7 = Dot(pointdrat6, pointdrat);
-            Rational rational8 = Dot(pointdrat6, pointdrat2);
-            Rational rational9 = (rational5 * rational5) - (rational4 * rational6);
-            Rational rational10 = ((rational5 * rational8) - (rational6 * rational7)) / rational9;
-            if ((rational10 < (Rational) 0.0) || (rational10 > (Rational) 1.0))
+            Rational lineParam = numerator / denominator;
+            intersection = p0 + (lineParam * direction);
+            Rational uu = Dot(edgeU, edgeU);
+            Rational uv = Dot(edgeU, edgeV);
+            Rational vv = Dot(edgeV, edgeV);
+            hitOffset = intersection - triangle[0];
+            Rational wu = Dot(hitOffset, edgeU);
+            Rational wv = Dot(hitOffset, edgeV);
+            Rational baryDenominator = (uv * uv) - (uu * vv);
+            Rational weightU = ((uv * wv) - (vv * wu)) / baryDenominator;
+            if ((weightU < (Rational) 0.0) || (weightU > (Rational) 1.0))
             {
                 return 0;
             }
-            Rational rational11 = ((rational5 * rational7) - (rational4 * rational8)) / rational9;
-            if ((rational11 < (Rational) 0.0) || ((rational10 + rational11) > (Rational) 1.0))
+            Rational weightV = ((uv * wu) - (uu * wv)) / baryDenominator;
+            if ((weightV < (Rational) 0.0) || ((weightU + weightV) > (Rational) 1.0))
             {
                 return 0;
             }
-            if (((rational10 == (Rational) 0) || (rational10 == (Rational) 1)) || ((rational11 == (Rational) 0) || ((rational10 + rational11) == (Rational) 1)))
+            if (((weightU == (Rational) 0) || (weightU == (Rational) 1)) || ((weightV == (Rational) 0) || ((weightU + weightV) == (Rational) 1)))
             {
                 return 2;
             }
@@ -809,58 +809,58 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int intersect_RayTriangle(Point3DRat P0, Point3DRat P1, Point3DRat[] T, ref Point3DRat I)
         {
-            Point3DRat pointdrat = new Point3DRat();
-            Point3DRat pointdrat2 = new Point3DRat();
-            Point3DRat pointdrat3 = new Point3DRat();
-            Point3DRat pointdrat4 = new Point3DRat();
-            Point3DRat pointdrat5 = new Point3DRat();
-            Point3DRat pointdrat6 = new Point3DRat();
-            pointdrat = T[1] - T[0];
-            pointdrat2 = T[2] - T[0];
-            if ((pointdrat3 = pointdrat * pointdrat2).IsOrigin())
+            Point3DRat edgeU = new Point3DRat();
+            Point3DRat edgeV = new Point3DRat();
+            Point3DRat planeNormal = new Point3DRat();
+            Point3DRat direction = new Point3DRat();
+            Point3DRat startOffset = new Point3DRat();
+            Point3DRat hitOffset = new Point3DRat();
+            edgeU = T[1] - T[0];
+            edgeV = T[2] - T[0];
+            if ((planeNormal = edgeU * edgeV).IsOrigin())
             {
                 return -1;
             }
-            pointdrat4 = P1 - P0;
-            pointdrat5 = P0 - T[0];
-            Rational rational = -Dot(pointdrat3, pointdrat5);
-            Rational rational2 = Dot(pointdrat3, pointdrat4);
-            if (rational2 == (Rational) 0)
+            direction = P1 - P0;
+            startOffset = P0 - T[0];
+            Rational numerator = -Dot(planeNormal, startOffset);
+            Rational denominator = Dot(planeNormal, direction);
+            if (denominator == (Rational) 0)
             {
-                if (rational == (Rational) 0)
+                if (numerator == (Rational) 0)
                 {
                     return 2;
                 }
                 return 0;
             }
-            Rational rational3 = rational / rational2;
-            if (rational3 < (Rational) 0.0)
+            Rational lineParam = numerator / denominator;
+            if (lineParam < (Rational) 0.0)
             {
                 return 0;
             }
-            if (rational3 > (Rational) 1.0)
+            if (lineParam > (Rational) 1.0)
             {
                 return 0;
             }
-            I = P0 + (rational3 * pointdrat4);
-            Rational rational4 = Dot(pointdrat, pointdrat);
-            Rational rational5 = Dot(pointdrat, pointdrat2);
-            Rational rational6 = Dot(pointdrat2, pointdrat2);
-            pointdrat6 = I - T[0];
-            Rational rational7 = Dot(pointdrat6, pointdrat);
-            Rational rational8 = Dot(pointdrat6, pointdrat2);
-            Rational rational9 = (rational5 * rational5) - (rational4 * rational6);
-            Rational rational10 = ((rational5 * rational8) - (rational6 * rational7)) / rational9;
-            if ((rational10 < (Rational) 0.0) || (rational10 > (Rational) 1.0))
+            I = P0 + (lineParam * direction);
+            Rational uu = Dot(edgeU, edgeU);
+            Rational uv = Dot(edgeU, edgeV);
+            Rational vv = Dot(edgeV, edgeV);
+            hitOffset = I - T[0];
+            Rational wu = Dot(hitOffset, edgeU);
+            Rational wv = Dot(hitOffset, edgeV);
+            Rational baryDenominator = (uv * uv) - (uu * vv);
+            Rational weightU = ((uv * wv) - (vv * wu)) / baryDenominator;
+            if ((weightU < (Rational) 0.0) || (weightU > (Rational) 1.0))
             {
                 return 0;
             }
-            Rational rational11 = ((rational5 * rational7) - (rational4 * rational8)) / rational9;
-            if ((rational11 < (Rational) 0.0) || ((rational10 + rational11) > (Rational) 1.0))
+            Rational weightV = ((uv * wu) - (uu * wv)) / baryDenominator;
+            if ((weightV < (Rational) 0.0) || ((weightU + weightV) > (Rational) 1.0))
             {
                 return 0;
             }
-            if (((rational10 == (Rational) 0) || (rational10 == (Rational) 1)) || ((rational11 == (Rational) 0) || ((rational10 + rational11) == (Rational) 1)))
+            if (((weightU == (Rational) 0) || (weightU == (Rational) 1)) || ((weightV == (Rational) 0) || ((weightU + weightV) == (Rational) 1)))
             {
                 return 2;
             }
@@ -874,31 +874,31 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int intersect_RayTriangle(Point3D P0, Point3D P1, Point3D[] T, ref Point3D I)
         {
-            Point3D ptd = new Point3D();
-            Point3D ptd2 = new Point3D();
-            Point3D ptd3 = new Point3D();
-            Point3D ptd4 = new Point3D();
-            Point3D ptd5 = new Point3D();
-            Point3D ptd6 = new Point3D();
-            double num3;
-            double num4;
-            double num5;
-            double num6 = 1E-08;
-            ptd = T[1] - T[0];
-            ptd2 = T[2] - T[0];
-            if ((ptd3 = ptd * ptd2).IsOrigin())
+            Point3D edgeU = new Point3D();
+            Point3D edgeV = new Point3D();
+            Point3D planeNormal = new Point3D();
+            Point3D direction = new Point3D();
+            Point3D startOffset = new Point3D();
+            Point3D hitOffset = new Point3D();
+            double lineParam;
+            double numerator;
+            double denominator;
+            double parallelTolerance = 1E-08;
+            edgeU = T[1] - T[0];
+            edgeV = T[2] - T[0];
+            if ((planeNormal = edgeU * edgeV).IsOrigin())
             {
                 return -1;
             }
-            ptd4 = P1 - P0;
-            ptd5 = P0 - T[0];
-            num4 = -Dot(ptd3, ptd5);
-            num5 = Dot(ptd3, ptd4);
+            direction = P1 - P0;
+            startOffset = P0 - T[0];
+            numerator = -Dot(planeNormal, startOffset);
+            denominator = Dot(planeNormal, direction);
             // Plane parallelism is judged with a tolerance of 1E-08 on the dot product, but
             // coplanarity is still tested with exact zero.
-            if (Math.Abs(num5) < num6)
+            if (Math.Abs(denominator) < parallelTolerance)
             {
-                if (num4 == 0.0)
+                if (numerator == 0.0)
                 {
                     return 2;
                 }
@@ -906,31 +906,31 @@ namespace norvoTia.sdGeometry
             }
             // Hits within 1E-05 of either end of the segment, in parameter units, are rejected, so
             // a segment that only touches the triangle at an end point does not count.
-            double num7 = 0.00001;
-            num3 = num4 / num5;
-            if (num3 < (0.0 + num7))
+            double endMargin = 0.00001;
+            lineParam = numerator / denominator;
+            if (lineParam < (0.0 + endMargin))
             {
                 return 0;
             }
-            if (num3 > (1.0 - num7))
+            if (lineParam > (1.0 - endMargin))
             {
                 return 0;
             }
-            I = P0 + (num3 * ptd4);
-            double num8 = Dot(ptd, ptd);
-            double num9 = Dot(ptd, ptd2);
-            double num10 = Dot(ptd2, ptd2);
-            ptd6 = I - T[0];
-            double num11 = Dot(ptd6, ptd);
-            double num12 = Dot(ptd6, ptd2);
-            double num13 = (num9 * num9) - (num8 * num10);
-            double num14 = ((num9 * num12) - (num10 * num11)) / num13;
-            if ((num14 < 0.0) || (num14 > 1.0))
+            I = P0 + (lineParam * direction);
+            double uu = Dot(edgeU, edgeU);
+            double uv = Dot(edgeU, edgeV);
+            double vv = Dot(edgeV, edgeV);
+            hitOffset = I - T[0];
+            double wu = Dot(hitOffset, edgeU);
+            double wv = Dot(hitOffset, edgeV);
+            double baryDenominator = (uv * uv) - (uu * vv);
+            double weightU = ((uv * wv) - (vv * wu)) / baryDenominator;
+            if ((weightU < 0.0) || (weightU > 1.0))
             {
                 return 0;
             }
-            double num15 = ((num9 * num11) - (num8 * num12)) / num13;
-            if ((num15 < 0.0) || ((num14 + num15 )> 1.0))
+            double weightV = ((uv * wu) - (uu * wv)) / baryDenominator;
+            if ((weightV < 0.0) || ((weightU + weightV )> 1.0))
             {
                 return 0;
             }
@@ -945,82 +945,82 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int RayTriangleWithTolerance(Point3D p0, Point3D p1, Point3D[] triangle, ref Point3D intersection, double tolerance)
         {
-            Point3D ptd = new Point3D();
-            Point3D ptd2 = new Point3D();
-            Point3D ptd3 = new Point3D();
-            Point3D ptd4 = new Point3D();
-            Point3D ptd5 = new Point3D();
-            Point3D ptd6 = new Point3D();
-            double num5;
-            double num6;
-            double num7;
-            double num8 = 1E-08;
-            ptd = triangle[1] - triangle[0];
-            ptd2 = triangle[2] - triangle[0];
-            if ((ptd3 = ptd * ptd2).IsOrigin())
+            Point3D edgeU = new Point3D();
+            Point3D edgeV = new Point3D();
+            Point3D planeNormal = new Point3D();
+            Point3D direction = new Point3D();
+            Point3D startOffset = new Point3D();
+            Point3D hitOffset = new Point3D();
+            double lineParam;
+            double numerator;
+            double denominator;
+            double parallelTolerance = 1E-08;
+            edgeU = triangle[1] - triangle[0];
+            edgeV = triangle[2] - triangle[0];
+            if ((planeNormal = edgeU * edgeV).IsOrigin())
             {
                 return -1;
             }
-            ptd4 = p1 - p0;
-            ptd5 = p0 - triangle[0];
-            num6 = -Dot(ptd3, ptd5);
-            num7 = Dot(ptd3, ptd4);
-            if (Math.Abs(num7) < num8)
+            direction = p1 - p0;
+            startOffset = p0 - triangle[0];
+            numerator = -Dot(planeNormal, startOffset);
+            denominator = Dot(planeNormal, direction);
+            if (Math.Abs(denominator) < parallelTolerance)
             {
-                if (num6 == 0.0)
+                if (numerator == 0.0)
                 {
                     return 2;
                 }
                 return 0;
             }
-            num5 = num6 / num7;
-            if (num5 < 0.0)
+            lineParam = numerator / denominator;
+            if (lineParam < 0.0)
             {
                 return 0;
             }
-            if (num5 > 1.0)
+            if (lineParam > 1.0)
             {
                 return 0;
             }
-            intersection = p0 + (num5 * ptd4);
-            double num9 = Dot(ptd, ptd);
-            double num10 = Dot(ptd, ptd2);
-            double num11 = Dot(ptd2, ptd2);
-            ptd6 = intersection - triangle[0];
-            double num12 = Dot(ptd6, ptd);
-            double num13 = Dot(ptd6, ptd2);
-            double num14 = (num10 * num10) - (num9 * num11);
-            double num15 = ((num10 * num13) - (num11 * num12)) / num14;
+            intersection = p0 + (lineParam * direction);
+            double uu = Dot(edgeU, edgeU);
+            double uv = Dot(edgeU, edgeV);
+            double vv = Dot(edgeV, edgeV);
+            hitOffset = intersection - triangle[0];
+            double wu = Dot(hitOffset, edgeU);
+            double wv = Dot(hitOffset, edgeV);
+            double baryDenominator = (uv * uv) - (uu * vv);
+            double weightU = ((uv * wv) - (vv * wu)) / baryDenominator;
             // Which edges are checked for nearness depends on whether the first coordinate is
             // below 0.5.
-            if (num15 < 0.5)
+            if (weightU < 0.5)
             {
-                if ((Math.Abs(num15) < tolerance) || (Math.Abs(num15 - 1.0) < tolerance))
+                if ((Math.Abs(weightU) < tolerance) || (Math.Abs(weightU - 1.0) < tolerance))
                 {
                     return 3;
                 }
             }
-            else if (Math.Abs(num15) < tolerance)
+            else if (Math.Abs(weightU) < tolerance)
             {
                 return 3;
             }
-            if ((num15 < 0.0) || (num15 > 1.0))
+            if ((weightU < 0.0) || (weightU > 1.0))
             {
                 return 0;
             }
-            double num16 = ((num10 * num12) - (num9 * num13)) / num14;
-            if (num15 < 0.5)
+            double weightV = ((uv * wu) - (uu * wv)) / baryDenominator;
+            if (weightU < 0.5)
             {
-                if ((Math.Abs(num16) < tolerance) || (Math.Abs((num15 + num16) - 1.0) < tolerance))
+                if ((Math.Abs(weightV) < tolerance) || (Math.Abs((weightU + weightV) - 1.0) < tolerance))
                 {
                     return 3;
                 }
             }
-            else if (Math.Abs(num16) < tolerance)
+            else if (Math.Abs(weightV) < tolerance)
             {
                 return 3;
             }
-            if ((num16 < 0.0) || ((num15 + num16) > 1.0))
+            if ((weightV < 0.0) || ((weightU + weightV) > 1.0))
             {
                 return 0;
             }
@@ -1046,51 +1046,51 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Point3D TriangleOffsetAlongNormal(Point3D point, Point3D[] triangle, Point3D normal)
         {
-            double num = 0.0;
-            Point3D[] T = new Point3D[3];
-            Point3D[] T2 = new Point3D[3];
-            Point3D[] T3 = new Point3D[3];
-            T2[0] = triangle[0];
-            T2[1] = triangle[1];
-            T2[2] = triangle[2];
-            T3[0] = triangle[2];
-            T3[1] = triangle[1];
-            T3[2] = triangle[0];
-            Point3D point1 = Normal(T2);
-            Point3D point2 = Normal(T3);
-            Point3D pointd3 = normal;
-            pointd3.Normalize();
-            Point3D pointd4 = new Point3D(0.0, 0.0, 0.0);
+            double distance = 0.0;
+            Point3D[] chosen = new Point3D[3];
+            Point3D[] forward = new Point3D[3];
+            Point3D[] reversed = new Point3D[3];
+            forward[0] = triangle[0];
+            forward[1] = triangle[1];
+            forward[2] = triangle[2];
+            reversed[0] = triangle[2];
+            reversed[1] = triangle[1];
+            reversed[2] = triangle[0];
+            Point3D forwardNormal = Normal(forward);
+            Point3D reversedNormal = Normal(reversed);
+            Point3D unitNormal = normal;
+            unitNormal.Normalize();
+            Point3D chosenNormal = new Point3D(0.0, 0.0, 0.0);
             // If any component of the reversed-winding normal is closer to normal, the reversed
             // order is used.
-            if ((((Math.Abs((double) (point1.x - pointd3.x)) > Math.Abs((double) (point2.x - pointd3.x))) || (Math.Abs((double) (point1.y - pointd3.y)) > Math.Abs((double) (point2.y - pointd3.y)))) || (Math.Abs((double) (point1.Z - pointd3.Z)) > Math.Abs((double) (point2.Z - pointd3.Z)))))
+            if ((((Math.Abs((double) (forwardNormal.x - unitNormal.x)) > Math.Abs((double) (reversedNormal.x - unitNormal.x))) || (Math.Abs((double) (forwardNormal.y - unitNormal.y)) > Math.Abs((double) (reversedNormal.y - unitNormal.y)))) || (Math.Abs((double) (forwardNormal.Z - unitNormal.Z)) > Math.Abs((double) (reversedNormal.Z - unitNormal.Z)))))
             {
-                T[0] = T3[0];
-                T[1] = T3[1];
-                T[2] = T3[2];
+                chosen[0] = reversed[0];
+                chosen[1] = reversed[1];
+                chosen[2] = reversed[2];
             }
             else
             {
-                T[0] = T2[0];
-                T[1] = T2[1];
-                T[2] = T2[2];
+                chosen[0] = forward[0];
+                chosen[1] = forward[1];
+                chosen[2] = forward[2];
             }
-            pointd4 = Normal(T);
-            double num2 = PlaneOffset(pointd4, T[0]);
-            num = ((((pointd4.x * point.x) + (pointd4.y * point.y)) + (pointd4.Z * point.Z)) + num2);
-            Point3D pointd = new Point3D(0.0, 0.0, 0.0);
+            chosenNormal = Normal(chosen);
+            double offset = PlaneOffset(chosenNormal, chosen[0]);
+            distance = ((((chosenNormal.x * point.x) + (chosenNormal.y * point.y)) + (chosenNormal.Z * point.Z)) + offset);
+            Point3D result = new Point3D(0.0, 0.0, 0.0);
             // Length of normal. The result is scaled by distance / length so that a non-unit
             // normal still gives the true distance. A zero normal yields a zero vector.
-            double num3 = Math.Pow((Math.Pow(normal.x, 2.0) + Math.Pow(normal.y, 2.0)) + Math.Pow(normal.Z, 2.0), 0.5);
-            double num4 = 0.0;
-            if (num3 != 0.0)
+            double normalLength = Math.Pow((Math.Pow(normal.x, 2.0) + Math.Pow(normal.y, 2.0)) + Math.Pow(normal.Z, 2.0), 0.5);
+            double scale = 0.0;
+            if (normalLength != 0.0)
             {
-                num4 = num / num3;
+                scale = distance / normalLength;
             }
-            pointd.x = num4 * normal.X;
-            pointd.y = num4 * normal.y;
-            pointd.Z = num4 * normal.Z;
-            return pointd;
+            result.x = scale * normal.X;
+            result.y = scale * normal.y;
+            result.Z = scale * normal.Z;
+            return result;
         }
 
         /// <summary>
@@ -1100,11 +1100,11 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double PointDistanceFromPlane(Point3D[] vPoly, Point3D pt)
         {
-            double num = 0.0;
-            Point3D point = Normal(vPoly);
-            double num2 = PlaneOffset(point, vPoly[0]);
-            num = ((((point.x * pt.x) + (point.y * pt.y)) + (point.z * pt.z)) + num2);
-            return num;
+            double distance = 0.0;
+            Point3D normal = Normal(vPoly);
+            double offset = PlaneOffset(normal, vPoly[0]);
+            distance = ((((normal.x * pt.x) + (normal.y * pt.y)) + (normal.z * pt.z)) + offset);
+            return distance;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1133,24 +1133,24 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void RemoveStraightRedundantPts(Point3DList profile)
         {
-            bool flag = true;
-            while (flag)
+            bool removed = true;
+            while (removed)
             {
-                flag = false;
+                removed = false;
                 for (int i = 0; i < profile.Count; i++)
                 {
                     // The modulo wraps indices, so the last two checks look at the closing edge
                     // and the first edge.
-                    Point3D vek = profile[(i + 1) % profile.Count] - profile[i];
-                    Point3D vek2 = profile[(i + 2) % profile.Count] - profile[(i + 1) % profile.Count];
-                    double angle = GetAngleBetween2Vec(vek, vek2);
+                    Point3D incoming = profile[(i + 1) % profile.Count] - profile[i];
+                    Point3D outgoing = profile[(i + 2) % profile.Count] - profile[(i + 1) % profile.Count];
+                    double angle = GetAngleBetween2Vec(incoming, outgoing);
                     // Tolerance of 0.001 degree. A zero-length edge from duplicate points gives
                     // NaN here, and NaN never passes this test, so duplicate points are not
                     // removed.
                     if ((Math.Abs(angle) < 0.001) || (Math.Abs((double) (angle - 180.0)) < 0.001))
                     {
                         profile.RemoveAt((i + 1) % profile.Count);
-                        flag = true;
+                        removed = true;
                         break;
                     }
                 }
@@ -1164,21 +1164,21 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double GetAngleBetween2Vec(Point3D vek1, Point3D vek2)
         {
-            double d = vek1.Length();
-            double num2 = vek2.Length();
-            double num3 = Dot(vek1, vek2) / (d * num2);
+            double length1 = vek1.Length();
+            double length2 = vek2.Length();
+            double cosine = Dot(vek1, vek2) / (length1 * length2);
             // Rounding can push the cosine slightly past plus or minus 1. Without the clamp, Acos
             // would return NaN for nearly parallel vectors.
-            if (num3 > 1.0)
+            if (cosine > 1.0)
             {
-                num3 = 1.0;
+                cosine = 1.0;
             }
-            else if (num3 < -1.0)
+            else if (cosine < -1.0)
             {
-                num3 = -1.0;
+                cosine = -1.0;
             }
-            double num4 = Math.Acos(num3);
-            return (num4 * 57.29577951308232);
+            double radians = Math.Acos(cosine);
+            return (radians * 57.29577951308232);
         }
 
         /// <summary>
@@ -1189,21 +1189,21 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double GetAngleBetween2Vec(Point2D vek1, Point2D vek2)
         {
-            double num = FindAngle(vek1);
-            double num2 = FindAngle(vek2);
-            double num3 = Math.Abs(num - num2);
-            if (num3 > 180.0)
+            double angle1 = FindAngle(vek1);
+            double angle2 = FindAngle(vek2);
+            double difference = Math.Abs(angle1 - angle2);
+            if (difference > 180.0)
             {
-                if (num < num2)
+                if (angle1 < angle2)
                 {
-                    num += 360.0;
+                    angle1 += 360.0;
                 }
                 else
                 {
-                    num2 += 360.0;
+                    angle2 += 360.0;
                 }
             }
-            return Math.Abs(num - num2);
+            return Math.Abs(angle1 - angle2);
         }
 
         /// <summary>
@@ -1212,12 +1212,12 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Point3D NormalSolidFast(Point3DEx[] Triangle)
         {
-            Point3D vector = Vector(Triangle[2].To3D, Triangle[0].To3D);
-            Point3D point2 = Vector(Triangle[1].To3D, Triangle[0].To3D);
-            Point3D ptd3 = new Point3D(0.0, 0.0, 0.0);
-            ptd3 = CrossProduct(vector, point2);
-            ptd3.Normalize();
-            return ptd3;
+            Point3D toT2 = Vector(Triangle[2].To3D, Triangle[0].To3D);
+            Point3D toT1 = Vector(Triangle[1].To3D, Triangle[0].To3D);
+            Point3D normal = new Point3D(0.0, 0.0, 0.0);
+            normal = CrossProduct(toT2, toT1);
+            normal.Normalize();
+            return normal;
         }
 
         /// <summary>
@@ -1226,11 +1226,11 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Point3DRat NormalSolidFast(Point3DRat[] Triangle)
         {
-            Point3DRat vector = Vector(Triangle[2], Triangle[0]);
-            Point3DRat point2 = Vector(Triangle[1], Triangle[0]);
-            Point3DRat ptdrat3 = CrossProduct(vector, point2);
-            ptdrat3.Normalize();
-            return ptdrat3;
+            Point3DRat toT2 = Vector(Triangle[2], Triangle[0]);
+            Point3DRat toT1 = Vector(Triangle[1], Triangle[0]);
+            Point3DRat normal = CrossProduct(toT2, toT1);
+            normal.Normalize();
+            return normal;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1252,22 +1252,22 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static decimal GetAngleBetween2Vec(Point3DEx vek1, Point3DEx vek2)
         {
-            decimal d = vek1.Length();
-            decimal num2 = vek2.Length();
-            decimal num3 = Dot(vek1, vek2) / (d * num2);
-            if (num3 > 1m)
+            decimal length1 = vek1.Length();
+            decimal length2 = vek2.Length();
+            decimal cosine = Dot(vek1, vek2) / (length1 * length2);
+            if (cosine > 1m)
             {
-                num3 = 1m;
+                cosine = 1m;
             }
-            else if (num3 < -1m)
+            else if (cosine < -1m)
             {
-                num3 = -1m;
+                cosine = -1m;
             }
             // A zero vector makes the ratio a division by decimal zero, which throws
             // DivideByZeroException before this point.
-            decimal num4 = (decimal) Math.Acos((double) num3);
-            num4 *= 57.29577951308237993927443245m;
-            return num4;
+            decimal angle = (decimal) Math.Acos((double) cosine);
+            angle *= 57.29577951308237993927443245m;
+            return angle;
         }
 
         /// <summary>
@@ -1276,21 +1276,21 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static decimal GetAngleBetween2Vec(Point2DEx vek1, Point2DEx vek2)
         {
-            decimal angle = FindAngle(vek1);
-            decimal num2 = FindAngle(vek2);
-            decimal d = Math.Abs(angle - num2);
-            if (d > 180m)
+            decimal angle1 = FindAngle(vek1);
+            decimal angle2 = FindAngle(vek2);
+            decimal difference = Math.Abs(angle1 - angle2);
+            if (difference > 180m)
             {
-                if (angle < num2)
+                if (angle1 < angle2)
                 {
-                    angle += 360m;
+                    angle1 += 360m;
                 }
                 else
                 {
-                    num2 += 360m;
+                    angle2 += 360m;
                 }
             }
-            return Math.Abs(angle - num2);
+            return Math.Abs(angle1 - angle2);
         }
 
         /// <summary>
@@ -1301,56 +1301,56 @@ namespace norvoTia.sdGeometry
         {
             vek1.Normalize();
             vek2.Normalize();
-            decimal d = vek1.Length();
-            decimal num2 = vek2.Length();
-            if ((d * num2) <= 0.0001m)
+            decimal length1 = vek1.Length();
+            decimal length2 = vek2.Length();
+            if ((length1 * length2) <= 0.0001m)
             {
                 return 0m;
             }
-            decimal num3 = 0;
+            decimal angle = 0;
             try
             {
                 // A zero-length vector or any other failure inside this block leaves the angle at
                 // 0. Casting a NaN from Acos to decimal throws OverflowException, which the catch
                 // absorbs.
-                double y = (double) (Dot(vek1, vek2) / (d * num2));
+                double cosine = (double) (Dot(vek1, vek2) / (length1 * length2));
                 // Cosines within 1E-09 of plus or minus 1 are snapped, so nearly parallel vectors
                 // give 0 or 180 instead of NaN.
-                if (Math.Abs((double) (y - 1.0)) < 1E-09)
+                if (Math.Abs((double) (cosine - 1.0)) < 1E-09)
                 {
-                    y = 1.0;
+                    cosine = 1.0;
                 }
-                else if (Math.Abs((double) (y + 1.0)) < 1E-09)
+                else if (Math.Abs((double) (cosine + 1.0)) < 1E-09)
                 {
-                    y = -1.0;
+                    cosine = -1.0;
                 }
-                num3 = (decimal) Math.Acos(y);
+                angle = (decimal) Math.Acos(cosine);
             }
             catch
             {
             }
-            num3 *= 57.29577951308237993927443245m;
-            Point3DEx vek = new Point3DEx(vek1);
-            Point3DEx vek3 = new Point3DEx(vek1);
-            vek.Normalize();
-            vek3.Normalize();
+            angle *= 57.29577951308237993927443245m;
+            Point3DEx clockwiseCopy = new Point3DEx(vek1);
+            Point3DEx counterClockwiseCopy = new Point3DEx(vek1);
+            clockwiseCopy.Normalize();
+            counterClockwiseCopy.Normalize();
             Point3DEx tEx = new Point3DEx(0, 0, 0);
             Point3DEx tEx2 = new Point3DEx(0, 0, 1);
             TransformMatrix transform = new TransformMatrix();
             transform.ResetToIdentity();
-            transform.RotateAboutAxis(tEx, tEx2, num3);
-            TransformMatrix.TransformPointRef(ref vek3, transform.Elements);
+            transform.RotateAboutAxis(tEx, tEx2, angle);
+            TransformMatrix.TransformPointRef(ref counterClockwiseCopy, transform.Elements);
             tEx2.Z = -1m;
             transform.ResetToIdentity();
-            transform.RotateAboutAxis(tEx, tEx2, num3);
-            TransformMatrix.TransformPointRef(ref vek, transform.Elements);
+            transform.RotateAboutAxis(tEx, tEx2, angle);
+            TransformMatrix.TransformPointRef(ref clockwiseCopy, transform.Elements);
             vek2.Normalize();
-            decimal num4 = 0.000001m;
-            if (vek.Equal(vek2, num4))
+            decimal tol = 0.000001m;
+            if (clockwiseCopy.Equal(vek2, tol))
             {
-                return -num3;
+                return -angle;
             }
-            return num3;
+            return angle;
         }
 
         /// <summary>
@@ -1362,30 +1362,30 @@ namespace norvoTia.sdGeometry
         {
             vek1.Normalize();
             vek2.Normalize();
-            decimal d = vek1.Length();
-            decimal num2 = vek2.Length();
-            if ((d * num2) <= 0.0001m)
+            decimal length1 = vek1.Length();
+            decimal length2 = vek2.Length();
+            if ((length1 * length2) <= 0.0001m)
             {
                 return 0m;
             }
-            decimal num3 = 0;
+            decimal angle = 0;
             try
             {
-                double y = (double) (Dot(vek1, vek2) / (d * num2));
-                if (Math.Abs((double) (y - 1.0)) < 1E-09)
+                double cosine = (double) (Dot(vek1, vek2) / (length1 * length2));
+                if (Math.Abs((double) (cosine - 1.0)) < 1E-09)
                 {
-                    y = 1.0;
+                    cosine = 1.0;
                 }
-                else if (Math.Abs((double) (y + 1.0)) < 1E-09)
+                else if (Math.Abs((double) (cosine + 1.0)) < 1E-09)
                 {
-                    y = -1.0;
+                    cosine = -1.0;
                 }
-                num3 = (decimal) Math.Acos(y);
+                angle = (decimal) Math.Acos(cosine);
             }
             catch
             {
             }
-            num3 *= 57.29577951308237993927443245m;
+            angle *= 57.29577951308237993927443245m;
             Point3DEx vek = new Point3DEx(vek1);
             Point3DEx vek3 = new Point3DEx(vek1);
             vek.Normalize();
@@ -1394,32 +1394,32 @@ namespace norvoTia.sdGeometry
             Point3DEx tEx2 = CrossProduct(vek1, vek2);
             // When the decimal Normalize reports failure, the axis is normalized again through
             // double. It is kept only if that gives a number.
-            bool flag = tEx2.Length() != 0m;
-            if (flag) tEx2.Normalize();
-            if (!flag)
+            bool axisNonZero = tEx2.Length() != 0m;
+            if (axisNonZero) tEx2.Normalize();
+            if (!axisNonZero)
             {
-                Point3D pointd = tEx2.To3D;
-                pointd.Normalize();
-                if (!double.IsNaN(pointd.x))
+                Point3D doubleAxis = tEx2.To3D;
+                doubleAxis.Normalize();
+                if (!double.IsNaN(doubleAxis.x))
                 {
-                    tEx2 = pointd.To3DEx;
+                    tEx2 = doubleAxis.To3DEx;
                 }
             }
             TransformMatrix transform = new TransformMatrix();
             transform.ResetToIdentity();
-            transform.RotateAboutAxis(tEx, tEx2, num3);
+            transform.RotateAboutAxis(tEx, tEx2, angle);
             TransformMatrix.TransformPointRef(ref vek3, transform.Elements);
             tEx2.Z = -1m;
             transform.ResetToIdentity();
-            transform.RotateAboutAxis(tEx, tEx2, num3);
+            transform.RotateAboutAxis(tEx, tEx2, angle);
             TransformMatrix.TransformPointRef(ref vek, transform.Elements);
             vek2.Normalize();
-            decimal num4 = 0.000001m;
-            if (vek.Equal(vek2, num4))
+            decimal tol = 0.000001m;
+            if (vek.Equal(vek2, tol))
             {
-                return -num3;
+                return -angle;
             }
-            return num3;
+            return angle;
         }
 
         /// <summary>
@@ -1428,13 +1428,13 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static decimal DistanceFromPlane(Point3DEx[] vPoly, Point3DEx point)
         {
-            decimal num2 = 0;
+            decimal distance = 0;
             Point3DEx tEx = new Point3DEx(0, 0, 0);
-            decimal num3 = 0;
+            decimal offset = 0;
             tEx = Normal(vPoly);
-            num3 = PlaneDistance(tEx, vPoly[0]);
-            num2 = (((tEx.x * point.x) + (tEx.y * point.y)) + (tEx.z * point.z)) + num3;
-            return num2;
+            offset = PlaneDistance(tEx, vPoly[0]);
+            distance = (((tEx.x * point.x) + (tEx.y * point.y)) + (tEx.z * point.z)) + offset;
+            return distance;
         }
 
         /// <summary>
@@ -1464,12 +1464,12 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Point3DEx Normal(Point3DEx[] Triangle)
         {
-            Point3DEx point = Vector(Triangle[2], Triangle[1]);
-            Point3DEx tEx2 = Vector(Triangle[0], Triangle[1]);
-            Point3DEx tEx3 = new Point3DEx(0, 0, 0);
-            tEx3 = CrossProduct(point, tEx2);
-            tEx3.Normalize();
-            return tEx3;
+            Point3DEx toT2 = Vector(Triangle[2], Triangle[1]);
+            Point3DEx toT0 = Vector(Triangle[0], Triangle[1]);
+            Point3DEx normal = new Point3DEx(0, 0, 0);
+            normal = CrossProduct(toT2, toT0);
+            normal.Normalize();
+            return normal;
         }
 
         /// <summary>
@@ -1479,16 +1479,16 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsInTheSamePlane(Point3DEx[] vPoly, Point3DEx[] point, int NumOfPoint)
         {
-            decimal num = gPlaneDistTol;
-            decimal d = 0;
+            decimal tolerance = gPlaneDistTol;
+            decimal distance = 0;
             Point3DEx tEx = new Point3DEx(0, 0, 0);
-            decimal num3 = 0;
+            decimal offset = 0;
             tEx = Normal(vPoly);
-            num3 = PlaneDistance(tEx, vPoly[0]);
+            offset = PlaneDistance(tEx, vPoly[0]);
             for (int i = 0; i < NumOfPoint; i++)
             {
-                d = (((tEx.x * point[i].x) + (tEx.y * point[i].y)) + (tEx.z * point[i].z)) + num3;
-                if ((d > num) || (d < -num))
+                distance = (((tEx.x * point[i].x) + (tEx.y * point[i].y)) + (tEx.z * point[i].z)) + offset;
+                if ((distance > tolerance) || (distance < -tolerance))
                 {
                     return false;
                 }
@@ -1530,24 +1530,24 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static decimal AngleBetweenVectorsDecimal(Point3DEx vector1, Point3DEx vector2)
         {
-            decimal num = Dot(vector1, vector2);
-            decimal d = Magnitude(vector1) * Magnitude(vector2);
-            if (d == 0)
+            decimal dot = Dot(vector1, vector2);
+            decimal lengthProduct = Magnitude(vector1) * Magnitude(vector2);
+            if (lengthProduct == 0)
             {
                 return 0;
             }
-            decimal num3 = num / d;
-            if (num3 > 1m)
+            decimal cosine = dot / lengthProduct;
+            if (cosine > 1m)
             {
-                num3 = 1;
+                cosine = 1;
             }
-            else if (num3 < -1m)
+            else if (cosine < -1m)
             {
-                num3 = -1;
+                cosine = -1;
             }
-            decimal num4 = (decimal) Math.Acos((double) num3);
-            num4 *= 57.29577951308237993927443245m;
-            return num4;
+            decimal angle = (decimal) Math.Acos((double) cosine);
+            angle *= 57.29577951308237993927443245m;
+            return angle;
         }
 
         /// <summary>
