@@ -1562,17 +1562,17 @@ namespace norvoTia.sdGeometry
             {
                 return -1;
             }
-            List<Point2DRat> list = new List<Point2DRat>();
+            List<Point2DRat> crossings = new List<Point2DRat>();
             int num = 0;
             // Upward direction (0, 10) of the scanline. The vertex classifiers use it and its
             // inverse to decide whether the polygon passes through a vertex or only touches it.
-            Point2DRat yEx = new Point2DRat((Rational) 0, (Rational) 10);
+            Point2DRat upward = new Point2DRat((Rational) 0, (Rational) 10);
             int i = 1;
             // Each call handles the edge from polygon[i] to polygon[i+1], and its neighbours
             // supply the incoming and outgoing directions. This loop covers the edges 1..count-3.
             for (; i < (count - 2); i++)
             {
-                CollectScanlineCrossingRat(list, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[i + 2], yEx);
+                CollectScanlineCrossingRat(crossings, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[i + 2], upward);
                 // -100 means the point lies on a vertical edge, which is the boundary.
                 if (num == -100)
                 {
@@ -1582,36 +1582,36 @@ namespace norvoTia.sdGeometry
             // The three calls after the loop handle the last three edges, wrapping through
             // polygon[0], so every edge is visited exactly once. For count = 3 the loop is skipped
             // and these calls cover edges 1-2, 2-0 and 0-1.
-            CollectScanlineCrossingRat(list, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[0], yEx);
+            CollectScanlineCrossingRat(crossings, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[0], upward);
             i++;
             if (num == -100)
             {
                 return -1;
             }
-            CollectScanlineCrossingRat(list, ref num, point, polygon[i - 1], polygon[i], polygon[0], polygon[1], yEx);
+            CollectScanlineCrossingRat(crossings, ref num, point, polygon[i - 1], polygon[i], polygon[0], polygon[1], upward);
             i++;
             if (num == -100)
             {
                 return -1;
             }
-            CollectScanlineCrossingRat(list, ref num, point, polygon[i - 1], polygon[0], polygon[1], polygon[2], yEx);
+            CollectScanlineCrossingRat(crossings, ref num, point, polygon[i - 1], polygon[0], polygon[1], polygon[2], upward);
             i++;
             if (num == -100)
             {
                 return -1;
             }
-            num = list.Count;
+            num = crossings.Count;
             // Sorts the crossings by Y. Consecutive pairs (0,1), (2,3) and so on then bound the
             // parts of the scanline that lie inside the polygon.
             for (i = 1; i < num; i++)
             {
                 for (int j = 0; j < (num - 1); j++)
                 {
-                    if (list[j].Y > list[j + 1].Y)
+                    if (crossings[j].Y > crossings[j + 1].Y)
                     {
-                        Point2DRat yEx3 = list[j];
-                        list[j] = list[j + 1];
-                        list[j + 1] = yEx3;
+                        Point2DRat swap = crossings[j];
+                        crossings[j] = crossings[j + 1];
+                        crossings[j + 1] = swap;
                     }
                 }
             }
@@ -1624,7 +1624,7 @@ namespace norvoTia.sdGeometry
             {
                 return 0;
             }
-            return ClassifyScanlineRat(num, list, point);
+            return ClassifyScanlineRat(num, crossings, point);
         }
 
         /// <summary>
@@ -1662,46 +1662,46 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int ClassifyPointInPolygonEx(Point2DEx point, Point2DEx[] polygon, int count, decimal tolerance)
         {
-            List<Point2DEx> list = new List<Point2DEx>();
+            List<Point2DEx> crossings = new List<Point2DEx>();
             int num = 0;
-            Point2DEx tEx = new Point2DEx(0, 10);
+            Point2DEx upward = new Point2DEx(0, 10);
             int i = 1;
             for (; i < (count - 2); i++)
             {
-                CollectScanlineCrossingEx(list, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[i + 2], tEx, tolerance);
+                CollectScanlineCrossingEx(crossings, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[i + 2], upward, tolerance);
                 if (num == -100)
                 {
                     return -1;
                 }
             }
-            CollectScanlineCrossingEx(list, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[0], tEx, tolerance);
+            CollectScanlineCrossingEx(crossings, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[0], upward, tolerance);
             i++;
             if (num == -100)
             {
                 return -1;
             }
-            CollectScanlineCrossingEx(list, ref num, point, polygon[i - 1], polygon[i], polygon[0], polygon[1], tEx, tolerance);
+            CollectScanlineCrossingEx(crossings, ref num, point, polygon[i - 1], polygon[i], polygon[0], polygon[1], upward, tolerance);
             i++;
             if (num == -100)
             {
                 return -1;
             }
-            CollectScanlineCrossingEx(list, ref num, point, polygon[i - 1], polygon[0], polygon[1], polygon[2], tEx, tolerance);
+            CollectScanlineCrossingEx(crossings, ref num, point, polygon[i - 1], polygon[0], polygon[1], polygon[2], upward, tolerance);
             i++;
             if (num == -100)
             {
                 return -1;
             }
-            num = list.Count;
+            num = crossings.Count;
             for (i = 1; i < num; i++)
             {
                 for (int j = 0; j < (num - 1); j++)
                 {
-                    if (list[j].Y > list[j + 1].Y)
+                    if (crossings[j].Y > crossings[j + 1].Y)
                     {
-                        Point2DEx tEx4 = list[j];
-                        list[j] = list[j + 1];
-                        list[j + 1] = tEx4;
+                        Point2DEx swap = crossings[j];
+                        crossings[j] = crossings[j + 1];
+                        crossings[j + 1] = swap;
                     }
                 }
             }
@@ -1713,7 +1713,7 @@ namespace norvoTia.sdGeometry
             {
                 return 0;
             }
-            return ClassifyScanlineEx(num, list, point, tolerance);
+            return ClassifyScanlineEx(num, crossings, point, tolerance);
         }
 
         /// <summary>
@@ -1767,32 +1767,32 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static int ClassifyDirectionRat(Point2DRat from, Point2DRat to, Point2DRat direction)
         {
-            double num = FindAngle(from.To2D);
-            double num2 = FindAngle(to.To2D);
-            double num3 = FindAngle(direction.To2D);
+            double fromAngle = FindAngle(from.To2D);
+            double toAngle = FindAngle(to.To2D);
+            double directionAngle = FindAngle(direction.To2D);
             // A to direction at angle 0 is moved to 360 so the sweep from from to to stays
             // increasing.
-            if (Math.Abs(num2) == 0.0)
+            if (Math.Abs(toAngle) == 0.0)
             {
-                num2 += 360.0;
+                toAngle += 360.0;
             }
             // Unwraps to so it lies above from. For from = 300 and to = 30 the sweep becomes 300
             // to 390.
-            if (num2 < num)
+            if (toAngle < fromAngle)
             {
-                num2 += 360.0;
+                toAngle += 360.0;
             }
             // Directions a hair below from, by up to 0.001 degree, are not wrapped, so they still
             // compare as close to from.
-            if (num3 < (num - 0.001))
+            if (directionAngle < (fromAngle - 0.001))
             {
-                num3 += 360.0;
+                directionAngle += 360.0;
             }
             if (direction.EqualVec(from) || direction.EqualVec(to))
             {
                 return 2;
             }
-            if ((num3 < num2) && (num3 > num))
+            if ((directionAngle < toAngle) && (directionAngle > fromAngle))
             {
                 return 1;
             }
@@ -1806,26 +1806,26 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static int ClassifyDirectionExTol(Point2DEx from, Point2DEx to, Point2DEx direction, decimal tolerance)
         {
-            decimal angle = FindAngle(from);
-            decimal num2 = FindAngle(to);
-            decimal num3 = FindAngle(direction);
-            if (Math.Abs(num2) < tolerance)
+            decimal fromAngle = FindAngle(from);
+            decimal toAngle = FindAngle(to);
+            decimal directionAngle = FindAngle(direction);
+            if (Math.Abs(toAngle) < tolerance)
             {
-                num2 += 360m;
+                toAngle += 360m;
             }
-            if (num2 < angle)
+            if (toAngle < fromAngle)
             {
-                num2 += 360;
+                toAngle += 360;
             }
-            if (num3 < (angle - 0.001m))
+            if (directionAngle < (fromAngle - 0.001m))
             {
-                num3 += 360m;
+                directionAngle += 360m;
             }
-            if ((Math.Abs(num3 - angle) < tolerance) || (Math.Abs(num3 - num2) < tolerance))
+            if ((Math.Abs(directionAngle - fromAngle) < tolerance) || (Math.Abs(directionAngle - toAngle) < tolerance))
             {
                 return 2;
             }
-            if ((num3 < num2) && (num3 > angle))
+            if ((directionAngle < toAngle) && (directionAngle > fromAngle))
             {
                 return 1;
             }
@@ -1838,27 +1838,27 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static int ClassifyDirectionEx(Point2DEx from, Point2DEx to, Point2DEx direction)
         {
-            double num = 1E-09;
-            decimal angle = FindAngle(from);
-            decimal num3 = FindAngle(to);
-            decimal num4 = FindAngle(direction);
-            if (Math.Abs((double) num3) < num)
+            double tolerance = 1E-09;
+            decimal fromAngle = FindAngle(from);
+            decimal toAngle = FindAngle(to);
+            decimal directionAngle = FindAngle(direction);
+            if (Math.Abs((double) toAngle) < tolerance)
             {
-                num3 += 360m;
+                toAngle += 360m;
             }
-            if (num3 < angle)
+            if (toAngle < fromAngle)
             {
-                num3 += 360m;
+                toAngle += 360m;
             }
-            if (num4 < (angle - 0.001m))
+            if (directionAngle < (fromAngle - 0.001m))
             {
-                num4 += 360m;
+                directionAngle += 360m;
             }
-            if ((Math.Abs((double) (num4 - angle)) < num) || (Math.Abs((double) (num4 - num3)) < num))
+            if ((Math.Abs((double) (directionAngle - fromAngle)) < tolerance) || (Math.Abs((double) (directionAngle - toAngle)) < tolerance))
             {
                 return 2;
             }
-            if ((num4 < num3) && (num4 > angle))
+            if ((directionAngle < toAngle) && (directionAngle > fromAngle))
             {
                 return 1;
             }
@@ -1873,88 +1873,88 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void CollectScanlineCrossingEx(List<Point2DEx> crossings, ref int state, Point2DEx point, Point2DEx prev, Point2DEx start, Point2DEx end, Point2DEx next, Point2DEx direction, decimal tolerance)
         {
-            decimal num = end.x - start.x;
-            decimal num2 = point.x - start.x;
+            decimal spanX = end.x - start.x;
+            decimal offsetX = point.x - start.x;
             // Fraction of the way along the edge, in X, at which the scanline crosses it. It is
             // 100 when the edge is vertical.
-            decimal num3 = SafeDivideEx(num2, num, tolerance);
+            decimal ratio = SafeDivideEx(offsetX, spanX, tolerance);
             // A scanline through the edge's end vertex is left for the next edge, where that
             // vertex is the start. Otherwise the vertex would be counted twice.
-            if ((Math.Abs(end.X - point.X) < tolerance) && (num3 != 100))
+            if ((Math.Abs(end.X - point.X) < tolerance) && (ratio != 100))
             {
                 return;
             }
             // Scanline through the start vertex. The polygon is counted as crossing the scanline
             // there only if the upward or the downward direction falls between the incoming and
             // outgoing edges. A direction lying on an edge gives no crossing.
-            if ((Math.Abs(num2) < tolerance) && (num3 != 100))
+            if ((Math.Abs(offsetX) < tolerance) && (ratio != 100))
             {
-                Point2DEx u = Vector2D(prev, start);
-                Point2DEx tEx2 = Vector2D(end, start);
-                int num4 = ClassifyDirectionExTol(u, tEx2, direction, tolerance);
-                Point2DEx tEx3 = new Point2DEx(0, 0);
-                tEx3 = direction.Inverse();
-                int num5 = ClassifyDirectionExTol(u, tEx2, tEx3, tolerance);
-                if ((num4 == 2) || (num5 == 2))
+                Point2DEx toPrevious = Vector2D(prev, start);
+                Point2DEx toNext = Vector2D(end, start);
+                int upClass = ClassifyDirectionExTol(toPrevious, toNext, direction, tolerance);
+                Point2DEx downward = new Point2DEx(0, 0);
+                downward = direction.Inverse();
+                int downClass = ClassifyDirectionExTol(toPrevious, toNext, downward, tolerance);
+                if ((upClass == 2) || (downClass == 2))
                 {
                     return;
                 }
-                if (num4 == 1)
+                if (upClass == 1)
                 {
                     crossings.Add(start);
                 }
-                if (num5 == 1)
+                if (downClass == 1)
                 {
                     crossings.Add(start);
                 }
             }
-            else if ((num3 > 0) && (num3 < 1))
+            else if ((ratio > 0) && (ratio < 1))
             {
-                Line2DEx tex = new Line2DEx(start, end);
-                tex.MapPointToLine(point);
-                Point2DEx tex2 = tex.GetPoint(num3);
-                crossings.Add(new Point2DEx(tex2));
+                Line2DEx edge = new Line2DEx(start, end);
+                edge.MapPointToLine(point);
+                Point2DEx crossing = edge.GetPoint(ratio);
+                crossings.Add(new Point2DEx(crossing));
             }
-            else if ((num3 == 100) && (Math.Abs(start.X - point.X) < tolerance))
+            else if ((ratio == 100) && (Math.Abs(start.X - point.X) < tolerance))
             {
-                decimal num6;
-                decimal num7;
+                decimal maxY;
+                decimal minY;
                 if (start.Y > end.Y)
                 {
-                    num6 = start.Y;
-                    num7 = end.Y;
+                    maxY = start.Y;
+                    minY = end.Y;
                 }
                 else
                 {
-                    num6 = end.Y;
-                    num7 = start.Y;
+                    maxY = end.Y;
+                    minY = start.Y;
                 }
-                if ((point.Y > (num7 + tolerance)) && (point.Y < (num6 - tolerance)))
+                if ((point.Y > (minY + tolerance)) && (point.Y < (maxY - tolerance)))
                 {
                     state = -100;
                     return;
                 }
-                Point2DEx u = Vector2D(prev, start);
-                Point2DEx tEx5 = Vector2D(end, start);
-                int num9 = ClassifyDirectionEx(u, tEx5, direction);
-                Point2DEx tEx6 = new Point2DEx(0, 0);
-                tEx6 = direction.Inverse();
-                int num10 = ClassifyDirectionEx(u, tEx5, tEx6);
+                Point2DEx toPrevious = Vector2D(prev, start);
+                Point2DEx toNext = Vector2D(end, start);
+                int upClass = ClassifyDirectionEx(toPrevious, toNext, direction);
+                Point2DEx downward = new Point2DEx(0, 0);
+                downward = direction.Inverse();
+                int downClass = ClassifyDirectionEx(toPrevious, toNext, downward);
                 // Both ends of the vertical edge are added, plus an extra copy of an end wherever
                 // the neighbouring edges make that end a real crossing. This keeps the pairs in
                 // the sorted list consistent.
-                if ((num9 == 1) || (num10 == 1))
+                if ((upClass == 1) || (downClass == 1))
                 {
                     crossings.Add(start);
                 }
                 crossings.Add(start);
                 crossings.Add(end);
-                u = Vector2D(start, end);
-                tEx5 = Vector2D(next, end);
-                num9 = ClassifyDirectionEx(u, tEx5, direction);
-                tEx6 = direction.Inverse();
-                num10 = ClassifyDirectionEx(u, tEx5, tEx6);
-                if ((num9 == 1) || (num10 == 1))
+                toPrevious = Vector2D(start, end);
+                toNext = Vector2D(next, end);
+                upClass = ClassifyDirectionEx(toPrevious, toNext, direction);
+                downward = direction.Inverse();
+                downClass = ClassifyDirectionEx(toPrevious, toNext, downward);
+                if ((upClass == 1) || (downClass == 1))
                 {
                     crossings.Add(end);
                 }
@@ -1968,49 +1968,49 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void CollectScanlineCrossingRat(List<Point2DRat> crossings, ref int state, Point2DRat point, Point2DRat prev, Point2DRat start, Point2DRat end, Point2DRat next, Point2DRat direction)
         {
-            Rational num = end.x - start.x;
-            Rational num2 = point.x - start.x;
-            Rational num3;
-            if (num == (Rational) 0)
+            Rational spanX = end.x - start.x;
+            Rational offsetX = point.x - start.x;
+            Rational ratio;
+            if (spanX == (Rational) 0)
             {
-                num3 = (Rational) 100;
+                ratio = (Rational) 100;
                 if (start.x == point.x)
                 {
-                    Rational num4;
-                    Rational num5;
+                    Rational maxY;
+                    Rational minY;
                     if (start.Y > end.Y)
                     {
-                        num4 = start.Y;
-                        num5 = end.Y;
+                        maxY = start.Y;
+                        minY = end.Y;
                     }
                     else
                     {
-                        num4 = end.Y;
-                        num5 = start.Y;
+                        maxY = end.Y;
+                        minY = start.Y;
                     }
-                    if ((point.Y > num5) && (point.Y < num4))
+                    if ((point.Y > minY) && (point.Y < maxY))
                     {
                         state = -100;
                         return;
                     }
-                    Point2DRat yEx = Vector2D(prev, start);
-                    Point2DRat yEx2 = Vector2D(end, start);
-                    int num6 = ClassifyDirectionRat(yEx, yEx2, direction);
-                    Point2DRat yEx3 = new Point2DRat((Rational) 0, (Rational) 0);
-                    yEx3 = direction.Inverse();
-                    int num7 = ClassifyDirectionRat(yEx, yEx2, yEx3);
-                    if ((num6 == 1) || (num7 == 1))
+                    Point2DRat toPrevious = Vector2D(prev, start);
+                    Point2DRat toNext = Vector2D(end, start);
+                    int upClass = ClassifyDirectionRat(toPrevious, toNext, direction);
+                    Point2DRat downward = new Point2DRat((Rational) 0, (Rational) 0);
+                    downward = direction.Inverse();
+                    int downClass = ClassifyDirectionRat(toPrevious, toNext, downward);
+                    if ((upClass == 1) || (downClass == 1))
                     {
                         crossings.Add(start);
                     }
                     crossings.Add(start);
                     crossings.Add(end);
-                    yEx = Vector2D(start, end);
-                    yEx2 = Vector2D(next, end);
-                    num6 = ClassifyDirectionRat(yEx, yEx2, direction);
-                    yEx3 = direction.Inverse();
-                    num7 = ClassifyDirectionRat(yEx, yEx2, yEx3);
-                    if ((num6 == 1) || (num7 == 1))
+                    toPrevious = Vector2D(start, end);
+                    toNext = Vector2D(next, end);
+                    upClass = ClassifyDirectionRat(toPrevious, toNext, direction);
+                    downward = direction.Inverse();
+                    downClass = ClassifyDirectionRat(toPrevious, toNext, downward);
+                    if ((upClass == 1) || (downClass == 1))
                     {
                         crossings.Add(end);
                     }
@@ -2019,38 +2019,38 @@ namespace norvoTia.sdGeometry
             }
             else
             {
-                num3 = num2 / num;
+                ratio = offsetX / spanX;
                 if (end.x == point.x)
                 {
                     return;
                 }
-                if (num2 == (Rational) 0)
+                if (offsetX == (Rational) 0)
                 {
-                    Point2DRat yEx4 = Vector2D(prev, start);
-                    Point2DRat yEx5 = Vector2D(end, start);
-                    int num8 = ClassifyDirectionRat(yEx4, yEx5, direction);
-                    Point2DRat yEx6 = new Point2DRat((Rational) 0, (Rational) 0);
-                    yEx6 = direction.Inverse();
-                    int num9 = ClassifyDirectionRat(yEx4, yEx5, yEx6);
-                    if ((num8 == 2) || (num9 == 2))
+                    Point2DRat toPrevious = Vector2D(prev, start);
+                    Point2DRat toNext = Vector2D(end, start);
+                    int upClass = ClassifyDirectionRat(toPrevious, toNext, direction);
+                    Point2DRat downward = new Point2DRat((Rational) 0, (Rational) 0);
+                    downward = direction.Inverse();
+                    int downClass = ClassifyDirectionRat(toPrevious, toNext, downward);
+                    if ((upClass == 2) || (downClass == 2))
                     {
                         return;
                     }
-                    if (num8 == 1)
+                    if (upClass == 1)
                     {
                         crossings.Add(start);
                     }
-                    if (num9 == 1)
+                    if (downClass == 1)
                     {
                         crossings.Add(start);
                     }
                     return;
                 }
-                if ((num3 > (Rational) 0) && (num3 < (Rational) 1))
+                if ((ratio > (Rational) 0) && (ratio < (Rational) 1))
                 {
-                    Line2DRat yEx7 = new Line2DRat(start, end);
-                    Point2DRat yEx8 = yEx7.GetPoint(num3);
-                    crossings.Add(new Point2DRat(yEx8));
+                    Line2DRat edge = new Line2DRat(start, end);
+                    Point2DRat crossing = edge.GetPoint(ratio);
+                    crossings.Add(new Point2DRat(crossing));
                 }
             }
         }
@@ -3396,48 +3396,48 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int ClassifyPointInPolygon3D(Point3D point, Point3D[] polygon, int count)
         {
-            Point3DList list = new Point3DList();
+            Point3DList crossings = new Point3DList();
             int num = 0;
-            Point3D ptd = new Point3D(0.0, 10.0, 0.0);
-            double num2 = 1E-08;
-            int num3 = 1;
-            while (num3 < (count - 2))
+            Point3D upward = new Point3D(0.0, 10.0, 0.0);
+            double tolerance = 1E-08;
+            int i = 1;
+            while (i < (count - 2))
             {
-                CollectScanlineCrossing3D(list, ref num, point, polygon[num3 - 1], polygon[num3], polygon[num3 + 1], polygon[num3 + 2], ptd);
+                CollectScanlineCrossing3D(crossings, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[i + 2], upward);
                 if (num == -100)
                 {
                     return -1;
                 }
-                num3++;
+                i++;
             }
-            CollectScanlineCrossing3D(list, ref num, point, polygon[num3 - 1], polygon[num3], polygon[num3 + 1], polygon[0], ptd);
-            num3++;
+            CollectScanlineCrossing3D(crossings, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[0], upward);
+            i++;
             if (num == -100)
             {
                 return -1;
             }
-            CollectScanlineCrossing3D(list, ref num, point, polygon[num3 - 1], polygon[num3], polygon[0], polygon[1], ptd);
-            num3++;
+            CollectScanlineCrossing3D(crossings, ref num, point, polygon[i - 1], polygon[i], polygon[0], polygon[1], upward);
+            i++;
             if (num == -100)
             {
                 return -1;
             }
-            CollectScanlineCrossing3D(list, ref num, point, polygon[num3 - 1], polygon[0], polygon[1], polygon[2], ptd);
-            num3++;
+            CollectScanlineCrossing3D(crossings, ref num, point, polygon[i - 1], polygon[0], polygon[1], polygon[2], upward);
+            i++;
             if (num == -100)
             {
                 return -1;
             }
-            num = list.Count;
-            for (num3 = 1; num3 < num; num3++)
+            num = crossings.Count;
+            for (i = 1; i < num; i++)
             {
                 for (int j = 0; j < (num - 1); j++)
                 {
-                    if (list[j].Y > list[j + 1].Y)
+                    if (crossings[j].Y > crossings[j + 1].Y)
                     {
-                        Point3D ptd2 = list[j];
-                        list[j] = list[j + 1];
-                        list[j + 1] = ptd2;
+                        Point3D swap = crossings[j];
+                        crossings[j] = crossings[j + 1];
+                        crossings[j + 1] = swap;
                     }
                 }
             }
@@ -3451,25 +3451,25 @@ namespace norvoTia.sdGeometry
             }
             try
             {
-                num3 = 0;
-                while (num3 < num)
+                i = 0;
+                while (i < num)
                 {
-                    if ((num3 + 1) >= list.Count)
+                    if ((i + 1) >= crossings.Count)
                     {
                         break;
                     }
-                    if (point.Y > (list[num3].Y + num2))
+                    if (point.Y > (crossings[i].Y + tolerance))
                     {
-                        if (point.Y < (list[num3 + 1].Y - num2))
+                        if (point.Y < (crossings[i + 1].Y - tolerance))
                         {
                             return 1;
                         }
                     }
-                    if ((Math.Abs((double) (point.Y - list[num3].Y)) < num2) || (Math.Abs((double) (point.Y - list[num3 + 1].Y)) < num2))
+                    if ((Math.Abs((double) (point.Y - crossings[i].Y)) < tolerance) || (Math.Abs((double) (point.Y - crossings[i + 1].Y)) < tolerance))
                     {
                         return -1;
                     }
-                    num3 += 2;
+                    i += 2;
                 }
             }
             catch
@@ -3486,30 +3486,30 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Point3D PolygonMidpointOfScanline(Point3D point, Point3D[] polygon, int count)
         {
-            Point3DList list = new Point3DList();
+            Point3DList crossings = new Point3DList();
             int num = 0;
-            Point3D ptd = new Point3D(0.0, 10.0, 0.0);
+            Point3D upward = new Point3D(0.0, 10.0, 0.0);
             int i = 1;
             for (; i < (count - 2); i++)
             {
-                CollectScanlineCrossing3D(list, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[i + 2], ptd);
+                CollectScanlineCrossing3D(crossings, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[i + 2], upward);
             }
-            CollectScanlineCrossing3D(list, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[0], ptd);
+            CollectScanlineCrossing3D(crossings, ref num, point, polygon[i - 1], polygon[i], polygon[i + 1], polygon[0], upward);
             i++;
-            CollectScanlineCrossing3D(list, ref num, point, polygon[i - 1], polygon[i], polygon[0], polygon[1], ptd);
+            CollectScanlineCrossing3D(crossings, ref num, point, polygon[i - 1], polygon[i], polygon[0], polygon[1], upward);
             i++;
-            CollectScanlineCrossing3D(list, ref num, point, polygon[i - 1], polygon[0], polygon[1], polygon[2], ptd);
+            CollectScanlineCrossing3D(crossings, ref num, point, polygon[i - 1], polygon[0], polygon[1], polygon[2], upward);
             i++;
-            num = list.Count;
+            num = crossings.Count;
             for (i = 1; i < num; i++)
             {
                 for (int j = 0; j < (num - 1); j++)
                 {
-                    if (list[j].Y > list[j + 1].Y)
+                    if (crossings[j].Y > crossings[j + 1].Y)
                     {
-                        Point3D ptd2 = list[j];
-                        list[j] = list[j + 1];
-                        list[j + 1] = ptd2;
+                        Point3D swap = crossings[j];
+                        crossings[j] = crossings[j + 1];
+                        crossings[j + 1] = swap;
                     }
                 }
             }
@@ -3517,7 +3517,7 @@ namespace norvoTia.sdGeometry
             {
                 return new Point3D(0.0, 0.0, 0.0);
             }
-            return list[0].midPoint(list[1]);
+            return crossings[0].midPoint(crossings[1]);
         }
 
         /// <summary>
@@ -4425,8 +4425,8 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static double SafeRatio(double value, double start, double end)
         {
-            double num = (double) gPointDis;
-            if (Math.Abs((double) (end - start)) < num)
+            double minSpan = (double) gPointDis;
+            if (Math.Abs((double) (end - start)) < minSpan)
             {
                 return 100;
             }
@@ -4439,27 +4439,27 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static int ClassifyDirection3D(Point3D from, Point3D to, Point3D direction)
         {
-            double num = 1E-08;
-            double angle = FindAngle(from);
-            double num3 = FindAngle(to);
-            double num4 = FindAngle(direction);
-            if (Math.Abs(num3) < num)
+            double tolerance = 1E-08;
+            double fromAngle = FindAngle(from);
+            double toAngle = FindAngle(to);
+            double directionAngle = FindAngle(direction);
+            if (Math.Abs(toAngle) < tolerance)
             {
-                num3 += 360.0;
+                toAngle += 360.0;
             }
-            if (num3 < angle)
+            if (toAngle < fromAngle)
             {
-                num3 += 360.0;
+                toAngle += 360.0;
             }
-            if (num4 < (angle - 0.001))
+            if (directionAngle < (fromAngle - 0.001))
             {
-                num4 += 360.0;
+                directionAngle += 360.0;
             }
-            if ((Math.Abs((double) (num4 - angle)) < num) || (Math.Abs((double) (num4 - num3)) < num))
+            if ((Math.Abs((double) (directionAngle - fromAngle)) < tolerance) || (Math.Abs((double) (directionAngle - toAngle)) < tolerance))
             {
                 return 2;
             }
-            if ((num4 < num3) && (num4 > angle))
+            if ((directionAngle < toAngle) && (directionAngle > fromAngle))
             {
                 return 1;
             }
@@ -4539,75 +4539,75 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void CollectScanlineCrossing3D(Point3DList crossings, ref int state, Point3D point, Point3D prev, Point3D start, Point3D end, Point3D next, Point3D direction)
         {
-            double num = 1E-10;
-            double a = SafeRatio(point.X, start.X, end.X);
+            double tolerance = 1E-10;
+            double ratio = SafeRatio(point.X, start.X, end.X);
             // The crossing lies strictly inside the edge. A crossing at the end vertex is left for
             // the next edge.
-            if ((a > (0.0 + num)) && (a < (1.0 - num)))
+            if ((ratio > (0.0 + tolerance)) && (ratio < (1.0 - tolerance)))
             {
-                Line2D tD = new Line2D(start, end);
-                tD.MapPointToLine(point);
-                Point2D tDd2 = tD.GetPoint(a);
-                crossings.Add(new Point3D(tDd2));
+                Line2D edge = new Line2D(start, end);
+                edge.MapPointToLine(point);
+                Point2D crossing = edge.GetPoint(ratio);
+                crossings.Add(new Point3D(crossing));
             }
-            else if ((a > -num) && (a < num))
+            else if ((ratio > -tolerance) && (ratio < tolerance))
             {
-                Point3D tEx = Vector(prev, start);
-                Point3D tEx2 = Vector(end, start);
-                int num2 = ClassifyDirection3D(tEx, tEx2, direction);
-                Point3D tEx3 = new Point3D(0, 0, 0);
-                tEx3 = direction.InverseVec();
-                int num3 = ClassifyDirection3D(tEx, tEx2, tEx3);
-                if ((num2 == 2) || (num3 == 2))
+                Point3D toPrevious = Vector(prev, start);
+                Point3D toNext = Vector(end, start);
+                int upClass = ClassifyDirection3D(toPrevious, toNext, direction);
+                Point3D downward = new Point3D(0, 0, 0);
+                downward = direction.InverseVec();
+                int downClass = ClassifyDirection3D(toPrevious, toNext, downward);
+                if ((upClass == 2) || (downClass == 2))
                 {
                     return;
                 }
-                if (num2 == 1)
+                if (upClass == 1)
                 {
                     crossings.Add(start);
                 }
-                if (num3 == 1)
+                if (downClass == 1)
                 {
                     crossings.Add(start);
                 }
             }
-            else if ((a == 100) && (Math.Abs((double) (start.X - point.X)) < num))
+            else if ((ratio == 100) && (Math.Abs((double) (start.X - point.X)) < tolerance))
             {
-                double num9;
-                double num10;
+                double maxY;
+                double minY;
                 if (start.Y > end.Y)
                 {
-                    num9 = start.Y;
-                    num10 = end.Y;
+                    maxY = start.Y;
+                    minY = end.Y;
                 }
                 else
                 {
-                    num9 = end.Y;
-                    num10 = start.Y;
+                    maxY = end.Y;
+                    minY = start.Y;
                 }
-                if ((point.Y > (num10 + num)) && (point.Y < (num9 - num)))
+                if ((point.Y > (minY + tolerance)) && (point.Y < (maxY - tolerance)))
                 {
                     state = -100;
                     return;
                 }
-                Point3D tEx4 = Vector(prev, start);
-                Point3D tEx5 = Vector(end, start);
-                int num12 = ClassifyDirection3D(tEx4, tEx5, direction);
-                Point3D tEx6 = new Point3D(0, 0, 0);
-                tEx6 = direction.InverseVec();
-                int num13 = ClassifyDirection3D(tEx4, tEx5, tEx6);
-                if ((num12 == 1) || (num13 == 1))
+                Point3D toPrevious = Vector(prev, start);
+                Point3D toNext = Vector(end, start);
+                int upClass = ClassifyDirection3D(toPrevious, toNext, direction);
+                Point3D downward = new Point3D(0, 0, 0);
+                downward = direction.InverseVec();
+                int downClass = ClassifyDirection3D(toPrevious, toNext, downward);
+                if ((upClass == 1) || (downClass == 1))
                 {
                     crossings.Add(start);
                 }
                 crossings.Add(start);
                 crossings.Add(end);
-                tEx4 = Vector(start, end);
-                tEx5 = Vector(next, end);
-                num12 = ClassifyDirection3D(tEx4, tEx5, direction);
-                tEx6 = direction.InverseVec();
-                num13 = ClassifyDirection3D(tEx4, tEx5, tEx6);
-                if ((num12 == 1) || (num13 == 1))
+                toPrevious = Vector(start, end);
+                toNext = Vector(next, end);
+                upClass = ClassifyDirection3D(toPrevious, toNext, direction);
+                downward = direction.InverseVec();
+                downClass = ClassifyDirection3D(toPrevious, toNext, downward);
+                if ((upClass == 1) || (downClass == 1))
                 {
                     crossings.Add(end);
                 }
