@@ -77,8 +77,8 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void GetMatrixDxf(Point3D N, sdMatrix MatrixForm)
         {
-            Point3D v = new Point3D(0.0, 1.0, 0.0);
-            Point3D v2 = new Point3D(0.0, 0.0, 1.0);
+            Point3D worldY = new Point3D(0.0, 1.0, 0.0);
+            Point3D worldZ = new Point3D(0.0, 0.0, 1.0);
             Point3D yAxis = new Point3D(0.0, 1.0, 0.0);
             Point3D xAxis = new Point3D(1.0, 0.0, 0.0);
             N.Normalize();
@@ -88,11 +88,11 @@ namespace norvoTia.sdGeometry
             double axisThreshold = 0.015625;
             if ((Math.Abs(N.x) < axisThreshold) && (Math.Abs(N.y) < axisThreshold))
             {
-                xAxis.crossProd(v, N);
+                xAxis.crossProd(worldY, N);
             }
             else
             {
-                xAxis.crossProd(v2, N);
+                xAxis.crossProd(worldZ, N);
             }
             // Y completes the right-handed frame. xAxis is not normalized here, so the X and Y
             // columns have unit length only when the helper axis and N are perpendicular.
@@ -1444,12 +1444,12 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void BuildDecimalBasisMatrix(Point3DEx normal, Point3DEx xAxis, TransformMatrix matrix)
         {
-            Point3DEx tEx = new Point3DEx(0, 0, 0);
+            Point3DEx yAxis = new Point3DEx(0, 0, 0);
             normal.Normalize();
             xAxis.Normalize();
-            tEx.crossProd(normal, xAxis);
-            tEx.Normalize();
-            matrix.SetFromColumns(xAxis, tEx, normal);
+            yAxis.crossProd(normal, xAxis);
+            yAxis.Normalize();
+            matrix.SetFromColumns(xAxis, yAxis, normal);
         }
 
         /// <summary>
@@ -2070,25 +2070,25 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static decimal PendDistToLine(Point2DEx p0, Point2DEx point, decimal l2, decimal l, decimal bx_ax, decimal by_ay)
         {
-            decimal num = p0.y - point.y;
-            decimal num2 = p0.x - point.x;
+            decimal offsetY = p0.y - point.y;
+            decimal offsetX = p0.x - point.x;
             if (l == 0)
             {
                 return 79228162514264337593543950.34m;
             }
-            return ((((num * bx_ax) - (num2 * by_ay)) / l));
+            return ((((offsetY * bx_ax) - (offsetX * by_ay)) / l));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static decimal PendDistToLine(Point2DEx p0, Point3DEx point, decimal l2, decimal l, decimal bx_ax, decimal by_ay)
         {
-            decimal num = p0.y - point.y;
-            decimal num2 = p0.x - point.x;
+            decimal offsetY = p0.y - point.y;
+            decimal offsetX = p0.x - point.x;
             if (l == 0)
             {
                 return 79228162514264337593543950.34m;
             }
-            return ((((num * bx_ax) - (num2 * by_ay)) / l));
+            return ((((offsetY * bx_ax) - (offsetX * by_ay)) / l));
         }
 
         /// <summary>
@@ -2097,9 +2097,9 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static decimal PlaneDistance(Point3DEx Normal, Point3DEx Point)
         {
-            decimal num = 0;
-            num = -((((Normal.X * Point.X) + (Normal.Y * Point.Y)) + (Normal.Z * Point.Z)));
-            return num;
+            decimal offset = 0;
+            offset = -((((Normal.X * Point.X) + (Normal.Y * Point.Y)) + (Normal.Z * Point.Z)));
+            return offset;
         }
 
         /// <summary>
@@ -2108,12 +2108,12 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void BuildDecimalBasisMatrixReversed(Point3DEx normal, Point3DEx yAxis, TransformMatrix matrix)
         {
-            Point3DEx tEx = new Point3DEx(0, 0, 0);
+            Point3DEx xAxis = new Point3DEx(0, 0, 0);
             normal.Normalize();
             yAxis.Normalize();
-            tEx.crossProd(yAxis, normal);
-            tEx.Normalize();
-            matrix.SetFromColumns(tEx, yAxis, normal);
+            xAxis.crossProd(yAxis, normal);
+            xAxis.Normalize();
+            matrix.SetFromColumns(xAxis, yAxis, normal);
         }
 
         /// <summary>
@@ -2160,8 +2160,8 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool DotProductDirection(Point3DEx vek1, Point3DEx vek2)
         {
-            decimal num = Dot(vek1, vek2);
-            if (num > 0m)
+            decimal dot = Dot(vek1, vek2);
+            if (dot > 0m)
             {
                 return true;
             }
@@ -2171,8 +2171,8 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool DotProductDirection(Point3DRat vek1, Point3DRat vek2)
         {
-            Rational rational = Dot(vek1, vek2);
-            if (rational > (Rational) 0)
+            Rational dot = Dot(vek1, vek2);
+            if (dot > (Rational) 0)
             {
                 return true;
             }
@@ -2186,26 +2186,26 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Point3DEx IntersectionPoint(Point3DEx vNormal, Point3DEx[] vLine, decimal distance)
         {
-            Point3DEx tEx = new Point3DEx(0, 0, 0);
-            Point3DEx tEx2 = new Point3DEx(0, 0, 0);
-            decimal num = 0.0m;
-            decimal num2 = 0.0m;
-            decimal num3 = 0.0m;
-            tEx2 = Vector(vLine[1], vLine[0]);
-            // With a unit direction, num3 is a distance in drawing units along the line instead of
-            // a fraction of the segment.
-            tEx2.Normalize();
-            num = -((((vNormal.X * vLine[0].X) + (vNormal.Y * vLine[0].Y)) + (vNormal.Z * vLine[0].Z)) + distance);
-            num2 = Dot(vNormal, tEx2);
-            if (num2 == 0.0m)
+            Point3DEx result = new Point3DEx(0, 0, 0);
+            Point3DEx direction = new Point3DEx(0, 0, 0);
+            decimal numerator = 0.0m;
+            decimal denominator = 0.0m;
+            decimal distanceAlong = 0.0m;
+            direction = Vector(vLine[1], vLine[0]);
+            // With a unit direction, distanceAlong is a distance in drawing units along the line
+            // instead of a fraction of the segment.
+            direction.Normalize();
+            numerator = -((((vNormal.X * vLine[0].X) + (vNormal.Y * vLine[0].Y)) + (vNormal.Z * vLine[0].Z)) + distance);
+            denominator = Dot(vNormal, direction);
+            if (denominator == 0.0m)
             {
                 return vLine[0];
             }
-            num3 = num / num2;
-            tEx.X = vLine[0].X + (tEx2.X * num3);
-            tEx.Y = vLine[0].Y + (tEx2.Y * num3);
-            tEx.Z = vLine[0].Z + (tEx2.Z * num3);
-            return tEx;
+            distanceAlong = numerator / denominator;
+            result.X = vLine[0].X + (direction.X * distanceAlong);
+            result.Y = vLine[0].Y + (direction.Y * distanceAlong);
+            result.Z = vLine[0].Z + (direction.Z * distanceAlong);
+            return result;
         }
 
         /// <summary>
@@ -2234,8 +2234,8 @@ namespace norvoTia.sdGeometry
             {
                 Ua = (silang.X - a0.X) / (a1.X - a0.X);
             }
-            decimal num = 0.0000m;
-            return (((Ub >= num) && (Ub <= (1 - num))) && ((Ua >= num) && (Ua <= (1 - num))));
+            decimal margin = 0.0000m;
+            return (((Ub >= margin) && (Ub <= (1 - margin))) && ((Ua >= margin) && (Ua <= (1 - margin))));
         }
 
         /// <summary>
@@ -2257,8 +2257,8 @@ namespace norvoTia.sdGeometry
             {
                 Ua = (silang.x - a0.x) / (a1.x - a0.x);
             }
-            decimal num = 0.0000m;
-            return (((Ub >= num) && (Ub <= (1 - num))) && ((Ua >= num) && (Ua <= (1 - num))));
+            decimal margin = 0.0000m;
+            return (((Ub >= margin) && (Ub <= (1 - margin))) && ((Ua >= margin) && (Ua <= (1 - margin))));
         }
 
         /// <summary>
@@ -2323,22 +2323,22 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void BuildDecimalAxisMatrix(Point3DEx normal, TransformMatrix matrix)
         {
-            Point3DEx tEx = new Point3DEx(0, 1, 0);
-            Point3DEx tEx2 = new Point3DEx(0, 0, 1);
-            Point3DEx tEx3 = new Point3DEx(0, 1, 0);
-            Point3DEx tEx4 = new Point3DEx(1, 0, 0);
+            Point3DEx worldY = new Point3DEx(0, 1, 0);
+            Point3DEx worldZ = new Point3DEx(0, 0, 1);
+            Point3DEx yAxis = new Point3DEx(0, 1, 0);
+            Point3DEx xAxis = new Point3DEx(1, 0, 0);
             normal.Normalize();
-            double num = 0.015625;
-            if ((Math.Abs((double) normal.x) < num) && (Math.Abs((double) normal.y) < num))
+            double axisThreshold = 0.015625;
+            if ((Math.Abs((double) normal.x) < axisThreshold) && (Math.Abs((double) normal.y) < axisThreshold))
             {
-                tEx4.crossProd(tEx, normal);
+                xAxis.crossProd(worldY, normal);
             }
             else
             {
-                tEx4.crossProd(tEx2, normal);
+                xAxis.crossProd(worldZ, normal);
             }
-            tEx3.crossProd(normal, tEx4);
-            matrix.SetFromColumns(tEx4, tEx3, normal);
+            yAxis.crossProd(normal, xAxis);
+            matrix.SetFromColumns(xAxis, yAxis, normal);
         }
 
         /// <summary>
@@ -2348,26 +2348,26 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void BuildRationalAxisMatrix(Point3DRat normal, sdMatrixRat matrix)
         {
-            Point3DRat pointdrat = new Point3DRat((Rational) 0, (Rational) 1, (Rational) 0);
-            Point3DRat pointdrat2 = new Point3DRat((Rational) 0, (Rational) 0, (Rational) 1);
-            Point3DRat pointdrat3 = new Point3DRat((Rational) 0, (Rational) 1, (Rational) 0);
-            Point3DRat pointdrat4 = new Point3DRat((Rational) 1, (Rational) 0, (Rational) 0);
-            double num = 0.015625;
-            Point3D pointd = normal.To3D;
-            pointd.Normalize();
-            if ((Math.Abs(pointd.x) < num) && (Math.Abs(pointd.y) < num))
+            Point3DRat worldY = new Point3DRat((Rational) 0, (Rational) 1, (Rational) 0);
+            Point3DRat worldZ = new Point3DRat((Rational) 0, (Rational) 0, (Rational) 1);
+            Point3DRat yAxis = new Point3DRat((Rational) 0, (Rational) 1, (Rational) 0);
+            Point3DRat xAxis = new Point3DRat((Rational) 1, (Rational) 0, (Rational) 0);
+            double axisThreshold = 0.015625;
+            Point3D unitNormal = normal.To3D;
+            unitNormal.Normalize();
+            if ((Math.Abs(unitNormal.x) < axisThreshold) && (Math.Abs(unitNormal.y) < axisThreshold))
             {
-                pointdrat4.crossProd(pointdrat, normal);
+                xAxis.crossProd(worldY, normal);
             }
             else
             {
-                pointdrat4.crossProd(pointdrat2, normal);
+                xAxis.crossProd(worldZ, normal);
             }
-            pointdrat3.crossProd(normal, pointdrat4);
-            pointdrat4.Normalize();
-            pointdrat3.Normalize();
+            yAxis.crossProd(normal, xAxis);
+            xAxis.Normalize();
+            yAxis.Normalize();
             normal.Normalize();
-            matrix.SetMatrix(pointdrat4, pointdrat3, normal);
+            matrix.SetMatrix(xAxis, yAxis, normal);
         }
 
         /// <summary>
@@ -2377,22 +2377,22 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void BuildRationalAxisMatrixAbs(Point3DRat normal, sdMatrixRat matrix)
         {
-            Point3DRat pointdrat = new Point3DRat((Rational) 0, (Rational) 1, (Rational) 0);
-            Point3DRat pointdrat2 = new Point3DRat((Rational) 0, (Rational) 0, (Rational) 1);
-            Point3DRat pointdrat3 = new Point3DRat((Rational) 0, (Rational) 1, (Rational) 0);
-            Point3DRat pointdrat4 = new Point3DRat((Rational) 1, (Rational) 0, (Rational) 0);
-            double num = 0.015625;
+            Point3DRat worldY = new Point3DRat((Rational) 0, (Rational) 1, (Rational) 0);
+            Point3DRat worldZ = new Point3DRat((Rational) 0, (Rational) 0, (Rational) 1);
+            Point3DRat yAxis = new Point3DRat((Rational) 0, (Rational) 1, (Rational) 0);
+            Point3DRat xAxis = new Point3DRat((Rational) 1, (Rational) 0, (Rational) 0);
+            double axisThreshold = 0.015625;
             normal.Normalize();
-            if ((Rational.Abs(normal.x) < (Rational) num) && (Rational.Abs(normal.y) < (Rational) num))
+            if ((Rational.Abs(normal.x) < (Rational) axisThreshold) && (Rational.Abs(normal.y) < (Rational) axisThreshold))
             {
-                pointdrat4.crossProd(pointdrat, normal);
+                xAxis.crossProd(worldY, normal);
             }
             else
             {
-                pointdrat4.crossProd(pointdrat2, normal);
+                xAxis.crossProd(worldZ, normal);
             }
-            pointdrat3.crossProd(normal, pointdrat4);
-            matrix.SetMatrix(pointdrat4, pointdrat3, normal);
+            yAxis.crossProd(normal, xAxis);
+            matrix.SetMatrix(xAxis, yAxis, normal);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -2449,23 +2449,23 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static decimal Sqrt(decimal number)
         {
-            decimal d = number / 2;
-            decimal lastCalculationValue = d;
+            decimal estimate = number / 2;
+            decimal lastCalculationValue = estimate;
             // A zero input returns 0 at once, which avoids dividing by zero in the first step.
-            if (d == 0)
+            if (estimate == 0)
             {
                 return 0;
             }
             for (int i = 0; i < 100; i++)
             {
-                d = (d + (number / d)) / 2;
-                if ((d >= lastCalculationValue) && (i > 0))
+                estimate = (estimate + (number / estimate)) / 2;
+                if ((estimate >= lastCalculationValue) && (i > 0))
                 {
-                    return d;
+                    return estimate;
                 }
-                lastCalculationValue = d;
+                lastCalculationValue = estimate;
             }
-            return d;
+            return estimate;
         }
 
         /// <summary>
@@ -2474,19 +2474,19 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void GetOcsMatrix(Point3D N, sdMatrix MatrixForm)
         {
-            Point3D v = new Point3D(0.0, 1.0, 0.0);
-            Point3D v2 = new Point3D(0.0, 0.0, 1.0);
+            Point3D worldY = new Point3D(0.0, 1.0, 0.0);
+            Point3D worldZ = new Point3D(0.0, 0.0, 1.0);
             Point3D yAxis = new Point3D(0.0, 1.0, 0.0);
             Point3D xAxis = new Point3D(1.0, 0.0, 0.0);
             N.Normalize();
-            double num = 0.015625;
-            if ((Math.Abs(N.X) < num) && (Math.Abs(N.Y) < num))
+            double axisThreshold = 0.015625;
+            if ((Math.Abs(N.X) < axisThreshold) && (Math.Abs(N.Y) < axisThreshold))
             {
-                xAxis.crossProd(v, N);
+                xAxis.crossProd(worldY, N);
             }
             else
             {
-                xAxis.crossProd(v2, N);
+                xAxis.crossProd(worldZ, N);
             }
             yAxis.crossProd(N, xAxis);
             MatrixForm.SetMatrix(xAxis, yAxis, N);
@@ -2663,19 +2663,19 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double AngleBetweenVectors(Point3D Vector1, Point3D Vector2)
         {
-            double num = Dot(Vector1, Vector2);
-            double d = Magnitude(Vector1) * Magnitude(Vector2);
-            double num3 = num / d;
-            if (num3 > 1.0)
+            double dot = Dot(Vector1, Vector2);
+            double lengthProduct = Magnitude(Vector1) * Magnitude(Vector2);
+            double cosine = dot / lengthProduct;
+            if (cosine > 1.0)
             {
-                num3 = 1.0;
+                cosine = 1.0;
             }
-            else if (num3 < -1.0)
+            else if (cosine < -1.0)
             {
-                num3 = -1.0;
+                cosine = -1.0;
             }
-            double num4 = Math.Acos(num3);
-            return (num4 * 57.29577951308232);
+            double radians = Math.Acos(cosine);
+            return (radians * 57.29577951308232);
         }
 
         /// <summary>
@@ -2686,25 +2686,25 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double PendDistToLine(Point2D point, Point2D StartPoint, Point2D EndPoint)
         {
-            double x = EndPoint.x - StartPoint.x;
-            double num2 = EndPoint.y - StartPoint.y;
-            double num3 = StartPoint.y - point.y;
-            double num4 = StartPoint.x - point.x;
-            double num5 = Math.Sqrt((x * x) + (num2 * num2));
-            double num6 = ((num3 * x) - (num4 * num2)) / (num5 * num5);
-            return (num6 * num5);
+            double lineDx = EndPoint.x - StartPoint.x;
+            double lineDy = EndPoint.y - StartPoint.y;
+            double offsetY = StartPoint.y - point.y;
+            double offsetX = StartPoint.x - point.x;
+            double length = Math.Sqrt((lineDx * lineDx) + (lineDy * lineDy));
+            double distanceOverLength = ((offsetY * lineDx) - (offsetX * lineDy)) / (length * length);
+            return (distanceOverLength * length);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static decimal PendDistToLine(Point2DEx point, Point2DEx p0, Point2DEx EndPoint)
         {
-            decimal num = EndPoint.x - p0.x;
-            decimal num2 = EndPoint.y - p0.y;
-            decimal num3 = p0.y - point.y;
-            decimal num4 = p0.x - point.x;
-            decimal num5 = (decimal) Math.Sqrt((double) ((num * num) + (num2 * num2)));
-            decimal num6 = ((num3 * num) - (num4 * num2)) / (num5 * num5);
-            return (num6 * num5);
+            decimal lineDx = EndPoint.x - p0.x;
+            decimal lineDy = EndPoint.y - p0.y;
+            decimal offsetY = p0.y - point.y;
+            decimal offsetX = p0.x - point.x;
+            decimal length = (decimal) Math.Sqrt((double) ((lineDx * lineDx) + (lineDy * lineDy)));
+            decimal distanceOverLength = ((offsetY * lineDx) - (offsetX * lineDy)) / (length * length);
+            return (distanceOverLength * length);
         }
 
         /// <summary>
@@ -2716,12 +2716,12 @@ namespace norvoTia.sdGeometry
         {
             Point2D u = EndPoint - p0;
             Point2D v = point - p0;
-            double num = Dot(v, u);
-            double num2 = Dot(u, u);
-            double num3 = num / num2;
-            Point2D tDd5 = p0 + (num3 * u);
-            Point2D tDd6 = point - tDd5;
-            return Math.Sqrt(Dot(tDd6, tDd6));
+            double projection = Dot(v, u);
+            double lengthSquared = Dot(u, u);
+            double lineParam = projection / lengthSquared;
+            Point2D foot = p0 + (lineParam * u);
+            Point2D offset = point - foot;
+            return Math.Sqrt(Dot(offset, offset));
         }
 
         /// <summary>
@@ -2731,19 +2731,19 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double PendDistToLine(Point2D p0, Point2D point, double l2, double l, double bx_ax, double by_ay)
         {
-            double num = p0.y - point.y;
-            double num2 = p0.x - point.x;
-            double num3 = ((num * bx_ax) - (num2 * by_ay)) / l2;
-            return (num3 * l);
+            double offsetY = p0.y - point.y;
+            double offsetX = p0.x - point.x;
+            double distanceOverLength = ((offsetY * bx_ax) - (offsetX * by_ay)) / l2;
+            return (distanceOverLength * l);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double PendDistToLine(Point2D p0, Point3D point, double l2, double l, double bx_ax, double by_ay)
         {
-            double num = p0.y - point.y;
-            double num2 = p0.x - point.x;
-            double num3 = ((num * bx_ax) - (num2 * by_ay)) / l2;
-            return (num3 * l);
+            double offsetY = p0.y - point.y;
+            double offsetX = p0.x - point.x;
+            double distanceOverLength = ((offsetY * bx_ax) - (offsetX * by_ay)) / l2;
+            return (distanceOverLength * l);
         }
 
         /// <summary>
@@ -2754,15 +2754,15 @@ namespace norvoTia.sdGeometry
         internal static Point3D PlaneScaledNormal(Point3D[] plane, Point3D point)
         {
             Point3D N = Normal(plane);
-            double num = 0.0;
+            double distance = 0.0;
             double vSelf = PlaneOffset(N, plane[0]);
-            num = (((N.X * point.X) + (N.Y * point.Y)) + (N.Z * point.Z)) + vSelf;
-            double num3 = Magnitude(N);
-            if (num3 != 0.0)
+            distance = (((N.X * point.X) + (N.Y * point.Y)) + (N.Z * point.Z)) + vSelf;
+            double normalLength = Magnitude(N);
+            if (normalLength != 0.0)
             {
-                N.X *= num / num3;
-                N.Y *= num / num3;
-                N.Z *= num / num3;
+                N.X *= distance / normalLength;
+                N.Y *= distance / normalLength;
+                N.Z *= distance / normalLength;
             }
             return N;
         }
@@ -2775,45 +2775,45 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Point3D[] ArcThroughTwoPoints(Point3D start, Point3D end, double bulge, int count)
         {
-            Line2D tD = new Line2D(new Point2D(start.x, start.y), new Point2D(end.x, end.y));
-            Point3D item = new Point3D();
-            double num = 0.0, num2 = 0.0;
-            double num3 = 0.0;
-            double num4 = start.Distance(end);
-            if (num4 == 0.0)
+            Line2D chord = new Line2D(new Point2D(start.x, start.y), new Point2D(end.x, end.y));
+            Point3D center = new Point3D();
+            double radius = 0.0, startAngle = 0.0;
+            double endAngle = 0.0;
+            double chordLength = start.Distance(end);
+            if (chordLength == 0.0)
             {
                 return null;
             }
-            Point3D ptd2 = start.midPoint(end);
+            Point3D midpoint = start.midPoint(end);
             // Height of the arc above the chord. For a chord of 2 and a bulge of 1 it is 1.
-            double num5 = (bulge * num4) / 2.0;
+            double height = (bulge * chordLength) / 2.0;
             // Radius from half-chord c and height s: r = (c*c + s*s) / (2s). For c = 1 and s = 1
             // the radius is 1.
-            num = ((((num4 / 2.0) * (num4 / 2.0)) + (num5 * num5)) / (num5 * 2.0));
+            radius = ((((chordLength / 2.0) * (chordLength / 2.0)) + (height * height)) / (height * 2.0));
             // The end of the chord line rotated by 90 degrees and sized to r - s, then moved to
             // the chord's midpoint, is taken as the centre.
-            Line2D tD3 = tD.Rotate(90.0, num - num5);
-            tD3.Move(new Point2D(ptd2.x - start.x, ptd2.Y - start.Y));
-            item = new Point3D(tD3.End.x, tD3.End.Y, start.z);
-            Point3D ptd3 = start - item;
-            Point3D ptd4 = end - item;
-            num2 = FindAngle(ptd3);
-            num3 = FindAngle(ptd4);
-            double num6 = 0.0;
+            Line2D toCenter = chord.Rotate(90.0, radius - height);
+            toCenter.Move(new Point2D(midpoint.x - start.x, midpoint.Y - start.Y));
+            center = new Point3D(toCenter.End.x, toCenter.End.Y, start.z);
+            Point3D startVector = start - center;
+            Point3D endVector = end - center;
+            startAngle = FindAngle(startVector);
+            endAngle = FindAngle(endVector);
+            double swap = 0.0;
             if (bulge < 0.0)
             {
-                num6 = num2;
-                num2 = num3;
-                num3 = num6;
+                swap = startAngle;
+                startAngle = endAngle;
+                endAngle = swap;
             }
-            Point3D[] pointdArray = new Point3D[count];
+            Point3D[] points = new Point3D[count];
             // count must be at least 2, because FillArcPoints divides by count - 1.
-            FillArcPoints(num2, num3, Math.Abs(num), count, pointdArray);
-            for (int i = 0; i < pointdArray.Length; i++)
+            FillArcPoints(startAngle, endAngle, Math.Abs(radius), count, points);
+            for (int i = 0; i < points.Length; i++)
             {
-                pointdArray[i] += item;
+                points[i] += center;
             }
-            return pointdArray;
+            return points;
         }
 
         /// <summary>
@@ -2824,24 +2824,24 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Point3DList GenerateArcPoints(double startAngle, double sweep, double radius, int count)
         {
-            double num;
+            double step;
             if (count < 5)
             {
                 return null;
             }
-            double num2 = startAngle;
-            Point3DList list = new Point3DList();
-            num = sweep / (count - 1);
+            double angle = startAngle;
+            Point3DList points = new Point3DList();
+            step = sweep / (count - 1);
             for (int i = 0; i < count; i++)
             {
-                Point3D ptd = new Point3D(0.0, 0.0, 0.0);
-                ptd.X = radius * Math.Cos(Toradian(num2));
-                ptd.Y = radius * Math.Sin(Toradian(num2));
-                ptd.Z = 0.0;
-                num2 += num;
-                list.Add(ptd);
+                Point3D point = new Point3D(0.0, 0.0, 0.0);
+                point.X = radius * Math.Cos(Toradian(angle));
+                point.Y = radius * Math.Sin(Toradian(angle));
+                point.Z = 0.0;
+                angle += step;
+                points.Add(point);
             }
-            return list;
+            return points;
         }
 
         /// <summary>
@@ -2851,44 +2851,44 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void FillArcPoints(double startAngle, double endAngle, double radius, int count, Point3D[] points)
         {
-            double num;
-            double num2 = startAngle;
-            int num3 = 0;
+            double step;
+            double angle = startAngle;
+            int slot = 0;
             // An end angle below the start is moved up by 360, so the sweep always runs
             // counter-clockwise. Start 300 and end 30 become a 90-degree sweep.
             if (endAngle < startAngle)
             {
                 endAngle += 360.0;
             }
-            num = (endAngle - startAngle) / (count - 1);
+            step = (endAngle - startAngle) / (count - 1);
             if (startAngle > endAngle)
             {
-                num = Math.Abs(num);
+                step = Math.Abs(step);
             }
-            int num4 = 0;
+            int steps = 0;
             while (true)
             {
                 // At most 33 points are written in the loop. For a larger count, the next slot
                 // receives the exact end angle and later slots stay as they were.
-                if (num3 >= 0x21)
+                if (slot >= 0x21)
                 {
                     break;
                 }
-                points[num3].X = radius * Math.Cos(Toradian(num2));
-                points[num3].Y = radius * Math.Sin(Toradian(num2));
-                points[num3++].Z = 0.0;
-                num2 += num;
-                num4++;
-                if (num4 >= count)
+                points[slot].X = radius * Math.Cos(Toradian(angle));
+                points[slot].Y = radius * Math.Sin(Toradian(angle));
+                points[slot++].Z = 0.0;
+                angle += step;
+                steps++;
+                if (steps >= count)
                 {
                     break;
                 }
             }
-            if (num3 < count)
+            if (slot < count)
             {
-                points[num3].X = radius * Math.Cos(Toradian(endAngle));
-                points[num3].Y = radius * Math.Sin(Toradian(endAngle));
-                points[num3++].Z = 0.0;
+                points[slot].X = radius * Math.Cos(Toradian(endAngle));
+                points[slot].Y = radius * Math.Sin(Toradian(endAngle));
+                points[slot++].Z = 0.0;
             }
         }
 
@@ -2899,24 +2899,24 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Point3DList GenerateArcPointsRange(double startAngle, double endAngle, double radius, int count)
         {
-            double num;
+            double step;
             if (count < 5)
             {
                 return null;
             }
-            double num2 = startAngle;
-            Point3DList list = new Point3DList();
-            num = (endAngle - startAngle) / (count - 1);
+            double angle = startAngle;
+            Point3DList points = new Point3DList();
+            step = (endAngle - startAngle) / (count - 1);
             for (int i = 0; i < count; i++)
             {
-                Point3D ptd = new Point3D(0.0, 0.0, 0.0);
-                ptd.X = radius * Math.Cos(Toradian(num2));
-                ptd.Y = radius * Math.Sin(Toradian(num2));
-                ptd.Z = 0.0;
-                num2 += num;
-                list.Add(ptd);
+                Point3D point = new Point3D(0.0, 0.0, 0.0);
+                point.X = radius * Math.Cos(Toradian(angle));
+                point.Y = radius * Math.Sin(Toradian(angle));
+                point.Z = 0.0;
+                angle += step;
+                points.Add(point);
             }
-            return list;
+            return points;
         }
 
         /// <summary>
@@ -2926,24 +2926,24 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Point3DList GenerateArcPointsAroundCenter(double startAngle, double endAngle, double radius, int count, Point3D center)
         {
-            double num;
+            double step;
             if (count < 5)
             {
                 return null;
             }
-            double num2 = startAngle;
-            Point3DList list = new Point3DList();
-            num = (endAngle - startAngle) / (count - 1);
+            double angle = startAngle;
+            Point3DList points = new Point3DList();
+            step = (endAngle - startAngle) / (count - 1);
             for (int i = 0; i < count; i++)
             {
-                Point3D ptd = new Point3D(0.0, 0.0, 0.0);
-                ptd.X = center.x + (radius * Math.Cos(Toradian(num2)));
-                ptd.Y = center.Y + (radius * Math.Sin(Toradian(num2)));
-                ptd.Z = 0.0;
-                num2 += num;
-                list.Add(ptd);
+                Point3D point = new Point3D(0.0, 0.0, 0.0);
+                point.X = center.x + (radius * Math.Cos(Toradian(angle)));
+                point.Y = center.Y + (radius * Math.Sin(Toradian(angle)));
+                point.Z = 0.0;
+                angle += step;
+                points.Add(point);
             }
-            return list;
+            return points;
         }
 
         /// <summary>
@@ -2953,24 +2953,24 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<Point2D> GenerateArcPie(double start, double end, double radius, int numOfPoints, Point2D ctr)
         {
-            double num;
-            List<Point2D> list;
+            double step;
+            List<Point2D> points;
             if (numOfPoints < 5)
             {
                 return null;
             }
-            double num2 = start;
-            list = new List<Point2D>();
-            num = (end - start) / (numOfPoints - 1);
+            double angle = start;
+            points = new List<Point2D>();
+            step = (end - start) / (numOfPoints - 1);
             for (int i = 0; i < numOfPoints; i++)
             {
-                Point2D tDd = new Point2D(0.0, 0.0);
-                tDd.X = ctr.x + (radius * Math.Cos(Toradian(num2)));
-                tDd.Y = ctr.Y + (radius * Math.Sin(Toradian(num2)));
-                num2 += num;
-                list.Add(tDd);
+                Point2D point = new Point2D(0.0, 0.0);
+                point.X = ctr.x + (radius * Math.Cos(Toradian(angle)));
+                point.Y = ctr.Y + (radius * Math.Sin(Toradian(angle)));
+                angle += step;
+                points.Add(point);
             }
-            return list;
+            return points;
         }
 
         /// <summary>
@@ -2979,24 +2979,24 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Point3DList GenerateArcPie(double start, double end, double radius, int numOfPoints, Point3D ctr)
         {
-            double num;
-            Point3DList list;
+            double step;
+            Point3DList points;
             if (numOfPoints < 4)
             {
                 return null;
             }
-            double num2 = start;
-            list = new Point3DList();
-            num = (end - start) / (numOfPoints - 1);
+            double angle = start;
+            points = new Point3DList();
+            step = (end - start) / (numOfPoints - 1);
             for (int i = 0; i < numOfPoints; i++)
             {
-                Point3D ptd = new Point3D(0.0, 0.0, 0.0);
-                ptd.X = ctr.x + (radius * Math.Cos(Toradian(num2)));
-                ptd.Y = ctr.Y + (radius * Math.Sin(Toradian(num2)));
-                num2 += num;
-                list.Add(ptd);
+                Point3D point = new Point3D(0.0, 0.0, 0.0);
+                point.X = ctr.x + (radius * Math.Cos(Toradian(angle)));
+                point.Y = ctr.Y + (radius * Math.Sin(Toradian(angle)));
+                angle += step;
+                points.Add(point);
             }
-            return list;
+            return points;
         }
 
         /// <summary>
@@ -3006,24 +3006,24 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Point3DList GenerateArcPie(double start, double end, double radiusX, double radiusY, int numOfPoints, Point3D ctr)
         {
-            double num;
-            Point3DList list;
+            double step;
+            Point3DList points;
             if (numOfPoints < 4)
             {
                 return null;
             }
-            double num2 = start;
-            list = new Point3DList();
-            num = (end - start) / (numOfPoints - 1);
+            double angle = start;
+            points = new Point3DList();
+            step = (end - start) / (numOfPoints - 1);
             for (int i = 0; i < numOfPoints; i++)
             {
-                Point3D ptd = new Point3D(0.0, 0.0, 0.0);
-                ptd.X = ctr.x + (radiusX * Math.Cos(Toradian(num2)));
-                ptd.Y = ctr.Y + (radiusY * Math.Sin(Toradian(num2)));
-                num2 += num;
-                list.Add(ptd);
+                Point3D point = new Point3D(0.0, 0.0, 0.0);
+                point.X = ctr.x + (radiusX * Math.Cos(Toradian(angle)));
+                point.Y = ctr.Y + (radiusY * Math.Sin(Toradian(angle)));
+                angle += step;
+                points.Add(point);
             }
-            return list;
+            return points;
         }
 
         /// <summary>
@@ -3306,17 +3306,17 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void BuildMatrixFromQuad(Point3D[] quad, sdMatrix matrix)
         {
-            Point3D ptd = new Point3D(0.0, 0.0, 0.0);
-            Point3D ptd2 = new Point3D(0.0, 0.0, 0.0);
-            Point3D ptd3 = new Point3D(0.0, 0.0, 0.0);
+            Point3D xAxis = new Point3D(0.0, 0.0, 0.0);
+            Point3D yAxis = new Point3D(0.0, 0.0, 0.0);
+            Point3D zAxis = new Point3D(0.0, 0.0, 0.0);
             matrix.SetIdentity();
-            ptd = Vector(quad[0], quad[3]);
-            ptd2 = Vector(quad[1], quad[3]);
-            ptd3 = Vector(quad[2], quad[3]);
-            ptd.Normalize();
-            ptd2.Normalize();
-            ptd3.Normalize();
-            matrix.SetMatrix(ptd, ptd2, ptd3);
+            xAxis = Vector(quad[0], quad[3]);
+            yAxis = Vector(quad[1], quad[3]);
+            zAxis = Vector(quad[2], quad[3]);
+            xAxis.Normalize();
+            yAxis.Normalize();
+            zAxis.Normalize();
+            matrix.SetMatrix(xAxis, yAxis, zAxis);
         }
 
         /// <summary>
@@ -3328,33 +3328,33 @@ namespace norvoTia.sdGeometry
         internal static bool TangentPointsFromCircle(Point2D center, double radius, Point2D point, out Point2D[] tangents)
         {
             double num = radius;
-            double num2 = center.Distance(point);
+            double distance = center.Distance(point);
 
-            if (num2 <= num)
+            if (distance <= num)
             {
                 tangents = new Point2D[2];
                 return false;
             }
 
             point -= center;
-            double num3 = Math.Acos(num / num2);
+            double tangentAngle = Math.Acos(num / distance);
             // Atan gives only -90 to 90 degrees. Points in the left half, with a polar angle
             // between 90 and 270, get 180 degrees added below. For x = 0, Atan of plus or minus
             // infinity gives plus or minus 90 degrees, which needs no correction.
-            double num4 = Math.Atan(point.y / point.x);
-            double num5 = 0.0;
-            double num6 = FindAngle(point);
-            if ((num6 > 90.0) && (num6 < 270.0))
+            double pointAngle = Math.Atan(point.y / point.x);
+            double quadrantShift = 0.0;
+            double polarAngle = FindAngle(point);
+            if ((polarAngle > 90.0) && (polarAngle < 270.0))
             {
-                num5 = Toradian(180.0);
+                quadrantShift = Toradian(180.0);
             }
-            double x = (num3 + num4) + num5;
-            double num8 = (-num3 + num4) + num5;
+            double firstAngle = (tangentAngle + pointAngle) + quadrantShift;
+            double secondAngle = (-tangentAngle + pointAngle) + quadrantShift;
             tangents = new Point2D[2];
-            tangents[0].x = num * Math.Cos(x);
-            tangents[0].y = num * Math.Sin(x);
-            tangents[1].x = num * Math.Cos(num8);
-            tangents[1].y = num * Math.Sin(num8);
+            tangents[0].x = num * Math.Cos(firstAngle);
+            tangents[0].y = num * Math.Sin(firstAngle);
+            tangents[1].x = num * Math.Cos(secondAngle);
+            tangents[1].y = num * Math.Sin(secondAngle);
             tangents[0] += center;
             tangents[1] += center;
             return true;
@@ -3380,12 +3380,12 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void BuildBasisMatrix(Point3D normal, Point3D yAxis, sdMatrix matrix)
         {
-            Point3D ptd = new Point3D(0.0, 0.0, 0.0);
+            Point3D xAxis = new Point3D(0.0, 0.0, 0.0);
             normal.Normalize();
             yAxis.Normalize();
-            ptd.crossProd(yAxis, normal);
-            ptd.Normalize();
-            matrix.SetFromColumns(ptd, yAxis, normal);
+            xAxis.crossProd(yAxis, normal);
+            xAxis.Normalize();
+            matrix.SetFromColumns(xAxis, yAxis, normal);
         }
 
         /// <summary>
@@ -3526,14 +3526,14 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsInTheSamePlane(Point3D[] vPoly, Point3D[] point, int NumOfPoint)
         {
-            double num = (double) gPlaneDistTol;
-            double num2 = 0.0, num3 = 0.0;
+            double tolerance = (double) gPlaneDistTol;
+            double distance = 0.0, offset = 0.0;
             Point3D N = Normal(vPoly);
-            num3 = PlaneOffset(N, vPoly[0]);
+            offset = PlaneOffset(N, vPoly[0]);
             for (int i = 0; i < NumOfPoint; i++)
             {
-                num2 = (((N.x * point[i].x) + (N.y * point[i].y)) + (N.z * point[i].z)) + num3;
-                if ((num2 > num) || (num2 < -num))
+                distance = (((N.x * point[i].x) + (N.y * point[i].y)) + (N.z * point[i].z)) + offset;
+                if ((distance > tolerance) || (distance < -tolerance))
                 {
                     return false;
                 }
@@ -3544,13 +3544,13 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static double PlanePointDistance(Point3D[] plane, Point3D point)
         {
-            double num = 0.0;
+            double distance = 0.0;
             Point3D N = new Point3D(0.0, 0.0, 0.0);
             double vSelf = 0.0;
             N = Normal(plane);
             vSelf = PlaneOffset(N, plane[0]);
-            num = (((N.x * point.x) + (N.y * point.y)) + (N.z * point.z)) + vSelf;
-            return num;
+            distance = (((N.x * point.x) + (N.y * point.y)) + (N.z * point.z)) + vSelf;
+            return distance;
         }
 
         /// <summary>
@@ -3560,20 +3560,20 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SplitPatternLines(ref Point3D[] segments, ref Point3D[] dots, Point3DList points, double[] pattern, double scale)
         {
-            Point3DList list = new Point3DList();
-            Point3DList list2 = new Point3DList();
-            double[] d = new double[pattern.Length];
-            Array.Copy(pattern, d, pattern.Length);
-            for (int i = 0; i < d.Length; i++)
+            Point3DList segmentPoints = new Point3DList();
+            Point3DList dotPoints = new Point3DList();
+            double[] scaledPattern = new double[pattern.Length];
+            Array.Copy(pattern, scaledPattern, pattern.Length);
+            for (int i = 0; i < scaledPattern.Length; i++)
             {
-                d[i] *= scale;
+                scaledPattern[i] *= scale;
             }
-            GenerateStraightPatternLine(d, points, false, list, list2);
-            segments = new Point3D[list.Count];
+            GenerateStraightPatternLine(scaledPattern, points, false, segmentPoints, dotPoints);
+            segments = new Point3D[segmentPoints.Count];
             // Copies only Count entries from the list's backing array, which may be longer.
-            Array.Copy(list._array, segments, list.Count);
-            dots = new Point3D[list2.Count];
-            Array.Copy(list2._array, dots, list2.Count);
+            Array.Copy(segmentPoints._array, segments, segmentPoints.Count);
+            dots = new Point3D[dotPoints.Count];
+            Array.Copy(dotPoints._array, dots, dotPoints.Count);
         }
 
         /// <summary>
@@ -3921,35 +3921,35 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static Point3D[] BuildTaperedQuad(Point3D start, Point3D end, double startWidth, double endWidth, double z)
         {
-            Line2D tD = new Line2D(new Point2D(start.x, start.y), new Point2D(end.x, end.y));
-            Point2D[] tDdArray = new Point2D[4];
-            Point3D[] ptdArray = null;
+            Line2D centerLine = new Line2D(new Point2D(start.x, start.y), new Point2D(end.x, end.y));
+            Point2D[] flatCorners = new Point2D[4];
+            Point3D[] corners = null;
             if (startWidth > 0.0)
             {
-                tDdArray[0] = tD.PerpendicularPoint(startWidth, true) + tD.Start;
-                tDdArray[1] = tD.PerpendicularPoint(startWidth, false) + tD.Start;
+                flatCorners[0] = centerLine.PerpendicularPoint(startWidth, true) + centerLine.Start;
+                flatCorners[1] = centerLine.PerpendicularPoint(startWidth, false) + centerLine.Start;
             }
             else
             {
-                tDdArray[0] = new Point2D(start.x, start.y);
-                tDdArray[1] = new Point2D(start.x, start.y);
+                flatCorners[0] = new Point2D(start.x, start.y);
+                flatCorners[1] = new Point2D(start.x, start.y);
             }
             if (endWidth > 0.0)
             {
-                tDdArray[2] = tD.PerpendicularPoint(endWidth, false) + tD.End;
-                tDdArray[3] = tD.PerpendicularPoint(endWidth, true) + tD.End;
+                flatCorners[2] = centerLine.PerpendicularPoint(endWidth, false) + centerLine.End;
+                flatCorners[3] = centerLine.PerpendicularPoint(endWidth, true) + centerLine.End;
             }
             else
             {
-                tDdArray[2] = new Point2D(end.x, end.y);
-                tDdArray[3] = new Point2D(end.x, end.y);
+                flatCorners[2] = new Point2D(end.x, end.y);
+                flatCorners[3] = new Point2D(end.x, end.y);
             }
-            ptdArray = new Point3D[4];
+            corners = new Point3D[4];
             for (int i = 0; i < 4; i++)
             {
-                ptdArray[i] = new Point3D(tDdArray[i].x, tDdArray[i].y, z);
+                corners[i] = new Point3D(flatCorners[i].x, flatCorners[i].y, z);
             }
-            return ptdArray;
+            return corners;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -4126,8 +4126,8 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool IsSameDirection(Point3D vector1, Point3D vector2)
         {
-            double num = Dot(vector1, vector2);
-            if (num > 0.0)
+            double dot = Dot(vector1, vector2);
+            if (dot > 0.0)
             {
                 return true;
             }
@@ -4148,29 +4148,29 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool LineCircleIntersection(Point3D p0, Point3D p1, Point3DList pList, bool CheckSegment, Point3D ctr, double rad)
         {
-            double num = 0.0;
-            double num2 = 0.0;
-            bool flag = RaySphere(p0, p1, ctr, rad, ref num, ref num2);
-            if (!flag)
+            double mu1 = 0.0;
+            double mu2 = 0.0;
+            bool hits = RaySphere(p0, p1, ctr, rad, ref mu1, ref mu2);
+            if (!hits)
             {
                 return false;
             }
             Line3D line = new Line3D(p0, p1);
             if (CheckSegment)
             {
-                if ((num >= 0.0) && (num <= 1.0))
+                if ((mu1 >= 0.0) && (mu1 <= 1.0))
                 {
-                    pList.Add(line.GetPoint(num));
+                    pList.Add(line.GetPoint(mu1));
                 }
-                if ((num2 >= 0.0) && (num2 <= 1.0))
+                if ((mu2 >= 0.0) && (mu2 <= 1.0))
                 {
-                    pList.Add(line.GetPoint(num2));
+                    pList.Add(line.GetPoint(mu2));
                 }
             }
             else
             {
-                pList.Add(line.GetPoint(num));
-                pList.Add(line.GetPoint(num2));
+                pList.Add(line.GetPoint(mu1));
+                pList.Add(line.GetPoint(mu2));
             }
             return true;
         }
@@ -4182,32 +4182,32 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool LineCircleIntersection(Point3D p0, Point3D p1, Point3D[] pList, bool CheckSegment, Point3D ctr, double rad, ref int count)
         {
-            double num = 0.0;
-            double num2 = 0.0;
-            bool flag = RaySphere(p0, p1, ctr, rad, ref num, ref num2);
-            if (!flag)
+            double mu1 = 0.0;
+            double mu2 = 0.0;
+            bool hits = RaySphere(p0, p1, ctr, rad, ref mu1, ref mu2);
+            if (!hits)
             {
                 return false;
             }
-            Point3D ptd = p1 - p0;
+            Point3D direction = p1 - p0;
             if (CheckSegment)
             {
-                if ((num >= 0.0) && (num <= 1.0))
+                if ((mu1 >= 0.0) && (mu1 <= 1.0))
                 {
                     count++;
-                    pList[0] = new Point3D(p0 + (ptd * num));
+                    pList[0] = new Point3D(p0 + (direction * mu1));
                 }
-                if ((num2 >= 0.0) && (num2 <= 1.0))
+                if ((mu2 >= 0.0) && (mu2 <= 1.0))
                 {
                     count++;
-                    pList[count - 1] = new Point3D(p0 + (ptd * num2));
+                    pList[count - 1] = new Point3D(p0 + (direction * mu2));
                 }
             }
             else
             {
                 count = 2;
-                pList[0] = new Point3D(p0 + (ptd * num));
-                pList[1] = new Point3D(p0 + (ptd * num2));
+                pList[0] = new Point3D(p0 + (direction * mu1));
+                pList[1] = new Point3D(p0 + (direction * mu2));
             }
             return true;
         }
@@ -4263,30 +4263,30 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int circle_circle_intersection(double x0, double y0, double r0, double x1, double y1, double r1, ref double xi, ref double yi, ref double xi_prime, ref double yi_prime)
         {
-            double num5;
-            double num = x1 - x0;
-            double num2 = y1 - y0;
-            double z = Math.Sqrt((num2 * num2) + (num * num));
-            if (z > (r0 + r1))
+            double mid;
+            double dx = x1 - x0;
+            double dy = y1 - y0;
+            double distance = Math.Sqrt((dy * dy) + (dx * dx));
+            if (distance > (r0 + r1))
             {
                 return 0;
             }
-            if (z < Math.Abs((double) (r0 - r1)))
+            if (distance < Math.Abs((double) (r0 - r1)))
             {
                 return 0;
             }
             // Distance from centre 0 along the line of centres to the chord joining the two
             // points.
-            double num4 = (((r0 * r0) - (r1 * r1)) + (z * z)) / (2.0 * z);
-            double num6 = Math.Sqrt((r0 * r0) - (num4 * num4));
-            double num7 = -num2 * (num6 / z);
-            double num8 = num * (num6 / z);
-            num5 = x0 + ((num * num4) / z);
-            xi = num5 + num7;
-            xi_prime = num5 - num7;
-            num5 = y0 + ((num2 * num4) / z);
-            yi = num5 + num8;
-            yi_prime = num5 - num8;
+            double chordDistance = (((r0 * r0) - (r1 * r1)) + (distance * distance)) / (2.0 * distance);
+            double halfChord = Math.Sqrt((r0 * r0) - (chordDistance * chordDistance));
+            double offsetX = -dy * (halfChord / distance);
+            double offsetY = dx * (halfChord / distance);
+            mid = x0 + ((dx * chordDistance) / distance);
+            xi = mid + offsetX;
+            xi_prime = mid - offsetX;
+            mid = y0 + ((dy * chordDistance) / distance);
+            yi = mid + offsetY;
+            yi_prime = mid - offsetY;
             return 1;
         }
 
@@ -4297,25 +4297,25 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool RaySphere(Point3D p1, Point3D p2, Point3D sc, double r, ref double mu1, ref double mu2)
         {
-            double num;
-            double num2;
-            double num3;
-            double num4;
+            double quadA;
+            double quadB;
+            double quadC;
+            double discriminant;
             Point3D dir = new Point3D(p2.x - p1.x, p2.y - p1.y, p2.z - p1.z);
-            num = ((dir.x * dir.x) + (dir.y * dir.y)) + (dir.z * dir.z);
-            num2 = 2.0 * (((dir.x * (p1.x - sc.x)) + (dir.y * (p1.y - sc.y))) + (dir.z * (p1.z - sc.z)));
-            num3 = (((((((sc.x * sc.x) + (sc.y * sc.y)) + (sc.z * sc.z)) + (p1.x * p1.x)) + (p1.y * p1.y)) + (p1.z * p1.z)) - (2.0 * (((sc.x * p1.x) + (sc.y * p1.y)) + (sc.z * p1.z)))) - (r * r);
-            num4 = (num2 * num2) - ((4.0 * num) * num3);
+            quadA = ((dir.x * dir.x) + (dir.y * dir.y)) + (dir.z * dir.z);
+            quadB = 2.0 * (((dir.x * (p1.x - sc.x)) + (dir.y * (p1.y - sc.y))) + (dir.z * (p1.z - sc.z)));
+            quadC = (((((((sc.x * sc.x) + (sc.y * sc.y)) + (sc.z * sc.z)) + (p1.x * p1.x)) + (p1.y * p1.y)) + (p1.z * p1.z)) - (2.0 * (((sc.x * p1.x) + (sc.y * p1.y)) + (sc.z * p1.z)))) - (r * r);
+            discriminant = (quadB * quadB) - ((4.0 * quadA) * quadC);
             // A segment shorter than about 0.0316, whose squared length is under 0.001, is treated
             // as degenerate. A negative discriminant means the line misses the sphere.
-            if ((Math.Abs(num) < 0.001) || (num4 < 0.0))
+            if ((Math.Abs(quadA) < 0.001) || (discriminant < 0.0))
             {
                 mu1 = 0.0;
                 mu2 = 0.0;
                 return false;
             }
-            mu1 = (-num2 + Math.Sqrt(num4)) / (2.0 * num);
-            mu2 = (-num2 - Math.Sqrt(num4)) / (2.0 * num);
+            mu1 = (-quadB + Math.Sqrt(discriminant)) / (2.0 * quadA);
+            mu2 = (-quadB - Math.Sqrt(discriminant)) / (2.0 * quadA);
             return true;
         }
 
@@ -4325,28 +4325,28 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool RaySphereSolve(Point3D p1, Point3D p2, Point3D center, double radius, ref double mu1, ref double mu2)
         {
-            double num;
-            double num2;
-            double num3;
-            double num4;
-            Point3D ptd = new Point3D(0.0, 0.0, 0.0);
-            ptd.X = p2.X - p1.X;
-            ptd.Y = p2.Y - p1.Y;
-            num = (ptd.X * ptd.X) + (ptd.Y * ptd.Y);
-            num2 = 2.0 * ((ptd.X * (p1.X - center.X)) + (ptd.Y * (p1.Y - center.Y)));
-            num3 = (center.X * center.X) + (center.Y * center.Y);
-            num3 += (p1.X * p1.X) + (p1.Y * p1.Y);
-            num3 -= 2.0 * ((center.X * p1.X) + (center.Y * p1.Y));
-            num3 -= radius * radius;
-            num4 = (num2 * num2) - ((4.0 * num) * num3);
-            if ((Math.Abs(num) < 0.001) || (num4 < 0.0))
+            double quadA;
+            double quadB;
+            double quadC;
+            double discriminant;
+            Point3D direction = new Point3D(0.0, 0.0, 0.0);
+            direction.X = p2.X - p1.X;
+            direction.Y = p2.Y - p1.Y;
+            quadA = (direction.X * direction.X) + (direction.Y * direction.Y);
+            quadB = 2.0 * ((direction.X * (p1.X - center.X)) + (direction.Y * (p1.Y - center.Y)));
+            quadC = (center.X * center.X) + (center.Y * center.Y);
+            quadC += (p1.X * p1.X) + (p1.Y * p1.Y);
+            quadC -= 2.0 * ((center.X * p1.X) + (center.Y * p1.Y));
+            quadC -= radius * radius;
+            discriminant = (quadB * quadB) - ((4.0 * quadA) * quadC);
+            if ((Math.Abs(quadA) < 0.001) || (discriminant < 0.0))
             {
                 mu1 = 0.0;
                 mu2 = 0.0;
                 return false;
             }
-            mu1 = (-num2 + Math.Sqrt(num4)) / (2.0 * num);
-            mu2 = (-num2 - Math.Sqrt(num4)) / (2.0 * num);
+            mu1 = (-quadB + Math.Sqrt(discriminant)) / (2.0 * quadA);
+            mu2 = (-quadB - Math.Sqrt(discriminant)) / (2.0 * quadA);
             return true;
         }
 
@@ -4359,16 +4359,16 @@ namespace norvoTia.sdGeometry
         public static bool LinePlaneIntersection(Point3D[] plane, Line3D line, ref Point3D intersection, bool noBoundary, double tol)
         {
             Point3D N = new Point3D(0.0, 0.0, 0.0);
-            double num = 0.0;
-            Point3D[] pointdArray = new Point3D[2];
-            pointdArray[0] = line.Start;
-            pointdArray[1] = line.End;
-            bool flag = AreEndpointsOnOppositeSidesWithNormal(plane, pointdArray, ref N, ref num);
-            if (!noBoundary && !flag)
+            double offset = 0.0;
+            Point3D[] ends = new Point3D[2];
+            ends[0] = line.Start;
+            ends[1] = line.End;
+            bool crosses = AreEndpointsOnOppositeSidesWithNormal(plane, ends, ref N, ref offset);
+            if (!noBoundary && !crosses)
             {
                 return false;
             }
-            intersection = LinePlaneIntersectionPoint(N, pointdArray, num);
+            intersection = LinePlaneIntersectionPoint(N, ends, offset);
             double iPos = line.GetIpos(intersection);
             if ((Math.Abs(iPos) < tol) || (Math.Abs((double) (iPos - 1.0)) < tol))
             {
@@ -4388,9 +4388,9 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static double PlaneOffset(Point3D normal, Point3D point)
         {
-            double num = 0.0;
-            num = -((((normal.X * point.X) + (normal.Y * point.Y)) + (normal.Z * point.Z)));
-            return num;
+            double offset = 0.0;
+            offset = -((((normal.X * point.X) + (normal.Y * point.Y)) + (normal.Z * point.Z)));
+            return offset;
         }
 
         /// <summary>
@@ -4400,22 +4400,22 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Point3D LinePlaneIntersectionPoint(Point3D normal, Point3D[] line, double offset)
         {
-            Point3D ptd = new Point3D(0.0, 0.0, 0.0);
-            Point3D ptd2 = new Point3D(0.0, 0.0, 0.0);
-            double num = 0.0, num2 = 0.0, num3 = 0.0;
-            ptd2 = Vector(line[1], line[0]);
-            ptd2.Normalize();
-            num = -((((normal.X * line[0].X) + (normal.Y * line[0].Y)) + (normal.Z * line[0].Z)) + offset);
-            num2 = Dot(normal, ptd2);
-            if (num2 == 0.0)
+            Point3D result = new Point3D(0.0, 0.0, 0.0);
+            Point3D direction = new Point3D(0.0, 0.0, 0.0);
+            double numerator = 0.0, denominator = 0.0, distanceAlong = 0.0;
+            direction = Vector(line[1], line[0]);
+            direction.Normalize();
+            numerator = -((((normal.X * line[0].X) + (normal.Y * line[0].Y)) + (normal.Z * line[0].Z)) + offset);
+            denominator = Dot(normal, direction);
+            if (denominator == 0.0)
             {
                 return line[0];
             }
-            num3 = num / num2;
-            ptd.X = line[0].X + (ptd2.X * num3);
-            ptd.Y = line[0].Y + (ptd2.Y * num3);
-            ptd.Z = line[0].Z + (ptd2.Z * num3);
-            return ptd;
+            distanceAlong = numerator / denominator;
+            result.X = line[0].X + (direction.X * distanceAlong);
+            result.Y = line[0].Y + (direction.Y * distanceAlong);
+            result.Z = line[0].Z + (direction.Z * distanceAlong);
+            return result;
         }
 
         /// <summary>
@@ -4476,13 +4476,13 @@ namespace norvoTia.sdGeometry
             ub = ((((b0.y - a0.y) * dx) - ((b0.x - a0.x) * dy)) / (((b1.x - b0.x) * dy) - ((b1.y - b0.y) * dx)));
             if (Math.Abs(dx) <= 1E-07)
             {
-                double num = ((b1.y - b0.y) * ub) + b0.y;
-                ua = (num - a0.y) / dy;
+                double hitY = ((b1.y - b0.y) * ub) + b0.y;
+                ua = (hitY - a0.y) / dy;
             }
             else
             {
-                double num2 = ((b1.x - b0.x) * ub) + b0.x;
-                ua = (num2 - a0.x) / dx;
+                double hitX = ((b1.x - b0.x) * ub) + b0.x;
+                ua = (hitX - a0.x) / dx;
             }
         }
 
@@ -4492,13 +4492,13 @@ namespace norvoTia.sdGeometry
             ub = ((((b0.y - a0.y) * dx) - ((b0.x - a0.x) * dy)) / (((b1.x - b0.x) * dy) - ((b1.y - b0.y) * dx)));
             if (Math.Abs(dx) <= 1E-07)
             {
-                double num = ((b1.y - b0.y) * ub) + b0.y;
-                ua = (num - a0.y) / dy;
+                double hitY = ((b1.y - b0.y) * ub) + b0.y;
+                ua = (hitY - a0.y) / dy;
             }
             else
             {
-                double num2 = ((b1.x - b0.x) * ub) + b0.x;
-                ua = (num2 - a0.x) / dx;
+                double hitX = ((b1.x - b0.x) * ub) + b0.x;
+                ua = (hitX - a0.x) / dx;
             }
         }
 
@@ -4515,15 +4515,15 @@ namespace norvoTia.sdGeometry
                 ua = 0.0;
                 return false;
             }
-            double num = ((b1.x - b0.x) * ub) + b0.x;
-            double num2 = ((b1.y - b0.y) * ub) + b0.y;
+            double hitX = ((b1.x - b0.x) * ub) + b0.x;
+            double hitY = ((b1.y - b0.y) * ub) + b0.y;
             if (Math.Abs((double) (a1.x - a0.x)) < 0.1)
             {
-                ua = (num2 - a0.y) / (a1.y - a0.y);
+                ua = (hitY - a0.y) / (a1.y - a0.y);
             }
             else
             {
-                ua = (num - a0.x) / (a1.x - a0.x);
+                ua = (hitX - a0.x) / (a1.x - a0.x);
             }
             if ((ua < 0.0) || (ua > 1.0))
             {
@@ -4621,48 +4621,48 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool LineEllipseIntersection(Point3D p0, Point3D p1, double radiusX, double radiusY, Point3DList points)
         {
-            double num = (p1.y - p0.y) / (p1.x - p0.x);
+            double slope = (p1.y - p0.y) / (p1.x - p0.x);
             // A vertical line has infinite slope and is solved directly at x = p1.x. |x| <=
             // radiusX gives two points, equal when the line is tangent.
-            if (double.IsInfinity(num))
+            if (double.IsInfinity(slope))
             {
                 if ((p1.x > radiusX) || (p1.x < -radiusX))
                 {
                     return false;
                 }
-                double num2 = Math.Pow((1.0 - ((p1.x * p1.x) / (radiusX * radiusX))) * (radiusY * radiusY), 0.5);
-                points.Add(new Point3D(p1.x, num2, 0.0));
-                points.Add(new Point3D(p1.x, -num2, 0.0));
+                double halfHeight = Math.Pow((1.0 - ((p1.x * p1.x) / (radiusX * radiusX))) * (radiusY * radiusY), 0.5);
+                points.Add(new Point3D(p1.x, halfHeight, 0.0));
+                points.Add(new Point3D(p1.x, -halfHeight, 0.0));
                 return true;
             }
-            double num3 = radiusX;
-            double num4 = radiusY;
+            double rx = radiusX;
+            double ry = radiusY;
             // Substituting y = m*x + c gives (b*b + m*m*a*a)x*x + 2*m*c*a*a*x + a*a*c*c - a*a*b*b
             // = 0, and these are its coefficients.
-            double num5 = p1.y - (num * p1.x);
-            double num6 = (num4 * num4) + ((num * num) * (num3 * num3));
-            double num7 = ((2.0 * num) * num5) * (num3 * num3);
-            double num8 = ((num3 * num3) * (num5 * num5)) - ((num3 * num3) * (num4 * num4));
-            double num9 = (num7 * num7) - ((4.0 * num6) * num8);
-            if (num9 < 0.0)
+            double intercept = p1.y - (slope * p1.x);
+            double quadA = (ry * ry) + ((slope * slope) * (rx * rx));
+            double quadB = ((2.0 * slope) * intercept) * (rx * rx);
+            double quadC = ((rx * rx) * (intercept * intercept)) - ((rx * rx) * (ry * ry));
+            double discriminant = (quadB * quadB) - ((4.0 * quadA) * quadC);
+            if (discriminant < 0.0)
             {
                 return false;
             }
-            if (num9 == 0.0)
+            if (discriminant == 0.0)
             {
-                Point3D item = new Point3D(num7, 0.0, 0.0);
-                item.y = (num * item.x) + num5;
-                points.Add(item);
+                Point3D tangentPoint = new Point3D(quadB, 0.0, 0.0);
+                tangentPoint.y = (slope * tangentPoint.x) + intercept;
+                points.Add(tangentPoint);
                 return true;
             }
-            Point3D ptd2 = new Point3D(0.0, 0.0, 0.0);
-            Point3D ptd3 = new Point3D(0.0, 0.0, 0.0);
-            ptd2.x = (-num7 + Math.Pow(num9, 0.5)) / (2.0 * num6);
-            ptd3.x = (-num7 - Math.Pow(num9, 0.5)) / (2.0 * num6);
-            ptd2.y = (num * ptd2.x) + num5;
-            ptd3.y = (num * ptd3.x) + num5;
-            points.Add(ptd2);
-            points.Add(ptd3);
+            Point3D first = new Point3D(0.0, 0.0, 0.0);
+            Point3D second = new Point3D(0.0, 0.0, 0.0);
+            first.x = (-quadB + Math.Pow(discriminant, 0.5)) / (2.0 * quadA);
+            second.x = (-quadB - Math.Pow(discriminant, 0.5)) / (2.0 * quadA);
+            first.y = (slope * first.x) + intercept;
+            second.y = (slope * second.x) + intercept;
+            points.Add(first);
+            points.Add(second);
             return true;
         }
 
