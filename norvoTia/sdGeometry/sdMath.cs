@@ -3046,40 +3046,40 @@ namespace norvoTia.sdGeometry
             }
             else
             {
-                ArrayList list = new ArrayList();
+                ArrayList lines = new ArrayList();
                 index = 0;
                 Line3D line;
                 for (; index < (points.Count - 1); index++)
                 {
                     line = new Line3D(points[index], points[index + 1]);
-                    list.Add(line);
+                    lines.Add(line);
                 }
                 if (closed)
                 {
-                    Line3D line2 = new Line3D(points[index], points[0]);
-                    list.Add(line2);
+                    Line3D closingLine = new Line3D(points[index], points[0]);
+                    lines.Add(closingLine);
                 }
                 int length = pattern.Length;
                 // Length of one pattern repeat, the sum of absolute entries.
-                double num3 = 0.0;
-                foreach (double num4 in pattern)
+                double patternLength = 0.0;
+                foreach (double entry in pattern)
                 {
-                    num3 += Math.Abs(num4);
+                    patternLength += Math.Abs(entry);
                 }
                 index = 0;
-                while (index < list.Count)
+                while (index < lines.Count)
                 {
-                    Line3D line3 = list[index] as Line3D;
-                    double length3 = line3.Length / num3;
+                    Line3D line3 = lines[index] as Line3D;
+                    double repeats = line3.Length / patternLength;
                     // If any segment would hold more than 150 repeats, the whole polyline is drawn
                     // solid as start and end pairs, which bounds the output. A pattern summing to
                     // 0 gives an infinite ratio and also takes this path, so the dash loop below
                     // never runs without advancing.
-                    if (length3 > 150.0)
+                    if (repeats > 150.0)
                     {
-                        for (int i = 0; i < list.Count; i++)
+                        for (int i = 0; i < lines.Count; i++)
                         {
-                            Line3D line4 = list[i] as Line3D;
+                            Line3D line4 = lines[i] as Line3D;
                             segments.Add(line4.Start);
                             segments.Add(line4.End);
                         }
@@ -3087,48 +3087,48 @@ namespace norvoTia.sdGeometry
                     }
                     index++;
                 }
-                ArrayList list2 = new ArrayList();
-                double num6 = 0.0;
-                for (index = 0; index < list.Count; index++)
+                ArrayList clippers = new ArrayList();
+                double totalLength = 0.0;
+                for (index = 0; index < lines.Count; index++)
                 {
-                    Line3D line5 = list[index] as Line3D;
-                    double num8 = num6;
-                    double num9 = num6 + line5.Length;
+                    Line3D line5 = lines[index] as Line3D;
+                    double rangeStart = totalLength;
+                    double rangeEnd = totalLength + line5.Length;
                     // Each clipper covers the segment's span of distance along the whole polyline,
                     // so a dash can cross joints and is clipped piece by piece.
-                    LineClipper3D clipper = new LineClipper3D(line5, num8, num9);
-                    list2.Add(clipper);
-                    num6 = num9;
+                    LineClipper3D clipper = new LineClipper3D(line5, rangeStart, rangeEnd);
+                    clippers.Add(clipper);
+                    totalLength = rangeEnd;
                 }
-                double num10 = 0.0;
-                double num11 = 0.0;
+                double dashStart = 0.0;
+                double dashEnd = 0.0;
                 new Point3DList();
                 // The pattern repeats until the running distance passes the total length. The last
                 // dash is clipped at the end by the clippers.
-                while (num11 < num6)
+                while (dashEnd < totalLength)
                 {
                     for (int j = 0; j < length; j++)
                     {
-                        num11 += Math.Abs(pattern[j]);
+                        dashEnd += Math.Abs(pattern[j]);
                         if (pattern[j] >= 0.0)
                         {
-                            if (num10 == num11)
+                            if (dashStart == dashEnd)
                             {
-                                foreach (LineClipper3D clipper2 in list2)
+                                foreach (LineClipper3D clipper2 in clippers)
                                 {
-                                    if (clipper2.IsInRange(num10))
+                                    if (clipper2.IsInRange(dashStart))
                                     {
-                                        double num12 = (num10 - clipper2.RangeStart) / clipper2.Segment.Length;
-                                        Point3D ptd = clipper2.Segment.GetPoint(num12);
+                                        double fraction = (dashStart - clipper2.RangeStart) / clipper2.Segment.Length;
+                                        Point3D dotPoint = clipper2.Segment.GetPoint(fraction);
                                         Point2D[] tDdArray = new Point2D[2];
                                         // The width offset grows linearly from startWidth at
                                         // distance 0 to (startWidth + endWidth) / 2 at the end.
                                         // With start 2 and end 6, the offset halfway along is 2 +
                                         // 1 = 3.
-                                        double alfa = ((endWidth - startWidth) / 2.0) * num10 / num6;
+                                        double alfa = ((endWidth - startWidth) / 2.0) * dashStart / totalLength;
                                         Line2D tDd = new Line2D(clipper2.Segment.Start, clipper2.Segment.End);
-                                        tDdArray[0] = tDd.PerpendicularPoint(startWidth + alfa, true) + new Point2D(ptd);
-                                        tDdArray[1] = tDd.PerpendicularPoint(startWidth + alfa, false) + new Point2D(ptd);
+                                        tDdArray[0] = tDd.PerpendicularPoint(startWidth + alfa, true) + new Point2D(dotPoint);
+                                        tDdArray[1] = tDd.PerpendicularPoint(startWidth + alfa, false) + new Point2D(dotPoint);
                                         markers.Add(new Point3D(tDdArray[0].x, tDdArray[0].y, z));
                                         markers.Add(new Point3D(tDdArray[1].x, tDdArray[1].y, z));
                                         break;
@@ -3137,36 +3137,36 @@ namespace norvoTia.sdGeometry
                             }
                             else
                             {
-                                foreach (LineClipper3D clipper3 in list2)
+                                foreach (LineClipper3D clipper3 in clippers)
                                 {
-                                    Point3DList item = clipper3.Clip(num10, num11);
-                                    if ((item != null) && (item.Count > 0))
+                                    Point3DList piece = clipper3.Clip(dashStart, dashEnd);
+                                    if ((piece != null) && (piece.Count > 0))
                                     {
-                                        double num13 = ((endWidth - startWidth) / 2.0) * num10 / num6;
-                                        double num14 = ((endWidth - startWidth) / 2.0) * num11 / num6;
-                                        Point3D[] pointdArray = BuildTaperedQuad(item[0], item[1], startWidth + num13, startWidth + num14, z);
-                                        segments.AddRange(pointdArray);
+                                        double startOffset = ((endWidth - startWidth) / 2.0) * dashStart / totalLength;
+                                        double endOffset = ((endWidth - startWidth) / 2.0) * dashEnd / totalLength;
+                                        Point3D[] quad = BuildTaperedQuad(piece[0], piece[1], startWidth + startOffset, startWidth + endOffset, z);
+                                        segments.AddRange(quad);
                                     }
                                 }
                             }
                         }
-                        num10 = num11;
-                        if (num11 > num6)
+                        dashStart = dashEnd;
+                        if (dashEnd > totalLength)
                         {
                             break;
                         }
                     }
                 }
-                for (index = 0; index < list2.Count; index++)
+                for (index = 0; index < clippers.Count; index++)
                 {
-                    LineClipper3D clipper4 = list2[index] as LineClipper3D;
+                    LineClipper3D clipper4 = clippers[index] as LineClipper3D;
                     clipper4.Release();
                     clipper4 = null;
                 }
-                list2.Clear();
-                list2 = null;
-                list.Clear();
-                list = null;
+                clippers.Clear();
+                clippers = null;
+                lines.Clear();
+                lines = null;
             }
         }
 
@@ -3198,37 +3198,37 @@ namespace norvoTia.sdGeometry
             }
             else
             {
-                ArrayList list = new ArrayList();
+                ArrayList lines = new ArrayList();
                 int index = 0;
                 Line3D line;
                 for (; index < (point.Count - 1); index++)
                 {
                     line = new Line3D(point[index], point[index + 1]);
-                    list.Add(line);
+                    lines.Add(line);
                 }
                 if (closed)
                 {
-                    Line3D line2 = new Line3D(point[index], point[0]);
-                    list.Add(line2);
+                    Line3D closingLine = new Line3D(point[index], point[0]);
+                    lines.Add(closingLine);
                 }
                 int length = d.Length;
-                double num3 = 0.0;
-                foreach (double num4 in d)
+                double patternLength = 0.0;
+                foreach (double entry in d)
                 {
-                    num3 += Math.Abs(num4);
+                    patternLength += Math.Abs(entry);
                 }
                 index = 0;
-                while (index < list.Count)
+                while (index < lines.Count)
                 {
-                    Line3D line3 = list[index] as Line3D;
-                    double num6 = line3.Length / num3;
+                    Line3D line3 = lines[index] as Line3D;
+                    double repeats = line3.Length / patternLength;
                     // A segment holding more than lineLimit repeats makes the whole polyline
                     // solid, which keeps the point count bounded.
-                    if (num6 > lineLimit)
+                    if (repeats > lineLimit)
                     {
-                        for (int i = 0; i < list.Count; i++)
+                        for (int i = 0; i < lines.Count; i++)
                         {
-                            Line3D line4 = list[i] as Line3D;
+                            Line3D line4 = lines[i] as Line3D;
                             points.Add(line4.Start);
                             points.Add(line4.End);
                         }
@@ -3236,65 +3236,65 @@ namespace norvoTia.sdGeometry
                     }
                     index++;
                 }
-                ArrayList list2 = new ArrayList();
-                double num7 = 0.0;
-                for (index = 0; index < list.Count; index++)
+                ArrayList clippers = new ArrayList();
+                double totalLength = 0.0;
+                for (index = 0; index < lines.Count; index++)
                 {
-                    Line3D line5 = list[index] as Line3D;
-                    double from = num7;
-                    double to = num7 + line5.Length;
-                    LineClipper3D item = new LineClipper3D(line5, from, to);
-                    list2.Add(item);
-                    num7 = to;
+                    Line3D line5 = lines[index] as Line3D;
+                    double from = totalLength;
+                    double to = totalLength + line5.Length;
+                    LineClipper3D clipper = new LineClipper3D(line5, from, to);
+                    clippers.Add(clipper);
+                    totalLength = to;
                 }
-                double num9 = 0.0;
-                double num10 = 0.0;
+                double dashStart = 0.0;
+                double dashEnd = 0.0;
                 new Point3DList();
-                while (num10 < num7)
+                while (dashEnd < totalLength)
                 {
                     for (int j = 0; j < length; j++)
                     {
-                        num10 += Math.Abs(d[j]);
+                        dashEnd += Math.Abs(d[j]);
                         if (d[j] >= 0.0)
                         {
-                            if (num9 == num10)
+                            if (dashStart == dashEnd)
                             {
-                                foreach (LineClipper3D clipper2 in list2)
+                                foreach (LineClipper3D clipper2 in clippers)
                                 {
-                                    if (clipper2.IsInRange(num9))
+                                    if (clipper2.IsInRange(dashStart))
                                     {
-                                        double num11 = (num9 - clipper2.RangeStart) / clipper2.Segment.Length;
-                                        Point3D ptd = clipper2.Segment.GetPoint(num11);
-                                        pts.Add(ptd);
+                                        double fraction = (dashStart - clipper2.RangeStart) / clipper2.Segment.Length;
+                                        Point3D dotPoint = clipper2.Segment.GetPoint(fraction);
+                                        pts.Add(dotPoint);
                                         break;
                                     }
                                 }
                             }
                             else
                             {
-                                foreach (LineClipper3D clipper3 in list2)
+                                foreach (LineClipper3D clipper3 in clippers)
                                 {
-                                    clipper3.ClipInto(num9, num10, points);
+                                    clipper3.ClipInto(dashStart, dashEnd, points);
                                 }
                             }
                         }
-                        num9 = num10;
-                        if (num10 > num7)
+                        dashStart = dashEnd;
+                        if (dashEnd > totalLength)
                         {
                             break;
                         }
                     }
                 }
-                for (index = 0; index < list2.Count; index++)
+                for (index = 0; index < clippers.Count; index++)
                 {
-                    LineClipper3D clipper4 = list2[index] as LineClipper3D;
+                    LineClipper3D clipper4 = clippers[index] as LineClipper3D;
                     clipper4.Release();
                     clipper4 = null;
                 }
-                list2.Clear();
-                list2 = null;
-                list.Clear();
-                list = null;
+                clippers.Clear();
+                clippers = null;
+                lines.Clear();
+                lines = null;
             }
         }
 
@@ -3589,38 +3589,38 @@ namespace norvoTia.sdGeometry
                 return;
             }
             int index;
-            ArrayList list = new ArrayList();
+            ArrayList lines = new ArrayList();
             index = 0;
             Line3D line;
             for (; index < (points.Length - 1); index++)
             {
                 line = new Line3D(points[index], points[index + 1]);
-                list.Add(line);
+                lines.Add(line);
             }
-            Line3D line3 = list[0] as Line3D;
-            double length = line3.Length;
+            Line3D firstLine = lines[0] as Line3D;
+            double length = firstLine.Length;
             // With an empty pattern each range is drawn as one solid piece.
             if (pattern.Length <= 0)
             {
                 index = 0;
                 while (index < (ranges.Count - 1))
                 {
-                    Point3D p0 = line3.GetPoint(ranges[index]);
-                    Point3D p2 = line3.GetPoint(ranges[index + 1]);
+                    Point3D p0 = firstLine.GetPoint(ranges[index]);
+                    Point3D p2 = firstLine.GetPoint(ranges[index + 1]);
                     segments.Add(p0);
                     segments.Add(p2);
                     index += 2;
                 }
                 return;
             }
-            double[] numArray = new double[pattern.Length];
-            double num6 = 0.0;
-            for (index = 0; index < numArray.Length; index++)
+            double[] scaledPattern = new double[pattern.Length];
+            double period = 0.0;
+            for (index = 0; index < scaledPattern.Length; index++)
             {
-                numArray[index] = pattern[index] / length;
-                num6 += Math.Abs(numArray[index]);
+                scaledPattern[index] = pattern[index] / length;
+                period += Math.Abs(scaledPattern[index]);
             }
-            if (num6 <= 0.0)
+            if (period <= 0.0)
             {
                 return;
             }
@@ -3630,36 +3630,36 @@ namespace norvoTia.sdGeometry
                 // Starts at the last whole repeat before the range, so the dash phase is the same
                 // in every range. Period 0.25 and a range start of 0.6 give int(2.4) = 2, so the
                 // start is 0.5.
-                int num8 = (int)(ranges[index] / num6);
-                double num10 = 0.0;
-                double num11 = 0.0;
-                num11 = num8 * num6;
-                num10 = num11;
-                while (num11 < ranges[index + 1])
+                int wholeRepeats = (int)(ranges[index] / period);
+                double dashStart = 0.0;
+                double dashEnd = 0.0;
+                dashEnd = wholeRepeats * period;
+                dashStart = dashEnd;
+                while (dashEnd < ranges[index + 1])
                 {
-                    for (int i = 0; i < numArray.Length; i++)
+                    for (int i = 0; i < scaledPattern.Length; i++)
                     {
-                        num11 += Math.Abs(numArray[i]);
-                        if (numArray[i] >= 0.0)
+                        dashEnd += Math.Abs(scaledPattern[i]);
+                        if (scaledPattern[i] >= 0.0)
                         {
-                            if (num10 == num11)
+                            if (dashStart == dashEnd)
                             {
-                                Point3D item = line3.GetPoint(num11);
-                                dots.Add(item);
+                                Point3D dotPoint = firstLine.GetPoint(dashEnd);
+                                dots.Add(dotPoint);
                             }
                             else
                             {
-                                Point3D ptd2 = line3.GetPoint(num10);
-                                Point3D ptd3 = line3.GetPoint(num11);
-                                segments.Add(ptd2);
-                                segments.Add(ptd3);
+                                Point3D dashStartPoint = firstLine.GetPoint(dashStart);
+                                Point3D dashEndPoint = firstLine.GetPoint(dashEnd);
+                                segments.Add(dashStartPoint);
+                                segments.Add(dashEndPoint);
                             }
-                            if (num11 >= ranges[index + 1])
+                            if (dashEnd >= ranges[index + 1])
                             {
                                 break;
                             }
                         }
-                        num10 = num11;
+                        dashStart = dashEnd;
                     }
                 }
                 index += 2;
@@ -3680,64 +3680,64 @@ namespace norvoTia.sdGeometry
             }
             else
             {
-                ArrayList list = new ArrayList();
+                ArrayList lines = new ArrayList();
                 int index = 0;
                 Line3D line;
                 for (; index < (points.Length - 1); index++)
                 {
                     line = new Line3D(points[index], points[index + 1]);
-                    list.Add(line);
+                    lines.Add(line);
                 }
                 int length = pattern.Length;
                 index = 0;
-                while (index < list.Count)
+                while (index < lines.Count)
                 {
-                    Line3D line3 = list[index] as Line3D;
-                    double num2 = line3.Length;
-                    double num3 = 0.0;
-                    double num4 = 0.0;
-                    while (num4 < num2)
+                    Line3D line3 = lines[index] as Line3D;
+                    double lineLength = line3.Length;
+                    double dashStart = 0.0;
+                    double dashEnd = 0.0;
+                    while (dashEnd < lineLength)
                     {
                         for (int i = 0; i < length; i++)
                         {
-                            num4 += Math.Abs(pattern[i]);
+                            dashEnd += Math.Abs(pattern[i]);
                             if (pattern[i] >= 0.0)
                             {
-                                if (num3 == num4)
+                                if (dashStart == dashEnd)
                                 {
-                                    double num5 = num3 / num2;
-                                    bool flag = IsInRangeList(ranges, num5);
-                                    if (flag)
+                                    double dotRatio = dashStart / lineLength;
+                                    bool inRange = IsInRangeList(ranges, dotRatio);
+                                    if (inRange)
                                     {
-                                        Point3D item = line3.GetPoint(num5);
-                                        dots.Add(item);
+                                        Point3D dotPoint = line3.GetPoint(dotRatio);
+                                        dots.Add(dotPoint);
                                     }
                                 }
                                 else
                                 {
-                                    double startRatio = num3 / num2;
-                                    double endRatio = num4 / num2;
+                                    double startRatio = dashStart / lineLength;
+                                    double endRatio = dashEnd / lineLength;
                                     bool startInRange = IsInRangeList(ranges, startRatio);
                                     bool endInRange = IsInRangeList(ranges, endRatio);
                                     if (startInRange || endInRange)
                                     {
-                                        Point3D ptd2 = line3.GetPoint(startRatio);
-                                        Point3D ptd3 = line3.GetPoint(endRatio);
-                                        segments.Add(ptd2);
-                                        segments.Add(ptd3);
+                                        Point3D dashStartPoint = line3.GetPoint(startRatio);
+                                        Point3D dashEndPoint = line3.GetPoint(endRatio);
+                                        segments.Add(dashStartPoint);
+                                        segments.Add(dashEndPoint);
                                     }
                                 }
-                                if (num4 >= num2)
+                                if (dashEnd >= lineLength)
                                 {
                                     break;
                                 }
                             }
-                            num3 = num4;
+                            dashStart = dashEnd;
                         }
                     }
                     index++;
                 }
-                list.Clear();
+                lines.Clear();
             }
         }
 
@@ -3758,62 +3758,62 @@ namespace norvoTia.sdGeometry
             }
             else
             {
-                ArrayList list = new ArrayList();
+                ArrayList lines = new ArrayList();
                 int index = 0;
                 Line3D line;
                 for (; index < (points.Count - 1); index++)
                 {
                     line = new Line3D(points[index], points[index + 1]);
-                    list.Add(line);
+                    lines.Add(line);
                 }
                 if (closed)
                 {
-                    Line3D line2 = new Line3D(points[index], points[0]);
-                    list.Add(line2);
+                    Line3D closingLine = new Line3D(points[index], points[0]);
+                    lines.Add(closingLine);
                 }
                 int length = pattern.Length;
                 index = 0;
-                while (index < list.Count)
+                while (index < lines.Count)
                 {
-                    Line3D line3 = list[index] as Line3D;
-                    double num2 = line3.Length;
-                    double num3 = 0.0;
-                    double num4 = 0.0;
-                    while (num4 < num2)
+                    Line3D line3 = lines[index] as Line3D;
+                    double lineLength = line3.Length;
+                    double dashStart = 0.0;
+                    double dashEnd = 0.0;
+                    while (dashEnd < lineLength)
                     {
                         for (int i = 0; i < length; i++)
                         {
-                            num4 += Math.Abs(pattern[i]);
+                            dashEnd += Math.Abs(pattern[i]);
                             if (pattern[i] >= 0.0)
                             {
-                                if (num4 > line3.Length)
+                                if (dashEnd > line3.Length)
                                 {
-                                    num4 = line3.Length;
+                                    dashEnd = line3.Length;
                                 }
-                                if (num3 == num4)
+                                if (dashStart == dashEnd)
                                 {
-                                    Point3D item = line3.GetPoint(num3 / line3.Length);
-                                    dots.Add(item);
+                                    Point3D dotPoint = line3.GetPoint(dashStart / line3.Length);
+                                    dots.Add(dotPoint);
                                 }
                                 else
                                 {
-                                    Point3D ptd2 = line3.GetPoint(num3 / line3.Length);
-                                    Point3D ptd3 = line3.GetPoint(num4 / line3.Length);
-                                    segments.Add(ptd2);
-                                    segments.Add(ptd3);
+                                    Point3D dashStartPoint = line3.GetPoint(dashStart / line3.Length);
+                                    Point3D dashEndPoint = line3.GetPoint(dashEnd / line3.Length);
+                                    segments.Add(dashStartPoint);
+                                    segments.Add(dashEndPoint);
                                 }
-                                if (num4 >= line3.Length)
+                                if (dashEnd >= line3.Length)
                                 {
                                     break;
                                 }
                             }
-                            num3 = num4;
+                            dashStart = dashEnd;
                         }
                     }
                     index++;
                 }
-                list.Clear();
-                list = null;
+                lines.Clear();
+                lines = null;
             }
         }
 
@@ -3834,35 +3834,35 @@ namespace norvoTia.sdGeometry
             }
             else
             {
-                ArrayList list = new ArrayList();
+                ArrayList lines = new ArrayList();
                 int index = 0;
                 Line3D line;
                 for (; index < (point.Count - 1); index++)
                 {
                     line = new Line3D(point[index], point[index + 1]);
-                    list.Add(line);
+                    lines.Add(line);
                 }
                 if (closed)
                 {
-                    Line3D line2 = new Line3D(point[index], point[0]);
-                    list.Add(line2);
+                    Line3D closingLine = new Line3D(point[index], point[0]);
+                    lines.Add(closingLine);
                 }
                 int length = d.Length;
-                double num3 = 0.0;
-                foreach (double num4 in d)
+                double patternLength = 0.0;
+                foreach (double entry in d)
                 {
-                    num3 += Math.Abs(num4);
+                    patternLength += Math.Abs(entry);
                 }
                 index = 0;
-                while (index < list.Count)
+                while (index < lines.Count)
                 {
-                    Line3D line3 = list[index] as Line3D;
-                    double num6 = line3.Length / num3;
-                    if (num6 > numberOfLineLimit)
+                    Line3D line3 = lines[index] as Line3D;
+                    double repeats = line3.Length / patternLength;
+                    if (repeats > numberOfLineLimit)
                     {
-                        for (int i = 0; i < list.Count; i++)
+                        for (int i = 0; i < lines.Count; i++)
                         {
-                            Line3D line4 = list[i] as Line3D;
+                            Line3D line4 = lines[i] as Line3D;
                             points.Add(line4.Start);
                             points.Add(line4.End);
                         }
@@ -3870,46 +3870,46 @@ namespace norvoTia.sdGeometry
                     }
                     index++;
                 }
-                for (index = 0; index < list.Count; index++)
+                for (index = 0; index < lines.Count; index++)
                 {
-                    Line3D line5 = list[index] as Line3D;
+                    Line3D line5 = lines[index] as Line3D;
                     double lineLength = line5.Length;
-                    double num7 = 0.0;
-                    double num8 = 0.0;
-                    while (num8 < lineLength)
+                    double dashStart = 0.0;
+                    double dashEnd = 0.0;
+                    while (dashEnd < lineLength)
                     {
                         for (int j = 0; j < length; j++)
                         {
-                            num8 += Math.Abs(d[j]);
+                            dashEnd += Math.Abs(d[j]);
                             if (d[j] >= 0.0)
                             {
-                                if (num8 > line5.Length)
+                                if (dashEnd > line5.Length)
                                 {
-                                    num8 = line5.Length;
+                                    dashEnd = line5.Length;
                                 }
-                                if (num7 == num8)
+                                if (dashStart == dashEnd)
                                 {
-                                    Point3D ptd = line5.GetPoint(num7 / line5.Length);
-                                    pts.Add(ptd);
+                                    Point3D dotPoint = line5.GetPoint(dashStart / line5.Length);
+                                    pts.Add(dotPoint);
                                 }
                                 else
                                 {
-                                    Point3D ptd2 = line5.GetPoint(num7 / line5.Length);
-                                    Point3D ptd3 = line5.GetPoint(num8 / line5.Length);
-                                    points.Add(ptd2);
-                                    points.Add(ptd3);
+                                    Point3D dashStartPoint = line5.GetPoint(dashStart / line5.Length);
+                                    Point3D dashEndPoint = line5.GetPoint(dashEnd / line5.Length);
+                                    points.Add(dashStartPoint);
+                                    points.Add(dashEndPoint);
                                 }
-                                if (num8 >= line5.Length)
+                                if (dashEnd >= line5.Length)
                                 {
                                     break;
                                 }
                             }
-                            num7 = num8;
+                            dashStart = dashEnd;
                         }
                     }
                 }
-                list.Clear();
-                list = null;
+                lines.Clear();
+                lines = null;
             }
         }
 
@@ -3961,65 +3961,65 @@ namespace norvoTia.sdGeometry
             }
             else
             {
-                ArrayList list = new ArrayList();
+                ArrayList lines = new ArrayList();
                 int index = 0;
                 Line3D line;
                 for (; index < (points.Length - 1); index++)
                 {
                     line = new Line3D(points[index], points[index + 1]);
-                    list.Add(line);
+                    lines.Add(line);
                 }
                 int length = pattern.Length;
                 index = 0;
-                while (index < list.Count)
+                while (index < lines.Count)
                 {
-                    Line3D line3 = list[index] as Line3D;
-                    double num2 = line3.Length;
-                    double num3 = 0.0;
-                    double num4 = 0.0;
-                    while (num4 < num2)
+                    Line3D line3 = lines[index] as Line3D;
+                    double lineLength = line3.Length;
+                    double dashStart = 0.0;
+                    double dashEnd = 0.0;
+                    while (dashEnd < lineLength)
                     {
                         for (int i = 0; i < length; i++)
                         {
-                            num4 += Math.Abs(pattern[i]);
+                            dashEnd += Math.Abs(pattern[i]);
                             if (pattern[i] >= 0.0)
                             {
-                                if (num3 == num4)
+                                if (dashStart == dashEnd)
                                 {
-                                    double num5 = num3 / num2;
-                                    bool flag = IsInRangeArray(ranges, num3);
-                                    if (flag)
+                                    double dotRatio = dashStart / lineLength;
+                                    bool inRange = IsInRangeArray(ranges, dashStart);
+                                    if (inRange)
                                     {
-                                        Point3D item = line3.GetPoint(num5);
-                                        dots.Add(item);
+                                        Point3D dotPoint = line3.GetPoint(dotRatio);
+                                        dots.Add(dotPoint);
                                     }
                                 }
                                 else
                                 {
-                                    double startRatio = num3 / num2;
-                                    double endRatio = num4 / num2;
-                                    bool flag = IsInRangeArray(ranges, startRatio);
-                                    bool w = IsInRangeArray(ranges, endRatio);
-                                    if (flag || w)
+                                    double startRatio = dashStart / lineLength;
+                                    double endRatio = dashEnd / lineLength;
+                                    bool startInRange = IsInRangeArray(ranges, startRatio);
+                                    bool endInRange = IsInRangeArray(ranges, endRatio);
+                                    if (startInRange || endInRange)
                                     {
-                                        Point3D ptd2 = line3.GetPoint(startRatio);
-                                        Point3D ptd3 = line3.GetPoint(endRatio);
-                                        segments.Add(ptd2);
-                                        segments.Add(ptd3);
+                                        Point3D dashStartPoint = line3.GetPoint(startRatio);
+                                        Point3D dashEndPoint = line3.GetPoint(endRatio);
+                                        segments.Add(dashStartPoint);
+                                        segments.Add(dashEndPoint);
                                     }
                                 }
-                                if (num4 >= num2)
+                                if (dashEnd >= lineLength)
                                 {
                                     break;
                                 }
                             }
-                            num3 = num4;
+                            dashStart = dashEnd;
                         }
                     }
                     index++;
                 }
-                list.Clear();
-                list = null;
+                lines.Clear();
+                lines = null;
             }
         }
 
@@ -4068,54 +4068,54 @@ namespace norvoTia.sdGeometry
             }
             else
             {
-                ArrayList list = new ArrayList();
+                ArrayList lines = new ArrayList();
                 int index = 0;
                 while (index < (points.Length - 1))
                 {
-                    Line3D item = new Line3D(points[index], points[index + 1]);
-                    list.Add(item);
+                    Line3D line = new Line3D(points[index], points[index + 1]);
+                    lines.Add(line);
                     index++;
                 }
                 if (closed)
                 {
-                    Line3D line2 = new Line3D(points[index], points[0]);
-                    list.Add(line2);
+                    Line3D closingLine = new Line3D(points[index], points[0]);
+                    lines.Add(closingLine);
                 }
-                for (index = 0; index < list.Count; index++)
+                for (index = 0; index < lines.Count; index++)
                 {
-                    Line3D line3 = list[index] as Line3D;
-                    double num2 = 0.0;
-                    double num3 = 0.0;
-                    while (num3 < line3.Length)
+                    Line3D line3 = lines[index] as Line3D;
+                    double dashStart = 0.0;
+                    double dashEnd = 0.0;
+                    while (dashEnd < line3.Length)
                     {
                         for (int i = 0; i < pattern.Length; i++)
                         {
-                            num3 += Math.Abs(pattern[i]);
+                            dashEnd += Math.Abs(pattern[i]);
                             if (pattern[i] >= 0.0)
                             {
-                                if (num2 == num3)
+                                if (dashStart == dashEnd)
                                 {
-                                    Point3D ptd = line3.GetPoint(num2 / line3.Length);
-                                    dots.Add(ptd);
+                                    Point3D dotPoint = line3.GetPoint(dashStart / line3.Length);
+                                    dots.Add(dotPoint);
                                 }
                                 else
                                 {
-                                    Point3D ptd2 = line3.GetPoint(num2 / line3.Length);
-                                    Point3D ptd3 = line3.GetPoint(num3 / line3.Length);
-                                    segments.Add(ptd2);
-                                    segments.Add(ptd3);
+                                    Point3D dashStartPoint = line3.GetPoint(dashStart / line3.Length);
+                                    Point3D dashEndPoint = line3.GetPoint(dashEnd / line3.Length);
+                                    segments.Add(dashStartPoint);
+                                    segments.Add(dashEndPoint);
                                 }
-                                if (num3 >= line3.Length)
+                                if (dashEnd >= line3.Length)
                                 {
                                     break;
                                 }
                             }
-                            num2 = num3;
+                            dashStart = dashEnd;
                         }
                     }
                 }
 
-                list.Clear();
+                lines.Clear();
             }
         }
 
@@ -4220,33 +4220,33 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool CircleCircleCommonPoint(double x0, double y0, double r0, double x1, double y1, double r1, double x2, double y2, double r2, ref Point2D point)
         {
-            double num = 0.0;
-            double num2 = 0.0;
-            double num3 = 0.0;
-            double num4 = 0.0;
-            if (circle_circle_intersection(x0, y0, r0, x1, y1, r1, ref num, ref num2, ref num3, ref num4) == 1)
+            double x1First = 0.0;
+            double y1First = 0.0;
+            double x1Second = 0.0;
+            double y1Second = 0.0;
+            if (circle_circle_intersection(x0, y0, r0, x1, y1, r1, ref x1First, ref y1First, ref x1Second, ref y1Second) == 1)
             {
-                double num5 = 0.0;
-                double num6 = 0.0;
-                double num7 = 0.0;
-                double num8 = 0.0;
-                if (circle_circle_intersection(x0, y0, r0, x2, y2, r2, ref num5, ref num6, ref num7, ref num8) == 1)
+                double x2First = 0.0;
+                double y2First = 0.0;
+                double x2Second = 0.0;
+                double y2Second = 0.0;
+                if (circle_circle_intersection(x0, y0, r0, x2, y2, r2, ref x2First, ref y2First, ref x2Second, ref y2Second) == 1)
                 {
-                    Point2D tDd = new Point2D(num, num2);
-                    Point2D tDd2 = new Point2D(num3, num4);
-                    Point2D tDd3 = new Point2D(num5, num6);
-                    Point2D tDd4 = new Point2D(num7, num8);
-                    if (tDd.Equal(tDd3))
+                    Point2D point1First = new Point2D(x1First, y1First);
+                    Point2D point1Second = new Point2D(x1Second, y1Second);
+                    Point2D point2First = new Point2D(x2First, y2First);
+                    Point2D point2Second = new Point2D(x2Second, y2Second);
+                    if (point1First.Equal(point2First))
                     {
-                        point = tDd;
+                        point = point1First;
                     }
-                    else if (tDd.Equal(tDd4))
+                    else if (point1First.Equal(point2Second))
                     {
-                        point = tDd;
+                        point = point1First;
                     }
                     else
                     {
-                        point = tDd2;
+                        point = point1Second;
                     }
                     return true;
                 }
