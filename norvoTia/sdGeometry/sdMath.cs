@@ -207,10 +207,10 @@ namespace norvoTia.sdGeometry
             double midAngle = FindAngle(v0);
             midAngle += halfAngle;
             Point3D rotated = v0.To3D;
-            sdMatrix matrixform = new sdMatrix();
-            matrixform.SetIdentity();
-            matrixform.Rotate(Point3D.Zero, Point3D.UnitZ, halfAngle);
-            matrixform.TransFormPts(ref rotated);
+            sdMatrix rotation = new sdMatrix();
+            rotation.SetIdentity();
+            rotation.Rotate(Point3D.Zero, Point3D.UnitZ, halfAngle);
+            rotation.TransFormPts(ref rotated);
             return rotated.To2D;
         }
 
@@ -304,14 +304,14 @@ namespace norvoTia.sdGeometry
             counterClockwiseCopy.Normalize();
             Point3D origin = new Point3D(0.0, 0.0, 0.0);
             Point3D axis = new Point3D(0.0, 0.0, 1.0);
-            sdMatrix matrixform = new sdMatrix();
-            matrixform.SetIdentity();
-            matrixform.Rotate(origin, axis, angle);
-            sdMatrix.TransformPointRef(ref counterClockwiseCopy, matrixform.mat);
+            sdMatrix rotation = new sdMatrix();
+            rotation.SetIdentity();
+            rotation.Rotate(origin, axis, angle);
+            sdMatrix.TransformPointRef(ref counterClockwiseCopy, rotation.mat);
             axis.Z = -1.0;
-            matrixform.SetIdentity();
-            matrixform.Rotate(origin, axis, angle);
-            sdMatrix.TransformPointRef(ref clockwiseCopy, matrixform.mat);
+            rotation.SetIdentity();
+            rotation.Rotate(origin, axis, angle);
+            sdMatrix.TransformPointRef(ref clockwiseCopy, rotation.mat);
             vek2.Normalize();
             double tol = 0.000001;
             if (clockwiseCopy.Equal(vek2, tol))
@@ -2122,12 +2122,12 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Point3DEx NormalSolid(Point3DEx[] Triangle)
         {
-            Point3DEx point = Vector(Triangle[2], Triangle[0]);
-            Point3DEx tEx2 = Vector(Triangle[1], Triangle[0]);
-            Point3DEx tEx3 = new Point3DEx(0, 0, 0);
-            tEx3 = CrossProduct(point, tEx2);
-            tEx3.Normalize();
-            return tEx3;
+            Point3DEx toT2 = Vector(Triangle[2], Triangle[0]);
+            Point3DEx toT1 = Vector(Triangle[1], Triangle[0]);
+            Point3DEx normal = new Point3DEx(0, 0, 0);
+            normal = CrossProduct(toT2, toT1);
+            normal.Normalize();
+            return normal;
         }
 
         /// <summary>
@@ -2136,10 +2136,10 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Point3DRat NormalSolid(Point3DRat[] Triangle)
         {
-            Point3DRat point = Vector(Triangle[2], Triangle[0]);
-            Point3DRat point2 = Vector(Triangle[1], Triangle[0]);
-            Point3DRat ptdrat3 = new Point3DRat((Rational) 0, (Rational) 0, (Rational) 0);
-            return (ptdrat3 = CrossProduct(point, point2));
+            Point3DRat toT2 = Vector(Triangle[2], Triangle[0]);
+            Point3DRat toT1 = Vector(Triangle[1], Triangle[0]);
+            Point3DRat normal = new Point3DRat((Rational) 0, (Rational) 0, (Rational) 0);
+            return (normal = CrossProduct(toT2, toT1));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -2755,8 +2755,8 @@ namespace norvoTia.sdGeometry
         {
             Point3D N = Normal(plane);
             double distance = 0.0;
-            double vSelf = PlaneOffset(N, plane[0]);
-            distance = (((N.X * point.X) + (N.Y * point.Y)) + (N.Z * point.Z)) + vSelf;
+            double offset = PlaneOffset(N, plane[0]);
+            distance = (((N.X * point.X) + (N.Y * point.Y)) + (N.Z * point.Z)) + offset;
             double normalLength = Magnitude(N);
             if (normalLength != 0.0)
             {
@@ -3069,8 +3069,8 @@ namespace norvoTia.sdGeometry
                 index = 0;
                 while (index < lines.Count)
                 {
-                    Line3D line3 = lines[index] as Line3D;
-                    double repeats = line3.Length / patternLength;
+                    Line3D checkedLine = lines[index] as Line3D;
+                    double repeats = checkedLine.Length / patternLength;
                     // If any segment would hold more than 150 repeats, the whole polyline is drawn
                     // solid as start and end pairs, which bounds the output. A pattern summing to
                     // 0 gives an infinite ratio and also takes this path, so the dash loop below
@@ -3079,9 +3079,9 @@ namespace norvoTia.sdGeometry
                     {
                         for (int i = 0; i < lines.Count; i++)
                         {
-                            Line3D line4 = lines[i] as Line3D;
-                            segments.Add(line4.Start);
-                            segments.Add(line4.End);
+                            Line3D solidLine = lines[i] as Line3D;
+                            segments.Add(solidLine.Start);
+                            segments.Add(solidLine.End);
                         }
                         return;
                     }
@@ -3091,12 +3091,12 @@ namespace norvoTia.sdGeometry
                 double totalLength = 0.0;
                 for (index = 0; index < lines.Count; index++)
                 {
-                    Line3D line5 = lines[index] as Line3D;
+                    Line3D clippedLine = lines[index] as Line3D;
                     double rangeStart = totalLength;
-                    double rangeEnd = totalLength + line5.Length;
+                    double rangeEnd = totalLength + clippedLine.Length;
                     // Each clipper covers the segment's span of distance along the whole polyline,
                     // so a dash can cross joints and is clipped piece by piece.
-                    LineClipper3D clipper = new LineClipper3D(line5, rangeStart, rangeEnd);
+                    LineClipper3D clipper = new LineClipper3D(clippedLine, rangeStart, rangeEnd);
                     clippers.Add(clipper);
                     totalLength = rangeEnd;
                 }
@@ -3114,32 +3114,32 @@ namespace norvoTia.sdGeometry
                         {
                             if (dashStart == dashEnd)
                             {
-                                foreach (LineClipper3D clipper2 in clippers)
+                                foreach (LineClipper3D dotClipper in clippers)
                                 {
-                                    if (clipper2.IsInRange(dashStart))
+                                    if (dotClipper.IsInRange(dashStart))
                                     {
-                                        double fraction = (dashStart - clipper2.RangeStart) / clipper2.Segment.Length;
-                                        Point3D dotPoint = clipper2.Segment.GetPoint(fraction);
-                                        Point2D[] tDdArray = new Point2D[2];
+                                        double fraction = (dashStart - dotClipper.RangeStart) / dotClipper.Segment.Length;
+                                        Point3D dotPoint = dotClipper.Segment.GetPoint(fraction);
+                                        Point2D[] markerPair = new Point2D[2];
                                         // The width offset grows linearly from startWidth at
                                         // distance 0 to (startWidth + endWidth) / 2 at the end.
                                         // With start 2 and end 6, the offset halfway along is 2 +
                                         // 1 = 3.
                                         double alfa = ((endWidth - startWidth) / 2.0) * dashStart / totalLength;
-                                        Line2D tDd = new Line2D(clipper2.Segment.Start, clipper2.Segment.End);
-                                        tDdArray[0] = tDd.PerpendicularPoint(startWidth + alfa, true) + new Point2D(dotPoint);
-                                        tDdArray[1] = tDd.PerpendicularPoint(startWidth + alfa, false) + new Point2D(dotPoint);
-                                        markers.Add(new Point3D(tDdArray[0].x, tDdArray[0].y, z));
-                                        markers.Add(new Point3D(tDdArray[1].x, tDdArray[1].y, z));
+                                        Line2D dotLine = new Line2D(dotClipper.Segment.Start, dotClipper.Segment.End);
+                                        markerPair[0] = dotLine.PerpendicularPoint(startWidth + alfa, true) + new Point2D(dotPoint);
+                                        markerPair[1] = dotLine.PerpendicularPoint(startWidth + alfa, false) + new Point2D(dotPoint);
+                                        markers.Add(new Point3D(markerPair[0].x, markerPair[0].y, z));
+                                        markers.Add(new Point3D(markerPair[1].x, markerPair[1].y, z));
                                         break;
                                     }
                                 }
                             }
                             else
                             {
-                                foreach (LineClipper3D clipper3 in clippers)
+                                foreach (LineClipper3D dashClipper in clippers)
                                 {
-                                    Point3DList piece = clipper3.Clip(dashStart, dashEnd);
+                                    Point3DList piece = dashClipper.Clip(dashStart, dashEnd);
                                     if ((piece != null) && (piece.Count > 0))
                                     {
                                         double startOffset = ((endWidth - startWidth) / 2.0) * dashStart / totalLength;
@@ -3159,9 +3159,9 @@ namespace norvoTia.sdGeometry
                 }
                 for (index = 0; index < clippers.Count; index++)
                 {
-                    LineClipper3D clipper4 = clippers[index] as LineClipper3D;
-                    clipper4.Release();
-                    clipper4 = null;
+                    LineClipper3D clipperToRelease = clippers[index] as LineClipper3D;
+                    clipperToRelease.Release();
+                    clipperToRelease = null;
                 }
                 clippers.Clear();
                 clippers = null;
@@ -3220,17 +3220,17 @@ namespace norvoTia.sdGeometry
                 index = 0;
                 while (index < lines.Count)
                 {
-                    Line3D line3 = lines[index] as Line3D;
-                    double repeats = line3.Length / patternLength;
+                    Line3D checkedLine = lines[index] as Line3D;
+                    double repeats = checkedLine.Length / patternLength;
                     // A segment holding more than lineLimit repeats makes the whole polyline
                     // solid, which keeps the point count bounded.
                     if (repeats > lineLimit)
                     {
                         for (int i = 0; i < lines.Count; i++)
                         {
-                            Line3D line4 = lines[i] as Line3D;
-                            points.Add(line4.Start);
-                            points.Add(line4.End);
+                            Line3D solidLine = lines[i] as Line3D;
+                            points.Add(solidLine.Start);
+                            points.Add(solidLine.End);
                         }
                         return;
                     }
@@ -3240,10 +3240,10 @@ namespace norvoTia.sdGeometry
                 double totalLength = 0.0;
                 for (index = 0; index < lines.Count; index++)
                 {
-                    Line3D line5 = lines[index] as Line3D;
+                    Line3D clippedLine = lines[index] as Line3D;
                     double from = totalLength;
-                    double to = totalLength + line5.Length;
-                    LineClipper3D clipper = new LineClipper3D(line5, from, to);
+                    double to = totalLength + clippedLine.Length;
+                    LineClipper3D clipper = new LineClipper3D(clippedLine, from, to);
                     clippers.Add(clipper);
                     totalLength = to;
                 }
@@ -3259,12 +3259,12 @@ namespace norvoTia.sdGeometry
                         {
                             if (dashStart == dashEnd)
                             {
-                                foreach (LineClipper3D clipper2 in clippers)
+                                foreach (LineClipper3D dotClipper in clippers)
                                 {
-                                    if (clipper2.IsInRange(dashStart))
+                                    if (dotClipper.IsInRange(dashStart))
                                     {
-                                        double fraction = (dashStart - clipper2.RangeStart) / clipper2.Segment.Length;
-                                        Point3D dotPoint = clipper2.Segment.GetPoint(fraction);
+                                        double fraction = (dashStart - dotClipper.RangeStart) / dotClipper.Segment.Length;
+                                        Point3D dotPoint = dotClipper.Segment.GetPoint(fraction);
                                         pts.Add(dotPoint);
                                         break;
                                     }
@@ -3272,9 +3272,9 @@ namespace norvoTia.sdGeometry
                             }
                             else
                             {
-                                foreach (LineClipper3D clipper3 in clippers)
+                                foreach (LineClipper3D dashClipper in clippers)
                                 {
-                                    clipper3.ClipInto(dashStart, dashEnd, points);
+                                    dashClipper.ClipInto(dashStart, dashEnd, points);
                                 }
                             }
                         }
@@ -3287,9 +3287,9 @@ namespace norvoTia.sdGeometry
                 }
                 for (index = 0; index < clippers.Count; index++)
                 {
-                    LineClipper3D clipper4 = clippers[index] as LineClipper3D;
-                    clipper4.Release();
-                    clipper4 = null;
+                    LineClipper3D clipperToRelease = clippers[index] as LineClipper3D;
+                    clipperToRelease.Release();
+                    clipperToRelease = null;
                 }
                 clippers.Clear();
                 clippers = null;
@@ -3367,11 +3367,11 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Point3D ProjectPointOntoPlane(Point3D[] plane, Point3D point)
         {
-            double vSelf = 0.0;
+            double distance = 0.0;
             Point3D vek = Normal(plane);
-            double vAdd = PlaneOffset(vek, plane[0]);
-            vSelf = (((vek.X * point.X) + (vek.Y * point.Y)) + (vek.Z * point.Z)) + vAdd;
-            return new Point3D(0.0, 0.0, 0.0) { X = point.X - (vek.X * vSelf), Y = point.Y - (vek.Y * vSelf), Z = point.Z - (vek.Z * vSelf) };
+            double offset = PlaneOffset(vek, plane[0]);
+            distance = (((vek.X * point.X) + (vek.Y * point.Y)) + (vek.Z * point.Z)) + offset;
+            return new Point3D(0.0, 0.0, 0.0) { X = point.X - (vek.X * distance), Y = point.Y - (vek.Y * distance), Z = point.Z - (vek.Z * distance) };
         }
 
         /// <summary>
@@ -3546,10 +3546,10 @@ namespace norvoTia.sdGeometry
         {
             double distance = 0.0;
             Point3D N = new Point3D(0.0, 0.0, 0.0);
-            double vSelf = 0.0;
+            double offset = 0.0;
             N = Normal(plane);
-            vSelf = PlaneOffset(N, plane[0]);
-            distance = (((N.x * point.x) + (N.y * point.y)) + (N.z * point.z)) + vSelf;
+            offset = PlaneOffset(N, plane[0]);
+            distance = (((N.x * point.x) + (N.y * point.y)) + (N.z * point.z)) + offset;
             return distance;
         }
 
@@ -3692,8 +3692,8 @@ namespace norvoTia.sdGeometry
                 index = 0;
                 while (index < lines.Count)
                 {
-                    Line3D line3 = lines[index] as Line3D;
-                    double lineLength = line3.Length;
+                    Line3D dashedLine = lines[index] as Line3D;
+                    double lineLength = dashedLine.Length;
                     double dashStart = 0.0;
                     double dashEnd = 0.0;
                     while (dashEnd < lineLength)
@@ -3709,7 +3709,7 @@ namespace norvoTia.sdGeometry
                                     bool inRange = IsInRangeList(ranges, dotRatio);
                                     if (inRange)
                                     {
-                                        Point3D dotPoint = line3.GetPoint(dotRatio);
+                                        Point3D dotPoint = dashedLine.GetPoint(dotRatio);
                                         dots.Add(dotPoint);
                                     }
                                 }
@@ -3721,8 +3721,8 @@ namespace norvoTia.sdGeometry
                                     bool endInRange = IsInRangeList(ranges, endRatio);
                                     if (startInRange || endInRange)
                                     {
-                                        Point3D dashStartPoint = line3.GetPoint(startRatio);
-                                        Point3D dashEndPoint = line3.GetPoint(endRatio);
+                                        Point3D dashStartPoint = dashedLine.GetPoint(startRatio);
+                                        Point3D dashEndPoint = dashedLine.GetPoint(endRatio);
                                         segments.Add(dashStartPoint);
                                         segments.Add(dashEndPoint);
                                     }
@@ -3775,8 +3775,8 @@ namespace norvoTia.sdGeometry
                 index = 0;
                 while (index < lines.Count)
                 {
-                    Line3D line3 = lines[index] as Line3D;
-                    double lineLength = line3.Length;
+                    Line3D dashedLine = lines[index] as Line3D;
+                    double lineLength = dashedLine.Length;
                     double dashStart = 0.0;
                     double dashEnd = 0.0;
                     while (dashEnd < lineLength)
@@ -3786,23 +3786,23 @@ namespace norvoTia.sdGeometry
                             dashEnd += Math.Abs(pattern[i]);
                             if (pattern[i] >= 0.0)
                             {
-                                if (dashEnd > line3.Length)
+                                if (dashEnd > dashedLine.Length)
                                 {
-                                    dashEnd = line3.Length;
+                                    dashEnd = dashedLine.Length;
                                 }
                                 if (dashStart == dashEnd)
                                 {
-                                    Point3D dotPoint = line3.GetPoint(dashStart / line3.Length);
+                                    Point3D dotPoint = dashedLine.GetPoint(dashStart / dashedLine.Length);
                                     dots.Add(dotPoint);
                                 }
                                 else
                                 {
-                                    Point3D dashStartPoint = line3.GetPoint(dashStart / line3.Length);
-                                    Point3D dashEndPoint = line3.GetPoint(dashEnd / line3.Length);
+                                    Point3D dashStartPoint = dashedLine.GetPoint(dashStart / dashedLine.Length);
+                                    Point3D dashEndPoint = dashedLine.GetPoint(dashEnd / dashedLine.Length);
                                     segments.Add(dashStartPoint);
                                     segments.Add(dashEndPoint);
                                 }
-                                if (dashEnd >= line3.Length)
+                                if (dashEnd >= dashedLine.Length)
                                 {
                                     break;
                                 }
@@ -3856,15 +3856,15 @@ namespace norvoTia.sdGeometry
                 index = 0;
                 while (index < lines.Count)
                 {
-                    Line3D line3 = lines[index] as Line3D;
-                    double repeats = line3.Length / patternLength;
+                    Line3D checkedLine = lines[index] as Line3D;
+                    double repeats = checkedLine.Length / patternLength;
                     if (repeats > numberOfLineLimit)
                     {
                         for (int i = 0; i < lines.Count; i++)
                         {
-                            Line3D line4 = lines[i] as Line3D;
-                            points.Add(line4.Start);
-                            points.Add(line4.End);
+                            Line3D solidLine = lines[i] as Line3D;
+                            points.Add(solidLine.Start);
+                            points.Add(solidLine.End);
                         }
                         return;
                     }
@@ -3872,8 +3872,8 @@ namespace norvoTia.sdGeometry
                 }
                 for (index = 0; index < lines.Count; index++)
                 {
-                    Line3D line5 = lines[index] as Line3D;
-                    double lineLength = line5.Length;
+                    Line3D dashedLine = lines[index] as Line3D;
+                    double lineLength = dashedLine.Length;
                     double dashStart = 0.0;
                     double dashEnd = 0.0;
                     while (dashEnd < lineLength)
@@ -3883,23 +3883,23 @@ namespace norvoTia.sdGeometry
                             dashEnd += Math.Abs(d[j]);
                             if (d[j] >= 0.0)
                             {
-                                if (dashEnd > line5.Length)
+                                if (dashEnd > dashedLine.Length)
                                 {
-                                    dashEnd = line5.Length;
+                                    dashEnd = dashedLine.Length;
                                 }
                                 if (dashStart == dashEnd)
                                 {
-                                    Point3D dotPoint = line5.GetPoint(dashStart / line5.Length);
+                                    Point3D dotPoint = dashedLine.GetPoint(dashStart / dashedLine.Length);
                                     pts.Add(dotPoint);
                                 }
                                 else
                                 {
-                                    Point3D dashStartPoint = line5.GetPoint(dashStart / line5.Length);
-                                    Point3D dashEndPoint = line5.GetPoint(dashEnd / line5.Length);
+                                    Point3D dashStartPoint = dashedLine.GetPoint(dashStart / dashedLine.Length);
+                                    Point3D dashEndPoint = dashedLine.GetPoint(dashEnd / dashedLine.Length);
                                     points.Add(dashStartPoint);
                                     points.Add(dashEndPoint);
                                 }
-                                if (dashEnd >= line5.Length)
+                                if (dashEnd >= dashedLine.Length)
                                 {
                                     break;
                                 }
@@ -3973,8 +3973,8 @@ namespace norvoTia.sdGeometry
                 index = 0;
                 while (index < lines.Count)
                 {
-                    Line3D line3 = lines[index] as Line3D;
-                    double lineLength = line3.Length;
+                    Line3D dashedLine = lines[index] as Line3D;
+                    double lineLength = dashedLine.Length;
                     double dashStart = 0.0;
                     double dashEnd = 0.0;
                     while (dashEnd < lineLength)
@@ -3990,7 +3990,7 @@ namespace norvoTia.sdGeometry
                                     bool inRange = IsInRangeArray(ranges, dashStart);
                                     if (inRange)
                                     {
-                                        Point3D dotPoint = line3.GetPoint(dotRatio);
+                                        Point3D dotPoint = dashedLine.GetPoint(dotRatio);
                                         dots.Add(dotPoint);
                                     }
                                 }
@@ -4002,8 +4002,8 @@ namespace norvoTia.sdGeometry
                                     bool endInRange = IsInRangeArray(ranges, endRatio);
                                     if (startInRange || endInRange)
                                     {
-                                        Point3D dashStartPoint = line3.GetPoint(startRatio);
-                                        Point3D dashEndPoint = line3.GetPoint(endRatio);
+                                        Point3D dashStartPoint = dashedLine.GetPoint(startRatio);
+                                        Point3D dashEndPoint = dashedLine.GetPoint(endRatio);
                                         segments.Add(dashStartPoint);
                                         segments.Add(dashEndPoint);
                                     }
@@ -4083,10 +4083,10 @@ namespace norvoTia.sdGeometry
                 }
                 for (index = 0; index < lines.Count; index++)
                 {
-                    Line3D line3 = lines[index] as Line3D;
+                    Line3D dashedLine = lines[index] as Line3D;
                     double dashStart = 0.0;
                     double dashEnd = 0.0;
-                    while (dashEnd < line3.Length)
+                    while (dashEnd < dashedLine.Length)
                     {
                         for (int i = 0; i < pattern.Length; i++)
                         {
@@ -4095,17 +4095,17 @@ namespace norvoTia.sdGeometry
                             {
                                 if (dashStart == dashEnd)
                                 {
-                                    Point3D dotPoint = line3.GetPoint(dashStart / line3.Length);
+                                    Point3D dotPoint = dashedLine.GetPoint(dashStart / dashedLine.Length);
                                     dots.Add(dotPoint);
                                 }
                                 else
                                 {
-                                    Point3D dashStartPoint = line3.GetPoint(dashStart / line3.Length);
-                                    Point3D dashEndPoint = line3.GetPoint(dashEnd / line3.Length);
+                                    Point3D dashStartPoint = dashedLine.GetPoint(dashStart / dashedLine.Length);
+                                    Point3D dashEndPoint = dashedLine.GetPoint(dashEnd / dashedLine.Length);
                                     segments.Add(dashStartPoint);
                                     segments.Add(dashEndPoint);
                                 }
-                                if (dashEnd >= line3.Length)
+                                if (dashEnd >= dashedLine.Length)
                                 {
                                     break;
                                 }
