@@ -89,38 +89,38 @@ namespace Transforms
 		/// </summary>
 		internal static void Adjugate(decimal[,] a, decimal[,] b)
 		{
-			decimal num = a[0, 0];
-			decimal num2 = a[0, 1];
-			decimal num3 = a[0, 2];
-			decimal num4 = a[0, 3];
-			decimal num5 = a[1, 0];
-			decimal num6 = a[1, 1];
-			decimal num7 = a[1, 2];
-			decimal num8 = a[1, 3];
-			decimal num9 = a[2, 0];
-			decimal num10 = a[2, 1];
-			decimal num11 = a[2, 2];
-			decimal num12 = a[2, 3];
-			decimal num13 = a[3, 0];
-			decimal num14 = a[3, 1];
-			decimal num15 = a[3, 2];
-			decimal num16 = a[3, 3];
-			b[0, 0] = TransformMatrix.Determinant3x3(num6, num7, num8, num10, num11, num12, num14, num15, num16);
-			b[0, 1] = -TransformMatrix.Determinant3x3(num2, num3, num4, num10, num11, num12, num14, num15, num16);
-			b[0, 2] = TransformMatrix.Determinant3x3(num2, num3, num4, num6, num7, num8, num14, num15, num16);
-			b[0, 3] = -TransformMatrix.Determinant3x3(num2, num3, num4, num6, num7, num8, num10, num11, num12);
-			b[1, 0] = -TransformMatrix.Determinant3x3(num5, num7, num8, num9, num11, num12, num13, num15, num16);
-			b[1, 1] = TransformMatrix.Determinant3x3(num, num3, num4, num9, num11, num12, num13, num15, num16);
-			b[1, 2] = -TransformMatrix.Determinant3x3(num, num3, num4, num5, num7, num8, num13, num15, num16);
-			b[1, 3] = TransformMatrix.Determinant3x3(num, num3, num4, num5, num7, num8, num9, num11, num12);
-			b[2, 0] = TransformMatrix.Determinant3x3(num5, num6, num8, num9, num10, num12, num13, num14, num16);
-			b[2, 1] = -TransformMatrix.Determinant3x3(num, num2, num4, num9, num10, num12, num13, num14, num16);
-			b[2, 2] = TransformMatrix.Determinant3x3(num, num2, num4, num5, num6, num8, num13, num14, num16);
-			b[2, 3] = -TransformMatrix.Determinant3x3(num, num2, num4, num5, num6, num8, num9, num10, num12);
-			b[3, 0] = -TransformMatrix.Determinant3x3(num5, num6, num7, num9, num10, num11, num13, num14, num15);
-			b[3, 1] = TransformMatrix.Determinant3x3(num, num2, num3, num9, num10, num11, num13, num14, num15);
-			b[3, 2] = -TransformMatrix.Determinant3x3(num, num2, num3, num5, num6, num7, num13, num14, num15);
-			b[3, 3] = TransformMatrix.Determinant3x3(num, num2, num3, num5, num6, num7, num9, num10, num11);
+			decimal m00 = a[0, 0];
+			decimal m01 = a[0, 1];
+			decimal m02 = a[0, 2];
+			decimal m03 = a[0, 3];
+			decimal m10 = a[1, 0];
+			decimal m11 = a[1, 1];
+			decimal m12 = a[1, 2];
+			decimal m13 = a[1, 3];
+			decimal m20 = a[2, 0];
+			decimal m21 = a[2, 1];
+			decimal m22 = a[2, 2];
+			decimal m23 = a[2, 3];
+			decimal m30 = a[3, 0];
+			decimal m31 = a[3, 1];
+			decimal m32 = a[3, 2];
+			decimal m33 = a[3, 3];
+			b[0, 0] = TransformMatrix.Determinant3x3(m11, m12, m13, m21, m22, m23, m31, m32, m33);
+			b[0, 1] = -TransformMatrix.Determinant3x3(m01, m02, m03, m21, m22, m23, m31, m32, m33);
+			b[0, 2] = TransformMatrix.Determinant3x3(m01, m02, m03, m11, m12, m13, m31, m32, m33);
+			b[0, 3] = -TransformMatrix.Determinant3x3(m01, m02, m03, m11, m12, m13, m21, m22, m23);
+			b[1, 0] = -TransformMatrix.Determinant3x3(m10, m12, m13, m20, m22, m23, m30, m32, m33);
+			b[1, 1] = TransformMatrix.Determinant3x3(m00, m02, m03, m20, m22, m23, m30, m32, m33);
+			b[1, 2] = -TransformMatrix.Determinant3x3(m00, m02, m03, m10, m12, m13, m30, m32, m33);
+			b[1, 3] = TransformMatrix.Determinant3x3(m00, m02, m03, m10, m12, m13, m20, m22, m23);
+			b[2, 0] = TransformMatrix.Determinant3x3(m10, m11, m13, m20, m21, m23, m30, m31, m33);
+			b[2, 1] = -TransformMatrix.Determinant3x3(m00, m01, m03, m20, m21, m23, m30, m31, m33);
+			b[2, 2] = TransformMatrix.Determinant3x3(m00, m01, m03, m10, m11, m13, m30, m31, m33);
+			b[2, 3] = -TransformMatrix.Determinant3x3(m00, m01, m03, m10, m11, m13, m20, m21, m23);
+			b[3, 0] = -TransformMatrix.Determinant3x3(m10, m11, m12, m20, m21, m22, m30, m31, m32);
+			b[3, 1] = TransformMatrix.Determinant3x3(m00, m01, m02, m20, m21, m22, m30, m31, m32);
+			b[3, 2] = -TransformMatrix.Determinant3x3(m00, m01, m02, m10, m11, m12, m30, m31, m32);
+			b[3, 3] = TransformMatrix.Determinant3x3(m00, m01, m02, m10, m11, m12, m20, m21, m22);
 		}
 
 		/// <summary>
@@ -129,23 +129,23 @@ namespace Transforms
 		/// </summary>
 		internal static decimal Determinant(decimal[,] a)
 		{
-			decimal num = a[0, 0];
-			decimal num2 = a[1, 0];
-			decimal num3 = a[2, 0];
-			decimal num4 = a[3, 0];
-			decimal num5 = a[0, 1];
-			decimal num6 = a[1, 1];
-			decimal num7 = a[2, 1];
-			decimal num8 = a[3, 1];
-			decimal num9 = a[0, 2];
-			decimal num10 = a[1, 2];
-			decimal num11 = a[2, 2];
-			decimal num12 = a[3, 2];
-			decimal num13 = a[0, 3];
-			decimal num14 = a[1, 3];
-			decimal num15 = a[2, 3];
-			decimal num16 = a[3, 3];
-			return num * TransformMatrix.Determinant3x3(num6, num7, num8, num10, num11, num12, num14, num15, num16) - num5 * TransformMatrix.Determinant3x3(num2, num3, num4, num10, num11, num12, num14, num15, num16) + num9 * TransformMatrix.Determinant3x3(num2, num3, num4, num6, num7, num8, num14, num15, num16) - num13 * TransformMatrix.Determinant3x3(num2, num3, num4, num6, num7, num8, num10, num11, num12);
+			decimal m00 = a[0, 0];
+			decimal m10 = a[1, 0];
+			decimal m20 = a[2, 0];
+			decimal m30 = a[3, 0];
+			decimal m01 = a[0, 1];
+			decimal m11 = a[1, 1];
+			decimal m21 = a[2, 1];
+			decimal m31 = a[3, 1];
+			decimal m02 = a[0, 2];
+			decimal m12 = a[1, 2];
+			decimal m22 = a[2, 2];
+			decimal m32 = a[3, 2];
+			decimal m03 = a[0, 3];
+			decimal m13 = a[1, 3];
+			decimal m23 = a[2, 3];
+			decimal m33 = a[3, 3];
+			return m00 * TransformMatrix.Determinant3x3(m11, m21, m31, m12, m22, m32, m13, m23, m33) - m01 * TransformMatrix.Determinant3x3(m10, m20, m30, m12, m22, m32, m13, m23, m33) + m02 * TransformMatrix.Determinant3x3(m10, m20, m30, m11, m21, m31, m13, m23, m33) - m03 * TransformMatrix.Determinant3x3(m10, m20, m30, m11, m21, m31, m12, m22, m32);
 		}
 
 		/// <summary>
@@ -323,23 +323,23 @@ namespace Transforms
 		internal static decimal[] BasisToArray(decimal[] a)
 		{
 			decimal[] array = new decimal[16];
-			Point3DEx point3DEx = new Point3DEx(0m, 0m, 0m);
-			Point3DEx point3DEx2 = new Point3DEx(0m, 0m, 0m);
-			Point3DEx point3DEx3 = new Point3DEx(0m, 0m, 0m);
-			point3DEx.X = a[0];
-			point3DEx.Y = a[4];
-			point3DEx.Z = a[8];
-			point3DEx2.X = a[1];
-			point3DEx2.Y = a[5];
-			point3DEx2.Z = a[9];
-			point3DEx3.X = a[2];
-			point3DEx3.Y = a[6];
-			point3DEx3.Z = a[10];
-			point3DEx.Normalize();
-			point3DEx2.Normalize();
-			point3DEx3.Normalize();
+			Point3DEx xAxis = new Point3DEx(0m, 0m, 0m);
+			Point3DEx yAxis = new Point3DEx(0m, 0m, 0m);
+			Point3DEx zAxis = new Point3DEx(0m, 0m, 0m);
+			xAxis.X = a[0];
+			xAxis.Y = a[4];
+			xAxis.Z = a[8];
+			yAxis.X = a[1];
+			yAxis.Y = a[5];
+			yAxis.Z = a[9];
+			zAxis.X = a[2];
+			zAxis.Y = a[6];
+			zAxis.Z = a[10];
+			xAxis.Normalize();
+			yAxis.Normalize();
+			zAxis.Normalize();
 			TransformMatrix sdMatrix = new TransformMatrix();
-			sdMatrix.SetFromColumns(point3DEx, point3DEx2, point3DEx3);
+			sdMatrix.SetFromColumns(xAxis, yAxis, zAxis);
 			TransformMatrix.ToRowMajor(sdMatrix.Elements, array);
 			return array;
 		}
@@ -372,17 +372,17 @@ namespace Transforms
 		/// </summary>
 		internal static void TransformPointArray(Point3DEx[] srcpt, decimal[,] transmatrix)
 		{
-			decimal num = 0m;
-			decimal num2 = 0m;
-			decimal num3 = 0m;
+			decimal x = 0m;
+			decimal y = 0m;
+			decimal z = 0m;
 			for (int i = 0; i < srcpt.Length; i++)
 			{
-				num = transmatrix[0, 0] * srcpt[i].x + transmatrix[0, 1] * srcpt[i].y + transmatrix[0, 2] * srcpt[i].z + transmatrix[0, 3];
-				num2 = transmatrix[1, 0] * srcpt[i].x + transmatrix[1, 1] * srcpt[i].y + transmatrix[1, 2] * srcpt[i].z + transmatrix[1, 3];
-				num3 = transmatrix[2, 0] * srcpt[i].x + transmatrix[2, 1] * srcpt[i].y + transmatrix[2, 2] * srcpt[i].z + transmatrix[2, 3];
-				srcpt[i].x = num;
-				srcpt[i].y = num2;
-				srcpt[i].z = num3;
+				x = transmatrix[0, 0] * srcpt[i].x + transmatrix[0, 1] * srcpt[i].y + transmatrix[0, 2] * srcpt[i].z + transmatrix[0, 3];
+				y = transmatrix[1, 0] * srcpt[i].x + transmatrix[1, 1] * srcpt[i].y + transmatrix[1, 2] * srcpt[i].z + transmatrix[1, 3];
+				z = transmatrix[2, 0] * srcpt[i].x + transmatrix[2, 1] * srcpt[i].y + transmatrix[2, 2] * srcpt[i].z + transmatrix[2, 3];
+				srcpt[i].x = x;
+				srcpt[i].y = y;
+				srcpt[i].z = z;
 			}
 		}
 
@@ -392,33 +392,33 @@ namespace Transforms
 		/// </summary>
 		internal static void TransformPointArrayCount(Point3DEx[] srcpt, decimal[,] transmatrix, int dstpt)
 		{
-			decimal num = 0m;
-			decimal num2 = 0m;
-			decimal num3 = 0m;
+			decimal x = 0m;
+			decimal y = 0m;
+			decimal z = 0m;
 			for (int i = 0; i < dstpt; i++)
 			{
-				num = transmatrix[0, 0] * srcpt[i].x + transmatrix[0, 1] * srcpt[i].y + transmatrix[0, 2] * srcpt[i].z + transmatrix[0, 3];
-				num2 = transmatrix[1, 0] * srcpt[i].x + transmatrix[1, 1] * srcpt[i].y + transmatrix[1, 2] * srcpt[i].z + transmatrix[1, 3];
-				num3 = transmatrix[2, 0] * srcpt[i].x + transmatrix[2, 1] * srcpt[i].y + transmatrix[2, 2] * srcpt[i].z + transmatrix[2, 3];
-				srcpt[i].x = num;
-				srcpt[i].y = num2;
-				srcpt[i].z = num3;
+				x = transmatrix[0, 0] * srcpt[i].x + transmatrix[0, 1] * srcpt[i].y + transmatrix[0, 2] * srcpt[i].z + transmatrix[0, 3];
+				y = transmatrix[1, 0] * srcpt[i].x + transmatrix[1, 1] * srcpt[i].y + transmatrix[1, 2] * srcpt[i].z + transmatrix[1, 3];
+				z = transmatrix[2, 0] * srcpt[i].x + transmatrix[2, 1] * srcpt[i].y + transmatrix[2, 2] * srcpt[i].z + transmatrix[2, 3];
+				srcpt[i].x = x;
+				srcpt[i].y = y;
+				srcpt[i].z = z;
 			}
 		}
 
 		internal static void TransformPointListCount(Point3DExList srcpt, decimal[,] transmatrix, int dstpt)
 		{
-			decimal num = 0m;
-			decimal num2 = 0m;
-			decimal num3 = 0m;
+			decimal x = 0m;
+			decimal y = 0m;
+			decimal z = 0m;
 			for (int i = 0; i < dstpt; i++)
 			{
-				num = transmatrix[0, 0] * srcpt._array[i].x + transmatrix[0, 1] * srcpt._array[i].y + transmatrix[0, 2] * srcpt._array[i].z + transmatrix[0, 3];
-				num2 = transmatrix[1, 0] * srcpt._array[i].x + transmatrix[1, 1] * srcpt._array[i].y + transmatrix[1, 2] * srcpt._array[i].z + transmatrix[1, 3];
-				num3 = transmatrix[2, 0] * srcpt._array[i].x + transmatrix[2, 1] * srcpt._array[i].y + transmatrix[2, 2] * srcpt._array[i].z + transmatrix[2, 3];
+				x = transmatrix[0, 0] * srcpt._array[i].x + transmatrix[0, 1] * srcpt._array[i].y + transmatrix[0, 2] * srcpt._array[i].z + transmatrix[0, 3];
+				y = transmatrix[1, 0] * srcpt._array[i].x + transmatrix[1, 1] * srcpt._array[i].y + transmatrix[1, 2] * srcpt._array[i].z + transmatrix[1, 3];
+				z = transmatrix[2, 0] * srcpt._array[i].x + transmatrix[2, 1] * srcpt._array[i].y + transmatrix[2, 2] * srcpt._array[i].z + transmatrix[2, 3];
 				// A new Point3DEx is stored so the list's backing array holds the transformed
 				// value.
-				srcpt._array[i] = new Point3DEx(num, num2, num3);
+				srcpt._array[i] = new Point3DEx(x, y, z);
 			}
 		}
 
@@ -959,33 +959,33 @@ namespace Transforms
 		/// </summary>
 		public static void TransformVector4(decimal[] pt, decimal[,] setLine)
 		{
-			decimal num = 0m;
-			decimal num2 = 0m;
-			decimal num3 = 0m;
-			decimal num4 = 0m;
-			num = setLine[0, 0] * pt[0] + setLine[0, 1] * pt[1] + setLine[0, 2] * pt[2] + setLine[0, 3] * pt[3];
-			num2 = setLine[1, 0] * pt[0] + setLine[1, 1] * pt[1] + setLine[1, 2] * pt[2] + setLine[1, 3] * pt[3];
-			num3 = setLine[2, 0] * pt[0] + setLine[2, 1] * pt[1] + setLine[2, 2] * pt[2] + setLine[2, 3] * pt[3];
-			num4 = setLine[3, 0] * pt[0] + setLine[3, 1] * pt[1] + setLine[3, 2] * pt[2] + setLine[3, 3] * pt[3];
-			pt[0] = num;
-			pt[1] = num2;
-			pt[2] = num3;
-			pt[3] = num4;
+			decimal x = 0m;
+			decimal y = 0m;
+			decimal z = 0m;
+			decimal w = 0m;
+			x = setLine[0, 0] * pt[0] + setLine[0, 1] * pt[1] + setLine[0, 2] * pt[2] + setLine[0, 3] * pt[3];
+			y = setLine[1, 0] * pt[0] + setLine[1, 1] * pt[1] + setLine[1, 2] * pt[2] + setLine[1, 3] * pt[3];
+			z = setLine[2, 0] * pt[0] + setLine[2, 1] * pt[1] + setLine[2, 2] * pt[2] + setLine[2, 3] * pt[3];
+			w = setLine[3, 0] * pt[0] + setLine[3, 1] * pt[1] + setLine[3, 2] * pt[2] + setLine[3, 3] * pt[3];
+			pt[0] = x;
+			pt[1] = y;
+			pt[2] = z;
+			pt[3] = w;
 		}
 
 		public void TransformPointsInPlace(Point3DEx[] srcpt)
 		{
-			decimal num = 0m;
-			decimal num2 = 0m;
-			decimal num3 = 0m;
+			decimal x = 0m;
+			decimal y = 0m;
+			decimal z = 0m;
 			for (int i = 0; i < srcpt.Length; i++)
 			{
-				num = this.Elements[0, 0] * srcpt[i].x + this.Elements[0, 1] * srcpt[i].y + this.Elements[0, 2] * srcpt[i].z + this.Elements[0, 3];
-				num2 = this.Elements[1, 0] * srcpt[i].x + this.Elements[1, 1] * srcpt[i].y + this.Elements[1, 2] * srcpt[i].z + this.Elements[1, 3];
-				num3 = this.Elements[2, 0] * srcpt[i].x + this.Elements[2, 1] * srcpt[i].y + this.Elements[2, 2] * srcpt[i].z + this.Elements[2, 3];
-				srcpt[i].x = num;
-				srcpt[i].y = num2;
-				srcpt[i].z = num3;
+				x = this.Elements[0, 0] * srcpt[i].x + this.Elements[0, 1] * srcpt[i].y + this.Elements[0, 2] * srcpt[i].z + this.Elements[0, 3];
+				y = this.Elements[1, 0] * srcpt[i].x + this.Elements[1, 1] * srcpt[i].y + this.Elements[1, 2] * srcpt[i].z + this.Elements[1, 3];
+				z = this.Elements[2, 0] * srcpt[i].x + this.Elements[2, 1] * srcpt[i].y + this.Elements[2, 2] * srcpt[i].z + this.Elements[2, 3];
+				srcpt[i].x = x;
+				srcpt[i].y = y;
+				srcpt[i].z = z;
 			}
 		}
 
@@ -994,17 +994,17 @@ namespace Transforms
 		/// </summary>
 		public void TransformPointArrayInPlace(Point3DEx[] srcpt, int dstpt)
 		{
-			decimal num = 0m;
-			decimal num2 = 0m;
-			decimal num3 = 0m;
+			decimal x = 0m;
+			decimal y = 0m;
+			decimal z = 0m;
 			for (int i = 0; i < dstpt; i++)
 			{
-				num = this.Elements[0, 0] * srcpt[i].x + this.Elements[0, 1] * srcpt[i].y + this.Elements[0, 2] * srcpt[i].z + this.Elements[0, 3];
-				num2 = this.Elements[1, 0] * srcpt[i].x + this.Elements[1, 1] * srcpt[i].y + this.Elements[1, 2] * srcpt[i].z + this.Elements[1, 3];
-				num3 = this.Elements[2, 0] * srcpt[i].x + this.Elements[2, 1] * srcpt[i].y + this.Elements[2, 2] * srcpt[i].z + this.Elements[2, 3];
-				srcpt[i].x = num;
-				srcpt[i].y = num2;
-				srcpt[i].z = num3;
+				x = this.Elements[0, 0] * srcpt[i].x + this.Elements[0, 1] * srcpt[i].y + this.Elements[0, 2] * srcpt[i].z + this.Elements[0, 3];
+				y = this.Elements[1, 0] * srcpt[i].x + this.Elements[1, 1] * srcpt[i].y + this.Elements[1, 2] * srcpt[i].z + this.Elements[1, 3];
+				z = this.Elements[2, 0] * srcpt[i].x + this.Elements[2, 1] * srcpt[i].y + this.Elements[2, 2] * srcpt[i].z + this.Elements[2, 3];
+				srcpt[i].x = x;
+				srcpt[i].y = y;
+				srcpt[i].z = z;
 			}
 		}
 
@@ -1013,45 +1013,45 @@ namespace Transforms
 		/// </summary>
 		public void TransformPointListInPlace(Point3DExList srcpt)
 		{
-			decimal num = 0m;
-			decimal num2 = 0m;
-			decimal num3 = 0m;
+			decimal x = 0m;
+			decimal y = 0m;
+			decimal z = 0m;
 			for (int i = 0; i < srcpt.Count; i++)
 			{
-				num = this.Elements[0, 0] * srcpt._array[i].x + this.Elements[0, 1] * srcpt._array[i].y + this.Elements[0, 2] * srcpt._array[i].z + this.Elements[0, 3];
-				num2 = this.Elements[1, 0] * srcpt._array[i].x + this.Elements[1, 1] * srcpt._array[i].y + this.Elements[1, 2] * srcpt._array[i].z + this.Elements[1, 3];
-				num3 = this.Elements[2, 0] * srcpt._array[i].x + this.Elements[2, 1] * srcpt._array[i].y + this.Elements[2, 2] * srcpt._array[i].z + this.Elements[2, 3];
-				srcpt._array[i].x = num;
-				srcpt._array[i].y = num2;
-				srcpt._array[i].z = num3;
+				x = this.Elements[0, 0] * srcpt._array[i].x + this.Elements[0, 1] * srcpt._array[i].y + this.Elements[0, 2] * srcpt._array[i].z + this.Elements[0, 3];
+				y = this.Elements[1, 0] * srcpt._array[i].x + this.Elements[1, 1] * srcpt._array[i].y + this.Elements[1, 2] * srcpt._array[i].z + this.Elements[1, 3];
+				z = this.Elements[2, 0] * srcpt._array[i].x + this.Elements[2, 1] * srcpt._array[i].y + this.Elements[2, 2] * srcpt._array[i].z + this.Elements[2, 3];
+				srcpt._array[i].x = x;
+				srcpt._array[i].y = y;
+				srcpt._array[i].z = z;
 			}
 		}
 
 		public void TransformPointListCountInPlace(Point3DExList srcpt, int dstpt)
 		{
-			decimal num = 0m;
-			decimal num2 = 0m;
-			decimal num3 = 0m;
+			decimal x = 0m;
+			decimal y = 0m;
+			decimal z = 0m;
 			for (int i = 0; i < dstpt; i++)
 			{
-				num = this.Elements[0, 0] * srcpt._array[i].x + this.Elements[0, 1] * srcpt._array[i].y + this.Elements[0, 2] * srcpt._array[i].z + this.Elements[0, 3];
-				num2 = this.Elements[1, 0] * srcpt._array[i].x + this.Elements[1, 1] * srcpt._array[i].y + this.Elements[1, 2] * srcpt._array[i].z + this.Elements[1, 3];
-				num3 = this.Elements[2, 0] * srcpt._array[i].x + this.Elements[2, 1] * srcpt._array[i].y + this.Elements[2, 2] * srcpt._array[i].z + this.Elements[2, 3];
-				srcpt._array[i].x = num;
-				srcpt._array[i].y = num2;
-				srcpt._array[i].z = num3;
+				x = this.Elements[0, 0] * srcpt._array[i].x + this.Elements[0, 1] * srcpt._array[i].y + this.Elements[0, 2] * srcpt._array[i].z + this.Elements[0, 3];
+				y = this.Elements[1, 0] * srcpt._array[i].x + this.Elements[1, 1] * srcpt._array[i].y + this.Elements[1, 2] * srcpt._array[i].z + this.Elements[1, 3];
+				z = this.Elements[2, 0] * srcpt._array[i].x + this.Elements[2, 1] * srcpt._array[i].y + this.Elements[2, 2] * srcpt._array[i].z + this.Elements[2, 3];
+				srcpt._array[i].x = x;
+				srcpt._array[i].y = y;
+				srcpt._array[i].z = z;
 			}
 		}
 
 		public void TransformPoints2D(List<Point2DEx> srcpt)
 		{
-			decimal num = 0m;
-			decimal num2 = 0m;
+			decimal x = 0m;
+			decimal y = 0m;
 			for (int i = 0; i < srcpt.Count; i++)
 			{
-				num = this.Elements[0, 0] * srcpt[i].x + this.Elements[0, 1] * srcpt[i].y + this.Elements[0, 2] + this.Elements[0, 3];
-				num2 = this.Elements[1, 0] * srcpt[i].x + this.Elements[1, 1] * srcpt[i].y + this.Elements[1, 2] + this.Elements[1, 3];
-				srcpt[i] = new Point2DEx(num, num2);
+				x = this.Elements[0, 0] * srcpt[i].x + this.Elements[0, 1] * srcpt[i].y + this.Elements[0, 2] + this.Elements[0, 3];
+				y = this.Elements[1, 0] * srcpt[i].x + this.Elements[1, 1] * srcpt[i].y + this.Elements[1, 2] + this.Elements[1, 3];
+				srcpt[i] = new Point2DEx(x, y);
 			}
 		}
 
@@ -1060,14 +1060,14 @@ namespace Transforms
 		/// </summary>
 		public void TransformPointList2DCount(Point3DExList srcpt, int dstpt)
 		{
-			decimal num = 0m;
-			decimal num2 = 0m;
+			decimal x = 0m;
+			decimal y = 0m;
 			for (int i = 0; i < dstpt; i++)
 			{
-				num = this.Elements[0, 0] * srcpt._array[i].x + this.Elements[0, 1] * srcpt._array[i].y + this.Elements[0, 3];
-				num2 = this.Elements[1, 0] * srcpt._array[i].x + this.Elements[1, 1] * srcpt._array[i].y + this.Elements[1, 3];
-				srcpt._array[i].x = num;
-				srcpt._array[i].y = num2;
+				x = this.Elements[0, 0] * srcpt._array[i].x + this.Elements[0, 1] * srcpt._array[i].y + this.Elements[0, 3];
+				y = this.Elements[1, 0] * srcpt._array[i].x + this.Elements[1, 1] * srcpt._array[i].y + this.Elements[1, 3];
+				srcpt._array[i].x = x;
+				srcpt._array[i].y = y;
 			}
 		}
 
@@ -1077,17 +1077,17 @@ namespace Transforms
 		/// </summary>
 		public void TransformPointListRef(ref Point3DExList srcpt, int n)
 		{
-			Point3DExList point3DExList = new Point3DExList(srcpt);
+			Point3DExList original = new Point3DExList(srcpt);
 			srcpt.Clear();
-			decimal num = 0m;
-			decimal num2 = 0m;
-			decimal num3 = 0m;
+			decimal x = 0m;
+			decimal y = 0m;
+			decimal z = 0m;
 			for (int i = 0; i < n; i++)
 			{
-				num = this.Elements[0, 0] * point3DExList[i].x + this.Elements[0, 1] * point3DExList[i].y + this.Elements[0, 2] * point3DExList[i].z + this.Elements[0, 3];
-				num2 = this.Elements[1, 0] * point3DExList[i].x + this.Elements[1, 1] * point3DExList[i].y + this.Elements[1, 2] * point3DExList[i].z + this.Elements[1, 3];
-				num3 = this.Elements[2, 0] * point3DExList[i].x + this.Elements[2, 1] * point3DExList[i].y + this.Elements[2, 2] * point3DExList[i].z + this.Elements[2, 3];
-				srcpt.Add(new Point3DEx(num, num2, num3));
+				x = this.Elements[0, 0] * original[i].x + this.Elements[0, 1] * original[i].y + this.Elements[0, 2] * original[i].z + this.Elements[0, 3];
+				y = this.Elements[1, 0] * original[i].x + this.Elements[1, 1] * original[i].y + this.Elements[1, 2] * original[i].z + this.Elements[1, 3];
+				z = this.Elements[2, 0] * original[i].x + this.Elements[2, 1] * original[i].y + this.Elements[2, 2] * original[i].z + this.Elements[2, 3];
+				srcpt.Add(new Point3DEx(x, y, z));
 			}
 		}
 
@@ -1097,12 +1097,12 @@ namespace Transforms
 		/// </summary>
 		public void TransformPointInPlace(ref Point3DEx srcpt)
 		{
-			decimal num = this.Elements[0, 0] * srcpt.x + this.Elements[0, 1] * srcpt.y + this.Elements[0, 2] * srcpt.z + this.Elements[0, 3];
-			decimal num2 = this.Elements[1, 0] * srcpt.x + this.Elements[1, 1] * srcpt.y + this.Elements[1, 2] * srcpt.z + this.Elements[1, 3];
-			decimal num3 = this.Elements[2, 0] * srcpt.x + this.Elements[2, 1] * srcpt.y + this.Elements[2, 2] * srcpt.z + this.Elements[2, 3];
-			srcpt.x = num;
-			srcpt.y = num2;
-			srcpt.z = num3;
+			decimal x = this.Elements[0, 0] * srcpt.x + this.Elements[0, 1] * srcpt.y + this.Elements[0, 2] * srcpt.z + this.Elements[0, 3];
+			decimal y = this.Elements[1, 0] * srcpt.x + this.Elements[1, 1] * srcpt.y + this.Elements[1, 2] * srcpt.z + this.Elements[1, 3];
+			decimal z = this.Elements[2, 0] * srcpt.x + this.Elements[2, 1] * srcpt.y + this.Elements[2, 2] * srcpt.z + this.Elements[2, 3];
+			srcpt.x = x;
+			srcpt.y = y;
+			srcpt.z = z;
 		}
 	}
 }
