@@ -493,12 +493,12 @@ namespace Transforms
 			array[1] = ipt.y;
 			array[2] = ipt.z;
 			array[3] = 1.0m;
-			decimal[,] a = new decimal[4, 4];
-			decimal[,] a2 = new decimal[4, 4];
-			TransformMatrix.FromRowMajor(VpMtx, a);
-			TransformMatrix.FromRowMajor(PrjMtx, a2);
-			TransformMatrix.MultiplyMatrices(a, a2);
-			TransformMatrix.TransformVector4(array, a2);
+			decimal[,] vpMatrix = new decimal[4, 4];
+			decimal[,] prjMatrix = new decimal[4, 4];
+			TransformMatrix.FromRowMajor(VpMtx, vpMatrix);
+			TransformMatrix.FromRowMajor(PrjMtx, prjMatrix);
+			TransformMatrix.MultiplyMatrices(vpMatrix, prjMatrix);
+			TransformMatrix.TransformVector4(array, prjMatrix);
 			// A zero w cannot be divided out. The raw clip coordinates are returned with false.
 			if (array[3] == 0m)
 			{
@@ -534,12 +534,12 @@ namespace Transforms
 			array[1] = ipt2;
 			array[2] = ipt3;
 			array[3] = 1.0m;
-			decimal[,] a = new decimal[4, 4];
-			decimal[,] a2 = new decimal[4, 4];
-			TransformMatrix.FromRowMajor(VpMtx, a2);
-			TransformMatrix.TransformVector4(array, a2);
-			TransformMatrix.FromRowMajor(PrjMtx, a);
-			TransformMatrix.TransformVector4(array, a);
+			decimal[,] prjMatrix = new decimal[4, 4];
+			decimal[,] vpMatrix = new decimal[4, 4];
+			TransformMatrix.FromRowMajor(VpMtx, vpMatrix);
+			TransformMatrix.TransformVector4(array, vpMatrix);
+			TransformMatrix.FromRowMajor(PrjMtx, prjMatrix);
+			TransformMatrix.TransformVector4(array, prjMatrix);
 			if (array[3] == 0m)
 			{
 				outpt1 = array[0];
@@ -567,36 +567,36 @@ namespace Transforms
 		/// </summary>
 		internal static bool UnprojectPoint(decimal sx, decimal sy, decimal sz, decimal[] VpMtx, decimal[] PrjMtx, int[] ViewPort, out decimal outpt1, out decimal outpt2, out decimal outpt3)
 		{
-			decimal[,] array = new decimal[4, 4];
-			decimal[] array2 = new decimal[4];
-			array2[0] = (sx - ViewPort[0]) * 2m / ViewPort[2] - 1m;
-			array2[1] = (sy - ViewPort[1]) * 2m / ViewPort[3] - 1m;
-			array2[2] = 2m * sz - 1m;
-			array2[3] = 1m;
-			decimal[,] a3 = new decimal[4, 4];
-			decimal[,] a4 = new decimal[4, 4];
-			TransformMatrix.FromRowMajor(VpMtx, a3);
-			TransformMatrix.FromRowMajor(PrjMtx, a4);
-			array = (decimal[,])a3.Clone();
+			decimal[,] combined = new decimal[4, 4];
+			decimal[] point = new decimal[4];
+			point[0] = (sx - ViewPort[0]) * 2m / ViewPort[2] - 1m;
+			point[1] = (sy - ViewPort[1]) * 2m / ViewPort[3] - 1m;
+			point[2] = 2m * sz - 1m;
+			point[3] = 1m;
+			decimal[,] vpMatrix = new decimal[4, 4];
+			decimal[,] prjMatrix = new decimal[4, 4];
+			TransformMatrix.FromRowMajor(VpMtx, vpMatrix);
+			TransformMatrix.FromRowMajor(PrjMtx, prjMatrix);
+			combined = (decimal[,])vpMatrix.Clone();
 			// The product PrjMtx*VpMtx is inverted here, so a singular combination throws inside
 			// Inverse.
-			TransformMatrix.MultiplyMatrices(a4, array);
+			TransformMatrix.MultiplyMatrices(prjMatrix, combined);
 			TransformMatrix sdMatrix = new TransformMatrix();
-			sdMatrix.Elements = array;
-			TransformMatrix sdMatrix2 = sdMatrix.Inverse();
-			TransformMatrix.TransformVector4(array2, sdMatrix2.Elements);
+			sdMatrix.Elements = combined;
+			TransformMatrix inverse = sdMatrix.Inverse();
+			TransformMatrix.TransformVector4(point, inverse.Elements);
 			// w of zero means the screen point has no finite world position. Zero is returned with
 			// false.
-			if (array2[3] == 0m)
+			if (point[3] == 0m)
 			{
 				outpt1 = 0m;
 				outpt2 = 0m;
 				outpt3 = 0m;
 				return false;
 			}
-			outpt1 = array2[0] / array2[3];
-			outpt2 = array2[1] / array2[3];
-			outpt3 = array2[2] / array2[3];
+			outpt1 = point[0] / point[3];
+			outpt2 = point[1] / point[3];
+			outpt3 = point[2] / point[3];
 			return true;
 		}
 
@@ -624,12 +624,12 @@ namespace Transforms
 		{
 			TransformMatrix sdMatrix = new TransformMatrix();
 			TransformMatrix.Adjugate(this.Elements, sdMatrix.Elements);
-			decimal num = TransformMatrix.Determinant(this.Elements);
+			decimal det = TransformMatrix.Determinant(this.Elements);
 			for (int i = 0; i < 4; i++)
 			{
 				for (int j = 0; j < 4; j++)
 				{
-					sdMatrix.Elements[i, j] /= num;
+					sdMatrix.Elements[i, j] /= det;
 				}
 			}
 			return sdMatrix;
@@ -801,59 +801,59 @@ namespace Transforms
 		/// <summary>
 		/// The angle is in degrees. The rotation is built from a unit quaternion with half-angle
 		/// cos and negated sin, scaled by the axis direction. Start and end points that coincide
-		/// make num zero and throw DivideByZeroException.
+		/// make length zero and throw DivideByZeroException.
 		/// </summary>
 		public void RotateAroundLine(Point3DEx ptStart, Point3DEx ptEnd, decimal s_angle)
 		{
 			decimal d = sdMath.ToradianD(s_angle);
 			// The length goes through double, so the axis and the result are only as exact as
 			// double, not decimal.
-			decimal num = (decimal)Math.Sqrt((double)((ptEnd.x - ptStart.x) * (ptEnd.x - ptStart.x) + (ptEnd.y - ptStart.y) * (ptEnd.y - ptStart.y) + (ptEnd.z - ptStart.z) * (ptEnd.z - ptStart.z)));
-			decimal num2 = (decimal)Math.Cos((double)d / 2d);
-			decimal num3 = -(decimal)Math.Sin((double)d / 2d);
-			decimal num4 = num3 * (ptEnd.x - ptStart.x) / num;
-			decimal num5 = num3 * (ptEnd.y - ptStart.y) / num;
-			decimal num6 = num3 * (ptEnd.z - ptStart.z) / num;
+			decimal length = (decimal)Math.Sqrt((double)((ptEnd.x - ptStart.x) * (ptEnd.x - ptStart.x) + (ptEnd.y - ptStart.y) * (ptEnd.y - ptStart.y) + (ptEnd.z - ptStart.z) * (ptEnd.z - ptStart.z)));
+			decimal qw = (decimal)Math.Cos((double)d / 2d);
+			decimal negSinHalf = -(decimal)Math.Sin((double)d / 2d);
+			decimal qx = negSinHalf * (ptEnd.x - ptStart.x) / length;
+			decimal qy = negSinHalf * (ptEnd.y - ptStart.y) / length;
+			decimal qz = negSinHalf * (ptEnd.z - ptStart.z) / length;
 			decimal[,] array = new decimal[4, 4];
 			// Moving the axis start to the origin first, then rotating, then moving back makes the
 			// rotation pivot about the line rather than the origin.
 			this.TranslateBy(-ptStart.x, -ptStart.y, -ptStart.z);
-			array[0, 0] = 1m - 2m * num5 * num5 - 2m * num6 * num6;
-			array[0, 1] = 2m * num4 * num5 - 2m * num2 * num6;
-			array[0, 2] = 2m * num4 * num6 + 2m * num2 * num5;
-			array[1, 0] = 2m * num4 * num5 + 2m * num2 * num6;
-			array[1, 1] = 1m - 2m * num4 * num4 - 2m * num6 * num6;
-			array[1, 2] = 2m * num5 * num6 - 2m * num2 * num4;
-			array[2, 0] = 2m * num4 * num6 - 2m * num2 * num5;
-			array[2, 1] = 2m * num5 * num6 + 2m * num2 * num4;
-			array[2, 2] = 1m - 2m * num4 * num4 - 2m * num5 * num5;
+			array[0, 0] = 1m - 2m * qy * qy - 2m * qz * qz;
+			array[0, 1] = 2m * qx * qy - 2m * qw * qz;
+			array[0, 2] = 2m * qx * qz + 2m * qw * qy;
+			array[1, 0] = 2m * qx * qy + 2m * qw * qz;
+			array[1, 1] = 1m - 2m * qx * qx - 2m * qz * qz;
+			array[1, 2] = 2m * qy * qz - 2m * qw * qx;
+			array[2, 0] = 2m * qx * qz - 2m * qw * qy;
+			array[2, 1] = 2m * qy * qz + 2m * qw * qx;
+			array[2, 2] = 1m - 2m * qx * qx - 2m * qy * qy;
 			array[3, 3] = 1m;
 			this.MultiplyInto(array, this.Elements);
 			this.TranslateBy(ptStart.x, ptStart.y, ptStart.z);
 		}
 
 		/// <summary>
-		/// Rodrigues form with the angle in degrees. num is 1-cos, and the diagonal num*(u*u-1)+1
+		/// Rodrigues form with the angle in degrees. versine is 1-cos, and the diagonal versine*(u*u-1)+1
 		/// equals cos+u*u*(1-cos).
 		/// </summary>
 		internal void RotateAboutAxis(Point3DEx ptStart, Point3DEx ptEnd, decimal s_angle)
 		{
 			decimal d = sdMath.ToradianD(s_angle);
-			Point3DEx point3DEx = ptEnd - ptStart;
-			point3DEx.Normalize();
-			decimal num = 1m - (decimal)Math.Cos((double)d);
-			decimal num2 = (decimal)Math.Sin((double)d);
+			Point3DEx axis = ptEnd - ptStart;
+			axis.Normalize();
+			decimal versine = 1m - (decimal)Math.Cos((double)d);
+			decimal sin = (decimal)Math.Sin((double)d);
 			decimal[,] array = new decimal[4, 4];
 			this.TranslateBy(-ptStart.x, -ptStart.y, -ptStart.z);
-			array[0, 0] = num * (point3DEx.x * point3DEx.x - 1m) + 1m;
-			array[0, 1] = num * point3DEx.x * point3DEx.y - point3DEx.z * num2;
-			array[0, 2] = num * point3DEx.x * point3DEx.z + point3DEx.y * num2;
-			array[1, 0] = num * point3DEx.x * point3DEx.y + point3DEx.z * num2;
-			array[1, 1] = num * (point3DEx.y * point3DEx.y - 1m) + 1m;
-			array[1, 2] = num * point3DEx.y * point3DEx.z - point3DEx.x * num2;
-			array[2, 0] = num * point3DEx.x * point3DEx.z - point3DEx.y * num2;
-			array[2, 1] = num * point3DEx.y * point3DEx.z + point3DEx.x * num2;
-			array[2, 2] = num * (point3DEx.z * point3DEx.z - 1m) + 1m;
+			array[0, 0] = versine * (axis.x * axis.x - 1m) + 1m;
+			array[0, 1] = versine * axis.x * axis.y - axis.z * sin;
+			array[0, 2] = versine * axis.x * axis.z + axis.y * sin;
+			array[1, 0] = versine * axis.x * axis.y + axis.z * sin;
+			array[1, 1] = versine * (axis.y * axis.y - 1m) + 1m;
+			array[1, 2] = versine * axis.y * axis.z - axis.x * sin;
+			array[2, 0] = versine * axis.x * axis.z - axis.y * sin;
+			array[2, 1] = versine * axis.y * axis.z + axis.x * sin;
+			array[2, 2] = versine * (axis.z * axis.z - 1m) + 1m;
 			array[3, 3] = 1m;
 			this.MultiplyInto(array, this.Elements);
 			this.TranslateBy(ptStart.x, ptStart.y, ptStart.z);
@@ -866,90 +866,90 @@ namespace Transforms
 		/// </summary>
 		public void ReflectAboutAxis(Point3DEx start, Point3DEx end, int AxisOrder)
 		{
-			Point3DEx point3DEx = sdMath.Vector(start, end);
-			point3DEx.Normalize();
+			Point3DEx direction = sdMath.Vector(start, end);
+			direction.Normalize();
 			// Length of the direction's projection onto the y-z plane. It is zero when the line
 			// runs along x, and then the x rotation is skipped.
-			decimal num = (decimal)Math.Pow(Math.Pow((double)point3DEx.Y, 2.0) + Math.Pow((double)point3DEx.Z, 2.0), 0.5);
-			decimal num2;
-			if (num == 0m)
+			decimal yzLength = (decimal)Math.Pow(Math.Pow((double)direction.Y, 2.0) + Math.Pow((double)direction.Z, 2.0), 0.5);
+			decimal xAngle;
+			if (yzLength == 0m)
 			{
-				num2 = 0m;
+				xAngle = 0m;
 			}
 			else
 			{
-				num2 = (decimal)Math.Acos((double)(point3DEx.Z / num));
+				xAngle = (decimal)Math.Acos((double)(direction.Z / yzLength));
 			}
-			decimal num3 = (decimal)Math.Asin((double)point3DEx.X);
+			decimal yAngle = (decimal)Math.Asin((double)direction.X);
 			// Both angles are turned into degrees because RotateAroundLine converts from degrees.
-			num2 = num2 * 180m / 3.14159265359979m;
-			num3 = num3 * 180m / 3.14159265359979m;
+			xAngle = xAngle * 180m / 3.14159265359979m;
+			yAngle = yAngle * 180m / 3.14159265359979m;
 			decimal[,] array = new decimal[4, 4];
-			int num4 = 0;
-			int num5 = 0;
-			int num6 = 0;
-			Point3DEx pt = new Point3DEx(0m, 0m, 0m);
-			Point3DEx pt2 = new Point3DEx(0m, 0m, 0m);
+			int xFactor = 0;
+			int yFactor = 0;
+			int zFactor = 0;
+			Point3DEx axisStart = new Point3DEx(0m, 0m, 0m);
+			Point3DEx axisEnd = new Point3DEx(0m, 0m, 0m);
 			if (AxisOrder == 1)
 			{
-				num4 = -1;
-				num5 = 1;
-				num6 = 1;
+				xFactor = -1;
+				yFactor = 1;
+				zFactor = 1;
 			}
 			else if (AxisOrder == 2)
 			{
-				num4 = 1;
-				num5 = -1;
-				num6 = 1;
+				xFactor = 1;
+				yFactor = -1;
+				zFactor = 1;
 			}
 			else if (AxisOrder == 3)
 			{
-				num4 = 1;
-				num5 = 1;
-				num6 = -1;
+				xFactor = 1;
+				yFactor = 1;
+				zFactor = -1;
 			}
 			this.TranslateBy(-start.X, -start.Y, -start.Z);
-			pt.X = 0m;
-			pt.Y = 0m;
-			pt.Z = 0m;
-			pt2.X = 1m;
-			pt2.Y = 0m;
-			pt2.Z = 0m;
+			axisStart.X = 0m;
+			axisStart.Y = 0m;
+			axisStart.Z = 0m;
+			axisEnd.X = 1m;
+			axisEnd.Y = 0m;
+			axisEnd.Z = 0m;
 			// The undo rotations further down use the same angles with the opposite sign in
 			// reverse axis order. Keeping that order is what returns the line to its place.
-			this.RotateAroundLine(pt, pt2, -num2);
-			pt.X = 0m;
-			pt.Y = 0m;
-			pt.Z = 0m;
-			pt2.X = 0m;
-			pt2.Y = 1m;
-			pt2.Z = 0m;
-			this.RotateAroundLine(pt, pt2, -num3);
+			this.RotateAroundLine(axisStart, axisEnd, -xAngle);
+			axisStart.X = 0m;
+			axisStart.Y = 0m;
+			axisStart.Z = 0m;
+			axisEnd.X = 0m;
+			axisEnd.Y = 1m;
+			axisEnd.Z = 0m;
+			this.RotateAroundLine(axisStart, axisEnd, -yAngle);
 			TransformMatrix.CopyIdentity(array);
-			array[0, 0] = num4;
+			array[0, 0] = xFactor;
 			array[0, 1] = 0m;
 			array[0, 2] = 0m;
 			array[1, 0] = 0m;
-			array[1, 1] = num5;
+			array[1, 1] = yFactor;
 			array[1, 2] = 0m;
 			array[2, 0] = 0m;
 			array[2, 1] = 0m;
-			array[2, 2] = num6;
+			array[2, 2] = zFactor;
 			this.MultiplyInto(array, this.Elements);
-			pt.X = 0m;
-			pt.Y = 0m;
-			pt.Z = 0m;
-			pt2.X = 1m;
-			pt2.Y = 0m;
-			pt2.Z = 0m;
-			this.RotateAroundLine(pt, pt2, num2);
-			pt.X = 0m;
-			pt.Y = 0m;
-			pt.Z = 0m;
-			pt2.X = 0m;
-			pt2.Y = 1m;
-			pt2.Z = 0m;
-			this.RotateAroundLine(pt, pt2, num3);
+			axisStart.X = 0m;
+			axisStart.Y = 0m;
+			axisStart.Z = 0m;
+			axisEnd.X = 1m;
+			axisEnd.Y = 0m;
+			axisEnd.Z = 0m;
+			this.RotateAroundLine(axisStart, axisEnd, xAngle);
+			axisStart.X = 0m;
+			axisStart.Y = 0m;
+			axisStart.Z = 0m;
+			axisEnd.X = 0m;
+			axisEnd.Y = 1m;
+			axisEnd.Z = 0m;
+			this.RotateAroundLine(axisStart, axisEnd, yAngle);
 			this.TranslateBy(start.X, start.Y, start.Z);
 		}
 
