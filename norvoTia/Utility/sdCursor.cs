@@ -172,7 +172,7 @@ namespace norvoTia.Utility
 		{
 			// Half-width of the pick box in world units; 0.5 only stays if the mode is neither
 			// circle mode, and then nothing is drawn with it.
-			double num = 0.5;
+			double boxHalfSize = 0.5;
 			Point3D[] array = new Point3D[4];
 			render.DisableLight();
 			render.Set2DColor(new float[3]
@@ -189,39 +189,39 @@ namespace norvoTia.Utility
 				// pixels gives 2.0.
 				Point3D worldPointEx = render.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
 				Point3D worldPointEx2 = render.GetWorldPointEx(new Point3D(GetPickSize(), 0.0, 0.0));
-				num = worldPointEx.Distance(worldPointEx2);
+				boxHalfSize = worldPointEx.Distance(worldPointEx2);
 				worldPointEx = render.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
 				worldPointEx2 = render.GetWorldPointEx(new Point3D(crossSize, 0.0, 0.0));
-				double num2 = worldPointEx.Distance(worldPointEx2);
+				double crossHalfSize = worldPointEx.Distance(worldPointEx2);
 				render.Set2DColor(crossRgb);
 				Point3DList point3DList = new Point3DList();
-				point3DList.Add(new Point3D(0.0, 0.0 - num2, 0.0));
-				point3DList.Add(new Point3D(0.0, num2, 0.0));
+				point3DList.Add(new Point3D(0.0, 0.0 - crossHalfSize, 0.0));
+				point3DList.Add(new Point3D(0.0, crossHalfSize, 0.0));
 				render.DrawLine(point3DList, false);
 				point3DList.Clear();
-				point3DList.Add(new Point3D(0.0 - num2, 0.0, 0.0));
-				point3DList.Add(new Point3D(num2, 0.0, 0.0));
+				point3DList.Add(new Point3D(0.0 - crossHalfSize, 0.0, 0.0));
+				point3DList.Add(new Point3D(crossHalfSize, 0.0, 0.0));
 				render.DrawLine(point3DList, false);
 				render.Set2DColor(boxRgb);
-				array[0] = new Point3D(0.0 - num, 0.0 - num, 0.0);
-				array[1] = new Point3D(num, 0.0 - num, 0.0);
-				array[2] = new Point3D(num, num, 0.0);
-				array[3] = new Point3D(0.0 - num, num, 0.0);
+				array[0] = new Point3D(0.0 - boxHalfSize, 0.0 - boxHalfSize, 0.0);
+				array[1] = new Point3D(boxHalfSize, 0.0 - boxHalfSize, 0.0);
+				array[2] = new Point3D(boxHalfSize, boxHalfSize, 0.0);
+				array[3] = new Point3D(0.0 - boxHalfSize, boxHalfSize, 0.0);
 				render.DrawLineLoop(array);
 			}
 			else if (GetMode() == CursorMode.Circle_Solid)
 			{
 				Point3D worldPointEx = render.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
 				Point3D worldPointEx2 = render.GetWorldPointEx(new Point3D(GetPickSize(), 0.0, 0.0));
-				num = worldPointEx.Distance(worldPointEx2);
+				boxHalfSize = worldPointEx.Distance(worldPointEx2);
 				worldPointEx = render.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
 				worldPointEx2 = render.GetWorldPointEx(new Point3D(crossSize, 0.0, 0.0));
 				worldPointEx.Distance(worldPointEx2);
 				render.Set2DColor(boxRgb);
-				array[0] = new Point3D(0.0 - num, 0.0 - num, 0.0);
-				array[1] = new Point3D(num, 0.0 - num, 0.0);
-				array[2] = new Point3D(num, num, 0.0);
-				array[3] = new Point3D(0.0 - num, num, 0.0);
+				array[0] = new Point3D(0.0 - boxHalfSize, 0.0 - boxHalfSize, 0.0);
+				array[1] = new Point3D(boxHalfSize, 0.0 - boxHalfSize, 0.0);
+				array[2] = new Point3D(boxHalfSize, boxHalfSize, 0.0);
+				array[3] = new Point3D(0.0 - boxHalfSize, boxHalfSize, 0.0);
 				render.DrawLineLoop(array);
 			}
 			render.SetLineWidth(1f);

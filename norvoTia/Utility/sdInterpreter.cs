@@ -194,11 +194,11 @@ namespace norvoTia.Utility {
         /// to the Select slot of doc.Tools as coordinates instead of being read as a command.
         /// </summary>
         public void ProcessString(string str) {
-            var flag = false;
+            var gotPoint = false;
             if (doc.ActiveToolType == Constants.DrawToolType.Select) {
                 Point3D pt = new Point3D(0.0, 0.0, 0.0);
                 if (GetPoint(ref pt, str)) {
-                    flag = true;
+                    gotPoint = true;
                     activeTool = doc.Tools[(int)Constants.DrawToolType.Select];
                 }
             }
@@ -206,11 +206,11 @@ namespace norvoTia.Utility {
             // Text is a new command only when no tool is collecting input. The input box shows
             // the command's display name from the table (command word -> name); the command word
             // itself is what doc runs, since ExecuteCommand compares command words.
-            if ((activeTool == null || activeTool is ToolNone) && !flag) {
+            if ((activeTool == null || activeTool is ToolNone) && !gotPoint) {
                 FillInputBox(commandParser.Translate(str));
-                // flag2 records doc's result. It stops the unknown-command message when the
+                // handled records doc's result. It stops the unknown-command message when the
                 // command was handled but left no tool active.
-                var flag2 = doc.HandleCommandInput(str);
+                var handled = doc.HandleCommandInput(str);
                 // If the command switched modes, the new tool starts with InitialAction. Select
                 // mode falls back to the none slot of doc.Tools without an initial action.
                 if (doc.ActiveToolType != Constants.DrawToolType.Select) {
@@ -221,7 +221,7 @@ namespace norvoTia.Utility {
                     activeTool = doc.Tools[(int)Constants.DrawToolType.none];
                 }
 
-                if (!(activeTool is ToolNone) || flag2) {
+                if (!(activeTool is ToolNone) || handled) {
                     return;
                 }
 
