@@ -80,8 +80,8 @@ namespace Hatching2
         {
             // Clearing first makes loading replace, not append to, the existing edges.
             GetHatches().Clear();
-            int num7 = a.ReadInt32();
-            for (int i = 0; i < num7; i++)
+            int edgeCount = a.ReadInt32();
+            for (int i = 0; i < edgeCount; i++)
             {
                 string name = a.ReadString();
                 // An unrecognised edge tag is skipped without reading its data, so the rest of the
@@ -130,8 +130,8 @@ namespace Hatching2
             {
                 return;
             }
-            double num = 0.0;
-            double num2 = 0.0;
+            double edgeParam = 0.0;
+            double scanParam = 0.0;
             // The closing edge from the last point back to the first is tested after this loop, so
             // the loop stops one short and the ring is treated as closed.
             int i = points.Count - 1;
@@ -140,16 +140,16 @@ namespace Hatching2
             {
                 // Only the parameter along the scan line is kept, and only when both parameters
                 // fall in 0 to 1, so the crossing lies on this segment and within the scan span.
-                sdMath.SolveLinearPair3D(a, b, _array[j], _array[j + 1], out num2, out num, d, e);
-                if (((num >= 0.0 && num <= 1.0) && num2 >= 0.0) && num2 <= 1.0)
+                sdMath.SolveLinearPair3D(a, b, _array[j], _array[j + 1], out scanParam, out edgeParam, d, e);
+                if (((edgeParam >= 0.0 && edgeParam <= 1.0) && scanParam >= 0.0) && scanParam <= 1.0)
                 {
-                    c.Add(num2);
+                    c.Add(scanParam);
                 }
             }
-            sdMath.SolveLinearPair3D(a, b, _array[i], _array[0], out num2, out num, d, e);
-            if (((num >= 0.0 && num <= 1.0) && num2 >= 0.0) && num2 <= 1.0)
+            sdMath.SolveLinearPair3D(a, b, _array[i], _array[0], out scanParam, out edgeParam, d, e);
+            if (((edgeParam >= 0.0 && edgeParam <= 1.0) && scanParam >= 0.0) && scanParam <= 1.0)
             {
-                c.Add(num2);
+                c.Add(scanParam);
             }
         }
 
@@ -164,22 +164,22 @@ namespace Hatching2
             {
                 return;
             }
-            float num = 0.0f;
-            float num2 = 0.0f;
+            float edgeParam = 0.0f;
+            float scanParam = 0.0f;
             int i = points.Count - 1;
             Point3D[] _array = points._array;
             for (int j = 0; j < i; j++)
             {
-                sdMathX.LineIntersection2D_a10xNotEqualTo0(ref a, ref b, ref _array[j], ref _array[j + 1], out num2, out num, ref d, ref e);
-                if (((num >= 0.0f && num <= 1.0f) && num2 >= 0.0f) && num2 <= 1.0f)
+                sdMathX.LineIntersection2D_a10xNotEqualTo0(ref a, ref b, ref _array[j], ref _array[j + 1], out scanParam, out edgeParam, ref d, ref e);
+                if (((edgeParam >= 0.0f && edgeParam <= 1.0f) && scanParam >= 0.0f) && scanParam <= 1.0f)
                 {
-                    c.Add(num2);
+                    c.Add(scanParam);
                 }
             }
-            sdMathX.LineIntersection2D_a10xNotEqualTo0(ref a, ref b, ref _array[i], ref _array[0], out num2, out num, ref d, ref e);
-            if (((num >= 0.0f && num <= 1.0f) && num2 >= 0.0f) && num2 <= 1.0f)
+            sdMathX.LineIntersection2D_a10xNotEqualTo0(ref a, ref b, ref _array[i], ref _array[0], out scanParam, out edgeParam, ref d, ref e);
+            if (((edgeParam >= 0.0f && edgeParam <= 1.0f) && scanParam >= 0.0f) && scanParam <= 1.0f)
             {
-                c.Add(num2);
+                c.Add(scanParam);
             }
         }
 
@@ -187,8 +187,8 @@ namespace Hatching2
         internal override void CollectVerticalIntersections(ref Point3D a, ref Point3D b, List<float> c, ref float d, ref float e)
         {
             Point3DList points = GetPoints();
-            float num = 0.0f;
-            float num2 = 0.0f;
+            float edgeParam = 0.0f;
+            float scanParam = 0.0f;
             // There is no empty check here; with no points i is -1, the loop is skipped, and the
             // closing-edge call indexes element -1 and throws.
             int i = points.Count - 1;
@@ -197,16 +197,16 @@ namespace Hatching2
             {
                 // This variant handles scan lines whose first coordinate does not change, which
                 // the other float variant's solver excludes.
-                sdMathX.LineIntersection2D_a10xEqualTo0(ref a, ref b, ref _array[j], ref _array[j + 1], out num2, out num, ref d, ref e);
-                if (((num >= 0.0f && num <= 1.0f) && num2 >= 0.0f) && num2 <= 1.0f)
+                sdMathX.LineIntersection2D_a10xEqualTo0(ref a, ref b, ref _array[j], ref _array[j + 1], out scanParam, out edgeParam, ref d, ref e);
+                if (((edgeParam >= 0.0f && edgeParam <= 1.0f) && scanParam >= 0.0f) && scanParam <= 1.0f)
                 {
-                    c.Add(num2);
+                    c.Add(scanParam);
                 }
             }
-            sdMathX.LineIntersection2D_a10xEqualTo0(ref a, ref b, ref _array[i], ref _array[0], out num2, out num, ref d, ref e);
-            if (((num >= 0.0f && num <= 1.0f) && num2 >= 0.0f) && num2 <= 1.0f)
+            sdMathX.LineIntersection2D_a10xEqualTo0(ref a, ref b, ref _array[i], ref _array[0], out scanParam, out edgeParam, ref d, ref e);
+            if (((edgeParam >= 0.0f && edgeParam <= 1.0f) && scanParam >= 0.0f) && scanParam <= 1.0f)
             {
-                c.Add(num2);
+                c.Add(scanParam);
             }
         }
 

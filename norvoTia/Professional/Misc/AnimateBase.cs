@@ -184,9 +184,9 @@ namespace norvoTia.Professional.Misc
 				sdMatrix.PastOpenGL16to4x4Matrix(array, EndMatrix);
 				BaseScale = GetViewModeScale(DrawArea.ActiveView.View, StartMatrix);
 				ScaleDelta = SetScale(DrawArea.ActiveView.View);
-				Point3D point = sdMatrix.GetTranslationVec(EndMatrix);
+				Point3D endTranslation = sdMatrix.GetTranslationVec(EndMatrix);
 				BaseTranslation = sdMatrix.GetTranslationVec(StartMatrix);
-				TranslationDelta = point - BaseTranslation;
+				TranslationDelta = endTranslation - BaseTranslation;
 				// TotalStep must be nonzero; zero gives infinite or NaN steps. Dividing by a float
 				// still gives a double result.
 				TranslationStep = new Point3D((TranslationDelta.x / TotalStep), (TranslationDelta.y / TotalStep), (TranslationDelta.z / TotalStep));
@@ -196,14 +196,14 @@ namespace norvoTia.Professional.Misc
 			{
 				// Perspective builds both matrices from the view rectangle instead of reading the
 				// viewport's matrix.
-				double[] array2 = DrawArea.ActiveView.BuildViewMatrixForRect(DrawArea.ActiveView.m_rcCurrent);
-				perspectiveMatrix = (double[])array2.Clone();
-				sdMatrix.PastOpenGL16to4x4Matrix(array2, StartMatrix);
+				double[] viewMatrix = DrawArea.ActiveView.BuildViewMatrixForRect(DrawArea.ActiveView.m_rcCurrent);
+				perspectiveMatrix = (double[])viewMatrix.Clone();
+				sdMatrix.PastOpenGL16to4x4Matrix(viewMatrix, StartMatrix);
 				OriginalRect = DrawArea.ActiveView.m_rcCurrent;
-				norvoTia.View.sdViewport sdViewport2 = DrawArea.GetActiveViewport();
-				sdViewport2.ZoomWindow(DrawArea.DocInter.c_down2d, DrawArea.DocInter.c_last2d);
-				array2 = DrawArea.ActiveView.BuildViewMatrixForRect(DrawArea.ActiveView.m_rcCurrent);
-				sdMatrix.PastOpenGL16to4x4Matrix(array2, EndMatrix);
+				norvoTia.View.sdViewport sdViewport = DrawArea.GetActiveViewport();
+				sdViewport.ZoomWindow(DrawArea.DocInter.c_down2d, DrawArea.DocInter.c_last2d);
+				viewMatrix = DrawArea.ActiveView.BuildViewMatrixForRect(DrawArea.ActiveView.m_rcCurrent);
+				sdMatrix.PastOpenGL16to4x4Matrix(viewMatrix, EndMatrix);
 				ZoomedRect = DrawArea.ActiveView.m_rcCurrent;
 				// Restores the original rectangle; the zoomed one is kept in ZoomedRect for the
 				// steps to reach.
@@ -212,9 +212,9 @@ namespace norvoTia.Professional.Misc
 				ScaleDelta.x = EndMatrix[0, 0] - StartMatrix[0, 0];
 				ScaleDelta.y = EndMatrix[1, 1] - StartMatrix[1, 1];
 				ScaleDelta.z = EndMatrix[2, 2] - StartMatrix[2, 2];
-				Point3D point2 = sdMatrix.GetTranslationVec(EndMatrix);
+				Point3D endTranslation = sdMatrix.GetTranslationVec(EndMatrix);
 				BaseTranslation = sdMatrix.GetTranslationVec(StartMatrix);
-				TranslationDelta = point2 - BaseTranslation;
+				TranslationDelta = endTranslation - BaseTranslation;
 				TranslationStep = new Point3D((TranslationDelta.x / TotalStep), (TranslationDelta.y / TotalStep), (TranslationDelta.z / TotalStep));
 				ScaleStep = new Point3D((ScaleDelta.x / TotalStep), (ScaleDelta.y / TotalStep), (ScaleDelta.z / TotalStep));
 			}
