@@ -210,16 +210,16 @@ namespace ColorEditors
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnListMouseDown(object sender, MouseEventArgs e)
 		{
-			int num = this.colorList.IndexFromPoint(e.X, e.Y);
-			this.colorList.SelectedIndex = num;
-			if (num == -1)
+			int index = this.colorList.IndexFromPoint(e.X, e.Y);
+			this.colorList.SelectedIndex = index;
+			if (index == -1)
 			{
 				return;
 			}
 			// The last row is always the item that opens the full colour dialog, so this test
 			// depends on nothing being added after the final Items.Add in EditValue.
-			bool flag = num == this.colorList.Items.Count - 1;
-			if (flag)
+			bool isLastRow = index == this.colorList.Items.Count - 1;
+			if (isLastRow)
 			{
 				sdBase sdBase = this.editContext.Instance as sdBase;
 				// The drop-down is closed before the modal dialog is shown, so the dialog does not
@@ -240,29 +240,29 @@ namespace ColorEditors
 						// colour.
 						if (this.editContext.Instance is object[])
 						{
-							object[] array = this.editContext.Instance as object[];
+							object[] instances = this.editContext.Instance as object[];
 							int i = 0;
-							while (i < array.Length)
+							while (i < instances.Length)
 							{
 								// SetTrueColor receives the clicked row, which here is always the
 								// last row. Its x == 0 and x == 1 branches therefore act only if
 								// the list has one or two rows.
-								ColorPickerEditor.SetTrueColor(this.editContext.PropertyDescriptor.DisplayName, array[i], num, formColor.selectedRGBColor);
+								ColorPickerEditor.SetTrueColor(this.editContext.PropertyDescriptor.DisplayName, instances[i], index, formColor.selectedRGBColor);
 								i++;
 							}
 						}
 						else
 						{
-							ColorPickerEditor.SetTrueColor(this.editContext.PropertyDescriptor.DisplayName, this.editContext.Instance, num, formColor.selectedRGBColor);
+							ColorPickerEditor.SetTrueColor(this.editContext.PropertyDescriptor.DisplayName, this.editContext.Instance, index, formColor.selectedRGBColor);
 						}
 					}
 					else if (this.editContext.Instance is object[])
 					{
-						object[] array2 = this.editContext.Instance as object[];
+						object[] instances = this.editContext.Instance as object[];
 						int i = 0;
-						while (i < array2.Length)
+						while (i < instances.Length)
 						{
-							ColorPickerEditor.SetColorIndex(this.editContext.PropertyDescriptor.DisplayName, array2[i], formColor.selectedColorIndex);
+							ColorPickerEditor.SetColorIndex(this.editContext.PropertyDescriptor.DisplayName, instances[i], formColor.selectedColorIndex);
 							i++;
 						}
 					}
@@ -279,27 +279,27 @@ namespace ColorEditors
 				// example, row 3 becomes index 2. This holds only when the list has the two extra
 				// rows added for sdBase, sdDrawArea and DimensionStyleProp; for sdLayer the row
 				// numbers are shifted by two.
-				if (num == 1)
+				if (index == 1)
 				{
-					num = 256;
+					index = 256;
 				}
 				else
 				{
-					num--;
+					index--;
 				}
 				if (this.editContext.Instance is object[])
 				{
-					object[] array3 = this.editContext.Instance as object[];
+					object[] instances = this.editContext.Instance as object[];
 					int i = 0;
-					while (i < array3.Length)
+					while (i < instances.Length)
 					{
-						ColorPickerEditor.SetColorIndex(this.editContext.PropertyDescriptor.DisplayName, array3[i], num);
+						ColorPickerEditor.SetColorIndex(this.editContext.PropertyDescriptor.DisplayName, instances[i], index);
 						i++;
 					}
 				}
 				else
 				{
-					ColorPickerEditor.SetColorIndex(this.editContext.PropertyDescriptor.DisplayName, this.editContext.Instance, num);
+					ColorPickerEditor.SetColorIndex(this.editContext.PropertyDescriptor.DisplayName, this.editContext.Instance, index);
 				}
 				this.editorService.CloseDropDown();
 			}
@@ -324,19 +324,19 @@ namespace ColorEditors
 				Color color = Color.FromArgb(0, 0, 0);
 				if (instance is sdBase)
 				{
-					bool flag = prop == Resources.StringTable.GetString2(44238);
-					if (flag)
+					bool isLineColorProp = prop == Resources.StringTable.GetString2(44238);
+					if (isLineColorProp)
 					{
 						sdBase sdBase = instance as sdBase;
 						color = sdBase.LineColor.RGBColor;
 					}
 					else
 					{
-						bool flag2 = prop == Resources.StringTable.GetString2(44130);
-						if (flag2)
+						bool isDimLineColorProp = prop == Resources.StringTable.GetString2(44130);
+						if (isDimLineColorProp)
 						{
-							bool flag3 = instance is sdDimBase;
-							if (flag3)
+							bool isDimension = instance is sdDimBase;
+							if (isDimension)
 							{
 								sdDimBase sdDimBase = instance as sdDimBase;
 								color = sdDimBase.DimLineColor.RGBColor;
@@ -344,11 +344,11 @@ namespace ColorEditors
 						}
 						else
 						{
-							bool flag4 = prop == Resources.StringTable.GetString2(44158);
-							if (flag4)
+							bool isExtLineColorProp = prop == Resources.StringTable.GetString2(44158);
+							if (isExtLineColorProp)
 							{
-								bool flag5 = instance is sdDimBase;
-								if (flag5)
+								bool isDimension = instance is sdDimBase;
+								if (isDimension)
 								{
 									// The sdDimBase check is followed by an IDimExtension cast. A
 									// dimension without that interface yields null here, which the
@@ -359,26 +359,26 @@ namespace ColorEditors
 							}
 							else
 							{
-								bool flag6 = prop == Resources.StringTable.GetString2(44186);
-								if (flag6)
+								bool isTextFillColorProp = prop == Resources.StringTable.GetString2(44186);
+								if (isTextFillColorProp)
 								{
-									bool flag7 = instance is sdDimBase;
-									if (flag7)
+									bool isDimension = instance is sdDimBase;
+									if (isDimension)
 									{
-										sdDimBase sdDimBase2 = instance as sdDimBase;
-										color = sdDimBase2.TextFillColor.RGBColor;
+										sdDimBase sdDimBase = instance as sdDimBase;
+										color = sdDimBase.TextFillColor.RGBColor;
 									}
 								}
 								else
 								{
-									bool flag8 = prop == Resources.StringTable.GetString2(44216);
-									if (flag8)
+									bool isTextColorProp = prop == Resources.StringTable.GetString2(44216);
+									if (isTextColorProp)
 									{
-										bool flag9 = instance is sdDimBase;
-										if (flag9)
+										bool isDimension = instance is sdDimBase;
+										if (isDimension)
 										{
-											sdDimBase sdDimBase3 = instance as sdDimBase;
-											color = sdDimBase3.TextColor.RGBColor;
+											sdDimBase sdDimBase = instance as sdDimBase;
+											color = sdDimBase.TextColor.RGBColor;
 										}
 									}
 								}
@@ -440,30 +440,30 @@ namespace ColorEditors
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SetColorIndex(string prop, object obj, int x)
 		{
-			bool flag = x < 0;
-			if (flag)
+			bool isNegative = x < 0;
+			if (isNegative)
 			{
 				x = 0;
 			}
 			if (obj is sdBase)
 			{
-				bool flag2 = prop == Resources.StringTable.GetString2(44238);
-				if (flag2)
+				bool isLineColorProp = prop == Resources.StringTable.GetString2(44238);
+				if (isLineColorProp)
 				{
 					sdBase sdBase = obj as sdBase;
 					ColorPickerEditor.ApplyColorIndex(x, sdBase.LineColor);
 				}
 				else
 				{
-					bool flag3 = prop == Resources.StringTable.GetString2(44130);
-					if (flag3)
+					bool isDimLineColorProp = prop == Resources.StringTable.GetString2(44130);
+					if (isDimLineColorProp)
 					{
-						bool flag4 = obj is sdDimBase;
-						if (flag4)
+						bool isDimension = obj is sdDimBase;
+						if (isDimension)
 						{
 							sdDimBase sdDimBase = obj as sdDimBase;
-							bool flag5 = x == 256;
-							if (flag5)
+							bool isByLayer = x == 256;
+							if (isByLayer)
 							{
 								// For dimension parts, both by layer and by block also copy the
 								// layer's current RGB, so the cached colour matches what is drawn
@@ -473,8 +473,8 @@ namespace ColorEditors
 							}
 							else
 							{
-								bool flag6 = x == 0;
-								if (flag6)
+								bool isByBlock = x == 0;
+								if (isByBlock)
 								{
 									sdDimBase.DimLineColor.ByColor = ByType.ByBlock;
 									sdDimBase.DimLineColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
@@ -488,27 +488,27 @@ namespace ColorEditors
 					}
 					else
 					{
-						bool flag7 = prop == Resources.StringTable.GetString2(44158);
-						if (flag7)
+						bool isExtLineColorProp = prop == Resources.StringTable.GetString2(44158);
+						if (isExtLineColorProp)
 						{
-							bool flag8 = obj is sdDimBase;
-							if (flag8)
+							bool isDimension = obj is sdDimBase;
+							if (isDimension)
 							{
-								sdDimBase sdDimBase2 = obj as sdDimBase;
+								sdDimBase sdDimBase = obj as sdDimBase;
 								IDimExtension dimExtension = obj as IDimExtension;
-								bool flag9 = x == 256;
-								if (flag9)
+								bool isByLayer = x == 256;
+								if (isByLayer)
 								{
 									dimExtension.ExtLineColor.ByColor = ByType.ByLayer;
-									dimExtension.ExtLineColor.RGBColor = sdDimBase2.LayerPtr.LineColor.RGBColor;
+									dimExtension.ExtLineColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
 								}
 								else
 								{
-									bool flag10 = x == 0;
-									if (flag10)
+									bool isByBlock = x == 0;
+									if (isByBlock)
 									{
 										dimExtension.ExtLineColor.ByColor = ByType.ByBlock;
-										dimExtension.ExtLineColor.RGBColor = sdDimBase2.LayerPtr.LineColor.RGBColor;
+										dimExtension.ExtLineColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
 									}
 									else
 									{
@@ -519,60 +519,60 @@ namespace ColorEditors
 						}
 						else
 						{
-							bool flag11 = prop == Resources.StringTable.GetString2(44186);
-							if (flag11)
+							bool isTextFillColorProp = prop == Resources.StringTable.GetString2(44186);
+							if (isTextFillColorProp)
 							{
-								bool flag12 = obj is sdDimBase;
-								if (flag12)
+								bool isDimension = obj is sdDimBase;
+								if (isDimension)
 								{
-									sdDimBase sdDimBase3 = obj as sdDimBase;
-									bool flag13 = x == 256;
-									if (flag13)
+									sdDimBase sdDimBase = obj as sdDimBase;
+									bool isByLayer = x == 256;
+									if (isByLayer)
 									{
-										sdDimBase3.TextFillColor.ByColor = ByType.ByLayer;
-										sdDimBase3.TextFillColor.RGBColor = sdDimBase3.LayerPtr.LineColor.RGBColor;
+										sdDimBase.TextFillColor.ByColor = ByType.ByLayer;
+										sdDimBase.TextFillColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
 									}
 									else
 									{
-										bool flag14 = x == 0;
-										if (flag14)
+										bool isByBlock = x == 0;
+										if (isByBlock)
 										{
-											sdDimBase3.TextFillColor.ByColor = ByType.ByBlock;
-											sdDimBase3.TextFillColor.RGBColor = sdDimBase3.LayerPtr.LineColor.RGBColor;
+											sdDimBase.TextFillColor.ByColor = ByType.ByBlock;
+											sdDimBase.TextFillColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
 										}
 										else
 										{
-											ColorPickerEditor.ApplyColorIndex(x, sdDimBase3.TextFillColor);
+											ColorPickerEditor.ApplyColorIndex(x, sdDimBase.TextFillColor);
 										}
 									}
 								}
 							}
 							else
 							{
-								bool flag15 = prop == Resources.StringTable.GetString2(44216);
-								if (flag15)
+								bool isTextColorProp = prop == Resources.StringTable.GetString2(44216);
+								if (isTextColorProp)
 								{
-									bool flag16 = obj is sdDimBase;
-									if (flag16)
+									bool isDimension = obj is sdDimBase;
+									if (isDimension)
 									{
-										sdDimBase sdDimBase4 = obj as sdDimBase;
-										bool flag17 = x == 256;
-										if (flag17)
+										sdDimBase sdDimBase = obj as sdDimBase;
+										bool isByLayer = x == 256;
+										if (isByLayer)
 										{
-											sdDimBase4.TextColor.ByColor = ByType.ByLayer;
-											sdDimBase4.TextColor.RGBColor = sdDimBase4.LayerPtr.LineColor.RGBColor;
+											sdDimBase.TextColor.ByColor = ByType.ByLayer;
+											sdDimBase.TextColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
 										}
 										else
 										{
-											bool flag18 = x == 0;
-											if (flag18)
+											bool isByBlock = x == 0;
+											if (isByBlock)
 											{
-												sdDimBase4.TextColor.ByColor = ByType.ByBlock;
-												sdDimBase4.TextColor.RGBColor = sdDimBase4.LayerPtr.LineColor.RGBColor;
+												sdDimBase.TextColor.ByColor = ByType.ByBlock;
+												sdDimBase.TextColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
 											}
 											else
 											{
-												ColorPickerEditor.ApplyColorIndex(x, sdDimBase4.TextColor);
+												ColorPickerEditor.ApplyColorIndex(x, sdDimBase.TextColor);
 											}
 										}
 									}
@@ -598,29 +598,29 @@ namespace ColorEditors
 			else if (obj is DimensionStyleProp)
 			{
 				DimensionStyleProp dimensionStyleProp = obj as DimensionStyleProp;
-				bool flag19 = prop == Resources.StringTable.GetString2(44130);
-				if (flag19)
+				bool isDimLineColorProp = prop == Resources.StringTable.GetString2(44130);
+				if (isDimLineColorProp)
 				{
 					ColorPickerEditor.ApplyColorIndex(x, dimensionStyleProp.DimLineColor);
 				}
 				else
 				{
-					bool flag20 = prop == Resources.StringTable.GetString2(44158);
-					if (flag20)
+					bool isExtLineColorProp = prop == Resources.StringTable.GetString2(44158);
+					if (isExtLineColorProp)
 					{
 						ColorPickerEditor.ApplyColorIndex(x, dimensionStyleProp.ExtLineColor);
 					}
 					else
 					{
-						bool flag21 = prop == Resources.StringTable.GetString2(44216);
-						if (flag21)
+						bool isTextColorProp = prop == Resources.StringTable.GetString2(44216);
+						if (isTextColorProp)
 						{
 							ColorPickerEditor.ApplyColorIndex(x, dimensionStyleProp.TextColor);
 						}
 						else
 						{
-							bool flag22 = prop == Resources.StringTable.GetString2(44186);
-							if (flag22)
+							bool isTextFillColorProp = prop == Resources.StringTable.GetString2(44186);
+							if (isTextFillColorProp)
 							{
 								ColorPickerEditor.ApplyColorIndex(x, dimensionStyleProp.TextFillColor);
 							}
@@ -640,31 +640,31 @@ namespace ColorEditors
 		{
 			if (obj is sdBase)
 			{
-				bool flag = prop == Resources.StringTable.GetString2(44238);
-				if (flag)
+				bool isLineColorProp = prop == Resources.StringTable.GetString2(44238);
+				if (isLineColorProp)
 				{
 					sdBase sdBase = obj as sdBase;
 					ColorPickerEditor.ApplyRgbColor(sdBase.LineColor, color);
 				}
 				else
 				{
-					bool flag2 = prop == Resources.StringTable.GetString2(44130);
-					if (flag2)
+					bool isDimLineColorProp = prop == Resources.StringTable.GetString2(44130);
+					if (isDimLineColorProp)
 					{
-						bool flag3 = obj is sdDimBase;
-						if (flag3)
+						bool isDimension = obj is sdDimBase;
+						if (isDimension)
 						{
 							sdDimBase sdDimBase = obj as sdDimBase;
-							bool flag4 = x == 1;
-							if (flag4)
+							bool isByLayer = x == 1;
+							if (isByLayer)
 							{
 								sdDimBase.DimLineColor.ByColor = ByType.ByLayer;
 								sdDimBase.DimLineColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
 							}
 							else
 							{
-								bool flag5 = x == 0;
-								if (flag5)
+								bool isByBlock = x == 0;
+								if (isByBlock)
 								{
 									sdDimBase.DimLineColor.ByColor = ByType.ByBlock;
 									sdDimBase.DimLineColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
@@ -678,27 +678,27 @@ namespace ColorEditors
 					}
 					else
 					{
-						bool flag6 = prop == Resources.StringTable.GetString2(44158);
-						if (flag6)
+						bool isExtLineColorProp = prop == Resources.StringTable.GetString2(44158);
+						if (isExtLineColorProp)
 						{
-							bool flag7 = obj is sdDimBase;
-							if (flag7)
+							bool isDimension = obj is sdDimBase;
+							if (isDimension)
 							{
-								sdDimBase sdDimBase2 = obj as sdDimBase;
+								sdDimBase sdDimBase = obj as sdDimBase;
 								IDimExtension dimExtension = obj as IDimExtension;
-								bool flag8 = x == 1;
-								if (flag8)
+								bool isByLayer = x == 1;
+								if (isByLayer)
 								{
 									dimExtension.ExtLineColor.ByColor = ByType.ByLayer;
-									dimExtension.ExtLineColor.RGBColor = sdDimBase2.LayerPtr.LineColor.RGBColor;
+									dimExtension.ExtLineColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
 								}
 								else
 								{
-									bool flag9 = x == 0;
-									if (flag9)
+									bool isByBlock = x == 0;
+									if (isByBlock)
 									{
 										dimExtension.ExtLineColor.ByColor = ByType.ByBlock;
-										dimExtension.ExtLineColor.RGBColor = sdDimBase2.LayerPtr.LineColor.RGBColor;
+										dimExtension.ExtLineColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
 									}
 									else
 									{
@@ -709,60 +709,60 @@ namespace ColorEditors
 						}
 						else
 						{
-							bool flag10 = prop == Resources.StringTable.GetString2(44186);
-							if (flag10)
+							bool isTextFillColorProp = prop == Resources.StringTable.GetString2(44186);
+							if (isTextFillColorProp)
 							{
-								bool flag11 = obj is sdDimBase;
-								if (flag11)
+								bool isDimension = obj is sdDimBase;
+								if (isDimension)
 								{
-									sdDimBase sdDimBase3 = obj as sdDimBase;
-									bool flag12 = x == 1;
-									if (flag12)
+									sdDimBase sdDimBase = obj as sdDimBase;
+									bool isByLayer = x == 1;
+									if (isByLayer)
 									{
-										sdDimBase3.TextFillColor.ByColor = ByType.ByLayer;
-										sdDimBase3.TextFillColor.RGBColor = sdDimBase3.LayerPtr.LineColor.RGBColor;
+										sdDimBase.TextFillColor.ByColor = ByType.ByLayer;
+										sdDimBase.TextFillColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
 									}
 									else
 									{
-										bool flag13 = x == 0;
-										if (flag13)
+										bool isByBlock = x == 0;
+										if (isByBlock)
 										{
-											sdDimBase3.TextFillColor.ByColor = ByType.ByBlock;
-											sdDimBase3.TextFillColor.RGBColor = sdDimBase3.LayerPtr.LineColor.RGBColor;
+											sdDimBase.TextFillColor.ByColor = ByType.ByBlock;
+											sdDimBase.TextFillColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
 										}
 										else
 										{
-											ColorPickerEditor.ApplyRgbColor(sdDimBase3.TextFillColor, color);
+											ColorPickerEditor.ApplyRgbColor(sdDimBase.TextFillColor, color);
 										}
 									}
 								}
 							}
 							else
 							{
-								bool flag14 = prop == Resources.StringTable.GetString2(44216);
-								if (flag14)
+								bool isTextColorProp = prop == Resources.StringTable.GetString2(44216);
+								if (isTextColorProp)
 								{
-									bool flag15 = obj is sdDimBase;
-									if (flag15)
+									bool isDimension = obj is sdDimBase;
+									if (isDimension)
 									{
-										sdDimBase sdDimBase4 = obj as sdDimBase;
-										bool flag16 = x == 1;
-										if (flag16)
+										sdDimBase sdDimBase = obj as sdDimBase;
+										bool isByLayer = x == 1;
+										if (isByLayer)
 										{
-											sdDimBase4.TextColor.ByColor = ByType.ByLayer;
-											sdDimBase4.TextColor.RGBColor = sdDimBase4.LayerPtr.LineColor.RGBColor;
+											sdDimBase.TextColor.ByColor = ByType.ByLayer;
+											sdDimBase.TextColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
 										}
 										else
 										{
-											bool flag17 = x == 0;
-											if (flag17)
+											bool isByBlock = x == 0;
+											if (isByBlock)
 											{
-												sdDimBase4.TextColor.ByColor = ByType.ByBlock;
-												sdDimBase4.TextColor.RGBColor = sdDimBase4.LayerPtr.LineColor.RGBColor;
+												sdDimBase.TextColor.ByColor = ByType.ByBlock;
+												sdDimBase.TextColor.RGBColor = sdDimBase.LayerPtr.LineColor.RGBColor;
 											}
 											else
 											{
-												ColorPickerEditor.ApplyRgbColor(sdDimBase4.TextColor, color);
+												ColorPickerEditor.ApplyRgbColor(sdDimBase.TextColor, color);
 											}
 										}
 									}
@@ -787,29 +787,29 @@ namespace ColorEditors
 			else if (obj is DimensionStyleProp)
 			{
 				DimensionStyleProp dimensionStyleProp = obj as DimensionStyleProp;
-				bool flag18 = prop == Resources.StringTable.GetString2(44130);
-				if (flag18)
+				bool isDimLineColorProp = prop == Resources.StringTable.GetString2(44130);
+				if (isDimLineColorProp)
 				{
 					ColorPickerEditor.ApplyRgbColor(dimensionStyleProp.DimLineColor, color);
 				}
 				else
 				{
-					bool flag19 = prop == Resources.StringTable.GetString2(44158);
-					if (flag19)
+					bool isExtLineColorProp = prop == Resources.StringTable.GetString2(44158);
+					if (isExtLineColorProp)
 					{
 						ColorPickerEditor.ApplyRgbColor(dimensionStyleProp.ExtLineColor, color);
 					}
 					else
 					{
-						bool flag20 = prop == Resources.StringTable.GetString2(44216);
-						if (flag20)
+						bool isTextColorProp = prop == Resources.StringTable.GetString2(44216);
+						if (isTextColorProp)
 						{
 							ColorPickerEditor.ApplyRgbColor(dimensionStyleProp.TextColor, color);
 						}
 						else
 						{
-							bool flag21 = prop == Resources.StringTable.GetString2(44186);
-							if (flag21)
+							bool isTextFillColorProp = prop == Resources.StringTable.GetString2(44186);
+							if (isTextFillColorProp)
 							{
 								ColorPickerEditor.ApplyRgbColor(dimensionStyleProp.TextFillColor, color);
 							}
@@ -826,15 +826,15 @@ namespace ColorEditors
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ApplyColorIndex(int x, sdColor sd)
 		{
-			bool flag = x == 0;
-			if (flag)
+			bool isByBlock = x == 0;
+			if (isByBlock)
 			{
 				sd.ByColor = ByType.ByBlock;
 			}
 			else
 			{
-				bool flag2 = x == 256;
-				if (flag2)
+				bool isByLayer = x == 256;
+				if (isByLayer)
 				{
 					sd.ByColor = ByType.ByLayer;
 				}
