@@ -420,8 +420,8 @@ namespace norvoTia.Utility
 			{
 				if (this.snapType == OSnapType.end)
 				{
-					double num = 1.0;
-					Point3D[] array = new Point3D[4];
+					double worldSize = 1.0;
+					Point3D[] square = new Point3D[4];
 					a.DisableLight();
 					a.SetLineWidth(this.lineWidth);
 					a.Set2DColor(this.colorComponents);
@@ -429,14 +429,14 @@ namespace norvoTia.Utility
 					// the world gap between window x = 0 and x = snapSize. For example, snapSize 8
 					// at 0.5 world units per pixel gives a half size of 4, so the square spans 8
 					// units, or 16 pixels.
-					Point3D worldPointEx = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
-					Point3D worldPointEx2 = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
-					num = worldPointEx.Distance(worldPointEx2);
-					array[0] = new Point3D(0.0 - num, 0.0 - num, 0.0);
-					array[1] = new Point3D(num, 0.0 - num, 0.0);
-					array[2] = new Point3D(num, num, 0.0);
-					array[3] = new Point3D(0.0 - num, num, 0.0);
-					a.DrawLineLoop(array);
+					Point3D worldOrigin = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+					Point3D worldAtSize = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
+					worldSize = worldOrigin.Distance(worldAtSize);
+					square[0] = new Point3D(0.0 - worldSize, 0.0 - worldSize, 0.0);
+					square[1] = new Point3D(worldSize, 0.0 - worldSize, 0.0);
+					square[2] = new Point3D(worldSize, worldSize, 0.0);
+					square[3] = new Point3D(0.0 - worldSize, worldSize, 0.0);
+					a.DrawLineLoop(square);
 					// Each branch sets the line width back to 1 before returning, so later drawing
 					// is not left at the marker width.
 					a.SetLineWidth(1f);
@@ -444,24 +444,24 @@ namespace norvoTia.Utility
 				}
 				if (this.snapType == OSnapType.mid)
 				{
-					float num2 = 0.5f;
-					float num3 = 0.6f;
-					Point3D[] array2 = new Point3D[3];
+					float halfWidth = 0.5f;
+					float halfHeight = 0.6f;
+					Point3D[] triangle = new Point3D[3];
 					a.DisableLight();
 					a.SetLineWidth(this.lineWidth);
 					a.Set2DColor(this.colorComponents);
-					Point3D worldPointEx3 = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
-					Point3D worldPointEx4 = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
-					double num4 = worldPointEx3.Distance(worldPointEx4);
+					Point3D worldOrigin = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+					Point3D worldAtSize = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
+					double worldSize = worldOrigin.Distance(worldAtSize);
 					// Multiplying by 4 and dividing by 4 leaves the half width equal to the
 					// converted size. The height is 5/4 of it, so a size of 4 gives a triangle 8
 					// wide and 10 tall.
-					num2 = (float)num4 * 4f / 4f;
-					num3 = (float)num4 * 5f / 4f;
-					array2[0] = new Point3D(0.0, num3, 0.0);
-					array2[1] = new Point3D(num2, 0f - num3, 0.0);
-					array2[2] = new Point3D(0f - num2, 0f - num3, 0.0);
-					a.DrawLineLoop(array2);
+					halfWidth = (float)worldSize * 4f / 4f;
+					halfHeight = (float)worldSize * 5f / 4f;
+					triangle[0] = new Point3D(0.0, halfHeight, 0.0);
+					triangle[1] = new Point3D(halfWidth, 0f - halfHeight, 0.0);
+					triangle[2] = new Point3D(0f - halfWidth, 0f - halfHeight, 0.0);
+					a.DrawLineLoop(triangle);
 					a.SetLineWidth(1f);
 					return;
 				}
@@ -470,31 +470,31 @@ namespace norvoTia.Utility
 					a.DisableLight();
 					a.SetLineWidth(this.lineWidth);
 					a.Set2DColor(this.colorComponents);
-					double num5 = 1.0;
-					Point3D worldPointEx5 = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
-					Point3D worldPointEx6 = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
-					num5 = worldPointEx5.Distance(worldPointEx6);
-					a.DrawCircle(num5);
+					double worldSize = 1.0;
+					Point3D worldOrigin = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+					Point3D worldAtSize = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
+					worldSize = worldOrigin.Distance(worldAtSize);
+					a.DrawCircle(worldSize);
 					a.SetLineWidth(1f);
 					return;
 				}
 				if (this.snapType == OSnapType.intersection)
 				{
-					double num6 = 1.0;
-					Point3D[] array3 = new Point3D[2];
-					Point3D[] array4 = new Point3D[2];
+					double worldSize = 1.0;
+					Point3D[] risingLine = new Point3D[2];
+					Point3D[] fallingLine = new Point3D[2];
 					a.DisableLight();
 					a.SetLineWidth(this.lineWidth);
 					a.Set2DColor(this.colorComponents);
-					Point3D worldPointEx7 = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
-					Point3D worldPointEx8 = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
-					num6 = worldPointEx7.Distance(worldPointEx8);
-					array3[0] = new Point3D(0.0 - num6, 0.0 - num6, 0.0);
-					array3[1] = new Point3D(num6, num6, 0.0);
-					array4[0] = new Point3D(0.0 - num6, num6, 0.0);
-					array4[1] = new Point3D(num6, 0.0 - num6, 0.0);
-					a.DrawLine(array3, false);
-					a.DrawLine(array4, false);
+					Point3D worldOrigin = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+					Point3D worldAtSize = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
+					worldSize = worldOrigin.Distance(worldAtSize);
+					risingLine[0] = new Point3D(0.0 - worldSize, 0.0 - worldSize, 0.0);
+					risingLine[1] = new Point3D(worldSize, worldSize, 0.0);
+					fallingLine[0] = new Point3D(0.0 - worldSize, worldSize, 0.0);
+					fallingLine[1] = new Point3D(worldSize, 0.0 - worldSize, 0.0);
+					a.DrawLine(risingLine, false);
+					a.DrawLine(fallingLine, false);
 					a.SetLineWidth(1f);
 					return;
 				}
@@ -502,22 +502,22 @@ namespace norvoTia.Utility
 				{
 					a.DisableLight();
 					a.Set2DColor(this.colorComponents);
-					double num7 = 1.0;
-					Point3D worldPointEx9 = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+					double worldSize = 1.0;
+					Point3D worldOrigin = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
 					// The perpendicular marker measures twice snapSize and then doubles the result
 					// again. Its arms are therefore four times snapSize long: 32 pixels at the
 					// default 8.
-					Point3D worldPointEx10 = a.GetWorldPointEx(new Point3D(this.snapSize * 2.0 + 0.0, 0.0, 0.0));
-					num7 = worldPointEx9.Distance(worldPointEx10);
+					Point3D worldAtSize = a.GetWorldPointEx(new Point3D(this.snapSize * 2.0 + 0.0, 0.0, 0.0));
+					worldSize = worldOrigin.Distance(worldAtSize);
 					a.SetLineWidth(this.lineWidth);
-					Point3D[] array5 = new Point3D[2];
-					array5[0] = new Point3D(0.0, 0.0, 0.0);
-					array5[1] = new Point3D(num7 * 2.0, 0.0, 0.0);
-					a.DrawLine(array5, false);
-					Point3D[] array6 = new Point3D[2];
-					array6[0] = new Point3D(0.0, 0.0, 0.0);
-					array6[1] = new Point3D(0.0, num7 * 2.0, 0.0);
-					a.DrawLine(array6, false);
+					Point3D[] horizontalArm = new Point3D[2];
+					horizontalArm[0] = new Point3D(0.0, 0.0, 0.0);
+					horizontalArm[1] = new Point3D(worldSize * 2.0, 0.0, 0.0);
+					a.DrawLine(horizontalArm, false);
+					Point3D[] verticalArm = new Point3D[2];
+					verticalArm[0] = new Point3D(0.0, 0.0, 0.0);
+					verticalArm[1] = new Point3D(0.0, worldSize * 2.0, 0.0);
+					a.DrawLine(verticalArm, false);
 					a.SetLineWidth(1f);
 					return;
 				}
@@ -525,68 +525,68 @@ namespace norvoTia.Utility
 				{
 					a.DisableLight();
 					a.Set2DColor(this.colorComponents);
-					double num8 = 1.0;
-					Point3D worldPointEx11 = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
-					Point3D worldPointEx12 = a.GetWorldPointEx(new Point3D(this.snapSize * 2.0 + 0.0, 0.0, 0.0));
-					num8 = worldPointEx11.Distance(worldPointEx12);
+					double worldSize = 1.0;
+					Point3D worldOrigin = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+					Point3D worldAtSize = a.GetWorldPointEx(new Point3D(this.snapSize * 2.0 + 0.0, 0.0, 0.0));
+					worldSize = worldOrigin.Distance(worldAtSize);
 					// The tangent circle is drawn before SetLineWidth is called. It uses whatever
 					// width the renderer already had, and only the line uses lineWidth.
-					a.DrawCircle(num8);
+					a.DrawCircle(worldSize);
 					a.SetLineWidth(this.lineWidth);
-					Point3D[] array7 = new Point3D[2];
+					Point3D[] tangentLine = new Point3D[2];
 					// The tangent line sits one radius above the centre and runs from -2r to 2r.
 					// With r = 4 it goes from (-8, 4) to (8, 4).
-					array7[0] = new Point3D((0.0 - num8) * 2.0, num8, 0.0);
-					array7[1] = new Point3D(num8 * 2.0, num8, 0.0);
-					a.DrawLine(array7, false);
+					tangentLine[0] = new Point3D((0.0 - worldSize) * 2.0, worldSize, 0.0);
+					tangentLine[1] = new Point3D(worldSize * 2.0, worldSize, 0.0);
+					a.DrawLine(tangentLine, false);
 					a.SetLineWidth(1f);
 					return;
 				}
 				if (this.snapType == OSnapType.nearest)
 				{
-					float num9 = 0.5f;
-					float num10 = 0.6f;
-					Point3D[] array8 = new Point3D[4];
+					float halfWidth = 0.5f;
+					float halfHeight = 0.6f;
+					Point3D[] bowTie = new Point3D[4];
 					a.DisableLight();
 					a.SetLineWidth(this.lineWidth);
 					a.Set2DColor(this.colorComponents);
-					Point3D worldPointEx13 = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
-					Point3D worldPointEx14 = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
-					double num11 = worldPointEx13.Distance(worldPointEx14);
-					num9 = (float)num11 * 4f / 4f;
+					Point3D worldOrigin = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+					Point3D worldAtSize = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
+					double worldSize = worldOrigin.Distance(worldAtSize);
+					halfWidth = (float)worldSize * 4f / 4f;
 					// The nearest marker's four points are ordered so the loop crosses itself,
 					// drawing a bow-tie rather than a rectangle.
-					num10 = (float)num11 * 5f / 4f;
-					array8[0] = new Point3D(0f - num9, 0f - num10, 0.0);
-					array8[1] = new Point3D(num9, 0f - num10, 0.0);
-					array8[2] = new Point3D(0f - num9, num10, 0.0);
-					array8[3] = new Point3D(num9, num10, 0.0);
-					a.DrawLineLoop(array8);
+					halfHeight = (float)worldSize * 5f / 4f;
+					bowTie[0] = new Point3D(0f - halfWidth, 0f - halfHeight, 0.0);
+					bowTie[1] = new Point3D(halfWidth, 0f - halfHeight, 0.0);
+					bowTie[2] = new Point3D(0f - halfWidth, halfHeight, 0.0);
+					bowTie[3] = new Point3D(halfWidth, halfHeight, 0.0);
+					a.DrawLineLoop(bowTie);
 					a.SetLineWidth(1f);
 					return;
 				}
 				if (this.snapType == OSnapType.insertion)
 				{
-					float num12 = 0.5f;
+					float halfWidth = 0.5f;
 					// These eight points trace the insertion outline by passing through the origin
 					// twice. Reordering them changes the shape.
-					Point3D[] array9 = new Point3D[8];
+					Point3D[] outline = new Point3D[8];
 					a.DisableLight();
 					a.SetLineWidth(this.lineWidth);
 					a.Set2DColor(this.colorComponents);
-					Point3D worldPointEx15 = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
-					Point3D worldPointEx16 = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
-					double num13 = worldPointEx15.Distance(worldPointEx16);
-					num12 = (float)num13 * 4f / 4f;
-					array9[0] = new Point3D(0f - num12, 0.0, 0.0);
-					array9[1] = new Point3D(0.0, 0.0, 0.0);
-					array9[2] = new Point3D(0.0, 0f - num12, 0.0);
-					array9[3] = new Point3D(num12, 0f - num12, 0.0);
-					array9[4] = new Point3D(num12, 0.0, 0.0);
-					array9[5] = new Point3D(0.0, 0.0, 0.0);
-					array9[6] = new Point3D(0.0, num12, 0.0);
-					array9[7] = new Point3D(0f - num12, num12, 0.0);
-					a.DrawLineLoop(array9);
+					Point3D worldOrigin = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+					Point3D worldAtSize = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
+					double worldSize = worldOrigin.Distance(worldAtSize);
+					halfWidth = (float)worldSize * 4f / 4f;
+					outline[0] = new Point3D(0f - halfWidth, 0.0, 0.0);
+					outline[1] = new Point3D(0.0, 0.0, 0.0);
+					outline[2] = new Point3D(0.0, 0f - halfWidth, 0.0);
+					outline[3] = new Point3D(halfWidth, 0f - halfWidth, 0.0);
+					outline[4] = new Point3D(halfWidth, 0.0, 0.0);
+					outline[5] = new Point3D(0.0, 0.0, 0.0);
+					outline[6] = new Point3D(0.0, halfWidth, 0.0);
+					outline[7] = new Point3D(0f - halfWidth, halfWidth, 0.0);
+					a.DrawLineLoop(outline);
 					a.SetLineWidth(1f);
 					return;
 				}
@@ -595,67 +595,67 @@ namespace norvoTia.Utility
 					a.DisableLight();
 					a.SetLineWidth(this.lineWidth);
 					a.Set2DColor(this.colorComponents);
-					double num14 = 1.0;
-					Point3D worldPointEx17 = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+					double worldSize = 1.0;
+					Point3D worldOrigin = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
 					// The node marker is sized at 1.5 times snapSize. Its circle uses 0.9 of that
 					// radius and 30 segments, so the cross arms reach past the circle.
-					Point3D worldPointEx18 = a.GetWorldPointEx(new Point3D(this.snapSize * 1.5 + 0.0, 0.0, 0.0));
-					num14 = worldPointEx17.Distance(worldPointEx18);
-					a.DrawCircle(num14 * 0.9, 30);
-					Point3D[] array10 = new Point3D[2];
-					Point3D[] array11 = new Point3D[2];
-					array10[0] = new Point3D(0.0 - num14, 0.0 - num14, 0.0);
-					array10[1] = new Point3D(num14, num14, 0.0);
-					array11[0] = new Point3D(0.0 - num14, num14, 0.0);
-					array11[1] = new Point3D(num14, 0.0 - num14, 0.0);
-					a.DrawLine(array10, false);
-					a.DrawLine(array11, false);
+					Point3D worldAtSize = a.GetWorldPointEx(new Point3D(this.snapSize * 1.5 + 0.0, 0.0, 0.0));
+					worldSize = worldOrigin.Distance(worldAtSize);
+					a.DrawCircle(worldSize * 0.9, 30);
+					Point3D[] risingLine = new Point3D[2];
+					Point3D[] fallingLine = new Point3D[2];
+					risingLine[0] = new Point3D(0.0 - worldSize, 0.0 - worldSize, 0.0);
+					risingLine[1] = new Point3D(worldSize, worldSize, 0.0);
+					fallingLine[0] = new Point3D(0.0 - worldSize, worldSize, 0.0);
+					fallingLine[1] = new Point3D(worldSize, 0.0 - worldSize, 0.0);
+					a.DrawLine(risingLine, false);
+					a.DrawLine(fallingLine, false);
 					a.SetLineWidth(1f);
 					return;
 				}
 				if (this.snapType == OSnapType.quadrant)
 				{
-					double num15 = 1.0;
-					Point3D[] array12 = new Point3D[4];
+					double worldSize = 1.0;
+					Point3D[] diamond = new Point3D[4];
 					a.DisableLight();
 					a.SetLineWidth(this.lineWidth);
 					a.Set2DColor(this.colorComponents);
-					Point3D worldPointEx19 = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
-					Point3D worldPointEx20 = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
-					num15 = worldPointEx19.Distance(worldPointEx20);
-					array12[0] = new Point3D(0.0, 0.0 - num15, 0.0);
-					array12[1] = new Point3D(num15, 0.0, 0.0);
-					array12[2] = new Point3D(0.0, num15, 0.0);
-					array12[3] = new Point3D(0.0 - num15, 0.0, 0.0);
-					a.DrawLineLoop(array12);
+					Point3D worldOrigin = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+					Point3D worldAtSize = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
+					worldSize = worldOrigin.Distance(worldAtSize);
+					diamond[0] = new Point3D(0.0, 0.0 - worldSize, 0.0);
+					diamond[1] = new Point3D(worldSize, 0.0, 0.0);
+					diamond[2] = new Point3D(0.0, worldSize, 0.0);
+					diamond[3] = new Point3D(0.0 - worldSize, 0.0, 0.0);
+					a.DrawLineLoop(diamond);
 					a.SetLineWidth(1f);
 					return;
 				}
 				if (this.snapType == OSnapType.Apparentintersect)
 				{
-					double num16 = 1.0;
-					Point3D[] array13 = new Point3D[4];
+					double worldSize = 1.0;
+					Point3D[] square = new Point3D[4];
 					a.DisableLight();
 					a.SetLineWidth(this.lineWidth);
 					a.Set2DColor(this.colorComponents);
-					Point3D worldPointEx21 = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
-					Point3D worldPointEx22 = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
-					num16 = worldPointEx21.Distance(worldPointEx22);
+					Point3D worldOrigin = a.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+					Point3D worldAtSize = a.GetWorldPointEx(new Point3D(this.snapSize + 0.0, 0.0, 0.0));
+					worldSize = worldOrigin.Distance(worldAtSize);
 					// The apparent-intersection marker is the end-point square with the
 					// intersection cross drawn inside it.
-					array13[0] = new Point3D(0.0 - num16, 0.0 - num16, 0.0);
-					array13[1] = new Point3D(num16, 0.0 - num16, 0.0);
-					array13[2] = new Point3D(num16, num16, 0.0);
-					array13[3] = new Point3D(0.0 - num16, num16, 0.0);
-					a.DrawLineLoop(array13);
-					Point3D[] array14 = new Point3D[2];
-					Point3D[] array15 = new Point3D[2];
-					array14[0] = new Point3D(0.0 - num16, 0.0 - num16, 0.0);
-					array14[1] = new Point3D(num16, num16, 0.0);
-					array15[0] = new Point3D(0.0 - num16, num16, 0.0);
-					array15[1] = new Point3D(num16, 0.0 - num16, 0.0);
-					a.DrawLine(array14, false);
-					a.DrawLine(array15, false);
+					square[0] = new Point3D(0.0 - worldSize, 0.0 - worldSize, 0.0);
+					square[1] = new Point3D(worldSize, 0.0 - worldSize, 0.0);
+					square[2] = new Point3D(worldSize, worldSize, 0.0);
+					square[3] = new Point3D(0.0 - worldSize, worldSize, 0.0);
+					a.DrawLineLoop(square);
+					Point3D[] risingLine = new Point3D[2];
+					Point3D[] fallingLine = new Point3D[2];
+					risingLine[0] = new Point3D(0.0 - worldSize, 0.0 - worldSize, 0.0);
+					risingLine[1] = new Point3D(worldSize, worldSize, 0.0);
+					fallingLine[0] = new Point3D(0.0 - worldSize, worldSize, 0.0);
+					fallingLine[1] = new Point3D(worldSize, 0.0 - worldSize, 0.0);
+					a.DrawLine(risingLine, false);
+					a.DrawLine(fallingLine, false);
 					a.SetLineWidth(1f);
 				}
 			}
