@@ -294,28 +294,28 @@ namespace norvoTia.Utility
 			{
 				// A lock-free add: if another thread changes the handler between the read and the
 				// swap, the loop retries with the new value.
-				DrawGripsEventHandler drawGripsEventHandler = OnDrawGripsEvent;
-				DrawGripsEventHandler drawGripsEventHandler2;
+				DrawGripsEventHandler current = OnDrawGripsEvent;
+				DrawGripsEventHandler expected;
 				do
 				{
-					drawGripsEventHandler2 = drawGripsEventHandler;
-					DrawGripsEventHandler value2 = (DrawGripsEventHandler)Delegate.Combine(drawGripsEventHandler2, value);
-					drawGripsEventHandler = Interlocked.CompareExchange(ref OnDrawGripsEvent, value2, drawGripsEventHandler2);
+					expected = current;
+					DrawGripsEventHandler updated = (DrawGripsEventHandler)Delegate.Combine(expected, value);
+					current = Interlocked.CompareExchange(ref OnDrawGripsEvent, updated, expected);
 				}
-				while ((object)drawGripsEventHandler != drawGripsEventHandler2);
+				while ((object)current != expected);
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			remove
 			{
-				DrawGripsEventHandler drawGripsEventHandler = OnDrawGripsEvent;
-				DrawGripsEventHandler drawGripsEventHandler2;
+				DrawGripsEventHandler current = OnDrawGripsEvent;
+				DrawGripsEventHandler expected;
 				do
 				{
-					drawGripsEventHandler2 = drawGripsEventHandler;
-					DrawGripsEventHandler value2 = (DrawGripsEventHandler)Delegate.Remove(drawGripsEventHandler2, value);
-					drawGripsEventHandler = Interlocked.CompareExchange(ref OnDrawGripsEvent, value2, drawGripsEventHandler2);
+					expected = current;
+					DrawGripsEventHandler updated = (DrawGripsEventHandler)Delegate.Remove(expected, value);
+					current = Interlocked.CompareExchange(ref OnDrawGripsEvent, updated, expected);
 				}
-				while ((object)drawGripsEventHandler != drawGripsEventHandler2);
+				while ((object)current != expected);
 			}
 		}
 
@@ -324,28 +324,28 @@ namespace norvoTia.Utility
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			add
 			{
-				ClearAll clearAll = OnClearAllEvent;
-				ClearAll clearAll2;
+				ClearAll current = OnClearAllEvent;
+				ClearAll expected;
 				do
 				{
-					clearAll2 = clearAll;
-					ClearAll value2 = (ClearAll)Delegate.Combine(clearAll2, value);
-					clearAll = Interlocked.CompareExchange(ref OnClearAllEvent, value2, clearAll2);
+					expected = current;
+					ClearAll updated = (ClearAll)Delegate.Combine(expected, value);
+					current = Interlocked.CompareExchange(ref OnClearAllEvent, updated, expected);
 				}
-				while ((object)clearAll != clearAll2);
+				while ((object)current != expected);
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			remove
 			{
-				ClearAll clearAll = OnClearAllEvent;
-				ClearAll clearAll2;
+				ClearAll current = OnClearAllEvent;
+				ClearAll expected;
 				do
 				{
-					clearAll2 = clearAll;
-					ClearAll value2 = (ClearAll)Delegate.Remove(clearAll2, value);
-					clearAll = Interlocked.CompareExchange(ref OnClearAllEvent, value2, clearAll2);
+					expected = current;
+					ClearAll updated = (ClearAll)Delegate.Remove(expected, value);
+					current = Interlocked.CompareExchange(ref OnClearAllEvent, updated, expected);
 				}
-				while ((object)clearAll != clearAll2);
+				while ((object)current != expected);
 			}
 		}
 
@@ -508,15 +508,15 @@ namespace norvoTia.Utility
 				DrawArea.Renderer.Set2DColor(fcolor);
 				for (int i = 0; i < count; i++)
 				{
-					sdBase sdBase2 = m_sObject[i];
-					sdBase2.DrawGrip(DrawArea.Renderer, DrawArea.GripSize);
+					sdBase entity = m_sObject[i];
+					entity.DrawGrip(DrawArea.Renderer, DrawArea.GripSize);
 				}
 			}
 			count = m_sObject.Count;
 			for (int i = 0; i < count; i++)
 			{
-				sdBase sdBase3 = m_sObject[i];
-				sdBase3.DrawWithAssign(DrawArea.Renderer, 0);
+				sdBase entity = m_sObject[i];
+				entity.DrawWithAssign(DrawArea.Renderer, 0);
 			}
 			DrawArea.Renderer.DisableLight();
 			List<sdBase> list = selection_selectBase_Manager.Lists.WireObjects;
@@ -577,8 +577,8 @@ namespace norvoTia.Utility
 			}
 			for (int i = 0; i < m_sObject.Count; i++)
 			{
-				sdBase sdBase2 = m_sObject[i];
-				sdBase2.RenderShaded(DrawArea.Renderer);
+				sdBase entity = m_sObject[i];
+				entity.RenderShaded(DrawArea.Renderer);
 			}
 		}
 
@@ -607,8 +607,8 @@ namespace norvoTia.Utility
 				int i = 0;
 				for (int count = m_sObject.Count; i < count; i++)
 				{
-					sdBase sdBase2 = m_sObject[i];
-					sdBase2.isHiddenFlag = false;
+					sdBase entity = m_sObject[i];
+					entity.isHiddenFlag = false;
 				}
 			}
 			m_sObject.Clear();
@@ -632,8 +632,8 @@ namespace norvoTia.Utility
 			int i = 0;
 			for (int count = m_sObject.Count; i < count; i++)
 			{
-				sdBase sdBase2 = m_sObject[i];
-				sdBase2.SetHidden(false);
+				sdBase entity = m_sObject[i];
+				entity.SetHidden(false);
 			}
 			m_sObject.Clear();
 			selection_selectBase_Manager.ClearLists();
@@ -754,16 +754,16 @@ namespace norvoTia.Utility
 			{
 				return;
 			}
-			sdMatrix sdMatrix2 = new sdMatrix();
-			sdMatrix2.SetIdentity();
-			sdMatrix2.Scale(sx, sy, sz, ctr);
+			sdMatrix matrix = new sdMatrix();
+			matrix.SetIdentity();
+			matrix.Scale(sx, sy, sz, ctr);
 			double[,] mat = new double[4, 4];
-			sdMatrix.CopyMatrix(sdMatrix2.mat, mat);
+			sdMatrix.CopyMatrix(matrix.mat, mat);
 			int count = m_sObject.Count;
 			for (int i = 0; i < count; i++)
 			{
-				sdBase sdBase2 = m_sObject[i];
-				sdBase2.ApplyMatrix(sdMatrix2);
+				sdBase entity = m_sObject[i];
+				entity.ApplyMatrix(matrix);
 			}
 			DrawArea.RenderCache.NeedsRebuild = true;
 		}
@@ -775,17 +775,17 @@ namespace norvoTia.Utility
 			{
 				return;
 			}
-			sdMatrix sdMatrix2 = new sdMatrix();
-			sdMatrix2.SetIdentity();
-			sdMatrix2.reflection3(p1, p2, option);
+			sdMatrix matrix = new sdMatrix();
+			matrix.SetIdentity();
+			matrix.reflection3(p1, p2, option);
 			double[,] mat = new double[4, 4];
-			sdMatrix.CopyMatrix(sdMatrix2.mat, mat);
+			sdMatrix.CopyMatrix(matrix.mat, mat);
 			int count = m_sObject.Count;
 			for (int i = 0; i < count; i++)
 			{
-				sdBase sdBase2 = m_sObject[i];
-				sdBase2.ApplyMatrix(sdMatrix2);
-				sdBase2.Regen();
+				sdBase entity = m_sObject[i];
+				entity.ApplyMatrix(matrix);
+				entity.Regen();
 			}
 			DrawArea.RenderCache.NeedsRebuild = true;
 		}
@@ -797,17 +797,17 @@ namespace norvoTia.Utility
 			{
 				return;
 			}
-			sdMatrix sdMatrix2 = new sdMatrix();
-			sdMatrix2.SetIdentity();
-			sdMatrix2.Rotate(p1, p2, sudut);
+			sdMatrix matrix = new sdMatrix();
+			matrix.SetIdentity();
+			matrix.Rotate(p1, p2, sudut);
 			double[,] mat = new double[4, 4];
-			sdMatrix.CopyMatrix(sdMatrix2.mat, mat);
+			sdMatrix.CopyMatrix(matrix.mat, mat);
 			int count = m_sObject.Count;
 			for (int i = 0; i < count; i++)
 			{
-				sdBase sdBase2 = m_sObject[i];
-				sdBase2.ApplyMatrix(sdMatrix2);
-				sdBase2.Regen();
+				sdBase entity = m_sObject[i];
+				entity.ApplyMatrix(matrix);
+				entity.Regen();
 			}
 			DrawArea.RenderCache.NeedsRebuild = true;
 		}
@@ -932,17 +932,17 @@ namespace norvoTia.Utility
 					int count = m_sObject.Count;
 					for (int i = 0; i < count; i++)
 					{
-						sdBase sdBase2 = m_sObject[i];
+						sdBase entity = m_sObject[i];
 						// The accumulated preview matrix is applied to the real objects only here.
 						// Before this point the objects themselves have not changed.
-						sdBase2.ApplyMatrix(m_matrix);
-						if (sdBase2 is IRegenAll)
+						entity.ApplyMatrix(m_matrix);
+						if (entity is IRegenAll)
 						{
-							(sdBase2 as IRegenAll).RegenAll();
+							(entity as IRegenAll).RegenAll();
 						}
 						else
 						{
-							sdBase2.Regen();
+							entity.Regen();
 						}
 					}
 				}
@@ -968,15 +968,15 @@ namespace norvoTia.Utility
 					int count = m_sObject.Count;
 					for (int i = 0; i < count; i++)
 					{
-						sdBase sdBase2 = m_sObject[i];
-						sdBase2.ApplyMatrix(m_matrix);
-						if (!(sdBase2 is IRegenAll))
+						sdBase entity = m_sObject[i];
+						entity.ApplyMatrix(m_matrix);
+						if (!(entity is IRegenAll))
 						{
-							sdBase2.Regen();
+							entity.Regen();
 						}
 						else
 						{
-							(sdBase2 as IRegenAll).RegenAll();
+							(entity as IRegenAll).RegenAll();
 						}
 					}
 				}
@@ -997,14 +997,14 @@ namespace norvoTia.Utility
 			{
 				return;
 			}
-			sdMatrix sdMatrix2 = new sdMatrix();
-			sdMatrix2.SetIdentity();
-			sdMatrix2.Translate(vector.X, vector.Y, vector.Z);
+			sdMatrix matrix = new sdMatrix();
+			matrix.SetIdentity();
+			matrix.Translate(vector.X, vector.Y, vector.Z);
 			int count = m_sObject.Count;
 			for (int i = 0; i < count; i++)
 			{
-				sdBase sdBase2 = m_sObject[i];
-				sdBase2.ApplyMatrix(sdMatrix2);
+				sdBase entity = m_sObject[i];
+				entity.ApplyMatrix(matrix);
 			}
 			DrawArea.RenderCache.NeedsRebuild = true;
 		}
@@ -1048,11 +1048,11 @@ namespace norvoTia.Utility
 			// (10,10,10), the centre is (5,5,5), so a corner at 10 moves to 10.25 and one at 0
 			// moves to -0.25.
 			double sx = 1.05;
-			sdMatrix sdMatrix2 = new sdMatrix();
+			sdMatrix matrix = new sdMatrix();
 			basePoint = minPoint.midPoint(maxPoint);
-			sdMatrix2.SetIdentity();
-			sdMatrix2.Scale(sx, sx, sx, basePoint);
-			sdMatrix.TransFormPts(BoundCorners, sdMatrix2.mat);
+			matrix.SetIdentity();
+			matrix.Scale(sx, sx, sx, basePoint);
+			sdMatrix.TransFormPts(BoundCorners, matrix.mat);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
