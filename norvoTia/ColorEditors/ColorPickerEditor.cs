@@ -55,13 +55,13 @@ namespace ColorEditors
 			{
 				this.editorService = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
 				this.editContext = context;
-				// Each branch builds the swatch array that ColorListBox paints. Index 8 (or 4 for
+				// Each branch builds the swatch instances that ColorListBox paints. Index 8 (or 4 for
 				// layers, 6 for arrays) is a contrast colour against the background, and the last
 				// entry is Coral.
 				if (context.Instance is sdBase)
 				{
 					sdBase sdBase = context.Instance as sdBase;
-					Color color = this.GetContrastColor(sdBase.document);
+					Color contrastColor = this.GetContrastColor(sdBase.document);
 					this.colors = new Color[]
 					{
 						Color.Black,
@@ -72,28 +72,28 @@ namespace ColorEditors
 						IndexedColorPalette.GetColor(4, sdBase.Document),
 						IndexedColorPalette.GetColor(5, sdBase.Document),
 						IndexedColorPalette.GetColor(6, sdBase.Document),
-						color,
+						contrastColor,
 						Color.Coral
 					};
 				}
 				else if (context.Instance is sdLayer)
 				{
 					sdLayer sdLayer = context.Instance as sdLayer;
-					Color color2 = this.GetContrastColor(sdLayer.parent.drawArea);
+					Color contrastColor = this.GetContrastColor(sdLayer.parent.drawArea);
 					this.colors = new Color[]
 					{
 						Color.Red,
 						Color.Blue,
 						Color.Green,
 						Color.Yellow,
-						color2,
+						contrastColor,
 						Color.Coral
 					};
 				}
 				else if (context.Instance is sdDrawArea)
 				{
 					sdDrawArea sdDrawArea = context.Instance as sdDrawArea;
-					Color color3 = this.GetContrastColor(sdDrawArea);
+					Color contrastColor = this.GetContrastColor(sdDrawArea);
 					this.colors = new Color[]
 					{
 						Color.Black,
@@ -104,14 +104,14 @@ namespace ColorEditors
 						IndexedColorPalette.GetColor(4, sdDrawArea),
 						IndexedColorPalette.GetColor(5, sdDrawArea),
 						IndexedColorPalette.GetColor(6, sdDrawArea),
-						color3,
+						contrastColor,
 						Color.Coral
 					};
 				}
 				else if (context.Instance is DimensionStyleProp)
 				{
 					DimensionStyleProp dimensionStyleProp = context.Instance as DimensionStyleProp;
-					Color color4 = this.GetContrastColor(dimensionStyleProp.draw);
+					Color contrastColor = this.GetContrastColor(dimensionStyleProp.draw);
 					this.colors = new Color[]
 					{
 						Color.Black,
@@ -122,28 +122,28 @@ namespace ColorEditors
 						IndexedColorPalette.GetColor(4, dimensionStyleProp.draw),
 						IndexedColorPalette.GetColor(5, dimensionStyleProp.draw),
 						IndexedColorPalette.GetColor(6, dimensionStyleProp.draw),
-						color4,
+						contrastColor,
 						Color.Coral
 					};
 				}
 				else if (context.Instance is object[])
 				{
-					object[] array = context.Instance as object[];
+					object[] instances = context.Instance as object[];
 					// Only the first element sets the palette. The other elements are edited with
 					// the same choice even though their documents may differ.
-					if (array[0] is sdBase)
+					if (instances[0] is sdBase)
 					{
-						sdBase sdBase2 = array[0] as sdBase;
-						Color color5 = this.GetContrastColor(sdBase2.document);
+						sdBase sdBase = instances[0] as sdBase;
+						Color contrastColor = this.GetContrastColor(sdBase.document);
 						this.colors = new Color[]
 						{
 							Color.Black,
-							sdBase2.LayerPtr.LineColor.RGBColor,
+							sdBase.LayerPtr.LineColor.RGBColor,
 							Color.Red,
 							Color.Blue,
 							Color.Green,
 							Color.Yellow,
-							color5,
+							contrastColor,
 							Color.Coral
 						};
 					}

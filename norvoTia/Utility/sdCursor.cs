@@ -240,12 +240,12 @@ namespace norvoTia.Utility
 		{
 			for (int i = 0; i < drawArea.Viewports.Count; i++)
 			{
-				sdViewport sdViewport2 = drawArea.Viewports[i];
-				sdViewport2.OriginX = (int)(sdViewport2.xr * drawArea.ScaleX);
-				sdViewport2.OriginY = (int)(sdViewport2.yr * drawArea.ClientHeight);
-				sdViewport2.Width = (int)(sdViewport2.wr * drawArea.ScaleX);
-				sdViewport2.Height = (int)(sdViewport2.hr * drawArea.ClientHeight);
-				drawArea.Renderer.DrawCursor(sdViewport2, point);
+				sdViewport viewport = drawArea.Viewports[i];
+				viewport.OriginX = (int)(viewport.xr * drawArea.ScaleX);
+				viewport.OriginY = (int)(viewport.yr * drawArea.ClientHeight);
+				viewport.Width = (int)(viewport.wr * drawArea.ScaleX);
+				viewport.Height = (int)(viewport.hr * drawArea.ClientHeight);
+				drawArea.Renderer.DrawCursor(viewport, point);
 			}
 			// Outside XOR mode one drawing is final, so the flag is cleared to stop a second draw.
 			if (!sdDrawArea.XORMode)
@@ -258,12 +258,12 @@ namespace norvoTia.Utility
 		{
 			for (int i = 0; i < drawArea.Viewports.Count; i++)
 			{
-				sdViewport sdViewport2 = drawArea.Viewports[i];
-				sdViewport2.OriginX = (int)(sdViewport2.xr * drawArea.ScaleX);
-				sdViewport2.OriginY = (int)(sdViewport2.yr * drawArea.ClientHeight);
-				sdViewport2.Width = (int)(sdViewport2.wr * drawArea.ScaleX);
-				sdViewport2.Height = (int)(sdViewport2.hr * drawArea.ClientHeight);
-				drawArea.Renderer.DrawCursor(sdViewport2, point);
+				sdViewport viewport = drawArea.Viewports[i];
+				viewport.OriginX = (int)(viewport.xr * drawArea.ScaleX);
+				viewport.OriginY = (int)(viewport.yr * drawArea.ClientHeight);
+				viewport.Width = (int)(viewport.wr * drawArea.ScaleX);
+				viewport.Height = (int)(viewport.hr * drawArea.ClientHeight);
+				drawArea.Renderer.DrawCursor(viewport, point);
 			}
 			if (!sdDrawArea.XORMode)
 			{
@@ -279,12 +279,12 @@ namespace norvoTia.Utility
 		{
 			for (int i = 0; i < drawArea.Viewports.Count; i++)
 			{
-				sdViewport sdViewport2 = drawArea.Viewports[i];
-				sdViewport2.OriginX = (int)(sdViewport2.xr * drawArea.ScaleX);
-				sdViewport2.OriginY = (int)(sdViewport2.yr * drawArea.ClientHeight);
-				sdViewport2.Width = (int)(sdViewport2.wr * drawArea.ScaleX);
-				sdViewport2.Height = (int)(sdViewport2.hr * drawArea.ClientHeight);
-				drawArea.Renderer.DrawCursor(sdViewport2, point);
+				sdViewport viewport = drawArea.Viewports[i];
+				viewport.OriginX = (int)(viewport.xr * drawArea.ScaleX);
+				viewport.OriginY = (int)(viewport.yr * drawArea.ClientHeight);
+				viewport.Width = (int)(viewport.wr * drawArea.ScaleX);
+				viewport.Height = (int)(viewport.hr * drawArea.ClientHeight);
+				drawArea.Renderer.DrawCursor(viewport, point);
 			}
 			drawCursor = false;
 		}

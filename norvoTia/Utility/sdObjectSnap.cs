@@ -702,12 +702,12 @@ namespace norvoTia.Utility
 			this.snapHistory.Items.Add(new SnapPoint2(this.drawArea.ObjectSnap2.WorldPoint, this.drawArea.ObjectSnap2.Type));
 			for (int j = 0; j < this.drawArea.Viewports.Count; j++)
 			{
-				sdViewport sdViewport2 = this.drawArea.Viewports[j];
-				sdViewport2.OriginX = (int)(sdViewport2.xr * this.drawArea.ScaleX);
-				sdViewport2.OriginY = (int)(sdViewport2.yr * this.drawArea.ClientHeight);
-				sdViewport2.Width = (int)(sdViewport2.wr * this.drawArea.ScaleX);
-				sdViewport2.Height = (int)(sdViewport2.hr * this.drawArea.ClientHeight);
-				this.drawArea.Renderer.DrawOSnap(sdViewport2);
+				sdViewport viewport = this.drawArea.Viewports[j];
+				viewport.OriginX = (int)(viewport.xr * this.drawArea.ScaleX);
+				viewport.OriginY = (int)(viewport.yr * this.drawArea.ClientHeight);
+				viewport.Width = (int)(viewport.wr * this.drawArea.ScaleX);
+				viewport.Height = (int)(viewport.hr * this.drawArea.ClientHeight);
+				this.drawArea.Renderer.DrawOSnap(viewport);
 			}
 			this.drawArea.Renderer.DisableRubberBand();
 			this.drawArea.Renderer.DrawBackBuffer();
@@ -776,12 +776,12 @@ namespace norvoTia.Utility
 			this.snapHistory.Items.Add(new SnapPoint2(this.drawArea.ObjectSnap2.WorldPoint, this.drawArea.ObjectSnap2.Type));
 			for (int j = 0; j < this.drawArea.Viewports.Count; j++)
 			{
-				sdViewport sdViewport2 = this.drawArea.Viewports[j];
-				sdViewport2.OriginX = (int)(sdViewport2.xr * this.drawArea.ScaleX);
-				sdViewport2.OriginY = (int)(sdViewport2.yr * this.drawArea.ClientHeight);
-				sdViewport2.Width = (int)(sdViewport2.wr * this.drawArea.ScaleX);
-				sdViewport2.Height = (int)(sdViewport2.hr * this.drawArea.ClientHeight);
-				this.drawArea.Renderer.DrawOSnap(sdViewport2);
+				sdViewport viewport = this.drawArea.Viewports[j];
+				viewport.OriginX = (int)(viewport.xr * this.drawArea.ScaleX);
+				viewport.OriginY = (int)(viewport.yr * this.drawArea.ClientHeight);
+				viewport.Width = (int)(viewport.wr * this.drawArea.ScaleX);
+				viewport.Height = (int)(viewport.hr * this.drawArea.ClientHeight);
+				this.drawArea.Renderer.DrawOSnap(viewport);
 			}
 			// Here the base objects are cleared before rubber-band mode ends, whereas
 			// PushSnapPoint clears them afterwards.

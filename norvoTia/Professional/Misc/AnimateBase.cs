@@ -153,9 +153,9 @@ namespace norvoTia.Professional.Misc
 		/// </summary>
 		public norvoTia.sdGeometry.Point3D SetScale(ViewMode mode)
 		{
-			Point3D point = GetViewModeScale(mode, EndMatrix);
-			Point3D point2 = GetViewModeScale(mode, StartMatrix);
-			Point3D result = point - point2;
+			Point3D endScale = GetViewModeScale(mode, EndMatrix);
+			Point3D startScale = GetViewModeScale(mode, StartMatrix);
+			Point3D result = endScale - startScale;
 			return result;
 		}
 		/// <summary>
