@@ -147,11 +147,11 @@ namespace norvoTia.Utility
 			LoadDefault();
 		}
 
-		internal void ReplaceObjects(List<sdBase> list)
+		internal void ReplaceObjects(List<sdBase> objects)
 		{
 			isCursorDrawn = false;
 			capturedObjects.Clear();
-			capturedObjects.AddRange(list);
+			capturedObjects.AddRange(objects);
 		}
 
 		internal void ClearObjects()
@@ -173,7 +173,7 @@ namespace norvoTia.Utility
 			// Half-width of the pick box in world units; 0.5 only stays if the mode is neither
 			// circle mode, and then nothing is drawn with it.
 			double boxHalfSize = 0.5;
-			Point3D[] array = new Point3D[4];
+			Point3D[] boxCorners = new Point3D[4];
 			render.DisableLight();
 			render.Set2DColor(new float[3]
 			{
@@ -203,11 +203,11 @@ namespace norvoTia.Utility
 				point3DList.Add(new Point3D(crossHalfSize, 0.0, 0.0));
 				render.DrawLine(point3DList, false);
 				render.Set2DColor(boxRgb);
-				array[0] = new Point3D(0.0 - boxHalfSize, 0.0 - boxHalfSize, 0.0);
-				array[1] = new Point3D(boxHalfSize, 0.0 - boxHalfSize, 0.0);
-				array[2] = new Point3D(boxHalfSize, boxHalfSize, 0.0);
-				array[3] = new Point3D(0.0 - boxHalfSize, boxHalfSize, 0.0);
-				render.DrawLineLoop(array);
+				boxCorners[0] = new Point3D(0.0 - boxHalfSize, 0.0 - boxHalfSize, 0.0);
+				boxCorners[1] = new Point3D(boxHalfSize, 0.0 - boxHalfSize, 0.0);
+				boxCorners[2] = new Point3D(boxHalfSize, boxHalfSize, 0.0);
+				boxCorners[3] = new Point3D(0.0 - boxHalfSize, boxHalfSize, 0.0);
+				render.DrawLineLoop(boxCorners);
 			}
 			else if (GetMode() == CursorMode.Circle_Solid)
 			{
@@ -218,11 +218,11 @@ namespace norvoTia.Utility
 				worldPointEx2 = render.GetWorldPointEx(new Point3D(crossSize, 0.0, 0.0));
 				worldPointEx.Distance(worldPointEx2);
 				render.Set2DColor(boxRgb);
-				array[0] = new Point3D(0.0 - boxHalfSize, 0.0 - boxHalfSize, 0.0);
-				array[1] = new Point3D(boxHalfSize, 0.0 - boxHalfSize, 0.0);
-				array[2] = new Point3D(boxHalfSize, boxHalfSize, 0.0);
-				array[3] = new Point3D(0.0 - boxHalfSize, boxHalfSize, 0.0);
-				render.DrawLineLoop(array);
+				boxCorners[0] = new Point3D(0.0 - boxHalfSize, 0.0 - boxHalfSize, 0.0);
+				boxCorners[1] = new Point3D(boxHalfSize, 0.0 - boxHalfSize, 0.0);
+				boxCorners[2] = new Point3D(boxHalfSize, boxHalfSize, 0.0);
+				boxCorners[3] = new Point3D(0.0 - boxHalfSize, boxHalfSize, 0.0);
+				render.DrawLineLoop(boxCorners);
 			}
 			render.SetLineWidth(1f);
 		}

@@ -402,11 +402,11 @@ namespace norvoTia.Utility
 		/// point are left unchanged.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal void CopyFrom(sdObjectSnap a)
+		internal void CopyFrom(sdObjectSnap source)
 		{
-			SetSnapSize(a.GetSnapSize());
-			SetSnapColor(a.GetSnapColor());
-			this.lineWidth = a.lineWidth;
+			SetSnapSize(source.GetSnapSize());
+			SetSnapColor(source.GetSnapColor());
+			this.lineWidth = source.lineWidth;
 		}
 
 		

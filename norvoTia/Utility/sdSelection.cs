@@ -424,7 +424,7 @@ namespace norvoTia.Utility
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void DrawSelectedObjectExt()
 		{
-			int num = 0;
+			int index = 0;
 			IRenderer renderer = DrawArea.Renderer;
 			int count = m_sObject.Count;
 			if (count == 0)
@@ -470,9 +470,9 @@ namespace norvoTia.Utility
 				OnDrawGripsEvent(m_sObject, renderer);
 				return;
 			}
-			for (num = 0; num < count; num++)
+			for (index = 0; index < count; index++)
 			{
-				m_sObject[num].DrawGrip(DrawArea.Renderer, DrawArea.GripSize);
+				m_sObject[index].DrawGrip(DrawArea.Renderer, DrawArea.GripSize);
 			}
 		}
         
