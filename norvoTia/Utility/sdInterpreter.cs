@@ -155,13 +155,13 @@ namespace norvoTia.Utility {
             char[] separator = "，,".ToCharArray();
             // The limit of 100 lets extra separators produce extra parts, so input with four or
             // more parts is rejected below instead of being merged.
-            string[] array = text.Split(separator, 100);
-            if (array.Length == 2) {
-                if (!double.TryParse(array[0], out var x)) {
+            string[] parts = text.Split(separator, 100);
+            if (parts.Length == 2) {
+                if (!double.TryParse(parts[0], out var x)) {
                     return false;
                 }
 
-                if (!double.TryParse(array[1], out var y)) {
+                if (!double.TryParse(parts[1], out var y)) {
                     return false;
                 }
 
@@ -169,20 +169,20 @@ namespace norvoTia.Utility {
                 return true;
             }
 
-            if (array.Length == 3) {
-                if (!double.TryParse(array[0], out var x2)) {
+            if (parts.Length == 3) {
+                if (!double.TryParse(parts[0], out var x)) {
                     return false;
                 }
 
-                if (!double.TryParse(array[1], out var y2)) {
+                if (!double.TryParse(parts[1], out var y)) {
                     return false;
                 }
 
-                if (!double.TryParse(array[2], out var z)) {
+                if (!double.TryParse(parts[2], out var z)) {
                     return false;
                 }
 
-                pt = new Point3D(x2, y2, z);
+                pt = new Point3D(x, y, z);
                 return true;
             }
 

@@ -131,42 +131,42 @@ namespace norvoTia.Professional.Misc
         {
             // The target scale for the current step is ScaleFactor times the step plus the base,
             // so at the last step it reaches BaseScale plus ScaleDelta.
-            Point3D d = new Point3D(ScaleStep.x * ScaleFactor + BaseScale.x, ScaleStep.y * ScaleFactor + BaseScale.y, ScaleStep.z * ScaleFactor + BaseScale.z);
-            double num1 = 1;
-            double num2 = 1;
-            double num3 = 1;
+            Point3D targetScale = new Point3D(ScaleStep.x * ScaleFactor + BaseScale.x, ScaleStep.y * ScaleFactor + BaseScale.y, ScaleStep.z * ScaleFactor + BaseScale.z);
+            double x = 1;
+            double y = 1;
+            double z = 1;
             // The scale is read per view mode because the axis that appears on screen as X or Y
             // lies in a different matrix column for side and front views.
-            Point3D p11 = GetAxisScale(b, StartMatrix);
+            Point3D startScale = GetAxisScale(b, StartMatrix);
             if (b == ViewMode.TOP || b == ViewMode.BOTTOM)
             {
-                num1 = d.x / p11.x;
-                num2 = d.y / p11.y;
-                num3 = d.z / p11.z;
+                x = targetScale.x / startScale.x;
+                y = targetScale.y / startScale.y;
+                z = targetScale.z / startScale.z;
             }
             else if (b == ViewMode.LEFT || b == ViewMode.RIGHT)
             {
-                num1 = d.z / p11.z;
-                num2 = d.x / p11.x;
-                num3 = d.y / p11.y;
+                x = targetScale.z / startScale.z;
+                y = targetScale.x / startScale.x;
+                z = targetScale.y / startScale.y;
             }
             else if (b == ViewMode.FRONT || b == ViewMode.BACK)
             {
-                num1 = d.x / p11.x;
-                num2 = d.z / p11.z;
-                num3 = d.y / p11.y;
+                x = targetScale.x / startScale.x;
+                y = targetScale.z / startScale.z;
+                z = targetScale.y / startScale.y;
             }
             else
             {
-                num1 = d.x / p11.x;
-                num2 = d.y / p11.y;
-                num3 = d.z / p11.z;
+                x = targetScale.x / startScale.x;
+                y = targetScale.y / startScale.y;
+                z = targetScale.z / startScale.z;
             }
             // A zero start scale would divide to NaN or infinity; the ratio falls back to 1 so the
             // view is left unscaled instead of broken.
-            if (double.IsNaN(num1) || double.IsInfinity(num1)) num1 = 1;
-            if (double.IsNaN(num2) || double.IsInfinity(num2)) num2 = 1;
-            if (double.IsNaN(num3) || double.IsInfinity(num3)) num3 = 1;
+            if (double.IsNaN(x) || double.IsInfinity(x)) x = 1;
+            if (double.IsNaN(y) || double.IsInfinity(y)) y = 1;
+            if (double.IsNaN(z) || double.IsInfinity(z)) z = 1;
             DrawArea.OrthoSize = DrawArea.OrthoSize + ScaleStep.x;
             // The rotation and scale block is copied unchanged from the start matrix; in
             // orthographic views the zoom comes from OrthoSize, and only the translation moves.
@@ -186,44 +186,44 @@ namespace norvoTia.Professional.Misc
             a[2, 3] = TranslationStep.z * c + BaseTranslation.z;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal Point3D GetAxisScale(ViewMode a, double[,] b)
+        internal Point3D GetAxisScale(ViewMode mode, double[,] matrix)
         {
-            Point3D point3D_0 = new Point3D(0.0, 0.0, 0.0);
-            if (a == ViewMode.TOP || a == ViewMode.BOTTOM)
+            Point3D scale = new Point3D(0.0, 0.0, 0.0);
+            if (mode == ViewMode.TOP || mode == ViewMode.BOTTOM)
             {
-                point3D_0.x = b[0, 0];
-                point3D_0.y = b[1, 1];
-                point3D_0.z = b[2, 2];
+                scale.x = matrix[0, 0];
+                scale.y = matrix[1, 1];
+                scale.z = matrix[2, 2];
             }
-            else if (a == ViewMode.LEFT || a == ViewMode.RIGHT)
+            else if (mode == ViewMode.LEFT || mode == ViewMode.RIGHT)
             {
                 // For LEFT and RIGHT the entries are taken off the diagonal, matching the column
                 // order these views use.
-                point3D_0.x = b[0, 1];
-                point3D_0.y = b[1, 2];
-                point3D_0.z = b[2, 0];
+                scale.x = matrix[0, 1];
+                scale.y = matrix[1, 2];
+                scale.z = matrix[2, 0];
             }
-            else if (a == ViewMode.FRONT || a == ViewMode.BACK)
+            else if (mode == ViewMode.FRONT || mode == ViewMode.BACK)
             {
-                point3D_0.x = b[0, 0];
-                point3D_0.y = b[1, 2];
-                point3D_0.z = b[2, 1];
+                scale.x = matrix[0, 0];
+                scale.y = matrix[1, 2];
+                scale.z = matrix[2, 1];
             }
             else
             {
-                point3D_0.x = b[0, 0];
-                point3D_0.y = b[1, 1];
-                point3D_0.z = b[2, 2];
+                scale.x = matrix[0, 0];
+                scale.y = matrix[1, 1];
+                scale.z = matrix[2, 2];
             }
-            return point3D_0;
+            return scale;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal Point3D GetAxisScaleDelta(ViewMode a)
+        internal Point3D GetAxisScaleDelta(ViewMode mode)
         {
-            Point3D p12 = GetAxisScale(a, EndMatrix);
-            Point3D p13 = GetAxisScale(a, StartMatrix);
-            Point3D p14 = p12 - p13;
-            return p14;
+            Point3D endScale = GetAxisScale(mode, EndMatrix);
+            Point3D startScale = GetAxisScale(mode, StartMatrix);
+            Point3D delta = endScale - startScale;
+            return delta;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal override void AdvanceStep()
