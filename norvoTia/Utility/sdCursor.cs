@@ -187,12 +187,12 @@ namespace norvoTia.Utility
 				// Converts pickSize from window pixels to world units by measuring the world
 				// distance between window x=0 and x=pickSize; at a zoom of 0.1 units per pixel, 20
 				// pixels gives 2.0.
-				Point3D worldPointEx = render.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
-				Point3D worldPointEx2 = render.GetWorldPointEx(new Point3D(GetPickSize(), 0.0, 0.0));
-				boxHalfSize = worldPointEx.Distance(worldPointEx2);
-				worldPointEx = render.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
-				worldPointEx2 = render.GetWorldPointEx(new Point3D(crossSize, 0.0, 0.0));
-				double crossHalfSize = worldPointEx.Distance(worldPointEx2);
+				Point3D worldOrigin = render.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+				Point3D worldAtSize = render.GetWorldPointEx(new Point3D(GetPickSize(), 0.0, 0.0));
+				boxHalfSize = worldOrigin.Distance(worldAtSize);
+				worldOrigin = render.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+				worldAtSize = render.GetWorldPointEx(new Point3D(crossSize, 0.0, 0.0));
+				double crossHalfSize = worldOrigin.Distance(worldAtSize);
 				render.Set2DColor(crossRgb);
 				Point3DList point3DList = new Point3DList();
 				point3DList.Add(new Point3D(0.0, 0.0 - crossHalfSize, 0.0));
@@ -211,12 +211,12 @@ namespace norvoTia.Utility
 			}
 			else if (GetMode() == CursorMode.Circle_Solid)
 			{
-				Point3D worldPointEx = render.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
-				Point3D worldPointEx2 = render.GetWorldPointEx(new Point3D(GetPickSize(), 0.0, 0.0));
-				boxHalfSize = worldPointEx.Distance(worldPointEx2);
-				worldPointEx = render.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
-				worldPointEx2 = render.GetWorldPointEx(new Point3D(crossSize, 0.0, 0.0));
-				worldPointEx.Distance(worldPointEx2);
+				Point3D worldOrigin = render.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+				Point3D worldAtSize = render.GetWorldPointEx(new Point3D(GetPickSize(), 0.0, 0.0));
+				boxHalfSize = worldOrigin.Distance(worldAtSize);
+				worldOrigin = render.GetWorldPointEx(new Point3D(0.0, 0.0, 0.0));
+				worldAtSize = render.GetWorldPointEx(new Point3D(crossSize, 0.0, 0.0));
+				worldOrigin.Distance(worldAtSize);
 				render.Set2DColor(boxRgb);
 				boxCorners[0] = new Point3D(0.0 - boxHalfSize, 0.0 - boxHalfSize, 0.0);
 				boxCorners[1] = new Point3D(boxHalfSize, 0.0 - boxHalfSize, 0.0);
