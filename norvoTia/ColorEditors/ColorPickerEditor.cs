@@ -55,7 +55,7 @@ namespace ColorEditors
 			{
 				this.editorService = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
 				this.editContext = context;
-				// Each branch builds the swatch instances that ColorListBox paints. Index 8 (or 4 for
+				// Each branch builds the swatch array that ColorListBox paints. Index 8 (or 4 for
 				// layers, 6 for arrays) is a contrast colour against the background, and the last
 				// entry is Coral.
 				if (context.Instance is sdBase)
