@@ -519,11 +519,11 @@ namespace norvoTia.Utility
 				entity.DrawWithAssign(DrawArea.Renderer, 0);
 			}
 			DrawArea.Renderer.DisableLight();
-			List<sdBase> list = selection_selectBase_Manager.Lists.WireObjects;
-			for (int i = 0; i < list.Count; i++)
+			List<sdBase> wireObjects = selection_selectBase_Manager.Lists.WireObjects;
+			for (int i = 0; i < wireObjects.Count; i++)
 			{
-				DrawArea.Renderer.NoLightColor(list[i].LineColor._colorOgl);
-				list[i].DrawWireframe();
+				DrawArea.Renderer.NoLightColor(wireObjects[i].LineColor._colorOgl);
+				wireObjects[i].DrawWireframe();
 			}
 			IRenderer renderer = DrawArea.Renderer;
 			if (GetStippleEnabled())
@@ -719,15 +719,15 @@ namespace norvoTia.Utility
 		{
 			// The list is copied first because Initialize empties m_sObject and clears the hidden
 			// flags. Only items that pass the filter are then flagged and added again.
-			List<sdBase> list = new List<sdBase>(m_sObject);
+			List<sdBase> previousSelection = new List<sdBase>(m_sObject);
 			Initialize();
-			foreach (sdBase item in list)
+			foreach (sdBase entity in previousSelection)
 			{
-				if (!item.Locked && filter.ApplyFilter(item))
+				if (!entity.Locked && filter.ApplyFilter(entity))
 				{
-					item.isHiddenFlag = true;
-					m_sObject.Add(item);
-					selection_selectBase_Manager.Collect(item);
+					entity.isHiddenFlag = true;
+					m_sObject.Add(entity);
+					selection_selectBase_Manager.Collect(entity);
 				}
 			}
 			DrawArea.MarkSceneDirty();
