@@ -183,9 +183,9 @@ namespace norvoTia.Utility
             SetBoundingBox(VertexList, VertexList.Count);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void SetBoundingBox(Point3DList VertexList, int num)
+        public void SetBoundingBox(Point3DList VertexList, int pointCount)
         {
-            // An empty list leaves the box unchanged. num must not exceed Count.
+            // An empty list leaves the box unchanged. pointCount must not exceed Count.
             if (VertexList.Count == 0)
                 return;
 
@@ -193,7 +193,7 @@ namespace norvoTia.Utility
             max = VertexList[0];
             min = VertexList[0];
 
-            for (int i = 1; i < num; i++)
+            for (int i = 1; i < pointCount; i++)
             {
                 // else-if is enough here: once max >= min, a value cannot be above max and below
                 // min at the same time.
@@ -212,14 +212,14 @@ namespace norvoTia.Utility
         /// 2D용
         /// </summary>
         /// <param name="VertexList"></param>
-        /// <param name="num"></param>
+        /// <param name="pointCount"></param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void SetBoundingBox2D(Point3DList VertexList, int num)
+        public void SetBoundingBox2D(Point3DList VertexList, int pointCount)
         {
-            // No empty check here. The list must hold at least num points, and z is not updated.
+            // No empty check here. The list must hold at least pointCount points, and z is not updated.
             max = VertexList[0];
             min = VertexList[0];
-            for (int i = 1; i < num; i++)
+            for (int i = 1; i < pointCount; i++)
             {
                 if (max.x < VertexList[i].x) max.x = VertexList[i].x;
                 else if (min.x > VertexList[i].x) min.x = VertexList[i].x;

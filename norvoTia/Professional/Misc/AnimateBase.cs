@@ -177,11 +177,11 @@ namespace norvoTia.Professional.Misc
 				sdMatrix.PastOpenGL16to4x4Matrix(OrthoMatrix, StartMatrix);
 				norvoTia.View.sdViewport sdViewport = DrawArea.GetActiveViewport();
 				sdViewport.ZoomWindow(DrawArea.DocInter.c_down2d, DrawArea.DocInter.c_last2d);
-				double[] array = (double[])d.GetActiveViewport().Object16form.Clone();
+				double[] viewMatrix = (double[])d.GetActiveViewport().Object16form.Clone();
 				// Puts the start matrix back on the view so the animation begins from the unzoomed
 				// state.
 				DrawArea.ActiveView.MultiMatrixView(StartMatrix);
-				sdMatrix.PastOpenGL16to4x4Matrix(array, EndMatrix);
+				sdMatrix.PastOpenGL16to4x4Matrix(viewMatrix, EndMatrix);
 				BaseScale = GetViewModeScale(DrawArea.ActiveView.View, StartMatrix);
 				ScaleDelta = SetScale(DrawArea.ActiveView.View);
 				Point3D endTranslation = sdMatrix.GetTranslationVec(EndMatrix);

@@ -178,8 +178,8 @@ namespace norvoTia.Professional.Misc
             }
             else if (m_Owner is sdBase)
             {
-                sdBase obj = m_Owner as sdBase;
-                return obj.Document;
+                sdBase owner = m_Owner as sdBase;
+                return owner.Document;
             }
             else if (m_Owner is sdLayer)
             {
