@@ -322,7 +322,7 @@ namespace Transforms
 		/// </summary>
 		internal static decimal[] BasisToArray(decimal[] a)
 		{
-			decimal[] array = new decimal[16];
+			decimal[] result = new decimal[16];
 			Point3DEx xAxis = new Point3DEx(0m, 0m, 0m);
 			Point3DEx yAxis = new Point3DEx(0m, 0m, 0m);
 			Point3DEx zAxis = new Point3DEx(0m, 0m, 0m);
@@ -340,8 +340,8 @@ namespace Transforms
 			zAxis.Normalize();
 			TransformMatrix sdMatrix = new TransformMatrix();
 			sdMatrix.SetFromColumns(xAxis, yAxis, zAxis);
-			TransformMatrix.ToRowMajor(sdMatrix.Elements, array);
-			return array;
+			TransformMatrix.ToRowMajor(sdMatrix.Elements, result);
+			return result;
 		}
 
 		/// <summary>
@@ -424,12 +424,12 @@ namespace Transforms
 
 		internal static void TransformPointRef(ref Point3DEx srcpt, decimal[,] transmatrix)
 		{
-			decimal[] array = new decimal[3];
+			decimal[] transformed = new decimal[3];
 			for (int i = 0; i < 3; i++)
 			{
-				array[i] = transmatrix[i, 0] * srcpt.X + transmatrix[i, 1] * srcpt.Y + transmatrix[i, 2] * srcpt.Z + transmatrix[i, 3];
+				transformed[i] = transmatrix[i, 0] * srcpt.X + transmatrix[i, 1] * srcpt.Y + transmatrix[i, 2] * srcpt.Z + transmatrix[i, 3];
 			}
-			srcpt = new Point3DEx(array[0], array[1], array[2]);
+			srcpt = new Point3DEx(transformed[0], transformed[1], transformed[2]);
 		}
 
 		/// <summary>
@@ -683,12 +683,12 @@ namespace Transforms
 		/// </summary>
 		public void TranslateBy(decimal x, decimal y, decimal z)
 		{
-			decimal[,] array = new decimal[4, 4];
-			Array.Copy(TransformMatrix.Identity, 0, array, 0, 16);
-			array[0, 3] = x;
-			array[1, 3] = y;
-			array[2, 3] = z;
-			this.MultiplyInto(array, this.Elements);
+			decimal[,] translation = new decimal[4, 4];
+			Array.Copy(TransformMatrix.Identity, 0, translation, 0, 16);
+			translation[0, 3] = x;
+			translation[1, 3] = y;
+			translation[2, 3] = z;
+			this.MultiplyInto(translation, this.Elements);
 		}
 
 		internal void SetTranslation(decimal x, decimal y, decimal z)
@@ -790,12 +790,12 @@ namespace Transforms
 			this.Elements[2, 2] = z;
 			this.Elements[2, 3] = 0m;
 			this.Elements[3, 3] = 1m;
-			decimal[,] array = new decimal[4, 4];
-			Array.Copy(TransformMatrix.Identity, 0, array, 0, 16);
-			array[0, 3] = delx;
-			array[1, 3] = dely;
-			array[2, 3] = delz;
-			this.MultiplyScaleTranslate(array, this.Elements);
+			decimal[,] translation = new decimal[4, 4];
+			Array.Copy(TransformMatrix.Identity, 0, translation, 0, 16);
+			translation[0, 3] = delx;
+			translation[1, 3] = dely;
+			translation[2, 3] = delz;
+			this.MultiplyScaleTranslate(translation, this.Elements);
 		}
 
 		/// <summary>
@@ -814,21 +814,21 @@ namespace Transforms
 			decimal qx = negSinHalf * (ptEnd.x - ptStart.x) / length;
 			decimal qy = negSinHalf * (ptEnd.y - ptStart.y) / length;
 			decimal qz = negSinHalf * (ptEnd.z - ptStart.z) / length;
-			decimal[,] array = new decimal[4, 4];
+			decimal[,] rotation = new decimal[4, 4];
 			// Moving the axis start to the origin first, then rotating, then moving back makes the
 			// rotation pivot about the line rather than the origin.
 			this.TranslateBy(-ptStart.x, -ptStart.y, -ptStart.z);
-			array[0, 0] = 1m - 2m * qy * qy - 2m * qz * qz;
-			array[0, 1] = 2m * qx * qy - 2m * qw * qz;
-			array[0, 2] = 2m * qx * qz + 2m * qw * qy;
-			array[1, 0] = 2m * qx * qy + 2m * qw * qz;
-			array[1, 1] = 1m - 2m * qx * qx - 2m * qz * qz;
-			array[1, 2] = 2m * qy * qz - 2m * qw * qx;
-			array[2, 0] = 2m * qx * qz - 2m * qw * qy;
-			array[2, 1] = 2m * qy * qz + 2m * qw * qx;
-			array[2, 2] = 1m - 2m * qx * qx - 2m * qy * qy;
-			array[3, 3] = 1m;
-			this.MultiplyInto(array, this.Elements);
+			rotation[0, 0] = 1m - 2m * qy * qy - 2m * qz * qz;
+			rotation[0, 1] = 2m * qx * qy - 2m * qw * qz;
+			rotation[0, 2] = 2m * qx * qz + 2m * qw * qy;
+			rotation[1, 0] = 2m * qx * qy + 2m * qw * qz;
+			rotation[1, 1] = 1m - 2m * qx * qx - 2m * qz * qz;
+			rotation[1, 2] = 2m * qy * qz - 2m * qw * qx;
+			rotation[2, 0] = 2m * qx * qz - 2m * qw * qy;
+			rotation[2, 1] = 2m * qy * qz + 2m * qw * qx;
+			rotation[2, 2] = 1m - 2m * qx * qx - 2m * qy * qy;
+			rotation[3, 3] = 1m;
+			this.MultiplyInto(rotation, this.Elements);
 			this.TranslateBy(ptStart.x, ptStart.y, ptStart.z);
 		}
 
@@ -843,19 +843,19 @@ namespace Transforms
 			axis.Normalize();
 			decimal versine = 1m - (decimal)Math.Cos((double)d);
 			decimal sin = (decimal)Math.Sin((double)d);
-			decimal[,] array = new decimal[4, 4];
+			decimal[,] rotation = new decimal[4, 4];
 			this.TranslateBy(-ptStart.x, -ptStart.y, -ptStart.z);
-			array[0, 0] = versine * (axis.x * axis.x - 1m) + 1m;
-			array[0, 1] = versine * axis.x * axis.y - axis.z * sin;
-			array[0, 2] = versine * axis.x * axis.z + axis.y * sin;
-			array[1, 0] = versine * axis.x * axis.y + axis.z * sin;
-			array[1, 1] = versine * (axis.y * axis.y - 1m) + 1m;
-			array[1, 2] = versine * axis.y * axis.z - axis.x * sin;
-			array[2, 0] = versine * axis.x * axis.z - axis.y * sin;
-			array[2, 1] = versine * axis.y * axis.z + axis.x * sin;
-			array[2, 2] = versine * (axis.z * axis.z - 1m) + 1m;
-			array[3, 3] = 1m;
-			this.MultiplyInto(array, this.Elements);
+			rotation[0, 0] = versine * (axis.x * axis.x - 1m) + 1m;
+			rotation[0, 1] = versine * axis.x * axis.y - axis.z * sin;
+			rotation[0, 2] = versine * axis.x * axis.z + axis.y * sin;
+			rotation[1, 0] = versine * axis.x * axis.y + axis.z * sin;
+			rotation[1, 1] = versine * (axis.y * axis.y - 1m) + 1m;
+			rotation[1, 2] = versine * axis.y * axis.z - axis.x * sin;
+			rotation[2, 0] = versine * axis.x * axis.z - axis.y * sin;
+			rotation[2, 1] = versine * axis.y * axis.z + axis.x * sin;
+			rotation[2, 2] = versine * (axis.z * axis.z - 1m) + 1m;
+			rotation[3, 3] = 1m;
+			this.MultiplyInto(rotation, this.Elements);
 			this.TranslateBy(ptStart.x, ptStart.y, ptStart.z);
 		}
 
@@ -884,7 +884,7 @@ namespace Transforms
 			// Both angles are turned into degrees because RotateAroundLine converts from degrees.
 			xAngle = xAngle * 180m / 3.14159265359979m;
 			yAngle = yAngle * 180m / 3.14159265359979m;
-			decimal[,] array = new decimal[4, 4];
+			decimal[,] mirror = new decimal[4, 4];
 			int xFactor = 0;
 			int yFactor = 0;
 			int zFactor = 0;
@@ -925,17 +925,17 @@ namespace Transforms
 			axisEnd.Y = 1m;
 			axisEnd.Z = 0m;
 			this.RotateAroundLine(axisStart, axisEnd, -yAngle);
-			TransformMatrix.CopyIdentity(array);
-			array[0, 0] = xFactor;
-			array[0, 1] = 0m;
-			array[0, 2] = 0m;
-			array[1, 0] = 0m;
-			array[1, 1] = yFactor;
-			array[1, 2] = 0m;
-			array[2, 0] = 0m;
-			array[2, 1] = 0m;
-			array[2, 2] = zFactor;
-			this.MultiplyInto(array, this.Elements);
+			TransformMatrix.CopyIdentity(mirror);
+			mirror[0, 0] = xFactor;
+			mirror[0, 1] = 0m;
+			mirror[0, 2] = 0m;
+			mirror[1, 0] = 0m;
+			mirror[1, 1] = yFactor;
+			mirror[1, 2] = 0m;
+			mirror[2, 0] = 0m;
+			mirror[2, 1] = 0m;
+			mirror[2, 2] = zFactor;
+			this.MultiplyInto(mirror, this.Elements);
 			axisStart.X = 0m;
 			axisStart.Y = 0m;
 			axisStart.Z = 0m;
