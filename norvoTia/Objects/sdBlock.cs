@@ -676,8 +676,8 @@ namespace norvoTia.Objects
 			// Children are split into polyfaces with Transparency below 255 and everything else.
 			// Everything else is drawn first and the transparent polyfaces last, so they are drawn
 			// over what lies behind them.
-			List<sdBase> list = new List<sdBase>();
-			List<sdBase> list2 = new List<sdBase>();
+			List<sdBase> transparentFaces = new List<sdBase>();
+			List<sdBase> opaqueChildren = new List<sdBase>();
 			for (int i = 0; i < Children.Count; i++)
 			{
 				sdBase sdBase = Children[i];
@@ -685,26 +685,26 @@ namespace norvoTia.Objects
 				{
 					if ((sdBase as sdPolyface).Transparency != byte.MaxValue)
 					{
-						list.Add(sdBase);
+						transparentFaces.Add(sdBase);
 					}
 					else
 					{
-						list2.Add(sdBase);
+						opaqueChildren.Add(sdBase);
 					}
 				}
 				else
 				{
-					list2.Add(sdBase);
+					opaqueChildren.Add(sdBase);
 				}
 			}
-			for (int j = 0; j < list2.Count; j++)
+			for (int j = 0; j < opaqueChildren.Count; j++)
 			{
-				sdBase sdBase2 = list2[j];
+				sdBase sdBase2 = opaqueChildren[j];
 				sdBase2.RenderGeometry(render);
 			}
-			for (int k = 0; k < list.Count; k++)
+			for (int k = 0; k < transparentFaces.Count; k++)
 			{
-				sdBase sdBase3 = list[k];
+				sdBase sdBase3 = transparentFaces[k];
 				sdBase3.RenderGeometry(render);
 			}
 		}

@@ -121,15 +121,15 @@ namespace norvoTia.Objects
 				{
 					return;
 				}
-				bool flag = false;
-				if (sdMath.LineSegmentIntersectionWithFlag(base.VertexList[0], base.VertexList[1], sdLine.VertexList[0], sdLine.VertexList[1], ref point3D, out flag))
+				bool isApparent = false;
+				if (sdMath.LineSegmentIntersectionWithFlag(base.VertexList[0], base.VertexList[1], sdLine.VertexList[0], sdLine.VertexList[1], ref point3D, out isApparent))
 				{
-					OSnapType item = OSnapType.intersection;
-					if (flag)
+					OSnapType snapType = OSnapType.intersection;
+					if (isApparent)
 					{
-						item = OSnapType.Apparentintersect;
+						snapType = OSnapType.Apparentintersect;
 					}
-					pList.Add(new SnapPoint(point3D, item));
+					pList.Add(new SnapPoint(point3D, snapType));
 				}
 				return;
 			}
@@ -147,15 +147,15 @@ namespace norvoTia.Objects
 			{
 				point3D = new Point3D(0);
 				sdSelectLine sdSelectLine = pObj as sdSelectLine;
-				bool flag2 = false;
-				if (sdMath.LineSegmentIntersectionWithFlag(base.VertexList[0], base.VertexList[1], sdSelectLine.Endpoints[0], sdSelectLine.Endpoints[1], ref point3D, out flag2))
+				bool isApparent = false;
+				if (sdMath.LineSegmentIntersectionWithFlag(base.VertexList[0], base.VertexList[1], sdSelectLine.Endpoints[0], sdSelectLine.Endpoints[1], ref point3D, out isApparent))
 				{
-					OSnapType item2 = OSnapType.intersection;
-					if (flag2)
+					OSnapType snapType = OSnapType.intersection;
+					if (isApparent)
 					{
-						item2 = OSnapType.Apparentintersect;
+						snapType = OSnapType.Apparentintersect;
 					}
-					pList.Add(new SnapPoint(point3D, item2));
+					pList.Add(new SnapPoint(point3D, snapType));
 				}
 				return;
 			}
@@ -165,22 +165,22 @@ namespace norvoTia.Objects
 				LineHoldObject lineHoldObject = pObj as LineHoldObject;
 				// The held object is assumed to wrap an sdLine. Any other wrapped type gives null
 				// here.
-				sdLine sdLine2 = lineHoldObject.pObj as sdLine;
+				sdLine heldLine = lineHoldObject.pObj as sdLine;
 				Point3D[] array = new Point3D[2];
-				array[0] = sdLine2.VertexList[0];
-				array[1] = sdLine2.VertexList[1];
+				array[0] = heldLine.VertexList[0];
+				array[1] = heldLine.VertexList[1];
 				// Lines that are held carry their own display transform. Their endpoints are moved
 				// into the same space before the intersection test.
 				lineHoldObject.GetDisplayMatrix().TransFormPts(array);
-				bool flag3 = false;
-				if (sdMath.LineSegmentIntersectionWithFlag(base.VertexList[0], base.VertexList[1], array[0], array[1], ref point3D, out flag3))
+				bool isApparent = false;
+				if (sdMath.LineSegmentIntersectionWithFlag(base.VertexList[0], base.VertexList[1], array[0], array[1], ref point3D, out isApparent))
 				{
-					OSnapType item3 = OSnapType.intersection;
-					if (flag3)
+					OSnapType snapType = OSnapType.intersection;
+					if (isApparent)
 					{
-						item3 = OSnapType.Apparentintersect;
+						snapType = OSnapType.Apparentintersect;
 					}
-					pList.Add(new SnapPoint(point3D, item3));
+					pList.Add(new SnapPoint(point3D, snapType));
 				}
 			}
 		}

@@ -160,15 +160,15 @@ namespace norvoTia.Objects
             point3D[2] += pointM;
             // The screen position is mapped into world space, and the markers move by exactly the
             // distance the vertex will jump.
-            Point3D point3D2 = document.GetMapPoint(new Point2D(pt0.X, pt0.Y));
-            Point3D dv = point3D2 - pointM;
+            Point3D worldPoint = document.GetMapPoint(new Point2D(pt0.X, pt0.Y));
+            Point3D dv = worldPoint - pointM;
 
             for (int i = 0; i < m_pEntityList.Count; i++)
             {
                 m_pEntityList[i].Move(dv);
             }
 
-            SetWorldVertex(vertexNum, point3D2);
+            SetWorldVertex(vertexNum, worldPoint);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal override FrustumCulling.FrustumCullShape CreateCullInfo()
@@ -180,10 +180,10 @@ namespace norvoTia.Objects
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal override void AddToHold(SceneObjects.ObjectGroups list, sdMatrix mat, sdBase pa, sdBase topPa)
         {
-            PointHolders.PointHolder list2 = new PointHolders.PointHolder(pa, topPa);
-            list2.pObj = this;
-            list2.transform = mat;
-            list.Objects.Add(list2);
+            PointHolders.PointHolder holder = new PointHolders.PointHolder(pa, topPa);
+            holder.pObj = this;
+            holder.transform = mat;
+            list.Objects.Add(holder);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal override void FindExtremeVertices(OffsetTools.BoundsProbe mostLeft, OffsetTools.BoundsProbe mostRight, OffsetTools.BoundsProbe mostTop, OffsetTools.BoundsProbe mostBottom, sdFrustum frus)
@@ -259,10 +259,10 @@ namespace norvoTia.Objects
         {
             // Both screen points are mapped so the markers move by the world-space drag distance;
             // the base call then moves the vertex itself.
-            Point3D point3D = document.GetMapPoint(pt0);
-            Point3D point3D2 = document.GetMapPoint(pt1);
+            Point3D startPoint = document.GetMapPoint(pt0);
+            Point3D endPoint = document.GetMapPoint(pt1);
 
-            Point3D dv = point3D2 - point3D;
+            Point3D dv = endPoint - startPoint;
             for (int i = 0; i < m_pEntityList.Count; i++)
             {
                 m_pEntityList[i].Move(dv);
