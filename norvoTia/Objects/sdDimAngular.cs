@@ -338,9 +338,9 @@ namespace norvoTia.Objects
         public int Intersect(Point3D p0, Point3D p1, ArrayList LineList, ref Point3D outP)
         {
             double outGamma, outBeta;
-            var num = sdMath.ClassifyPointInPolygon3D(p0, Text.BoundingCorners, 4);
-            var num2 = sdMath.ClassifyPointInPolygon3D(p1, Text.BoundingCorners, 4);
-            if ((num == 1) && (num2 == 1))
+            var p0Class = sdMath.ClassifyPointInPolygon3D(p0, Text.BoundingCorners, 4);
+            var p1Class = sdMath.ClassifyPointInPolygon3D(p1, Text.BoundingCorners, 4);
+            if ((p0Class == 1) && (p1Class == 1))
             {
                 return 2;
             }
@@ -991,23 +991,23 @@ namespace norvoTia.Objects
         internal bool IsAngleInsideFirst(Point3D start, Point3D end, Point3D project)
         {
             var angle = sdMath.FindAngle(start);
-            double num2;
+            double projectAngle;
             var angle2 = sdMath.GetAngle(new Point3D(start), new Point3D(end));
-            double num3;
-            double num4;
-            var num5 = sdMath.GetAngle(new Point3D(start), new Point3D(project));
+            double rangeStart;
+            double rangeEnd;
+            var projectSweep = sdMath.GetAngle(new Point3D(start), new Point3D(project));
             if (angle2 > 0)
             {
-                num3 = angle;
-                num4 = angle + angle2;
+                rangeStart = angle;
+                rangeEnd = angle + angle2;
             }
             else
             {
-                num3 = angle + angle2;
-                num4 = angle;
+                rangeStart = angle + angle2;
+                rangeEnd = angle;
             }
-            num2 = angle + num5;
-            if ((num2 >= num3) && (num2 <= num4))
+            projectAngle = angle + projectSweep;
+            if ((projectAngle >= rangeStart) && (projectAngle <= rangeEnd))
             {
                 return true;
             }
@@ -1022,27 +1022,27 @@ namespace norvoTia.Objects
         internal bool TryBuildArc(Point3D start, Point3D end, Point3D project)
         {
             var angle = sdMath.FindAngle(start);
-            double num2;
+            double projectAngle;
             var angle2 = sdMath.GetAngle(new Point3D(start), new Point3D(end));
-            double num3;
-            double num4;
-            var num5 = sdMath.GetAngle(new Point3D(start), new Point3D(project));
+            double rangeStart;
+            double rangeEnd;
+            var projectSweep = sdMath.GetAngle(new Point3D(start), new Point3D(project));
             if (angle2 > 0)
             {
-                num3 = angle;
-                num4 = angle + angle2;
+                rangeStart = angle;
+                rangeEnd = angle + angle2;
             }
             else
             {
-                num3 = angle + angle2;
-                num4 = angle;
+                rangeStart = angle + angle2;
+                rangeEnd = angle;
             }
-            num2 = angle + num5;
-            if ((num2 >= num3) && (num2 <= num4))
+            projectAngle = angle + projectSweep;
+            if ((projectAngle >= rangeStart) && (projectAngle <= rangeEnd))
             {
-                measuredAngle = Math.Abs(num4 - num3);
+                measuredAngle = Math.Abs(rangeEnd - rangeStart);
                 var radius = sdMath.Magnitude(project);
-                sdMath.FillArcPoints(num3, num4, radius, arcSegmentCount, arcPoints);
+                sdMath.FillArcPoints(rangeStart, rangeEnd, radius, arcSegmentCount, arcPoints);
                 var inverse = new sdMatrix();
                 var ocsMatrix = GetOCSMatrix();
                 inverse = ocsMatrix.Inverse();
@@ -1969,17 +1969,17 @@ namespace norvoTia.Objects
             dw.WriteDoubleValue(16, array[2].X);
             dw.WriteDoubleValue(26, array[2].Y);
             dw.WriteDoubleValue(36, array[2].Z);
-            var array2 = new Point3D[2];
-            array2[0] = ocsPoints[0];
-            array2[1] = ocsPoints[3];
-            inverse.TransFormPts(array2);
-            var textDirection = array2[0] - array2[1];
-            var num2 = sdMath.FindAngle(textDirection);
+            var textEdge = new Point3D[2];
+            textEdge[0] = ocsPoints[0];
+            textEdge[1] = ocsPoints[3];
+            inverse.TransFormPts(textEdge);
+            var textDirection = textEdge[0] - textEdge[1];
+            var textRotation = sdMath.FindAngle(textDirection);
             // The text rotation is written raw to the stream, and only when it is not zero.
-            if (num2 != 0)
+            if (textRotation != 0)
             {
                 sw.WriteLine(Resources.StringTable.GetString2(11276));
-                sw.WriteLine(num2.ToString());
+                sw.WriteLine(textRotation.ToString());
             }
             if ((dimKind == DimType.Rotated) && dw.IsSupportedVersion())
             {
