@@ -159,8 +159,8 @@ namespace norvoTia.Objects
         array[0] = this.ocsPoints[0];
         array[1] = this.ocsPoints[3];
         sdMatrix2.TransFormPts(array);
-        Point3D point3D2 = array[0] - array[1];
-        double result = sdMath.FindAngle(point3D2);
+        Point3D textDirection = array[0] - array[1];
+        double result = sdMath.FindAngle(textDirection);
         return result;
 
       }
@@ -678,13 +678,13 @@ namespace norvoTia.Objects
         this.fillColor.WriteComponents(ref array);
         // Fill is drawn at alpha 0.4, so the text underneath stays visible.
         array[3] = 0.4f;
-        Point3D[] array2 = this.GetOutlinePoints();
-        render.DrawTransparentPolygon(array2, array);
+        Point3D[] fillOutline = this.GetOutlinePoints();
+        render.DrawTransparentPolygon(fillOutline, array);
       }
       if (this.DrawFrame)
       {
-        Point3D[] array3 = this.GetOutlinePoints();
-        render.DrawLineLoop(array3);
+        Point3D[] frameOutline = this.GetOutlinePoints();
+        render.DrawLineLoop(frameOutline);
       }
 
     }
@@ -725,13 +725,13 @@ namespace norvoTia.Objects
         float[] array = new float[4];
         this.fillColor.WriteComponents(ref array);
         array[3] = 0.4f;
-        Point3D[] array2 = this.GetOutlinePoints();
-        renderer.DrawTransparentPolygon(array2, array);
+        Point3D[] fillOutline = this.GetOutlinePoints();
+        renderer.DrawTransparentPolygon(fillOutline, array);
       }
       if (this.DrawFrame)
       {
-        Point3D[] array3 = this.GetOutlinePoints();
-        renderer.DrawLineLoop(array3);
+        Point3D[] frameOutline = this.GetOutlinePoints();
+        renderer.DrawLineLoop(frameOutline);
       }
 
     }
@@ -789,10 +789,10 @@ namespace norvoTia.Objects
         float[] array = new float[4];
         this.fillColor.WriteComponents(ref array);
         array[3] = 0.4f;
-        Point3D[] array2 = this.GetOutlinePoints();
+        Point3D[] fillOutline = this.GetOutlinePoints();
         if (b)
         {
-          a.DrawTransparentPolygon(array2, array);
+          a.DrawTransparentPolygon(fillOutline, array);
         }
         else
         {
@@ -803,8 +803,8 @@ namespace norvoTia.Objects
       }
       if (this.DrawFrame)
       {
-        Point3D[] array3 = this.GetOutlinePoints();
-        a.DrawLineLoop(array3);
+        Point3D[] frameOutline = this.GetOutlinePoints();
+        a.DrawLineLoop(frameOutline);
       }
       this.ApplyLineWidth();
 
@@ -950,22 +950,22 @@ namespace norvoTia.Objects
         this.SetWorldVertex(0, worldPoint);
         if (!onPlane)
         {
-          Point3D point3D3 = this.GetOcsOffset(this.VertexList[vertexNum]);
+          Point3D ocsOffset = this.GetOcsOffset(this.VertexList[vertexNum]);
           for (int i = 0; i < 4; i++)
           {
-            this.ocsPoints[i].X += point3D3.X;
-            this.ocsPoints[i].Y += point3D3.Y;
-            this.ocsPoints[i].Z += point3D3.Z;
+            this.ocsPoints[i].X += ocsOffset.X;
+            this.ocsPoints[i].Y += ocsOffset.Y;
+            this.ocsPoints[i].Z += ocsOffset.Z;
           }
         }
       }
       else
       {
-        bool flag = false;
-        Point3D point3D4 = this.ScreenToWorld(pt0, ref flag);
+        bool onPlane = false;
+        Point3D worldPoint = this.ScreenToWorld(pt0, ref onPlane);
         // The other grips change only the frame width, and only when the screen point lies on the
         // plane.
-        if (flag)
+        if (onPlane)
         {
           Point3D axisZ = this.AxisZ;
           axisZ.Normalize();
@@ -996,7 +996,7 @@ namespace norvoTia.Objects
             pts[1] = this.Corners[3];
             pts[2] = this.Corners[0] + axisZ;
           }
-          d = sdMath.PointDistanceFromPlane(pts, point3D4);
+          d = sdMath.PointDistanceFromPlane(pts, worldPoint);
           // A zero distance would reset the width to 1000000 through the RectWidth setter, so it
           // is skipped.
           if (Math.Abs(d) > 0.0)
@@ -1628,33 +1628,33 @@ namespace norvoTia.Objects
     {
       Point3D[] array = this.GetTransformedCorners();
       int num = array.Length;
-      double num2 = 0.0;
-      double num3 = 0.0;
+      double horizontal = 0.0;
+      double vertical = 0.0;
       for (int i = 0; i < num; i++)
       {
         Point3D point3D = array[i];
         // Each corner is converted to frustum zoom values. The horizontal value feeds the left and
         // right probes, and the vertical value feeds the top and bottom probes.
-        frus.GetFrustumZoomValue(ref point3D, ref num2, ref num3);
-        if (num2 < mostLeft.Distance)
+        frus.GetFrustumZoomValue(ref point3D, ref horizontal, ref vertical);
+        if (horizontal < mostLeft.Distance)
         {
           mostLeft.Position = point3D;
-          mostLeft.Distance = num2;
+          mostLeft.Distance = horizontal;
         }
-        if (num2 > mostRight.Distance)
+        if (horizontal > mostRight.Distance)
         {
           mostRight.Position = point3D;
-          mostRight.Distance = num2;
+          mostRight.Distance = horizontal;
         }
-        if (num3 < mostTop.Distance)
+        if (vertical < mostTop.Distance)
         {
           mostTop.Position = point3D;
-          mostTop.Distance = num3;
+          mostTop.Distance = vertical;
         }
-        if (num3 > mostBottom.Distance)
+        if (vertical > mostBottom.Distance)
         {
           mostBottom.Position = point3D;
-          mostBottom.Distance = num3;
+          mostBottom.Distance = vertical;
         }
       }
 
@@ -1691,7 +1691,7 @@ namespace norvoTia.Objects
       }
       int length = text.Length;
       int num = length - 1;
-      int num2 = 0;
+      int charCount = 0;
       // The loop stops one character before the end, so text[i + 1] is always in range. A trailing
       // single character is never examined.
       for (int i = 0; i < num; i++)
@@ -1773,12 +1773,12 @@ namespace norvoTia.Objects
           else
           {
             i++;
-            array[num2++] = text[i];
+            array[charCount++] = text[i];
           }
         }
         else if (text[i] != '{' && text[i] != '}')
         {
-          array[num2++] = text[i];
+          array[charCount++] = text[i];
         }
       }
       // The result list is returned without any entries added to it.
@@ -1901,11 +1901,11 @@ namespace norvoTia.Objects
       sdMatrix sdMatrix = new sdMatrix();
       sdMath.GetOcsMatrix(point3D, sdMatrix);
       sdMatrix sdMatrix2 = sdMatrix.Inverse();
-      Point3D point3D2 = this.VertexList[0];
-      sdMatrix2.TransFormPts(ref point3D2);
-      dw.WriteDoubleValue(10, point3D2.x);
-      dw.WriteDoubleValue(20, point3D2.y);
-      dw.WriteDoubleValue(30, point3D2.z);
+      Point3D ocsInsertPoint = this.VertexList[0];
+      sdMatrix2.TransFormPts(ref ocsInsertPoint);
+      dw.WriteDoubleValue(10, ocsInsertPoint.x);
+      dw.WriteDoubleValue(20, ocsInsertPoint.y);
+      dw.WriteDoubleValue(30, ocsInsertPoint.z);
       dw.WriteDoubleValue(40, this.Height);
       string text = MarkerText.EncodeMarkers(this.Text);
       dw.WriteStringValue(1, text);
@@ -1958,8 +1958,8 @@ namespace norvoTia.Objects
       dw.WriteDoubleValue(44, this.LineSpaceFactor);
       // The rotation angle is the world angle of the x axis, not the in-plane angle that the
       // Rotation property returns.
-      Point3D point3D3 = this.ocsPoints[0] - this.ocsPoints[3];
-      double value = sdMath.FindAngle(point3D3);
+      Point3D xAxis = this.ocsPoints[0] - this.ocsPoints[3];
+      double value = sdMath.FindAngle(xAxis);
       dw.WriteDoubleValue(50, value);
       dw.WriteDoubleValue(210, point3D.x);
       dw.WriteDoubleValue(220, point3D.y);
@@ -1995,8 +1995,8 @@ namespace norvoTia.Objects
         oCSMatrix2 = sdMatrix.Inverse();
         oCSMatrix2.TransFormPts(array);
       }
-      Point3D point3D2 = array[0] - array[1];
-      double num = sdMath.FindAngle(point3D2);
+      Point3D textDirection = array[0] - array[1];
+      double num = sdMath.FindAngle(textDirection);
       this.RotationAngle = num;
       // Example: height 2.5 with a y axis scale of 2 becomes 5.
       this.TextHeight *= zero.y;
