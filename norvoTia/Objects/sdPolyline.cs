@@ -125,28 +125,28 @@ namespace norvoTia.Objects
         {
             int count;
             List<sdSelectBase> list = new List<sdSelectBase>();
-            List<sdSelectBase> list2 = new List<sdSelectBase>();
+            List<sdSelectBase> segmentLines = new List<sdSelectBase>();
             // Each segment becomes a temporary line whose Label holds its segment index, which is
             // how the picked segment is mapped back to vertex positions below.
             for (int i = 0; i < VertexList.Count - 1; i++)
             {
                 sdLine sdLine = document.CreateLine(VertexList[i], VertexList[i + 1]);
                 sdLine.Label = i.ToString();
-                list2.Add(sdLine);
+                segmentLines.Add(sdLine);
             }
-            if (list2.Count == 0)
+            if (segmentLines.Count == 0)
             {
                 return list;
             }
             // Trimming is delegated to the line entity's own ITrim; if the line does not implement
             // it, nothing is trimmed.
-            sdBase sdBase = list2[0] as sdBase;
+            sdBase sdBase = segmentLines[0] as sdBase;
             ITrim iTrim = sdBase as ITrim;
             if (iTrim == null)
             {
                 return list;
             }
-            if (list2.Count == 1)
+            if (segmentLines.Count == 1)
             {
                 Point3DList point3DList = new Point3DList();
                 Line3D line3D = new Line3D(sdBase.VertexList[0], sdBase.VertexList[1]);
@@ -164,7 +164,7 @@ namespace norvoTia.Objects
                 Point3D windowPoint = document.GetWindowPoint(pt);
                 // Picks the segment drawn under the cursor within a 5-pixel window; when none is
                 // hit the result is empty.
-                sdBase = (document.ActiveRenderer.colorPickingDynamic(new Point2D(windowPoint.x, windowPoint.y), 5, list2) as sdBase);
+                sdBase = (document.ActiveRenderer.colorPickingDynamic(new Point2D(windowPoint.x, windowPoint.y), 5, segmentLines) as sdBase);
                 if (sdBase != null)
                 {
                     Point3DList point3DList2 = new Point3DList();
@@ -176,71 +176,71 @@ namespace norvoTia.Objects
                             point3DList2.Add(pList[k]);
                         }
                     }
-                    List<sdSelectBase> list3 = iTrim.Trim(point3DList2, pt);
-                    if (list3.Count > 0)
+                    List<sdSelectBase> trimmedPieces = iTrim.Trim(point3DList2, pt);
+                    if (trimmedPieces.Count > 0)
                     {
                         // Label was written from the loop index, so it parses back to the index of
                         // the segment's start vertex.
-                        int num = short.Parse(sdBase.Label);
+                        int segmentIndex = short.Parse(sdBase.Label);
                         // One returned piece means the trim removed one end of the segment; which
                         // end matched decides whether the kept part lies before or after the cut.
-                        if (list3.Count == 1)
+                        if (trimmedPieces.Count == 1)
                         {
-                            Point3D point3D = (list3[0] as sdBase).VertexList[0];
-                            if (point3D.Equal(VertexList[num], 0.0001))
+                            Point3D point3D = (trimmedPieces[0] as sdBase).VertexList[0];
+                            if (point3D.Equal(VertexList[segmentIndex], 0.0001))
                             {
                                 sdPolyline sdPolyline = document.CreatePolyline();
-                                for (int l = 0; l <= num; l++)
+                                for (int l = 0; l <= segmentIndex; l++)
                                 {
                                     sdPolyline.AddVertex(VertexList[l]);
                                 }
-                                sdPolyline.AddVertex((list3[0] as sdBase).VertexList[1]);
+                                sdPolyline.AddVertex((trimmedPieces[0] as sdBase).VertexList[1]);
                                 list.Add(sdPolyline);
                                 // When the cut is on the last segment there are no vertices after
                                 // it, so no second polyline is made.
-                                if (num != VertexList.Count - 2)
+                                if (segmentIndex != VertexList.Count - 2)
                                 {
                                     sdPolyline sdPolyline2 = document.CreatePolyline();
-                                    for (int l = num + 1; l < VertexList.Count; l++)
+                                    for (int l = segmentIndex + 1; l < VertexList.Count; l++)
                                     {
                                         sdPolyline2.AddVertex(VertexList[l]);
                                     }
                                     list.Add(sdPolyline2);
                                 }
                             }
-                            else if ((list3[0] as sdBase).VertexList[1].Equal(VertexList[num + 1], 0.0001))
+                            else if ((trimmedPieces[0] as sdBase).VertexList[1].Equal(VertexList[segmentIndex + 1], 0.0001))
                             {
                                 // When the cut is on the first segment nothing precedes it, so the
                                 // leading polyline is skipped.
-                                if (num != 0)
+                                if (segmentIndex != 0)
                                 {
                                     sdPolyline sdPolyline3 = document.CreatePolyline();
-                                    for (int l = 0; l <= num; l++)
+                                    for (int l = 0; l <= segmentIndex; l++)
                                     {
                                         sdPolyline3.AddVertex(VertexList[l]);
                                     }
                                     list.Add(sdPolyline3);
                                 }
                                 sdPolyline tailPolyline = document.CreatePolyline();
-                                tailPolyline.AddVertex((list3[0] as sdBase).VertexList[0]);
-                                for (int l = num + 1; l < VertexList.Count; l++)
+                                tailPolyline.AddVertex((trimmedPieces[0] as sdBase).VertexList[0]);
+                                for (int l = segmentIndex + 1; l < VertexList.Count; l++)
                                 {
                                     tailPolyline.AddVertex(VertexList[l]);
                                 }
                                 list.Add(tailPolyline);
                             }
                         }
-                        else if (list3.Count == 2)
+                        else if (trimmedPieces.Count == 2)
                         {
                             sdPolyline sdPolyline4 = document.CreatePolyline();
-                            for (int l = 0; l <= num; l++)
+                            for (int l = 0; l <= segmentIndex; l++)
                             {
                                 sdPolyline4.AddVertex(VertexList[l]);
                             }
-                            sdPolyline4.AddVertex((list3[0] as sdBase).VertexList[1]);
+                            sdPolyline4.AddVertex((trimmedPieces[0] as sdBase).VertexList[1]);
                             sdPolyline sdPolyline5 = document.CreatePolyline();
-                            sdPolyline5.AddVertex((list3[1] as sdBase).VertexList[0]);
-                            for (int l = num + 1; l < VertexList.Count; l++)
+                            sdPolyline5.AddVertex((trimmedPieces[1] as sdBase).VertexList[0]);
+                            for (int l = segmentIndex + 1; l < VertexList.Count; l++)
                             {
                                 sdPolyline5.AddVertex(VertexList[l]);
                             }
@@ -249,16 +249,16 @@ namespace norvoTia.Objects
                         }
                         // The returned pieces and the temporary segment lines are only scratch and
                         // are disposed; only the new polylines leave this method.
-                        for (count = 0; count < list3.Count; count++)
+                        for (count = 0; count < trimmedPieces.Count; count++)
                         {
-                            list3[count].Dispose();
+                            trimmedPieces[count].Dispose();
                         }
                     }
                 }
             }
-            for (count = 0; count < list2.Count; count++)
+            for (count = 0; count < segmentLines.Count; count++)
             {
-                list2[count].Dispose();
+                segmentLines[count].Dispose();
             }
             // New pieces take this polyline's properties such as layer and line style.
             for (int i = 0; i < list.Count; i++)
@@ -277,17 +277,17 @@ namespace norvoTia.Objects
                 sdLine sdLine = pObj as sdLine;
                 Line3D line3D = new Line3D(sdLine.StartPoint, sdLine.EndPoint);
                 List<double> list = new List<double>();
-                double num;
-                double num2;
+                double segmentParam;
+                double lineParam;
                 for (int i = 0; i < VertexList.Count - 1; i++)
                 {
-                    sdMath.SegmentIntersection3D(VertexList[i], VertexList[i + 1], sdLine.VertexList[0], sdLine.VertexList[1], out p, out num, out num2);
+                    sdMath.SegmentIntersection3D(VertexList[i], VertexList[i + 1], sdLine.VertexList[0], sdLine.VertexList[1], out p, out segmentParam, out lineParam);
                     // Only hits that fall within the polyline segment but outside the line
                     // (parameter outside 0..1) are kept, i.e. points where extending the line
                     // meets the polyline.
-                    if (num >= 0.0 && num <= 1.0 && (num2 < 0.0 || num2 > 1.0))
+                    if (segmentParam >= 0.0 && segmentParam <= 1.0 && (lineParam < 0.0 || lineParam > 1.0))
                     {
-                        list.Add(num2);
+                        list.Add(lineParam);
                     }
                 }
                 if (list.Count == 0)
@@ -987,26 +987,26 @@ namespace norvoTia.Objects
         {
             // Draws a fixed 100-sample order-3 B-spline through the control vertices as an open
             // line, whatever the Closed flag.
-            int num2 = VertexList.Count;
-            int num3 = 100;
+            int controlCount = VertexList.Count;
+            int sampleCount = 100;
             // Index 0 is unused so the packed coordinates match the 1-based indexing in
             // ComputeBSplinePoints; weights are all 1.
-            float[] array = new float[VertexList.Count * 3 + 1];
-            float[] array2 = new float[VertexList.Count + 1];
-            int num4 = 1;
+            float[] controlCoords = new float[VertexList.Count * 3 + 1];
+            float[] weights = new float[VertexList.Count + 1];
+            int coordIndex = 1;
             for (int i = 0; i < VertexList.Count; i++)
             {
-                array[num4++] = (float)VertexList[i].x;
-                array[num4++] = (float)VertexList[i].y;
-                array[num4++] = (float)VertexList[i].z;
-                array2[i + 1] = 1f;
+                controlCoords[coordIndex++] = (float)VertexList[i].x;
+                controlCoords[coordIndex++] = (float)VertexList[i].y;
+                controlCoords[coordIndex++] = (float)VertexList[i].z;
+                weights[i + 1] = 1f;
             }
-            float[] array3 = new float[num3 * 3 + 1];
-            ComputeBSplinePoints(num2, 3, num3, array, array2, array3);
+            float[] samples = new float[sampleCount * 3 + 1];
+            ComputeBSplinePoints(controlCount, 3, sampleCount, controlCoords, weights, samples);
             Point3DList point3DList = new Point3DList();
-            for (int i = 1; i < array3.Length; i += 3)
+            for (int i = 1; i < samples.Length; i += 3)
             {
-                point3DList.Add(new Point3D(array3[i], array3[i + 1], array3[i + 2]));
+                point3DList.Add(new Point3D(samples[i], samples[i + 1], samples[i + 2]));
             }
             document.ActiveRenderer.DrawLine(point3DList, false);
         }
@@ -1015,58 +1015,58 @@ namespace norvoTia.Objects
         internal void ComputeBSplinePoints(int ctrlPoints, int N, int interpPoints, float[] P, float[] d, float[] splinedPoints)
         {
             int num;
-            int num2;
-            int num3;
-            int num4;
-            int num5;
+            int coord;
+            int outOffset;
+            int pIndex;
+            int sample;
             // Fixed scratch sizes cap the knot count at 30 and the basis array at 20 entries; more
             // control points than that overrun these arrays.
-            int[] array = new int[30];
-            int num6 = ctrlPoints + N;
+            int[] knots = new int[30];
+            int lastKnotIndex = ctrlPoints + N;
             float k;
-            float num7;
-            float num8;
-            float[] array2 = new float[20];
+            float paramStep;
+            float term;
+            float[] basis = new float[20];
             for (num = 0; num <= ctrlPoints; num++)
             {
-                array2[num] = 0f;
+                basis[num] = 0f;
             }
-            for (num = 0; num <= num6; num++)
+            for (num = 0; num <= lastKnotIndex; num++)
             {
-                array[num] = 0;
+                knots[num] = 0;
             }
-            BuildKnotVector(ctrlPoints, N, array);
-            num3 = 0;
+            BuildKnotVector(ctrlPoints, N, knots);
+            outOffset = 0;
             k = N - 1;
             // Parameter runs from N-1 up to ctrlPoints in interpPoints-1 equal steps; e.g. 5
             // control points, order 3, 100 samples gives a step of (5-2)/99, about 0.0303.
-            num7 = (ctrlPoints - (N - 1)) / (float)(interpPoints - 1);
-            for (num5 = 1; num5 <= interpPoints; num5++)
+            paramStep = (ctrlPoints - (N - 1)) / (float)(interpPoints - 1);
+            for (sample = 1; sample <= interpPoints; sample++)
             {
                 // Float accumulation can overshoot the last knot; snapping to it keeps the final
                 // sample on the end-point branch.
-                if (array[num6] - k < 5E-06)
+                if (knots[lastKnotIndex] - k < 5E-06)
                 {
-                    k = array[num6];
+                    k = knots[lastKnotIndex];
                 }
-                ComputeBasisFunctions(N, k, ctrlPoints, array, d, array2);
-                // Arrays are 1-based: coordinate j of control point i is at P[3*(i-1)+j], so num4
+                ComputeBasisFunctions(N, k, ctrlPoints, knots, d, basis);
+                // Arrays are 1-based: coordinate j of control point i is at P[3*(i-1)+j], so pIndex
                 // starts at the coordinate and steps by 3 per control point.
-                for (num2 = 1; num2 <= 3; num2++)
+                for (coord = 1; coord <= 3; coord++)
                 {
-                    num4 = num2;
-                    splinedPoints[num3 + num2] = 0f;
+                    pIndex = coord;
+                    splinedPoints[outOffset + coord] = 0f;
                     num = 1;
                     while (num <= ctrlPoints)
                     {
-                        num8 = array2[num] * P[num4];
-                        splinedPoints[num3 + num2] = splinedPoints[num3 + num2] + num8;
-                        num4 += 3;
+                        term = basis[num] * P[pIndex];
+                        splinedPoints[outOffset + coord] = splinedPoints[outOffset + coord] + term;
+                        pIndex += 3;
                         num++;
                     }
                 }
-                num3 += 3;
-                k += num7;
+                outOffset += 3;
+                k += paramStep;
             }
         }
 
@@ -1074,77 +1074,77 @@ namespace norvoTia.Objects
         internal void ComputeBasisFunctions(int k, float t, int n, int[] t2, float[] d, float[] N)
         {
             int num;
-            int num2;
-            int num3;
-            float num4;
-            float num5;
-            float num6;
+            int i;
+            int order;
+            float leftTerm;
+            float rightTerm;
+            float weightSum;
             // Scratch basis array holds up to 35 entries indexed from 1.
-            float[] array = new float[36];
-            int num7 = n + k;
-            for (num = 1; num <= num7 - 1; num++)
+            float[] basis = new float[36];
+            int knotCount = n + k;
+            for (num = 1; num <= knotCount - 1; num++)
             {
                 // Uniform knot vector (0,1,2,...), so each degree-1 basis function is 1 only on
                 // its own half-open knot span [t_i, t_i+1); t at the last knot falls in no span
                 // and is patched below.
                 if (t >= t2[num] && t < t2[num + 1])
                 {
-                    array[num] = 1f;
+                    basis[num] = 1f;
                 }
                 else
                 {
-                    array[num] = 0f;
+                    basis[num] = 0f;
                 }
             }
-            for (num3 = 2; num3 <= k; num3++)
+            for (order = 2; order <= k; order++)
             {
-                for (num = 1; num <= num7 - num3; num++)
+                for (num = 1; num <= knotCount - order; num++)
                 {
-                    if (array[num] != 0f)
+                    if (basis[num] != 0f)
                     {
                         // A zero lower-order basis value is skipped rather than divided, which
                         // also avoids 0/0 when two knots coincide.
-                        num4 = (t - t2[num]) * array[num] / (t2[num + num3 - 1] - t2[num]);
+                        leftTerm = (t - t2[num]) * basis[num] / (t2[num + order - 1] - t2[num]);
                     }
                     else
                     {
-                        num4 = 0f;
+                        leftTerm = 0f;
                     }
-                    if (array[num + 1] != 0f)
+                    if (basis[num + 1] != 0f)
                     {
-                        num5 = (t2[num + num3] - t) * array[num + 1] / (t2[num + num3] - t2[num + 1]);
+                        rightTerm = (t2[num + order] - t) * basis[num + 1] / (t2[num + order] - t2[num + 1]);
                     }
                     else
                     {
-                        num5 = 0f;
+                        rightTerm = 0f;
                     }
-                    array[num] = num4 + num5;
+                    basis[num] = leftTerm + rightTerm;
                 }
             }
             // At the final knot value every half-open span test fails, so all basis values would
             // be zero; the last control point is forced to weight 1 so the curve reaches its end.
-            if (t == t2[num7])
+            if (t == t2[knotCount])
             {
-                array[n] = 1f;
+                basis[n] = 1f;
             }
             // Basis values are weighted by d and normalised by their sum, a rational form; with
             // every weight 1 the sum is 1 inside the range and the result equals the plain basis.
-            num6 = 0f;
-            for (num2 = 1; num2 <= n; num2++)
+            weightSum = 0f;
+            for (i = 1; i <= n; i++)
             {
-                num6 += array[num2] * d[num2];
+                weightSum += basis[i] * d[i];
             }
-            for (num2 = 1; num2 <= n; num2++)
+            for (i = 1; i <= n; i++)
             {
                 // A zero sum gives all-zero basis values, so the evaluated point collapses to the
                 // origin instead of dividing by zero.
-                if (num6 != 0f)
+                if (weightSum != 0f)
                 {
-                    N[num2] = array[num2] * d[num2] / num6;
+                    N[i] = basis[i] * d[i] / weightSum;
                 }
                 else
                 {
-                    N[num2] = 0f;
+                    N[i] = 0f;
                 }
             }
         }
@@ -1154,11 +1154,11 @@ namespace norvoTia.Objects
         {
             // Knot vector of n+k entries, 1-based: t2[1]=0 and t2[i]=i-1, e.g. n=4, k=3 gives
             // 0,1,2,3,4,5,6.
-            int num = n + k;
+            int knotCount = n + k;
             t2[1] = 0;
-            for (int num2 = 2; num2 <= num; num2++)
+            for (int i = 2; i <= knotCount; i++)
             {
-                t2[num2] = num2 - 1;
+                t2[i] = i - 1;
             }
         }
 
