@@ -422,31 +422,31 @@ namespace norvoTia.Objects
 			array[5] = this.Text.BoundingCorners[1];
 			array[6] = this.Text.BoundingCorners[2];
 			array[7] = this.Text.BoundingCorners[3];
-			double num = 0.0;
-			double num2 = 0.0;
+			double horizontal = 0.0;
+			double vertical = 0.0;
 			for (int i = 0; i < array.Length; i++)
 			{
 				Point3D point3D = array[i];
-				frus.GetFrustumZoomValue(ref point3D, ref num, ref num2);
-				if (num < mostLeft.Distance)
+				frus.GetFrustumZoomValue(ref point3D, ref horizontal, ref vertical);
+				if (horizontal < mostLeft.Distance)
 				{
 					mostLeft.Position = point3D;
-					mostLeft.Distance = num;
+					mostLeft.Distance = horizontal;
 				}
-				if (num > mostRight.Distance)
+				if (horizontal > mostRight.Distance)
 				{
 					mostRight.Position = point3D;
-					mostRight.Distance = num;
+					mostRight.Distance = horizontal;
 				}
-				if (num2 < mostTop.Distance)
+				if (vertical < mostTop.Distance)
 				{
 					mostTop.Position = point3D;
-					mostTop.Distance = num2;
+					mostTop.Distance = vertical;
 				}
-				if (num2 > mostBottom.Distance)
+				if (vertical > mostBottom.Distance)
 				{
 					mostBottom.Position = point3D;
-					mostBottom.Distance = num2;
+					mostBottom.Distance = vertical;
 				}
 			}
 		}
@@ -850,15 +850,15 @@ namespace norvoTia.Objects
 			sdMatrix sdMatrix = oCSMatrix.Inverse();
 			sdMatrix.TransFormPts(this.VertexList._array);
 			Line3D line3D = new Line3D(this.VertexList[3], this.VertexList[4]);
-			double num = line3D.Length / 8.0;
-			line3D.Move(new Point3D(line3D.Length / 2.0 + num,
+			double leaderRun = line3D.Length / 8.0;
+			line3D.Move(new Point3D(line3D.Length / 2.0 + leaderRun,
                 (this.Text.Height + (double)this.DimGap) * 1.5 + (double)this.DimGap, 0.0));
 			Point3D point3D = line3D.GetPoint(0.5);
-			Point3D point3D2 = this.VertexList[3].midPoint(this.VertexList[4]);
+			Point3D lineMidPoint = this.VertexList[3].midPoint(this.VertexList[4]);
 			this.LeaderPoints = new Point3D[3];
-			this.LeaderPoints[0] = point3D2;
-			this.LeaderPoints[1] = new Point3D(point3D2.x + num, point3D2.y + (this.Text.Height + (double)this.DimGap), 0.0);
-			this.LeaderPoints[2] = new Point3D(point3D2.x + this.TextFrameCorners[0].Distance(this.TextFrameCorners[1]), point3D2.y + (this.Text.Height + (double)this.DimGap), 0.0);
+			this.LeaderPoints[0] = lineMidPoint;
+			this.LeaderPoints[1] = new Point3D(lineMidPoint.x + leaderRun, lineMidPoint.y + (this.Text.Height + (double)this.DimGap), 0.0);
+			this.LeaderPoints[2] = new Point3D(lineMidPoint.x + this.TextFrameCorners[0].Distance(this.TextFrameCorners[1]), lineMidPoint.y + (this.Text.Height + (double)this.DimGap), 0.0);
 			oCSMatrix.TransFormPts(ref point3D);
 			this.Text.SetWorldVertex(0, point3D);
 			oCSMatrix.TransFormPts(this.VertexList._array);
@@ -897,8 +897,8 @@ namespace norvoTia.Objects
 				this.Text.RebuildText();
 			}
 			Point3D point3D = new Point3D(1.0, 0.0, 0.0);
-			Point3D point3D2 = new Point3D(0.0, 0.0, 0.0);
-			point3D2 = sdMath.Vector(this.ocsPoints[2], this.ocsPoints[3]);
+			Point3D planeNormal = new Point3D(0.0, 0.0, 0.0);
+			planeNormal = sdMath.Vector(this.ocsPoints[2], this.ocsPoints[3]);
 			this.Text.VertexList[0] = new Point3D(0.0, 0.0, 0.0);
 			if (this.dimStyleData.TextVerJustValue == DimTextVerJust.Above)
 			{
@@ -912,23 +912,23 @@ namespace norvoTia.Objects
 				}
 			}
 			Point3D vec = new Point3D(0.0, 0.0, 0.0);
-			point3D2.Normalize();
+			planeNormal.Normalize();
 			point3D.Normalize();
-			vec.crossProd(point3D2, point3D);
+			vec.crossProd(planeNormal, point3D);
 			vec.Normalize();
 			// When the direction is not straight up, it is flipped if its cross product with the
 			// frame axis points downward. This keeps the text from being drawn upside down.
 			if (!point3D.Equal(new Point3D(0.0, 1.0, 0.0)))
 			{
 				Point3D v = new Point3D(0.0, 1.0, 0.0);
-				double num = sdMath.Dot(vec, v);
-				if (num <= 0.0)
+				double upDot = sdMath.Dot(vec, v);
+				if (upDot <= 0.0)
 				{
 					point3D = point3D.InverseVec();
 				}
 			}
 			double measurement = this.Measurement;
-			if (!point3D2.IsNaN() && !point3D.IsNaN())
+			if (!planeNormal.IsNaN() && !point3D.IsNaN())
 			{
 				this.Text.SetOcsOrigin(new Point3D(0.0, 0.0, 0.0));
 				Point3D[] array = this.Document.ActiveView.GetViewAxes();
@@ -964,8 +964,8 @@ namespace norvoTia.Objects
 				}
 				// The text axis is flipped when it points against the view's X axis, so the text
 				// always reads left to right on screen.
-				double num2 = sdMath.Dot(array[0], textAxis);
-				if (num2 < 0.0)
+				double viewXDot = sdMath.Dot(array[0], textAxis);
+				if (viewXDot < 0.0)
 				{
 					textAxis = textAxis.InverseVec();
 				}
@@ -1015,7 +1015,7 @@ namespace norvoTia.Objects
 					}
 					if (this.dimStyleData.TextMovementValue == TextMoveEnum.MoveTextAddLeader || this.dimStyleData.TextMovementValue == default(TextMoveEnum))
 					{
-						Point3D point3D3 = new Point3D();
+						Point3D aboveOffset = new Point3D();
 						if (this.dimStyleData.TextVerJustValue == DimTextVerJust.Above)
 						{
 							Line3D line3D = new Line3D(this.Text.ocsPoints[3], this.Text.ocsPoints[1]);
@@ -1026,13 +1026,13 @@ namespace norvoTia.Objects
 							// placed: the scaled gap plus half the edge length, divided by the
 							// edge length. For example, with a gap of 1 at scale 1, an edge of 4
 							// and a line length of 4, the fraction is (1+2)/4 = 0.75.
-							double num3 = ((double)this.DimGap * this.OverallScale + length / 2.0) / line3D.Length;
-							point3D3 = line3D.GetPoint(num3) - this.Text.VertexList[0];
+							double edgeFraction = ((double)this.DimGap * this.OverallScale + length / 2.0) / line3D.Length;
+							aboveOffset = line3D.GetPoint(edgeFraction) - this.Text.VertexList[0];
 							this.textAboveLine = true;
 						}
 						if (this.TextInside)
 						{
-							this.Text.VertexList[0] += point3D3;
+							this.Text.VertexList[0] += aboveOffset;
 							this.Text.UpdateGeometry();
 						}
 						else
@@ -1041,19 +1041,19 @@ namespace norvoTia.Objects
 							{
 								double ye = this.Text.BoundingCorners[0].Distance(this.Text.BoundingCorners[1]);
 								Line3D line3D2 = new Line3D(this.VertexList[0], this.VertexList[1]);
-								double num4 = 1.0;
+								double arrowFactor = 1.0;
 								if (this.IsTextOutsideArrows() || this.DimFit == DimFitEnum.Arrows || this.DimFit == default(DimFitEnum))
 								{
-									num4 = 2.0;
+									arrowFactor = 2.0;
 								}
-								double num5 = 0.0;
+								double outsideDistance = 0.0;
 								// This is a distance beyond the far end of the diameter: the arrow
 								// size times 1 or 2, times the scale, plus half the text height,
 								// plus the full diameter. Dividing it by the line length makes a
 								// parameter above 1, so the text lands past vertex 1.
-								num5 = this.ArrowSize * num4 * this.OverallScale + ye / 2.0 + line3D2.Length;
-								Point3D point3D5 = line3D2.GetPoint(num5 / line3D2.Length);
-								this.Text.VertexList[0] = point3D5 + point3D3;
+								outsideDistance = this.ArrowSize * arrowFactor * this.OverallScale + ye / 2.0 + line3D2.Length;
+								Point3D outsidePoint = line3D2.GetPoint(outsideDistance / line3D2.Length);
+								this.Text.VertexList[0] = outsidePoint + aboveOffset;
 								this.Text.UpdateGeometry();
 								this.textOutsideLine = true;
 							}
@@ -1063,15 +1063,15 @@ namespace norvoTia.Objects
 								{
 									double ye2 = this.Text.BoundingCorners[0].Distance(this.Text.BoundingCorners[1]);
 									Line3D line3D3 = new Line3D(this.VertexList[0], this.VertexList[1]);
-									double num6 = 1.0;
+									double arrowFactor = 1.0;
 									if (!flag || this.IsTextOutsideArrows() || this.DimFit == DimFitEnum.Arrows || this.DimFit == default(DimFitEnum))
 									{
-										num6 = 2.0;
+										arrowFactor = 2.0;
 									}
-									double num7 = 0.0;
-									num7 = this.ArrowSize * num6 * this.OverallScale + ye2 / 2.0 + line3D3.Length;
-									Point3D point3D6 = line3D3.GetPoint(num7 / line3D3.Length);
-									this.Text.VertexList[0] = point3D6;
+									double outsideDistance = 0.0;
+									outsideDistance = this.ArrowSize * arrowFactor * this.OverallScale + ye2 / 2.0 + line3D3.Length;
+									Point3D outsidePoint = line3D3.GetPoint(outsideDistance / line3D3.Length);
+									this.Text.VertexList[0] = outsidePoint;
 									this.Text.UpdateGeometry();
 									this.textOutsideLine = true;
 								}
@@ -1084,8 +1084,8 @@ namespace norvoTia.Objects
 						Point3D pointAbs2 = this.VertexList[3] - this.Text.ocsPoints[3];
 						line3D4.Move(pointAbs2);
 						double length2 = this.Text.GetLeftEdgeLength();
-						double num8 = ((double)this.DimGap * this.OverallScale + length2 / 2.0) / line3D4.Length;
-						this.Text.VertexList[0] = line3D4.GetPoint(num8);
+						double edgeFraction = ((double)this.DimGap * this.OverallScale + length2 / 2.0) / line3D4.Length;
+						this.Text.VertexList[0] = line3D4.GetPoint(edgeFraction);
 						this.Text.UpdateGeometry();
 						this.textAboveLine = true;
 					}
@@ -1098,7 +1098,7 @@ namespace norvoTia.Objects
 						this.HasLeader = true;
 						// The leader's horizontal run is 0.2 drawing units times the overall
 						// scale.
-						double num9 = 0.2 * this.OverallScale;
+						double leaderRun = 0.2 * this.OverallScale;
 						this.LeaderPoints = new Point3D[2];
 						this.LeaderPoints[0] = this.VertexList[3];
 						Point3D pointAbs3 = sdMath.Vector(this.VertexList[1], this.VertexList[0]);
@@ -1106,20 +1106,20 @@ namespace norvoTia.Objects
 						{
 							pointAbs3 = pointAbs3.InverseVec();
 						}
-						double num10 = this.Text.BoundingCorners[0].Distance(this.Text.BoundingCorners[1]) / 2.0;
+						double halfTextHeight = this.Text.BoundingCorners[0].Distance(this.Text.BoundingCorners[1]) / 2.0;
 						// The text is shifted toward whichever side the dimension direction faces
 						// on screen. The leader's second point moves by the same run, so the
 						// leader ends at the text.
-						num2 = sdMath.Dot(array[0], pointAbs3);
-						if (num2 < 0.0)
+						viewXDot = sdMath.Dot(array[0], pointAbs3);
+						if (viewXDot < 0.0)
 						{
-							this.Text.Move(new Point3D(num10 + num9, 0.0, 0.0));
-							this.LeaderPoints[1] = this.LeaderPoints[0] + new Point3D(num9, 0.0, 0.0);
+							this.Text.Move(new Point3D(halfTextHeight + leaderRun, 0.0, 0.0));
+							this.LeaderPoints[1] = this.LeaderPoints[0] + new Point3D(leaderRun, 0.0, 0.0);
 						}
 						else
 						{
-							this.Text.Move(new Point3D(-(num10 + num9), 0.0, 0.0));
-							this.LeaderPoints[1] = this.LeaderPoints[0] - new Point3D(num9, 0.0, 0.0);
+							this.Text.Move(new Point3D(-(halfTextHeight + leaderRun), 0.0, 0.0));
+							this.LeaderPoints[1] = this.LeaderPoints[0] - new Point3D(leaderRun, 0.0, 0.0);
 						}
 						this.Text.UpdateGeometry();
 					}
@@ -1158,12 +1158,12 @@ namespace norvoTia.Objects
 					// When arrows are drawn outside, the second line runs two arrow sizes past the
 					// far end. If the text sits above the line, it also runs the text width
 					// further, so the line reaches under the text.
-					double num = this.ArrowSize * 2.0 + line3D.Length;
+					double extendedLength = this.ArrowSize * 2.0 + line3D.Length;
 					if (this.dimStyleData.TextVerJustValue == DimTextVerJust.Above)
 					{
-						num += width;
+						extendedLength += width;
 					}
-					Point3D pointAbs5 = line3D.GetPoint(num / line3D.Length);
+					Point3D pointAbs5 = line3D.GetPoint(extendedLength / line3D.Length);
 					this.DimLine2Points[0] = this.VertexList[1];
 					this.DimLine2Points[1] = pointAbs5;
 					// A negative parameter extends the first line backwards past vertex 0 by two
@@ -1185,12 +1185,12 @@ namespace norvoTia.Objects
 					sdBox boundingBox2 = this.Text.GetBoundingBox();
 					Line3D line3D2 = new Line3D(this.VertexList[0], this.VertexList[1]);
 					double width2 = boundingBox2.GetWidth();
-					double num2 = this.ArrowSize * 2.0 + line3D2.Length;
+					double extendedLength = this.ArrowSize * 2.0 + line3D2.Length;
 					if (this.dimStyleData.TextVerJustValue == DimTextVerJust.Above)
 					{
-						num2 += width2;
+						extendedLength += width2;
 					}
-					Point3D pointAbs8 = line3D2.GetPoint(num2 / line3D2.Length);
+					Point3D pointAbs8 = line3D2.GetPoint(extendedLength / line3D2.Length);
 					this.DimLine2Points[0] = pointAbs7;
 					this.DimLine2Points[1] = pointAbs8;
 					return;
@@ -1215,22 +1215,22 @@ namespace norvoTia.Objects
 			sdMatrix sdMatrix = oCSMatrix.Inverse();
 			this.TextFrameCorners = (Point3D[])this.Text.BoundingCorners.Clone();
 			sdMatrix.TransFormPts(this.TextFrameCorners);
-			double num = Math.Abs((double)this.DimGap);
+			double heightRatio = Math.Abs((double)this.DimGap);
 			double dy = this.Text.BoundingCorners[0].Distance(this.Text.BoundingCorners[1]);
-			num /= dy;
+			heightRatio /= dy;
 			// The scale is 1 plus the gap divided by the height. For example, a gap of 0.5 on a
 			// text 2 units high scales by 1.25.
-			double num2 = num + 1.0;
-			double num3 = Math.Abs((double)this.DimGap);
+			double heightScale = heightRatio + 1.0;
+			double widthScale = Math.Abs((double)this.DimGap);
 			dy = this.Text.BoundingCorners[0].Distance(this.Text.BoundingCorners[3]);
 			// The horizontal factor divides by half the width. For example, a gap of 0.5 on a text
 			// 4 wide gives 1 + 0.5/2 = 1.25.
-			num3 /= dy / 2.0;
-			num3 += 1.0;
-			sdMatrix sdMatrix2 = new sdMatrix();
-			sdMatrix2.SetIdentity();
-			sdMatrix2.Scale(num2, num3, 1.0, this.TextFrameCorners[0].midPoint(this.TextFrameCorners[2]));
-			sdMatrix2.TransFormPts(this.TextFrameCorners);
+			widthScale /= dy / 2.0;
+			widthScale += 1.0;
+			sdMatrix frameScale = new sdMatrix();
+			frameScale.SetIdentity();
+			frameScale.Scale(heightScale, widthScale, 1.0, this.TextFrameCorners[0].midPoint(this.TextFrameCorners[2]));
+			frameScale.TransFormPts(this.TextFrameCorners);
 			oCSMatrix.TransFormPts(this.TextFrameCorners);
 		}
 		internal bool IsTextOutsideArrows()
@@ -1350,22 +1350,22 @@ namespace norvoTia.Objects
 		/// </summary>
 		private bool TextDoesNotFit()
 		{
-			double num = this.textWidth;
-			double num2 = this.VertexList[0].Distance(this.VertexList[1]);
+			double width = this.textWidth;
+			double lineLength = this.VertexList[0].Distance(this.VertexList[1]);
 			if (this.dimStyleData.TextVerJustValue == DimTextVerJust.Above)
 			{
-				if (this.IsTooShort(num2))
+				if (this.IsTooShort(lineLength))
 				{
 					return true;
 				}
-				if (num >= num2)
+				if (width >= lineLength)
 				{
 					return true;
 				}
 			}
 			else
 			{
-				if (num + this.ArrowSize * this.OverallScale * 2.0 > num2)
+				if (width + this.ArrowSize * this.OverallScale * 2.0 > lineLength)
 				{
 					return true;
 				}
@@ -1378,9 +1378,9 @@ namespace norvoTia.Objects
 			{
 				return false;
 			}
-			double num = this.textWidth;
-			double num2 = this.VertexList[0].Distance(this.VertexList[1]);
-			if (num > num2)
+			double width = this.textWidth;
+			double lineLength = this.VertexList[0].Distance(this.VertexList[1]);
+			if (width > lineLength)
 			{
 				return true;
 			}
@@ -1514,15 +1514,15 @@ namespace norvoTia.Objects
 			Point3D result = p2;
 			if (point3DList.Count > 0)
 			{
-				double num = p1.Distance(point3DList[0]);
-				double num2 = num;
+				double distance = p1.Distance(point3DList[0]);
+				double bestDistance = distance;
 				result = point3DList[0];
 				for (int j = 1; j < point3DList.Count; j++)
 				{
-					num = p1.Distance(point3DList[j]);
-					if (num < num2)
+					distance = p1.Distance(point3DList[j]);
+					if (distance < bestDistance)
 					{
-						num2 = num;
+						bestDistance = distance;
 						result = point3DList[j];
 					}
 				}
@@ -1751,9 +1751,9 @@ namespace norvoTia.Objects
 		internal override void MoveVertexWindow(int vertexNum, Point2D pt0, Point2D pt1)
 		{
 			Point3D point3D = this.VertexList[vertexNum];
-			Point3D point3D2 = this.document.GetMapPoint(new Point2D(pt0.X, pt0.Y));
-			Point3D point3D3 = this.document.GetMapPoint(new Point2D(pt1.X, pt1.Y));
-			Point3D pointAbs = point3D3 - point3D2;
+			Point3D startPoint = this.document.GetMapPoint(new Point2D(pt0.X, pt0.Y));
+			Point3D endPoint = this.document.GetMapPoint(new Point2D(pt1.X, pt1.Y));
+			Point3D pointAbs = endPoint - startPoint;
 			if (this.VertexList.Count >= 3)
 			{
 				this.MoveVertexByWindow(vertexNum, pt1);
@@ -1769,23 +1769,23 @@ namespace norvoTia.Objects
 		public override void SetWorldVertex(int vertexNum, Point3D point)
 		{
 			Point3D point3D = this.VertexList[vertexNum];
-			Point3D point3D2 = new Point3D(0.0, 0.0, 0.0);
-			Point3D point3D3 = this.ocsPoints[0];
-			Point3D point3D4 = this.ocsPoints[1];
-			Point3D point3D5 = this.ocsPoints[3];
-			Point3D point3D6 = sdMath.PlaneScaledNormal(new Point3D[]
+			Point3D projectedPoint = new Point3D(0.0, 0.0, 0.0);
+			Point3D xAxisEnd = this.ocsPoints[0];
+			Point3D yAxisEnd = this.ocsPoints[1];
+			Point3D ocsOrigin = this.ocsPoints[3];
+			Point3D normalOffset = sdMath.PlaneScaledNormal(new Point3D[]
 			{
-				new Point3D(point3D3),
-				new Point3D(point3D5),
-				new Point3D(point3D4)
+				new Point3D(xAxisEnd),
+				new Point3D(ocsOrigin),
+				new Point3D(yAxisEnd)
 			}, point);
-			point3D2.X = point.X - point3D6.X;
-			point3D2.Y = point.Y - point3D6.Y;
-			point3D2.Z = point.Z - point3D6.Z;
+			projectedPoint.X = point.X - normalOffset.X;
+			projectedPoint.Y = point.Y - normalOffset.Y;
+			projectedPoint.Z = point.Z - normalOffset.Z;
 			Point3D pointAbs3 = new Point3D(0.0, 0.0, 0.0);
-            pointAbs3.X = point3D2.X - point3D.X;
-            pointAbs3.Y = point3D2.Y - point3D.Y;
-            pointAbs3.Z = point3D2.Z - point3D.Z;
+            pointAbs3.X = projectedPoint.X - point3D.X;
+            pointAbs3.Y = projectedPoint.Y - point3D.Y;
+            pointAbs3.Z = projectedPoint.Z - point3D.Z;
 			this.OffsetVertex(vertexNum, pointAbs3);
 			if (this.VertexList.Count >= 3)
 			{
@@ -1981,23 +1981,23 @@ namespace norvoTia.Objects
 				if (this.DimensionType == default(DimType))
 				{
 					this.VertexList[vertexNum] += vec;
-					Point3D point3D = new Point3D(this.VertexList[0]);
-					Point3D point3D2 = new Point3D(this.VertexList[1]);
-					Point3D point3D3 = new Point3D(this.VertexList[2]);
-					Point3D point3D4 = sdMath.Vector(this.ocsPoints[2], this.ocsPoints[3]);
-					Point3D point3D5 = new Point3D(0.0, 0.0, 0.0);
-					point3D5.X = point3D4.X + point3D.X;
-					point3D5.Y = point3D4.Y + point3D.Y;
-					point3D5.Z = point3D4.Z + point3D.Z;
+					Point3D vertex0 = new Point3D(this.VertexList[0]);
+					Point3D vertex1 = new Point3D(this.VertexList[1]);
+					Point3D vertex2 = new Point3D(this.VertexList[2]);
+					Point3D planeNormal = sdMath.Vector(this.ocsPoints[2], this.ocsPoints[3]);
+					Point3D normalPoint = new Point3D(0.0, 0.0, 0.0);
+					normalPoint.X = planeNormal.X + vertex0.X;
+					normalPoint.Y = planeNormal.Y + vertex0.Y;
+					normalPoint.Z = planeNormal.Z + vertex0.Z;
 					Point3D pointAbs = sdMath.PlaneScaledNormal(new Point3D[]
 					{
-						new Point3D(point3D5),
-						new Point3D(point3D),
-						new Point3D(point3D2)
-					}, point3D3);
-					this.VertexList[3] = point3D;
+						new Point3D(normalPoint),
+						new Point3D(vertex0),
+						new Point3D(vertex1)
+					}, vertex2);
+					this.VertexList[3] = vertex0;
 					this.VertexList[3] += pointAbs;
-					this.VertexList[4] = point3D2;
+					this.VertexList[4] = vertex1;
 					this.VertexList[4] += pointAbs;
 				}
 				else
@@ -2048,27 +2048,27 @@ namespace norvoTia.Objects
 				if (this.DimensionType == default(DimType))
 				{
 					this.VertexList[vertexNum] += vec;
-					Point3D point3D = new Point3D(this.VertexList[0]);
-					Point3D point3D2 = new Point3D(this.VertexList[1]);
-					Point3D point3D3 = new Point3D(this.VertexList[2]);
-					Point3D point3D4 = sdMath.Vector(this.ocsPoints[2], this.ocsPoints[3]);
-					Point3D point3D5 = new Point3D(0.0, 0.0, 0.0);
-					point3D5.X = point3D4.X + point3D.X;
-					point3D5.Y = point3D4.Y + point3D.Y;
-					point3D5.Z = point3D4.Z + point3D.Z;
+					Point3D vertex0 = new Point3D(this.VertexList[0]);
+					Point3D vertex1 = new Point3D(this.VertexList[1]);
+					Point3D vertex2 = new Point3D(this.VertexList[2]);
+					Point3D planeNormal = sdMath.Vector(this.ocsPoints[2], this.ocsPoints[3]);
+					Point3D normalPoint = new Point3D(0.0, 0.0, 0.0);
+					normalPoint.X = planeNormal.X + vertex0.X;
+					normalPoint.Y = planeNormal.Y + vertex0.Y;
+					normalPoint.Z = planeNormal.Z + vertex0.Z;
 					Point3D pointAbs = sdMath.PlaneScaledNormal(new Point3D[]
 					{
-						new Point3D(point3D5),
-						new Point3D(point3D),
-						new Point3D(point3D2)
-					}, point3D3);
+						new Point3D(normalPoint),
+						new Point3D(vertex0),
+						new Point3D(vertex1)
+					}, vertex2);
 					if (double.IsNaN(pointAbs.x))
 					{
 						return;
 					}
-					this.VertexList[3] = point3D;
+					this.VertexList[3] = vertex0;
 					this.VertexList[3] += pointAbs;
-					this.VertexList[4] = point3D2;
+					this.VertexList[4] = vertex1;
 					this.VertexList[4] += pointAbs;
 					return;
 				}
@@ -2273,17 +2273,17 @@ namespace norvoTia.Objects
 			dw.WriteDoubleValue(15, array[1].X);
 			dw.WriteDoubleValue(25, array[1].Y);
 			dw.WriteDoubleValue(35, array[1].Z);
-			Point3D[] array2 = new Point3D[2];
-			array2[0] = this.ocsPoints[0];
-			array2[1] = this.ocsPoints[3];
-			sdMatrix2.TransFormPts(array2);
-			Point3D vec = array2[0] - array2[1];
-			double num2 = sdMath.FindAngle(vec);
+			Point3D[] textEdge = new Point3D[2];
+			textEdge[0] = this.ocsPoints[0];
+			textEdge[1] = this.ocsPoints[3];
+			sdMatrix2.TransFormPts(textEdge);
+			Point3D vec = textEdge[0] - textEdge[1];
+			double textRotation = sdMath.FindAngle(vec);
 			// The rotation is written directly to the stream and only when it is nonzero.
-			if (num2 != 0.0)
+			if (textRotation != 0.0)
 			{
 				sw.WriteLine(" 50");
-				sw.WriteLine(num2.ToString());
+				sw.WriteLine(textRotation.ToString());
 			}
 			// Dimension variable overrides are written as extended data: each 1070 code number is
 			// followed by its value.
