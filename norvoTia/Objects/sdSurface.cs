@@ -421,33 +421,33 @@ namespace norvoTia.Objects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void TriangulateCap(bool a, Polygons b, List<Point2D> c, int[] d)
 		{
-			int num = 10000;
-			double[] array = new double[num];
-			int[] array2 = new int[num];
-			int num2 = 0;
-			int num3 = 0;
-			double[] array3 = null;
-			int num4 = 0;
-			int[] array4 = null;
-			int num5 = 0;
-			double[] array5 = null;
-			int num6 = 0;
-			int num7 = 0;
-			int num8 = 0;
-			num4 = c.Count;
+			int outputSize = 10000;
+			double[] outPoints = new double[outputSize];
+			int[] outTriangles = new int[outputSize];
+			int outPointCount = 0;
+			int triangleCount = 0;
+			double[] points = null;
+			int pointCount = 0;
+			int[] segments = null;
+			int segmentCount = 0;
+			double[] holeCentroids = null;
+			int holeCount = 0;
+			int pointIndex = 0;
+			int writeIndex = 0;
+			pointCount = c.Count;
 			if (b != null)
 			{
 				for (int i = 0; i < b.Count; i++)
 				{
-					num4 += b[i].profile.Count;
+					pointCount += b[i].profile.Count;
 				}
 			}
-			array3 = new double[num4 * 2];
+			points = new double[pointCount * 2];
 			for (int i = 0; i < c.Count; i++)
 			{
-				array3[num8++] = c[i].X;
-				array3[num8++] = c[i].Y;
-				num7++;
+				points[writeIndex++] = c[i].X;
+				points[writeIndex++] = c[i].Y;
+				pointIndex++;
 			}
 			if (b != null)
 			{
@@ -456,66 +456,66 @@ namespace norvoTia.Objects
 					for (int j = 0; j < b[i].profile.Count; j++)
 					{
 						Point2D point2D = b[i].profile[j];
-						array3[num8++] = point2D.X;
-						array3[num8++] = point2D.Y;
-						num7++;
+						points[writeIndex++] = point2D.X;
+						points[writeIndex++] = point2D.Y;
+						pointIndex++;
 					}
 				}
 			}
-			num5 = num4;
-			array4 = new int[num5 * 2];
-			num8 = 0;
-			num7 = 0;
+			segmentCount = pointCount;
+			segments = new int[segmentCount * 2];
+			writeIndex = 0;
+			pointIndex = 0;
 			// Boundary segments are index pairs. Each loop is closed by a last pair back to its
 			// first point, so the outer loop uses c.Count pairs.
 			for (int i = 0; i < c.Count - 1; i++)
 			{
-				array4[num8++] = i;
-				array4[num8++] = i + 1;
-				num7++;
+				segments[writeIndex++] = i;
+				segments[writeIndex++] = i + 1;
+				pointIndex++;
 			}
-			array4[num8++] = c.Count - 1;
-			array4[num8++] = 0;
-			num7++;
+			segments[writeIndex++] = c.Count - 1;
+			segments[writeIndex++] = 0;
+			pointIndex++;
 			if (b != null)
 			{
 				for (int i = 0; i < b.Count; i++)
 				{
-					int num9 = num7;
+					int loopStart = pointIndex;
 					for (int j = 0; j < b[i].profile.Count - 1; j++)
 					{
-						array4[num8++] = num7;
-						array4[num8++] = num7 + 1;
-						num7++;
+						segments[writeIndex++] = pointIndex;
+						segments[writeIndex++] = pointIndex + 1;
+						pointIndex++;
 					}
-					array4[num8++] = num7;
-					array4[num8++] = num9;
-					num7++;
+					segments[writeIndex++] = pointIndex;
+					segments[writeIndex++] = loopStart;
+					pointIndex++;
 				}
 			}
 			if (b != null)
 			{
-				num8 = 0;
-				num6 = b.Count;
+				writeIndex = 0;
+				holeCount = b.Count;
 				// One centroid per hole is passed so the native routine can tell which regions to
 				// leave empty.
-				array5 = new double[b.Count * 2];
+				holeCentroids = new double[b.Count * 2];
 				for (int i = 0; i < b.Count; i++)
 				{
-					array5[num8++] = b[i].Centroid.X;
-					array5[num8++] = b[i].Centroid.Y;
+					holeCentroids[writeIndex++] = b[i].Centroid.X;
+					holeCentroids[writeIndex++] = b[i].Centroid.Y;
 				}
 			}
 			else
 			{
-				num6 = 0;
+				holeCount = 0;
 			}
-			sdSurface.Triangulation("", array3, num4, array4, num5, array5, num6, array, ref num2, array2, ref num3);
-			for (int i = 0; i < num3; i++)
+			sdSurface.Triangulation("", points, pointCount, segments, segmentCount, holeCentroids, holeCount, outPoints, ref outPointCount, outTriangles, ref triangleCount);
+			for (int i = 0; i < triangleCount; i++)
 			{
-				int index = d[array2[i * 3]];
-				int index2 = d[array2[i * 3 + 1]];
-				int index3 = d[array2[i * 3 + 2]];
+				int index = d[outTriangles[i * 3]];
+				int index2 = d[outTriangles[i * 3 + 1]];
+				int index3 = d[outTriangles[i * 3 + 2]];
 				// Each triangle is stored as a quad with its last index repeated, keeping all
 				// faces four-sided.
 				Face3d face3d = new Face3d(index, index2, index3, index3);
@@ -534,41 +534,41 @@ namespace norvoTia.Objects
 		{
 			h = -h;
 			int count = pList.Count;
-			int[] array = new int[200];
-			int num = 0;
-			int[] array2 = new int[200];
-			int num2 = 0;
-			int[] array3 = new int[200];
-			int num3 = 0;
-			int[][] array4 = new int[holes.Count][];
-			int[] array5 = new int[holes.Count];
+			int[] bottomCap = new int[200];
+			int bottomCount = 0;
+			int[] topCap = new int[200];
+			int topCount = 0;
+			int[] outlineRing = new int[200];
+			int outlineRingCount = 0;
+			int[][] holeRings = new int[holes.Count][];
+			int[] holeRingCounts = new int[holes.Count];
 			for (int i = 0; i < holes.Count; i++)
 			{
-				array4[i] = new int[holes[i].profile.Count * 2];
+				holeRings[i] = new int[holes[i].profile.Count * 2];
 			}
 			for (int i = 0; i < count; i++)
 			{
-				array[num++] = base.Vertices.Count;
-				array3[num3++] = base.Vertices.Count;
+				bottomCap[bottomCount++] = base.Vertices.Count;
+				outlineRing[outlineRingCount++] = base.Vertices.Count;
 				base.Vertices.Add(new sdVertex(pList[i].X, pList[i].Y, 0.0, this));
 			}
 			for (int i = 0; i < count; i++)
 			{
-				array2[num2++] = base.Vertices.Count;
-				array3[num3++] = base.Vertices.Count;
+				topCap[topCount++] = base.Vertices.Count;
+				outlineRing[outlineRingCount++] = base.Vertices.Count;
 				base.Vertices.Add(new sdVertex(pList[i].X, pList[i].Y, h, this));
 			}
-			int num4 = 0;
-			// array3 lists the bottom ring then the top ring, which is the layout AddSideFaces
+			int ringStart = 0;
+			// outlineRing lists the bottom ring then the top ring, which is the layout AddSideFaces
 			// expects for a ring of size count.
-			this.AddSideFaces(count, ref num4, false, array3);
+			this.AddSideFaces(count, ref ringStart, false, outlineRing);
 			for (int i = 0; i < holes.Count; i++)
 			{
 				for (int j = 0; j < holes[i].profile.Count; j++)
 				{
 					Point2D point2D = holes[i].profile[j];
-					array4[i][array5[i]++] = base.Vertices.Count;
-					array[num++] = base.Vertices.Count;
+					holeRings[i][holeRingCounts[i]++] = base.Vertices.Count;
+					bottomCap[bottomCount++] = base.Vertices.Count;
 					base.Vertices.Add(new sdVertex(point2D.X, point2D.Y, 0.0, this));
 				}
 			}
@@ -577,28 +577,28 @@ namespace norvoTia.Objects
 				for (int j = 0; j < holes[i].profile.Count; j++)
 				{
 					Point2D point2D = holes[i].profile[j];
-					array4[i][array5[i]++] = base.Vertices.Count;
-					array2[num2++] = base.Vertices.Count;
+					holeRings[i][holeRingCounts[i]++] = base.Vertices.Count;
+					topCap[topCount++] = base.Vertices.Count;
 					base.Vertices.Add(new sdVertex(point2D.X, point2D.Y, h, this));
 				}
 			}
-			this.TriangulateCap(false, holes, pList, array);
-			this.TriangulateCap(false, holes, pList, array2);
+			this.TriangulateCap(false, holes, pList, bottomCap);
+			this.TriangulateCap(false, holes, pList, topCap);
 			for (int i = 0; i < holes.Count; i++)
 			{
-				num4 = 0;
-				this.AddSideFaces(holes[i].profile.Count, ref num4, false, array4[i]);
+				ringStart = 0;
+				this.AddSideFaces(holes[i].profile.Count, ref ringStart, false, holeRings[i]);
 			}
 		}
 
 		/// <summary>
 		/// Adds one quad per edge between ring d[b..] and the ring a entries after it. The last
-		/// quad wraps back to the ring start num. c reverses the winding, and b advances by a.
+		/// quad wraps back to ringStart. c reverses the winding, and b advances by a.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void AddSideFaces(int a, ref int b, bool c, int[] d)
 		{
-			int num = b;
+			int ringStart = b;
 			if (!c)
 			{
 				for (int i = 0; i < a - 1; i++)
@@ -607,7 +607,7 @@ namespace norvoTia.Objects
 					this.AddFace(face);
 					b++;
 				}
-				Face3d face2 = new Face3d(d[num], d[num + a], d[a + b], d[b]);
+				Face3d face2 = new Face3d(d[ringStart], d[ringStart + a], d[a + b], d[b]);
 				this.AddFace(face2);
 				b++;
 				return;
@@ -618,7 +618,7 @@ namespace norvoTia.Objects
 				this.AddFace(face3);
 				b++;
 			}
-			Face3d face4 = new Face3d(d[b], d[a + b], d[num + a], d[num]);
+			Face3d face4 = new Face3d(d[b], d[a + b], d[ringStart + a], d[ringStart]);
 			this.AddFace(face4);
 			b++;
 		}
@@ -673,31 +673,31 @@ namespace norvoTia.Objects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal override void FindExtremeVertices(BoundsProbe mostLeft, BoundsProbe mostRight, BoundsProbe mostTop, BoundsProbe mostBottom, sdFrustum frus)
 		{
-			double num = 0.0;
-			double num2 = 0.0;
+			double horizontal = 0.0;
+			double vertical = 0.0;
 			for (int i = 0; i < base.Vertices.Count; i++)
 			{
 				Point3D point = base.Vertices[i].point;
-				frus.GetFrustumZoomValue(ref point, ref num, ref num2);
-				if (num < mostLeft.Distance)
+				frus.GetFrustumZoomValue(ref point, ref horizontal, ref vertical);
+				if (horizontal < mostLeft.Distance)
 				{
 					mostLeft.Position = base.Vertices[i].point;
-					mostLeft.Distance = num;
+					mostLeft.Distance = horizontal;
 				}
-				if (num > mostRight.Distance)
+				if (horizontal > mostRight.Distance)
 				{
 					mostRight.Position = base.Vertices[i].point;
-					mostRight.Distance = num;
+					mostRight.Distance = horizontal;
 				}
-				if (num2 < mostTop.Distance)
+				if (vertical < mostTop.Distance)
 				{
 					mostTop.Position = base.Vertices[i].point;
-					mostTop.Distance = num2;
+					mostTop.Distance = vertical;
 				}
-				if (num2 > mostBottom.Distance)
+				if (vertical > mostBottom.Distance)
 				{
 					mostBottom.Position = base.Vertices[i].point;
-					mostBottom.Distance = num2;
+					mostBottom.Distance = vertical;
 				}
 			}
 		}
@@ -858,7 +858,7 @@ namespace norvoTia.Objects
 			}
 			this.buffersBuilt = true;
 			this.vertexBuffer = new double[count * 4 * 3];
-			int num = 0;
+			int vertexPos = 0;
 			for (int i = 0; i < count; i++)
 			{
 				Face3d face3d = this.FaceList[i];
@@ -867,23 +867,23 @@ namespace norvoTia.Objects
 				{
 					array[j] = Math.Abs(face3d.Index[j]);
 					sdVertex sdVertex = base.Vertices[array[j]];
-					this.vertexBuffer[num++] = sdVertex.X;
-					this.vertexBuffer[num++] = sdVertex.Y;
-					this.vertexBuffer[num++] = sdVertex.Z;
+					this.vertexBuffer[vertexPos++] = sdVertex.X;
+					this.vertexBuffer[vertexPos++] = sdVertex.Y;
+					this.vertexBuffer[vertexPos++] = sdVertex.Z;
 					this.bufferVertexCount++;
 				}
 			}
 			this.normalBuffer = new double[count * 4 * 3];
-			int num2 = 0;
+			int writePos = 0;
 			for (int i = 0; i < count; i++)
 			{
 				Face3d face3d2 = this.FaceList[i];
 				Point3D point3D = face3d2.ComputeNormal();
 				for (int j = 0; j < face3d2.Index.Length; j++)
 				{
-					this.normalBuffer[num2++] = point3D.X;
-					this.normalBuffer[num2++] = point3D.Y;
-					this.normalBuffer[num2++] = point3D.Z;
+					this.normalBuffer[writePos++] = point3D.X;
+					this.normalBuffer[writePos++] = point3D.Y;
+					this.normalBuffer[writePos++] = point3D.Z;
 				}
 			}
 			Face3d face3d3 = this.FaceList[0];
@@ -895,7 +895,7 @@ namespace norvoTia.Objects
 			{
 				this.primitiveMode = 1;
 			}
-			num2 = 0;
+			writePos = 0;
 			// Texture storage assumes every face has as many coordinates as the first face has
 			// indices.
 			this.textureBuffer = new double[count * face3d3.Index.Length * 2];
@@ -904,8 +904,8 @@ namespace norvoTia.Objects
 				Face3d face3d4 = this.FaceList[i];
 				for (int j = 0; j < face3d4.textureCoords.Count; j++)
 				{
-					this.textureBuffer[num2++] = face3d4.textureCoords[j].X;
-					this.textureBuffer[num2++] = face3d4.textureCoords[j].Y;
+					this.textureBuffer[writePos++] = face3d4.textureCoords[j].X;
+					this.textureBuffer[writePos++] = face3d4.textureCoords[j].Y;
 				}
 			}
 		}
@@ -985,10 +985,10 @@ namespace norvoTia.Objects
 			{
 				// Any exception while building faces is swallowed, so a bad grid leaves faces only
 				// partly built and raises no error.
-				int num = this.AddGridFaces(a, 0, 0, a, true, c);
+				int stopIndex = this.AddGridFaces(a, 0, 0, a, true, c);
 				if (b)
 				{
-					this.AddGridFaces(a, this.Vertices.Count, num, 0, false, c);
+					this.AddGridFaces(a, this.Vertices.Count, stopIndex, 0, false, c);
 				}
 			}
 			catch (Exception)
@@ -1137,13 +1137,13 @@ namespace norvoTia.Objects
 			// negative, when the run crosses a second boundary.
 			DateTime now = DateTime.Now;
 			int millisecond = now.Millisecond;
-			int num2 = this.ControlCountU;
+			int controlCountU = this.ControlCountU;
 			int controlCountV = this.ControlCountV;
 			int k = this.Columns;
 			int l = this.Rows;
 			int p = this.DegreeU;
 			int q = this.DegreeV;
-			int num3 = 0;
+			int extraRow = 0;
 			float[] array;
 			if (this.Closed)
 			{
@@ -1156,30 +1156,30 @@ namespace norvoTia.Objects
 			{
 				array = new float[base.VertexList.Count * 4 + 2];
 			}
-			int num4 = 1;
+			int writeIndex = 1;
 			for (int i = 0; i < base.VertexList.Count; i++)
 			{
-				array[num4++] = (float)base.VertexList[i].x;
-				array[num4++] = (float)base.VertexList[i].y;
-				array[num4++] = (float)base.VertexList[i].z;
-				array[num4++] = 1f;
+				array[writeIndex++] = (float)base.VertexList[i].x;
+				array[writeIndex++] = (float)base.VertexList[i].y;
+				array[writeIndex++] = (float)base.VertexList[i].z;
+				array[writeIndex++] = 1f;
 			}
 			if (this.Closed)
 			{
 				for (int i = 0; i < controlCountV; i++)
 				{
-					array[num4++] = (float)base.VertexList[i].x;
-					array[num4++] = (float)base.VertexList[i].y;
-					array[num4++] = (float)base.VertexList[i].z;
-					array[num4++] = 1f;
+					array[writeIndex++] = (float)base.VertexList[i].x;
+					array[writeIndex++] = (float)base.VertexList[i].y;
+					array[writeIndex++] = (float)base.VertexList[i].z;
+					array[writeIndex++] = 1f;
 				}
-				num3 = 1;
+				extraRow = 1;
 			}
-			this.EvaluateSurface(array, k, l, num2, controlCountV, p, q, this.Polyface.VertexList, num3);
+			this.EvaluateSurface(array, k, l, controlCountU, controlCountV, p, q, this.Polyface.VertexList, extraRow);
 			this.Polyface.DrawWithAssign(this.document.ActiveRenderer, 1);
-			int millisecond2 = DateTime.Now.Millisecond;
-			double num5 = (millisecond2 - millisecond) / 1000.0;
-			Console.WriteLine(Resources.StringTable.GetString2(22046) + num5);
+			int endMillisecond = DateTime.Now.Millisecond;
+			double elapsedSeconds = (endMillisecond - millisecond) / 1000.0;
+			Console.WriteLine(Resources.StringTable.GetString2(22046) + elapsedSeconds);
 			this.Polyface.buffersDirty = true;
 		}
 
@@ -1187,7 +1187,7 @@ namespace norvoTia.Objects
 		public void RegenSurfaceFaceVertex()
 		{
 			this.Polyface.document = this.document;
-			int num = this.ControlCountU;
+			int controlCountU = this.ControlCountU;
 			int controlCountV = this.ControlCountV;
 			int k = this.Columns;
 			int l = this.Rows;
@@ -1202,25 +1202,25 @@ namespace norvoTia.Objects
 			{
 				array = new float[base.VertexList.Count * 4 + 2];
 			}
-			int num2 = 0;
-			int num3 = 1;
+			int extraRow = 0;
+			int writeIndex = 1;
 			for (int i = 0; i < base.VertexList.Count; i++)
 			{
-				array[num3++] = (float)base.VertexList[i].x;
-				array[num3++] = (float)base.VertexList[i].y;
-				array[num3++] = (float)base.VertexList[i].z;
-				array[num3++] = 1f;
+				array[writeIndex++] = (float)base.VertexList[i].x;
+				array[writeIndex++] = (float)base.VertexList[i].y;
+				array[writeIndex++] = (float)base.VertexList[i].z;
+				array[writeIndex++] = 1f;
 			}
 			if (this.Closed)
 			{
 				for (int i = 0; i < controlCountV; i++)
 				{
-					array[num3++] = (float)base.VertexList[i].x;
-					array[num3++] = (float)base.VertexList[i].y;
-					array[num3++] = (float)base.VertexList[i].z;
-					array[num3++] = 1f;
+					array[writeIndex++] = (float)base.VertexList[i].x;
+					array[writeIndex++] = (float)base.VertexList[i].y;
+					array[writeIndex++] = (float)base.VertexList[i].z;
+					array[writeIndex++] = 1f;
 				}
-				num2 = 1;
+				extraRow = 1;
 			}
 			this.Polyface.Vertices.Clear();
 			this.Polyface.VertexList.Clear();
@@ -1230,7 +1230,7 @@ namespace norvoTia.Objects
 			{
 				this.Polyface.Vertices.Add(new sdVertex(new Point3D(0), this.Polyface));
 			}
-			this.EvaluateSurface(array, k, l, num, controlCountV, p, q, this.Polyface.VertexList, num2);
+			this.EvaluateSurface(array, k, l, controlCountU, controlCountV, p, q, this.Polyface.VertexList, extraRow);
 			this.Polyface.FaceList.Clear();
 			// Faces are rebuilt only after the new sample points exist, because they index into
 			// the polyface vertices.
@@ -1248,87 +1248,87 @@ namespace norvoTia.Objects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void EvaluateSurface(float[] Vertices, int P, int Q, int m, int M, int N, int W, Point3DList vge, int nmin)
 		{
-			int num = m + P;
-			int num2 = M + Q;
-			int[] array = new int[num + 1];
-			int[] array2 = new int[num2 + 1];
-			float[] array3 = new float[m + 1];
-			float[] array4 = new float[M + 1];
-			for (int i = 1; i <= num; i++)
+			int knotCountU = m + P;
+			int knotCountV = M + Q;
+			int[] knotsU = new int[knotCountU + 1];
+			int[] knotsV = new int[knotCountV + 1];
+			float[] basisU = new float[m + 1];
+			float[] basisV = new float[M + 1];
+			for (int i = 1; i <= knotCountU; i++)
 			{
-				array[i] = 0;
+				knotsU[i] = 0;
 			}
-			for (int i = 1; i <= num2; i++)
+			for (int i = 1; i <= knotCountV; i++)
 			{
-				array2[i] = 0;
+				knotsV[i] = 0;
 			}
 			for (int i = 1; i <= m; i++)
 			{
-				array3[i] = 0f;
+				basisU[i] = 0f;
 			}
 			for (int i = 1; i <= M; i++)
 			{
-				array4[i] = 0f;
+				basisV[i] = 0f;
 			}
-			this.BuildKnotVector(m, P, array);
-			this.BuildKnotVector(M, Q, array2);
+			this.BuildKnotVector(m, P, knotsU);
+			this.BuildKnotVector(M, Q, knotsV);
 			// Parameter step per sample. Example: m = 4, P = 3 gives a top knot of 2, so N = 5
 			// samples step by 0.5 and land on 0, 0.5, 1, 1.5, 2. N or W equal to 1 divides by
 			// zero, which yields infinity in float and does not throw.
-			float num3 = array[num] / (float)(N - 1);
-			float num4 = array2[num2] / (float)(W - 1);
-			float num5 = 0f;
-			int num6 = 0;
+			float stepU = knotsU[knotCountU] / (float)(N - 1);
+			float stepV = knotsV[knotCountV] / (float)(W - 1);
+			float u = 0f;
+			int sampleIndex = 0;
 			Point3D point3D = new Point3D(0.0, 0.0, 0.0);
 			for (int i = 1; i <= N; i++)
 			{
 				// Float steps can fall just short of the top knot, so the last sample is snapped
 				// onto it. Without the snap, the half-open span test in BasisFunctions would leave
 				// every basis zero at the end.
-				if (array[num] - num5 < 5E-06)
+				if (knotsU[knotCountU] - u < 5E-06)
 				{
-					num5 = array[num];
+					u = knotsU[knotCountU];
 				}
-				this.BasisFunctions(P, num5, m, array, array3);
-				float num7 = 0f;
+				this.BasisFunctions(P, u, m, knotsU, basisU);
+				float v = 0f;
 				for (int j = 1; j <= W; j++)
 				{
-					if (array2[num2] - num7 < 5E-06)
+					if (knotsV[knotCountV] - v < 5E-06)
 					{
-						num7 = array2[num2];
+						v = knotsV[knotCountV];
 					}
-					this.BasisFunctions(Q, num7, M, array2, array4);
+					this.BasisFunctions(Q, v, M, knotsV, basisV);
 					// The weighted sum is the divisor that makes the result rational. If every
 					// weight or basis is zero it is 0, and the point becomes NaN.
-					float num8 = this.WeightSum(Vertices, array3, array4, m, M);
+					float weightSum = this.WeightSum(Vertices, basisU, basisV, m, M);
 					for (int k = 1; k <= m + nmin; k++)
 					{
-						if (array3[k % (m + 1)] != 0f)
+						if (basisU[k % (m + 1)] != 0f)
 						{
-							int num9 = 4 * M * (k - 1);
+							int rowOffset = 4 * M * (k - 1);
 							for (int l = 1; l <= M; l++)
 							{
-								if (array4[l] != 0f)
+								if (basisV[l] != 0f)
 								{
-									int num10 = num9 + 4 * (l - 1) + 1;
-									float num11 = array3[k % (m + 1)] * array4[l] / num8;
-									point3D.x = point3D.x + (double)(Vertices[num10] * num11);
-									point3D.y = point3D.y + (double)(Vertices[num10 + 1] * num11);
-									point3D.z = point3D.z + (double)(Vertices[num10 + 2] * num11);
+									int vertexOffset = rowOffset + 4 * (l - 1) + 1;
+									float factor = basisU[k % (m + 1)] * basisV[l] / weightSum;
+									point3D.x = point3D.x + (double)(Vertices[vertexOffset] * factor);
+									point3D.y = point3D.y + (double)(Vertices[vertexOffset + 1] * factor);
+									point3D.z = point3D.z + (double)(Vertices[vertexOffset + 2] * factor);
 								}
 							}
 						}
 					}
 					// Writes straight into the list's backing array. That array must already hold
 					// N * W slots, and the list count is not changed here.
-					vge._array[num6] = point3D;
+					vge._array[sampleIndex] = point3D;
 					point3D.x = 0.0;
 					point3D.y = 0.0;
 					point3D.z = 0.0;
-					num6++;
-					num7 += num4;
+					sampleIndex++;
+					v += stepV;
 				}
-				num5 += num3;
+				u += stepU;
 			}
 		}
 
@@ -1339,12 +1339,12 @@ namespace norvoTia.Objects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void BuildKnotVector(int r, int m, int[] Knot)
 		{
-			int num = r + m;
-			int num2 = r + 2;
+			int knotCount = r + m;
+			int riseEnd = r + 2;
 			Knot[1] = 0;
-			for (int i = 2; i <= num; i++)
+			for (int i = 2; i <= knotCount; i++)
 			{
-				if (i > m && i < num2)
+				if (i > m && i < riseEnd)
 				{
 					Knot[i] = Knot[i - 1] + 1;
 				}
@@ -1358,23 +1358,23 @@ namespace norvoTia.Objects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private float WeightSum(float[] p, float[] R, float[] S, int r, int M)
 		{
-			float num = 0f;
+			float sum = 0f;
 			for (int i = 1; i <= r; i++)
 			{
 				if (R[i] != 0.0)
 				{
-					int num2 = 4 * M * (i - 1);
+					int rowOffset = 4 * M * (i - 1);
 					for (int j = 1; j <= M; j++)
 					{
 						if (S[j] != 0.0)
 						{
-							int num3 = num2 + 4 * (j - 1) + 4;
-							num += p[num3] * R[i] * S[j];
+							int weightIndex = rowOffset + 4 * (j - 1) + 4;
+							sum += p[weightIndex] * R[i] * S[j];
 						}
 					}
 				}
 			}
-			return num;
+			return sum;
 		}
 
 		/// <summary>
@@ -1385,53 +1385,53 @@ namespace norvoTia.Objects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void BasisFunctions(int p, float u, int m, int[] Knot, float[] R)
 		{
-			int num = m + p;
-			float[] array = new float[num + 1];
-			for (int i = 1; i <= num - 1; i++)
+			int knotCount = m + p;
+			float[] basis = new float[knotCount + 1];
+			for (int i = 1; i <= knotCount - 1; i++)
 			{
 				if (u >= Knot[i] && u < Knot[i + 1])
 				{
-					array[i] = 1f;
+					basis[i] = 1f;
 				}
 				else
 				{
-					array[i] = 0f;
+					basis[i] = 0f;
 				}
 			}
 			for (int j = 2; j <= p; j++)
 			{
-				for (int i = 1; i <= num - j; i++)
+				for (int i = 1; i <= knotCount - j; i++)
 				{
-					float num2;
-					if (array[i] != 0f)
+					float leftTerm;
+					if (basis[i] != 0f)
 					{
-						num2 = (u - Knot[i]) * array[i] / (Knot[i + j - 1] - Knot[i]);
+						leftTerm = (u - Knot[i]) * basis[i] / (Knot[i + j - 1] - Knot[i]);
 					}
 					else
 					{
-						num2 = 0f;
+						leftTerm = 0f;
 					}
-					float num3;
-					if (array[i + 1] != 0f)
+					float rightTerm;
+					if (basis[i + 1] != 0f)
 					{
-						num3 = (Knot[i + j] - u) * array[i + 1] / (Knot[i + j] - Knot[i + 1]);
+						rightTerm = (Knot[i + j] - u) * basis[i + 1] / (Knot[i + j] - Knot[i + 1]);
 					}
 					else
 					{
-						num3 = 0f;
+						rightTerm = 0f;
 					}
-					array[i] = num2 + num3;
+					basis[i] = leftTerm + rightTerm;
 				}
 			}
 			// The half-open test misses u equal to the last knot, so the final basis is forced to
 			// 1 there. This gives the curve end on the last control point.
-			if (u == Knot[num])
+			if (u == Knot[knotCount])
 			{
-				array[m] = 1f;
+				basis[m] = 1f;
 			}
 			for (int i = 1; i <= m; i++)
 			{
-				R[i] = array[i];
+				R[i] = basis[i];
 			}
 		}
 
