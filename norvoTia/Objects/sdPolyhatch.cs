@@ -247,13 +247,13 @@ namespace norvoTia.Objects
 
 		internal double CountDashesAlongSegment(double offsetX, double offsetY, double baseX, double baseY, double angle, Point3D maxPoint, Point3D minPoint)
 		{
-			double num = offsetY;
-			double num2 = maxPoint.Distance(minPoint);
-			_ = (num2 - (maxPoint.X - minPoint.X)) / 2.0;
-			num2 /= 2.0;
+			double spacing = offsetY;
+			double diagonal = maxPoint.Distance(minPoint);
+			_ = (diagonal - (maxPoint.X - minPoint.X)) / 2.0;
+			diagonal /= 2.0;
 			minPoint.midPoint(maxPoint);
-			double num3 = (int)Math.Abs(num2 / num);
-			return num3 * 2.0;
+			double stepCount = (int)Math.Abs(diagonal / spacing);
+			return stepCount * 2.0;
 		}
 
 		internal double GetMaxPatternOffsetY()
@@ -272,32 +272,32 @@ namespace norvoTia.Objects
 
 		internal double GetBoundaryExtent()
 		{
-			Point3D point3D = new Point3D(0.0, 0.0, 0.0);
-			Point3D point3D2 = new Point3D(0.0, 0.0, 0.0);
+			Point3D maxPoint = new Point3D(0.0, 0.0, 0.0);
+			Point3D minPoint = new Point3D(0.0, 0.0, 0.0);
 			BoundaryPath boundaryPath = boundaryPaths[0];
-			point3D = boundaryPath.GetFirstPoint();
-			point3D2 = boundaryPath.GetFirstPoint();
+			maxPoint = boundaryPath.GetFirstPoint();
+			minPoint = boundaryPath.GetFirstPoint();
 			for (int i = 0; i < boundaryPaths.Count; i++)
 			{
-				boundaryPaths[i].GetExtents(ref point3D, ref point3D2);
+				boundaryPaths[i].GetExtents(ref maxPoint, ref minPoint);
 			}
-			Point3D point3D3 = point3D.midPoint(point3D2);
+			Point3D center = maxPoint.midPoint(minPoint);
 			sdMatrix sdMatrix = new sdMatrix();
 			sdMatrix.SetIdentity();
-			sdMatrix.Scale(1.0 / patternScale, 1.0 / patternScale, 1.0 / patternScale, point3D3);
-			sdMatrix.TransFormPts(ref point3D2);
-			sdMatrix.TransFormPts(ref point3D);
-			double num = 0.0;
+			sdMatrix.Scale(1.0 / patternScale, 1.0 / patternScale, 1.0 / patternScale, center);
+			sdMatrix.TransFormPts(ref minPoint);
+			sdMatrix.TransFormPts(ref maxPoint);
+			double extent = 0.0;
 			for (int j = 0; j < hatchPattern.patternLines.Count; j++)
 			{
 				sdPatternLine sdPatternLine = hatchPattern.patternLines[j];
-				double num2 = CountDashesAlongSegment(sdPatternLine.OffsetX, sdPatternLine.OffsetY, sdPatternLine.BaseX, sdPatternLine.BaseY, sdPatternLine.Angle, point3D, point3D2);
-				if (num < num2)
+				double lineExtent = CountDashesAlongSegment(sdPatternLine.OffsetX, sdPatternLine.OffsetY, sdPatternLine.BaseX, sdPatternLine.BaseY, sdPatternLine.Angle, maxPoint, minPoint);
+				if (extent < lineExtent)
 				{
-					num = num2;
+					extent = lineExtent;
 				}
 			}
-			return num;
+			return extent;
 		}
 
 		private bool IsSolidPattern()
@@ -331,8 +331,8 @@ namespace norvoTia.Objects
 		{
 			// The extent estimate is twice the number of offset steps that fit in half the
 			// pattern-space diagonal, taken as the largest over all pattern lines.
-			double num = GetBoundaryExtent();
-			if (num > 1000.0)
+			double extent = GetBoundaryExtent();
+			if (extent > 1000.0)
 			{
 				return false;
 			}
@@ -349,103 +349,103 @@ namespace norvoTia.Objects
 			// transformed.
 			TransformBoundaries(a);
 			BoundaryPath boundaryPath = boundaryPaths[0];
-			Point3D point3D = new Point3D(0.0, 0.0, 0.0);
-			Point3D point3D2 = new Point3D(0.0, 0.0, 0.0);
-			point3D = boundaryPath.GetFirstPoint();
-			point3D2 = boundaryPath.GetFirstPoint();
+			Point3D maxPoint = new Point3D(0.0, 0.0, 0.0);
+			Point3D minPoint = new Point3D(0.0, 0.0, 0.0);
+			maxPoint = boundaryPath.GetFirstPoint();
+			minPoint = boundaryPath.GetFirstPoint();
 			for (int i = 0; i < boundaryPaths.Count; i++)
 			{
-				boundaryPaths[i].GetExtents(ref point3D, ref point3D2);
+				boundaryPaths[i].GetExtents(ref maxPoint, ref minPoint);
 			}
-			double z = point3D2.z;
-			Point3D point3D3 = point3D.midPoint(point3D2);
-			double num2 = point3D.Distance(point3D2);
+			double z = minPoint.z;
+			Point3D center = maxPoint.midPoint(minPoint);
+			double diagonal = maxPoint.Distance(minPoint);
 			// Margin used to pad the outline rectangle: half of the diagonal minus the X
 			// difference. For a 3 by 4 extent box, (5 - 3) / 2 = 1.
-			double num3 = (num2 - (point3D.X - point3D2.X)) / 2.0;
+			double margin = (diagonal - (maxPoint.X - minPoint.X)) / 2.0;
 			sdMatrix sdMatrix = new sdMatrix();
 			sdMatrix.SetIdentity();
 			// The extents are divided by the pattern scale about their midpoint, so lines are
 			// generated in pattern units and scaled back up afterwards.
-			sdMatrix.Scale(1.0 / patternScale, 1.0 / patternScale, 1.0 / patternScale, point3D3);
-			sdMatrix.TransFormPts(ref point3D2);
-			sdMatrix.TransFormPts(ref point3D);
+			sdMatrix.Scale(1.0 / patternScale, 1.0 / patternScale, 1.0 / patternScale, center);
+			sdMatrix.TransFormPts(ref minPoint);
+			sdMatrix.TransFormPts(ref maxPoint);
 			hatchLines.Clear();
-			Point3DList point3DList = new Point3DList();
-			Point3DList point3DList2 = new Point3DList();
+			Point3DList linePoints = new Point3DList();
+			Point3DList dotPoints = new Point3DList();
 			for (int i = 0; i < hatchPattern.patternLines.Count; i++)
 			{
-				Point3DList point3DList3 = new Point3DList();
-				Point3DList point3DList4 = new Point3DList();
+				Point3DList rawLines = new Point3DList();
+				Point3DList reversedLines = new Point3DList();
 				sdPatternLine sdPatternLine = hatchPattern.patternLines[i];
-				double num4 = 0.0;
+				double dashLength = 0.0;
 				for (int j = 0; j < sdPatternLine.Dashs.Count; j++)
 				{
-					num4 += Math.Abs(sdPatternLine.Dashs[j]);
+					dashLength += Math.Abs(sdPatternLine.Dashs[j]);
 				}
-				GenerateDashedPatternLines(sdPatternLine.OffsetX, sdPatternLine.OffsetY, sdPatternLine.BaseX, sdPatternLine.BaseY, sdPatternLine.Angle, point3D, point3D2, point3DList3, num4);
+				GenerateDashedPatternLines(sdPatternLine.OffsetX, sdPatternLine.OffsetY, sdPatternLine.BaseX, sdPatternLine.BaseY, sdPatternLine.Angle, maxPoint, minPoint, rawLines, dashLength);
 				// Points arrive in start/end pairs, so the loop steps by two and an odd trailing
 				// point is ignored.
-				for (int j = 0; j < point3DList3.Count - 1; j += 2)
+				for (int j = 0; j < rawLines.Count - 1; j += 2)
 				{
-					Point3D[] array = new Point3D[2];
-					array[0] = point3DList3[j];
-					array[1] = point3DList3[j + 1];
-					sdMath.GenerateSegmentsWithGaps(sdPatternLine.Dashs.ToArray(), array, false, point3DList, point3DList2);
+					Point3D[] segment = new Point3D[2];
+					segment[0] = rawLines[j];
+					segment[1] = rawLines[j + 1];
+					sdMath.GenerateSegmentsWithGaps(sdPatternLine.Dashs.ToArray(), segment, false, linePoints, dotPoints);
 				}
-				double[] array2 = new double[sdPatternLine.Dashs.Count];
-				int num5 = 0;
+				double[] reversedDashes = new double[sdPatternLine.Dashs.Count];
+				int writeIndex = 0;
 				for (int j = sdPatternLine.Dashs.Count - 1; j >= 0; j--)
 				{
-					array2[num5++] = sdPatternLine.Dashs[j];
+					reversedDashes[writeIndex++] = sdPatternLine.Dashs[j];
 				}
 				// The list used in this loop is never filled above, so this loop does no work as
 				// the code stands.
-				for (int k = 0; k < point3DList4.Count - 1; k += 2)
+				for (int k = 0; k < reversedLines.Count - 1; k += 2)
 				{
 					Point3D[] pPts = new Point3D[2]
 					{
-						point3DList4[k],
-						point3DList4[k + 1]
+						reversedLines[k],
+						reversedLines[k + 1]
 					};
-					sdMath.GenerateSegmentsWithGaps(array2, pPts, false, point3DList, point3DList2);
+					sdMath.GenerateSegmentsWithGaps(reversedDashes, pPts, false, linePoints, dotPoints);
 				}
 			}
-			hatchLines = new Point3DList(point3DList.Count + 10);
-			for (int i = 0; i < point3DList.Count; i++)
+			hatchLines = new Point3DList(linePoints.Count + 10);
+			for (int i = 0; i < linePoints.Count; i++)
 			{
-				hatchLines.Add(new Point3D(point3DList._array[i].x, point3DList._array[i].y, z));
+				hatchLines.Add(new Point3D(linePoints._array[i].x, linePoints._array[i].y, z));
 			}
-			for (int i = 0; i < point3DList2.Count; i++)
+			for (int i = 0; i < dotPoints.Count; i++)
 			{
-				hatchDots.Add(new Point3D(point3DList2._array[i].x, point3DList2._array[i].y, z));
+				hatchDots.Add(new Point3D(dotPoints._array[i].x, dotPoints._array[i].y, z));
 			}
-			boundsOutline.Add(new Point3D(point3D2.X - num3, point3D2.Y - num3, 0.0));
-			boundsOutline.Add(new Point3D(point3D2.X - num3, point3D.Y + num3, 0.0));
-			boundsOutline.Add(new Point3D(point3D.X + num3, point3D.Y + num3, 0.0));
-			boundsOutline.Add(new Point3D(point3D.X + num3, point3D2.Y - num3, 0.0));
+			boundsOutline.Add(new Point3D(minPoint.X - margin, minPoint.Y - margin, 0.0));
+			boundsOutline.Add(new Point3D(minPoint.X - margin, maxPoint.Y + margin, 0.0));
+			boundsOutline.Add(new Point3D(maxPoint.X + margin, maxPoint.Y + margin, 0.0));
+			boundsOutline.Add(new Point3D(maxPoint.X + margin, minPoint.Y - margin, 0.0));
 			// Restores the boundaries to world coordinates, undoing the inverse OCS transform
 			// applied above.
 			TransformBoundaries(oCSMatrix);
-			Point3D pt = new Point3D(point3D3.x, point3D3.Y, 0.0);
-			Point3D point3D4 = new Point3D(point3D3.x, point3D3.Y, 10.0);
-			sdMatrix sdMatrix2 = new sdMatrix();
-			sdMatrix2.SetIdentity();
+			Point3D pt = new Point3D(center.x, center.Y, 0.0);
+			Point3D axisEnd = new Point3D(center.x, center.Y, 10.0);
+			sdMatrix toWorld = new sdMatrix();
+			toWorld.SetIdentity();
 			// Lines were generated unrotated, so the pattern angle is applied here in the negative
 			// sense, then the scale, and then the OCS matrix.
-			sdMatrix2.Rotate(pt, point3D4, -patternAngle);
-			sdMatrix2.Scale(patternScale, patternScale, patternScale, point3D3);
-			sdMatrix sdMatrix3 = new sdMatrix();
-			sdMatrix3.mat = (double[,])oCSMatrix.mat.Clone();
-			sdMatrix2.matrix4x4PreMultiply(sdMatrix3.mat, sdMatrix2.mat);
-			sdMatrix2.TransFormPts(hatchLines, hatchLines.Count);
-			sdMatrix2.TransFormPts(hatchDots, hatchDots.Count);
+			toWorld.Rotate(pt, axisEnd, -patternAngle);
+			toWorld.Scale(patternScale, patternScale, patternScale, center);
+			sdMatrix ocsCopy = new sdMatrix();
+			ocsCopy.mat = (double[,])oCSMatrix.mat.Clone();
+			toWorld.matrix4x4PreMultiply(ocsCopy.mat, toWorld.mat);
+			toWorld.TransFormPts(hatchLines, hatchLines.Count);
+			toWorld.TransFormPts(hatchDots, hatchDots.Count);
 			oCSMatrix.TransFormPts(boundsOutline, boundsOutline.Count);
 			if (VertexList.Count == 0)
 			{
 				VertexList.Add(new Point3D(0.0, 0.0, 0.0));
 			}
-			VertexList[0] = point3D.midPoint(point3D2);
+			VertexList[0] = maxPoint.midPoint(minPoint);
 			oCSMatrix.TransFormPts(VertexList._array);
 			return true;
 		}
@@ -494,35 +494,35 @@ namespace norvoTia.Objects
 			sdMatrix oCSMatrix = GetOCSMatrix();
 			sdMatrix sdMatrix = oCSMatrix.Inverse();
 			BoundaryPath boundaryPath = boundaryPaths[0];
-			Point3D point3D = new Point3D(0.0, 0.0, 0.0);
-			Point3D point3D2 = new Point3D(0.0, 0.0, 0.0);
-			Point3D point3D3 = boundaryPath.GetFirstPoint();
+			Point3D maxPoint = new Point3D(0.0, 0.0, 0.0);
+			Point3D minPoint = new Point3D(0.0, 0.0, 0.0);
+			Point3D firstPoint = boundaryPath.GetFirstPoint();
 			// The first boundary point is brought into object coordinates only to read its Z,
 			// which becomes the elevation used when drawing.
-			sdMatrix.TransFormPts(ref point3D3);
-			hatchElevation = point3D3.z;
-			Point3D point3D4 = new Point3D(0.0, 0.0, 0.0);
-			Point3D pt = new Point3D(point3D4.x, point3D4.Y, point3D4.z);
-			Point3D point3D5 = new Point3D(point3D4.x, point3D4.Y, point3D4.z + 10.0);
-			sdMatrix sdMatrix2 = new sdMatrix();
-			sdMatrix2.SetIdentity();
+			sdMatrix.TransFormPts(ref firstPoint);
+			hatchElevation = firstPoint.z;
+			Point3D origin = new Point3D(0.0, 0.0, 0.0);
+			Point3D pt = new Point3D(origin.x, origin.Y, origin.z);
+			Point3D axisEnd = new Point3D(origin.x, origin.Y, origin.z + 10.0);
+			sdMatrix toPattern = new sdMatrix();
+			toPattern.SetIdentity();
 			// The boundaries are rotated by the pattern angle and divided by the scale about the
 			// origin, so horizontal lines generated in this space come out at the pattern angle
 			// once transformed back.
-			sdMatrix2.Rotate(pt, point3D5, patternAngle);
-			sdMatrix2.Scale(1.0 / patternScale, 1.0 / patternScale, 1.0 / patternScale, new Point3D(0.0, 0.0, 0.0));
-			sdMatrix.matrix4x4PreMultiply(sdMatrix.mat, sdMatrix2.mat);
-			// From here until TransformBoundaries(sdMatrix3) at the end, the boundaries stay in
+			toPattern.Rotate(pt, axisEnd, patternAngle);
+			toPattern.Scale(1.0 / patternScale, 1.0 / patternScale, 1.0 / patternScale, new Point3D(0.0, 0.0, 0.0));
+			sdMatrix.matrix4x4PreMultiply(sdMatrix.mat, toPattern.mat);
+			// From here until TransformBoundaries(fromPattern) at the end, the boundaries stay in
 			// pattern space; any early exit added in between would leave them rotated and scaled.
-			TransformBoundaries(sdMatrix2);
-			point3D = boundaryPath.GetFirstPoint();
-			point3D2 = boundaryPath.GetFirstPoint();
+			TransformBoundaries(toPattern);
+			maxPoint = boundaryPath.GetFirstPoint();
+			minPoint = boundaryPath.GetFirstPoint();
 			// Elevation is read again after the transform and replaces the OCS value taken above.
-			hatchElevation = point3D2.z;
+			hatchElevation = minPoint.z;
 			for (int i = 0; i < boundaryPaths.Count; i++)
 			{
 				boundaryPath = boundaryPaths[i];
-				boundaryPath.GetExtents(ref point3D, ref point3D2);
+				boundaryPath.GetExtents(ref maxPoint, ref minPoint);
 				// Each path's center is recomputed in pattern space because the distance test
 				// below compares candidate lines against it.
 				boundaryPath.ComputeCenter();
@@ -532,43 +532,43 @@ namespace norvoTia.Objects
 			Point3DList point3DList2 = new Point3DList();
 			// Both buffers start with room for 500000 floats, so large hatches do not trigger
 			// repeated reallocation.
-			List<float> list = new List<float>(500000);
-			List<float> list2 = new List<float>(500000);
+			List<float> lineData = new List<float>(500000);
+			List<float> dotData = new List<float>(500000);
 			for (int i = 0; i < hatchPattern.patternLines.Count; i++)
 			{
-				Point3DList point3DList3 = new Point3DList();
+				Point3DList rawLines = new Point3DList();
 				_ = new Point3DList();
 				_ = new Point3DList();
 				_ = new Point3DList();
 				sdPatternLine sdPatternLine = hatchPattern.patternLines[i];
-				List<float> list3 = new List<float>();
+				List<float> dashes = new List<float>();
 				// Sum of the absolute dash lengths is one full dash period. For dashes 0.5 and
 				// -0.25 it is 0.75.
-				double num = 0.0;
+				double dashLength = 0.0;
 				for (int j = 0; j < sdPatternLine.Dashs.Count; j++)
 				{
-					num += Math.Abs(sdPatternLine.Dashs[j]);
-					list3.Add((float)sdPatternLine.Dashs[j]);
+					dashLength += Math.Abs(sdPatternLine.Dashs[j]);
+					dashes.Add((float)sdPatternLine.Dashs[j]);
 				}
 				// Candidate lines extend past the boundary extents on both sides; clipping happens
 				// later through the collected intersections.
-				GenerateDashedPatternLines(sdPatternLine.OffsetX, sdPatternLine.OffsetY, sdPatternLine.BaseX, sdPatternLine.BaseY, sdPatternLine.Angle, point3D, point3D2, point3DList3, num);
-				List<float> list4 = new List<float>();
-				for (int j = 0; j < point3DList3.Count - 1; j += 2)
+				GenerateDashedPatternLines(sdPatternLine.OffsetX, sdPatternLine.OffsetY, sdPatternLine.BaseX, sdPatternLine.BaseY, sdPatternLine.Angle, maxPoint, minPoint, rawLines, dashLength);
+				List<float> intersections = new List<float>();
+				for (int j = 0; j < rawLines.Count - 1; j += 2)
 				{
-					Point3D[] array = new Point3D[2];
+					Point3D[] segment = new Point3D[2];
 					try
 					{
-						array[0] = point3DList3[j];
-						array[1] = point3DList3[j + 1];
-						Line2D line2D = new Line2D(array[0], array[1]);
-						list4.Clear();
+						segment[0] = rawLines[j];
+						segment[1] = rawLines[j + 1];
+						Line2D line2D = new Line2D(segment[0], segment[1]);
+						intersections.Clear();
 						float dx = (float)(line2D.EndPoint.x - line2D.StartPoint.x);
-						float num2 = (float)(line2D.EndPoint.y - line2D.StartPoint.y);
+						float dy = (float)(line2D.EndPoint.y - line2D.StartPoint.y);
 						// The length and squared length are computed once per line and passed to
 						// the distance test for every boundary path.
-						float num3 = (float)Math.Sqrt(dx * dx + num2 * num2);
-						float num4 = num3 * num3;
+						float length = (float)Math.Sqrt(dx * dx + dy * dy);
+						float lengthSquared = length * length;
 						// A line with almost no X run takes the vertical intersection routine,
 						// since the general routine depends on dx.
 						if (Math.Abs(dx) < 1E-07)
@@ -578,9 +578,9 @@ namespace norvoTia.Objects
 								boundaryPath = boundaryPaths[k];
 								// Paths whose stored distance value is exceeded are skipped, so
 								// only paths near the line are intersected.
-								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, num4, num3, dx, num2) > boundaryPath.Diameter))
+								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, lengthSquared, length, dx, dy) > boundaryPath.Diameter))
 								{
-									boundaryPath.CollectVerticalIntersections(ref array[0], ref array[1], list4, ref dx, ref num2);
+									boundaryPath.CollectVerticalIntersections(ref segment[0], ref segment[1], intersections, ref dx, ref dy);
 								}
 							}
 						}
@@ -589,9 +589,9 @@ namespace norvoTia.Objects
 							for (int k = 0; k < boundaryPaths.Count; k++)
 							{
 								boundaryPath = boundaryPaths[k];
-								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, num4, num3, dx, num2) > boundaryPath.Diameter))
+								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, lengthSquared, length, dx, dy) > boundaryPath.Diameter))
 								{
-									boundaryPath.CollectUniqueIntersections(ref array[0], ref array[1], list4, ref dx, ref num2);
+									boundaryPath.CollectUniqueIntersections(ref segment[0], ref segment[1], intersections, ref dx, ref dy);
 								}
 							}
 						}
@@ -601,39 +601,39 @@ namespace norvoTia.Objects
 					}
 					// Intersections must be in ascending order before the dash generator pairs
 					// them into inside spans.
-					External.sdMathX.SortDoubleList(list4);
-					float[] array2 = new float[6];
-					array2[0] = (float)array[0].x;
-					array2[1] = (float)array[0].y;
-					array2[2] = (float)array[0].z;
-					array2[3] = (float)array[1].x;
-					array2[4] = (float)array[1].y;
-					array2[5] = (float)array[1].z;
-					External.sdMathX.GeneratePatternLineExt(list3, array2, list, list2, list4);
+					External.sdMathX.SortDoubleList(intersections);
+					float[] segmentCoords = new float[6];
+					segmentCoords[0] = (float)segment[0].x;
+					segmentCoords[1] = (float)segment[0].y;
+					segmentCoords[2] = (float)segment[0].z;
+					segmentCoords[3] = (float)segment[1].x;
+					segmentCoords[4] = (float)segment[1].y;
+					segmentCoords[5] = (float)segment[1].z;
+					External.sdMathX.GeneratePatternLineExt(dashes, segmentCoords, lineData, dotData, intersections);
 				}
 			}
 			// Snapshots of the buffers; DrawHatchPatern draws these arrays, not hatchLines or
 			// hatchDots.
-			hatchLineData = list.ToArray();
-			hatchDotData = list2.ToArray();
-			double num5 = 0.0;
-			boundsOutline.Add(new Point3D(point3D2.X - num5, point3D2.Y - num5, 0.0));
-			boundsOutline.Add(new Point3D(point3D2.X - num5, point3D.Y + num5, 0.0));
-			boundsOutline.Add(new Point3D(point3D.X + num5, point3D.Y + num5, 0.0));
-			boundsOutline.Add(new Point3D(point3D.X + num5, point3D2.Y - num5, 0.0));
-			sdMatrix sdMatrix3 = new sdMatrix();
-			sdMatrix3 = sdMatrix2.Inverse();
+			hatchLineData = lineData.ToArray();
+			hatchDotData = dotData.ToArray();
+			double margin = 0.0;
+			boundsOutline.Add(new Point3D(minPoint.X - margin, minPoint.Y - margin, 0.0));
+			boundsOutline.Add(new Point3D(minPoint.X - margin, maxPoint.Y + margin, 0.0));
+			boundsOutline.Add(new Point3D(maxPoint.X + margin, maxPoint.Y + margin, 0.0));
+			boundsOutline.Add(new Point3D(maxPoint.X + margin, minPoint.Y - margin, 0.0));
+			sdMatrix fromPattern = new sdMatrix();
+			fromPattern = toPattern.Inverse();
 			// The inverse of the pattern-space transform is stored so the renderer can map the
 			// pattern-space buffers back when drawing.
-			hatchTransform = sdMatrix2.Inverse();
+			hatchTransform = toPattern.Inverse();
 			oCSMatrix.TransFormPts(boundsOutline, boundsOutline.Count);
 			// Returns the boundaries from pattern space to their original coordinates.
-			TransformBoundaries(sdMatrix3);
+			TransformBoundaries(fromPattern);
 			if (VertexList.Count == 0)
 			{
 				VertexList.Add(new Point3D(0.0, 0.0, 0.0));
 			}
-			VertexList[0] = point3D.midPoint(point3D2);
+			VertexList[0] = maxPoint.midPoint(minPoint);
 			oCSMatrix.TransFormPts(VertexList._array);
 			return true;
 		}
@@ -663,71 +663,71 @@ namespace norvoTia.Objects
 			sdMatrix oCSMatrix = GetOCSMatrix();
 			sdMatrix sdMatrix = oCSMatrix.Inverse();
 			BoundaryPath boundaryPath = boundaryPaths[0];
-			Point3D point3D = new Point3D(0.0, 0.0, 0.0);
-			Point3D point3D2 = new Point3D(0.0, 0.0, 0.0);
-			Point3D point3D3 = boundaryPath.GetFirstPoint();
-			sdMatrix.TransFormPts(ref point3D3);
-			double z = point3D3.z;
-			Point3D point3D4 = new Point3D(0.0, 0.0, 0.0);
-			Point3D pt = new Point3D(point3D4.x, point3D4.Y, point3D4.z);
-			Point3D point3D5 = new Point3D(point3D4.x, point3D4.Y, point3D4.z + 10.0);
-			sdMatrix sdMatrix2 = new sdMatrix();
-			sdMatrix2.SetIdentity();
-			sdMatrix2.Rotate(pt, point3D5, patternAngle);
-			sdMatrix2.Scale(1.0 / patternScale, 1.0 / patternScale, 1.0 / patternScale, new Point3D(0.0, 0.0, 0.0));
-			sdMatrix.matrix4x4PreMultiply(sdMatrix.mat, sdMatrix2.mat);
-			TransformBoundaries(sdMatrix2);
-			point3D = boundaryPath.GetFirstPoint();
-			point3D2 = boundaryPath.GetFirstPoint();
-			z = point3D2.z;
+			Point3D maxPoint = new Point3D(0.0, 0.0, 0.0);
+			Point3D minPoint = new Point3D(0.0, 0.0, 0.0);
+			Point3D firstPoint = boundaryPath.GetFirstPoint();
+			sdMatrix.TransFormPts(ref firstPoint);
+			double z = firstPoint.z;
+			Point3D origin = new Point3D(0.0, 0.0, 0.0);
+			Point3D pt = new Point3D(origin.x, origin.Y, origin.z);
+			Point3D axisEnd = new Point3D(origin.x, origin.Y, origin.z + 10.0);
+			sdMatrix toPattern = new sdMatrix();
+			toPattern.SetIdentity();
+			toPattern.Rotate(pt, axisEnd, patternAngle);
+			toPattern.Scale(1.0 / patternScale, 1.0 / patternScale, 1.0 / patternScale, new Point3D(0.0, 0.0, 0.0));
+			sdMatrix.matrix4x4PreMultiply(sdMatrix.mat, toPattern.mat);
+			TransformBoundaries(toPattern);
+			maxPoint = boundaryPath.GetFirstPoint();
+			minPoint = boundaryPath.GetFirstPoint();
+			z = minPoint.z;
 			for (int i = 0; i < boundaryPaths.Count; i++)
 			{
 				boundaryPath = boundaryPaths[i];
-				boundaryPath.GetExtents(ref point3D, ref point3D2);
+				boundaryPath.GetExtents(ref maxPoint, ref minPoint);
 				boundaryPath.ComputeCenter();
 			}
 			lineList.Clear();
 			_ = new Point3DList();
 			_ = new Point3DList();
-			List<float> list = new List<float>(500000);
-			List<float> list2 = new List<float>(500000);
+			List<float> lineData = new List<float>(500000);
+			List<float> dotData = new List<float>(500000);
 			for (int i = 0; i < hatchPattern.patternLines.Count; i++)
 			{
-				Point3DList point3DList = new Point3DList();
+				Point3DList rawLines = new Point3DList();
 				_ = new Point3DList();
 				_ = new Point3DList();
 				_ = new Point3DList();
 				sdPatternLine sdPatternLine = hatchPattern.patternLines[i];
-				List<float> list3 = new List<float>();
-				double num = 0.0;
+				List<float> dashes = new List<float>();
+				double dashLength = 0.0;
 				for (int j = 0; j < sdPatternLine.Dashs.Count; j++)
 				{
-					num += Math.Abs(sdPatternLine.Dashs[j]);
-					list3.Add((float)sdPatternLine.Dashs[j]);
+					dashLength += Math.Abs(sdPatternLine.Dashs[j]);
+					dashes.Add((float)sdPatternLine.Dashs[j]);
 				}
-				GenerateDashedPatternLines(sdPatternLine.OffsetX, sdPatternLine.OffsetY, sdPatternLine.BaseX, sdPatternLine.BaseY, sdPatternLine.Angle, point3D, point3D2, point3DList, num);
-				List<float> list4 = new List<float>();
-				for (int j = 0; j < point3DList.Count - 1; j += 2)
+				GenerateDashedPatternLines(sdPatternLine.OffsetX, sdPatternLine.OffsetY, sdPatternLine.BaseX, sdPatternLine.BaseY, sdPatternLine.Angle, maxPoint, minPoint, rawLines, dashLength);
+				List<float> intersections = new List<float>();
+				for (int j = 0; j < rawLines.Count - 1; j += 2)
 				{
-					Point3D[] array = new Point3D[2];
+					Point3D[] segment = new Point3D[2];
 					try
 					{
-						array[0] = point3DList[j];
-						array[1] = point3DList[j + 1];
-						Line2D line2D = new Line2D(array[0], array[1]);
-						list4.Clear();
+						segment[0] = rawLines[j];
+						segment[1] = rawLines[j + 1];
+						Line2D line2D = new Line2D(segment[0], segment[1]);
+						intersections.Clear();
 						float dx = (float)(line2D.EndPoint.x - line2D.StartPoint.x);
-						float num2 = (float)(line2D.EndPoint.y - line2D.StartPoint.y);
-						float num3 = (float)Math.Sqrt(dx * dx + num2 * num2);
-						float num4 = num3 * num3;
+						float dy = (float)(line2D.EndPoint.y - line2D.StartPoint.y);
+						float length = (float)Math.Sqrt(dx * dx + dy * dy);
+						float lengthSquared = length * length;
 						if (Math.Abs(dx) < 1E-07)
 						{
 							for (int k = 0; k < boundaryPaths.Count; k++)
 							{
 								boundaryPath = boundaryPaths[k];
-								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, num4, num3, dx, num2) > boundaryPath.Diameter))
+								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, lengthSquared, length, dx, dy) > boundaryPath.Diameter))
 								{
-									boundaryPath.CollectVerticalIntersections(ref array[0], ref array[1], list4, ref dx, ref num2);
+									boundaryPath.CollectVerticalIntersections(ref segment[0], ref segment[1], intersections, ref dx, ref dy);
 								}
 							}
 						}
@@ -736,9 +736,9 @@ namespace norvoTia.Objects
 							for (int k = 0; k < boundaryPaths.Count; k++)
 							{
 								boundaryPath = boundaryPaths[k];
-								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, num4, num3, dx, num2) > boundaryPath.Diameter))
+								if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, lengthSquared, length, dx, dy) > boundaryPath.Diameter))
 								{
-									boundaryPath.CollectUniqueIntersections(ref array[0], ref array[1], list4, ref dx, ref num2);
+									boundaryPath.CollectUniqueIntersections(ref segment[0], ref segment[1], intersections, ref dx, ref dy);
 								}
 							}
 						}
@@ -746,46 +746,46 @@ namespace norvoTia.Objects
 					catch (Exception)
 					{
 					}
-					External.sdMathX.SortDoubleList(list4);
-					float[] array2 = new float[6];
-					array2[0] = (float)array[0].x;
-					array2[1] = (float)array[0].y;
-					array2[2] = (float)array[0].z;
-					array2[3] = (float)array[1].x;
-					array2[4] = (float)array[1].y;
-					array2[5] = (float)array[1].z;
-					External.sdMathX.GeneratePatternLineExt(list3, array2, list, list2, list4);
+					External.sdMathX.SortDoubleList(intersections);
+					float[] segmentCoords = new float[6];
+					segmentCoords[0] = (float)segment[0].x;
+					segmentCoords[1] = (float)segment[0].y;
+					segmentCoords[2] = (float)segment[0].z;
+					segmentCoords[3] = (float)segment[1].x;
+					segmentCoords[4] = (float)segment[1].y;
+					segmentCoords[5] = (float)segment[1].z;
+					External.sdMathX.GeneratePatternLineExt(dashes, segmentCoords, lineData, dotData, intersections);
 				}
 			}
 			// Each point takes two floats in the buffer, so half the float count plus a little
 			// slack gives the list capacity.
-			lineList = new Point3DList(list.Count / 2 + 10);
-			dotList = new Point3DList(list2.Count / 2 + 10);
+			lineList = new Point3DList(lineData.Count / 2 + 10);
+			dotList = new Point3DList(dotData.Count / 2 + 10);
 			lineList.Clear();
 			dotList.Clear();
-			External.sdMathX.ConverPoints(list, lineList, z);
-			External.sdMathX.ConverPoints(list2, dotList, z);
-			double num5 = 0.0;
-			boundsOutline.Add(new Point3D(point3D2.X - num5, point3D2.Y - num5, 0.0));
-			boundsOutline.Add(new Point3D(point3D2.X - num5, point3D.Y + num5, 0.0));
-			boundsOutline.Add(new Point3D(point3D.X + num5, point3D.Y + num5, 0.0));
-			boundsOutline.Add(new Point3D(point3D.X + num5, point3D2.Y - num5, 0.0));
-			sdMatrix sdMatrix3 = new sdMatrix();
-			sdMatrix3 = sdMatrix2.Inverse();
+			External.sdMathX.ConverPoints(lineData, lineList, z);
+			External.sdMathX.ConverPoints(dotData, dotList, z);
+			double margin = 0.0;
+			boundsOutline.Add(new Point3D(minPoint.X - margin, minPoint.Y - margin, 0.0));
+			boundsOutline.Add(new Point3D(minPoint.X - margin, maxPoint.Y + margin, 0.0));
+			boundsOutline.Add(new Point3D(maxPoint.X + margin, maxPoint.Y + margin, 0.0));
+			boundsOutline.Add(new Point3D(maxPoint.X + margin, minPoint.Y - margin, 0.0));
+			sdMatrix fromPattern = new sdMatrix();
+			fromPattern = toPattern.Inverse();
 			// The inverse transform is skipped when it is the identity, that is, with angle 0 and
 			// scale 1.
-			if (!sdMatrix3.IsIdentity())
+			if (!fromPattern.IsIdentity())
 			{
-				sdMatrix3.TransFormPts(lineList, lineList.Count);
-				sdMatrix3.TransFormPts(dotList, dotList.Count);
+				fromPattern.TransFormPts(lineList, lineList.Count);
+				fromPattern.TransFormPts(dotList, dotList.Count);
 			}
 			oCSMatrix.TransFormPts(boundsOutline, boundsOutline.Count);
-			TransformBoundaries(sdMatrix3);
+			TransformBoundaries(fromPattern);
 			if (VertexList.Count == 0)
 			{
 				VertexList.Add(new Point3D(0.0, 0.0, 0.0));
 			}
-			VertexList[0] = point3D.midPoint(point3D2);
+			VertexList[0] = maxPoint.midPoint(minPoint);
 			oCSMatrix.TransFormPts(VertexList._array);
 			return true;
 		}
@@ -814,106 +814,106 @@ namespace norvoTia.Objects
 			sdMatrix oCSMatrix = GetOCSMatrix();
 			sdMatrix sdMatrix = oCSMatrix.Inverse();
 			BoundaryPath boundaryPath = boundaryPaths[0];
-			Point3D point3D = new Point3D(0.0, 0.0, 0.0);
-			Point3D point3D2 = new Point3D(0.0, 0.0, 0.0);
-			Point3D point3D3 = boundaryPath.GetFirstPoint();
-			sdMatrix.TransFormPts(ref point3D3);
-			double z = point3D3.z;
-			Point3D point3D4 = new Point3D(0.0, 0.0, 0.0);
-			Point3D pt = new Point3D(point3D4.x, point3D4.Y, point3D4.z);
-			Point3D point3D5 = new Point3D(point3D4.x, point3D4.Y, point3D4.z + 10.0);
-			sdMatrix sdMatrix2 = new sdMatrix();
-			sdMatrix2.SetIdentity();
-			sdMatrix2.Rotate(pt, point3D5, patternAngle);
-			sdMatrix2.Scale(1.0 / patternScale, 1.0 / patternScale, 1.0 / patternScale, new Point3D(0.0, 0.0, 0.0));
-			sdMatrix.matrix4x4PreMultiply(sdMatrix.mat, sdMatrix2.mat);
-			TransformBoundaries(sdMatrix2);
-			point3D = boundaryPath.GetFirstPoint();
-			point3D2 = boundaryPath.GetFirstPoint();
-			z = point3D2.z;
+			Point3D maxPoint = new Point3D(0.0, 0.0, 0.0);
+			Point3D minPoint = new Point3D(0.0, 0.0, 0.0);
+			Point3D firstPoint = boundaryPath.GetFirstPoint();
+			sdMatrix.TransFormPts(ref firstPoint);
+			double z = firstPoint.z;
+			Point3D origin = new Point3D(0.0, 0.0, 0.0);
+			Point3D pt = new Point3D(origin.x, origin.Y, origin.z);
+			Point3D axisEnd = new Point3D(origin.x, origin.Y, origin.z + 10.0);
+			sdMatrix toPattern = new sdMatrix();
+			toPattern.SetIdentity();
+			toPattern.Rotate(pt, axisEnd, patternAngle);
+			toPattern.Scale(1.0 / patternScale, 1.0 / patternScale, 1.0 / patternScale, new Point3D(0.0, 0.0, 0.0));
+			sdMatrix.matrix4x4PreMultiply(sdMatrix.mat, toPattern.mat);
+			TransformBoundaries(toPattern);
+			maxPoint = boundaryPath.GetFirstPoint();
+			minPoint = boundaryPath.GetFirstPoint();
+			z = minPoint.z;
 			for (int i = 0; i < boundaryPaths.Count; i++)
 			{
 				boundaryPath = boundaryPaths[i];
-				boundaryPath.GetExtents(ref point3D, ref point3D2);
+				boundaryPath.GetExtents(ref maxPoint, ref minPoint);
 				boundaryPath.ComputeCenter();
 			}
 			hatchLines.Clear();
-			Point3DList point3DList = new Point3DList();
-			Point3DList point3DList2 = new Point3DList();
+			Point3DList linePoints = new Point3DList();
+			Point3DList dotPoints = new Point3DList();
 			for (int i = 0; i < hatchPattern.patternLines.Count; i++)
 			{
-				Point3DList point3DList3 = new Point3DList();
+				Point3DList rawLines = new Point3DList();
 				_ = new Point3DList();
 				_ = new Point3DList();
 				_ = new Point3DList();
 				sdPatternLine sdPatternLine = hatchPattern.patternLines[i];
-				double num = 0.0;
+				double dashLength = 0.0;
 				for (int j = 0; j < sdPatternLine.Dashs.Count; j++)
 				{
-					num += Math.Abs(sdPatternLine.Dashs[j]);
+					dashLength += Math.Abs(sdPatternLine.Dashs[j]);
 				}
-				GenerateDashedPatternLines(sdPatternLine.OffsetX, sdPatternLine.OffsetY, sdPatternLine.BaseX, sdPatternLine.BaseY, sdPatternLine.Angle, point3D, point3D2, point3DList3, num);
-				List<double> list = new List<double>();
-				for (int j = 0; j < point3DList3.Count - 1; j += 2)
+				GenerateDashedPatternLines(sdPatternLine.OffsetX, sdPatternLine.OffsetY, sdPatternLine.BaseX, sdPatternLine.BaseY, sdPatternLine.Angle, maxPoint, minPoint, rawLines, dashLength);
+				List<double> intersections = new List<double>();
+				for (int j = 0; j < rawLines.Count - 1; j += 2)
 				{
-					Point3D[] array = new Point3D[2]
+					Point3D[] segment = new Point3D[2]
 					{
-						point3DList3[j],
-						point3DList3[j + 1]
+						rawLines[j],
+						rawLines[j + 1]
 					};
-					Line2D line2D = new Line2D(array[0], array[1]);
-					list.Clear();
-					double num2 = line2D.EndPoint.x - line2D.StartPoint.x;
-					double num3 = line2D.EndPoint.y - line2D.StartPoint.y;
-					double num4 = Math.Sqrt(num2 * num2 + num3 * num3);
-					double num5 = num4 * num4;
+					Line2D line2D = new Line2D(segment[0], segment[1]);
+					intersections.Clear();
+					double dx = line2D.EndPoint.x - line2D.StartPoint.x;
+					double dy = line2D.EndPoint.y - line2D.StartPoint.y;
+					double length = Math.Sqrt(dx * dx + dy * dy);
+					double lengthSquared = length * length;
 					for (int k = 0; k < boundaryPaths.Count; k++)
 					{
 						boundaryPath = boundaryPaths[k];
-						if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, num5, num4, num2, num3) > boundaryPath.Diameter))
+						if (!(sdMath.PendDistToLine(line2D.StartPoint, boundaryPath.Center, lengthSquared, length, dx, dy) > boundaryPath.Diameter))
 						{
-							boundaryPath.CollectIntersections(ref array[0], ref array[1], list, ref num2, ref num3);
+							boundaryPath.CollectIntersections(ref segment[0], ref segment[1], intersections, ref dx, ref dy);
 						}
 					}
-					SortDashValues(list);
-					sdMath.GenerateDashedArcSegments(sdPatternLine.Dashs.ToArray(), array, point3DList, point3DList2, list);
+					SortDashValues(intersections);
+					sdMath.GenerateDashedArcSegments(sdPatternLine.Dashs.ToArray(), segment, linePoints, dotPoints, intersections);
 				}
 			}
-			hatchLines = new Point3DList(point3DList.Count + 10);
+			hatchLines = new Point3DList(linePoints.Count + 10);
 			hatchLines.Clear();
 			hatchDots.Clear();
-			for (int i = 0; i < point3DList.Count; i++)
+			for (int i = 0; i < linePoints.Count; i++)
 			{
-				hatchLines.Add(new Point3D(point3DList._array[i].x, point3DList._array[i].y, z));
+				hatchLines.Add(new Point3D(linePoints._array[i].x, linePoints._array[i].y, z));
 			}
-			for (int i = 0; i < point3DList2.Count; i++)
+			for (int i = 0; i < dotPoints.Count; i++)
 			{
-				hatchDots.Add(new Point3D(point3DList2._array[i].x, point3DList2._array[i].y, z));
+				hatchDots.Add(new Point3D(dotPoints._array[i].x, dotPoints._array[i].y, z));
 			}
-			double num6 = 0.0;
-			boundsOutline.Add(new Point3D(point3D2.X - num6, point3D2.Y - num6, 0.0));
-			boundsOutline.Add(new Point3D(point3D2.X - num6, point3D.Y + num6, 0.0));
-			boundsOutline.Add(new Point3D(point3D.X + num6, point3D.Y + num6, 0.0));
-			boundsOutline.Add(new Point3D(point3D.X + num6, point3D2.Y - num6, 0.0));
-			sdMatrix sdMatrix3 = new sdMatrix();
-			sdMatrix3.SetIdentity();
-			sdMatrix3.Rotate(pt, point3D5, -patternAngle);
-			sdMatrix3.Scale(patternScale, patternScale, patternScale, point3D4);
-			sdMatrix sdMatrix4 = new sdMatrix();
-			sdMatrix4.mat = (double[,])oCSMatrix.mat.Clone();
-			sdMatrix3.matrix4x4PreMultiply(sdMatrix4.mat, sdMatrix3.mat);
+			double margin = 0.0;
+			boundsOutline.Add(new Point3D(minPoint.X - margin, minPoint.Y - margin, 0.0));
+			boundsOutline.Add(new Point3D(minPoint.X - margin, maxPoint.Y + margin, 0.0));
+			boundsOutline.Add(new Point3D(maxPoint.X + margin, maxPoint.Y + margin, 0.0));
+			boundsOutline.Add(new Point3D(maxPoint.X + margin, minPoint.Y - margin, 0.0));
+			sdMatrix fromPattern = new sdMatrix();
+			fromPattern.SetIdentity();
+			fromPattern.Rotate(pt, axisEnd, -patternAngle);
+			fromPattern.Scale(patternScale, patternScale, patternScale, origin);
+			sdMatrix ocsCopy = new sdMatrix();
+			ocsCopy.mat = (double[,])oCSMatrix.mat.Clone();
+			fromPattern.matrix4x4PreMultiply(ocsCopy.mat, fromPattern.mat);
 			// The matrix built in the lines above is discarded here; only the inverse of the
 			// pattern-space transform is applied to the points.
-			sdMatrix3 = sdMatrix2.Inverse();
-			sdMatrix3.TransFormPts(hatchLines, hatchLines.Count);
-			sdMatrix3.TransFormPts(hatchDots, hatchDots.Count);
+			fromPattern = toPattern.Inverse();
+			fromPattern.TransFormPts(hatchLines, hatchLines.Count);
+			fromPattern.TransFormPts(hatchDots, hatchDots.Count);
 			oCSMatrix.TransFormPts(boundsOutline, boundsOutline.Count);
-			TransformBoundaries(sdMatrix3);
+			TransformBoundaries(fromPattern);
 			if (VertexList.Count == 0)
 			{
 				VertexList.Add(new Point3D(0.0, 0.0, 0.0));
 			}
-			VertexList[0] = point3D.midPoint(point3D2);
+			VertexList[0] = maxPoint.midPoint(minPoint);
 			oCSMatrix.TransFormPts(VertexList._array);
 			return true;
 		}
@@ -925,39 +925,39 @@ namespace norvoTia.Objects
 		/// </summary>
 		internal void GeneratePatternLines(double offsetX, double offsetY, double baseX, double baseY, double angle, Point3D maxPoint, Point3D minPoint, Point3DList lines, Point3DList mirroredLines)
 		{
-			double num = offsetY;
-			double num2 = maxPoint.Distance(minPoint);
-			double num3 = (num2 - (maxPoint.X - minPoint.X)) / 2.0;
-			num2 /= 2.0;
-			Point3D point3D = minPoint.midPoint(maxPoint);
-			num3 = 0.0;
+			double spacing = offsetY;
+			double reach = maxPoint.Distance(minPoint);
+			double margin = (reach - (maxPoint.X - minPoint.X)) / 2.0;
+			reach /= 2.0;
+			Point3D center = minPoint.midPoint(maxPoint);
+			margin = 0.0;
 			// The line count comes from half the diagonal divided by offsetY and is truncated.
 			// With offsetY 0, the division gives infinity before the cast to int.
-			double num4 = (int)Math.Abs(num2 / num);
-			double num5 = 0.0;
-			for (int i = 0; i < num4; i++)
+			double lineCount = (int)Math.Abs(reach / spacing);
+			double shiftX = 0.0;
+			for (int i = 0; i < lineCount; i++)
 			{
-				double y = point3D.Y + i * num - num3;
-				double num6 = point3D.x - num3 + num5;
-				lines.Add(new Point3D(num6, y, 0.0));
-				lines.Add(new Point3D(point3D.x + num2, y, 0.0));
-				mirroredLines.Add(new Point3D(num6, y, 0.0));
-				mirroredLines.Add(new Point3D(point3D.x - num2, y, 0.0));
-				num5 += offsetX;
+				double y = center.Y + i * spacing - margin;
+				double startX = center.x - margin + shiftX;
+				lines.Add(new Point3D(startX, y, 0.0));
+				lines.Add(new Point3D(center.x + reach, y, 0.0));
+				mirroredLines.Add(new Point3D(startX, y, 0.0));
+				mirroredLines.Add(new Point3D(center.x - reach, y, 0.0));
+				shiftX += offsetX;
 			}
-			num5 = 0.0;
-			for (int i = 0; i < num4; i++)
+			shiftX = 0.0;
+			for (int i = 0; i < lineCount; i++)
 			{
-				double y2 = point3D.Y + -i * num - num3;
-				double num7 = point3D.x - num3 + num5;
-				lines.Add(new Point3D(num7, y2, 0.0));
-				lines.Add(new Point3D(point3D.x + num2 + num3, y2, 0.0));
-				mirroredLines.Add(new Point3D(num7, y2, 0.0));
-				mirroredLines.Add(new Point3D(point3D.x - num2, y2, 0.0));
-				num5 -= offsetX;
+				double y2 = center.Y + -i * spacing - margin;
+				double startX = center.x - margin + shiftX;
+				lines.Add(new Point3D(startX, y2, 0.0));
+				lines.Add(new Point3D(center.x + reach + margin, y2, 0.0));
+				mirroredLines.Add(new Point3D(startX, y2, 0.0));
+				mirroredLines.Add(new Point3D(center.x - reach, y2, 0.0));
+				shiftX -= offsetX;
 			}
-			RotatePoints2D(point3D, 0.0 - angle, lines);
-			RotatePoints2D(point3D, 0.0 - angle, mirroredLines);
+			RotatePoints2D(center, 0.0 - angle, lines);
+			RotatePoints2D(center, 0.0 - angle, mirroredLines);
 			for (int i = 0; i < lines.Count; i++)
 			{
 				lines._array[i].x += baseX;
@@ -976,43 +976,43 @@ namespace norvoTia.Objects
 		/// </summary>
 		internal void GenerateScaledPatternLines(double offsetX, double offsetY, double baseX, double baseY, double angle, Point3D maxPoint, Point3D minPoint, Point3DList lines, double dashLength)
 		{
-			double num = offsetY;
-			double num2 = maxPoint.Distance(minPoint);
-			double num3 = (num2 - (maxPoint.X - minPoint.X)) / 2.0;
-			num2 *= lengthFactor;
-			Point3D point3D = minPoint.midPoint(maxPoint);
-			num3 = 0.0;
-			double num4 = (int)Math.Abs(num2 / num);
+			double spacing = offsetY;
+			double reach = maxPoint.Distance(minPoint);
+			double margin = (reach - (maxPoint.X - minPoint.X)) / 2.0;
+			reach *= lengthFactor;
+			Point3D center = minPoint.midPoint(maxPoint);
+			margin = 0.0;
+			double lineCount = (int)Math.Abs(reach / spacing);
 			// The half-length is rounded up to a whole number of dash periods so every line starts
 			// in step with its dash pattern. For a length 10 and period 3, the count is 3, giving
 			// (3 + 1) * 3 = 12.
-			int num5 = (int)(num2 / dashLength);
-			double num6 = (num5 + 1) * dashLength;
+			int periodCount = (int)(reach / dashLength);
+			double halfLength = (periodCount + 1) * dashLength;
 			// A pattern with no dashes has a zero period; the plain length is used instead of the
 			// multiple computed above.
 			if (dashLength == 0.0)
 			{
-				num6 = num2;
+				halfLength = reach;
 			}
-			double num7 = 0.0;
-			for (int i = 0; i < num4; i++)
+			double shiftX = 0.0;
+			for (int i = 0; i < lineCount; i++)
 			{
-				double y = point3D.Y + i * num - num3;
-				double num8 = point3D.x - num3 + num7;
-				lines.Add(new Point3D(num8 - num6, y, 0.0));
-				lines.Add(new Point3D(num8 + num6, y, 0.0));
-				num7 += offsetX;
+				double y = center.Y + i * spacing - margin;
+				double startX = center.x - margin + shiftX;
+				lines.Add(new Point3D(startX - halfLength, y, 0.0));
+				lines.Add(new Point3D(startX + halfLength, y, 0.0));
+				shiftX += offsetX;
 			}
-			num7 = 0.0;
-			for (int i = 0; i < num4; i++)
+			shiftX = 0.0;
+			for (int i = 0; i < lineCount; i++)
 			{
-				double y2 = point3D.Y + -i * num - num3;
-				double num9 = point3D.x - num3 + num7;
-				lines.Add(new Point3D(num9 - num6, y2, 0.0));
-				lines.Add(new Point3D(num9 + num6, y2, 0.0));
-				num7 -= offsetX;
+				double y2 = center.Y + -i * spacing - margin;
+				double startX = center.x - margin + shiftX;
+				lines.Add(new Point3D(startX - halfLength, y2, 0.0));
+				lines.Add(new Point3D(startX + halfLength, y2, 0.0));
+				shiftX -= offsetX;
 			}
-			RotatePoints2D(point3D, 0.0 - angle, lines);
+			RotatePoints2D(center, 0.0 - angle, lines);
 			for (int i = 0; i < lines.Count; i++)
 			{
 				lines._array[i].x += baseX;
@@ -1022,40 +1022,40 @@ namespace norvoTia.Objects
 
 		internal void GenerateDashedPatternLines(double offsetX, double offsetY, double baseX, double baseY, double angle, Point3D maxPoint, Point3D minPoint, Point3DList lines, double dashLength)
 		{
-			double num = offsetY;
+			double spacing = offsetY;
 			// Twice the diagonal is used, so lines stay long enough to cross the boundary at any
 			// rotation.
-			double num2 = maxPoint.Distance(minPoint) * 2.0;
-			double num3 = (num2 - (maxPoint.X - minPoint.X)) / 2.0;
-			num2 *= lengthFactor;
-			Point3D point3D = minPoint.midPoint(maxPoint);
-			num3 = 0.0;
-			double num4 = (int)Math.Abs(num2 / num);
-			int num5 = (int)(num2 / dashLength);
-			double num6 = (num5 + 1) * dashLength;
+			double reach = maxPoint.Distance(minPoint) * 2.0;
+			double margin = (reach - (maxPoint.X - minPoint.X)) / 2.0;
+			reach *= lengthFactor;
+			Point3D center = minPoint.midPoint(maxPoint);
+			margin = 0.0;
+			double lineCount = (int)Math.Abs(reach / spacing);
+			int periodCount = (int)(reach / dashLength);
+			double halfLength = (periodCount + 1) * dashLength;
 			if (dashLength == 0.0)
 			{
-				num6 = num2;
+				halfLength = reach;
 			}
-			double num7 = 0.0;
-			for (int i = 0; i < num4; i++)
+			double shiftX = 0.0;
+			for (int i = 0; i < lineCount; i++)
 			{
-				double y = point3D.Y + i * num - num3;
-				double num8 = point3D.x - num3 + num7;
-				lines.Add(new Point3D(num8 - num6, y, 0.0));
-				lines.Add(new Point3D(num8 + num6, y, 0.0));
-				num7 += offsetX;
+				double y = center.Y + i * spacing - margin;
+				double startX = center.x - margin + shiftX;
+				lines.Add(new Point3D(startX - halfLength, y, 0.0));
+				lines.Add(new Point3D(startX + halfLength, y, 0.0));
+				shiftX += offsetX;
 			}
-			num7 = 0.0;
-			for (int i = 0; i < num4; i++)
+			shiftX = 0.0;
+			for (int i = 0; i < lineCount; i++)
 			{
-				double y2 = point3D.Y + -i * num - num3;
-				double num9 = point3D.x - num3 + num7;
-				lines.Add(new Point3D(num9 - num6, y2, 0.0));
-				lines.Add(new Point3D(num9 + num6, y2, 0.0));
-				num7 -= offsetX;
+				double y2 = center.Y + -i * spacing - margin;
+				double startX = center.x - margin + shiftX;
+				lines.Add(new Point3D(startX - halfLength, y2, 0.0));
+				lines.Add(new Point3D(startX + halfLength, y2, 0.0));
+				shiftX -= offsetX;
 			}
-			RotatePoints2D(point3D, 0.0 - angle, lines);
+			RotatePoints2D(center, 0.0 - angle, lines);
 			for (int i = 0; i < lines.Count; i++)
 			{
 				lines._array[i].x += baseX;
@@ -1233,26 +1233,26 @@ namespace norvoTia.Objects
 			}
 			UpdatePatternSpacing();
 			BoundaryPath boundaryPath = boundaryPaths[0];
-			Point3D point3D = new Point3D(0.0, 0.0, 0.0);
+			Point3D maxPoint = new Point3D(0.0, 0.0, 0.0);
 			_ = new Point3D(0.0, 0.0, 0.0);
-			Point3D point3D2 = boundaryPath.GetFirstPoint();
-			mat.TransFormPts(ref point3D2);
-			point3D = point3D2;
-			Point3D point3D3 = point3D2;
+			Point3D firstPoint = boundaryPath.GetFirstPoint();
+			mat.TransFormPts(ref firstPoint);
+			maxPoint = firstPoint;
+			Point3D minPoint = firstPoint;
 			Point3D pt = new Point3D(0.0, 0.0, 0.0);
 			// A vector of length hatchSpacing along X is transformed so TextLen reports the
 			// spacing as it appears under the matrix.
-			Point3D point3D4 = new Point3D(hatchSpacing, 0.0, 0.0);
+			Point3D spacingVector = new Point3D(hatchSpacing, 0.0, 0.0);
 			mat.TransFormPts(ref pt);
-			mat.TransFormPts(ref point3D4);
-			TextLen = pt.Distance(point3D4);
+			mat.TransFormPts(ref spacingVector);
+			TextLen = pt.Distance(spacingVector);
 			for (int i = 0; i < boundaryPaths.Count; i++)
 			{
 				boundaryPath = boundaryPaths[i];
-				boundaryPath.GetExtents(ref point3D, ref point3D3, mat);
+				boundaryPath.GetExtents(ref maxPoint, ref minPoint, mat);
 			}
-			middle = point3D.midPoint(point3D3);
-			boundSphere = point3D.Distance(point3D3);
+			middle = maxPoint.midPoint(minPoint);
+			boundSphere = maxPoint.Distance(minPoint);
 		}
 
 		/// <summary>
@@ -1651,19 +1651,19 @@ namespace norvoTia.Objects
 			SetSolidFlag(reader.ReadBoolean());
 			patternAngle = reader.ReadDouble();
 			patternScale = reader.ReadDouble();
-			int num = reader.ReadInt32();
-			for (int i = 0; i < num; i++)
+			int pathCount = reader.ReadInt32();
+			for (int i = 0; i < pathCount; i++)
 			{
 				// Each path is prefixed by a type tag. A tag matching neither known type is
 				// skipped without reading its data, which would misalign the rest of the stream.
-				string text2 = reader.ReadString();
-				if (text2 == Resources.StringTable.GetString2(20708))
+				string pathTag = reader.ReadString();
+				if (pathTag == Resources.StringTable.GetString2(20708))
 				{
 					Hatching2.HatchBoundaryPath hatchBoundaryPath = new Hatching2.HatchBoundaryPath();
 					hatchBoundaryPath.Deserialize(reader);
 					boundaryPaths.Add(hatchBoundaryPath);
 				}
-				else if (text2 == Resources.StringTable.GetString2(20672))
+				else if (pathTag == Resources.StringTable.GetString2(20672))
 				{
 					BoundaryPathPoly boundaryPathPoly = new BoundaryPathPoly();
 					boundaryPathPoly.Deserialize(reader);
@@ -1702,11 +1702,11 @@ namespace norvoTia.Objects
 			sdMatrix sdMatrix = new sdMatrix();
 			sdMath.GetMatrixDxf(point3D, sdMatrix);
 			sdMatrix sdMatrix2 = sdMatrix.Inverse();
-			Point3D point3D2 = boundaryPath.GetFirstPoint();
-			sdMatrix2.TransFormPts(ref point3D2);
+			Point3D firstPoint = boundaryPath.GetFirstPoint();
+			sdMatrix2.TransFormPts(ref firstPoint);
 			dw.WriteDoubleValue(10, 0.0);
 			dw.WriteDoubleValue(20, 0.0);
-			dw.WriteDoubleValue(30, point3D2.Z);
+			dw.WriteDoubleValue(30, firstPoint.Z);
 			dw.WriteStringValue(210, point3D.x.ToString());
 			dw.WriteStringValue(220, point3D.y.ToString());
 			dw.WriteStringValue(230, point3D.z.ToString());
@@ -1753,13 +1753,13 @@ namespace norvoTia.Objects
 			{
 				// The angle of the OCS X axis in the extrusion plane is added to the pattern
 				// angle, because the exported angle is relative to that plane.
-				Point3D point3D3 = ocsPoints[0] - ocsPoints[3];
-				sdMatrix2.TransFormPts(ref point3D3);
-				double num = sdMath.FindAngle(point3D3);
-				dw.WriteDoubleValue(52, patternAngle + num);
+				Point3D xAxis = ocsPoints[0] - ocsPoints[3];
+				sdMatrix2.TransFormPts(ref xAxis);
+				double xAxisAngle = sdMath.FindAngle(xAxis);
+				dw.WriteDoubleValue(52, patternAngle + xAxisAngle);
 				dw.WriteDoubleValue(41, patternScale);
 				dw.WriteIntValue(77, 0);
-				hatchPattern.ExportLines(sw, dw, this, num);
+				hatchPattern.ExportLines(sw, dw, this, xAxisAngle);
 			}
 			dw.WriteIntValue(98, 0);
 		}
@@ -1818,12 +1818,12 @@ namespace norvoTia.Objects
 		/// </summary>
 		public override void ApplyMatrix(sdMatrix matrix)
 		{
-			double num = 0.0;
-			double num2 = 0.0;
+			double lengthBefore = 0.0;
+			double lengthAfter = 0.0;
 			if (hatchLines.Count > 2)
 			{
 				Point3D point3D = hatchLines[0];
-				num = point3D.Distance(hatchLines[1]);
+				lengthBefore = point3D.Distance(hatchLines[1]);
 			}
 			for (int i = 0; i < boundaryPaths.Count; i++)
 			{
@@ -1834,12 +1834,12 @@ namespace norvoTia.Objects
 			base.ApplyMatrix(matrix);
 			if (hatchLines.Count > 2)
 			{
-				num2 = hatchLines[0].Distance(hatchLines[1]);
+				lengthAfter = hatchLines[0].Distance(hatchLines[1]);
 			}
-			if (num != 0.0 && num2 != 0.0)
+			if (lengthBefore != 0.0 && lengthAfter != 0.0)
 			{
-				double num3 = num2 / num;
-				hatchSpacing *= num3;
+				double ratio = lengthAfter / lengthBefore;
+				hatchSpacing *= ratio;
 			}
 		}
 
