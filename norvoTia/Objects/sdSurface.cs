@@ -928,9 +928,9 @@ namespace norvoTia.Objects
 			while (i < this.Vertices.Count - d)
 			{
 				int index;
-				int num;
-				int num2;
-				int num3;
+				int nextRowIndex;
+				int nextRowNextIndex;
+				int nextIndex;
 				if ((i + 1) % a == 0)
 				{
 					if (f)
@@ -938,16 +938,16 @@ namespace norvoTia.Objects
 						index = -i;
 						if (i >= this.Vertices.Count - 2 * d)
 						{
-							num = i + a - b;
+							nextRowIndex = i + a - b;
 						}
 						else
 						{
-							num = -(i + a - b);
+							nextRowIndex = -(i + a - b);
 						}
-						num2 = -(i + 1 - b);
-						num3 = i - a + 1;
-						this.AddFace(new Face3d(index, num, num2, num2));
-						this.AddFace(new Face3d(index, num2, num3, num3));
+						nextRowNextIndex = -(i + 1 - b);
+						nextIndex = i - a + 1;
+						this.AddFace(new Face3d(index, nextRowIndex, nextRowNextIndex, nextRowNextIndex));
+						this.AddFace(new Face3d(index, nextRowNextIndex, nextIndex, nextIndex));
 					}
 				}
 				else
@@ -955,23 +955,23 @@ namespace norvoTia.Objects
 					index = i;
 					if (e && i >= this.Vertices.Count - 2 * d)
 					{
-						num = i + a - b;
+						nextRowIndex = i + a - b;
 					}
 					else
 					{
-						num = -(i + a - b);
+						nextRowIndex = -(i + a - b);
 					}
 					if ((i + 2) % a == 0)
 					{
-						num2 = i + a + 1 - b;
+						nextRowNextIndex = i + a + 1 - b;
 					}
 					else
 					{
-						num2 = -(i + a + 1 - b);
+						nextRowNextIndex = -(i + a + 1 - b);
 					}
-					num3 = i + 1;
-					this.AddFace(new Face3d(index, num, num2, num2));
-					this.AddFace(new Face3d(index, num2, num3, num3));
+					nextIndex = i + 1;
+					this.AddFace(new Face3d(index, nextRowIndex, nextRowNextIndex, nextRowNextIndex));
+					this.AddFace(new Face3d(index, nextRowNextIndex, nextIndex, nextIndex));
 				}
 				i++;
 			}
