@@ -551,35 +551,35 @@ namespace norvoTia.Objects
 					mat.TransFormPts(ref sdBase.minBoundPoint);
 				}
 			}
-			sdBase sdBase2 = Children[0];
-			maxBoundPoint = sdBase2.maxBoundPoint;
-			minBoundPoint = sdBase2.minBoundPoint;
+			sdBase child = Children[0];
+			maxBoundPoint = child.maxBoundPoint;
+			minBoundPoint = child.minBoundPoint;
 			for (int j = 1; j < Children.Count; j++)
 			{
-				sdBase2 = Children[j];
-				if (maxBoundPoint.X < sdBase2.maxBoundPoint.X)
+				child = Children[j];
+				if (maxBoundPoint.X < child.maxBoundPoint.X)
 				{
-					maxBoundPoint.X = sdBase2.maxBoundPoint.X;
+					maxBoundPoint.X = child.maxBoundPoint.X;
 				}
-				if (minBoundPoint.X > sdBase2.minBoundPoint.X)
+				if (minBoundPoint.X > child.minBoundPoint.X)
 				{
-					minBoundPoint.X = sdBase2.minBoundPoint.X;
+					minBoundPoint.X = child.minBoundPoint.X;
 				}
-				if (maxBoundPoint.Y < sdBase2.maxBoundPoint.Y)
+				if (maxBoundPoint.Y < child.maxBoundPoint.Y)
 				{
-					maxBoundPoint.Y = sdBase2.maxBoundPoint.Y;
+					maxBoundPoint.Y = child.maxBoundPoint.Y;
 				}
-				if (minBoundPoint.Y > sdBase2.minBoundPoint.Y)
+				if (minBoundPoint.Y > child.minBoundPoint.Y)
 				{
-					minBoundPoint.Y = sdBase2.minBoundPoint.Y;
+					minBoundPoint.Y = child.minBoundPoint.Y;
 				}
-				if (maxBoundPoint.Z < sdBase2.maxBoundPoint.Z)
+				if (maxBoundPoint.Z < child.maxBoundPoint.Z)
 				{
-					maxBoundPoint.Z = sdBase2.maxBoundPoint.Z;
+					maxBoundPoint.Z = child.maxBoundPoint.Z;
 				}
-				if (minBoundPoint.Z > sdBase2.minBoundPoint.Z)
+				if (minBoundPoint.Z > child.minBoundPoint.Z)
 				{
-					minBoundPoint.Z = sdBase2.minBoundPoint.Z;
+					minBoundPoint.Z = child.minBoundPoint.Z;
 				}
 			}
 			middlePoint = maxBoundPoint.midPoint(minBoundPoint);
@@ -601,35 +601,35 @@ namespace norvoTia.Objects
 			}
 			// The union starts from the first child and grows per axis. The sphere is centred on
 			// the box: max (4,2,0) and min (0,0,0) give middle (2,1,0) and radius √5 ≈ 2.236.
-			sdBase sdBase2 = Children[0];
-			maxBoundPoint = sdBase2.maxBoundPoint;
-			minBoundPoint = sdBase2.minBoundPoint;
+			sdBase child = Children[0];
+			maxBoundPoint = child.maxBoundPoint;
+			minBoundPoint = child.minBoundPoint;
 			for (int j = 1; j < Children.Count; j++)
 			{
-				sdBase2 = Children[j];
-				if (maxBoundPoint.x < sdBase2.maxBoundPoint.x)
+				child = Children[j];
+				if (maxBoundPoint.x < child.maxBoundPoint.x)
 				{
-					maxBoundPoint.x = sdBase2.maxBoundPoint.x;
+					maxBoundPoint.x = child.maxBoundPoint.x;
 				}
-				if (minBoundPoint.X > sdBase2.minBoundPoint.x)
+				if (minBoundPoint.X > child.minBoundPoint.x)
 				{
-					minBoundPoint.x = sdBase2.minBoundPoint.x;
+					minBoundPoint.x = child.minBoundPoint.x;
 				}
-				if (maxBoundPoint.y < sdBase2.maxBoundPoint.y)
+				if (maxBoundPoint.y < child.maxBoundPoint.y)
 				{
-					maxBoundPoint.y = sdBase2.maxBoundPoint.y;
+					maxBoundPoint.y = child.maxBoundPoint.y;
 				}
-				if (minBoundPoint.y > sdBase2.minBoundPoint.y)
+				if (minBoundPoint.y > child.minBoundPoint.y)
 				{
-					minBoundPoint.y = sdBase2.minBoundPoint.y;
+					minBoundPoint.y = child.minBoundPoint.y;
 				}
-				if (maxBoundPoint.z < sdBase2.maxBoundPoint.z)
+				if (maxBoundPoint.z < child.maxBoundPoint.z)
 				{
-					maxBoundPoint.z = sdBase2.maxBoundPoint.z;
+					maxBoundPoint.z = child.maxBoundPoint.z;
 				}
-				if (minBoundPoint.z > sdBase2.minBoundPoint.z)
+				if (minBoundPoint.z > child.minBoundPoint.z)
 				{
-					minBoundPoint.z = sdBase2.minBoundPoint.z;
+					minBoundPoint.z = child.minBoundPoint.z;
 				}
 			}
 			// The radius is half the box diagonal, so the sphere covers every corner.
@@ -699,13 +699,13 @@ namespace norvoTia.Objects
 			}
 			for (int j = 0; j < opaqueChildren.Count; j++)
 			{
-				sdBase sdBase2 = opaqueChildren[j];
-				sdBase2.RenderGeometry(render);
+				sdBase child = opaqueChildren[j];
+				child.RenderGeometry(render);
 			}
 			for (int k = 0; k < transparentFaces.Count; k++)
 			{
-				sdBase sdBase3 = transparentFaces[k];
-				sdBase3.RenderGeometry(render);
+				sdBase child = transparentFaces[k];
+				child.RenderGeometry(render);
 			}
 		}
 
@@ -985,14 +985,14 @@ namespace norvoTia.Objects
 					}
 					else
 					{
-						sdBase sdBase2 = sdBase.Clone();
-						sdBase2.ApplyMatrix(mat);
+						sdBase copy = sdBase.Clone();
+						copy.ApplyMatrix(mat);
 						if (Add)
 						{
-							sdraw.AddObject(sdBase2);
+							sdraw.AddObject(copy);
 						}
-						sdBase2.Regen();
-						temList.Add(sdBase2);
+						copy.Regen();
+						temList.Add(copy);
 					}
 				}
 				catch (Exception exc)

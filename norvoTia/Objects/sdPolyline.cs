@@ -148,16 +148,16 @@ namespace norvoTia.Objects
             }
             if (segmentLines.Count == 1)
             {
-                Point3DList point3DList = new Point3DList();
-                Line3D line3D = new Line3D(sdBase.VertexList[0], sdBase.VertexList[1]);
+                Point3DList pointsOnSegment = new Point3DList();
+                Line3D segmentLine = new Line3D(sdBase.VertexList[0], sdBase.VertexList[1]);
                 for (int j = 0; j < pList.Count; j++)
                 {
-                    if (line3D.distance(pList[j]) < 1E-05)
+                    if (segmentLine.distance(pList[j]) < 1E-05)
                     {
-                        point3DList.Add(pList[j]);
+                        pointsOnSegment.Add(pList[j]);
                     }
                 }
-                list = iTrim.Trim(point3DList, pt);
+                list = iTrim.Trim(pointsOnSegment, pt);
             }
             else
             {
@@ -167,16 +167,16 @@ namespace norvoTia.Objects
                 sdBase = (document.ActiveRenderer.colorPickingDynamic(new Point2D(windowPoint.x, windowPoint.y), 5, segmentLines) as sdBase);
                 if (sdBase != null)
                 {
-                    Point3DList point3DList2 = new Point3DList();
-                    Line3D line3D2 = new Line3D(sdBase.VertexList[0], sdBase.VertexList[1]);
+                    Point3DList pointsOnSegment = new Point3DList();
+                    Line3D segmentLine = new Line3D(sdBase.VertexList[0], sdBase.VertexList[1]);
                     for (int k = 0; k < pList.Count; k++)
                     {
-                        if (line3D2.distance(pList[k]) < 1E-05)
+                        if (segmentLine.distance(pList[k]) < 1E-05)
                         {
-                            point3DList2.Add(pList[k]);
+                            pointsOnSegment.Add(pList[k]);
                         }
                     }
-                    List<sdSelectBase> trimmedPieces = iTrim.Trim(point3DList2, pt);
+                    List<sdSelectBase> trimmedPieces = iTrim.Trim(pointsOnSegment, pt);
                     if (trimmedPieces.Count > 0)
                     {
                         // Label was written from the loop index, so it parses back to the index of
@@ -189,23 +189,23 @@ namespace norvoTia.Objects
                             Point3D point3D = (trimmedPieces[0] as sdBase).VertexList[0];
                             if (point3D.Equal(VertexList[segmentIndex], 0.0001))
                             {
-                                sdPolyline sdPolyline = document.CreatePolyline();
+                                sdPolyline headPolyline = document.CreatePolyline();
                                 for (int l = 0; l <= segmentIndex; l++)
                                 {
-                                    sdPolyline.AddVertex(VertexList[l]);
+                                    headPolyline.AddVertex(VertexList[l]);
                                 }
-                                sdPolyline.AddVertex((trimmedPieces[0] as sdBase).VertexList[1]);
-                                list.Add(sdPolyline);
+                                headPolyline.AddVertex((trimmedPieces[0] as sdBase).VertexList[1]);
+                                list.Add(headPolyline);
                                 // When the cut is on the last segment there are no vertices after
                                 // it, so no second polyline is made.
                                 if (segmentIndex != VertexList.Count - 2)
                                 {
-                                    sdPolyline sdPolyline2 = document.CreatePolyline();
+                                    sdPolyline tailPolyline = document.CreatePolyline();
                                     for (int l = segmentIndex + 1; l < VertexList.Count; l++)
                                     {
-                                        sdPolyline2.AddVertex(VertexList[l]);
+                                        tailPolyline.AddVertex(VertexList[l]);
                                     }
-                                    list.Add(sdPolyline2);
+                                    list.Add(tailPolyline);
                                 }
                             }
                             else if ((trimmedPieces[0] as sdBase).VertexList[1].Equal(VertexList[segmentIndex + 1], 0.0001))
@@ -214,12 +214,12 @@ namespace norvoTia.Objects
                                 // leading polyline is skipped.
                                 if (segmentIndex != 0)
                                 {
-                                    sdPolyline sdPolyline3 = document.CreatePolyline();
+                                    sdPolyline headPolyline = document.CreatePolyline();
                                     for (int l = 0; l <= segmentIndex; l++)
                                     {
-                                        sdPolyline3.AddVertex(VertexList[l]);
+                                        headPolyline.AddVertex(VertexList[l]);
                                     }
-                                    list.Add(sdPolyline3);
+                                    list.Add(headPolyline);
                                 }
                                 sdPolyline tailPolyline = document.CreatePolyline();
                                 tailPolyline.AddVertex((trimmedPieces[0] as sdBase).VertexList[0]);
@@ -232,20 +232,20 @@ namespace norvoTia.Objects
                         }
                         else if (trimmedPieces.Count == 2)
                         {
-                            sdPolyline sdPolyline4 = document.CreatePolyline();
+                            sdPolyline headPolyline = document.CreatePolyline();
                             for (int l = 0; l <= segmentIndex; l++)
                             {
-                                sdPolyline4.AddVertex(VertexList[l]);
+                                headPolyline.AddVertex(VertexList[l]);
                             }
-                            sdPolyline4.AddVertex((trimmedPieces[0] as sdBase).VertexList[1]);
-                            sdPolyline sdPolyline5 = document.CreatePolyline();
-                            sdPolyline5.AddVertex((trimmedPieces[1] as sdBase).VertexList[0]);
+                            headPolyline.AddVertex((trimmedPieces[0] as sdBase).VertexList[1]);
+                            sdPolyline tailPolyline = document.CreatePolyline();
+                            tailPolyline.AddVertex((trimmedPieces[1] as sdBase).VertexList[0]);
                             for (int l = segmentIndex + 1; l < VertexList.Count; l++)
                             {
-                                sdPolyline5.AddVertex(VertexList[l]);
+                                tailPolyline.AddVertex(VertexList[l]);
                             }
-                            list.Add(sdPolyline4);
-                            list.Add(sdPolyline5);
+                            list.Add(headPolyline);
+                            list.Add(tailPolyline);
                         }
                         // The returned pieces and the temporary segment lines are only scratch and
                         // are disposed; only the new polylines leave this method.
