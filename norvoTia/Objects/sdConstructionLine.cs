@@ -201,8 +201,8 @@ namespace norvoTia.Objects
 				base.ClearLineCache();
 				return;
 			}
-			Point3DList point3DList = new Point3DList();
-			Point3DList point3DList2 = new Point3DList();
+			Point3DList startPoints = new Point3DList();
+			Point3DList endPoints = new Point3DList();
 			// The pattern is copied before scaling, so the shared line type's dash lengths stay
 			// unchanged. Each dash is scaled by the object scale times the document scale.
 			// Example: a dash of 2 with scales 0.5 and 4 becomes 4.
@@ -212,15 +212,15 @@ namespace norvoTia.Objects
 			{
 				array[i] *= LineTypeScale * document.gLineTypeScale;
 			}
-			sdMath.GenerateStraightPatternLine(array, base.VertexList, false, point3DList, point3DList2);
-			lineStartPoints = new Point3D[point3DList.Count];
-			Array.Copy(point3DList._array, lineStartPoints, point3DList.Count);
-			lineEndPoints = new Point3D[point3DList2.Count];
-			Array.Copy(point3DList2._array, lineEndPoints, point3DList2.Count);
-			point3DList.Clear();
-			point3DList = null;
-			point3DList2.Clear();
-			point3DList2 = null;
+			sdMath.GenerateStraightPatternLine(array, base.VertexList, false, startPoints, endPoints);
+			lineStartPoints = new Point3D[startPoints.Count];
+			Array.Copy(startPoints._array, lineStartPoints, startPoints.Count);
+			lineEndPoints = new Point3D[endPoints.Count];
+			Array.Copy(endPoints._array, lineEndPoints, endPoints.Count);
+			startPoints.Clear();
+			startPoints = null;
+			endPoints.Clear();
+			endPoints = null;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -154,11 +154,11 @@ namespace norvoTia.Objects
         point3D.Normalize();
         sdMatrix sdMatrix = new sdMatrix();
         sdMath.GetOcsMatrix(point3D, sdMatrix);
-        sdMatrix sdMatrix2 = sdMatrix.Inverse();
+        sdMatrix toPlane = sdMatrix.Inverse();
         Point3D[] array = new Point3D[2];
         array[0] = this.ocsPoints[0];
         array[1] = this.ocsPoints[3];
-        sdMatrix2.TransFormPts(array);
+        toPlane.TransFormPts(array);
         Point3D textDirection = array[0] - array[1];
         double result = sdMath.FindAngle(textDirection);
         return result;
@@ -1319,17 +1319,17 @@ namespace norvoTia.Objects
       // corners, vertices and overflow corners alike.
       textPos = this.GetTextPos();
       point3D = a - textPos;
-      sdMatrix sdMatrix2 = new sdMatrix();
-      sdMatrix2.TranslateDirect(point3D.x, point3D.y, point3D.z);
-      sdMatrix2.TransFormPts(this.Corners, 4);
-      sdMatrix2.TransFormPts(this.VertexList, this.VertexList.Count);
+      sdMatrix translation = new sdMatrix();
+      translation.TranslateDirect(point3D.x, point3D.y, point3D.z);
+      translation.TransFormPts(this.Corners, 4);
+      translation.TransFormPts(this.VertexList, this.VertexList.Count);
       if (this.overflowCorners != null)
       {
-        sdMatrix2.TransFormPts(this.overflowCorners, 4);
+        translation.TransFormPts(this.overflowCorners, 4);
       }
       // The GL matrix is the translation premultiplied onto the OCS matrix, so rendering through
       // glMatrix lands exactly on the shifted corners.
-      sdMatrix.matrix4x4PreMultiply(sdMatrix2.mat, sdMatrix.mat);
+      sdMatrix.matrix4x4PreMultiply(translation.mat, sdMatrix.mat);
       sdMatrix.Past4x4to16MatrixOpenGL(sdMatrix.mat, this.glMatrix);
       this.Layout.RefreshGeometry();
       // Index 0 must stay the user's anchor, not the first layout bound, because grips, DXF export
@@ -1394,8 +1394,8 @@ namespace norvoTia.Objects
       sdMatrix sdMatrix = new sdMatrix();
       sdMath.GetMatrixAx(a, b, sdMatrix);
       sdMatrix.TransFormPts(this.ocsPoints, 4);
-      sdMatrix sdMatrix2 = this.GetOCSMatrix();
-      sdMatrix.Past4x4to16MatrixOpenGL(sdMatrix2.mat, this.glMatrix);
+      sdMatrix ocsMatrix = this.GetOCSMatrix();
+      sdMatrix.Past4x4to16MatrixOpenGL(ocsMatrix.mat, this.glMatrix);
 
     }
 
@@ -1900,9 +1900,9 @@ namespace norvoTia.Objects
       point3D.Normalize();
       sdMatrix sdMatrix = new sdMatrix();
       sdMath.GetOcsMatrix(point3D, sdMatrix);
-      sdMatrix sdMatrix2 = sdMatrix.Inverse();
+      sdMatrix toPlane = sdMatrix.Inverse();
       Point3D ocsInsertPoint = this.VertexList[0];
-      sdMatrix2.TransFormPts(ref ocsInsertPoint);
+      toPlane.TransFormPts(ref ocsInsertPoint);
       dw.WriteDoubleValue(10, ocsInsertPoint.x);
       dw.WriteDoubleValue(20, ocsInsertPoint.y);
       dw.WriteDoubleValue(30, ocsInsertPoint.z);

@@ -1701,9 +1701,9 @@ namespace norvoTia.Objects
 			BoundaryPath boundaryPath = boundaryPaths[0];
 			sdMatrix sdMatrix = new sdMatrix();
 			sdMath.GetMatrixDxf(point3D, sdMatrix);
-			sdMatrix sdMatrix2 = sdMatrix.Inverse();
+			sdMatrix toOcs = sdMatrix.Inverse();
 			Point3D firstPoint = boundaryPath.GetFirstPoint();
-			sdMatrix2.TransFormPts(ref firstPoint);
+			toOcs.TransFormPts(ref firstPoint);
 			dw.WriteDoubleValue(10, 0.0);
 			dw.WriteDoubleValue(20, 0.0);
 			dw.WriteDoubleValue(30, firstPoint.Z);
@@ -1728,23 +1728,23 @@ namespace norvoTia.Objects
 			{
 				for (int i = 0; i < boundaryPaths.Count; i++)
 				{
-					BoundaryPath boundaryPath2 = boundaryPaths[i];
+					BoundaryPath path = boundaryPaths[i];
 					// Paths are moved into the extrusion system for writing and moved back
 					// straight after with the forward matrix; both loops must stay paired.
-					boundaryPath2.Transform(sdMatrix2);
+					path.Transform(toOcs);
 				}
 			}
 			for (int i = 0; i < boundaryPaths.Count; i++)
 			{
-				BoundaryPath boundaryPath3 = boundaryPaths[i];
-				boundaryPath3.WriteDxf(sw, dw);
+				BoundaryPath path = boundaryPaths[i];
+				path.WriteDxf(sw, dw);
 			}
 			if (flag)
 			{
 				for (int i = 0; i < boundaryPaths.Count; i++)
 				{
-					BoundaryPath boundaryPath4 = boundaryPaths[i];
-					boundaryPath4.Transform(sdMatrix);
+					BoundaryPath path = boundaryPaths[i];
+					path.Transform(sdMatrix);
 				}
 			}
 			dw.WriteIntValue(75, 0);
@@ -1754,7 +1754,7 @@ namespace norvoTia.Objects
 				// The angle of the OCS X axis in the extrusion plane is added to the pattern
 				// angle, because the exported angle is relative to that plane.
 				Point3D xAxis = ocsPoints[0] - ocsPoints[3];
-				sdMatrix2.TransFormPts(ref xAxis);
+				toOcs.TransFormPts(ref xAxis);
 				double xAxisAngle = sdMath.FindAngle(xAxis);
 				dw.WriteDoubleValue(52, patternAngle + xAxisAngle);
 				dw.WriteDoubleValue(41, patternScale);

@@ -877,35 +877,35 @@ namespace norvoTia.Objects
 			int writePos = 0;
 			for (int i = 0; i < count; i++)
 			{
-				Face3d face3d2 = this.FaceList[i];
-				Point3D point3D = face3d2.ComputeNormal();
-				for (int j = 0; j < face3d2.Index.Length; j++)
+				Face3d face = this.FaceList[i];
+				Point3D point3D = face.ComputeNormal();
+				for (int j = 0; j < face.Index.Length; j++)
 				{
 					this.normalBuffer[writePos++] = point3D.X;
 					this.normalBuffer[writePos++] = point3D.Y;
 					this.normalBuffer[writePos++] = point3D.Z;
 				}
 			}
-			Face3d face3d3 = this.FaceList[0];
-			if (face3d3.Index.Length == 3)
+			Face3d firstFace = this.FaceList[0];
+			if (firstFace.Index.Length == 3)
 			{
 				this.primitiveMode = 0;
 			}
-			else if (face3d3.Index.Length == 4)
+			else if (firstFace.Index.Length == 4)
 			{
 				this.primitiveMode = 1;
 			}
 			writePos = 0;
 			// Texture storage assumes every face has as many coordinates as the first face has
 			// indices.
-			this.textureBuffer = new double[count * face3d3.Index.Length * 2];
+			this.textureBuffer = new double[count * firstFace.Index.Length * 2];
 			for (int i = 0; i < count; i++)
 			{
-				Face3d face3d4 = this.FaceList[i];
-				for (int j = 0; j < face3d4.textureCoords.Count; j++)
+				Face3d face = this.FaceList[i];
+				for (int j = 0; j < face.textureCoords.Count; j++)
 				{
-					this.textureBuffer[writePos++] = face3d4.textureCoords[j].X;
-					this.textureBuffer[writePos++] = face3d4.textureCoords[j].Y;
+					this.textureBuffer[writePos++] = face.textureCoords[j].X;
+					this.textureBuffer[writePos++] = face.textureCoords[j].Y;
 				}
 			}
 		}
