@@ -1040,7 +1040,7 @@ namespace norvoTia.Objects
 							if (this.dimStyleData.TextVerJustValue == DimTextVerJust.Above)
 							{
 								double ye = this.Text.BoundingCorners[0].Distance(this.Text.BoundingCorners[1]);
-								Line3D line3D2 = new Line3D(this.VertexList[0], this.VertexList[1]);
+								Line3D diameterLine = new Line3D(this.VertexList[0], this.VertexList[1]);
 								double arrowFactor = 1.0;
 								if (this.IsTextOutsideArrows() || this.DimFit == DimFitEnum.Arrows || this.DimFit == default(DimFitEnum))
 								{
@@ -1051,8 +1051,8 @@ namespace norvoTia.Objects
 								// size times 1 or 2, times the scale, plus half the text height,
 								// plus the full diameter. Dividing it by the line length makes a
 								// parameter above 1, so the text lands past vertex 1.
-								outsideDistance = this.ArrowSize * arrowFactor * this.OverallScale + ye / 2.0 + line3D2.Length;
-								Point3D outsidePoint = line3D2.GetPoint(outsideDistance / line3D2.Length);
+								outsideDistance = this.ArrowSize * arrowFactor * this.OverallScale + ye / 2.0 + diameterLine.Length;
+								Point3D outsidePoint = diameterLine.GetPoint(outsideDistance / diameterLine.Length);
 								this.Text.VertexList[0] = outsidePoint + aboveOffset;
 								this.Text.UpdateGeometry();
 								this.textOutsideLine = true;
@@ -1061,16 +1061,16 @@ namespace norvoTia.Objects
 							{
 								if (this.DimFit == DimFitEnum.Text || this.DimFit == default(DimFitEnum) || this.DimFit == DimFitEnum.BestFit)
 								{
-									double ye2 = this.Text.BoundingCorners[0].Distance(this.Text.BoundingCorners[1]);
-									Line3D line3D3 = new Line3D(this.VertexList[0], this.VertexList[1]);
+									double ye = this.Text.BoundingCorners[0].Distance(this.Text.BoundingCorners[1]);
+									Line3D diameterLine = new Line3D(this.VertexList[0], this.VertexList[1]);
 									double arrowFactor = 1.0;
 									if (!flag || this.IsTextOutsideArrows() || this.DimFit == DimFitEnum.Arrows || this.DimFit == default(DimFitEnum))
 									{
 										arrowFactor = 2.0;
 									}
 									double outsideDistance = 0.0;
-									outsideDistance = this.ArrowSize * arrowFactor * this.OverallScale + ye2 / 2.0 + line3D3.Length;
-									Point3D outsidePoint = line3D3.GetPoint(outsideDistance / line3D3.Length);
+									outsideDistance = this.ArrowSize * arrowFactor * this.OverallScale + ye / 2.0 + diameterLine.Length;
+									Point3D outsidePoint = diameterLine.GetPoint(outsideDistance / diameterLine.Length);
 									this.Text.VertexList[0] = outsidePoint;
 									this.Text.UpdateGeometry();
 									this.textOutsideLine = true;
@@ -1080,12 +1080,12 @@ namespace norvoTia.Objects
 					}
 					else
 					{
-						Line3D line3D4 = new Line3D(this.Text.ocsPoints[3], this.Text.ocsPoints[1]);
-						Point3D pointAbs2 = this.VertexList[3] - this.Text.ocsPoints[3];
-						line3D4.Move(pointAbs2);
-						double length2 = this.Text.GetLeftEdgeLength();
-						double edgeFraction = ((double)this.DimGap * this.OverallScale + length2 / 2.0) / line3D4.Length;
-						this.Text.VertexList[0] = line3D4.GetPoint(edgeFraction);
+						Line3D line3D = new Line3D(this.Text.ocsPoints[3], this.Text.ocsPoints[1]);
+						Point3D pointAbs = this.VertexList[3] - this.Text.ocsPoints[3];
+						line3D.Move(pointAbs);
+						double length = this.Text.GetLeftEdgeLength();
+						double edgeFraction = ((double)this.DimGap * this.OverallScale + length / 2.0) / line3D.Length;
+						this.Text.VertexList[0] = line3D.GetPoint(edgeFraction);
 						this.Text.UpdateGeometry();
 						this.textAboveLine = true;
 					}
@@ -1182,15 +1182,15 @@ namespace norvoTia.Objects
 				this.DimLine1Points[1] = pointAbs7;
 				if (this.textOutsideLine)
 				{
-					sdBox boundingBox2 = this.Text.GetBoundingBox();
-					Line3D line3D2 = new Line3D(this.VertexList[0], this.VertexList[1]);
-					double width2 = boundingBox2.GetWidth();
-					double extendedLength = this.ArrowSize * 2.0 + line3D2.Length;
+					sdBox boundingBox = this.Text.GetBoundingBox();
+					Line3D line3D = new Line3D(this.VertexList[0], this.VertexList[1]);
+					double width = boundingBox.GetWidth();
+					double extendedLength = this.ArrowSize * 2.0 + line3D.Length;
 					if (this.dimStyleData.TextVerJustValue == DimTextVerJust.Above)
 					{
-						extendedLength += width2;
+						extendedLength += width;
 					}
-					Point3D pointAbs8 = line3D2.GetPoint(extendedLength / line3D2.Length);
+					Point3D pointAbs8 = line3D.GetPoint(extendedLength / line3D.Length);
 					this.DimLine2Points[0] = pointAbs7;
 					this.DimLine2Points[1] = pointAbs8;
 					return;
