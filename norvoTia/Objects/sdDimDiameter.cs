@@ -1141,17 +1141,17 @@ namespace norvoTia.Objects
 		{
 			if (this.TextDoesNotFit())
 			{
-				Point3D pointAbs = sdMath.Vector(this.Text.ocsPoints[2], this.Text.ocsPoints[3]);
-				Point3D pointAbs2 = new Point3D(0.0, 0.0, 0.0);
-				Point3D pointAbs3 = new Point3D(0.0, 0.0, 0.0);
+				Point3D textNormal = sdMath.Vector(this.Text.ocsPoints[2], this.Text.ocsPoints[3]);
+				Point3D arrowDir0 = new Point3D(0.0, 0.0, 0.0);
+				Point3D arrowDir1 = new Point3D(0.0, 0.0, 0.0);
 				if (this.ArrowsDoNotFit() || this.DimFit == DimFitEnum.Arrows || this.DimFit == default(DimFitEnum) || (!this.textOutsideLine))
 				{
 					Point3D point3D = this.VertexList[0];
-					Point3D pointAbs4 = point3D.midPoint(this.VertexList[1]);
-					pointAbs2 = sdMath.Vector(this.VertexList[0], pointAbs4);
-					pointAbs3 = sdMath.Vector(this.VertexList[1], pointAbs4);
-					this.arrowBlocks[0].Configure(pointAbs, pointAbs2, this.VertexList[0], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
-					this.arrowBlocks[1].Configure(pointAbs, pointAbs3, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+					Point3D midPoint = point3D.midPoint(this.VertexList[1]);
+					arrowDir0 = sdMath.Vector(this.VertexList[0], midPoint);
+					arrowDir1 = sdMath.Vector(this.VertexList[1], midPoint);
+					this.arrowBlocks[0].Configure(textNormal, arrowDir0, this.VertexList[0], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+					this.arrowBlocks[1].Configure(textNormal, arrowDir1, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
 					sdBox boundingBox = this.Text.GetBoundingBox();
 					Line3D line3D = new Line3D(this.VertexList[0], this.VertexList[1]);
 					double width = boundingBox.GetWidth();
@@ -1163,23 +1163,23 @@ namespace norvoTia.Objects
 					{
 						extendedLength += width;
 					}
-					Point3D pointAbs5 = line3D.GetPoint(extendedLength / line3D.Length);
+					Point3D line2End = line3D.GetPoint(extendedLength / line3D.Length);
 					this.DimLine2Points[0] = this.VertexList[1];
-					this.DimLine2Points[1] = pointAbs5;
+					this.DimLine2Points[1] = line2End;
 					// A negative parameter extends the first line backwards past vertex 0 by two
 					// arrow sizes.
-					Point3D pointAbs6 = line3D.GetPoint(-(this.ArrowSize * 2.0 / line3D.Length));
+					Point3D line1End = line3D.GetPoint(-(this.ArrowSize * 2.0 / line3D.Length));
 					this.DimLine1Points[0] = this.VertexList[0];
-					this.DimLine1Points[1] = pointAbs6;
+					this.DimLine1Points[1] = line1End;
 					return;
 				}
-				Point3D pointAbs7 = this.VertexList[0].midPoint(this.VertexList[1]);
-				pointAbs2 = sdMath.Vector(pointAbs7, this.VertexList[0]);
-				pointAbs3 = sdMath.Vector(pointAbs7, this.VertexList[1]);
-				this.arrowBlocks[0].Configure(pointAbs, pointAbs2, this.VertexList[0], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
-				this.arrowBlocks[1].Configure(pointAbs, pointAbs3, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+				Point3D diameterMid = this.VertexList[0].midPoint(this.VertexList[1]);
+				arrowDir0 = sdMath.Vector(diameterMid, this.VertexList[0]);
+				arrowDir1 = sdMath.Vector(diameterMid, this.VertexList[1]);
+				this.arrowBlocks[0].Configure(textNormal, arrowDir0, this.VertexList[0], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+				this.arrowBlocks[1].Configure(textNormal, arrowDir1, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
 				this.DimLine1Points[0] = this.VertexList[0];
-				this.DimLine1Points[1] = pointAbs7;
+				this.DimLine1Points[1] = diameterMid;
 				if (this.textOutsideLine)
 				{
 					sdBox boundingBox = this.Text.GetBoundingBox();
@@ -1190,13 +1190,13 @@ namespace norvoTia.Objects
 					{
 						extendedLength += width;
 					}
-					Point3D pointAbs8 = line3D.GetPoint(extendedLength / line3D.Length);
-					this.DimLine2Points[0] = pointAbs7;
-					this.DimLine2Points[1] = pointAbs8;
+					Point3D line2End = line3D.GetPoint(extendedLength / line3D.Length);
+					this.DimLine2Points[0] = diameterMid;
+					this.DimLine2Points[1] = line2End;
 					return;
 				}
 				this.DimLine2Points[0] = this.VertexList[1];
-				this.DimLine2Points[1] = pointAbs7;
+				this.DimLine2Points[1] = diameterMid;
 				return;
 			}
 			else
@@ -1257,16 +1257,16 @@ namespace norvoTia.Objects
 		{
 			this.DimLine1Points[0] = this.VertexList[1];
 			this.DimLine1Points[1] = this.VertexList[3];
-			Point3D pointAbs = sdMath.Vector(this.Text.ocsPoints[2], this.Text.ocsPoints[3]);
-			Point3D pointAbs2 = sdMath.Vector(this.DimLine1Points[1], this.DimLine1Points[0]);
+			Point3D textNormal = sdMath.Vector(this.Text.ocsPoints[2], this.Text.ocsPoints[3]);
+			Point3D arrowDir0 = sdMath.Vector(this.DimLine1Points[1], this.DimLine1Points[0]);
 			if ((!this.textInsideCircle) && this.TextMovement == TextMoveEnum.MoveTextNoLeader)
 			{
-				pointAbs2 = sdMath.Vector(this.DimLine1Points[0], this.DimLine1Points[1]);
+				arrowDir0 = sdMath.Vector(this.DimLine1Points[0], this.DimLine1Points[1]);
 			}
-			this.arrowBlocks[0].Configure(pointAbs, pointAbs2, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+			this.arrowBlocks[0].Configure(textNormal, arrowDir0, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
 			if (this.TextMovement == TextMoveEnum.MoveTextNoLeader)
 			{
-				Point3D pointAbs3 = pointAbs2.InverseVec();
+				Point3D arrowDir1 = arrowDir0.InverseVec();
 				if (this.textInsideCircle)
 				{
 					// Each dimension line stops where it first meets the text frame, so the line
@@ -1281,7 +1281,7 @@ namespace norvoTia.Objects
 					this.DimLine2Points[0] = this.VertexList[2];
 					this.DimLine2Points[1] = this.FindNearestIntersection(this.DimLine2Points[0], this.VertexList[0], true);
 				}
-				this.arrowBlocks[1].Configure(pointAbs, pointAbs3, this.VertexList[2], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+				this.arrowBlocks[1].Configure(textNormal, arrowDir1, this.VertexList[2], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
 			}
 		}
 		internal override void UpdateArrows()
@@ -1295,33 +1295,33 @@ namespace norvoTia.Objects
 		/// </summary>
 		private void PlaceInsideArrows()
 		{
-			Point3D pointAbs2 = sdMath.Vector(this.Text.ocsPoints[2], this.Text.ocsPoints[3]);
-			Point3D pointAbs3 = new Point3D(0.0, 0.0, 0.0);
-			Point3D pointAbs4 = new Point3D(0.0, 0.0, 0.0);
+			Point3D textNormal = sdMath.Vector(this.Text.ocsPoints[2], this.Text.ocsPoints[3]);
+			Point3D arrowDir0 = new Point3D(0.0, 0.0, 0.0);
+			Point3D arrowDir1 = new Point3D(0.0, 0.0, 0.0);
 			Point3D point3D = this.VertexList[0].midPoint(this.VertexList[1]);
-			pointAbs3 = sdMath.Vector(point3D, this.VertexList[0]);
-			pointAbs4 = sdMath.Vector(point3D, this.VertexList[1]);
+			arrowDir0 = sdMath.Vector(point3D, this.VertexList[0]);
+			arrowDir1 = sdMath.Vector(point3D, this.VertexList[1]);
 			Line3D line3D = new Line3D(this.VertexList[0], this.VertexList[1]);
-			Point3D pointAbs5 = line3D.GetPointAbs(this.DistFromChord);
+			Point3D chordPoint = line3D.GetPointAbs(this.DistFromChord);
 			if (this.dimStyleData.TextVerJustValue == DimTextVerJust.Above && this.dimStyleData.TextInsideAlign)
 			{
 				this.DimLine1Points[0] = this.VertexList[0];
-				this.DimLine1Points[1] = pointAbs5;
+				this.DimLine1Points[1] = chordPoint;
 				this.DimLine2Points[0] = this.VertexList[1];
-				this.DimLine2Points[1] = pointAbs5;
+				this.DimLine2Points[1] = chordPoint;
 			}
 			else
 			{
 				this.DimLine1Points[0] = this.VertexList[0];
 				this.DimLine1Points[1] = this.FindNearestIntersection(this.VertexList[0], this.VertexList[2], true);
 				this.DimLine2Points[0] = this.VertexList[1];
-				this.DimLine2Points[1] = this.FindNearestIntersection(this.VertexList[1], pointAbs5, true);
+				this.DimLine2Points[1] = this.FindNearestIntersection(this.VertexList[1], chordPoint, true);
 			}
 			// Turning off the first dimension line here also changes what later bounds, cull and
 			// draw passes include.
 			this.DimLine1 = false;
-			this.arrowBlocks[0].Configure(pointAbs2, pointAbs3, this.VertexList[0], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
-			this.arrowBlocks[1].Configure(pointAbs2, pointAbs4, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+			this.arrowBlocks[0].Configure(textNormal, arrowDir0, this.VertexList[0], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
+			this.arrowBlocks[1].Configure(textNormal, arrowDir1, this.VertexList[1], this.LineColor.RGBColor, this.dimStyleData.ArrowSize * this.OverallScale);
 		}
 		private bool ArrowsOutside()
 		{

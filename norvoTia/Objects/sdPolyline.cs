@@ -537,8 +537,8 @@ namespace norvoTia.Objects
                 base.ClearLineCache();
                 return;
             }
-            Point3DList point3DList = new Point3DList();
-            Point3DList point3DList2 = new Point3DList();
+            Point3DList startPoints = new Point3DList();
+            Point3DList endPoints = new Point3DList();
             double[] array = new double[LineTypePtr.linePattern.Length];
             Array.Copy(LineTypePtr.linePattern, array, LineTypePtr.linePattern.Length);
             for (int i = 0; i < array.Length; i++)
@@ -547,17 +547,17 @@ namespace norvoTia.Objects
                 // 2.0 dash with scales 0.5 and 2 stays 2.0.
                 array[i] *= LineTypeScale * document.gLineTypeScale;
             }
-            sdMath.GenerateStraightPatternLine(array, VertexList, Closed, point3DList, point3DList2);
+            sdMath.GenerateStraightPatternLine(array, VertexList, Closed, startPoints, endPoints);
             // Cached dash start and end points are copied to fixed arrays used later by
             // DrawLineCache.
-            lineStartPoints = new Point3D[point3DList.Count];
-            Array.Copy(point3DList._array, lineStartPoints, point3DList.Count);
-            lineEndPoints = new Point3D[point3DList2.Count];
-            Array.Copy(point3DList2._array, lineEndPoints, point3DList2.Count);
-            point3DList.Clear();
-            point3DList = null;
-            point3DList2.Clear();
-            point3DList2 = null;
+            lineStartPoints = new Point3D[startPoints.Count];
+            Array.Copy(startPoints._array, lineStartPoints, startPoints.Count);
+            lineEndPoints = new Point3D[endPoints.Count];
+            Array.Copy(endPoints._array, lineEndPoints, endPoints.Count);
+            startPoints.Clear();
+            startPoints = null;
+            endPoints.Clear();
+            endPoints = null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
