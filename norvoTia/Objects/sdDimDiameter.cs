@@ -1101,16 +1101,16 @@ namespace norvoTia.Objects
 						double leaderRun = 0.2 * this.OverallScale;
 						this.LeaderPoints = new Point3D[2];
 						this.LeaderPoints[0] = this.VertexList[3];
-						Point3D pointAbs3 = sdMath.Vector(this.VertexList[1], this.VertexList[0]);
+						Point3D dimDirection = sdMath.Vector(this.VertexList[1], this.VertexList[0]);
 						if (!this.textInsideCircle)
 						{
-							pointAbs3 = pointAbs3.InverseVec();
+							dimDirection = dimDirection.InverseVec();
 						}
 						double halfTextHeight = this.Text.BoundingCorners[0].Distance(this.Text.BoundingCorners[1]) / 2.0;
 						// The text is shifted toward whichever side the dimension direction faces
 						// on screen. The leader's second point moves by the same run, so the
 						// leader ends at the text.
-						viewXDot = sdMath.Dot(array[0], pointAbs3);
+						viewXDot = sdMath.Dot(array[0], dimDirection);
 						if (viewXDot < 0.0)
 						{
 							this.Text.Move(new Point3D(halfTextHeight + leaderRun, 0.0, 0.0));
@@ -1408,8 +1408,8 @@ namespace norvoTia.Objects
 				line3D = new Line3D(this.CenterPoint, this.VertexList[1]);
 				this.VertexList[1] = line3D.GetPointAbs(this.Radius);
 				this.VertexList[2] = line3D.GetPointAbs(-this.Radius);
-				Point3D pointAbs = line3D.GetPointAbs(this.DistFromChord);
-				this.VertexList[3] = pointAbs;
+				Point3D chordPoint = line3D.GetPointAbs(this.DistFromChord);
+				this.VertexList[3] = chordPoint;
 			}
 			else
 			{
@@ -1418,8 +1418,8 @@ namespace norvoTia.Objects
 					line3D = new Line3D(this.CenterPoint, this.VertexList[2]);
 					this.VertexList[1] = line3D.GetPointAbs(-this.Radius);
 					this.VertexList[2] = line3D.GetPointAbs(this.Radius);
-					Point3D pointAbs2 = line3D.GetPointAbs(this.DistFromChord);
-					this.VertexList[3] = pointAbs2;
+					Point3D chordPoint = line3D.GetPointAbs(this.DistFromChord);
+					this.VertexList[3] = chordPoint;
 				}
 				else
 				{
@@ -1430,8 +1430,8 @@ namespace norvoTia.Objects
 					if (centerPoint.Distance(this.VertexList[3]) < 1E-09)
 					{
 						line3D = new Line3D(this.CenterPoint, this.VertexList[1]);
-						Point3D pointAbs3 = line3D.GetPointAbs(this.DistFromChord);
-						this.VertexList[3] = pointAbs3;
+						Point3D chordPoint = line3D.GetPointAbs(this.DistFromChord);
+						this.VertexList[3] = chordPoint;
 					}
 					else
 					{
@@ -1457,12 +1457,12 @@ namespace norvoTia.Objects
 			}
 			// The object's coordinate frame is shifted by the same amount so that ocsPoints[0]
 			// lands on vertex 2. Only the translation changes; the axes keep their orientation.
-			Point3D pointAbs4 = this.VertexList[2] - this.ocsPoints[0];
+			Point3D ocsShift = this.VertexList[2] - this.ocsPoints[0];
 			for (int i = 0; i < 4; i++)
 			{
-				this.ocsPoints[i].X += pointAbs4.X;
-				this.ocsPoints[i].Y += pointAbs4.Y;
-				this.ocsPoints[i].Z += pointAbs4.Z;
+				this.ocsPoints[i].X += ocsShift.X;
+				this.ocsPoints[i].Y += ocsShift.Y;
+				this.ocsPoints[i].Z += ocsShift.Z;
 			}
 			// The order matters here. Layout sets the text position and the fit flags, the frame
 			// is built from the laid-out text, and the arrows then clip against that frame.
@@ -1782,20 +1782,20 @@ namespace norvoTia.Objects
 			projectedPoint.X = point.X - normalOffset.X;
 			projectedPoint.Y = point.Y - normalOffset.Y;
 			projectedPoint.Z = point.Z - normalOffset.Z;
-			Point3D pointAbs3 = new Point3D(0.0, 0.0, 0.0);
-            pointAbs3.X = projectedPoint.X - point3D.X;
-            pointAbs3.Y = projectedPoint.Y - point3D.Y;
-            pointAbs3.Z = projectedPoint.Z - point3D.Z;
-			this.OffsetVertex(vertexNum, pointAbs3);
+			Point3D vertexOffset = new Point3D(0.0, 0.0, 0.0);
+            vertexOffset.X = projectedPoint.X - point3D.X;
+            vertexOffset.Y = projectedPoint.Y - point3D.Y;
+            vertexOffset.Z = projectedPoint.Z - point3D.Z;
+			this.OffsetVertex(vertexNum, vertexOffset);
 			if (this.VertexList.Count >= 3)
 			{
 				this.VertexList[2] = this.VertexList[0].midPoint(this.VertexList[1]);
-				Point3D pointAbs4 = this.VertexList[2] - this.ocsPoints[0];
+				Point3D ocsShift = this.VertexList[2] - this.ocsPoints[0];
 				for (int i = 0; i < 4; i++)
 				{
-					this.ocsPoints[i].X += pointAbs4.X;
-					this.ocsPoints[i].Y += pointAbs4.Y;
-					this.ocsPoints[i].Z += pointAbs4.Z;
+					this.ocsPoints[i].X += ocsShift.X;
+					this.ocsPoints[i].Y += ocsShift.Y;
+					this.ocsPoints[i].Z += ocsShift.Z;
 				}
 			}
 			this.RecalculateArcPoints(vertexNum);
@@ -2013,22 +2013,22 @@ namespace norvoTia.Objects
 							this.ocsPoints[i].Z += vec.Z;
 						}
 						array = this.GetPlanePointsXZ();
-						Point3D pointAbs6 = sdMath.ProjectPointOntoPlane(array, this.VertexList[0]);
-						this.VertexList[3] = pointAbs6;
-						pointAbs6 = sdMath.ProjectPointOntoPlane(array, this.VertexList[1]);
-						this.VertexList[4] = pointAbs6;
+						Point3D projectedPoint = sdMath.ProjectPointOntoPlane(array, this.VertexList[0]);
+						this.VertexList[3] = projectedPoint;
+						projectedPoint = sdMath.ProjectPointOntoPlane(array, this.VertexList[1]);
+						this.VertexList[4] = projectedPoint;
 					}
 					else if (vertexNum == 0)
 					{
 						array = this.GetPlanePointsXZ();
-						Point3D pointAbs7 = sdMath.ProjectPointOntoPlane(array, this.VertexList[0]);
-						this.VertexList[3] = pointAbs7;
+						Point3D projectedPoint = sdMath.ProjectPointOntoPlane(array, this.VertexList[0]);
+						this.VertexList[3] = projectedPoint;
 					}
 					else if (vertexNum == 1)
 					{
 						array = this.GetPlanePointsXZ();
-						Point3D pointAbs8 = sdMath.ProjectPointOntoPlane(array, this.VertexList[1]);
-						this.VertexList[4] = pointAbs8;
+						Point3D projectedPoint = sdMath.ProjectPointOntoPlane(array, this.VertexList[1]);
+						this.VertexList[4] = projectedPoint;
 					}
 				}
 				this.RegenAll();
