@@ -194,8 +194,8 @@ namespace norvoTia.Objects
                     var heightLine = new Line3D(Text.ocsPoints[3], Text.ocsPoints[1]); // 높이 , 넓이
                     var offset = VertexList[3] - Text.ocsPoints[3];
                     heightLine.Move(offset);
-                    var num = Text.Height / heightLine.Length;
-                    Text.VertexList[0] = heightLine.GetPoint(num);
+                    var heightFraction = Text.Height / heightLine.Length;
+                    Text.VertexList[0] = heightLine.GetPoint(heightFraction);
                 }
                 else
                 {
@@ -347,8 +347,8 @@ namespace norvoTia.Objects
             for (var i = 0; i < LineList.Count; i++)
             {
                 var line = LineList[i] as Line3D;
-                var flag = sdMath.SegmentIntersection3D(p0, p1, line.Start, line.End, out outP, out outGamma, out outBeta);
-                if (flag)
+                var hit = sdMath.SegmentIntersection3D(p0, p1, line.Start, line.End, out outP, out outGamma, out outBeta);
+                if (hit)
                 {
                     return 1;
                 }
@@ -582,7 +582,7 @@ namespace norvoTia.Objects
             // tried is used.
             if (DimAngType == DimAngularType.normal)
             {
-                var flag = false;
+                var pairFound = false;
                 projectVec = sdMath.Vector(source[3], source[1]);
                 startVec = sdMath.Vector(source[0], source[1]);
                 endVec = sdMath.Vector(source[2], source[1]);
@@ -590,9 +590,9 @@ namespace norvoTia.Objects
                 // fills arcPoints.
                 if (IsAngleInsideFirst(startVec, endVec, projectVec))
                 {
-                    flag = true;
+                    pairFound = true;
                 }
-                if (!flag)
+                if (!pairFound)
                 {
                     startVec = sdMath.Vector(source[0], source[1]);
                     endVec = sdMath.Vector(source[2], source[1]);
@@ -601,10 +601,10 @@ namespace norvoTia.Objects
                     endVec.Z = -endVec.Z;
                     if (TryBuildArc(startVec, endVec, projectVec))
                     {
-                        flag = true;
+                        pairFound = true;
                     }
                 }
-                if (!flag)
+                if (!pairFound)
                 {
                     startVec = sdMath.Vector(source[0], source[1]);
                     endVec = sdMath.Vector(source[2], source[1]);
@@ -616,10 +616,10 @@ namespace norvoTia.Objects
                     endVec.Z = -endVec.Z;
                     if (TryBuildArc(startVec, endVec, projectVec))
                     {
-                        flag = true;
+                        pairFound = true;
                     }
                 }
-                if (!flag)
+                if (!pairFound)
                 {
                     startVec = sdMath.Vector(source[0], source[1]);
                     endVec = sdMath.Vector(source[2], source[1]);
@@ -628,7 +628,7 @@ namespace norvoTia.Objects
                     startVec.Z = -startVec.Z;
                     if (TryBuildArc(startVec, endVec, projectVec))
                     {
-                        flag = true;
+                        pairFound = true;
                     }
                 }
                 var firstAngle = sdMath.FindAngle(startVec);
@@ -906,8 +906,8 @@ namespace norvoTia.Objects
             maxBoundPoint = allPoints[0];
             minBoundPoint = allPoints[0];
             var pointArray = allPoints._array;
-            var num = allPoints.Count;
-            for (var i = 1; i < num; i++)
+            var pointCount = allPoints.Count;
+            for (var i = 1; i < pointCount; i++)
             {
                 if (maxBoundPoint.x < pointArray[i].x)
                 {
@@ -1242,12 +1242,12 @@ namespace norvoTia.Objects
             {
                 theta1 += 360;
             }
-            var num = (theta1 - theta0);
+            var sweep = (theta1 - theta0);
             if (dim < 0)
             {
-                num = -(360 - num);
+                sweep = -(360 - sweep);
             }
-            return sdMath.GenerateArcPoints(theta0, num, r, 20);
+            return sdMath.GenerateArcPoints(theta0, sweep, r, 20);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1268,13 +1268,13 @@ namespace norvoTia.Objects
             {
                 v1 += 360;
             }
-            var num = v1 - v0;
+            var sweep = v1 - v0;
 
             if (dim < 0)
             {
-                num = 360 - num;
+                sweep = 360 - sweep;
             }
-            return num;
+            return sweep;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1542,8 +1542,8 @@ namespace norvoTia.Objects
         public override void Deserialize(BinaryReader reader)
         {
             // The type tag is not read here. Reading starts at the version number.
-            var num = reader.ReadInt32();
-            switch (num)
+            var version = reader.ReadInt32();
+            switch (version)
             {
                 case 1:
                     base.Deserialize(reader);
@@ -1915,26 +1915,26 @@ namespace norvoTia.Objects
             dw.WriteDoubleValue(31, array[2].Z);
             // Flag 32 marks a referenced block. Non-rotated types replace the flags with 5 for
             // three-point or 2 for four-point.
-            var num = 0;
+            var dimFlags = 0;
             if (blockName != "")
             {
-                num += 32;
+                dimFlags += 32;
             }
             if (dimKind == DimType.Rotated)
             {
-                dw.WriteIntValue(70, num);
+                dw.WriteIntValue(70, dimFlags);
             }
             else
             {
                 if (DimAngType == DimAngularType.ThreePoint)
                 {
-                    num = 5;
+                    dimFlags = 5;
                 }
                 else
                 {
-                    num = 2;
+                    dimFlags = 2;
                 }
-                dw.WriteIntValue(70, num);
+                dw.WriteIntValue(70, dimFlags);
             }
             if (TextOverride != "")
             {
