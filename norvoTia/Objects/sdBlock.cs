@@ -1227,8 +1227,8 @@ namespace norvoTia.Objects
 			// Stream layout: format number 1, base data, name, child count, children, attribute
 			// count, attributes. Deserialize rejects any other format number, so the two methods
 			// must change together.
-			int num = 1;
-			writer.Write(num);
+			int version = 1;
+			writer.Write(version);
 			base.Serialize(writer);
 			writer.Write(BlockName);
 			writer.Write(Children.Count);
@@ -1249,8 +1249,8 @@ namespace norvoTia.Objects
 		public override void Deserialize(BinaryReader reader)
 		{
 			// Any format number other than 1 throws before anything else is read.
-			int num = reader.ReadInt32();
-			if (num != 1)
+			int version = reader.ReadInt32();
+			if (version != 1)
 			{
 				throw new Exception(StringTable.GetString2(16));
 			}

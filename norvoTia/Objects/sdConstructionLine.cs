@@ -101,8 +101,8 @@ namespace norvoTia.Objects
 		{
 			// The nearest-point candidate is the midpoint of the base and the first handle, not a
 			// point projected onto the infinite line.
-			Point3D item = base.VertexList[0].midPoint(base.VertexList[1]);
-			pList.Add(item);
+			Point3D midPoint = base.VertexList[0].midPoint(base.VertexList[1]);
+			pList.Add(midPoint);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -1498,10 +1498,10 @@ namespace norvoTia.Objects
 			for (int i = 0; i < this.Text.BoundingCorners.Length; i++)
 			{
 				// The modulo closes the frame, pairing corner 3 back to corner 0.
-				bool flag = sdMath.LineSegmentIntersectionOrdered(p1, p2, this.TextFrameCorners[i], this.TextFrameCorners[(i + 1) % 4], ref vec);
+				bool intersects = sdMath.LineSegmentIntersectionOrdered(p1, p2, this.TextFrameCorners[i], this.TextFrameCorners[(i + 1) % 4], ref vec);
 				if (segment)
 				{
-					if (flag)
+					if (intersects)
 					{
 						point3DList.Add(vec);
 					}
@@ -1702,9 +1702,9 @@ namespace norvoTia.Objects
 		/// </summary>
 		internal void MoveVertexByWindow(int a, Point2D wndPoint1)
 		{
-			bool flag = false;
-			Point3D left = this.ScreenToWorld(new Point2D(wndPoint1.X, wndPoint1.Y), ref flag);
-			if (!flag)
+			bool onPlane = false;
+			Point3D left = this.ScreenToWorld(new Point2D(wndPoint1.X, wndPoint1.Y), ref onPlane);
+			if (!onPlane)
 			{
 				Point3D pointAbs = this.GetOcsOffset(this.VertexList[a]);
 				for (int i = 0; i < 4; i++)
@@ -1823,8 +1823,8 @@ namespace norvoTia.Objects
 		/// </summary>
 		public override void Deserialize(BinaryReader reader)
 		{
-			int num = reader.ReadInt32();
-			switch (num)
+			int version = reader.ReadInt32();
+			switch (version)
 			{
 			case 1:
 				this.ReadVersion1(reader);
@@ -2188,7 +2188,7 @@ namespace norvoTia.Objects
 			}
 			string textLayerName = this.Text.LayerName;
 			int entityId = this.Text.EntityId;
-			Point3D item = this.Text.VertexList[0];
+			Point3D textPosition = this.Text.VertexList[0];
 			this.Text.ApplyMatrix(sdMatrix2);
 			this.Text.VertexList._array[0].z = 0.0;
 			this.Text.LayerName = this.LayerName;
@@ -2200,7 +2200,7 @@ namespace norvoTia.Objects
 			this.Text.EntityId = entityId;
 			this.Text.LayerName = textLayerName;
 			this.Text.ApplyMatrix(sdMatrix);
-			this.Text.VertexList[0] = item;
+			this.Text.VertexList[0] = textPosition;
 			this.document.ActiveLayerStr = activeLayerStr;
 		}
 		internal virtual string GetSubclassMarker()
@@ -2249,13 +2249,13 @@ namespace norvoTia.Objects
 			dw.WriteDoubleValue(31, array[2].Z);
 			// A flag value of 32 is added when the dimension references a block, together with the
 			// subclass's own type flags, which are 4 here.
-			int num = 0;
+			int dimFlags = 0;
 			if (this.blockName != "")
 			{
-				num += 32;
+				dimFlags += 32;
 			}
-			num += this.GetExtraFlags();
-			dw.WriteIntValue(70, num);
+			dimFlags += this.GetExtraFlags();
+			dw.WriteIntValue(70, dimFlags);
 			if (this.TextOverride != "")
 			{
 				dw.WriteStringValue(1, this.TextOverride);

@@ -477,9 +477,9 @@ namespace norvoTia.Objects
       List<sdBitmapText> list = new List<sdBitmapText>();
       // The matrix is applied to each entry's bitmap text itself, so the layout's own entries end
       // up in world space.
-      foreach (object obj in this.Layout.Entries)
+      foreach (object entry in this.Layout.Entries)
       {
-        TextNode node = (TextNode)obj;
+        TextNode node = (TextNode)entry;
         if (node.BitmapText != null)
         {
           node.BitmapText.ApplyMatrix(sdMatrix);
@@ -1026,8 +1026,8 @@ namespace norvoTia.Objects
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal override void OnVertexPress(int vertexNum, Point2D pt0)
     {
-      bool flag = false;
-      this.ScreenToWorld(pt0, ref flag);
+      bool onPlane = false;
+      this.ScreenToWorld(pt0, ref onPlane);
 
     }
 
@@ -1627,10 +1627,10 @@ namespace norvoTia.Objects
     internal override void FindExtremeVertices(BoundsProbe mostLeft, BoundsProbe mostRight, BoundsProbe mostTop, BoundsProbe mostBottom, sdFrustum frus)
     {
       Point3D[] array = this.GetTransformedCorners();
-      int num = array.Length;
+      int cornerCount = array.Length;
       double horizontal = 0.0;
       double vertical = 0.0;
-      for (int i = 0; i < num; i++)
+      for (int i = 0; i < cornerCount; i++)
       {
         Point3D point3D = array[i];
         // Each corner is converted to frustum zoom values. The horizontal value feeds the left and
@@ -1669,13 +1669,13 @@ namespace norvoTia.Objects
     internal string ReadUntilSemicolon(ref int i, string paras)
     {
       char[] array = new char[100];
-      int num = 0;
+      int charCount = 0;
       while (paras[i] != ';')
       {
-        array[num++] = paras[i];
+        array[charCount++] = paras[i];
         i++;
       }
-      return new string(array, 0, num);
+      return new string(array, 0, charCount);
 
     }
 
@@ -1690,11 +1690,11 @@ namespace norvoTia.Objects
         return null;
       }
       int length = text.Length;
-      int num = length - 1;
+      int lastIndex = length - 1;
       int charCount = 0;
       // The loop stops one character before the end, so text[i + 1] is always in range. A trailing
       // single character is never examined.
-      for (int i = 0; i < num; i++)
+      for (int i = 0; i < lastIndex; i++)
       {
         if (text[i] == '\\')
         {
@@ -1838,9 +1838,9 @@ namespace norvoTia.Objects
     public override void Deserialize(BinaryReader reader)
     {
       this.VertexList.Clear();
-      int num = reader.ReadInt32();
+      int version = reader.ReadInt32();
       // Only version 1 is accepted. Any other value throws before base data is read.
-      if (num != 1)
+      if (version != 1)
       {
         throw new Exception(StringTable.GetString2(16));
       }
@@ -1996,8 +1996,8 @@ namespace norvoTia.Objects
         oCSMatrix2.TransFormPts(array);
       }
       Point3D textDirection = array[0] - array[1];
-      double num = sdMath.FindAngle(textDirection);
-      this.RotationAngle = num;
+      double rotation = sdMath.FindAngle(textDirection);
+      this.RotationAngle = rotation;
       // Example: height 2.5 with a y axis scale of 2 becomes 5.
       this.TextHeight *= zero.y;
 

@@ -61,13 +61,13 @@ namespace norvoTia.Objects
 		{
 			get
 			{
-				double num = 0.0;
+				double totalArea = 0.0;
 				for (int i = 0; i < Hatchs.Count; i++)
 				{
 					Polygon polygon = new Polygon(Hatchs[i].pList);
-					num += polygon.Area;
+					totalArea += polygon.Area;
 				}
-				return num;
+				return totalArea;
 			}
 		}
 
@@ -258,16 +258,16 @@ namespace norvoTia.Objects
 
 		internal double GetMaxPatternOffsetY()
 		{
-			double num = 0.0;
+			double maxOffsetY = 0.0;
 			for (int i = 0; i < hatchPattern.patternLines.Count; i++)
 			{
 				sdPatternLine sdPatternLine = hatchPattern.patternLines[i];
-				if (Math.Abs(sdPatternLine.OffsetY) > num)
+				if (Math.Abs(sdPatternLine.OffsetY) > maxOffsetY)
 				{
-					num = Math.Abs(sdPatternLine.OffsetY);
+					maxOffsetY = Math.Abs(sdPatternLine.OffsetY);
 				}
 			}
-			return num;
+			return maxOffsetY;
 		}
 
 		internal double GetBoundaryExtent()
@@ -1079,8 +1079,8 @@ namespace norvoTia.Objects
 			sdPolyhatch.SetSolidFlag(GetSolidFlag());
 			for (int i = 0; i < boundaryPaths.Count; i++)
 			{
-				BoundaryPath item = boundaryPaths[i];
-				sdPolyhatch.boundaryPaths.Add(item.Clone());
+				BoundaryPath path = boundaryPaths[i];
+				sdPolyhatch.boundaryPaths.Add(path.Clone());
 			}
 			sdPolyhatch.MarkRegenPending();
 			sdPolyhatch.UpdateBounds();
@@ -1262,16 +1262,16 @@ namespace norvoTia.Objects
 		internal void SortDashValues(List<double> values)
 		{
 			int count = values.Count;
-			double num = 0.0;
+			double swap = 0.0;
 			for (int i = 0; i < count; i++)
 			{
 				for (int j = 0; j < count - 1; j++)
 				{
 					if (values[j] > values[j + 1])
 					{
-						num = values[j];
+						swap = values[j];
 						values[j] = values[j + 1];
-						values[j + 1] = num;
+						values[j + 1] = swap;
 					}
 				}
 			}
@@ -1564,20 +1564,20 @@ namespace norvoTia.Objects
 			}
 			// The spacing is swapped for this one draw so the renderer sees the override, then
 			// restored.
-			double num = hatchSpacing;
+			double savedSpacing = hatchSpacing;
 			hatchSpacing = maxNumHatch;
 			renderer.DrawHatchFinal(this);
-			hatchSpacing = num;
+			hatchSpacing = savedSpacing;
 		}
 
 		internal void DrawBoundaryWithSpacing(IRenderer renderer, double maxNumHatch)
 		{
 			if (!Frozen)
 			{
-				double num = hatchSpacing;
+				double savedSpacing = hatchSpacing;
 				hatchSpacing = maxNumHatch;
 				DrawWireframe();
-				hatchSpacing = num;
+				hatchSpacing = savedSpacing;
 			}
 		}
 
@@ -1615,8 +1615,8 @@ namespace norvoTia.Objects
 			// Layout: tag string, version int (1), base data, pattern name, solid flag, angle,
 			// scale, path count, then each path. Deserialize reads the same order after the tag.
 			writer.Write(Resources.StringTable.GetString2(21714));
-			int num = 1;
-			writer.Write(num);
+			int version = 1;
+			writer.Write(version);
 			base.Serialize(writer);
 			writer.Write(hatchPattern.patternName);
 			writer.Write(GetSolidFlag());
@@ -1631,9 +1631,9 @@ namespace norvoTia.Objects
 
 		public override void Deserialize(BinaryReader reader)
 		{
-			int num = reader.ReadInt32();
+			int version = reader.ReadInt32();
 			// Only version 1 is accepted; any other value throws.
-			if (num != 1)
+			if (version != 1)
 			{
 				throw new Exception(Resources.StringTable.GetString2(16));
 			}
@@ -1722,9 +1722,9 @@ namespace norvoTia.Objects
 			}
 			dw.WriteIntValue(71, 0);
 			dw.WriteIntValue(91, boundaryPaths.Count);
-			bool flag = false;
-			flag = true;
-			if (flag)
+			bool transformPaths = false;
+			transformPaths = true;
+			if (transformPaths)
 			{
 				for (int i = 0; i < boundaryPaths.Count; i++)
 				{
@@ -1739,7 +1739,7 @@ namespace norvoTia.Objects
 				BoundaryPath path = boundaryPaths[i];
 				path.WriteDxf(sw, dw);
 			}
-			if (flag)
+			if (transformPaths)
 			{
 				for (int i = 0; i < boundaryPaths.Count; i++)
 				{

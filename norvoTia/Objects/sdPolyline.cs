@@ -98,12 +98,12 @@ namespace norvoTia.Objects
             FrustumCulling.FrustumCullShape cullShape = new FrustumCulling.FrustumCullShape();
             // Segment count is Count-1 when open and Count when closed; the modulo wraps the
             // closing segment back to vertex 0. An empty list gives -1 and no lines.
-            int num = VertexList.Count - 1;
+            int segmentCount = VertexList.Count - 1;
             if (Closed)
             {
-                num++;
+                segmentCount++;
             }
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < segmentCount; i++)
             {
                 cullShape.Lines.Add(new CullingLines.LineItem(VertexList[i], VertexList[(i + 1) % VertexList.Count]));
             }
@@ -312,8 +312,8 @@ namespace norvoTia.Objects
                 sdLine sdLine = pObj as sdLine;
                 for (int i = 0; i < VertexList.Count - 1; i++)
                 {
-                    bool flag = sdMath.LineSegmentIntersectionPlanar(VertexList[i], VertexList[i + 1], sdLine.VertexList[0], sdLine.VertexList[1], ref p);
-                    if (flag)
+                    bool intersects = sdMath.LineSegmentIntersectionPlanar(VertexList[i], VertexList[i + 1], sdLine.VertexList[0], sdLine.VertexList[1], ref p);
+                    if (intersects)
                     {
                         pList.Add(p);
                     }
@@ -370,8 +370,8 @@ namespace norvoTia.Objects
                 // as an intersection here.
                 for (int j = i + 1; j < VertexList.Count - 1; j++)
                 {
-                    bool flag = sdMath.LineSegmentIntersectionPlanar(VertexList[i], VertexList[i + 1], VertexList[j], VertexList[j + 1], ref p);
-                    if (flag)
+                    bool intersects = sdMath.LineSegmentIntersectionPlanar(VertexList[i], VertexList[i + 1], VertexList[j], VertexList[j + 1], ref p);
+                    if (intersects)
                     {
                         pL.Add(p);
                     }
@@ -457,12 +457,12 @@ namespace norvoTia.Objects
         internal override int GetVertexCount()
         {
             // Counts the repeated first vertex of a closed polyline, matching CopyVerticesTo.
-            int num = VertexList.Count;
+            int vertexCount = VertexList.Count;
             if (Closed)
             {
-                num++;
+                vertexCount++;
             }
-            return num;
+            return vertexCount;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -764,14 +764,14 @@ namespace norvoTia.Objects
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Deserialize(BinaryReader reader)
         {
-            int num = reader.ReadInt32();
-            if (num == 1)
+            int version = reader.ReadInt32();
+            if (version == 1)
             {
                 base.Deserialize(reader);
                 ReadClosed(reader);
                 return;
             }
-            if (num != 2)
+            if (version != 2)
             {
                 throw new Exception(Resources.StringTable.GetString2(16));
             }
@@ -828,20 +828,20 @@ namespace norvoTia.Objects
             b.WriteDoubleValue(30, 0.0);
             // Flag bits for group code 70: 1 closed, 2 for the Bezier surface type, 4 for cubic B;
             // combined by addition.
-            int num = 0;
+            int polylineFlags = 0;
             if (Closed)
             {
-                num++;
+                polylineFlags++;
             }
             if (zSurType == SmoothSurType.BezierSur)
             {
-                num += 2;
+                polylineFlags += 2;
             }
             if (zSurType == SmoothSurType.CubicB)
             {
-                num += 4;
+                polylineFlags += 4;
             }
-            b.WriteIntValue(70, num);
+            b.WriteIntValue(70, polylineFlags);
             for (int i = 0; i < VertexList.Count; i++)
             {
                 b.WriteStringValue(0, Resources.StringTable.GetString2(12974));

@@ -1019,8 +1019,8 @@ namespace norvoTia.Objects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Deserialize(BinaryReader reader)
 		{
-			int num = reader.ReadInt32();
-			switch (num)
+			int version = reader.ReadInt32();
+			switch (version)
 			{
 			case 1:
 				this.ReadVersion1(reader);
