@@ -266,7 +266,7 @@ namespace norvoTia.Objects
 			}
 
 			// Samples are fixed at 30 here, independent of SegmentCount.
-			int num = 30;
+			int pointCount = 30;
 			Point3D CornerVec = new Point3D (0,0,0);
 
 			CornerVec.X = m_vListWCS[0].X - cen.X ;
@@ -294,16 +294,16 @@ namespace norvoTia.Objects
 			double w = 0 ;
 			if ( angleP2>minAngle && angleP2 < maxAngle )
 			{
-				w = ( maxAngle - minAngle ) / ( num - 1 ) ;
+				w = ( maxAngle - minAngle ) / ( pointCount - 1 ) ;
 			}
 			else
 			{
 				// If P2 lies outside the counter-clockwise span, the arc is sampled clockwise with
 				// a negative step.
-				w = ( -(360 - (maxAngle-minAngle)) ) / ( num - 1 ) ;
+				w = ( -(360 - (maxAngle-minAngle)) ) / ( pointCount - 1 ) ;
 			}
 			double circumRaidan = minAngle ;
-			for ( int i=0 ; i<num ; i++)
+			for ( int i=0 ; i<pointCount ; i++)
 			{
 				points.Add (new Point3D (r* Math.Cos ( sdMath.Toradian(circumRaidan) ) , 
 					r * Math.Sin ( sdMath.Toradian(circumRaidan) ) , 
@@ -320,7 +320,7 @@ namespace norvoTia.Objects
 			cen.X -= offset.X ;
 			cen.Y -= offset.Y ;
 			cen.Z -= offset.Z ;
-			for (int i=0 ; i<num ; i++)
+			for (int i=0 ; i<pointCount ; i++)
 			{
 				points[i] = points[i] + cen ;
 			}
@@ -381,7 +381,7 @@ namespace norvoTia.Objects
 				cen.y = (double)a1;
 			}
 
-			int num = NumOfPoint;
+			int pointCount = NumOfPoint;
 			Point3D CornerVec = new Point3D (0,0,0);
 
 			CornerVec.X = m_vListWCS[0].X - cen.X ;
@@ -409,14 +409,14 @@ namespace norvoTia.Objects
 			double w = 0 ;
 			if ( angleP2>minAngle && angleP2 < maxAngle )
 			{
-				w = ( maxAngle - minAngle ) / ( num - 1 ) ;
+				w = ( maxAngle - minAngle ) / ( pointCount - 1 ) ;
 			}
 			else
 			{
-				w = ( -(360 - (maxAngle-minAngle)) ) / ( num - 1 ) ;
+				w = ( -(360 - (maxAngle-minAngle)) ) / ( pointCount - 1 ) ;
 			}
 			double circumRaidan = minAngle ;
-			for ( int i=0 ; i<num ; i++)
+			for ( int i=0 ; i<pointCount ; i++)
 			{
 				points.Add (new Point3D (r* Math.Cos ( sdMath.Toradian(circumRaidan) ) , 
 					r * Math.Sin ( sdMath.Toradian(circumRaidan) ) , 
@@ -429,7 +429,7 @@ namespace norvoTia.Objects
 			cen.X -= offset.X ;
 			cen.Y -= offset.Y ;
 			cen.Z -= offset.Z ;
-			for (int i=0 ; i<num ; i++)
+			for (int i=0 ; i<pointCount ; i++)
 			{
 				points[i] = points[i] + cen ;
 			}
@@ -1788,8 +1788,8 @@ namespace norvoTia.Objects
 		internal override int GetVertexCount()
 		{
 			// This counts segments, one fewer than the number of points.
-			int num = this.curvePoints.Length-1 ;
-			return num;
+			int segmentCount = this.curvePoints.Length-1 ;
+			return segmentCount;
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]

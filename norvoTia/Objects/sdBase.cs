@@ -369,10 +369,10 @@ namespace norvoTia.Objects
                             // notification.
                             if (lineTypeResolver.GetLineType().Name == value)
                                 return;
-                            int num = document.LineTypes.IndexOfName(value);
-                            if (num >= 0)
+                            int lineTypeIndex = document.LineTypes.IndexOfName(value);
+                            if (lineTypeIndex >= 0)
                             {
-                                sdLineType lt = document.LineTypes.LineTypeList[num];
+                                sdLineType lt = document.LineTypes.LineTypeList[lineTypeIndex];
                                 lineTypeResolver.SetLineType(lt);
                                 lineTypeResolver.SetByType(ByType.ByOwn);
                                 NotifyChanged();
@@ -380,15 +380,15 @@ namespace norvoTia.Objects
                         }
                         else
                         {
-                            int num = document.LineTypes.IndexOfName(value);
-                            if (num >= 0)
+                            int lineTypeIndex = document.LineTypes.IndexOfName(value);
+                            if (lineTypeIndex >= 0)
                             {
-                                sdLineType lt = document.LineTypes.LineTypeList[num];
+                                sdLineType lt = document.LineTypes.LineTypeList[lineTypeIndex];
                                 lineTypeResolver.SetLineType(lt);
                             }
                             else
                             {
-                                sdLineType lt = document.LineTypes.LineTypeList[num];
+                                sdLineType lt = document.LineTypes.LineTypeList[lineTypeIndex];
                                 lineTypeResolver.SetLineType(lt);
                             }
                             NotifyChanged();
@@ -609,10 +609,10 @@ namespace norvoTia.Objects
             isPurged = value;
             // Purging also marks the entity's line type and layer with the same flag. This needs a
             // document and a resolved line type.
-            int num = document.LineTypes.IndexOfName(lineTypeResolver.GetLineType().Name);
-            if (num >= 0)
+            int lineTypeIndex = document.LineTypes.IndexOfName(lineTypeResolver.GetLineType().Name);
+            if (lineTypeIndex >= 0)
             {
-                sdLineType lt = document.LineTypes.LineTypeList[num];
+                sdLineType lt = document.LineTypes.LineTypeList[lineTypeIndex];
                 lt.IsEnabled = value;
             }
             if (LayerPtr != null)
@@ -872,24 +872,24 @@ namespace norvoTia.Objects
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal virtual Int32 GetPreviousVertexIndex(Int32 i)
         {
-            int num = i - 1;
+            int previousIndex = i - 1;
             // Index arithmetic wraps around the vertex list. For example, with 4 vertices the
             // index before 0 is 3 and the index after 3 is 0.
-            if (num < 0)
+            if (previousIndex < 0)
             {
-                num = VertexList.Count - 1;
+                previousIndex = VertexList.Count - 1;
             }
-            return num;
+            return previousIndex;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal virtual Int32 GetNextVertexIndex(Int32 i)
         { 
-            int num = i + 1;
-            if (num >= VertexList.Count)
+            int nextIndex = i + 1;
+            if (nextIndex >= VertexList.Count)
             {
-                num = 0;
+                nextIndex = 0;
             }
-            return num;
+            return nextIndex;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal virtual void OffsetVertex(int vertexNum, Point3D vec)
@@ -2830,8 +2830,8 @@ namespace norvoTia.Objects
             editVertexIndices = new List<int>();
             motionState = new SelectionTools.SelectionContext(Document);
             
-            sdBase obj = Clone();
-            editEntities.Add(obj);
+            sdBase copy = Clone();
+            editEntities.Add(copy);
             editVertexIndices.Add(vertexNum);
             motionState.Index = vertexNum;
             motionState.ScreenPoint.x = 10000;

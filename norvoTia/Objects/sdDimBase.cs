@@ -120,13 +120,13 @@ namespace norvoTia.Objects
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal string FormatFraction(norvoTia.sdGeometry.Fraction a)
     {
-      long num = a.Numerator % a.Denominator;
+      long remainder = a.Numerator % a.Denominator;
       int m_int = (int)(a.Numerator / a.Denominator);
       string result = "";
-      if (num != 0)
+      if (remainder != 0)
       {
         result = m_int.ToString() + Resources.StringTable.GetString2(90) +
-            FormatReducedFraction(num, a.Denominator);
+            FormatReducedFraction(remainder, a.Denominator);
       }
       else
       {

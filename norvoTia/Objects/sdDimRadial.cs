@@ -379,8 +379,8 @@ namespace norvoTia.Objects
             maxBoundPoint = pl[0];
             minBoundPoint = pl[0];
             Point3D[] _array = pl._array;
-            int num = pl.Count;
-            for (int i = 1; i < num; i++)
+            int pointCount = pl.Count;
+            for (int i = 1; i < pointCount; i++)
             {
                 if (maxBoundPoint.x < _array[i].x)
                     maxBoundPoint.x = _array[i].x;

@@ -319,12 +319,12 @@ namespace norvoTia.Objects
                 // Guide length is 100 times the direction vector, which is 100 units only if the
                 // direction is unit length. For example, at (5,5,5) with direction (0,0,-1), the
                 // end point is (5,5,-95).
-                double num = 100.0;
+                double spotLength = 100.0;
                 if (SpotLight)
                 {
                     point3DList.Add(VertexList[0]);
-                    point3DList.Add(new Point3D(VertexList[0].x + PSpotDirection[0]*num,
-                        VertexList[0].y + PSpotDirection[1]*num, VertexList[0].z + PSpotDirection[2]*num));
+                    point3DList.Add(new Point3D(VertexList[0].x + PSpotDirection[0]*spotLength,
+                        VertexList[0].y + PSpotDirection[1]*spotLength, VertexList[0].z + PSpotDirection[2]*spotLength));
                 }
                 else
                 {
@@ -421,8 +421,8 @@ namespace norvoTia.Objects
             writer.Write(Resources.StringTable.GetString2(20022));
             // Format version 1. Deserialize accepts only 1 and throws on any other value, so a
             // change here needs a matching case there.
-            var num = 1;
-            writer.Write(num);
+            var version = 1;
+            writer.Write(version);
             // The base data follows the version. Deserialize reads it in the same order, then the
             // light data.
             base.Serialize(writer);
@@ -431,8 +431,8 @@ namespace norvoTia.Objects
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Deserialize(BinaryReader reader)
         {
-            var num = reader.ReadInt32();
-            switch (num)
+            var version = reader.ReadInt32();
+            switch (version)
             {
                 case 1:
                     // Base fields must be read before the light data to match the write order in
@@ -537,15 +537,15 @@ namespace norvoTia.Objects
             // XOR colour means drawing the same overlay twice erases it, so overlay redraws must
             // pair up.
             render.SetXorColor(LineColor._colorOgl);
-            var num = 100.0;
+            var spotLength = 100.0;
             var point3DList = new Point3DList(2);
             // Same guide geometry as DrawLight. Here it is drawn regardless of ShowLine and
             // ShowObject.
             if (SpotLight)
             {
                 point3DList.Add(VertexList[0]);
-                point3DList.Add(new Point3D(VertexList[0].x + PSpotDirection[0]*num,
-                    VertexList[0].y + PSpotDirection[1]*num, VertexList[0].z + PSpotDirection[2]*num));
+                point3DList.Add(new Point3D(VertexList[0].x + PSpotDirection[0]*spotLength,
+                    VertexList[0].y + PSpotDirection[1]*spotLength, VertexList[0].z + PSpotDirection[2]*spotLength));
             }
             else
             {

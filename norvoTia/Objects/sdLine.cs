@@ -583,7 +583,7 @@ namespace norvoTia.Objects
         /// </summary>
         internal override void AppendSnapPointsFor(sdSelectBase pObj, Point3DList pList)
         {
-            double num = 1E-07;
+            double tolerance = 1E-07;
             if (pObj is sdLine) {
                 Point3D p3 = new Point3D(0);
                 sdLine line = pObj as sdLine;
@@ -630,7 +630,7 @@ namespace norvoTia.Objects
                                             tempList[i + 1], out resultPt, out iPos0, out iPos1);
                             // Hits within 1e-7 of either end of the polyline segment are excluded,
                             // so the segment's own vertices are not reported as intersections.
-                            if ((iPos0 >= 0.0) && (iPos0 <= 1.0) && (Math.Abs(iPos1) > num) && (Math.Abs(iPos1 - 1.0) > num)) {
+                            if ((iPos0 >= 0.0) && (iPos0 <= 1.0) && (Math.Abs(iPos1) > tolerance) && (Math.Abs(iPos1 - 1.0) > tolerance)) {
                                 pList.Add(resultPt);
                             }
                         }
