@@ -122,7 +122,7 @@ namespace PolygonBuilding
             //将平行线进行拆分
             for (i = 0; i < walls.Count; i = i + 1)
             {
-                bool flag = false;
+                bool changed = false;
                 for (j = 0; j < walls.Count; j = j + 1)
                 {
                     if (i != j)
@@ -156,7 +156,7 @@ namespace PolygonBuilding
                                 {
                                     //共线
                                     walls.RemoveAt(j);
-                                    flag = true;
+                                    changed = true;
 
                                 }
                                 else if (pos1 < minDist && pos2 > minDist && pos2 < 1 - minDist)
@@ -172,7 +172,7 @@ namespace PolygonBuilding
                                     wretroact2.line = new norvoTia.sdGeometry.Line2D(ln.GetPoint(pos2), ln.GetPoint(1));
                                     //不会形成密闭的多边形，尝试同时加j墙
                                     walls.Add(wretroact3);
-                                    flag = true;
+                                    changed = true;
                                 }
                                 else if (pos1 > minDist && pos1 < 1 - minDist && pos2 > 1)
                                 {
@@ -186,7 +186,7 @@ namespace PolygonBuilding
 
                                     //不会形成密闭的多边形，尝试同时加j墙
                                     walls.Add(wretroact3);
-                                    flag = true;
+                                    changed = true;
                                 }
                                 else
                                 {
@@ -211,19 +211,19 @@ namespace PolygonBuilding
                                     // indices change and the restart below is needed.
                                     walls.AddRange(wretroact.SplitWall(pt));
                                     walls.Remove(wretroact);
-                                    flag = true;
+                                    changed = true;
                                 }
                                 if (Ipos2 > minDist && Ipos2 < 1 - minDist)
                                 {
                                     walls.AddRange(wretroact2.SplitWall(pt));
                                     walls.Remove(wretroact2);
-                                    flag = true;
+                                    changed = true;
                                 }
 
                             }
                             //重新循环
                         }
-                        if (flag)
+                        if (changed)
                         {
                             // Any change restarts the outer scan from 0, so the work can grow
                             // quadratically per change and ends only when a full pass makes no
@@ -243,7 +243,7 @@ namespace PolygonBuilding
         /// <returns></returns>
         internal List<PolygonRecord> SelectOuterPolygons(List<List<norvoTia.sdGeometry.Point2D>> ptList)
         {
-            List<norvoTia.sdGeometry.Polygon> list2 = new List<norvoTia.sdGeometry.Polygon>();
+            List<norvoTia.sdGeometry.Polygon> polygons = new List<norvoTia.sdGeometry.Polygon>();
             int j;
             //计算出所有的多边形集合
             for (j = 0; j < ptList.Count; j++)
@@ -258,7 +258,7 @@ namespace PolygonBuilding
                         pl.profile.Add(ptList[j][i]);
                     }
                 }
-                list2.Add(pl);
+                polygons.Add(pl);
             }
 
             //去除重复的多边形
@@ -266,63 +266,63 @@ namespace PolygonBuilding
             int i2;
             // Both copies in a pair match each other, so scanning from the end removes the later
             // one first and the earlier one then finds nothing left to match.
-            for (k = list2.Count - 1; k >= 0; k--)
+            for (k = polygons.Count - 1; k >= 0; k--)
             {
-                bool flag = false;
-                for (i2 = list2.Count - 1; i2 >= 0; i2--)
+                bool isDuplicate = false;
+                for (i2 = polygons.Count - 1; i2 >= 0; i2--)
                 {
-                    if (k != i2 && list2[k].IsEqual(list2[i2]))
+                    if (k != i2 && polygons[k].IsEqual(polygons[i2]))
                     {
-                        flag = true;
+                        isDuplicate = true;
                         break;
                     }
                 }
-                if (flag)
+                if (isDuplicate)
                 {
-                    list2.RemoveAt(k);
+                    polygons.RemoveAt(k);
                 }
             }
-            AreaComparer list3 = new AreaComparer();
-            list3.Descending = true;
-            List<PolygonRecord> list5 = new List<PolygonRecord>();
-            for (int j2 = 0; j2 < list2.Count; j2++)
+            AreaComparer areaComparer = new AreaComparer();
+            areaComparer.Descending = true;
+            List<PolygonRecord> polygonRecords = new List<PolygonRecord>();
+            for (int j2 = 0; j2 < polygons.Count; j2++)
             {
                 // An internal point is stored for each polygon so containment can be tested with
                 // one point instead of a whole outline.
-                list5.Add(new PolygonRecord(list2[j2].Area, list2[j2].GetInternalPoint(), list2[j2]));
+                polygonRecords.Add(new PolygonRecord(polygons[j2].Area, polygons[j2].GetInternalPoint(), polygons[j2]));
             }
-            list5.Sort(list3);
-            for (int l = list5.Count - 1; l >= 0; l--)
+            polygonRecords.Sort(areaComparer);
+            for (int l = polygonRecords.Count - 1; l >= 0; l--)
             {
-                bool flag = false;
-                for (int m = list5.Count - 1; m >= 0; m--)
+                bool containsOther = false;
+                for (int m = polygonRecords.Count - 1; m >= 0; m--)
                 {
                     if (l != m)
                     {
                         // A polygon is removed when any other polygon's internal point lies inside
                         // it, so larger outlines that hold smaller rooms are dropped and the
                         // smallest loops are kept.
-                        norvoTia.sdGeometry.PolygonContainSts polygonContainSts = list5[l].Polygon.ContainTest(list5[m].InternalPoint);
+                        norvoTia.sdGeometry.PolygonContainSts polygonContainSts = polygonRecords[l].Polygon.ContainTest(polygonRecords[m].InternalPoint);
                         if (polygonContainSts == norvoTia.sdGeometry.PolygonContainSts.IN)
                         {
-                            flag = true;
+                            containsOther = true;
                             break;
                         }
                     }
                 }
-                if (flag)
+                if (containsOther)
                 {
                     //这里没有无需给内部的点删除
-                    list5.RemoveAt(l);
+                    polygonRecords.RemoveAt(l);
                 }
             }
-            // list2 is rebuilt here but only list5 is returned.
-            list2.Clear();
-            for (int i3 = 0; i3 < list5.Count; i3++)
+            // polygons is rebuilt here but only polygonRecords is returned.
+            polygons.Clear();
+            for (int i3 = 0; i3 < polygonRecords.Count; i3++)
             {
-                list2.Add(list5[i3].Polygon);
+                polygons.Add(polygonRecords[i3].Polygon);
             }
-            return list5;
+            return polygonRecords;
 
         }
 
@@ -333,33 +333,33 @@ namespace PolygonBuilding
         public List<norvoTia.sdGeometry.BooleanOperation.Wall> GetOpenWalls()
         {
             //先进行notexplored
-            List<norvoTia.sdGeometry.BooleanOperation.Wall> list = new List<norvoTia.sdGeometry.BooleanOperation.Wall>();
+            List<norvoTia.sdGeometry.BooleanOperation.Wall> remainingWalls = new List<norvoTia.sdGeometry.BooleanOperation.Wall>();
             // Working on a copy keeps this.Walls whole; only the explorer flags are changed.
-            list.AddRange(this.Walls);
-            for (int i = 0; i < list.Count; i++)
+            remainingWalls.AddRange(this.Walls);
+            for (int i = 0; i < remainingWalls.Count; i++)
             {
-                list[i].explorer = false;
+                remainingWalls[i].explorer = false;
             }
-            List<norvoTia.sdGeometry.BooleanOperation.Wall> list2 = new List<norvoTia.sdGeometry.BooleanOperation.Wall>();
-            for (int j = 0; j < list.Count; j++)
+            List<norvoTia.sdGeometry.BooleanOperation.Wall> danglingWalls = new List<norvoTia.sdGeometry.BooleanOperation.Wall>();
+            for (int j = 0; j < remainingWalls.Count; j++)
             {
-                norvoTia.sdGeometry.Point2D item;
+                norvoTia.sdGeometry.Point2D startPoint;
                 // Each wall with a loose end is marked and removed, and the scan restarts because
                 // removing it can leave its neighbour dangling; e.g. a chain of three loose walls
                 // goes in three passes.
-                if (!list[j].explorer && !list2.Contains(list[j]) && this.FindDanglingEnd(list, list[j], out item))
+                if (!remainingWalls[j].explorer && !danglingWalls.Contains(remainingWalls[j]) && this.FindDanglingEnd(remainingWalls, remainingWalls[j], out startPoint))
                 {
-                    list[j].explorer = true;
-                    list2.Add(list[j]);
+                    remainingWalls[j].explorer = true;
+                    danglingWalls.Add(remainingWalls[j]);
                     //假如有重合则这根线需要返回到开始处进行遍历，直到无重合为止
                     j = -1;
                 }
             }
-            for (int k = 0; k < list2.Count; k++)
+            for (int k = 0; k < danglingWalls.Count; k++)
             {
-                list.Remove(list2[k]);
+                remainingWalls.Remove(danglingWalls[k]);
             }
-            return list;
+            return remainingWalls;
         }
 
         /// <summary>
@@ -386,19 +386,19 @@ namespace PolygonBuilding
         {
             // Walls are collected until a joint with more than one way forward, or until no
             // unvisited wall continues.
-            List<norvoTia.sdGeometry.BooleanOperation.Wall> list = new List<norvoTia.sdGeometry.BooleanOperation.Wall>();
+            List<norvoTia.sdGeometry.BooleanOperation.Wall> loopWalls = new List<norvoTia.sdGeometry.BooleanOperation.Wall>();
             norvoTia.sdGeometry.BooleanOperation.Wall wall = startWall;
             wall.explorer = true;
             norvoTia.sdGeometry.Point2D nextPt = startWall.GetAlternatePt(startPoint);
             do
             {
-                list.Add(wall);
+                loopWalls.Add(wall);
                 if (this.HasBranch(nextPt, wall, lst))
                 {
                     break;
                 }
             } while (this.StepToNextWall(nextPt, wall, lst, ref nextPt, ref wall));
-            return list;
+            return loopWalls;
         }
 
         /// <summary>
@@ -452,7 +452,7 @@ namespace PolygonBuilding
         /// <returns></returns>
         public List<List<norvoTia.sdGeometry.Point2D>> FindLoops(List<norvoTia.sdGeometry.BooleanOperation.Wall> walls)
         {
-            List<List<norvoTia.sdGeometry.Point2D>> list = new List<List<norvoTia.sdGeometry.Point2D>>();
+            List<List<norvoTia.sdGeometry.Point2D>> loops = new List<List<norvoTia.sdGeometry.Point2D>>();
             int i;
             for (i = 0; i < walls.Count; i++)
             {
@@ -466,37 +466,37 @@ namespace PolygonBuilding
                 {
                     walls[i].line.SwapPoint();
                 }
-                List<norvoTia.sdGeometry.Point2D> list2 = new List<norvoTia.sdGeometry.Point2D>();
-                norvoTia.sdGeometry.Point2D point = walls[i].line.Start;
-                norvoTia.sdGeometry.Point2D point2 = point;
+                List<norvoTia.sdGeometry.Point2D> loopPoints = new List<norvoTia.sdGeometry.Point2D>();
+                norvoTia.sdGeometry.Point2D loopStart = walls[i].line.Start;
+                norvoTia.sdGeometry.Point2D currentPoint = loopStart;
                 norvoTia.sdGeometry.BooleanOperation.Wall wall = walls[i];
                 norvoTia.sdGeometry.Point2D p = new norvoTia.sdGeometry.Point2D();
-                p = point;
-                list2.Add(p);
+                p = loopStart;
+                loopPoints.Add(p);
                 p = walls[i].line.End;
-                point2 = p;
+                currentPoint = p;
                 wall = walls[i];
                 wall.explorer = true;
                 do
                 {
                     // Closed when the walk comes back to the start point through a wall other than
                     // the first.
-                    if (point.Equal(p) && wall != walls[i])
+                    if (loopStart.Equal(p) && wall != walls[i])
                     {
-                        list.Add(list2);
+                        loops.Add(loopPoints);
                         break;
                     }
                     // Walks are stopped at 100 points, so larger loops are dropped and endless
                     // walks cannot occur.
-                    if (list2.Count == 100)
+                    if (loopPoints.Count == 100)
                     {
                         break;
                     }
-                    list2.Add(p);
-                    point2 = p;
-                } while (this.StepToNextWall(point2, wall, walls, ref p, ref wall));
+                    loopPoints.Add(p);
+                    currentPoint = p;
+                } while (this.StepToNextWall(currentPoint, wall, walls, ref p, ref wall));
             }
-            return list;
+            return loops;
         }
 
         /// <summary>
@@ -512,29 +512,29 @@ namespace PolygonBuilding
         {
             // Collects every unvisited wall other than the source that touches pt at one of its
             // ends.
-            List<norvoTia.sdGeometry.BooleanOperation.Wall> list = new List<norvoTia.sdGeometry.BooleanOperation.Wall>();
-            norvoTia.sdGeometry.Point2D point = new norvoTia.sdGeometry.Point2D(0, 0);
+            List<norvoTia.sdGeometry.BooleanOperation.Wall> candidates = new List<norvoTia.sdGeometry.BooleanOperation.Wall>();
+            norvoTia.sdGeometry.Point2D connectPoint = new norvoTia.sdGeometry.Point2D(0, 0);
             for (int i = 0; i < walls.Count; i++)
             {
                 if (!walls[i].explorer)
                 {
                     if (walls[i] != sourceWall)
                     {
-                        if (walls[i].IsConnect(pt, ref point))
+                        if (walls[i].IsConnect(pt, ref connectPoint))
                         {
-                            list.Add(walls[i]);
+                            candidates.Add(walls[i]);
                         }
                     }
                 }
             }
-            if (list.Count == 0)
+            if (candidates.Count == 0)
             {
                 return false;
             }
-            if (list.Count == 1)
+            if (candidates.Count == 1)
             {
-                nextPt = list[0].GetAlternatePt(pt);
-                nextWall = list[0];
+                nextPt = candidates[0].GetAlternatePt(pt);
+                nextWall = candidates[0];
                 nextWall.explorer = true;
                 return true;
             }
@@ -546,26 +546,26 @@ namespace PolygonBuilding
             // The inverse matrix turns each outgoing direction into the frame of the incoming one,
             // so the angles are measured from it.
             x = x.Inverse();
-            nextPt2 = list[0].GetAlternatePt(pt);
+            nextPt2 = candidates[0].GetAlternatePt(pt);
             nextPt = nextPt2;
             norvoTia.sdGeometry.Point3D A2 = new norvoTia.sdGeometry.Point3D(nextPt2) - new norvoTia.sdGeometry.Point3D(pt);
             x.TransFormPts(ref A2);
             double angle = norvoTia.sdGeometry.sdMath.FindAngle(A2);
-            nextWall = list[0];
-            double num = angle;
-            for (int i = 1; i < list.Count; i++)
+            nextWall = candidates[0];
+            double minAngle = angle;
+            for (int i = 1; i < candidates.Count; i++)
             {
-                nextPt2 = list[i].GetAlternatePt(pt);
+                nextPt2 = candidates[i].GetAlternatePt(pt);
                 A2 = new norvoTia.sdGeometry.Point3D(nextPt2) - new norvoTia.sdGeometry.Point3D(pt);
                 x.TransFormPts(ref A2);
                 angle = norvoTia.sdGeometry.sdMath.FindAngle(A2);
                 // The smallest angle from the incoming direction is chosen; it is the sharpest
                 // turn, which keeps the walk on the smallest loop.
-                if (angle < num)
+                if (angle < minAngle)
                 {
-                    num = angle;
-                    nextWall = list[i];
-                    nextPt = list[i].GetAlternatePt(pt);
+                    minAngle = angle;
+                    nextWall = candidates[i];
+                    nextPt = candidates[i].GetAlternatePt(pt);
                 }
             }
             // Marking the chosen wall stops the walk from going back along it.
@@ -582,30 +582,30 @@ namespace PolygonBuilding
         /// <returns></returns>
         public bool HasBranch(norvoTia.sdGeometry.Point2D pt, norvoTia.sdGeometry.BooleanOperation.Wall sourceWall, List<norvoTia.sdGeometry.BooleanOperation.Wall> walls)
         {
-            List<norvoTia.sdGeometry.BooleanOperation.Wall> list = new List<norvoTia.sdGeometry.BooleanOperation.Wall>();
-            norvoTia.sdGeometry.Point2D point = new norvoTia.sdGeometry.Point2D(0, 0);
+            List<norvoTia.sdGeometry.BooleanOperation.Wall> connectedWalls = new List<norvoTia.sdGeometry.BooleanOperation.Wall>();
+            norvoTia.sdGeometry.Point2D connectPoint = new norvoTia.sdGeometry.Point2D(0, 0);
             for (int i = 0; i < walls.Count; i++)
             {
                 if (!walls[i].explorer)
                 {
                     if (walls[i] != sourceWall)
                     {
-                        if (walls[i].IsConnect(pt, ref point))
+                        if (walls[i].IsConnect(pt, ref connectPoint))
                         {
-                            list.Add(walls[i]);
+                            connectedWalls.Add(walls[i]);
                         }
                     }
                 }
             }
             // More than one unvisited wall at a point means a branch.
-            return list.Count > 1;
+            return connectedWalls.Count > 1;
         }
         public bool IsWithinSegment(double pos)
         {
-            double num = 0.0001;
+            double tolerance = 0.0001;
             // Accepts 0 to 1 plus 1e-4 beyond each end; e.g. -0.00005 counts as on the segment,
             // -0.001 does not.
-            return (pos > 0 && pos < 1) || Math.Abs(pos - 0) < num || Math.Abs(pos - 1) < num;
+            return (pos > 0 && pos < 1) || Math.Abs(pos - 0) < tolerance || Math.Abs(pos - 1) < tolerance;
         }
         #endregion
     }
