@@ -24,42 +24,42 @@ public class sdFrustumClass {
     this.center = pt;
     // Corners at depths 0.499 and 0.5 are only slightly apart, so each plane is fixed by three
     // points close to one another.
-    Point3D worldPoint = render.GetWorldPointEx(new Point3D(x, y, 0.499));
-    Point3D worldPoint2 = render.GetWorldPointEx(new Point3D(x + w, y, 0.499));
-    Point3D worldPoint3 = render.GetWorldPointEx(new Point3D(x + w, y + h, 0.499));
-    Point3D worldPoint4 = render.GetWorldPointEx(new Point3D(x, y + h, 0.499));
-    Point3D worldPoint5 = render.GetWorldPointEx(new Point3D(x + w, y, 0.5));
-    Point3D worldPoint6 = render.GetWorldPointEx(new Point3D(x, y + h, 0.5));
+    Point3D nearCorner00 = render.GetWorldPointEx(new Point3D(x, y, 0.499));
+    Point3D nearCorner10 = render.GetWorldPointEx(new Point3D(x + w, y, 0.499));
+    Point3D nearCorner11 = render.GetWorldPointEx(new Point3D(x + w, y + h, 0.499));
+    Point3D nearCorner01 = render.GetWorldPointEx(new Point3D(x, y + h, 0.499));
+    Point3D farCorner10 = render.GetWorldPointEx(new Point3D(x + w, y, 0.5));
+    Point3D farCorner01 = render.GetWorldPointEx(new Point3D(x, y + h, 0.5));
     this.planes[0] = new sdPlane();
     // The order of the points in Set fixes which way each normal faces; the tests below treat the
     // positive side as inside.
-    this.planes[0].Set(worldPoint6, worldPoint4, worldPoint);
+    this.planes[0].Set(farCorner01, nearCorner01, nearCorner00);
     this.planes[1] = new sdPlane();
-    this.planes[1].Set(worldPoint5, worldPoint2, worldPoint3);
+    this.planes[1].Set(farCorner10, nearCorner10, nearCorner11);
     this.planes[2] = new sdPlane();
-    this.planes[2].Set(worldPoint6, worldPoint3, worldPoint4);
+    this.planes[2].Set(farCorner01, nearCorner11, nearCorner01);
     this.planes[3] = new sdPlane();
-    this.planes[3].Set(worldPoint5, worldPoint, worldPoint2);
-    int num = 0;
+    this.planes[3].Set(farCorner10, nearCorner00, nearCorner10);
+    int valueIndex = 0;
     for (int i = 0; i < 4; i++) {
-      this.planeValues[num++] = this.planes[i].NormalX;
-      this.planeValues[num++] = this.planes[i].NormalY;
-      this.planeValues[num++] = this.planes[i].NormalZ;
-      this.planeValues[num++] = this.planes[i].Distance;
+      this.planeValues[valueIndex++] = this.planes[i].NormalX;
+      this.planeValues[valueIndex++] = this.planes[i].NormalY;
+      this.planeValues[valueIndex++] = this.planes[i].NormalZ;
+      this.planeValues[valueIndex++] = this.planes[i].Distance;
     }
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]
   public bool SphereInFrustum(double x, double y, double z, double radius) {
-    int num = 0;
+    int planeOffset = 0;
     for (int i = 0; i < 4; i++) {
       // Depth is not tested at all; rejection needs the centre to be more than the radius behind
       // some side plane.
-      double num2 = this.planeValues[num] * x + this.planeValues[num + 1] * y + this.planeValues[num + 2] * z + this.planeValues[num + 3];
-      if (num2 <= 0.0 && Math.Abs(num2) > radius) {
+      double signedDist = this.planeValues[planeOffset] * x + this.planeValues[planeOffset + 1] * y + this.planeValues[planeOffset + 2] * z + this.planeValues[planeOffset + 3];
+      if (signedDist <= 0.0 && Math.Abs(signedDist) > radius) {
         return false;
       }
-      num += 4;
+      planeOffset += 4;
     }
     return true;
   }
@@ -76,14 +76,14 @@ public class sdFrustumClass {
     if (this.PointInFrustum(ptE.x, ptE.y, ptE.z)) {
       return true;
     }
-    double num = 1E-05;
+    double minIpos = 1E-05;
     Line3D line3D = new Line3D(ptB, ptE);
     for (int i = 0; i < this.planes.Length; i++) {
-      Point3D point3D = this.planes[i].intersectPoint(ptB, ptE);
-      double ipos = line3D.GetIpos(point3D);
+      Point3D crossPoint = this.planes[i].intersectPoint(ptB, ptE);
+      double ipos = line3D.GetIpos(crossPoint);
       // Plane crossings at the start point (below 1E-05) or at the end point are skipped because
       // both ends were already tested.
-      if (ipos >= num && ipos < 1.0 && this.PointInFrustum(point3D.x, point3D.y, point3D.z)) {
+      if (ipos >= minIpos && ipos < 1.0 && this.PointInFrustum(crossPoint.x, crossPoint.y, crossPoint.z)) {
         return true;
       }
     }
@@ -94,13 +94,13 @@ public class sdFrustumClass {
   public bool PointInFrustum(double x, double y, double z) {
     // Allows a tolerance of 1E-4, so points lying on or just past a plane still count as inside,
     // which lets the crossing points from LineInFrustum pass.
-    double num = -0.0001;
-    int num2 = 0;
+    double minDist = -0.0001;
+    int planeOffset = 0;
     for (int i = 0; i < 4; i++) {
-      if (this.planeValues[num2] * x + this.planeValues[num2 + 1] * y + this.planeValues[num2 + 2] * z + this.planeValues[num2 + 3] < num) {
+      if (this.planeValues[planeOffset] * x + this.planeValues[planeOffset + 1] * y + this.planeValues[planeOffset + 2] * z + this.planeValues[planeOffset + 3] < minDist) {
         return false;
       }
-      num2 += 4;
+      planeOffset += 4;
     }
     return true;
   }
@@ -121,15 +121,15 @@ public class sdFrustumClass {
 
   [MethodImpl(MethodImplOptions.NoInlining)]
   internal bool LineIntersectsSphere(Point3D start, Point3D end) {
-    double num = 0.0;
-    double num2 = 0.0;
+    double mu1 = 0.0;
+    double mu2 = 0.0;
     // The sphere is centred at the picking centre with z fixed at 0.
-    bool flag = sdMath.RaySphere(start, end, new Point3D(this.center.x, this.center.y, 0.0), this.radius, ref num, ref num2);
-    if (!flag) {
+    bool hit = sdMath.RaySphere(start, end, new Point3D(this.center.x, this.center.y, 0.0), this.radius, ref mu1, ref mu2);
+    if (!hit) {
       return false;
     }
     // The line counts only when a hit parameter falls within the segment, between 0 and 1.
-    if (num >= 0.0 && num <= 1.0 || num2 >= 0.0 && num2 <= 1.0) {
+    if (mu1 >= 0.0 && mu1 <= 1.0 || mu2 >= 0.0 && mu2 <= 1.0) {
       return true;
     }
     return false;

@@ -48,72 +48,72 @@ public class sdFrustum {
   /// </summary>
   [MethodImpl(MethodImplOptions.NoInlining)]
   internal void NormalizePlane(double[,] planes, int row) {
-    double num = Math.Sqrt(planes[row, 0] * planes[row, 0] + planes[row, 1] * planes[row, 1] + planes[row, 2] * planes[row, 2]);
-    planes[row, 0] /= num;
-    planes[row, 1] /= num;
-    planes[row, 2] /= num;
-    planes[row, 3] /= num;
+    double normalLength = Math.Sqrt(planes[row, 0] * planes[row, 0] + planes[row, 1] * planes[row, 1] + planes[row, 2] * planes[row, 2]);
+    planes[row, 0] /= normalLength;
+    planes[row, 1] /= normalLength;
+    planes[row, 2] /= normalLength;
+    planes[row, 3] /= normalLength;
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]
   public void CalculateFrustum(double[] proj, double[] modl) {
-    double[] array = new double[16];
-    array[0] = modl[0] * proj[0] + modl[1] * proj[4] + modl[2] * proj[8] + modl[3] * proj[12];
-    array[1] = modl[0] * proj[1] + modl[1] * proj[5] + modl[2] * proj[9] + modl[3] * proj[13];
-    array[2] = modl[0] * proj[2] + modl[1] * proj[6] + modl[2] * proj[10] + modl[3] * proj[14];
-    array[3] = modl[0] * proj[3] + modl[1] * proj[7] + modl[2] * proj[11] + modl[3] * proj[15];
-    array[4] = modl[4] * proj[0] + modl[5] * proj[4] + modl[6] * proj[8] + modl[7] * proj[12];
-    array[5] = modl[4] * proj[1] + modl[5] * proj[5] + modl[6] * proj[9] + modl[7] * proj[13];
-    array[6] = modl[4] * proj[2] + modl[5] * proj[6] + modl[6] * proj[10] + modl[7] * proj[14];
-    array[7] = modl[4] * proj[3] + modl[5] * proj[7] + modl[6] * proj[11] + modl[7] * proj[15];
-    array[8] = modl[8] * proj[0] + modl[9] * proj[4] + modl[10] * proj[8] + modl[11] * proj[12];
-    array[9] = modl[8] * proj[1] + modl[9] * proj[5] + modl[10] * proj[9] + modl[11] * proj[13];
-    array[10] = modl[8] * proj[2] + modl[9] * proj[6] + modl[10] * proj[10] + modl[11] * proj[14];
-    array[11] = modl[8] * proj[3] + modl[9] * proj[7] + modl[10] * proj[11] + modl[11] * proj[15];
-    array[12] = modl[12] * proj[0] + modl[13] * proj[4] + modl[14] * proj[8] + modl[15] * proj[12];
-    array[13] = modl[12] * proj[1] + modl[13] * proj[5] + modl[14] * proj[9] + modl[15] * proj[13];
-    array[14] = modl[12] * proj[2] + modl[13] * proj[6] + modl[14] * proj[10] + modl[15] * proj[14];
-    array[15] = modl[12] * proj[3] + modl[13] * proj[7] + modl[14] * proj[11] + modl[15] * proj[15];
+    double[] clipMatrix = new double[16];
+    clipMatrix[0] = modl[0] * proj[0] + modl[1] * proj[4] + modl[2] * proj[8] + modl[3] * proj[12];
+    clipMatrix[1] = modl[0] * proj[1] + modl[1] * proj[5] + modl[2] * proj[9] + modl[3] * proj[13];
+    clipMatrix[2] = modl[0] * proj[2] + modl[1] * proj[6] + modl[2] * proj[10] + modl[3] * proj[14];
+    clipMatrix[3] = modl[0] * proj[3] + modl[1] * proj[7] + modl[2] * proj[11] + modl[3] * proj[15];
+    clipMatrix[4] = modl[4] * proj[0] + modl[5] * proj[4] + modl[6] * proj[8] + modl[7] * proj[12];
+    clipMatrix[5] = modl[4] * proj[1] + modl[5] * proj[5] + modl[6] * proj[9] + modl[7] * proj[13];
+    clipMatrix[6] = modl[4] * proj[2] + modl[5] * proj[6] + modl[6] * proj[10] + modl[7] * proj[14];
+    clipMatrix[7] = modl[4] * proj[3] + modl[5] * proj[7] + modl[6] * proj[11] + modl[7] * proj[15];
+    clipMatrix[8] = modl[8] * proj[0] + modl[9] * proj[4] + modl[10] * proj[8] + modl[11] * proj[12];
+    clipMatrix[9] = modl[8] * proj[1] + modl[9] * proj[5] + modl[10] * proj[9] + modl[11] * proj[13];
+    clipMatrix[10] = modl[8] * proj[2] + modl[9] * proj[6] + modl[10] * proj[10] + modl[11] * proj[14];
+    clipMatrix[11] = modl[8] * proj[3] + modl[9] * proj[7] + modl[10] * proj[11] + modl[11] * proj[15];
+    clipMatrix[12] = modl[12] * proj[0] + modl[13] * proj[4] + modl[14] * proj[8] + modl[15] * proj[12];
+    clipMatrix[13] = modl[12] * proj[1] + modl[13] * proj[5] + modl[14] * proj[9] + modl[15] * proj[13];
+    clipMatrix[14] = modl[12] * proj[2] + modl[13] * proj[6] + modl[14] * proj[10] + modl[15] * proj[14];
+    clipMatrix[15] = modl[12] * proj[3] + modl[13] * proj[7] + modl[14] * proj[11] + modl[15] * proj[15];
     // Each plane is the fourth column plus or minus another column. Rows 0 and 1 use the first
     // column, rows 2 and 3 the second, and rows 4 and 5 the third, which gives the two depth
     // planes.
-    this.frustumPlanes[0, 0] = array[3] - array[0];
-    this.frustumPlanes[0, 1] = array[7] - array[4];
-    this.frustumPlanes[0, 2] = array[11] - array[8];
-    this.frustumPlanes[0, 3] = array[15] - array[12];
+    this.frustumPlanes[0, 0] = clipMatrix[3] - clipMatrix[0];
+    this.frustumPlanes[0, 1] = clipMatrix[7] - clipMatrix[4];
+    this.frustumPlanes[0, 2] = clipMatrix[11] - clipMatrix[8];
+    this.frustumPlanes[0, 3] = clipMatrix[15] - clipMatrix[12];
     this.NormalizePlane(this.frustumPlanes, 0);
-    this.frustumPlanes[1, 0] = array[3] + array[0];
-    this.frustumPlanes[1, 1] = array[7] + array[4];
-    this.frustumPlanes[1, 2] = array[11] + array[8];
-    this.frustumPlanes[1, 3] = array[15] + array[12];
+    this.frustumPlanes[1, 0] = clipMatrix[3] + clipMatrix[0];
+    this.frustumPlanes[1, 1] = clipMatrix[7] + clipMatrix[4];
+    this.frustumPlanes[1, 2] = clipMatrix[11] + clipMatrix[8];
+    this.frustumPlanes[1, 3] = clipMatrix[15] + clipMatrix[12];
     this.NormalizePlane(this.frustumPlanes, 1);
-    this.frustumPlanes[2, 0] = array[3] + array[1];
-    this.frustumPlanes[2, 1] = array[7] + array[5];
-    this.frustumPlanes[2, 2] = array[11] + array[9];
-    this.frustumPlanes[2, 3] = array[15] + array[13];
+    this.frustumPlanes[2, 0] = clipMatrix[3] + clipMatrix[1];
+    this.frustumPlanes[2, 1] = clipMatrix[7] + clipMatrix[5];
+    this.frustumPlanes[2, 2] = clipMatrix[11] + clipMatrix[9];
+    this.frustumPlanes[2, 3] = clipMatrix[15] + clipMatrix[13];
     this.NormalizePlane(this.frustumPlanes, 2);
-    this.frustumPlanes[3, 0] = array[3] - array[1];
-    this.frustumPlanes[3, 1] = array[7] - array[5];
-    this.frustumPlanes[3, 2] = array[11] - array[9];
-    this.frustumPlanes[3, 3] = array[15] - array[13];
+    this.frustumPlanes[3, 0] = clipMatrix[3] - clipMatrix[1];
+    this.frustumPlanes[3, 1] = clipMatrix[7] - clipMatrix[5];
+    this.frustumPlanes[3, 2] = clipMatrix[11] - clipMatrix[9];
+    this.frustumPlanes[3, 3] = clipMatrix[15] - clipMatrix[13];
     this.NormalizePlane(this.frustumPlanes, 3);
-    this.frustumPlanes[4, 0] = array[3] - array[2];
-    this.frustumPlanes[4, 1] = array[7] - array[6];
-    this.frustumPlanes[4, 2] = array[11] - array[10];
-    this.frustumPlanes[4, 3] = array[15] - array[14];
+    this.frustumPlanes[4, 0] = clipMatrix[3] - clipMatrix[2];
+    this.frustumPlanes[4, 1] = clipMatrix[7] - clipMatrix[6];
+    this.frustumPlanes[4, 2] = clipMatrix[11] - clipMatrix[10];
+    this.frustumPlanes[4, 3] = clipMatrix[15] - clipMatrix[14];
     this.NormalizePlane(this.frustumPlanes, 4);
-    this.frustumPlanes[5, 0] = array[3] + array[2];
-    this.frustumPlanes[5, 1] = array[7] + array[6];
-    this.frustumPlanes[5, 2] = array[11] + array[10];
-    this.frustumPlanes[5, 3] = array[15] + array[14];
+    this.frustumPlanes[5, 0] = clipMatrix[3] + clipMatrix[2];
+    this.frustumPlanes[5, 1] = clipMatrix[7] + clipMatrix[6];
+    this.frustumPlanes[5, 2] = clipMatrix[11] + clipMatrix[10];
+    this.frustumPlanes[5, 3] = clipMatrix[15] + clipMatrix[14];
     this.NormalizePlane(this.frustumPlanes, 5);
     // The float copies are refreshed only here, so until this method runs they stay zero and the
     // float based tests treat every sphere as inside.
-    int num = 0;
+    int valueIndex = 0;
     for (int i = 0; i < 6; i++) {
       for (int j = 0; j < 4; j++) {
         this.frustumMatrix[i, j] = (float)this.frustumPlanes[i, j];
-        this.frustumValues[num++] = (float)this.frustumPlanes[i, j];
+        this.frustumValues[valueIndex++] = (float)this.frustumPlanes[i, j];
       }
     }
   }
@@ -121,12 +121,12 @@ public class sdFrustum {
   [MethodImpl(MethodImplOptions.NoInlining)]
   public void GeneratePlane(List<sdPlane> planes) {
     for (int i = 0; i < 6; i++) {
-      sdPlane sdPlane = new sdPlane();
-      sdPlane.NormalX = this.frustumPlanes[i, 0];
-      sdPlane.NormalY = this.frustumPlanes[i, 1];
-      sdPlane.NormalZ = this.frustumPlanes[i, 2];
-      sdPlane.Distance = this.frustumPlanes[i, 3];
-      planes.Add(sdPlane);
+      sdPlane plane = new sdPlane();
+      plane.NormalX = this.frustumPlanes[i, 0];
+      plane.NormalY = this.frustumPlanes[i, 1];
+      plane.NormalZ = this.frustumPlanes[i, 2];
+      plane.Distance = this.frustumPlanes[i, 3];
+      planes.Add(plane);
     }
   }
 
@@ -150,9 +150,9 @@ public class sdFrustum {
   [MethodImpl(MethodImplOptions.NoInlining)]
   public double PointInFrustumDist(float x, float y, float z) {
     for (int i = 0; i < 6; i++) {
-      double num = this.frustumPlanes[i, 0] * x + this.frustumPlanes[i, 1] * y + this.frustumPlanes[i, 2] * z + this.frustumPlanes[i, 3];
-      if (num <= 0.0) {
-        return num;
+      double signedDist = this.frustumPlanes[i, 0] * x + this.frustumPlanes[i, 1] * y + this.frustumPlanes[i, 2] * z + this.frustumPlanes[i, 3];
+      if (signedDist <= 0.0) {
+        return signedDist;
       }
     }
     return 0.0;
@@ -163,8 +163,8 @@ public class sdFrustum {
     // Only the four side planes are tested, so depth is ignored. A sphere is rejected only when
     // its centre lies more than the radius behind a plane.
     for (int i = 0; i < 4; i++) {
-      double num = this.frustumPlanes[i, 0] * x + this.frustumPlanes[i, 1] * y + this.frustumPlanes[i, 2] * z + this.frustumPlanes[i, 3];
-      if (num <= 0.0 && Math.Abs(num) > radius) {
+      double signedDist = this.frustumPlanes[i, 0] * x + this.frustumPlanes[i, 1] * y + this.frustumPlanes[i, 2] * z + this.frustumPlanes[i, 3];
+      if (signedDist <= 0.0 && Math.Abs(signedDist) > radius) {
         return false;
       }
     }
@@ -177,27 +177,27 @@ public class sdFrustum {
     for (int i = 0; i < 4; i++) {
       Point3D planeNorm = new Point3D(this.frustumPlanes[i, 0], this.frustumPlanes[i, 1], this.frustumPlanes[i, 2]);
       double planeDist = this.frustumPlanes[i, 3];
-      Point3D point3D = new Point3D(0.0, 0.0, 0.0);
-      Point3D point3D2 = new Point3D(0.0, 0.0, 0.0);
-      double num = 0.0;
-      double num2 = 0.0;
-      double num3 = 0.0;
-      point3D2 = sdMath.Vector(segment[1], segment[0]);
-      // Because the direction is normalized, num3 is a distance in world units rather than a
+      Point3D hitPoint = new Point3D(0.0, 0.0, 0.0);
+      Point3D direction = new Point3D(0.0, 0.0, 0.0);
+      double numerator = 0.0;
+      double denominator = 0.0;
+      double hitDist = 0.0;
+      direction = sdMath.Vector(segment[1], segment[0]);
+      // Because the direction is normalized, hitDist is a distance in world units rather than a
       // fraction of the segment, so the hit may fall beyond segment[1].
-      point3D2.Normalize();
-      num = -(planeNorm.X * segment[0].X + planeNorm.Y * segment[0].Y + planeNorm.Z * segment[0].Z + planeDist);
-      num2 = sdMath.Dot(planeNorm, point3D2);
+      direction.Normalize();
+      numerator = -(planeNorm.X * segment[0].X + planeNorm.Y * segment[0].Y + planeNorm.Z * segment[0].Z + planeDist);
+      denominator = sdMath.Dot(planeNorm, direction);
       // A direction parallel to the plane or moving inward cannot cross it from inside, and
       // skipping it also avoids dividing by zero.
-      if (num2 >= 0.0) {
+      if (denominator >= 0.0) {
         continue;
       }
-      num3 = num / num2;
-      point3D.X = segment[0].X + point3D2.X * num3;
-      point3D.Y = segment[0].Y + point3D2.Y * num3;
-      point3D.Z = segment[0].Z + point3D2.Z * num3;
-      result = point3D;
+      hitDist = numerator / denominator;
+      hitPoint.X = segment[0].X + direction.X * hitDist;
+      hitPoint.Y = segment[0].Y + direction.Y * hitDist;
+      hitPoint.Z = segment[0].Z + direction.Z * hitDist;
+      result = hitPoint;
       return result;
     }
     result = segment[1];
