@@ -146,25 +146,25 @@ namespace Arcs
 			if (pObj.Frozen)
                 return;
             float[] vertexColour = GetEffectiveColor();
-            Point3D[] array = null;
-            pObj.CopyVerticesTo(ref array);
-            matrix.TransFormPts(array);
-            for (int i = 0; i < array.Length - 1; i++)
+            Point3D[] arcPoints = null;
+            pObj.CopyVerticesTo(ref arcPoints);
+            matrix.TransFormPts(arcPoints);
+            for (int i = 0; i < arcPoints.Length - 1; i++)
             {
-                int num = vertexIndex;
-                vertices[num] = (float)array[i].x;
-                vertices[num + 1] = (float)array[i].y;
-                vertices[num + 2] = (float)array[i].Z;
-                vertices[num + 3] = (float)array[i + 1].x;
-                vertices[num + 4] = (float)array[i + 1].y;
-                vertices[num + 5] = (float)array[i + 1].Z;
-                Array.Copy(vertexColour, 0, colors, num, 3);
-                Array.Copy(vertexColour, 0, colors, num + 3, 3);
+                int baseIndex = vertexIndex;
+                vertices[baseIndex] = (float)arcPoints[i].x;
+                vertices[baseIndex + 1] = (float)arcPoints[i].y;
+                vertices[baseIndex + 2] = (float)arcPoints[i].Z;
+                vertices[baseIndex + 3] = (float)arcPoints[i + 1].x;
+                vertices[baseIndex + 4] = (float)arcPoints[i + 1].y;
+                vertices[baseIndex + 5] = (float)arcPoints[i + 1].Z;
+                Array.Copy(vertexColour, 0, colors, baseIndex, 3);
+                Array.Copy(vertexColour, 0, colors, baseIndex + 3, 3);
                 vertexIndex += 6;
             }
             // lineCount grows by twice the segment count, so 33 vertices give 64, matching
             // CountPatternVertices.
-            lineCount += 2 * (array.Length - 1);
+            lineCount += 2 * (arcPoints.Length - 1);
 		}
         
 		static ArcObject()

@@ -44,7 +44,7 @@ namespace CurveHolders
 			// solid curves fall through and draw nothing here.
 			if (this.pObj.PenWidth > 1f || this.pObj.LineTypePtr.linePattern != null)
 			{
-				sdCurve sdCurve = this.pObj as sdCurve;
+				sdCurve curve = this.pObj as sdCurve;
 				if (!this.CheckFrustumStatus(renderer))
 				{
 					return;
@@ -60,7 +60,7 @@ namespace CurveHolders
 				// next item drawn.
 				renderer.PushMatrix();
 				renderer.MultMatrix16(this.displayMat);
-				sdCurve.DrawWithLimit(renderer);
+				curve.DrawWithLimit(renderer);
 				renderer.PopMatrix();
 			}
 		}
@@ -74,17 +74,17 @@ namespace CurveHolders
 			}
 			if (this.HasComplexLineStyle())
 			{
-				sdCurve sdCurve = this.pObj as sdCurve;
+				sdCurve curve = this.pObj as sdCurve;
 				if (applyColor)
 				{
 					this.SetColor(renderer);
 				}
 				renderer.PushMatrix();
 				renderer.MultMatrix16(this.displayMat);
-				renderer.DrawLine(sdCurve.VertexList, sdCurve.Closed);
+				renderer.DrawLine(curve.VertexList, curve.Closed);
 				// By-block styles use the precomputed dash segments when both arrays exist;
 				// otherwise the curve draws its own pattern.
-				if (sdCurve.LineTypePtr.ByLineType == ByType.ByBlock)
+				if (curve.LineTypePtr.ByLineType == ByType.ByBlock)
 				{
 					if (this.patternStartPoints != null && this.patternEndPoints != null)
 					{
@@ -94,16 +94,16 @@ namespace CurveHolders
 					{
 						// Start or end array missing: draw from the curve instead of the cached
 						// dashes.
-						sdCurve.DrawWithLimit(renderer);
+						curve.DrawWithLimit(renderer);
 					}
 				}
-				else if (sdCurve.LineTypePtr.ByLineType == ByType.ByLayer)
+				else if (curve.LineTypePtr.ByLineType == ByType.ByLayer)
 				{
-					sdCurve.DrawWithLimit(renderer);
+					curve.DrawWithLimit(renderer);
 				}
 				else
 				{
-					sdCurve.DrawWithLimit(renderer);
+					curve.DrawWithLimit(renderer);
 				}
 				renderer.PopMatrix();
 			}
@@ -118,7 +118,7 @@ namespace CurveHolders
 			}
 			if (this.HasComplexLineStyle())
 			{
-				sdCurve sdCurve = this.pObj as sdCurve;
+				sdCurve curve = this.pObj as sdCurve;
 				if (!this.CheckFrustumStatus(renderer))
 				{
 					return;
@@ -136,8 +136,8 @@ namespace CurveHolders
 				}
 				renderer.PushMatrix();
 				renderer.MultMatrix16(this.displayMat);
-				renderer.DrawLine(sdCurve.VertexList, sdCurve.Closed);
-				if (sdCurve.LineTypePtr.ByLineType == ByType.ByBlock)
+				renderer.DrawLine(curve.VertexList, curve.Closed);
+				if (curve.LineTypePtr.ByLineType == ByType.ByBlock)
 				{
 					if (this.patternStartPoints != null && this.patternEndPoints != null)
 					{
@@ -145,16 +145,16 @@ namespace CurveHolders
 					}
 					else
 					{
-						sdCurve.DrawWithLimit(renderer);
+						curve.DrawWithLimit(renderer);
 					}
 				}
-				else if (sdCurve.LineTypePtr.ByLineType == ByType.ByLayer)
+				else if (curve.LineTypePtr.ByLineType == ByType.ByLayer)
 				{
-					sdCurve.DrawWithLimit(renderer);
+					curve.DrawWithLimit(renderer);
 				}
 				else
 				{
-					sdCurve.DrawWithLimit(renderer);
+					curve.DrawWithLimit(renderer);
 				}
 				renderer.PopMatrix();
 			}
@@ -167,24 +167,24 @@ namespace CurveHolders
 			{
 				// An open curve of n vertices has n-1 segments; a closed one adds the segment from
 				// the last vertex back to the first.
-				int num = (this.pObj as sdCurve).VertexList.Count - 1;
+				int segmentCount = (this.pObj as sdCurve).VertexList.Count - 1;
 				if ((this.pObj as sdCurve).Closed)
 				{
-					num++;
+					segmentCount++;
 				}
-				sdMatrix sdMatrix = this.GetDisplayMatrix();
-				for (int i = 0; i < num; i++)
+				sdMatrix displayMatrix = this.GetDisplayMatrix();
+				for (int i = 0; i < segmentCount; i++)
 				{
-					Point3D[] array = new Point3D[2];
-					array[0] = (this.pObj as sdCurve).VertexList[i];
+					Point3D[] segmentEnds = new Point3D[2];
+					segmentEnds[0] = (this.pObj as sdCurve).VertexList[i];
 					// The modulo wraps the closing segment's end to vertex 0; for 4 closed
 					// vertices, segment 3 runs from vertex 3 to vertex 0.
-					array[1] = (this.pObj as sdCurve).VertexList[(i + 1) % (this.pObj as sdCurve).VertexList.Count];
+					segmentEnds[1] = (this.pObj as sdCurve).VertexList[(i + 1) % (this.pObj as sdCurve).VertexList.Count];
 					// Segment ends are moved into display space before picking so they match what
 					// is on screen.
-					sdMatrix.TransFormPts(array);
-					sdSelectLine sdSelectLine = new sdSelectLine(array[0], array[1]);
-					sdSelectLine.PickExtra(renderer, selection);
+					displayMatrix.TransFormPts(segmentEnds);
+					sdSelectLine selectLine = new sdSelectLine(segmentEnds[0], segmentEnds[1]);
+					selectLine.PickExtra(renderer, selection);
 				}
 				return;
 			}
@@ -197,29 +197,29 @@ namespace CurveHolders
 			{
 				try
 				{
-					float[] array = this.GetEffectiveColor();
-					Point3D[] array2 = null;
-					this.pObj.CopyVerticesTo(ref array2);
-					if (array2 != null)
+					float[] vertexColour = this.GetEffectiveColor();
+					Point3D[] curvePoints = null;
+					this.pObj.CopyVerticesTo(ref curvePoints);
+					if (curvePoints != null)
 					{
-						parentMatrix.TransFormPts(array2, array2.Length);
+						parentMatrix.TransFormPts(curvePoints, curvePoints.Length);
 						// A curve with fewer than two vertices adds no segments.
-						for (int i = 0; i < array2.Length - 1; i++)
+						for (int i = 0; i < curvePoints.Length - 1; i++)
 						{
-							int num = offset;
-							vertices[num] = (float)array2[i].x;
-							vertices[num + 1] = (float)array2[i].y;
-							vertices[num + 2] = (float)array2[i].Z;
-							vertices[num + 3] = (float)array2[i + 1].x;
-							vertices[num + 4] = (float)array2[i + 1].y;
-							vertices[num + 5] = (float)array2[i + 1].Z;
-							Array.Copy(array, 0, colors, num, 3);
-							Array.Copy(array, 0, colors, num + 3, 3);
+							int baseIndex = offset;
+							vertices[baseIndex] = (float)curvePoints[i].x;
+							vertices[baseIndex + 1] = (float)curvePoints[i].y;
+							vertices[baseIndex + 2] = (float)curvePoints[i].Z;
+							vertices[baseIndex + 3] = (float)curvePoints[i + 1].x;
+							vertices[baseIndex + 4] = (float)curvePoints[i + 1].y;
+							vertices[baseIndex + 5] = (float)curvePoints[i + 1].Z;
+							Array.Copy(vertexColour, 0, colors, baseIndex, 3);
+							Array.Copy(vertexColour, 0, colors, baseIndex + 3, 3);
 							offset += 6;
 						}
 						// lineCount grows by two per segment, one per end point, while offset
 						// grows by six floats per segment.
-						lineCount += 2 * (array2.Length - 1);
+						lineCount += 2 * (curvePoints.Length - 1);
 					}
 				}
 				catch

@@ -121,19 +121,19 @@ namespace norvoTia.MeshIndex
         /// </summary>
         public void Reverse()
         {
-            int[] array = new int[4];
-            int[] array2 = new int[4];
+            int[] oldIndex = new int[4];
+            int[] oldRealIndex = new int[4];
             // The arrays are copied first, because index and realIndex are overwritten in place.
-            array = (int[])index.Clone();
-            array2 = (int[])realIndex.Clone();
-            index[0] = array[3];
-            index[1] = array[2];
-            index[2] = array[1];
-            index[3] = array[0];
-            realIndex[0]= array2[3];
-            realIndex[1]= array2[2];
-            realIndex[2]= array2[1];
-            realIndex[3]= array2[0];
+            oldIndex = (int[])index.Clone();
+            oldRealIndex = (int[])realIndex.Clone();
+            index[0] = oldIndex[3];
+            index[1] = oldIndex[2];
+            index[2] = oldIndex[1];
+            index[3] = oldIndex[0];
+            realIndex[0]= oldRealIndex[3];
+            realIndex[1]= oldRealIndex[2];
+            realIndex[2]= oldRealIndex[1];
+            realIndex[3]= oldRealIndex[0];
 
             //텍스쳐가있으면 다시 만들어줌
             if (this.texCor != null)

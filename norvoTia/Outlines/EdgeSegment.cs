@@ -14,9 +14,9 @@ namespace Outlines
     internal bool Visited;
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public EdgeSegment(norvoTia.sdGeometry.Line3D a)
+    public EdgeSegment(norvoTia.sdGeometry.Line3D line)
     {
-      this.Line = a;
+      this.Line = line;
     }
 
     /// <summary>
@@ -31,11 +31,11 @@ namespace Outlines
       // those segments already marked.
       if (segments.Count == 0)
         return null;
-      norvoTia.sdGeometry.Point3DList point3DList1 = new norvoTia.sdGeometry.Point3DList();
-      norvoTia.sdGeometry.Point3DList point3DList2 = new norvoTia.sdGeometry.Point3DList();
+      norvoTia.sdGeometry.Point3DList walkPoints = new norvoTia.sdGeometry.Point3DList();
+      norvoTia.sdGeometry.Point3DList result = new norvoTia.sdGeometry.Point3DList();
       EdgeSegment segment = segments[0];
       segment.Visited = true;
-      point3DList1.Add(segment.Line.Start);
+      walkPoints.Add(segment.Line.Start);
       norvoTia.sdGeometry.Point3D point = segment.Line.Start;
       while (true)
       {
@@ -46,34 +46,34 @@ namespace Outlines
         point = segment.GetNextPoint(point);
         // Closure is detected by point equality with the first point, so that point is not added a
         // second time; a triangle yields three points, not four.
-        if (point.Equal(point3DList1[0]))
+        if (point.Equal(walkPoints[0]))
           break;
-        point3DList1.Add(point);
+        walkPoints.Add(point);
         EdgeSegment nextSegment = FindUnvisitedNeighbor(segment, segments, point);
         segment = nextSegment;
       }
       // The result holds the same point values in a second list, in walk order.
-      for (int index = 0; index < point3DList1.Count; ++index)
-        point3DList2.Add(point3DList1[index]);
-      return point3DList2;
+      for (int index = 0; index < walkPoints.Count; ++index)
+        result.Add(walkPoints[index]);
+      return result;
     }
 
     /// <summary>
-    /// Returns the opposite endpoint to a; if a matches neither end, Start is returned.
+    /// Returns the opposite endpoint to point; if point matches neither end, Start is returned.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public norvoTia.sdGeometry.Point3D GetNextPoint(norvoTia.sdGeometry.Point3D a)
+    public norvoTia.sdGeometry.Point3D GetNextPoint(norvoTia.sdGeometry.Point3D point)
     {
-      if (this.Line.Start.Equal(a))
+      if (this.Line.Start.Equal(point))
         return this.Line.End;
       else
         return this.Line.Start;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public bool SharesEndpoint(EdgeSegment a)
+    public bool SharesEndpoint(EdgeSegment other)
     {
-      if (this.Line.Start.Equal(a.Line.Start) || this.Line.Start.Equal(a.Line.End) || (this.Line.End.Equal(a.Line.Start) || this.Line.End.Equal(a.Line.End)))
+      if (this.Line.Start.Equal(other.Line.Start) || this.Line.Start.Equal(other.Line.End) || (this.Line.End.Equal(other.Line.Start) || this.Line.End.Equal(other.Line.End)))
         return true;
       else
         return false;
