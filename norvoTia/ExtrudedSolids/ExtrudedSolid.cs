@@ -105,30 +105,30 @@ namespace ExtrudedSolids
 			if (!(profile is sdLwPolyline) && !(profile is sdCircle) && !(profile is sdEllipse) && !(profile is ArcEntity))
 				return null;
 			
-			Point3DList point3DList = new Point3DList();
+			Point3DList profilePoints = new Point3DList();
 			if (profile is sdLwPolyline)
 			{
-				sdLwPolyline sdLwPolyline = profile as sdLwPolyline;
-				point3DList = sdLwPolyline.GetSamplePoints();
+				sdLwPolyline polyline = profile as sdLwPolyline;
+				profilePoints = polyline.GetSamplePoints();
 			}
 			else
-				profile.GetAllPoint(point3DList);
+				profile.GetAllPoint(profilePoints);
 			
 			// Three points are the least that can enclose an area.
-			if (point3DList.Count < 3)
+			if (profilePoints.Count < 3)
 				return null;
 			
-			sd3dSolid sd3DSolid = new sd3dSolid();
+			sd3dSolid solid = new sd3dSolid();
 			sdMatrix ocsmatrix = profile.GetOCSMatrix();
 			// Points are moved into the outline's own plane so they can be treated as 2D; the
 			// matrix is applied back at the end.
-			sdMatrix sdMatrix = ocsmatrix.Inverse();
-			sdMatrix.TransFormPts(point3DList, point3DList.Count);
+			sdMatrix inverseOcs = ocsmatrix.Inverse();
+			inverseOcs.TransFormPts(profilePoints, profilePoints.Count);
 			
 			Polygon polygon = new Polygon();
 			int i;
-			for (i = 0; i < point3DList.Count; i++)
-				polygon.profile.Add(point3DList[i].To2D);
+			for (i = 0; i < profilePoints.Count; i++)
+				polygon.profile.Add(profilePoints[i].To2D);
 			
 			// A closed outline repeats its first point at the end; the duplicate is dropped so no
 			// zero-length side is extruded.
@@ -140,13 +140,13 @@ namespace ExtrudedSolids
 			
 			// Extrusion expects clockwise order.
 			polygon = polygon.GetClockWise();
-			sd3DSolid.BuildExtrusion(new Point2DList(polygon.profile.ToArray()), height);
+			solid.BuildExtrusion(new Point2DList(polygon.profile.ToArray()), height);
 			
 			// Two centre points, at the base and at the top, are appended after the extruded
 			// vertices.
-			Point3D point3D = sd3DSolid.maxBoundPoint.midPoint(sd3DSolid.minBoundPoint);
-			sd3DSolid.VertexList.Add(new Point3D(point3D.x, point3D.y, 0.0));
-			sd3DSolid.VertexList.Add(new Point3D(point3D.x, point3D.y, height));
+			Point3D center = solid.maxBoundPoint.midPoint(solid.minBoundPoint);
+			solid.VertexList.Add(new Point3D(center.x, center.y, 0.0));
+			solid.VertexList.Add(new Point3D(center.x, center.y, height));
 			
 			// Side edges start at index 2n for an outline of n points; for curves all are hidden
 			// except four. With n = 40 the visible ones are 80, 90, 100 and 110.
@@ -154,32 +154,32 @@ namespace ExtrudedSolids
 			{
 				for (i = 0; i < polygon.profile.Count; i++)
 				{
-					int num = i + polygon.profile.Count * 2;
-					sd3DSolid.Edges[num].Flagged = false;
+					int edgeIndex = i + polygon.profile.Count * 2;
+					solid.Edges[edgeIndex].Flagged = false;
 				}
 				
-				sd3DSolid.Edges[polygon.profile.Count * 2].Flagged = true;
-				sd3DSolid.Edges[polygon.profile.Count / 4 + polygon.profile.Count * 2].Flagged = true;
-				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Flagged = true;
-				sd3DSolid.Edges[(int)(polygon.profile.Count * 0.75) + polygon.profile.Count * 2].Flagged = true;
+				solid.Edges[polygon.profile.Count * 2].Flagged = true;
+				solid.Edges[polygon.profile.Count / 4 + polygon.profile.Count * 2].Flagged = true;
+				solid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Flagged = true;
+				solid.Edges[(int)(polygon.profile.Count * 0.75) + polygon.profile.Count * 2].Flagged = true;
 			}
 			else if (profile is ArcEntity)
 			{
 				for (i = 0; i < polygon.profile.Count; i++)
 				{
-					int num = i + polygon.profile.Count * 2;
-					sd3DSolid.Edges[num].Flagged = false;
+					int edgeIndex = i + polygon.profile.Count * 2;
+					solid.Edges[edgeIndex].Flagged = false;
 				}
 				
-				sd3DSolid.Edges[polygon.profile.Count * 2].Flagged = true;
-				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Flagged = true;
-				sd3DSolid.Edges[polygon.profile.Count * 3 - 1].Flagged = true;
+				solid.Edges[polygon.profile.Count * 2].Flagged = true;
+				solid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Flagged = true;
+				solid.Edges[polygon.profile.Count * 3 - 1].Flagged = true;
 			}
 			
 			// Lifts the solid to the outline's elevation, which the 2D points dropped.
-			sd3DSolid.Move(new Point3D(0.0, 0.0, point3DList[0].z));
-			sd3DSolid.ApplyMatrix(ocsmatrix);
-			return sd3DSolid;
+			solid.Move(new Point3D(0.0, 0.0, profilePoints[0].z));
+			solid.ApplyMatrix(ocsmatrix);
+			return solid;
 		}
 		
 		/// <summary>
@@ -191,27 +191,27 @@ namespace ExtrudedSolids
 			if (!(profile is sdLwPolyline) && !(profile is sdCircle) && !(profile is sdEllipse) && !(profile is ArcEntity))
 				return null;
 			
-			Point3DList point3DList = new Point3DList();
+			Point3DList profilePoints = new Point3DList();
 			if (profile is sdLwPolyline)
 			{
-				sdLwPolyline sdLwPolyline = profile as sdLwPolyline;
-				point3DList = sdLwPolyline.GetSamplePoints();
+				sdLwPolyline polyline = profile as sdLwPolyline;
+				profilePoints = polyline.GetSamplePoints();
 			}
 			else
-				profile.GetAllPoint(point3DList);
+				profile.GetAllPoint(profilePoints);
 			
-			if (point3DList.Count < 3)
+			if (profilePoints.Count < 3)
 				return null;
 			
-			sd3dSolid sd3DSolid = new sd3dSolid();
+			sd3dSolid solid = new sd3dSolid();
 			sdMatrix ocsmatrix = profile.GetOCSMatrix();
-			sdMatrix sdMatrix = ocsmatrix.Inverse();
-			sdMatrix.TransFormPts(point3DList, point3DList.Count);
+			sdMatrix inverseOcs = ocsmatrix.Inverse();
+			inverseOcs.TransFormPts(profilePoints, profilePoints.Count);
 			
 			Polygon polygon = new Polygon();
 			int i;
-			for (i = 0; i < point3DList.Count; i++)
-				polygon.profile.Add(new Point2D(point3DList[i]));
+			for (i = 0; i < profilePoints.Count; i++)
+				polygon.profile.Add(new Point2D(profilePoints[i]));
 			
 			if (polygon.profile[0].Equal(polygon.profile[polygon.profile.Count - 1]))
 				polygon.profile.Remove(polygon.profile[polygon.profile.Count - 1]);
@@ -220,40 +220,40 @@ namespace ExtrudedSolids
 				return null;
 			
 			polygon = polygon.GetClockWise();
-			sd3DSolid.BuildTaperedPrism(new Point2DList(polygon.profile.ToArray()), height, twist);
+			solid.BuildTaperedPrism(new Point2DList(polygon.profile.ToArray()), height, twist);
 			
-			Point3D point3D = sd3DSolid.maxBoundPoint.midPoint(sd3DSolid.minBoundPoint);
-			sd3DSolid.VertexList.Add(new Point3D(point3D.x, point3D.y, 0.0));
-			sd3DSolid.VertexList.Add(new Point3D(point3D.x, point3D.y, height));
+			Point3D center = solid.maxBoundPoint.midPoint(solid.minBoundPoint);
+			solid.VertexList.Add(new Point3D(center.x, center.y, 0.0));
+			solid.VertexList.Add(new Point3D(center.x, center.y, height));
 			
 			if (profile is sdEllipse || profile is sdCircle)
 			{
 				for (i = 0; i < polygon.profile.Count; i++)
 				{
-					int num = i + polygon.profile.Count * 2;
-					sd3DSolid.Edges[num].Flagged = false;
+					int edgeIndex = i + polygon.profile.Count * 2;
+					solid.Edges[edgeIndex].Flagged = false;
 				}
 				
-				sd3DSolid.Edges[polygon.profile.Count * 2].Flagged = true;
-				sd3DSolid.Edges[polygon.profile.Count / 4 + polygon.profile.Count * 2].Flagged = true;
-				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Flagged = true;
-				sd3DSolid.Edges[(int)(polygon.profile.Count * 0.75) + polygon.profile.Count * 2].Flagged = true;
+				solid.Edges[polygon.profile.Count * 2].Flagged = true;
+				solid.Edges[polygon.profile.Count / 4 + polygon.profile.Count * 2].Flagged = true;
+				solid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Flagged = true;
+				solid.Edges[(int)(polygon.profile.Count * 0.75) + polygon.profile.Count * 2].Flagged = true;
 			}
 			else if (profile is ArcEntity)
 			{
 				for (i = 0; i < polygon.profile.Count; i++)
 				{
-					int num = i + polygon.profile.Count * 2;
-					sd3DSolid.Edges[num].Flagged = false;
+					int edgeIndex = i + polygon.profile.Count * 2;
+					solid.Edges[edgeIndex].Flagged = false;
 				}
 				
-				sd3DSolid.Edges[polygon.profile.Count * 2].Flagged = true;
-				sd3DSolid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Flagged = true;
-				sd3DSolid.Edges[polygon.profile.Count * 3 - 1].Flagged = true;
+				solid.Edges[polygon.profile.Count * 2].Flagged = true;
+				solid.Edges[polygon.profile.Count / 2 + polygon.profile.Count * 2].Flagged = true;
+				solid.Edges[polygon.profile.Count * 3 - 1].Flagged = true;
 			}
 			
-			sd3DSolid.ApplyMatrix(ocsmatrix);
-			return sd3DSolid;
+			solid.ApplyMatrix(ocsmatrix);
+			return solid;
 		}
 
 		#endregion
