@@ -35,22 +35,22 @@ namespace VectorFonts
         }
 
 
-        private static ushort DecodeCode(ushort a, int b)
+        private static ushort DecodeCode(ushort code, int codePage)
         {
-            if (b != 0)
+            if (codePage != 0)
             {
-                if (a < 255) return a;
+                if (code < 255) return code;
                 else
                 {
-                    System.Text.Encoding enc = System.Text.Encoding.GetEncoding(b);
+                    System.Text.Encoding enc = System.Text.Encoding.GetEncoding(codePage);
                     byte[] data2 = new byte[2];
-                    data2[0] = (byte)((a >> 8) & 0XFF);
-                    data2[1] = (byte)a;
+                    data2[0] = (byte)((code >> 8) & 0XFF);
+                    data2[1] = (byte)code;
                     char[] chars = enc.GetChars(data2);
                     if ((chars != null) && (chars.Length == 1)) return chars[0];
                 }
             }
-            return a;
+            return code;
         }
 
         internal GlyphCollection CompileDisplayLists(Object context, IRenderer renderer)
@@ -127,7 +127,7 @@ namespace VectorFonts
             return tmpRes;
         }
 
-        internal void DrawString(Object a, IRenderer renderer, CharacterFormat format, string text, double size)
+        internal void DrawString(Object context, IRenderer renderer, CharacterFormat format, string text, double size)
         {
             CharacterGlyph tmpF = new CharacterGlyph();
 
@@ -141,7 +141,7 @@ namespace VectorFonts
                 tmpF.IsDrawing = true;
                 tmpF.FontSize = size;
                 tmpF.Character = csin[i];
-                DrawCharacter(a, csin[i], renderer, tmpF);
+                DrawCharacter(context, csin[i], renderer, tmpF);
             }
         }
 
@@ -162,10 +162,10 @@ namespace VectorFonts
             return false;
         }
 
-        int ToSigned(byte a)
+        int ToSigned(byte value)
         {
-            if (a < 128) return a;
-            return a - 256;
+            if (value < 128) return value;
+            return value - 256;
         }
 
         internal GlyphPath GetTextPath(string tmp, CharacterFormat format)
@@ -189,17 +189,17 @@ namespace VectorFonts
             return f.Path;
         }
 
-        private static ushort EncodeCode(char a, int b)
+        private static ushort EncodeCode(char character, int codePage)
         {
-            if (b!=0){
-                if (a<255) return a;
+            if (codePage!=0){
+                if (character<255) return character;
                 else{
-                    System.Text.Encoding enc = System.Text.Encoding.GetEncoding(b);
-                    byte[] sb = enc.GetBytes(new char[]{a});
+                    System.Text.Encoding enc = System.Text.Encoding.GetEncoding(codePage);
+                    byte[] sb = enc.GetBytes(new char[]{character});
                     if ((sb!=null)&&(sb.Length==2)) return (ushort)(sb[1]|(sb[0]<<8));
                 }
             }
-            return a;
+            return character;
         }
 
         internal static VectorFont GetNullFont()
@@ -216,9 +216,9 @@ namespace VectorFonts
             return res;
         }
 
-        internal static bool HasHeaderOneFile(string a)
+        internal static bool HasHeaderOneFile(string path)
         {
-            FileStream fs = File.OpenRead(a);
+            FileStream fs = File.OpenRead(path);
             BinaryReader f = new BinaryReader(fs);
             bool res = HasHeaderOne(f);
             f.Close();
@@ -242,9 +242,9 @@ namespace VectorFonts
             return res;
         }
 
-        internal static bool HasHeaderTwoFile(string a)
+        internal static bool HasHeaderTwoFile(string path)
         {
-            FileStream fs = File.OpenRead(a);
+            FileStream fs = File.OpenRead(path);
             BinaryReader f = new BinaryReader(fs);
 
             bool res = HasHeaderTwo(f);
@@ -265,9 +265,9 @@ namespace VectorFonts
             return res;
         }
 
-        internal static bool HasHeaderThreeFile(string a)
+        internal static bool HasHeaderThreeFile(string path)
         {
-            FileStream fs = File.OpenRead(a);
+            FileStream fs = File.OpenRead(path);
             BinaryReader f = new BinaryReader(fs);
 
             bool res = HasHeaderThree(f);
@@ -459,9 +459,9 @@ namespace VectorFonts
             return FontT;
         }
 
-        static FontData LoadExtendedFont(String a, CodePageEnum cpEnum)
+        static FontData LoadExtendedFont(String path, CodePageEnum cpEnum)
         {
-            FileStream fs = File.OpenRead(a);
+            FileStream fs = File.OpenRead(path);
             BinaryReader f = new BinaryReader(fs);
 
             FontData FontT = null;
@@ -489,14 +489,14 @@ namespace VectorFonts
 
                 f.BaseStream.Seek(0, SeekOrigin.Begin);
                 f.ReadBytes(28);
-                ushort num = f.ReadUInt16();
+                ushort entryCount = f.ReadUInt16();
                 f.ReadUInt16();
 
-                FontT.Glyphs = new Glyph[num - 1];
+                FontT.Glyphs = new Glyph[entryCount - 1];
 
-                ushort[] sl = new ushort[num];
+                ushort[] sl = new ushort[entryCount];
 
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < entryCount; i++)
                 {
                     try
                     {
@@ -505,7 +505,7 @@ namespace VectorFonts
                     }
                     catch { }
                 }
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < entryCount; i++)
                 {
                     if (i == 0)
                     {
@@ -536,9 +536,9 @@ namespace VectorFonts
             }
         }
 
-        static FontData LoadFontFormatTwo(string a)
+        static FontData LoadFontFormatTwo(string path)
         {
-            FileStream fs = File.OpenRead(a);
+            FileStream fs = File.OpenRead(path);
             BinaryReader f = new BinaryReader(fs);
 
             FontData FontT = ReadFontFormatTwo(f);
@@ -556,8 +556,8 @@ namespace VectorFonts
                 Glyph R;
                 R = default(Glyph);
                 f.BaseStream.Seek(25, SeekOrigin.Begin);
-                uint num = f.ReadUInt32();
-                FontT.Glyphs = new Glyph[num - 1];
+                uint entryCount = f.ReadUInt32();
+                FontT.Glyphs = new Glyph[entryCount - 1];
                 f.ReadUInt16();
                 uint i = 0;
                 ReadNullTerminatedString(f);
@@ -565,7 +565,7 @@ namespace VectorFonts
                 FontT.ReferenceHeight = R.Data[0];
                 FontT.Spacing = R.Data[1];
 
-                for (i = 1; i < num; i++)
+                for (i = 1; i < entryCount; i++)
                 {
                     ushort code = f.ReadUInt16();
                     FontT.Glyphs[i - 1].Code = code;
@@ -578,7 +578,7 @@ namespace VectorFonts
                         break;
                 }
 
-                if (num != i)
+                if (entryCount != i)
                     return null;
                 return FontT;
             }
@@ -588,9 +588,9 @@ namespace VectorFonts
             }
         }
 
-        static FontData LoadFontFormatThree(String a)
+        static FontData LoadFontFormatThree(String path)
         {
-            FileStream fs = File.OpenRead(a);
+            FileStream fs = File.OpenRead(path);
             BinaryReader f = new BinaryReader(fs);
 
             FontData FontT = ReadFontFormatThree(f);
@@ -733,7 +733,7 @@ namespace VectorFonts
         double sagittaSquared;
         readonly HashSet<byte[]> glyphsBeingDrawn = new HashSet<byte[]>();
 
-        private void DrawGlyphAt(object a, int index, IRenderer renderer, CharacterGlyph state, bool extended)
+        private void DrawGlyphAt(object context, int index, IRenderer renderer, CharacterGlyph state, bool extended)
         {
             ushort ownCode;
             Glyph glyph;
@@ -830,7 +830,7 @@ namespace VectorFonts
                                     double savedAdvanceX = state.AdvanceX;
                                     double savedAdvanceY = state.AdvanceY;
                                     state.Scale *= zoomer;
-                                    DrawSubglyph(a, glyph.Data, subglyphCode, renderer, state);
+                                    DrawSubglyph(context, glyph.Data, subglyphCode, renderer, state);
                                     state.AdvanceX = savedAdvanceX;
                                     state.AdvanceY = savedAdvanceY;
                                 }
@@ -850,7 +850,7 @@ namespace VectorFonts
                                     double savedAdvanceX = state.AdvanceX;
                                     double savedAdvanceY = state.AdvanceY;
                                     state.Scale *= zoomer;
-                                    DrawSubglyph(a, glyph.Data, subglyphCode, renderer, state);
+                                    DrawSubglyph(context, glyph.Data, subglyphCode, renderer, state);
                                     state.AdvanceX = savedAdvanceX;
                                     state.AdvanceY = savedAdvanceY;
                                 }
@@ -864,7 +864,7 @@ namespace VectorFonts
                                 if (state.IsDrawing)
                                 {
                                     Point3D tmpPF77 = state.GetCurrentPosition();
-                                    state.LineTo(a, renderer,
+                                    state.LineTo(context, renderer,
                                         ToSigned(glyph.Data[i + 1]) * state.Scale + tmpPF77.x,
                                         ToSigned(glyph.Data[i + 2]) * state.Scale + tmpPF77.y);
                                 }
@@ -880,7 +880,7 @@ namespace VectorFonts
                                     if (state.IsDrawing)
                                     {
                                         Point3D tmpPF77 = state.GetCurrentPosition();
-                                        state.LineTo(a, renderer,
+                                        state.LineTo(context, renderer,
                                             ToSigned(glyph.Data[i + 1]) * state.Scale + tmpPF77.x,
                                             ToSigned(glyph.Data[i + 2]) * state.Scale + tmpPF77.y);
                                     }
@@ -932,7 +932,7 @@ namespace VectorFonts
                                     if (clockwise) segmentIndex = arcSegments;
                                     for (int x = 0; x <= arcSegments; x++)
                                     {
-                                        state.LineTo(a, renderer, Math.Cos(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerX, Math.Sin(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerY);
+                                        state.LineTo(context, renderer, Math.Cos(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerX, Math.Sin(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerY);
                                         if (clockwise) segmentIndex--;
                                         else segmentIndex++;
                                     }
@@ -1006,7 +1006,7 @@ namespace VectorFonts
                                     if (clockwise) segmentIndex = arcSegments;
                                     for (int x = 0; x <= arcSegments; x++)
                                     {
-                                        state.LineTo(a, renderer, Math.Cos(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerX, Math.Sin(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerY);
+                                        state.LineTo(context, renderer, Math.Cos(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerX, Math.Sin(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerY);
                                         if (clockwise) segmentIndex--;
                                         else segmentIndex++;
                                     }
@@ -1035,11 +1035,11 @@ namespace VectorFonts
                                 chordLength = Math.Sqrt(deltaX * deltaX + deltaY * deltaY);
                                 if (bulge != 0)
                                 {
-                                    DrawBulgeArc(a, renderer, state, ref chordOrigin);
+                                    DrawBulgeArc(context, renderer, state, ref chordOrigin);
                                 }
                                 else if (state.IsDrawing)
                                 {
-                                    state.LineTo(a, renderer, deltaX + chordOrigin.x, deltaY + chordOrigin.y);
+                                    state.LineTo(context, renderer, deltaX + chordOrigin.x, deltaY + chordOrigin.y);
                                 }
                                 i += 3;
                                 state.IsDrawing = true;
@@ -1057,11 +1057,11 @@ namespace VectorFonts
                                     chordLength = Math.Sqrt(deltaX * deltaX + deltaY * deltaY);
                                     if (bulge == 0)
                                     {
-                                        if (state.IsDrawing) state.LineTo(a, renderer, deltaX + chordOrigin.x, deltaY + chordOrigin.y);
+                                        if (state.IsDrawing) state.LineTo(context, renderer, deltaX + chordOrigin.x, deltaY + chordOrigin.y);
                                     }
                                     else
                                     {
-                                        DrawBulgeArc(a, renderer, state, ref chordOrigin);
+                                        DrawBulgeArc(context, renderer, state, ref chordOrigin);
                                     }
                                     i += 3;
                                 }
@@ -1101,7 +1101,7 @@ namespace VectorFonts
                                             break;
                                     }
 
-                                    state.LineTo(a, renderer, Math.Cos(vectorAngle) * vectorLength + vectorOrigin.x, Math.Sin(vectorAngle) * vectorLength + vectorOrigin.y);
+                                    state.LineTo(context, renderer, Math.Cos(vectorAngle) * vectorLength + vectorOrigin.x, Math.Sin(vectorAngle) * vectorLength + vectorOrigin.y);
                                 }
                                 state.IsDrawing = true;
                                 break;
@@ -1113,7 +1113,7 @@ namespace VectorFonts
             }
         }
 
-        private void DrawBulgeArc(object a, IRenderer renderer, CharacterGlyph state, ref Point3D origin)
+        private void DrawBulgeArc(object context, IRenderer renderer, CharacterGlyph state, ref Point3D origin)
         {
             if (chordLength > 1e-08)
             {
@@ -1171,7 +1171,7 @@ namespace VectorFonts
                 if (bulge < 0) segmentIndex = arcSegments;
                 for (int x = 0; x <= arcSegments; x++)
                 {
-                    state.LineTo(a, renderer, Math.Cos(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerX, Math.Sin(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerY);
+                    state.LineTo(context, renderer, Math.Cos(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerX, Math.Sin(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerY);
 
                     if (bulge < 0) segmentIndex--;
                     else segmentIndex++;
@@ -1194,12 +1194,12 @@ namespace VectorFonts
             }
         }
 
-        private void DrawSubglyph(object a, byte[] parentData, ushort code, IRenderer renderer, CharacterGlyph state)
+        private void DrawSubglyph(object context, byte[] parentData, ushort code, IRenderer renderer, CharacterGlyph state)
         {
             bool added = glyphsBeingDrawn.Add(parentData);
             try
             {
-                DrawCharacter(a, code, renderer, state);
+                DrawCharacter(context, code, renderer, state);
             }
             finally
             {
@@ -1207,28 +1207,28 @@ namespace VectorFonts
             }
         }
 
-        private int FindGlyph(ushort a, FontData font)
+        private int FindGlyph(ushort code, FontData font)
         {
-            return FindGlyph(a, font, true);
+            return FindGlyph(code, font, true);
         }
 
-        private int FindGlyph(ushort a, FontData font, bool tryCodePage)
+        private int FindGlyph(ushort code, FontData font, bool tryCodePage)
         {
             if (font != null)
             {
                 for (int i = 0; i < font.Glyphs.Length; i++)
                 {
-                    if (font.Glyphs[i].Code == a) return i;
+                    if (font.Glyphs[i].Code == code) return i;
                 }
 
-                if ((tryCodePage) && (a > 255) && (codePageProvider != null))
+                if ((tryCodePage) && (code > 255) && (codePageProvider != null))
                 {
                     try
                     {
                         int cpInt = TextElement.LookupCodePage((int)codePageProvider.CodePage);
                         if (cpInt > 0)
                         {
-                            byte[] data2 = System.Text.Encoding.GetEncoding(cpInt).GetBytes(new char[] { (char)a });
+                            byte[] data2 = System.Text.Encoding.GetEncoding(cpInt).GetBytes(new char[] { (char)code });
 
                             if (data2.Length == 1)
                             {
@@ -1246,7 +1246,7 @@ namespace VectorFonts
             return -1;
         }
 
-        private void DrawCharacter(object a, ushort code, IRenderer renderer, CharacterGlyph state)
+        private void DrawCharacter(object context, ushort code, IRenderer renderer, CharacterGlyph state)
         {
             Glyph glyph;
             int tmp = -1;
@@ -1336,7 +1336,7 @@ namespace VectorFonts
                                     double savedAdvanceX = state.AdvanceX;
                                     double savedAdvanceY = state.AdvanceY;
                                     state.Scale *= zoomer;
-                                    DrawSubglyph(a, glyph.Data, subglyphCode, renderer, state);
+                                    DrawSubglyph(context, glyph.Data, subglyphCode, renderer, state);
                                     state.AdvanceX = savedAdvanceX;
                                     state.AdvanceY = savedAdvanceY;
                                 }
@@ -1354,7 +1354,7 @@ namespace VectorFonts
                                     double savedAdvanceX = state.AdvanceX;
                                     double savedAdvanceY = state.AdvanceY;
                                     state.Scale *= zoomer;
-                                    DrawSubglyph(a, glyph.Data, subglyphCode, renderer, state);
+                                    DrawSubglyph(context, glyph.Data, subglyphCode, renderer, state);
                                     state.AdvanceX = savedAdvanceX;
                                     state.AdvanceY = savedAdvanceY;
                                 }
@@ -1368,7 +1368,7 @@ namespace VectorFonts
                             if (state.IsDrawing)
                             {
                                 Point3D tmp77 = state.GetCurrentPosition();
-                                state.LineTo(a, renderer,
+                                state.LineTo(context, renderer,
                                               ToSigned(glyph.Data[i + 1]) * state.Scale + tmp77.x,
                                               ToSigned(glyph.Data[i + 2]) * state.Scale + tmp77.y);
                             }
@@ -1381,7 +1381,7 @@ namespace VectorFonts
                                 if (state.IsDrawing)
                                 {
                                     Point3D tmp77 = state.GetCurrentPosition();
-                                    state.LineTo(a, renderer,
+                                    state.LineTo(context, renderer,
                                         ToSigned(glyph.Data[i+1]) * state.Scale + tmp77.x,
                                         ToSigned(glyph.Data[i+2]) * state.Scale + tmp77.y);
                                 }
@@ -1433,7 +1433,7 @@ namespace VectorFonts
                                     if (clockwise) segmentIndex = arcSegments;
                                     for (int x = 0; x <= arcSegments; x++)
                                     {
-                                        state.LineTo(a, renderer, Math.Cos(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerX, Math.Sin(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerY);
+                                        state.LineTo(context, renderer, Math.Cos(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerX, Math.Sin(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerY);
                                         if (clockwise) segmentIndex--;
                                         else segmentIndex++;
                                     }
@@ -1509,7 +1509,7 @@ namespace VectorFonts
                                     if (clockwise) segmentIndex = arcSegments;
                                     for (int x = 0; x <= arcSegments; x++)
                                     {
-                                        state.LineTo(a, renderer, Math.Cos(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerX, Math.Sin(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerY);
+                                        state.LineTo(context, renderer, Math.Cos(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerX, Math.Sin(startAngle + sweepAngle * segmentIndex / arcSegments) * radius + centerY);
                                         if (clockwise) segmentIndex--;
                                         else segmentIndex++;
                                     }
@@ -1540,11 +1540,11 @@ namespace VectorFonts
                                 chordLength = Math.Sqrt(deltaX * deltaX + deltaY * deltaY);
                                 if (bulge != 0)
                                 {
-                                    DrawBulgeArc(a, renderer, state, ref chordOrigin);
+                                    DrawBulgeArc(context, renderer, state, ref chordOrigin);
                                 }
                                 else if (state.IsDrawing)
                                 {
-                                    state.LineTo(a, renderer, deltaX + chordOrigin.x, deltaY + chordOrigin.y);
+                                    state.LineTo(context, renderer, deltaX + chordOrigin.x, deltaY + chordOrigin.y);
                                 }
                                 i += 3;
                                 state.IsDrawing = true;
@@ -1562,11 +1562,11 @@ namespace VectorFonts
                                     chordLength = Math.Sqrt(deltaX * deltaX + deltaY * deltaY);
                                     if (bulge == 0)
                                     {
-                                        if (state.IsDrawing) state.LineTo(a, renderer, deltaX + chordOrigin.x, deltaY + chordOrigin.y);
+                                        if (state.IsDrawing) state.LineTo(context, renderer, deltaX + chordOrigin.x, deltaY + chordOrigin.y);
                                     }
                                     else
                                     {
-                                        DrawBulgeArc(a, renderer, state, ref chordOrigin);
+                                        DrawBulgeArc(context, renderer, state, ref chordOrigin);
                                     }
                                     i += 3;
                                 }
@@ -1609,7 +1609,7 @@ namespace VectorFonts
                                             break;
                                     }
 
-                                    state.LineTo(a, renderer, Math.Cos(vectorAngle) * vectorLength + vectorOrigin.x, Math.Sin(vectorAngle) * vectorLength + vectorOrigin.y);
+                                    state.LineTo(context, renderer, Math.Cos(vectorAngle) * vectorLength + vectorOrigin.x, Math.Sin(vectorAngle) * vectorLength + vectorOrigin.y);
                                 }
                                 state.IsDrawing = true;
                                 break;
