@@ -107,15 +107,15 @@ public class sdFrustumClass {
 
   [MethodImpl(MethodImplOptions.NoInlining)]
   internal void DrawDebugPlanes(External.Rendering.IRenderer renderer) {
-    Point3DList point3DList = new Point3DList();
+    Point3DList trianglePoints = new Point3DList();
     for (int i = 0; i < 4; i++) {
       Point3D[] enclosePoints = this.planes[i].GetEnclosePoints();
-      point3DList.Clear();
-      point3DList.Add(enclosePoints[0]);
-      point3DList.Add(enclosePoints[1]);
-      point3DList.Add(enclosePoints[2]);
+      trianglePoints.Clear();
+      trianglePoints.Add(enclosePoints[0]);
+      trianglePoints.Add(enclosePoints[1]);
+      trianglePoints.Add(enclosePoints[2]);
       // Draws each plane as a red triangle through its enclose points.
-      renderer.DrawTriangle(point3DList, new float[] { 1f, 0f, 0f });
+      renderer.DrawTriangle(trianglePoints, new float[] { 1f, 0f, 0f });
     }
   }
 
