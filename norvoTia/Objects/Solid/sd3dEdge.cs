@@ -432,12 +432,12 @@ namespace norvoTia.Objects.Solid
 			bool flag = false;
 			a.GetRationalNormal();
 			visibilityTestCount++;
-			List<RayHitRecord> list = new List<RayHitRecord>();
+			List<RayHitRecord> entries = new List<RayHitRecord>();
 			for (int j = 0; j < b.Count; j++)
 			{
-				list.Add(new RayHitRecord());
+				entries.Add(new RayHitRecord());
 			}
-			Point3DRat[] array = new Point3DRat[b.Count];
+			Point3DRat[] crossVectors = new Point3DRat[b.Count];
 			int count = b.Count;
 			// The face vectors are crossed with the edge direction, using the reversed direction
 			// when a face pointer is on. This puts both orientations on the same rotational side
@@ -450,80 +450,80 @@ namespace norvoTia.Objects.Solid
 				if (b[k].IsOn())
 				{
 					pt = b[k].GetPointOnEdge(this);
-					array[k] = sdMath.CrossProduct(reverseDirection, pt);
+					crossVectors[k] = sdMath.CrossProduct(reverseDirection, pt);
 				}
 				else
 				{
 					pt = b[k].GetPointOnEdge(this);
-					array[k] = sdMath.CrossProduct(pt3, pt);
+					crossVectors[k] = sdMath.CrossProduct(pt3, pt);
 				}
 			}
 			b[0].GetPoint();
-			sdMatrixRat sdMatrixRat = new sdMatrixRat();
+			sdMatrixRat matrix = new sdMatrixRat();
 			// The inverse of the axis matrix built from c maps the cross products into a frame
 			// where the test axis is fixed, so FindAngle gives comparable angles around it.
-			sdMath.BuildRationalAxisMatrix(c, sdMatrixRat);
-			sdMatrixRat = sdMatrixRat.Inverse();
-			sdMatrixRat.TransFormPts(array, count);
+			sdMath.BuildRationalAxisMatrix(c, matrix);
+			matrix = matrix.Inverse();
+			matrix.TransFormPts(crossVectors, count);
 			for (int l = 0; l < b.Count; l++)
 			{
-				list[l].sqr = sdMath.FindAngle(array[l].To3D);
+				entries[l].sqr = sdMath.FindAngle(crossVectors[l].To3D);
 				// A direction equal to the unit X vector is forced to angle 0, so rounding in
 				// FindAngle can't place it at the far end of the sort.
-				if (array[l].EqualVec(Point3DRat.UnitX))
+				if (crossVectors[l].EqualVec(Point3DRat.UnitX))
 				{
-					list[l].sqr = 0.0;
+					entries[l].sqr = 0.0;
 				}
-				list[l].Location = b[l].GetPoint();
-				list[l].lfp = b[l];
-				list[l].Closest = array[l];
-				sdMatrixRat.TransFormPts(ref list[l].Location);
+				entries[l].Location = b[l].GetPoint();
+				entries[l].lfp = b[l];
+				entries[l].Closest = crossVectors[l];
+				matrix.TransFormPts(ref entries[l].Location);
 			}
-			RayHitRecord value = new RayHitRecord();
-			// This is a bubble sort by angle that runs count minus one passes. After it, list runs
+			RayHitRecord swap = new RayHitRecord();
+			// This is a bubble sort by angle that runs count minus one passes. After it, entries runs
 			// in ascending angle.
 			for (int m = 1; m < count; m++)
 			{
 				for (int n = 0; n < b.Count - 1; n++)
 				{
-					if (list[n].sqr > list[n + 1].sqr)
+					if (entries[n].sqr > entries[n + 1].sqr)
 					{
-						value = list[n];
-						list[n] = list[n + 1];
-						list[n + 1] = value;
+						swap = entries[n];
+						entries[n] = entries[n + 1];
+						entries[n + 1] = swap;
 					}
 				}
 			}
 			// When the first entry's point lies on the negative side of its own direction, that
 			// entry is moved to the end. Pairs must start on a wedge's opening side.
-			RotateToStart(list);
+			RotateToStart(entries);
 			Point3DRat normalCross = sdMath.CrossProduct(c, a.GetRationalNormal());
-			sdMatrixRat.TransFormPts(ref normalCross);
+			matrix.TransFormPts(ref normalCross);
 			// b is reordered in place by angle, so the caller's list keeps the sorted order after
 			// this call.
 			b.Clear();
-			for (int num = 0; num < count; num++)
+			for (int i = 0; i < count; i++)
 			{
-				b.Add(list[num].lfp);
+				b.Add(entries[i].lfp);
 			}
-			int num2 = 0;
+			int pairCount = 0;
 			// Sorted entries are taken in consecutive pairs (0,1), (2,3) and so on, each pair
 			// bounding one wedge. With an odd count the last entry is never tested.
-			for (int num3 = 0; num3 < list.Count; num3 += 2)
+			for (int pairStart = 0; pairStart < entries.Count; pairStart += 2)
 			{
-				if (num3 < list.Count && num3 + 1 < list.Count)
+				if (pairStart < entries.Count && pairStart + 1 < entries.Count)
 				{
-					List<RayHitRecord> list2 = new List<RayHitRecord>();
-					list2.Add(list[num3]);
-					list2.Add(list[num3 + 1]);
-					int side = sdInterectPairRat.SplitEnclosingAreaEx(list2[0].Closest.To2DRat, list2[1].Closest.To2DRat, normalCross.To2DRat);
+					List<RayHitRecord> pair = new List<RayHitRecord>();
+					pair.Add(entries[pairStart]);
+					pair.Add(entries[pairStart + 1]);
+					int side = sdInterectPairRat.SplitEnclosingAreaEx(pair[0].Closest.To2DRat, pair[1].Closest.To2DRat, normalCross.To2DRat);
 					// A result of 1 from SplitEnclosingAreaEx means the face's cross vector lies
 					// inside this wedge.
 					if (side == 1)
 					{
 						return true;
 					}
-					num2++;
+					pairCount++;
 				}
 			}
 			return false;
@@ -543,12 +543,12 @@ namespace norvoTia.Objects.Solid
 			double angleTolerance = 0.1;
 			Point3D pt = new Point3D(0.0, 0.0, 0.0);
 			sdMatrix matrix = new sdMatrix();
-			List<PointHitRecord> list = new List<PointHitRecord>();
+			List<PointHitRecord> entries = new List<PointHitRecord>();
 			for (int i = 0; i < b.Count; i++)
 			{
-				list.Add(new PointHitRecord());
+				entries.Add(new PointHitRecord());
 			}
-			Point3D[] array = new Point3D[b.Count];
+			Point3D[] crossVectors = new Point3D[b.Count];
 			int count = b.Count;
 			Point3D pt2 = sdMath.Vector(Vertices[1].rationalPoint.To3D, Vertices[0].rationalPoint.To3D);
 			Point3D pt3 = sdMath.Vector(Vertices[0].rationalPoint.To3D, Vertices[1].rationalPoint.To3D);
@@ -557,53 +557,53 @@ namespace norvoTia.Objects.Solid
 				if (b[j].IsOn())
 				{
 					pt = b[j].GetPointOnEdge(this).To3D;
-					array[j] = sdMath.CrossProduct(pt2, pt);
+					crossVectors[j] = sdMath.CrossProduct(pt2, pt);
 				}
 				else
 				{
 					pt = b[j].GetPointOnEdge(this).To3D;
-					array[j] = sdMath.CrossProduct(pt3, pt);
+					crossVectors[j] = sdMath.CrossProduct(pt3, pt);
 				}
 			}
 			b[0].GetPoint();
 			sdMath.GetMatrixDxf(c.To3D, matrix);
 			matrix = matrix.Inverse();
-			matrix.TransFormPts(array, count);
+			matrix.TransFormPts(crossVectors, count);
 			for (int k = 0; k < b.Count; k++)
 			{
-				list[k].sqr = sdMath.FindAngle(array[k]);
-				if (array[k].Equal(Point3D.UnitX))
+				entries[k].sqr = sdMath.FindAngle(crossVectors[k]);
+				if (crossVectors[k].Equal(Point3D.UnitX))
 				{
-					list[k].sqr = 0.0;
+					entries[k].sqr = 0.0;
 				}
-				list[k].Location = b[k].GetPoint().To3D;
-				list[k].lfp = b[k];
-				list[k].Closest = array[k];
-				matrix.TransFormPts(ref list[k].Location);
+				entries[k].Location = b[k].GetPoint().To3D;
+				entries[k].lfp = b[k];
+				entries[k].Closest = crossVectors[k];
+				matrix.TransFormPts(ref entries[k].Location);
 			}
-			PointHitRecord value = new PointHitRecord();
+			PointHitRecord swap = new PointHitRecord();
 			for (int l = 1; l < count; l++)
 			{
 				for (int m = 0; m < b.Count - 1; m++)
 				{
 					// The closeness test runs before the swap, so every adjacent pair is checked
 					// during the sort, not just the final order.
-					if (Math.Abs(list[m].sqr - list[m + 1].sqr) < angleTolerance)
+					if (Math.Abs(entries[m].sqr - entries[m + 1].sqr) < angleTolerance)
 					{
 						d = true;
 						return true;
 					}
-					if (list[m].sqr > list[m + 1].sqr)
+					if (entries[m].sqr > entries[m + 1].sqr)
 					{
-						value = list[m];
-						list[m] = list[m + 1];
-						list[m + 1] = value;
+						swap = entries[m];
+						entries[m] = entries[m + 1];
+						entries[m + 1] = swap;
 					}
 				}
 			}
 			// If the first entry's point lies on its own line, the side can't be decided, so the
 			// result is flagged unreliable.
-			if (RotateEntriesToStart(list))
+			if (RotateEntriesToStart(entries))
 			{
 				d = true;
 				return false;
@@ -613,7 +613,7 @@ namespace norvoTia.Objects.Solid
 			b.Clear();
 			for (int n = 0; n < count; n++)
 			{
-				b.Add(list[n].lfp);
+				b.Add(entries[n].lfp);
 			}
 			// d is cleared only after every earlier early return has set it, so the out parameter
 			// is assigned on every path.
@@ -621,28 +621,28 @@ namespace norvoTia.Objects.Solid
 			// For each wedge, the face vector must be at least 0.01 away in angle from both
 			// bounds, and the bounds from each other. Otherwise d = true and the result is false.
 			double wedgeTolerance = 0.01;
-			int num3 = 0;
-			for (int num4 = 0; num4 < list.Count; num4 += 2)
+			int pairCount = 0;
+			for (int pairStart = 0; pairStart < entries.Count; pairStart += 2)
 			{
-				if (num4 < list.Count && num4 + 1 < list.Count)
+				if (pairStart < entries.Count && pairStart + 1 < entries.Count)
 				{
-					List<PointHitRecord> list2 = new List<PointHitRecord>();
-					list2.Add(list[num4]);
-					list2.Add(list[num4 + 1]);
-					double firstAngle = sdMath.FindAngle(list2[0].Closest);
-					double secondAngle = sdMath.FindAngle(list2[1].Closest);
+					List<PointHitRecord> pair = new List<PointHitRecord>();
+					pair.Add(entries[pairStart]);
+					pair.Add(entries[pairStart + 1]);
+					double firstAngle = sdMath.FindAngle(pair[0].Closest);
+					double secondAngle = sdMath.FindAngle(pair[1].Closest);
 					double faceAngle = sdMath.FindAngle(crossNormal);
 					if (Math.Abs(firstAngle - secondAngle) < wedgeTolerance || Math.Abs(firstAngle - faceAngle) < wedgeTolerance || Math.Abs(secondAngle - faceAngle) < wedgeTolerance)
 					{
 						d = true;
 						return false;
 					}
-					int side = sdInterectPairRat.SplitEnclosingAreaEx(list2[0].Closest.To2DRat, list2[1].Closest.To2DRat, crossNormal.To2DRat);
+					int side = sdInterectPairRat.SplitEnclosingAreaEx(pair[0].Closest.To2DRat, pair[1].Closest.To2DRat, crossNormal.To2DRat);
 					if (side == 1)
 					{
 						return true;
 					}
-					num3++;
+					pairCount++;
 				}
 			}
 			return false;
@@ -656,13 +656,13 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void RotateToStart(List<RayHitRecord> a)
 		{
-			Line2DRat line2DRat = new Line2DRat(new Point2DRat((Rational)0, (Rational)0), a[0].Closest.To2DRat);
-			int num = line2DRat.PositionOnLine(a[0].Location.To2DRat);
-			if (num == -1)
+			Line2DRat line = new Line2DRat(new Point2DRat((Rational)0, (Rational)0), a[0].Closest.To2DRat);
+			int position = line.PositionOnLine(a[0].Location.To2DRat);
+			if (position == -1)
 			{
-				RayHitRecord item = a[0];
+				RayHitRecord first = a[0];
 				a.RemoveAt(0);
-				a.Add(item);
+				a.Add(first);
 			}
 		}
 
@@ -676,13 +676,13 @@ namespace norvoTia.Objects.Solid
 		internal bool RotateEntriesToStart(List<PointHitRecord> a)
 		{
 			bool PointOnLine = false;
-			Line2D line2D = new Line2D(new Point2D(0.0, 0.0), a[0].Closest.To2D);
-			int num = line2D.PositionOnLine(a[0].Location.To2D, out PointOnLine);
-			if (num == -1)
+			Line2D line = new Line2D(new Point2D(0.0, 0.0), a[0].Closest.To2D);
+			int position = line.PositionOnLine(a[0].Location.To2D, out PointOnLine);
+			if (position == -1)
 			{
-				PointHitRecord item = a[0];
+				PointHitRecord first = a[0];
 				a.RemoveAt(0);
-				a.Add(item);
+				a.Add(first);
 			}
 			return PointOnLine;
 		}
@@ -700,10 +700,10 @@ namespace norvoTia.Objects.Solid
 		{
 			Point3DRat pt = b[0].lfp.GetFace().GetRationalNormal();
 			c.TransFormPts(ref pt);
-			Point3DRat point3DRat = sdMath.CrossProduct(e, d);
-			c.TransFormPts(ref point3DRat);
-			Point3DRat point3DRat2 = new Point3DRat((Rational)0, (Rational)0, (Rational)0);
-			Point3DRat point3DRat3 = new Point3DRat((Rational)0, (Rational)0, (Rational)0);
+			Point3DRat crossVector = sdMath.CrossProduct(e, d);
+			c.TransFormPts(ref crossVector);
+			Point3DRat firstBound = new Point3DRat((Rational)0, (Rational)0, (Rational)0);
+			Point3DRat secondBound = new Point3DRat((Rational)0, (Rational)0, (Rational)0);
 			decimal num = 90m;
 			// If the first face's transformed normal equals unit Y, the wedge bounds are swapped
 			// so the wedge is always taken from its lower bound to its upper bound.
@@ -711,30 +711,30 @@ namespace norvoTia.Objects.Solid
 			{
 				num = -num;
 			}
-			List<RayHitRecord> list = new List<RayHitRecord>();
+			List<RayHitRecord> orderedEntries = new List<RayHitRecord>();
 			if (num > 0m)
 			{
-				point3DRat2 = b[0].Closest;
-				point3DRat3 = b[1].Closest;
-				list.Add(b[0]);
-				list.Add(b[1]);
+				firstBound = b[0].Closest;
+				secondBound = b[1].Closest;
+				orderedEntries.Add(b[0]);
+				orderedEntries.Add(b[1]);
 			}
 			else
 			{
-				point3DRat2 = b[1].Closest;
-				point3DRat3 = b[0].Closest;
-				list.Add(b[1]);
-				list.Add(b[0]);
+				firstBound = b[1].Closest;
+				secondBound = b[0].Closest;
+				orderedEntries.Add(b[1]);
+				orderedEntries.Add(b[0]);
 			}
 			// The face vector lies on a wedge bound. If the test face encloses the parallel face,
 			// it counts as outside. Otherwise the plane-side test against that bound's face
 			// decides, and if that is not behind, the area test below still runs.
-			if (point3DRat2.EqualVec(point3DRat))
+			if (firstBound.EqualVec(crossVector))
 			{
-				List<sd3dFace> list2 = new List<sd3dFace>();
-				list2.Add(b[0].lfp.face);
-				list2.Add(b[1].lfp.face);
-				if (IsEnclosedByFaces(a, list2))
+				List<sd3dFace> wedgeFaces = new List<sd3dFace>();
+				wedgeFaces.Add(b[0].lfp.face);
+				wedgeFaces.Add(b[1].lfp.face);
+				if (IsEnclosedByFaces(a, wedgeFaces))
 				{
 					return false;
 				}
@@ -743,12 +743,12 @@ namespace norvoTia.Objects.Solid
 					return true;
 				}
 			}
-			else if (point3DRat3.EqualVec(point3DRat))
+			else if (secondBound.EqualVec(crossVector))
 			{
-				List<sd3dFace> list3 = new List<sd3dFace>();
-				list3.Add(b[0].lfp.face);
-				list3.Add(b[1].lfp.face);
-				if (IsEnclosedByFaces(a, list3))
+				List<sd3dFace> wedgeFaces = new List<sd3dFace>();
+				wedgeFaces.Add(b[0].lfp.face);
+				wedgeFaces.Add(b[1].lfp.face);
+				if (IsEnclosedByFaces(a, wedgeFaces))
 				{
 					return false;
 				}
@@ -757,8 +757,8 @@ namespace norvoTia.Objects.Solid
 					return true;
 				}
 			}
-			bool flag = IsEnclosedInArea(point3DRat2, point3DRat3, point3DRat);
-			if (flag)
+			bool enclosed = IsEnclosedInArea(firstBound, secondBound, crossVector);
+			if (enclosed)
 			{
 				return true;
 			}
@@ -779,9 +779,9 @@ namespace norvoTia.Objects.Solid
 			// The probe point is the edge midpoint moved by the cross product. It is compared
 			// against the face plane without normalising, so only the sign of the distance
 			// matters.
-			Point3DRat point3DRat = Vertices[0].rationalPoint.midPoint(Vertices[1].rationalPoint) + pt;
+			Point3DRat probePoint = Vertices[0].rationalPoint.midPoint(Vertices[1].rationalPoint) + pt;
 			bool result = false;
-			Rational distance = a.lfp.face.Plane2.PointDistanceFromNonnormalizePlane(point3DRat);
+			Rational distance = a.lfp.face.Plane2.PointDistanceFromNonnormalizePlane(probePoint);
 			if (distance < (Rational)0)
 			{
 				result = true;
@@ -798,8 +798,8 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal bool IsEnclosedInArea(Point3DRat first, Point3DRat second, Point3DRat point)
 		{
-			int num = sdInterectPairRat.SplitEnclosingArea(first, second, point);
-			if (num == 1)
+			int side = sdInterectPairRat.SplitEnclosingArea(first, second, point);
+			if (side == 1)
 			{
 				return true;
 			}
@@ -826,12 +826,12 @@ namespace norvoTia.Objects.Solid
 				{
 					// The c[1] to c[0] direction is crossed with each face's normal and added to b,
 					// giving one probe point per face.
-					Point3DRat point3DRat = sdMath.Vector(c[1], c[0]);
-					Point3DRat point3DRat2 = FacePointers[i].TransformPoint(point3DRat);
+					Point3DRat direction = sdMath.Vector(c[1], c[0]);
+					Point3DRat offset = FacePointers[i].TransformPoint(direction);
 					Point3DRat pt;
-					pt.x = b.x + point3DRat2.x;
-					pt.y = b.y + point3DRat2.y;
-					pt.z = b.z + point3DRat2.z;
+					pt.x = b.x + offset.x;
+					pt.y = b.y + offset.y;
+					pt.z = b.z + offset.z;
 					FacePointers[i].GetFace().IntersectionCount = a.GetSideOf(pt);
 					if (FacePointers[i].GetFace().IntersectionCount == -1)
 					{
