@@ -114,12 +114,12 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public List<sd3dFace> GetFaces()
 		{
-			List<sd3dFace> list = new List<sd3dFace>();
+			List<sd3dFace> faces = new List<sd3dFace>();
 			for (int i = 0; i < FacePointers.Count; i++)
 			{
-				list.Add(FacePointers[i].GetFace());
+				faces.Add(FacePointers[i].GetFace());
 			}
-			return list;
+			return faces;
 		}
 
 		/// <summary>
@@ -371,12 +371,12 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal bool IntersectsPriorFace(sd3dFace a)
 		{
-			Line3DRat line3DRat = new Line3DRat(default(Point3DRat), default(Point3DRat));
+			Line3DRat intersectionLine = new Line3DRat(default(Point3DRat), default(Point3DRat));
 			for (int i = 0; i < FacePointers.Count; i++)
 			{
 				// Only the first face whose plane doesn't meet a's plane decides the result; later
 				// faces are never looked at.
-				if (!FacePointers[i].GetFace().Plane2.intersectEx(a.Plane2, line3DRat, FacePointers[i].GetFace().VertexList[0].rationalPoint, a.VertexList[0].rationalPoint))
+				if (!FacePointers[i].GetFace().Plane2.intersectEx(a.Plane2, intersectionLine, FacePointers[i].GetFace().VertexList[0].rationalPoint, a.VertexList[0].rationalPoint))
 				{
 					if (a.AreAllPointsOnPlane(FacePointers[i].GetFace().Plane2.GetEnclosePoints(), 3))
 					{
@@ -952,10 +952,10 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0; i < FacePointers.Count; i++)
 			{
-				bool flag = FacePointers[i].IsOn();
+				bool on = FacePointers[i].IsOn();
 				a.Visited = true;
-				FacePointers[i].AddEdge(a, flag, FacePointers[i].GetEdgeFlag(this));
-				a.AddFacePointer(FacePointers[i].GetFace(), flag);
+				FacePointers[i].AddEdge(a, on, FacePointers[i].GetEdgeFlag(this));
+				a.AddFacePointer(FacePointers[i].GetFace(), on);
 			}
 		}
 
@@ -972,8 +972,8 @@ namespace norvoTia.Objects.Solid
 					return;
 				}
 			}
-			sd3dFacePointer item = new sd3dFacePointer(a, b);
-			FacePointers.Add(item);
+			sd3dFacePointer facePointer = new sd3dFacePointer(a, b);
+			FacePointers.Add(facePointer);
 		}
 
 		/// <summary>
@@ -1008,12 +1008,12 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal bool IsFirstFaceLinked()
 		{
-			int num = 0;
+			int i = 0;
 			// The loop body returns on the first pass, so only the first face pointer is ever
 			// checked.
-			while (num < FacePointers.Count)
+			while (i < FacePointers.Count)
 			{
-				return FacePointers[num].GetFace().ContainsEdge(this);
+				return FacePointers[i].GetFace().ContainsEdge(this);
 			}
 			return false;
 		}
@@ -1038,10 +1038,10 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal sd3dEdge GetEquivalentEdge(sd3dEdge a)
 		{
-			int num = 0;
-			while (num < FacePointers.Count)
+			int i = 0;
+			while (i < FacePointers.Count)
 			{
-				return FacePointers[num].GetFace().FindMatchingBoundaryEdge(a);
+				return FacePointers[i].GetFace().FindMatchingBoundaryEdge(a);
 			}
 			return a;
 		}
@@ -1144,10 +1144,10 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void RemoveFacePointer(sd3dFace a)
 		{
-			int num = FacePointers.Count;
+			int count = FacePointers.Count;
 			// Only the first pointer to the face is removed. A second pointer with the opposite
 			// orientation stays.
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < count; i++)
 			{
 				if (ReferenceEquals(a, FacePointers[i].GetFace()))
 				{
@@ -1183,12 +1183,12 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0; i < FacePointers.Count; i++)
 			{
-				sd3dFace sd3dFace = FacePointers[i].GetFace();
-				for (int j = 0; j < sd3dFace.EdgePointers2.Count; j++)
+				sd3dFace face = FacePointers[i].GetFace();
+				for (int j = 0; j < face.EdgePointers2.Count; j++)
 				{
-					if (sd3dFace.EdgePointers2[j].GetEdge() == this)
+					if (face.EdgePointers2[j].GetEdge() == this)
 					{
-						sd3dFace.EdgePointers2[j].intersect = a;
+						face.EdgePointers2[j].intersect = a;
 					}
 				}
 			}
@@ -1222,7 +1222,7 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal double InterpolateParameter(Point3D a, Point3D b, Point3D c)
 		{
-			double num;
+			double t;
 			// The axis where the endpoints differ most is used as the divisor, which avoids
 			// dividing by a near-zero span. For example, b=(0,0,0), c=(1,4,2) and a=(0.5,2,1) use
 			// y and give 2/4 = 0.5. If b equals c, every span is zero and the result is NaN or
@@ -1231,22 +1231,22 @@ namespace norvoTia.Objects.Solid
 			{
 				if (Math.Abs(c.y - b.y) < Math.Abs(c.z - b.z))
 				{
-					num = (a.z - b.z) / (c.z - b.z);
+					t = (a.z - b.z) / (c.z - b.z);
 				}
 				else
 				{
-					num = (a.y - b.y) / (c.y - b.y);
+					t = (a.y - b.y) / (c.y - b.y);
 				}
 			}
 			else if (Math.Abs(c.x - b.x) < Math.Abs(c.z - b.z))
 			{
-				num = (a.z - b.z) / (c.z - b.z);
+				t = (a.z - b.z) / (c.z - b.z);
 			}
 			else
 			{
-				num = (a.x - b.x) / (c.x - b.x);
+				t = (a.x - b.x) / (c.x - b.x);
 			}
-			return num;
+			return t;
 		}
 
 		/// <summary>
@@ -1265,8 +1265,8 @@ namespace norvoTia.Objects.Solid
 					return;
 				}
 			}
-			sd3dFacePointer item = new sd3dFacePointer(a, b);
-			FacePointers.Add(item);
+			sd3dFacePointer facePointer = new sd3dFacePointer(a, b);
+			FacePointers.Add(facePointer);
 		}
 
 		/// <summary>
@@ -1278,8 +1278,8 @@ namespace norvoTia.Objects.Solid
 		{
 			// The field order below must match DeserializeVersion3: index, face count, vertex
 			// count, face index and orientation pairs, vertex ids, then the flag.
-			int value = 3;
-			a.Write(value);
+			int version = 3;
+			a.Write(version);
 			a.Write(Index);
 			// Face count is written before vertex count, and both readers expect that order.
 			a.Write(FacePointers.Count);
@@ -1333,27 +1333,27 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void DeserializeVersion3(BinaryReader a, sd3dSolid b)
 		{
-			int num = 0;
-			int num2 = 0;
+			int vertexCount = 0;
+			int faceCount = 0;
 			Index = a.ReadInt32();
-			num2 = a.ReadInt32();
-			num = a.ReadInt32();
-			for (int i = 0; i < num2; i++)
+			faceCount = a.ReadInt32();
+			vertexCount = a.ReadInt32();
+			for (int i = 0; i < faceCount; i++)
 			{
-				int num3 = a.ReadInt32();
-				bool b2 = a.ReadBoolean();
+				int faceIndex = a.ReadInt32();
+				bool on = a.ReadBoolean();
 				// Face indices must be valid in the solid's face list, so faces have to be loaded
 				// before edges. AddFacePointerUnique folds a repeated face and orientation pair
 				// into one entry, so the pointer count can end up below the stored count.
-				AddFacePointerUnique(b.Faces[num3], b2);
+				AddFacePointerUnique(b.Faces[faceIndex], on);
 			}
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < vertexCount; j++)
 			{
-				int num4 = a.ReadInt32();
+				int vertexId = a.ReadInt32();
 				// Vertex ids index straight into the solid's vertex list, so vertices must also be
 				// loaded first. No AddEdge call is made here, so the vertices don't learn of this
 				// edge until RegisterWithVertices or RegisterEndpoints runs.
-				AddVertex(b.Vertices[num4]);
+				AddVertex(b.Vertices[vertexId]);
 			}
 			Flagged = a.ReadBoolean();
 		}
@@ -1378,23 +1378,23 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void DeserializeVersion1(BinaryReader a, sd3dSolid b)
 		{
-			int num = 0;
-			int num2 = 0;
+			int vertexCount = 0;
+			int faceCount = 0;
 			Index = a.ReadInt32();
-			num2 = a.ReadInt32();
-			num = a.ReadInt32();
-			for (int i = 0; i < num2; i++)
+			faceCount = a.ReadInt32();
+			vertexCount = a.ReadInt32();
+			for (int i = 0; i < faceCount; i++)
 			{
 				int faceIndex = a.ReadInt32();
 				// In version 1 the orientation is stored as an Int32 and only the value 1 counts
 				// as on; version 3 stores it as a Boolean.
-				int num3 = a.ReadInt32();
-				AddFacePointerUnique(b.Faces[faceIndex], num3 == 1);
+				int orientation = a.ReadInt32();
+				AddFacePointerUnique(b.Faces[faceIndex], orientation == 1);
 			}
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < vertexCount; j++)
 			{
-				int num4 = a.ReadInt32();
-				AddVertex(b.Vertices[num4]);
+				int vertexId = a.ReadInt32();
+				AddVertex(b.Vertices[vertexId]);
 			}
 		}
 
