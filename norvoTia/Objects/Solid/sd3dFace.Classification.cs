@@ -22,44 +22,44 @@ namespace norvoTia.Objects.Solid
 			Point3DRat[] result;
 			try
 			{
-				Point3DRatList point3DRatList = new Point3DRatList();
+				Point3DRatList points = new Point3DRatList();
 				for (int i = 0; i < vertices.Count; i++)
 				{
-					point3DRatList.Add(vertices[i].rationalPoint);
+					points.Add(vertices[i].rationalPoint);
 				}
-				toLocal.TransFormPts(point3DRatList, point3DRatList.Count);
+				toLocal.TransFormPts(points, points.Count);
 				// toLocal is expected to flatten the face so that every point shares one z. The
 				// first point's z is kept so the 2D profile can be lifted back onto that plane.
 				Rational planeZ = (Rational)0;
-				if (point3DRatList.Count > 0)
+				if (points.Count > 0)
 				{
-					planeZ = point3DRatList[0].z;
+					planeZ = points[0].z;
 				}
 				int topIndex = 0;
 				Rational topY = new Rational(-999999.0);
-				PolygonRat polygonRat = new PolygonRat();
-				for (int j = 0; j < point3DRatList.Count; j++)
+				PolygonRat polygon = new PolygonRat();
+				for (int j = 0; j < points.Count; j++)
 				{
-					polygonRat.Add(point3DRatList[j].To2DRat);
+					polygon.Add(points[j].To2DRat);
 				}
 				// Collinear points are dropped here so that the chosen corner cannot be a
 				// straight-through vertex.
-				polygonRat.RemoveStraightRedundantPts();
-				point3DRatList.Clear();
-				for (int k = 0; k < polygonRat.profile.Count; k++)
+				polygon.RemoveStraightRedundantPts();
+				points.Clear();
+				for (int k = 0; k < polygon.profile.Count; k++)
 				{
-					point3DRatList.Add(new Point3DRat(polygonRat.profile[k].x, polygonRat.profile[k].y, planeZ));
+					points.Add(new Point3DRat(polygon.profile[k].x, polygon.profile[k].y, planeZ));
 				}
 				// If every point was removed, the untransformed input vertices are used as they
 				// are.
-				if (point3DRatList.Count == 0)
+				if (points.Count == 0)
 				{
 					for (int l = 0; l < vertices.Count; l++)
 					{
-						point3DRatList.Add(vertices[l].rationalPoint);
+						points.Add(vertices[l].rationalPoint);
 					}
 				}
-				if (point3DRatList.Count == 0)
+				if (points.Count == 0)
 				{
 					// An empty polygon yields a three-slot array of default entries rather than
 					// null, so callers always receive three slots. The catch block below returns
@@ -68,8 +68,8 @@ namespace norvoTia.Objects.Solid
 					result = emptyPoints;
 					return result;
 				}
-				topY = point3DRatList[0].y;
-				for (int m = 0; m < point3DRatList.Count; m++)
+				topY = points[0].y;
+				for (int m = 0; m < points.Count; m++)
 				{
 					if (m == 0)
 					{
@@ -77,16 +77,16 @@ namespace norvoTia.Objects.Solid
 						// than the best so far, the test against its predecessor holds, and it is
 						// not lower than its successor. The first vertex's predecessor wraps to
 						// the last point.
-						if (point3DRatList[m].y > topY && IsLessOrEqual(point3DRatList[point3DRatList.Count - 1].y, point3DRatList[m].y) && point3DRatList[m].y >= point3DRatList[(m + 1) % point3DRatList.Count].y)
+						if (points[m].y > topY && IsLessOrEqual(points[points.Count - 1].y, points[m].y) && points[m].y >= points[(m + 1) % points.Count].y)
 						{
 							topIndex = m;
-							topY = point3DRatList[m].y;
+							topY = points[m].y;
 						}
 					}
-					else if (point3DRatList[m].y > topY && IsLessOrEqual(point3DRatList[m - 1].y, point3DRatList[m].y) && point3DRatList[m].y >= point3DRatList[(m + 1) % point3DRatList.Count].y)
+					else if (points[m].y > topY && IsLessOrEqual(points[m - 1].y, points[m].y) && points[m].y >= points[(m + 1) % points.Count].y)
 					{
 						topIndex = m;
-						topY = point3DRatList[m].y;
+						topY = points[m].y;
 					}
 				}
 				// These are the three consecutive points around the chosen vertex: predecessor,
@@ -94,15 +94,15 @@ namespace norvoTia.Objects.Solid
 				Point3DRat[] corner = new Point3DRat[3];
 				if (topIndex == 0)
 				{
-					corner[0] = point3DRatList[point3DRatList.Count - 1];
-					corner[1] = point3DRatList[topIndex];
-					corner[2] = point3DRatList[(topIndex + 1) % point3DRatList.Count];
+					corner[0] = points[points.Count - 1];
+					corner[1] = points[topIndex];
+					corner[2] = points[(topIndex + 1) % points.Count];
 				}
 				else
 				{
-					corner[0] = point3DRatList[topIndex - 1];
-					corner[1] = point3DRatList[topIndex];
-					corner[2] = point3DRatList[(topIndex + 1) % point3DRatList.Count];
+					corner[0] = points[topIndex - 1];
+					corner[1] = points[topIndex];
+					corner[2] = points[(topIndex + 1) % points.Count];
 				}
 				// Only the three corner points are mapped back to world space. The rest of the
 				// work stays in local coordinates.
@@ -120,10 +120,10 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal Point3DRat FindInteriorPoint(List<sd3dVertex> vertices, Point3DRat normal)
 		{
-			sdMatrixRat sdMatrixRat = new sdMatrixRat();
-			sdMath.BuildRationalAxisMatrix(normal, sdMatrixRat);
-			sdMatrixRat sdMatrixRat2 = sdMatrixRat.Inverse();
-			Point3DRat[] corner = this.ProjectVertices(sdMatrixRat, sdMatrixRat2, vertices);
+			sdMatrixRat toWorld = new sdMatrixRat();
+			sdMath.BuildRationalAxisMatrix(normal, toWorld);
+			sdMatrixRat toLocal = toWorld.Inverse();
+			Point3DRat[] corner = this.ProjectVertices(toWorld, toLocal, vertices);
 			return sdMath.NormalSolid(corner);
 		}
 
@@ -147,14 +147,14 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal sd3dEdgePointer AddEdge(sd3dEdge edge, bool forward)
 		{
-			sd3dEdgePointer item = new sd3dEdgePointer(edge, forward);
-			this.EdgePointers2.Add(item);
+			sd3dEdgePointer edgePointer = new sd3dEdgePointer(edge, forward);
+			this.EdgePointers2.Add(edgePointer);
 			// The intersect value is copied when the use is created. Later changes to the edge are
 			// not reflected in it.
-			item.intersect = edge.intersect;
-			item.onFace = false;
+			edgePointer.intersect = edge.intersect;
+			edgePointer.onFace = false;
 			edge.AddFacePointer(this, forward);
-			return item;
+			return edgePointer;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -201,22 +201,22 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal List<sd3dVertex> FindNeighborVertices(sd3dVertex vertex, sd3dEdge excludedEdge, ref sd3dEdgePointer foundPointer)
 		{
-			List<sd3dVertex> list = new List<sd3dVertex>();
+			List<sd3dVertex> neighbors = new List<sd3dVertex>();
 			// foundPointer ends up holding the last matching use.
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
 				if (this.EdgePointers2[i].GetEdge().Vertices[0] == vertex && this.EdgePointers2[i].GetEdge() != excludedEdge)
 				{
 					foundPointer = this.EdgePointers2[i];
-					list.Add(this.EdgePointers2[i].GetEdgeEndVertex());
+					neighbors.Add(this.EdgePointers2[i].GetEdgeEndVertex());
 				}
 				else if (this.EdgePointers2[i].GetEdge().Vertices[1] == vertex && this.EdgePointers2[i].GetEdge() != excludedEdge)
 				{
 					foundPointer = this.EdgePointers2[i];
-					list.Add(this.EdgePointers2[i].GetEdgeStartVertex());
+					neighbors.Add(this.EdgePointers2[i].GetEdgeStartVertex());
 				}
 			}
-			return list;
+			return neighbors;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -242,13 +242,13 @@ namespace norvoTia.Objects.Solid
 		{
 			for (int i = 0; i < this.DisplayFaceList.Count; i++)
 			{
-				Point3DList point3DList = new Point3DList();
+				Point3DList points = new Point3DList();
 				for (int j = 0; j < this.DisplayFaceList[i].VertexList.Count; j++)
 				{
-					point3DList.Add(this.DisplayFaceList[i].VertexList[j].rationalPoint.To3D);
+					points.Add(this.DisplayFaceList[i].VertexList[j].rationalPoint.To3D);
 				}
 				// The normal is reversed before it is passed to the renderer.
-				renderer.DrawPolygonEx(point3DList, this.GetRationalNormal().InverseVec().To3D, new float[]
+				renderer.DrawPolygonEx(points, this.GetRationalNormal().InverseVec().To3D, new float[]
 				{
 					1f,
 					1f,
@@ -283,43 +283,43 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal bool IsPointOutside(Point3DRat point)
 		{
-			sdMatrixRat sdMatrixRat = new sdMatrixRat();
-			sdMath.BuildRationalAxisMatrix(this.Plane2.normal(), sdMatrixRat);
-			sdMatrixRat sdMatrixRat2 = sdMatrixRat.Inverse();
-			sdMatrixRat2.TransFormPts(ref point);
-			Point3DRatList point3DRatList = new Point3DRatList();
+			sdMatrixRat toWorld = new sdMatrixRat();
+			sdMath.BuildRationalAxisMatrix(this.Plane2.normal(), toWorld);
+			sdMatrixRat toLocal = toWorld.Inverse();
+			toLocal.TransFormPts(ref point);
+			Point3DRatList points = new Point3DRatList();
 			for (int i = 0; i < this.VertexList.Count; i++)
 			{
-				point3DRatList.Add(this.VertexList[i].rationalPoint);
+				points.Add(this.VertexList[i].rationalPoint);
 			}
-			sdMatrixRat2.TransFormPts(point3DRatList._array);
-			PolygonRat polygonRat = new PolygonRat();
-			for (int i = 0; i < point3DRatList.Count; i++)
+			toLocal.TransFormPts(points._array);
+			PolygonRat polygon = new PolygonRat();
+			for (int i = 0; i < points.Count; i++)
 			{
-				polygonRat.profile.Add(point3DRatList[i].To2DRat);
+				polygon.profile.Add(points[i].To2DRat);
 			}
-			return polygonRat.InsidePolygon(point.To2DRat) == PolygonContainSts.IN;
+			return polygon.InsidePolygon(point.To2DRat) == PolygonContainSts.IN;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal PolygonContainSts ClassifyPoint(Point3DRat point)
 		{
-			sdMatrixRat sdMatrixRat = new sdMatrixRat();
-			sdMath.BuildRationalAxisMatrix(this.Plane2.normal(), sdMatrixRat);
-			sdMatrixRat sdMatrixRat2 = sdMatrixRat.Inverse();
-			sdMatrixRat2.TransFormPts(ref point);
-			Point3DRatList point3DRatList = new Point3DRatList();
+			sdMatrixRat toWorld = new sdMatrixRat();
+			sdMath.BuildRationalAxisMatrix(this.Plane2.normal(), toWorld);
+			sdMatrixRat toLocal = toWorld.Inverse();
+			toLocal.TransFormPts(ref point);
+			Point3DRatList points = new Point3DRatList();
 			for (int i = 0; i < this.VertexList.Count; i++)
 			{
-				point3DRatList.Add(this.VertexList[i].rationalPoint);
+				points.Add(this.VertexList[i].rationalPoint);
 			}
-			sdMatrixRat2.TransFormPts(point3DRatList._array);
-			PolygonRat polygonRat = new PolygonRat();
-			for (int i = 0; i < point3DRatList.Count; i++)
+			toLocal.TransFormPts(points._array);
+			PolygonRat polygon = new PolygonRat();
+			for (int i = 0; i < points.Count; i++)
 			{
-				polygonRat.profile.Add(point3DRatList[i].To2DRat);
+				polygon.profile.Add(points[i].To2DRat);
 			}
-			return polygonRat.InsidePolygon(point.To2DRat);
+			return polygon.InsidePolygon(point.To2DRat);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -345,25 +345,25 @@ namespace norvoTia.Objects.Solid
 			decided = false;
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				sd3dEdgePointer sd3dEdgePointer = this.EdgePointers2[i];
-				List<sd3dFacePointer> list = new List<sd3dFacePointer>();
-				for (int j = 0; j < sd3dEdgePointer.GetEdge().FacePointers.Count; j++)
+				sd3dEdgePointer edgePointer = this.EdgePointers2[i];
+				List<sd3dFacePointer> otherFacePointers = new List<sd3dFacePointer>();
+				for (int j = 0; j < edgePointer.GetEdge().FacePointers.Count; j++)
 				{
-					sd3dFace sd3dFace = sd3dEdgePointer.GetEdge().FacePointers[j].GetFace();
-					if (!(sd3dFace.SourceSolid == null) && sd3dFace.SourceSolid != solid && sd3dFace.SourceSolid.Kind != sd3dSolid.EnumStatus.Deleted)
+					sd3dFace face = edgePointer.GetEdge().FacePointers[j].GetFace();
+					if (!(face.SourceSolid == null) && face.SourceSolid != solid && face.SourceSolid.Kind != sd3dSolid.EnumStatus.Deleted)
 					{
-						list.Add(sd3dEdgePointer.GetEdge().FacePointers[j]);
+						otherFacePointers.Add(edgePointer.GetEdge().FacePointers[j]);
 					}
 				}
 				// The edge counts as decisive only when it is shared by an even, non-zero number
 				// of faces from other solids that are not deleted. Odd counts and zero fall
 				// through to the next edge.
-				if (list.Count >= 2 && list.Count % 2 == 0)
+				if (otherFacePointers.Count >= 2 && otherFacePointers.Count % 2 == 0)
 				{
 					decided = true;
-					sd3dEdge edge = sd3dEdgePointer.GetEdge();
-					Point3DRat direction = sd3dEdgePointer.SecondVertex().rationalPoint - sd3dEdgePointer.FirstVertex().rationalPoint;
-					bool result = edge.IsVisibleFrom(this, list, direction);
+					sd3dEdge edge = edgePointer.GetEdge();
+					Point3DRat direction = edgePointer.SecondVertex().rationalPoint - edgePointer.FirstVertex().rationalPoint;
+					bool result = edge.IsVisibleFrom(this, otherFacePointers, direction);
 					return result;
 				}
 			}
@@ -373,16 +373,16 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal List<sd3dFacePointer> GetValidFaceUses(sd3dEdge edge, sd3dSolid solid)
 		{
-			List<sd3dFacePointer> list = new List<sd3dFacePointer>();
+			List<sd3dFacePointer> validUses = new List<sd3dFacePointer>();
 			for (int i = 0; i < edge.FacePointerSnapshot.Count; i++)
 			{
-				sd3dFace sd3dFace = edge.FacePointerSnapshot[i].GetFace();
-				if (!(sd3dFace.SourceSolid == null) && sd3dFace.SourceSolid != solid && sd3dFace.SourceSolid.Kind != sd3dSolid.EnumStatus.Deleted)
+				sd3dFace face = edge.FacePointerSnapshot[i].GetFace();
+				if (!(face.SourceSolid == null) && face.SourceSolid != solid && face.SourceSolid.Kind != sd3dSolid.EnumStatus.Deleted)
 				{
-					list.Add(edge.FacePointerSnapshot[i]);
+					validUses.Add(edge.FacePointerSnapshot[i]);
 				}
 			}
-			return list;
+			return validUses;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -430,33 +430,33 @@ namespace norvoTia.Objects.Solid
 			{
 				return result;
 			}
-			sd3dEdgePointer sd3dEdgePointer = null;
+			sd3dEdgePointer intersectingPointer = null;
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
-				sd3dEdgePointer sd3dEdgePointer2 = this.EdgePointers2[i];
+				sd3dEdgePointer edgePointer = this.EdgePointers2[i];
 				// Only the first edge use that matches is kept; later matches never replace it.
 				// Edges whose own intersect value is 5 or 6 are skipped.
-				if (sd3dEdgePointer == null && sd3dEdgePointer2.intersect == 2 && sd3dEdgePointer2.GetEdge().intersect != 6 && sd3dEdgePointer2.GetEdge().intersect != 5)
+				if (intersectingPointer == null && edgePointer.intersect == 2 && edgePointer.GetEdge().intersect != 6 && edgePointer.GetEdge().intersect != 5)
 				{
-					sd3dEdgePointer = sd3dEdgePointer2;
+					intersectingPointer = edgePointer;
 				}
 			}
-			if (sd3dEdgePointer != null && sd3dEdgePointer.hf != null)
+			if (intersectingPointer != null && intersectingPointer.hf != null)
 			{
-				sd3dEdge sd3dEdge = sd3dEdgePointer.hf.FindConnectedEdge(sd3dEdgePointer);
-				if (sd3dEdge != null)
+				sd3dEdge connectedEdge = intersectingPointer.hf.FindConnectedEdge(intersectingPointer);
+				if (connectedEdge != null)
 				{
-					List<sd3dFacePointer> list = new List<sd3dFacePointer>();
-					list = this.GetValidFaceUses(sd3dEdge, this.SourceSolid);
-					if (list.Count >= 2 && list.Count % 2 == 0)
+					List<sd3dFacePointer> validUses = new List<sd3dFacePointer>();
+					validUses = this.GetValidFaceUses(connectedEdge, this.SourceSolid);
+					if (validUses.Count >= 2 && validUses.Count % 2 == 0)
 					{
 						decided = true;
-						result = sd3dEdge.IsVisibleFrom(this, list, sd3dEdgePointer.SecondVertex().rationalPoint - sd3dEdgePointer.FirstVertex().rationalPoint);
+						result = connectedEdge.IsVisibleFrom(this, validUses, intersectingPointer.SecondVertex().rationalPoint - intersectingPointer.FirstVertex().rationalPoint);
 						return result;
 					}
 				}
 			}
-			if (sd3dEdgePointer != null)
+			if (intersectingPointer != null)
 			{
 				// When the owning solid needs repair, the test switches to whether the other solid
 				// contains this face's centroid, taken in the other face's frame.
@@ -464,17 +464,17 @@ namespace norvoTia.Objects.Solid
 				{
 					Point3DRat[] transformed = this.GetTransformedVertices(otherFace.ForwardMatrix, otherFace.InverseMatrix);
 					Point3DRat center = this.AveragePoint(transformed);
-					if (sd3dEdgePointer.hf.SourceSolid.IsContain(center))
+					if (intersectingPointer.hf.SourceSolid.IsContain(center))
 					{
 						return true;
 					}
 					return false;
 				}
-				else if (sd3dEdgePointer.hf != null)
+				else if (intersectingPointer.hf != null)
 				{
-					Point3DRat start = sd3dEdgePointer.FirstVertex().rationalPoint;
-					Point3DRat end = sd3dEdgePointer.SecondVertex().rationalPoint;
-					Point3DRat otherNormal = sd3dEdgePointer.hf.GetRationalNormal();
+					Point3DRat start = intersectingPointer.FirstVertex().rationalPoint;
+					Point3DRat end = intersectingPointer.SecondVertex().rationalPoint;
+					Point3DRat otherNormal = intersectingPointer.hf.GetRationalNormal();
 					Point3DRat side = sdMath.Vector(end, start);
 					// The edge direction crossed with this face's normal gives an in-plane vector.
 					// Its dot product with the other face's normal is then compared against zero.
@@ -482,7 +482,7 @@ namespace norvoTia.Objects.Solid
 					Rational dot = sdMath.Dot(otherNormal, side);
 					// For these intersect states the sign test is reversed: a positive dot means
 					// outer, otherwise a negative dot does. A zero dot is never outer.
-					if (sd3dEdgePointer.GetEdge().intersect == 6 || sd3dEdgePointer.intersect == 3)
+					if (intersectingPointer.GetEdge().intersect == 6 || intersectingPointer.intersect == 3)
 					{
 						if (dot > (Rational)0)
 						{
@@ -501,7 +501,7 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal Point3DRat AveragePoint(Point3DRat[] points)
 		{
-			Point3DRat point3DRat = new Point3DRat((Rational)0, (Rational)0, (Rational)0);
+			Point3DRat average = new Point3DRat((Rational)0, (Rational)0, (Rational)0);
 			try
 			{
 				// An empty array leads to a division by zero. If that division throws, the
@@ -509,20 +509,20 @@ namespace norvoTia.Objects.Solid
 				decimal d = points.Length;
 				for (int i = 0; i < (int)d; i++)
 				{
-					point3DRat += points[i];
+					average += points[i];
 				}
-				point3DRat /= (Rational)d;
+				average /= (Rational)d;
 			}
 			catch
 			{
 			}
-			return point3DRat;
+			return average;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal bool AreIntersectionVerticesOutside(sd3dSolid solidA, sd3dSolid solidB)
 		{
-			sd3dSolid sd3dSolid = null;
+			sd3dSolid testSolid = null;
 			bool faceFound = false;
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
@@ -532,31 +532,31 @@ namespace norvoTia.Objects.Solid
 					{
 						if (SourceSolid == solidA)
 						{
-							sd3dSolid = solidB;
+							testSolid = solidB;
 						}
 						else
 						{
-							sd3dSolid = solidA;
+							testSolid = solidA;
 						}
 					}
 					else
 					{
-						sd3dSolid = this.SourceSolid;
+						testSolid = this.SourceSolid;
 					}
-					sd3dEdge sd3dEdge = this.EdgePointers2[i].GetEdge();
-					sd3dVertex sd3dVertex = null;
-					if (sd3dEdge.Vertices[0].Intersect)
+					sd3dEdge edge = this.EdgePointers2[i].GetEdge();
+					sd3dVertex vertex = null;
+					if (edge.Vertices[0].Intersect)
 					{
-						sd3dVertex = sd3dEdge.Vertices[0];
-						if (this.IsInsideOpposingFace(sd3dVertex, sd3dEdge, sd3dSolid, ref faceFound))
+						vertex = edge.Vertices[0];
+						if (this.IsInsideOpposingFace(vertex, edge, testSolid, ref faceFound))
 						{
 							return false;
 						}
 					}
-					if (sd3dEdge.Vertices[1].Intersect)
+					if (edge.Vertices[1].Intersect)
 					{
-						sd3dVertex = sd3dEdge.Vertices[1];
-						if (this.IsInsideOpposingFace(sd3dVertex, sd3dEdge, sd3dSolid, ref faceFound))
+						vertex = edge.Vertices[1];
+						if (this.IsInsideOpposingFace(vertex, edge, testSolid, ref faceFound))
 						{
 							return false;
 						}
@@ -573,13 +573,13 @@ namespace norvoTia.Objects.Solid
 		{
 			if (vertex != null)
 			{
-				sd3dFace sd3dFace = vertex.FindOtherFace(edge.GetDirectionVector(), solid, null);
-				if (sd3dFace != null)
+				sd3dFace otherFace = vertex.FindOtherFace(edge.GetDirectionVector(), solid, null);
+				if (otherFace != null)
 				{
 					faceFound = true;
 					// Any result other than -1 for the edge midpoint, including 0 for on the
 					// plane, counts as inside.
-					if (sd3dFace.GetSideOf(edge.Vertices[0].rationalPoint.midPoint(edge.Vertices[1].rationalPoint)) != -1)
+					if (otherFace.GetSideOf(edge.Vertices[0].rationalPoint.midPoint(edge.Vertices[1].rationalPoint)) != -1)
 					{
 						return true;
 					}
@@ -654,20 +654,20 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static List<sd3dVertex> FindVerticesAboveDegree(List<sd3dEdgePointer> edgePointers, int degree)
 		{
-			List<sd3dVertex> list = new List<sd3dVertex>();
-			List<sd3dVertex> list2 = new List<sd3dVertex>();
+			List<sd3dVertex> highDegreeVertices = new List<sd3dVertex>();
+			List<sd3dVertex> distinctVertices = new List<sd3dVertex>();
 			for (int i = 0; i < edgePointers.Count; i++)
 			{
-				if (!list2.Contains(edgePointers[i].FirstVertex()))
+				if (!distinctVertices.Contains(edgePointers[i].FirstVertex()))
 				{
-					list2.Add(edgePointers[i].FirstVertex());
+					distinctVertices.Add(edgePointers[i].FirstVertex());
 				}
-				if (!list2.Contains(edgePointers[i].SecondVertex()))
+				if (!distinctVertices.Contains(edgePointers[i].SecondVertex()))
 				{
-					list2.Add(edgePointers[i].SecondVertex());
+					distinctVertices.Add(edgePointers[i].SecondVertex());
 				}
 			}
-			for (int i = 0; i < list2.Count; i++)
+			for (int i = 0; i < distinctVertices.Count; i++)
 			{
 				// Only uses that start at the vertex are counted. For example, with degree 1, a
 				// vertex that begins two edge uses is returned, and one that only ends them is
@@ -675,42 +675,42 @@ namespace norvoTia.Objects.Solid
 				int count = 0;
 				for (int j = 0; j < edgePointers.Count; j++)
 				{
-					if (edgePointers[j].FirstVertex() == list2[i])
+					if (edgePointers[j].FirstVertex() == distinctVertices[i])
 					{
 						count++;
 					}
 				}
 				if (count > degree)
 				{
-					list.Add(list2[i]);
+					highDegreeVertices.Add(distinctVertices[i]);
 				}
 			}
-			return list;
+			return highDegreeVertices;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static List<sd3dEdgePointer> MergeEdgeUses(List<sd3dEdgePointer> edgePointers, int degree, List<sd3dEdgePointer> extraEdgePointers)
 		{
-			List<sd3dEdgePointer> list = new List<sd3dEdgePointer>();
-			list.AddRange(edgePointers);
+			List<sd3dEdgePointer> allEdgePointers = new List<sd3dEdgePointer>();
+			allEdgePointers.AddRange(edgePointers);
 			if (extraEdgePointers != null)
 			{
-				list.AddRange(extraEdgePointers);
+				allEdgePointers.AddRange(extraEdgePointers);
 			}
-			List<sd3dEdgePointer> list2 = new List<sd3dEdgePointer>();
-			List<sd3dVertex> list3 = FindVerticesAboveDegree(list, degree);
+			List<sd3dEdgePointer> moved = new List<sd3dEdgePointer>();
+			List<sd3dVertex> highDegreeVertices = FindVerticesAboveDegree(allEdgePointers, degree);
 			// Extra edge uses count toward each vertex's degree but are never returned. Walking
 			// backwards keeps removal indices valid. The moved uses are appended in reverse order,
 			// and the input list itself is modified.
 			for (int i = edgePointers.Count - 1; i >= 0; i--)
 			{
-				if (list3.Contains(edgePointers[i].FirstVertex()))
+				if (highDegreeVertices.Contains(edgePointers[i].FirstVertex()))
 				{
-					list2.Add(edgePointers[i]);
+					moved.Add(edgePointers[i]);
 					edgePointers.RemoveAt(i);
 				}
 			}
-			edgePointers.AddRange(list2);
+			edgePointers.AddRange(moved);
 			return edgePointers;
 		}
 
@@ -721,8 +721,8 @@ namespace norvoTia.Objects.Solid
 			streamWriter.WriteLine(Resources.StringTable.GetString2(2014));
 			for (int i = 0; i < this.DisplayFaceList[0].VertexList.Count; i++)
 			{
-				Point3D point3D = this.DisplayFaceList[0].VertexList[i].ToPoint3D();
-				streamWriter.WriteLine(Resources.StringTable.GetString2(2072) + point3D.x.ToString() + Resources.StringTable.GetString2(78) + point3D.y.ToString() + Resources.StringTable.GetString2(2114));
+				Point3D point = this.DisplayFaceList[0].VertexList[i].ToPoint3D();
+				streamWriter.WriteLine(Resources.StringTable.GetString2(2072) + point.x.ToString() + Resources.StringTable.GetString2(78) + point.y.ToString() + Resources.StringTable.GetString2(2114));
 			}
 			streamWriter.Close();
 		}
