@@ -246,15 +246,15 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void AttachVertices(sd3dSolid solid)
 		{
-			Dictionary<sd3dVertex, bool> dictionary = new Dictionary<sd3dVertex, bool>();
+			Dictionary<sd3dVertex, bool> visited = new Dictionary<sd3dVertex, bool>();
 			int i = 0;
 			while (i < this.VertexList.Count)
 			{
 				// The dictionary makes each distinct vertex get processed once even if it appears
 				// several times in the list.
-				if (!dictionary.ContainsKey(this.VertexList[i]))
+				if (!visited.ContainsKey(this.VertexList[i]))
 				{
-					dictionary.Add(this.VertexList[i], true);
+					visited.Add(this.VertexList[i], true);
 					this.VertexList[i].AddFacesToSolid(solid);
 				}
 				i++;
@@ -264,14 +264,14 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void IntersectVertices(sd3dSolid solid, ObjectListRat objects)
 		{
-			Dictionary<sd3dVertex, bool> dictionary = new Dictionary<sd3dVertex, bool>();
+			Dictionary<sd3dVertex, bool> visited = new Dictionary<sd3dVertex, bool>();
 			int i = 0;
 			while (i < this.VertexList.Count)
 			{
 				// Vertices already marked as intersecting are skipped.
-				if (!dictionary.ContainsKey(this.VertexList[i]) && !this.VertexList[i].Intersect)
+				if (!visited.ContainsKey(this.VertexList[i]) && !this.VertexList[i].Intersect)
 				{
-					dictionary.Add(this.VertexList[i], true);
+					visited.Add(this.VertexList[i], true);
 					this.VertexList[i].CollectFaces(solid, objects);
 				}
 				i++;
@@ -331,12 +331,12 @@ namespace norvoTia.Objects.Solid
 			// the normal exactly; other faces invert the stored plane.
 			if (this.CandidateVertices.Count == 3)
 			{
-				Point3DRat[] array = new Point3DRat[3];
+				Point3DRat[] points = new Point3DRat[3];
 				for (int i = 0; i < 3; i++)
 				{
-					array[i] = this.CandidateVertices[i].rationalPoint;
+					points[i] = this.CandidateVertices[i].rationalPoint;
 				}
-				this.Plane2.Set(array[2], array[1], array[0]);
+				this.Plane2.Set(points[2], points[1], points[0]);
 			}
 			else
 			{
@@ -349,69 +349,69 @@ namespace norvoTia.Objects.Solid
 				this.EdgePointers2[i].on = !this.EdgePointers2[i].on;
 				this.EdgePointers2[i].GetEdge().ToggleFaceFlag(this);
 			}
-			List<sd3dVertex> list = new List<sd3dVertex>();
-			List<sd3dEdgePointer> list2 = new List<sd3dEdgePointer>();
+			List<sd3dVertex> reversedVertices = new List<sd3dVertex>();
+			List<sd3dEdgePointer> reversedEdges = new List<sd3dEdgePointer>();
 			// The vertex list, the outer loop and every hole loop are reversed so their walking
 			// order matches the flipped normal.
 			for (int i = this.VertexList.Count - 1; i >= 0; i--)
 			{
-				list.Add(this.VertexList[i]);
+				reversedVertices.Add(this.VertexList[i]);
 			}
 			this.VertexList.Clear();
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < reversedVertices.Count; i++)
 			{
-				this.VertexList.Add(list[i]);
+				this.VertexList.Add(reversedVertices[i]);
 			}
 			if (this.DisplayFaceList.Count > 0)
 			{
-				list.Clear();
+				reversedVertices.Clear();
 				for (int i = this.DisplayFaceList[0].VertexList.Count - 1; i >= 0; i--)
 				{
-					list.Add(this.DisplayFaceList[0].VertexList[i]);
+					reversedVertices.Add(this.DisplayFaceList[0].VertexList[i]);
 				}
 				this.DisplayFaceList[0].VertexList.Clear();
-				for (int i = 0; i < list.Count; i++)
+				for (int i = 0; i < reversedVertices.Count; i++)
 				{
-					this.DisplayFaceList[0].VertexList.Add(list[i]);
+					this.DisplayFaceList[0].VertexList.Add(reversedVertices[i]);
 				}
-				list2.Clear();
+				reversedEdges.Clear();
 				for (int i = this.DisplayFaceList[0].EdgePointers.Count - 1; i >= 0; i--)
 				{
-					list2.Add(this.DisplayFaceList[0].EdgePointers[i]);
+					reversedEdges.Add(this.DisplayFaceList[0].EdgePointers[i]);
 				}
 				this.DisplayFaceList[0].EdgePointers.Clear();
-				for (int i = 0; i < list2.Count; i++)
+				for (int i = 0; i < reversedEdges.Count; i++)
 				{
-					this.DisplayFaceList[0].EdgePointers.Add(list2[i]);
+					this.DisplayFaceList[0].EdgePointers.Add(reversedEdges[i]);
 				}
 			}
 			int count = this.HoleList.Count;
-			int num = 0;
-			while (num < count)
+			int holeIndex = 0;
+			while (holeIndex < count)
 			{
-				list.Clear();
-				int count2 = this.HoleList[num].VertexList.Count;
-				for (int i = count2 - 1; i >= 0; i--)
+				reversedVertices.Clear();
+				int holeVertexCount = this.HoleList[holeIndex].VertexList.Count;
+				for (int i = holeVertexCount - 1; i >= 0; i--)
 				{
-					list.Add(this.HoleList[num].VertexList[i]);
+					reversedVertices.Add(this.HoleList[holeIndex].VertexList[i]);
 				}
-				this.HoleList[num].VertexList.Clear();
-				int count3 = list.Count;
-				for (int i = 0; i < count3; i++)
+				this.HoleList[holeIndex].VertexList.Clear();
+				int reversedCount = reversedVertices.Count;
+				for (int i = 0; i < reversedCount; i++)
 				{
-					this.HoleList[num].VertexList.Add(list[i]);
+					this.HoleList[holeIndex].VertexList.Add(reversedVertices[i]);
 				}
-				list2.Clear();
-				for (int i = this.HoleList[num].EdgePointers2.Count - 1; i >= 0; i--)
+				reversedEdges.Clear();
+				for (int i = this.HoleList[holeIndex].EdgePointers2.Count - 1; i >= 0; i--)
 				{
-					list2.Add(this.HoleList[num].EdgePointers2[i]);
+					reversedEdges.Add(this.HoleList[holeIndex].EdgePointers2[i]);
 				}
-				this.HoleList[num].EdgePointers2.Clear();
-				for (int i = 0; i < list2.Count; i++)
+				this.HoleList[holeIndex].EdgePointers2.Clear();
+				for (int i = 0; i < reversedEdges.Count; i++)
 				{
-					this.HoleList[num].EdgePointers2.Add(list2[i]);
+					this.HoleList[holeIndex].EdgePointers2.Add(reversedEdges[i]);
 				}
-				num++;
+				holeIndex++;
 			}
 		}
 
@@ -436,7 +436,7 @@ namespace norvoTia.Objects.Solid
 			{
 				return false;
 			}
-			List<sd3dEdgePointer> list = new List<sd3dEdgePointer>();
+			List<sd3dEdgePointer> allEdges = new List<sd3dEdgePointer>();
 			List<sd3dEdgePointer> loop = new List<sd3dEdgePointer>();
 			int holeIndex = 0;
 			// Marks are cleared and the face's edge list and vertex list are emptied here, because
@@ -444,17 +444,17 @@ namespace norvoTia.Objects.Solid
 			for (int i = 0; i < this.EdgePointers2.Count; i++)
 			{
 				this.EdgePointers2[i].IsVisited = false;
-				list.Add(this.EdgePointers2[i]);
+				allEdges.Add(this.EdgePointers2[i]);
 			}
 			this.EdgePointers2.Clear();
 			this.VertexList.Clear();
-			list = MergeEdgeUses(list, 1, null);
-			for (int i = 0; i < list.Count; i++)
+			allEdges = MergeEdgeUses(allEdges, 1, null);
+			for (int i = 0; i < allEdges.Count; i++)
 			{
-				if (!list[i].IsVisited)
+				if (!allEdges[i].IsVisited)
 				{
-					sd3dEdgePointer current = list[i];
-					list[i].IsVisited = true;
+					sd3dEdgePointer current = allEdges[i];
+					allEdges[i].IsVisited = true;
 					for (;;)
 					{
 						// A walk that reaches no next edge cannot close a loop, so the face is
@@ -466,11 +466,11 @@ namespace norvoTia.Objects.Solid
 						loop.Add(current);
 						// A loop closes when the walk returns to the start vertex of the edge that
 						// began it.
-						if (ReferenceEquals(current.SecondVertex(), list[i].FirstVertex()))
+						if (ReferenceEquals(current.SecondVertex(), allEdges[i].FirstVertex()))
 						{
 							break;
 						}
-						current = FindNextEdge(current, list);
+						current = FindNextEdge(current, allEdges);
 					}
 					List<sd3dVertex> loopVertices = new List<sd3dVertex>();
 					for (int j = 0; j < loop.Count; j++)
@@ -486,7 +486,7 @@ namespace norvoTia.Objects.Solid
 					// When one loop uses every edge it must be the outer boundary; only when there
 					// are several is an interior point tested against the face normal to tell
 					// outer from hole.
-					if (loop.Count != list.Count)
+					if (loop.Count != allEdges.Count)
 					{
 						Point3DRat interiorPoint = FindInteriorPoint(loopVertices, this.GetRationalNormal());
 						isOuter = sdMath.DotProductDirection(this.GetRationalNormal(), interiorPoint);
@@ -584,8 +584,8 @@ namespace norvoTia.Objects.Solid
 		internal void MarkHoleEdges()
 		{
 			int count = this.EdgePointers2.Count;
-			int count2 = this.HoleList.Count;
-			for (int i = 0; i < count2; i++)
+			int holeCount = this.HoleList.Count;
+			for (int i = 0; i < holeCount; i++)
 			{
 				for (int j = 0; j < count; j++)
 				{
@@ -655,38 +655,38 @@ namespace norvoTia.Objects.Solid
 			EdgeRings.EdgeRing ring = new EdgeRings.EdgeRing();
 			rings.Add(ring);
 			ring.WireEdges.Add(this.EdgePointers2[0]);
-			// The loop runs to Count inclusive and uses num % Count so the pair of last edge and
+			// The loop runs to Count inclusive and uses i % Count so the pair of last edge and
 			// first edge is also checked, closing the ring.
-			for (int num = 1; num <= this.EdgePointers2.Count; num++)
+			for (int i = 1; i <= this.EdgePointers2.Count; i++)
 			{
-				Point3DRat previousVector = sdMath.Vector(this.EdgePointers2[num - 1].get_FirstVertex(), this.EdgePointers2[num - 1].get_lastvertex());
-				Point3DRat nextVector = sdMath.Vector(this.EdgePointers2[num % this.EdgePointers2.Count].get_lastvertex(), this.EdgePointers2[num % this.EdgePointers2.Count].get_FirstVertex());
+				Point3DRat previousVector = sdMath.Vector(this.EdgePointers2[i - 1].get_FirstVertex(), this.EdgePointers2[i - 1].get_lastvertex());
+				Point3DRat nextVector = sdMath.Vector(this.EdgePointers2[i % this.EdgePointers2.Count].get_lastvertex(), this.EdgePointers2[i % this.EdgePointers2.Count].get_FirstVertex());
 				// Two neighbours are collinear when their direction vectors are equal or opposite.
 				if (previousVector.EqualVec(nextVector) || previousVector.EqualVec(nextVector.InverseVec()))
 				{
 					// Edges are only joined across a vertex with at most two edges; a vertex
 					// shared with more edges must stay.
-					if (this.EdgePointers2[num - 1].SecondVertex().EdgeList.Count <= 2)
+					if (this.EdgePointers2[i - 1].SecondVertex().EdgeList.Count <= 2)
 					{
 						for (int j = 0; j < rings.Count; j++)
 						{
 							// At the wraparound the first ring is removed and its edge appended
 							// here, so the last and first rings join into one.
-							if (rings[j].WireEdges.Contains(this.EdgePointers2[num % this.EdgePointers2.Count]))
+							if (rings[j].WireEdges.Contains(this.EdgePointers2[i % this.EdgePointers2.Count]))
 							{
 								rings.RemoveAt(j);
 								break;
 							}
 						}
-						ring.WireEdges.Add(this.EdgePointers2[num % this.EdgePointers2.Count]);
+						ring.WireEdges.Add(this.EdgePointers2[i % this.EdgePointers2.Count]);
 						continue;
 					}
 				}
-				if (num != this.EdgePointers2.Count)
+				if (i != this.EdgePointers2.Count)
 				{
 					ring = new EdgeRings.EdgeRing();
 					rings.Add(ring);
-					ring.WireEdges.Add(this.EdgePointers2[num]);
+					ring.WireEdges.Add(this.EdgePointers2[i]);
 				}
 			}
 			List<sd3dFace> joinedFaces = new List<sd3dFace>();
@@ -705,18 +705,18 @@ namespace norvoTia.Objects.Solid
 		internal void MergeCollinearSegments(List<sd3dFace> changedFaces)
 		{
 			bool changed = false;
-			int num = 1;
-			// num is not increased after a merge, because the merged use now sits at num - 1 and
+			int i = 1;
+			// i is not increased after a merge, because the merged use now sits at i - 1 and
 			// must be tested against the next one.
-			while (num < this.EdgePointers2.Count)
+			while (i < this.EdgePointers2.Count)
 			{
-				Point3DRat previousVector = sdMath.Vector(this.EdgePointers2[num - 1].get_FirstVertex(), this.EdgePointers2[num - 1].get_lastvertex());
-				Point3DRat nextVector = sdMath.Vector(this.EdgePointers2[num].get_lastvertex(), this.EdgePointers2[num].get_FirstVertex());
+				Point3DRat previousVector = sdMath.Vector(this.EdgePointers2[i - 1].get_FirstVertex(), this.EdgePointers2[i - 1].get_lastvertex());
+				Point3DRat nextVector = sdMath.Vector(this.EdgePointers2[i].get_lastvertex(), this.EdgePointers2[i].get_FirstVertex());
 				if (previousVector.EqualVec(nextVector) || previousVector.EqualVec(nextVector.InverseVec()))
 				{
-					sd3dEdgePointer firstPointer = this.EdgePointers2[num - 1];
-					sd3dEdgePointer secondPointer = this.EdgePointers2[num];
-					sd3dEdge newEdge = new sd3dEdge(this.EdgePointers2[num - 1].FirstVertex(), this.EdgePointers2[num].SecondVertex());
+					sd3dEdgePointer firstPointer = this.EdgePointers2[i - 1];
+					sd3dEdgePointer secondPointer = this.EdgePointers2[i];
+					sd3dEdge newEdge = new sd3dEdge(this.EdgePointers2[i - 1].FirstVertex(), this.EdgePointers2[i].SecondVertex());
 					changed = true;
 					firstPointer.InsertEdgeIntoFaces(newEdge);
 					firstPointer.ReplaceClosestVertex(firstPointer.SecondVertex());
@@ -732,7 +732,7 @@ namespace norvoTia.Objects.Solid
 				}
 				else
 				{
-					num++;
+					i++;
 				}
 			}
 			// The last-to-first pair is checked once after the loop, since the scan above never
@@ -785,37 +785,37 @@ namespace norvoTia.Objects.Solid
 			{
 				return;
 			}
-			Point3D point3D = this.VertexList[0].Point;
-			this.BoundsMax = point3D;
-			this.BoundsMin = point3D;
+			Point3D point = this.VertexList[0].Point;
+			this.BoundsMax = point;
+			this.BoundsMin = point;
 			for (int i = 1; i < count; i++)
 			{
-				point3D = this.VertexList[i].Point;
+				point = this.VertexList[i].Point;
 				// else if is enough here because both bounds start at the first vertex: a value
 				// above the maximum cannot also be below the minimum.
-				if (this.BoundsMax.x < point3D.x)
+				if (this.BoundsMax.x < point.x)
 				{
-					this.BoundsMax.x = point3D.x;
+					this.BoundsMax.x = point.x;
 				}
-				else if (this.BoundsMin.x > point3D.x)
+				else if (this.BoundsMin.x > point.x)
 				{
-					this.BoundsMin.x = point3D.x;
+					this.BoundsMin.x = point.x;
 				}
-				if (this.BoundsMax.y < point3D.y)
+				if (this.BoundsMax.y < point.y)
 				{
-					this.BoundsMax.y = point3D.y;
+					this.BoundsMax.y = point.y;
 				}
-				else if (this.BoundsMin.y > point3D.y)
+				else if (this.BoundsMin.y > point.y)
 				{
-					this.BoundsMin.y = point3D.y;
+					this.BoundsMin.y = point.y;
 				}
-				if (this.BoundsMax.z < point3D.z)
+				if (this.BoundsMax.z < point.z)
 				{
-					this.BoundsMax.z = point3D.z;
+					this.BoundsMax.z = point.z;
 				}
-				else if (this.BoundsMin.z > point3D.z)
+				else if (this.BoundsMin.z > point.z)
 				{
-					this.BoundsMin.z = point3D.z;
+					this.BoundsMin.z = point.z;
 				}
 			}
 		}
