@@ -28,8 +28,8 @@ namespace norvoTia.Objects.Solid
                 i = 0;
                 while (i < second.EdgePointers2.Count)
                 {
-                    var vertex2 = second.EdgePointers2[i].FirstVertex();
-                    second.VertexList.Add(vertex2);
+                    var vertex = second.EdgePointers2[i].FirstVertex();
+                    second.VertexList.Add(vertex);
                     i++;
                 }
 
@@ -74,14 +74,14 @@ namespace norvoTia.Objects.Solid
             edge.NotifyFace(node.Face);
             // Both directions of the edge are added to the face, each tagged with intersect 2 and
             // with the node's face in hf.
-            var item = new sd3dEdgePointer(edge, true);
-            item.intersect = 2;
-            item.hf = node.OtherFace;
-            node.Face.EdgePointers.Add(item);
-            item = new sd3dEdgePointer(edge, false);
-            item.intersect = 2;
-            item.hf = node.OtherFace;
-            node.Face.EdgePointers.Add(item);
+            var pointer = new sd3dEdgePointer(edge, true);
+            pointer.intersect = 2;
+            pointer.hf = node.OtherFace;
+            node.Face.EdgePointers.Add(pointer);
+            pointer = new sd3dEdgePointer(edge, false);
+            pointer.intersect = 2;
+            pointer.hf = node.OtherFace;
+            node.Face.EdgePointers.Add(pointer);
             node.Face.IsBuilt = true;
         }
 
@@ -104,26 +104,26 @@ namespace norvoTia.Objects.Solid
             n_Edge.intersect = 2;
             n_Edge.NotifyFace(FaceB);
             n_Edge.NotifyFace(FaceA);
-            var item = new sd3dEdgePointer(n_Edge, true);
-            item.intersect = 2;
-            item.hf = FaceB;
+            var pointerA = new sd3dEdgePointer(n_Edge, true);
+            pointerA.intersect = 2;
+            pointerA.hf = FaceB;
 
-            var item1 = new sd3dEdgePointer(n_Edge, true);
-            item1.intersect = 2;
-            item1.hf = FaceA;
+            var pointerB = new sd3dEdgePointer(n_Edge, true);
+            pointerB.intersect = 2;
+            pointerB.hf = FaceA;
             n_Edge.IsFresh = true;
-            FaceA.EdgePointers.Add(item);
-            FaceB.EdgePointers.Add(item1);
+            FaceA.EdgePointers.Add(pointerA);
+            FaceB.EdgePointers.Add(pointerB);
 
-            item = new sd3dEdgePointer(n_Edge, false);
-            item.intersect = 2;
-            item.hf = FaceB;
+            pointerA = new sd3dEdgePointer(n_Edge, false);
+            pointerA.intersect = 2;
+            pointerA.hf = FaceB;
 
-            item1 = new sd3dEdgePointer(n_Edge, false);
-            item1.intersect = 2;
-            item1.hf = FaceA;
-            FaceA.EdgePointers.Add(item);
-            FaceB.EdgePointers.Add(item1);
+            pointerB = new sd3dEdgePointer(n_Edge, false);
+            pointerB.intersect = 2;
+            pointerB.hf = FaceA;
+            FaceA.EdgePointers.Add(pointerA);
+            FaceB.EdgePointers.Add(pointerB);
 
             // With State equal to 1 the end is split only if Kind is not 1. With 2
             // the end is always split, and its neighbour is split too when the neighbour has
@@ -384,7 +384,7 @@ namespace norvoTia.Objects.Solid
             // The pointer left last in EdgePointers2 of OtherFace is taken as the replacement
             // for the pointer that was split, so this read must stay after DetachEdge; reading it
             // earlier would pick up a pointer that existed before the split.
-            var item = target.OtherFace.EdgePointers2[target.OtherFace.EdgePointers2.Count - 1];
+            var replacementPointer = target.OtherFace.EdgePointers2[target.OtherFace.EdgePointers2.Count - 1];
             // Only the first LinkCount entries of Links are live. Every node that still
             // refers to the old pointer is moved to the new one, and a node sitting on the merged
             // point is also given the source vertex and its Parameter, so later ordering tests
@@ -392,7 +392,7 @@ namespace norvoTia.Objects.Solid
             for (var index = 0; index < target.LinkCount; index++)
                 if (target.EdgePointer == target.Links[index].EdgePointer)
                 {
-                    target.Links[index].EdgePointer = item;
+                    target.Links[index].EdgePointer = replacementPointer;
                     if (target.Links[index].Vertex.rationalPoint.Equal(n_Vertex.rationalPoint))
                     {
                         target.Links[index].Vertex = source.Vertex;
@@ -428,12 +428,12 @@ namespace norvoTia.Objects.Solid
             otherFirst.EdgePointer.GetEdge().CopyFlagTo(n_Edge);
             otherFirst.EdgePointer.GetEdge().CopyFlagTo(n_Edge1);
             var n_Edge2 = first.EdgePointer.GetEdge();
-            var arrayList2 = new List<sd3dFace>();
-            var index1 = 0;
-            while (index1 < n_Edge2.FacePointers.Count)
+            var edgeFaces = new List<sd3dFace>();
+            var i = 0;
+            while (i < n_Edge2.FacePointers.Count)
             {
-                arrayList2.Add(n_Edge2.FacePointers[index1].GetFace());
-                ++index1;
+                edgeFaces.Add(n_Edge2.FacePointers[i].GetFace());
+                ++i;
             }
 
             var pointer1 = otherFirst.EdgePointer;
@@ -444,15 +444,15 @@ namespace norvoTia.Objects.Solid
             // As in SplitEdgeAtVertex, the newest pointer in EdgePointers2 stands in for the split
             // pointer, so it has to be read after the three LinkEdgeToFaces calls. A node holding the
             // old first vertex is moved to the second node's vertex and position.
-            var item = otherFirst.OtherFace.EdgePointers2[otherFirst.OtherFace.EdgePointers2.Count - 1];
-            for (var index2 = 0; index2 < otherFirst.LinkCount; ++index2)
-                if (pointer1 == otherFirst.Links[index2].EdgePointer)
+            var replacementPointer = otherFirst.OtherFace.EdgePointers2[otherFirst.OtherFace.EdgePointers2.Count - 1];
+            for (var linkIndex = 0; linkIndex < otherFirst.LinkCount; ++linkIndex)
+                if (pointer1 == otherFirst.Links[linkIndex].EdgePointer)
                 {
-                    otherFirst.Links[index2].EdgePointer = item;
-                    if (otherFirst.Links[index2].Vertex == otherFirst.Vertex)
+                    otherFirst.Links[linkIndex].EdgePointer = replacementPointer;
+                    if (otherFirst.Links[linkIndex].Vertex == otherFirst.Vertex)
                     {
-                        otherFirst.Links[index2].Vertex = second.Vertex;
-                        otherFirst.Links[index2].Parameter = second.Parameter;
+                        otherFirst.Links[linkIndex].Vertex = second.Vertex;
+                        otherFirst.Links[linkIndex].Parameter = second.Parameter;
                     }
                 }
 
@@ -475,44 +475,44 @@ namespace norvoTia.Objects.Solid
             IntersectionEvents.ContourNode otherFirst, IntersectionEvents.ContourNode otherSecond, sd3dSolid solid)
         {
             var n_Edge = new sd3dEdge(otherFirst.Vertex, first.Vertex);
-            var sdEdge2 = new sd3dEdge(first.Vertex, second.Vertex);
+            var middleEdge = new sd3dEdge(first.Vertex, second.Vertex);
             var n_Edge1 = new sd3dEdge(second.Vertex, otherSecond.Vertex);
             first.Vertex.Merged = true;
             second.Vertex.Merged = true;
             n_Edge.Index = otherFirst.EdgePointer.GetEdge().Index;
             // Each new piece takes the Index and the flags of the edge it replaces, so the pieces
             // stay grouped with their original edges.
-            sdEdge2.Index = first.EdgePointer.GetEdge().Index;
+            middleEdge.Index = first.EdgePointer.GetEdge().Index;
             n_Edge1.Index = second.EdgePointer.GetEdge().Index;
             otherFirst.EdgePointer.GetEdge().CopyFlagTo(n_Edge);
-            first.EdgePointer.GetEdge().CopyFlagTo(sdEdge2);
+            first.EdgePointer.GetEdge().CopyFlagTo(middleEdge);
             second.EdgePointer.GetEdge().CopyFlagTo(n_Edge1);
 
-            int index1;
+            int i;
 
-            var arrayList1 = new List<sd3dFace>();
+            var firstEdgeFaces = new List<sd3dFace>();
             var n_Edge2 = first.EdgePointer.GetEdge();
-            for (index1 = 0; index1 < n_Edge2.FacePointers.Count; index1++) arrayList1.Add(n_Edge2.FacePointers[index1].GetFace());
+            for (i = 0; i < n_Edge2.FacePointers.Count; i++) firstEdgeFaces.Add(n_Edge2.FacePointers[i].GetFace());
 
-            var arrayList2 = new List<sd3dFace>();
+            var otherEdgeFaces = new List<sd3dFace>();
             var n_Edge3 = otherFirst.EdgePointer.GetEdge();
-            for (index1 = 0; index1 < n_Edge3.FacePointers.Count; index1++) arrayList2.Add(n_Edge3.FacePointers[index1].GetFace());
+            for (i = 0; i < n_Edge3.FacePointers.Count; i++) otherEdgeFaces.Add(n_Edge3.FacePointers[i].GetFace());
             otherFirst.EdgePointer.LinkEdgeToFaces(n_Edge);
-            otherFirst.EdgePointer.LinkEdgeToFaces(sdEdge2);
-            first.EdgePointer.LinkEdgeToFaces(sdEdge2);
+            otherFirst.EdgePointer.LinkEdgeToFaces(middleEdge);
+            first.EdgePointer.LinkEdgeToFaces(middleEdge);
             first.EdgePointer.LinkEdgeToFaces(n_Edge1);
-            sdEdge2.Marked = true;
+            middleEdge.Marked = true;
             // The nodes are retargeted between inserting the pieces and rewiring the endpoints, so
             // they already refer to the final pointer before DetachEdge runs on both edges.
-            var item = first.OtherFace.EdgePointers2[first.OtherFace.EdgePointers2.Count - 1];
-            for (index1 = 0; index1 < first.LinkCount; index1++)
-                if (first.EdgePointer == first.Links[index1].EdgePointer)
+            var replacementPointer = first.OtherFace.EdgePointers2[first.OtherFace.EdgePointers2.Count - 1];
+            for (i = 0; i < first.LinkCount; i++)
+                if (first.EdgePointer == first.Links[i].EdgePointer)
                 {
-                    first.Links[index1].EdgePointer = item;
-                    if (first.Links[index1].Vertex == first.Vertex)
+                    first.Links[i].EdgePointer = replacementPointer;
+                    if (first.Links[i].Vertex == first.Vertex)
                     {
-                        first.Links[index1].Vertex = second.Vertex;
-                        first.Links[index1].Parameter = second.Parameter;
+                        first.Links[i].Vertex = second.Vertex;
+                        first.Links[i].Parameter = second.Parameter;
                     }
                 }
 
