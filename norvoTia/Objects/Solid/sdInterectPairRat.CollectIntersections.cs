@@ -28,7 +28,7 @@ namespace norvoTia.Objects.Solid
             Line2D HitLine2D = null;
             double TempDir2D_x = 0d;
             double TempDir2D_y = 0d;
-            bool flag2 = true;
+            bool isFirstPair = true;
             sd3dFace otherFace = fLref.get_other_face_in_pointer(face);
             Rational rt_OneSideHIT1 = (Rational)(-1);
             Rational rt_OneSideHIT2 = (Rational)(-1);
@@ -46,9 +46,9 @@ namespace norvoTia.Objects.Solid
 
                     // The line directions are computed once, on the first pair accepted by the
                     // analyzer, and are then reused for every edge of the face.
-                    if (flag2)
+                    if (isFirstPair)
                     {
-                        flag2 = false;
+                        isFirstPair = false;
                         midCut = new Point3DRat((Rational)0, (Rational)0, (Rational)0);
                         TempDir = sdMath.Vector(NeedSplitLineEx[1], NeedSplitLineEx[0]);
                         TempDir2_x = HitLine.EndPoint.x - HitLine.StartPoint.x;
@@ -475,10 +475,10 @@ namespace norvoTia.Objects.Solid
             // that direction lies on side 1 of the first edge's direction, the first entry moves
             // to the end of the list, so each pair (0,1), (2,3) and so on in FindEnclosingSide
             // spans a sector of the face.
-            Point3DRat result = tmpD - bb;
-            result.Normalize();
+            Point3DRat insideDirection = tmpD - bb;
+            insideDirection.Normalize();
             Line2DRat line = new Line2DRat(new Point2DRat((Rational)0, (Rational)0), items[0].Origin.To2DRat);
-            int interVl = line.PositionOnLine(result.To2DRat);
+            int interVl = line.PositionOnLine(insideDirection.To2DRat);
             if (interVl == 1)
             {
                 AngleSortedPoint outBak = items[0];
