@@ -443,7 +443,7 @@ namespace norvoTia.Objects.Solid
 			// when a face pointer is on. This puts both orientations on the same rotational side
 			// around the edge before the angles are compared.
 			Point3DRat reverseDirection = sdMath.Vector(Vertices[1].rationalPoint, Vertices[0].rationalPoint);
-			Point3DRat pt3 = sdMath.Vector(Vertices[0].rationalPoint, Vertices[1].rationalPoint);
+			Point3DRat direction = sdMath.Vector(Vertices[0].rationalPoint, Vertices[1].rationalPoint);
 			for (int k = 0; k < count; k++)
 			{
 				Point3DRat pt;
@@ -455,7 +455,7 @@ namespace norvoTia.Objects.Solid
 				else
 				{
 					pt = b[k].GetPointOnEdge(this);
-					crossVectors[k] = sdMath.CrossProduct(pt3, pt);
+					crossVectors[k] = sdMath.CrossProduct(direction, pt);
 				}
 			}
 			b[0].GetPoint();
@@ -550,19 +550,19 @@ namespace norvoTia.Objects.Solid
 			}
 			Point3D[] crossVectors = new Point3D[b.Count];
 			int count = b.Count;
-			Point3D pt2 = sdMath.Vector(Vertices[1].rationalPoint.To3D, Vertices[0].rationalPoint.To3D);
-			Point3D pt3 = sdMath.Vector(Vertices[0].rationalPoint.To3D, Vertices[1].rationalPoint.To3D);
+			Point3D reverseDirection = sdMath.Vector(Vertices[1].rationalPoint.To3D, Vertices[0].rationalPoint.To3D);
+			Point3D direction = sdMath.Vector(Vertices[0].rationalPoint.To3D, Vertices[1].rationalPoint.To3D);
 			for (int j = 0; j < count; j++)
 			{
 				if (b[j].IsOn())
 				{
 					pt = b[j].GetPointOnEdge(this).To3D;
-					crossVectors[j] = sdMath.CrossProduct(pt2, pt);
+					crossVectors[j] = sdMath.CrossProduct(reverseDirection, pt);
 				}
 				else
 				{
 					pt = b[j].GetPointOnEdge(this).To3D;
-					crossVectors[j] = sdMath.CrossProduct(pt3, pt);
+					crossVectors[j] = sdMath.CrossProduct(direction, pt);
 				}
 			}
 			b[0].GetPoint();

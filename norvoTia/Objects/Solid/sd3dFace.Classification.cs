@@ -506,12 +506,12 @@ namespace norvoTia.Objects.Solid
 			{
 				// An empty array leads to a division by zero. If that division throws, the
 				// exception is swallowed and the zero point is returned.
-				decimal d = points.Length;
-				for (int i = 0; i < (int)d; i++)
+				decimal count = points.Length;
+				for (int i = 0; i < (int)count; i++)
 				{
 					average += points[i];
 				}
-				average /= (Rational)d;
+				average /= (Rational)count;
 			}
 			catch
 			{
