@@ -131,7 +131,7 @@ namespace Circles
 		/// Adds only the first vertex, moved into display space, as the tangent point; this throws
 		/// if VertexList is empty.
 		/// </summary>
-		internal override void AppendTangentPoints(Point3DList points)
+		internal override void AppendCenterPoints(Point3DList points)
 		{
 			var dCircle = (norvoTia.Objects.sdCircle) pObj;
 

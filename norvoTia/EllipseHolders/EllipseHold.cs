@@ -163,7 +163,7 @@ namespace EllipseHolders
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal override void AppendTangentPoints(Point3DList points)
+		internal override void AppendCenterPoints(Point3DList points)
 		{
 			sdEllipse sdEllipse = this.pObj as sdEllipse;
 			Point3D[] array = new Point3D[1];

@@ -1717,13 +1717,13 @@ namespace norvoTia.Objects
 
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal override void AppendTangentPoints(Point3DList pList)
+		internal override void AppendCenterPoints(Point3DList pList)
 		{
 			pList.Add(this.center);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal override void AppendNearestPoints(Point3DList pList)
+		internal override void AppendMidPoints(Point3DList pList)
 		{
 			pList.Add(this.mCopyPoint1);
 		}

@@ -110,7 +110,7 @@ namespace norvoTia.Objects
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal override void AppendNearestPoints(Point3DList pList)
+        internal override void AppendMidPoints(Point3DList pList)
         {
             Point3D mid = this.VertexList[0].midPoint(this.VertexList[1]);
             pList.Add(mid);

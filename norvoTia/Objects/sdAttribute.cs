@@ -36,7 +36,7 @@ namespace norvoTia.Objects
         {
             _tag = "";
             _prompt = "";
-            // Created with a capacity of one, yet AppendNearestPoints reads indexes 0 and 1, so a
+            // Created with a capacity of one, yet AppendMidPoints reads indexes 0 and 1, so a
             // second vertex must be added before that call.
             this.VertexList = new Point3DList(1);
             Counter++;
@@ -49,7 +49,7 @@ namespace norvoTia.Objects
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal override void AppendNearestPoints(Point3DList pList)
+        internal override void AppendMidPoints(Point3DList pList)
         {
             // Only the midpoint of the first two vertices is offered as a snap point.
             Point3D p = VertexList[0].midPoint(VertexList[1]);

@@ -919,28 +919,28 @@ namespace norvoTia.Objects
         {
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal virtual void AppendSnapPoints(Point3DList pList)
+        internal virtual void AppendQuadrantPoints(Point3DList pList)
         { }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal virtual void AppendEndPoints(Point3DList pList)
+        internal virtual void AppendNodePoints(Point3DList pList)
+        { }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal virtual void AppendInsertionPoints(Point3DList pList)
+        { }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal virtual void AppendTangentPoints(Point3DList pList)
+        { }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal virtual void AppendPerpendicularPoints(Point3DList pList)
+        { }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal virtual void AppendNearestPoints(Point3DList pList, Point2D pt)
         { }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal virtual void AppendMidPoints(Point3DList pList)
         { }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal virtual void AppendQuadrantPoints(Point3DList pList)
-        { }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal virtual void AppendCenterPoints(Point3DList pList)
-        { }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal virtual void AppendIntersectionPoints(Point3DList pList, Point2D pt)
-        { }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal virtual void AppendNearestPoints(Point3DList pList)
-        { }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal virtual void AppendTangentPoints(Point3DList pList)
         { }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -413,7 +413,7 @@ namespace norvoTia.Objects
         ///  포인트 리스트 전달
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        internal override void AppendSnapPoints(Point3DList pList)
+        internal override void AppendQuadrantPoints(Point3DList pList)
         {
             pList.Add(VertexList[1]);
             pList.Add(VertexList[2]);
@@ -425,7 +425,7 @@ namespace norvoTia.Objects
         ///  Pick 포인트 리스트 전달
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        internal override void AppendIntersectionPoints(Point3DList pList, Point2D pt)
+        internal override void AppendNearestPoints(Point3DList pList, Point2D pt)
         {
             // The intersections are searched along the line from the last snap point to the picked
             // map position.
@@ -462,7 +462,7 @@ namespace norvoTia.Objects
         ///  Trim Point List를 전달
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        internal override void AppendQuadrantPoints(Point3DList pList)
+        internal override void AppendTangentPoints(Point3DList pList)
         {
             Point3D ptS = Document.LastSnapPoint;
             Point3D ptD = this.Center;
@@ -1456,7 +1456,7 @@ namespace norvoTia.Objects
         ///  중점 값을 Point 리스트에 추가
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        internal override void AppendTangentPoints(Point3DList pList)
+        internal override void AppendCenterPoints(Point3DList pList)
         {
             pList.Add(VertexList[0]);
         }

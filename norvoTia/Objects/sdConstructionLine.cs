@@ -97,10 +97,9 @@ namespace norvoTia.Objects
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal override void AppendNearestPoints(Point3DList pList)
+		internal override void AppendMidPoints(Point3DList pList)
 		{
-			// The nearest-point candidate is the midpoint of the base and the first handle, not a
-			// point projected onto the infinite line.
+			// The midpoint snap of an infinite line is the midpoint of the base and the first handle.
 			Point3D midPoint = base.VertexList[0].midPoint(base.VertexList[1]);
 			pList.Add(midPoint);
 		}

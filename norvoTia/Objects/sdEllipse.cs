@@ -439,7 +439,7 @@ namespace norvoTia.Objects
 		/// defines handles of ellipse entity
 		/// </summary>
 		/// <param name="pList"></param>
-		internal override void AppendSnapPoints(Point3DList pList)
+		internal override void AppendQuadrantPoints(Point3DList pList)
 		{
 			pList.Add(this.VertexList[1]);
 			pList.Add(this.VertexList[2]);
@@ -452,7 +452,7 @@ namespace norvoTia.Objects
 		/// </summary>
 		/// <param name="pList"></param>
 		/// <param name="pt"></param>
-		internal override void AppendIntersectionPoints(Point3DList pList, Point2D pt)
+		internal override void AppendNearestPoints(Point3DList pList, Point2D pt)
 		{
 			Point3D cPt = Document.GetMapPoint(pt, false);
 
@@ -1764,7 +1764,7 @@ namespace norvoTia.Objects
 			}
 		}
 
-		internal override void AppendTangentPoints(Point3DList pList)
+		internal override void AppendCenterPoints(Point3DList pList)
 		{
 			pList.Add(VertexList[0]);
 		}

@@ -2157,7 +2157,7 @@ namespace norvoTia.Objects
             EndMoveMotion(undo);
         }
 
-        internal override void AppendMidPoints(norvoTia.sdGeometry.Point3DList pList)
+        internal override void AppendInsertionPoints(norvoTia.sdGeometry.Point3DList pList)
         {
             pList.Add(VertexList[0]);
         }

@@ -188,7 +188,7 @@ namespace norvoTia.Objects
             return ObjList;
         }
 
-        internal override void AppendNearestPoints(Point3DList pList)
+        internal override void AppendMidPoints(Point3DList pList)
         {
             Point3D middle = this.VertexList[0].midPoint(this.VertexList[1]);
             pList.Add(middle);
@@ -639,7 +639,7 @@ namespace norvoTia.Objects
             }
         }
 
-        internal override void AppendIntersectionPoints(Point3DList pList, Point2D pt)
+        internal override void AppendNearestPoints(Point3DList pList, Point2D pt)
         {
             Point3D p3 = Document.GetMapPoint(pt, false);
             Line2D ln2d = new Line2D();
@@ -648,7 +648,7 @@ namespace norvoTia.Objects
             pList.Add(ln2d.MapPointToLine(p3).To3D);
         }
 
-        internal override void AppendCenterPoints(Point3DList pList)
+        internal override void AppendPerpendicularPoints(Point3DList pList)
         {
             Line3D ln = new Line3D(this.VertexList[0], this.VertexList[1]);
             pList.Add(ln.MapPointToLine(Document.LastSnapPoint, Document.ActiveView.AxisZ));

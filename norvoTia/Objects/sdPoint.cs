@@ -691,7 +691,7 @@ namespace norvoTia.Objects
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal override void AppendEndPoints(Point3DList pList)
+        internal override void AppendNodePoints(Point3DList pList)
         {
             pList.Add(VertexList[0]);
         }

@@ -205,7 +205,7 @@ if(IsEffectivelyFrozen())
             points.AddRange(dd);
         }
 
-        internal override void AppendNearestPoints(Point3DList points)
+        internal override void AppendMidPoints(Point3DList points)
         {
 
 

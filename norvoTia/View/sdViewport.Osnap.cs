@@ -97,7 +97,7 @@ namespace norvoTia.View
 				    Objects.sdBase entity = selObjs[i] as Objects.sdBase;
 				    if (entity != null)
 				    {
-					    entity.AppendTangentPoints(centerPoints);
+					    entity.AppendCenterPoints(centerPoints);
 				    }
 				    i++;
 			    }
@@ -133,7 +133,7 @@ namespace norvoTia.View
 				    Objects.sdBase entity = selObjs[i] as Objects.sdBase;
 				    if (entity != null)
 				    {
-					    entity.AppendNearestPoints(midPoints);
+					    entity.AppendMidPoints(midPoints);
 				    }
 				    else
 				    {
@@ -174,7 +174,7 @@ namespace norvoTia.View
 				    Objects.sdBase entity = selObjs[i] as Objects.sdBase;
 				    if (entity != null)
 				    {
-					    entity.AppendQuadrantPoints(tangentPoints);
+					    entity.AppendTangentPoints(tangentPoints);
 				    }
 				    i++;
 			    }
@@ -210,7 +210,7 @@ namespace norvoTia.View
 				    Objects.sdBase entity = selObjs[i] as Objects.sdBase;
 				    if (entity != null)
 				    {
-					    entity.AppendCenterPoints(perpendicularPoints);
+					    entity.AppendPerpendicularPoints(perpendicularPoints);
 				    }
 				    i++;
 			    }
@@ -248,7 +248,7 @@ namespace norvoTia.View
 				    {
 					    // Unlike the other passes, this call is given the cursor position, so the
 					    // candidates it returns depend on where p is.
-					    entity.AppendIntersectionPoints(nearestPoints, p);
+					    entity.AppendNearestPoints(nearestPoints, p);
 				    }
 				    i++;
 			    }
@@ -294,7 +294,7 @@ namespace norvoTia.View
 					    global::norvoTia.Objects.sdInsert sdInsert = (selObjs[i] as sdHoldObj).topParent as global::norvoTia.Objects.sdInsert;
 					    if (sdInsert != null)
 					    {
-						    sdInsert.AppendMidPoints(insertionPoints);
+						    sdInsert.AppendInsertionPoints(insertionPoints);
 					    }
 				    }
 				    i++;
@@ -331,7 +331,7 @@ namespace norvoTia.View
 				    Objects.sdBase entity = selObjs[i] as Objects.sdBase;
 				    if (entity != null)
 				    {
-					    entity.AppendEndPoints(nodePoints);
+					    entity.AppendNodePoints(nodePoints);
 				    }
 				    i++;
 			    }
@@ -367,7 +367,7 @@ namespace norvoTia.View
 				    Objects.sdBase entity = selObjs[i] as Objects.sdBase;
 				    if (entity != null)
 				    {
-					    entity.AppendSnapPoints(quadrantPoints);
+					    entity.AppendQuadrantPoints(quadrantPoints);
 				    }
 				    i++;
 			    }

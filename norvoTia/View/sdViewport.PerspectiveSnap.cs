@@ -690,7 +690,7 @@ namespace norvoTia.View
 
                 for (int j = 0; j < pList.Count; j++)
                 {
-                    (pList[j] as norvoTia.Objects.sdBase).AppendTangentPoints(snapPoints);
+                    (pList[j] as norvoTia.Objects.sdBase).AppendCenterPoints(snapPoints);
 
                 }
 
@@ -723,7 +723,7 @@ namespace norvoTia.View
 
                 for (int j = 0; j < pList.Count; j++)
                 {
-                    (pList[j] as norvoTia.Objects.sdBase).AppendNearestPoints(snapPoints);
+                    (pList[j] as norvoTia.Objects.sdBase).AppendMidPoints(snapPoints);
 
                 }
 

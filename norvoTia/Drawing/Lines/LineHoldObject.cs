@@ -251,7 +251,7 @@ namespace Drawing.Lines
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal override void AppendNearestPoints(Point3DList s)
+        internal override void AppendMidPoints(Point3DList s)
         {
             sdLine sl = this.pObj as sdLine;
             Point3D[] polyline3d = new Point3D[2];
@@ -292,7 +292,7 @@ namespace Drawing.Lines
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal override void AppendIntersectionPoints(Point3DList pList, Point2D pt)
+        internal override void AppendNearestPoints(Point3DList pList, Point2D pt)
         {
             sdLine xl = this.pObj as sdLine;
             Point3D[] polyline3d = new Point3D[2];
