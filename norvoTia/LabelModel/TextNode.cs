@@ -628,35 +628,35 @@ namespace LabelModel
 			double  g, norvoTia.Main.sdDrawArea h, sdTextStyle i)
 		{
 			// text, insertion point, height and rotation are same as acad
-			sdText text1 = new sdText(a, b);
-			text1.document = h;
-			text1.SetTextStyle(i);
-			text1.WidthScale = d;
+			sdText text = new sdText(a, b);
+			text.document = h;
+			text.SetTextStyle(i);
+			text.WidthScale = d;
 			// A height of 0 means the draw area's active text height. A rotation of 0 leaves the
 			// default untouched.
 			if (c == 0)
 			{
-				text1.TextHeight = h.ActiveTextHeight;
+				text.TextHeight = h.ActiveTextHeight;
 			}
 			else
 			{
-				text1.TextHeight = c;
+				text.TextHeight = c;
 			}
-			text1.HorizJustification = e;
-			text1.VertJustification = f;
-			text1.ResetAxes();
+			text.HorizJustification = e;
+			text.VertJustification = f;
+			text.ResetAxes();
 			for (int ss = 0; ss < 4; ss++)
 			{
-				text1.ocsPoints[ss].X += b.X;
-				text1.ocsPoints[ss].Y += b.Y;
-				text1.ocsPoints[ss].Z += b.Z;
+				text.ocsPoints[ss].X += b.X;
+				text.ocsPoints[ss].Y += b.Y;
+				text.ocsPoints[ss].Z += b.Z;
 			}
-			text1.VertexList[0] = b;
+			text.VertexList[0] = b;
 			if (g != 0)
-				text1.Rotation = g;
-			text1.Regen();
+				text.Rotation = g;
+			text.Regen();
 
-			return text1;
+			return text;
 		}
 
 		// UpdateColor
@@ -948,7 +948,7 @@ namespace LabelModel
 						for (int j = 0; j < Lines[i].labels.Count; j++)
 						{
 							sdBitmapText bt = Lines[i].labels[j].BitmapText;
-							string str = bt.Text;
+							string savedText = bt.Text;
 							if (j == Lines[i].labels.Count-1)
 								bt.Text = bt.Text.Replace(StringTable.GetString2(90), "");
 							sdBox box;
@@ -959,7 +959,7 @@ namespace LabelModel
 								pl2.Add(box.min);
 							}
 							if (j == Lines[i].labels.Count-1)
-								bt.Text = str;
+								bt.Text = savedText;
 						}
 						sdBox box2 = new sdBox();
 						box2.SetBoundingBox(pl2, pl2.Count);

@@ -32,8 +32,8 @@ namespace norvoTia.View
 		    // WorldPoint keeps whatever value it had before.
 		    this.DrawArea.Osnap.Type = OSnapType.none;
 		    int i;
-		    Point3D point3D;
-		    sdGeometry.Point2D point2D;
+		    Point3D windowPoint;
+		    sdGeometry.Point2D windowPoint2D;
 		    // bestDistance holds the best screen distance found so far, in window pixels, and is shared by
 		    // every snap kind below. A later kind replaces the current pick only when it is
 		    // strictly closer. On a tie, the kind tested earlier wins, so changing the order of
@@ -67,9 +67,9 @@ namespace norvoTia.View
 			    {
 				    // Candidates are compared on screen, after projecting each one to window
 				    // coordinates. WorldPoint still records the unprojected world point.
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(endPoints[j]);
-				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double distance = point2D.Distance(p);
+				    windowPoint = this.DrawArea.Renderer.GetWindowPointEx(endPoints[j]);
+				    windowPoint2D = new global::norvoTia.sdGeometry.Point2D(windowPoint.X, windowPoint.Y);
+				    double distance = windowPoint2D.Distance(p);
 				    if (isFirst)
 				    {
 					    bestDistance = distance;
@@ -103,9 +103,9 @@ namespace norvoTia.View
 			    }
 			    for (int j = 0; j < centerPoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(centerPoints[j]);
-				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double distance = point2D.Distance(p);
+				    windowPoint = this.DrawArea.Renderer.GetWindowPointEx(centerPoints[j]);
+				    windowPoint2D = new global::norvoTia.sdGeometry.Point2D(windowPoint.X, windowPoint.Y);
+				    double distance = windowPoint2D.Distance(p);
 				    if (isFirst)
 				    {
 					    bestDistance = distance;
@@ -143,9 +143,9 @@ namespace norvoTia.View
 			    }
 			    for (int j = 0; j < midPoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(midPoints[j]);
-				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double distance = point2D.Distance(p);
+				    windowPoint = this.DrawArea.Renderer.GetWindowPointEx(midPoints[j]);
+				    windowPoint2D = new global::norvoTia.sdGeometry.Point2D(windowPoint.X, windowPoint.Y);
+				    double distance = windowPoint2D.Distance(p);
 				    if (isFirst)
 				    {
 					    bestDistance = distance;
@@ -180,9 +180,9 @@ namespace norvoTia.View
 			    }
 			    for (int j = 0; j < tangentPoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(tangentPoints[j]);
-				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double distance = point2D.Distance(p);
+				    windowPoint = this.DrawArea.Renderer.GetWindowPointEx(tangentPoints[j]);
+				    windowPoint2D = new global::norvoTia.sdGeometry.Point2D(windowPoint.X, windowPoint.Y);
+				    double distance = windowPoint2D.Distance(p);
 				    if (isFirst)
 				    {
 					    bestDistance = distance;
@@ -216,9 +216,9 @@ namespace norvoTia.View
 			    }
 			    for (int j = 0; j < perpendicularPoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(perpendicularPoints[j]);
-				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double distance = point2D.Distance(p);
+				    windowPoint = this.DrawArea.Renderer.GetWindowPointEx(perpendicularPoints[j]);
+				    windowPoint2D = new global::norvoTia.sdGeometry.Point2D(windowPoint.X, windowPoint.Y);
+				    double distance = windowPoint2D.Distance(p);
 				    if (isFirst)
 				    {
 					    bestDistance = distance;
@@ -254,9 +254,9 @@ namespace norvoTia.View
 			    }
 			    for (int j = 0; j < nearestPoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(nearestPoints[j]);
-				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double distance = point2D.Distance(p);
+				    windowPoint = this.DrawArea.Renderer.GetWindowPointEx(nearestPoints[j]);
+				    windowPoint2D = new global::norvoTia.sdGeometry.Point2D(windowPoint.X, windowPoint.Y);
+				    double distance = windowPoint2D.Distance(p);
 				    // The nearest pass is the only one that rejects points farther than inRange
 				    // pixels from the cursor. Every other kind can snap to a point at any
 				    // distance, as long as its object is in selObjs.
@@ -301,9 +301,9 @@ namespace norvoTia.View
 			    }
 			    for (int j = 0; j < insertionPoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(insertionPoints[j]);
-				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double distance = point2D.Distance(p);
+				    windowPoint = this.DrawArea.Renderer.GetWindowPointEx(insertionPoints[j]);
+				    windowPoint2D = new global::norvoTia.sdGeometry.Point2D(windowPoint.X, windowPoint.Y);
+				    double distance = windowPoint2D.Distance(p);
 				    if (isFirst)
 				    {
 					    bestDistance = distance;
@@ -337,9 +337,9 @@ namespace norvoTia.View
 			    }
 			    for (int j = 0; j < nodePoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(nodePoints[j]);
-				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double distance = point2D.Distance(p);
+				    windowPoint = this.DrawArea.Renderer.GetWindowPointEx(nodePoints[j]);
+				    windowPoint2D = new global::norvoTia.sdGeometry.Point2D(windowPoint.X, windowPoint.Y);
+				    double distance = windowPoint2D.Distance(p);
 				    if (isFirst)
 				    {
 					    bestDistance = distance;
@@ -373,9 +373,9 @@ namespace norvoTia.View
 			    }
 			    for (int j = 0; j < quadrantPoints.Count; j++)
 			    {
-				    point3D = this.DrawArea.Renderer.GetWindowPointEx(quadrantPoints[j]);
-				    point2D = new global::norvoTia.sdGeometry.Point2D(point3D.X, point3D.Y);
-				    double distance = point2D.Distance(p);
+				    windowPoint = this.DrawArea.Renderer.GetWindowPointEx(quadrantPoints[j]);
+				    windowPoint2D = new global::norvoTia.sdGeometry.Point2D(windowPoint.X, windowPoint.Y);
+				    double distance = windowPoint2D.Distance(p);
 				    if (isFirst)
 				    {
 					    bestDistance = distance;
@@ -402,16 +402,16 @@ namespace norvoTia.View
             // The four anchors are transformed in place. Anchors[3] serves as the origin, and
             // Anchors[0..2] are the axis tips that the vectors below are measured from.
             sdMatrix.TransFormPts(this.Anchors, TransformMatrix, 4);
-            Point3D point3D = new Point3D(0.0, 0.0, 0.0);
-            Point3D point3D2 = new Point3D(0.0, 0.0, 0.0);
-            Point3D point3D3 = new Point3D(0.0, 0.0, 0.0);
+            Point3D xAxis = new Point3D(0.0, 0.0, 0.0);
+            Point3D yAxis = new Point3D(0.0, 0.0, 0.0);
+            Point3D zAxis = new Point3D(0.0, 0.0, 0.0);
             this.UCSform.SetIdentity();
-            point3D = sdMath.Vector(this.Anchors[0], this.Anchors[3]);
-            point3D2 = sdMath.Vector(this.Anchors[1], this.Anchors[3]);
-            point3D3 = sdMath.Vector(this.Anchors[2], this.Anchors[3]);
-            point3D.Normalize();
-            point3D2.Normalize();
-            point3D3.Normalize();
+            xAxis = sdMath.Vector(this.Anchors[0], this.Anchors[3]);
+            yAxis = sdMath.Vector(this.Anchors[1], this.Anchors[3]);
+            zAxis = sdMath.Vector(this.Anchors[2], this.Anchors[3]);
+            xAxis.Normalize();
+            yAxis.Normalize();
+            zAxis.Normalize();
             // CameraMatrix is rebuilt only after the anchors have moved, so it reflects the
             // transformed state.
             this.CameraMatrix = this.GetMatrix();
@@ -450,20 +450,20 @@ namespace norvoTia.View
 
             m.TransFormPts(this.Anchors);
 
-            Point3D point3D = new Point3D(0.0, 0.0, 0.0);
-            Point3D point3D2 = new Point3D(0.0, 0.0, 0.0);
-            Point3D point3D3 = new Point3D(0.0, 0.0, 0.0);
+            Point3D xAxis = new Point3D(0.0, 0.0, 0.0);
+            Point3D yAxis = new Point3D(0.0, 0.0, 0.0);
+            Point3D zAxis = new Point3D(0.0, 0.0, 0.0);
             this.UCSform.SetIdentity();
             // Each axis direction is taken from the origin anchor (index 3) to one of the tip
             // anchors. The directions are normalized, so UCSform ends up holding unit axes even if
             // the transform scaled the anchors.
-            point3D = sdMath.Vector(this.Anchors[0], this.Anchors[3]);
-            point3D2 = sdMath.Vector(this.Anchors[1], this.Anchors[3]);
-            point3D3 = sdMath.Vector(this.Anchors[2], this.Anchors[3]);
-            point3D.Normalize();
-            point3D2.Normalize();
-            point3D3.Normalize();
-            this.UCSform.SetMatrix(point3D, point3D2, point3D3);
+            xAxis = sdMath.Vector(this.Anchors[0], this.Anchors[3]);
+            yAxis = sdMath.Vector(this.Anchors[1], this.Anchors[3]);
+            zAxis = sdMath.Vector(this.Anchors[2], this.Anchors[3]);
+            xAxis.Normalize();
+            yAxis.Normalize();
+            zAxis.Normalize();
+            this.UCSform.SetMatrix(xAxis, yAxis, zAxis);
         }
 
         /// <summary>
@@ -645,12 +645,12 @@ namespace norvoTia.View
             // Depth is cleared so that points at different depths are compared on the same plane
             // as the centre, which was also computed at Z 0.
             windowPointEx.Z = 0.0;
-            Point3D windowPointEx2 = window.GetWorldPointEx(windowPointEx);
+            Point3D worldPoint = window.GetWorldPointEx(windowPointEx);
             // The visibility test is a circle, not a rectangle. mul widens the radius in world
             // units, and a point exactly on the edge counts as inside.
-            double num = this.ViewRadius + mul;
-            double num2 = this.CenterWorld.Distance(windowPointEx2);
-            return num2 <= num;
+            double radius = this.ViewRadius + mul;
+            double distance = this.CenterWorld.Distance(worldPoint);
+            return distance <= radius;
         }
 
         // get vertical and horizontal point, convenience for drawing line
