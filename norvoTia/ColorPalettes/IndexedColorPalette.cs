@@ -410,8 +410,8 @@ namespace ColorPalettes
 			// The start value of 100 is above the largest possible distance of 3.0, so the first
 			// entry always replaces it and the result is always 0..255. Index 0 is returned only
 			// when entry 0 is the closest.
-			double num1 = 100;
-			int num2 = 0;
+			double bestDistance = 100;
+			int bestIndex = 0;
 			
 			// Entries are read by the keys 0 through 255 in order, so a missing key makes the
 			// Color cast throw; FillColorTable must always add all 256 keys. A strict "<" keeps
@@ -427,20 +427,20 @@ namespace ColorPalettes
 				// from 0 to 3 and alpha is ignored. For example, (200,0,0) against entry 1
 				// (255,0,0) gives 55/255 ≈ 0.216. Against entry 12 (204,0,0) it gives 4/255 ≈
 				// 0.016, so 12 wins.
-				double num = (
+				double distance = (
 					(Math.Abs(col.R - color.R) / 255.0) +
 					(Math.Abs(col.G - color.G) / 255.0) +
 					(Math.Abs(col.B - color.B) / 255.0)
 					);
 
-				if (num < num1)
+				if (distance < bestDistance)
 				{
-					num2 = i;
-					num1 = num;
+					bestIndex = i;
+					bestDistance = distance;
 				}
 			}
 			
-			return num2;
+			return bestIndex;
 
 		}
 

@@ -290,8 +290,8 @@ namespace Localization
             System.IO.StreamReader sr = new System.IO.StreamReader(path);
             String line = "";
             List<String> strList = new List<String>();
-            List<String> strList1 = new List<String>();
-            String str1;
+            List<String> translationList = new List<String>();
+            String translation;
             while ((line = sr.ReadLine()) != null)
             {
                 // Lines starting with '#' are comments; blank lines fall through and are dropped
@@ -306,16 +306,16 @@ namespace Localization
                     {
                         // The marker is removed rather than turned into a line break, so
                         // multi-line values are joined into one line.
-                        str1 = strArr[1].Replace("$eoln$", "");
-                        str1 = str1.Replace("'", "");       // 替换掉单引号
+                        translation = strArr[1].Replace("$eoln$", "");
+                        translation = translation.Replace("'", "");       // 替换掉单引号
                         // Hashtable.Add throws on a duplicate key, so a file that repeats a name
                         // (after lower-casing) aborts the load partway, leaving the reader open
                         // and the table half filled.
-                        translations.Add(strArr[0].ToLower(), str1.ToLower());
+                        translations.Add(strArr[0].ToLower(), translation.ToLower());
                         // The two lists are kept in step with the table so the output below can
                         // list entries in file order, which the Hashtable does not preserve.
                         strList.Add(strArr[0].ToLower());
-                        strList1.Add(str1.ToLower());
+                        translationList.Add(translation.ToLower());
                     }
                 }
 
@@ -333,7 +333,7 @@ namespace Localization
                 // pair "line","abc" is written as translations.Add(@"line",@"abc"); single quotes
                 // were stripped earlier, but a double quote in the data would end the verbatim
                 // string.
-                sw.WriteLine("translations.Add(@" + "\"" + strList[i] + "\"" + "," + "@" + "\"" + strList1[i] + "\"" + ");");
+                sw.WriteLine("translations.Add(@" + "\"" + strList[i] + "\"" + "," + "@" + "\"" + translationList[i] + "\"" + ");");
             }
             sw.Close();
         }

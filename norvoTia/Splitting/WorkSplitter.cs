@@ -24,20 +24,20 @@ namespace Splitting
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static Regeneration.RegenWorker[] SplitIntoBatches(List<sdBase> other, int cpu)
     {
-      int num1 = other.Count / cpu;
+      int batchSize = other.Count / cpu;
       Regeneration.RegenWorker[] workers = new Regeneration.RegenWorker[cpu];
-      int index1 = 0;
+      int startIndex = 0;
       List<sdBase> a = new List<sdBase>();
-      for (int index2 = 0; index2 < cpu - 1; ++index2)
+      for (int workerIndex = 0; workerIndex < cpu - 1; ++workerIndex)
       {
         // Reusing one list is valid only because each RegenWorker copies it in its constructor.
         a.Clear();
-        a.AddRange(other.GetRange(index1, num1));
-        workers[index2] = new Regeneration.RegenWorker(a);
-        index1 += num1;
+        a.AddRange(other.GetRange(startIndex, batchSize));
+        workers[workerIndex] = new Regeneration.RegenWorker(a);
+        startIndex += batchSize;
       }
       a.Clear();
-      a.AddRange(other.GetRange(index1, other.Count - index1));
+      a.AddRange(other.GetRange(startIndex, other.Count - startIndex));
       workers[cpu - 1] = new Regeneration.RegenWorker(a);
       return workers;
     }

@@ -65,10 +65,10 @@ namespace TrimTools
 		{
 			// The pick tolerance is twice the normal selection range, so a click near a thin edge
 			// still finds an object.
-			sdBase obj = v.SelectTopObject(new Point2D(e.X, e.Y), v.GlobalVisualProperty.GetPickTolerance() * 2);
-			if (obj != null)
+			sdBase target = v.SelectTopObject(new Point2D(e.X, e.Y), v.GlobalVisualProperty.GetPickTolerance() * 2);
+			if (target != null)
 			{
-				TrimObject(obj, v, new Point2D(e.X, e.Y));
+				TrimObject(target, v, new Point2D(e.X, e.Y));
 			}
 		}
 		/// <summary>
@@ -113,8 +113,8 @@ namespace TrimTools
 				{
 					for (var j = 0; j < trimFromObjects.Count; j++)
 					{
-						var obj2 = trimFromObjects[j] as sdSelectBase;
-						boundaryLines[i].AddSnapPoints(obj2, trimToContents);
+						var cutter = trimFromObjects[j] as sdSelectBase;
+						boundaryLines[i].AddSnapPoints(cutter, trimToContents);
 					}
 				}
 			}
@@ -143,8 +143,8 @@ namespace TrimTools
 				}
 				for (var i = 0; i < trimFromObjects.Count; i++)
 				{
-					var obj2 = trimFromObjects[i] as sdSelectBase;
-					boundaryObj.AddSnapPoints(obj2, trimToContents);
+					var cutter = trimFromObjects[i] as sdSelectBase;
+					boundaryObj.AddSnapPoints(cutter, trimToContents);
 				}
 			}
 			var points = new Point3DList();
@@ -155,8 +155,8 @@ namespace TrimTools
 			// Intersections are gathered first, but only objects that implement ITrim can be cut.
 			if (!(boundaryObj is ITrim)) return;
 			// Trim takes world coordinates, so the screen click is mapped with depth 0.
-			var point2 = v.GetWorldPoint(new Point3D(point.x, point.y, 0));
-			var newAdded = (boundaryObj as ITrim).Trim(points, point2);
+			var worldPoint = v.GetWorldPoint(new Point3D(point.x, point.y, 0));
+			var newAdded = (boundaryObj as ITrim).Trim(points, worldPoint);
 			// A null or empty result leaves the drawing and TrimObjects unchanged.
 			if (newAdded != null && newAdded.Count > 0)
 			{
