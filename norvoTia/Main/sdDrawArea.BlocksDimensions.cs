@@ -25,7 +25,7 @@ namespace norvoTia.Main
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Purge()
         {
-            ArrayList list = new ArrayList();
+            ArrayList purged = new ArrayList();
 
             List<sdBlock> blocks = new List<sdBlock>();
             List<sdDimStyle> dimStyles = new List<sdDimStyle>();
@@ -36,34 +36,34 @@ namespace norvoTia.Main
             // The same ArrayList variable is reassigned to each table's Purge result in turn. Each
             // loop copies that result into a typed list before the next call replaces it; an entry
             // that is not of the expected type is added as null by the as-cast.
-            list = Blocks.Purge();
-            for (int i = 0; i < list.Count; i++)
+            purged = Blocks.Purge();
+            for (int i = 0; i < purged.Count; i++)
             {
-                blocks.Add(list[i] as sdBlock);
+                blocks.Add(purged[i] as sdBlock);
             }
 
-            list = DimStyles.Purge();
-            for (int i = 0; i < list.Count; i++)
+            purged = DimStyles.Purge();
+            for (int i = 0; i < purged.Count; i++)
             {
-                dimStyles.Add(list[i] as sdDimStyle);
+                dimStyles.Add(purged[i] as sdDimStyle);
             }
 
-            list = Layers.Purge();
-            for (int i = 0; i < list.Count; i++)
+            purged = Layers.Purge();
+            for (int i = 0; i < purged.Count; i++)
             {
-                layers.Add(list[i] as sdLayer);
+                layers.Add(purged[i] as sdLayer);
             }
 
-            list = LineTypes.Purge();
-            for (int i = 0; i < list.Count; i++)
+            purged = LineTypes.Purge();
+            for (int i = 0; i < purged.Count; i++)
             {
-                lineTypes.Add(list[i] as sdLineType);
+                lineTypes.Add(purged[i] as sdLineType);
             }
 
-            list = TextStyles.Purge();
-            for (int i = 0; i < list.Count; i++)
+            purged = TextStyles.Purge();
+            for (int i = 0; i < purged.Count; i++)
             {
-                textStyles.Add(list[i] as sdTextStyle);
+                textStyles.Add(purged[i] as sdTextStyle);
             }
 
             // All five purged sets go into one operation, so one Register call records the whole
@@ -93,8 +93,8 @@ namespace norvoTia.Main
             // The first Int32 of the file picks the reader: 1 selects the legacy layout and 2 the
             // settings layout. Any other value reads nothing further, so every collection stays as
             // cleared above.
-            int num = binaryReader.ReadInt32();
-            switch (num)
+            int formatVersion = binaryReader.ReadInt32();
+            switch (formatVersion)
             {
                 case 1:
                     this.ReadDocument(binaryReader);
@@ -266,7 +266,7 @@ namespace norvoTia.Main
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void ExplodeBlocks(List<sdBase> objects)
         {
-            List<sdBase> list = new List<sdBase>();
+            List<sdBase> explodedObjects = new List<sdBase>();
             for (int i = 0; i < objects.Count; i++)
             {
                 IExplodeBlock expandable = objects[i] as IExplodeBlock;
@@ -274,25 +274,25 @@ namespace norvoTia.Main
                 {
                     // The explode call returns null when nothing comes out, and that object then
                     // adds nothing to the replacement list.
-                    List<sdBase> list2 = expandable.ExplodeBlock(true);
-                    if (list2 != null)
+                    List<sdBase> pieces = expandable.ExplodeBlock(true);
+                    if (pieces != null)
                     {
-                        list.AddRange(list2);
+                        explodedObjects.AddRange(pieces);
                     }
                 }
             }
             // Exploded pieces are regenerated before the swap so that the objects going into the
             // document already have their geometry computed.
-            for (int j = 0; j < list.Count; j++)
+            for (int j = 0; j < explodedObjects.Count; j++)
             {
-                if (list[j] is IRegenAll)
+                if (explodedObjects[j] is IRegenAll)
                 {
-                    (list[j] as IRegenAll).RegenAll();
+                    (explodedObjects[j] as IRegenAll).RegenAll();
                 }
             }
             // The swap registers the exchange of the original objects for their exploded pieces.
             // Selections are reset afterwards.
-            SwapObjectsAction swapObjectsAction = new SwapObjectsAction(objects, list, this);
+            SwapObjectsAction swapObjectsAction = new SwapObjectsAction(objects, explodedObjects, this);
             swapObjectsAction.Register();
             ResetSelections();
         }

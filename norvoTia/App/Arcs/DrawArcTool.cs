@@ -55,9 +55,9 @@ namespace App.Arcs
 				}
 				arc = drawArea.CreateArc(HandleMoveLine.VertexList[0], mapPoint, mapPoint);
 				drawArea.Refresh();
-				List<sdBase> list = new List<sdBase>();
-				list.Add(arc);
-				drawArea.GetRubberXorTool().Start(list);
+				List<sdBase> rubberArcList = new List<sdBase>();
+				rubberArcList.Add(arc);
+				drawArea.GetRubberXorTool().Start(rubberArcList);
 				pDragHandleNum = 1;
 				// Once the arc exists, the helper line is removed and vertex 1 of the arc follows
 				// the mouse.
@@ -77,9 +77,9 @@ namespace App.Arcs
 				HandleMoveLine = CreateLine(mapPoint, mapPoint, drawArea);
 				pDragHandleNum = 1;
 				drawArea.GetRubberXorTool().mouseMove += OnRubberMouseMove;
-				List<sdBase> list2 = new List<sdBase>();
-				list2.Add(HandleMoveLine);
-				drawArea.GetRubberXorTool().Start(list2);
+				List<sdBase> rubberLineList = new List<sdBase>();
+				rubberLineList.Add(HandleMoveLine);
+				drawArea.GetRubberXorTool().Start(rubberLineList);
 			}
 			// This is reached on the third click, since the second click left clickCount at 3.
 			if (clickCount >= 3)
