@@ -354,11 +354,11 @@ namespace norvoTia.Main
         public Objects.sdPolyface AddPolyface(sdGeometry.Point3DList pointList)
         {
             Objects.sdPolyface polyface = new Objects.sdPolyface();
-            int num = 0;
-            while (num < pointList.Count)
+            int pointIndex = 0;
+            while (pointIndex < pointList.Count)
             {
-                polyface.AddMeshVertex(new MeshIndex.sdVertex(pointList[num], polyface));
-                num++;
+                polyface.AddMeshVertex(new MeshIndex.sdVertex(pointList[pointIndex], polyface));
+                pointIndex++;
             }
             // Vertices only, with no faces; registered through InitializeObject.
             this.InitializeObject(polyface);
@@ -400,11 +400,11 @@ namespace norvoTia.Main
         public Objects.sdPolyface CreatePolymesh(sdGeometry.Point3DList pointList)
         {
             Objects.sdPolyface polyface = new Objects.sdPolyface();
-            int num = 0;
-            while (num < pointList.Count)
+            int pointIndex = 0;
+            while (pointIndex < pointList.Count)
             {
-                polyface.AddMeshVertex(new MeshIndex.sdVertex(pointList[num], polyface));
-                num++;
+                polyface.AddMeshVertex(new MeshIndex.sdVertex(pointList[pointIndex], polyface));
+                pointIndex++;
             }
 
             // Unlike CreatePolyface with points, this does not regenerate.
@@ -448,7 +448,7 @@ namespace norvoTia.Main
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Objects.sdPolyface AddRevolveSurface(sdGeometry.Point3D p1, sdGeometry.Point3D p2, double angle, sdGeometry.Point3DList poly, int numOfPolygon)
         {
-            int num;
+            int pointIndex;
             bool closed = false;
             bool isFullCircle = false;
             // A profile whose last point equals its first is treated as closed, and the duplicate
@@ -466,11 +466,11 @@ namespace norvoTia.Main
             centerPoly = new sdGeometry.Point3D[numOfPoly];
             MeshIndex.sdVertex vertex;
             Objects.sdPolyface polyface = new Objects.sdPolyface();
-            for (num = 0; num < numOfPoly; num++)
+            for (pointIndex = 0; pointIndex < numOfPoly; pointIndex++)
             {
-                vertex = new MeshIndex.sdVertex(poly[num], polyface);
+                vertex = new MeshIndex.sdVertex(poly[pointIndex], polyface);
                 polyface.Vertices.Add(vertex);
-                centerPoly[num] = poly[num];
+                centerPoly[pointIndex] = poly[pointIndex];
             }
 
             int numOfPolygonCur = numOfPolygon;
@@ -499,9 +499,9 @@ namespace norvoTia.Main
                 // centerPoly is rotated in place, so each pass adds one more step to the previous
                 // ring; ring i therefore sits at (i + 1) * ang from the profile.
                 sdGeometry.sdMatrix.TransFormPts(centerPoly, matrix.mat, numOfPoly);
-                for (num = 0; num < numOfPoly; num++)
+                for (pointIndex = 0; pointIndex < numOfPoly; pointIndex++)
                 {
-                    vertex = new MeshIndex.sdVertex(centerPoly[num], polyface);
+                    vertex = new MeshIndex.sdVertex(centerPoly[pointIndex], polyface);
                     polyface.Vertices.Add(vertex);
                 }
             }
@@ -527,7 +527,7 @@ namespace norvoTia.Main
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Objects.sdPolyface CreateRevolveSurface(sdGeometry.Point3D p1, sdGeometry.Point3D p2, double angle, sdGeometry.Point3DList poly)
         {
-            int num = 0;
+            int pointIndex = 0;
             // The sweep resolution is fixed here at 10 steps; AddRevolveSurface takes it as a
             // parameter.
             int numOfPolygon = 10;
@@ -547,11 +547,11 @@ namespace norvoTia.Main
             centerPoly = new sdGeometry.Point3D[numOfPoly];
             MeshIndex.sdVertex vertex;
             Objects.sdPolyface polyface = new Objects.sdPolyface();
-            for (num = 0; num < numOfPoly; num++)
+            for (pointIndex = 0; pointIndex < numOfPoly; pointIndex++)
             {
-                vertex = new MeshIndex.sdVertex(poly[num], polyface);
+                vertex = new MeshIndex.sdVertex(poly[pointIndex], polyface);
                 polyface.Vertices.Add(vertex);
-                centerPoly[num] = poly[num];
+                centerPoly[pointIndex] = poly[pointIndex];
             }
 
             int numOfPolygonCur = numOfPolygon;
@@ -570,9 +570,9 @@ namespace norvoTia.Main
                 matrix.SetIdentity();
                 matrix.Rotate(p1, p2, ang);
                 sdGeometry.sdMatrix.TransFormPts(centerPoly, matrix.mat, numOfPoly);
-                for (num = 0; num < numOfPoly; num++)
+                for (pointIndex = 0; pointIndex < numOfPoly; pointIndex++)
                 {
-                    vertex = new MeshIndex.sdVertex(centerPoly[num], polyface);
+                    vertex = new MeshIndex.sdVertex(centerPoly[pointIndex], polyface);
                     polyface.Vertices.Add(vertex);
                 }
             }
@@ -766,9 +766,9 @@ namespace norvoTia.Main
             // current max cannot also be below the current min.
             max = poly[0];
             min = poly[0];
-            int num = poly.Count;      
+            int pointCount = poly.Count;      
         
-            for (int i = 1; i < num; i++){      
+            for (int i = 1; i < pointCount; i++){      
                 if(max.X < poly[i].X)max.X = poly[i].X;
                 else if(min.X > poly[i].X)min.X = poly[i].X;
                 
