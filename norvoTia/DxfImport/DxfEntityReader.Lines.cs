@@ -45,7 +45,7 @@ namespace DxfImport
 
             int ent_type = 0;
 
-            int flag = 0;
+            int layoutNumber = 0;
 
             bool isValidEntity = true;
 
@@ -81,7 +81,7 @@ namespace DxfImport
                 {
                     strTest = ReadRawLine(inputFile);  //use "70" for the flags
 
-                    flag = ParseInt(strTest);
+                    layoutNumber = ParseInt(strTest);
                 }
                 else if (strTest == Resources.StringTable.GetString2(11014))
                 {
@@ -232,7 +232,7 @@ namespace DxfImport
 
             // The value of the flags group picks the layout or viewport. If there is no flags
             // group, 0 is used.
-            ln.viewport = FindLayoutByNumber(flag);
+            ln.viewport = FindLayoutByNumber(layoutNumber);
 
             // SetEntityColor runs first and xdata.ApplyLineColor runs after it, so any color taken
             // from the extended data wins.
@@ -279,7 +279,7 @@ namespace DxfImport
 
             int ent_type = 0;
 
-            int flag = 0;
+            int layoutNumber = 0;
 
             string styleName = "";
 
@@ -321,7 +321,7 @@ namespace DxfImport
                 {
                     strTest = ReadRawLine(inputFile);  //use "70" for the flags
 
-                    flag = ParseInt(strTest);
+                    layoutNumber = ParseInt(strTest);
 
                     strTest = "";
                 }
@@ -586,7 +586,7 @@ namespace DxfImport
 
             ln.pendingIndex = ent_type;
 
-            ln.viewport = FindLayoutByNumber(flag);
+            ln.viewport = FindLayoutByNumber(layoutNumber);
 
             // If no style has this name, Style gets whatever Find returns for a missing name. An
             // empty name comes from a file with no style group.
@@ -867,7 +867,7 @@ namespace DxfImport
 
             DxfEntityStore.ColorApplier xdata = new DxfEntityStore.ColorApplier();
 
-            int flag = 0;
+            int layoutNumber = 0;
 
             int ent_type = 0;
 
@@ -903,7 +903,7 @@ namespace DxfImport
                     // flags tag below sets pendingIndex.
                     strTest = ReadRawLine(inputFile);  //use "70" for the flags
 
-                    flag = ParseInt(strTest);
+                    layoutNumber = ParseInt(strTest);
                 }
                 else if (strTest == Resources.StringTable.GetString2(11014))
                 {
@@ -1048,7 +1048,7 @@ namespace DxfImport
             ln.pendingIndex = ent_type;
 
             // If there is no flags group, flag stays 0 and is passed to FindLayoutByNumber as 0.
-            ln.viewport = FindLayoutByNumber(flag);
+            ln.viewport = FindLayoutByNumber(layoutNumber);
 
             SetEntityColor(ln, clrindex);
 

@@ -60,8 +60,8 @@ namespace norvoTia.SymbolTable.Collections
 		{
 			foreach (var current in this.MLineStyles)
 			{
-				bool flag = current.style.ToLower() == name.ToLower();
-				if (flag)
+				bool nameMatches = current.style.ToLower() == name.ToLower();
+				if (nameMatches)
 				{
 					return current;
 				}
@@ -72,18 +72,18 @@ namespace norvoTia.SymbolTable.Collections
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public sdMLineStyle Add(string name)
 		{
-			sdMLineStyle sdMLineStyle = this.Find(name);
+			sdMLineStyle existing = this.Find(name);
 			sdMLineStyle result;
-			if (sdMLineStyle != null)
+			if (existing != null)
 			{
 				result = null;
 			}
 			else
 			{
-				sdMLineStyle sdMLineStyle2 = new sdMLineStyle();
-				this.MLineStyles.Add(sdMLineStyle2);
-				sdMLineStyle2.style = name;
-				result = sdMLineStyle2;
+				sdMLineStyle newStyle = new sdMLineStyle();
+				this.MLineStyles.Add(newStyle);
+				newStyle.style = name;
+				result = newStyle;
 			}
 			return result;
 		}
@@ -93,8 +93,8 @@ namespace norvoTia.SymbolTable.Collections
 		{
 			foreach (var current in this.MLineStyles)
 			{
-				bool flag = current.style.ToLower() == name.ToLower();
-				if (flag)
+				bool nameMatches = current.style.ToLower() == name.ToLower();
+				if (nameMatches)
 				{
 					// Breaking right after removal is required, since continuing the foreach over
 					// a modified list would throw.
@@ -111,10 +111,10 @@ namespace norvoTia.SymbolTable.Collections
 			// be used afterwards.
 			this.Dispose();
 			this.mLineStyles = new List<sdMLineStyle>();
-			var sdMLineStyle = Add(StringTable.GetString2(10302));
+			var defaultStyle = Add(StringTable.GetString2(10302));
 			// Add cannot return null here because the list was just emptied, so the default name
 			// is always new.
-			sdMLineStyle.AddDefaultElements();
+			defaultStyle.AddDefaultElements();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -134,9 +134,9 @@ namespace norvoTia.SymbolTable.Collections
 		{
 			for (int i = 0; i < this.mLineStyles.Count; i++)
 			{
-				var sdMLineStyle = this.mLineStyles[i];
-				bool flag = sdMLineStyle.Style.ToLower() == styleName.ToLower();
-				if (flag)
+				var lineStyle = this.mLineStyles[i];
+				bool nameMatches = lineStyle.Style.ToLower() == styleName.ToLower();
+				if (nameMatches)
 				{
 					return i;
 				}
@@ -147,9 +147,9 @@ namespace norvoTia.SymbolTable.Collections
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal bool TryAddStyle(sdMLineStyle lineStyle)
 		{
-			int num = IndexOfStyle(lineStyle.Style);
+			int existingIndex = IndexOfStyle(lineStyle.Style);
 			bool result;
-			if (num >= 0)
+			if (existingIndex >= 0)
 			{
 				result = false;
 			}
@@ -189,16 +189,16 @@ namespace norvoTia.SymbolTable.Collections
 			writer.Write(this.MLineStyles.Count);
 			for (int i = 0; i < this.MLineStyles.Count; i++)
 			{
-				var sdMLineStyle = this.MLineStyles[i];
-				sdMLineStyle.WriteBinary(writer);
+				var lineStyle = this.MLineStyles[i];
+				lineStyle.WriteBinary(writer);
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal virtual void Deserialize(BinaryReader reader)
 		{
-			int num = reader.ReadInt32();
-			switch (num)
+			int version = reader.ReadInt32();
+			switch (version)
 			{
 				case 1:
 					ReadStyles(reader);
@@ -212,12 +212,12 @@ namespace norvoTia.SymbolTable.Collections
 		private void ReadStyles(BinaryReader reader)
 		{
 			// Styles are appended to the existing list without a duplicate name check.
-			int num = reader.ReadInt32();
-			for (int i = 0; i < num; i++)
+			int styleCount = reader.ReadInt32();
+			for (int i = 0; i < styleCount; i++)
 			{
-				var sdMLineStyle = new sdMLineStyle();
-				sdMLineStyle.Deserialize(reader);
-				this.MLineStyles.Add(sdMLineStyle);
+				var lineStyle = new sdMLineStyle();
+				lineStyle.Deserialize(reader);
+				this.MLineStyles.Add(lineStyle);
 			}
 		}
 	}
