@@ -213,11 +213,11 @@ namespace norvoTia.RenderEngine
 
         /// <summary>
         /// Draws one polygon from client-side arrays, as wire outline when mode is 0 and filled
-        /// otherwise. vert and norm hold three doubles per vertex, and num vertices are read from
+        /// otherwise. vert and norm hold three doubles per vertex, and vertexCount vertices are read from
         /// each.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void DrawVertexArrays(double[] vert, double[] norm, int num, float[] cDif, int mode)
+        internal void DrawVertexArrays(double[] vert, double[] norm, int vertexCount, float[] cDif, int mode)
         {
             OpenGL.glEnableClientState(OpenGl.Gl.GL_NORMAL_ARRAY);
             OpenGL.glEnableClientState(OpenGl.Gl.GL_VERTEX_ARRAY);
@@ -271,7 +271,7 @@ namespace norvoTia.RenderEngine
                 OpenGL.glPolygonMode(OpenGl.Gl.GL_FRONT_AND_BACK, OpenGl.Gl.GL_FILL);
             }
 
-            OpenGL.glDrawArrays(OpenGl.Gl.GL_POLYGON, 0, num);
+            OpenGL.glDrawArrays(OpenGl.Gl.GL_POLYGON, 0, vertexCount);
             OpenGL.glDisableClientState(OpenGl.Gl.GL_NORMAL_ARRAY);
             OpenGL.glDisableClientState(OpenGl.Gl.GL_VERTEX_ARRAY);
             // Disabling the colour array even when it was never enabled keeps later array draws
@@ -284,7 +284,7 @@ namespace norvoTia.RenderEngine
         /// vertex and is read only when hasTexture is true.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void DrawTexturedVertexArrays(double[] vert, double[] norm, int num, float[] cDif, int mode, double[] textCoord,
+        internal void DrawTexturedVertexArrays(double[] vert, double[] norm, int vertexCount, float[] cDif, int mode, double[] textCoord,
             bool hasTexture)
         {
             OpenGL.glEnableClientState(OpenGl.Gl.GL_NORMAL_ARRAY);
@@ -333,7 +333,7 @@ namespace norvoTia.RenderEngine
             {
                 OpenGL.glPolygonMode(OpenGl.Gl.GL_FRONT_AND_BACK, OpenGl.Gl.GL_FILL);
             }
-            OpenGL.glDrawArrays(OpenGl.Gl.GL_POLYGON, 0, num);
+            OpenGL.glDrawArrays(OpenGl.Gl.GL_POLYGON, 0, vertexCount);
             OpenGL.glDisableClientState(OpenGl.Gl.GL_NORMAL_ARRAY);
             OpenGL.glDisableClientState(OpenGl.Gl.GL_VERTEX_ARRAY);
             OpenGL.glDisableClientState(OpenGl.Gl.GL_COLOR_ARRAY);

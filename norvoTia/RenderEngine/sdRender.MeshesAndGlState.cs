@@ -564,9 +564,9 @@ namespace norvoTia.RenderEngine
             {
                 // One RGBA entry is built per vertex, counted from the normals (3 doubles each).
                 // For example, 12 normal values give 4 vertices and a 16-float colour array.
-                int num = normals.Length / 3;
-                float[] colors = new float[num * 4];
-                for (int i = 0; i < num; i++)
+                int vertexCount = normals.Length / 3;
+                float[] colors = new float[vertexCount * 4];
+                for (int i = 0; i < vertexCount; i++)
                 {
                     colors[i * 4 + 0] = color[0];
                     colors[i * 4 + 1] = color[1];
@@ -1007,10 +1007,10 @@ namespace norvoTia.RenderEngine
             pi2 = 2 * pi;
             // Ten points give 8 vertices. The loop starts at angle -step, so the vertex at angle
             // zero comes second.
-            int num = 10;
-            step = pi2 / (num - 2);
+            int pointCount = 10;
+            step = pi2 / (pointCount - 2);
             Gl.glBegin(Gl.GL_LINE_LOOP);
-            for (i = 0; i < num - 2; i++)
+            for (i = 0; i < pointCount - 2; i++)
             {
                 ang = (i - 1) * step;
                 Point3D vert = new Point3D(0d, 0d, 0d);
@@ -1034,11 +1034,11 @@ namespace norvoTia.RenderEngine
             double ang, pi2, step;
             const double pi = 22.0 / 7.0;
             pi2 = 2 * pi;
-            int num = number;
+            int pointCount = number;
             // The loop emits number - 2 vertices. A number of 2 or less draws nothing.
-            step = pi2 / (num - 2);
+            step = pi2 / (pointCount - 2);
             Gl.glBegin(Gl.GL_LINE_LOOP);
-            for (i = 0; i < num - 2; i++)
+            for (i = 0; i < pointCount - 2; i++)
             {
                 ang = (i - 1) * step;
                 Point3D vert = new Point3D(0d, 0d, 0d);
