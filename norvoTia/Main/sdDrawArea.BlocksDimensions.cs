@@ -196,28 +196,28 @@ namespace norvoTia.Main
         internal void ShowTwoViewports()
         {
             this.Viewports.Clear();
-            sdViewport sdViewport = new sdViewport(this, true);
-            sdViewport.OriginX = 0;
-            sdViewport.OriginY = 0;
+            sdViewport leftViewport = new sdViewport(this, true);
+            leftViewport.OriginX = 0;
+            leftViewport.OriginY = 0;
             // Two side-by-side viewports each take half the width: the left one at x ratio 0 and
             // the right one at 0.5. The right one ends up active.
-            sdViewport.Width = this.Width / 2;
-            sdViewport.Height = this.Height;
-            sdViewport.xr = 0.0;
-            sdViewport.yr = 0.0;
-            sdViewport.wr = 0.5;
-            sdViewport.hr = 1.0;
-            this.AddViewport(sdViewport);
-            sdViewport sdViewport2 = new sdViewport(this, true);
-            sdViewport2.OriginX = this.Width / 2;
-            sdViewport2.OriginY = 0;
-            sdViewport2.Width = this.Width / 2;
-            sdViewport2.Height = this.Height;
-            sdViewport2.xr = 0.5;
-            sdViewport2.yr = 0.0;
-            sdViewport2.wr = 0.5;
-            sdViewport2.hr = 1.0;
-            this.AddViewport(sdViewport2);
+            leftViewport.Width = this.Width / 2;
+            leftViewport.Height = this.Height;
+            leftViewport.xr = 0.0;
+            leftViewport.yr = 0.0;
+            leftViewport.wr = 0.5;
+            leftViewport.hr = 1.0;
+            this.AddViewport(leftViewport);
+            sdViewport rightViewport = new sdViewport(this, true);
+            rightViewport.OriginX = this.Width / 2;
+            rightViewport.OriginY = 0;
+            rightViewport.Width = this.Width / 2;
+            rightViewport.Height = this.Height;
+            rightViewport.xr = 0.5;
+            rightViewport.yr = 0.0;
+            rightViewport.wr = 0.5;
+            rightViewport.hr = 1.0;
+            this.AddViewport(rightViewport);
             this.ActiveViewPosition = 1;
             this.IsLayoutActive = true;
         }
@@ -228,37 +228,37 @@ namespace norvoTia.Main
             // The earlier viewports are cleared first, so only the three created here remain. The
             // third one added ends up active.
             this.Viewports.Clear();
-            sdViewport sdViewport = new sdViewport(this, true);
-            sdViewport.OriginX = 0;
-            sdViewport.OriginY = 0;
-            sdViewport.Width = this.Width / 2;
-            sdViewport.Height = this.Height;
-            sdViewport.xr = 0.0;
-            sdViewport.yr = 0.0;
-            sdViewport.wr = 0.5;
-            sdViewport.hr = 1.0;
+            sdViewport leftViewport = new sdViewport(this, true);
+            leftViewport.OriginX = 0;
+            leftViewport.OriginY = 0;
+            leftViewport.Width = this.Width / 2;
+            leftViewport.Height = this.Height;
+            leftViewport.xr = 0.0;
+            leftViewport.yr = 0.0;
+            leftViewport.wr = 0.5;
+            leftViewport.hr = 1.0;
 
-            this.AddViewport(sdViewport);
-            sdViewport sdViewport2 = new sdViewport(this, true);
-            sdViewport2.OriginX = this.Width / 2;
-            sdViewport2.OriginY = this.Width / 2;
-            sdViewport2.Width = this.Width / 2;
-            sdViewport2.Height = this.Height;
-            sdViewport2.xr = 0.5;
-            sdViewport2.yr = 0.5;
-            sdViewport2.wr = 0.5;
-            sdViewport2.hr = 0.5;
-            this.AddViewport(sdViewport2);
-            sdViewport sdViewport3 = new sdViewport(this, true);
-            sdViewport3.OriginX = this.Width / 2;
-            sdViewport3.OriginY = 0;
-            sdViewport3.Width = this.Width / 2;
-            sdViewport3.Height = this.Height;
-            sdViewport3.xr = 0.5;
-            sdViewport3.yr = 0.0;
-            sdViewport3.wr = 0.5;
-            sdViewport3.hr = 0.5;
-            this.AddViewport(sdViewport3);
+            this.AddViewport(leftViewport);
+            sdViewport upperRightViewport = new sdViewport(this, true);
+            upperRightViewport.OriginX = this.Width / 2;
+            upperRightViewport.OriginY = this.Width / 2;
+            upperRightViewport.Width = this.Width / 2;
+            upperRightViewport.Height = this.Height;
+            upperRightViewport.xr = 0.5;
+            upperRightViewport.yr = 0.5;
+            upperRightViewport.wr = 0.5;
+            upperRightViewport.hr = 0.5;
+            this.AddViewport(upperRightViewport);
+            sdViewport lowerRightViewport = new sdViewport(this, true);
+            lowerRightViewport.OriginX = this.Width / 2;
+            lowerRightViewport.OriginY = 0;
+            lowerRightViewport.Width = this.Width / 2;
+            lowerRightViewport.Height = this.Height;
+            lowerRightViewport.xr = 0.5;
+            lowerRightViewport.yr = 0.0;
+            lowerRightViewport.wr = 0.5;
+            lowerRightViewport.hr = 0.5;
+            this.AddViewport(lowerRightViewport);
             this.IsLayoutActive = true;
             this.ActiveViewPosition = 2;
         }

@@ -164,17 +164,17 @@ namespace TrimTools
 				// its place in both.
 				v.RemoveObj(boundary);
 				TrimObjects.Remove(boundary);
-				var newAdded2 = new List<sdBase>();
+				var pieces = new List<sdBase>();
 				for (var i = 0; i < newAdded.Count; i++)
 				{
 					v.AddObject(newAdded[i] as sdBase);
 					(newAdded[i] as sdBase).Regen();
-					newAdded2.Add(newAdded[i] as sdBase);
+					pieces.Add(newAdded[i] as sdBase);
 				}
-				TrimObjects.AddRange(newAdded2);
+				TrimObjects.AddRange(pieces);
 				// Undo records the original and its replacements so the change can be reversed as
 				// one step.
-				var com = new ObjectEdit.ObjectReplaceUndo(boundary, newAdded2, v);
+				var com = new ObjectEdit.ObjectReplaceUndo(boundary, pieces, v);
 				com.Register();
 				v.Refresh();
 			}
