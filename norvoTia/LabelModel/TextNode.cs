@@ -711,8 +711,8 @@ namespace LabelModel
 				
 				for (int sss = 0; sss < data.Fragments.Count; sss++)
 				{
-					TextNode data2 = (data.Fragments[sss] as TextNode);
-					data2.Scale = data2.Scale * a;
+					TextNode fragment = (data.Fragments[sss] as TextNode);
+					fragment.Scale = fragment.Scale * a;
 				}
 			}
 		}
@@ -924,8 +924,8 @@ namespace LabelModel
 		/// </summary>
 		internal void SetContent(string a, double b, sdBase cad)
 		{
-			int a0 = 0;
-			this.ParseContent(a, ref a0);
+			int position = 0;
+			this.ParseContent(a, ref position);
 			this.ScaleChildren(this.Scale);
 			this.Rebuild(b, cad);
 		}
@@ -1178,9 +1178,9 @@ namespace LabelModel
 				// With RectWidth 100, a first piece at 0, and a last piece at 30 with length 20,
 				// the width is 50. Centering gives 25 and right alignment gives 50. The first
 				// piece's offset is then subtracted so the line's start lands there.
-				double x1 = ms.labels[ms.labels.Count-1].OffsetX +
+				double lineWidth = ms.labels[ms.labels.Count-1].OffsetX +
 					ms.labels[ms.labels.Count-1].BitmapText.Length - ms.labels[0].OffsetX;
-				double off = (td.RectWidth - x1) / 2.0;
+				double off = (td.RectWidth - lineWidth) / 2.0;
 
 				off -= ms.labels[0].OffsetX;
 
@@ -1188,9 +1188,9 @@ namespace LabelModel
 			}
 			if (valign == TextJustification.topRight || valign == TextJustification.right || valign == TextJustification.middleRight  || valign == TextJustification.bottomRight)
 			{
-				double x1 = ms.labels[ms.labels.Count-1].OffsetX +
+				double lineWidth = ms.labels[ms.labels.Count-1].OffsetX +
 					ms.labels[ms.labels.Count-1].BitmapText.Length - ms.labels[0].OffsetX;
-				double off = (td.RectWidth - x1);
+				double off = (td.RectWidth - lineWidth);
 
 				off -= ms.labels[0].OffsetX;
 
