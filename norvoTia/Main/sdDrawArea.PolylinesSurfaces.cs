@@ -305,12 +305,12 @@ namespace norvoTia.Main
                 indexs[i]=i;
             }
 
-            List<MeshIndex.Face3dDecoy> faceList1 = sdGeometry.Polygon.TriangulateWithFlags(false,null,poly.profile, indexs,false);
+            List<MeshIndex.Face3dDecoy> triangles = sdGeometry.Polygon.TriangulateWithFlags(false,null,poly.profile, indexs,false);
             List<MeshIndex.Face3d> faceList = new List<MeshIndex.Face3d>();
-            for( i = 0; i< faceList1.Count; i++) {
+            for( i = 0; i< triangles.Count; i++) {
                 // Each triangulated face keeps all four index slots, so the fourth slot is copied
                 // as the triangulation produced it.
-                faceList.Add(new MeshIndex.Face3d(faceList1[i].Index[0], faceList1[i].Index[1], faceList1[i].Index[2], faceList1[i].Index[3]));
+                faceList.Add(new MeshIndex.Face3d(triangles[i].Index[0], triangles[i].Index[1], triangles[i].Index[2], triangles[i].Index[3]));
             }
             Objects.sdPolyface polyface = AddPolyface(faceList, poly.Convert2Point3Ds());
             Utility.sdBox box = polyface.GetBoundingBox();
