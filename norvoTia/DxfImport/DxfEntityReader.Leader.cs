@@ -69,12 +69,14 @@ namespace DxfImport
                         {
                             visible = false;
                         }
+                        str = "";
                         continue;
                     }
                     if (str == Resources.StringTable.GetString2(11026))
                     {
                         str = ReadRawLine(f);
                         layoutNumber = ParseInt(str);
+                        str = "";
                         continue;
                     }
                     if (str == Resources.StringTable.GetString2(10996))
@@ -475,12 +477,14 @@ namespace DxfImport
                     str = ReadRawLine(f);
                     var code = ParseInt(str);
                     if (code == 1) visible = false;
+                    str = "";
                     continue;
                 }
                 if (str == Resources.StringTable.GetString2(11026))
                 {
                     str = ReadRawLine(f);
                     ParseInt(str);
+                    str = "";
                     continue;
                 }
                 if (str == Resources.StringTable.GetString2(11416))
