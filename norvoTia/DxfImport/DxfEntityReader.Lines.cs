@@ -76,12 +76,16 @@ namespace DxfImport
                         isValidEntity = false;
                     }
 
+                    strTest = "";
+
                 }
                 else if (strTest == Resources.StringTable.GetString2(11026))
                 {
                     strTest = ReadRawLine(inputFile);  //use "70" for the flags
 
                     layoutNumber = ParseInt(strTest);
+
+                    strTest = "";
                 }
                 else if (strTest == Resources.StringTable.GetString2(11014))
                 {
@@ -352,6 +356,8 @@ namespace DxfImport
                     strTest = ReadRawLine(inputFile);
 
                     double.TryParse(strTest, out scale_mline);
+
+                    strTest = "";
                 }
                 else if (strTest == Resources.StringTable.GetString2(10414))                //for mline justification
                 {
@@ -678,6 +684,8 @@ namespace DxfImport
                         isValidEntity = false;
                     }
 
+                    strTest = "";
+
                 }
                 else if (strTest == Resources.StringTable.GetString2(11026))
                 {
@@ -686,6 +694,8 @@ namespace DxfImport
                     strTest = ReadRawLine(inputFile);  //use "70" for the flags
 
                     ent_type = ParseInt(strTest);
+
+                    strTest = "";
                 }
                 else if (strTest == Resources.StringTable.GetString2(11014))
                 {
@@ -896,6 +906,8 @@ namespace DxfImport
                     {
                         isValidEntity = false;
                     }
+
+                    strTest = "";
                 }
                 else if (strTest == Resources.StringTable.GetString2(11026))
                 {
@@ -904,6 +916,8 @@ namespace DxfImport
                     strTest = ReadRawLine(inputFile);  //use "70" for the flags
 
                     layoutNumber = ParseInt(strTest);
+
+                    strTest = "";
                 }
                 else if (strTest == Resources.StringTable.GetString2(11014))
                 {
