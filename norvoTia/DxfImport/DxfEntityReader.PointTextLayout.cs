@@ -33,10 +33,8 @@ namespace DxfImport
             int viewportNumber = 0;
             int pendingIndex = 0;
             bool visible = true;
-            // Each branch reads the value line for its code. Most then clear line so that a value
-            // that happens to equal the end marker cannot end the loop. Branches that leave the
-            // value in line, such as visibility and viewport number, end the loop if that value
-            // matches the marker.
+            // Each branch reads the value line for its code, then clears line so that a value
+            // that happens to equal the end marker cannot end the loop.
             while (true)
             {
                 line = ReadCleanLine(reader);
@@ -52,6 +50,7 @@ namespace DxfImport
                     // the current visibility unchanged.
                     line = ReadRawLine(reader);
                     int visibility = ParseInt(line);
+                    line = "";
                     if (visibility == 1)
                     {
                         visible = false;
@@ -61,6 +60,7 @@ namespace DxfImport
                 {
                     line = ReadRawLine(reader);
                     viewportNumber = ParseInt(line);
+                    line = "";
                 }
                 else if (line == StringTable.GetString2(11904))
                 {
@@ -188,11 +188,13 @@ namespace DxfImport
                 {
                     line = ReadRawLine(reader);
                     viewportNumber = ParseInt(line);
+                    line = "";
                 }
                 else if (line == StringTable.GetString2(12174))
                 {
                     line = ReadRawLine(reader);
                     int visibility = ParseInt(line);
+                    line = "";
                     if (visibility == 1)
                     {
                         visible = false;
