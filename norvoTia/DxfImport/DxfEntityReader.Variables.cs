@@ -18,8 +18,7 @@ namespace DxfImport
 		{
 
 			// This is the only key whose value is stored. It is parsed into
-			// colorApplier.PackedRgbColor, and this branch then falls through to return 0 instead
-			// of 1.
+			// colorApplier.PackedRgbColor, and this branch then returns 1 like the others.
 			if (MetinSatiri == Resources.StringTable.GetString2(13192))
 			{
 				MetinSatiri = ReadCleanLine(reader);
@@ -27,6 +26,7 @@ namespace DxfImport
 				// PackedRgbColor rather than keeping the previous colour.
 				int.TryParse(MetinSatiri, out colorApplier.PackedRgbColor);
 				MetinSatiri = Resources.StringTable.GetString2(13202);
+				return 1;
 			}
 			else
 			   if (MetinSatiri == Resources.StringTable.GetString2(13212))
