@@ -68,12 +68,14 @@ namespace DxfImport
 						{
 							visible = false;
 						}
+						line = "";
 						continue;
 					}
 					if (line == StringTable.GetString2(11026))
 					{
 						line = ReadRawLine(reader);
 						layoutNumber = ParseInt(line);
+						line = "";
 						continue;
 					}
 					if (line == StringTable.GetString2(11242))
@@ -402,12 +404,14 @@ namespace DxfImport
 					{
 						visible = false;
 					}
+					line = string.Empty;
 					continue;
 				}
 				if (line == StringTable.GetString2(11026))
 				{
 					line = ReadRawLine(reader);
 					layoutNumber = ParseInt(line);
+					line = string.Empty;
 					continue;
 				}
 				if (line == StringTable.GetString2(10414))
@@ -588,6 +592,7 @@ namespace DxfImport
 				{
 					line = ReadRawLine(reader);
 					layoutNumber = ParseInt(line);
+					line = string.Empty;
 					continue;
 				}
 				if (line == StringTable.GetString2(12174))
@@ -598,6 +603,7 @@ namespace DxfImport
 					{
 						visible = false;
 					}
+					line = string.Empty;
 					continue;
 				}
 				// The name value is consumed and discarded; solids get no label.
