@@ -53,12 +53,14 @@ namespace DxfImport
 					{
 						visible = false;
 					}
+					line = "";
 					continue;
 				}
 				if (line == StringTable.GetString2(11026))
 				{
 					line = ReadRawLine(reader);
 					layoutNumber = ParseInt(line);
+					line = "";
 					continue;
 				}
 				if (line == StringTable.GetString2(11242))
