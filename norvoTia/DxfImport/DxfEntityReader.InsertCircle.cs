@@ -54,8 +54,7 @@ namespace DxfImport
                 {
                     // Each pass reads one group code line, and the branch that matches reads its
                     // value line. Resetting code to "" afterwards stops a value that happens to
-                    // equal the end marker from ending the loop. The 62 and 70 branches leave the
-                    // value in code, so a value of "0" there ends the loop.
+                    // equal the end marker from ending the loop.
                     code = ReadCleanLine(reader);
                     if (code == "2")
                     {
@@ -67,7 +66,7 @@ namespace DxfImport
                     {
                         code = ReadRawLine(reader);
                         layoutNumber = ParseInt(code);
-
+                        code = "";
                     }
                     else if (code == "66")
                     {
@@ -86,6 +85,7 @@ namespace DxfImport
                         {
                             visible = false;
                         }
+                        code = "";
                     }
                     else if (code == "6")
                     {
@@ -391,11 +391,13 @@ namespace DxfImport
                     {
                         visible = false;
                     }
+                    code = "";
                 }
                 else if (code == "70")
                 {
                     code = ReadRawLine(reader);
                     layoutNumber = ParseInt(code);
+                    code = "";
                 }
                 else if (code == "66")
                 {
