@@ -59,11 +59,13 @@ namespace DxfImport
 					int hiddenFlag = ParseInt(text);
 					if (hiddenFlag == 1)
 						visible = false;
+					text = "";
 				}
 				else if (text == Resources.StringTable.GetString2(11026))
 				{
 					text = ReadRawLine(reader);
 					layoutNumber = ParseInt(text);
+					text = "";
 				}
 				else if (text == Resources.StringTable.GetString2(11904))
 				{
@@ -500,7 +502,7 @@ namespace DxfImport
 			intersecpt2.y = midy;
 			// The second point is handled like the first, but its angle is taken from x against
 			// maxradius.
-			radian = System.Math.Acos(midx / maxradius);
+			radian = System.Math.Acos(System.Math.Abs(midx) / maxradius);
 			enddegree = GetQuadrantAngle(intersecpt2, sdGeometry.sdMath.ToDegree(radian));
 		}
 		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]public sdGeometry.Point3DList ReadEllipseArcPoints(IoStreamReader reader)
