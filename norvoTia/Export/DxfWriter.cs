@@ -99,7 +99,7 @@ namespace Export
         public void WriteDoubleValue(int code, double value)
         {
             output.WriteLine(GroupCodePrefix + code.ToString());
-            output.WriteLine(value.ToString());
+            output.WriteLine(value.ToString(global::System.Globalization.CultureInfo.InvariantCulture));
         }
 
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
