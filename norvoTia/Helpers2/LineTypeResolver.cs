@@ -76,7 +76,7 @@ namespace Helpers2
             else if (value == 0 && this.lineType == null)
             {
                 sdBase entity = Owner as sdBase;
-                if (entity.document != null)
+                if (entity != null && entity.document != null)
                 {
                     this.lineType = entity.document.LineTypes.LineTypeList[0];
                 }
