@@ -10,6 +10,7 @@ using norvoTia.Objects;
 using norvoTia.Main;
 using Export;
 using System.Runtime.CompilerServices;
+using System.Globalization;
 
 namespace norvoTia.SymbolTable
 {
@@ -278,13 +279,13 @@ namespace norvoTia.SymbolTable
                 writer.WriteLine(Resources.StringTable.GetString2(10652));
             }
             writer.WriteLine(Resources.StringTable.GetString2(11260));
-            writer.WriteLine(asumpattern.ToString());
+            writer.WriteLine(asumpattern.ToString(CultureInfo.InvariantCulture));
             if (linePattern != null)
             {
                 for (i = 0; i < linePattern.Length; i++)
                 {
                     writer.WriteLine(Resources.StringTable.GetString2(11352));
-                    writer.WriteLine(linePattern[i].ToString());
+                    writer.WriteLine(linePattern[i].ToString(CultureInfo.InvariantCulture));
                     // Each dash is followed by a group 74 value of 0.
                     dxfWriter.WriteIntValue(0x4a, 0);
                 }
