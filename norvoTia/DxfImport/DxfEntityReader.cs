@@ -191,6 +191,7 @@ namespace DxfImport
 				{
 					text = ReadCleanLine(reader);
 					currentId = ParseInt(text);
+					text = "";
 				}
 				else if (text == StringTable.GetString2(10370))
 				{
