@@ -61,6 +61,7 @@ namespace DxfImport
                     // A VISIBLE value of 1 hides the entity; any other value leaves it shown.
                     if (visibleVal == 1)
                         visible = false;
+                    str = "";
                 }
                 else if (str == "LTYPE")
                 {
