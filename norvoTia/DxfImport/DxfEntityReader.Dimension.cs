@@ -81,12 +81,14 @@ namespace DxfImport
                         {
                             visible = false;
                         }
+                        text = "";
                     }
                     else if (text == StringTable.GetString2(11026))
                     {
                         text = ReadRawLine(f);
 
                         nLayoutNumber = ParseInt(text);
+                        text = "";
                     }
                     else if (text == StringTable.GetString2(11896))
                     {
