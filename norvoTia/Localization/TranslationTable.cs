@@ -308,14 +308,16 @@ namespace Localization
                         // multi-line values are joined into one line.
                         translation = strArr[1].Replace("$eoln$", "");
                         translation = translation.Replace("'", "");       // 替换掉单引号
-                        // Hashtable.Add throws on a duplicate key, so a file that repeats a name
-                        // (after lower-casing) aborts the load partway, leaving the reader open
-                        // and the table half filled.
-                        translations.Add(strArr[0].ToLower(), translation.ToLower());
-                        // The two lists are kept in step with the table so the output below can
-                        // list entries in file order, which the Hashtable does not preserve.
-                        strList.Add(strArr[0].ToLower());
-                        translationList.Add(translation.ToLower());
+                        // Hashtable.Add throws on a duplicate key, so a name the file repeats
+                        // (after lower-casing) is skipped and its first entry is kept.
+                        if (!translations.ContainsKey(strArr[0].ToLower()))
+                        {
+                            translations.Add(strArr[0].ToLower(), translation.ToLower());
+                            // The two lists are kept in step with the table so the output below can
+                            // list entries in file order, which the Hashtable does not preserve.
+                            strList.Add(strArr[0].ToLower());
+                            translationList.Add(translation.ToLower());
+                        }
                     }
                 }
 
