@@ -152,12 +152,14 @@ namespace DxfImport
                     {
                         visible = false;
                     }
+                    text = "";
                     continue;
                 }
                 if (text == StringTable.GetString2(11026))
                 {
                     text = ReadRawLine(reader);
                     layoutNumber = ParseInt(text);
+                    text = "";
                     continue;
                 }
                 // This value is parsed and then thrown away. It only moves the reader past the
@@ -610,12 +612,14 @@ namespace DxfImport
                     {
                         visible = false;
                     }
+                    text = "";
                     continue;
                 }
                 if (text == StringTable.GetString2(11026))
                 {
                     text = ReadRawLine(reader);
                     layoutNumber = ParseInt(text);
+                    text = "";
                     continue;
                 }
                 if (text == StringTable.GetString2(11896))
