@@ -2714,7 +2714,7 @@ namespace norvoTia.Objects
             if (angle != 0)
             {
                 sw.WriteLine(StringTable.GetString2(11276));
-                sw.WriteLine(angle.ToString());
+                sw.WriteLine(angle.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
             if (dimKind == DimType.Rotated && dw.IsSupportedVersion())
                 dw.WriteStringValue(100, StringTable.GetString2(20328));
