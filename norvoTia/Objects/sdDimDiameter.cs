@@ -2283,7 +2283,7 @@ namespace norvoTia.Objects
 			if (textRotation != 0.0)
 			{
 				sw.WriteLine(" 50");
-				sw.WriteLine(textRotation.ToString());
+				sw.WriteLine(textRotation.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 			// Dimension variable overrides are written as extended data: each 1070 code number is
 			// followed by its value.
