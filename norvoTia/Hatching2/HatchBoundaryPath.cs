@@ -187,10 +187,13 @@ namespace Hatching2
         internal override void CollectVerticalIntersections(ref Point3D a, ref Point3D b, List<float> c, ref float d, ref float e)
         {
             Point3DList points = GetPoints();
+            if (points.Count == 0)
+            {
+                return;
+            }
             float edgeParam = 0.0f;
             float scanParam = 0.0f;
-            // There is no empty check here; with no points i is -1, the loop is skipped, and the
-            // closing-edge call indexes element -1 and throws.
+            // An empty path returns above, so the closing-edge call never indexes element -1.
             int i = points.Count - 1;
             Point3D[] _array = points._array;
             for (int j = 0; j < i; j++)
@@ -255,9 +258,8 @@ namespace Hatching2
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal override int PointCount()
         {
-            // Counts only the first edge's points, not the whole path, and throws when there are
-            // no edges.
-            return GetHatches()[0].GetPoints().Count;
+            // Counts the points of every edge in the path; an empty path has none.
+            return GetPoints().Count;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
