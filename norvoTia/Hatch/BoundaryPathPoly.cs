@@ -146,15 +146,14 @@ namespace norvoTia.Hatch
                 dw.WriteIntValue(73, 0);
             }
 
-            // Drops any point closer than 1e-7 to a point already kept, including ones that are
-            // not next to it, so the 93 count matches the vertices written. This takes O(n²)
-            // comparisons.
+            // Drops any point closer than 1e-7 to the point kept just before it, so the 93 count
+            // matches the vertices written.
             var h = 0.0000001;
             Point3DList norepeat = new Point3DList();
             for (int i = 0; i < this.pList.Count; i++)
             {
                 bool trueOrFalse = false;
-                for (int o = 0; o < norepeat.Count; o++)
+                for (int o = Math.Max(0, norepeat.Count - 1); o < norepeat.Count; o++)
                 {
                     Point3D kk = norepeat[o];
                     if (kk.Distance(this.pList[i]) < h) { trueOrFalse = true; break; }
