@@ -115,7 +115,7 @@ namespace norvoTia.Hatch {
 			}
 			// Closing segment from the last point back to the first; with one point it is tested
 			// as a degenerate segment.
-			if ((norvoTia.sdGeometry.sdMath.SegmentIntersectionParameters(pList[pList.Count - 1], pList[0], p0, p1, out a, out b)))
+			if (pList.Count > 0 && (norvoTia.sdGeometry.sdMath.SegmentIntersectionParameters(pList[pList.Count - 1], pList[0], p0, p1, out a, out b)))
 			{
 				dList.Add(b);
 			}
