@@ -121,8 +121,8 @@ namespace norvoTia.Hatch {
 			}
 			else
 			{
-				ellipse.startAngleRaw = StartAngle;
-				ellipse.endAngleRaw = EndAngle;
+				ellipse.startAngleRaw = 360 - EndAngle;
+				ellipse.endAngleRaw = 360 - StartAngle;
 			}
 			// The ellipse is rotated so its major axis points along center-to-majorAxis, which is
 			// measured in XY only.
