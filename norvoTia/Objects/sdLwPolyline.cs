@@ -609,7 +609,7 @@ namespace norvoTia.Objects
                 linePtr.Lines.Add(new LineItem(RenderPoints[i], RenderPoints[(i + 1)%RenderPoints.Count]));
             }
 
-            for (int i = 0; i < ExtensionPoints.Count - 4; i += 4)
+            for (int i = 0; i <= ExtensionPoints.Count - 4; i += 4)
             {
                 // Each quad is split along its diagonal from corner 0 to corner 2.
                 linePtr.Triangles.Add(new TriangleItem(ExtensionPoints[i], ExtensionPoints[i + 1],
@@ -1086,9 +1086,11 @@ namespace norvoTia.Objects
         internal Point3DList GetOutlinePoints()
         {
             // Unlike the builders, this removes the trailing section from LineSections itself
-            // rather than from a copy.
+            // and puts it back before returning.
+            LineSection removedSection = null;
             if (!Closed && VertexList.Count == LineSections.Count)
             {
+                removedSection = LineSections[LineSections.Count - 1];
                 LineSections.RemoveAt(LineSections.Count - 1); //remove last to do stuff
             }
 
@@ -1147,6 +1149,8 @@ namespace norvoTia.Objects
                 mat.TransFormPts(VertexList, VertexList.Count);
                 mat.TransFormPts(tt, tt.Count);
             }
+            if (removedSection != null)
+                LineSections.Add(removedSection);
             return tt;
         }
 
@@ -2371,7 +2375,7 @@ namespace norvoTia.Objects
             {
                 if (Math.Abs(Lin[i].Bulge) > 0.0)
                 {
-                    if (Lin[i].StartVertex().Distance(Lin[i].StartVertex()) > 0.0000001)
+                    if (VertexList[i].Distance(VertexList[(i + 1)%VertexList.Count]) > 0.0000001)
                     {
                         x11 = Lin[i];
                         break;
@@ -2577,19 +2581,19 @@ namespace norvoTia.Objects
         }
 
         /// <summary>
-        /// All arrays are 1-based, with xyz triples starting at index 1. The fixed buffers limit
-        /// poleCount to 19, since nbasis has 20 slots and is indexed up to poleCount.
+        /// All arrays are 1-based, with xyz triples starting at index 1. The work buffers are
+        /// sized from poleCount and order.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void ComputeNurbs(int poleCount, int order, int outputCount, float[] inArray, float[] weights, float[] outArray)
         {
             int i, idx, j, l;
 
-            int[] t = new int[30];
+            int[] t = new int[poleCount + order + 1];
             int n;
             float step;
             float vv;
-            float[] nbasis = new float[20];
+            float[] nbasis = new float[poleCount + 1];
 
             //calculate n+k
             n = poleCount + order;
@@ -2653,7 +2657,7 @@ namespace norvoTia.Objects
             float tVal;
             float bVal;
             float value;
-            var temp = new float[36];
+            var temp = new float[poleCount + order + 1];
 
             j = poleCount + order;
             for (i = 1; i <= (j - 1); i++)
