@@ -475,15 +475,16 @@ namespace norvoTia.Objects
       sdMatrix sdMatrix = new sdMatrix();
       sdMatrix.PastOpenGL16to4x4Matrix(this.glMatrix, sdMatrix.mat);
       List<sdBitmapText> list = new List<sdBitmapText>();
-      // The matrix is applied to each entry's bitmap text itself, so the layout's own entries end
-      // up in world space.
+      // The matrix is applied to a copy of each entry's bitmap text, so the layout's own entries
+      // stay in layout space.
       foreach (object entry in this.Layout.Entries)
       {
         TextNode node = (TextNode)entry;
         if (node.BitmapText != null)
         {
-          node.BitmapText.ApplyMatrix(sdMatrix);
-          list.Add(node.BitmapText);
+          sdBitmapText worldText = node.BitmapText.Clone() as sdBitmapText;
+          worldText.ApplyMatrix(sdMatrix);
+          list.Add(worldText);
         }
       }
       underlines = null;
@@ -1278,7 +1279,7 @@ namespace norvoTia.Objects
         if (Math.Abs(point3DList._array[1].x - point3DList._array[2].x) > this.RectWidth)
         {
           this.overflowCorners = new Point3D[4];
-          Array.Copy(point3DList._array, this.overflowCorners, 4);
+          Array.Copy(point3DList._array, 1, this.overflowCorners, 0, 4);
         }
         else
         {
@@ -1683,7 +1684,7 @@ namespace norvoTia.Objects
     internal ArrayList ParseFormatCodes(string text)
     {
       ArrayList arrayList = new ArrayList();
-      char[] array = new char[1000];
+      char[] array = new char[text == null ? 0 : text.Length];
       // Null text returns null rather than an empty list.
       if (text == null)
       {
