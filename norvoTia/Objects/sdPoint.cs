@@ -126,6 +126,7 @@ namespace norvoTia.Objects
             {
                 m_pEntityList[i].Move(dv);
             }
+            UpdateBounds();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void ApplyMatrix(sdMatrix mat)
@@ -141,6 +142,7 @@ namespace norvoTia.Objects
             {
                 m_pEntityList[i].Move(dv);
             }
+            UpdateBounds();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void SetWindowVertex(int vertexNum, Point2D pt0)
