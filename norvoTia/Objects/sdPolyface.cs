@@ -816,6 +816,8 @@ namespace norvoTia.Objects
             OpenGl.Gl.glUniform3f(normalShader.mLightPosHandle, (float)lightPos.x, (float)lightPos.y, (float)lightPos.z);
             OpenGl.Gl.glDrawArrays(7, 0, VertexDrawCount);
             OpenGl.Gl.glDisableVertexAttribArray(normalShader.mPositionHandle);
+            OpenGl.Gl.glDisableVertexAttribArray(normalShader.mNormalHandle);
+            OpenGl.Gl.glDisableVertexAttribArray(normalShader.mColorHandle);
             vertexHandle.Free();
             normalHandle.Free();
             colorHandle.Free();
@@ -2640,8 +2642,6 @@ namespace norvoTia.Objects
             // times. radius2 is passed through as the sweep angle mAngle.
             Point3DList drawArcCenter = norvoTia.sdGeometry.sdMath.GenerateArcPie(90d, 270d, radius, radius, i_count, new Point3D(0, 0, 0));
             AddRevolvedSurface(pDirection, radius, i_count, j_count, drawArcCenter, radius2);
-
-            Move(pDirection);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -2659,7 +2659,6 @@ namespace norvoTia.Objects
             int lats = 5;
             int longs = 5;
             Point2DList l1 = new norvoTia.sdGeometry.Point2DList();
-            Document.ActiveTextHeight = 1.0;
             int counter = 0;
             int i;
             int j;
@@ -2685,7 +2684,6 @@ namespace norvoTia.Objects
                     double u = ((1 - ((double)(i) / (lats))));
                     l1.Add(new Point2D(v, u));
                     AddVertex(new Point3D(r * x0, r * z1, r * y0));
-                    Document.AddText(counter + "", new Point3D(r * x0, r * z1, r * y0));
                     counter++;
                 }
             }
