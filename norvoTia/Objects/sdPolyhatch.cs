@@ -119,12 +119,13 @@ namespace norvoTia.Objects
 			set
 			{
 				// Zero or negative scales are ignored, since the scale is used as a divisor;
-				// unlike Angle, a change here does not mark regeneration pending.
+				// like Angle, a change here marks regeneration pending.
 				if (value <= 0.0)
 				{
 					return;
 				}
 				patternScale = value;
+				MarkRegenPending();
 			}
 		}
 
@@ -329,6 +330,10 @@ namespace norvoTia.Objects
 		/// </summary>
 		internal bool RegenerateHatchGeometry()
 		{
+			if (boundaryPaths.Count == 0)
+			{
+				return false;
+			}
 			// The extent estimate is twice the number of offset steps that fit in half the
 			// pattern-space diagonal, taken as the largest over all pattern lines.
 			double extent = GetBoundaryExtent();
@@ -412,6 +417,7 @@ namespace norvoTia.Objects
 				}
 			}
 			hatchLines = new Point3DList(linePoints.Count + 10);
+			hatchDots.Clear();
 			for (int i = 0; i < linePoints.Count; i++)
 			{
 				hatchLines.Add(new Point3D(linePoints._array[i].x, linePoints._array[i].y, z));
@@ -1466,8 +1472,7 @@ namespace norvoTia.Objects
 					return;
 				}
 				// Colors with alpha below 1 use the 3D color path, which must be closed with
-				// End3DColor after drawing; the early return for tiny hatches skips that closing
-				// call.
+				// End3DColor after drawing, including on the early return for tiny hatches.
 				if (LineColor._colorOgl[3] != 1f)
 				{
 					render.Start3DColor(LineColor._colorOgl);
@@ -1479,6 +1484,10 @@ namespace norvoTia.Objects
 				if (BoundingSphereRadius < render.SmallLimitHatch)
 				{
 					render.DrawSinglePoint(middlePoint);
+					if (LineColor._colorOgl[3] != 1f)
+					{
+						render.End3DColor(LineColor._colorOgl);
+					}
 					return;
 				}
 				else
