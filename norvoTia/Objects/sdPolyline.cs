@@ -176,7 +176,7 @@ namespace norvoTia.Objects
                             pointsOnSegment.Add(pList[k]);
                         }
                     }
-                    List<sdSelectBase> trimmedPieces = iTrim.Trim(pointsOnSegment, pt);
+                    List<sdSelectBase> trimmedPieces = (sdBase as ITrim).Trim(pointsOnSegment, pt);
                     if (trimmedPieces.Count > 0)
                     {
                         // Label was written from the loop index, so it parses back to the index of
@@ -872,9 +872,9 @@ namespace norvoTia.Objects
             for (int i = 0; i < interpPoints.Count; i++)
             {
                 b.WriteStringValue(0, Resources.StringTable.GetString2(12974));
-                // Handles here start at EntityId+Count while control vertices used EntityId+1
-                // upward, so the first interpolated handle equals the last control vertex's.
-                b.WriteHandle(EntityId + i + VertexList.Count);
+                // Handles here continue after the control vertices, which used EntityId+1
+                // through EntityId+Count.
+                b.WriteHandle(EntityId + i + VertexList.Count + 1);
                 if (b.IsSupportedVersion())
                 {
                     b.WriteStringValue(100, Resources.StringTable.GetString2(12990));
@@ -1019,14 +1019,13 @@ namespace norvoTia.Objects
             int outOffset;
             int pIndex;
             int sample;
-            // Fixed scratch sizes cap the knot count at 30 and the basis array at 20 entries; more
-            // control points than that overrun these arrays.
-            int[] knots = new int[30];
+            // Scratch sizes follow the knot count and the number of control points.
+            int[] knots = new int[ctrlPoints + N + 1];
             int lastKnotIndex = ctrlPoints + N;
             float k;
             float paramStep;
             float term;
-            float[] basis = new float[20];
+            float[] basis = new float[ctrlPoints + 1];
             for (num = 0; num <= ctrlPoints; num++)
             {
                 basis[num] = 0f;
@@ -1079,8 +1078,8 @@ namespace norvoTia.Objects
             float leftTerm;
             float rightTerm;
             float weightSum;
-            // Scratch basis array holds up to 35 entries indexed from 1.
-            float[] basis = new float[36];
+            // Scratch basis array holds one entry per knot, indexed from 1.
+            float[] basis = new float[n + k + 1];
             int knotCount = n + k;
             for (num = 1; num <= knotCount - 1; num++)
             {
