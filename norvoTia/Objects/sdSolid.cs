@@ -410,7 +410,7 @@ namespace norvoTia.Objects
 			mat.TransFormPts(ref TopLeft);
 			// The centre is taken between the transformed corners of the stored bounding box.
 			middle = TopLeft.midPoint(BotRight);
-			boundSphere = middle.Distance(maxBoundPoint);
+			boundSphere = middle.Distance(TopLeft);
 		}
 
 		/// <summary>
@@ -426,8 +426,8 @@ namespace norvoTia.Objects
 			{
 				dw.WriteStringValue(100, "AcDbFace");
 			}
-			// DXF stores corners 0, 1, 2, 3 in groups 10–13, but the fourth corner goes to group
-			// 12 and the third to group 13. The last corner is the one that closes the outline
+			// DXF stores corners 0, 1, 2, 3 in groups 10–13, in that order, so the third corner
+			// goes to group 12 and the fourth to group 13. The last corner is the one that closes the outline
 			// back to the first.
 			dw.WriteDoubleValue(10, VertexList[0].X);
 			dw.WriteDoubleValue(20, VertexList[0].Y);
@@ -449,12 +449,12 @@ namespace norvoTia.Objects
 			}
 			else
 			{
-				dw.WriteDoubleValue(12, VertexList[3].X);
-				dw.WriteDoubleValue(22, VertexList[3].Y);
-				dw.WriteDoubleValue(32, VertexList[3].Z);
-				dw.WriteDoubleValue(13, VertexList[2].X);
-				dw.WriteDoubleValue(23, VertexList[2].Y);
-				dw.WriteDoubleValue(33, VertexList[2].Z);
+				dw.WriteDoubleValue(12, VertexList[2].X);
+				dw.WriteDoubleValue(22, VertexList[2].Y);
+				dw.WriteDoubleValue(32, VertexList[2].Z);
+				dw.WriteDoubleValue(13, VertexList[3].X);
+				dw.WriteDoubleValue(23, VertexList[3].Y);
+				dw.WriteDoubleValue(33, VertexList[3].Z);
 			}
 		}
 
