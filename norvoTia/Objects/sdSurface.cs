@@ -382,6 +382,9 @@ namespace norvoTia.Objects
 			sdSurface.ControlCountV = this.ControlCountV;
 			sdSurface.OrderU = this.OrderU;
 			sdSurface.OrderV = this.OrderV;
+			sdSurface.ClosedFlag = this.ClosedFlag;
+			sdSurface.ColumnCount = this.ColumnCount;
+			sdSurface.RowCount = this.RowCount;
 			sdSurface.RegenSurfaceFaceVertex();
 			sdSurface.UpdateBounds();
 			return sdSurface;
@@ -527,18 +530,23 @@ namespace norvoTia.Objects
 		/// <summary>
 		/// Builds a prism of depth h along -Z from outline pList with holes. The vertices come in
 		/// this order: outline bottom, outline top, hole bottoms, hole tops. The index arrays are
-		/// fixed at 200 entries, which caps the outline plus hole point count.
+		/// sized from the outline and hole point counts.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void ExtrudeFace(List<Point2D> pList, Polygons holes, double h, double textureSize)
 		{
 			h = -h;
 			int count = pList.Count;
-			int[] bottomCap = new int[200];
+			int capSize = count;
+			for (int i = 0; i < holes.Count; i++)
+			{
+				capSize += holes[i].profile.Count;
+			}
+			int[] bottomCap = new int[capSize];
 			int bottomCount = 0;
-			int[] topCap = new int[200];
+			int[] topCap = new int[capSize];
 			int topCount = 0;
-			int[] outlineRing = new int[200];
+			int[] outlineRing = new int[count * 2];
 			int outlineRingCount = 0;
 			int[][] holeRings = new int[holes.Count][];
 			int[] holeRingCounts = new int[holes.Count];
@@ -1242,17 +1250,17 @@ namespace norvoTia.Objects
 		/// <summary>
 		/// Evaluates a rational B-spline net into N by W sample points written row by row into vge.
 		/// P and Q are the orders, m and M the control counts. Vertices is 1-based with four floats
-		/// per control point (x, y, z, weight). When nmin is 1, the u loop runs one row further and
-		/// the row index wraps through k % (m + 1).
+		/// per control point (x, y, z, weight). When nmin is 1, the u direction runs over one extra
+		/// row of control points.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void EvaluateSurface(float[] Vertices, int P, int Q, int m, int M, int N, int W, Point3DList vge, int nmin)
 		{
-			int knotCountU = m + P;
+			int knotCountU = m + nmin + P;
 			int knotCountV = M + Q;
 			int[] knotsU = new int[knotCountU + 1];
 			int[] knotsV = new int[knotCountV + 1];
-			float[] basisU = new float[m + 1];
+			float[] basisU = new float[m + nmin + 1];
 			float[] basisV = new float[M + 1];
 			for (int i = 1; i <= knotCountU; i++)
 			{
@@ -1270,7 +1278,7 @@ namespace norvoTia.Objects
 			{
 				basisV[i] = 0f;
 			}
-			this.BuildKnotVector(m, P, knotsU);
+			this.BuildKnotVector(m + nmin, P, knotsU);
 			this.BuildKnotVector(M, Q, knotsV);
 			// Parameter step per sample. Example: m = 4, P = 3 gives a top knot of 2, so N = 5
 			// samples step by 0.5 and land on 0, 0.5, 1, 1.5, 2. N or W equal to 1 divides by
@@ -1289,7 +1297,7 @@ namespace norvoTia.Objects
 				{
 					u = knotsU[knotCountU];
 				}
-				this.BasisFunctions(P, u, m, knotsU, basisU);
+				this.BasisFunctions(P, u, m + nmin, knotsU, basisU);
 				float v = 0f;
 				for (int j = 1; j <= W; j++)
 				{
@@ -1300,10 +1308,10 @@ namespace norvoTia.Objects
 					this.BasisFunctions(Q, v, M, knotsV, basisV);
 					// The weighted sum is the divisor that makes the result rational. If every
 					// weight or basis is zero it is 0, and the point becomes NaN.
-					float weightSum = this.WeightSum(Vertices, basisU, basisV, m, M);
+					float weightSum = this.WeightSum(Vertices, basisU, basisV, m + nmin, M);
 					for (int k = 1; k <= m + nmin; k++)
 					{
-						if (basisU[k % (m + 1)] != 0f)
+						if (basisU[k] != 0f)
 						{
 							int rowOffset = 4 * M * (k - 1);
 							for (int l = 1; l <= M; l++)
@@ -1311,7 +1319,7 @@ namespace norvoTia.Objects
 								if (basisV[l] != 0f)
 								{
 									int vertexOffset = rowOffset + 4 * (l - 1) + 1;
-									float factor = basisU[k % (m + 1)] * basisV[l] / weightSum;
+									float factor = basisU[k] * basisV[l] / weightSum;
 									point3D.x = point3D.x + (double)(Vertices[vertexOffset] * factor);
 									point3D.y = point3D.y + (double)(Vertices[vertexOffset + 1] * factor);
 									point3D.z = point3D.z + (double)(Vertices[vertexOffset + 2] * factor);
