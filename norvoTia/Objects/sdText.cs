@@ -2254,6 +2254,8 @@ namespace norvoTia.Objects
             {
                 Corners[i] = Corners[i] + t;
             }
+            underline[0] = underline[0] + t;
+            underline[1] = underline[1] + t;
             for (Int32 k = 0; k < tempText.Count; k++)
             {
                 tempText[k].Move(t);
@@ -2331,6 +2333,9 @@ namespace norvoTia.Objects
             result.TextHeight = TextHeight;
             result._backward = _backward;
             result._upsideDown = _upsideDown;
+            result.IsStacked = IsStacked;
+            result.rightToLeft = rightToLeft;
+            result.maxLineWidth = maxLineWidth;
             // Setting WidthFactor goes through the property, which clamps the value and rebuilds;
             // stacked state and flip flags must already be copied before this.
             result.WidthFactor = WidthScale;
