@@ -78,8 +78,8 @@ namespace norvoTia.Objects
             this.fill = true;
             this.transparency = 150;
             this.SelectWindow = Color.Blue;
-            // The intersection colour is set only as a field, so intersectionWindowCol stays all
-            // zeros until CrossSelection is assigned.
+            // The intersection colour is set here as a field; intersectionWindowCol is filled
+            // below through CrossSelection.
             this.IntersectionWindow = Color.Green;
             // The arrays are made again here, so the setters below write into fresh arrays.
             this.penColor = new float[4];
@@ -91,6 +91,7 @@ namespace norvoTia.Objects
             this.PenColor = Color.White;
             // WindowSelection is assigned again after the field to fill selectionWindowCol.
             this.WindowSelection = Color.Blue;
+            this.CrossSelection = Color.Green;
 
         }
         static sdWindowSelectionRect()
