@@ -314,7 +314,7 @@ namespace norvoTia.Utility
 		/// <param name="z"></param>
 		internal Point3D[] GetWidthPolygon(double z)
 		{
-			if (mP1Index > polyline.VertexList.Count)
+			if (mP1Index >= polyline.VertexList.Count)
 				return null;
 
 			Point3D[] facets = null;
@@ -415,10 +415,10 @@ namespace norvoTia.Utility
 				facets = new Point3D[(subSegments - 1) * 4];
 				Point3DList pts1 = new Point3DList();
 				double w0 = this.StartWidth / 2;
-				// The width change is spread evenly over the sub-segments. For example, with
-				// ClassVersion 8, StartWidth 2 and EndWidth 4, w0 starts at 1 and dw is (4-2)/2/8
-				// = 0.125.
-				double dw = (this.EndWidth - this.StartWidth) / 2 / subSegments;
+				// The width change is spread evenly over the quads. For example, with
+				// ClassVersion 8, StartWidth 2 and EndWidth 4, w0 starts at 1 and dw is (4-2)/2/7,
+				// about 0.143.
+				double dw = (this.EndWidth - this.StartWidth) / 2 / (subSegments - 1);
 
 				// A non-zero global width overrides the per-section widths and keeps the width
 				// constant along the arc.
@@ -467,7 +467,7 @@ namespace norvoTia.Utility
 		/// </summary>
 		internal void AppendOutline(double z, double[] mat, Point3DList p, Point3DList vl)
 		{
-			if (mP1Index > polyline.VertexList.Count)
+			if (mP1Index >= polyline.VertexList.Count)
 				return;
 
 			Point3DList pts = null;
@@ -613,7 +613,7 @@ namespace norvoTia.Utility
 						p3.Add(polyline.ExtensionPoints[CachedStartIndex + 1]);
 						// For an arc the points are the two start corners, a point near the middle
 						// of the strip, and the two end corners.
-						p3.Add(polyline.ExtensionPoints[(CachedStartIndex + CachedCount) / 2]);
+						p3.Add(polyline.ExtensionPoints[CachedStartIndex + CachedCount / 2]);
 						p3.Add(polyline.ExtensionPoints[CachedStartIndex + CachedCount - 1]);
 						p3.Add(polyline.ExtensionPoints[CachedStartIndex + CachedCount - 2]);
 					}
