@@ -1887,7 +1887,7 @@ namespace norvoTia.Objects
         {
             var aCon = new ArrayList();
 
-            var lStr = new char[1000];
+            var lStr = new char[tmpStr == null ? 0 : tmpStr.Length];
 
             if (tmpStr == null)
             {
