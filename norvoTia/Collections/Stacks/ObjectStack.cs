@@ -236,7 +236,7 @@ namespace Collections.Stacks
 			{
 				// Capacity doubles when full, for example 10 to 20 to 40, so a run of pushes costs
 				// amortised constant time.
-				UndoableAction[] array = new UndoableAction[2 * items.Length];
+				UndoableAction[] array = new UndoableAction[Math.Max(2 * items.Length, 10)];
 				Array.Copy(items, array, count);
 				items = array;
 			}
@@ -643,6 +643,46 @@ namespace Collections.Stacks
 					}
 				}
 				return result;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public override UndoableAction PeekBottom()
+			{
+				bool lockTaken = false;
+				UndoableAction result;
+				object obj = default(object);
+				try
+				{
+					System.Threading.Monitor.Enter(obj = root, ref lockTaken);
+					result = inner.PeekBottom();
+				}
+				finally
+				{
+					if (lockTaken)
+					{
+						System.Threading.Monitor.Exit(obj);
+					}
+				}
+				return result;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public override void RemoveBottom()
+			{
+				bool lockTaken = false;
+				object obj = default(object);
+				try
+				{
+					System.Threading.Monitor.Enter(obj = root, ref lockTaken);
+					inner.RemoveBottom();
+				}
+				finally
+				{
+					if (lockTaken)
+					{
+						System.Threading.Monitor.Exit(obj);
+					}
+				}
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
