@@ -127,7 +127,7 @@ namespace FontGlyphs {
       }
 
       Layout.SetPrimaryFilePath(systemDirectoryFontFileName);
-      if (fallbackSource.ToLower().EndsWith(Resources.StringTable.GetString2(10290))) {
+      if (fallbackSource.ToLower().EndsWith(Resources.StringTable.GetString2(10290)) || (fallbackSource != "" && Path.GetExtension(fallbackSource) == "")) {
         string textStyleFileName = fallbackSource;
         // An extensionless fallback name gets the extension appended, but only when that file
         // exists; otherwise the name is resolved as given.
