@@ -258,7 +258,7 @@ namespace LabelModel
 				// An 'x' anywhere in the number is dropped and reported through e. "2x;" gives 2.0
 				// with e set, and ParseContent multiplies HeightScale by it. "2.5;" gives 2.5 with
 				// e clear, and ParseContent takes it as an absolute TextHeight. double.Parse uses
-				// the current culture.
+				// the invariant culture.
 				if (a[b] == ';')
 					break;
 				else if ( a[b] == '{' || a[b] == '}')
@@ -282,7 +282,7 @@ namespace LabelModel
 					break;
 			}
 			string cstr = new string(c,0,j);
-			return double.Parse(cstr);
+			return double.Parse(cstr, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		internal int ReadInteger(string a, ref int b)
@@ -318,7 +318,7 @@ namespace LabelModel
 		internal string ReadTextSegment(string a, ref int b)
 		{
 			int count = 0;
-			char[] c = new char[300];
+			char[] c = new char[a.Length];
 			int j = 0;
 
 			try{
@@ -483,6 +483,20 @@ namespace LabelModel
 				{
 					b++;
 					TextNode child = new TextNode();
+					child.DrawArea		= this.DrawArea;
+					child.IsBold		= this.IsBold;
+					child.IsItalic		= this.IsItalic;
+					child.Color		= this.Color;
+					child.ColorIndex		= this.ColorIndex;
+					child.FontFile		= this.FontFile;
+					child.LineSpacing		= this.LineSpacing;
+					child.ParagraphSpacing		= this.ParagraphSpacing;
+					child.HeightScale		= this.HeightScale;
+					child.TextHeight		= this.TextHeight;
+					child.ObliqueAngle		= this.ObliqueAngle;
+					child.AttachmentPoint		= this.AttachmentPoint;
+					child.CharacterSpacing		= this.CharacterSpacing;
+					child.IsUnderlined		= this.IsUnderlined;
 					// The child returns itself on its '}' and leaves b there, so the b++ below
 					// steps past the brace. If the string ends without '}', the child returns null
 					// and its group is dropped.
