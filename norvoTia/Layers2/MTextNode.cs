@@ -270,7 +270,7 @@ namespace Layers2
         /// <summary>
         /// Reads a number up to ';' or a brace. An 'x' anywhere sets bx and is dropped, so "2x"
         /// returns 2 with bx true. An empty or non-numeric field makes double.Parse throw, and the
-        /// result depends on the current culture.
+        /// number is read in the invariant culture.
         /// </summary>
         internal double ReadNumber(string s, ref int i, out bool bx)
         {
@@ -294,7 +294,7 @@ namespace Layers2
                 i++;
             } while (i < s.Length);
             string text = new string(buffer, 0, j);
-            return double.Parse(text);
+            return double.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Like ReadNumber but for integers. A field that does not parse returns 0, because
@@ -475,6 +475,12 @@ namespace Layers2
                     // and is dropped.
                     index += 1;
                     MTextNode child = new MTextNode();
+                    child.TextColor = TextColor;
+                    child.ColorIndex = ColorIndex;
+                    child.FontFile = FontFile;
+                    child.Height = Height;
+                    child.HeightRatio = HeightRatio;
+                    child.ObliqueAngle = ObliqueAngle;
                     MTextNode cr = child.ParseContent(stContext, ref index);
                     if (cr != null)
                     {
@@ -552,7 +558,8 @@ namespace Layers2
         internal void CreateTextObject(
           double height)
         {
-            Height = height;
+            if (Height < 0)
+                Height = height;
             string activeLayer = DrawArea.ActiveLayerStr;
             DrawArea.ActiveLayerStr = SourceEntity.LayerName;
             string styleName = Path.GetFileNameWithoutExtension(FontFile);
