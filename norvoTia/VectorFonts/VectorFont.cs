@@ -64,10 +64,11 @@ namespace VectorFonts
 
             tmpRes = new GlyphCollection();
 
-            if (extendedFont == null)
-                listBase = renderer.glGenLists(primaryFont.Glyphs.Length);
-            else
-                listBase = renderer.glGenLists(primaryFont.Glyphs.Length + extendedFont.Glyphs.Length);
+            int listCount = 0;
+            foreach (Glyph g in primaryFont.Glyphs) listCount = Math.Max(listCount, g.Code + 1);
+            if (extendedFont != null)
+                foreach (Glyph g in extendedFont.Glyphs) listCount = Math.Max(listCount, g.Code + 1);
+            listBase = renderer.glGenLists(listCount);
 
             renderer.glListBase(listBase);
             tmpRes.ListBase = listBase;
@@ -905,7 +906,7 @@ namespace VectorFonts
                                     startOctant = glyph.Data[i + 2] / 16;
                                     octantCount = AngleMath2.Modulo(glyph.Data[i + 2], 16);
                                 }
-                                radius = ToSigned(glyph.Data[i + 1]) * state.Scale;
+                                radius = glyph.Data[i + 1] * state.Scale;
                                 startAngle = startOctant * Math.PI / 4;
                                 if (clockwise) endAngle = startAngle - octantCount * Math.PI / 4;
                                 else endAngle = startAngle + octantCount * Math.PI / 4;
@@ -965,7 +966,7 @@ namespace VectorFonts
                                     startOctant = glyph.Data[i + 5] / 16;
                                     octantCount = AngleMath2.Modulo(glyph.Data[i + 5], 16);
                                 }
-                                radius = (ToSigned(glyph.Data[i + 3]) * 255 + ToSigned(glyph.Data[i + 4])) * state.Scale;
+                                radius = (glyph.Data[i + 3] * 256 + glyph.Data[i + 4]) * state.Scale;
                                 startAngle = glyph.Data[i + 1] * 45.0 / 256.0;
                                 endAngle = glyph.Data[i + 2] * 45.0 / 256.0;
 
@@ -1405,7 +1406,7 @@ namespace VectorFonts
                                     octantCount = AngleMath2.Modulo(glyph.Data[i + 2], 16);
                                 }
 
-                                radius = ToSigned(glyph.Data[i + 1]) * state.Scale;
+                                radius = glyph.Data[i + 1] * state.Scale;
                                 startAngle = startOctant * Math.PI / 4;
                                 if (clockwise) endAngle = startAngle - octantCount * Math.PI / 4;
                                 else endAngle = startAngle + octantCount * Math.PI / 4;
@@ -1469,7 +1470,7 @@ namespace VectorFonts
                                     startOctant = glyph.Data[i + 5] / 16;
                                     octantCount = AngleMath2.Modulo(glyph.Data[i + 5], 16);
                                 }
-                                radius = (ToSigned(glyph.Data[i + 3]) * 255 + ToSigned(glyph.Data[i + 4])) * state.Scale;
+                                radius = (glyph.Data[i + 3] * 256 + glyph.Data[i + 4]) * state.Scale;
                                 startAngle = glyph.Data[i + 1] * 45.0 / 256.0;
                                 endAngle = glyph.Data[i + 2] * 45.0 / 256.0;
 
