@@ -948,16 +948,15 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             double sAng = 0, eAng = 0;
             double r = 0;
             double chordLen = startPt.Distance(endPt);
-            // Two equal end points give no chord and no centre, so null is returned. Callers must
-            // allow for a null arc.
-            if (chordLen == 0)
+            // Two equal end points give no chord and no centre, and a bulge of zero gives a
+            // straight segment with no centre, so null is returned. Callers must allow for a null arc.
+            if (chordLen == 0 || bulge == 0)
             {
                 return null;
             }
             Point3D mid = startPt.midPoint(endPt);
-            // A bulge of zero makes halfLen zero and the next line divides by zero. The radius
-            // then comes out infinite or NaN, not as an exception, so no arc geometry can follow
-            // from it.
+            // A bulge of zero has been turned away above, so halfLen is never zero and the next
+            // line does not divide by zero.
             double halfLen = bulge * chordLen / 2;
             // Sagitta-to-radius rule: r = ((c/2)^2 + h^2) / (2h), where h = bulge * c / 2 is the
             // arc's height above the chord midpoint. Example: chord 4 and bulge 1 give h = 2 and r
