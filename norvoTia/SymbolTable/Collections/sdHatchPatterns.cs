@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -183,11 +184,11 @@ namespace norvoTia.SymbolTable.Collections
                         continue;
 
                     sdPatternLine pl = new sdPatternLine(
-                        Convert.ToDouble(result[0]),
-                        Convert.ToDouble(result[1]),
-                        Convert.ToDouble(result[2]),
-                        Convert.ToDouble(result[3]),
-                        Convert.ToDouble(result[4]));
+                        Convert.ToDouble(result[0], CultureInfo.InvariantCulture),
+                        Convert.ToDouble(result[1], CultureInfo.InvariantCulture),
+                        Convert.ToDouble(result[2], CultureInfo.InvariantCulture),
+                        Convert.ToDouble(result[3], CultureInfo.InvariantCulture),
+                        Convert.ToDouble(result[4], CultureInfo.InvariantCulture));
 
                     hpat.patternLines.Add(pl);
                     // A bad dash value is logged and ends that line's dash list. Dashes read
@@ -196,7 +197,7 @@ namespace norvoTia.SymbolTable.Collections
                     {
                         for (int i = 5; i < result.Length; i ++)
                         {
-                            pl.Dashs.Add(Convert.ToDouble(result[i]));
+                            pl.Dashs.Add(Convert.ToDouble(result[i], CultureInfo.InvariantCulture));
                         }
                     }
                     catch (Exception exc)
