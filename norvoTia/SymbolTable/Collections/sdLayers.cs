@@ -65,15 +65,18 @@ namespace norvoTia.SymbolTable.Collections
             }
         }
         /// <summary>
-        /// The Hashtable is keyed by name, so the integer lookup here uses i as a key, not as a
-        /// position.
+        /// The Hashtable is keyed by name, so the index returned here is the layer's position in
+        /// the table's enumeration order.
         /// </summary>
         internal int GetIndex(string LayerName)
         {
-            for (int i = 0; i < _layerList.Count; i++)
+            int i = 0;
+            IDictionaryEnumerator ider = _layerList.GetEnumerator();
+            while (ider.MoveNext())
             {
-                sdLayer L = _layerList[i] as sdLayer;
+                sdLayer L = ider.Value as sdLayer;
                 if (L.Name == LayerName) return i;
+                i++;
             }
             return -1;
         }
