@@ -236,7 +236,13 @@ namespace norvoTia.SymbolTable.Collections
             for (int i = 0; i < Styles.styles.Count; i++)
             {
                 sdTextStyle fs = Styles.styles[i];
-                Add(fs.CurrentFont, fs.Style, fs.WidthFactor, fs.Height);
+                if (Find(fs.Style) != null) continue;
+                if (fs.m_UseFTFont)
+                    TryAdd(fs.FontFile, fs.BigFont ?? "", fs.Style, (Constants.CodePageEnum)fs.CodePage, fs.WidthFactor, fs.Height);
+                else if (!string.IsNullOrEmpty(fs.FreeTypeFilePath))
+                    TryAdd(fs.FreeTypeFilePath, fs.BigFont ?? "", fs.Style, (Constants.CodePageEnum)fs.CodePage, fs.WidthFactor, fs.Height);
+                else
+                    Add(fs.CurrentFont, fs.Style, fs.WidthFactor, fs.Height);
             }
         }
 
