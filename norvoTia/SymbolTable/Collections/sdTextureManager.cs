@@ -111,7 +111,7 @@ namespace norvoTia.SymbolTable.Collections
             int id = m_DrawArea.Renderer.LoadTextures(Path, prop, CubeMap);
             // The new image is loaded before the old texture is freed, so if loading fails the
             // item keeps its original texture and path, and false is returned.
-            if(id !=0)
+            if(id > 0)
             {
                 m_DrawArea.Renderer.RemoveTexture(ref texture.Ids[0]);
                 texture.Path = Path;
