@@ -421,11 +421,12 @@ namespace norvoTia.SymbolTable
         private void readV1(BinaryReader reader)
         {
             style = reader.ReadString();
-            // The font is rebuilt at size 10 and the saved height is read but not applied. It
-            // still has to be read to keep the stream position right.
+            // The font is rebuilt at size 10 and then set to the saved height once that has been
+            // read.
             currentFont = new sdFont(reader.ReadString(), 10);
             isAntialiased = reader.ReadBoolean();
             double real = reader.ReadDouble();
+            Height = real;
 
 
         }

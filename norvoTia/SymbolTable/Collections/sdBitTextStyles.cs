@@ -417,11 +417,11 @@ namespace norvoTia.SymbolTable.Collections
 			int no = reader.ReadInt32();
 			for (int i = 0; i < no; i++) 
 			{
-				// Each record is rebuilt through Add as a 20-point font, so a duplicate name in
+				// Each record is rebuilt through Add at its saved height, so a duplicate name in
 				// the file is dropped rather than added twice.
 				sdBitTextStyle font = new sdBitTextStyle(this);
 				font.Deserialize(reader);
-				Add(new sdFont(font.Font.Name, 20), font.style);
+				Add(new sdFont(font.Font.Name, font.Height), font.style);
 			}
 		}
 	
