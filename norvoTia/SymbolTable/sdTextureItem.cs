@@ -159,9 +159,9 @@ namespace norvoTia.SymbolTable
             writer.WriteStringValue(100, StringTable.GetString2(14322));
             writer.WriteIntValue(90, 0);
             writer.WriteStringValue(1, this.Path);
-            // Height goes to group 10 and Width to group 20, in that order.
-            writer.WriteDoubleValue(10, this.Height);
-            writer.WriteDoubleValue(20, this.Width);
+            // Width goes to group 10 and Height to group 20, in that order.
+            writer.WriteDoubleValue(10, this.Width);
+            writer.WriteDoubleValue(20, this.Height);
             writer.WriteDoubleValue(11, 0.127);
             writer.WriteDoubleValue(21, 0.127);
             writer.WriteIntValue(280, 1);
