@@ -21,14 +21,20 @@ namespace Converters.DimStyle
             // read below then throws.
             sdDrawArea draw = null;
 
+            // With several objects selected the instance is an array; use its first element.
+            object inst = context.Instance;
+            object[] arr = inst as object[];
+            if (arr != null && arr.Length > 0)
+                inst = arr[0];
+
             // get all
-            if (context.Instance is sdBase)
+            if (inst is sdBase)
             {
-                sdBase f = context.Instance as sdBase;
+                sdBase f = inst as sdBase;
                 draw = f.document;
             }
-            else  if (context.Instance is sdDrawArea)
-                draw = context.Instance as sdDrawArea;
+            else  if (inst is sdDrawArea)
+                draw = inst as sdDrawArea;
 
             // Take the Array
             int count = draw.DimStyles.DimStyleList.Count;
