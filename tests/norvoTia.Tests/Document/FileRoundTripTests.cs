@@ -6,6 +6,7 @@ using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.Objects.Solid;
 using norvoTia.Constants;
+using norvoTia.External.Rendering;
 using norvoTia.sdGeometry;
 using norvoTia.Utility;
 using Xunit;
@@ -82,6 +83,30 @@ namespace norvoTia.Tests
 					sdBox read = solid.GetBoundingBox();
 					AssertPoint(written.min, read.min);
 					AssertPoint(written.max, read.max);
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void BitmapTextStyleKeepsItsHeightThroughWriteFile()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
+			try
+			{
+				WithDocument(doc =>
+				{
+					doc.FontBitmapList.Add(new sdFont("Tahoma", 30), "BIG30");
+					doc.WriteFile(path);
+				});
+
+				WithDocument(doc =>
+				{
+					Assert.True(doc.OpenFile(path));
+					Assert.Equal(30, doc.FontBitmapList.Find("BIG30").Height, 6);
 				});
 			}
 			finally
