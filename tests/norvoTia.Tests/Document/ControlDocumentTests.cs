@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.sdGeometry;
@@ -42,6 +43,21 @@ namespace norvoTia.Tests
 				Assert.Equal(0, box.min.y, 3);
 				Assert.Equal(25, box.max.x, 3);
 				Assert.Equal(10, box.max.y, 3);
+			});
+		}
+
+		// An absolute height code sizes the text after it, inside a brace group as well, instead
+		// of the MText's own height.
+		[Fact]
+		public void MTextHeightCodeSizesItsTextAndTheBraceGroupAfterIt()
+		{
+			WithDocument(doc =>
+			{
+				sdMText mtext = doc.AddMText("\\H2.5;AB{CD}", new Point3D(0, 0, 0), 5);
+				Point3D[] underlines;
+				List<sdText> texts = mtext.GetAllTexts(out underlines);
+				Assert.Equal(2, texts.Count);
+				Assert.All(texts, t => Assert.Equal(2.5, t.Height, 6));
 			});
 		}
 	}
