@@ -127,11 +127,10 @@ namespace norvoTia.Main
         {
             var point3DList = new Point3DList();
             NotifyMaxMinWindow(point3DList);
-            // AnimationDuration is overwritten with 1000000 on every call and then used as an
-            // object-count cutoff: with that many objects or more the bounds are left exactly as
-            // passed in.
-            AnimationDuration = 1000000;
-            if (Objects2.Count >= AnimationDuration)
+            // An object-count cutoff of 1000000 applies: with that many objects or more the
+            // bounds are left exactly as passed in.
+            var maxObjectCount = 1000000;
+            if (Objects2.Count >= maxObjectCount)
             {
                 return;
             }
@@ -475,9 +474,7 @@ namespace norvoTia.Main
 
         public bool SetActiveViewPort(int count)
         {
-            // Count 0 is rejected, but the loop below compares count with zero-based indices.
-            // Count equal to Viewports.Count passes this check yet matches no index, so it returns
-            // false.
+            // Count is one-based: count 0 is rejected and count 1 selects the first viewport.
             if (count <= 0 || count > Viewports.Count)
             {
                 return false;
@@ -485,7 +482,7 @@ namespace norvoTia.Main
             for (var num = 0; num < Viewports.Count; num++)
             {
                 norvoTia.View.sdViewport viewport = Viewports[num];
-                if (count == num)
+                if (count - 1 == num)
                 {
                     if (ActiveViewIndex != num)
                     {
