@@ -640,6 +640,7 @@ namespace norvoTia.Main
                 viewPort.Height = (int)(viewPort.hr * ClientHeight);
                 Renderer.DisableAllClippingPlane();
                 DefaultLineWidth = 1.1f;
+                viewPort.DrawNorViewEx(Renderer);
             }
         }
 
