@@ -609,10 +609,9 @@ namespace norvoTia.Main
 					if (boundaries[i] is sdPolyline)
 					{
 						sdPolyline polyline = boundaries[i] as sdPolyline;
-						// The loop stops at Count - 2, so each polyline's last vertex pair does
-						// not become a segment. For example, four vertices make only the segments
-						// 0-1 and 1-2.
-						for (int k = 0; k < polyline.VertexList.Count - 2; k++)
+						// Each pair of neighbouring vertices becomes a segment. For example, four
+						// vertices make the segments 0-1, 1-2 and 2-3.
+						for (int k = 0; k < polyline.VertexList.Count - 1; k++)
 						{
 							sdSelectLine selectLine = new sdSelectLine(polyline.VertexList[k], polyline.VertexList[k + 1]);
 							clipBase.Add(selectLine);
