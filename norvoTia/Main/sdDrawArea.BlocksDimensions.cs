@@ -81,6 +81,15 @@ namespace norvoTia.Main
             new sdDimStyles(this);
             Stream stream = File.Open(fileName, FileMode.Open);
             BinaryReader binaryReader = new BinaryReader(stream);
+            // The first Int32 of the file picks the reader: 1 selects the legacy layout and 2 the
+            // settings layout. Any other value closes the file and leaves the current drawing as is.
+            int formatVersion = binaryReader.ReadInt32();
+            if (formatVersion != 1 && formatVersion != 2)
+            {
+                binaryReader.Close();
+                stream.Close();
+                return;
+            }
             // The collections are cleared before reading so the loaded drawing replaces the
             // current one instead of merging with it. This must happen before the switch below
             // fills them again.
@@ -90,10 +99,6 @@ namespace norvoTia.Main
             this.FontBitmapList.RemoveAll();
             this.Blocks.m_blocks.Clear();
             this.DimStyles.DimStyleList1.Clear();
-            // The first Int32 of the file picks the reader: 1 selects the legacy layout and 2 the
-            // settings layout. Any other value reads nothing further, so every collection stays as
-            // cleared above.
-            int formatVersion = binaryReader.ReadInt32();
             switch (formatVersion)
             {
                 case 1:
