@@ -590,7 +590,7 @@ namespace norvoTia.Main
             node.Right = right.AuxiliaryData;
             target.AuxiliaryData = node;
             target.AuxiliaryData.Operation = operation;
-            if (left.AuxiliaryData == null || right.AuxiliaryData == null)
+            if (node.Left == null || node.Right == null)
             {
                 target.AuxiliaryData = null;
             }
