@@ -658,7 +658,7 @@ namespace norvoTia.Main
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void ForwardMouseMove(sdMouseEventArgs e)
 		{
-			if (userControl == ArrowCursor)
+			if (userControl.GetCursor() == ArrowCursor.cursor)
 			{
 				GetCursorObject().MouseMove(e);
 				Polar.MouseMove(e);
