@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Collections;
 using System.Runtime.CompilerServices;
+using System.Globalization;
 
 using norvoTia.Main;
 using norvoTia.Objects;
@@ -603,9 +604,15 @@ namespace norvoTia.Main
                     streamWriter.WriteLine(sdPolyface.VertexList.Count);
                     streamWriter.WriteLine("*MESH_FACE_LIST");
                     // This count has to match the face lines written below. Each face gives one
-                    // line when quad is true and two lines otherwise, so 10 quad faces write "20".
+                    // line when quad is true; otherwise a face of four or more indices gives two
+                    // lines and a shorter one gives one, so 10 quad faces write "20".
                     if (quad) { streamWriter.WriteLine(sdPolyface.FaceList.Count); }
-                    else { streamWriter.WriteLine(sdPolyface.FaceList.Count * 2); }
+                    else
+                    {
+                        int lineCount = 0;
+                        foreach (Face3d f in sdPolyface.FaceList) { lineCount += f.RealIndex.Length >= 4 ? 2 : 1; }
+                        streamWriter.WriteLine(lineCount);
+                    }
                     // The color is written as R,G,B,A, each channel 0 to 255.
                     streamWriter.WriteLine(sdPolyface.LineColor.RGBColor.R.ToString() + "," + sdPolyface.LineColor.RGBColor.G.ToString() + "," + sdPolyface.LineColor.RGBColor.B.ToString() + "," + sdPolyface.LineColor.RGBColor.A.ToString());
 
@@ -625,7 +632,7 @@ namespace norvoTia.Main
 
                     for (int j = 0; j < sdPolyface.VertexList.Count; j++)
                     {
-                       streamWriter.WriteLine(sdPolyface.VertexList[j].X + "," + sdPolyface.VertexList[j].Y + "," + sdPolyface.VertexList[j].Z);
+                       streamWriter.WriteLine(sdPolyface.VertexList[j].X.ToString(CultureInfo.InvariantCulture) + "," + sdPolyface.VertexList[j].Y.ToString(CultureInfo.InvariantCulture) + "," + sdPolyface.VertexList[j].Z.ToString(CultureInfo.InvariantCulture));
                     }
                     // The UV lines follow the vertex lines, one per vertex and in the same order,
                     // with six decimals. They are written only when the texture flag printed above
