@@ -252,16 +252,19 @@ namespace norvoTia.Professional.Misc
                     dp14[0, 0] = ScaleStep.x * ScaleFactor + BaseScale.x;
                     // Each off-diagonal entry in a column is scaled by the same ratio as its
                     // diagonal, so the column keeps its direction while its length changes. A zero
-                    // start diagonal gives NaN here.
+                    // start diagonal falls back to a ratio of 1.
                     double Sx = dp14[0, 0] / StartMatrix[0, 0];
+                    if (double.IsNaN(Sx) || double.IsInfinity(Sx)) Sx = 1;
                     dp14[1, 0] = StartMatrix[1, 0] * Sx;
                     dp14[2, 0] = StartMatrix[2, 0] * Sx;
                     dp14[1, 1] = ScaleStep.y * ScaleFactor + BaseScale.y;
                     double Sy = dp14[1, 1] / StartMatrix[1, 1];
+                    if (double.IsNaN(Sy) || double.IsInfinity(Sy)) Sy = 1;
                     dp14[0, 1] = StartMatrix[0, 1] * Sy;
                     dp14[2, 1] = StartMatrix[2, 1] * Sy;
                     dp14[2, 2] = ScaleStep.z * ScaleFactor + BaseScale.z;
                     double Sz = dp14[2, 2] / StartMatrix[2, 2];
+                    if (double.IsNaN(Sz) || double.IsInfinity(Sz)) Sz = 1;
                     dp14[0, 2] = StartMatrix[0, 2] * Sz;
                     dp14[1, 2] = StartMatrix[1, 2] * Sz;
                     dp14[0, 3] = TranslationStep.x * ScaleFactor + BaseTranslation.x;
