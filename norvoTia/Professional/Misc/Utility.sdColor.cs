@@ -340,6 +340,7 @@ namespace norvoTia.Professional.Misc
             a.ByColor = ByColor;
             if (ByColor == ByType.ByOwn)
                 a.RGBColor = RGBColor;
+            a.UseTrueType = UseTrueType;
         }
 
         internal void Serialize(BinaryWriter a)
