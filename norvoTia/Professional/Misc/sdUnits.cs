@@ -85,7 +85,9 @@ namespace norvoTia.Professional.Misc
 
             if (numerator != 0)
             {
-                num = nd.ToString() + StringTable.GetString2(90) + FormatFraction(numerator, f.Denominator);
+                string frac = FormatFraction(numerator, f.Denominator);
+
+                num = frac.Length != 0 ? nd.ToString() + StringTable.GetString2(90) + frac : nd.ToString();
             }
             else
             {
@@ -134,7 +136,7 @@ namespace norvoTia.Professional.Misc
                 {
                     string data = new string(buffer.ToArray());
 
-                    var split = data.Split(' ');
+                    var split = data.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
                     if (split.Length == 1)
                     {
@@ -210,6 +212,11 @@ namespace norvoTia.Professional.Misc
                 }
 
                 buffer.Add(text[i]);
+            }
+
+            if (new string(buffer.ToArray()).Trim().Length != 0)
+            {
+                return ParseArchitectural(text + "\"");
             }
 
             // Example: 5'-3 1/2" gives 5 * 12 + 3.5 = 63.5.
