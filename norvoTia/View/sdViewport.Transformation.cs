@@ -302,7 +302,7 @@ namespace norvoTia.View
 				case ViewMode.RIGHT:
 					axes[0] = new sdGeometry.Point3D(0, 1, 0);
 					axes[1] = new sdGeometry.Point3D(0, 0, 1);
-					axes[2] = new sdGeometry.Point3D(-1, 0, 0);
+					axes[2] = new sdGeometry.Point3D(1, 0, 0);
 					break;
 				case ViewMode.FRONT:
 					axes[0] = new sdGeometry.Point3D(1, 0, 0);
@@ -393,7 +393,7 @@ namespace norvoTia.View
 		            callSdMatrix = false;
 		            break;
                 case ViewMode.BACKBOTTOM:
-		            sdMatrix.SetMatrix(new Point3D(1, 0, 0), new Point3D(0, -1, 0), new Point3D(0, 0, -1));
+		            sdMatrix.SetMatrix(new Point3D(-1, 0, 0), new Point3D(0, 0, 1), new Point3D(0, 1, 0));
 		            // The rotations are applied in order, about X first and then about Y; swapping
 		            // them gives a different corner view.
 		            sdMatrix.Rotate(new Point3D(0, 0, 0), new Point3D(1, 0, 0), 45);
