@@ -836,17 +836,18 @@ namespace norvoTia.View
 				GlMatrix = sdMatrix.GetUniUCSMatrix(GlMatrix);
 				ProjectionType = value;
 				ZoomExtend();
-				// Magnifier is dereferenced without a null check, so setting Projection before a
-				// magnifier exists throws NullReferenceException. The magnifier's field is written
-				// directly, so its own setter logic does not run.
-				Magnifier.ProjectionType = ProjectionType;
+				// When a magnifier exists, its field is written directly, so its own setter logic
+				// does not run.
+				if (Magnifier != null)
+				{
+					Magnifier.ProjectionType = ProjectionType;
+				}
 			}
 		}
 
 		/// <summary>
 		/// Unprojects the viewport's two opposite screen corners at depth 0.5 and takes only the
-		/// world X difference. ViewHeight instead uses the full distance between the same two
-		/// points, so it is the diagonal length, not a pure vertical extent.
+		/// world X difference. ViewHeight takes the world Y difference of the same two points.
 		/// </summary>
 		public double ViewWidth
 		{
@@ -866,7 +867,7 @@ namespace norvoTia.View
 			{
 				Point3D topLeft = DrawArea.Renderer.GetWorldPointEx(new Point3D(ViewOriginX, ViewOriginY, 0.5), this);
 				Point3D bottomRight = DrawArea.Renderer.GetWorldPointEx(new Point3D(ViewOriginX + ViewWidth2, ViewOriginY + ViewHeight2, 0.5), this);
-				return topLeft.Distance(bottomRight);
+				return System.Math.Abs(topLeft.y - bottomRight.y);
 			}
 		}
 
