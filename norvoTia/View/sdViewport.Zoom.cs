@@ -625,15 +625,16 @@ namespace norvoTia.View
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Zoomming(double scale, Point3D win)
         {
-            // Inset per side that makes the view rectangle shrink by the scale. For example, width
-            // 1000 and scale 2 give a margin of 500.
-            double margin = ViewWidth2 - 1d / scale * ViewWidth2;
+            // Insets per side that make the view rectangle shrink by the scale. For example, width
+            // 1000 and scale 2 give a margin of 250 on each side.
+            double margin = (ViewWidth2 - 1d / scale * ViewWidth2) / 2d;
+            double marginY = (ViewHeight2 - 1d / scale * ViewHeight2) / 2d;
             DrawArea.Renderer.UpdateCurrentViewMatrix(this);
             // The world point under the cursor is captured before the zoom so the pan below can
             // put it back under the cursor.
             Point3D worldPoint = DrawArea.GetWorldPoint(win);
             double bottomOffset = DrawArea.ClientHeight - (double)(ViewOriginY + ViewHeight2);
-            norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(ViewOriginX + margin, bottomOffset + margin, ViewOriginX + (double)ViewWidth2 - margin, bottomOffset + ViewHeight2 - margin);
+            norvoTia.Utility.sdRect windowRect = new norvoTia.Utility.sdRect(ViewOriginX + margin, bottomOffset + marginY, ViewOriginX + (double)ViewWidth2 - margin, bottomOffset + ViewHeight2 - marginY);
             CRectD zoomRect = new CRectD();
             zoomRect.left = windowRect.left - ViewOriginX;
             zoomRect.right = windowRect.right - ViewOriginX;
