@@ -959,7 +959,7 @@ namespace norvoTia.RenderEngine
 				this.ZoomInOutScale(view, delta > 0 ? view.ScalingFactor : 1.0 / view.ScalingFactor, ctr, new Point3D(x, y, ctr.z));
 				return;
 			}
-			view.Zoomming(delta > 0 ? 1 : -1, new Point3D(x, y, ctr.z));
+			view.Zoomming(delta > 0 ? view.ScalingFactor : 1.0 / view.ScalingFactor, new Point3D(x, y, ctr.z));
 		}
 
 		/// <summary>
