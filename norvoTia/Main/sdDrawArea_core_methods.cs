@@ -403,10 +403,9 @@ namespace norvoTia.Main
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RegenAll()
         {
-            // This also overwrites AnimationDuration. With this limit every drawing below a
-            // million objects is regenerated.
-            AnimationDuration = 1000000;
-            if (Objects2.Count < AnimationDuration)
+            // With this limit every drawing below a million objects is regenerated.
+            var maxObjectCount = 1000000;
+            if (Objects2.Count < maxObjectCount)
             {
                 for (int i = 0; i < Entities.Count; i++)
                 {
