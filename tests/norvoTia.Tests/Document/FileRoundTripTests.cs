@@ -114,5 +114,25 @@ namespace norvoTia.Tests
 				File.Delete(path);
 			}
 		}
+
+		[Fact]
+		public void FileOfAnUnknownVersionLeavesTheDrawingAsItIs()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
+			try
+			{
+				File.WriteAllBytes(path, BitConverter.GetBytes(3));
+				WithDocument(doc =>
+				{
+					DrawSample(doc);
+					doc.OpenFile(path);
+					AssertSample(doc);
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
 	}
 }
