@@ -51,6 +51,10 @@ namespace norvoTia.Tests
 				Point3D b3 = renderer.GetWindowPointEx(new Point3D(30, 10, 0), view);
 				Assert.Equal(1.2 * (b2.x - a2.x), b3.x - a3.x, 3);
 				Assert.Equal(view.Width / 2.0, renderer.GetWindowPointEx(centre, view).x, 3);
+
+				// Viewports are counted from 1: the first is the one there is.
+				Assert.True(doc.SetActiveViewPort(1));
+				Assert.Same(view, doc.ActiveView);
 				form.Close();
 			});
 		}
