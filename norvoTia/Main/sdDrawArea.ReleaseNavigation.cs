@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Numerics;
@@ -353,10 +354,9 @@ namespace norvoTia.Main
 					// them are read as dash lengths.
 					if (tokens.Length >= 5)
 					{
-						// double.Parse follows the current culture, so a comma-decimal locale
-						// reads "0.5" differently. A bad value here ends the import with an
-						// exception.
-						sdPatternLine patternLine = new sdPatternLine(double.Parse(tokens[0]), double.Parse(tokens[1]), double.Parse(tokens[2]), double.Parse(tokens[3]), double.Parse(tokens[4]));
+						// The numbers are read in the invariant culture. A bad value here ends the
+						// import with an exception.
+						sdPatternLine patternLine = new sdPatternLine(double.Parse(tokens[0], CultureInfo.InvariantCulture), double.Parse(tokens[1], CultureInfo.InvariantCulture), double.Parse(tokens[2], CultureInfo.InvariantCulture), double.Parse(tokens[3], CultureInfo.InvariantCulture), double.Parse(tokens[4], CultureInfo.InvariantCulture));
 						pattern.patternLines.Add(patternLine); 
 						// A bad dash value is only logged. The dashes parsed before it are kept
 						// and the rest of that line is dropped.
@@ -364,7 +364,7 @@ namespace norvoTia.Main
 						{
 							for(int i = 5 ; i < tokens.Length ; i++)
 							{ 
-								patternLine.Dashs.Add(double.Parse(tokens[i]));
+								patternLine.Dashs.Add(double.Parse(tokens[i], CultureInfo.InvariantCulture));
 							}
 						}
 						catch (Exception e)
