@@ -1716,9 +1716,9 @@ namespace norvoTia.Objects
 			dw.WriteDoubleValue(10, 0.0);
 			dw.WriteDoubleValue(20, 0.0);
 			dw.WriteDoubleValue(30, firstPoint.Z);
-			dw.WriteStringValue(210, point3D.x.ToString());
-			dw.WriteStringValue(220, point3D.y.ToString());
-			dw.WriteStringValue(230, point3D.z.ToString());
+			dw.WriteStringValue(210, point3D.x.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			dw.WriteStringValue(220, point3D.y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			dw.WriteStringValue(230, point3D.z.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			dw.WriteStringValue(2, hatchPattern.Name);
 			_ = hatchPattern.Name.ToLower();
 			if (GetSolidFlag())
