@@ -1089,11 +1089,11 @@ namespace norvoTia.Objects
 				sw.WriteLine(Resources.StringTable.GetString2(11014));
 				sw.WriteLine(this.LayerName);
 				sw.WriteLine(Resources.StringTable.GetString2(11896));
-				sw.WriteLine(base.VertexList[i].X);
+				sw.WriteLine(base.VertexList[i].X.ToString(System.Globalization.CultureInfo.InvariantCulture));
 				sw.WriteLine(Resources.StringTable.GetString2(11904));
-				sw.WriteLine(base.VertexList[i].Y);
+				sw.WriteLine(base.VertexList[i].Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
 				sw.WriteLine(Resources.StringTable.GetString2(12252));
-				sw.WriteLine(base.VertexList[i].Z);
+				sw.WriteLine(base.VertexList[i].Z.ToString(System.Globalization.CultureInfo.InvariantCulture));
 				sw.WriteLine(Resources.StringTable.GetString2(10414));
 				sw.WriteLine(Resources.StringTable.GetString2(22036));
 				sw.WriteLine(Resources.StringTable.GetString2(3172));
