@@ -468,17 +468,17 @@ namespace BlockInsert
 
 
         /// <summary>
-        /// This copies the text boxes into BasePoint, InsertPoint and Scale. Both points are read
-        /// from the Point boxes, so after this call they hold equal coordinates.
+        /// This copies the text boxes into BasePoint, InsertPoint and Scale. BasePoint is read
+        /// from the Base boxes and InsertPoint from the Point boxes.
         /// </summary>
         internal void ReadPoints()
         {
             // TryParse uses the current culture and writes 0 on failure, so an empty or unparsable
             // box gives 0. For example, "1,5" becomes 15 under an en-US culture because the comma
             // is taken as a group separator.
-            double.TryParse(PointXBox.Text, out this.BasePoint.x);
-            double.TryParse(PointYBox.Text, out this.BasePoint.y);
-            double.TryParse(PointZBox.Text, out this.BasePoint.z);
+            double.TryParse(BaseXBox.Text, out this.BasePoint.x);
+            double.TryParse(BaseYBox.Text, out this.BasePoint.y);
+            double.TryParse(BaseZBox.Text, out this.BasePoint.z);
             double.TryParse(PointXBox.Text, out this.InsertPoint.x);
             double.TryParse(PointYBox.Text, out this.InsertPoint.y);
             double.TryParse(PointZBox.Text, out this.InsertPoint.z);
