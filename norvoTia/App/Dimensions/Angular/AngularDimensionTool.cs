@@ -150,7 +150,7 @@ public void ProcessPick(sdDrawArea a, sdMouseEventArgs b)
                         // The intersection gives the angle vertex. It is computed in plane
                         // coordinates and then mapped back to world coordinates.
                         m_firstline.LineIntersection(m_secondline, out pOut);
-                        Point3D r_position = new Point3D(pOut.x, pOut.y, 0);//Ľ
+                        Point3D r_position = new Point3D(pOut.x, pOut.y, firstpts[0].z);//Ľ
                         m_WorldToPlan.TransFormPts(ref r_position);
                         Line3D m_Line = new Line3D(secondpts[0], secondpts[1]);
                         m_PlanToworld.TransFormPts(ref m_WorldPoint);
