@@ -37,6 +37,8 @@ namespace App.Tools.Move {
 			sdGeometry.Point2D point2d = new sdGeometry.Point2D(b.X, b.Y);
 			// Ends the drag preview, then commits clones transformed by the current matrix as new
 			// objects.
+			if (this.selection == null)
+				return;
 			this.selection.EndMotion(false);
 			for (int i = 0; i < this.selection.m_sObject.Count; i++) {
 				sdBase entity = selection.m_sObject[i].Clone();
