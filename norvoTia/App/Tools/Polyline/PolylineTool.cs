@@ -239,6 +239,7 @@ namespace App.Tools.Polyline {
 					// of keeping it.
 					if (this.polyline.VertexList.Count == 1) {
 						a.DeleteObj(this.polyline);
+						this.polyline = null;
 					} else {
 						this.polyline.Regen();
 						this.polyline = null;
