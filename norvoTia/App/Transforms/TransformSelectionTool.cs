@@ -162,7 +162,10 @@ namespace App.Transforms
 				PickPoint(inter.doc, mapPoint);
 				// The guide line's start is moved to the typed point so the preview runs from that
 				// point rather than from the cursor.
-				guideLine.SetWorldVertex(0, inputPoint);
+				if (guideLine != null)
+				{
+					guideLine.SetWorldVertex(0, inputPoint);
+				}
 				UpdateTransform(doc, inter.doc.lastMouseArgs);
 				doc.SendLastMouseMove();
 				return;
@@ -288,12 +291,12 @@ namespace App.Transforms
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool PickPoint(sdDrawArea drawArea, sdGeometry.Point3D point)
 		{
-			// A second pick ends the transform. With an object snap active, the selection is first
-			// moved by the gap between the last tracked point and the snapped point.
+			// A second pick ends the transform. In move mode with an object snap active, the selection
+			// is first moved by the gap between the last tracked point and the snapped point.
 			if (Stage == 1)
 			{
 				guideLine.Frozen = true;
-				if (drawArea.Osnap.SnapType != 0)
+				if (Mode == 4 && drawArea.Osnap.SnapType != 0)
 				{
 					sdGeometry.Point3D tranlationPoint = new sdGeometry.Point3D(point - lastPoint);
 					drawArea.Selections.TranslationMotion(tranlationPoint);
