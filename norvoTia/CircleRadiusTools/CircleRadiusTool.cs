@@ -44,19 +44,18 @@ namespace CircleRadiusTools
         sdTool parentTool;
 
         /// <summary>
-        /// Typed text is accepted only when it parses as a double. Then the circle is committed
-        /// with that radius.
+        /// Typed text is accepted only after a center is clicked and when it parses as a double.
+        /// Then the circle is committed with that radius.
         /// </summary>
         public override void InputText(string strText, sdInterpreter pInterpreter)
         {
             double a = 0;            
-            if (double.TryParse(strText, out a))
+            if (circle != null && double.TryParse(strText, out a))
             {                  
                 sdDrawArea pView = pInterpreter.doc;
 
                 radius = a;
-                // This assumes a center has already been clicked. Before the first click, circle
-                // is still null.
+                // A center has already been clicked; text typed before that is ignored.
                 circle.Radius = radius;
                 pView.AddObject(circle);
                 pView.GetRubberXorTool().End();                
