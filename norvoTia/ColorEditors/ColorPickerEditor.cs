@@ -278,7 +278,11 @@ namespace ColorEditors
 				// becomes N-1, so row 0 gives -1, which SetColorIndex clamps to 0 (by block). For
 				// example, row 3 becomes index 2. This holds only when the list has the two extra
 				// rows added for sdBase, sdDrawArea and DimensionStyleProp; for sdLayer the row
-				// numbers are shifted by two.
+				// numbers are shifted by two first.
+				if (this.editContext.Instance is sdLayer)
+				{
+					index += 2;
+				}
 				if (index == 1)
 				{
 					index = 256;
@@ -395,6 +399,26 @@ namespace ColorEditors
 				{
 					sdDrawArea sdDrawArea = instance as sdDrawArea;
 					color = sdDrawArea.ActiveLineColor.RGBColor;
+				}
+				else if (instance is DimensionStyleProp)
+				{
+					DimensionStyleProp dimensionStyleProp = instance as DimensionStyleProp;
+					if (prop == Resources.StringTable.GetString2(44130))
+					{
+						color = dimensionStyleProp.DimLineColor.RGBColor;
+					}
+					else if (prop == Resources.StringTable.GetString2(44158))
+					{
+						color = dimensionStyleProp.ExtLineColor.RGBColor;
+					}
+					else if (prop == Resources.StringTable.GetString2(44216))
+					{
+						color = dimensionStyleProp.TextColor.RGBColor;
+					}
+					else if (prop == Resources.StringTable.GetString2(44186))
+					{
+						color = dimensionStyleProp.TextFillColor.RGBColor;
+					}
 				}
 				return color;
 			}
