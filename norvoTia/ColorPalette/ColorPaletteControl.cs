@@ -222,7 +222,7 @@ namespace ColorPalette
 			var numVal = 0;
 			// Text in 0..255 is committed as the selection and listeners are notified before the
 			// child controls are torn down, so typed indices take effect on close.
-			if (int.TryParse(indexTextBox.Text, out numVal))
+			if (indexTextBox != null && int.TryParse(indexTextBox.Text, out numVal))
 			{
 				if (numVal >= 0 && numVal <= 255)
 				{
@@ -459,6 +459,7 @@ namespace ColorPalette
 							realColorLabel.Text = tc.ToString();
 						}
 						hoverIndex = a;
+						selectedIndex = a;
 						Refresh();
 						break;
 					}
@@ -482,6 +483,7 @@ namespace ColorPalette
 			// 256 marks the automatic colour, one past the indexed range, and matches the value
 			// SelectIndex treats as automatic.
 			selectedIndex = 256;
+			indexTextBox.Text = Resources.StringTable.GetString2(10662);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -492,6 +494,7 @@ namespace ColorPalette
 			colorPreviewPanel.BackColor = selectedColor;
 			// Index 0 stands for the default colour. Neither button calls OnSelectionChanged.
 			selectedIndex = 0;
+			indexTextBox.Text = Resources.StringTable.GetString2(10626);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
