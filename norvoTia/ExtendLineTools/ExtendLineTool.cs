@@ -454,6 +454,7 @@ namespace ObjectEditTools
 					pDragHandleNum = -1;
 
 					a.Refresh();
+					return;
     			}
     			else if(OwnerTool == ExAction.Cut)
     			{
@@ -478,6 +479,7 @@ namespace ObjectEditTools
 					pDragHandleNum = -1;
 
 					a.Refresh();
+					return;
 				}
     			else if(OwnerTool == ExAction.Copy)
     			{
@@ -537,10 +539,11 @@ namespace ObjectEditTools
                     OwnerTool = ExAction.None;
                     pDragHandleNum = -1;
                     a.Refresh();
+                    return;
 				}
 
-                // This step also runs after Delete, Cut and Explode have already reset the tool,
-                // so subToolActive ends up true for them too. Copy returns early and skips it.
+                // Copy, Delete, Cut and Explode reset the tool and return early, so they skip
+                // this step.
                 a.Tools[(int)DrawToolType.Rotate].SetInitialize(a);
                 subToolActive = true;
             }            
