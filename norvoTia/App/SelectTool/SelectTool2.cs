@@ -248,6 +248,7 @@ using norvoTia.Utility; namespace App.SelectTool
 				DragMode = DrawStateHolder.DragModeType.SelectRect;
 				area.Tools[SelectRectToolIndex].OnMouseDown(area, e);
 				rectStart = area.GetMapPoint(e);
+				rectEnd = area.GetMapPoint(e);
 			}
 			pDragHandleNum = -1;
 			// True means the click was not handled as a grip, single pick or rectangle close.
