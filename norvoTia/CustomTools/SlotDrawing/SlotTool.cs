@@ -75,6 +75,11 @@ namespace norvoTia.CustomTools.SlotDrawing
       {
         if (ret > 0)
           mInputValues.Add(ret);
+        if (mInputValues.Count == 2)
+        {
+          mStartOffset = mInputValues[0];
+          mEndOffset = mInputValues[1];
+        }
       }
     }
 
@@ -101,10 +106,9 @@ namespace norvoTia.CustomTools.SlotDrawing
       {
         pPoint = a.Osnap.WorldPoint;
       }
-      else
+
       {
         sdLwPolyline Poly = a.AddLwPolyline();
-        pPoint = a.GetMapPoint(PickPt2D);
 
         // Both offsets are reset to 0 in Initialize and on Escape, so without other input Width is
         // 0 and the two vertices fall on the picked point.
