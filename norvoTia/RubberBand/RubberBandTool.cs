@@ -140,6 +140,7 @@ namespace NorvoTia.RubberBand
             DrawXorAt3D(point);
             IsXorShown = true;
             LastPoint3D = point;
+            LastPoint2D = new Point2D(a.X, a.Y);
             drawArea.Renderer.DisableRubberBand();
             drawArea.UpdateScene();
         }
