@@ -346,8 +346,9 @@ namespace norvoTia.Tools
 
                        // Ortho needs a previous vertex to project from, and it uses pDragHandleNum
                        // - 1, so the dragged handle must be at least 1. With one vertex or none,
-                       // the code falls through and no position is set in this branch.
-                       if(m_pDrawObj.VertexList.Count > 1)
+                       // or on the first handle, the code falls through and no position is set in
+                       // this branch.
+                       if(m_pDrawObj.VertexList.Count > 1 && pDragHandleNum > 0)
                        {
                            pt2 = m_pDrawObj.Document.ActiveView.GetOrthoPoint(m_pDrawObj.VertexList[pDragHandleNum - 1], pt2);
                            m_pDrawObj.SetWorldVertex(pDragHandleNum, pt2);
