@@ -88,8 +88,9 @@ namespace norvoTia.Utility
         }
         internal void SetSelection(List<sdBase> all)
         {
-            // A new selection drops the erase bookkeeping without erasing, so a guide drawn before
-            // this is no longer redrawn by later moves.
+            // A new selection erases any guide still on screen before dropping the erase
+            // bookkeeping.
+            if (rubberBandActive) { drawarea.Renderer.EnableRubberBand(); drawarea.Renderer.DrawFrontBuffer(); DrawPolarLines(ptLast, cursorPoint); drawarea.Renderer.DisableRubberBand(); drawarea.Renderer.DrawBackBuffer(); }
             rubberBandActive = false;
             polarObjects.Clear();
             polarObjects.AddRange(all);
@@ -97,6 +98,7 @@ namespace norvoTia.Utility
         internal void ClearSelection()
         {
 
+            if (rubberBandActive) { drawarea.Renderer.EnableRubberBand(); drawarea.Renderer.DrawFrontBuffer(); DrawPolarLines(ptLast, cursorPoint); drawarea.Renderer.DisableRubberBand(); drawarea.Renderer.DrawBackBuffer(); }
             rubberBandActive = false;
             polarObjects.Clear();
 
