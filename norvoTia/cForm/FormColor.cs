@@ -89,9 +89,9 @@ public class FormColor : Form
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnTrueColorChanged()
 		{
-			// isTrueColor follows the last control that raised a change, not the tab that is
-			// showing when OK is pressed. Callers reading IsTrueColor and selectedRGBColor may see
-			// them come from different controls.
+			// isTrueColor follows the last control that raised a change until OK is pressed, when
+			// the tab that is showing decides it. Callers reading IsTrueColor and selectedRGBColor
+			// after OK see them come from the same control.
 			isTrueColor = true;
 			// The index box only means something for a palette pick, so it is locked while a true
 			// colour is active.
@@ -242,10 +242,12 @@ public class FormColor : Form
 			{
 				selectedRGBColor = colorPalette.selectedColor;
 				selectedColorIndex = colorPalette.selectedIndex;
+				isTrueColor = false;
 			}
 			else
 			{
 				selectedRGBColor = trueColorPanel.Color;
+				isTrueColor = true;
 			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
