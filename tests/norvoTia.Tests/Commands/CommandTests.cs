@@ -118,6 +118,34 @@ namespace norvoTia.Tests
 		}
 
 		/// <summary>
+		/// A polyline given one click and then Escape is dropped; the next "pline" starts a new
+		/// polyline from its own clicks.
+		/// </summary>
+		[Fact]
+		public void PolylineAfterAnEscapedSingleClickStartsAfresh()
+		{
+			WithControl(control =>
+			{
+				sdDrawArea doc = control.Document;
+				doc.ActiveView.Projection = ProjType.Orthographic;
+
+				doc.SetCommandDrawEx("pline");
+				Click(control, 60, 60);
+				Escape(control);
+				Assert.Empty(doc.Entities);
+
+				doc.SetCommandDrawEx("pline");
+				Click(control, 100, 60);
+				Click(control, 160, 60);
+				Escape(control);
+				sdLwPolyline pline = Assert.IsType<sdLwPolyline>(Assert.Single(doc.Entities));
+				Assert.Equal(2, pline.VertexList.Count);
+				AssertPoint(At(doc, 100, 60), pline.VertexList[0]);
+				AssertPoint(At(doc, 160, 60), pline.VertexList[1]);
+			});
+		}
+
+		/// <summary>
 		/// Navigation commands change the view under a left drag: 3dzoom narrows the perspective
 		/// window about its centre; in an orthographic view pan shifts the view matrix by the
 		/// drag, 3dorbit turns it, and a view word sets the named orientation.
