@@ -146,6 +146,33 @@ namespace norvoTia.Tests
 		}
 
 		/// <summary>
+		/// "donut" with the offsets 2 and 6 typed, then a click: the slot is a closed two-vertex
+		/// polyline 4 wide, its vertices 4 to the left and right of the clicked point.
+		/// </summary>
+		[Fact]
+		public void DonutTakesTheTypedOffsetsForTheSlot()
+		{
+			WithControl(control =>
+			{
+				sdDrawArea doc = control.Document;
+				doc.ActiveView.Projection = ProjType.Orthographic;
+
+				doc.SetCommandDrawEx("donut");
+				doc.Inter.ProcessString("2");
+				doc.Inter.ProcessString("6");
+				Click(control, 200, 150);
+
+				sdLwPolyline slot = Assert.IsType<sdLwPolyline>(Assert.Single(doc.Entities));
+				Point3D at = At(doc, 200, 150);
+				Assert.Equal(2, slot.VertexList.Count);
+				AssertPoint(at.x - 4, at.y, 0, slot.VertexList[0]);
+				AssertPoint(at.x + 4, at.y, 0, slot.VertexList[1]);
+				Assert.Equal(4, slot.LineSections[0].StartWidth, 6);
+				Assert.Equal(4, slot.LineSections[1].EndWidth, 6);
+			});
+		}
+
+		/// <summary>
 		/// Navigation commands change the view under a left drag: 3dzoom narrows the perspective
 		/// window about its centre; in an orthographic view pan shifts the view matrix by the
 		/// drag, 3dorbit turns it, and a view word sets the named orientation.
