@@ -118,6 +118,30 @@ namespace norvoTia.Tests
 		}
 
 		/// <summary>
+		/// A radius typed before the circle's centre is clicked is ignored; the centre click and
+		/// the radius typed after it make the circle.
+		/// </summary>
+		[Fact]
+		public void CircleRadiusTypedBeforeTheCentreIsIgnored()
+		{
+			WithControl(control =>
+			{
+				sdDrawArea doc = control.Document;
+				doc.ActiveView.Projection = ProjType.Orthographic;
+
+				doc.SetCommandDrawEx("circle");
+				doc.Inter.ProcessString("1.5");
+				Assert.Empty(doc.Entities);
+
+				Click(control, 260, 60);
+				doc.Inter.ProcessString("2");
+				sdCircle circle = Assert.IsType<sdCircle>(Assert.Single(doc.Entities));
+				AssertPoint(At(doc, 260, 60), circle.Center);
+				Assert.Equal(2, circle.Radius, 6);
+			});
+		}
+
+		/// <summary>
 		/// A polyline given one click and then Escape is dropped; the next "pline" starts a new
 		/// polyline from its own clicks.
 		/// </summary>
