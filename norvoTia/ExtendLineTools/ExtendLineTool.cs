@@ -327,6 +327,7 @@ namespace ObjectEditTools
 				DragMode = DrawStateHolder.DragModeType.Window;
                 a.Tools[(int)DrawToolType.RubberBand].OnMouseDown(a, b);
 				windowStart = pt;
+				windowEnd = pt;
             }
             return true;
         }
