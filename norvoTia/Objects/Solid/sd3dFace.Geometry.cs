@@ -568,14 +568,16 @@ namespace norvoTia.Objects.Solid
                 }
                 catch (Exception)
                 {
+                    return false;
                 }
             }
             }catch(Exception)
             {
+                return false;
             }
 
-            // True is returned even when an exception stopped the summing, so Area2 may then hold
-            // a partial sum.
+            // When an exception stops the triangulation or the summing, false is returned so the
+            // rational path is used instead.
             return true;
         }
 
