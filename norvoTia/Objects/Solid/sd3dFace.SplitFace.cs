@@ -174,12 +174,9 @@ namespace norvoTia.Objects.Solid
                             bool sameDirection = sdGeometry.sdMath.DotProductDirection(GetRationalNormal(), face.GetRationalNormal());
                             if (sameDirection)
                             {
-                                // With inner faces present, the flag from an earlier step is kept
-                                // rather than recomputed.
-                                if (InnerFaces.Count == 0)
-                                {
-                                    face.IsFlagged = face.IsOnOuterSide(this);
-                                }
+                                // The side is computed for every new piece, since a fresh face
+                                // carries no flag from an earlier step.
+                                face.IsFlagged = face.IsOnOuterSide(this);
                                 if (face.IsFlagged)
                                 {
                                     face.IsFlagged = true;
