@@ -104,7 +104,7 @@ namespace norvoTia.Objects.Solid
             for (int i = 0; i < face.EdgePointers2.Count; i++)
             {
                 if(face.EdgePointers2[i].GetEdge() == a)
-                { face.EdgePointers2.RemoveAt(i); }
+                { face.EdgePointers2.RemoveAt(i); i--; }
             }
         }
         internal void RemoveEdgeFromFace(sd3dEdge a)
