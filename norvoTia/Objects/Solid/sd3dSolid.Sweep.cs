@@ -383,10 +383,10 @@ namespace norvoTia.Objects.Solid
                 px1 = Point3D.UnitX;
                 rMat.SetIdentity();
 
-                // Angles above 180 are negated before the rotation below, so the profile is turned
-                // the shorter way.
+                // Angles above 180 are reduced by a full turn before the rotation below, so the
+                // profile is turned the shorter way.
                 if (ang > 180)
-                    ang = -ang;
+                    ang -= 360.0;
                 rMat.Rotate(Point3D.Zero, Point3D.UnitZ, -ang);
 
                 localCs.TransFormPts(ref px1);
