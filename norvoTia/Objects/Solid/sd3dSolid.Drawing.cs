@@ -123,7 +123,7 @@ namespace norvoTia.Objects.Solid
 				return;
 			}
 			int meshIndex = GetLabelIndex();
-			if (meshIndex != -1 && meshIndex < Faces.Count)
+			if (meshIndex >= 0 && meshIndex < Faces.Count)
 			{
 				for (int i = 0; i < Faces[meshIndex].VertexList.Count; i++)
 				{
@@ -245,9 +245,10 @@ namespace norvoTia.Objects.Solid
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void PrepareMeshForVersion(IRenderer renderer)
 		{
-			// Double.Parse uses the current culture; a version string such as "1.4" fails to parse
-			// where the decimal separator is a comma.
-			if (global::System.Double.Parse(renderer.GlVersion) <= 1.4)
+			// The version is parsed with the invariant culture; a version string that does not
+			// parse takes the same path as a newer version.
+			double glVersion;
+			if (global::System.Double.TryParse(renderer.GlVersion, global::System.Globalization.NumberStyles.Float, global::System.Globalization.CultureInfo.InvariantCulture, out glVersion) && glVersion <= 1.4)
 			{
 				BuildMeshBuffers();
 				return;
@@ -278,7 +279,8 @@ namespace norvoTia.Objects.Solid
 					lightValues[n++] = ((global::System.Single)normal.z);
 				}
 			}
-			global::System.Double.Parse(document.ActiveRenderer.GlVersion);
+			double glVersion;
+			global::System.Double.TryParse(document.ActiveRenderer.GlVersion, global::System.Globalization.NumberStyles.Float, global::System.Globalization.CultureInfo.InvariantCulture, out glVersion);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -323,7 +325,8 @@ namespace norvoTia.Objects.Solid
 					}
 				}
 			}
-			global::System.Double.Parse(document.ActiveRenderer.GlVersion);
+			double glVersion;
+			global::System.Double.TryParse(document.ActiveRenderer.GlVersion, global::System.Globalization.NumberStyles.Float, global::System.Globalization.CultureInfo.InvariantCulture, out glVersion);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -385,7 +388,8 @@ namespace norvoTia.Objects.Solid
 					render.DrawShadeMesh(m_draw, true, LineColor._colorOgl);
 					return;
 				}
-				if (global::System.Double.Parse(render.GlVersion) >= 1.4)
+				double glVersion;
+				if (global::System.Double.TryParse(render.GlVersion, global::System.Globalization.NumberStyles.Float, global::System.Globalization.CultureInfo.InvariantCulture, out glVersion) && glVersion >= 1.4)
 				{
 					render.DrawShadeMesh(m_draw, true, false);
 					return;
@@ -632,7 +636,7 @@ namespace norvoTia.Objects.Solid
 				if (int.TryParse(Label, out meshItem))
 				{
 					int meshIndex = GetLabelIndex();
-					if (meshIndex != -1 && meshIndex < Faces.Count)
+					if (meshIndex >= 0 && meshIndex < Faces.Count)
 					{
 						if (inverted)
 						{
