@@ -355,9 +355,10 @@ namespace norvoTia.Objects.Solid
 
 
 
-                // matrix still holds the last single-step rotation, not the full sweep. The end
-                // normal is therefore -Z turned by only one stepAngle. With divisions of 1 the
-                // matrix was never set at all.
+                // The end normal is -Z turned by the full sweep about the axis direction, taken
+                // through the origin since a normal is a direction and not a point.
+                matrix.SetIdentity();
+                matrix.Rotate(new Point3D(0, 0, 0), new Point3D(axisDirection), sweep);
                 matrix.TransFormPts(ref endNormal);
                 secondFace.CalculatePlaneFromNormal(endNormal);
                 secondFace.BuildCoordinateSystem();
