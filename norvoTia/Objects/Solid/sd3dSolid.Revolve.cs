@@ -53,7 +53,7 @@ namespace norvoTia.Objects.Solid
 					{
 						sd3dVertex vertex = new sd3dVertex(points[j].To3DRat, this);
 						Vertices.Add(vertex);
-						rings[j].Points[k] = points[j];
+						rings[j].Points.Add(points[j]);
 						rings[j].Vertices.Add(vertex);
 						// The rotation is rebuilt for every step and applied to the already
 						// rotated point. Each call therefore advances the point by one more step.
