@@ -90,14 +90,15 @@ namespace norvoTia.Objects.Solid
             sd3dSolid ret = new sd3dSolid();
             try
             {
-                // Any exception while copying is swallowed; the partly filled clone is still
-                // regenerated and returned, so a caller may get an incomplete solid.
+                // Any exception while copying is passed on to the caller, so a partly filled
+                // clone is never returned.
                 CloneInto(ret);
                 CopyInto(ret);
                 CopyTopologyTo(ret);
             }
             catch (Exception)
             {
+                throw;
             }
             ret.Regen();
             timer.GetEndTime();
