@@ -426,6 +426,7 @@ namespace norvoTia.Objects.Solid
                 Vertices[i].UpdatePoint();
             }
             UpdateBounds();
+            IsCached = true;
         }
 
         /// <summary>
@@ -451,8 +452,10 @@ namespace norvoTia.Objects.Solid
                 for (int i = 0, n = Faces.Count; i < n; i++)
                 {
                     // Face centres must follow the moved points; they are recomputed from the
-                    // rational data rather than transformed.
-                    Faces[i].CenterPoint = Faces[i].ComputeCenterRat().To3D;
+                    // rational data and then transformed by the accumulated Transform.
+                    Point3D center = Faces[i].ComputeCenterRat().To3D;
+                    Transform.TransFormPts(ref center);
+                    Faces[i].CenterPoint = center;
                 }
                 NeedsRebuild = true;
                 IsSeparated = true;
@@ -504,6 +507,7 @@ namespace norvoTia.Objects.Solid
             sdMatrixRat mat4x4 = new sdMatrixRat(Transform.mat);
             if (AuxiliaryData != null)
                 AuxiliaryData.Transform = new sdMatrix(Transform.mat);
+            sdMatrix appliedMatrix = new sdMatrix(Transform.mat);
             Transform.SetIdentity();
 
             VertexTransformer.TransformParallel(Vertices, mat4x4);
@@ -530,9 +534,9 @@ namespace norvoTia.Objects.Solid
             UpdateBounds();
             IsCached = true;
 
-            // Transform is identity at this point, so the base call receives the identity matrix
-            // rather than the applied one.
-            base.ApplyMatrix(Transform);
+            // Transform is identity at this point, so the base call receives the saved applied
+            // matrix.
+            base.ApplyMatrix(appliedMatrix);
         }
 
 
