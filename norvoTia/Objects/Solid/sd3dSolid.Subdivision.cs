@@ -426,6 +426,7 @@ namespace norvoTia.Objects.Solid
 
                     if (prepareBackup)
                     {
+                        if (Backup == null) { return ret; }
                         Backup.SetInitialize();
                         Backup.PrepareFaces();
                         prepareBackup = false;
