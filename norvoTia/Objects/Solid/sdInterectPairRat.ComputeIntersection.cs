@@ -527,8 +527,8 @@ namespace norvoTia.Objects.Solid
 				sdMath.Vector(facetVertexList[1].rationalPoint, facetVertexList[0].rationalPoint);
 				sdMath.BuildRationalAxisMatrix(FaceB.GetRationalNormal(), LineGoeMat2);
 				LineFacetMat2 = LineGoeMat2.Inverse();
-				// Only the combined vertex set is transformed, and it is never transformed back.
-				// The vertices of both faces stay moved after this call.
+				// Only the combined vertex set is transformed, and it is transformed back with the
+				// forward matrix after drawing.
 				VertexTransforms.VertexTransformer.TransformParallel(EnclosureVertex, LineFacetMat2);
 				a.ActiveLineColor.FromSystemColor(System.Drawing.Color.Red);
 				sdPolyline polyline2 = a.AddPolyline();
@@ -548,6 +548,7 @@ namespace norvoTia.Objects.Solid
 					polyline2.AddVertex(facetVertexList[index].rationalPoint.To3D);
 					index++;
 				}
+				VertexTransforms.VertexTransformer.TransformParallel(EnclosureVertex, LineGoeMat2);
 			}
 		}
 
