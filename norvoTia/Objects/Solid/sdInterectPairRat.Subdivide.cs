@@ -291,8 +291,8 @@ namespace norvoTia.Objects.Solid
             IntersectionEvents.ContourNode startNode, IntersectionEvents.ContourNode endNode, bool firstOnEdge, bool secondOnEdge,
             sdMatrixRat matrix)
         {
-            // Any exception raised by a subdivision is swallowed and reported as 0, the same as no
-            // match. A graph change that was partly done before the throw is not undone.
+            // Any exception raised by a subdivision is passed on to the caller, not reported as 0.
+            // A graph change that was partly done before the throw is not undone.
             try
             {
                 if (startNode.Kind == 1 && !secondOnEdge && endNode.Kind == 1 && firstOnEdge)
@@ -332,6 +332,7 @@ namespace norvoTia.Objects.Solid
             }
             catch (Exception)
             {
+                throw;
             }
 
             return 0;
