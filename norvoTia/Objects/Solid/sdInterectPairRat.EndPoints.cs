@@ -597,6 +597,8 @@ namespace norvoTia.Objects.Solid
 							{
 								crossVertices2.Add(crossVertices[ak].rationalPoint);
 							}
+							ComputeRationalLine();
+							Face1.BuildCoordinateSystem();
 							p2L = new Point3DRat[5];
 							p2L[0] = L1Vertex1;
 							p2L[1] = L1Vertex2;
