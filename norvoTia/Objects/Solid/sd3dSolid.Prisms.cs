@@ -147,7 +147,7 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
       }
       norvoTia.sdGeometry.Polygon polygon = new norvoTia.sdGeometry.Polygon();
       polygon.profile.AddRange(profile.ToArray());
-      double inset = height / Math.Tan(norvoTia.sdGeometry.sdMath.Toradian(taperAngle));
+      double inset = height * Math.Tan(norvoTia.sdGeometry.sdMath.Toradian(taperAngle));
       norvoTia.sdGeometry.Point2D boundsMin = new norvoTia.sdGeometry.Point2D();
       norvoTia.sdGeometry.Point2D boundsMax = new norvoTia.sdGeometry.Point2D();
       polygon.GetBoundBox(ref boundsMin, ref boundsMax);
@@ -158,7 +158,7 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
       }
       double width = boundsMax.x - boundsMin.x;
       double scale = width / (width - 2 * inset);
-      scale = 1 / scale; scale = 1;
+      scale = 1 / scale;
       norvoTia.sdGeometry.sdMatrix scaleMatrix = new norvoTia.sdGeometry.sdMatrix();
       scaleMatrix.SetIdentity();
       scaleMatrix.Scale(scale, scale, 1, new norvoTia.sdGeometry.Point3D(polygon.Centroid));
@@ -392,11 +392,11 @@ public partial class sd3dSolid : sdBase, norvoTia.Interface.ILit, norvoTia.Inter
             int i3;
             for (i3 = 0; i3 <= segments - 1; i3++)
             {
-               sd3dVertex vertex = new sd3dVertex(points[k2].To3DRat, this); Vertices.Add(vertex); rings[k2].Points[i3] = points[k2]; rings[k2].Vertices.Add(vertex); matrix.SetIdentity(); matrix.Rotate(yAxisPoint, origin, step); matrix.TransFormPts(ref points[k2]);
+               sd3dVertex vertex = new sd3dVertex(points[k2].To3DRat, this); Vertices.Add(vertex); rings[k2].Points.Add(points[k2]); rings[k2].Vertices.Add(vertex); matrix.SetIdentity(); matrix.Rotate(yAxisPoint, origin, step); matrix.TransFormPts(ref points[k2]);
             }
             rings[k2].Index = segments;
          }
-         int markInterval = (profileCount / 4); int markedRings = 0; int markedEdges = 0;
+         int markInterval = Math.Max(1, profileCount / 4); int markedRings = 0; int markedEdges = 0;
          for (k2 = 0; k2 <= profileCount - 2; k2++)
          {
             if (rings[k2].Index > 1)
