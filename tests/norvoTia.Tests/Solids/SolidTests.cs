@@ -263,5 +263,32 @@ namespace norvoTia.Tests
 				AssertFacesPointOutward(d);
 			});
 		}
+
+		[Fact]
+		public void ExtrusionWithATaperAngleNarrowsTheTop()
+		{
+			WithDocument(doc =>
+			{
+				sdLwPolyline square = doc.CreateLwPolyline();
+				square.AddVertex(new Point3D(0, 0, 0));
+				square.AddVertex(new Point3D(10, 0, 0));
+				square.AddVertex(new Point3D(10, 10, 0));
+				square.AddVertex(new Point3D(0, 10, 0));
+				square.Closed = true;
+				// tan(angle) = 0.1: over a height of 10 each side comes in by 1.
+				sd3dSolid s = doc.AddSolidExtruded(square, 10, Math.Atan(0.1) * 180 / Math.PI);
+				Assert.NotNull(s);
+				AssertBox(s, 0, 0, 0, 10, 10, 10);
+				foreach (sd3dVertex v in s.Vertices)
+				{
+					Point3D p = v.rationalPoint.To3D;
+					if (Math.Abs(p.z - 10) < 1e-9)
+					{
+						Assert.True(Math.Abs(p.x - 1) < 1e-6 || Math.Abs(p.x - 9) < 1e-6, "top x " + p.x);
+						Assert.True(Math.Abs(p.y - 1) < 1e-6 || Math.Abs(p.y - 9) < 1e-6, "top y " + p.y);
+					}
+				}
+			});
+		}
 	}
 }
