@@ -587,7 +587,7 @@ namespace norvoTia.Objects.Solid
             }
             // Under GL version 1 the mesh path is skipped and each triangle is drawn on its own.
             // double.Parse throws if the version string is not a plain number.
-            if (double.Parse(render.GlVersion) == 1)
+            if (double.Parse(render.GlVersion, System.Globalization.CultureInfo.InvariantCulture) == 1)
             {
                 for (int i = 0; i < Triangles.Count; i++)
                 {
