@@ -1387,7 +1387,7 @@ namespace norvoTia.Objects
         {
             // These branches assume GlVersion parses as a number. Under version 1 the per-face
             // lists are used in place of the buffered mesh.
-            if (double.Parse(render.GlVersion) == 1)
+            if (double.Parse(render.GlVersion, System.Globalization.CultureInfo.InvariantCulture) == 1)
             {
                 // AssignAll marks every face visible without a frustum test. Otherwise each face's
                 // bounds are refreshed and only faces inside the frustum are kept.
@@ -1491,7 +1491,7 @@ namespace norvoTia.Objects
                 }
                 return;
             }
-            if (double.Parse(render.GlVersion) == 1)
+            if (double.Parse(render.GlVersion, System.Globalization.CultureInfo.InvariantCulture) == 1)
             {
                 foreach (norvoTia.MeshIndex.Face3d face in visibleFaces)
                     face.DrawEdges(render);
@@ -1554,7 +1554,7 @@ namespace norvoTia.Objects
                 }
                 return;
             }
-            if (double.Parse(render.GlVersion) == 1)
+            if (double.Parse(render.GlVersion, System.Globalization.CultureInfo.InvariantCulture) == 1)
             {
                 foreach (norvoTia.MeshIndex.Face3d face in visibleFaces)
                     face.DrawEdges(render);
@@ -1722,7 +1722,7 @@ namespace norvoTia.Objects
         {
             IRenderer render = document.ActiveRenderer;
             // Under version 1 only the faces chosen by DrawWithAssign are drawn.
-            if (double.Parse(render.GlVersion) == 1)
+            if (double.Parse(render.GlVersion, System.Globalization.CultureInfo.InvariantCulture) == 1)
             {
                 foreach (norvoTia.MeshIndex.Face3d face in visibleFaces)
                     face.DrawEdges(render);
@@ -1958,7 +1958,7 @@ namespace norvoTia.Objects
             {
                 return;
             }
-            if (double.Parse(render.GlVersion) == 1)
+            if (double.Parse(render.GlVersion, System.Globalization.CultureInfo.InvariantCulture) == 1)
             {
                 foreach (norvoTia.MeshIndex.Face3d face in visibleFaces)
                     face.DrawVertexNormals(render);
@@ -1974,7 +1974,7 @@ namespace norvoTia.Objects
             {
                 return;
             }
-            if (double.Parse(render.GlVersion) == 1)
+            if (double.Parse(render.GlVersion, System.Globalization.CultureInfo.InvariantCulture) == 1)
             {
                 foreach (norvoTia.MeshIndex.Face3d face in visibleFaces)
                     face.DrawVertexNormals(render);
@@ -1990,7 +1990,7 @@ namespace norvoTia.Objects
             {
                 return;
             }
-            if (double.Parse(render.GlVersion) == 1)
+            if (double.Parse(render.GlVersion, System.Globalization.CultureInfo.InvariantCulture) == 1)
             {
                 foreach (norvoTia.MeshIndex.Face3d face in visibleFaces)
                     face.DrawPolygon(render);
@@ -2005,7 +2005,7 @@ namespace norvoTia.Objects
         {
             // Under version 1 each face keeps its own bounds for culling, so face bounds are
             // refreshed in place of the entity bounds.
-            if (double.Parse(document.ActiveRenderer.GlVersion) == 1)
+            if (double.Parse(document.ActiveRenderer.GlVersion, System.Globalization.CultureInfo.InvariantCulture) == 1)
             {
                 for (int i = 0; i < FaceList.Count; i++)
                 {
@@ -2439,7 +2439,7 @@ namespace norvoTia.Objects
         {
             // Both branches build the same per-face layout from BuildFaceBuffers, so every
             // renderer version sees VertexPositions, WireIndices and IndexBuffer in one format.
-            if (double.Parse(render.GlVersion) <= 1.4)
+            if (double.Parse(render.GlVersion, System.Globalization.CultureInfo.InvariantCulture) <= 1.4)
             {
                 BuildFaceBuffers();
                 return;
