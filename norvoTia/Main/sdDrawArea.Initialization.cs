@@ -79,7 +79,7 @@ namespace norvoTia.Main
 
             // The reported version must parse as a double. If it does not, it is replaced by
             // "1.0". For example, "4.5.0" fails to parse and becomes "1.0", while "4.5" is kept.
-            try { double Dim = double.Parse(Renderer.GlVersion); }
+            try { double Dim = double.Parse(Renderer.GlVersion, System.Globalization.CultureInfo.InvariantCulture); }
             catch { Renderer.GlVersion = "1.0"; }
 
             clipPlanes = new sdClipPlanes(Renderer);
