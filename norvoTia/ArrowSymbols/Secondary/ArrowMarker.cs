@@ -217,7 +217,7 @@ namespace ArrowSymbols.Secondary {
 			if (getLineLoop) {
 				// The outline is drawn as a line loop for picking. The filled triangles are used
 				// otherwise.
-				localDC.DrawLineLoop (Vertices);
+				localDC.DrawLineLoop (new Point3D[] { Vertices[0], Vertices[1], Vertices[2] });
 			} else {
 				localDC.DrawTriangles (Vertices, ColorComponents);
 			}
@@ -263,21 +263,24 @@ namespace ArrowSymbols.Secondary {
 			for (int i = 0; i < 3; i++) {
 				Point3D winPoints = localDC.GetWindowPointEx (points[i]);
 
-				if (WinMin.X < winPoints.X) {
+				if (winPoints.X < WinMin.X) {
 					WinMin.X = winPoints.X;
-				} else if (WinMax.X > winPoints.X) {
+				}
+				if (winPoints.X > WinMax.X) {
 					WinMax.X = winPoints.X;
 				}
 				
-				if (WinMin.Y < winPoints.Y) {					
+				if (winPoints.Y < WinMin.Y) {					
 					WinMin.Y = winPoints.Y;
-				} else if (WinMax.Y > winPoints.Y) {
+				}
+				if (winPoints.Y > WinMax.Y) {
 					WinMax.Y = winPoints.Y;
 				}
 				
-				if (WinMin.Z < winPoints.Z) {					
+				if (winPoints.Z < WinMin.Z) {					
 					WinMin.Z = winPoints.Z;
-				} else if (WinMax.Z > winPoints.Z) {
+				}
+				if (winPoints.Z > WinMax.Z) {
 					WinMax.Z = winPoints.Z;
 				}
 			}
