@@ -44,7 +44,7 @@ namespace NurbsGeometry
 			closed = isClosed;
 			if (!isClosed)
 			{
-				closed = true;
+				closed = false;
 			}
 			hasCustomKnots = false;
 			controlPoints = new Point3DList();
@@ -476,11 +476,15 @@ namespace NurbsGeometry
 				pointWeights[i] = GetWeight(span + i - p);
 				points[i] = GetControlPoint(span + i - p) * pointWeights[i];
 			}
-			Vector3D normal = Vector3D.GetTriangleNormal(points[0], points[1], points[2]);
 			sdMatrix matrix = new sdMatrix();
-			sdMath.GetMatrixDxf(new Point3D(normal.X, normal.Y, normal.Z), matrix);
-			sdMatrix inverse = matrix.Inverse();
-			inverse.TransFormPts(points);
+			bool planar = p >= 2;
+			if (planar)
+			{
+				Vector3D normal = Vector3D.GetTriangleNormal(points[0], points[1], points[2]);
+				sdMath.GetMatrixDxf(new Point3D(normal.X, normal.Y, normal.Z), matrix);
+				sdMatrix inverse = matrix.Inverse();
+				inverse.TransFormPts(points);
+			}
 			// It fills 2p + 2 knots, extended periodically beyond either end.
 			for (int j = 0; j <= 2 * p + 1; j++)
 			{
@@ -496,7 +500,10 @@ namespace NurbsGeometry
 				}
 			}
 			Point3D result = points[0] / pointWeights[0];
-			matrix.TransFormPts(ref result);
+			if (planar)
+			{
+				matrix.TransFormPts(ref result);
+			}
 			return result;
 		}
 
