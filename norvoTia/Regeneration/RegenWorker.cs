@@ -115,10 +115,14 @@ namespace Regeneration
       norvoTia.sdGeometry.Point3DList point3DList = new norvoTia.sdGeometry.Point3DList();
       if (sdBase != null)
         point3DList.Add(sdBase.GetFirstPoint());
-      // A batch with no unfrozen objects returns here without incrementing the counter, so AllDone
-      // is never set for that run.
+      // A batch with no unfrozen objects skips the bounds pass but still counts as completed, so
+      // AllDone is set for that run.
       if (point3DList.Count == 0)
+      {
+        if (Interlocked.Increment(ref RegenWorker.completedCount) == RegenWorker.GetExpectedCount())
+          RegenWorker.AllDone.Set();
         return;
+      }
       this.MinCorner.X = point3DList[0].X;
       this.MinCorner.Y = point3DList[0].Y;
       this.MinCorner.Z = point3DList[0].Z;
