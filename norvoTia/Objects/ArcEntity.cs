@@ -242,11 +242,12 @@ namespace norvoTia.Objects
 				a1 = ((x1 * x1 - x2 * x2 + (y1 * y1 - y2 * y2)) * (x3 - x2) - (x3 * x3 - x2 * x2 + (y3 * y3 - y2 * y2)) * (x1 - x2)) / ( 2 *((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)));
 			}
 
-			// The absolute value is never negative, so this branch is never taken and a2 is always
-			// computed. Equal x1 and x2 then reach a decimal division by zero.
-			if (Math.Abs(x1 - x2) < 0)
+			// When x1 equals x2 the centre X is taken from the bisector of P2 and P3 instead.
+			if (Math.Abs(x1 - x2) <= 0)
 			{
 				cen.x = 0;
+				if (!collinear)
+					a2 = (x3 * x3 - x2 * x2 + y3 * y3 - y2 * y2 - 2 * a1 * (y3 - y2)) / (2 * (x3 - x2));
 			}
 			else
 			{
@@ -360,9 +361,11 @@ namespace norvoTia.Objects
 				a1 = ((x1 * x1 - x2 * x2 + (y1 * y1 - y2 * y2)) * (x3 - x2) - (x3 * x3 - x2 * x2 + (y3 * y3 - y2 * y2)) * (x1 - x2)) / ( 2 *((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)));
 			}
 
-			if (Math.Abs(x1 - x2) < 0)
+			if (Math.Abs(x1 - x2) <= 0)
 			{
 				cen.x = 0;
+				if (!collinear)
+					a2 = (x3 * x3 - x2 * x2 + y3 * y3 - y2 * y2 - 2 * a1 * (y3 - y2)) / (2 * (x3 - x2));
 			}
 			else
 			{
@@ -534,8 +537,8 @@ namespace norvoTia.Objects
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal override void OffsetVertex(int vertexNum, Point3D vec)
         {
-            // This adds vec to the vertex but never writes it back to VertexList. Only the
-            // fallback path that shifts the whole arc changes stored points.
+            // This adds vec to the vertex and stores the projected point in VertexList. The
+            // fallback path shifts the whole arc instead.
             Point3D CopyPt = this.VertexList[vertexNum];
             try
             {
@@ -578,6 +581,7 @@ namespace norvoTia.Objects
                         {
                             return;
                         }
+                        this.VertexList[vertexNum] = CopyPt;
                         RebuildGeometry();
                     }
                 }
@@ -1064,9 +1068,12 @@ namespace norvoTia.Objects
 				a1 = ((x1 * x1 - x2 * x2 + (y1 * y1 - y2 * y2)) * (x3 - x2) - (x3 * x3 - x2 * x2 + (y3 * y3 - y2 * y2)) * (x1 - x2)) / ( 2 *((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)));
 			}
 
-			if (Math.Abs(x1 - x2) < 0)
+			if (Math.Abs(x1 - x2) <= 0)
 			{
 				middle.X = 0 ;
+				if (!collinear)
+					a2 = (x3 * x3 - x2 * x2 + y3 * y3 - y2 * y2  - new decimal (2) *a1 * ( y3 - y2 ))
+						/ ( new decimal (2) *( x3 - x2 ));
 			}
 			else
 			{
@@ -1337,9 +1344,11 @@ namespace norvoTia.Objects
 				a1 = ((x1 * x1 - x2 * x2 + (y1 * y1 - y2 * y2)) * (x3 - x2) - (x3 * x3 - x2 * x2 + (y3 * y3 - y2 * y2)) * (x1 - x2)) / (2 * ((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)));
 			}
 
-			if (Math.Abs(x1 - x2) < 0)
+			if (Math.Abs(x1 - x2) <= 0)
 			{
 				ctr.X = 0;
+				if (!collinear)
+					a2 = (x3 * x3 - x2 * x2 + y3 * y3 - y2 * y2 - 2 * a1 * (y3 - y2)) / (2 * (x3 - x2));
 			}
 			else
 			{
@@ -1395,9 +1404,11 @@ namespace norvoTia.Objects
                 a1 = ((x1 * x1 - x2 * x2 + (y1 * y1 - y2 * y2)) * (x3 - x2) - (x3 * x3 - x2 * x2 + (y3 * y3 - y2 * y2)) * (x1 - x2)) / (2 * ((y1 - y2) * (x3 - x2) - (y3 - y2) * (x1 - x2)));
             }
 
-            if (Math.Abs(x1 - x2) < 0)
+            if (Math.Abs(x1 - x2) <= 0)
             {
                 ctr.x = 0;
+                if (!collinear)
+                    a2 = (x3 * x3 - x2 * x2 + y3 * y3 - y2 * y2 - 2 * a1 * (y3 - y2)) / (2 * (x3 - x2));
             }
             else
             {
@@ -1469,6 +1480,8 @@ namespace norvoTia.Objects
                 if (Math.Abs(x1 - x2) <= 0)
                 {
                     this.center.x = 0;
+                    if (!collinear)
+                        a2 = (x3 * x3 - x2 * x2 + y3 * y3 - y2 * y2 - new decimal(2) * a1 * (y3 - y2)) / (new decimal(2) * (x3 - x2));
                 }
                 else
                 {
