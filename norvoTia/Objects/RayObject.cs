@@ -237,10 +237,10 @@ namespace norvoTia.Objects
                 CalPattern[i] *= LineTypeScale * document.gLineTypeScale;
             }
 
-            sdMath.GenerateStraightPatternLine(CalPattern, this.VertexList, false,pList, gList);
+            sdMath.GenerateStraightPatternLine(CalPattern, this.PrivateModifyingPts, false,pList, gList);
 
-            // The dash segments are built over VertexList, which is the short grip segment, not
-            // the far drawn ray.
+            // The dash segments are built over the drawn points, from the base point to the far
+            // point of the ray.
             lineStartPoints = new Point3D[pList.Count];
             Array.Copy(pList._array, lineStartPoints, pList.Count);
             lineEndPoints = new Point3D[gList.Count];
