@@ -608,11 +608,11 @@ namespace norvoTia.Objects
         {
             var newCurve = new sdCurve();
             CloneInto(newCurve);
-            UpdateCurvePoints();
             // The fields are set directly, so the Order and PointCount setters do not trigger
             // extra recomputes before UpdateBounds.
             newCurve.Degree = Degree;
             newCurve.OutputCount = OutputCount;
+            newCurve.UpdateCurvePoints();
             newCurve.UpdateBounds();
             return newCurve;
         }
