@@ -686,29 +686,29 @@ namespace norvoTia.Objects
 			// The corners are written as group codes 10/20/30 through 13/23/33. Indexes 0 to 3 are
 			// always read, so four vertices must be present.
 			sw.WriteLine("10");
-			sw.WriteLine(VertexList[0].X);
+			sw.WriteLine(VertexList[0].X.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			sw.WriteLine("20");
-			sw.WriteLine(VertexList[0].Y);
+			sw.WriteLine(VertexList[0].Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			sw.WriteLine("30");
-			sw.WriteLine(VertexList[0].Z);
+			sw.WriteLine(VertexList[0].Z.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			sw.WriteLine("11");
-			sw.WriteLine(VertexList[1].X);
+			sw.WriteLine(VertexList[1].X.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			sw.WriteLine("21");
-			sw.WriteLine(VertexList[1].Y);
+			sw.WriteLine(VertexList[1].Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			sw.WriteLine("31");
-			sw.WriteLine(VertexList[1].Z);
+			sw.WriteLine(VertexList[1].Z.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			sw.WriteLine("12");
-			sw.WriteLine(VertexList[2].X);
+			sw.WriteLine(VertexList[2].X.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			sw.WriteLine("22");
-			sw.WriteLine(VertexList[2].Y);
+			sw.WriteLine(VertexList[2].Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			sw.WriteLine("32");
-			sw.WriteLine(VertexList[2].Z);
+			sw.WriteLine(VertexList[2].Z.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			sw.WriteLine("13");
-			sw.WriteLine(VertexList[3].X);
+			sw.WriteLine(VertexList[3].X.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			sw.WriteLine("23");
-			sw.WriteLine(VertexList[3].Y);
+			sw.WriteLine(VertexList[3].Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			sw.WriteLine("33");
-			sw.WriteLine(VertexList[3].Z);
+			sw.WriteLine(VertexList[3].Z.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
         #endregion 
 		#region Serialization
