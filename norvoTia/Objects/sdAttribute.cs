@@ -261,6 +261,7 @@ namespace norvoTia.Objects
             // style ends unchanged.
             string tmpstyle = document.ActiveTextStyleStr; 
             document.ActiveTextStyleStr =style;
+            this.Style = style;
             document.ActiveTextStyleStr = tmpstyle;
             Tag = reader.ReadString();
             // Assigning Value already sets Text; the assignment repeats it.
