@@ -362,7 +362,7 @@ namespace norvoTia.Objects
         /// </summary>
         /// <param name="vertexNum">버텍스 숫자</param>
         /// <param name="point">좌표</param>
-        internal virtual void SetWorldVertex(int vertexNum, Point3D point)
+        public override void SetWorldVertex(int vertexNum, Point3D point)
         {
             base.SetWorldVertex(vertexNum, point);
             // Regen rebuilds the corners from the moved vertex, which keeps the frame in step with
@@ -451,6 +451,8 @@ namespace norvoTia.Objects
         /// </summary>
         internal void UpdateGeometry()
         {
+            if (VertexList.Count == 0)
+                return;
             UpdateWorldCorners(false);
         }
 
@@ -908,9 +910,9 @@ namespace norvoTia.Objects
             writer.Write(text);
             writer.Write((short)Justification);
             // Fields must be written in the same order as ReadData reads them: text, then
-            // Justification as Int16, then the style name. The style getter needs a non-null
-            // TextStyle.
-            writer.Write(Style);
+            // Justification as Int16, then the style name. With no TextStyle an empty name is
+            // written.
+            writer.Write(TextStyle != null ? TextStyle.Style : string.Empty);
         }
 
         public override void Deserialize(BinaryReader reader)
