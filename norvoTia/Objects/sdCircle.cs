@@ -716,9 +716,11 @@ namespace norvoTia.Objects
                 return false;
             }
 
-            // The end points are mapped back to world before the plane piercing point is found.
+            // The end points and the centre are mapped back to world before the plane piercing
+            // point is found.
             ms.TransFormPts(ref a);
             ms.TransFormPts(ref b);
+            ms.TransFormPts(ref c);
 
             Point3D p0 = pPlane.intersectPoint(a, b);
 
@@ -1365,11 +1367,12 @@ namespace norvoTia.Objects
                     this.ocsPoints[k].Z += d.Z;
                 }
 
-                // p0 is a copy of the centre. Adding to it leaves VertexList[0] unchanged while
-                // ocsPoints move.
-                p0 += d;
+                // The centre vertex moves together with the ocsPoints.
+                VertexList[vertexNum] += d;
                 if (VertexList.Count >= 2)
                     RebuildPolygon(m_dRad);
+
+                OnEnterEdit();
             }
             else
             {
@@ -1739,11 +1742,11 @@ namespace norvoTia.Objects
             sdMatrix mat = new sdMatrix();
             mat.SetIdentity();
             mat.Scale(sx, sy, sz, center);
-            // The radius is kept while the vertices are scaled, so RebuildPolygon draws the old
-            // radius about the scaled centre.
+            // The radius is measured again from the scaled centre to the scaled grip 1 before
+            // RebuildPolygon draws the outline.
             sdMatrix.TransFormPts(ocsPoints, mat.mat, 4);
             mat.TransFormPts(VertexList._array);
-            RebuildPolygon(m_dRad);
+            RebuildPolygon(VertexList[0].Distance(VertexList[1]));
             UpdateBounds();
         }
 
@@ -2025,6 +2028,7 @@ namespace norvoTia.Objects
             sdMatrix.TransFormPts(VertexList._array, mat.mat);
 
             mat.TransFormPts(pList, PointCount);
+            mat.TransFormPts(tempPlist);
 
             OnEnterEdit();
         }
@@ -2176,8 +2180,8 @@ namespace norvoTia.Objects
             tempW.AddRange(VertexList);
             Point3D[] point = tempW._array;
             mat.TransFormPts(tempW, tempW.Count);
-            // Only the centre and the first three grips are used; grip 4 is left out.
-            for (int i = 0; i < 4; i++)
+            // The centre and all four grips are used.
+            for (int i = 0; i < tempW.Count; i++)
             {
                 if (max.x < point[i].x)
                     max.x = point[i].x;
