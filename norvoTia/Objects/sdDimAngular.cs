@@ -1343,13 +1343,13 @@ namespace norvoTia.Objects
                 }
                 else
                 {
-                    oldPoint = newPoint;
+                    VertexList[vertexNum] = newPoint;
                 }
                 RegenAll();
             }
             else
             {
-                oldPoint += moveVector; 
+                VertexList[vertexNum] = oldPoint + moveVector;
             }
         }
         /// <summary>
@@ -1426,7 +1426,7 @@ namespace norvoTia.Objects
         public override void SetWorldVertex(int vertexNum, Point3D point)
         {
             var oldPoint = VertexList[vertexNum];
-            var newPoint = new Point3D(0, 0, 0);
+            var newPoint = new Point3D(point);
             if (VertexList.Count >= 4)
             {
                 var M4 = VertexList[0];
