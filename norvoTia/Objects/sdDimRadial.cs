@@ -425,7 +425,7 @@ namespace norvoTia.Objects
                 }
                 RegenAll();
             }
-            if (VertexList.Count == 3)
+            if (VertexList.Count == 4)
             {
                 if (IsVisibleIn(render) == false)
                     return;
@@ -614,7 +614,7 @@ namespace norvoTia.Objects
 
         internal override void Draw(IRenderer render)
         {
-            if (VertexList.Count == 3)
+            if (VertexList.Count == 4)
             {
                 if (BoundingSphereRadius < render.TooSmallLimit)
                 {
