@@ -214,7 +214,7 @@ namespace norvoTia.Objects
 			int i;
 
 			// Only the first pointCount + 10 slots are filled. The rest of the 50-entry array
-			// stays null, and the compare loop in IsCompatibleWith walks the full length.
+			// stays unset; the compare loop in IsCompatibleWith walks only the pointCount samples.
 			for (i = 0; i < pointCount + 10; i++)
 			{
 				ellipsePoints[i] = new Point3D(0, 0, 0);
@@ -595,7 +595,7 @@ namespace norvoTia.Objects
 				return false;
 			}
 
-			for (int i = 0; i < this.ellipsePoints.Length; i++)
+			for (int i = 0; i < this.pointCount; i++)
 			{
 				if (!this.ellipsePoints[i].Equal(p.ellipsePoints[i], 1e-07))
 				{
@@ -2182,9 +2182,9 @@ namespace norvoTia.Objects
 
 			pMat.TransFormPts(VertexList._array);
 
-			// Only the vertices and OCS are scaled. The stored radii are reused unchanged, so the
-			// outline size does not follow sx, sy or sz.
-			UpdateEllipsePoints(majorRadius, minorRadius);
+			// The vertices and OCS are scaled, and the radii are read back from the scaled grip
+			// distances, with grip 3 for the major radius and grip 2 for the minor one.
+			UpdateEllipsePoints(VertexList[0].Distance(VertexList[3]), VertexList[0].Distance(VertexList[2]));
 
 			this.UpdateBounds();
 		}
