@@ -98,9 +98,9 @@ namespace norvoTia.Objects
                 
                 // calc intersect pos
                 double iPos = Ln0.GetIpos(pList[ptIndex]);
-                // Cuts exactly at either end would produce zero-length pieces, so they are
-                // skipped.
-                if (iPos == 0 || iPos == 1.0) {
+                // Cuts at or beyond either end would produce zero-length or reversed pieces, so
+                // they are skipped.
+                if (iPos <= 0 || iPos >= 1.0) {
                     continue;
                 }
                 iPosList.Add(iPos);
