@@ -211,7 +211,7 @@ namespace norvoTia.Objects
 			{
 				array[i] *= LineTypeScale * document.gLineTypeScale;
 			}
-			sdMath.GenerateStraightPatternLine(array, base.VertexList, false, startPoints, endPoints);
+			sdMath.GenerateStraightPatternLine(array, extentPoints, false, startPoints, endPoints);
 			lineStartPoints = new Point3D[startPoints.Count];
 			Array.Copy(startPoints._array, lineStartPoints, startPoints.Count);
 			lineEndPoints = new Point3D[endPoints.Count];
