@@ -550,7 +550,7 @@ namespace norvoTia.Objects
 					this.RegenAll();
 				}
 			}
-			if (this.VertexList.Count == 3)
+			if (this.VertexList.Count == 4)
 			{
 				if (!this.IsVisibleIn(render))
 				{
@@ -797,7 +797,7 @@ namespace norvoTia.Objects
 		}
 		internal override void Draw(IRenderer render)
 		{
-			if (this.VertexList.Count == 3)
+			if (this.VertexList.Count == 4)
 			{
 				if (this.BoundingSphereRadius < render.TooSmallLimit)
 				{
