@@ -60,5 +60,31 @@ namespace norvoTia.Tests
 				Assert.All(texts, t => Assert.Equal(2.5, t.Height, 6));
 			});
 		}
+
+		// An arc through three points whose first two share their x: its centre lies on the line
+		// y = 1 between them, at x = 5, one unit from each point.
+		[Fact]
+		public void ArcThroughPointsSharingXHasItsTrueCentre()
+		{
+			WithDocument(doc =>
+			{
+				ArcEntity arc = doc.AddArc(new Point3D(5, 0, 0), new Point3D(5, 2, 0), new Point3D(6, 1, 0));
+				AssertPoint(5, 1, 0, arc.Center);
+				Assert.Equal(1, arc.Radius, 6);
+			});
+		}
+
+		// Scaling a circle by two about its centre doubles its radius.
+		[Fact]
+		public void CircleScaledByTwoHasTwiceTheRadius()
+		{
+			WithDocument(doc =>
+			{
+				sdCircle circle = doc.AddCircle(new Point3D(20, 5, 0), 5);
+				circle.Scaling(2, 2, 2, new Point3D(20, 5, 0));
+				Assert.Equal(10, circle.Radius, 6);
+				AssertPoint(20, 5, 0, circle.Center);
+			});
+		}
 	}
 }
