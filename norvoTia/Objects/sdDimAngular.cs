@@ -1979,7 +1979,7 @@ namespace norvoTia.Objects
             if (textRotation != 0)
             {
                 sw.WriteLine(Resources.StringTable.GetString2(11276));
-                sw.WriteLine(textRotation.ToString());
+                sw.WriteLine(textRotation.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
             if ((dimKind == DimType.Rotated) && dw.IsSupportedVersion())
             {
