@@ -2068,7 +2068,7 @@ namespace norvoTia.Objects
             if (dimOblique != 0)
             {
                 sw.WriteLine(Resources.StringTable.GetString2(11276));
-                sw.WriteLine(dimOblique.ToString());
+                sw.WriteLine(dimOblique.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
 
             dw.WriteStringValue(1001, Resources.StringTable.GetString2(14768));
