@@ -112,7 +112,7 @@ namespace Algorithms
                 {
                     Point3DRat P;
                     P = FacesA[j].VertexList[0].rationalPoint;
-                    _RefTransMat.TransFormPts(ref P);
+                    _TransMat.TransFormPts(ref P);
 
                     if (FacesB[i].Intersections.ClassifyAgainstOutline(P) == 1)
                     {
