@@ -40,8 +40,8 @@ namespace App.Geometry.Splitting
         ]
         internal void Clear()
         {
-            // Each splitter drops its faces before the list is emptied. splittersByNormal is not
-            // touched here, so its buckets stay keyed as before.
+            // Each splitter drops its faces before the list is emptied. splittersByNormal is
+            // emptied as well, so no bucket survives.
             for (int i = 0; i < splitters.Count; i++)
             {
                 splitters[i].ClearFaces();
@@ -49,6 +49,7 @@ namespace App.Geometry.Splitting
 
             Faces.Clear();
             splitters.Clear();
+            splittersByNormal.Clear();
             Vertices.Clear();
         }
 
@@ -95,13 +96,25 @@ namespace App.Geometry.Splitting
         internal void RemoveFace(norvoTia.Objects.Solid.sd3dFace face)
         {
             // Removes the face only from the first splitter in splitters that contains it.
-            // Splitters held only in splittersByNormal are not searched.
+            // Splitters held only in splittersByNormal are searched next.
             for (int i = 0; i < splitters.Count; i++)
             {
                 if (splitters[i].ContainsFace(face))
                 {
                     splitters[i].Faces.Remove(face);
                     return;
+                }
+            }
+
+            foreach (var bucket in splittersByNormal.Values)
+            {
+                for (int i = 0; i < bucket.Count; i++)
+                {
+                    if (bucket[i].ContainsFace(face))
+                    {
+                        bucket[i].Faces.Remove(face);
+                        return;
+                    }
                 }
             }
         }
