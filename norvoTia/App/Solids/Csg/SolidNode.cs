@@ -49,7 +49,7 @@ namespace App.Solids.Csg
             else
                 solid = Leaf.ToSolid();
             // The identity test skips a needless matrix pass on every node.
-            if (!Transform.IsIdentity())
+            if (solid != null && !Transform.IsIdentity())
                 solid.ApplyMatrix(Transform);
             return solid;
         }
