@@ -158,7 +158,7 @@ namespace App.Solids.LinearExtrusion
             }
             // The axis is reversed when the profile lies on the negative side so the revolve turns
             // the same way in both cases.
-            if (p.DisFromPlane(samplePoints[1]) < 0)
+            if (p0 < 0)
             {
                 ln = new Line3D(pn1, start);
             }
@@ -175,7 +175,7 @@ namespace App.Solids.LinearExtrusion
             {
                 for (i = 0; i < edgeSets.Length; i++)
                 {
-                    if (edgeSets[i].IsMarked)
+                    if (edgeSets[i] == null || edgeSets[i].IsMarked)
                         continue;
                 }
             }
