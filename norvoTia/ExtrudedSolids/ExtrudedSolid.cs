@@ -183,8 +183,7 @@ namespace ExtrudedSolids
 		}
 		
 		/// <summary>
-		/// Same steps as ExtrudeProfile but built with a twist, and without the move to the
-		/// outline's elevation before the matrix is applied.
+		/// Same steps as ExtrudeProfile but built with a twist.
 		/// </summary>
 		internal static sd3dSolid TwistExtrudeProfile(sdBase profile, double height, double twist)
 		{
@@ -252,6 +251,8 @@ namespace ExtrudedSolids
 				solid.Edges[polygon.profile.Count * 3 - 1].Flagged = true;
 			}
 			
+			// Lifts the solid to the outline's elevation, which the 2D points dropped.
+			solid.Move(new Point3D(0.0, 0.0, profilePoints[0].z));
 			solid.ApplyMatrix(ocsmatrix);
 			return solid;
 		}
