@@ -30,7 +30,7 @@ namespace Geometry.Sorting
         {
             // Volumes are compared with exact equality, so nearly equal doubles are never treated
             // as ties.
-            if (Descending)
+            if (!Descending)
             {
                 if (x.Volume > y.Volume)
                     return 1;
@@ -38,7 +38,7 @@ namespace Geometry.Sorting
                     return 0;
                 return -1;
             }
-            // Without Descending, the larger volume compares as less, so larger solids sort first.
+            // With Descending, the larger volume compares as less, so larger solids sort first.
             if (x.Volume < y.Volume) return 1;
             if (x.Volume == y.Volume) return 0;
             return -1;
