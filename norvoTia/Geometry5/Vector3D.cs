@@ -359,7 +359,7 @@ namespace Geometry5
             double a = GeometryHelper.Atan2Positive(v2.X, v2.Y) -
                                 GeometryHelper.Atan2Positive(v1.X, v1.Y);
 
-            if (GeometryHelper.AlmostEqual(a, Math.PI / 2.0, 1e-8) == true)
+            if (GeometryHelper.AlmostEqual(Math.Cos(a), 0.0, 1e-8) == true)
                 return 1.0;
             // As a approaches 0 or pi, the sine approaches ±1 and the factor approaches 1.
             // Colinear-but-opposite edges give a = pi, and then the factor is 1.
