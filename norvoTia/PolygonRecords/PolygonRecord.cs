@@ -85,16 +85,16 @@ namespace PolygonComparers
         /// <returns></returns>
         int IComparer<PolygonRecord>.Compare(PolygonRecord o1, PolygonRecord o2)
         {
-            // This ordering is inconsistent: equal areas on different records return -1 both ways
-            // round, and Descending = true actually puts smaller areas first.
+            // Equal areas compare as 0 in either direction,
+            // and Descending = true actually puts smaller areas first.
             if (this.Descending)
             {
                 if (o1.Area > o2.Area)
                 {
                     return 1;
                 }
-                // Reference equality, so 0 is returned only when a record is compared with itself.
-                if (o1 == o2)
+                // Records with the same area are treated as equal.
+                if (o1.Area == o2.Area)
                 {
                     return 0;
                 }
@@ -106,7 +106,7 @@ namespace PolygonComparers
                 {
                     return 1;
                 }
-                if (o1 == o2)
+                if (o1.Area == o2.Area)
                 {
                     return 0;
                 }
