@@ -798,6 +798,12 @@ namespace Solids.FaceSplitting
 						{
 							otherFace.BuildDisplayFace();
 						}
+						// The outline is loaded again for each face of the group, so the matrix below
+						// is applied to it once and not once more on every pass.
+						if (otherFace.Intersections != null)
+						{
+							otherFace.Intersections.Loaded = false;
+						}
 						otherFace.EnsureIntersections();
 						sdMatrixRat matrix = new sdMatrixRat();
 						sdMath.BuildRationalAxisMatrix(otherFace.GetRationalNormal(), matrix);
@@ -807,8 +813,9 @@ namespace Solids.FaceSplitting
 						otherFace.TransformBy(matrix);
 						// Only the first vertex is tested, so a face whose first vertex lies
 						// inside the other face is treated as lying wholly inside it.
-						matrix.TransFormPts(ref point);
-						if (otherFace.Intersections.ClassifyPoint(point) == 1)
+						Point3DRat p = point;
+						matrix.TransFormPts(ref p);
+						if (otherFace.Intersections.ClassifyPoint(p) == 1)
 						{
 							// Setting this marks the face so both the later collection loops and
 							// further MarkOverlappingFaces calls skip it, and the break stops it
