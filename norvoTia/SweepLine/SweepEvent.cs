@@ -63,15 +63,14 @@ namespace SweepComparers
             if (Descending)
             {
                 if (x.X > y.X) return 1;
-                // Only the same object returns 0; distinct events with equal X return -1 in both
-                // orders, so the comparer is not antisymmetric for ties.
-                if (x == y) return 0;
+                // Events with equal X return 0 in both orders, so ties compare as equal.
+                if (x.X == y.X) return 0;
                 return -1;
             }
             else
             {
                 if (x.X < y.X) return 1;
-                if (x == y) return 0;
+                if (x.X == y.X) return 0;
                 return -1;
             }
         }
