@@ -483,7 +483,7 @@ namespace Transforms
 		}
 
 		/// <summary>
-		/// Model-view and projection arrive row-major. The view-projection product is VpMtx*PrjMtx,
+		/// Model-view and projection arrive row-major. The view-projection product is PrjMtx*VpMtx,
 		/// applied to (x,y,z,1).
 		/// </summary>
 		internal static bool ProjectPoint(Point3DEx ipt, decimal[] VpMtx, decimal[] PrjMtx, int[] ViewPort, out Point3DEx wndpt)
@@ -497,8 +497,8 @@ namespace Transforms
 			decimal[,] prjMatrix = new decimal[4, 4];
 			TransformMatrix.FromRowMajor(VpMtx, vpMatrix);
 			TransformMatrix.FromRowMajor(PrjMtx, prjMatrix);
-			TransformMatrix.MultiplyMatrices(vpMatrix, prjMatrix);
-			TransformMatrix.TransformVector4(array, prjMatrix);
+			TransformMatrix.MultiplyMatrices(prjMatrix, vpMatrix);
+			TransformMatrix.TransformVector4(array, vpMatrix);
 			// A zero w cannot be divided out. The raw clip coordinates are returned with false.
 			if (array[3] == 0m)
 			{
@@ -879,11 +879,16 @@ namespace Transforms
 			else
 			{
 				xAngle = (decimal)Math.Acos((double)(direction.Z / yzLength));
+				// Acos gives no sign; a negative y needs the turn the other way.
+				if (direction.Y < 0m)
+				{
+					xAngle = -xAngle;
+				}
 			}
-			decimal yAngle = (decimal)Math.Asin((double)direction.X);
+			decimal yAngle = -(decimal)Math.Asin((double)direction.X);
 			// Both angles are turned into degrees because RotateAroundLine converts from degrees.
-			xAngle = xAngle * 180m / 3.14159265359979m;
-			yAngle = yAngle * 180m / 3.14159265359979m;
+			xAngle = xAngle * 180m / 3.14159265358979m;
+			yAngle = yAngle * 180m / 3.14159265358979m;
 			decimal[,] mirror = new decimal[4, 4];
 			int xFactor = 0;
 			int yFactor = 0;
@@ -939,17 +944,17 @@ namespace Transforms
 			axisStart.X = 0m;
 			axisStart.Y = 0m;
 			axisStart.Z = 0m;
-			axisEnd.X = 1m;
-			axisEnd.Y = 0m;
-			axisEnd.Z = 0m;
-			this.RotateAroundLine(axisStart, axisEnd, xAngle);
-			axisStart.X = 0m;
-			axisStart.Y = 0m;
-			axisStart.Z = 0m;
 			axisEnd.X = 0m;
 			axisEnd.Y = 1m;
 			axisEnd.Z = 0m;
 			this.RotateAroundLine(axisStart, axisEnd, yAngle);
+			axisStart.X = 0m;
+			axisStart.Y = 0m;
+			axisStart.Z = 0m;
+			axisEnd.X = 1m;
+			axisEnd.Y = 0m;
+			axisEnd.Z = 0m;
+			this.RotateAroundLine(axisStart, axisEnd, xAngle);
 			this.TranslateBy(start.X, start.Y, start.Z);
 		}
 
@@ -1049,8 +1054,8 @@ namespace Transforms
 			decimal y = 0m;
 			for (int i = 0; i < srcpt.Count; i++)
 			{
-				x = this.Elements[0, 0] * srcpt[i].x + this.Elements[0, 1] * srcpt[i].y + this.Elements[0, 2] + this.Elements[0, 3];
-				y = this.Elements[1, 0] * srcpt[i].x + this.Elements[1, 1] * srcpt[i].y + this.Elements[1, 2] + this.Elements[1, 3];
+				x = this.Elements[0, 0] * srcpt[i].x + this.Elements[0, 1] * srcpt[i].y + this.Elements[0, 3];
+				y = this.Elements[1, 0] * srcpt[i].x + this.Elements[1, 1] * srcpt[i].y + this.Elements[1, 3];
 				srcpt[i] = new Point2DEx(x, y);
 			}
 		}
