@@ -157,7 +157,7 @@ namespace norvoTia.MeshIndex {
 			
 			// Uses the normal stored in plane, so UpdatePlane or UpdatePlaneFromSolid must run
 			// first or the facet gets a stale normal.
-			pf.WriteLine("facet normal "+Normal.X+" "+Normal.Y+" "+Normal.Z+" ");
+			pf.WriteLine(Normal.X+" "+Normal.Y+" "+Normal.Z+" ");
 			pf.WriteLine("outer loop");
 			// Writes only the first three vertices, so the STL output holds one triangle per face
 			// and the fourth corner is left out.
@@ -501,13 +501,13 @@ namespace norvoTia.MeshIndex {
 		
 		/// <summary>
 		/// The texture coordinates are the vertex X and Y minus pPointMin, divided by t. For
-		/// example, X=5, min 1 and t=2 give 2. The index is used without Math.Abs, so negative
-		/// entries are not handled.
+		/// example, X=5, min 1 and t=2 give 2. The index sign is stripped with Math.Abs, so
+		/// negative entries are handled.
 		/// </summary>
 		internal void ComputeTexCoordsFromSolid(Point3D pRef,Point3D pPointMin,double t, norvoTia.Objects.Solid.sd3dSolid parent  , norvoTia.sdGeometry.Point2DList list) {
 			for (int i = 0 ; i < Index.Length ; i++) {
-				double tx = ((double)parent.Vertices[Index[i]-1].X-pPointMin.X)/t ;
-				double ty = ((double)parent.Vertices[Index[i]-1].Y-pPointMin.Y)/t ;
+				double tx = ((double)parent.Vertices[Math.Abs(Index[i])-1].X-pPointMin.X)/t ;
+				double ty = ((double)parent.Vertices[Math.Abs(Index[i])-1].Y-pPointMin.Y)/t ;
 				Point2D tP = new Point2D(tx,ty) ;
 				list.Add(tP) ;
 			}
@@ -515,11 +515,11 @@ namespace norvoTia.MeshIndex {
 		public void GenerateTextureCoor(Point3D max , Point3D min,double size , norvoTia.Objects.sdPolyface pObj , norvoTia.sdGeometry.Point2DList texcor ){
 			for (int i = 0 ; i < Index.Length ; i++){
 				double px,py  ;
-				// Here too the index is used without Math.Abs. Each coordinate is the offset from
+				// Here too the index sign is stripped with Math.Abs. Each coordinate is the offset from
 				// min divided by size.
-				norvoTia.sdGeometry.Point3D pt = pObj.VertexList[Index[i]-1];
+				norvoTia.sdGeometry.Point3D pt = pObj.VertexList[Math.Abs(Index[i])-1];
 				px = ((double)pt.X-min.X)/size;
-				py = ((double)pObj.VertexList[Index[i]-1].Y-min.Y)/size;
+				py = ((double)pObj.VertexList[Math.Abs(Index[i])-1].Y-min.Y)/size;
 				norvoTia.sdGeometry.Point2D p1 = new norvoTia.sdGeometry.Point2D(px,py);
 				texcor.Add(p1);
 			}
@@ -708,12 +708,13 @@ namespace norvoTia.MeshIndex {
 		
 		/// <summary>
 		/// Writes into the existing _index array, so a stored count larger than its length throws.
-		/// _realIndex is not rebuilt here.
+		/// _realIndex is rebuilt from each entry here.
 		/// </summary>
 		internal void ReadIndices(BinaryReader wd) {
 			int l = wd.ReadInt32();
 			for (int i = 0 ; i < l ; i++){
 				_index[i] =wd.ReadInt32() ;
+				_realIndex[i] = Math.Abs(_index[i])-1;
 			}
 			isDrawable = wd.ReadBoolean() ;
 		}
