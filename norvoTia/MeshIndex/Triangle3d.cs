@@ -165,7 +165,7 @@ namespace norvoTia.MeshIndex
 		/// </summary>
 		internal void ExportStlFacet(StreamWriter sw, sd3dSolid solid)
 		{
-			sdGeometry.Point3D crossNormalV = this.GetNormal();
+			sdGeometry.Point3D crossNormalV = this.GetSolidNormal(solid);
 			sw.Write(StringTable.GetString2(20466));
 			sw.WriteLine(StringTable.GetString2(20472) + crossNormalV.x
 				+ StringTable.GetString2(90) + crossNormalV.y + StringTable.GetString2(90) + crossNormalV.z + StringTable.GetString2(90));
@@ -234,8 +234,8 @@ namespace norvoTia.MeshIndex
 			for (int i = 0; i < this.RealIndex.Length; i++)
 			{
 				v.Add(this.GetSurface().Vertices[Math.Abs(this.RealIndex[i])].point);
-				// Every vertex gets the same +Z normal, not the face normal.
-				n.Add(sdGeometry.Point3D.UnitZ);
+				// Every vertex gets the same face normal.
+				n.Add(this.GetNormal());
 			}
 			pRenderer.DrawPolygonVertexNormal(v, n);
 		}
@@ -299,7 +299,7 @@ namespace norvoTia.MeshIndex
 			for (int i = 0; i < this.RealIndex.Length; i++)
 			{
 				pPointS.Add(pObj.Vertices[Math.Abs(this.RealIndex[i])].ToPoint3D());
-				pNormals.Add(new sdGeometry.Point3D(0, 0, 1));
+				pNormals.Add(GetSolidNormal(pObj));
 			}
 			pRenderer.DrawPolygonVertexNormal(pPointS, pNormals);
 			Face3d.DrawCount++;
@@ -370,7 +370,10 @@ namespace norvoTia.MeshIndex
 			pRenderer.CallVertex(this.GetSurface().VertexList[this.indices[0]]);
 			pRenderer.CallVertex(this.GetSurface().VertexList[this.indices[1]]);
 			pRenderer.CallVertex(this.GetSurface().VertexList[this.indices[2]]);
-			pRenderer.CallVertex(this.GetSurface().VertexList[this.indices[3]]);
+			if (this.indices.Length > 3)
+			{
+				pRenderer.CallVertex(this.GetSurface().VertexList[this.indices[3]]);
+			}
 		}
 
 		internal void DrawEdges(IRenderer pRenderer)
