@@ -42,7 +42,13 @@ namespace norvoTia.sdGeometry.BooleanOperation
                     }
                 }
 
-                this.GetSubDivide_Ray_NT();
+                List<PolygonRecord> bbs = this.GetSubDivide_Ray_NT();
+                for (int i = 0; i < bbs.Count; i++)
+                {
+                    var aPolygonExt = new PolygonExt();
+                    aPolygonExt.face = bbs[i].Polygon;
+                    polygonExts.Add(aPolygonExt);
+                }
                 return polygonExts;
             }
             for (int i = 0; i < polys.Count; i++)
