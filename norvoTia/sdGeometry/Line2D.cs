@@ -630,7 +630,7 @@ namespace norvoTia.sdGeometry
 
             Point3D[] pts = new Point3D[2];
             pts[0] = new Point3D(p);
-            pts[1] = new Point3D(p1);
+            pts[1] = new Point3D(End.X, End.Y, 0);
 
             mat.TransFormPts(pts);
 
