@@ -462,7 +462,7 @@ namespace norvoTia.sdGeometry
             tstzz.RotateAboutAxis(pp0, pp1, z);
             var ptsz = new Point3DEx[2];
             ptsz[0] = new Point3DEx(pp0);
-            ptsz[1] = new Point3DEx(pp1);
+            ptsz[1] = new Point3DEx(End);
 
             tstzz.TransformPointsInPlace(ptsz);
             return new Line2DEx(new Point2DEx(ptsz[0].x, ptsz[0].Y), new Point2DEx(ptsz[1].x, ptsz[1].Y));
