@@ -14,8 +14,8 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Line2DRat()
         {
-            // The default constructor leaves directionVector unset, so GetIpos needs one of the
-            // point constructors.
+            // The default constructor leaves directionVector unset; GetIpos and GetUnscaledIpos
+            // refresh it before use.
             Start = new Point2DRat(0, 0);
             End = new Point2DRat(0, 0);
         }
@@ -25,8 +25,8 @@ namespace norvoTia.sdGeometry
         {
             StartPoint = new Point2DRat(a);
             EndPoint = new Point2DRat(b);
-            // directionVector is taken once, here and in the 3D constructor. Move, SwapPoint and
-            // the Start/End setters do not refresh it, yet GetIpos and GetUnscaledIpos read it.
+            // directionVector is taken here and in the 3D constructor. Move, SwapPoint and
+            // the Start/End setters do not refresh it; GetIpos and GetUnscaledIpos refresh it before reading it.
             directionVector = EndPoint - StartPoint;
 
         }
@@ -183,9 +183,9 @@ namespace norvoTia.sdGeometry
         {
             // Projection parameter of a onto the line: 0 at StartPoint and 1 at EndPoint,
             // unbounded outside. For a line (0,0)-(4,0) and a = (2,3): mag = 2*4 = 8, magSq = 16,
-            // result 0.5. magSq is taken from Start/End, but mag uses directionVector, which is
-            // set only by the point constructors.
+            // result 0.5. magSq and directionVector are both taken from the current Start/End.
             Rational magSq = Rational.Pow(Start.x - End.x, 2) + Rational.Pow(Start.y - End.y, 2);
+            directionVector = EndPoint - StartPoint;
             Rational mag = (a.x - StartPoint.x) * directionVector.x + (a.y - StartPoint.y) * directionVector.y;
             Rational Ipos = mag / magSq;
             return Ipos;
@@ -195,6 +195,7 @@ namespace norvoTia.sdGeometry
         {
             // Same dot product as GetIpos without dividing by the squared length. Its sign and
             // order still hold, and no division is needed.
+            directionVector = EndPoint - StartPoint;
             Rational mag = (a.x - StartPoint.x) * directionVector.x + (a.y - StartPoint.y) * directionVector.y;
             return mag;
         }
@@ -216,7 +217,7 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SwapPoint()
         {
-            // After the swap, directionVector still holds the old direction.
+            // After the swap, directionVector holds the old direction until GetIpos or GetUnscaledIpos refreshes it.
             Point2DRat tempPt = Start;
             StartPoint = EndPoint;
             EndPoint = tempPt;
@@ -287,6 +288,10 @@ namespace norvoTia.sdGeometry
                         return true;
                     }
                 }
+            }
+            else if ((StartPoint.x - EndPoint.x) == 0 && (ln.StartPoint.x - ln.EndPoint.x) == 0)
+            {
+                return true;
             }
             return false;
         }
@@ -576,7 +581,7 @@ namespace norvoTia.sdGeometry
             Point3D[] pts;
             pts = new Point3D[2];
             pts[0] = new Point3D(c);
-            pts[1] = new Point3D(d);
+            pts[1] = new Point3D(End.X.ToDouble(), End.Y.ToDouble(), 0);
 
             mtrx.TransFormPts(pts);
             return new Line2DRat(new Point2DRat(pts[0].x, pts[0].Y), new Point2DRat(pts[1].x, pts[1].Y));
