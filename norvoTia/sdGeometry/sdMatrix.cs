@@ -537,8 +537,9 @@ namespace norvoTia.sdGeometry
             else
             {
                 c = Math.Acos(vc.Z / rr);
+                if (vc.Y < 0) c = -c;
             }
-            var r = Math.Asin(vc.X);
+            var r = -Math.Asin(vc.X);
             c = c * 180 / Math.PI;
             r = r * 180 / Math.PI;
             var temp1 = new double[,]
@@ -579,11 +580,11 @@ namespace norvoTia.sdGeometry
 
             matrix4x4PreMultiply(temp1, mat);
             startpt.X = 0; startpt.Y = 0; startpt.Z = 0;
-            endpt.X = 1; endpt.Y = 0; endpt.Z = 0;
-            Rotate(startpt, endpt, c);
-            startpt.X = 0; startpt.Y = 0; startpt.Z = 0;
             endpt.X = 0; endpt.Y = 1; endpt.Z = 0;
             Rotate(startpt, endpt, r);
+            startpt.X = 0; startpt.Y = 0; startpt.Z = 0;
+            endpt.X = 1; endpt.Y = 0; endpt.Z = 0;
+            Rotate(startpt, endpt, c);
             Translate(p1.x, p1.y, p1.z);
         }
 
