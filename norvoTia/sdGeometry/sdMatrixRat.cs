@@ -926,8 +926,9 @@ namespace norvoTia.sdGeometry
             else
             {
                 c = System.Math.Acos(vc.Z / rr);
+                if (vc.Y < 0) c = -c;
             }
-            var r = System.Math.Asin(vc.X);
+            var r = -System.Math.Asin(vc.X);
             // Rotate takes degrees, so both angles are converted from radians.
             c = c * 180 / System.Math.PI;
             r = r * 180 / System.Math.PI;
@@ -975,11 +976,11 @@ namespace norvoTia.sdGeometry
 
             matrix4x4PreMultiply(temp1, Matrix);
             startpt.X = 0; startpt.Y = 0; startpt.Z = 0;
-            endpt.X = 1; endpt.Y = 0; endpt.Z = 0;
-            Rotate(startpt, endpt, c);
-            startpt.X = 0; startpt.Y = 0; startpt.Z = 0;
             endpt.X = 0; endpt.Y = 1; endpt.Z = 0;
             Rotate(startpt, endpt, r);
+            startpt.X = 0; startpt.Y = 0; startpt.Z = 0;
+            endpt.X = 1; endpt.Y = 0; endpt.Z = 0;
+            Rotate(startpt, endpt, c);
             Translate(p1.x, p1.y, p1.z);
         }
 
@@ -1060,8 +1061,8 @@ namespace norvoTia.sdGeometry
 
         }
         /// <summary>
-        /// Treats each 2D point as having z = 1, so column 2 is added as a constant. Each element
-        /// is replaced by a new point.
+        /// Treats each 2D point as having z = 0, so column 2 is left out. Each element is replaced
+        /// by a new point.
         /// </summary>
         public void TransFormPts(System.Collections.Generic.List<Point2DRat> pts)
         {
@@ -1069,8 +1070,8 @@ namespace norvoTia.sdGeometry
             Rational x = 0, y = 0, z = 0;
             for (i = 0; i < pts.Count; i++)
             {
-                x = Matrix[0, 0] * pts[i].x + Matrix[0, 1] * pts[i].y + Matrix[0, 2] + Matrix[0, 3];
-                y = Matrix[1, 0] * pts[i].x + Matrix[1, 1] * pts[i].y + Matrix[1, 2] + Matrix[1, 3];
+                x = Matrix[0, 0] * pts[i].x + Matrix[0, 1] * pts[i].y + Matrix[0, 3];
+                y = Matrix[1, 0] * pts[i].x + Matrix[1, 1] * pts[i].y + Matrix[1, 3];
                 pts[i] = new Point2DRat(x, y);
             }
         }
