@@ -49,6 +49,33 @@ namespace norvoTia.Tests
 			Assert.Equal(LayerColor.ToArgb(), circle.LineColor.RGBColor.ToArgb());
 		}
 
+		/// <summary>
+		/// A box saved as STL through STLDocument.Save: the header line, then seven lines for each
+		/// of its twelve triangles (the facet line with the normal, the loop line, three vertex
+		/// lines and the two closing lines), then the tail.
+		/// </summary>
+		[Fact]
+		public void BoxSavedAsStlWritesEveryTriangle()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".stl");
+			try
+			{
+				WithDocument(doc =>
+				{
+					doc.AddSolidBox(new Point3D(1, 2, 3), 10, 8, 6);
+					new norvoTia.Professional.STLDocument("box").Save(path, doc);
+				});
+				string[] lines = File.ReadAllLines(path);
+				Assert.Equal(2 + 12 * 7, lines.Length);
+				Assert.Equal("solid box", lines[0]);
+				Assert.EndsWith("solid box", lines[lines.Length - 1]);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
 		[Fact]
 		public void DocumentWrittenWithWriteFileOpensTheSame()
 		{
