@@ -223,6 +223,23 @@ namespace norvoTia.Tests
 			});
 		}
 
+		// A circle drawn at z = 3 and extruded 10 up, once straight and once with a taper angle:
+		// both solids stand on the circle's plane and reach 10 above it.
+		[Fact]
+		public void ExtrudingACircleAtAnElevationStartsOnItsPlaneWithOrWithoutTaper()
+		{
+			WithDocument(doc =>
+			{
+				sd3dSolid straight = doc.CreateSolidExtruded(doc.AddCircle(new Point3D(0, 0, 3), 2), 10);
+				Assert.Equal(3, straight.GetBoundingBox().min.z, 6);
+				Assert.Equal(13, straight.GetBoundingBox().max.z, 6);
+
+				sd3dSolid tapered = doc.CreateSolidExtruded(doc.AddCircle(new Point3D(0, 0, 3), 2), 10, 5);
+				Assert.Equal(3, tapered.GetBoundingBox().min.z, 6);
+				Assert.Equal(13, tapered.GetBoundingBox().max.z, 6);
+			});
+		}
+
 		[Fact]
 		public void SubtractingACornerNotchWhoseEdgesLieOnTheBoxEdges()
 		{
