@@ -37,7 +37,11 @@ namespace Platform.Windows
         public static extern int timeGetTime();
 
         [DllImport("winmm.dll", EntryPoint="joyConfigChanged", CallingConvention=CallingConvention.StdCall), SuppressUnmanagedCodeSecurity]
-        public static extern int joyConfigChanged(long dwFlags);
+        private static extern int joyConfigChangedNative(int dwFlags);
+        public static int joyConfigChanged(long dwFlags)
+        {
+            return joyConfigChangedNative(unchecked((int)dwFlags));
+        }
         /// <summary>
         /// cbjc is the byte size of pjc, e.g. Marshal.SizeOf(typeof(JOYCAPS)). No CharSet is given,
         /// so this binds to the ANSI entry point, as the string fields of JOYCAPS are marshalled as
@@ -141,7 +145,7 @@ namespace Platform.Windows
         public static int JOY_CAL_READYONLY = 0x00200000;
         public static int JOY_CAL_READ5 = 0x00400000;
         public static int JOY_CAL_READ6 = 0x00800000;
-        public static int JOY_CAL_READZONLY = 0x00800000;
+        public static int JOY_CAL_READZONLY = 0x01000000;
         public static int JOY_CAL_READRONLY = 0x02000000;
         public static int JOY_CAL_READUONLY = 0x04000000;
         public static int JOY_CAL_READVONLY = 0x08000000;
