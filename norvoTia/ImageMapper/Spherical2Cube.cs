@@ -300,11 +300,16 @@ namespace ImageMapper
                         it[0].z = (it[0].z - (it[0].y * sin0)) / cos0;
 
 
-                        phi = Math.Acos(it[0].z / radius);
+                        phi = Math.Acos(Math.Max(-1.0, Math.Min(1.0, it[0].z / radius)));
                         // Acos only yields theta in [0, π]. If rebuilding y from theta does not
                         // match the hit's y, the point lies on the negative side, and theta is
                         // mirrored.
-                        theta = Math.Acos(it[0].x / (radius * Math.Sin(phi)));
+                        double cosTheta = it[0].x / (radius * Math.Sin(phi));
+                        if (double.IsNaN(cosTheta))
+                        {
+                            cosTheta = 1.0;
+                        }
+                        theta = Math.Acos(Math.Max(-1.0, Math.Min(1.0, cosTheta)));
 
                         float v3 = (float)(radius * Math.Sin(phi) * Math.Sin(theta));
                         if (Math.Abs(v3 - it[0].y) > 0.0001)
@@ -409,7 +414,7 @@ namespace ImageMapper
             int height = width / 2;
             
 
-            string newName = "E:\\imageCon.jpg";
+            string newName = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "imageCon.jpg");
             if (bitmap.Height< height)
             {
                 bitmap =FitImageToSize(bitmap,new Size(width,height),new Point3D(width,height,0));
