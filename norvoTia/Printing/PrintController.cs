@@ -35,6 +35,7 @@ namespace Printing
         Image baseSmallImage;
 
         System.Collections.Generic.List<Bitmap> BitmapList = new List<Bitmap>();
+        int currentPageIndex = 0;
 
         bool whiteColorBackground;
 
@@ -80,15 +81,15 @@ namespace Printing
                 e.Graphics.Clear(Color.White);
             }
 
-            for (int i = 0; i < BitmapList.Count; i++)
-            {
-                DrawScaledImage(BitmapList[i], new Size(printDoc.DefaultPageSettings.Bounds.Width, printDoc.DefaultPageSettings.Bounds.Height), new Point3D(BitmapList[i].Width, BitmapList[i].Height), g);
+            DrawScaledImage(BitmapList[currentPageIndex], new Size(printDoc.DefaultPageSettings.Bounds.Width, printDoc.DefaultPageSettings.Bounds.Height), new Point3D(BitmapList[currentPageIndex].Width, BitmapList[currentPageIndex].Height), g);
 
-                // HasMorePages is set to false once the loop ends, so every queued bitmap is drawn
-                // onto this one page.
-                e.HasMorePages = true;
+            // Each queued bitmap is drawn on its own page.
+            currentPageIndex++;
+            e.HasMorePages = currentPageIndex < BitmapList.Count;
+            if (!e.HasMorePages)
+            {
+                currentPageIndex = 0;
             }
-            e.HasMorePages = false;
 
         }
 
