@@ -289,7 +289,7 @@ namespace norvoTia.RenderEngine
             // The fast variants never enable the vertex or normal client arrays. The caller must
             // enable them beforehand, for example through EnableVertexArray and EnableNormalArray,
             // and disable them afterwards.
-            if (mesh.TextureOn && mesh.TextureID >= -1)
+            if (mesh.TextureOn && mesh.TextureID > -1)
             {
                 Gl.glEnable(Gl.GL_TEXTURE_2D);
                 Gl.glEnableClientState(Gl.GL_TEXTURE_COORD_ARRAY);
@@ -320,7 +320,7 @@ namespace norvoTia.RenderEngine
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DrawShadeMeshFast(IMesh mesh, bool IsTriangle)
         {
-            if (mesh.TextureOn && mesh.TextureID >= -1)
+            if (mesh.TextureOn && mesh.TextureID > -1)
             {
                 Gl.glEnable(Gl.GL_TEXTURE_2D);
                 Gl.glEnableClientState(Gl.GL_TEXTURE_COORD_ARRAY);
@@ -344,11 +344,11 @@ namespace norvoTia.RenderEngine
             }
             else
             {
-                // This branch always draws quads, whatever IsTriangle says.
+                // This branch draws triangles or quads according to IsTriangle.
                 Gl.glNormalPointer(Gl.GL_FLOAT, 0, mesh.PNorList);
                 Gl.glVertexPointer(3, Gl.GL_FLOAT, 0, mesh.Vertex);
                 Gl.glPolygonMode(Gl.GL_FRONT_AND_BACK, Gl.GL_FILL);
-                Gl.glDrawArrays(Gl.GL_QUADS, 0, mesh.NumVertex);
+                Gl.glDrawArrays(IsTriangle ? Gl.GL_TRIANGLES : Gl.GL_QUADS, 0, mesh.NumVertex);
             }
         }
 
@@ -571,7 +571,7 @@ namespace norvoTia.RenderEngine
                     colors[i * 4 + 0] = color[0];
                     colors[i * 4 + 1] = color[1];
                     colors[i * 4 + 2] = color[2];
-                    colors[i * 4 + 3] = 1.0f;
+                    colors[i * 4 + 3] = color[3];
                 }
 
                 // On the translucent path lighting is turned off, so the colour array sets each
