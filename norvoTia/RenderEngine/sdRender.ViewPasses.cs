@@ -113,6 +113,7 @@ namespace norvoTia.RenderEngine
             // With a buffer bound, the null pointer is read as offset 0 into that buffer rather
             // than as client memory.
             Gl.glVertexPointer(3, Gl.GL_DOUBLE, 0, m_ptr);
+            Gl.glBindBufferARB(Gl.GL_ARRAY_BUFFER, 0);
             Gl.glDisableClientState(Gl.GL_VERTEX_ARRAY);
         }
 
@@ -131,6 +132,7 @@ namespace norvoTia.RenderEngine
 
                 Gl.glVertexPointer(3, Gl.GL_DOUBLE, 0, m_ptr);
                 Gl.glDrawArrays(Gl.GL_QUADS, 0, iMesh.NumVertex);
+                Gl.glBindBufferARB(Gl.GL_ARRAY_BUFFER, 0);
                 Gl.glDisableClientState(Gl.GL_VERTEX_ARRAY);
             }
             catch (Exception) { }
@@ -158,10 +160,11 @@ namespace norvoTia.RenderEngine
             }
             else
             {
+                GCHandle gc = GCHandle.Alloc(point, GCHandleType.Pinned);
                 Gl.glEnableClientState(Gl.GL_VERTEX_ARRAY);
-                // Without a bound buffer the managed array is passed directly; each Point3D is
+                // Without a bound buffer the pinned array is read directly; each Point3D is
                 // expected to be three contiguous doubles.
-                Gl.glVertexPointer(3, Gl.GL_DOUBLE, 0, point);
+                Gl.glVertexPointer(3, Gl.GL_DOUBLE, 0, gc.AddrOfPinnedObject());
 
                 if (closed)
                 {
@@ -172,6 +175,7 @@ namespace norvoTia.RenderEngine
                     Gl.glDrawArrays(Gl.GL_LINE_STRIP, 0, num);
                 }
                 Gl.glDisableClientState(Gl.GL_VERTEX_ARRAY);
+                gc.Free();
             }
         }
 
