@@ -130,14 +130,14 @@ namespace norvoTia.RenderEngine
             double minSize = 0.01;
             // A zero or degenerate extent, including NaN from a 0/0 division, is replaced by the
             // page size. Any page size below 1 is replaced by 2, so the bitmap is never zero wide.
-            if (Math.Abs(imageWidth) < minSize)
+            if (double.IsNaN(imageWidth) || Math.Abs(imageWidth) < minSize)
             {
                 if (PageWidth < 1)
                     imageWidth = 2;
                 else
                     imageWidth = PageWidth;
             }
-            if (Math.Abs(imageHeight) < minSize)
+            if (double.IsNaN(imageHeight) || Math.Abs(imageHeight) < minSize)
             {
                 if (PageHeight < 1)
                     imageHeight = 2;
@@ -375,7 +375,8 @@ namespace norvoTia.RenderEngine
                 // FromHbitmap copies the pixels into a managed bitmap, so the DIB can be deleted
                 // below without invalidating the returned image.
                 if (hBitmap != IntPtr.Zero)
-                    bitmap = new System.Drawing.Bitmap(System.Drawing.Bitmap.FromHbitmap(hBitmap), System.Drawing.Bitmap.FromHbitmap(hBitmap).Width, System.Drawing.Bitmap.FromHbitmap(hBitmap).Height);
+                    using (System.Drawing.Bitmap dibImage = System.Drawing.Bitmap.FromHbitmap(hBitmap))
+                        bitmap = new System.Drawing.Bitmap(dibImage, dibImage.Width, dibImage.Height);
 
                 DestroyContexts();
 
@@ -665,7 +666,8 @@ namespace norvoTia.RenderEngine
                 new System.Drawing.Size(0, 0);
                 System.Drawing.Bitmap bitmap = null;
                 if (hBitmap != IntPtr.Zero)
-                    bitmap = new System.Drawing.Bitmap(System.Drawing.Bitmap.FromHbitmap(hBitmap), System.Drawing.Bitmap.FromHbitmap(hBitmap).Width, System.Drawing.Bitmap.FromHbitmap(hBitmap).Height);
+                    using (System.Drawing.Bitmap dibImage = System.Drawing.Bitmap.FromHbitmap(hBitmap))
+                        bitmap = new System.Drawing.Bitmap(dibImage, dibImage.Width, dibImage.Height);
 
                 DestroyContexts();
 
