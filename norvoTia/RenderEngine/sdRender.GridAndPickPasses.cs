@@ -307,6 +307,7 @@ namespace norvoTia.RenderEngine
             // The cone goes from radius 5 at its base to a point, 15 units long (length / 2),
             // before the scale by size. It is placed at the midpoint of p1 and p2.
             OpenGl.Glu.gluCylinder(quadric, radius, 0.0, height, slices, slices);
+            OpenGl.Glu.gluDeleteQuadric(quadric);
             OpenGl.Gl.glPopMatrix();
             this.DisableLight();
         }
@@ -321,6 +322,7 @@ namespace norvoTia.RenderEngine
             OpenGl.Gl.glTranslated(0.0, 0.0, cylinL);
             OpenGl.Glu.gluDisk(quadric, 0.0, conR, n, r);
             OpenGl.Glu.gluCylinder(quadric, conR, 0.0, conH, n, n);
+            OpenGl.Glu.gluDeleteQuadric(quadric);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

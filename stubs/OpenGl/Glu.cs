@@ -18,6 +18,8 @@ namespace OpenGl
 			return new GLUquadric();
 		}
 
+		public static void gluDeleteQuadric(GLUquadric quad) { }
+
 		public static void gluCylinder(GLUquadric quad, double baseRadius, double topRadius, double height, int slices, int stacks) { }
 		public static void gluDisk(GLUquadric quad, double innerRadius, double outerRadius, int slices, int loops) { }
 		public static void gluSphere(GLUquadric quad, double radius, int slices, int stacks) { }
