@@ -66,7 +66,7 @@ namespace norvoTia.RenderEngine
                         // Red starts at 1 for the first object, so one is subtracted to get a
                         // zero-based index. With a base of 256, pixel (3,1,0) gives 2 + 256 = 258.
                         int colorIndex = pixels[k] - 1 + pixels[k + 1] * colorBase + pixels[k + 2] * colorBase * colorBase;
-                        if (colorIndex <= drawnSelectables.Count)
+                        if (colorIndex < drawnSelectables.Count)
                         {
                             ISelect picked = drawnSelectables[colorIndex];
                             return picked;
@@ -114,7 +114,7 @@ namespace norvoTia.RenderEngine
                     if (pixels[k] != 0 || pixels[k + 1] != 0 || pixels[k + 2] != 0)
                     {
                         int colorIndex = pixels[k] - 1 + pixels[k + 1] * colorBase + pixels[k + 2] * colorBase * colorBase;
-                        if (colorIndex <= drawnSelectables.Count)
+                        if (colorIndex < drawnSelectables.Count)
                         {
                             ISelect picked = drawnSelectables[colorIndex];
                             return picked;
@@ -346,7 +346,7 @@ namespace norvoTia.RenderEngine
                 if (Is32Bit)
                     Gl.glReadPixels(readX, readY, size, size, Gl.GL_RGB, Gl.GL_UNSIGNED_BYTE, pixels);
                 else
-                    Gl.glReadPixels(readX, readY, size, size, Gl.GL_RGB16, Gl.GL_UNSIGNED_BYTE, pixels);
+                    Gl.glReadPixels(readX, readY, size, size, Gl.GL_RGB, Gl.GL_UNSIGNED_BYTE, pixels);
 
 
                 //restore colors after rendering framebuffer with ID colors
@@ -359,7 +359,7 @@ namespace norvoTia.RenderEngine
                     if (pixels[k] != 0 || pixels[k + 1] != 0 || pixels[k + 2] != 0)
                     {
                         int colorIndex = pixels[k] - 1 + pixels[k + 1] * colorBase + pixels[k + 2] * colorBase * colorBase;
-                        if (colorIndex <= drawnSelectables.Count)
+                        if (colorIndex < drawnSelectables.Count)
                         {
                             ISelect picked = drawnSelectables[colorIndex];
 
@@ -407,7 +407,7 @@ namespace norvoTia.RenderEngine
                 if (Is32Bit)
                     Gl.glReadPixels(readX, readY, size, size, Gl.GL_RGB, Gl.GL_UNSIGNED_BYTE, pixels);
                 else
-                    Gl.glReadPixels(readX, readY, size, size, Gl.GL_RGB16, Gl.GL_UNSIGNED_BYTE, pixels);
+                    Gl.glReadPixels(readX, readY, size, size, Gl.GL_RGB, Gl.GL_UNSIGNED_BYTE, pixels);
 
                 //restore colors after rendering framebuffer with ID colors
                 drawArea.DocInter.BackGroundColor = drawArea.DocInter.BackGroundColor;
@@ -419,7 +419,7 @@ namespace norvoTia.RenderEngine
                     if (pixels[k] != 0 || pixels[k + 1] != 0 || pixels[k + 2] != 0)
                     {
                         int colorIndex = pixels[k] - 1 + pixels[k + 1] * colorBase + pixels[k + 2] * colorBase * colorBase;
-                        if (colorIndex <= drawArea.DocInter.ColorSelectionList.Count)
+                        if (colorIndex < drawArea.DocInter.ColorSelectionList.Count)
                         {
                             norvoTia.Objects.sdSelectBase picked = drawArea.DocInter.ColorSelectionList[colorIndex];
 
@@ -479,7 +479,7 @@ namespace norvoTia.RenderEngine
                     if (pixels[k] != 0 || pixels[k + 1] != 0 || pixels[k + 2] != 0)
                     {
                         int colorIndex = pixels[k] - 1 + pixels[k + 1] * colorBase + pixels[k + 2] * colorBase * colorBase;
-                        if (colorIndex <= drawArea.DocInter.ColorSelectionList.Count)
+                        if (colorIndex < drawArea.DocInter.ColorSelectionList.Count)
                         {
                             return drawArea.DocInter.ColorSelectionList[colorIndex];
                         }
@@ -537,7 +537,7 @@ namespace norvoTia.RenderEngine
                     if (pixels[k] != 0 || pixels[k + 1] != 0 || pixels[k + 2] != 0)
                     {
                         int colorIndex = pixels[k] - 1 + pixels[k + 1] * colorBase + pixels[k + 2] * colorBase * colorBase;
-                        if (colorIndex <= drawArea.DocInter.ColorSelectionList.Count)
+                        if (colorIndex < drawArea.DocInter.ColorSelectionList.Count)
                         {
                             norvoTia.Objects.sdSelectBase picked = drawArea.DocInter.ColorSelectionList[colorIndex];
                             objAR.Add(picked);
@@ -614,7 +614,7 @@ namespace norvoTia.RenderEngine
                     if (pixels[k] != 0 || pixels[k + 1] != 0 || pixels[k + 2] != 0)
                     {
                         int colorIndex = pixels[k] - 1 + pixels[k + 1] * colorBase + pixels[k + 2] * colorBase * colorBase;
-                        if (colorIndex <= drawArea.DocInter.ColorSelectionList.Count)
+                        if (colorIndex < drawArea.DocInter.ColorSelectionList.Count)
                         {
                             norvoTia.Objects.sdSelectBase picked = drawArea.DocInter.ColorSelectionList[colorIndex];
 
@@ -688,7 +688,7 @@ namespace norvoTia.RenderEngine
                     if (pixels[k] != 0 || pixels[k + 1] != 0 || pixels[k + 2] != 0)
                     {
                         int colorIndex = pixels[k] - 1 + pixels[k + 1] * colorBase + pixels[k + 2] * colorBase * colorBase;
-                        if (colorIndex <= drawArea.DocInter.ColorSelectionList.Count)
+                        if (colorIndex < drawArea.DocInter.ColorSelectionList.Count)
                         {
                             norvoTia.Objects.sdSelectBase picked = drawArea.DocInter.ColorSelectionList[colorIndex];
 
@@ -741,7 +741,7 @@ namespace norvoTia.RenderEngine
                 if (Is32Bit)
                     Gl.glReadPixels(readX, readY, size, size, Gl.GL_RGB, Gl.GL_UNSIGNED_BYTE, pixels);
                 else
-                    Gl.glReadPixels(readX, readY, size, size, Gl.GL_RGB, Gl.GL_UNSIGNED_SHORT, pixels);
+                    Gl.glReadPixels(readX, readY, size, size, Gl.GL_RGB, Gl.GL_UNSIGNED_BYTE, pixels);
 
 
                 int colorBase = norvoTia.Objects.sdSelectBase.ColorArraySize + 1;
