@@ -474,19 +474,23 @@ namespace norvoTia.RenderEngine
 		{
 			if (point.Length > 0)
 			{
+				GCHandle gc = GCHandle.Alloc(point, GCHandleType.Pinned);
 				Gl.glEnableClientState(Gl.GL_VERTEX_ARRAY);
-				Gl.glVertexPointer(2, Gl.GL_FLOAT, 0, point);
+				Gl.glVertexPointer(2, Gl.GL_FLOAT, 0, gc.AddrOfPinnedObject());
 				// Each vertex is two floats, so the vertex count is half the array length. An odd
 				// trailing value is ignored.
 				Gl.glDrawArrays(Gl.GL_LINES, 0, point.Length / 2);
 				Gl.glDisableClientState(Gl.GL_VERTEX_ARRAY);
+				gc.Free();
 			}
 			if (pts.Length > 0)
 			{
+				GCHandle gc = GCHandle.Alloc(pts, GCHandleType.Pinned);
 				Gl.glEnableClientState(Gl.GL_VERTEX_ARRAY);
-				Gl.glVertexPointer(2, Gl.GL_FLOAT, 0, pts);
+				Gl.glVertexPointer(2, Gl.GL_FLOAT, 0, gc.AddrOfPinnedObject());
 				Gl.glDrawArrays(Gl.GL_POINTS, 0, pts.Length / 2);
 				Gl.glDisableClientState(Gl.GL_VERTEX_ARRAY);
+				gc.Free();
 			}
 		}
 		
@@ -565,6 +569,10 @@ namespace norvoTia.RenderEngine
 							}
 						}
 						curPos = nextPos;//画虚线
+						if (curPos >= line.Length)
+						{
+							break;
+						}
 					}					
 				}
 			}
@@ -625,8 +633,9 @@ namespace norvoTia.RenderEngine
 			}
 			else
 			{
+				GCHandle gc = GCHandle.Alloc(point, GCHandleType.Pinned);
 				Gl.glEnableClientState(Gl.GL_VERTEX_ARRAY);
-				Gl.glVertexPointer(3, Gl.GL_DOUBLE, 0, point);
+				Gl.glVertexPointer(3, Gl.GL_DOUBLE, 0, gc.AddrOfPinnedObject());
 				if (closed)
 				{
 					Gl.glDrawArrays(Gl.GL_LINE_LOOP, 0, point.Length);
@@ -636,6 +645,7 @@ namespace norvoTia.RenderEngine
 					Gl.glDrawArrays(Gl.GL_LINE_STRIP, 0, point.Length);
 				}
 				Gl.glDisableClientState(Gl.GL_VERTEX_ARRAY);
+				gc.Free();
 			}
 		}
 
@@ -674,6 +684,7 @@ namespace norvoTia.RenderEngine
 			Gl.glTranslated(center.x, center.y, center.z);
 			Glu.gluSphere(quadric, radius, 10, 10);
 			Gl.glPopMatrix();
+			Glu.gluDeleteQuadric(quadric);
 			// Fill mode is restored so the wire setting does not carry into later drawing.
 			Gl.glPolygonMode(Gl.GL_FRONT_AND_BACK, Gl.GL_FILL);
 		}
