@@ -237,8 +237,7 @@ namespace norvoTia.RenderEngine
                     colorArray[index++] = cDif[0];
                     colorArray[index++] = cDif[1];
                     colorArray[index++] = cDif[2];
-                    // Each entry's alpha is written as 1.0, not as cDif[3].
-                    colorArray[index++] = 1.0f;
+                    colorArray[index++] = cDif[3];
                 }
                 // Lighting is turned off because the colour array, not the material, supplies the
                 // colour here.
@@ -297,8 +296,8 @@ namespace norvoTia.RenderEngine
             }
             if (cDif[3] < 1.0f && mode == 1)
             {
-                // One RGBA entry per normal, alpha fixed at 1.0. For example, 9 doubles in norm
-                // give 3 colours and 12 floats.
+                // One RGBA entry per normal, alpha taken from cDif[3]. For example, 9 doubles in
+                // norm give 3 colours and 12 floats.
                 int totalArray = norm.Length / 3;
                 float[] colorArray = new float[totalArray * 4];
                 int index = 0;
@@ -307,7 +306,7 @@ namespace norvoTia.RenderEngine
                     colorArray[index++] = cDif[0];
                     colorArray[index++] = cDif[1];
                     colorArray[index++] = cDif[2];
-                    colorArray[index++] = 1.0f;
+                    colorArray[index++] = cDif[3];
                 }
                 OpenGL.glDisable(OpenGl.Gl.GL_LIGHTING);
                 OpenGL.glEnable(OpenGl.Gl.GL_BLEND);
@@ -426,6 +425,7 @@ namespace norvoTia.RenderEngine
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DrawPolygon(Point3DList vertList, Point3D normal)
         {
+            OpenGL.glNormal3d(normal.x, normal.y, normal.z);
             OpenGL.glBegin(OpenGl.Gl.GL_POLYGON);
             for (int i = 0; i < vertList.Count; i++)
             {
