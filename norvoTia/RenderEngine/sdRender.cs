@@ -367,7 +367,7 @@ namespace norvoTia.RenderEngine
 			} 
 			glContext2 = Wgl.wglCreateContext(DeviceContext);
 
-			if (this.DeviceContext == IntPtr.Zero)
+			if (glContext2 == IntPtr.Zero)
 			{
 				throw new Exception(Resources.ResourceStrings.GetString(4338));
 			}
@@ -642,8 +642,6 @@ namespace norvoTia.RenderEngine
 				return null;
 			string dirName = string.Format(Resources.ResourceStrings.GetString(4394), Path.DirectorySeparatorChar, fileName);
 			string dirName2 = string.Format(Resources.ResourceStrings.GetString(4414), Resources.ResourceStrings.GetString(4462), Path.DirectorySeparatorChar, fileName);
-			dirName = fileName;
-			dirName2 = fileName;
 			if (!File.Exists(fileName) && !File.Exists(dirName) && !File.Exists(dirName2))
 				return null;
 			try
