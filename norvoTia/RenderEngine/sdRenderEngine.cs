@@ -837,11 +837,12 @@ namespace norvoTia.RenderEngine
             Gl.glStencilFunc(Gl.GL_EQUAL, 1, 1);
             Gl.glStencilOp(Gl.GL_KEEP, Gl.GL_KEEP, Gl.GL_KEEP);
             poly.DrawHatchPatern(this);
-            // Unlike DrawHatchFinal, no boundary is drawn after this state change, so the stencil
-            // bits set above stay in the buffer when the method returns.
+            // As in DrawHatchFinal, the boundary is drawn again after this state change, so the
+            // stencil bits set above are cleared before the method returns.
             Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
             Gl.glStencilFunc(Gl.GL_ALWAYS, 0, 0);
             Gl.glStencilOp(Gl.GL_REPLACE, Gl.GL_REPLACE, Gl.GL_REPLACE);
+            poly.DrawAllObject(this);
             Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
             Gl.glEnable(Gl.GL_DEPTH_TEST);
             Gl.glDepthMask(Gl.GL_TRUE);
