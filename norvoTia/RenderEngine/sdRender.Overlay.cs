@@ -152,9 +152,9 @@ namespace norvoTia.RenderEngine
 		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void SaveScreenshot(string fileName, System.Drawing.Rectangle rect)
 		{
-			// Rows are packed with no padding. Without this, 24-bit rows whose width is not a
-			// multiple of four would be read with a stride that does not match.
-			Gl.glPixelStorei(OpenGl.Gl.GL_PACK_ALIGNMENT, 1);
+			// Rows read back are padded to four bytes, as the bitmap stride is. Without this, 24-bit
+			// rows whose width is not a multiple of four would be read with a stride that does not match.
+			Gl.glPixelStorei(OpenGl.Gl.GL_PACK_ALIGNMENT, 4);
 			Gl.glPixelStorei(OpenGl.Gl.GL_UNPACK_ALIGNMENT, 1);
 
 			int WIDTH = rect.Width;
