@@ -146,9 +146,9 @@ namespace MeshExport
                     }
                 sdPolyface pl = dwg.CreatePolyface(NPList);
 
-                // Color holds 0..1 components taken from the "Ka" lines, so 0.5 becomes 127 after
+                // Offset holds 0..1 components taken from the "Kd" lines, so 0.5 becomes 127 after
                 // truncation.
-                pl.LineColor.FromRGB((int)(Color[0] * 255), (int)(Color[1] * 255), (int)(Color[2] * 255));
+                pl.LineColor.FromRGB((int)(Offset[0] * 255), (int)(Offset[1] * 255), (int)(Offset[2] * 255));
                 pl.Label = Label;
                 // Transparency comes from the material's "d" value, so d 0.4 becomes 102.
                 pl.Transparency = (int)(Transparency * 255);
@@ -571,13 +571,14 @@ namespace MeshExport
                 sw.WriteLine("#" + ht.Count + " vertices textures");
             }
 
-            sw.WriteLine("usemtl " + "Face" + faceCounter);
+            sw.WriteLine("usemtl " + "Texture" + faceCounter);
 
             for (int i = 0; i < pl.FaceList.Count; i++)
             {
 
-                // Index holds 1-based local vertex numbers. Only the first three are written here.
-                if (pl.FaceList[i].Index[0] == pl.FaceList[i].Index[3])
+                // Index holds 1-based local vertex numbers. A triangle repeats its first or its
+                // third vertex as the fourth, and only the first three are written here.
+                if (pl.FaceList[i].Index[0] == pl.FaceList[i].Index[3] || Math.Abs(pl.FaceList[i].Index[2]) == Math.Abs(pl.FaceList[i].Index[3]))
                 {
                     //triangle
                     sw.Write("f ");
@@ -903,7 +904,7 @@ namespace MeshExport
                                             FData2[0], FData3[0]));
                                             if (FData3.Length > 1 && hasTextures)
                                                 TextureList.Add(new Point3D(FData1[1],
-                                            FData2[1], FData3[1]));
+                                            (int)TextureList[TextureList.Count - 1].z, FData3[1]));
                                             txindex++;
                                         }
                                         for (int i = 0; i < PointList.Count; i++)
@@ -955,8 +956,8 @@ namespace MeshExport
                                 CMaterial = CMaterialMng.FindOrAddLayer(sLine[1]);
                                 break;
                             }
-                        // The diffuse colour is stored in Offset. BuildPolyface colours the mesh
-                        // from Color, which "Ka" fills.
+                        // The diffuse colour is stored in Offset, which BuildPolyface colours
+                        // the mesh from.
                         case "Kd":
                             {
                                 if (CMaterial == null)
