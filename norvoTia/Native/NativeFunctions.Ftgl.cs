@@ -371,8 +371,8 @@ namespace sap.ftgl
         {
             this.fontFile = font;
 
-            // Unlike BitmapFont, any failure here, including the FTGLError thrown below, is caught
-            // and discarded, so the object is still built and may hold an unusable handle.
+            // Like BitmapFont, any failure here, including the FTGLError thrown below, is caught
+            // and rethrown, so a bad font file is reported to the caller.
             try
             {
                 nativeFontObject = CreateOutlineFont( fontFile );
@@ -384,6 +384,7 @@ namespace sap.ftgl
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -402,7 +403,7 @@ namespace sap.ftgl
         {
             this.fontFile = font;
 
-            // Failures are swallowed here just as in OutlineFont, so construction never reports a
+            // Failures are rethrown here just as in OutlineFont, so construction reports a
             // bad font file.
             try
             {
@@ -415,6 +416,7 @@ namespace sap.ftgl
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -434,7 +436,7 @@ namespace sap.ftgl
         {
             this.fontFile = font;
 
-            // Failures are swallowed here just as in OutlineFont, so construction never reports a
+            // Failures are rethrown here just as in OutlineFont, so construction reports a
             // bad font file.
             try
             {
@@ -447,6 +449,7 @@ namespace sap.ftgl
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -466,7 +469,7 @@ namespace sap.ftgl
         {
             this.fontFile = font;
 
-            // Failures are swallowed here just as in OutlineFont, so construction never reports a
+            // Failures are rethrown here just as in OutlineFont, so construction reports a
             // bad font file.
             try
             {
@@ -479,6 +482,7 @@ namespace sap.ftgl
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -491,7 +495,7 @@ namespace sap.ftgl
     }
 
     /// <summary>
-    /// Thrown when creating a native font reports an error; only the BitmapFont constructor lets it
+    /// Thrown when creating a native font reports an error; the font constructors let it
     /// reach the caller.
     /// </summary>
     [System.ComponentModel.LicenseProvider(typeof(Licensing3.LicenseKeyProvider))]

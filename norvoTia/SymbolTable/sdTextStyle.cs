@@ -750,7 +750,8 @@ namespace norvoTia.SymbolTable
         #region Open FreeType and Draw all symbols with the polygon method
         /// <summary>
         /// Opens the polygon and outline fonts only when a reload is flagged. It returns false if
-        /// there is no existing FreeType path, and the flag stays set so the next call tries again.
+        /// there is no existing FreeType path or its fonts cannot be opened, and the flag stays set
+        /// so the next call tries again.
         /// </summary>
         internal bool EnsureFreeTypeFonts(string text)
         {
@@ -769,14 +770,22 @@ namespace norvoTia.SymbolTable
                 // own ratio.
                 var faceSize = (uint)1;
 
-                //生成多边形字体
-                this.PolygonFont = new sap.ftgl.PolygonFont(freetypefile);
-                this.PolygonFont.FaceSize(faceSize);
-                this.PolygonFont.Depth(1);
+                // A font file that FreeType cannot open counts as no FreeType path.
+                try
+                {
+                    //生成多边形字体
+                    this.PolygonFont = new sap.ftgl.PolygonFont(freetypefile);
+                    this.PolygonFont.FaceSize(faceSize);
+                    this.PolygonFont.Depth(1);
 
-                //生成轮廓线字体
-                this.OutlineFont = new sap.ftgl.OutlineFont(freetypefile);
-                this.OutlineFont.FaceSize(faceSize);
+                    //生成轮廓线字体
+                    this.OutlineFont = new sap.ftgl.OutlineFont(freetypefile);
+                    this.OutlineFont.FaceSize(faceSize);
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
 
                 //最新文本高度
                 this.BaseHeight = MeasureBoxHeight(text);
