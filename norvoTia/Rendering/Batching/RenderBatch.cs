@@ -176,7 +176,7 @@ internal class RenderBatch
     {
       sdBase pObj = pObjs[i] ;
 
-      if(pObj.Frozen == true)
+      if(pObj.Frozen == true || (bVisState && pObj.IsHidden))
         continue ;
 
       // Here each object with at least one vertex counts as one point, not its vertex total. For
