@@ -226,6 +226,7 @@ public class Fbo : IFbo
 			// Used by both Initialize methods before rebuilding. The names are passed by ref for
 			// the GL delete calls.
 			OpenGl.Gl.glDeleteTextures(1, ref colorTexture);
+			OpenGl.Gl.glDeleteTextures(1, ref depthTexture);
 			OpenGl.Gl.glDeleteFramebuffersEXT(1, ref frameBuffer);
 			OpenGl.Gl.glDeleteRenderbuffersEXT(1, ref depthBuffer);
 			OpenGl.Gl.glDeleteRenderbuffersEXT(1, ref depthStencilBuffer);
