@@ -68,12 +68,9 @@ namespace norvoTia.Professional.Shader
      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
      public bool Initialize(int iWidth, int iHeight)
      {
-       // Both sides are rounded to one square bucket: 300x200 gives 512, and 256x256 gives 256.
-       int iNewSize = FindPOT(iWidth, iHeight);
-       // Sizes are compared after rounding up to a shared square size. A 800x600 request maps to
-       // 1024, and a later 900x700 request also maps to 1024, so it returns true and keeps the
-       // existing objects and their original allocation.
-       if (iNewSize == m_iFrameWidth && iNewSize == m_iFrameHeight)
+       // The requested width and height are compared with the allocated ones. Only an identical
+       // request returns true and keeps the existing objects and their allocation.
+       if (iWidth == m_iFrameWidth && iHeight == m_iFrameHeight)
        {
            return true;
        }
@@ -89,8 +86,6 @@ namespace norvoTia.Professional.Shader
        // both the depth and the stencil attachment in Attach.
        Gl.glRenderbufferStorageEXT(Gl.GL_RENDERBUFFER_EXT,
        Gl.GL_DEPTH24_STENCIL8_EXT, iWidth, iHeight);
-       Gl.glRenderbufferStorageEXT(Gl.GL_RENDERBUFFER_EXT,
-       Gl.GL_STENCIL_INDEX, iWidth, iHeight);
 
 
      Gl.glGenTextures(1, out m_iRenderTextureId);
@@ -111,11 +106,14 @@ namespace norvoTia.Professional.Shader
      Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MAG_FILTER, Gl.GL_NEAREST);
      Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MIN_FILTER, Gl.GL_NEAREST);
    
-     // Only the bucket size is recorded, not iWidth and iHeight. The next Initialize compares
-     // against this value.
-     m_iFrameWidth = iNewSize;
-     m_iFrameHeight = iNewSize;
-      return Gl.glCheckFramebufferStatusEXT (Gl.GL_FRAMEBUFFER_EXT) == Gl.GL_FRAMEBUFFER_COMPLETE_EXT;
+     // The allocated iWidth and iHeight are recorded. The next Initialize compares against these
+     // values.
+     m_iFrameWidth = iWidth;
+     m_iFrameHeight = iHeight;
+      Attach();
+      bool bComplete = Gl.glCheckFramebufferStatusEXT (Gl.GL_FRAMEBUFFER_EXT) == Gl.GL_FRAMEBUFFER_COMPLETE_EXT;
+      Detach();
+      return bComplete;
     }
 
      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -128,14 +126,14 @@ namespace norvoTia.Professional.Shader
        Gl.glFramebufferTexture2DEXT(Gl.GL_FRAMEBUFFER_EXT,
        Gl.GL_COLOR_ATTACHMENT0_EXT, Gl.GL_TEXTURE_2D, m_iRenderTextureId, 0);
 
-       // The depth attachment point is set twice. The renderbuffer call below replaces this
-       // texture at the same point, so the renderbuffer is the one left attached.
-       Gl.glFramebufferTexture2DEXT(Gl.GL_FRAMEBUFFER_EXT,
-       Gl.GL_DEPTH_ATTACHMENT_EXT, Gl.GL_TEXTURE_2D, m_iDepthTextureId, 0);
         // The same renderbuffer is attached as both depth and stencil, which relies on its
         // combined depth/stencil format from Initialize.
         Gl.glFramebufferRenderbufferEXT(Gl.GL_FRAMEBUFFER_EXT,
         Gl.GL_DEPTH_ATTACHMENT_EXT, Gl.GL_RENDERBUFFER_EXT, m_iFboDepthId);
+       // The depth attachment point is set twice. This texture call replaces the renderbuffer
+       // at the same point, so the depth texture is the one left attached.
+       Gl.glFramebufferTexture2DEXT(Gl.GL_FRAMEBUFFER_EXT,
+       Gl.GL_DEPTH_ATTACHMENT_EXT, Gl.GL_TEXTURE_2D, m_iDepthTextureId, 0);
         Gl.glFramebufferRenderbufferEXT(Gl.GL_FRAMEBUFFER_EXT,
         Gl.GL_STENCIL_ATTACHMENT_EXT, Gl.GL_RENDERBUFFER_EXT, m_iFboDepthId);
         // Reading the error clears OpenGL's error flag, so errors raised by the attachment calls
@@ -317,9 +315,10 @@ namespace norvoTia.Professional.Shader
       {
       return;
       }
-      // The program must be current before the texture bind, so the shader samples the texture
-      // bound to the active unit.
+      // The program must be current before the texture bind. The shader's sampler reads texture
+      // unit 0, so the texture is bound while unit 0 is active.
       Gl.glUseProgramObjectARB(m_glslContext);
+      Gl.glActiveTexture(Gl.GL_TEXTURE0);
       Gl.glBindTexture(Gl.GL_TEXTURE_2D, uiFrameBufferTexture);
     }
 
@@ -391,6 +390,7 @@ namespace norvoTia.Professional.Shader
       	Gl.glUniform1fARB(SampleDistLocation, fSampleDist);
       	// The sampler reads texture unit 0, so the texture must be bound while unit 0 is active.
       	Gl.glUniform1iARB(SourceTextureLocation, 0);
+      	Gl.glActiveTexture(Gl.GL_TEXTURE0);
       	Gl.glBindTexture(Gl.GL_TEXTURE_2D, uiFrameBufferTexture);
 
     }
