@@ -318,6 +318,62 @@ namespace norvoTia.Tests
 		}
 
 		[Fact]
+		public void OpenColoursAnObjMeshWithTheColourTheLibraryWrote()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".obj");
+			try
+			{
+				WithViewer((form, control, doc) =>
+				{
+					doc.AddBox(new Point3D(0, 0, 0), 10, 20, 30).LineColor.FromSystemColor(Color.Red);
+					doc.WriteObj(path);
+
+					doc.NewDocument();
+					Assert.True(doc.OpenFile(path));
+					sdPolyface mesh = Assert.IsType<sdPolyface>(Assert.Single(doc.Entities));
+					Assert.Equal(Color.Red.ToArgb(), mesh.LineColor.RGBColor.ToArgb());
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+				File.Delete(Path.ChangeExtension(path, ".mtl"));
+			}
+		}
+
+		[Fact]
+		public void WriteObjKeepsTheTrianglesOfAMeshOpenedFromAnObjFile()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".obj");
+			string again = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".obj");
+			try
+			{
+				WithViewer((form, control, doc) =>
+				{
+					doc.AddBox(new Point3D(0, 0, 0), 10, 20, 30);
+					doc.WriteObj(path);
+					doc.NewDocument();
+					Assert.True(doc.OpenFile(path));
+
+					// The opened mesh is written and opened once more.
+					doc.WriteObj(again);
+					doc.NewDocument();
+					Assert.True(doc.OpenFile(again));
+					sdPolyface mesh = Assert.IsType<sdPolyface>(Assert.Single(doc.Entities));
+					Assert.Equal(12, mesh.FaceList.Count);
+				});
+			}
+			finally
+			{
+				foreach (string file in new[] { path, again })
+				{
+					File.Delete(file);
+					File.Delete(Path.ChangeExtension(file, ".mtl"));
+				}
+			}
+		}
+
+		[Fact]
 		public void MouseShowsASingleSelectionInTheGridAndTheCursorInTheStatusBar()
 		{
 			WithViewer((form, control, doc) =>
