@@ -423,7 +423,8 @@ namespace norvoTia.RenderEngine
                 //let us save it to a file instead:
                 SaveBitmap(hbitmap, Resources.ResourceStrings.GetString(4838), System.Drawing.Imaging.ImageFormat.Bmp);
                 // The returned bitmap is five rows taller than the DIB.
-                bitImg = new Bitmap(Image.FromHbitmap(hbitmap), Image.FromHbitmap(hbitmap).Width, Image.FromHbitmap(hbitmap).Height + 5);
+                using (Bitmap dibImage = Image.FromHbitmap(hbitmap))
+                    bitImg = new Bitmap(dibImage, dibImage.Width, dibImage.Height + 5);
             }
             // The off-screen objects are freed, and the screen context is then rebuilt. Its GL
             // state, textures and fonts belong to the context that was replaced, so they are set
@@ -606,7 +607,8 @@ namespace norvoTia.RenderEngine
                 {
                     // Unlike the print path, the bitmap keeps the exact DIB size and is not saved
                     // to disk.
-                    bitImg = new Bitmap(Image.FromHbitmap(hbitmap), Image.FromHbitmap(hbitmap).Width, Image.FromHbitmap(hbitmap).Height);
+                    using (Bitmap dibImage = Image.FromHbitmap(hbitmap))
+                        bitImg = new Bitmap(dibImage, dibImage.Width, dibImage.Height);
                 }
 
                 DestroyContexts();
@@ -775,8 +777,9 @@ namespace norvoTia.RenderEngine
         internal void SaveBitmap(IntPtr hbitmap, string fileName, System.Drawing.Imaging.ImageFormat myFormat)
         {
             //Load from windows handle and save to file with the given file name
-            Bitmap b1 = new Bitmap(Image.FromHbitmap(hbitmap), Image.FromHbitmap(hbitmap).Width, Image.FromHbitmap(hbitmap).Height);
-            b1.Save(fileName, myFormat);
+            using (Bitmap dibImage = Image.FromHbitmap(hbitmap))
+            using (Bitmap b1 = new Bitmap(dibImage, dibImage.Width, dibImage.Height))
+                b1.Save(fileName, myFormat);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
