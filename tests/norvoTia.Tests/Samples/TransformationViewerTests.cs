@@ -374,6 +374,39 @@ namespace norvoTia.Tests
 		}
 
 		[Fact]
+		public void OpenMapsEachTriangleOfATexturedPentagonToItsOwnCorners()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".obj");
+			try
+			{
+				File.WriteAllLines(path, new[]
+				{
+					"g Face0",
+					"v 0 0 0", "v 2 0 0", "v 3 2 0", "v 1 3 0", "v -1 2 0",
+					"vt 0 0", "vt 0.25 0", "vt 0.5 0.5", "vt 0.75 0.75", "vt 1 1",
+					"f 1/1 2/2 3/3 4/4 5/5",
+				});
+				WithViewer((form, control, doc) =>
+				{
+					doc.NewDocument();
+					Assert.True(doc.OpenFile(path));
+					sdPolyface mesh = Assert.IsType<sdPolyface>(Assert.Single(doc.Entities));
+					Assert.Equal(3, mesh.FaceList.Count);
+					// The fan's later triangles are (1 3 4) and (1 4 5), each with its own corners'
+					// texture coordinates.
+					Point2DList second = mesh.FaceList[1].TexCor;
+					Assert.Equal(new[] { 0.0, 0.5, 0.75 }, new[] { second[0].x, second[1].x, second[2].x });
+					Point2DList third = mesh.FaceList[2].TexCor;
+					Assert.Equal(new[] { 0.0, 0.75, 1.0 }, new[] { third[0].x, third[1].x, third[2].x });
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
 		public void MouseShowsASingleSelectionInTheGridAndTheCursorInTheStatusBar()
 		{
 			WithViewer((form, control, doc) =>
