@@ -399,10 +399,11 @@ namespace Layout
 			// Border is 0.6 * |height| * GapCount * globalScale. Example: height 3, GapCount 2 and
 			// scale 1 give 3.6. With GapCount 0 there is no border term.
 			double dmtextlinethickness = Math.Abs(ClearTop) * GapCount * 0.6 * globalScale;
-            // Unlike the other stack methods, no spacing term is added to the returned advance.
+            // As in the other stack methods, the spacing term is added to the returned advance.
             return -(
                 Math.Abs(th2)			//Thickness of the text
                 + Math.Abs(dmtextlinethickness)	//Thickness of the lower cell border
+                + colspace				//Spacing between the text and the lower cell border
                 );
 		}
 
