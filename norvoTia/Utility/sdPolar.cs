@@ -65,7 +65,16 @@ namespace norvoTia.Utility
         /// Erases any XOR guide still on screen before the first point changes, since it was drawn
         /// for the old point and could not be matched later.
         /// </summary>
-        public norvoTia.sdGeometry.Point3D FirstPoint { get { return firstPointStored; } set { if (rubberBandActive) { drawarea.Renderer.EnableRubberBand(); drawarea.Renderer.DrawFrontBuffer(); DrawPolarLines(ptLast, cursorPoint); drawarea.Renderer.DisableRubberBand(); drawarea.Renderer.DrawBackBuffer(); rubberBandActive = false; } firstPointStored = value;} }
+        public norvoTia.sdGeometry.Point3D FirstPoint { get { return firstPointStored; } set { EraseGuide(); firstPointStored = value;} }
+        /// <summary>
+        /// Erases the XOR guide still on screen, by drawing it once more, and drops the erase
+        /// bookkeeping.
+        /// </summary>
+        private void EraseGuide()
+        {
+            if (rubberBandActive) { drawarea.Renderer.EnableRubberBand(); drawarea.Renderer.DrawFrontBuffer(); DrawPolarLines(ptLast, cursorPoint); drawarea.Renderer.DisableRubberBand(); drawarea.Renderer.DrawBackBuffer(); }
+            rubberBandActive = false;
+        }
         public norvoTia.sdGeometry.Point3D LastPoint { get { return ptLast; } }
 
         internal Point3D GetLastPoint() { return ptLast; }
@@ -88,18 +97,15 @@ namespace norvoTia.Utility
         }
         internal void SetSelection(List<sdBase> all)
         {
-            // A new selection erases any guide still on screen before dropping the erase
-            // bookkeeping.
-            if (rubberBandActive) { drawarea.Renderer.EnableRubberBand(); drawarea.Renderer.DrawFrontBuffer(); DrawPolarLines(ptLast, cursorPoint); drawarea.Renderer.DisableRubberBand(); drawarea.Renderer.DrawBackBuffer(); }
-            rubberBandActive = false;
+            // A new selection erases any guide still on screen.
+            EraseGuide();
             polarObjects.Clear();
             polarObjects.AddRange(all);
         }
         internal void ClearSelection()
         {
 
-            if (rubberBandActive) { drawarea.Renderer.EnableRubberBand(); drawarea.Renderer.DrawFrontBuffer(); DrawPolarLines(ptLast, cursorPoint); drawarea.Renderer.DisableRubberBand(); drawarea.Renderer.DrawBackBuffer(); }
-            rubberBandActive = false;
+            EraseGuide();
             polarObjects.Clear();
 
         }
