@@ -14,8 +14,6 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Line2DRat()
         {
-            // The default constructor leaves directionVector unset; GetIpos and GetUnscaledIpos
-            // refresh it before use.
             Start = new Point2DRat(0, 0);
             End = new Point2DRat(0, 0);
         }
@@ -25,9 +23,6 @@ namespace norvoTia.sdGeometry
         {
             StartPoint = new Point2DRat(a);
             EndPoint = new Point2DRat(b);
-            // directionVector is taken here and in the 3D constructor. Move, SwapPoint and
-            // the Start/End setters do not refresh it; GetIpos and GetUnscaledIpos refresh it before reading it.
-            directionVector = EndPoint - StartPoint;
 
         }
 
@@ -36,7 +31,6 @@ namespace norvoTia.sdGeometry
         {
             StartPoint = new Point2DRat(a);
             EndPoint = new Point2DRat(b);
-            directionVector = EndPoint - StartPoint;
         }
 
         //------------------------Public Functions --------------------------------
@@ -183,10 +177,9 @@ namespace norvoTia.sdGeometry
         {
             // Projection parameter of a onto the line: 0 at StartPoint and 1 at EndPoint,
             // unbounded outside. For a line (0,0)-(4,0) and a = (2,3): mag = 2*4 = 8, magSq = 16,
-            // result 0.5. magSq and directionVector are both taken from the current Start/End.
+            // result 0.5. magSq and the direction are both taken from the current Start/End.
             Rational magSq = Rational.Pow(Start.x - End.x, 2) + Rational.Pow(Start.y - End.y, 2);
-            directionVector = EndPoint - StartPoint;
-            Rational mag = (a.x - StartPoint.x) * directionVector.x + (a.y - StartPoint.y) * directionVector.y;
+            Rational mag = GetUnscaledIpos(a);
             Rational Ipos = mag / magSq;
             return Ipos;
         }
@@ -195,8 +188,8 @@ namespace norvoTia.sdGeometry
         {
             // Same dot product as GetIpos without dividing by the squared length. Its sign and
             // order still hold, and no division is needed.
-            directionVector = EndPoint - StartPoint;
-            Rational mag = (a.x - StartPoint.x) * directionVector.x + (a.y - StartPoint.y) * directionVector.y;
+            Point2DRat direction = EndPoint - StartPoint;
+            Rational mag = (a.x - StartPoint.x) * direction.x + (a.y - StartPoint.y) * direction.y;
             return mag;
         }
 
@@ -217,7 +210,6 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SwapPoint()
         {
-            // After the swap, directionVector holds the old direction until GetIpos or GetUnscaledIpos refreshes it.
             Point2DRat tempPt = Start;
             StartPoint = EndPoint;
             EndPoint = tempPt;
@@ -754,7 +746,6 @@ namespace norvoTia.sdGeometry
         }
 
         //------------------------Private (Memeber) Variables------------------------
-        internal Point2DRat directionVector;
         internal Point2DRat cachedVector;
         public Point2DRat StartPoint;
         public Point2DRat EndPoint;
