@@ -279,8 +279,6 @@ namespace norvoTia.Objects.Solid
 					lightValues[n++] = ((global::System.Single)normal.z);
 				}
 			}
-			double glVersion;
-			global::System.Double.TryParse(document.ActiveRenderer.GlVersion, global::System.Globalization.NumberStyles.Float, global::System.Globalization.CultureInfo.InvariantCulture, out glVersion);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -325,8 +323,6 @@ namespace norvoTia.Objects.Solid
 					}
 				}
 			}
-			double glVersion;
-			global::System.Double.TryParse(document.ActiveRenderer.GlVersion, global::System.Globalization.NumberStyles.Float, global::System.Globalization.CultureInfo.InvariantCulture, out glVersion);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
