@@ -152,12 +152,7 @@ namespace norvoTia.Hatch
             Point3DList norepeat = new Point3DList();
             for (int i = 0; i < this.pList.Count; i++)
             {
-                bool trueOrFalse = false;
-                for (int o = Math.Max(0, norepeat.Count - 1); o < norepeat.Count; o++)
-                {
-                    Point3D kk = norepeat[o];
-                    if (kk.Distance(this.pList[i]) < h) { trueOrFalse = true; break; }
-                }
+                bool trueOrFalse = norepeat.Count > 0 && norepeat[norepeat.Count - 1].Distance(this.pList[i]) < h;
                 if (trueOrFalse == false) { norepeat.Add(this.pList[i]); }
             }
 
