@@ -484,19 +484,7 @@ namespace LabelModel
 					b++;
 					TextNode child = new TextNode();
 					child.DrawArea		= this.DrawArea;
-					child.IsBold		= this.IsBold;
-					child.IsItalic		= this.IsItalic;
-					child.Color		= this.Color;
-					child.ColorIndex		= this.ColorIndex;
-					child.FontFile		= this.FontFile;
-					child.LineSpacing		= this.LineSpacing;
-					child.ParagraphSpacing		= this.ParagraphSpacing;
-					child.HeightScale		= this.HeightScale;
-					child.TextHeight		= this.TextHeight;
-					child.ObliqueAngle		= this.ObliqueAngle;
-					child.AttachmentPoint		= this.AttachmentPoint;
-					child.CharacterSpacing		= this.CharacterSpacing;
-					child.IsUnderlined		= this.IsUnderlined;
+					CopyFormattingTo(child);
 					// The child returns itself on its '}' and leaves b there, so the b++ below
 					// steps past the brace. If the string ends without '}', the child returns null
 					// and its group is dropped.
@@ -529,23 +517,10 @@ namespace LabelModel
 					string cl = ReadTextSegment(a,ref b);
 					TextNode child = new TextNode();
 					child.Text		= cl;
-					child.IsBold		= this.IsBold;
-					child.IsItalic		= this.IsItalic;
-					child.Color		= this.Color;
-					child.ColorIndex		= this.ColorIndex;
 					child.StartsNewLine		= this.StartsNewLine;
 					child.RunIndex		= count;
-					child.FontFile		= this.FontFile;
-					child.LineSpacing		= this.LineSpacing;
-					child.ParagraphSpacing		= this.ParagraphSpacing;
 					child.Scale		= this.Scale;
-					child.HeightScale		= this.HeightScale;
-					child.TextHeight		= this.TextHeight;
-					child.ObliqueAngle		= this.ObliqueAngle;
-					child.AttachmentPoint		= this.AttachmentPoint;
-					child.CharacterSpacing		= this.CharacterSpacing;
-
-					child.IsUnderlined		= this.IsUnderlined;
+					CopyFormattingTo(child);
 
 					Fragments.Add(child);
 					StartsNewLine = false;
@@ -554,6 +529,27 @@ namespace LabelModel
 				b++;
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// Hands the formatting in effect here to a new text run or brace group. Scale is left to
+		/// the caller: a text run takes it, a brace group gets it through ScaleChildren.
+		/// </summary>
+		private void CopyFormattingTo(TextNode child)
+		{
+			child.IsBold		= this.IsBold;
+			child.IsItalic		= this.IsItalic;
+			child.Color		= this.Color;
+			child.ColorIndex		= this.ColorIndex;
+			child.FontFile		= this.FontFile;
+			child.LineSpacing		= this.LineSpacing;
+			child.ParagraphSpacing		= this.ParagraphSpacing;
+			child.HeightScale		= this.HeightScale;
+			child.TextHeight		= this.TextHeight;
+			child.ObliqueAngle		= this.ObliqueAngle;
+			child.AttachmentPoint		= this.AttachmentPoint;
+			child.CharacterSpacing		= this.CharacterSpacing;
+			child.IsUnderlined		= this.IsUnderlined;
 		}
 
 		internal void SetDrawArea(norvoTia.Main.sdDrawArea drawArea)
