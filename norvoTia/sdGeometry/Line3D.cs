@@ -11,10 +11,9 @@ namespace norvoTia.sdGeometry
         public string label = "";
 
         /// <summary>
-        /// Difference End minus Start, set only by the constructors and SetLine. Start, End, Move,
-        /// ApplyMatrix and SwapPoint change the points without updating it, so GetPoint,
-        /// GetIposNonNormalize, GetIpos, distance and GetPointAbsLen can then work from an old
-        /// direction.
+        /// Difference End minus Start, kept in step with the points whenever they change, so
+        /// GetPoint, GetIposNonNormalize, GetIpos, distance and GetPointAbsLen work from the
+        /// current direction.
         /// </summary>
         public Point3D Delta;
         Point3D _P0;
@@ -29,6 +28,7 @@ namespace norvoTia.sdGeometry
             set
             {
                 _P0 = value;
+                Delta = _P1 - _P0;
             }
         }
         Point3D _P1;
@@ -43,6 +43,7 @@ namespace norvoTia.sdGeometry
             set
             {
                 _P1 = value;
+                Delta = _P1 - _P0;
             }
         }
 
@@ -74,9 +75,10 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ApplyMatrix(sdMatrix mat)
         {
-            // Only the points are transformed. Delta keeps its old value.
+            // The points are transformed and Delta is worked out again from them.
             mat.TransFormPts(ref _P0);
             mat.TransFormPts(ref _P1);
+            Delta = _P1 - _P0;
         }
 
         //--------------------------------------------
@@ -339,7 +341,7 @@ namespace norvoTia.sdGeometry
         {
             _P0 = v0;
             _P1 = v1;
-            // Delta is updated together with the points, unlike the Start/End setters.
+            // Delta is updated together with the points, as in the Start/End setters.
             Delta.x = v1.x - v0.x;
             Delta.y = v1.y - v0.y;
             Delta.z = v1.z - v0.z;
@@ -347,10 +349,11 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SwapPoint()
         {
-            // Delta is not reversed, so users of Delta still see the old direction.
+            // Delta is reversed together with the points.
             Point3D temp = Start;
             _P0 = _P1;
             _P1 = temp;
+            Delta = _P1 - _P0;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public double distance(Point3D p)
@@ -408,11 +411,11 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsLineParallel(Line3D l1)
         {
-            // Compares how far both ends of l1 are from this infinite line. Lines that cross at
-            // equal distances on opposite sides also pass.
+            // Compares how far both ends and the midpoint of l1 are from this infinite line.
             double dis0 = distance(l1.Start);
             double dis1 = distance(l1.End);
-            if (Math.Abs(dis0 - dis1) < 0.0001)
+            double disM = distance((l1.Start + l1.End) * 0.5);
+            if (Math.Abs(dis0 - dis1) < 0.0001 && Math.Abs(dis0 - disM) < 0.0001)
                 return true;
 
             return false;
@@ -420,7 +423,7 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Point3D MapPointToLine(Point3D Point)
         {
-            double length = Length;
+            double length = Math.Sqrt((End.x - Start.x) * (End.x - Start.x) + (End.y - Start.y) * (End.y - Start.y));
             // Uses only x and y, so this is a plan projection and the result always has z = 0.
             double r = (Point.x - Start.x) * (End.x - Start.x) + (Point.y - Start.y) * (End.y - Start.y);
 
@@ -457,6 +460,8 @@ namespace norvoTia.sdGeometry
 
             Line3D l = new Line3D(ln[0], ln[1]);
             Point3D pt = l.MapPointToLine(Point);
+            if (ln[0].x != ln[1].x || ln[0].y != ln[1].y)
+                pt = l.GetPoint(l.GetIpos2D(new Point2D(pt)));
 
 
             m.TransFormPts(ref pt);
