@@ -473,8 +473,16 @@ namespace norvoTia.sdGeometry
         {
             Rational d1 = this.distance(l1.Start);
             Rational d2 = this.distance(l1.End);
-            // Compares the unsigned distances of the other line's two end points from this
-            // infinite line, within 0.0001.
+            Rational c1 = this.DirVector % this.DirVector;
+            if (c1 > (Rational)0)
+            {
+                Point3DRat v = new Point3DRat(l1.End - l1.Start);
+                v -= this.DirVector * ((this.DirVector % v) / c1);
+                d1 = (Rational)v.Length();
+                d2 = (Rational)0;
+            }
+            // Compares the perpendicular offsets of the other line's two end points from this
+            // infinite line, as vectors, within 0.0001.
             if (Math.Abs((double)(d1 - d2)) < 0.0001)
             {
                 return true;
