@@ -209,8 +209,8 @@ namespace norvoTia.sdGeometry {
         public bool ContainsValue(Point2D value, double tol) {
             // A linear scan using Point2D.Equal with a tolerance, unlike Contains, which uses
             // exact equality through IndexOf.
-            for (int i = 0; i < _size; i++)
-                if (_items[i].Equal(value, tol))
+            for (int i = 0; i < Count; i++)
+                if (this[i].Equal(value, tol))
                     return true;
             return false;
         }
