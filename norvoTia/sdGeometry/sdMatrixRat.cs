@@ -375,8 +375,8 @@ namespace norvoTia.sdGeometry
         }
 
         /// <summary>
-        /// model and projection are row-major 16-element arrays. The combined matrix here is model
-        /// × projection, so the point is transformed by that product. A w of zero cannot be divided
+        /// model and projection are row-major 16-element arrays. The combined matrix here is projection
+        /// × model, so the point is transformed by that product. A w of zero cannot be divided
         /// out, so it returns false with the raw clip coordinates in result.
         /// </summary>
         internal static bool TryProjectPoint(Point3DRat pt, Rational[] model, Rational[] projection, int[] viewport, out Point3DRat result)
@@ -390,8 +390,8 @@ namespace norvoTia.sdGeometry
             Rational[,] projMat = new Rational[4, 4];
             Past16to4x4Matrix(model, modelMat);
             Past16to4x4Matrix(projection, projMat);
-            MultiplyInto(modelMat, projMat);
-            TransFormPts(v, projMat);
+            MultiplyInto(projMat, modelMat);
+            TransFormPts(v, modelMat);
             if (v[3] == (Rational)0.0m)
             {
                 result = new Point3DRat(v[0], v[1], v[2]);
