@@ -176,14 +176,16 @@ namespace norvoTia.sdGeometry
 
             double c = a * b - ab * ab;
 
-            if (Math.Abs(c) < 1.0E-7 && v0.Distance(v1) < tolerance)
+            if (Math.Abs(c) < 1.0E-7)
             {
                 return false;//can not deal with this case
             }
             double inverse = 1 / c;
 
             // Solves for the coefficients of the point on the line written as a combination of the
-            // two normals.
+            // two normals. The point found is the line's point mirrored through the origin: the
+            // callers (sdCircle.AddSnapPoints, sdInterectPairRat.DrawIntersectionLine) negate both
+            // ends.
             double firstScale = (b * Distance - ab * p.Distance) * inverse;
             double secondScale = (a * p.Distance - ab * Distance) * inverse;
 
