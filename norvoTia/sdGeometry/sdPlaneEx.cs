@@ -155,8 +155,8 @@ namespace norvoTia.sdGeometry
             decimal multi = 1.0m / denominator;
             // r and k are the weights of the two normals in a point lying on both planes; they are
             // solved from the two plane equations using the Gram terms a, b and c.
-            decimal r = ((c * Offset) - (b * Rotation.Offset)) * multi;
-            decimal k = ((a * Rotation.Offset) - (b * Offset)) * multi;
+            decimal r = ((b * Rotation.Offset) - (c * Offset)) * multi;
+            decimal k = ((b * Offset) - (a * Rotation.Offset)) * multi;
 
             R.Direction = Normal1 * Normal2;
 
@@ -284,10 +284,7 @@ namespace norvoTia.sdGeometry
             // r = r0 + m * t
             l.Start = locr;
             l.End = locr + v;
-            // Start and End are both inverted after the point is found, so Direction is recomputed
-            // from the inverted ends instead of keeping v.
-            l.Start = l.Start.InverseVec();
-            l.End = l.End.InverseVec();
+            // Direction is recomputed from the two ends, which gives v.
 
             l.Direction = l.End - l.Start;
             return true;
@@ -374,8 +371,6 @@ namespace norvoTia.sdGeometry
             // r = r0 + m * t
             l.Start = locr;
             l.End = locr + v;
-            l.Start = l.Start.InverseVec();
-            l.End = l.End.InverseVec();
 
             l.Direction = l.End - l.Start;
             return true;
