@@ -158,17 +158,16 @@ namespace norvoTia.sdGeometry
             Rational T = n4 % n4;
 
             Rational U = R * T - S * S;
-            // Returns early only when the normals are also component-wise equal. Parallel normals
-            // that differ, for example opposite or scaled ones, still reach the division with U =
-            // 0.
-            if (U == (Rational)0 && n3.Equal(n4))
+            // Returns early whenever the normals are parallel, including opposite or scaled ones,
+            // so the division below never sees U = 0.
+            if (U == (Rational)0)
             {
                 return false;
             }
 
             Rational d = (Rational)1.0m / U;
-            Rational W = (T * this.ConstantTerm - S * a.ConstantTerm) * d;
-            Rational Z = (R * a.ConstantTerm - S * this.ConstantTerm) * d;
+            Rational W = (S * a.ConstantTerm - T * this.ConstantTerm) * d;
+            Rational Z = (S * this.ConstantTerm - R * a.ConstantTerm) * d;
 
             Point3DRat Y0 = n3 * W + n4 * Z;
             // Line direction is n3 x n4 (operator * is the cross product here). It lies in both
