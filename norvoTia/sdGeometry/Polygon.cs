@@ -27,7 +27,7 @@ namespace norvoTia.sdGeometry
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return profile[val]; }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { profile[val] = value; }
+            set { profile[val] = value; this.areaDirty = true; }
         }
         private bool areaDirty;
         private double area;
@@ -37,8 +37,8 @@ namespace norvoTia.sdGeometry
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // The flag is cleared before computing and nothing shown sets it again, so profile
-                // changes after the first read are not reflected in Area.
+                // The flag is cleared before computing and is set again by the members that change
+                // the profile, so direct edits of the profile list are not reflected in Area.
                 if (this.areaDirty)
                 {
                     this.areaDirty = false;
@@ -507,12 +507,14 @@ namespace norvoTia.sdGeometry
         public void Add(Point2D pt)
         {
             this.profile.Add(pt);
+            this.areaDirty = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Add(double x, double y)
         {
             this.profile.Add(new Point2D(x, y));
+            this.areaDirty = true;
         }
 
 
@@ -696,6 +698,7 @@ namespace norvoTia.sdGeometry
             {
                 this.profile[i] += vec;
             }
+            this.areaDirty = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -815,13 +818,17 @@ namespace norvoTia.sdGeometry
             {
                 this.profile.Add(point3DList[j].To2D);
             }
+            this.areaDirty = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Polygons SubdivideIntersectedPolygon()
         {
             Polygons polygons = new Polygons();
-            polygons.Add(this);
+            Polygon copy = new Polygon();
+            copy.profile.AddRange(this.profile);
+            copy.Explore = this.Explore;
+            polygons.Add(copy);
             sdMatrix sdMatrix = new sdMatrix();
             sdMatrix.SetIdentity();
             Point2D min = default(Point2D);
@@ -1273,11 +1280,9 @@ namespace norvoTia.sdGeometry
                     double angleBetween2Vec = sdMath.GetAngleBetween2Vec(vec, vec2);
                     if (angleBetween2Vec < tol)
                     {
-                        if (ignorePts != null && !ignorePts.ContainsValue(this.profile[(i + 1) % this.profile.Count], 0.001))
+                        if (ignorePts != null && ignorePts.ContainsValue(this.profile[(i + 1) % this.profile.Count], 0.001))
                         {
-                            this.profile.RemoveAt((i + 1) % this.profile.Count);
-                            removed = true;
-                            break;
+                            continue;
                         }
                         this.profile.RemoveAt((i + 1) % this.profile.Count);
                         removed = true;
@@ -1946,6 +1951,7 @@ namespace norvoTia.sdGeometry
                 item.Deserialize(reader);
                 this.profile.Add(item);
             }
+            this.areaDirty = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
