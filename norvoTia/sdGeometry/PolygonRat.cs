@@ -22,8 +22,9 @@ namespace norvoTia.sdGeometry
         {
             get
             {
-                // The flag is cleared before the area is computed, and nothing shown sets it
-                // again. After the profile changes, Area keeps returning the old value.
+                // The flag is cleared before the area is computed. Add, the indexer's setter and
+                // Deserialize (which reads the points from a stream) set it again. After the
+                // profile list is changed directly, Area keeps returning the old value.
                 if (isAreaDirty)
                 {
                     isAreaDirty = false;
@@ -197,11 +198,13 @@ namespace norvoTia.sdGeometry
         public void Add(Point2DRat pt)
         {
             profile.Add(pt);
+            isAreaDirty = true;
         }
 
         public void Add(Rational x, Rational y)
         {
             profile.Add(new Point2DRat(x, y));
+            isAreaDirty = true;
         }
         public static bool DisplayAssert;
 
@@ -214,6 +217,7 @@ namespace norvoTia.sdGeometry
             set
             {
                 profile[val] = value;
+                isAreaDirty = true;
             }
         }
 
@@ -269,7 +273,10 @@ namespace norvoTia.sdGeometry
                 {
                     Point2D inter = default(Point2D);
                     double a1 = 0, a2 = 0;
-                    retLines[i].LineIntersectionAtAny(retLines[(i + 1) % retLines.Count], out inter, out a1, out a2);
+                    if (!retLines[i].LineIntersectionAtAny(retLines[(i + 1) % retLines.Count], out inter, out a1, out a2))
+                    {
+                        inter = retLines[i].EndPoint;
+                    }
                     retPoly.profile.Add(inter.To2DRat);
                 }
             }
@@ -341,7 +348,10 @@ namespace norvoTia.sdGeometry
                     Point2DRat inter = new Point2DRat();
                     Rational a1 = (Rational)0;
                     Rational a2 = (Rational)0;
-                    retLines[i].LineIntersectionAtAny(retLines[(i + 1) % retLines.Count], ref inter, ref a1, ref a2, true);
+                    if (!retLines[i].LineIntersectionAtAny(retLines[(i + 1) % retLines.Count], ref inter, ref a1, ref a2, true))
+                    {
+                        inter = retLines[i].EndPoint;
+                    }
                     retPoly.profile.Add(inter);
                 }
             }
@@ -817,7 +827,8 @@ namespace norvoTia.sdGeometry
 
         /// <summary>
         /// Reports whether any edge pair crosses, with the crossing parameters in [0,1] inclusive,
-        /// so touching counts. j starts at i+1 in the other polygon as well.
+        /// so touching counts. Every edge of this polygon is tested against every edge of poly but
+        /// itself.
         /// </summary>
         public bool IsIntersected(PolygonRat poly)
         {
@@ -828,9 +839,9 @@ namespace norvoTia.sdGeometry
             for (int i = 0; i < profile.Count; i++)
             {
                 Line2DRat ln1 = new Line2DRat(profile[i], profile[(i + 1) % profile.Count]);
-                for (int j = i + 1; j < poly.profile.Count; j++)
+                for (int j = 0; j < poly.profile.Count; j++)
                 {
-                    if (i != j)
+                    if (poly != this || i != j)
                     {
                         Line2DRat ln2 = new Line2DRat(poly.profile[j], poly.profile[(j + 1) % poly.profile.Count]);
                         ln1.LineIntersection(ln2, ref ipos, out i1, out i2, true);
@@ -1352,7 +1363,7 @@ namespace norvoTia.sdGeometry
                 else
                 {
                     sts = InsidePolygon(ln.EndPoint);
-                    if (sts == PolygonContainSts.OUT)
+                    if (sts != PolygonContainSts.OUT)
                     {
                         retLns.Add(ln);
                         return retLns;
@@ -1836,6 +1847,7 @@ namespace norvoTia.sdGeometry
         internal void DeserializeVersion1(BinaryReader dr)
         {
             profile.Clear();
+            isAreaDirty = true;
             int count = dr.ReadInt32();
             for (int i = 0; i < count; i++)
             {
