@@ -22,9 +22,10 @@ namespace norvoTia.sdGeometry
         {
             get
             {
-                // The flag is cleared before the area is computed. Add, the indexer's setter and
-                // Deserialize (which reads the points from a stream) set it again. After the
-                // profile list is changed directly, Area keeps returning the old value.
+                // The flag is cleared before the area is computed. Add, the indexer's setter,
+                // TransformPoints and Deserialize (which reads the points from a stream) set it
+                // again. After the profile list is changed directly, Area keeps returning the old
+                // value.
                 if (isAreaDirty)
                 {
                     isAreaDirty = false;
@@ -691,6 +692,7 @@ namespace norvoTia.sdGeometry
             {
                 profile.Add(Pts[i].To2DRat);
             }
+            isAreaDirty = true;
         }
 
         /// <summary>
