@@ -698,13 +698,15 @@ namespace norvoTia.sdGeometry
         /// <summary>
         /// Self-intersections are resolved with a union of the polygon alone. It is first moved and
         /// scaled so its bounding box is centred on the origin with length 100, and the results are
-        /// mapped back with the inverse transform. This transforms the profile of this instance in
-        /// place.
+        /// mapped back with the inverse transform. A copy is transformed, so this instance keeps its
+        /// profile.
         /// </summary>
         public PolygonsRat SubdivideIntersectedPolygon()
         {
             PolygonsRat p = new PolygonsRat();
-            p.Add(this);
+            PolygonRat copy = new PolygonRat();
+            copy.profile.AddRange(profile);
+            p.Add(copy);
             sdMatrixRat SourceForm1 = new sdMatrixRat();
             SourceForm1.SetIdentity();
 
