@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Mathematics.RationalNumbers;
 using norvoTia.sdGeometry;
@@ -138,6 +139,54 @@ namespace norvoTia.Tests
 			list.RemoveAt(0);
 			Assert.True(list[0].Equal(new Point3DRat(1, 0, 0)));
 			Assert.Equal(1, list.IndexOf(new Point3DRat(new Rational(4, 2), 0, 0)));
+		}
+
+		static PolygonRat RatPolygon(params int[] xy)
+		{
+			PolygonRat poly = new PolygonRat();
+			for (int i = 0; i < xy.Length; i += 2)
+				poly.Add(xy[i], xy[i + 1]);
+			return poly;
+		}
+
+		[Fact]
+		public void PolygonRatAreaFollowsAddedAndSetPoints()
+		{
+			PolygonRat poly = RatPolygon(0, 0, 10, 0, 10, 10);
+			Assert.Equal(50, poly.Area, 6);
+			poly.Add(0, 10);
+			Assert.Equal(100, poly.Area, 6);
+			poly[2] = new Point2DRat(20, 10);
+			Assert.Equal(150, poly.Area, 6);
+		}
+
+		[Fact]
+		public void PolygonRatShrinkKeepsAVertexBetweenCollinearEdges()
+		{
+			// (5,0) lies on the straight bottom edge; its moved edges are parallel and its vertex
+			// moves with them instead of landing on the origin.
+			PolygonRat moved = RatPolygon(0, 0, 5, 0, 10, 0, 10, 10, 0, 10).Shrink(1, true);
+			Assert.Equal(5, moved.profile.Count);
+			foreach (Point2DRat pt in moved.profile)
+			{
+				Point2D p = pt.To2D;
+				Assert.True(Math.Abs(Math.Abs(p.X - 5) - 6) < 1e-6 || Math.Abs(Math.Abs(p.Y - 5) - 6) < 1e-6, p.X + ", " + p.Y);
+			}
+		}
+
+		[Fact]
+		public void PolygonRatFindsCrossingEdgesAndClipsASegmentFromItsBoundary()
+		{
+			PolygonRat square = RatPolygon(0, 0, 10, 0, 10, 10, 0, 10);
+			// The crossings are edge 0 with edge 0, and edge 3 with edge 1.
+			Assert.True(square.IsIntersected(RatPolygon(5, -5, 5, 5, -5, 5, -5, -5)));
+			Assert.False(square.IsIntersected(RatPolygon(20, 0, 30, 0, 30, 10)));
+
+			// From a point on the left edge, a segment going in lies inside and one going out does not.
+			List<Line2DRat> inside = square.Intersect(new Line2DRat(new Point2DRat(0, 5), new Point2DRat(5, 5)));
+			Assert.Single(inside);
+			Assert.True(inside[0].EndPoint.Equal(new Point2DRat(5, 5)));
+			Assert.Empty(square.Intersect(new Line2DRat(new Point2DRat(0, 5), new Point2DRat(-5, 5))));
 		}
 
 		[Fact]
