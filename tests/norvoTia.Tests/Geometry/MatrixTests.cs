@@ -168,5 +168,34 @@ namespace norvoTia.Tests
 			Assert.Equal(5, other[3].z);
 			Assert.Equal(0, other._array[4].z);
 		}
+
+		[Fact]
+		public void PolygonAreaFollowsEditsAndSubdivideLeavesThePolygonInPlace()
+		{
+			Polygon poly = new Polygon();
+			poly.Add(0, 0);
+			poly.Add(10, 0);
+			poly.Add(10, 10);
+			Assert.Equal(50, poly.Area, 6);
+			poly.Add(0, 10);
+			Assert.Equal(100, poly.Area, 6);
+			sdMatrix m = new sdMatrix();
+			m.SetIdentity();
+			m.Scale(2, 2, 2, Point3D.Zero);
+			poly.ApplyMatrix(m);
+			Assert.Equal(400, poly.Area, 6);
+
+			// Subdividing works on a copy: the result is mapped back and the polygon stays put.
+			Polygon sq = new Polygon();
+			sq.Add(10, 20);
+			sq.Add(30, 20);
+			sq.Add(30, 40);
+			sq.Add(10, 40);
+			Polygons parts = sq.SubdivideIntersectedPolygon();
+			Assert.Equal(1, parts.Count);
+			Assert.Equal(400, parts[0].Area, 6);
+			Assert.True(sq[0].Equal(new Point2D(10, 20), 1e-9));
+			Assert.True(sq[2].Equal(new Point2D(30, 40), 1e-9));
+		}
 	}
 }
