@@ -577,9 +577,10 @@ namespace norvoTia.sdGeometry
                     Point2D corner = default(Point2D);
                     double ipos;
                     double nextIpos;
-                    // The intersection result is not checked. For parallel neighbours the point is
-                    // whatever LineIntersectionAtAny leaves in corner.
-                    offsetLines[j].LineIntersectionAtAny(offsetLines[(j + 1) % offsetLines.Count], out corner, out ipos, out nextIpos);
+                    if (!offsetLines[j].LineIntersectionAtAny(offsetLines[(j + 1) % offsetLines.Count], out corner, out ipos, out nextIpos))
+                    {
+                        corner = offsetLines[j].EndPoint;
+                    }
                     polygon.profile.Add(corner);
                 }
             }
@@ -1549,9 +1550,9 @@ namespace norvoTia.sdGeometry
                         return list;
                     }
                     polygonContainSts = this.InsidePolygon(ln.EndPoint);
-                    if (polygonContainSts == PolygonContainSts.OUT)
+                    if (polygonContainSts != PolygonContainSts.OUT)
                     {
-                        return list;
+                        list.Add(ln);
                     }
                     return list;
                 }
