@@ -189,9 +189,10 @@ namespace norvoTia.sdGeometry
             double firstScale = (b * Distance - ab * p.Distance) * inverse;
             double secondScale = (a * p.Distance - ab * Distance) * inverse;
 
-            // The line direction is the product of the two normals.
-            l.Delta = v0 * v1;
+            // The line direction is the product of the two normals. It is set after Start, whose
+            // setter works Delta out again from the old End.
             l.Start = v0 * firstScale + v1 * secondScale;
+            l.Delta = v0 * v1;
             l.End = l.Start + l.Delta;
             return true;
         }
