@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using norvoTia.External.External;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.sdGeometry;
@@ -84,6 +86,38 @@ namespace norvoTia.Tests
 				circle.Scaling(2, 2, 2, new Point3D(20, 5, 0));
 				Assert.Equal(10, circle.Radius, 6);
 				AssertPoint(20, 5, 0, circle.Center);
+			});
+		}
+
+		// The intersection snap of two circles: one upright in the plane x = 3, and one in the same
+		// plane but turned over, both cross the flat circle of radius 5 at (3, ±4, 0).
+		[Fact]
+		public void IntersectionSnapOfTwoCirclesFindsTheirCrossings()
+		{
+			WithDocument(doc =>
+			{
+				sdCircle flat = doc.AddCircle(new Point3D(0, 0, 0), 5);
+				sdCircle upright = doc.AddCircle(new Point3D(0, 0, 0), 4);
+				sdMatrix matrix = new sdMatrix();
+				matrix.SetIdentity();
+				matrix.Rotate(Point3D.Zero, Point3D.UnitY, 90);
+				matrix.Translate(3, 0, 0);
+				upright.ApplyMatrix(matrix);
+				sdCircle over = doc.AddCircle(new Point3D(0, 0, 0), 5);
+				matrix.SetIdentity();
+				matrix.Rotate(Point3D.Zero, Point3D.UnitX, 180);
+				matrix.Translate(6, 0, 0);
+				over.ApplyMatrix(matrix);
+
+				foreach (sdCircle other in new[] { upright, over })
+				{
+					List<SnapPoint> points = new List<SnapPoint>();
+					flat.AddSnapPoints(other, points);
+					Assert.Equal(2, points.Count);
+					points = points.OrderBy(p => p.point.y).ToList();
+					AssertPoint(3, -4, 0, points[0].point);
+					AssertPoint(3, 4, 0, points[1].point);
+				}
 			});
 		}
 	}
