@@ -138,9 +138,8 @@ namespace norvoTia.sdGeometry
             // denominator 1.
             decimal denominator = (((a * c) - (b * b)));
 
-            // Almost parallel normals that are also close to each other count as the same plane
-            // rather than as a line.
-            if (Math.Abs(denominator) < 0.0000001M && Normal1.Distance(Normal2) < Tolerance)
+            // Almost parallel normals, also opposite or scaled ones, give no single line.
+            if (Math.Abs(denominator) < 0.0000001M)
             {
                 // Planes are basically equal, no single intersection line.
                 return false;
