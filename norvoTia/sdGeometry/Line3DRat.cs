@@ -27,12 +27,12 @@ namespace norvoTia.sdGeometry
         public sdGeometry.Point3DRat Start
         {
             get { return this.StartPt; }
-            set { this.StartPt = value; }
+            set { this.StartPt = value; this.DirVector = this.EndPt - this.StartPt; }
         }
         public sdGeometry.Point3DRat End
         {
             get { return this.EndPt; }
-            set { this.EndPt = value; }
+            set { this.EndPt = value; this.DirVector = this.EndPt - this.StartPt; }
         }
         /// <summary>
         /// ２つのラインが同じ性質を持つかチェックします。
@@ -499,18 +499,18 @@ namespace norvoTia.sdGeometry
         {
             // Only X and Y enter the projection and the result has z = 0. U is not clamped, so the
             // foot may lie beyond the segment.
-            Rational l = Length;
+            Rational ll = (this.EndPt.x - this.StartPt.x) * (this.EndPt.x - this.StartPt.x) + (this.EndPt.y - this.StartPt.y) * (this.EndPt.y - this.StartPt.y);
             Rational U =
                 (Point.x - this.StartPt.x) * (this.EndPt.x - this.StartPt.x) +
                 (Point.y - this.StartPt.y) * (this.EndPt.y - this.StartPt.y);
 
             // Uは起点からの距離。  
-            if (l * l == (Rational)0)
+            if (ll == (Rational)0)
             {
                 return this.StartPt;
             }
 
-            U = U / (l * l);
+            U = U / ll;
             return new Point3DRat
             (
                 this.StartPt.x + U * (this.EndPt.x - this.StartPt.x),
@@ -559,6 +559,8 @@ namespace norvoTia.sdGeometry
             Line3DRat l1 = new Line3DRat(pts[0], pts[1]);
             // MapPointToLine sets z to 0, so the projection is made in the XY plane of b's frame.
             Point3DRat ipl = l1.MapPointToLine(a);
+            if (pts[0].x != pts[1].x || pts[0].y != pts[1].y)
+                ipl = l1.GetPoint(l1.GetIpos2D(new Point2DRat(ipl)));
 
             //** ここが答え、再度座標変換して元に戻したときの答え **//
             mat.TransFormPts(ref ipl);
