@@ -18,6 +18,8 @@ namespace norvoTia.sdGeometry
             tm.TransformPointInPlace(ref a);
             Line3DEx line = new Line3DEx(ends[0], ends[1]);
             Point3DEx onLn = line.MapPointToLine(a);
+            if (ends[0].x != ends[1].x || ends[0].y != ends[1].y)
+                onLn = line.GetPoint(line.GetIpos2D(new Point2DEx(onLn)));
             tm1.TransformPointInPlace(ref onLn);
             return onLn;
         }

@@ -288,14 +288,15 @@ namespace norvoTia.sdGeometry
         }
 
         /// <summary>
-        /// Only compares the distances of l1's ends to this line, so two segments on the same
-        /// infinite line also count as parallel. The tolerance is 0.0001.
+        /// Compares the distances of l1's ends and midpoint to this line, so two segments on the
+        /// same infinite line also count as parallel. The tolerance is 0.0001.
         /// </summary>
         public bool IsLineParallel(Line3DEx l1)
         {
             decimal a = distance(l1.Start);
             decimal b = distance(l1.End);
-            if(Math.Abs((double)(a-b))<0.0001)
+            decimal c = distance((l1.Start + l1.End) * 0.5m);
+            if(Math.Abs((double)(a-b))<0.0001 && Math.Abs((double)(a-c))<0.0001)
             {
                 return true;
             }
@@ -310,12 +311,12 @@ namespace norvoTia.sdGeometry
         {
             // Works in the XY plane and returns z = 0; ProjectOntoLine rotates points into a frame
             // where this holds.
-            decimal m = Length;
+            decimal mm = (p1.x - p0.x) * (p1.x - p0.x) + (p1.y - p0.y) * (p1.y - p0.y);
             decimal k = ((Point.x - p0.x) * (p1.x - p0.x) + (Point.y - p0.y) * (p1.y - p0.y));
-            if (m * m == 0)
+            if (mm == 0)
                 return p0;
 
-            k /= m * m;
+            k /= mm;
             return new Point3DEx(p0.x + k * (p1.x - p0.x), p0.y + k * (p1.y - p0.y), 0);
         }
 
