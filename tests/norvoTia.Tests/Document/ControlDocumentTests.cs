@@ -89,8 +89,8 @@ namespace norvoTia.Tests
 			});
 		}
 
-		// The intersection snap of two circles: one upright in the plane x = 3, and one in the same
-		// plane but turned over, both cross the flat circle of radius 5 at (3, ±4, 0).
+		// The intersection snap of two circles: one upright in the plane x = 3, and one in the flat
+		// circle's own plane but turned over, both cross the flat circle of radius 5 at (3, ±4, 0).
 		[Fact]
 		public void IntersectionSnapOfTwoCirclesFindsTheirCrossings()
 		{
@@ -118,6 +118,21 @@ namespace norvoTia.Tests
 					AssertPoint(3, -4, 0, points[0].point);
 					AssertPoint(3, 4, 0, points[1].point);
 				}
+			});
+		}
+
+		// The perpendicular snap of a raised, sloped line in the top view: the last snap point
+		// (4,3,0) is dropped across the line in plan, at x = 4, and the snap lies on the line there.
+		[Fact]
+		public void PerpendicularSnapOnARaisedSlopedLineLiesOnTheLine()
+		{
+			WithDocument(doc =>
+			{
+				sdLine line = doc.AddLine(new Point3D(0, 0, 5), new Point3D(10, 0, 15));
+				doc.LastSnapPoint = new Point3D(4, 3, 0);
+				Point3DList snaps = new Point3DList();
+				line.AppendPerpendicularPoints(snaps);
+				AssertPoint(4, 0, 9, snaps[0]);
 			});
 		}
 	}
