@@ -266,10 +266,7 @@ namespace norvoTia.sdGeometry
             }
             l.Start = linePoint;
             l.End = linePoint + direction;
-            // Start and End both pass through InverseVec, and Delta is recomputed afterwards so it
-            // matches the stored ends.
-            l.Start = l.Start.InverseVec();
-            l.End = l.End.InverseVec();
+            // Delta is recomputed afterwards so it matches the stored ends.
             l.Delta = l.End - l.Start;
             return true;
         }
@@ -335,8 +332,6 @@ namespace norvoTia.sdGeometry
             }
             l.Start = linePoint;
             l.End = linePoint + direction;
-            l.Start = l.Start.InverseVec();
-            l.End = l.End.InverseVec();
             l.Delta = l.End - l.Start;
             return true;
         }
@@ -404,8 +399,6 @@ namespace norvoTia.sdGeometry
             }
             l.Start = linePoint;
             l.End = linePoint + direction;
-            l.Start = l.Start.InverseVec();
-            l.End = l.End.InverseVec();
             l.Delta = l.End - l.Start;
             return true;
         }
