@@ -189,11 +189,9 @@ namespace norvoTia.sdGeometry
             double firstScale = (b * Distance - ab * p.Distance) * inverse;
             double secondScale = (a * p.Distance - ab * Distance) * inverse;
 
-            // The line direction is the product of the two normals. It is set after Start, whose
-            // setter works Delta out again from the old End.
+            // The line direction is the product of the two normals; the End setter keeps Delta.
             l.Start = v0 * firstScale + v1 * secondScale;
-            l.Delta = v0 * v1;
-            l.End = l.Start + l.Delta;
+            l.End = l.Start + v0 * v1;
             return true;
         }
 
@@ -266,8 +264,6 @@ namespace norvoTia.sdGeometry
             }
             l.Start = linePoint;
             l.End = linePoint + direction;
-            // Delta is recomputed afterwards so it matches the stored ends.
-            l.Delta = l.End - l.Start;
             return true;
         }
 
@@ -332,7 +328,6 @@ namespace norvoTia.sdGeometry
             }
             l.Start = linePoint;
             l.End = linePoint + direction;
-            l.Delta = l.End - l.Start;
             return true;
         }
 
@@ -399,7 +394,6 @@ namespace norvoTia.sdGeometry
             }
             l.Start = linePoint;
             l.End = linePoint + direction;
-            l.Delta = l.End - l.Start;
             return true;
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
