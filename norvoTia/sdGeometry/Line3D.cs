@@ -423,15 +423,15 @@ namespace norvoTia.sdGeometry
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Point3D MapPointToLine(Point3D Point)
         {
-            double length = Math.Sqrt((End.x - Start.x) * (End.x - Start.x) + (End.y - Start.y) * (End.y - Start.y));
+            double lengthSquared = (End.x - Start.x) * (End.x - Start.x) + (End.y - Start.y) * (End.y - Start.y);
             // Uses only x and y, so this is a plan projection and the result always has z = 0.
             double r = (Point.x - Start.x) * (End.x - Start.x) + (Point.y - Start.y) * (End.y - Start.y);
 
             // Guards against a zero-length line by returning Start.
-            if ((length * length) == 0)
+            if (lengthSquared == 0)
                 return Start;
 
-            r = r / (length * length);
+            r = r / lengthSquared;
 
             return new Point3D(Start.x + r * (End.x - Start.x), Start.y + r * (End.y - Start.y), 0);
         }
