@@ -471,15 +471,20 @@ namespace norvoTia.sdGeometry
         /// <returns></returns>
         public bool IsLineParallel(Line3DRat l1)
         {
-            Rational d1 = this.distance(l1.Start);
-            Rational d2 = this.distance(l1.End);
+            Rational d1;
+            Rational d2;
             Rational c1 = this.DirVector % this.DirVector;
             if (c1 > (Rational)0)
             {
-                Point3DRat v = new Point3DRat(l1.End - l1.Start);
+                Point3DRat v = l1.End - l1.Start;
                 v -= this.DirVector * ((this.DirVector % v) / c1);
                 d1 = (Rational)v.Length();
                 d2 = (Rational)0;
+            }
+            else
+            {
+                d1 = this.distance(l1.Start);
+                d2 = this.distance(l1.End);
             }
             // Compares the perpendicular offsets of the other line's two end points from this
             // infinite line, as vectors, within 0.0001.
