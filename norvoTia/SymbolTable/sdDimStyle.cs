@@ -772,15 +772,16 @@ namespace norvoTia.SymbolTable
 		}
 
 		/// <summary>
-		/// Besides storing the style, this pushes it to the owning entity's text object when the
-		/// owner is a dimension. That keeps an attached dimension's text in step with its style.
+		/// Besides storing the style, this pushes a style that is not null to the owning entity's
+		/// text object when the owner is a dimension. That keeps an attached dimension's text in step
+		/// with its style.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		[SpecialName]
 		internal void SetTextStyle(sdTextStyle value)
 		{
 			textStyle = value;
-			if (OwnerEntity != null && OwnerEntity is sdDimBase)
+			if (value != null && OwnerEntity != null && OwnerEntity is sdDimBase)
 			{
 				((sdDimBase)OwnerEntity).textObject.Style = value.Style;
 			}

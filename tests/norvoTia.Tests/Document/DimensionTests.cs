@@ -57,5 +57,26 @@ namespace norvoTia.Tests
 				Assert.True(aligned.VertexList[4].Equal(new Point3D(6.5, 3.5, 0), 1e-6));
 			});
 		}
+
+		// A dimension drawn with a dimension style whose text style has since been removed from the
+		// drawing takes the drawing's first text style, and the style's settings after it (here the
+		// text fill) still reach the dimension.
+		[Fact]
+		public void DimensionStyleWhoseTextStyleWasRemovedGivesTheFirstTextStyle()
+		{
+			WithDocument(doc =>
+			{
+				doc.ActiveDimStyle.Precision = 0;
+				doc.TextStyles.Add(new sdFont("Tahoma", 10), "Narrow", 0.8, 0);
+				doc.ActiveDimStyle.TextStyle = "Narrow";
+				doc.ActiveDimStyle.TextFill = true;
+				doc.TextStyles.Remove("Narrow");
+
+				sdDimRotated aligned = doc.AddDimensionAlign(new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(5, 5, 0));
+				Assert.Same(doc.TextStyles.FontStyles[0], aligned.dimStyleData.GetTextStyle());
+				Assert.Equal(doc.TextStyles.FontStyles[0].Style, aligned.Text.Style);
+				Assert.True(aligned.dimStyleData.TextFill);
+			});
+		}
 	}
 }
