@@ -80,14 +80,20 @@ namespace norvoTia.SymbolTable
 			{
 				if(this.parent == null) return;
 
-				// The rename only goes ahead when the parent collection already holds a layer
-				// under the new name; otherwise, or with no parent, the name stays as it was.
+				// The rename only goes ahead when the parent collection holds no layer under the
+				// new name; otherwise, or with no parent, the name stays as it was. The string-table
+				// entry 3172 layer keeps its name, since the DXF export looks it up by that name.
+				// The collection is keyed by name, so the layer moves to its new key, and the
+				// drawing's active layer name follows when this is the active layer.
 				sdLayer existing = this.parent.Layers[value] as sdLayer;
-				if(existing == null)
+				if(existing != null || layerName == Resources.StringTable.GetString2(3172))
 				{
 					return;
 				}
+				this.parent.Layers.Remove(layerName);
 				layerName = value;
+				this.parent.Layers.Add(layerName, this);
+				if(this.parent.drawArea.ActiveLayer == this) this.parent.drawArea.ActiveLayerStr = layerName;
 			}
 		}
 

@@ -4,6 +4,7 @@ using norvoTia.External.External;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.sdGeometry;
+using norvoTia.SymbolTable;
 using norvoTia.Utility;
 using Xunit;
 using static norvoTia.Tests.ControlHost;
@@ -133,6 +134,39 @@ namespace norvoTia.Tests
 				Point3DList snaps = new Point3DList();
 				line.AppendPerpendicularPoints(snaps);
 				AssertPoint(4, 0, 9, snaps[0]);
+			});
+		}
+
+		// A layer renamed to a name no layer has takes it: the drawing finds the layer under the new
+		// name only, and its circle and the drawing's active layer name report it. Another layer
+		// renamed to that taken name keeps its own, so no two layers share a name.
+		[Fact]
+		public void LayerRenamedToAFreeNameIsFoundUnderItAndATakenNameIsRefused()
+		{
+			WithDocument(doc =>
+			{
+				sdLayer first = doc.ActiveLayer;
+				string firstName = first.Name;
+				sdLayer red = doc.Layers.Add("red");
+				doc.ActiveLayerStr = "red";
+				sdCircle circle = doc.AddCircle(new Point3D(0, 0, 0), 5);
+
+				red.Name = "walls";
+				Assert.Equal("walls", circle.LayerName);
+				Assert.Equal("walls", doc.ActiveLayerStr);
+				Assert.Same(red, doc.Layers.Find("walls"));
+				Assert.Null(doc.Layers.Find("red"));
+
+				sdLayer blue = doc.Layers.Add("blue");
+				blue.Name = "walls";
+				Assert.Equal("blue", blue.Name);
+				Assert.Same(blue, doc.Layers.Find("blue"));
+				Assert.Same(red, doc.Layers.Find("walls"));
+
+				// The drawing's first layer, which the DXF export looks up by its name, keeps it.
+				first.Name = "floor";
+				Assert.Equal(firstName, first.Name);
+				Assert.Same(first, doc.Layers.Find(firstName));
 			});
 		}
 	}
