@@ -220,7 +220,7 @@ namespace norvoTia.Objects
             // Writes the type tag and then the version, but Deserialize reads the version first,
             // so the caller must consume the tag string beforehand.
             writer.Write(Resources.StringTable.GetString2(20954));
-            int version = 1;
+            int version = 2;
             writer.Write(version);
 
             base.Serialize(writer);
@@ -229,9 +229,10 @@ namespace norvoTia.Objects
             // 2.0.
             writer.Write((int)Height);
             writer.Write(Value);
-            // Order here must match ImpDeserialize: base data, height, value, style, tag.
+            // Order here must match ImpDeserialize: base data, height, value, style, tag, prompt.
             writer.Write(Style);
             writer.Write(Tag);
+            writer.Write(Prompt);
         }
 
         public override void Deserialize(BinaryReader reader)
@@ -240,15 +241,16 @@ namespace norvoTia.Objects
             switch (version)
             {
                 case 1:
-                    ImpDeserialize(reader);
+                case 2:
+                    ImpDeserialize(reader, version);
                     break;
                 default:
-                    // Only version 1 is read; any other number throws.
+                    // Only versions 1 and 2 are read; any other number throws.
                     throw new Exception("Version mismatch Deserializing");
             }
         }
 
-        void ImpDeserialize(BinaryReader reader)
+        void ImpDeserialize(BinaryReader reader, int version)
         {
             // Reads a string that is then left unused.
             string type = reader.ReadString();
@@ -264,6 +266,9 @@ namespace norvoTia.Objects
             this.Style = style;
             document.ActiveTextStyleStr = tmpstyle;
             Tag = reader.ReadString();
+            // Version 1 stored no prompt.
+            if (version >= 2)
+                Prompt = reader.ReadString();
             // Assigning Value already sets Text; the assignment repeats it.
             this.Text = Value;
             this.Height = height;

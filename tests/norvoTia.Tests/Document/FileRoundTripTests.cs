@@ -161,5 +161,41 @@ namespace norvoTia.Tests
 				File.Delete(path);
 			}
 		}
+
+		// An attribute written with WriteFile opens again with its tag, prompt and value. It is made
+		// with the drawing's active text style given by name (AddAttribute leaves it without one).
+		[Fact]
+		public void AttributeKeepsItsPromptThroughWriteFile()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
+			try
+			{
+				WithDocument(doc =>
+				{
+					sdAttribute attribute = new sdAttribute();
+					doc.AttachEntity(attribute);
+					attribute.Style = doc.ActiveTextStyleStr;
+					attribute.Tag = "PART";
+					attribute.Prompt = "Part number?";
+					attribute.Value = "A-12";
+					attribute.VertexList.Add(new Point3D(0, 0, 0));
+					doc.AddObject(attribute);
+					doc.WriteFile(path);
+				});
+
+				WithDocument(doc =>
+				{
+					Assert.True(doc.OpenFile(path));
+					sdAttribute attribute = Assert.Single(doc.Entities.OfType<sdAttribute>());
+					Assert.Equal("PART", attribute.Tag);
+					Assert.Equal("Part number?", attribute.Prompt);
+					Assert.Equal("A-12", attribute.Value);
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
 	}
 }
