@@ -225,9 +225,7 @@ namespace norvoTia.Objects
 
             base.Serialize(writer);
 
-            // Height is cast to int, so fractions are lost; 2.75 is stored as 2 and loads back as
-            // 2.0.
-            writer.Write((int)Height);
+            writer.Write(Height);
             writer.Write(Value);
             // Order here must match ImpDeserialize: base data, height, value, style, tag, prompt.
             writer.Write(Style);
@@ -256,7 +254,8 @@ namespace norvoTia.Objects
             string type = reader.ReadString();
             base.Deserialize(reader);
 
-            double height = reader.ReadInt32();
+            // Version 1 stored the height cast to int, without its fraction.
+            double height = version >= 2 ? reader.ReadDouble() : reader.ReadInt32();
             Value = reader.ReadString();
             string style = reader.ReadString();
             // The style is set on the document and restored at once, so the document's active

@@ -162,10 +162,11 @@ namespace norvoTia.Tests
 			}
 		}
 
-		// An attribute written with WriteFile opens again with its tag, prompt and value. It is made
-		// with the drawing's active text style given by name (AddAttribute leaves it without one).
+		// An attribute written with WriteFile opens again with its tag, prompt, value and height, a
+		// fraction included. It is made with the drawing's active text style given by name
+		// (AddAttribute leaves it without one).
 		[Fact]
-		public void AttributeKeepsItsPromptThroughWriteFile()
+		public void AttributeKeepsItsPromptAndHeightThroughWriteFile()
 		{
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
 			try
@@ -178,6 +179,7 @@ namespace norvoTia.Tests
 					attribute.Tag = "PART";
 					attribute.Prompt = "Part number?";
 					attribute.Value = "A-12";
+					attribute.Height = 2.5;
 					attribute.VertexList.Add(new Point3D(0, 0, 0));
 					doc.AddObject(attribute);
 					doc.WriteFile(path);
@@ -190,6 +192,7 @@ namespace norvoTia.Tests
 					Assert.Equal("PART", attribute.Tag);
 					Assert.Equal("Part number?", attribute.Prompt);
 					Assert.Equal("A-12", attribute.Value);
+					Assert.Equal(2.5, attribute.Height, 6);
 				});
 			}
 			finally
