@@ -1064,8 +1064,13 @@ namespace norvoTia.SymbolTable
 			ExtLine2 = a.ReadBoolean();
 			TextColor.Deserialize(a);
 			string text = a.ReadString();
-			// If no text style in the drawing area has the stored name, textStyle ends up null.
+			// If no text style in the drawing area has the stored name, the first text style in
+			// the drawing area is used, as Copy does, so this style is not left without one.
 			textStyle = DrawArea.TextStyles.Find(text);
+			if (textStyle == null)
+			{
+				textStyle = DrawArea.TextStyles.FontStyles[0];
+			}
 			arrowSize = a.ReadDouble();
 			dimLineColor.Deserialize(a);
 			extLineColor.Deserialize(a);

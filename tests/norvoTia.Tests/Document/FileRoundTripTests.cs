@@ -200,5 +200,34 @@ namespace norvoTia.Tests
 				File.Delete(path);
 			}
 		}
+
+		// A dimension style whose text style was removed from the drawing before saving opens with
+		// the drawing's first text style, and the drawing saves again.
+		[Fact]
+		public void DimensionStyleWhoseTextStyleWasRemovedOpensWithTheFirstAndSavesAgain()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
+			try
+			{
+				WithDocument(doc =>
+				{
+					doc.TextStyles.Add(new sdFont("Tahoma", 10), "Narrow", 0.8, 0);
+					doc.ActiveDimStyle.TextStyle = "Narrow";
+					doc.TextStyles.Remove("Narrow");
+					doc.WriteFile(path);
+				});
+
+				WithDocument(doc =>
+				{
+					Assert.True(doc.OpenFile(path));
+					Assert.Same(doc.TextStyles.FontStyles[0], doc.ActiveDimStyle.GetTextStyle());
+					doc.WriteFile(path);
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
 	}
 }
