@@ -131,9 +131,14 @@ namespace ArcThreePointTools
 
         private void FinishCircle(sdDrawArea pView, Point3D pt)
         {           
-            circle.SetWorldVertex(pDragHandleNum, pt);
             if (pView.Osnap.SnapType != OSnapType.none)
-                circle.SetWorldVertex(pDragHandleNum, pView.Osnap.WorldPoint);
+                pt = pView.Osnap.WorldPoint;
+            // The last point may be typed or snapped rather than where the preview was last
+            // moved, so the circle is put through it as OnRubberMouseMove does.
+            pt3DList[1] = pt;
+            ArcEntity.ComputeCircumcircleRadius(pt3DList[0], pt3DList[1], pt3DList[2], out ptCenter, out R);
+            circle.VertexList[0] = ptCenter;
+            circle.SetWorldVertex(pDragHandleNum, pt);
             pt3DList.Clear();
             pView.AddObject(circle);
 

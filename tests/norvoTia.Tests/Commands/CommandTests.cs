@@ -343,5 +343,29 @@ namespace norvoTia.Tests
 				Assert.Empty(doc.Entities);
 			});
 		}
+
+		/// <summary>
+		/// "circle", "D" for three points, then the points typed: the circle is made through all
+		/// three, the typed last one too, though no mouse move has put the preview there.
+		/// </summary>
+		[Fact]
+		public void ThreePointCircleGoesThroughATypedLastPoint()
+		{
+			WithControl(control =>
+			{
+				sdDrawArea doc = control.Document;
+				doc.ActiveView.Projection = ProjType.Orthographic;
+
+				doc.SetCommandDrawEx("circle");
+				doc.Inter.ProcessString("D");
+				doc.Inter.ProcessString("0,0");
+				doc.Inter.ProcessString("10,0");
+				doc.Inter.ProcessString("0,10");
+				sdCircle circle = Assert.IsType<sdCircle>(Assert.Single(doc.Entities));
+				AssertPoint(5, 5, 0, circle.Center);
+				Assert.Equal(Math.Sqrt(50), circle.Radius, 6);
+			});
+		}
+
 	}
 }
