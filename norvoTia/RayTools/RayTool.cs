@@ -95,11 +95,11 @@ namespace RayTools
                 Initialize(a);
                 ray = null;
                 InitializeDrawing(a);
+                // Only Escape removes the cursor handler and ends the preview; any other key
+                // leaves the ray following the cursor.
+                a.GetRubberXorTool().mouseMove -= new RubberXorMouseMove(OnRubberMouseMove);
+                a.GetRubberXorTool().End();
             }
-            // These lines run for any key, not only Escape, and remove the cursor handler and end
-            // the preview.
-            a.GetRubberXorTool().mouseMove -= new RubberXorMouseMove(OnRubberMouseMove);
-            a.GetRubberXorTool().End();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -367,5 +367,41 @@ namespace norvoTia.Tests
 			});
 		}
 
+		/// <summary>The direction from the base point through the second point, of length 1.</summary>
+		private static Point3D Direction(Point3D basePoint, Point3D through)
+		{
+			Point3D d = through - basePoint;
+			double length = d.Length();
+			return new Point3D(d.x / length, d.y / length, d.z / length);
+		}
+
+		/// <summary>
+		/// "ray": the first click sets the base point, and each later click keeps the ray that
+		/// follows the cursor. A key other than Escape (here Shift) leaves the command as it is:
+		/// the next ray still follows the cursor to the next click.
+		/// </summary>
+		[Fact]
+		public void RaysFollowTheCursorAfterAKeyOtherThanEscape()
+		{
+			WithControl(control =>
+			{
+				sdDrawArea doc = control.Document;
+				doc.ActiveView.Projection = ProjType.Orthographic;
+
+				doc.SetCommandDrawEx("ray");
+				Click(control, 100, 150);
+				Click(control, 200, 150);
+				doc.DocInter.DrawArea_KeyDown(control, new sdKeyEventArgs(16));
+				Click(control, 100, 250);
+				Escape(control);
+				Assert.Equal(2, doc.Entities.Count);
+				Point3D basePoint = At(doc, 100, 150);
+				RayObject first = Assert.IsType<RayObject>(doc.Entities[0]);
+				RayObject second = Assert.IsType<RayObject>(doc.Entities[1]);
+				AssertPoint(Direction(basePoint, At(doc, 200, 150)), Direction(first.BasePoint, first.SecondPoint));
+				AssertPoint(basePoint, second.BasePoint);
+				AssertPoint(Direction(basePoint, At(doc, 100, 250)), Direction(second.BasePoint, second.SecondPoint));
+			});
+		}
 	}
 }
