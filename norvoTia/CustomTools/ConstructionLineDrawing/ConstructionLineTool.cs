@@ -109,11 +109,12 @@ namespace norvoTia.CustomTools.ConstructionLineDrawing
         Initialize(a);
         mConstructionLine = null;
         InitializeDrawing(a);
-      }
 
-      // Runs for every key, not only Escape, so any key press stops the rubber-band preview.
-      a.GetRubberXorTool().mouseMove -= new RubberXorMouseMove(this.OnRubberMouseMove);
-      a.GetRubberXorTool().End();
+        // Only Escape stops the rubber-band preview; any other key leaves the line following
+        // the cursor.
+        a.GetRubberXorTool().mouseMove -= new RubberXorMouseMove(this.OnRubberMouseMove);
+        a.GetRubberXorTool().End();
+      }
     }
 
 

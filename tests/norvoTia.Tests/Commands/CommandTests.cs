@@ -403,5 +403,43 @@ namespace norvoTia.Tests
 				AssertPoint(Direction(basePoint, At(doc, 100, 250)), Direction(second.BasePoint, second.SecondPoint));
 			});
 		}
+
+		/// <summary>
+		/// "xline": the first click sets the base point, and each later click keeps the
+		/// construction line that follows the cursor. A key other than Escape (here Shift) leaves
+		/// the command as it is: the next line still follows the cursor to the next click.
+		/// </summary>
+		[Fact]
+		public void ConstructionLinesFollowTheCursorAfterAKeyOtherThanEscape()
+		{
+			WithControl(control =>
+			{
+				sdDrawArea doc = control.Document;
+				doc.ActiveView.Projection = ProjType.Orthographic;
+
+				doc.SetCommandDrawEx("xline");
+				Click(control, 100, 150);
+				Click(control, 200, 150);
+				doc.DocInter.DrawArea_KeyDown(control, new sdKeyEventArgs(16));
+				Click(control, 100, 250);
+				Escape(control);
+				Assert.Equal(2, doc.Entities.Count);
+				Point3D basePoint = At(doc, 100, 150);
+				sdConstructionLine first = Assert.IsType<sdConstructionLine>(doc.Entities[0]);
+				sdConstructionLine second = Assert.IsType<sdConstructionLine>(doc.Entities[1]);
+				AssertPoint(basePoint, second.BasePoint);
+				// A construction line runs both ways from its base point: its second point may lie
+				// on either side.
+				AssertAlong(At(doc, 200, 150) - basePoint, first.SecondPoint - first.BasePoint);
+				AssertAlong(At(doc, 100, 250) - basePoint, second.SecondPoint - second.BasePoint);
+			});
+		}
+
+		/// <summary>The two vectors lie along one line, pointing the same way or opposite ways.</summary>
+		private static void AssertAlong(Point3D expected, Point3D actual)
+		{
+			double cosine = (expected.x * actual.x + expected.y * actual.y + expected.z * actual.z) / (expected.Length() * actual.Length());
+			Assert.Equal(1, Math.Abs(cosine), 6);
+		}
 	}
 }
