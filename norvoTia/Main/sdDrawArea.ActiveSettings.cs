@@ -300,10 +300,12 @@ namespace norvoTia.Main
                 // Assigning the name already in use returns early and skips the lookup.
                 if(CurrentBitmapFont.Style==value)
                     return;
-                // The lookup result is assigned even when it is null, after which reading this
-                // property dereferences a null font.
+                // An unknown bitmap font name leaves the current bitmap font unchanged.
                 sdBitTextStyle obj=FontBitmapList.Find(value);
-                CurrentBitmapFont=obj;
+                if(obj!=null)
+                {
+                    CurrentBitmapFont=obj;
+                }
             }
         }
 

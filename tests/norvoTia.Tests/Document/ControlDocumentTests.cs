@@ -169,5 +169,19 @@ namespace norvoTia.Tests
 				Assert.Same(first, doc.Layers.Find(firstName));
 			});
 		}
+
+		// A bitmap font name the font list lacks keeps the current bitmap font: its name still
+		// reads, and new bitmap text is drawn with it.
+		[Fact]
+		public void UnknownBitmapFontNameKeepsTheCurrentBitmapFont()
+		{
+			WithDocument(doc =>
+			{
+				sdBitTextStyle font = doc.ActiveBitmapFont;
+				doc.ActiveBitmapFontName = "NOSUCHFONT";
+				Assert.Equal(font.Style, doc.ActiveBitmapFontName);
+				Assert.Same(font, doc.AddBitmapText("A", new Point3D(0, 0, 0)).FontType);
+			});
+		}
 	}
 }
