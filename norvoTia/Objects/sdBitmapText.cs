@@ -98,10 +98,12 @@ namespace norvoTia.Objects
                     return;
                 if (TextStyle != null && TextStyle.Style == value)
                     return;
-                // The result of Find is stored as it is, even if no match is found. When TextStyle
-                // is null, Height, GetFont and GetFontSize cannot be used, while drawing and
-                // corner computation skip the font instead.
+                // A name the font list lacks leaves the style unchanged. A text read with such a
+                // name has no TextStyle: Height, GetFont and GetFontSize cannot be used then, while
+                // drawing and corner computation skip the font instead.
                 sdBitTextStyle textList = document.FontBitmapList.Find(value);
+                if (textList == null)
+                    return;
                 TextStyle = textList;
                 UpdateGeometry();
             }

@@ -183,5 +183,20 @@ namespace norvoTia.Tests
 				Assert.Same(font, doc.AddBitmapText("A", new Point3D(0, 0, 0)).FontType);
 			});
 		}
+
+		// A bitmap text given a font name the font list lacks keeps its font: its style name and
+		// its height still read.
+		[Fact]
+		public void BitmapTextGivenAnUnknownFontNameKeepsItsFont()
+		{
+			WithDocument(doc =>
+			{
+				sdBitmapText text = doc.AddBitmapText("A", new Point3D(0, 0, 0));
+				double height = text.Height;
+				text.Style = "NOSUCHFONT";
+				Assert.Equal(doc.ActiveBitmapFontName, text.Style);
+				Assert.Equal(height, text.Height, 6);
+			});
+		}
 	}
 }
