@@ -546,6 +546,7 @@ public partial class sdDrawArea : IDrawArea
 				}
 				else
 				{
+					IsInitialized = false;
 					EndViewNavigation(e, NavigationMode);
 					return;
 				}

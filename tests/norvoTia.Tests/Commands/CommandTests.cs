@@ -441,5 +441,40 @@ namespace norvoTia.Tests
 			double cosine = (expected.x * actual.x + expected.y * actual.y + expected.z * actual.z) / (expected.Length() * actual.Length());
 			Assert.Equal(1, Math.Abs(cosine), 6);
 		}
+
+		/// <summary>
+		/// A drag on the view cube ends when the button is released: the mouse moves after it go
+		/// to the command again, and the ray follows the cursor to the next click. The cube's
+		/// faces are found by colour picking, which picks nothing under the OpenGL stand-in, so
+		/// the press starts from what a press on a face sets up.
+		/// </summary>
+		[Fact]
+		public void MovesAfterAViewCubeDragGoToTheCommandAgain()
+		{
+			WithControl(control =>
+			{
+				sdDrawArea doc = control.Document;
+				doc.ActiveView.Projection = ProjType.Orthographic;
+
+				doc.SetCommandDrawEx("ray");
+				Click(control, 100, 150);
+				Click(control, 200, 150);
+
+				sdMouseEventArgs press = new sdMouseEventArgs(ButtonEnum.Left, 1, 360, 40, 0);
+				doc.IsInitialized = true;
+				doc.ViewTransform = ViewNavigation.ROTATE;
+				doc.BeginViewNavigation(press, doc.NavigationMode);
+				doc.naviBox.cursorPoint = new Point2D(press.X, press.Y);
+				doc.Tools[(int)doc.ActiveTool].Initialize(doc);
+				doc.DocInter.DrawArea_MouseMove(control, new sdMouseEventArgs(ButtonEnum.Left, 0, 365, 42, 0));
+				doc.DocInter.DrawArea_MouseUp(control, new sdMouseEventArgs(ButtonEnum.Left, 1, 365, 42, 0));
+
+				Click(control, 100, 250);
+				Escape(control);
+				Assert.Equal(2, doc.Entities.Count);
+				RayObject second = Assert.IsType<RayObject>(doc.Entities[1]);
+				AssertPoint(Direction(second.BasePoint, At(doc, 100, 250)), Direction(second.BasePoint, second.SecondPoint));
+			});
+		}
 	}
 }
