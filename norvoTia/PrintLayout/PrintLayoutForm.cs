@@ -716,10 +716,14 @@ namespace PrintLayout
             // and the default scale to agree.
             double pageResolution = drawControl.PrinterAtt.scale * 72.0 / (maxSide * 25.4);
 			
-			// double.Parse throws on empty or non-numeric text in the scale boxes. A drawing value
-			// of zero gives an infinite unitRatio and a zero resolutionScale.
-			double drawingValue = double.Parse(drawingUnitsTextBox.Text);
-			double paperValue = double.Parse(paperUnitsTextBox.Text);
+			// Empty or non-numeric text in a scale box keeps the last value read from it. A drawing
+			// value of zero gives an infinite unitRatio and a zero resolutionScale.
+			double drawingValue;
+			double paperValue;
+			if (!double.TryParse(drawingUnitsTextBox.Text, out drawingValue))
+				drawingValue = drawingUnits;
+			if (!double.TryParse(paperUnitsTextBox.Text, out paperValue))
+				paperValue = paperUnits;
 
             drawingUnits = drawingValue;
             paperUnits = paperValue;
@@ -779,7 +783,7 @@ namespace PrintLayout
 		/// <summary>
 		/// Paints the small page preview in a 320-pixel square at the form's top-left corner. It
 		/// reads previewBitmap before its null check, so SetPreviewBitmap must have run before the
-		/// first paint. The scale text boxes must also hold numbers here.
+		/// first paint. A scale text box that holds no number keeps its last value.
 		/// </summary>
 		private void OnFormPaint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
@@ -824,8 +828,12 @@ namespace PrintLayout
 
             double pageResolution = drawControl.PrinterAtt.scale * 72.0 / (maxSide * 25.4);
 			
-			double drawingValue = double.Parse(drawingUnitsTextBox.Text);
-			double paperValue = double.Parse(paperUnitsTextBox.Text);
+			double drawingValue;
+			double paperValue;
+			if (!double.TryParse(drawingUnitsTextBox.Text, out drawingValue))
+				drawingValue = drawingUnits;
+			if (!double.TryParse(paperUnitsTextBox.Text, out paperValue))
+				paperValue = paperUnits;
 
             drawingUnits = drawingValue;
             paperUnits = paperValue;
@@ -1026,8 +1034,12 @@ namespace PrintLayout
             double imageScale = 1;
             double pageResolution = drawControl.PrinterAtt.scale * 72.0 / (maxSide * 25.4);
 			
-			double drawingValue = double.Parse(drawingUnitsTextBox.Text);
-			double paperValue = double.Parse(paperUnitsTextBox.Text);
+			double drawingValue;
+			double paperValue;
+			if (!double.TryParse(drawingUnitsTextBox.Text, out drawingValue))
+				drawingValue = drawingUnits;
+			if (!double.TryParse(paperUnitsTextBox.Text, out paperValue))
+				paperValue = paperUnits;
 
             drawingUnits = drawingValue;
             paperUnits = paperValue;

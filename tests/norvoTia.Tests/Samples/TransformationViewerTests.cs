@@ -454,5 +454,53 @@ namespace norvoTia.Tests
 				Assert.Equal(doc.ArrowCursor.cursor, control.GetCursor());
 			});
 		}
+
+		/// <summary>
+		/// The layout dialog with the standard scale turned off and a scale box mistyped or
+		/// emptied: the preview still paints and the margins can still be centred.
+		/// </summary>
+		[Fact]
+		public void LayoutDialogPaintsAndCentresWhileAScaleBoxIsNoNumber()
+		{
+			Assert.True(new System.Drawing.Printing.PrinterSettings().IsValid, "no printer is installed; the print dialog needs one under Mono");
+			WithViewer((form, control, doc) =>
+			{
+				CatchingThreadExceptions(errors =>
+				{
+					bool shown = false;
+					using (Timer timer = new Timer())
+					{
+						timer.Interval = 100;
+						timer.Tick += (sender, e) =>
+						{
+							PrintLayoutForm dialog = Application.OpenForms.OfType<PrintLayoutForm>().FirstOrDefault();
+							if (dialog == null)
+							{
+								return;
+							}
+							timer.Stop();
+							shown = true;
+							try
+							{
+								Member<CheckBox>(dialog, "standardScaleCheckBox").Checked = false;
+								Member<TextBox>(dialog, "drawingUnitsTextBox").Text = "1x";
+								dialog.Refresh();
+								Member<Button>(dialog, "centerMarginsButton").PerformClick();
+								Member<TextBox>(dialog, "paperUnitsTextBox").Text = "";
+								dialog.Refresh();
+							}
+							finally
+							{
+								dialog.Close();
+							}
+						};
+						timer.Start();
+						Press(form, "butPrint");
+					}
+					Assert.True(shown);
+					Assert.Empty(errors);
+				});
+			});
+		}
 	}
 }
