@@ -551,6 +551,14 @@ public partial class sdDrawArea : IDrawArea
 					return;
 				}
 			}
+			else if (IsInitialized)
+			{
+				// While the view still turns to a face, a press on the cube is taken as no click:
+				// its release only ends the rotate.
+				IsInitialized = false;
+				EndViewNavigation(e, NavigationMode);
+				return;
+			}
 		}
 		if (AutoPan)
 		{

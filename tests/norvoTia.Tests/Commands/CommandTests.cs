@@ -476,5 +476,44 @@ namespace norvoTia.Tests
 				AssertPoint(Direction(second.BasePoint, At(doc, 100, 250)), Direction(second.BasePoint, second.SecondPoint));
 			});
 		}
+
+		/// <summary>
+		/// A second press on the view cube while the view still turns to the face clicked before,
+		/// released before the turn ends: the mouse moves after it go to the command again, and
+		/// the ray follows the cursor to the next click. The press starts from what a press on a
+		/// face sets up, as above.
+		/// </summary>
+		[Fact]
+		public void MovesAfterAViewCubePressDuringATurnGoToTheCommandAgain()
+		{
+			WithControl(control =>
+			{
+				sdDrawArea doc = control.Document;
+				doc.ActiveView.Projection = ProjType.Orthographic;
+				// The turn to the top view is played by the frame timer, which runs only when
+				// messages are pumped: it goes on through all of this.
+				doc.AnimateOrient.On = true;
+				doc.SetCommandDrawEx("top");
+				Assert.True(doc.AnimateOrient.AnimateOn);
+
+				doc.SetCommandDrawEx("ray");
+				Click(control, 100, 150);
+				Click(control, 200, 150);
+
+				sdMouseEventArgs press = new sdMouseEventArgs(ButtonEnum.Left, 1, 360, 40, 0);
+				doc.IsInitialized = true;
+				doc.ViewTransform = ViewNavigation.ROTATE;
+				doc.BeginViewNavigation(press, doc.NavigationMode);
+				doc.naviBox.cursorPoint = new Point2D(press.X, press.Y);
+				doc.Tools[(int)doc.ActiveTool].Initialize(doc);
+				doc.DocInter.DrawArea_MouseUp(control, new sdMouseEventArgs(ButtonEnum.Left, 1, 360, 40, 0));
+
+				Click(control, 100, 250);
+				Escape(control);
+				Assert.Equal(2, doc.Entities.Count);
+				RayObject second = Assert.IsType<RayObject>(doc.Entities[1]);
+				AssertPoint(Direction(second.BasePoint, At(doc, 100, 250)), Direction(second.BasePoint, second.SecondPoint));
+			});
+		}
 	}
 }
