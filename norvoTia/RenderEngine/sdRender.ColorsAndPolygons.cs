@@ -54,17 +54,14 @@ namespace norvoTia.RenderEngine
         }
 
         /// <summary>
-        /// Blending is ended only for colours with alpha below 0.9. For example, 0.95 leaves
-        /// blending on and depth writes off.
+        /// Ends blending and turns depth writes back on, whatever the colour's alpha, as
+        /// Start3DColor turned them on and off for any colour.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void End3DColor(float[] color)
         {
-            if (color[3] < 0.9)
-            {
-                OpenGL.glDisable(OpenGl.Gl.GL_BLEND);
-                OpenGL.glDepthMask(OpenGl.Gl.GL_TRUE);
-            }
+            OpenGL.glDisable(OpenGl.Gl.GL_BLEND);
+            OpenGL.glDepthMask(OpenGl.Gl.GL_TRUE);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

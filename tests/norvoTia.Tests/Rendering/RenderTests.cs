@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using norvoTia.External.Rendering;
+using norvoTia.Hatch;
 using norvoTia.Main;
+using norvoTia.Objects;
 using norvoTia.Professional;
 using norvoTia.RenderEngine;
 using norvoTia.sdGeometry;
@@ -102,6 +106,27 @@ namespace norvoTia.Tests
 				doc.RefreshQuick();
 				Assert.True(calls > 0);
 				Assert.Equal(12.0, doc.ObjectSnap2.GetSnapSize());
+			});
+		}
+
+		/// <summary>
+		/// A hatch in a see-through colour is drawn with blending on and depth writes off; once it
+		/// is drawn both are switched back, also for an alpha of 0.9 or more, so what is drawn
+		/// after it is not blended.
+		/// </summary>
+		[Fact]
+		public void NearlyOpaqueHatchSwitchesBlendingOffAfterItIsDrawn()
+		{
+			WithDocument(doc =>
+			{
+				// The pattern table is filled only from a resource that is not here, so the hatch
+				// takes a pattern of its own.
+				doc.ActiveHatchPattern = new sdHatchPattern();
+				sdPolyhatch hatch = doc.AddBox(new Point3D(0, 0, 0), 10, Color.Red);
+				hatch.Transparency = 242;
+				HashSet<int> enabled = (HashSet<int>)typeof(OpenGl.Gl).GetField("enabled", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+				hatch.RenderShaded(doc.RenderGraphic);
+				Assert.DoesNotContain(OpenGl.Gl.GL_BLEND, enabled);
 			});
 		}
 	}
