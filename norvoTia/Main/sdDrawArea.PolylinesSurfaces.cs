@@ -709,6 +709,30 @@ namespace norvoTia.Main
             try
             {
                 List<MeshIndex.Face3d> faceList = new List<MeshIndex.Face3d>();
+                // The points, boundary edges and hole centres above are triangulated. A triangle
+                // corner is the number of its point in vertices2D, which is also its mesh vertex,
+                // 1-based in the face; the triangles come counter-clockwise and are turned over
+                // unless walk2ccw is set.
+                TriangleNet.Geometry.IPolygon polygon = new TriangleNet.Geometry.Polygon();
+                for (i = 0; i < numOfVertex; i++)
+                {
+                    polygon.Points.Add(new TriangleNet.Geometry.Vertex(vertices2D[2 * i], vertices2D[2 * i + 1]));
+                    polygon.Segments.Add(new TriangleNet.Geometry.Edge(vertexIndex[2 * i], vertexIndex[2 * i + 1]));
+                }
+                for (i = 0; holePos != null && i < holePos.Length; i += 2)
+                {
+                    polygon.Holes.Add(new TriangleNet.Geometry.Point(holePos[i], holePos[i + 1]));
+                }
+                TriangleNet.Mesh mesh = TriangleNet.Geometry.ExtensionMethods.Triangulate(polygon, new TriangleNet.Meshing.ConstraintOptions(), new global::Meshing.Quality.QualityOptions(false, 0), new TriangleNet.Meshing.Algorithm.SweepLine());
+                foreach (TriangleNet.Topology.Triangle tri in mesh.Triangles)
+                {
+                    MeshIndex.Face3d face = new MeshIndex.Face3d(tri.P0 + 1, tri.P1 + 1, tri.P2 + 1, tri.P0 + 1);
+                    if (!walk2ccw)
+                    {
+                        face.Reverse();
+                    }
+                    faceList.Add(face);
+                }
                 var pointList3D = new sdGeometry.Point3DList();
                 for (int j1 = 0; j1 < vertices2D.Length; j1 += 2)
                 {

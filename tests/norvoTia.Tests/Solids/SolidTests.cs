@@ -307,5 +307,43 @@ namespace norvoTia.Tests
 				}
 			});
 		}
+
+		/// <summary>
+		/// A planar mesh built from an outline is triangulated: a 10 x 10 square gives two
+		/// triangles covering its area, and with a 4 x 4 square hole in it eight triangles that
+		/// leave the hole open.
+		/// </summary>
+		[Fact]
+		public void PlanarMeshOfAnOutlineWithOrWithoutAHoleHasItsTriangles()
+		{
+			WithDocument(doc =>
+			{
+				List<Point2D> outline = new List<Point2D> { new Point2D(0, 0), new Point2D(10, 0), new Point2D(10, 10), new Point2D(0, 10) };
+				Polygon hole = new Polygon();
+				hole.profile.AddRange(new[] { new Point2D(3, 3), new Point2D(7, 3), new Point2D(7, 7), new Point2D(3, 7) });
+				Polygons holes = new Polygons();
+				holes.Add(hole);
+
+				sdPolyface plain = doc.BuildPlanarMesh(true, null, outline);
+				Assert.Contains(plain, doc.Entities);
+				Assert.Equal(2, plain.FaceList.Count);
+				Assert.Equal(100, MeshArea(plain), 6);
+
+				sdPolyface holed = doc.BuildPlanarMesh(true, holes, outline);
+				Assert.Equal(8, holed.FaceList.Count);
+				Assert.Equal(84, MeshArea(holed), 6);
+			});
+		}
+
+		static double MeshArea(sdPolyface mesh)
+		{
+			double area = 0;
+			foreach (norvoTia.MeshIndex.Face3d face in mesh.FaceList)
+			{
+				Point3D a = mesh.VertexList[face.RealIndex[0]], b = mesh.VertexList[face.RealIndex[1]], c = mesh.VertexList[face.RealIndex[2]];
+				area += Math.Abs((b.x - a.x) * (c.y - a.y) - (c.x - a.x) * (b.y - a.y)) / 2;
+			}
+			return area;
+		}
 	}
 }
