@@ -187,9 +187,9 @@ namespace Layout
 			{
 				mtext = Items[i];
 				mtext.OffsetY = yOffset;
-				// The shift depends only on GapCount and scale, not on height. For example,
-				// GapCount 3 and scale 1 move each item down by 5.
-				mtext.OffsetY -= GapCount * (5d / 3d) * globalScale;
+				// Each item moves down by the same spacing that is returned. For example, tallest
+				// height 2, GapCount 3 and scale 1 move each item down by 10.
+				mtext.OffsetY -= colspace;
 
 			}
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Layout;
 using norvoTia.External.External;
 using norvoTia.Main;
 using norvoTia.Objects;
@@ -196,6 +197,25 @@ namespace norvoTia.Tests
 				text.Style = "NOSUCHFONT";
 				Assert.Equal(doc.ActiveBitmapFontName, text.Style);
 				Assert.Equal(height, text.Height, 6);
+			});
+		}
+
+		/// <summary>
+		/// Placing an MText's lines without justification moves the items of a line that starts
+		/// a paragraph down by the space it returns for it: 5/3 of the tallest height per
+		/// paragraph mark, here 5 for text 3 high.
+		/// </summary>
+		[Fact]
+		public void MTextLinesPlacedWithoutJustificationMoveDownByTheirParagraphSpace()
+		{
+			WithDocument(doc =>
+			{
+				sdMText mtext = doc.AddMText("AB\\PCD", new Point3D(0, 0, 0), 3);
+				StackLayout second = mtext.TextLayout.Lines[1];
+				Assert.Equal(1, second.GapCount);
+				Assert.Equal(3, second.Items[0].TextObject.Height, 6);
+				mtext.TextLayout.PositionSegments(1);
+				Assert.Equal(-5, second.Items[0].OffsetY, 6);
 			});
 		}
 	}
