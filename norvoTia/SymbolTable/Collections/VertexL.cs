@@ -1795,8 +1795,9 @@ namespace norvoTia.SymbolTable.Collections
             public override void AddRange(VertexL c)
             {
                 // Every incoming item is checked before anything is added, so a rejected batch
-                // leaves the list unchanged. Items are checked only against existing contents, not
-                // against each other.
+                // leaves the list unchanged. Unique refuses a batch that repeats an item, and each
+                // item is then checked against the existing contents.
+                Unique(c);
                 foreach(MeshIndex.sdVertex o in c)
                 {
                     ValidateNewElement(o);
@@ -1808,7 +1809,8 @@ namespace norvoTia.SymbolTable.Collections
             public override void AddRange(MeshIndex.sdVertex[] array)
             {
                 // The whole array is validated first, so a duplicate throws before any item is
-                // added. Repeats inside the array itself are not compared with each other.
+                // added. Unique refuses an array that repeats an item itself.
+                Unique(new VertexL(array));
                 foreach(MeshIndex.sdVertex o in array)
                 {
                     ValidateNewElement(o);

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using norvoTia.Main;
+using norvoTia.MeshIndex;
 using norvoTia.Objects;
 using norvoTia.Objects.Solid;
 using norvoTia.sdGeometry;
+using norvoTia.SymbolTable.Collections;
 using norvoTia.Utility;
 using Xunit;
 using static norvoTia.Tests.ControlHost;
@@ -344,6 +346,25 @@ namespace norvoTia.Tests
 				area += Math.Abs((b.x - a.x) * (c.y - a.y) - (c.x - a.x) * (b.y - a.y)) / 2;
 			}
 			return area;
+		}
+
+		/// <summary>
+		/// The unique view of a vertex list refuses a batch that holds one vertex twice, as an
+		/// array or as a list, and is left as it was.
+		/// </summary>
+		[Fact]
+		public void UniqueVertexListRefusesABatchHoldingAVertexTwice()
+		{
+			WithDocument(doc =>
+			{
+				Point3DList points = new Point3DList();
+				points.Add(new Point3D(0, 0, 0));
+				sdVertex vertex = doc.AddPolyface(points).Vertices[0];
+				VertexL unique = VertexL.Unique(new VertexL());
+				Assert.Throws<ArgumentException>(() => unique.AddRange(new[] { vertex, vertex }));
+				Assert.Throws<ArgumentException>(() => unique.AddRange(new VertexL(new[] { vertex, vertex })));
+				Assert.Empty(unique);
+			});
 		}
 	}
 }
