@@ -1002,16 +1002,18 @@ namespace norvoTia.sdGeometry {
 
             public override void AddRange(Point2DList collection) {
                 // Each incoming point is checked against the existing items before anything is
-                // added, so a failure leaves the list unchanged. Duplicates inside the incoming
-                // collection itself are not checked against each other.
+                // added, so a failure leaves the list unchanged. Unique refuses a collection that
+                // repeats a point itself.
+                Unique(collection);
                 foreach (Point2D point in collection)
                     CheckRange(point);
                 _list.AddRange(collection);
             }
 
             public override void AddRange(Point2D[] array) {
-                // Same pre-check as the list overload: the existing items are checked, but repeats
-                // within the array are not.
+                // Same pre-check as the list overload: repeats within the array are refused, and
+                // the existing items are checked.
+                Unique(new Point2DList(array));
                 foreach (Point2D point in array)
                     CheckRange(point);
                 _list.AddRange(array);

@@ -197,5 +197,19 @@ namespace norvoTia.Tests
 			Assert.True(sq[0].Equal(new Point2D(10, 20), 1e-9));
 			Assert.True(sq[2].Equal(new Point2D(30, 40), 1e-9));
 		}
+
+		/// <summary>
+		/// The unique view of a point list refuses a batch that holds one point twice, as an array
+		/// or as a list, and is left as it was.
+		/// </summary>
+		[Fact]
+		public void UniquePointListRefusesABatchHoldingAPointTwice()
+		{
+			Point2D point = new Point2D(1, 2);
+			Point2DList unique = Point2DList.Unique(new Point2DList());
+			Assert.Throws<ArgumentException>(() => unique.AddRange(new[] { point, point }));
+			Assert.Throws<ArgumentException>(() => unique.AddRange(new Point2DList(new[] { point, point })));
+			Assert.Empty(unique);
+		}
 	}
 }
