@@ -1294,7 +1294,8 @@ public partial class Polygons: IPolygonList, IPolygonCollection, IList, ICollect
 		public override void AddRange(Polygons collection)
 		{
 			// Every incoming item is checked before anything is copied, so a rejected batch leaves
-			// the list unchanged.
+			// the list unchanged. Unique refuses a batch that repeats an item itself.
+			Unique(collection);
 			foreach (Polygon item in collection)
 			{
 				CheckAdd(item);
@@ -1306,6 +1307,7 @@ public partial class Polygons: IPolygonList, IPolygonCollection, IList, ICollect
 		[MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public override void AddRange(Polygon[] array)
 		{
+			Unique(new Polygons(array));
 			foreach (Polygon item in array)
 			{
 				CheckAdd(item);

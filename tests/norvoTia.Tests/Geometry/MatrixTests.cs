@@ -211,5 +211,20 @@ namespace norvoTia.Tests
 			Assert.Throws<ArgumentException>(() => unique.AddRange(new Point2DList(new[] { point, point })));
 			Assert.Empty(unique);
 		}
+
+		/// <summary>
+		/// The unique view of a polygon list refuses a batch that holds one polygon twice, as an
+		/// array or as a list, and is left as it was.
+		/// </summary>
+		[Fact]
+		public void UniquePolygonsRefusesABatchHoldingAPolygonTwice()
+		{
+			Polygon poly = new Polygon();
+			poly.Add(0, 0);
+			Polygons unique = Polygons.Unique(new Polygons());
+			Assert.Throws<ArgumentException>(() => unique.AddRange(new[] { poly, poly }));
+			Assert.Throws<ArgumentException>(() => unique.AddRange(new Polygons(new[] { poly, poly })));
+			Assert.Empty(unique);
+		}
 	}
 }
