@@ -1603,8 +1603,9 @@ namespace norvoTia.sdGeometry
             public override void AddRange(PolygonsRat collection)
             {
                 // Every item is checked against the current contents before anything is added, so
-                // a rejected batch leaves the list unchanged. Items are compared only with
-                // existing contents, not with each other.
+                // a rejected batch leaves the list unchanged. Unique refuses a batch that repeats
+                // an item itself.
+                Unique(collection);
                 foreach (PolygonRat rat in collection)
                 {
                     this.ThrowIfContains(rat);
@@ -1614,6 +1615,7 @@ namespace norvoTia.sdGeometry
 
             public override void AddRange(PolygonRat[] array)
             {
+                Unique(new PolygonsRat(array));
                 foreach (PolygonRat rat in array)
                 {
                     this.ThrowIfContains(rat);

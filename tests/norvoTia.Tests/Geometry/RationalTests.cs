@@ -202,5 +202,19 @@ namespace norvoTia.Tests
 			Assert.Equal(0, f.Numerator);
 			Assert.Equal(1, f.Denominator);
 		}
+
+		/// <summary>
+		/// The unique view of a rational polygon list refuses a batch that holds one polygon
+		/// twice, as an array or as a list, and is left as it was.
+		/// </summary>
+		[Fact]
+		public void UniquePolygonsRatRefusesABatchHoldingAPolygonTwice()
+		{
+			PolygonRat poly = RatPolygon(0, 0, 10, 0, 10, 10);
+			PolygonsRat unique = PolygonsRat.Unique(new PolygonsRat());
+			Assert.Throws<ArgumentException>(() => unique.AddRange(new[] { poly, poly }));
+			Assert.Throws<ArgumentException>(() => unique.AddRange(new PolygonsRat(new[] { poly, poly })));
+			Assert.Empty(unique);
+		}
 	}
 }
