@@ -118,18 +118,26 @@ namespace App.MeshExport
                             int vertexIndex = indices[ position ];
                             norvoTia.MeshIndex.sdVertex vertex = polyface.Vertices[ vertexIndex ];
                             int entryIndex;
-                            // A vertex can hold several normals; only those within the polyface's
-                            // EdgeAngle of this face's normal are written. This keeps smooth
+                            // A vertex can hold several smoothing groups; one normal is written for
+                            // each position, the first group within the polyface's EdgeAngle of
+                            // this face's normal, as the shaded mesh takes it. This keeps smooth
                             // shading within that angle and leaves sharper corners as hard edges.
-                            for( entryIndex = 0; entryIndex < vertex.OffsetCalculator.Normals.Count; entryIndex++ )
+                            for( entryIndex = 0; entryIndex < vertex.OffsetCalculator.NormalGroups.Count; entryIndex++ )
                             {
-                                double angle = norvoTia.sdGeometry.sdMath.AngleBetweenVectors( normal, vertex.OffsetCalculator.Normals[ entryIndex ].Normal );
+                                double angle = norvoTia.sdGeometry.sdMath.AngleBetweenVectors( normal, vertex.OffsetCalculator.NormalGroups[ entryIndex ].Normal );
                                 // The comparison is strict, so a normal at exactly EdgeAngle is
                                 // not written.
                                 if( angle < polyface.EdgeAngle )
                                 {
-                                    WritePoint( writer, vertex.OffsetCalculator.Normals[ entryIndex ].Normal );
+                                    WritePoint( writer, vertex.OffsetCalculator.NormalGroups[ entryIndex ].Normal );
+                                    break;
                                 }
+                            }
+                            // With no group within the angle, or none worked out yet, the face's
+                            // own normal is written.
+                            if( entryIndex == vertex.OffsetCalculator.NormalGroups.Count )
+                            {
+                                WritePoint( writer, normal );
                             }
                         }
                     }

@@ -229,5 +229,53 @@ namespace norvoTia.Tests
 				File.Delete(path);
 			}
 		}
+
+		/// <summary>
+		/// Meshes saved as mesh text write one normal for each position, as many as colours: a
+		/// revolved cylinder of 24 sides, whose vertices lie between faces within the mesh's edge
+		/// angle of each other, and a sphere whose vertex normals were never worked out. Under
+		/// the stand-in a hidden string is its own number: the templates are the files 35180 and
+		/// 35202 beside the tests, and each block of values runs from its opening line to the
+		/// line 22458.
+		/// </summary>
+		[Fact]
+		public void MeshTextWritesOneNormalForEachPosition()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
+			try
+			{
+				File.WriteAllText("35180", "first line, left out\n");
+				File.WriteAllText("35202", "");
+				WithDocument(doc =>
+				{
+					Point3DList profile = new Point3DList();
+					profile.Add(new Point3D(5, 0, 0));
+					profile.Add(new Point3D(5, 0, 10));
+					doc.AddRevolveSurface(new Point3D(0, 0, 0), new Point3D(0, 0, 1), 360, profile, 24);
+					doc.AddSphere(new Point3D(20, 0, 0), 5, null, 360);
+					doc.SaveObjects(path);
+				});
+				string[] lines = File.ReadAllLines(path);
+				Func<string, int> valuesAfter = opening =>
+				{
+					int count = 0;
+					for (int i = Array.IndexOf(lines, opening); i >= 0; i = Array.IndexOf(lines, opening, i + 1))
+					{
+						count += Array.IndexOf(lines, "22458", i) - i - 1;
+					}
+					return count;
+				};
+				int positions = valuesAfter("28978");
+				Assert.True(positions > 0);
+				Assert.Equal(positions, valuesAfter("29390"));
+				Assert.Equal(positions, valuesAfter("29760"));
+			}
+			finally
+			{
+				File.Delete(path);
+				File.Delete("35180");
+				File.Delete("35202");
+			}
+		}
 	}
 }
