@@ -127,14 +127,18 @@ namespace EdgeRings
             //Insert edge in order
             sd3dEdgePointer FoundFirst = null;
 
-            // This assumes f is the first vertex of some edge in the ring; if it is not,
-            // FoundFirst stays null and the call below throws.
+            // The edge that starts at f is taken. When an edge running back against the first edge
+            // reaches f only as its second vertex, that edge is taken instead.
             for (int k = 0; k < WireEdges.Count; k++)
             {
                 if (ReferenceEquals(WireEdges[k].FirstVertex(), f))
                 {
                     FoundFirst = WireEdges[k];
                     break;
+                }
+                if (FoundFirst == null && ReferenceEquals(WireEdges[k].SecondVertex(), f))
+                {
+                    FoundFirst = WireEdges[k];
                 }
             }
 
