@@ -510,7 +510,7 @@ namespace norvoTia.Objects.Solid
 					{
 						// Holes fill the existing HoleList entries in discovery order, so there
 						// must already be an entry for each hole loop found.
-						if (this.HoleList.Count == 0)
+						if (holeIndex >= this.HoleList.Count)
 						{
 							return false;
 						}
