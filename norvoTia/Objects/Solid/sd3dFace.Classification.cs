@@ -458,9 +458,10 @@ namespace norvoTia.Objects.Solid
 			}
 			if (intersectingPointer != null)
 			{
-				// When the owning solid needs repair, the test switches to whether the other solid
-				// contains this face's centroid, taken in the other face's frame.
-				if (this.SourceSolid.needsRepair)
+				// When the owning solid needs repair and the edge use has its other face, the test
+				// switches to whether the other solid contains this face's centroid, taken in the
+				// other face's frame.
+				if (this.SourceSolid.needsRepair && intersectingPointer.hf != null)
 				{
 					Point3DRat[] transformed = this.GetTransformedVertices(otherFace.ForwardMatrix, otherFace.InverseMatrix);
 					Point3DRat center = this.AveragePoint(transformed);
