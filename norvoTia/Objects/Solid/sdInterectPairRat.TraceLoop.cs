@@ -755,6 +755,7 @@ namespace norvoTia.Objects.Solid
 
                                             if (b == false)
                                             {
+                                                brk = true;
                                                 startOver = true;
 
                                                 break;
@@ -762,6 +763,7 @@ namespace norvoTia.Objects.Solid
 
                                             if (HasUnmatchedEdges(right))
                                             {
+                                                brk = true;
                                                 startOver = true;
 
                                                 break;
@@ -775,6 +777,7 @@ namespace norvoTia.Objects.Solid
 
                                             if (b == false)
                                             {
+                                                brk = true;
                                                 startOver = true;
 
                                                 break;
@@ -783,6 +786,7 @@ namespace norvoTia.Objects.Solid
                                             {
                                                 if (HasUnmatchedEdges(right))
                                                 {
+                                                    brk = true;
                                                     startOver = true;
 
                                                     break;
