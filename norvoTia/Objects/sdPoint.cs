@@ -236,8 +236,8 @@ namespace norvoTia.Objects
                 }
             }
 
-            // The collected points are copied into the caller's array from index 0; Allpts must
-            // already hold at least pList.Count entries.
+            // The caller's array is replaced by a new one holding exactly the collected points.
+            Allpts = new Point3D[pList.Count];
             Array.Copy(pList._array, 0, Allpts, 0, pList.Count);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -515,5 +515,25 @@ namespace norvoTia.Tests
 				AssertPoint(Direction(second.BasePoint, At(doc, 100, 250)), Direction(second.BasePoint, second.SecondPoint));
 			});
 		}
+
+		/// <summary>
+		/// "3dorbit" on a drawing with a point drawn as a cross (style 2): the press collects the
+		/// points of every shown entity for the orbit centre, here the four ends of the cross, and
+		/// the drag turns the view.
+		/// </summary>
+		[Fact]
+		public void OrbitTurnsAViewWithACrossPoint()
+		{
+			WithControl(control =>
+			{
+				sdDrawArea doc = control.Document;
+				doc.ActivePointStyle = 2;
+				doc.AddPoint(new Point3D(4, 3, 0));
+
+				doc.SetCommandDrawEx("3dorbit");
+				Drag(control, 200, 150, 260, 120);
+				Assert.NotEqual(1.0, doc.ActiveView.Object16form[0], 3);
+			});
+		}
 	}
 }
