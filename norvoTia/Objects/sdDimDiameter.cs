@@ -75,7 +75,7 @@ namespace norvoTia.Objects
 		}
 		internal virtual string GetMeasurementLabel()
 		{
-			return "AcDbRadialDimension";
+			return "\u00D8";
 		}
 		/// <summary>
 		/// The measurement is the distance between vertices 1 and 2, the two ends of the diameter.

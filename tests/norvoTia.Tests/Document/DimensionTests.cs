@@ -78,5 +78,20 @@ namespace norvoTia.Tests
 				Assert.True(aligned.dimStyleData.TextFill);
 			});
 		}
+
+		// A diameter dimension across a circle of radius 5 with no text override shows the
+		// diameter sign before its measured 10, written in the dimension's own number format.
+		// Precision 0 keeps the layout off the hidden decimal format (string 19324).
+		[Fact]
+		public void DiameterDimensionShowsTheDiameterSignBeforeItsValue()
+		{
+			WithDocument(doc =>
+			{
+				doc.ActiveDimStyle.Precision = 0;
+				sdDimDiameter diameter = doc.AddDimensionDiameter(new Point3D(0, 0, 0), new Point3D(5, 0, 0), 2, "");
+				Assert.Equal(10, diameter.Measurement, 6);
+				Assert.Equal("\u00D8" + diameter.FormatMeasurement(10), diameter.Text.Text);
+			});
+		}
 	}
 }
