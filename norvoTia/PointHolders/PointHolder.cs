@@ -89,7 +89,7 @@ if(IsEffectivelyFrozen())
             {
 
             }
-            else if(selecte is LineHoldObject)
+            else if(selecte is LineHoldObject || selecte is PointHolder)
             {
 
             }

@@ -218,5 +218,24 @@ namespace norvoTia.Tests
 				Assert.Equal(-5, second.Items[0].OffsetY, 6);
 			});
 		}
+
+		// The intersection snap of two points placed through a block insert: their holders are a
+		// pair the pick hands on, and two points cross nowhere.
+		[Fact]
+		public void IntersectionSnapOfTwoPointsInAnInsertFindsNothing()
+		{
+			WithDocument(doc =>
+			{
+				List<sdBase> parts = new List<sdBase> { doc.AddPoint(new Point3D(0, 0, 0)), doc.AddPoint(new Point3D(1, 0, 0)) };
+				sdInsert insert = doc.AddInsert(doc.AddBlock(parts, "points", new Point3D(0, 0, 0), Constants.AddBlockType.retain));
+				insert.Update();
+				System.Collections.ArrayList holders = Member<SceneObjects.ObjectGroups>(insert, "objectGroups").Objects;
+				Assert.Equal(2, holders.Count);
+
+				List<SnapPoint> points = new List<SnapPoint>();
+				(holders[0] as sdBase).AddSnapPoints(holders[1] as sdSelectBase, points);
+				Assert.Empty(points);
+			});
+		}
 	}
 }
