@@ -1238,7 +1238,7 @@ namespace norvoTia.Objects
                 this.editVertexIndices = null;
             }
 
-            // This clears the document's whole object list, not only the preview entities.
+            // This clears the document's list of objects in motion, which holds only this text.
             this.document.Objects.Clear();
 
             this.Regen();
