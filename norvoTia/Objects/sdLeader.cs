@@ -271,8 +271,8 @@ namespace norvoTia.Objects
                 editVertexIndices.Clear();
                 editVertexIndices = null;
             }
-            // Temporary preview objects are disposed of before the document list is cleared, then
-            // the leader is regenerated from its committed vertices.
+            // Temporary preview objects are disposed of before the document's list of objects in
+            // motion is cleared, then the leader is regenerated from its committed vertices.
             document.Objects.Clear();
             Regen();
         }
