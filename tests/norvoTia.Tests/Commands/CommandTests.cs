@@ -443,77 +443,55 @@ namespace norvoTia.Tests
 		}
 
 		/// <summary>
-		/// A drag on the view cube ends when the button is released: the mouse moves after it go
-		/// to the command again, and the ray follows the cursor to the next click. The cube's
-		/// faces are found by colour picking, which picks nothing under the OpenGL stand-in, so
-		/// the press starts from what a press on a face sets up.
+		/// A release on the view cube ends its press: after a drag on the cube, and after a second
+		/// press while the view still turns to the face clicked before, the mouse moves go to the
+		/// command again and the ray follows the cursor to the next click. The cube's faces are
+		/// found by colour picking, which picks nothing under the OpenGL stand-in, so each press
+		/// starts from what a press on a face sets up.
 		/// </summary>
 		[Fact]
-		public void MovesAfterAViewCubeDragGoToTheCommandAgain()
+		public void MovesAfterAViewCubeDragOrAPressDuringATurnGoToTheCommandAgain()
 		{
-			WithControl(control =>
+			foreach (bool duringTurn in new[] { false, true })
 			{
-				sdDrawArea doc = control.Document;
-				doc.ActiveView.Projection = ProjType.Orthographic;
+				WithControl(control =>
+				{
+					sdDrawArea doc = control.Document;
+					doc.ActiveView.Projection = ProjType.Orthographic;
+					if (duringTurn)
+					{
+						// The turn to the top view is played by the frame timer, which runs only
+						// when messages are pumped: it goes on through all of this.
+						doc.AnimateOrient.On = true;
+						doc.SetCommandDrawEx("top");
+						Assert.True(doc.AnimateOrient.AnimateOn);
+					}
 
-				doc.SetCommandDrawEx("ray");
-				Click(control, 100, 150);
-				Click(control, 200, 150);
+					doc.SetCommandDrawEx("ray");
+					Click(control, 100, 150);
+					Click(control, 200, 150);
 
-				sdMouseEventArgs press = new sdMouseEventArgs(ButtonEnum.Left, 1, 360, 40, 0);
-				doc.IsInitialized = true;
-				doc.ViewTransform = ViewNavigation.ROTATE;
-				doc.BeginViewNavigation(press, doc.NavigationMode);
-				doc.naviBox.cursorPoint = new Point2D(press.X, press.Y);
-				doc.Tools[(int)doc.ActiveTool].Initialize(doc);
-				doc.DocInter.DrawArea_MouseMove(control, new sdMouseEventArgs(ButtonEnum.Left, 0, 365, 42, 0));
-				doc.DocInter.DrawArea_MouseUp(control, new sdMouseEventArgs(ButtonEnum.Left, 1, 365, 42, 0));
+					sdMouseEventArgs press = new sdMouseEventArgs(ButtonEnum.Left, 1, 360, 40, 0);
+					doc.IsInitialized = true;
+					doc.ViewTransform = ViewNavigation.ROTATE;
+					doc.BeginViewNavigation(press, doc.NavigationMode);
+					doc.naviBox.cursorPoint = new Point2D(press.X, press.Y);
+					doc.Tools[(int)doc.ActiveTool].Initialize(doc);
+					int releaseX = duringTurn ? 360 : 365;
+					int releaseY = duringTurn ? 40 : 42;
+					if (!duringTurn)
+					{
+						doc.DocInter.DrawArea_MouseMove(control, new sdMouseEventArgs(ButtonEnum.Left, 0, releaseX, releaseY, 0));
+					}
+					doc.DocInter.DrawArea_MouseUp(control, new sdMouseEventArgs(ButtonEnum.Left, 1, releaseX, releaseY, 0));
 
-				Click(control, 100, 250);
-				Escape(control);
-				Assert.Equal(2, doc.Entities.Count);
-				RayObject second = Assert.IsType<RayObject>(doc.Entities[1]);
-				AssertPoint(Direction(second.BasePoint, At(doc, 100, 250)), Direction(second.BasePoint, second.SecondPoint));
-			});
-		}
-
-		/// <summary>
-		/// A second press on the view cube while the view still turns to the face clicked before,
-		/// released before the turn ends: the mouse moves after it go to the command again, and
-		/// the ray follows the cursor to the next click. The press starts from what a press on a
-		/// face sets up, as above.
-		/// </summary>
-		[Fact]
-		public void MovesAfterAViewCubePressDuringATurnGoToTheCommandAgain()
-		{
-			WithControl(control =>
-			{
-				sdDrawArea doc = control.Document;
-				doc.ActiveView.Projection = ProjType.Orthographic;
-				// The turn to the top view is played by the frame timer, which runs only when
-				// messages are pumped: it goes on through all of this.
-				doc.AnimateOrient.On = true;
-				doc.SetCommandDrawEx("top");
-				Assert.True(doc.AnimateOrient.AnimateOn);
-
-				doc.SetCommandDrawEx("ray");
-				Click(control, 100, 150);
-				Click(control, 200, 150);
-
-				sdMouseEventArgs press = new sdMouseEventArgs(ButtonEnum.Left, 1, 360, 40, 0);
-				doc.IsInitialized = true;
-				doc.ViewTransform = ViewNavigation.ROTATE;
-				doc.BeginViewNavigation(press, doc.NavigationMode);
-				doc.naviBox.cursorPoint = new Point2D(press.X, press.Y);
-				doc.Tools[(int)doc.ActiveTool].Initialize(doc);
-				doc.DocInter.DrawArea_MouseUp(control, new sdMouseEventArgs(ButtonEnum.Left, 1, 360, 40, 0));
-
-				Click(control, 100, 250);
-				Escape(control);
-				Assert.Equal(2, doc.Entities.Count);
-				RayObject second = Assert.IsType<RayObject>(doc.Entities[1]);
-				AssertPoint(Direction(second.BasePoint, At(doc, 100, 250)), Direction(second.BasePoint, second.SecondPoint));
-			});
+					Click(control, 100, 250);
+					Escape(control);
+					Assert.Equal(2, doc.Entities.Count);
+					RayObject second = Assert.IsType<RayObject>(doc.Entities[1]);
+					AssertPoint(Direction(second.BasePoint, At(doc, 100, 250)), Direction(second.BasePoint, second.SecondPoint));
+				});
+			}
 		}
 
 		/// <summary>
