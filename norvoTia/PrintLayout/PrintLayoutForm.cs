@@ -718,12 +718,8 @@ namespace PrintLayout
 			
 			// Empty or non-numeric text in a scale box keeps the last value read from it. A drawing
 			// value of zero gives an infinite unitRatio and a zero resolutionScale.
-			double drawingValue;
-			double paperValue;
-			if (!double.TryParse(drawingUnitsTextBox.Text, out drawingValue))
-				drawingValue = drawingUnits;
-			if (!double.TryParse(paperUnitsTextBox.Text, out paperValue))
-				paperValue = paperUnits;
+			double drawingValue = ReadUnits(drawingUnitsTextBox, drawingUnits);
+			double paperValue = ReadUnits(paperUnitsTextBox, paperUnits);
 
             drawingUnits = drawingValue;
             paperUnits = paperValue;
@@ -828,12 +824,8 @@ namespace PrintLayout
 
             double pageResolution = drawControl.PrinterAtt.scale * 72.0 / (maxSide * 25.4);
 			
-			double drawingValue;
-			double paperValue;
-			if (!double.TryParse(drawingUnitsTextBox.Text, out drawingValue))
-				drawingValue = drawingUnits;
-			if (!double.TryParse(paperUnitsTextBox.Text, out paperValue))
-				paperValue = paperUnits;
+			double drawingValue = ReadUnits(drawingUnitsTextBox, drawingUnits);
+			double paperValue = ReadUnits(paperUnitsTextBox, paperUnits);
 
             drawingUnits = drawingValue;
             paperUnits = paperValue;
@@ -1034,12 +1026,8 @@ namespace PrintLayout
             double imageScale = 1;
             double pageResolution = drawControl.PrinterAtt.scale * 72.0 / (maxSide * 25.4);
 			
-			double drawingValue;
-			double paperValue;
-			if (!double.TryParse(drawingUnitsTextBox.Text, out drawingValue))
-				drawingValue = drawingUnits;
-			if (!double.TryParse(paperUnitsTextBox.Text, out paperValue))
-				paperValue = paperUnits;
+			double drawingValue = ReadUnits(drawingUnitsTextBox, drawingUnits);
+			double paperValue = ReadUnits(paperUnitsTextBox, paperUnits);
 
             drawingUnits = drawingValue;
             paperUnits = paperValue;
@@ -1222,6 +1210,16 @@ namespace PrintLayout
                 (int)right, (int)top, (int)bottom);
 
             this.Refresh();
+        }
+
+        /// <summary>
+        /// The number in a scale text box; empty or non-numeric text gives the last value read
+        /// from it.
+        /// </summary>
+        private static double ReadUnits(System.Windows.Forms.TextBox box, double lastValue)
+        {
+            double value;
+            return double.TryParse(box.Text, out value) ? value : lastValue;
         }
 
         private void OnDrawingUnitsTextChanged(object sender, System.EventArgs e)
