@@ -345,20 +345,22 @@ namespace norvoTia.Objects.Solid //norvoTia.Objects.Solid
         {
             // Builds the matrices only on the first call. After that they are reused until
             // ClearMatrices resets them, so a change to Plane2 needs ClearMatrices first.
+            // The face pairs are prepared in parallel, so two tasks may build the same face's
+            // matrices at once: each builds its own matrix, and ForwardMatrix is set only once
+            // the matrix and its inverse are complete.
             if(ForwardMatrix == null)
             {
-                ForwardMatrix= new norvoTia.sdGeometry.sdMatrixRat();
+                norvoTia.sdGeometry.sdMatrixRat matrix= new norvoTia.sdGeometry.sdMatrixRat();
                 bool lockTaken= false;
-                // lock (ForwardMatrix): the object is read once, as a lock statement does, so
-                // another task that sets the field meanwhile cannot make Exit miss it.
-                object lockObject= ForwardMatrix;
+                object lockObject= matrix;
                 System.Threading.Monitor.Enter(lockObject,ref lockTaken);
                 try
                 {
-                    norvoTia.sdGeometry.sdMath.BuildRationalAxisMatrix(GetRationalNormal(),ForwardMatrix);
+                    norvoTia.sdGeometry.sdMath.BuildRationalAxisMatrix(GetRationalNormal(),matrix);
                     // InverseMatrix is the matrix used to map world points into the face frame, as
                     // GetAngleRat and FindNextEdgePointer use it.
-                    InverseMatrix= ForwardMatrix.Inverse();
+                    InverseMatrix= matrix.Inverse();
+                    ForwardMatrix= matrix;
                 }
                 finally
                 {
