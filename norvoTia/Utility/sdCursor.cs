@@ -303,6 +303,8 @@ namespace norvoTia.Utility
 			DrawCursorAt(mapPoint);
 			isCursorDrawn = true;
 			worldPosition = mapPoint;
+			Point3D windowPoint = drawArea.GetWindowPoint(mapPoint);
+			windowPosition = new Point2D(windowPoint.X, windowPoint.Y);
 			drawArea.Renderer.DisableRubberBand();
 			drawArea.UpdateScene();
 		}

@@ -129,5 +129,24 @@ namespace norvoTia.Tests
 				Assert.DoesNotContain(OpenGl.Gl.GL_BLEND, enabled);
 			});
 		}
+
+		/// <summary>
+		/// The cursor shown at the mouse keeps the window position of the point it is drawn at,
+		/// which is where hiding it in a 2D parallel view, or with snap grid off, draws the erasing
+		/// pass.
+		/// </summary>
+		[Fact]
+		public void CursorShownAtTheMouseIsErasedWhereItWasDrawn()
+		{
+			WithDocument(doc =>
+			{
+				norvoTia.Utility.sdCursor cursor = doc.GetCursorObject();
+				cursor.ShowCursorAtMouse(new sdMouseEventArgs(ButtonEnum.none, 0, 60, 40, 0));
+				cursor.ShowCursorAtMouse(new sdMouseEventArgs(ButtonEnum.none, 0, 120, 80, 0));
+				Point3D drawn = doc.GetWindowPoint(cursor.worldPosition);
+				Assert.Equal(drawn.x, cursor.windowPosition.x, 6);
+				Assert.Equal(drawn.y, cursor.windowPosition.y, 6);
+			});
+		}
 	}
 }
