@@ -713,12 +713,13 @@ namespace norvoTia
                 norvoTia.sdGeometry.Point3DList points = new norvoTia.sdGeometry.Point3DList();
             
                 // A cube of half-size box.Length around mid replaces the scene box, so the frustum
-                // is centred on mid whatever the model extent. SetBoundingBox writes into box,
-                // which may be ClipBox itself.
+                // is centred on mid whatever the model extent. The cube goes into a new box, so
+                // neither the scene box nor ClipBox is changed.
                 points.Add(new Point3D(mid.x - box.Length, mid.y - box.Length, mid.z - box.Length));
             
                 points.Add(new Point3D(mid.x + box.Length, mid.y + box.Length, mid.z + box.Length));
             
+                box = new sdBox();
                 box.SetBoundingBox(points);
 
 

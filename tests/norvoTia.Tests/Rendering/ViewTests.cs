@@ -58,5 +58,29 @@ namespace norvoTia.Tests
 				form.Close();
 			});
 		}
+
+		/// <summary>
+		/// Fitting the clipping planes about a midpoint leaves the drawing's bounding box and the
+		/// view's perspective bound box as they were, so doing it again gives the same distance.
+		/// </summary>
+		[Fact]
+		public void ClippingPlanesFittedAboutAMidpointLeaveTheBoxesAlone()
+		{
+			WithDocument(doc =>
+			{
+				doc.AddLine(new Point3D(0, 0, 0), new Point3D(10, 0, 0));
+				norvoTia.View.sdViewport view = doc.ActiveView;
+				view.ReAdjustNearFarClippingPlaneValue(new Point3D(5, 0, 0));
+				AssertPoint(0, 0, 0, doc.BoundingBox.min);
+				AssertPoint(10, 0, 0, doc.BoundingBox.max);
+
+				view.SetPerspectiveBoundBox(new Point3D(0, 0, 0), new Point3D(4, 4, 4));
+				view.ReAdjustNearFarClippingPlaneValue(new Point3D(5, 0, 0));
+				double distance = view.temDist;
+				view.ReAdjustNearFarClippingPlaneValue(new Point3D(5, 0, 0));
+				Assert.Equal(distance, view.temDist, 9);
+				AssertPoint(4, 4, 4, view.ClipBox.max);
+			});
+		}
 	}
 }
