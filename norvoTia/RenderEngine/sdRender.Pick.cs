@@ -87,11 +87,11 @@ namespace norvoTia.RenderEngine
 							//$ 형계의 Pick단위를 선들로 바꾼다.
 							sdPolyline lineTarget = a as sdPolyline;
 							int countLo = lineTarget.VertexList.Count;
-							for (int j = 0; j < countLo; j++)
+							int segmentCount = lineTarget.Closed ? countLo : countLo - 1;
+							for (int j = 0; j < segmentCount; j++)
 							{
-								// The modulo joins the last vertex back to the first, so every
-								// polyline is treated as closed. A polyline with one vertex gives
-								// a single line from that vertex to itself.
+								// Only a closed polyline gets the segment that the modulo joins
+								// from the last vertex back to the first.
 								sdSelectLine aLine = new sdSelectLine(lineTarget.VertexList[j], lineTarget.VertexList[(j + 1) % countLo]);
 								drawArea.DocInter.PickExtra(aLine);
 							}

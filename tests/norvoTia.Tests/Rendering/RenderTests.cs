@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using norvoTia.External.Rendering;
 using norvoTia.Hatch;
@@ -146,6 +147,29 @@ namespace norvoTia.Tests
 				Point3D drawn = doc.GetWindowPoint(cursor.worldPosition);
 				Assert.Equal(drawn.x, cursor.windowPosition.x, 6);
 				Assert.Equal(drawn.y, cursor.windowPosition.y, 6);
+			});
+		}
+
+		/// <summary>
+		/// The colour pick pass registers a polyline as its segments: an open one of three
+		/// vertices as two, a closed one as three, with the segment back to the first vertex.
+		/// </summary>
+		[Fact]
+		public void ColorPickRegistersTheClosingSegmentOnlyForAClosedPolyline()
+		{
+			WithDocument(doc =>
+			{
+				Point3DList points = new Point3DList(new[] { new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0) });
+				doc.AddPolyline(points, false);
+				doc.AddPolyline(points, true);
+				sdRender render = (sdRender)doc.RenderGraphic;
+				render.isPicking = true;
+				render.RenderColorPickPass();
+				List<sdSelectBase> picked = doc.DocInter.ColorSelectionList;
+				Assert.Equal(5, picked.Count);
+				Assert.All(picked, p => Assert.IsType<sdSelectLine>(p));
+				Assert.False(picked.Take(2).Any(p => ((sdSelectLine)p).Endpoints[1].Equal(points[0], 1e-9)));
+				Assert.True(((sdSelectLine)picked[4]).Endpoints[1].Equal(points[0], 1e-9));
 			});
 		}
 	}
