@@ -309,19 +309,21 @@ namespace norvoTia.RenderEngine
 		{			
 			Gl.glEnable(Gl.GL_TEXTURE_2D);
 
-			// Below 1 the quad is alpha-blended with a white color carrying the alpha. Depth
-			// writes are turned off so surfaces drawn later behind it are not hidden. Both
-			// settings are restored after drawing.
+			// Below 1 the quad is alpha-blended: MODULATE multiplies the texture by a white color
+			// carrying the alpha. Depth writes are turned off so surfaces drawn later behind it
+			// are not hidden. Both settings are restored after drawing. At 1 the texture replaces
+			// the current color.
 			if (transParent < 1)
 			{
 				Gl.glEnable(Gl.GL_BLEND);
 				Gl.glDepthMask(Gl.GL_FALSE);
 				Gl.glBlendFunc(Gl.GL_SRC_ALPHA, Gl.GL_ONE_MINUS_SRC_ALPHA);
+				Gl.glTexEnvf(Gl.GL_TEXTURE_ENV, Gl.GL_TEXTURE_ENV_MODE, Gl.GL_MODULATE);
 				Gl.glColor4f(1.0f, 1.0f, 1.0f, transParent);
 			}
 			else
 			{
-				Gl.glTexEnvf(Gl.GL_TEXTURE_ENV, Gl.GL_TEXTURE_ENV_MODE, Gl.GL_MODULATE);
+				Gl.glTexEnvf(Gl.GL_TEXTURE_ENV, Gl.GL_TEXTURE_ENV_MODE, Gl.GL_REPLACE);
 			}
 			Gl.glBindTexture(Gl.GL_TEXTURE_2D, tex);
 			{
