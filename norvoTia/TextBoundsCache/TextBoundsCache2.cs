@@ -76,21 +76,38 @@ namespace TextBoundsCache
         }
 
         /// <summary>
-        /// Once the first extent is stored, every later call returns that entry's box and width,
-        /// whatever text, style or boxOnly is passed. Call ClearAll to force a new measurement.
+        /// Only the fixed reference string measured box-only is cached, one entry per style; any
+        /// other text or boxOnly false is measured on every call. Call ClearAll to force a new
+        /// measurement.
         /// </summary>
         public sdBox GetCachedExtent(sdTextStyle style, string text, out double stringWidth, bool boxOnly)
         {
+            if (text != Strings.StringTable.StringThree || !boxOnly)
+            {
+                return style.MeasureTextBox(text, boxOnly, out stringWidth);
+            }
+            TextBoundsEntries.TextBoundsEntry stord = null;
+            for (int i = 0; i < ExtentEntries.Count; i++)
+            {
+                if (ExtentEntries[i].Style == style)
+                {
+                    stord = ExtentEntries[i];
+                    break;
+                }
+            }
 
-            if (ExtentEntries.Count == 0)
+            if (stord == null)
             {
                 sdBox box = style.MeasureTextBox(text, boxOnly, out stringWidth);
-                ExtentEntries.Add(new TextBoundsEntries.TextBoundsEntry(style, box, stringWidth, 0));
+                stord = new TextBoundsEntries.TextBoundsEntry(style, box, stringWidth, 0);
+                // The entry's constructor does not keep the style, so it is set here for the lookup.
+                stord.Style = style;
+                ExtentEntries.Add(stord);
             }
 
             // This also covers the first call, where the value equals the width just measured.
-            stringWidth = ExtentEntries[0].Extent;
-            return ExtentEntries[0].Box;
+            stringWidth = stord.Extent;
+            return stord.Box;
         }
     }
 }

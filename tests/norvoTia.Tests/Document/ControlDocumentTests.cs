@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Layout;
 using norvoTia.External.External;
+using norvoTia.External.Rendering;
 using norvoTia.Main;
 using norvoTia.Objects;
 using norvoTia.sdGeometry;
@@ -235,6 +236,28 @@ namespace norvoTia.Tests
 				List<SnapPoint> points = new List<SnapPoint>();
 				(holders[0] as sdBase).AddSnapPoints(holders[1] as sdSelectBase, points);
 				Assert.Empty(points);
+			});
+		}
+
+		// The document's text extent cache measures a text or style it has not seen instead of
+		// handing back the box of the first text it measured.
+		[Fact]
+		public void CachedTextExtentIsMeasuredForANewTextOrStyle()
+		{
+			WithDocument(doc =>
+			{
+				sdTextStyle first = doc.TextStyles.FontStyles[0];
+				sdTextStyle wide = doc.TextStyles.Add(new sdFont("Courier New", 10), "Wide", 2.0, 0);
+				double minY;
+				double wWidth = first.MeasureTextBox("WWWW", false, out minY).GetWidth();
+				double iWidth = first.MeasureTextBox("i", false, out minY).GetWidth();
+				double wideWidth = wide.MeasureTextBox("WWWW", false, out minY).GetWidth();
+				Assert.NotEqual(wWidth, iWidth, 6);
+				Assert.NotEqual(wWidth, wideWidth, 6);
+
+				Assert.Equal(wWidth, doc.DrawState.GetCachedExtent(first, "WWWW", out minY, false).GetWidth(), 6);
+				Assert.Equal(iWidth, doc.DrawState.GetCachedExtent(first, "i", out minY, false).GetWidth(), 6);
+				Assert.Equal(wideWidth, doc.DrawState.GetCachedExtent(wide, "WWWW", out minY, false).GetWidth(), 6);
 			});
 		}
 	}
