@@ -37,39 +37,39 @@ namespace TextBoundsCache
         }
 
         /// <summary>
-        /// Looks up a bounding box by text size. Lookup matches on Size alone, so style and width
-        /// play no part in choosing an entry, only in measuring one on a miss.
+        /// Looks up a bounding box by text size, style and width. A box entry keeps the width it
+        /// was measured with in Extent.
         /// </summary>
         public sdBox GetCachedBox(sdTextStyle style, double size, double width)
         {
             sdBox ret;
              
             // On an empty cache the first box is measured and stored here. The loop below then
-            // finds it by the same size.
+            // finds it by the same size, width and style.
             if (BoxEntries.Count == 0)
             {
                 ret = style.GetBoundingBox(Strings.StringTable.StringThree, size, width);                
-                BoxEntries.Add(new TextBoundsEntries.TextBoundsEntry(style, ret, 0, size));
+                BoxEntries.Add(new TextBoundsEntries.TextBoundsEntry(style, ret, width, size) { Style = style });
             }
             TextBoundsEntries.TextBoundsEntry stord = null;
             for (int i = 0; i < BoxEntries.Count; i++)
             {
                 // Exact double equality is used, so sizes such as 2.5 and 2.5000001 get separate
                 // entries.
-                if (BoxEntries[i].Size == size)
+                if (BoxEntries[i].Size == size && BoxEntries[i].Extent == width && BoxEntries[i].Style == style)
                 {
                     stord = BoxEntries[i];
                     break;
                 }
             }
 
-            // On a miss the box is measured once and appended, so a later call with the same size
-            // returns this same stored box.
+            // On a miss the box is measured once and appended, so a later call with the same size,
+            // width and style returns this same stored box.
             if (stord == null)
             {
 
                 ret = style.GetBoundingBox(Strings.StringTable.StringThree, size, width);
-                stord = new TextBoundsEntries.TextBoundsEntry(style, ret, 0, size);
+                stord = new TextBoundsEntries.TextBoundsEntry(style, ret, width, size) { Style = style };
                 BoxEntries.Add(stord);
             }
             return stord.Box;

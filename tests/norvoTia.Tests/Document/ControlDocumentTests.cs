@@ -260,5 +260,24 @@ namespace norvoTia.Tests
 				Assert.Equal(wideWidth, doc.DrawState.GetCachedExtent(wide, "WWWW", out minY, false).GetWidth(), 6);
 			});
 		}
+
+		// The box the stacked text takes its column step from is kept per size, width and style:
+		// twice the width gives a box twice as wide, and another style its own box.
+		[Fact]
+		public void CachedTextBoxIsMeasuredForANewWidthOrStyle()
+		{
+			WithDocument(doc =>
+			{
+				sdTextStyle first = doc.TextStyles.FontStyles[0];
+				sdTextStyle other = doc.TextStyles.Add(new sdFont("Courier New", 10), "Other", 1.0, 0);
+				double narrow = doc.DrawState.GetCachedBox(first, 2, 1).GetWidth();
+				Assert.True(narrow > 0);
+				Assert.Equal(2 * narrow, doc.DrawState.GetCachedBox(first, 2, 2).GetWidth(), 6);
+				doc.DrawState.ClearAll();
+				double otherWidth = doc.DrawState.GetCachedBox(other, 2, 1).GetWidth();
+				Assert.NotEqual(narrow, otherWidth, 6);
+				Assert.Equal(narrow, doc.DrawState.GetCachedBox(first, 2, 1).GetWidth(), 6);
+			});
+		}
 	}
 }
