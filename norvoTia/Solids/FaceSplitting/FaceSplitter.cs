@@ -663,9 +663,10 @@ namespace Solids.FaceSplitting
 				this.Faces[k].AssignEdgeOwners();
 			}
 			List<sd3dEdgePointer> allEdges = new List<sd3dEdgePointer>();
-			// Boundary edges are collected only for union. For the other operations the edge list
-			// stays empty, so no faces are traced.
-			if (operation == BooleanOperation2.Union)
+			// Boundary edges are collected for union and subtraction, so the faces removed below
+			// are traced again from them. For the other operations the edge list stays empty, so
+			// no faces are traced.
+			if (operation == BooleanOperation2.Union || operation == BooleanOperation2.Subtraction)
 			{
 				this.CollectBoundaryEdges(edges, allEdges);
 			}

@@ -366,5 +366,45 @@ namespace norvoTia.Tests
 				Assert.Empty(unique);
 			});
 		}
+
+		/// <summary>
+		/// A box whose top is cut along its diagonal into two coplanar triangles gets one whole
+		/// top back when the two are merged after a subtraction, as after a union, and the
+		/// diagonal leaves the solid.
+		/// </summary>
+		[Fact]
+		public void MergingASplitTopAfterSubtractionGivesTheBoxItsWholeTopBack()
+		{
+			WithDocument(doc =>
+			{
+				sd3dSolid box = doc.CreateSolidBox(new Point3D(0, 0, 0), 10, 10, 10);
+				sd3dFace top = box.Faces.Find(f => f.GetRationalNormal().To3D.z > 0);
+				List<sd3dEdgePointer> p = top.EdgePointers2;
+				sd3dEdge diagonal = new sd3dEdge(p[0].FirstVertex(), p[2].FirstVertex());
+				box.Edges.Add(diagonal);
+				Solids.FaceSplitting.FaceSplitter splitter = new Solids.FaceSplitting.FaceSplitter(top);
+				box.RemoveFace(top);
+				// The halves run p0, p1 and the diagonal back, and p2, p3 and the diagonal forward.
+				for (int h = 0; h < 2; h++)
+				{
+					sd3dFace half = new sd3dFace();
+					half.Plane2.CopyFrom(top.Plane2);
+					for (int i = 2 * h; i < 2 * h + 2; i++)
+					{
+						p[i].GetEdge().RemoveFacePointer(top);
+						half.AddEdgePointer(p[i].GetEdge(), p[i].get_dir());
+						half.VertexList.Add(p[i].FirstVertex());
+					}
+					half.AddEdgePointer(diagonal, h == 1);
+					half.VertexList.Add(p[2 * h + 2 & 3].FirstVertex());
+					box.AddFace(half);
+					splitter.Faces.Add(half);
+				}
+				Assert.True(splitter.ApplyFaceSplit(box, BooleanOperations.BooleanOperation2.Subtraction, new List<sd3dFace>()));
+				Assert.Equal(6, box.Faces.Count);
+				Assert.Equal(4, box.Faces.Find(f => f.GetRationalNormal().To3D.z > 0).EdgePointers2.Count);
+				Assert.DoesNotContain(diagonal, box.Edges);
+			});
+		}
 	}
 }
