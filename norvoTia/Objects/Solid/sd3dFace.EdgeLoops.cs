@@ -670,15 +670,22 @@ namespace norvoTia.Objects.Solid
 					{
 						for (int j = 0; j < rings.Count; j++)
 						{
-							// At the wraparound the first ring is removed and its edge appended
-							// here, so the last and first rings join into one.
+							// At the wraparound the first ring, unless it is this one, is removed and
+							// all its edges appended here, so the last and first rings join into one.
 							if (rings[j].WireEdges.Contains(this.EdgePointers2[i % this.EdgePointers2.Count]))
 							{
-								rings.RemoveAt(j);
+								if (rings[j] != ring)
+								{
+									ring.WireEdges.AddRange(rings[j].WireEdges);
+									rings.RemoveAt(j);
+								}
 								break;
 							}
 						}
-						ring.WireEdges.Add(this.EdgePointers2[i % this.EdgePointers2.Count]);
+						if (i != this.EdgePointers2.Count)
+						{
+							ring.WireEdges.Add(this.EdgePointers2[i]);
+						}
 						continue;
 					}
 				}

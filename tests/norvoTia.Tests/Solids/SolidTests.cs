@@ -406,5 +406,31 @@ namespace norvoTia.Tests
 				Assert.DoesNotContain(diagonal, box.Edges);
 			});
 		}
+
+		/// <summary>
+		/// Collinear edges of a face are joined across the place where its edge list starts: a
+		/// square whose bottom side is held as three edges, the first of them starting mid-side,
+		/// keeps one bottom edge.
+		/// </summary>
+		[Fact]
+		public void CollinearEdgesAcrossTheStartOfTheEdgeListJoinIntoOne()
+		{
+			WithDocument(doc =>
+			{
+				double[,] xy = { { 4, 0 }, { 7, 0 }, { 10, 0 }, { 10, 10 }, { 0, 10 }, { 0, 0 } };
+				sd3dVertex[] v = new sd3dVertex[6];
+				for (int i = 0; i < 6; i++)
+				{
+					v[i] = new sd3dVertex(new Point3DRat(new Point3D(xy[i, 0], xy[i, 1], 0)), null);
+				}
+				sd3dFace face = new sd3dFace();
+				for (int i = 0; i < 6; i++)
+				{
+					face.AddEdgePointer(new sd3dEdge(v[i], v[(i + 1) % 6]), true);
+				}
+				face.GroupCollinearEdges(null);
+				Assert.Equal(4, face.EdgePointers2.Count);
+			});
+		}
 	}
 }
