@@ -49,7 +49,7 @@ namespace TextBoundsCache
             if (BoxEntries.Count == 0)
             {
                 ret = style.GetBoundingBox(Strings.StringTable.StringThree, size, width);                
-                BoxEntries.Add(new TextBoundsEntries.TextBoundsEntry(style, ret, width, size) { Style = style });
+                BoxEntries.Add(new TextBoundsEntries.TextBoundsEntry(style, ret, width, size));
             }
             TextBoundsEntries.TextBoundsEntry stord = null;
             for (int i = 0; i < BoxEntries.Count; i++)
@@ -69,7 +69,7 @@ namespace TextBoundsCache
             {
 
                 ret = style.GetBoundingBox(Strings.StringTable.StringThree, size, width);
-                stord = new TextBoundsEntries.TextBoundsEntry(style, ret, width, size) { Style = style };
+                stord = new TextBoundsEntries.TextBoundsEntry(style, ret, width, size);
                 BoxEntries.Add(stord);
             }
             return stord.Box;
@@ -100,8 +100,6 @@ namespace TextBoundsCache
             {
                 sdBox box = style.MeasureTextBox(text, boxOnly, out stringWidth);
                 stord = new TextBoundsEntries.TextBoundsEntry(style, box, stringWidth, 0);
-                // The entry's constructor does not keep the style, so it is set here for the lookup.
-                stord.Style = style;
                 ExtentEntries.Add(stord);
             }
 

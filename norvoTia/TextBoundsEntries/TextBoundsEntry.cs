@@ -25,6 +25,7 @@ namespace TextBoundsEntries
         public double Size;
         public TextBoundsEntry(sdTextStyle style, sdBox box, double extent, double size)  
         {
+            Style = style;
             Box = box;
             Extent = extent;
             Size = size;
