@@ -856,6 +856,7 @@ namespace norvoTia.View
             Point3DList points = new Point3DList();
             points.Add(leftPoint);
             points.Add(rightPoint);
+            box = new norvoTia.Utility.sdBox();
             box.SetBoundingBox(points, 2);
             double size = box.Length;
             // Two identical points give a zero-size box. Using 10 keeps the distance below from

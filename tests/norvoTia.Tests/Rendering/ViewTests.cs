@@ -80,6 +80,9 @@ namespace norvoTia.Tests
 				view.ReAdjustNearFarClippingPlaneValue(new Point3D(5, 0, 0));
 				Assert.Equal(distance, view.temDist, 9);
 				AssertPoint(4, 4, 4, view.ClipBox.max);
+				view.SetPerspectiveBoundBox(new Point3D(0, 0, 0), new Point3D(0.001, 0.001, 0.001));
+				view.ReAdjustNearFarClippingPlaneValueAfterZoomOrPan();
+				AssertPoint(0.001, 0.001, 0.001, view.ClipBox.max);
 			});
 		}
 	}
