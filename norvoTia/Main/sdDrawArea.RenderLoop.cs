@@ -313,6 +313,7 @@ namespace norvoTia.Main
                 GetCursorObject().DrawCursorAt(worldPoint);
                 GetCursorObject().isCursorDrawn = true;
                 GetCursorObject().worldPosition = worldPoint;
+                GetCursorObject().windowPosition = new Point2D(CursorPosition.x, CursorPosition.y);
             }
             else
             {
@@ -539,6 +540,7 @@ namespace norvoTia.Main
                 GetCursorObject().DrawCursorAt(worldPoint);
                 GetCursorObject().isCursorDrawn = true;
                 GetCursorObject().worldPosition = worldPoint;
+                GetCursorObject().windowPosition = new Point2D(CursorPosition.x, CursorPosition.y);
             }
             else
             {

@@ -147,6 +147,13 @@ namespace norvoTia.Tests
 				Point3D drawn = doc.GetWindowPoint(cursor.worldPosition);
 				Assert.Equal(drawn.x, cursor.windowPosition.x, 6);
 				Assert.Equal(drawn.y, cursor.windowPosition.y, 6);
+
+				doc.userControl.SetCursor(doc.ArrowCursor.cursor);
+				doc.CursorPosition = new Point2D(30, 20);
+				doc.IsCursorMoved = true;
+				doc.RenderScene();
+				Assert.Equal(30, cursor.windowPosition.x, 6);
+				Assert.Equal(20, cursor.windowPosition.y, 6);
 			});
 		}
 
