@@ -13,13 +13,13 @@ namespace norvoTia.sdGeometry
         public Point3DEx Start
         {
             get { return p0; }
-            set { p0 = value; }
+            set { p0 = value; Direction = p1 - p0; }
         }
 
         public Point3DEx End
         {
             get { return p1; }
-            set { p1 = value; }
+            set { p1 = value; Direction = p1 - p0; }
         }
 
         /// <summary>
@@ -109,8 +109,8 @@ namespace norvoTia.sdGeometry
         }
         /// <summary>
         /// t is a ratio along Direction: 0 gives Start, 1 gives End, values outside 0..1 extend
-        /// past the ends. Direction is set only by the constructors and SetLine, so Move leaves it
-        /// unchanged.
+        /// past the ends. Direction is set by the constructors, SetLine and the Start and End
+        /// setters; Move shifts both ends alike and leaves it unchanged.
         /// </summary>
         public Point3DEx GetPoint(decimal t)
         {

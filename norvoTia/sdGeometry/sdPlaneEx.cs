@@ -157,9 +157,8 @@ namespace norvoTia.sdGeometry
             decimal r = ((b * Rotation.Offset) - (c * Offset)) * multi;
             decimal k = ((b * Offset) - (a * Rotation.Offset)) * multi;
 
-            R.Direction = Normal1 * Normal2;
-
             R.Start = (Normal1 * r) + (Normal2 * k);
+            R.Direction = Normal1 * Normal2;
             // End is one direction step past Start, so the line segment has the length of the
             // cross product, not unit length.
             R.End = R.Start + R.Direction;

@@ -226,5 +226,20 @@ namespace norvoTia.Tests
 			Assert.Throws<ArgumentException>(() => unique.AddRange(new Polygons(new[] { poly, poly })));
 			Assert.Empty(unique);
 		}
+
+		// Ends set one at a time move the direction with them, so points, ratios and distances
+		// follow the new segment.
+		[Fact]
+		public void Line3DExWorksFromEndsSetThroughStartAndEnd()
+		{
+			Line3DEx line = new Line3DEx(new Point3DEx(0, 0, 0), new Point3DEx(1, 0, 0));
+			line.Start = new Point3DEx(2, 0, 0);
+			line.End = new Point3DEx(2, 4, 0);
+			Point3DEx mid = line.GetPoint(0.5m);
+			Assert.Equal(2m, mid.x);
+			Assert.Equal(2m, mid.y);
+			Assert.Equal(0.25m, line.GetIpos(new Point3DEx(7, 1, 0)));
+			Assert.Equal(5.0, (double)line.distance(new Point3DEx(7, 1, 0)), 9);
+		}
 	}
 }
