@@ -4650,7 +4650,7 @@ namespace norvoTia.sdGeometry
             }
             if (discriminant == 0.0)
             {
-                Point3D tangentPoint = new Point3D(quadB, 0.0, 0.0);
+                Point3D tangentPoint = new Point3D(-quadB / (2.0 * quadA), 0.0, 0.0);
                 tangentPoint.y = (slope * tangentPoint.x) + intercept;
                 points.Add(tangentPoint);
                 return true;

@@ -241,5 +241,15 @@ namespace norvoTia.Tests
 			Assert.Equal(0.25m, line.GetIpos(new Point3DEx(7, 1, 0)));
 			Assert.Equal(5.0, (double)line.distance(new Point3DEx(7, 1, 0)), 9);
 		}
+
+		// y = x + 5 touches x*x/9 + y*y/16 = 1 at (-1.8, 3.2) only.
+		[Fact]
+		public void LineTangentToAnEllipseMeetsItAtTheTouchingPoint()
+		{
+			Point3DList points = new Point3DList();
+			Assert.True(sdMath.LineCircleIntersectionPoints2D(new Point3D(0, 5, 0), new Point3D(1, 6, 0), new Point3D(0, 0, 0), 3, 4, points));
+			Assert.Equal(1, points.Count);
+			AssertPoint(-1.8, 3.2, 0, points[0]);
+		}
 	}
 }
