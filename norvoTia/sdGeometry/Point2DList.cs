@@ -93,14 +93,14 @@ namespace norvoTia.sdGeometry {
         }
 
         /// <summary>
-        /// Rejects a destination index equal to the array length even when the list is empty, so
-        /// copying an empty list into an empty array throws.
+        /// Accepts a destination index equal to the array length, so copying an empty list into an
+        /// empty array succeeds; a list with items is then refused for want of room.
         /// </summary>
         void CheckCopyToArguments(Array array, int arrayIndex) {
             if (array == null) throw new ArgumentNullException(nameof(array));
             if (array.Rank > 1) throw new ArgumentException("Array is multi-dimensional", nameof(array));
             if (arrayIndex < 0) throw new ArgumentOutOfRangeException(nameof(arrayIndex), arrayIndex, "Array index is less than zero");
-            if (arrayIndex >= array.Length) throw new ArgumentException("Array index is equal to, or larger than the length of the array", nameof(arrayIndex));
+            if (arrayIndex > array.Length) throw new ArgumentException("Array index is larger than the length of the array", nameof(arrayIndex));
             if (_size > (array.Length - arrayIndex)) throw new ArgumentException("This collection contains more items than there is space for in the array when the specified array is specified", nameof(array));
         }
 

@@ -1813,9 +1813,9 @@ public partial class Polygons: IPolygonList, IPolygonCollection, IList, ICollect
 			throw new System.ArgumentException(Resources.StringTable.GetString2(1360), Resources.StringTable.GetString2(790));
 		if (arrayIndex < 0)
 			throw new System.ArgumentOutOfRangeException(Resources.StringTable.GetString2(1436), arrayIndex, Resources.StringTable.GetString2(706));
-		// This check also applies when the list is empty, so copying an empty list into a
-		// zero-length array, or at its end, throws.
-		if (arrayIndex >= array.Length)
+		// arrayIndex may equal the array length, so an empty list copies into a zero-length
+		// array, or at its end; a list with items is then refused by the room check below.
+		if (arrayIndex > array.Length)
 			throw new System.ArgumentException(Resources.StringTable.GetString2(1460), Resources.StringTable.GetString2(1436));
 		// The check is written as a subtraction so that arrayIndex plus Count cannot overflow.
 		if (m_Count > array.Length - arrayIndex)

@@ -612,11 +612,11 @@ namespace norvoTia.sdGeometry
             {
                 throw new ArgumentOutOfRangeException("arrayIndex", arrayIndex, "Expect positive number.");
             }
-            // An empty destination is rejected even when the list is empty, because arrayIndex
-            // must be a valid slot.
-            if (arrayIndex >= array.Length)
+            // arrayIndex may equal the array length, so an empty list copies into an empty
+            // array; a list with items is then refused by the room check below.
+            if (arrayIndex > array.Length)
             {
-                throw new ArgumentException("Expect arrayIndex less than array length.", "arrayIndex");
+                throw new ArgumentException("Expect arrayIndex not greater than array length.", "arrayIndex");
             }
             // Room is needed for all Count items starting at arrayIndex. For example, a length of
             // 10 with index 7 fits at most 3 items.

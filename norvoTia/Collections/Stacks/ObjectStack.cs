@@ -297,7 +297,7 @@ namespace Collections.Stacks
 			{
 				throw new ArgumentOutOfRangeException(Resources.StringTable.GetString2(1436), index, Resources.StringTable.GetString2(706));
 			}
-			if (index >= array.Length)
+			if (index > array.Length)
 			{
 				throw new ArgumentException(Resources.StringTable.GetString2(1460), Resources.StringTable.GetString2(1436));
 			}

@@ -725,7 +725,7 @@ namespace norvoTia.SymbolTable.Collections
             {
                 throw new ArgumentOutOfRangeException("arrayIndex", arrayIndex, "arrayIndex must be non-negative.");
             }
-            if(arrayIndex >= array.Length)
+            if(arrayIndex > array.Length)
             {
                 throw new ArgumentException("arrayIndex must be within the bounds of the List.", "arrayIndex");
             }

@@ -251,5 +251,21 @@ namespace norvoTia.Tests
 			Assert.Equal(1, points.Count);
 			AssertPoint(-1.8, 3.2, 0, points[0]);
 		}
+
+		// An empty list copies into an empty array, through each list's own CopyTo and through
+		// ICollection.
+		[Fact]
+		public void EmptyListsCopyIntoAnEmptyArray()
+		{
+			new norvoTia.SymbolTable.Collections.VertexL().CopyTo(new norvoTia.MeshIndex.sdVertex[0]);
+			((System.Collections.ICollection)new norvoTia.SymbolTable.Collections.VertexL()).CopyTo(new norvoTia.MeshIndex.sdVertex[0], 0);
+			new Point2DList().CopyTo(new Point2D[0], 0);
+			new Polygons().CopyTo(new Polygon[0], 0);
+			new PolygonsRat().CopyTo(new PolygonRat[0], 0);
+			new Collections.Stacks.ObjectStack().CopyTo(new UndoCore.UndoableAction[0], 0);
+			// A list with items still needs room for them.
+			Point2DList one = new Point2DList(new[] { new Point2D(1, 2) });
+			Assert.Throws<ArgumentException>(() => one.CopyTo(new Point2D[1], 1));
+		}
 	}
 }
