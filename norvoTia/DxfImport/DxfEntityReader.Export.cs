@@ -281,6 +281,10 @@ namespace DxfImport
             {
                 new BugLogger(exception);
             }
+            finally
+            {
+                writer.Close();
+            }
         }
 
         /// <summary>

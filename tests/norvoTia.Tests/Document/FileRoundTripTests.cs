@@ -277,5 +277,35 @@ namespace norvoTia.Tests
 				File.Delete("35202");
 			}
 		}
+
+		/// <summary>
+		/// A DXF export that fails part way still closes its file, so the file opens for writing
+		/// again: here the layer table fails, its layer 3172 purged after RemoveAll. The reader is
+		/// made without its constructor, whose number format refuses the stand-in's strings as
+		/// digits.
+		/// </summary>
+		[Fact]
+		public void DxfExportThatFailsClosesItsFile()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".dxf");
+			try
+			{
+				WithDocument(doc =>
+				{
+					doc.Layers.RemoveAll();
+					doc.Layers.Purge();
+					DxfImport.DxfEntityReader reader = (DxfImport.DxfEntityReader)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DxfImport.DxfEntityReader));
+					reader.ExportHelperOwners = new System.Collections.Hashtable();
+					reader.ExportDrawing(path, doc, norvoTia.DXF.DXFVersion.ver2000);
+					using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+					{
+					}
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
 	}
 }
