@@ -27,14 +27,14 @@ namespace App.MeshExport
             // The header template must come first; everything below is written after it in a fixed
             // order.
             WriteHeader( writer );
-            // Counts both polyfaces and 3D solids, and the same count is repeated into each of the
-            // declaration lines below.
+            // Counts the polyfaces, the only objects written below, and the same count is repeated
+            // into each of the declaration lines below.
             int solidCount;
             solidCount = 0;
             int index;
             for( index = 0; index < objects.Count; index++ )
             {
-                if( objects[ index ] is norvoTia.Objects.sdPolyface || objects[ index ] is norvoTia.Objects.Solid.sd3dSolid )
+                if( objects[ index ] is norvoTia.Objects.sdPolyface )
                 {
                     solidCount++;
                 }

@@ -307,5 +307,35 @@ namespace norvoTia.Tests
 				File.Delete(path);
 			}
 		}
+
+		/// <summary>
+		/// Mesh text declares as many meshes as it writes: a sphere is written, a solid box beside
+		/// it is not, so the count is one (templates and markers as in the test above).
+		/// </summary>
+		[Fact]
+		public void MeshTextDeclaresOnlyTheMeshesItWrites()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
+			try
+			{
+				File.WriteAllText("35180", "first line, left out\n");
+				File.WriteAllText("35202", "");
+				WithDocument(doc =>
+				{
+					doc.AddSphere(new Point3D(20, 0, 0), 5, null, 360);
+					doc.AddSolidBox(new Point3D(0, 0, 0), 10, 8, 6);
+					doc.SaveObjects(path);
+				});
+				string[] lines = File.ReadAllLines(path);
+				Assert.Equal(1, lines.Count(line => line == "28978"));
+				Assert.Contains("28018" + 1 + "22328", lines);
+			}
+			finally
+			{
+				File.Delete(path);
+				File.Delete("35180");
+				File.Delete("35202");
+			}
+		}
 	}
 }
