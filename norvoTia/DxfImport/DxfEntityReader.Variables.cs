@@ -395,7 +395,7 @@ namespace DxfImport
 				MetinSatiri = ReadCleanLine(reader);
 				MetinSatiri = ReadCleanLine(reader);
 				int value = ParseInt(MetinSatiri);
-				SecondaryDimStyle.DimLine1 = value == 1 ? false : true;
+				SecondaryDimStyle.DimLine2 = value == 1 ? false : true;
 				return true;
 			}
 			else
