@@ -172,6 +172,7 @@ namespace norvoTia.SymbolTable
 				}
 				else
 				{
+					this.lineType = new sdLineType(this);
 					this.lineTypeName = value;
 					int index = drawArea.LineTypes.IndexOfName(value);
 
@@ -184,7 +185,7 @@ namespace norvoTia.SymbolTable
 					else
 					{
 						this.lineTypeName = this.lineType.Name;
-						sdLineType found = drawArea.LineTypes.LineTypeList[index];
+						sdLineType found = drawArea.LineTypes.Find(this.lineTypeName);
 						this.lineType.CopyFrom(found);
 					}
 					this.ApplyLayerLineType(this.lineType);

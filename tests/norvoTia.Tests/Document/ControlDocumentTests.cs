@@ -279,5 +279,25 @@ namespace norvoTia.Tests
 				Assert.Equal(narrow, doc.DrawState.GetCachedBox(first, 2, 1).GetWidth(), 6);
 			});
 		}
+
+		/// <summary>
+		/// A layer whose line type was set to none takes a line type by name again: a known name
+		/// gives that line type, an unknown one the line type a new layer starts with, the drawing's
+		/// first.
+		/// </summary>
+		[Fact]
+		public void LayerWithoutALineTypeTakesOneByName()
+		{
+			WithDocument(doc =>
+			{
+				sdLayer layer = doc.Layers.Add("dashed");
+				layer.LineType = null;
+				layer.LineTypeStr = "ACAD_ISO02W100";
+				Assert.Equal("ACAD_ISO02W100", layer.LineTypeStr);
+				layer.LineType = null;
+				layer.LineTypeStr = "no such line type";
+				Assert.Equal(doc.LineTypes.LineTypeList[0].Name, layer.LineTypeStr);
+			});
+		}
 	}
 }
