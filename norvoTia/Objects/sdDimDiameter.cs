@@ -2209,7 +2209,7 @@ namespace norvoTia.Objects
 		}
 		internal virtual int GetExtraFlags()
 		{
-			return 4;
+			return 3;
 		}
 		internal override void WriteDxfBody(StreamWriter sw, DxfWriter dw)
 		{
@@ -2248,7 +2248,7 @@ namespace norvoTia.Objects
 			dw.WriteDoubleValue(21, array[2].Y);
 			dw.WriteDoubleValue(31, array[2].Z);
 			// A flag value of 32 is added when the dimension references a block, together with the
-			// subclass's own type flags, which are 4 here.
+			// subclass's own type flags, which are 3 (diameter) here.
 			int dimFlags = 0;
 			if (this.blockName != "")
 			{

@@ -93,5 +93,28 @@ namespace norvoTia.Tests
 				Assert.Equal("\u00D8" + diameter.FormatMeasurement(10), diameter.Text.Text);
 			});
 		}
+
+		// A diameter dimension written as a DXF entity carries type 3 (diameter) in its group 70
+		// flags, so a reader takes it for a diameter and not for a radius (type 4). Bit 32 only
+		// marks a dimension with its own block. (The entity is written on its own: the whole-file
+		// writer cannot set up its number format in the test run.)
+		[Fact]
+		public void DiameterDimensionIsWrittenToDxfAsADiameter()
+		{
+			WithDocument(doc =>
+			{
+				doc.ActiveDimStyle.Precision = 0;
+				sdDimDiameter diameter = doc.AddDimensionDiameter(new Point3D(0, 0, 0), new Point3D(5, 0, 0), 2, "");
+				var stream = new System.IO.MemoryStream();
+				var sw = new System.IO.StreamWriter(stream);
+				var dw = new Export.DxfWriter(sw, DxfImport.DxfEntityReader.DxfVersion2000);
+				diameter.WriteDxfBody(sw, dw);
+				sw.Flush();
+				string[] lines = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split('\n');
+				int i = System.Array.FindIndex(lines, l => l.Trim() == "AcDbDimension");
+				i = System.Array.FindIndex(lines, i, l => l.Trim() == dw.GroupCodePrefix + "70");
+				Assert.Equal(3, int.Parse(lines[i + 1].Trim()) & ~32);
+			});
+		}
 	}
 }
