@@ -2205,7 +2205,7 @@ namespace norvoTia.Objects
 		}
 		internal virtual string GetSubclassMarker()
 		{
-			return "DIMENSION";
+			return "AcDbDiametricDimension";
 		}
 		internal virtual int GetExtraFlags()
 		{

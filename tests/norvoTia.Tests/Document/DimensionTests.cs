@@ -96,7 +96,8 @@ namespace norvoTia.Tests
 
 		// A diameter dimension written as a DXF entity carries type 3 (diameter) in its group 70
 		// flags, so a reader takes it for a diameter and not for a radius (type 4). Bit 32 only
-		// marks a dimension with its own block. (The entity is written on its own: the whole-file
+		// marks a dimension with its own block. The diameter's own groups follow the diametric
+		// subclass marker. (The entity is written on its own: the whole-file
 		// writer cannot set up its number format in the test run.)
 		[Fact]
 		public void DiameterDimensionIsWrittenToDxfAsADiameter()
@@ -114,6 +115,7 @@ namespace norvoTia.Tests
 				int i = System.Array.FindIndex(lines, l => l.Trim() == "AcDbDimension");
 				i = System.Array.FindIndex(lines, i, l => l.Trim() == dw.GroupCodePrefix + "70");
 				Assert.Equal(3, int.Parse(lines[i + 1].Trim()) & ~32);
+				Assert.Contains(lines, l => l.Trim() == "AcDbDiametricDimension");
 			});
 		}
 	}
