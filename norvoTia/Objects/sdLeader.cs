@@ -919,10 +919,8 @@ namespace norvoTia.Objects
                 // the number of 10/20/30 triples emitted by the loop below.
                 dw.WriteIntValue(76, dimLinePoints.Length);
                 // The second-to-last point is changed only for the export and is restored from
-                // endPts after the loop, so the in-memory polyline is left as it was. endPts holds
-                // the last point, not the second-to-last, so the restore writes the endpoint into
-                // that slot.
-                Point3D endPts = dimLinePoints[dimLinePoints.Length - 1];
+                // endPts after the loop, so the in-memory polyline is left as it was.
+                Point3D endPts = dimLinePoints[dimLinePoints.Length - 2];
                 dimLinePoints[dimLinePoints.Length - 2].x = dimLinePoints[dimLinePoints.Length - 2].x - 2;
                 if (dimLinePoints.Length >= 2)
                 {

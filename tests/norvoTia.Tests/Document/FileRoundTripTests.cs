@@ -337,5 +337,29 @@ namespace norvoTia.Tests
 				File.Delete("35202");
 			}
 		}
+
+		/// <summary>
+		/// A leader written as a DXF entity keeps the shape it is drawn with: the point moved only
+		/// for the export is put back. A fourth point added to a three-point leader fills its last
+		/// display slot, so the slot before it differs from the end. (The entity is written on its
+		/// own: the whole-file writer cannot set up its number format in the test run.)
+		/// </summary>
+		[Fact]
+		public void LeaderWrittenToDxfKeepsItsShape()
+		{
+			WithDocument(doc =>
+			{
+				sdLeader leader = doc.AddLeader(new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0));
+				leader.VertexList.Add(new Point3D(20, 10, 0));
+				leader.RegenAll();
+				Point3D[] shown = (Point3D[])leader.dimLinePoints.Clone();
+				var sw = new StreamWriter(new MemoryStream());
+				leader.WriteDxfBody(sw, new Export.DxfWriter(sw, DxfImport.DxfEntityReader.DxfVersion2000));
+				for (int i = 0; i < shown.Length; i++)
+				{
+					AssertPoint(shown[i], leader.dimLinePoints[i]);
+				}
+			});
+		}
 	}
 }
