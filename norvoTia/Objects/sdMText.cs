@@ -585,10 +585,11 @@ namespace norvoTia.Objects
             {
                 if (mt.TextObject != null)
                 {
-                    // Each segment's own sdText is transformed in place, so calling this more than
-                    // once applies the matrix again.
-                    mt.TextObject.ApplyMatrix(m1);
-                    contexts.Add(mt.TextObject);
+                    // The matrix is applied to a copy of each segment's sdText, so the layout's own
+                    // texts stay in layout space.
+                    var worldText = mt.TextObject.Clone() as sdText;
+                    worldText.ApplyMatrix(m1);
+                    contexts.Add(worldText);
                 }
             }
 

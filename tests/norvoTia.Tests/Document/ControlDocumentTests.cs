@@ -299,5 +299,21 @@ namespace norvoTia.Tests
 				Assert.Equal(doc.LineTypes.LineTypeList[0].Name, layer.LineTypeStr);
 			});
 		}
+
+		// GetAllTexts hands back the texts placed in the drawing, and asking again gives the same
+		// places: the MText's own segment texts stay where the layout put them.
+		[Fact]
+		public void MTextGivesTheSameTextPlacesEachTimeItIsAsked()
+		{
+			WithDocument(doc =>
+			{
+				sdMText mtext = doc.AddMText("AB", new Point3D(10, 5, 0), 3);
+				Point3D[] underlines;
+				Point3D first = mtext.GetAllTexts(out underlines)[0].VertexList[0];
+				Point3D second = mtext.GetAllTexts(out underlines)[0].VertexList[0];
+				AssertPoint(first, second);
+				Assert.False(first.Equal(((Layers2.MTextNode)mtext.TextLayout.Segments[0]).TextObject.VertexList[0]));
+			});
+		}
 	}
 }
