@@ -89,8 +89,8 @@ namespace norvoTia.Objects
 
 			sdGeo.Point3D savePt = point;
 			// The shift is computed from the new point and then applied to the four ocsPoints and
-			// to every vertex, so the whole entity moves rather than a single vertex. Shifts of
-			// length 0.001 or less are ignored.
+			// to every vertex, so the whole entity moves rather than a single vertex. With a shift
+			// of length 0.001 or less, the vertex takes the point as is.
 			sdGeo.Point3D pt3 = GetOcsOffset(newPt);
 			double len = pt3.Length();
 			if (len > 1.0e-3)
@@ -109,13 +109,12 @@ namespace norvoTia.Objects
 			}
 			else
 			{
-				newPt = savePt;
-
 				// A NaN target stops here before Regen and NotifyChanged run.
 				if (savePt.IsNaN())
 				{
 					return;
 				}
+				VertexList[vertexNum] = savePt;
 			}
 			Regen();
 			NotifyChanged();

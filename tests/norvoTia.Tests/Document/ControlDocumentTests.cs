@@ -315,5 +315,24 @@ namespace norvoTia.Tests
 				Assert.False(first.Equal(((Layers2.MTextNode)mtext.TextLayout.Segments[0]).TextObject.VertexList[0]));
 			});
 		}
+
+		// A multiline vertex set to a point in the multiline's own plane goes to that point, and
+		// the other vertices stay where they were.
+		[Fact]
+		public void MlineVertexSetInItsPlaneMovesToThePoint()
+		{
+			WithDocument(doc =>
+			{
+				sdMline mline = doc.AddMline();
+				mline.AddVertex(new Point3D(0, 0, 0));
+				mline.AddVertex(new Point3D(10, 0, 0));
+				mline.AddVertex(new Point3D(10, 10, 0));
+				mline.Regen();
+				mline.SetWorldVertex(1, new Point3D(12, 3, 0));
+				AssertPoint(0, 0, 0, mline.VertexList[0]);
+				AssertPoint(12, 3, 0, mline.VertexList[1]);
+				AssertPoint(10, 10, 0, mline.VertexList[2]);
+			});
+		}
 	}
 }
