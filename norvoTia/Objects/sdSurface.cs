@@ -1007,10 +1007,11 @@ namespace norvoTia.Objects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Serialize(BinaryWriter writer)
 		{
-			// Tag, then format version 2, then base data, then control counts and orders as 16-bit
-			// values, then the closed flag. Values above short range are truncated.
+			// Tag, then format version 3, then base data, then control counts and orders as 16-bit
+			// values (values above short range are truncated), then the closed flag, then the
+			// column and row counts.
 			writer.Write(Resources.StringTable.GetString2(22014));
-			int value = 2;
+			int value = 3;
 			writer.Write(value);
 			base.Serialize(writer);
 			writer.Write((short)this.ControlCountU);
@@ -1018,11 +1019,14 @@ namespace norvoTia.Objects
 			writer.Write((short)this.OrderU);
 			writer.Write((short)this.OrderV);
 			writer.Write(this.ClosedFlag);
+			writer.Write(this.ColumnCount);
+			writer.Write(this.RowCount);
 		}
 
 		/// <summary>
-		/// Versions 1 and 2 are read, and any other version throws. Version 1 files have no closed
-		/// flag, so the field keeps its current value.
+		/// Versions 1 to 3 are read, and any other version throws. Version 1 files have no closed
+		/// flag, so the field keeps its current value; versions 1 and 2 have no column and row
+		/// counts, so those keep theirs.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Deserialize(BinaryReader reader)
@@ -1036,10 +1040,21 @@ namespace norvoTia.Objects
 			case 2:
 				this.ReadVersion2(reader);
 				break;
+			case 3:
+				this.ReadVersion3(reader);
+				break;
 			default:
 				throw new Exception(Resources.StringTable.GetString2(16));
 			}
 			this.RegenSurfaceFaceVertex();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void ReadVersion3(BinaryReader a)
+		{
+			this.ReadVersion2(a);
+			this.ColumnCount = a.ReadInt32();
+			this.RowCount = a.ReadInt32();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -361,5 +361,44 @@ namespace norvoTia.Tests
 				}
 			});
 		}
+
+		/// <summary>
+		/// A surface with its own column and row counts opens with them, so it is evaluated at
+		/// the same points as before it was saved.
+		/// </summary>
+		[Fact]
+		public void SurfaceKeepsItsColumnsAndRowsThroughWriteFile()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
+			try
+			{
+				int sampleCount = 0;
+				WithDocument(doc =>
+				{
+					Point3DList grid = new Point3DList();
+					for (int i = 0; i < 16; i++)
+					{
+						grid.Add(new Point3D(i / 4 * 10, i % 4 * 10, (i * 7) % 5));
+					}
+					sdSurface surface = doc.AddRationalBSurface(4, 4, grid, false);
+					surface.Columns = 6;
+					surface.Rows = 8;
+					sampleCount = surface.Polyface.VertexList.Count;
+					doc.WriteFile(path);
+				});
+				WithDocument(doc =>
+				{
+					Assert.True(doc.OpenFile(path));
+					sdSurface surface = Assert.Single(doc.Entities.OfType<sdSurface>());
+					Assert.Equal(6, surface.Columns);
+					Assert.Equal(8, surface.Rows);
+					Assert.Equal(sampleCount, surface.Polyface.VertexList.Count);
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
 	}
 }
