@@ -376,6 +376,25 @@ namespace norvoTia.Tests
 		}
 
 		/// <summary>
+		/// Runs the command in a 2D parallel view: clicks at (100, 150) and (200, 150), Shift,
+		/// a click at (100, 250) and Escape, which leave two entities.
+		/// </summary>
+		private static sdDrawArea DrawTwoWithAShiftBetween(norvoTiaCtrl control, string command)
+		{
+			sdDrawArea doc = control.Document;
+			doc.ActiveView.Projection = ProjType.Orthographic;
+
+			doc.SetCommandDrawEx(command);
+			Click(control, 100, 150);
+			Click(control, 200, 150);
+			doc.DocInter.DrawArea_KeyDown(control, new sdKeyEventArgs(16));
+			Click(control, 100, 250);
+			Escape(control);
+			Assert.Equal(2, doc.Entities.Count);
+			return doc;
+		}
+
+		/// <summary>
 		/// "ray": the first click sets the base point, and each later click keeps the ray that
 		/// follows the cursor. A key other than Escape (here Shift) leaves the command as it is:
 		/// the next ray still follows the cursor to the next click.
@@ -385,16 +404,7 @@ namespace norvoTia.Tests
 		{
 			WithControl(control =>
 			{
-				sdDrawArea doc = control.Document;
-				doc.ActiveView.Projection = ProjType.Orthographic;
-
-				doc.SetCommandDrawEx("ray");
-				Click(control, 100, 150);
-				Click(control, 200, 150);
-				doc.DocInter.DrawArea_KeyDown(control, new sdKeyEventArgs(16));
-				Click(control, 100, 250);
-				Escape(control);
-				Assert.Equal(2, doc.Entities.Count);
+				sdDrawArea doc = DrawTwoWithAShiftBetween(control, "ray");
 				Point3D basePoint = At(doc, 100, 150);
 				RayObject first = Assert.IsType<RayObject>(doc.Entities[0]);
 				RayObject second = Assert.IsType<RayObject>(doc.Entities[1]);
@@ -414,16 +424,7 @@ namespace norvoTia.Tests
 		{
 			WithControl(control =>
 			{
-				sdDrawArea doc = control.Document;
-				doc.ActiveView.Projection = ProjType.Orthographic;
-
-				doc.SetCommandDrawEx("xline");
-				Click(control, 100, 150);
-				Click(control, 200, 150);
-				doc.DocInter.DrawArea_KeyDown(control, new sdKeyEventArgs(16));
-				Click(control, 100, 250);
-				Escape(control);
-				Assert.Equal(2, doc.Entities.Count);
+				sdDrawArea doc = DrawTwoWithAShiftBetween(control, "xline");
 				Point3D basePoint = At(doc, 100, 150);
 				sdConstructionLine first = Assert.IsType<sdConstructionLine>(doc.Entities[0]);
 				sdConstructionLine second = Assert.IsType<sdConstructionLine>(doc.Entities[1]);

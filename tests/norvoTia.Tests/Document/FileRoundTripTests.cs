@@ -231,15 +231,11 @@ namespace norvoTia.Tests
 		}
 
 		/// <summary>
-		/// Meshes saved as mesh text write one normal for each position, as many as colours: a
-		/// revolved cylinder of 24 sides, whose vertices lie between faces within the mesh's edge
-		/// angle of each other, and a sphere whose vertex normals were never worked out. Under
-		/// the stand-in a hidden string is its own number: the templates are the files 35180 and
-		/// 35202 beside the tests, and each block of values runs from its opening line to the
-		/// line 22458.
+		/// The lines of the mesh text that the drawing built by build saves. Under the stand-in a
+		/// hidden string is its own number: the templates are the files 35180 and 35202 beside
+		/// the tests.
 		/// </summary>
-		[Fact]
-		public void MeshTextWritesOneNormalForEachPosition()
+		private static string[] SaveMeshText(Action<sdDrawArea> build)
 		{
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
 			try
@@ -248,27 +244,10 @@ namespace norvoTia.Tests
 				File.WriteAllText("35202", "");
 				WithDocument(doc =>
 				{
-					Point3DList profile = new Point3DList();
-					profile.Add(new Point3D(5, 0, 0));
-					profile.Add(new Point3D(5, 0, 10));
-					doc.AddRevolveSurface(new Point3D(0, 0, 0), new Point3D(0, 0, 1), 360, profile, 24);
-					doc.AddSphere(new Point3D(20, 0, 0), 5, null, 360);
+					build(doc);
 					doc.SaveObjects(path);
 				});
-				string[] lines = File.ReadAllLines(path);
-				Func<string, int> valuesAfter = opening =>
-				{
-					int count = 0;
-					for (int i = Array.IndexOf(lines, opening); i >= 0; i = Array.IndexOf(lines, opening, i + 1))
-					{
-						count += Array.IndexOf(lines, "22458", i) - i - 1;
-					}
-					return count;
-				};
-				int positions = valuesAfter("28978");
-				Assert.True(positions > 0);
-				Assert.Equal(positions, valuesAfter("29390"));
-				Assert.Equal(positions, valuesAfter("29760"));
+				return File.ReadAllLines(path);
 			}
 			finally
 			{
@@ -276,6 +255,38 @@ namespace norvoTia.Tests
 				File.Delete("35180");
 				File.Delete("35202");
 			}
+		}
+
+		/// <summary>
+		/// Meshes saved as mesh text write one normal for each position, as many as colours: a
+		/// revolved cylinder of 24 sides, whose vertices lie between faces within the mesh's edge
+		/// angle of each other, and a sphere whose vertex normals were never worked out. Under
+		/// the stand-in each block of values runs from its opening line to the line 22458.
+		/// </summary>
+		[Fact]
+		public void MeshTextWritesOneNormalForEachPosition()
+		{
+			string[] lines = SaveMeshText(doc =>
+			{
+				Point3DList profile = new Point3DList();
+				profile.Add(new Point3D(5, 0, 0));
+				profile.Add(new Point3D(5, 0, 10));
+				doc.AddRevolveSurface(new Point3D(0, 0, 0), new Point3D(0, 0, 1), 360, profile, 24);
+				doc.AddSphere(new Point3D(20, 0, 0), 5, null, 360);
+			});
+			Func<string, int> valuesAfter = opening =>
+			{
+				int count = 0;
+				for (int i = Array.IndexOf(lines, opening); i >= 0; i = Array.IndexOf(lines, opening, i + 1))
+				{
+					count += Array.IndexOf(lines, "22458", i) - i - 1;
+				}
+				return count;
+			};
+			int positions = valuesAfter("28978");
+			Assert.True(positions > 0);
+			Assert.Equal(positions, valuesAfter("29390"));
+			Assert.Equal(positions, valuesAfter("29760"));
 		}
 
 		/// <summary>
@@ -310,32 +321,18 @@ namespace norvoTia.Tests
 
 		/// <summary>
 		/// Mesh text declares as many meshes as it writes: a sphere is written, a solid box beside
-		/// it is not, so the count is one (templates and markers as in the test above).
+		/// it is not, so the count is one (markers as in MeshTextWritesOneNormalForEachPosition).
 		/// </summary>
 		[Fact]
 		public void MeshTextDeclaresOnlyTheMeshesItWrites()
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
-			try
+			string[] lines = SaveMeshText(doc =>
 			{
-				File.WriteAllText("35180", "first line, left out\n");
-				File.WriteAllText("35202", "");
-				WithDocument(doc =>
-				{
-					doc.AddSphere(new Point3D(20, 0, 0), 5, null, 360);
-					doc.AddSolidBox(new Point3D(0, 0, 0), 10, 8, 6);
-					doc.SaveObjects(path);
-				});
-				string[] lines = File.ReadAllLines(path);
-				Assert.Equal(1, lines.Count(line => line == "28978"));
-				Assert.Contains("28018" + 1 + "22328", lines);
-			}
-			finally
-			{
-				File.Delete(path);
-				File.Delete("35180");
-				File.Delete("35202");
-			}
+				doc.AddSphere(new Point3D(20, 0, 0), 5, null, 360);
+				doc.AddSolidBox(new Point3D(0, 0, 0), 10, 8, 6);
+			});
+			Assert.Equal(1, lines.Count(line => line == "28978"));
+			Assert.Contains("28018" + 1 + "22328", lines);
 		}
 
 		/// <summary>
