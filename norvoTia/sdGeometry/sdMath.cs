@@ -3987,7 +3987,7 @@ namespace norvoTia.sdGeometry
                                 if (dashStart == dashEnd)
                                 {
                                     double dotRatio = dashStart / lineLength;
-                                    bool inRange = IsInRangeArray(ranges, dashStart);
+                                    bool inRange = IsInRangeArray(ranges, dotRatio);
                                     if (inRange)
                                     {
                                         Point3D dotPoint = dashedLine.GetPoint(dotRatio);

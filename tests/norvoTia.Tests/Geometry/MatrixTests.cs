@@ -267,5 +267,17 @@ namespace norvoTia.Tests
 			Point2DList one = new Point2DList(new[] { new Point2D(1, 2) });
 			Assert.Throws<ArgumentException>(() => one.CopyTo(new Point2D[1], 1));
 		}
+
+		// Ranges are fractions of the segment, for the dots as for the dashes: on a segment ten
+		// long, the dot at 3 (0.3) lies in (0.25, 0.5) and the dot at 7 (0.7) does not.
+		[Fact]
+		public void DashPatternKeepsTheDotsWhoseFractionLiesInARange()
+		{
+			Point3DList segments = new Point3DList();
+			Point3DList dots = new Point3DList();
+			sdMath.FilterSegmentsByRangeArray(new double[] { 2, -1, 0, -1 }, new[] { new Point3D(0, 0, 0), new Point3D(10, 0, 0) }, segments, dots, new double[] { 0.25, 0.5 });
+			Assert.Equal(1, dots.Count);
+			AssertPoint(3, 0, 0, dots[0]);
+		}
 	}
 }
