@@ -1355,7 +1355,8 @@ namespace norvoTia.sdGeometry
 
         /// <summary>
         /// Signed angle like GetAngle, but the rotation axis is vek1 x vek2 instead of world Z, so
-        /// vectors in any plane are handled.
+        /// vectors in any plane are handled. About that axis vek1 turns counter-clockwise onto
+        /// vek2, so the result lies in 0..180.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static decimal GetAngleAnyAxis(Point3DEx vek1, Point3DEx vek2)
@@ -1409,7 +1410,7 @@ namespace norvoTia.sdGeometry
             transform.ResetToIdentity();
             transform.RotateAboutAxis(tEx, tEx2, angle);
             TransformMatrix.TransformPointRef(ref vek3, transform.Elements);
-            tEx2.Z = -1m;
+            tEx2 = tEx2 * -1m;
             transform.ResetToIdentity();
             transform.RotateAboutAxis(tEx, tEx2, angle);
             TransformMatrix.TransformPointRef(ref vek, transform.Elements);

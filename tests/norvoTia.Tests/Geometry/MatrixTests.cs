@@ -279,5 +279,14 @@ namespace norvoTia.Tests
 			Assert.Equal(1, dots.Count);
 			AssertPoint(3, 0, 0, dots[0]);
 		}
+
+		// Measured about vek1 x vek2, the turn from x to a vector below it, slightly or steeply
+		// out of the XY plane, is the same +90 degrees.
+		[Fact]
+		public void AngleAboutTheCrossAxisHasOneSignOutOfTheXYPlane()
+		{
+			Assert.Equal(90.0, (double)sdMath.GetAngleAnyAxis(new Point3DEx(1, 0, 0), new Point3DEx(0, -1, 0.01m)), 6);
+			Assert.Equal(90.0, (double)sdMath.GetAngleAnyAxis(new Point3DEx(1, 0, 0), new Point3DEx(0, -1, 1)), 6);
+		}
 	}
 }
