@@ -1394,7 +1394,8 @@ namespace norvoTia.sdGeometry
             Point3DEx tEx = new Point3DEx(0, 0, 0);
             Point3DEx tEx2 = CrossProduct(vek1, vek2);
             // When the decimal Normalize reports failure, the axis is normalized again through
-            // double. It is kept only if that gives a number.
+            // double. It is kept only if that gives a number; with no axis at all the vectors are
+            // parallel or opposite, and the angle, 0 or 180, has no sign to find.
             bool axisNonZero = tEx2.Length() != 0m;
             if (axisNonZero) tEx2.Normalize();
             if (!axisNonZero)
@@ -1404,6 +1405,10 @@ namespace norvoTia.sdGeometry
                 if (!double.IsNaN(doubleAxis.x))
                 {
                     tEx2 = doubleAxis.To3DEx;
+                }
+                else
+                {
+                    return angle;
                 }
             }
             TransformMatrix transform = new TransformMatrix();

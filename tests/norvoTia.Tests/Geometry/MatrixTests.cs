@@ -288,5 +288,13 @@ namespace norvoTia.Tests
 			Assert.Equal(90.0, (double)sdMath.GetAngleAnyAxis(new Point3DEx(1, 0, 0), new Point3DEx(0, -1, 0.01m)), 6);
 			Assert.Equal(90.0, (double)sdMath.GetAngleAnyAxis(new Point3DEx(1, 0, 0), new Point3DEx(0, -1, 1)), 6);
 		}
+
+		// Parallel and opposite vectors have no cross-product axis; their angle is still 0 and 180.
+		[Fact]
+		public void AngleAboutTheCrossAxisOfParallelVectors()
+		{
+			Assert.Equal(0.0, (double)sdMath.GetAngleAnyAxis(new Point3DEx(1, 0, 0), new Point3DEx(2, 0, 0)), 6);
+			Assert.Equal(180.0, (double)sdMath.GetAngleAnyAxis(new Point3DEx(0, 1, 1), new Point3DEx(0, -1, -1)), 6);
+		}
 	}
 }
