@@ -41,7 +41,8 @@ namespace norvoTia.sdGeometry.BooleanOperation
             List<PolygonExtRat> result = new List<PolygonExtRat>();
             int nextGroup = 0;
             // Each edge gets its own group, so ProcessLine splits an outline even where it crosses
-            // itself. Only the outer region is built; the returned list stays empty.
+            // itself. Only the outer region is built: each of its outlines becomes an entry with
+            // no holes.
             if (ContainSelfIntersect)
             {
                 // Edges are closed cyclically: the last vertex joins back to vertex 0 through the
@@ -56,7 +57,13 @@ namespace norvoTia.sdGeometry.BooleanOperation
                         nextGroup++;
                     }
                 }
-                this.BuildOuterRegion();
+                List<SweepEvent> outer = this.BuildOuterRegion();
+                for (int i = 0; i < outer.Count; i++)
+                {
+                    PolygonExtRat outerRegion = new PolygonExtRat();
+                    outerRegion.face = outer[i].Polygon;
+                    result.Add(outerRegion);
+                }
                 return result;
             }
             for (int i = 0; i < polys.Count; i++)

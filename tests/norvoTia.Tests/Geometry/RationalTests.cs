@@ -216,5 +216,21 @@ namespace norvoTia.Tests
 			Assert.Throws<ArgumentException>(() => unique.AddRange(new PolygonsRat(new[] { poly, poly })));
 			Assert.Empty(unique);
 		}
+
+		/// <summary>
+		/// With the self-intersection flag, ExecuteExt hands back the outer region it finds: for a
+		/// plain square, the square itself.
+		/// </summary>
+		[Fact]
+		public void ExecuteExtWithTheSelfIntersectionFlagReturnsTheOuterRegion()
+		{
+			PolygonRat square = RatPolygon(0, 0, 10, 0, 10, 10, 0, 10);
+			PolygonsRat polys = new PolygonsRat();
+			polys.Add(square);
+			List<PolygonExtRat> result = new norvoTia.sdGeometry.BooleanOperation.PolygonWindingRat().ExecuteExt(polys, true, null, null);
+			Assert.Single(result);
+			Assert.True(result[0].face.IsEqual(square));
+			Assert.Empty(result[0].shellist);
+		}
 	}
 }
