@@ -130,9 +130,9 @@ namespace norvoTia.Triangulation
         if (found)
         {
           TriangleClass triangleClass = new TriangleClass(list[0].StartIdx, list[0].EndIdx, thirdIndex);
-          // Triangles lying in a hole are discarded without adding edges, so the region inside a
-          // hole is never grown from.
-          if (!this.IsInHoles(opening, triangleClass))
+          // Triangles lying in a hole or outside the outline, as across the notch of a concave
+          // outline, are discarded without adding edges, so such regions are never grown from.
+          if (!this.IsInHoles(opening, triangleClass) && !this.IsOutsideOutline(poly, triangleClass))
           {
             // This must run before the triangle is stored, because IsTriangleExisting compares
             // against idxDuplicate. That way, coincident vertices with different indices count as
@@ -198,6 +198,19 @@ namespace norvoTia.Triangulation
           if (polygonContainSts == PolygonContainSts.IN)
             return true;
         }
+      }
+      return false;
+    }
+
+    /// <summary>
+    /// Tested by the same edge midpoints as IsInHoles: any midpoint outside the outline is enough.
+    /// </summary>
+    private bool IsOutsideOutline(Polygon outline, TriangleClass tri)
+    {
+      for (int index = 0; index < tri.idx.Count; ++index)
+      {
+        if (outline.ContainTest(vertList[tri.idx[index]].midPoint(vertList[tri.idx[(index + 1) % tri.idx.Count]])) == PolygonContainSts.OUT)
+          return true;
       }
       return false;
     }

@@ -296,5 +296,35 @@ namespace norvoTia.Tests
 			Assert.Equal(0.0, (double)sdMath.GetAngleAnyAxis(new Point3DEx(1, 0, 0), new Point3DEx(2, 0, 0)), 6);
 			Assert.Equal(180.0, (double)sdMath.GetAngleAnyAxis(new Point3DEx(0, 1, 1), new Point3DEx(0, -1, -1)), 6);
 		}
+
+		/// <summary>
+		/// A U-shaped outline is split into triangles that all lie within it: none of them spans
+		/// the notch, and together they cover the outline's area.
+		/// </summary>
+		[Fact]
+		public void TriangulationOfAConcaveOutlineKeepsOutOfItsNotch()
+		{
+			Polygon outline = new Polygon();
+			outline.Add(0, 0);
+			outline.Add(3, 0);
+			outline.Add(3, 3);
+			outline.Add(2, 3);
+			outline.Add(2, 1);
+			outline.Add(1, 1);
+			outline.Add(1, 3);
+			outline.Add(0, 3);
+			norvoTia.Triangulation.Triangulationclass triangulation = new norvoTia.Triangulation.Triangulationclass();
+			triangulation.Execute(outline, new System.Collections.Generic.List<Polygon>());
+			double area = 0;
+			foreach (norvoTia.Triangulation.TriangleClass tri in triangulation.triangles)
+			{
+				Point2D a = triangulation.vertList[tri.idx[0]];
+				Point2D b = triangulation.vertList[tri.idx[1]];
+				Point2D c = triangulation.vertList[tri.idx[2]];
+				Assert.NotEqual(PolygonContainSts.OUT, outline.ContainTest(new Point2D((a.X + b.X + c.X) / 3, (a.Y + b.Y + c.Y) / 3)));
+				area += Math.Abs((b.X - a.X) * (c.Y - a.Y) - (c.X - a.X) * (b.Y - a.Y)) / 2;
+			}
+			Assert.Equal(7, area, 6);
+		}
 	}
 }
