@@ -244,14 +244,15 @@ namespace norvoTia.Objects.Solid
                     InvertedFaces.AddRange(OuterFaces);
                     var faceSet = new Algorithms.FaceSet(InvertedFaces);
                     OuterFaces.Clear();
-                    // If resolving throws, OuterFaces stays empty after the Clear above. No piece
-                    // is then assigned from this face.
+                    // If resolving throws, the failure is passed on, so the boolean operation
+                    // fails instead of silently dropping every piece of this face.
                     try
                     {
                         OuterFaces = faceSet.ResolveFaces(ForwardMatrix, InverseMatrix);
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                     // The side is recomputed because resolved pieces are new faces whose flags are
                     // unset.
@@ -552,8 +553,8 @@ namespace norvoTia.Objects.Solid
                         }
                     }
                 }
-                // This works like MergeFaces, but on the local lists. A throw leaves no pieces to
-                // assign.
+                // This works like MergeFaces, but on the local lists. A throw is passed on to
+                // the caller.
                 if (invertedFaces.Count > 0)
                 {
                     BuildCoordinateSystem();
@@ -566,6 +567,7 @@ namespace norvoTia.Objects.Solid
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                     for (int index = 0; index < outerFaces.Count; index++)
                     {
