@@ -422,10 +422,9 @@ namespace norvoTia.Objects.Solid
                                     }
                                     else
                                     {
-                                        // A failure in either overlap resolver is caught and
-                                        // dropped, so one bad span does not stop the other pairs
-                                        // or edges. ResolveVertexOverlap runs only when
-                                        // TryResolveOverlap does not return 1.
+                                        // A failure in either overlap resolver is passed on.
+                                        // ResolveEndPointCases runs only when TryResolveOverlap
+                                        // does not return 1.
                                         overlapCount++;
                                         try
                                         {
@@ -443,6 +442,7 @@ namespace norvoTia.Objects.Solid
                                         }
                                         catch (System.Exception)
                                         {
+                                            throw;
                                         }
 
                                     }

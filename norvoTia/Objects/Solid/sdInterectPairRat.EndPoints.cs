@@ -131,8 +131,8 @@ namespace norvoTia.Objects.Solid
 			try
 			{
 				// The cases are tried in order and the first match returns 1. A result of 0 means
-				// no case matched or a split threw. The first two cases need exactly one of the
-				// end-point flags set.
+				// no case matched; a split that throws is passed on. The first two cases need
+				// exactly one of the end-point flags set.
 				if (IPOnEdge1Vertex1.Kind == 0 && endPointOnEdge1Vertex2 == true && endPointOnEdge1Vertex1 == false)
 				{
 					if (((IPOnvertexEdge1Vertex2.Kind == 1) && (IPOnEdge2Vertex1.Kind == 0)) || ((IPOnvertexEdge1Vertex2.Kind == 0) && (IPOnEdge2Vertex1.Kind == 1)))
@@ -229,6 +229,7 @@ namespace norvoTia.Objects.Solid
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 			return 0;
 		}

@@ -796,7 +796,7 @@ namespace norvoTia.Objects.Solid
                                     }
                                     catch(Exception)
                                     {
-
+                                        throw;
                                     }
                                 }
                             }
