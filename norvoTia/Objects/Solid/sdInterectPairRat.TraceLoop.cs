@@ -216,7 +216,7 @@ namespace norvoTia.Objects.Solid
             {
                 edge1 = new sd3dEdge(right.EdgePointer.GetEdge().Vertices[0], vertex2.Vertex);
                 edge2 = new sd3dEdge(vertex2.Vertex, vertex.Vertex);
-                edge3 = new sd3dEdge(vertex.Vertex, left.EdgePointer.GetEdge().Vertices[1]);
+                edge3 = new sd3dEdge(vertex.Vertex, right.EdgePointer.GetEdge().Vertices[1]);
 
                 right.EdgePointer.InsertEdgeIntoFaces(edge1);
                 right.EdgePointer.InsertEdgeIntoFaces(edge2);
