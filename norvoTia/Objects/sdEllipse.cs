@@ -1573,44 +1573,55 @@ namespace norvoTia.Objects
 		{
 			writer.Write(Resources.StringTable.GetString2(19486));
 
-			int version = 1;
+			int version = 2;
 			writer.Write(version);
 
-			// The field order written here, a tag string, a version, the base data, both radii and
-			// then the fill flag, must match what Deserialize and ReadGeometry read back.
+			// The field order written here, a tag string, a version, the base data, both radii,
+			// the fill flag and then the start and end angles, must match what Deserialize and
+			// ReadGeometry read back.
 			base.Serialize(writer);
 
 			writer.Write(majorRadius);
 			writer.Write(minorRadius);
 			writer.Write(fillMode);
+			writer.Write(startAngleRaw);
+			writer.Write(endAngleRaw);
 		}
 
 		public override void Deserialize(BinaryReader reader)
 		{
 			// Deserialize expects the tag string to have been consumed already and starts at the
-			// version number. Only version 1 is understood, and anything else throws.
+			// version number. Only versions 1 and 2 are understood, and anything else throws.
 			int version = reader.ReadInt32();
 			switch (version)
 			{
 				case 1:
+				case 2:
 					base.Deserialize(reader);
-					ReadGeometry(reader);
+					ReadGeometry(reader, version);
 					break;
 				default:
 					throw new Exception(Resources.StringTable.GetString2(16));
 			}
 		}
 
-		internal void ReadGeometry(BinaryReader reader)
+		internal void ReadGeometry(BinaryReader reader, int version)
 		{
 			majorRadius = reader.ReadDouble();
 			minorRadius = reader.ReadDouble();
 
 			fillMode = reader.ReadBoolean();
 
-			// The arc angles are not stored in this record, so the points are rebuilt with
-			// whatever startAngleRaw and endAngleRaw hold at this point. OnEnterEdit then copies
-			// the new handles into the grip vertices.
+			// Version 1 stored no arc angles, so such an ellipse keeps whatever startAngleRaw and
+			// endAngleRaw hold at this point.
+			if (version >= 2)
+			{
+				startAngleRaw = reader.ReadDouble();
+				endAngleRaw = reader.ReadDouble();
+			}
+
+			// The points are rebuilt from the radii and angles, and OnEnterEdit then copies the new
+			// handles into the grip vertices.
 			UpdateEllipsePoints(majorRadius, minorRadius);
 
 			OnEnterEdit();

@@ -397,5 +397,37 @@ namespace norvoTia.Tests
 				File.Delete(path);
 			}
 		}
+
+		/// <summary>
+		/// An elliptical arc opens with its own start and end angles, not as a whole ellipse.
+		/// </summary>
+		[Fact]
+		public void EllipticalArcKeepsItsAnglesThroughWriteFile()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
+			try
+			{
+				WithDocument(doc =>
+				{
+					sdEllipse arc = doc.AddEllipse(new Point3D(5, 5, 0), 4, 2, 0);
+					arc.StartAngle = 30;
+					arc.EndAngle = 200;
+					doc.WriteFile(path);
+				});
+				WithDocument(doc =>
+				{
+					Assert.True(doc.OpenFile(path));
+					sdEllipse arc = Assert.Single(doc.Entities.OfType<sdEllipse>());
+					Assert.Equal(30, arc.StartAngle, 6);
+					Assert.Equal(200, arc.EndAngle, 6);
+					Assert.Equal(4, arc.MajorR, 6);
+					Assert.Equal(2, arc.MinorR, 6);
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
 	}
 }
