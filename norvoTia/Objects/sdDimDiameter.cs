@@ -325,12 +325,12 @@ namespace norvoTia.Objects
 			p.WireObjects.Add(this);
 			if (this.DimLine1)
 			{
-				this.arrowBlocks[0].IsActive = this.IsHidden;
+				this.arrowBlocks[0].IsActive = !this.IsHidden;
 				p.Annotations.Add(this.arrowBlocks[0]);
 			}
 			if (this.DimLine2)
 			{
-				this.arrowBlocks[1].IsActive = this.IsHidden;
+				this.arrowBlocks[1].IsActive = !this.IsHidden;
 				p.Annotations.Add(this.arrowBlocks[1]);
 			}
 		}

@@ -234,12 +234,12 @@ namespace norvoTia.Objects
             p.WireObjects.Add(this);
             if (DimLine1)
             {
-                arrowBlocks[0].IsActive = IsHidden;
+                arrowBlocks[0].IsActive = !IsHidden;
                 p.Annotations.Add(arrowBlocks[0]);
             }
             if (DimLine2)
             {
-                arrowBlocks[1].IsActive = IsHidden;
+                arrowBlocks[1].IsActive = !IsHidden;
                 p.Annotations.Add(arrowBlocks[1]);
             }
         }

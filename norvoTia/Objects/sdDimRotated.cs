@@ -285,16 +285,16 @@ namespace norvoTia.Objects
         internal override void ExportTo(DrawLists p)
         {
             // The arrow blocks are listed as annotations apart from the dimension itself. They
-            // copy its hidden state so that hiding the dimension also hides its arrows.
+            // are active only while the dimension is shown, so hiding it also hides its arrows.
             p.WireObjects.Add(this);
             if (DimLine1)
             {
-                arrowBlocks[0].IsActive = IsHidden;
+                arrowBlocks[0].IsActive = !IsHidden;
                 p.Annotations.Add(arrowBlocks[0]);
             }
             if (DimLine2)
             {
-                arrowBlocks[1].IsActive = IsHidden;
+                arrowBlocks[1].IsActive = !IsHidden;
                 p.Annotations.Add(arrowBlocks[1]);
             }
         }

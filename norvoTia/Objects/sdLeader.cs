@@ -307,11 +307,10 @@ namespace norvoTia.Objects
         internal override void ExportTo(DrawLists p)
         {
             p.WireObjects.Add(this);
-            // The arrow is active only when the leader is hidden, because it takes IsHidden as its
-            // flag.
+            // The arrow is active only when the leader is shown.
             if (dimLinePoints.Length > 0)
             {
-                arrowBlocks[0].IsActive = IsHidden;
+                arrowBlocks[0].IsActive = !IsHidden;
                 p.Annotations.Add(arrowBlocks[0]);
             }
         }
