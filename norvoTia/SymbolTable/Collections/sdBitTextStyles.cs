@@ -419,6 +419,15 @@ namespace norvoTia.SymbolTable.Collections
 			{
 				// Each record is rebuilt through Add at its saved height, so a duplicate name in
 				// the file is dropped rather than added twice.
+				if (!IsBitmap)
+				{
+					// WriteStyles keeps only the name, the antialias flag and the height here, so
+					// the style takes the default font of ResetToDefault.
+					string name = reader.ReadString();
+					reader.ReadBoolean();
+					Add(new sdFont(Resources.StringTable.GetString2(0), reader.ReadDouble()), name);
+					continue;
+				}
 				sdBitTextStyle font = new sdBitTextStyle(this);
 				font.Deserialize(reader);
 				Add(new sdFont(font.Font.Name, font.Height), font.style);

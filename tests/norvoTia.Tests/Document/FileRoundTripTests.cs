@@ -429,5 +429,35 @@ namespace norvoTia.Tests
 				File.Delete(path);
 			}
 		}
+
+		/// <summary>
+		/// Bitmap text styles written in the table's non-bitmap mode, where a record holds only
+		/// the name, the antialias flag and the height, open again with the rest of the drawing.
+		/// </summary>
+		[Fact]
+		public void NonBitmapTextStylesOpenAgainWithTheirHeights()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
+			try
+			{
+				WithDocument(doc =>
+				{
+					doc.FontBitmapList.IsBitmap = false;
+					doc.FontBitmapList.Add(new sdFont("Tahoma", 30), "BIG30");
+					doc.AddLine(new Point3D(0, 0, 0), new Point3D(10, 5, 0));
+					doc.WriteFile(path);
+				});
+				WithDocument(doc =>
+				{
+					Assert.True(doc.OpenFile(path));
+					Assert.Equal(30, doc.FontBitmapList.Find("BIG30").Height, 6);
+					Assert.Single(doc.Entities.OfType<sdLine>());
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
 	}
 }
