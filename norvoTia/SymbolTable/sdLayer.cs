@@ -447,8 +447,9 @@ namespace norvoTia.SymbolTable
 
 			//線型
 			LineType.Deserialize(reader);
-			// The line type just read is swapped for the drawing's own line type of the same name.
-			LineType = parent.drawArea.LineTypes.Find(LineType.Name);
+			// The drawing's own line type of the same name is copied into the layer's own line
+			// type, as LineTypeStr does. A name not in the drawing keeps the line type just read.
+			LineType.CopyFrom(parent.drawArea.LineTypes.Find(LineType.Name));
 
 			this.isPlottable = reader.ReadBoolean();
 		}

@@ -459,5 +459,40 @@ namespace norvoTia.Tests
 				File.Delete(path);
 			}
 		}
+
+		/// <summary>
+		/// A layer keeps a line type that is no longer in the drawing's table through the file,
+		/// and a reopened layer given another line type leaves the table's own line types as they
+		/// were.
+		/// </summary>
+		[Fact]
+		public void LayerKeepsItsLineTypeThroughWriteFile()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
+			try
+			{
+				WithDocument(doc =>
+				{
+					doc.LineTypes.Add("MINE", new double[] { 1, -0.5 });
+					doc.Layers.Add("mine").LineTypeStr = "MINE";
+					doc.Layers.Add("other");
+					doc.LineTypes.Remove("MINE");
+					doc.WriteFile(path);
+				});
+				WithDocument(doc =>
+				{
+					Assert.True(doc.OpenFile(path));
+					Assert.Equal("MINE", doc.Layers.Find("mine").LineTypeStr);
+					string first = doc.LineTypes.LineTypeList[0].Name;
+					doc.Layers.Find("other").LineTypeStr = "ACAD_ISO02W100";
+					Assert.Equal("ACAD_ISO02W100", doc.Layers.Find("other").LineTypeStr);
+					Assert.Equal(first, doc.LineTypes.LineTypeList[0].Name);
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
 	}
 }
