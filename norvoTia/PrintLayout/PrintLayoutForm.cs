@@ -743,10 +743,10 @@ namespace PrintLayout
 			int areaLeft = 10;
 			int areaTop = 10;
 
-            // Margins are in hundredths of an inch, so /100×72 gives points, and pageScale then
-            // maps them to preview pixels.
-            int offsetLeft = (int)((marginLeft / 100) * 72 * pageScale);
-            int offsetTop = (int)((marginTop / 100) * 72 * pageScale);
+            // Margins are in hundredths of an inch, like the page bounds, so pageScale maps them to
+            // preview pixels.
+            int offsetLeft = (int)(marginLeft * pageScale);
+            int offsetTop = (int)(marginTop * pageScale);
 
 			int areaSize = 320;
 			
@@ -849,8 +849,8 @@ namespace PrintLayout
 			int areaLeft = 0;
 			int areaTop = 0;
 
-            int offsetLeft = (int)((marginLeft / 100) * 72 * pageScale);
-            int offsetTop = (int)((marginTop / 100) * 72 * pageScale);
+            int offsetLeft = (int)(marginLeft * pageScale);
+            int offsetTop = (int)(marginTop * pageScale);
 
 			int areaSize = 320;
 			
@@ -1004,9 +1004,9 @@ namespace PrintLayout
 		}
 
 		/// <summary>
-		/// Computes top and left margins that centre the scaled print image on the page. Bounds are
-		/// in hundredths of an inch, but the spaces are divided by 72 as if they were points.
-		/// Negative values, meaning the image is larger than the page, are clamped to 0.
+		/// Computes top and left margins that centre the scaled print image on the page. Bounds and
+		/// margins are both in hundredths of an inch. Negative values, meaning the image is larger
+		/// than the page, are clamped to 0.
 		/// </summary>
 		private void OnCenterMarginsButtonClick(object sender, System.EventArgs e)
 		{
@@ -1045,8 +1045,8 @@ namespace PrintLayout
             double topSpace = (paperHeight - imageHeight) / 2.0;
             double leftSpace = (paperWidth - imageWidth) / 2.0;
 
-            double topInches = topSpace / 72.0;
-            double leftInches = leftSpace / 72.0;
+            double topInches = topSpace / 100.0;
+            double leftInches = leftSpace / 100.0;
 
             if ((leftInches * 100) < 0) leftInches = 0;
             if ((topInches * 100) < 0) topInches = 0;

@@ -502,5 +502,53 @@ namespace norvoTia.Tests
 				});
 			});
 		}
+
+		/// <summary>
+		/// The centre button sets the top and left margins to the spaces around the scaled image,
+		/// in the hundredths of an inch the page bounds are in: for a square image the left margin
+		/// exceeds the top one by half of what the page's width exceeds its height.
+		/// </summary>
+		[Fact]
+		public void CentreMarginsButtonTakesTheSpacesInHundredthsOfAnInch()
+		{
+			Assert.True(new System.Drawing.Printing.PrinterSettings().IsValid, "no printer is installed; the print dialog needs one under Mono");
+			WithViewer((form, control, doc) =>
+			{
+				System.Drawing.Printing.Margins centred = null;
+				Rectangle bounds = Rectangle.Empty;
+				using (Timer timer = new Timer())
+				{
+					timer.Interval = 100;
+					timer.Tick += (sender, e) =>
+					{
+						PrintLayoutForm dialog = Application.OpenForms.OfType<PrintLayoutForm>().FirstOrDefault();
+						if (dialog == null)
+						{
+							return;
+						}
+						timer.Stop();
+						try
+						{
+							dialog.SetPreviewBitmap(new Bitmap(100, 100));
+							System.Drawing.Printing.PageSettings page = Member<System.Drawing.Printing.PrintDocument>(dialog, "printDocument").DefaultPageSettings;
+							// The button sets the page's margins object in place; the margin boxes then
+							// give the page a new one.
+							centred = page.Margins = new System.Drawing.Printing.Margins(0, 0, 0, 0);
+							bounds = page.Bounds;
+							Member<Button>(dialog, "centerMarginsButton").PerformClick();
+						}
+						finally
+						{
+							dialog.Close();
+						}
+					};
+					timer.Start();
+					Press(form, "butPrint");
+				}
+				Assert.NotNull(centred);
+				Assert.True(centred.Top > 0);
+				Assert.InRange(centred.Left - centred.Top, (bounds.Width - bounds.Height) / 2 - 1, (bounds.Width - bounds.Height) / 2 + 1);
+			});
+		}
 	}
 }
