@@ -140,8 +140,8 @@ namespace DxfImport
                 }
             }
             // Helper objects have already been added to the drawing at this point. If anything
-            // below throws, the catch only logs the error and the removal loop at the end is not
-            // reached.
+            // below throws, the catch logs the error and passes it on, and the removal loop in the
+            // finally still takes the helpers out again.
             StreamWriter writer = new StreamWriter(fileName);
             try
             {
@@ -260,10 +260,19 @@ namespace DxfImport
                 this.WriteObjectsSection(writer, dxf, images);
                 dxf.WriteStringValue(0, Resources.StringTable.GetString2(13912));
                 writer.Close();
+            }
+            catch (System.Exception exception)
+            {
+                new BugLogger(exception);
+                throw;
+            }
+            finally
+            {
+                writer.Close();
                 // Removes every helper object recorded in ExportHelperOwners, so the drawing ends up as
-                // it was before the export. A value of sdDrawArea means the key was added to the
-                // top-level object list. A value of sdBlock means the key was added to that
-                // block's children.
+                // it was before the export, also when the export failed. A value of sdDrawArea means
+                // the key was added to the top-level object list. A value of sdBlock means the key
+                // was added to that block's children.
                 System.Collections.IDictionaryEnumerator enumerator = this.ExportHelperOwners.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
@@ -276,14 +285,6 @@ namespace DxfImport
                         (enumerator.Value as sdBlock).Children.Remove(enumerator.Key as sdBase);
                     }
                 }
-            }
-            catch (System.Exception exception)
-            {
-                new BugLogger(exception);
-            }
-            finally
-            {
-                writer.Close();
             }
         }
 

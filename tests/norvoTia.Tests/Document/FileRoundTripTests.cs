@@ -291,9 +291,10 @@ namespace norvoTia.Tests
 
 		/// <summary>
 		/// A DXF export that fails part way still closes its file, so the file opens for writing
-		/// again: here the layer table fails, its layer 3172 purged after RemoveAll. The reader is
-		/// made without its constructor, whose number format refuses the stand-in's strings as
-		/// digits.
+		/// again: here the layer table fails, its layer 3172 removed. The failure reaches the
+		/// caller, and the hatch added for the export of a filled circle (on a layer of its own) is
+		/// taken out of the drawing again. The reader is made without its constructor, whose
+		/// number format refuses the stand-in's strings as digits.
 		/// </summary>
 		[Fact]
 		public void DxfExportThatFailsClosesItsFile()
@@ -303,11 +304,15 @@ namespace norvoTia.Tests
 			{
 				WithDocument(doc =>
 				{
-					doc.Layers.RemoveAll();
-					doc.Layers.Purge();
+					doc.HatchPatterns.Add(new norvoTia.Hatch.sdHatchPattern());
+					doc.Layers.Add("circle");
+					doc.ActiveLayerStr = "circle";
+					doc.AddCircle(new Point3D(0, 0, 0), 5).FillMode = true;
+					doc.Layers.Remove(doc.Layers.Find("3172"));
 					DxfImport.DxfEntityReader reader = (DxfImport.DxfEntityReader)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DxfImport.DxfEntityReader));
 					reader.ExportHelperOwners = new System.Collections.Hashtable();
-					reader.ExportDrawing(path, doc, norvoTia.DXF.DXFVersion.ver2000);
+					Assert.ThrowsAny<Exception>(() => reader.ExportDrawing(path, doc, norvoTia.DXF.DXFVersion.ver2000));
+					Assert.IsType<sdCircle>(Assert.Single(doc.Entities));
 					using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
 					{
 					}
