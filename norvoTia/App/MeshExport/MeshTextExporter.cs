@@ -243,12 +243,12 @@ namespace App.MeshExport
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void WritePoint( global::System.IO.StreamWriter writer, norvoTia.sdGeometry.Point3D point )
         {
-            writer.WriteLine( point.X + Resources.StringTable.GetString2( 78 ) + point.Y + Resources.StringTable.GetString2( 78 ) + point.Z + Resources.StringTable.GetString2( 78 ) );
+            writer.WriteLine( point.X.ToString( global::System.Globalization.CultureInfo.InvariantCulture ) + Resources.StringTable.GetString2( 78 ) + point.Y.ToString( global::System.Globalization.CultureInfo.InvariantCulture ) + Resources.StringTable.GetString2( 78 ) + point.Z.ToString( global::System.Globalization.CultureInfo.InvariantCulture ) + Resources.StringTable.GetString2( 78 ) );
         }
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void WriteColor( global::System.IO.StreamWriter writer, float[] color )
         {
-            writer.WriteLine( color[ 0 ] + Resources.StringTable.GetString2( 78 ) + color[ 1 ] + Resources.StringTable.GetString2( 78 ) + color[ 2 ] + Resources.StringTable.GetString2( 78 ) + color[ 3 ] + Resources.StringTable.GetString2( 78 ) );
+            writer.WriteLine( color[ 0 ].ToString( global::System.Globalization.CultureInfo.InvariantCulture ) + Resources.StringTable.GetString2( 78 ) + color[ 1 ].ToString( global::System.Globalization.CultureInfo.InvariantCulture ) + Resources.StringTable.GetString2( 78 ) + color[ 2 ].ToString( global::System.Globalization.CultureInfo.InvariantCulture ) + Resources.StringTable.GetString2( 78 ) + color[ 3 ].ToString( global::System.Globalization.CultureInfo.InvariantCulture ) + Resources.StringTable.GetString2( 78 ) );
         }
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void WriteHeader( global::System.IO.StreamWriter writer )

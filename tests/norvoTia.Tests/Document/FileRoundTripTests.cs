@@ -499,5 +499,31 @@ namespace norvoTia.Tests
 				File.Delete(path);
 			}
 		}
+
+		/// <summary>
+		/// Mesh text writes its numbers with a decimal point whatever the culture of the program:
+		/// a sphere saved under German settings, whose decimal separator is a comma, writes its
+		/// positions (markers as in MeshTextWritesOneNormalForEachPosition) as under the invariant
+		/// culture.
+		/// </summary>
+		[Fact]
+		public void MeshTextWritesNumbersWithAPointInAnyCulture()
+		{
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			string[] lines;
+			try
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+				lines = SaveMeshText(doc => doc.AddSphere(new Point3D(20, 0, 0), 5, null, 360));
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+			}
+			int opening = Array.IndexOf(lines, "28978");
+			string[] positions = lines.Skip(opening + 1).TakeWhile(line => line != "22458").ToArray();
+			Assert.Contains(positions, line => line.Contains("."));
+			Assert.DoesNotContain(positions, line => line.Contains(","));
+		}
 	}
 }
