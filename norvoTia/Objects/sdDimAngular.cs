@@ -2088,14 +2088,14 @@ namespace norvoTia.Objects
             dw.WriteIntValue(1070, dw.ResolveColorIndex(ExtLineColor, Document));
             dw.WriteIntValue(1070, 178);
             dw.WriteIntValue(1070, dw.ResolveColorIndex(TextColor, Document));
-            // A custom arrow is written only when it differs from the default, and it refers to
-            // its block by owner handle.
-            if (arrowBlocks[0].BlockName != sdDrawArea.ConstantDefaultDimArrow)
+            // A custom arrow is written only when it differs from the default and has a block
+            // reference, and it refers to its block by owner handle.
+            if (arrowBlocks[0].BlockName != sdDrawArea.ConstantDefaultDimArrow && arrowBlocks[0].Insert != null)
             {
                 dw.WriteIntValue(1070, 343);
                 dw.WriteStringValue(1005, arrowBlocks[0].Insert.Block.OwnerHandle);
             }
-            if (arrowBlocks[1].BlockName != sdDrawArea.ConstantDefaultDimArrow)
+            if (arrowBlocks[1].BlockName != sdDrawArea.ConstantDefaultDimArrow && arrowBlocks[1].Insert != null)
             {
                 dw.WriteIntValue(1070, 344);
                 dw.WriteStringValue(1005, arrowBlocks[1].Insert.Block.OwnerHandle);

@@ -2793,11 +2793,17 @@ namespace norvoTia.Objects
             dw.WriteIntValue(1070, dw.ResolveColorIndex(ExtLineColor, Document));
             dw.WriteIntValue(1070, 178);
             dw.WriteIntValue(1070, dw.ResolveColorIndex(TextColor, Document));
-            dw.WriteIntValue(1070, 343);
-            // Both arrows must have a block reference here.
-            dw.WriteStringValue(1005, arrowBlocks[0].Insert.Block.OwnerHandle);
-            dw.WriteIntValue(1070, 344);
-            dw.WriteStringValue(1005, arrowBlocks[1].Insert.Block.OwnerHandle);
+            // An arrow without a block reference has no handle to write, so its pair is left out.
+            if (arrowBlocks[0].Insert != null)
+            {
+                dw.WriteIntValue(1070, 343);
+                dw.WriteStringValue(1005, arrowBlocks[0].Insert.Block.OwnerHandle);
+            }
+            if (arrowBlocks[1].Insert != null)
+            {
+                dw.WriteIntValue(1070, 344);
+                dw.WriteStringValue(1005, arrowBlocks[1].Insert.Block.OwnerHandle);
+            }
 
             dw.WriteIntValue(1070, 287);
             if (DimFit == DimFitEnum.TextAndArrows)

@@ -118,5 +118,26 @@ namespace norvoTia.Tests
 				Assert.Contains(lines, l => l.Trim() == "AcDbDiametricDimension");
 			});
 		}
+
+		// A rotated dimension whose arrow names match no block has arrows without a block
+		// reference, as UpdateBounds allows; it is still written as a DXF entity, to the end of
+		// its extended data (string 10852 closes it), only without the arrows' block handles.
+		[Fact]
+		public void RotatedDimensionWithoutArrowBlocksIsWrittenToDxf()
+		{
+			WithDocument(doc =>
+			{
+				doc.ActiveDimStyle.Precision = 0;
+				sdMatrix identity = new sdMatrix();
+				identity.SetIdentity();
+				sdDimRotated rotated = doc.CreateDimensionRotated(new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(5, 5, 0), identity, 0, "no such arrow", "no such arrow");
+				var stream = new System.IO.MemoryStream();
+				var sw = new System.IO.StreamWriter(stream);
+				rotated.WriteDxfBody(sw, new Export.DxfWriter(sw, DxfImport.DxfEntityReader.DxfVersion2000));
+				sw.Flush();
+				string[] lines = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split('\n');
+				Assert.Equal("10852", lines[lines.Length - 2].Trim());
+			});
+		}
 	}
 }
