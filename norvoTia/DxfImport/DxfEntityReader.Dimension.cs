@@ -609,14 +609,17 @@ namespace DxfImport
                 }
                 else if (dimTypeI == 3)
                 {
-                    // Types 3 and 4 build the same radial dimension. Arrow blocks are set
+                    // Both points of a diameter dimension lie on the circle at the two ends of the
+                    // diameter, so its centre is midway between them. Arrow blocks are set
                     // afterwards because this constructor takes no block names.
-                    pDimension = drawArea.CreateDimensionRadial(dimVertices[4], dimVertices[0], 0.5, "");
+                    pDimension = drawArea.CreateDiameterDimension(dimVertices[0].midPoint(dimVertices[4]), dimVertices[4], 0.5, "");
                     pDimension.ArrowBlock1 = dim1BlkName;
                     pDimension.ArrowBlock2 = dim2BlkName;
                 }
                 else if (dimTypeI == 4)
                 {
+                    // Arrow blocks are set afterwards because this constructor takes no block
+                    // names.
                     pDimension = drawArea.CreateDimensionRadial(dimVertices[4], dimVertices[0], 0.5, "");
                     pDimension.ArrowBlock1 = dim1BlkName;
                     pDimension.ArrowBlock2 = dim2BlkName;

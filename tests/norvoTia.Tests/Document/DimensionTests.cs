@@ -139,5 +139,25 @@ namespace norvoTia.Tests
 				Assert.Equal("10852", lines[lines.Length - 2].Trim());
 			});
 		}
+
+		// A diameter dimension (type 3) read from DXF has both its definition points (groups 10 and
+		// 15) on the circle, at the two ends of the diameter; it is read as a diameter dimension
+		// around the middle of them. Under the stand-in each group code is its hidden string: 10
+		// is 11896, 15 is 11976, 70 is 10414, and the entity ends at 3172.
+		[Fact]
+		public void DiameterDimensionReadFromDxfHasItsCentreBetweenItsPoints()
+		{
+			WithDocument(doc =>
+			{
+				doc.ActiveDimStyle.Precision = 0;
+				DxfImport.DxfEntityReader reader = (DxfImport.DxfEntityReader)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DxfImport.DxfEntityReader));
+				typeof(DxfImport.DxfEntityReader).GetField("drawArea", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(reader, doc);
+				string entity = "11896\n-3\n20\n2\n30\n0\n11976\n7\n25\n2\n35\n0\n10414\n3\n3172\n";
+				sdDimBase read = reader.ReadDimension(new System.IO.StreamReader(new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes(entity))));
+				sdDimDiameter diameter = Assert.IsType<sdDimDiameter>(read);
+				AssertPoint(new Point3D(2, 2, 0), diameter.VertexList[0]);
+				Assert.Equal(5, diameter.Radius, 6);
+			});
+		}
 	}
 }
