@@ -2232,7 +2232,9 @@ namespace norvoTia.Objects
 			Point3D p = this.ocsPoints[2] - this.ocsPoints[3];
 			p.Normalize();
 			Point3D[] array = new Point3D[4];
-			array[0] = this.VertexList[0];
+			// Group 10 takes the end of the diameter opposite the point on the circle written
+			// under group 15; the centre (vertex 0) lies midway between them.
+			array[0] = this.VertexList[0] + (this.VertexList[0] - this.VertexList[1]);
 			array[1] = this.VertexList[1];
 			array[2] = this.VertexList[2];
 			sdMatrix sdMatrix = new sdMatrix();

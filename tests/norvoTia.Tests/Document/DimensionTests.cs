@@ -97,7 +97,8 @@ namespace norvoTia.Tests
 		// A diameter dimension written as a DXF entity carries type 3 (diameter) in its group 70
 		// flags, so a reader takes it for a diameter and not for a radius (type 4). Bit 32 only
 		// marks a dimension with its own block. The diameter's own groups follow the diametric
-		// subclass marker. (The entity is written on its own: the whole-file
+		// subclass marker. Its definition points (groups 10 and 15) are the two ends of the
+		// diameter, here (-5,0,0) and (5,0,0). (The entity is written on its own: the whole-file
 		// writer cannot set up its number format in the test run.)
 		[Fact]
 		public void DiameterDimensionIsWrittenToDxfAsADiameter()
@@ -116,6 +117,8 @@ namespace norvoTia.Tests
 				i = System.Array.FindIndex(lines, i, l => l.Trim() == dw.GroupCodePrefix + "70");
 				Assert.Equal(3, int.Parse(lines[i + 1].Trim()) & ~32);
 				Assert.Contains(lines, l => l.Trim() == "AcDbDiametricDimension");
+				Assert.Equal(-5, double.Parse(lines[System.Array.FindIndex(lines, l => l.Trim() == dw.GroupCodePrefix + "10") + 1].Trim()), 6);
+				Assert.Equal(5, double.Parse(lines[System.Array.FindIndex(lines, l => l.Trim() == dw.GroupCodePrefix + "15") + 1].Trim()), 6);
 			});
 		}
 
