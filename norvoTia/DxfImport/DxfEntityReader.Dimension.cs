@@ -618,9 +618,10 @@ namespace DxfImport
                 }
                 else if (dimTypeI == 4)
                 {
-                    // Arrow blocks are set afterwards because this constructor takes no block
-                    // names.
-                    pDimension = drawArea.CreateDimensionRadial(dimVertices[4], dimVertices[0], 0.5, "");
+                    // The centre is the definition point (group 10) and the point on the circle
+                    // is group 15. Arrow blocks are set afterwards because this constructor takes
+                    // no block names.
+                    pDimension = drawArea.CreateDimensionRadial(dimVertices[0], dimVertices[4], 0.5, "");
                     pDimension.ArrowBlock1 = dim1BlkName;
                     pDimension.ArrowBlock2 = dim2BlkName;
                 }

@@ -162,5 +162,24 @@ namespace norvoTia.Tests
 				Assert.Equal(5, diameter.Radius, 6);
 			});
 		}
+
+		// A radius dimension (type 4) read from DXF is centred on its definition point (group 10,
+		// under the stand-in 11896) and reaches the circle at group 15 (11976), as sdDimRadial
+		// writes them.
+		[Fact]
+		public void RadiusDimensionReadFromDxfIsCentredOnItsDefinitionPoint()
+		{
+			WithDocument(doc =>
+			{
+				doc.ActiveDimStyle.Precision = 0;
+				DxfImport.DxfEntityReader reader = (DxfImport.DxfEntityReader)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DxfImport.DxfEntityReader));
+				typeof(DxfImport.DxfEntityReader).GetField("drawArea", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(reader, doc);
+				string entity = "11896\n2\n20\n2\n30\n0\n11976\n7\n25\n2\n35\n0\n10414\n4\n3172\n";
+				sdDimBase read = reader.ReadDimension(new System.IO.StreamReader(new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes(entity))));
+				sdDimRadial radial = Assert.IsType<sdDimRadial>(read);
+				AssertPoint(new Point3D(2, 2, 0), radial.VertexList[0]);
+				AssertPoint(new Point3D(7, 2, 0), radial.VertexList[1]);
+			});
+		}
 	}
 }
