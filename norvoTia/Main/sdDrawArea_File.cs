@@ -246,6 +246,21 @@ namespace norvoTia.Main
                     }
                     temp.Deserialize(reader);
                 }
+                else if (strtype == "DIAMETER_SELF")
+                {
+                    sdDimDiameter temp = new sdDimDiameter(this);
+                    if (block != null)
+                    { 
+                        temp.document = this;
+                        block.AddObject(temp);
+                    }
+                    else
+                    { 
+                        AddObject(temp);
+                        loadedObjects.Add(temp);
+                    }
+                    temp.Deserialize(reader);
+                }
 				else if (strtype == Resources.StringTable.GetString2(20194))
 				{
 					sdDimAngular temp = new sdDimAngular(this);

@@ -525,5 +525,35 @@ namespace norvoTia.Tests
 			Assert.Contains(positions, line => line.Contains("."));
 			Assert.DoesNotContain(positions, line => line.Contains(","));
 		}
+
+		/// <summary>
+		/// A diameter dimension opens from the file WriteFile wrote, with its centre and its
+		/// override text, and the rest of the file after it still reads.
+		/// </summary>
+		[Fact]
+		public void DiameterDimensionKeepsItsPointsThroughWriteFile()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
+			try
+			{
+				WithDocument(doc =>
+				{
+					doc.ActiveDimStyle.Precision = 0;
+					doc.AddDimensionDiameter(new Point3D(1, 2, 0), new Point3D(6, 2, 0), 2, "D");
+					doc.WriteFile(path);
+				});
+				WithDocument(doc =>
+				{
+					Assert.True(doc.OpenFile(path));
+					sdDimDiameter diameter = Assert.Single(doc.Entities.OfType<sdDimDiameter>());
+					AssertPoint(new Point3D(1, 2, 0), diameter.VertexList[0]);
+					Assert.Equal("D", diameter.TextOverride);
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
 	}
 }
