@@ -1843,6 +1843,8 @@ namespace norvoTia.Objects
 		private void ReadVersion1(BinaryReader reader)
 		{
 			base.Deserialize(reader);
+			// The radius is not saved; vertex 1 lies on the circle around the centre, vertex 0.
+			this.Radius = this.VertexList[0].Distance(this.VertexList[1]);
 			reader.ReadString();
 			this.textObject = new sdMText(this.document);
 			this.textObject.document = this.document;

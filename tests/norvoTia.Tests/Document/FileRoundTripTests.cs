@@ -527,8 +527,9 @@ namespace norvoTia.Tests
 		}
 
 		/// <summary>
-		/// A diameter dimension opens from the file WriteFile wrote, with its centre and its
-		/// override text, and the rest of the file after it still reads.
+		/// A diameter dimension opens from the file WriteFile wrote, with its centre, its point on
+		/// the circle (so its radius) and its override text, and the rest of the file after it
+		/// still reads.
 		/// </summary>
 		[Fact]
 		public void DiameterDimensionKeepsItsPointsThroughWriteFile()
@@ -547,6 +548,7 @@ namespace norvoTia.Tests
 					Assert.True(doc.OpenFile(path));
 					sdDimDiameter diameter = Assert.Single(doc.Entities.OfType<sdDimDiameter>());
 					AssertPoint(new Point3D(1, 2, 0), diameter.VertexList[0]);
+					AssertPoint(new Point3D(6, 2, 0), diameter.VertexList[1]);
 					Assert.Equal("D", diameter.TextOverride);
 				});
 			}
