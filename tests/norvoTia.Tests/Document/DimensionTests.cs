@@ -143,40 +143,24 @@ namespace norvoTia.Tests
 			});
 		}
 
-		// A diameter dimension (type 3) read from DXF has both its definition points (groups 10 and
-		// 15) on the circle, at the two ends of the diameter; it is read as a diameter dimension
-		// around the middle of them. Under the stand-in each group code is its hidden string: 10
-		// is 11896, 15 is 11976, 70 is 10414, and the entity ends at 3172.
+		// Dimensions read from DXF: a diameter (type 3) has both its definition points (groups 10 and
+		// 15) on the circle, at the two ends of the diameter, and is read as a diameter dimension
+		// around the middle of them; a radius (type 4) is centred on group 10 and reaches the circle
+		// at group 15, as sdDimRadial writes them. Under the stand-in each group code is its hidden
+		// string: 10 is 11896, 15 is 11976, 70 is 10414, and the entity ends at 3172.
 		[Fact]
-		public void DiameterDimensionReadFromDxfHasItsCentreBetweenItsPoints()
+		public void DiameterAndRadiusDimensionsReadFromDxfAreCentredAsWritten()
 		{
 			WithDocument(doc =>
 			{
 				doc.ActiveDimStyle.Precision = 0;
 				DxfImport.DxfEntityReader reader = (DxfImport.DxfEntityReader)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DxfImport.DxfEntityReader));
 				typeof(DxfImport.DxfEntityReader).GetField("drawArea", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(reader, doc);
-				string entity = "11896\n-3\n20\n2\n30\n0\n11976\n7\n25\n2\n35\n0\n10414\n3\n3172\n";
-				sdDimBase read = reader.ReadDimension(new System.IO.StreamReader(new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes(entity))));
-				sdDimDiameter diameter = Assert.IsType<sdDimDiameter>(read);
+				System.Func<string, int, sdDimBase> read = (x, type) => reader.ReadDimension(new System.IO.StreamReader(new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes("11896\n" + x + "\n20\n2\n30\n0\n11976\n7\n25\n2\n35\n0\n10414\n" + type + "\n3172\n"))));
+				sdDimDiameter diameter = Assert.IsType<sdDimDiameter>(read("-3", 3));
 				AssertPoint(new Point3D(2, 2, 0), diameter.VertexList[0]);
 				Assert.Equal(5, diameter.Radius, 6);
-			});
-		}
-
-		// A radius dimension (type 4) read from DXF is centred on its definition point (group 10,
-		// under the stand-in 11896) and reaches the circle at group 15 (11976), as sdDimRadial
-		// writes them.
-		[Fact]
-		public void RadiusDimensionReadFromDxfIsCentredOnItsDefinitionPoint()
-		{
-			WithDocument(doc =>
-			{
-				doc.ActiveDimStyle.Precision = 0;
-				DxfImport.DxfEntityReader reader = (DxfImport.DxfEntityReader)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DxfImport.DxfEntityReader));
-				typeof(DxfImport.DxfEntityReader).GetField("drawArea", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(reader, doc);
-				string entity = "11896\n2\n20\n2\n30\n0\n11976\n7\n25\n2\n35\n0\n10414\n4\n3172\n";
-				sdDimBase read = reader.ReadDimension(new System.IO.StreamReader(new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes(entity))));
-				sdDimRadial radial = Assert.IsType<sdDimRadial>(read);
+				sdDimRadial radial = Assert.IsType<sdDimRadial>(read("2", 4));
 				AssertPoint(new Point3D(2, 2, 0), radial.VertexList[0]);
 				AssertPoint(new Point3D(7, 2, 0), radial.VertexList[1]);
 			});

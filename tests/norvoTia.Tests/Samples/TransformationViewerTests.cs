@@ -46,6 +46,41 @@ namespace norvoTia.Tests
 		/// The form turns the orientation animation on, so view changes and zooms are played by the
 		/// control's frame timer; the messages are pumped until the animation has ended.
 		/// </summary>
+		/// <summary>
+		/// Presses Print and runs the body on the layout dialog once it shows, then closes it. The
+		/// dialog is modal; a timer running inside its message loop finds it. Gives the dialog, or
+		/// null when none showed.
+		/// </summary>
+		private static PrintLayoutForm OnLayoutDialog(Form1 form, Action<PrintLayoutForm> body)
+		{
+			PrintLayoutForm shown = null;
+			using (Timer timer = new Timer())
+			{
+				timer.Interval = 100;
+				timer.Tick += (sender, e) =>
+				{
+					PrintLayoutForm dialog = Application.OpenForms.OfType<PrintLayoutForm>().FirstOrDefault();
+					if (dialog == null)
+					{
+						return;
+					}
+					timer.Stop();
+					shown = dialog;
+					try
+					{
+						body(dialog);
+					}
+					finally
+					{
+						dialog.Close();
+					}
+				};
+				timer.Start();
+				Press(form, "butPrint");
+			}
+			return shown;
+		}
+
 		private static void RunAnimation(sdDrawArea doc)
 		{
 			Stopwatch watch = Stopwatch.StartNew();
@@ -243,23 +278,7 @@ namespace norvoTia.Tests
 			Assert.True(new System.Drawing.Printing.PrinterSettings().IsValid, "no printer is installed; the print dialog needs one under Mono");
 			WithViewer((form, control, doc) =>
 			{
-				PrintLayoutForm dialog = null;
-				using (Timer timer = new Timer())
-				{
-					// The dialog is modal; a timer running inside its message loop closes it.
-					timer.Interval = 100;
-					timer.Tick += (sender, e) =>
-					{
-						dialog = Application.OpenForms.OfType<PrintLayoutForm>().FirstOrDefault();
-						if (dialog != null)
-						{
-							timer.Stop();
-							dialog.Close();
-						}
-					};
-					timer.Start();
-					Press(form, "butPrint");
-				}
+				PrintLayoutForm dialog = OnLayoutDialog(form, shown => { });
 				Assert.NotNull(dialog);
 				Assert.Same(control.Document, typeof(PrintLayoutForm).GetField("drawArea", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog));
 				Assert.Same(control, typeof(PrintLayoutForm).GetField("drawControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog));
@@ -467,37 +486,15 @@ namespace norvoTia.Tests
 			{
 				CatchingThreadExceptions(errors =>
 				{
-					bool shown = false;
-					using (Timer timer = new Timer())
+					Assert.NotNull(OnLayoutDialog(form, dialog =>
 					{
-						timer.Interval = 100;
-						timer.Tick += (sender, e) =>
-						{
-							PrintLayoutForm dialog = Application.OpenForms.OfType<PrintLayoutForm>().FirstOrDefault();
-							if (dialog == null)
-							{
-								return;
-							}
-							timer.Stop();
-							shown = true;
-							try
-							{
-								Member<CheckBox>(dialog, "standardScaleCheckBox").Checked = false;
-								Member<TextBox>(dialog, "drawingUnitsTextBox").Text = "1x";
-								dialog.Refresh();
-								Member<Button>(dialog, "centerMarginsButton").PerformClick();
-								Member<TextBox>(dialog, "paperUnitsTextBox").Text = "";
-								dialog.Refresh();
-							}
-							finally
-							{
-								dialog.Close();
-							}
-						};
-						timer.Start();
-						Press(form, "butPrint");
-					}
-					Assert.True(shown);
+						Member<CheckBox>(dialog, "standardScaleCheckBox").Checked = false;
+						Member<TextBox>(dialog, "drawingUnitsTextBox").Text = "1x";
+						dialog.Refresh();
+						Member<Button>(dialog, "centerMarginsButton").PerformClick();
+						Member<TextBox>(dialog, "paperUnitsTextBox").Text = "";
+						dialog.Refresh();
+					}));
 					Assert.Empty(errors);
 				});
 			});
@@ -516,35 +513,16 @@ namespace norvoTia.Tests
 			{
 				System.Drawing.Printing.Margins centred = null;
 				Rectangle bounds = Rectangle.Empty;
-				using (Timer timer = new Timer())
+				OnLayoutDialog(form, dialog =>
 				{
-					timer.Interval = 100;
-					timer.Tick += (sender, e) =>
-					{
-						PrintLayoutForm dialog = Application.OpenForms.OfType<PrintLayoutForm>().FirstOrDefault();
-						if (dialog == null)
-						{
-							return;
-						}
-						timer.Stop();
-						try
-						{
-							dialog.SetPreviewBitmap(new Bitmap(100, 100));
-							System.Drawing.Printing.PageSettings page = Member<System.Drawing.Printing.PrintDocument>(dialog, "printDocument").DefaultPageSettings;
-							// The button sets the page's margins object in place; the margin boxes then
-							// give the page a new one.
-							centred = page.Margins = new System.Drawing.Printing.Margins(0, 0, 0, 0);
-							bounds = page.Bounds;
-							Member<Button>(dialog, "centerMarginsButton").PerformClick();
-						}
-						finally
-						{
-							dialog.Close();
-						}
-					};
-					timer.Start();
-					Press(form, "butPrint");
-				}
+					dialog.SetPreviewBitmap(new Bitmap(100, 100));
+					System.Drawing.Printing.PageSettings page = Member<System.Drawing.Printing.PrintDocument>(dialog, "printDocument").DefaultPageSettings;
+					// The button sets the page's margins object in place; the margin boxes then
+					// give the page a new one.
+					centred = page.Margins = new System.Drawing.Printing.Margins(0, 0, 0, 0);
+					bounds = page.Bounds;
+					Member<Button>(dialog, "centerMarginsButton").PerformClick();
+				});
 				Assert.NotNull(centred);
 				Assert.True(centred.Top > 0);
 				Assert.InRange(centred.Left - centred.Top, (bounds.Width - bounds.Height) / 2 - 1, (bounds.Width - bounds.Height) / 2 + 1);
