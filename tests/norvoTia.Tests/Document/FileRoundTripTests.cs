@@ -54,6 +54,32 @@ namespace norvoTia.Tests
 		/// of its twelve triangles (the facet line with the normal, the loop line, three vertex
 		/// lines and the two closing lines), then the tail.
 		/// </summary>
+		/// <summary>
+		/// Writes the drawing that build makes with WriteFile, opens the file in a new document and
+		/// runs check on that.
+		/// </summary>
+		private static void WriteFileAndOpen(Action<sdDrawArea> build, Action<sdDrawArea> check)
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
+			try
+			{
+				WithDocument(doc =>
+				{
+					build(doc);
+					doc.WriteFile(path);
+				});
+				WithDocument(doc =>
+				{
+					Assert.True(doc.OpenFile(path));
+					check(doc);
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
 		[Fact]
 		public void BoxSavedAsStlWritesEveryTriangle()
 		{
@@ -79,67 +105,43 @@ namespace norvoTia.Tests
 		[Fact]
 		public void DocumentWrittenWithWriteFileOpensTheSame()
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
-			try
+			sdBox written = null;
+			int entityCount = 0, vertexCount = 0, faceCount = 0;
+			WriteFileAndOpen(doc =>
 			{
-				sdBox written = null;
-				int entityCount = 0, vertexCount = 0, faceCount = 0;
-				WithDocument(doc =>
-				{
-					DrawSample(doc);
-					AssertSample(doc);
-					sd3dSolid box = doc.AddSolidBox(new Point3D(0, 0, 50), 10, 20, 30);
-					box.Label = "piston";
-					written = box.GetBoundingBox();
-					vertexCount = box.Vertices.Count;
-					faceCount = box.Faces.Count;
-					// Whatever else the new document holds is written and read back too.
-					entityCount = doc.Entities.Count;
-					doc.WriteFile(path);
-				});
-
-				WithDocument(doc =>
-				{
-					Assert.True(doc.OpenFile(path));
-					Assert.Equal(entityCount, doc.Entities.Count);
-					AssertSample(doc);
-					sd3dSolid solid = Assert.Single(doc.Entities.OfType<sd3dSolid>());
-					Assert.Equal("piston", solid.Label);
-					Assert.Equal(vertexCount, solid.Vertices.Count);
-					Assert.Equal(faceCount, solid.Faces.Count);
-					sdBox read = solid.GetBoundingBox();
-					AssertPoint(written.min, read.min);
-					AssertPoint(written.max, read.max);
-				});
-			}
-			finally
+				DrawSample(doc);
+				AssertSample(doc);
+				sd3dSolid box = doc.AddSolidBox(new Point3D(0, 0, 50), 10, 20, 30);
+				box.Label = "piston";
+				written = box.GetBoundingBox();
+				vertexCount = box.Vertices.Count;
+				faceCount = box.Faces.Count;
+				// Whatever else the new document holds is written and read back too.
+				entityCount = doc.Entities.Count;
+			}, doc =>
 			{
-				File.Delete(path);
-			}
+				Assert.Equal(entityCount, doc.Entities.Count);
+				AssertSample(doc);
+				sd3dSolid solid = Assert.Single(doc.Entities.OfType<sd3dSolid>());
+				Assert.Equal("piston", solid.Label);
+				Assert.Equal(vertexCount, solid.Vertices.Count);
+				Assert.Equal(faceCount, solid.Faces.Count);
+				sdBox read = solid.GetBoundingBox();
+				AssertPoint(written.min, read.min);
+				AssertPoint(written.max, read.max);
+			});
 		}
 
 		[Fact]
 		public void BitmapTextStyleKeepsItsHeightThroughWriteFile()
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
-			try
+			WriteFileAndOpen(doc =>
 			{
-				WithDocument(doc =>
-				{
-					doc.FontBitmapList.Add(new sdFont("Tahoma", 30), "BIG30");
-					doc.WriteFile(path);
-				});
-
-				WithDocument(doc =>
-				{
-					Assert.True(doc.OpenFile(path));
-					Assert.Equal(30, doc.FontBitmapList.Find("BIG30").Height, 6);
-				});
-			}
-			finally
+				doc.FontBitmapList.Add(new sdFont("Tahoma", 30), "BIG30");
+			}, doc =>
 			{
-				File.Delete(path);
-			}
+				Assert.Equal(30, doc.FontBitmapList.Find("BIG30").Height, 6);
+			});
 		}
 
 		[Fact]
@@ -168,37 +170,25 @@ namespace norvoTia.Tests
 		[Fact]
 		public void AttributeKeepsItsPromptAndHeightThroughWriteFile()
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
-			try
+			WriteFileAndOpen(doc =>
 			{
-				WithDocument(doc =>
-				{
-					sdAttribute attribute = new sdAttribute();
-					doc.AttachEntity(attribute);
-					attribute.Style = doc.ActiveTextStyleStr;
-					attribute.Tag = "PART";
-					attribute.Prompt = "Part number?";
-					attribute.Value = "A-12";
-					attribute.Height = 2.5;
-					attribute.VertexList.Add(new Point3D(0, 0, 0));
-					doc.AddObject(attribute);
-					doc.WriteFile(path);
-				});
-
-				WithDocument(doc =>
-				{
-					Assert.True(doc.OpenFile(path));
-					sdAttribute attribute = Assert.Single(doc.Entities.OfType<sdAttribute>());
-					Assert.Equal("PART", attribute.Tag);
-					Assert.Equal("Part number?", attribute.Prompt);
-					Assert.Equal("A-12", attribute.Value);
-					Assert.Equal(2.5, attribute.Height, 6);
-				});
-			}
-			finally
+				sdAttribute attribute = new sdAttribute();
+				doc.AttachEntity(attribute);
+				attribute.Style = doc.ActiveTextStyleStr;
+				attribute.Tag = "PART";
+				attribute.Prompt = "Part number?";
+				attribute.Value = "A-12";
+				attribute.Height = 2.5;
+				attribute.VertexList.Add(new Point3D(0, 0, 0));
+				doc.AddObject(attribute);
+			}, doc =>
 			{
-				File.Delete(path);
-			}
+				sdAttribute attribute = Assert.Single(doc.Entities.OfType<sdAttribute>());
+				Assert.Equal("PART", attribute.Tag);
+				Assert.Equal("Part number?", attribute.Prompt);
+				Assert.Equal("A-12", attribute.Value);
+				Assert.Equal(2.5, attribute.Height, 6);
+			});
 		}
 
 		// A dimension style whose text style was removed from the drawing before saving opens with
@@ -371,36 +361,25 @@ namespace norvoTia.Tests
 		[Fact]
 		public void SurfaceKeepsItsColumnsAndRowsThroughWriteFile()
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
-			try
+			int sampleCount = 0;
+			WriteFileAndOpen(doc =>
 			{
-				int sampleCount = 0;
-				WithDocument(doc =>
+				Point3DList grid = new Point3DList();
+				for (int i = 0; i < 16; i++)
 				{
-					Point3DList grid = new Point3DList();
-					for (int i = 0; i < 16; i++)
-					{
-						grid.Add(new Point3D(i / 4 * 10, i % 4 * 10, (i * 7) % 5));
-					}
-					sdSurface surface = doc.AddRationalBSurface(4, 4, grid, false);
-					surface.Columns = 6;
-					surface.Rows = 8;
-					sampleCount = surface.Polyface.VertexList.Count;
-					doc.WriteFile(path);
-				});
-				WithDocument(doc =>
-				{
-					Assert.True(doc.OpenFile(path));
-					sdSurface surface = Assert.Single(doc.Entities.OfType<sdSurface>());
-					Assert.Equal(6, surface.Columns);
-					Assert.Equal(8, surface.Rows);
-					Assert.Equal(sampleCount, surface.Polyface.VertexList.Count);
-				});
-			}
-			finally
+					grid.Add(new Point3D(i / 4 * 10, i % 4 * 10, (i * 7) % 5));
+				}
+				sdSurface surface = doc.AddRationalBSurface(4, 4, grid, false);
+				surface.Columns = 6;
+				surface.Rows = 8;
+				sampleCount = surface.Polyface.VertexList.Count;
+			}, doc =>
 			{
-				File.Delete(path);
-			}
+				sdSurface surface = Assert.Single(doc.Entities.OfType<sdSurface>());
+				Assert.Equal(6, surface.Columns);
+				Assert.Equal(8, surface.Rows);
+				Assert.Equal(sampleCount, surface.Polyface.VertexList.Count);
+			});
 		}
 
 		/// <summary>
@@ -409,30 +388,19 @@ namespace norvoTia.Tests
 		[Fact]
 		public void EllipticalArcKeepsItsAnglesThroughWriteFile()
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
-			try
+			WriteFileAndOpen(doc =>
 			{
-				WithDocument(doc =>
-				{
-					sdEllipse arc = doc.AddEllipse(new Point3D(5, 5, 0), 4, 2, 0);
-					arc.StartAngle = 30;
-					arc.EndAngle = 200;
-					doc.WriteFile(path);
-				});
-				WithDocument(doc =>
-				{
-					Assert.True(doc.OpenFile(path));
-					sdEllipse arc = Assert.Single(doc.Entities.OfType<sdEllipse>());
-					Assert.Equal(30, arc.StartAngle, 6);
-					Assert.Equal(200, arc.EndAngle, 6);
-					Assert.Equal(4, arc.MajorR, 6);
-					Assert.Equal(2, arc.MinorR, 6);
-				});
-			}
-			finally
+				sdEllipse arc = doc.AddEllipse(new Point3D(5, 5, 0), 4, 2, 0);
+				arc.StartAngle = 30;
+				arc.EndAngle = 200;
+			}, doc =>
 			{
-				File.Delete(path);
-			}
+				sdEllipse arc = Assert.Single(doc.Entities.OfType<sdEllipse>());
+				Assert.Equal(30, arc.StartAngle, 6);
+				Assert.Equal(200, arc.EndAngle, 6);
+				Assert.Equal(4, arc.MajorR, 6);
+				Assert.Equal(2, arc.MinorR, 6);
+			});
 		}
 
 		/// <summary>
@@ -442,27 +410,16 @@ namespace norvoTia.Tests
 		[Fact]
 		public void NonBitmapTextStylesOpenAgainWithTheirHeights()
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
-			try
+			WriteFileAndOpen(doc =>
 			{
-				WithDocument(doc =>
-				{
-					doc.FontBitmapList.IsBitmap = false;
-					doc.FontBitmapList.Add(new sdFont("Tahoma", 30), "BIG30");
-					doc.AddLine(new Point3D(0, 0, 0), new Point3D(10, 5, 0));
-					doc.WriteFile(path);
-				});
-				WithDocument(doc =>
-				{
-					Assert.True(doc.OpenFile(path));
-					Assert.Equal(30, doc.FontBitmapList.Find("BIG30").Height, 6);
-					Assert.Single(doc.Entities.OfType<sdLine>());
-				});
-			}
-			finally
+				doc.FontBitmapList.IsBitmap = false;
+				doc.FontBitmapList.Add(new sdFont("Tahoma", 30), "BIG30");
+				doc.AddLine(new Point3D(0, 0, 0), new Point3D(10, 5, 0));
+			}, doc =>
 			{
-				File.Delete(path);
-			}
+				Assert.Equal(30, doc.FontBitmapList.Find("BIG30").Height, 6);
+				Assert.Single(doc.Entities.OfType<sdLine>());
+			});
 		}
 
 		/// <summary>
@@ -473,31 +430,20 @@ namespace norvoTia.Tests
 		[Fact]
 		public void LayerKeepsItsLineTypeThroughWriteFile()
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
-			try
+			WriteFileAndOpen(doc =>
 			{
-				WithDocument(doc =>
-				{
-					doc.LineTypes.Add("MINE", new double[] { 1, -0.5 });
-					doc.Layers.Add("mine").LineTypeStr = "MINE";
-					doc.Layers.Add("other");
-					doc.LineTypes.Remove("MINE");
-					doc.WriteFile(path);
-				});
-				WithDocument(doc =>
-				{
-					Assert.True(doc.OpenFile(path));
-					Assert.Equal("MINE", doc.Layers.Find("mine").LineTypeStr);
-					string first = doc.LineTypes.LineTypeList[0].Name;
-					doc.Layers.Find("other").LineTypeStr = "ACAD_ISO02W100";
-					Assert.Equal("ACAD_ISO02W100", doc.Layers.Find("other").LineTypeStr);
-					Assert.Equal(first, doc.LineTypes.LineTypeList[0].Name);
-				});
-			}
-			finally
+				doc.LineTypes.Add("MINE", new double[] { 1, -0.5 });
+				doc.Layers.Add("mine").LineTypeStr = "MINE";
+				doc.Layers.Add("other");
+				doc.LineTypes.Remove("MINE");
+			}, doc =>
 			{
-				File.Delete(path);
-			}
+				Assert.Equal("MINE", doc.Layers.Find("mine").LineTypeStr);
+				string first = doc.LineTypes.LineTypeList[0].Name;
+				doc.Layers.Find("other").LineTypeStr = "ACAD_ISO02W100";
+				Assert.Equal("ACAD_ISO02W100", doc.Layers.Find("other").LineTypeStr);
+				Assert.Equal(first, doc.LineTypes.LineTypeList[0].Name);
+			});
 		}
 
 		/// <summary>
@@ -534,28 +480,17 @@ namespace norvoTia.Tests
 		[Fact]
 		public void DiameterDimensionKeepsItsPointsThroughWriteFile()
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sd");
-			try
+			WriteFileAndOpen(doc =>
 			{
-				WithDocument(doc =>
-				{
-					doc.ActiveDimStyle.Precision = 0;
-					doc.AddDimensionDiameter(new Point3D(1, 2, 0), new Point3D(6, 2, 0), 2, "D");
-					doc.WriteFile(path);
-				});
-				WithDocument(doc =>
-				{
-					Assert.True(doc.OpenFile(path));
-					sdDimDiameter diameter = Assert.Single(doc.Entities.OfType<sdDimDiameter>());
-					AssertPoint(new Point3D(1, 2, 0), diameter.VertexList[0]);
-					AssertPoint(new Point3D(6, 2, 0), diameter.VertexList[1]);
-					Assert.Equal("D", diameter.TextOverride);
-				});
-			}
-			finally
+				doc.ActiveDimStyle.Precision = 0;
+				doc.AddDimensionDiameter(new Point3D(1, 2, 0), new Point3D(6, 2, 0), 2, "D");
+			}, doc =>
 			{
-				File.Delete(path);
-			}
+				sdDimDiameter diameter = Assert.Single(doc.Entities.OfType<sdDimDiameter>());
+				AssertPoint(new Point3D(1, 2, 0), diameter.VertexList[0]);
+				AssertPoint(new Point3D(6, 2, 0), diameter.VertexList[1]);
+				Assert.Equal("D", diameter.TextOverride);
+			});
 		}
 	}
 }
