@@ -2118,6 +2118,7 @@ namespace norvoTia.Objects
                 dw.WriteDoubleValue(1070, 3.0);
             }
             dw.WriteIntValue(1070, 279);
+            dw.WriteIntValue(1070, (int)dimStyleData.TextMovementValue);
             dw.WriteStringValue(1002, Resources.StringTable.GetString2(10852));
         }
 

@@ -143,6 +143,28 @@ namespace norvoTia.Tests
 			});
 		}
 
+		// An angular dimension's extended data ends with its text movement under code 279 (here 1,
+		// move the text and add a leader), a 1070 pair like every other override, before string
+		// 10852 closes it.
+		[Fact]
+		public void AngularDimensionWritesItsTextMovementToDxf()
+		{
+			WithDocument(doc =>
+			{
+				doc.ActiveDimStyle.Precision = 0;
+				sdDimAngular angular = doc.AddDimensionAngular(new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(0, 10, 0), new Point3D(5, 5, 0));
+				angular.TextMovement = Constants.TextMoveEnum.MoveTextAddLeader;
+				var stream = new System.IO.MemoryStream();
+				var sw = new System.IO.StreamWriter(stream);
+				var dw = new Export.DxfWriter(sw, DxfImport.DxfEntityReader.DxfVersion2000);
+				angular.WriteDxfBody(sw, dw);
+				sw.Flush();
+				string[] lines = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split('\n');
+				string c = dw.GroupCodePrefix;
+				Assert.Equal(new[] { c + "1070", "279", c + "1070", "1", c + "1002", "10852" }, new System.ArraySegment<string>(System.Array.ConvertAll(lines, l => l.Trim()), lines.Length - 7, 6));
+			});
+		}
+
 		// Dimensions read from DXF: a diameter (type 3) has both its definition points (groups 10 and
 		// 15) on the circle, at the two ends of the diameter, and is read as a diameter dimension
 		// around the middle of them; a radius (type 4) is centred on group 10 and reaches the circle
