@@ -328,10 +328,11 @@ namespace norvoTia.sdGeometry
             Point3D p2 = new Point3D(line._P0);
             Point3D p3 = new Point3D(line._P1);
 
-            // The result of the helper is not checked, so this method always returns true. Use
-            // OnMe and OnOther to tell whether the point lies within each segment.
+            // The helper's result is not used, so true is returned wherever the lines cross, also
+            // beyond the segments; OnMe and OnOther tell whether the point lies within each one.
+            // Lines parallel in plan do not cross: OnOther is then infinite or NaN and false is returned.
             sdMath.SegmentIntersection3D(p0, p1, p2, p3, out interPt, out OnMe, out OnOther);
-            return true;
+            return !double.IsNaN(OnOther) && !double.IsInfinity(OnOther);
 
 
         }

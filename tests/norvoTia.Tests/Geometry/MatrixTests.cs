@@ -297,6 +297,18 @@ namespace norvoTia.Tests
 			Assert.Equal(180.0, (double)sdMath.GetAngleAnyAxis(new Point3DEx(0, 1, 1), new Point3DEx(0, -1, -1)), 6);
 		}
 
+		// Lines parallel in plan have no crossing; lines that cross beyond their ends still do.
+		[Fact]
+		public void Line3DIntersectionOfLinesParallelInPlanIsFalse()
+		{
+			Point3D pt = new Point3D();
+			double onMe, onOther;
+			Line3D line = new Line3D(new Point3D(0, 0, 0), new Point3D(4, 0, 0));
+			Assert.False(line.Intersection(new Line3D(new Point3D(0, 1, 0), new Point3D(4, 1, 3)), ref pt, out onMe, out onOther));
+			Assert.True(line.Intersection(new Line3D(new Point3D(6, 1, 0), new Point3D(6, 2, 0)), ref pt, out onMe, out onOther));
+			AssertPoint(6, 0, 0, pt);
+		}
+
 		/// <summary>
 		/// A U-shaped outline is split into triangles that all lie within it: none of them spans
 		/// the notch, and together they cover the outline's area.
