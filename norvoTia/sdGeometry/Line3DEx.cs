@@ -217,8 +217,15 @@ namespace norvoTia.sdGeometry
             Point3DEx p2 = new Point3DEx(this.p1);
             Point3DEx p3 = new Point3DEx(line.p0);
             Point3DEx p4 = new Point3DEx(line.p1);
-            // The result of LineIntersection is not checked, so this always returns true; OnMe and
-            // OnOther carry the positions along each segment.
+            // Lines parallel in plan do not cross, and LineIntersection would divide by zero.
+            if ((p4.X - p3.X) * (p2.Y - p1.Y) - (p4.Y - p3.Y) * (p2.X - p1.X) == 0)
+            {
+                OnMe = 0;
+                OnOther = 0;
+                return false;
+            }
+            // Otherwise the result of LineIntersection is not checked, so this returns true; OnMe
+            // and OnOther carry the positions along each segment.
             sdMath.LineIntersection(p1, p2, p3, p4, ref interPt, out OnMe, out OnOther);
             return true;
         }

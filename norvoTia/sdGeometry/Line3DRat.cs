@@ -324,7 +324,14 @@ namespace norvoTia.sdGeometry
             Point3DRat lC = new Point3DRat(line.StartPt);
             Point3DRat lD = new Point3DRat(line.EndPt);
 
-            // The result of LineIntersection is not used and this method always returns true.
+            // Lines parallel in plan do not cross, and LineIntersection would divide by zero.
+            if ((lD.X - lC.X) * (lB.Y - lA.Y) - (lD.Y - lC.Y) * (lB.X - lA.X) == (Rational)0)
+            {
+                OnMe = (Rational)0;
+                OnOther = (Rational)0;
+                return false;
+            }
+            // Otherwise the result of LineIntersection is not used and this method returns true.
             // Callers must test OnMe and OnOther against 0..1 to know whether the segments really
             // meet.
             LineIntersection(lA, lB, lC, lD, ref interPt, out OnMe, out OnOther);

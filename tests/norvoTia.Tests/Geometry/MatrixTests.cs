@@ -309,6 +309,23 @@ namespace norvoTia.Tests
 			AssertPoint(6, 0, 0, pt);
 		}
 
+		// The decimal and rational lines report no crossing for lines parallel in plan.
+		[Fact]
+		public void Line3DExAndRatIntersectionOfLinesParallelInPlanIsFalse()
+		{
+			Point3DEx pt = new Point3DEx(0, 0, 0);
+			decimal onMe, onOther;
+			Line3DEx line = new Line3DEx(new Point3DEx(0, 0, 0), new Point3DEx(4, 0, 0));
+			Assert.False(line.Intersection(new Line3DEx(new Point3DEx(0, 1, 0), new Point3DEx(4, 1, 3)), ref pt, out onMe, out onOther));
+			Assert.True(line.Intersection(new Line3DEx(new Point3DEx(6, 1, 0), new Point3DEx(6, 2, 0)), ref pt, out onMe, out onOther));
+			Assert.Equal(6m, pt.x);
+
+			Point3DRat ptRat = new Point3DRat(0, 0, 0);
+			Mathematics.RationalNumbers.Rational onMeRat, onOtherRat;
+			Line3DRat lineRat = new Line3DRat(new Point3DRat(0, 0, 0), new Point3DRat(4, 0, 0));
+			Assert.False(lineRat.Intersection(new Line3DRat(new Point3DRat(0, 1, 0), new Point3DRat(4, 1, 3)), ref ptRat, out onMeRat, out onOtherRat));
+		}
+
 		/// <summary>
 		/// A U-shaped outline is split into triangles that all lie within it: none of them spans
 		/// the notch, and together they cover the outline's area.
