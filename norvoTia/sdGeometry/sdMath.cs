@@ -1016,7 +1016,7 @@ namespace norvoTia.sdGeometry
                     return 3;
                 }
             }
-            else if (Math.Abs(weightV) < tolerance)
+            else if ((Math.Abs(weightV) < tolerance) || (Math.Abs((weightU + weightV) - 1.0) < tolerance))
             {
                 return 3;
             }

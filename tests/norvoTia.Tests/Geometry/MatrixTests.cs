@@ -326,6 +326,17 @@ namespace norvoTia.Tests
 			Assert.False(lineRat.Intersection(new Line3DRat(new Point3DRat(0, 1, 0), new Point3DRat(4, 1, 3)), ref ptRat, out onMeRat, out onOtherRat));
 		}
 
+		// A hit on the edge opposite the first corner is on an edge (3) wherever along it it lies.
+		[Fact]
+		public void RayHitOnTheEdgeOppositeTheFirstCornerIsOnAnEdge()
+		{
+			Point3D[] triangle = { new Point3D(0, 0, 0), new Point3D(4, 0, 0), new Point3D(0, 4, 0) };
+			Point3D hit = new Point3D();
+			Assert.Equal(3, sdMath.RayTriangleWithTolerance(new Point3D(1, 3, 1), new Point3D(1, 3, -1), triangle, ref hit, 1e-6));
+			Assert.Equal(3, sdMath.RayTriangleWithTolerance(new Point3D(3, 1, 1), new Point3D(3, 1, -1), triangle, ref hit, 1e-6));
+			AssertPoint(3, 1, 0, hit);
+		}
+
 		/// <summary>
 		/// A U-shaped outline is split into triangles that all lie within it: none of them spans
 		/// the notch, and together they cover the outline's area.
