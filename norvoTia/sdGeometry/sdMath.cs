@@ -94,8 +94,8 @@ namespace norvoTia.sdGeometry
             {
                 xAxis.crossProd(worldZ, N);
             }
-            // Y completes the right-handed frame. xAxis is not normalized here, so the X and Y
-            // columns have unit length only when the helper axis and N are perpendicular.
+            // Y completes the right-handed frame. crossProd normalizes its result, so the X and Y
+            // columns have unit length.
             yAxis.crossProd(N, xAxis);
             MatrixForm.SetMatrix(xAxis, yAxis, N);
         }
