@@ -333,8 +333,9 @@ namespace norvoTia.RenderEngine
             OpenGL.glDisableClientState(OpenGl.Gl.GL_NORMAL_ARRAY);
             OpenGL.glDisableClientState(OpenGl.Gl.GL_VERTEX_ARRAY);
             OpenGL.glDisableClientState(OpenGl.Gl.GL_COLOR_ARRAY);
-            // GL_TEXTURE_2D itself stays enabled after the draw. Only the coordinate array is
-            // switched off.
+            // Texturing is switched off with the coordinate array, so later untextured draws are
+            // not textured.
+            OpenGL.glDisable(OpenGl.Gl.GL_TEXTURE_2D);
             OpenGL.glDisableClientState(OpenGl.Gl.GL_TEXTURE_COORD_ARRAY);
             // Unlike DrawVertexArrays, this restores blending and depth writes before returning.
             OpenGL.glDisable(OpenGl.Gl.GL_BLEND);

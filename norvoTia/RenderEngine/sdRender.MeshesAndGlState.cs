@@ -619,12 +619,12 @@ namespace norvoTia.RenderEngine
                 Gl.glDrawArrays(Gl.GL_QUADS, 0, count);
             }
 
-            // Every array and the blend and depth-mask state are reset unconditionally, whichever
-            // branch ran. Disabling an array that was never enabled has no effect.
+            // Every array, texturing and the blend and depth-mask state are reset unconditionally,
+            // whichever branch ran. Disabling an array that was never enabled has no effect.
             Gl.glDisableClientState(Gl.GL_NORMAL_ARRAY);
             Gl.glDisableClientState(Gl.GL_VERTEX_ARRAY);
             Gl.glDisableClientState(Gl.GL_COLOR_ARRAY);
-            // GL_TEXTURE_2D is left enabled after a textured call.
+            Gl.glDisable(Gl.GL_TEXTURE_2D);
             Gl.glDisableClientState(Gl.GL_TEXTURE_COORD_ARRAY);
             Gl.glDisable(Gl.GL_BLEND);
             Gl.glDepthMask(Gl.GL_TRUE);

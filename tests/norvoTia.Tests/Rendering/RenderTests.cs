@@ -132,6 +132,28 @@ namespace norvoTia.Tests
 		}
 
 		/// <summary>
+		/// A textured raw or vertex-array draw switches texturing off once drawn, so untextured
+		/// geometry drawn after it is not textured with the last bound texture.
+		/// </summary>
+		[Fact]
+		public void TexturedArrayDrawsSwitchTexturingOffAfterTheyDraw()
+		{
+			WithDocument(doc =>
+			{
+				sdRender render = (sdRender)doc.RenderGraphic;
+				HashSet<int> enabled = (HashSet<int>)typeof(OpenGl.Gl).GetField("enabled", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+				double[] quad = { 0, 0, 0, 1, 0, 0, 1, 1, 0, 0, 1, 0 };
+				double[] normals = { 0, 0, 1, 0, 0, 1, 0, 0, 1, 0, 0, 1 };
+				double[] texCoords = { 0, 0, 1, 0, 1, 1, 0, 1 };
+				float[] white = { 1, 1, 1, 1 };
+				render.DrawRawArrays(quad, normals, 4, white, (int)OpenGl.GLDrawMode.Triangle, (int)OpenGl.GLPolygonMode.Fill, texCoords, true);
+				Assert.DoesNotContain(OpenGl.Gl.GL_TEXTURE_2D, enabled);
+				render.DrawTexturedVertexArrays(quad, normals, 4, white, 1, texCoords, true);
+				Assert.DoesNotContain(OpenGl.Gl.GL_TEXTURE_2D, enabled);
+			});
+		}
+
+		/// <summary>
 		/// The cursor shown at the mouse keeps the window position of the point it is drawn at,
 		/// which is where hiding it in a 2D parallel view, or with snap grid off, draws the erasing
 		/// pass.
