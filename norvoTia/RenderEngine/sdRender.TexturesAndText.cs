@@ -219,11 +219,13 @@ namespace norvoTia.RenderEngine
 			Gl.glTexParameterf(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MAG_FILTER, Gl.GL_LINEAR);	/*线形插值*/
 
 			// The format follows the bit depth read from the header. 24 bpp uploads as GL_RGB, 32
-			// bpp as GL_RGBA, so each row is width*3 or width*4 bytes.
+			// bpp as GL_RGBA, so each row is width*3 or width*4 bytes, with no padding: the rows
+			// are unpacked at alignment 1.
 			if (texture.BitsPerPixel == 24)
 			{
 				type = Gl.GL_RGB;
 			}
+			Gl.glPixelStorei(Gl.GL_UNPACK_ALIGNMENT, 1);
 			Glu.gluBuild2DMipmaps(Gl.GL_TEXTURE_2D, (int)type, (int)texture.width, (int)texture.height, (int)type, Gl.GL_UNSIGNED_BYTE, texture.imageData);
 
 			// The texture is unbound and texturing disabled, so callers must bind and enable it

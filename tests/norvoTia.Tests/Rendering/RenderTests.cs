@@ -154,6 +154,27 @@ namespace norvoTia.Tests
 		}
 
 		/// <summary>
+		/// A 24-bit TGA 3 pixels wide has 9-byte rows with no padding; it is uploaded with unpack
+		/// alignment 1, so its rows are not read at a 12-byte stride.
+		/// </summary>
+		[Fact]
+		public void TgaOfOddWidthIsUploadedWithRowsUnpadded()
+		{
+			WithDocument(doc =>
+			{
+				string file = System.IO.Path.GetTempFileName();
+				byte[] header = { 0, 0, 2, 0, 0, 0, 0, 0, 0, 0, 0, 0, 3, 0, 2, 0, 24, 0 };
+				System.IO.File.WriteAllBytes(file, header.Concat(new byte[3 * 2 * 3]).ToArray());
+				OpenGl.Gl.glPixelStorei(OpenGl.Gl.GL_UNPACK_ALIGNMENT, 4);
+				((sdRender)doc.RenderGraphic).LoadTGA(file, new int[1], new TextureProperty());
+				System.IO.File.Delete(file);
+				int alignment;
+				OpenGl.Gl.glGetIntegerv(OpenGl.Gl.GL_UNPACK_ALIGNMENT, out alignment);
+				Assert.Equal(1, alignment);
+			});
+		}
+
+		/// <summary>
 		/// The cursor shown at the mouse keeps the window position of the point it is drawn at,
 		/// which is where hiding it in a 2D parallel view, or with snap grid off, draws the erasing
 		/// pass.
