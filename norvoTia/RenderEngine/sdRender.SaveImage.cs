@@ -421,12 +421,13 @@ namespace norvoTia.RenderEngine
                 try
                 {
                     // x and y are passed through the ref values for this call, and the page values
-                    // are put back afterwards. On the other path the ref values keep x and y.
+                    // are put back when it returns an image. When it does not, the ref values keep
+                    // x and y for the DIB fallback below, as they do on the other path.
                     System.Drawing.Image image = RenderOffScreenImage(null, PrinterAttWidth, PrinterAttHeight, true, ref PrinterAttWorldLen);
-                    PrinterAttWidth = PageWidth;
-                    PrinterAttHeight = PageHeight;
                     if (image != null)
                     {
+                        PrinterAttWidth = PageWidth;
+                        PrinterAttHeight = PageHeight;
                         return image;
                     }
                 }
