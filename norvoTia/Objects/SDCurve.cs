@@ -299,31 +299,41 @@ namespace norvoTia.Objects
         public override void Serialize(BinaryWriter writer)
         {
             writer.Write(StringTable.GetString2(21174));
-            int version = 1;
+            int version = 2;
             writer.Write(version);
             base.Serialize(writer);
             writer.Write(m_Closed);
+            writer.Write(Degree);
+            writer.Write(OutputCount);
         }
 
         public override void Deserialize(BinaryReader reader)
         {
-            // Version 1 layout is the base data followed by the closed flag. It must match the
-            // order that Serialize writes. Any other version throws.
+            // Version 1 layout is the base data followed by the closed flag; version 2 adds the
+            // order and the sample count. It must match the order that Serialize writes. Any other
+            // version throws.
             int version = reader.ReadInt32();
             switch (version)
             {
                 case 1:
+                case 2:
                     base.Deserialize(reader);
-                    ReadCurveData(reader);
+                    ReadCurveData(reader, version);
                     break;
                 default:
                     throw new Exception(StringTable.GetString2(16));
             }
         }
 
-        private void ReadCurveData(BinaryReader a)
+        private void ReadCurveData(BinaryReader a, int version)
         {
             m_Closed = a.ReadBoolean();
+            // Version 1 stored no order or sample count, so such a curve keeps the defaults.
+            if (version >= 2)
+            {
+                Degree = a.ReadInt32();
+                OutputCount = a.ReadInt32();
+            }
         }
 
         internal override void WriteDxfBody(StreamWriter sw, DxfWriter dw)

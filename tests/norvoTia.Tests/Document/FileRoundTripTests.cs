@@ -404,6 +404,35 @@ namespace norvoTia.Tests
 		}
 
 		/// <summary>
+		/// A curve whose order and sample count were changed opens with them, so it keeps its
+		/// shape.
+		/// </summary>
+		[Fact]
+		public void CurveKeepsItsOrderAndPointCountThroughWriteFile()
+		{
+			Point3DList before = new Point3DList();
+			WriteFileAndOpen(doc =>
+			{
+				sdCurve curve = doc.AddCurve(new Point3DList(new[] { new Point3D(0, 0, 0), new Point3D(5, 8, 0), new Point3D(10, 0, 0), new Point3D(15, 8, 0) }));
+				curve.Order = 4;
+				curve.PointCount = 20;
+				curve.GetAllPoint(before);
+			}, doc =>
+			{
+				sdCurve curve = Assert.Single(doc.Entities.OfType<sdCurve>());
+				Assert.Equal(4, curve.Order);
+				Assert.Equal(20, curve.PointCount);
+				Point3DList after = new Point3DList();
+				curve.GetAllPoint(after);
+				Assert.Equal(before.Count, after.Count);
+				for (int i = 0; i < before.Count; i++)
+				{
+					AssertPoint(before[i], after[i]);
+				}
+			});
+		}
+
+		/// <summary>
 		/// Bitmap text styles written in the table's non-bitmap mode, where a record holds only
 		/// the name, the antialias flag and the height, open again with the rest of the drawing.
 		/// </summary>
