@@ -847,6 +847,9 @@ namespace norvoTia.Objects
                 default:
                     throw new Exception("norvoTia:Cannot deserialize sdLeader object.");
             }
+            // The display array is sized to Count + 1, as CreateLeader and Clone size it, rather
+            // than the fixed 4 of the constructor.
+            dimLinePoints = new Point3D[VertexList.Count + 1];
             RegenAll();
         }
         //-------------------------------------------------------------

@@ -355,6 +355,31 @@ namespace norvoTia.Tests
 		}
 
 		/// <summary>
+		/// A reopened leader shows a line through every one of its vertices, as it did when built,
+		/// and one of two vertices takes a new gap. (Precision 0 keeps the style copy off the hidden
+		/// number format.)
+		/// </summary>
+		[Fact]
+		public void LeaderKeepsItsLineThroughWriteFile()
+		{
+			Point3D[] five = { new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0), new Point3D(20, 10, 0), new Point3D(20, 20, 0) };
+			WriteFileAndOpen(doc =>
+			{
+				doc.ActiveDimStyle.Precision = 0;
+				doc.AddLeader(new[] { new Point3D(0, 0, 0), new Point3D(10, 10, 0) });
+				doc.AddLeader(five);
+			}, doc =>
+			{
+				sdLeader[] leaders = doc.Entities.OfType<sdLeader>().OrderBy(leader => leader.VertexList.Count).ToArray();
+				leaders[0].DimGap = 1;
+				for (int i = 0; i < five.Length; i++)
+				{
+					AssertPoint(five[i], leaders[1].dimLinePoints[i]);
+				}
+			});
+		}
+
+		/// <summary>
 		/// A surface with its own column and row counts opens with them, so it is evaluated at
 		/// the same points as before it was saved.
 		/// </summary>
