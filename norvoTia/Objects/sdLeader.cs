@@ -655,11 +655,11 @@ namespace norvoTia.Objects
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void SnapEndToAnnotation()
         {
-            if (annotationObject != null && IsOnAnnotationPlane())
+            // Only an sdMText has the bottom edge the end is snapped to; a leader on any other
+            // annotation keeps its own end.
+            if (annotationObject is sdMText && IsOnAnnotationPlane())
             {
                 sdMText mtext = annotationObject as sdMText;
-                // The as-cast assumes the annotation is an sdMText; any other annotation type
-                // gives a null mtext and makes this line throw.
                 Line3D line = new Line3D(mtext.BoundingCorners[0], mtext.BoundingCorners[1]);
                 // The edge is shifted so that it starts at the text's insertion point plus the
                 // stored offset, which makes the snapped end follow both the text and the offset

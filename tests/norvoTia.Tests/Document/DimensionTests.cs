@@ -187,5 +187,21 @@ namespace norvoTia.Tests
 				AssertPoint(new Point3D(7, 2, 0), radial.VertexList[1]);
 			});
 		}
+
+		// A leader whose annotation is a single-line text, not an MText, keeps its own end on a
+		// vertex edit and a gap change: only an MText has the bottom edge the end is snapped to.
+		[Fact]
+		public void LeaderOnPlainTextKeepsItsEndOnEdits()
+		{
+			WithDocument(doc =>
+			{
+				doc.ActiveDimStyle.Precision = 0;
+				sdLeader leader = doc.AddLeader(new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0));
+				leader.AssignAnnotation(doc.AddText("A", new Point3D(12, 10, 0)));
+				leader.SetWorldVertex(2, new Point3D(11, 10, 0));
+				leader.DimGap = 1;
+				AssertPoint(new Point3D(11, 10, 0), leader.VertexList[2]);
+			});
+		}
 	}
 }
