@@ -832,8 +832,8 @@ namespace LabelModel
 		{
 			string s = StringTable.GetString2(40042);
 			Char[] delimiter = s.ToCharArray();
-			// Split keeps at most 100 pieces.
-			type = a.Split(delimiter, 100);
+			// Only the first break splits: the second piece keeps the later breaks as they were.
+			type = a.Split(delimiter, 2);
 			if (type.Length > 1)
 			{
 				return true;
@@ -843,8 +843,8 @@ namespace LabelModel
 
 		internal string[] JoinLineTail(string[] a)
 		{
-			// Only the first line is kept apart. The remaining pieces are concatenated without the
-			// delimiter, so pieces ["A","B","C"] give ["A","BC"].
+			// Only the first line is kept apart. HasMultipleLines gives at most two pieces, so the
+			// rest comes whole with its breaks: lines A, B, C give ["A", B break C].
 			string[] mtext = new string[2];
 			mtext[0] = a[0];
 			for (int i = 1; i < a.Length; i++)

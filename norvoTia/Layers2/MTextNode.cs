@@ -861,15 +861,16 @@ namespace Layers2
         internal bool TrySplitLines(string s, out string[] s2)
         {
             string separators = Resources.StringTable.GetString2(40042);
-            s2 = s.Split(separators.ToCharArray(), 100);
+            // Only the first break splits: the second part keeps the later breaks as they were.
+            s2 = s.Split(separators.ToCharArray(), 2);
             if (s2.Length > 1)
                 return true;
             return false;
         }
         /// <summary>
-        /// Keeps the first part and joins all the rest, dropping the separators between them. For
-        /// example, parts {"a","b","c"} become {"a","bc"}. Callers pass at least two parts, so
-        /// sv[1] is never left null.
+        /// Keeps the first part and joins all the rest. TrySplitLines gives at most two parts, so
+        /// the rest comes whole with its breaks: lines a, b, c give {"a", b break c}. Callers
+        /// pass at least two parts, so sv[1] is never left null.
         /// </summary>
         internal string[] MergeSplitParts(string[] s)
         {

@@ -316,6 +316,24 @@ namespace norvoTia.Tests
 			});
 		}
 
+		// Splitting off the first line of a text of three lines leaves the other two lines with
+		// the break between them, in an MText and in a bitmap MText alike. The break placeholder
+		// here is the id 40042, so '2' breaks a line.
+		[Fact]
+		public void MTextSplitAtTheFirstBreakKeepsTheLaterBreaks()
+		{
+			WithDocument(doc =>
+			{
+				sdMText mtext = doc.AddMText("A2B2C", new Point3D(0, 0, 0), 3);
+				mtext.TextLayout.SplitAtBreak();
+				Assert.Equal("B2C", ((Layers2.MTextNode)mtext.TextLayout.Segments[2]).Text);
+
+				sdMTextBit bit = doc.CreateMTextBit("A2B2C", new Point3D(0, 0, 0), TextJustification.left, 1);
+				bit.Layout.SplitNextLine();
+				Assert.Equal("B2C", ((LabelModel.TextNode)bit.Layout.Entries[2]).Text);
+			});
+		}
+
 		// A multiline vertex set to a point in the multiline's own plane goes to that point, and
 		// the other vertices stay where they were.
 		[Fact]
