@@ -1868,13 +1868,13 @@ namespace norvoTia.Objects
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal string ReadUntilSemicolon(ref int angle, string subject)
         {
-            var n = new char[100];
+            var n = new char[subject.Length];
             int m = 0;
 
             // This scans from the index up to the next ';' and leaves the index on it, so the
-            // caller's loop increment steps past it. Without a ';' the scan runs past the end of
-            // the string, and more than 100 characters overflow the buffer.
-            while (subject[angle] != ';')
+            // caller's loop increment steps past it. Without a ';' the argument runs to the end of
+            // the string, and the index is left at the length, which ends the caller's loop.
+            while (angle < subject.Length && subject[angle] != ';')
             {
                 n[m++] = subject[angle];
                 angle++;

@@ -1662,16 +1662,16 @@ namespace norvoTia.Objects
     }
 
     /// <summary>
-    /// i must point into an argument that ends with ';' before the end of the string and within 100
-    /// characters. Otherwise indexing throws. On return i sits on the semicolon, so the caller's
-    /// loop increment steps past it.
+    /// Reads the argument from i up to the next ';'. On return i sits on the semicolon, so the
+    /// caller's loop increment steps past it. Without a ';' the argument runs to the end of the
+    /// string, and i is left at the length, which ends the caller's loop.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal string ReadUntilSemicolon(ref int i, string paras)
     {
-      char[] array = new char[100];
+      char[] array = new char[paras.Length];
       int charCount = 0;
-      while (paras[i] != ';')
+      while (i < paras.Length && paras[i] != ';')
       {
         array[charCount++] = paras[i];
         i++;

@@ -334,6 +334,23 @@ namespace norvoTia.Tests
 			});
 		}
 
+		// Stripping the codes from an MText's text reads a code that ends the text without its ';',
+		// a code argument over 100 characters and over 1000 plain characters without an exception.
+		[Fact]
+		public void MTextCodesAreStrippedFromLongTextAndFromACodeWithoutItsSemicolon()
+		{
+			WithDocument(doc =>
+			{
+				sdMText mtext = doc.AddMText("AB", new Point3D(0, 0, 0), 3);
+				sdMTextBit bit = doc.CreateMTextBit("AB", new Point3D(0, 0, 0), TextJustification.left, 1);
+				foreach (string text in new[] { "AB\\H2.5", "\\F" + new string('f', 150) + ";AB", new string('a', 1200) + "\\P" })
+				{
+					Assert.NotNull(mtext.ParseMText(text));
+					Assert.NotNull(bit.ParseFormatCodes(text));
+				}
+			});
+		}
+
 		// A multiline vertex set to a point in the multiline's own plane goes to that point, and
 		// the other vertices stay where they were.
 		[Fact]
