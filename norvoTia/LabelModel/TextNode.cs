@@ -143,11 +143,12 @@ namespace LabelModel
 		/// <summary>
 		/// Copies characters up to the next ';', skipping each '|' code and the character after its
 		/// letter. The ';' test runs after every step, so the character at the starting index is
-		/// always read, even if it is ';'. b is left on the ';'.
+		/// always read, even if it is ';'. b is left on the ';', or at the end of the string when
+		/// there is none.
 		/// </summary>
 		internal string ReadFormattedText(string a, ref int b)
 		{
-			char[] c = new char[100];
+			char[] c = new char[a.Length];
 			
 			int i = 0;
 			while(true)
@@ -181,7 +182,7 @@ namespace LabelModel
 					c[i++] = a[b];
 					b++;
 				}
-				if (a[b] == ';')
+				if (b >= a.Length || a[b] == ';')
 					break;
 			}
 			return new string(c,0,i);
@@ -191,7 +192,7 @@ namespace LabelModel
 		{
 			int count = 0;
 
-			char[] c = new char[100];
+			char[] c = new char[a.Length];
 			int j = 0;
 			while(true)
 			{
@@ -251,7 +252,7 @@ namespace LabelModel
 			e = false;
 			int count = 0;
 
-			char[] c = new char[100];
+			char[] c = new char[a.Length];
 			int j = 0;
 			while(true)
 			{
@@ -288,7 +289,7 @@ namespace LabelModel
 		internal int ReadInteger(string a, ref int b)
 		{
 			int count = 0;
-			char[] c = new char[100];
+			char[] c = new char[a.Length];
 			int j = 0;
 			while(true)
 			{

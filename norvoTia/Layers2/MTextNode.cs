@@ -174,12 +174,11 @@ namespace Layers2
         #region 文字列解釈
         /// <summary>
         /// Reads characters up to the next ';' and skips each '|' code together with the character
-        /// after its letter. It never checks i against the length, so the input must contain a ';'
-        /// after i.
+        /// after its letter. Without a ';' it stops at the end of the string, leaving i there.
         /// </summary>
         internal string ReadToken(string s, ref int i)
         {
-            char[] buffer = new char[100];
+            char[] buffer = new char[s.Length];
             int j = 0;
             do
             {
@@ -212,7 +211,7 @@ namespace Layers2
                     buffer[j++] = s[i];
                     i++;
                 }
-            } while (s[i] != ';');
+            } while (i < s.Length && s[i] != ';');
             return new string(buffer, 0, j);
         }
 
@@ -223,7 +222,7 @@ namespace Layers2
         /// </summary>
         internal string ReadText(string s, ref int i)
         {
-            char[] buffer = new char[100];
+            char[] buffer = new char[s.Length];
             int j = 0;
             do
             {
@@ -275,7 +274,7 @@ namespace Layers2
         internal double ReadNumber(string s, ref int i, out bool bx)
         {
             bx = false;
-            char[] buffer = new char[100];
+            char[] buffer = new char[s.Length];
             int j = 0;
             do
             {
@@ -302,7 +301,7 @@ namespace Layers2
         /// </summary>
         internal int ReadInt(string s, ref int i)
         {
-            char[] buffer = new char[100];
+            char[] buffer = new char[s.Length];
             int j = 0;
             do
             {

@@ -334,19 +334,18 @@ namespace norvoTia.Tests
 			});
 		}
 
-		// Stripping the codes from an MText's text reads a code that ends the text without its ';',
-		// a code argument over 100 characters and over 1000 plain characters without an exception.
+		// An MText and a bitmap MText are made from, and have their codes stripped from, a text
+		// whose code ends it without its ';', one with a code argument over 100 characters and one
+		// over 1000 plain characters, without an exception.
 		[Fact]
 		public void MTextCodesAreStrippedFromLongTextAndFromACodeWithoutItsSemicolon()
 		{
 			WithDocument(doc =>
 			{
-				sdMText mtext = doc.AddMText("AB", new Point3D(0, 0, 0), 3);
-				sdMTextBit bit = doc.CreateMTextBit("AB", new Point3D(0, 0, 0), TextJustification.left, 1);
-				foreach (string text in new[] { "AB\\H2.5", "\\F" + new string('f', 150) + ";AB", new string('a', 1200) + "\\P" })
+				foreach (string text in new[] { "AB\\H2.5", "\\H0." + new string('5', 150) + ";AB", new string('a', 1200) + "\\P" })
 				{
-					Assert.NotNull(mtext.ParseMText(text));
-					Assert.NotNull(bit.ParseFormatCodes(text));
+					Assert.NotNull(doc.AddMText(text, new Point3D(0, 0, 0), 3).ParseMText(text));
+					Assert.NotNull(doc.CreateMTextBit(text, new Point3D(0, 0, 0), TextJustification.left, 1).ParseFormatCodes(text));
 				}
 			});
 		}
