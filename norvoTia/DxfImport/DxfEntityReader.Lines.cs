@@ -290,6 +290,9 @@ namespace DxfImport
             // TryParse leaves 0 in scale_mline when the text does not parse.
             double scale_mline = 1;
 
+            // The flags of group 71; 2 marks a closed multiline.
+            int mlineFlags = 0;
+
             var Mline_points_list = new norvoTia.sdGeometry.Point3DList();
 
             // flag to show if valid entity
@@ -369,6 +372,8 @@ namespace DxfImport
                 else if (strTest == Resources.StringTable.GetString2(11284))
                 {
                     strTest = ReadRawLine(inputFile);
+
+                    mlineFlags = ParseInt(strTest);
 
                     strTest = "";
 
@@ -593,6 +598,8 @@ namespace DxfImport
             ln.pendingIndex = ent_type;
 
             ln.viewport = FindLayoutByNumber(layoutNumber);
+
+            ln.Closed = (mlineFlags & 2) != 0;
 
             // If no style has this name, Style gets whatever Find returns for a missing name. An
             // empty name comes from a file with no style group.

@@ -1092,11 +1092,12 @@ namespace norvoTia.Objects
 			}
 			dw.WriteStringValue(2, Style.Style);
 			dw.WriteIntegerCode(340, Style.handle);
-			// Scale is always 1 and group 71 is always 1; closed state is not written.
+			// Scale is always 1. The flags of group 71 are 1 (has vertices) and, for a closed
+			// multiline, 2.
 			dw.WriteDoubleValue(40, 1.0);
 
 			dw.WriteIntValue(70, 0);
-			dw.WriteIntValue(71, 1);
+			dw.WriteIntValue(71, Closed ? 3 : 1);
 			dw.WriteIntValue(72, VertexList.Count);
 			dw.WriteIntValue(73, Style.elemProperties.Count);
 			dw.WriteDoubleValue(10, VertexList[0].x);

@@ -546,5 +546,35 @@ namespace norvoTia.Tests
 				Assert.Equal("D", diameter.TextOverride);
 			});
 		}
+
+		/// <summary>
+		/// A closed multiline written as a DXF entity has the closed bit (2) in its group 71 flags,
+		/// and a multiline read from DXF with that bit opens closed. Under the stand-in, group 71
+		/// is 11284 to the reader and the entity ends at 3172.
+		/// </summary>
+		[Fact]
+		public void ClosedMlineIsWrittenToDxfAndReadBackClosed()
+		{
+			WithDocument(doc =>
+			{
+				sdMline mline = doc.AddMline();
+				mline.AddVertex(new Point3D(0, 0, 0));
+				mline.AddVertex(new Point3D(10, 0, 0));
+				mline.AddVertex(new Point3D(10, 10, 0));
+				mline.Closed = true;
+				mline.Regen();
+				var stream = new MemoryStream();
+				var sw = new StreamWriter(stream);
+				var dw = new Export.DxfWriter(sw, DxfImport.DxfEntityReader.DxfVersion2000);
+				mline.WriteDxfBody(sw, dw);
+				sw.Flush();
+				string[] lines = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split('\n');
+				Assert.Equal(2, int.Parse(lines[Array.FindIndex(lines, l => l.Trim() == dw.GroupCodePrefix + "71") + 1].Trim()) & 2);
+				DxfImport.DxfEntityReader reader = (DxfImport.DxfEntityReader)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DxfImport.DxfEntityReader));
+				typeof(DxfImport.DxfEntityReader).GetField("drawArea", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(reader, doc);
+				typeof(DxfImport.DxfEntityReader).GetField("MlinesByStyleName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(reader, new System.Collections.Hashtable());
+				Assert.True(reader.ReadMline(new StreamReader(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("11284\n3\n3172\n")))).Closed);
+			});
+		}
 	}
 }
