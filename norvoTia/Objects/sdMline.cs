@@ -1011,12 +1011,14 @@ namespace norvoTia.Objects
 			// The layout is a tag string, then a version int, then base data, then the style name;
 			// Deserialize reads from the version onward.
 			writer.Write(Resources.StringTable.GetString2(21398));
-			int ver = 1;
+			int ver = 3;
 			writer.Write(ver);
 			//BaseClass
 			base.Serialize(writer);
-			// Version 1 is always written; version 2 is only read.
+			// Version 3 is written: the fields of version 1 and then the closed flag. Version 2 is
+			// only read.
 			writer.Write(Style.style);
+			writer.Write(_closed);
 		}
 
 		/// <summary>
@@ -1034,6 +1036,9 @@ namespace norvoTia.Objects
 					break;
 				case 2:
 					ReadVersion2(reader);
+					break;
+				case 3:
+					ReadVersion3(reader);
 					break;
 				default:
 					throw new Exception(Resources.StringTable.GetString2(16));
@@ -1064,6 +1069,12 @@ namespace norvoTia.Objects
 			// The extra string of version 2 is read so the stream stays aligned, and the value is
 			// then discarded.
 			string height = reader.ReadString();
+		}
+
+		private void ReadVersion3(BinaryReader reader)
+		{
+			ReadVersion1(reader);
+			_closed = reader.ReadBoolean();
 		}
 
 		/// <summary>

@@ -576,5 +576,27 @@ namespace norvoTia.Tests
 				Assert.True(reader.ReadMline(new StreamReader(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("11284\n3\n3172\n")))).Closed);
 			});
 		}
+
+		/// <summary>
+		/// A closed multiline opens closed from the file WriteFile wrote.
+		/// </summary>
+		[Fact]
+		public void ClosedMlineStaysClosedThroughWriteFile()
+		{
+			WriteFileAndOpen(doc =>
+			{
+				sdMline mline = doc.AddMline();
+				mline.AddVertex(new Point3D(0, 0, 0));
+				mline.AddVertex(new Point3D(10, 0, 0));
+				mline.AddVertex(new Point3D(10, 10, 0));
+				mline.Closed = true;
+				mline.Regen();
+			}, doc =>
+			{
+				sdMline mline = Assert.Single(doc.Entities.OfType<sdMline>());
+				Assert.Equal(3, mline.VertexList.Count);
+				Assert.True(mline.Closed);
+			});
+		}
 	}
 }
