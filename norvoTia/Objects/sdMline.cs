@@ -1142,10 +1142,17 @@ namespace norvoTia.Objects
 					dw.WriteDoubleValue(22, pt0.y);
 					dw.WriteDoubleValue(32, pt0.z);
 				}
-				// The mitre direction points from offset line 0 toward the vertex, so each offset
-				// line needs at least one point per vertex, which a parallel-corner case in
-				// BuildOffsetLines does not keep.
-				sdGeo.Point3D pt1 = VertexList[i] - _vertexLineList[0][i];
+				// The mitre is taken from the vertices, not from the offset lines, whose points
+				// need not match the vertices one to one (see BuildOffsetLines). It halves the turn
+				// from the segment coming in to the one going on (at the ends of an open multiline
+				// both are its end segment, at those of a closed one the closing segment is the
+				// other), turned to the left about the normal: the side GetParallelLine offsets a
+				// positive distance to.
+				sdGeo.Point3D dirIn = i > 0 ? VertexList[i] - VertexList[i - 1] : (Closed ? VertexList[0] - VertexList[VertexList.Count - 1] : VertexList[1] - VertexList[0]);
+				sdGeo.Point3D dirOut = i + 1 < VertexList.Count ? VertexList[i + 1] - VertexList[i] : (Closed ? VertexList[0] - VertexList[i] : dirIn);
+				dirIn.Normalize();
+				dirOut.Normalize();
+				sdGeo.Point3D pt1 = normal * (dirIn + dirOut);
 				pt1.Normalize();
 				dw.WriteDoubleValue(13, pt1.x);
 				dw.WriteDoubleValue(23, pt1.y);
@@ -1154,18 +1161,14 @@ namespace norvoTia.Objects
 				dw.WriteDoubleValue(41, 0);
 				dw.WriteDoubleValue(41, 0);
 				dw.WriteDoubleValue(75, 0);
-				double dist = 0;
-				for (int j = 0; j < _vertexLineList.Count; j++)
+				// Element j lies its offset from element 0 along the mitre, lengthened by one over
+				// the cosine of half the turn. Example: offsets 0.5 and then -0.5 at a right-angled
+				// corner give -1 / cos 45 degrees, about -1.414, to the right of the path.
+				double mitreScale = sdMath.Dot(pt1, normal * dirOut);
+				for (int j = 1; j < Style.elemProperties.Count; j++)
 				{
 					dw.WriteIntValue(74, 2);
-					dist = VertexList[i].Distance(_vertexLineList[j][i]);
-					// The distance is unsigned, so the sign comes from comparing the element
-					// offset with element 0. Example: offsets 0 and -0.5 give dist -0.5.
-					if (Style.elemProperties[0].ElemOffset > Style.elemProperties[j + 1].ElemOffset)
-					{
-						dist = -dist;
-					}
-					dw.WriteDoubleValue(41, dist);
+					dw.WriteDoubleValue(41, (Style.elemProperties[j].ElemOffset - Style.elemProperties[0].ElemOffset) / mitreScale);
 					dw.WriteDoubleValue(41, 0);
 					dw.WriteDoubleValue(75, 0);
 				}

@@ -598,5 +598,49 @@ namespace norvoTia.Tests
 				Assert.True(mline.Closed);
 			});
 		}
+
+		/// <summary>
+		/// A multiline written as a DXF entity places each element where it is drawn: a vertex
+		/// (groups 11 and 21) plus the element's first parameter (group 41) along the mitre (groups
+		/// 13 and 23). The default style (0.5, then -0.5) draws element 1 one unit to the right of
+		/// the path, also at a straight-through vertex, at a corner (mitred) and along a segment
+		/// shorter than 0.01; a closed multiline mitres its ends with the closing segment. A style
+		/// of one element is written too.
+		/// </summary>
+		[Fact]
+		public void MlineWrittenToDxfPlacesItsElementsAtTheirOffsets()
+		{
+			WithDocument(doc =>
+			{
+				Func<Point3D[], bool, Point3D[]> written = (vertices, closed) =>
+				{
+					sdMline mline = doc.AddMline();
+					foreach (Point3D vertex in vertices)
+					{
+						mline.AddVertex(vertex);
+					}
+					mline.Closed = closed;
+					mline.Regen();
+					var stream = new MemoryStream();
+					var sw = new StreamWriter(stream);
+					var dw = new Export.DxfWriter(sw, DxfImport.DxfEntityReader.DxfVersion2000);
+					mline.WriteDxfBody(sw, dw);
+					sw.Flush();
+					string[] lines = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split('\n').Select(l => l.Trim()).ToArray();
+					Func<int, double[]> group = code => Enumerable.Range(0, lines.Length - 1).Where(k => lines[k] == dw.GroupCodePrefix + code).Select(k => double.Parse(lines[k + 1], System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+					int elements = mline.Style.MelemProp.Count;
+					return Enumerable.Range(0, vertices.Length).Select(v => elements < 2 ? new Point3D(0, 0, 0) : new Point3D(group(11)[v] + group(41)[2 * (v * elements + 1)] * group(13)[v], group(21)[v] + group(41)[2 * (v * elements + 1)] * group(23)[v], 0)).ToArray();
+				};
+				Point3D[] open = written(new[] { new Point3D(0, 0, 0), new Point3D(5, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0), new Point3D(10, 10.005, 0) }, false);
+				Point3D[] expected = { new Point3D(0, -1, 0), new Point3D(5, -1, 0), new Point3D(11, -1, 0), new Point3D(11, 10, 0), new Point3D(11, 10.005, 0) };
+				for (int i = 0; i < expected.Length; i++)
+				{
+					AssertPoint(expected[i], open[i]);
+				}
+				AssertPoint(new Point3D(-1, -1, 0), written(new[] { new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0), new Point3D(0, 10, 0) }, true)[0]);
+				doc.ActiveMLineStyle.MelemProp.RemoveAt(1);
+				written(new[] { new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(10, 10, 0) }, false);
+			});
+		}
 	}
 }
