@@ -558,17 +558,16 @@ namespace PrintLayout
 				g.Clear(System.Drawing.Color.White);
 			}
 			
-			// The page is drawn from the full-resolution printBitmap fitted to the page bounds.
-			// This means printBitmap must have been set through SetPreviewBitmap before any print
+			// The page is drawn from the full-resolution printBitmap as PaintFullPreview places it,
+			// in the hundredths of an inch of the page bounds and margins: its longer side takes the
+			// page's shorter side times the scale of the scale boxes, and it starts at the left and
+			// top margins. printBitmap must have been set through SetPreviewBitmap before any print
 			// or preview runs.
-			DrawScaledBitmap(
-				printBitmap, 
-				new Size(
-				printDocument.DefaultPageSettings.Bounds.Width,
-				printDocument.DefaultPageSettings.Bounds.Height),
-				new Point3D(
-				printBitmap.Width, printBitmap.Height),
-				g);
+			System.Drawing.Printing.PageSettings page = printDocument.DefaultPageSettings;
+			int maxSide = Math.Max(page.Bounds.Width, page.Bounds.Height);
+			double resolutionScale = drawControl.PrinterAtt.scale * 72.0 / (maxSide * 25.4) / (ReadUnits(paperUnitsTextBox, paperUnits) / ReadUnits(drawingUnitsTextBox, drawingUnits));
+			double imageScale = Math.Min(page.Bounds.Width, page.Bounds.Height) * resolutionScale / Math.Max(printBitmap.Width, printBitmap.Height);
+			g.DrawImage(printBitmap, page.Margins.Left, page.Margins.Top, (float)(printBitmap.Width * imageScale), (float)(printBitmap.Height * imageScale));
             return;
 		}
 
@@ -711,9 +710,9 @@ namespace PrintLayout
 
             // Ratio of printer output to page size. PrinterAtt.scale is treated as millimetres and
             // converted to points (×72/25.4), then divided by the longest page side in hundredths
-            // of an inch. The same expression appears in OnFormPaint, OnCenterMarginsButtonClick
-            // and ApplyStandardScale, and all four must stay alike for the preview, the centring
-            // and the default scale to agree.
+            // of an inch. The same expression appears in OnFormPaint, DrawPage,
+            // OnCenterMarginsButtonClick and ApplyStandardScale, and all five must stay alike for
+            // the preview, the printed page, the centring and the default scale to agree.
             double pageResolution = drawControl.PrinterAtt.scale * 72.0 / (maxSide * 25.4);
 			
 			// Empty or non-numeric text in a scale box keeps the last value read from it. A drawing

@@ -528,5 +528,49 @@ namespace norvoTia.Tests
 				Assert.InRange(centred.Left - centred.Top, (bounds.Width - bounds.Height) / 2 - 1, (bounds.Width - bounds.Height) / 2 + 1);
 			});
 		}
+
+		/// <summary>
+		/// The printed page places the image as the preview does, in hundredths of an inch: from
+		/// the left and top margins, its longer side the page's shorter side times the scale (here
+		/// a half: paper units 2 to drawing units 1 at a page resolution of 1). The page is printed
+		/// onto a bitmap the size of the page bounds.
+		/// </summary>
+		[Fact]
+		public void PrintedPageTakesTheMarginsAndTheScale()
+		{
+			Assert.True(new System.Drawing.Printing.PrinterSettings().IsValid, "no printer is installed; the print dialog needs one under Mono");
+			WithViewer((form, control, doc) =>
+			{
+				Bitmap printed = null;
+				int side = 0;
+				OnLayoutDialog(form, dialog =>
+				{
+					Bitmap image = new Bitmap(100, 100);
+					using (Graphics g = Graphics.FromImage(image))
+					{
+						g.Clear(Color.Black);
+					}
+					dialog.SetPreviewBitmap(image);
+					System.Drawing.Printing.PageSettings page = Member<System.Drawing.Printing.PrintDocument>(dialog, "printDocument").DefaultPageSettings;
+					page.Margins = new System.Drawing.Printing.Margins(100, 0, 150, 0);
+					control.PrinterAtt.scale = Math.Max(page.Bounds.Width, page.Bounds.Height) * 25.4 / 72.0;
+					Member<CheckBox>(dialog, "standardScaleCheckBox").Checked = false;
+					Member<TextBox>(dialog, "drawingUnitsTextBox").Text = "1";
+					Member<TextBox>(dialog, "paperUnitsTextBox").Text = "2";
+					side = Math.Min(page.Bounds.Width, page.Bounds.Height) / 2;
+					printed = new Bitmap(page.Bounds.Width, page.Bounds.Height);
+					using (Graphics g = Graphics.FromImage(printed))
+					{
+						typeof(PrintLayoutForm).GetMethod("OnPrintPage", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { null, new System.Drawing.Printing.PrintPageEventArgs(g, page.Bounds, page.Bounds, page) });
+					}
+				});
+				Assert.NotNull(printed);
+				Assert.Equal(255, printed.GetPixel(100 + side / 2, 150 + side / 2).A);
+				Assert.Equal(0, printed.GetPixel(90, 150 + side / 2).A);
+				Assert.Equal(0, printed.GetPixel(100 + side / 2, 140).A);
+				Assert.Equal(0, printed.GetPixel(110 + side, 150 + side / 2).A);
+				Assert.Equal(0, printed.GetPixel(100 + side / 2, 160 + side).A);
+			});
+		}
 	}
 }
