@@ -77,6 +77,22 @@ namespace norvoTia.Tests
 			AssertPoint(new Point3D(x, y, z), actual);
 		}
 
+		/// <summary>
+		/// The lines, trimmed, of the entity written on its own as a DXF entity (the whole-file
+		/// writer cannot set up its number format in the test run), and the writer's group code
+		/// prefix.
+		/// </summary>
+		internal static string[] DxfBodyLines(norvoTia.Objects.sdBase entity, out string groupPrefix)
+		{
+			var stream = new System.IO.MemoryStream();
+			var sw = new System.IO.StreamWriter(stream);
+			var dw = new Export.DxfWriter(sw, DxfImport.DxfEntityReader.DxfVersion2000);
+			entity.WriteDxfBody(sw, dw);
+			sw.Flush();
+			groupPrefix = dw.GroupCodePrefix;
+			return System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split('\n').Select(l => l.Trim()).ToArray();
+		}
+
 		/// <summary>A field of a sample's form or of the control, public or not.</summary>
 		internal static T Member<T>(object owner, string name)
 		{

@@ -107,18 +107,13 @@ namespace norvoTia.Tests
 			{
 				doc.ActiveDimStyle.Precision = 0;
 				sdDimDiameter diameter = doc.AddDimensionDiameter(new Point3D(0, 0, 0), new Point3D(5, 0, 0), 2, "");
-				var stream = new System.IO.MemoryStream();
-				var sw = new System.IO.StreamWriter(stream);
-				var dw = new Export.DxfWriter(sw, DxfImport.DxfEntityReader.DxfVersion2000);
-				diameter.WriteDxfBody(sw, dw);
-				sw.Flush();
-				string[] lines = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split('\n');
-				int i = System.Array.FindIndex(lines, l => l.Trim() == "AcDbDimension");
-				i = System.Array.FindIndex(lines, i, l => l.Trim() == dw.GroupCodePrefix + "70");
-				Assert.Equal(3, int.Parse(lines[i + 1].Trim()) & ~32);
-				Assert.Contains(lines, l => l.Trim() == "AcDbDiametricDimension");
-				Assert.Equal(-5, double.Parse(lines[System.Array.FindIndex(lines, l => l.Trim() == dw.GroupCodePrefix + "10") + 1].Trim()), 6);
-				Assert.Equal(5, double.Parse(lines[System.Array.FindIndex(lines, l => l.Trim() == dw.GroupCodePrefix + "15") + 1].Trim()), 6);
+				string[] lines = DxfBodyLines(diameter, out string prefix);
+				int i = System.Array.FindIndex(lines, l => l == "AcDbDimension");
+				i = System.Array.FindIndex(lines, i, l => l == prefix + "70");
+				Assert.Equal(3, int.Parse(lines[i + 1]) & ~32);
+				Assert.Contains(lines, l => l == "AcDbDiametricDimension");
+				Assert.Equal(-5, double.Parse(lines[System.Array.FindIndex(lines, l => l == prefix + "10") + 1]), 6);
+				Assert.Equal(5, double.Parse(lines[System.Array.FindIndex(lines, l => l == prefix + "15") + 1]), 6);
 			});
 		}
 
@@ -134,12 +129,8 @@ namespace norvoTia.Tests
 				sdMatrix identity = new sdMatrix();
 				identity.SetIdentity();
 				sdDimRotated rotated = doc.CreateDimensionRotated(new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(5, 5, 0), identity, 0, "no such arrow", "no such arrow");
-				var stream = new System.IO.MemoryStream();
-				var sw = new System.IO.StreamWriter(stream);
-				rotated.WriteDxfBody(sw, new Export.DxfWriter(sw, DxfImport.DxfEntityReader.DxfVersion2000));
-				sw.Flush();
-				string[] lines = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split('\n');
-				Assert.Equal("10852", lines[lines.Length - 2].Trim());
+				string[] lines = DxfBodyLines(rotated, out string prefix);
+				Assert.Equal("10852", lines[lines.Length - 2]);
 			});
 		}
 
@@ -154,14 +145,8 @@ namespace norvoTia.Tests
 				doc.ActiveDimStyle.Precision = 0;
 				sdDimAngular angular = doc.AddDimensionAngular(new Point3D(0, 0, 0), new Point3D(10, 0, 0), new Point3D(0, 10, 0), new Point3D(5, 5, 0));
 				angular.TextMovement = Constants.TextMoveEnum.MoveTextAddLeader;
-				var stream = new System.IO.MemoryStream();
-				var sw = new System.IO.StreamWriter(stream);
-				var dw = new Export.DxfWriter(sw, DxfImport.DxfEntityReader.DxfVersion2000);
-				angular.WriteDxfBody(sw, dw);
-				sw.Flush();
-				string[] lines = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split('\n');
-				string c = dw.GroupCodePrefix;
-				Assert.Equal(new[] { c + "1070", "279", c + "1070", "1", c + "1002", "10852" }, new System.ArraySegment<string>(System.Array.ConvertAll(lines, l => l.Trim()), lines.Length - 7, 6));
+				string[] lines = DxfBodyLines(angular, out string c);
+				Assert.Equal(new[] { c + "1070", "279", c + "1070", "1", c + "1002", "10852" }, new System.ArraySegment<string>(lines, lines.Length - 7, 6));
 			});
 		}
 

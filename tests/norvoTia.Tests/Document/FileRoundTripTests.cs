@@ -547,6 +547,18 @@ namespace norvoTia.Tests
 			});
 		}
 
+		/// <summary>A closed multiline of three vertices, the corners of a right triangle.</summary>
+		private static sdMline AddClosedTriangleMline(sdDrawArea doc)
+		{
+			sdMline mline = doc.AddMline();
+			mline.AddVertex(new Point3D(0, 0, 0));
+			mline.AddVertex(new Point3D(10, 0, 0));
+			mline.AddVertex(new Point3D(10, 10, 0));
+			mline.Closed = true;
+			mline.Regen();
+			return mline;
+		}
+
 		/// <summary>
 		/// A closed multiline written as a DXF entity has the closed bit (2) in its group 71 flags,
 		/// and a multiline read from DXF with that bit opens closed. Under the stand-in, group 71
@@ -557,19 +569,8 @@ namespace norvoTia.Tests
 		{
 			WithDocument(doc =>
 			{
-				sdMline mline = doc.AddMline();
-				mline.AddVertex(new Point3D(0, 0, 0));
-				mline.AddVertex(new Point3D(10, 0, 0));
-				mline.AddVertex(new Point3D(10, 10, 0));
-				mline.Closed = true;
-				mline.Regen();
-				var stream = new MemoryStream();
-				var sw = new StreamWriter(stream);
-				var dw = new Export.DxfWriter(sw, DxfImport.DxfEntityReader.DxfVersion2000);
-				mline.WriteDxfBody(sw, dw);
-				sw.Flush();
-				string[] lines = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split('\n');
-				Assert.Equal(2, int.Parse(lines[Array.FindIndex(lines, l => l.Trim() == dw.GroupCodePrefix + "71") + 1].Trim()) & 2);
+				string[] lines = DxfBodyLines(AddClosedTriangleMline(doc), out string prefix);
+				Assert.Equal(2, int.Parse(lines[Array.FindIndex(lines, l => l == prefix + "71") + 1]) & 2);
 				DxfImport.DxfEntityReader reader = (DxfImport.DxfEntityReader)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DxfImport.DxfEntityReader));
 				typeof(DxfImport.DxfEntityReader).GetField("drawArea", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(reader, doc);
 				typeof(DxfImport.DxfEntityReader).GetField("MlinesByStyleName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(reader, new System.Collections.Hashtable());
@@ -583,15 +584,7 @@ namespace norvoTia.Tests
 		[Fact]
 		public void ClosedMlineStaysClosedThroughWriteFile()
 		{
-			WriteFileAndOpen(doc =>
-			{
-				sdMline mline = doc.AddMline();
-				mline.AddVertex(new Point3D(0, 0, 0));
-				mline.AddVertex(new Point3D(10, 0, 0));
-				mline.AddVertex(new Point3D(10, 10, 0));
-				mline.Closed = true;
-				mline.Regen();
-			}, doc =>
+			WriteFileAndOpen(doc => AddClosedTriangleMline(doc), doc =>
 			{
 				sdMline mline = Assert.Single(doc.Entities.OfType<sdMline>());
 				Assert.Equal(3, mline.VertexList.Count);
@@ -621,13 +614,8 @@ namespace norvoTia.Tests
 					}
 					mline.Closed = closed;
 					mline.Regen();
-					var stream = new MemoryStream();
-					var sw = new StreamWriter(stream);
-					var dw = new Export.DxfWriter(sw, DxfImport.DxfEntityReader.DxfVersion2000);
-					mline.WriteDxfBody(sw, dw);
-					sw.Flush();
-					string[] lines = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split('\n').Select(l => l.Trim()).ToArray();
-					Func<int, double[]> group = code => Enumerable.Range(0, lines.Length - 1).Where(k => lines[k] == dw.GroupCodePrefix + code).Select(k => double.Parse(lines[k + 1], System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+					string[] lines = DxfBodyLines(mline, out string prefix);
+					Func<int, double[]> group = code => Enumerable.Range(0, lines.Length - 1).Where(k => lines[k] == prefix + code).Select(k => double.Parse(lines[k + 1], System.Globalization.CultureInfo.InvariantCulture)).ToArray();
 					int elements = mline.Style.MelemProp.Count;
 					return Enumerable.Range(0, vertices.Length).Select(v => elements < 2 ? new Point3D(0, 0, 0) : new Point3D(group(11)[v] + group(41)[2 * (v * elements + 1)] * group(13)[v], group(21)[v] + group(41)[2 * (v * elements + 1)] * group(23)[v], 0)).ToArray();
 				};
