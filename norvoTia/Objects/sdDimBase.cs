@@ -324,6 +324,22 @@ namespace norvoTia.Objects
     {
     }
 
+    /// <summary>
+    /// Writes the arrows' block handles to the extended data of a DXF dimension, under 343 and
+    /// 344. An arrow without a block reference has no handle to write, so its pair is left out.
+    /// </summary>
+    internal void WriteArrowBlockHandles(Export.DxfWriter dw)
+    {
+      for (int i = 0; i < 2; i++)
+      {
+        if (arrowBlocks[i].Insert != null)
+        {
+          dw.WriteIntValue(1070, 343 + i);
+          dw.WriteStringValue(1005, arrowBlocks[i].Insert.Block.OwnerHandle);
+        }
+      }
+    }
+
     #endregion
 
     [MethodImpl(MethodImplOptions.NoInlining)]

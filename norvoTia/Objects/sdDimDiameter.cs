@@ -2389,17 +2389,7 @@ namespace norvoTia.Objects
 			dw.WriteIntValue(1070, dw.ResolveColorIndex(this.DimLineColor, this.Document));
 			dw.WriteIntValue(1070, 178);
 			dw.WriteIntValue(1070, dw.ResolveColorIndex(this.TextColor, this.Document));
-			// An arrow without a block reference has no handle to write, so its pair is left out.
-			if (this.arrowBlocks[0].Insert != null)
-			{
-				dw.WriteIntValue(1070, 343);
-				dw.WriteStringValue(1005, this.arrowBlocks[0].Insert.Block.OwnerHandle);
-			}
-			if (this.arrowBlocks[1].Insert != null)
-			{
-				dw.WriteIntValue(1070, 344);
-				dw.WriteStringValue(1005, this.arrowBlocks[1].Insert.Block.OwnerHandle);
-			}
+			this.WriteArrowBlockHandles(dw);
 			dw.WriteIntValue(1070, 287);
 			if (this.DimFit == default(DimFitEnum))
 			{

@@ -2139,17 +2139,7 @@ namespace norvoTia.Objects
             dw.WriteIntValue(1070, 178);
             //dimclrt
             dw.WriteIntValue(1070, dw.ResolveColorIndex(TextColor, Document));
-            // An arrow without a block reference has no handle to write, so its pair is left out.
-            if (arrowBlocks[0].Insert != null)
-            {
-                dw.WriteIntValue(1070, 343);
-                dw.WriteStringValue(1005, arrowBlocks[0].Insert.Block.OwnerHandle);
-            }
-            if (arrowBlocks[1].Insert != null)
-            {
-                dw.WriteIntValue(1070, 344);
-                dw.WriteStringValue(1005, arrowBlocks[1].Insert.Block.OwnerHandle);
-            }
+            WriteArrowBlockHandles(dw);
             dw.WriteIntValue(1070, 287);
             if (DimFit == DimFitEnum.TextAndArrows)
                 dw.WriteDoubleValue(1070, 0);
