@@ -297,9 +297,10 @@ namespace norvoTia.Tests
 			Assert.Equal(180.0, (double)sdMath.GetAngleAnyAxis(new Point3DEx(0, 1, 1), new Point3DEx(0, -1, -1)), 6);
 		}
 
-		// Lines parallel in plan have no crossing; lines that cross beyond their ends still do.
+		// Lines parallel in plan have no crossing, in the double, decimal and rational line classes;
+		// lines that cross beyond their ends still do.
 		[Fact]
-		public void Line3DIntersectionOfLinesParallelInPlanIsFalse()
+		public void LineIntersectionOfLinesParallelInPlanIsFalse()
 		{
 			Point3D pt = new Point3D();
 			double onMe, onOther;
@@ -307,18 +308,13 @@ namespace norvoTia.Tests
 			Assert.False(line.Intersection(new Line3D(new Point3D(0, 1, 0), new Point3D(4, 1, 3)), ref pt, out onMe, out onOther));
 			Assert.True(line.Intersection(new Line3D(new Point3D(6, 1, 0), new Point3D(6, 2, 0)), ref pt, out onMe, out onOther));
 			AssertPoint(6, 0, 0, pt);
-		}
 
-		// The decimal and rational lines report no crossing for lines parallel in plan.
-		[Fact]
-		public void Line3DExAndRatIntersectionOfLinesParallelInPlanIsFalse()
-		{
-			Point3DEx pt = new Point3DEx(0, 0, 0);
-			decimal onMe, onOther;
-			Line3DEx line = new Line3DEx(new Point3DEx(0, 0, 0), new Point3DEx(4, 0, 0));
-			Assert.False(line.Intersection(new Line3DEx(new Point3DEx(0, 1, 0), new Point3DEx(4, 1, 3)), ref pt, out onMe, out onOther));
-			Assert.True(line.Intersection(new Line3DEx(new Point3DEx(6, 1, 0), new Point3DEx(6, 2, 0)), ref pt, out onMe, out onOther));
-			Assert.Equal(6m, pt.x);
+			Point3DEx ptEx = new Point3DEx(0, 0, 0);
+			decimal onMeEx, onOtherEx;
+			Line3DEx lineEx = new Line3DEx(new Point3DEx(0, 0, 0), new Point3DEx(4, 0, 0));
+			Assert.False(lineEx.Intersection(new Line3DEx(new Point3DEx(0, 1, 0), new Point3DEx(4, 1, 3)), ref ptEx, out onMeEx, out onOtherEx));
+			Assert.True(lineEx.Intersection(new Line3DEx(new Point3DEx(6, 1, 0), new Point3DEx(6, 2, 0)), ref ptEx, out onMeEx, out onOtherEx));
+			Assert.Equal(6m, ptEx.x);
 
 			Point3DRat ptRat = new Point3DRat(0, 0, 0);
 			Mathematics.RationalNumbers.Rational onMeRat, onOtherRat;

@@ -17,6 +17,12 @@ namespace norvoTia.Tests
 {
 	public class RenderTests
 	{
+		/// <summary>The capabilities the OpenGL stand-in holds enabled, as a live set.</summary>
+		private static HashSet<int> GlEnabled()
+		{
+			return (HashSet<int>)typeof(OpenGl.Gl).GetField("enabled", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		}
+
 		/// <summary>
 		/// Shows a control holding a line and a circle; no exception may be thrown while painting.
 		/// </summary>
@@ -125,7 +131,7 @@ namespace norvoTia.Tests
 				doc.ActiveHatchPattern = new sdHatchPattern();
 				sdPolyhatch hatch = doc.AddBox(new Point3D(0, 0, 0), 10, Color.Red);
 				hatch.Transparency = 242;
-				HashSet<int> enabled = (HashSet<int>)typeof(OpenGl.Gl).GetField("enabled", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+				HashSet<int> enabled = GlEnabled();
 				hatch.RenderShaded(doc.RenderGraphic);
 				Assert.DoesNotContain(OpenGl.Gl.GL_BLEND, enabled);
 			});
@@ -141,7 +147,7 @@ namespace norvoTia.Tests
 			WithDocument(doc =>
 			{
 				sdRender render = (sdRender)doc.RenderGraphic;
-				HashSet<int> enabled = (HashSet<int>)typeof(OpenGl.Gl).GetField("enabled", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+				HashSet<int> enabled = GlEnabled();
 				double[] quad = { 0, 0, 0, 1, 0, 0, 1, 1, 0, 0, 1, 0 };
 				double[] normals = { 0, 0, 1, 0, 0, 1, 0, 0, 1, 0, 0, 1 };
 				double[] texCoords = { 0, 0, 1, 0, 1, 1, 0, 1 };
